@@ -1,0 +1,55 @@
+using FrameWork.Comm.VPB;
+using FrameWork.Communication;
+using FrameWork.Data;
+using FrameWork.Win32Utilities;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using Components.UI.Config;
+using Components.UI.Controls;
+using Components.UI.Localization;
+using Components.UI.Macros;
+using Components.UI.Services.Interfaces.Data;
+using Components.UI.Shortcuts;
+using Common.UI.Video;
+using Framework.UI.Components;
+using Framework.UI.Video;
+using Framework.UI.Video.AudioMixer;
+using Framework.UI.WindowedControls;
+using Video.Protocol;
+using System.Linq.Expressions;
+using Components.UI.Services.Interfaces.Entities;
+using Components.UI.VideoControls;
+using ProtoBuf;
+using Utilities.ProtocolBuffers;
+using Components.UI.Customizations;
+using static Components.UI.AudioMixer.OutputStream;
+using Components.UI.AudioMixer.Helpers;
+using Framework.UI;
+namespace Components.UI.AudioMixer
+{
+    /// <summary>
+    /// Interface for AudioMixer class.
+    /// </summary>
+    public interface IAudioMixer : IConfiguresAudioOutputs
+    {
+        int NumInputs { get; }
+        int NumOutputs { get; }
+        event EventHandler<AudioConfigChangedEventArgs> AudioConfigChanged;
+        /// <summary>
+        /// Hides the same-named event inherited from IConfiguresAudioOutputs.
+        /// </summary>
+        new event EventHandler<SDIAudioEventArgs> AudioGroupingChanged;
+        event EventHandler<Tuple<int, bool>> EnableLtcRequest;
+
+        TeeManager TeeManager { get; set; }
+        List<string> InputNames { get; }
+        bool CurrentlyRecording { get; set; }
+        bool IsOutput2AudioConfigured { get; set; }
+        bool IsOutput1AudioConfigured { get; set; }
+        void SetMasterVolume(double v);
+        void SetVisibleSources(Dictionary<int, SourceFollowInfo> followInfo);
+        void EnableLtc(int inputNumber);
+        void OnAllowSDIEmbeddedChanged(object sender, SDIAudioEventArgs e);
+    }
+}

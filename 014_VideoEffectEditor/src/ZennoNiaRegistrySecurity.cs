@@ -1,0 +1,25 @@
+using System.Security.AccessControl;
+
+namespace Video_Effect_Editor
+{
+    public class ZennoNiaRegistrySecurity
+    {
+        private static RegistrySecurity m_RegistrySecurity;
+
+        public static RegistrySecurity GetZennoNiaRegistrySecurity()
+        {
+            if (m_RegistrySecurity == null)
+            {
+                m_RegistrySecurity = new RegistrySecurity();
+
+                RegistryAccessRule rule = new RegistryAccessRule("Everyone",
+                    RegistryRights.FullControl, InheritanceFlags.ContainerInherit, PropagationFlags.None,
+                    AccessControlType.Allow);
+
+                m_RegistrySecurity.AddAccessRule(rule);
+            }
+
+            return m_RegistrySecurity;
+        }
+    }
+}

@@ -1,0 +1,767 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Xml.Serialization;
+using Components.LiveSet.Settings;
+using Components.LiveSet.Preview;
+using Components.LiveSet.Preview.layer;
+using FrameWork.VectorMath;
+using FrameWork.OpenGL.resource;
+using FrameWork.Bitmaps;
+
+namespace Components.LiveSet.Preview.CLR
+{
+    /// <summary>
+    /// Drives three mapping layers (video, frame, background) as one box. Geometry and fade setters
+    /// write to all three, crop goes to video and background only, colour goes to the frame layer
+    /// only. Each getter reads back a single layer.
+    /// </summary>
+    [Serializable()]
+    public class BoxLayer : Layer
+    {
+		unsafe private device* m_previewdevice;		// The preview/Texturing x device
+		unsafe private image_access* m_p_shared_uv;
+		private String m_angle;
+		private PreviewControl m_pc;
+		private String m_imagebase;
+		private String m_uvimagename;
+
+		private MappingLayerEx m_framelayer;
+		private MappingLayerEx m_videolayer;
+		private MappingLayerEx m_backlayer;
+
+		private String m_loadedvideoproxy;	// The texturing objects which we created, and which are now loaded on the device
+		private String m_loadedframeproxy;	// The texturing objects which we created, and which are now loaded on the device
+		private String m_loadedbackproxy;	// The texturing objects which we created, and which are now loaded on the device
+
+		private bool m_lastkeyable;	// The last state of keyable, used to detect changes
+		private bool m_keyable;			// The state of keyable, true if the movie should be key'd
+
+		private String m_videoname;
+		private String m_framename;
+		private String m_backname;
+		unsafe private ao* m_videobmp;
+		unsafe private ao* m_framebmp;
+		unsafe private ao* m_backbmp;
+
+		unsafe private resource* m_videorsc;
+		unsafe private resource* m_framersc;
+		unsafe private resource* m_backrsc;
+
+		private float m_cropleft;
+		private float m_croptop; 
+		private float m_cropright;
+		private float m_cropbottom;
+
+		/// <summary>
+		/// Set once ReleaseResources has run, so a second Dispose or a finalizer pass does not free
+		/// the native objects twice.
+		/// </summary>
+		private bool m_destructed;
+
+		private bool m_lock_aspect;
+
+
+        unsafe public BoxLayer()
+        {
+			m_previewdevice = null;
+			m_p_shared_uv = null;
+			m_angle = String.Empty; 
+			m_pc = null; 
+			m_imagebase = String.Empty; 
+			m_uvimagename = String.Empty; 
+			m_framelayer = new MappingLayerEx();
+			m_videolayer = new MappingLayerEx();
+			m_backlayer = new MappingLayerEx();
+			m_loadedvideoproxy = String.Empty; 
+			m_loadedframeproxy = String.Empty; 
+			m_loadedbackproxy = String.Empty; 
+			m_lastkeyable = false;	
+			m_keyable = false;		
+			m_videoname = String.Empty; 
+			m_framename = String.Empty; 
+			m_backname = String.Empty; 
+			m_videobmp = null;
+			m_framebmp = null;
+			m_backbmp = null;
+			m_videorsc = null;
+			m_framersc = null;
+			m_backrsc = null;
+			m_cropleft = 0.0f; 
+			m_croptop = 0.0f; 
+			// Crop edges are fractions of the image, so right and bottom start at 1.0 and the
+			// default is the full, uncropped frame.
+			m_cropright = 1.0f; 
+			m_cropbottom = 1.0f; 
+			m_destructed = false;
+			m_lock_aspect = true;
+        }
+
+        private void Destroy()
+        {
+            ReleaseResources();
+        }
+
+		/// <summary>
+		/// Frees every native bitmap and resource, then disposes the three mapping layers. Each
+		/// pointer is nulled after deletion, and the m_destructed guard makes the whole method safe
+		/// to call more than once.
+		/// </summary>
+		unsafe void ReleaseResources()
+		{
+			ao* L_0 = default(ao*);
+			ao* L_1 = default(ao*);
+			ao* L_2 = default(ao*);
+			resource* L_3 = default(resource*);
+			resource* L_4 = default(resource*);
+			resource* L_5 = default(resource*);
+			if (!m_destructed)
+			{
+				// The device and preview control are only dropped, never deleted here, because
+				// SetPreview hands them in and this layer does not own them.
+				m_previewdevice = null;
+				m_pc = null; 
+				L_0 = m_videobmp;
+				if (L_0 != null)
+				{
+					// Each bitmap is passed to btv before its 24-byte block is deleted. Deleting
+					// first would leave btv working on freed memory.
+					Module1.btv(L_0);
+                    Module1.delete((void*)L_0, 24);
+                    m_videobmp = null;
+				}
+				L_1 = m_framebmp;
+				if (L_1 != null)
+				{
+					Module1.btv(L_1);
+                    Module1.delete((void*)L_1, 24);
+                    m_framebmp = null;
+				}
+				L_2 = m_backbmp;
+				if (L_2 != null)
+				{
+					Module1.btv(L_2);
+                    Module1.delete((void*)L_2, 24);
+                    m_backbmp = null;
+				}
+				L_3 = m_videorsc;
+				if (L_3 != null)
+				{
+					// Resources go through btx before their 24-byte block is deleted, the same
+					// order as the bitmaps above.
+					Module1.btx(L_3);
+                    Module1.delete((void*)L_3, 24);
+                    m_videorsc = null;
+				}
+				L_4 = m_framersc;
+				if (L_4 != null)
+				{
+					Module1.btx(L_4);
+                    Module1.delete((void*)L_4, 24);
+                    m_framersc = null;
+				}
+				L_5 = m_backrsc;
+				if (L_5 != null)
+				{
+					Module1.btx(L_5);
+                    Module1.delete((void*)L_5, 24);
+                    m_backrsc = null;
+				}
+				// The mapping layers are disposed after the native bitmaps and resources are
+				// freed.
+				MappingLayerEx L_6 = default(MappingLayerEx);
+				MappingLayerEx L_7 = m_videolayer;
+				if (L_7 != null)
+				{
+					L_7.Dispose();
+				}
+				MappingLayerEx L_8 = m_framelayer;
+				if (L_8 != null)
+				{
+					L_8.Dispose();
+				}
+				L_6 = m_backlayer;
+				if (L_6 != null)
+				{
+					L_6.Dispose();
+				}
+				m_destructed = true;
+			}
+		}
+
+		[XmlAttribute]
+		public float AspectRatio
+		{
+            get
+            {
+                // The getters each read one layer. They stay consistent only while every write
+                // goes through these setters, which keep the three layers in step.
+                float V_0 = m_videolayer.AspectRatio;
+                // KeepAlive keeps this object, and through it the finalizer that frees native
+                // memory, alive until the layer call has returned.
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_backlayer.AspectRatio = value;
+				m_videolayer.AspectRatio = value;
+				m_framelayer.AspectRatio = value;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double SizeX
+		{
+            get
+            {
+                double V_0 = m_framelayer.SizeX;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_backlayer.SizeX = value;
+				m_videolayer.SizeX = value;
+				m_framelayer.SizeX = value;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double SizeY
+		{
+            get
+            {
+                double V_0 = m_framelayer.SizeY;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_backlayer.SizeY = value;
+				m_videolayer.SizeY = value;
+				m_framelayer.SizeY = value;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double PositionX
+		{
+            get
+            {
+                double V_0 = m_framelayer.PositionX;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_backlayer.PositionX = value;
+				m_videolayer.PositionX = value;
+				m_framelayer.PositionX = value;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double PositionY
+		{
+            get
+            {
+                double V_0 = m_videolayer.PositionY;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_backlayer.PositionY = value;
+				m_videolayer.PositionY = value;
+				m_framelayer.PositionY = value;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double RotationX
+		{
+			
+            get
+            {
+                double V_0 = m_framelayer.RotationX;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_backlayer.RotationX = value;
+				m_videolayer.RotationX = value;
+				m_framelayer.RotationX = value;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double RotationY
+		{
+            get
+            {
+                double V_0 = m_framelayer.RotationY;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_backlayer.RotationY = value;
+				m_videolayer.RotationY = value;
+				m_framelayer.RotationY = value;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double RotationZ
+		{
+            get
+            {
+                double V_0 = m_framelayer.RotationZ;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_backlayer.RotationZ = value;
+				m_videolayer.RotationZ = value;
+				m_framelayer.RotationZ = value;
+				GC.KeepAlive(this);
+			}
+		}
+
+		[XmlAttribute]
+		public double CropLeft
+		{
+            get
+            {
+                return (m_cropleft);
+            }
+
+			set
+			{
+				// The value is narrowed to float once. The cached field and both layers then hold
+				// the same rounded value, so the getter returns exactly what was applied.
+				float V_0 = (float)value;
+				m_cropleft = V_0;
+				m_videolayer.CropLeft = V_0;
+				// Crop is not sent to the frame layer, so the frame keeps its full extent while
+				// video and background are cropped.
+				m_backlayer.CropLeft = m_cropleft;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double CropTop
+		{
+            get
+            {
+                return (m_croptop);
+            }
+
+			set
+			{
+				float V_0 = (float)value;
+				m_croptop = V_0;
+				m_videolayer.CropTop = V_0;
+				m_backlayer.CropTop = m_croptop;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double CropRight
+		{
+            get
+            {
+                return (m_cropright);
+            }
+
+			set
+			{
+				float V_0 = (float)value;
+				m_cropright = V_0;
+				m_videolayer.CropRight = V_0;
+				m_backlayer.CropRight = m_cropright;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double CropBottom
+		{
+            get
+            {
+                return (m_cropbottom);
+            }
+
+			set
+			{
+				float V_0 = (float)value;
+				m_cropbottom = V_0;
+				m_videolayer.CropBottom = V_0;
+				m_backlayer.CropBottom = m_cropbottom;
+				GC.KeepAlive(this);
+			}
+		}
+
+		[XmlAttribute]
+		public string ProxyName
+		{
+            get
+            {
+                return (m_videoname);
+            }
+
+            set
+            {
+                m_videoname = (string)value;
+            }
+		}
+		[XmlAttribute]
+		public string FrameName
+		{
+            get
+			{
+				return (m_framename);
+			}
+
+            set
+            {
+                m_framename = (string)value;
+            }
+		}
+		[XmlAttribute]
+		public string BackName
+		{
+            get
+            {
+                return (m_backname);
+            }
+
+			set
+			{
+				m_backname = (string)value;
+			}
+		}
+		[XmlAttribute]
+		public string UVName
+		{
+            get
+            {
+                return (m_uvimagename);
+            }
+
+			set
+			{
+				m_uvimagename = (string)value;
+			}
+		}
+
+		/// <summary>
+		/// Not serialized, so after loading from XML it stays empty until the caller sets it again.
+		/// </summary>
+		[XmlIgnore]
+		public string ImageBase
+		{
+            get
+            {
+                return (m_imagebase);
+            }
+
+			set
+			{
+				m_imagebase = (string)value;
+			}
+		}
+		[XmlAttribute]
+		public int VideoInput
+		{
+            get
+            {
+                int V_0 = m_videolayer.VideoInput;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_videolayer.VideoInput = value;
+				GC.KeepAlive(this);
+			}
+		}
+
+		[XmlAttribute]
+		public double Contrast
+		{
+            get
+            {
+                double V_0 = m_framelayer.Contrast;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_framelayer.Contrast = value;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double ContrastMid
+		{
+            get
+            {
+                // Reads and writes the same Contrast value as the Contrast property, so the two
+                // XML attributes cannot hold different values. Whichever one is deserialized last
+                // wins.
+                double V_0 = m_framelayer.Contrast;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_framelayer.Contrast = (float)value;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double Brightness
+		{
+            get
+            {
+                double V_0 = m_framelayer.Brightness;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+
+				m_framelayer.Brightness = value;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double Saturation
+		{
+            get
+            {
+                double V_0 = m_framelayer.Saturation;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_framelayer.Saturation = value;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double Hue
+		{
+            get
+            {
+                double V_0 = m_framelayer.Hue;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_framelayer.Hue = value;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double UOffset
+		{
+            get
+            {
+                double V_0 = m_framelayer.UOffset;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_framelayer.UOffset = value;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double VOffset
+		{
+            get
+            {
+                double V_0 = m_framelayer.VOffset;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_framelayer.VOffset = value;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double UGain
+		{
+            get
+            {
+                double V_0 = m_framelayer.UGain;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_framelayer.UGain = value;
+				GC.KeepAlive(this);
+			}
+		}
+		[XmlAttribute]
+		public double VGain
+		{
+            get
+            {
+                double V_0 = m_framelayer.VGain;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+			set
+			{
+				m_framelayer.VGain = value;
+				GC.KeepAlive(this);
+			}
+		}
+
+
+		[XmlAttribute]
+		unsafe public bool Keyable
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                // When there is no video layer, the getter falls back to the cached m_keyable. The
+                // setter always updates that cache first, so the last value written is what gets
+                // returned.
+                bool V_0 = (bool)false;
+                MappingLayerEx L_0 = default(MappingLayerEx);
+                L_0 = m_videolayer;
+                if (L_0 != null)
+				{
+					V_0 = L_0.Keyable;
+				}
+				else
+				{
+					V_0 = m_keyable;
+				}
+				GC.KeepAlive(this);
+				return ((bool)V_0);
+			}
+
+			[param: MarshalAs(UnmanagedType.U1)]
+            set
+            {
+                m_keyable = value;
+                MappingLayerEx L_0 = default(MappingLayerEx);
+                L_0 = m_videolayer;
+                if (L_0 != null)
+				{
+					L_0.Keyable = value;
+				}
+				GC.KeepAlive(this);
+			}
+		}
+
+		[XmlAttribute]
+		public bool LockAspect
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                return ((bool)m_lock_aspect);
+            }
+
+			[param: MarshalAs(UnmanagedType.U1)]
+			set
+			{
+				m_lock_aspect = value;
+			}
+		}
+		/// <summary>
+		/// Fade is excluded from XML, so a reloaded layer starts at the mapping layers' own fade
+		/// value, not the saved one.
+		/// </summary>
+		[XmlIgnore]
+		public double Fade
+		{
+            get
+            {
+                double V_0 = m_framelayer.Fade;
+                GC.KeepAlive(this);
+                return V_0;
+            }
+
+            set
+            {
+                m_videolayer.Fade = value;
+                m_framelayer.Fade = value;
+                m_backlayer.Fade = value;
+                GC.KeepAlive(this);
+            }
+        }
+
+
+        /// <summary>
+        /// Stores the control and device as borrowed references. ReleaseResources clears them but
+        /// never frees them.
+        /// </summary>
+        unsafe public void SetPreview(PreviewControl pc, device* previewdevice)
+		{
+			m_pc = (PreviewControl)pc;
+			m_previewdevice = previewdevice;
+		}
+
+		/// <summary>
+		/// Both branches release native resources before the base class disposes. The finally block
+		/// ensures the base Dispose still runs if releasing throws.
+		/// </summary>
+		unsafe protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		{
+			if (A_0)
+			{
+                try
+                {
+                    ReleaseResources();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+			else
+			{
+				try
+				{
+                    ReleaseResources();
+                }
+				finally
+				{
+                    base.Dispose(false);
+                }
+            }
+		}
+	}
+}

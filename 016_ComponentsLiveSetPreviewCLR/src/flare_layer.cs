@@ -1,0 +1,241 @@
+using System;
+using System.Runtime.InteropServices;
+using Components.LiveSet.Preview;
+using Components.LiveSet.Preview.layer;
+using FrameWork.Bitmaps;
+using FrameWork.OpenGL.resource;
+using System.Xml.Serialization;
+
+namespace Components.LiveSet.Preview.CLR
+{
+    /// <summary>
+    /// Wraps one native lens-flare renderer shared by several FlareLayers. The count is maintained
+    /// by FlareLayer.SetFlareRender and ReleaseResources, and it never frees the renderer on its
+    /// own.
+    /// </summary>
+    [Serializable()]
+    public class FlareRender : IDisposable
+    {
+		unsafe private lens_flare_render* m_p_flarerender;
+
+		private Int32 m_ref_count;
+		private bool m_destructed;
+
+
+        public FlareRender()
+        {
+        }
+
+        ~FlareRender()
+        {
+            ReleaseUnmanaged();
+        }
+
+        void ReleaseManaged()
+        {
+
+
+        }
+
+        void ReleaseUnmanaged()
+		{
+
+		}
+
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		unsafe public bool error()
+		{
+			bool V_0 = (bool)false;
+			lens_flare_render* L_0 = m_p_flarerender;
+			// With no native renderer, this reports an error rather than passing null to btz.
+			if (L_0 != null)
+			{
+				V_0 = Module1.btz(L_0);
+			}
+			else
+			{
+				V_0 = true;
+			}
+			GC.KeepAlive(this);
+			return ((bool)V_0);
+		}
+		public Int32 ref_count()
+		{
+			return (m_ref_count);
+		}
+		/// <summary>
+		/// The count is a plain increment, so add_ref and remove_ref must not race across threads.
+		/// </summary>
+		public void add_ref()
+		{
+			m_ref_count++;
+		}
+		public void remove_ref()
+		{
+			m_ref_count--;
+		}
+		/// <summary>
+		/// Frees the native renderer immediately, whatever the reference count is. The pointer is
+		/// nulled so a later call does nothing.
+		/// </summary>
+		unsafe public void dump_resources_now()
+		{
+			lens_flare_render* L_0 = m_p_flarerender;
+			if (L_0 != null)
+			{
+				Module1.bvn(L_0);
+                Module1.delete((void*)L_0, 88);
+            }
+			m_p_flarerender = null;
+		}
+
+
+		/// <summary>
+		/// The pointer is only valid until dump_resources_now runs, so callers must not keep it
+		/// across that call.
+		/// </summary>
+		unsafe public lens_flare_render* GetUnmanagedPointer()
+		{
+			return (m_p_flarerender);
+		}
+
+
+		/// <summary>
+		///     Performs application-defined tasks associated with
+		///     freeing, releasing, or resetting unmanaged resources.
+		/// </summary>
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		{
+			if (A_0)
+			{
+				ReleaseManaged();
+			}
+			else
+			{
+				ReleaseUnmanaged();
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			// The finalizer is suppressed after disposal so cleanup does not run a second time
+			// from the finalizer thread.
+			GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+    }
+
+    [Serializable()]
+    public class FlareLayer : Layer
+    {
+		unsafe private lens_flare_desc* m_p_flarelayer;
+
+		private string m_filename;
+
+		private FlareRender m_p_flare_render;
+
+		private bool m_destructed;
+
+        public FlareLayer()
+        {
+            m_p_flare_render = null;
+        }
+
+        void Destroy()
+        {
+            ReleaseResources();
+        }
+
+        /// <summary>
+        /// Gives up this layer's share of the flare renderer before dropping the reference. The
+        /// renderer itself stays alive for any other layers still holding it.
+        /// </summary>
+        unsafe void ReleaseResources()
+		{
+			if (!m_destructed)
+			{
+				FlareRender L_0 = m_p_flare_render;
+				if (L_0 != null)
+				{
+					L_0.remove_ref();
+				}
+				m_p_flare_render = null;
+                // Frees the 32-byte flare description. The m_destructed guard ensures this happens
+                // at most once.
+                Module1.delete((void*)m_p_flarelayer, 32);
+                m_p_flarelayer = null;
+				m_destructed = true;
+			}
+		}
+
+
+		[XmlAttribute]
+		public string Filename
+		{
+            get
+            {
+                return (m_filename);
+            }
+
+			set
+			{
+				m_filename = (string)value;
+			}
+		}
+
+		/// <summary>
+		/// Releases the old renderer before taking the new one. If the same renderer is passed
+		/// again, its count drops and then rises, ending unchanged.
+		/// </summary>
+		public void SetFlareRender(FlareRender fr)
+		{
+			FlareRender L_0 = default(FlareRender);
+			L_0 = m_p_flare_render;
+			if (L_0 != null)
+			{
+				L_0.remove_ref();
+			}
+			m_p_flare_render = fr;
+			L_0 = m_p_flare_render;
+			if (L_0 != null)
+			{
+				L_0.add_ref();
+			}
+			GC.KeepAlive(this);
+		}
+
+		public void SelectAngle()
+		{
+
+		}
+
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		{
+			if (A_0)
+			{
+                try
+                {
+                    Destroy();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+			else
+			{
+				try
+				{
+					ReleaseResources();
+				}
+				finally
+				{
+					base.Dispose(false);
+				}
+			}
+		}
+    }
+
+}

@@ -1,0 +1,90 @@
+using System;
+
+namespace Components.UI.SurfaceCommManager
+{
+	/// <summary>
+	/// Holds a value that may be assigned once; a second assignment throws unless the value's
+	/// runtime type is Nullable, in which case it is silently ignored.
+	/// </summary>
+	public sealed class SetOnce<T>
+	{
+		private T value;
+
+		public bool HasValue { get; set; }
+
+        public override string ToString()
+        {
+            // Unset yields an empty string rather than the default of T.
+            if (!HasValue)
+            {
+                return "";
+            }
+
+            return Convert.ToString(this.value);
+        }
+
+		public T Value
+		{
+			get
+			{
+				if (!HasValue)
+				{
+                    // Reading before assignment throws; the check calls GetType on the stored
+                    // value, so for a reference type still null this throws NullReferenceException
+                    // instead.
+                    if (!(value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(Nullable<>)))
+                    {
+                        throw new InvalidOperationException("Value not set");
+                    }
+                }
+				return this.value;
+			}
+			set
+			{
+				if (HasValue)
+				{
+                    if (!(value.GetType().IsGenericType && (value.GetType().GetGenericTypeDefinition() == typeof(Nullable<>))))
+                    {
+                        throw new InvalidOperationException("Value already set");
+                    }
+                    else
+                    {
+                        return;
+                    }
+				}
+				this.value = value;
+				HasValue = true;
+			}
+		}
+
+        /// <summary>
+        /// Returns the stored field without checking HasValue, so an unset instance gives
+        /// default(T).
+        /// </summary>
+        public T ValueOrDefault
+        {
+            get
+            {
+                return this.value;
+            }
+        }
+
+		public static implicit operator T(SetOnce<T> value)
+		{
+			if (value == null)
+			{
+				return default(T);
+			}
+
+            // This tests the SetOnce wrapper's own type, not T, so the condition is true for every
+            // instance and the conversion always returns default(T).
+            bool isNull = value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(Nullable<>);
+            if (!isNull || value.HasValue == false)
+			{
+				return default(T);
+			}
+
+			return value.Value;
+		}
+	}
+}

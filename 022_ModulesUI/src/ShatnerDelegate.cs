@@ -1,0 +1,282 @@
+using System.Linq;
+using System.Windows;
+
+using Components.UI.Config;
+using Components.UI.Shortcuts;
+using Components.UI.Services;
+
+using FrameWork.Win32Utilities;
+
+namespace Modules.UI
+{
+    public class ShatnerDelegate : Delegate
+    {
+
+        /// <summary>
+        /// This flag is static while the toggles it guards are per instance. Once any instance has
+        /// loaded, other instances never call getSessionState and keep their own field values.
+        /// </summary>
+        private static bool bStateLoaded;
+
+        private static readonly string prefix;
+
+        private static readonly string delegateName;
+
+        private static readonly string[] ShatnerOptions;
+
+        private static readonly string[] ShatnerShortcuts;
+
+        private bool m_both;
+
+        private bool m_fast;
+
+        static ShatnerDelegate()
+        {
+            prefix = "shatner";
+            delegateName = "shatner_delegate";
+            ShatnerOptions = new string[2] { "ddr1", "ddr2" };
+            ShatnerShortcuts = new string[24]
+            {
+            "shatner_playspeed", "shatner_tbar", "shatner_play", "shatner_stop", "shatner_back", "shatner_forward", "shatner_fastjog", "shatner_single_mode_toggle", "shatner_scrub_to_time_from_end", "shatner_loop_mode_toggle",
+            "shatner_autoplay_mode_toggle", "shatner_relative_frame", "shatner_relative_frame_full", "shatner_select_preset", "shatner_mark_in", "shatner_mark_out", "shatner_remove_currently_selected_clips", "shatner_copy_selected", "shatner_paste_selected", "shatner_record_reset",
+            "shatner_record_chop", "shatner_record_chop_noreplay", "shatner_both", "shatner_esc"
+            };
+            bStateLoaded = false;
+        }
+
+        public ShatnerDelegate()
+            : base(prefix, delegateName)
+        {
+            Init();
+        }
+
+        public override string[] Options
+        {
+            get
+            {
+                return ShatnerOptions;
+            }
+        }
+
+        public override string[] ClientShortcuts
+        {
+            get
+            {
+                return ShatnerShortcuts;
+            }
+        }
+
+        protected override void DelegateState(object sender, FeedbackEventArgs e)
+        {
+            if (!DisableDelegateState && ((Delegate)this).SelectedOptions.Count() != 0)
+            {
+                string prefix = ((Delegate)this).SelectedOptions.First().Prefix;
+                if (((Delegate)this).SelectedOptions.Count() > 0 && e.ShortcutName.StartsWithPrefix(prefix))
+                {
+                    // The toggles report their stored values instead of the player's feedback
+                    // value, so the surface lights follow the session setting. The result is then
+                    // mirrored under this delegate's own prefix.
+                    if (e.ShortcutName.Contains("_both"))
+                    {
+                        if (!bStateLoaded)
+                        {
+                            getSessionState();
+                        }
+                        e.Value = m_both;
+                    }
+                    if (e.ShortcutName.Contains("_fast"))
+                    {
+                        if (!bStateLoaded)
+                        {
+                            getSessionState();
+                        }
+                        e.Value = m_fast;
+                    }
+                    string text = e.ShortcutName.ReplaceFirst(prefix, m_delegatePrefix);
+                    ms_shortcuts.SetState(text, e.Value);
+                }
+            }
+        }
+
+        protected override void DelegateShortcut(object sender, ShortcutEventArgs e)
+        {
+            if (e.ShortcutName.StartsWith("shatner_both"))
+            {
+                // Every press flips the setting and writes it to the session straight away. The
+                // write is not saved to file.
+                m_both = !m_both;
+                ms_shortcuts.SetState(e.ShortcutName, m_both);
+                putSessionState();
+            }
+            else if (e.ShortcutName.StartsWith("shatner_fastjog"))
+            {
+                m_fast = !m_fast;
+                ms_shortcuts.SetState(e.ShortcutName, m_fast);
+                putSessionState();
+            }
+            else if (e.ShortcutName.StartsWith("shatner_tbar"))
+            {
+                // The first player gets the fader when both players are linked or when the first
+                // option is selected. The same fader value goes to each player that qualifies.
+                if ((m_both || m_optionList[0].IsSelected) ? true : false)
+                {
+                    int num = 100;
+                    object state = ms_shortcuts.GetState("ddr_playspeed");
+                    if (state is int)
+                    {
+                        num = (int)state;
+                    }
+                    ShortcutEventArgs shortcutEventArgs = e.Clone();
+                    string shortcutName = "ddr_playspeed";
+                    shortcutEventArgs.ShortcutName = shortcutName;
+                    shortcutEventArgs.CreatedByDelegate = true;
+                    e.Delegated = true;
+                    ms_shortcuts.TriggerShortcut(shortcutName, shortcutEventArgs, e.IsLogged);
+                    object state2 = ms_shortcuts.GetState("ddr_play");
+                    // Playback is started only when the player is stopped, the fader is off zero
+                    // and the speed read before the fader update was zero. A speed that was never
+                    // stored counts as 100, so it does not start playback.
+                    if ((state2 is bool && !(bool)ms_shortcuts.GetState("ddr_play") && (int)e.Value != 0) && num == 0)
+                    {
+                        ms_shortcuts.TriggerShortcut("ddr_play");
+                    }
+                    else if (ms_shortcuts.GetState("ddr_play") is bool && (bool)ms_shortcuts.GetState("ddr_play") && (int)e.Value == 0)
+                    {
+                        ms_shortcuts.TriggerShortcut("ddr_stop");
+                    }
+                }
+                if ((m_both || m_optionList[1].IsSelected) ? true : false)
+                {
+                    int num2 = 100;
+                    object state3 = ms_shortcuts.GetState("ddr2_playspeed");
+                    if (state3 is int)
+                    {
+                        num2 = (int)state3;
+                    }
+                    ShortcutEventArgs shortcutEventArgs2 = e.Clone();
+                    string shortcutName2 = "ddr2_playspeed";
+                    shortcutEventArgs2.ShortcutName = shortcutName2;
+                    shortcutEventArgs2.CreatedByDelegate = true;
+                    e.Delegated = true;
+                    ms_shortcuts.TriggerShortcut(shortcutName2, shortcutEventArgs2, e.IsLogged);
+                    object state4 = ms_shortcuts.GetState("ddr2_play");
+                    if ((state4 is bool && !(bool)ms_shortcuts.GetState("ddr2_play") && (int)e.Value != 0) && num2 == 0)
+                    {
+                        ms_shortcuts.TriggerShortcut("ddr2_play");
+                    }
+                    else if (ms_shortcuts.GetState("ddr2_play") is bool && (bool)ms_shortcuts.GetState("ddr2_play") && (int)e.Value == 0)
+                    {
+                        ms_shortcuts.TriggerShortcut("ddr2_stop");
+                    }
+                }
+            }
+            else if (e.ShortcutName.StartsWith("shatner_esc"))
+            {
+                // The value 27 is the Escape virtual-key code, so this button acts as the keyboard
+                // Escape key.
+                Utilities.SendVirtualKey(27);
+            }
+            else
+            {
+                // "shatner_play" is matched exactly, because a substring test would also match the
+                // playspeed shortcut and the play-mode toggles.
+                bool flag = e.ShortcutName.Equals("shatner_play") || e.ShortcutName.Contains("_stop") || e.ShortcutName.Contains("_back") || e.ShortcutName.Contains("_forward") || e.ShortcutName.Contains("_playspeed") || e.ShortcutName.Contains("_relative_") || e.ShortcutName.Contains("_scrub_to_time_from_end");
+                if (e.ShortcutName.StartsWith("shatner_record_"))
+                {
+                    // Removing the first eight characters drops "shatner_", so
+                    // "shatner_record_chop" is triggered as "record_chop".
+                    string shortcutName3 = e.ShortcutName.Substring(8);
+                    ShortcutEventArgs shortcutEventArgs3 = new ShortcutEventArgs();
+                    shortcutEventArgs3.ShortcutName = shortcutName3;
+                    shortcutEventArgs3.CreatedByDelegate = true;
+                    shortcutEventArgs3.Value = e.Value;
+                    e.Delegated = true;
+                    ms_shortcuts.TriggerShortcut(shortcutName3, shortcutEventArgs3, e.IsLogged);
+                }
+                else if (e.ShortcutName.StartsWith("shatner_filtered_"))
+                {
+                    // Dropping "shatner_" and prefixing "record_" turns "shatner_filtered_x" into
+                    // "record_filtered_x".
+                    string shortcutName4 = "record_" + e.ShortcutName.Substring(8);
+                    ShortcutEventArgs shortcutEventArgs4 = new ShortcutEventArgs();
+                    shortcutEventArgs4.ShortcutName = shortcutName4;
+                    shortcutEventArgs4.CreatedByDelegate = true;
+                    shortcutEventArgs4.Value = e.Value;
+                    e.Delegated = true;
+                    ms_shortcuts.TriggerShortcut(shortcutName4, shortcutEventArgs4, e.IsLogged);
+                }
+                else
+                {
+                    if (m_fast && e.ShortcutName.StartsWith("shatner_relative_"))
+                    {
+                        // With fast jog on, relative frame steps are multiplied by eight, so a
+                        // step of 3 becomes 24. This happens before the event is fanned out, so
+                        // both players receive the scaled value.
+                        e.Value = (int)e.Value * 8;
+                    }
+                    // Only transport and jog shortcuts, as listed in the flag above, are
+                    // duplicated to both players. Everything else, and every shortcut while the
+                    // link is off, goes through the base routing for the selected option.
+                    if (!m_both || !flag)
+                    {
+                        base.DelegateShortcut(sender, e);
+                    }
+                    else
+                    {
+                        ShortcutEventArgs shortcutEventArgs5 = e.Clone();
+                        // Only the first occurrence of the delegate prefix is swapped, so
+                        // "shatner_back" becomes "ddr1_back" and "ddr2_back".
+                        string shortcutName5 = e.ShortcutName.ReplaceFirst(m_delegatePrefix, "ddr1");
+                        shortcutEventArgs5.ShortcutName = shortcutName5;
+                        shortcutEventArgs5.CreatedByDelegate = true;
+                        e.Delegated = true;
+                        ms_shortcuts.TriggerShortcut(shortcutName5, shortcutEventArgs5, e.IsLogged);
+                        ShortcutEventArgs shortcutEventArgs6 = e.Clone();
+                        string shortcutName6 = e.ShortcutName.ReplaceFirst(m_delegatePrefix, "ddr2");
+                        shortcutEventArgs6.ShortcutName = shortcutName6;
+                        shortcutEventArgs6.CreatedByDelegate = true;
+                        e.Delegated = true;
+                        ms_shortcuts.TriggerShortcut(shortcutName6, shortcutEventArgs6, e.IsLogged);
+                    }
+                }
+            }
+        }
+
+        private void getSessionState()
+        {
+            m_both = (m_fast = false);
+            string attribute = SessionHandler.GetSessionHandler().GetAttribute("buttons", "shatner");
+            if (attribute == null)
+            {
+                return;
+            }
+            if (int.TryParse(attribute, out int result))
+            {
+                // Bit 0 of the stored number is the "both players" toggle and bit 1 is fast jog,
+                // so "3" sets both and "2" sets only fast jog; putSessionState writes the same
+                // layout.
+                m_both = (result & 1) != 0;
+                m_fast = (result & 2) != 0;
+            }
+            // The loaded flag is set even when the text fails to parse, so an unparsable value
+            // leaves both toggles off and is not read again. A missing attribute returns earlier
+            // without setting it, so every later state query reads the session again.
+            bStateLoaded = true;
+        }
+
+        private void putSessionState()
+        {
+            int num = 0;
+            if (m_both)
+            {
+                num |= 1;
+            }
+            if (m_fast)
+            {
+                num |= 2;
+            }
+            string text = num.ToString();
+            SessionHandler.GetSessionHandler().SetAttribute("buttons", text, "shatner", saveToFile: false);
+        }
+    }
+}

@@ -1,0 +1,51 @@
+namespace Modules.UI
+{
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Threading;
+    using System.Windows.Controls.Primitives;
+
+    using Framework.UI;
+    using Framework.UI.Admin;
+    using FrameWork.Communication3.CLR;
+    using FrameWork.Communication4.CLR;
+    using FrameWork.Data;
+    using FrameWork.UI.Localization;
+    using FrameWork.Versions.CLR;
+    using FrameWork.IO.CLR;
+    using Components.UI.Config;
+    using Components.UI.Shortcuts;
+    using Components.UI.Controls;
+    using Components.UI.Macros;
+    using Components.UI.Record;
+    using Components.UI.RemoteStreaming;
+    using Components.UI.Switcher;
+    using Components.UI.CG;
+    using Components.UI.Styles;
+    using Components.UI.Publishing;
+    using Components.UI.Ext;
+    using Components.UI.AudioMixer;
+    using Framework.UI.Video;
+    using System.Collections.Concurrent;
+    using Framework.UI.Video.WebServer;
+
+    /// <summary>
+    /// Base toolbar whose virtual members return neutral defaults, so a derived toolbar overrides
+    /// only the behavior it supports.
+    /// </summary>
+    public class TopBar : UserControl
+    {
+        /// <summary>
+        /// The default adds no gain, meaning non-native clips are not boosted unless a subclass
+        /// overrides this.
+        /// </summary>
+        virtual public double BoostNonNativeClipsDb { get { return 0; } }
+
+        /// <summary>
+        /// Always reports visible and ignores any value set on it, unless a subclass overrides it.
+        /// </summary>
+        virtual public bool UIVisible { get { return true; } set { } }
+
+        virtual public void ClipToPrimary(bool turnOn) { }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Runtime.ExceptionServices;
+
+namespace Modules2.Replay.WPF
+{
+    public enum PreviewWindowHorizontalOrientation
+    {
+        Normal,
+        Flipped
+    }
+}

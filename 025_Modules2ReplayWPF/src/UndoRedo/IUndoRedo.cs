@@ -1,0 +1,10 @@
+namespace Modules2.Replay.WPF.UndoRedo;
+
+/// <summary>
+/// Implementations reverse and reapply one recorded change.
+/// </summary>
+public interface IUndoRedo
+{
+    void Undo();
+    void Redo();
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+
+namespace PrisaDex.NdiSourceManager;
+
+/// <summary>
+/// Factory for the RoboSHOT UHD type; the saved path is taken verbatim.
+/// </summary>
+public class VaddioRoboShotUhdCameraBrand : CameraBrand
+{
+    public override string CameraType => "Vaddio RoboSHOT UHD";
+
+    public override string Manufacturer => "Vaddio";
+
+    public override IpCameraModel CreateCameraModel() => new VaddioRoboShotUhdCameraModel();
+
+    /// <summary>
+    /// All keys including "cameraPath" must exist, and port must be numeric.
+    /// </summary>
+    public override IpCameraModel CreateCameraModel(Dictionary<string, string>? cameraConfig)
+    {
+        var port = Convert.ToInt32(cameraConfig["port"]);
+        return new VaddioRoboShotUhdCameraModel(cameraConfig["name"], cameraConfig["memo"], cameraConfig["ip"],
+            cameraConfig["username"], cameraConfig["password"], port, cameraConfig["cameraPath"]);
+    }
+}

@@ -1,0 +1,33 @@
+namespace Framework.UI.Admin
+{
+    /// <summary>
+    /// Values are explicit integers, so renumbering or inserting members changes how stored or
+    /// exchanged codes are read.
+    /// </summary>
+    public enum ZennoNiaLrsError : int
+    {
+        ServerUnavailable = 0,
+
+        NoActiveLicenseForSerial = 1,
+
+        GracePeriod = 2,
+
+        LicenseNotValidForDevice = 3,
+
+        UnknownError = 4,
+
+        LibraryError = 5,
+
+        SubscriptionExpired = 6,
+
+        RequiresLegacyRegistration = 7,
+
+        RegAndLicCreated = 8,
+
+        InvalidRegistrationData = 9,
+
+        InvalidSerial = 10,
+
+        OK = 11
+    }
+}

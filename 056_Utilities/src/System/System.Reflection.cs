@@ -1,0 +1,8 @@
+namespace System
+{
+    public static class AssemblyResolver
+    {
+        public static string BaseDirectory
+            => AppDomain.CurrentDomain.BaseDirectory;
+    }
+}

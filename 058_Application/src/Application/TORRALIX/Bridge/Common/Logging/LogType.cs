@@ -1,0 +1,14 @@
+using Application.TORRALIX.Common.Logging;
+
+namespace Application.TORRALIX.Bridge.Common.Logging
+{
+    /// <summary>
+    /// Kind of log output; None disables it.
+    /// </summary>
+    public enum LogType
+    {
+        None,
+        General,
+        TimeSeries
+    }
+}

@@ -1,0 +1,7 @@
+namespace PrisaDex.XDControlPanel {
+    public enum VizAIPluginStep {
+        None,
+        DownloadingPlugin,
+        InstallingPlugin
+    }
+}
