@@ -58,7 +58,7 @@ namespace Application.Launcher.BootStrap
             {
                 // Quoted executable path: the arguments start two characters past the closing
                 // quote and its following space. Example: "\"C:\\a b\\x.exe\" -f y" has its
-                // quote-space at index 12, so the arguments start at index 14 and are "-f y". With
+                // quote-space at index 13, so the arguments start at index 15 and are "-f y". With
                 // no quote-space, the whole string is passed on.
                 int index = CommandLineString.IndexOf("\" ", 1);
 
