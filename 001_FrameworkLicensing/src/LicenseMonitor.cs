@@ -323,7 +323,7 @@ namespace Framework.Licensing
                     {
                         LicensingCommunicationServer.Send<LicenseMessage>(new LicenseMessage()
                         {
-                            Message = $"Monitor{m_name} leasing {x.ProductCode}..."
+                            Message = $"Monitor {m_name} leasing {x.ProductCode}..."
                         });
                         // Lease is called after the auto-update so renewed leases reflect updated
                         // license data.
@@ -362,7 +362,7 @@ namespace Framework.Licensing
                              .ToList();
 
             // First throws on an empty core list; callers check for that before calling.
-            var containers = CodeMeter.GetContainers(m_coreProducts.First(), m_useTestEnvironment, m_searchLocalOnly, wctypes).DistinctBy(x => x.ContainerSerial).ToList();
+            var containers = TELDEVEL.CodeMeter.GetContainers(m_coreProducts.First(), m_useTestEnvironment, m_searchLocalOnly, wctypes).DistinctBy(x => x.ContainerSerial).ToList();
 
             return containers;
         }

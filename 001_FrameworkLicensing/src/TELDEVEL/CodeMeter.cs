@@ -190,7 +190,7 @@ public sealed class CodeMeter
 				LicensingCommunicationServer.Send(new LicenseMessage()
 				{
 					Message = $"Found remote container {cont.ContainerSerial}; {cont.Firmcode}:" +
-						$"{3000}."
+						$"{cont.CmActId}."
 				});
 			}
 

@@ -1,0 +1,10 @@
+// Stand-in for the CodeMeter .NET API (vendor licence runtime, dongles and CmActLicense containers): the vendor library is not served here; it finds no boxes and refuses every access.
+using System;
+
+namespace CodeMeter;
+
+[Flags]
+public enum CmStatus : uint
+{
+	VmWare = 0x1
+}
