@@ -1,4 +1,3 @@
-using Zennonia.MAM.Workspace;
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -920,7 +919,7 @@ namespace Framework.Publishing.Descriptors
       // throws.
       Guid id = ID;
       ProcessingState state = State;
-      ObservableCollection<AccountInfo> accounts = Accounts;
+      ObservableCollection<AccountInfo> accounts = new ObservableCollection<AccountInfo>(Accounts);
       string title = Title;
       string custom = Custom;
       string comments = Comment;
@@ -1049,6 +1048,7 @@ namespace Framework.Publishing.Descriptors
         ID = id;
         State = state;
         Accounts = accounts;
+        Accounts.CollectionChanged += OnAccountCollectionChanged;
         Title = title;
         Custom = custom;
         Comment = comments;
@@ -1191,9 +1191,9 @@ namespace Framework.Publishing.Descriptors
       {
         foreach (object old in e.OldItems)
         {
-          if (old is Account)
+          if (old is AccountInfo)
           {
-            (old as Account).PropertyChanged -= OnAccountPropertyChanged;
+            (old as AccountInfo).PropertyChanged -= OnAccountPropertyChanged;
           }
         }
       }

@@ -385,6 +385,11 @@ namespace Framework.Publishing.Descriptors
       if (!string.IsNullOrEmpty(QSV_Options))
       { preset.Add(new XAttribute("qsv_options", QSV_Options)); }
 
+      if (IsPAL)
+      { preset.Add(new XAttribute("format", "pal")); }
+      else if (IsNTSC)
+      { preset.Add(new XAttribute("format", "ntsc")); }
+
       // 0 is written because it is a real limit. Only the negative unset value is left out.
       if (MaxChannels >= 0)
       { preset.Add(new XAttribute("max_channels", MaxChannels)); }

@@ -1,0 +1,13 @@
+// Replacement for Framework.Publishing's MediaType, written from its callers.
+namespace Framework.Publishing
+{
+  /// <summary>
+  /// Media an account publishes.
+  /// </summary>
+  public enum MediaType
+  {
+    Both,
+    Clips,
+    Stills,
+  }
+}

@@ -1,0 +1,8 @@
+// Replacement for Framework.Publishing's SelectionChangedEvent, written from its callers.
+namespace Framework.Publishing
+{
+  /// <summary>
+  /// Raised by a queue item when one of its accounts is selected or deselected.
+  /// </summary>
+  public delegate void SelectionChangedEvent(object sender, AccountInfo account);
+}
