@@ -9,9 +9,6 @@ namespace Framework.Publishing
   public class AccountInfo : BaseNotifier
   {
     private bool _IsSelected = false;
-    private bool _HasError = false;
-    private double _Progress = 0;
-    private ProcessingState _State = ProcessingState.Waiting;
 
     public Guid ID { get; set; }
 
@@ -19,6 +16,9 @@ namespace Framework.Publishing
 
     public Guid SiteID { get; set; }
 
+    /// <summary>
+    /// Notifies its change, which the queue item passes on as SelectionsChanged.
+    /// </summary>
     public bool IsSelected
     {
       get { return _IsSelected; }
@@ -32,46 +32,13 @@ namespace Framework.Publishing
       }
     }
 
-    public bool HasError
-    {
-      get { return _HasError; }
-      set
-      {
-        if (ForceNotifications || _HasError != value)
-        {
-          _HasError = value;
-          NotifyPropertyChanged(nameof(HasError));
-        }
-      }
-    }
+    public bool HasError { get; set; }
 
     /// <summary>
     /// Upload progress, between 0 and 100.
     /// </summary>
-    public double Progress
-    {
-      get { return _Progress; }
-      set
-      {
-        if (ForceNotifications || _Progress != value)
-        {
-          _Progress = value;
-          NotifyPropertyChanged(nameof(Progress));
-        }
-      }
-    }
+    public double Progress { get; set; }
 
-    public ProcessingState State
-    {
-      get { return _State; }
-      set
-      {
-        if (ForceNotifications || _State != value)
-        {
-          _State = value;
-          NotifyPropertyChanged(nameof(State));
-        }
-      }
-    }
+    public ProcessingState State { get; set; } = ProcessingState.Waiting;
   }
 }
