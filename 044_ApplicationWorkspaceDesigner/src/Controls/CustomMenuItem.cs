@@ -14,6 +14,14 @@ public class CustomMenuItem : MenuItem
 	private readonly StackPanel stackPanel;
 	public bool CanHighlight { get; set; }
 
+	public CustomMenuItem()
+	{
+		stackPanel = new StackPanel { Orientation = Orientation.Horizontal };
+		Header = stackPanel;
+		isHightlightedChanged += customMenuItem_isHightlightedChanged;
+		registerIsHighlightedChanged();
+	}
+
 	public void AddChild(Control cntrl)
 	{
 		cntrl.VerticalAlignment = VerticalAlignment.Center;

@@ -4,11 +4,6 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Device.ApplicationSDK.Models.Constructs.Materials.Labels;
-using Device.ApplicationSDK.Models.Constructs.Materials.Colors;
-using Device.ApplicationSDK.Models.Constructs.Tags;
-using Device.ApplicationSDK.Models.Constructs.Types;
-using Port.ApplicationSDK.Models.Recercas.Materials;
 using System.Windows;
 using Application.WorkspaceDesigner.Properties;
 using System.Windows.Controls.Primitives;
@@ -70,9 +65,9 @@ namespace Application.WorkspaceDesigner.Controls
 
         public int GetColumnSpan()
         {
-            // Span subtracts one, so a panel exactly one grid cell wide reports a span of zero;
-            // the cast truncates, so 130 wide on a 20 grid gives 6 - 1 = 5.
-            return (int)Width / Settings.Default.GridGranularity - 1;
+            // The span counts cells, as Grid.ColumnSpan does; the cast truncates, so 130 wide on a
+            // 20 grid gives 6.
+            return (int)Width / Settings.Default.GridGranularity;
         }
 
         public Point GetLoc()
@@ -90,7 +85,7 @@ namespace Application.WorkspaceDesigner.Controls
 
         public int GetRowSpan()
         {
-            return (int)Height / Settings.Default.GridGranularity - 1;
+            return (int)Height / Settings.Default.GridGranularity;
         }
 
         public string GetSelectedTagName()

@@ -103,15 +103,15 @@ namespace Application.WorkspaceDesigner.Controls
         }
 
         /// <summary>
-        /// Spans count extra cells beyond the first, so a span of 0 is one cell wide; with
-        /// granularity 20 a columnSpan of 2 gives width 60.
+        /// Spans count cells, as Grid.ColumnSpan does; with granularity 20 a columnSpan of 2 gives
+        /// width 40.
         /// </summary>
         public MovableControl AddChild(int column, int row, int columnSpan, int rowSpan, string tagName)
         {
             var movableCntrl = new MovableControl
             {
-                Height = (rowSpan + 1) * Settings.Default.GridGranularity,
-                Width = (columnSpan + 1) * Settings.Default.GridGranularity,
+                Height = rowSpan * Settings.Default.GridGranularity,
+                Width = columnSpan * Settings.Default.GridGranularity,
             };
             movableCntrl.SetSelectedTag(tagName);
             movableCntrl.Snap += movableCntrl_Snap;

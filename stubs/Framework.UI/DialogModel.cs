@@ -1,0 +1,73 @@
+// Stand-in for Framework.UI's DialogModel: the product's dialog framework is not here.
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Framework.UI
+{
+    /// <summary>
+    /// Data of one dialog. OpenDialog shows the model in a plain modal window, through the
+    /// DataTemplate that the application defines for its type, with OK and Cancel.
+    /// </summary>
+    public class DialogModel : ICloneable
+    {
+        private Action _close;
+
+        public bool? DialogResult { get; set; }
+
+        public virtual object Clone()
+        {
+            return MemberwiseClone();
+        }
+
+        /// <summary>
+        /// Closes the window that shows this model, if one is open.
+        /// </summary>
+        public void Close()
+        {
+            _close?.Invoke();
+        }
+
+        /// <summary>
+        /// The dialog edits the model itself: OK returns it, any other close returns the copy
+        /// taken before the dialog opened, so the caller can put the unedited values back.
+        /// </summary>
+        public static DialogModel OpenDialog(DialogModel model, Window owner)
+        {
+            var before = (DialogModel)model.Clone();
+
+            var ok = new Button { Content = "OK", IsDefault = true, MinWidth = 80, Margin = new Thickness(4) };
+            var cancel = new Button { Content = "Cancel", IsCancel = true, MinWidth = 80, Margin = new Thickness(4) };
+            var buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
+            buttons.Children.Add(ok);
+            buttons.Children.Add(cancel);
+            var layout = new DockPanel { Margin = new Thickness(10) };
+            DockPanel.SetDock(buttons, Dock.Bottom);
+            layout.Children.Add(buttons);
+            layout.Children.Add(new ContentPresenter { Content = model });
+
+            var window = new Window
+            {
+                Content = layout,
+                Owner = owner,
+                ShowInTaskbar = false,
+                ResizeMode = ResizeMode.NoResize,
+                SizeToContent = SizeToContent.WidthAndHeight,
+                WindowStartupLocation = owner != null ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen
+            };
+            ok.Click += (sender, e) => window.DialogResult = true;
+
+            model._close = window.Close;
+            bool accepted = window.ShowDialog() == true;
+            model._close = null;
+
+            if (accepted)
+            {
+                model.DialogResult = true;
+                return model;
+            }
+            before.DialogResult = false;
+            return before;
+        }
+    }
+}
