@@ -254,8 +254,8 @@ public partial class DataLinkConfigPanel : Window, INotifyPropertyChanged
 
     private void OnScoreboardSportChanged(object sender, RoutedEventArgs e)
     {
-        // The sport has no XAML binding. It is written here by hand, and only when the sport
-        // element already exists.
+        // The sport has no XAML binding. Its name and code are written here by hand, each only
+        // when its element already exists.
         XmlElement DataNode = (XmlElement)Doc.SelectSingleNode("/datalinkconfig/serial/serial/sport");
         if (DataNode != null)
         {
@@ -263,6 +263,11 @@ public partial class DataLinkConfigPanel : Window, INotifyPropertyChanged
             {
                 DataNode.InnerText = (SportCombo.SelectedItem as Sport).ToString();
             }
+        }
+        XmlElement CodeNode = (XmlElement)Doc.SelectSingleNode("/datalinkconfig/serial/serial/sportcode");
+        if (CodeNode != null && SportCombo.SelectedItem is Sport)
+        {
+            CodeNode.InnerText = (SportCombo.SelectedItem as Sport).SportCode;
         }
         if (_HasLoaded)
         {
