@@ -19,6 +19,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Resources;
 using Path = System.IO.Path;
+using Modules2.Replay.WPF;
 
 
 
