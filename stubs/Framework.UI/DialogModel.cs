@@ -32,6 +32,14 @@ namespace Framework.UI
         /// The dialog edits the model itself: OK returns it, any other close returns the copy
         /// taken before the dialog opened, so the caller can put the unedited values back.
         /// </summary>
+        /// <summary>
+        /// The window is modal, so a click outside it never reaches the owner whatever the mode.
+        /// </summary>
+        public static DialogModel OpenDialog(DialogModel model, Window owner, ClickAwayMode clickAwayMode)
+        {
+            return OpenDialog(model, owner);
+        }
+
         public static DialogModel OpenDialog(DialogModel model, Window owner)
         {
             var before = (DialogModel)model.Clone();
