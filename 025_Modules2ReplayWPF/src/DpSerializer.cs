@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Globalization;
 
-namespace Modules2.Replay.WPF
+namespace Components.UI.Config
 {
     /// <summary>
     /// Inherit from this class in order to provide easy macro/session serialization for DependencyProperties

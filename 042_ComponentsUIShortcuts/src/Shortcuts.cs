@@ -866,6 +866,15 @@ namespace Components.UI.Shortcuts
             return TriggerCommand(command);
         }
 
+        /// <summary>
+        /// Awaited by an async handler: the trigger that runs the handler returns at once and frees
+        /// its slot (ShortcutHandlerPair.MaxTriggerSyncs), and the handler goes on afterwards.
+        /// </summary>
+        public async Task ReleaseShortcutHeld()
+        {
+            await Task.Yield();
+        }
+
         protected void CommandThreadProc()
         {
             while (true)

@@ -161,7 +161,7 @@ namespace Components.UI.Shortcuts {
 
 				if (!SurfaceConnected.Any(csSTF => csSTF.Key.Contains(surface_conn))) {
 					SurfaceConnected.TryAdd(surface_conn, DateTimeOffset.Now.ToUnixTimeMilliseconds());
-					m_ns.AddMessage($"Surface: {surface_conn} connected.", PriorityLevel.DEFCON_3);
+					m_ns.AddMessage($"Surface: {surface_conn} connected.", PriorityLevel.Medium);
 					if (connected_surface_name.ToLower().Contains("tw") || connected_surface_name.ToLower().Contains("replay")) {
 						Shortcuts.GetShortcuts().SetState("timewarp_connected", true);
 					}
@@ -172,7 +172,7 @@ namespace Components.UI.Shortcuts {
 					var surface = SurfaceConnected.FirstOrDefault(csSTF => csSTF.Key.Contains(surface_conn));
 					if (DateTimeOffset.Now.ToUnixTimeMilliseconds() - surface.Value > DEFAULT_OKAY_WITHIN_MILLIE) {
 						SurfaceConnected.TryUpdate(surface_conn, DateTimeOffset.Now.ToUnixTimeMilliseconds(), surface.Value);
-						m_ns.AddMessage($"Surface: {surface_conn} connected.", PriorityLevel.DEFCON_3);
+						m_ns.AddMessage($"Surface: {surface_conn} connected.", PriorityLevel.Medium);
 						if (connected_surface_name.ToLower().Contains("tw") || connected_surface_name.ToLower().Contains("replay")) {
 							Shortcuts.GetShortcuts().SetState("timewarp_connected", true);
 						}
@@ -204,7 +204,7 @@ namespace Components.UI.Shortcuts {
 
 					m_ns.AddMessage(
 						$"Lost connection with surface: {SurfaceLookupTable.GetHumanReadable(disconnected_surface_name)}, please reconnect to continue use.",
-						PriorityLevel.DEFCON_2
+						PriorityLevel.High
 					);
 					if (disconnected_surface_name.ToLower().Contains("tw") || disconnected_surface_name.ToLower().Contains("replay")) {
 						Shortcuts.GetShortcuts().SetState("timewarp_connected", false);
@@ -224,7 +224,7 @@ namespace Components.UI.Shortcuts {
 						SurfaceDisConnected.Add((surface_conn, DateTimeOffset.Now.ToUnixTimeMilliseconds()));
 						m_ns.AddMessage(
 						$"Lost connection with surface: {SurfaceLookupTable.GetHumanReadable(disconnected_surface_name)}, please reconnect to continue use.",
-						PriorityLevel.DEFCON_2
+						PriorityLevel.High
 						);
 						if (disconnected_surface_name.ToLower().Contains("tw") || disconnected_surface_name.ToLower().Contains("replay")) {
 							Shortcuts.GetShortcuts().SetState("timewarp_connected", false);
@@ -339,7 +339,7 @@ namespace Components.UI.Shortcuts {
 			for (int i = 0; i < m_ShortcutsStringList.Count; i++) {
 				string shortcutStr = m_ShortcutsStringList[i];
 
-				ICollection<object> states = m_Shortcuts.GetStates(shortcutStr);
+				IEnumerable<object> states = m_Shortcuts.GetStates(shortcutStr);
 
 				foreach (var state in states) {
 					FeedbackEventArgs arg = new FeedbackEventArgs();
@@ -360,7 +360,7 @@ namespace Components.UI.Shortcuts {
 				for (int i = 0; i < m_ShortcutsStringList.Count; i++) {
 					string shortcutStr = m_ShortcutsStringList[i];
 
-					ICollection<object> states = m_Shortcuts.GetStates(shortcutStr);
+					IEnumerable<object> states = m_Shortcuts.GetStates(shortcutStr);
 
 					foreach (var state in states) {
 						FeedbackEventArgs arg = new FeedbackEventArgs();
@@ -723,7 +723,7 @@ namespace Components.UI.Shortcuts {
 					}
 				}
 			} catch (Exception ex) {
-				NotificationSystem.Instance.AddMessage($"ShortcutServer Exception in SendNetworkMessage: {ex.Message}", PriorityLevel.DEFCON_0);
+				NotificationSystem.Instance.AddMessage($"ShortcutServer Exception in SendNetworkMessage: {ex.Message}", PriorityLevel.Critical);
 
 			}
 		}

@@ -1,0 +1,16 @@
+namespace Components.UI.Shortcuts
+{
+    /// <summary>
+    /// Where a triggered shortcut runs. Immediate runs it on the UI thread before the trigger
+    /// returns; Threaded queues it for the shortcut thread; ThreadedAndInvoke queues it, then runs
+    /// it on the UI thread. NotSpecified takes the shortcut's own setting, else the file's default.
+    /// </summary>
+    public enum ShortcutProcessing
+    {
+        NotSpecified,
+        Immediate,
+        Threaded,
+        ThreadedAndInvoke,
+        Sync = Immediate
+    }
+}

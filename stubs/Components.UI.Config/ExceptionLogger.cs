@@ -1,0 +1,29 @@
+// Replacement for Components.UI.Config's exception log (ExceptionLogger), written from its callers.
+using System;
+using System.Diagnostics;
+
+namespace Components.UI.Config
+{
+    public static class ExceptionLogger
+    {
+        public static void LogException(Exception ex)
+        {
+            Trace.WriteLine("Exception: " + ex);
+        }
+
+        /// <summary>
+        /// Runs the action; an exception it throws is logged instead of passed on.
+        /// </summary>
+        public static void PerformActionAndLogExceptions(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception ex)
+            {
+                LogException(ex);
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// Replacement for Components.UI.Config's notification priorities, written from their callers.
+namespace Components.UI.Config
+{
+    public enum PriorityLevel
+    {
+        Low,
+        Medium,
+        High,
+        Critical
+    }
+}

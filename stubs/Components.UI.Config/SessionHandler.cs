@@ -1,0 +1,125 @@
+// Replacement for Components.UI.Config's session store (SessionHandler), written from its callers.
+using System;
+using System.IO;
+using System.Windows;
+using System.Xml.Linq;
+
+namespace Components.UI.Config
+{
+    /// <summary>
+    /// The settings of the current session, kept as one XML file: &lt;session&gt; holds one element
+    /// per section, and each value is an attribute of its section. The session is named by the
+    /// application's "Session" property, which its host sets before InitSessionHandler; its file is
+    /// &lt;sessions folder&gt;/&lt;name&gt;/&lt;name&gt;.Session.
+    /// </summary>
+    public class SessionHandler
+    {
+        private const string SessionExtension = ".Session";
+
+        private static readonly SessionHandler m_SessionHandlerSingleton = new SessionHandler();
+
+        private readonly object m_lock = new object();
+        private XElement m_session = new XElement("session");
+        private string m_sessionName;
+        private string m_sessionFile;
+        private bool m_initialized;
+
+        public event EventHandler Initialized;
+        public event EventHandler SaveForExit;
+
+        public static SessionHandler GetSessionHandler()
+        {
+            return m_SessionHandlerSingleton;
+        }
+
+        public bool IsInitialized()
+        {
+            return m_initialized;
+        }
+
+        public string GetSessionName()
+        {
+            return m_sessionName;
+        }
+
+        /// <summary>
+        /// Loads the session named by the application from the sessions folder; a session that has
+        /// no file yet starts empty.
+        /// </summary>
+        public void InitSessionHandler(string sessionsPath)
+        {
+            string directory = Path.Combine(sessionsPath, ApplicationSessionName() ?? "");
+            string name = Path.GetFileName(directory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+            string file = Path.Combine(directory, name + SessionExtension);
+
+            lock (m_lock)
+            {
+                m_sessionName = name;
+                m_sessionFile = file;
+                m_session = File.Exists(file) ? XElement.Load(file) : new XElement("session");
+                m_initialized = true;
+            }
+            Initialized?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The value of an attribute of a section, or "" when either is missing.
+        /// </summary>
+        public string GetAttribute(string name, string section)
+        {
+            lock (m_lock)
+            {
+                return (string)m_session.Element(section)?.Attribute(name) ?? "";
+            }
+        }
+
+        /// <summary>
+        /// Sets an attribute of a section, creating the section; with saveNow the file is written
+        /// at once, otherwise at the next save.
+        /// </summary>
+        public void SetAttribute(string name, string value, string section, bool saveNow)
+        {
+            lock (m_lock)
+            {
+                XElement element = m_session.Element(section);
+                if (element == null)
+                {
+                    element = new XElement(section);
+                    m_session.Add(element);
+                }
+                element.SetAttributeValue(name, value);
+            }
+            if (saveNow)
+            {
+                SaveSession();
+            }
+        }
+
+        public void SaveSession()
+        {
+            lock (m_lock)
+            {
+                if (!m_initialized)
+                {
+                    return;
+                }
+                Directory.CreateDirectory(Path.GetDirectoryName(m_sessionFile));
+                m_session.Save(m_sessionFile);
+            }
+        }
+
+        /// <summary>
+        /// Lets every listener put its values in the session, then writes the file.
+        /// </summary>
+        public void TriggerSaveForExit()
+        {
+            SaveForExit?.Invoke(this, EventArgs.Empty);
+            SaveSession();
+        }
+
+        private static string ApplicationSessionName()
+        {
+            return Application.Current?.Properties["Session"] as string;
+        }
+    }
+}

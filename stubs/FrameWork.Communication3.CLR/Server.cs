@@ -1,0 +1,36 @@
+// Stand-in for FrameWork.Communication3.CLR's named mailbox: the engine's native messaging is not here.
+using System;
+using System.Collections.Concurrent;
+
+namespace FrameWork.Communication3.CLR
+{
+    /// <summary>
+    /// A named mailbox. Within this process, an <see cref="Xml"/> sent to the name is handed to the
+    /// receiver; nothing arrives from outside the process.
+    /// </summary>
+    public class Server
+    {
+        private static readonly ConcurrentDictionary<string, Server> ms_servers = new ConcurrentDictionary<string, Server>(StringComparer.OrdinalIgnoreCase);
+
+        private readonly CommunicationsServerInterface m_receiver;
+
+        public Server(string name, CommunicationsServerInterface receiver)
+        {
+            m_receiver = receiver;
+            if (!string.IsNullOrEmpty(name))
+            {
+                ms_servers[name] = this;
+            }
+        }
+
+        internal static bool Deliver(string destination, string data)
+        {
+            if (string.IsNullOrEmpty(destination) || !ms_servers.TryGetValue(destination, out Server server) || server.m_receiver == null)
+            {
+                return false;
+            }
+            server.m_receiver.ProcessXml(new Xml(data));
+            return true;
+        }
+    }
+}

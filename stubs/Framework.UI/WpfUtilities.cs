@@ -1,0 +1,27 @@
+// Replacement for Framework.UI's type check (WpfUtilities.AreTypesConvertable), written from its callers.
+using System;
+
+namespace Framework.UI
+{
+    public static class WpfUtilities
+    {
+        /// <summary>
+        /// True when a value of type <paramref name="from"/> can stand for type
+        /// <paramref name="to"/>: the same or a derived type, or two number types (an int sent to a
+        /// double shortcut, a long to an int one).
+        /// </summary>
+        public static bool AreTypesConvertable(Type to, Type from)
+        {
+            if (to == null || from == null)
+            {
+                return false;
+            }
+            return to.IsAssignableFrom(from) || (IsNumber(to) && IsNumber(from));
+        }
+
+        private static bool IsNumber(Type type)
+        {
+            return (type.IsPrimitive && type != typeof(bool) && type != typeof(char) && type != typeof(IntPtr) && type != typeof(UIntPtr)) || type == typeof(decimal);
+        }
+    }
+}
