@@ -4,6 +4,7 @@ namespace Components.UI.Shortcuts
     /// Where a triggered shortcut runs. Immediate runs it on the UI thread before the trigger
     /// returns; Threaded queues it for the shortcut thread; ThreadedAndInvoke queues it, then runs
     /// it on the UI thread. NotSpecified takes the shortcut's own setting, else the file's default.
+    /// Sync is another name for Immediate.
     /// </summary>
     public enum ShortcutProcessing
     {
