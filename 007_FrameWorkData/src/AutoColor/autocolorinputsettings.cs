@@ -351,11 +351,11 @@ namespace FrameWork.Data.AutoColor {
       }
     }
     /// <summary>
-    /// Touching AutoColorConfiguration.Descriptor makes that class's static constructor run before
+    /// Touching AutoColorInputSettings.Descriptor makes that class's static constructor run before
     /// this type is used.
     /// </summary>
     static configuration() {
-      object.ReferenceEquals(global::FrameWork.Data.AutoColor.AutoColorConfiguration.Descriptor, null);
+      object.ReferenceEquals(global::FrameWork.Data.AutoColor.AutoColorInputSettings.Descriptor, null);
     }
   }
   

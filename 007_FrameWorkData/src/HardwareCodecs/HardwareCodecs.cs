@@ -2697,6 +2697,15 @@ namespace FrameWork.Data.HardwareCodecs {
     
   }
   }
+  
+  /// <summary>
+  /// Descriptor holder for the hardware codec messages; the lite runtime has no descriptors, so it
+  /// stays null.
+  /// </summary>
+  [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+  public static class HardwareCodecs {
+    internal static readonly object Descriptor;
+  }
 }
 
 #endregion Designer generated code

@@ -602,9 +602,9 @@ namespace FrameWork.Data.HardwareCodecs {
         public static partial class Types {
           [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
           public sealed partial class settings : pb::GeneratedMessageLite<settings, settings.Builder> {
-            private static readonly settings defaultInstance;
-            private static readonly string[] _settingsFieldNames;
-            private static readonly uint[] _settingsFieldTags;
+            private static readonly settings defaultInstance = new settings().MakeReadOnly();
+            private static readonly string[] _settingsFieldNames = new string[] { "outputs" };
+            private static readonly uint[] _settingsFieldTags = new uint[] { 82 };
 
             /// <summary>
             /// outputs is field number 10.

@@ -12,12 +12,9 @@ namespace FrameWork.Data.HardwareCodecs {
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     public static partial class Types {
-      [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
       public sealed partial class ntrecord : pb::GeneratedMessageLite<ntrecord, ntrecord.Builder> {
 
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         public static partial class Types {
-          [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
           public sealed partial class settings : pb::GeneratedMessageLite<settings, settings.Builder> {
 
             public override void WriteTo(pb::ICodedOutputStream output) {

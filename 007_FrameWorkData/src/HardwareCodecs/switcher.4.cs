@@ -8,26 +8,19 @@ using scg = global::System.Collections.Generic;
 namespace FrameWork.Data.HardwareCodecs {
   #region switcher
 
-  [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   public sealed partial class switcher : pb::GeneratedMessageLite<switcher, switcher.Builder> {
   
     #region Nested types
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     public static partial class Types {
 
-      [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
       public sealed partial class ntrecord : pb::GeneratedMessageLite<ntrecord, ntrecord.Builder> {
         #region Nested types
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         public static partial class Types {
 
-          [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
           public sealed partial class settings : pb::GeneratedMessageLite<settings, settings.Builder> {
             #region Nested types
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public static partial class Types {
 
-              [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
               public sealed partial class output_type : pb::GeneratedMessageLite<output_type, output_type.Builder> {
                 #region Nested types
                 [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]

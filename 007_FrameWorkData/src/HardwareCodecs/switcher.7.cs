@@ -2,27 +2,16 @@ using pb = global::Google.ProtocolBuffers;
 using pbc = global::Google.ProtocolBuffers.Collections;
 using scg = global::System.Collections.Generic;
 namespace FrameWork.Data.HardwareCodecs {
-  [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   public sealed partial class switcher : pb::GeneratedMessageLite<switcher, switcher.Builder> {
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     public static partial class Types {
-      [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
       public sealed partial class ntrecord : pb::GeneratedMessageLite<ntrecord, ntrecord.Builder> {
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         public static partial class Types {
-          [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
           public sealed partial class settings : pb::GeneratedMessageLite<settings, settings.Builder> {
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public static partial class Types {
-              [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
               public sealed partial class output_type : pb::GeneratedMessageLite<output_type, output_type.Builder> {
-                [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
                 public static partial class Types {
-                  [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
                   public sealed partial class muxer_type : pb::GeneratedMessageLite<muxer_type, muxer_type.Builder> {
-                    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
                     public static partial class Types {
-                      [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
                       public sealed partial class status_type : pb::GeneratedMessageLite<status_type, status_type.Builder> {
                         /// <summary>
                         /// Codec state of one muxer output; fields are read back through HasX and X

@@ -131,7 +131,7 @@ namespace FrameWork.Data.HardwareCodecs {
                 
                 public const int CodecSettingsFieldNumber = 10;
                 private bool hasCodecSettings;
-                private global::FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types.settings.Types.stream_out.Types.h264.Types.settings codecSettings_;
+                private global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings codecSettings_;
                 
                 
                 
@@ -183,10 +183,10 @@ namespace FrameWork.Data.HardwareCodecs {
                 public bool HasCodecSettings {
                   get { return hasCodecSettings; }
                 }
-                public global::FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types.settings.Types.stream_out.Types.h264.Types.settings CodecSettings {
+                public global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings CodecSettings {
                   // Never returns null. An unset field reads as the h264 settings DefaultInstance,
                   // while HasCodecSettings reports whether it was set.
-                  get { return codecSettings_ ?? global::FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types.settings.Types.stream_out.Types.h264.Types.settings.DefaultInstance; }
+                  get { return codecSettings_ ?? global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings.DefaultInstance; }
                 }
                 
                 
@@ -519,7 +519,7 @@ namespace FrameWork.Data.HardwareCodecs {
                           break;
                         }
                         case 82: {
-                          global::FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types.settings.Types.stream_out.Types.h264.Types.settings.Builder subBuilder = global::FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types.settings.Types.stream_out.Types.h264.Types.settings.CreateBuilder();
+                          global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings.Builder subBuilder = global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings.CreateBuilder();
                           // If codec_settings appears more than once in the input, later
                           // occurrences are merged onto the earlier ones rather than replacing
                           // them.
@@ -561,18 +561,18 @@ namespace FrameWork.Data.HardwareCodecs {
                   public bool HasCodecSettings {
                     get { return result.hasCodecSettings; }
                   }
-                  public global::FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types.settings.Types.stream_out.Types.h264.Types.settings CodecSettings {
+                  public global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings CodecSettings {
                     get { return result.CodecSettings; }
                     set { SetCodecSettings(value); }
                   }
-                  public Builder SetCodecSettings(global::FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types.settings.Types.stream_out.Types.h264.Types.settings value) {
+                  public Builder SetCodecSettings(global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings value) {
                     pb::ThrowHelper.ThrowIfNull(value, "value");
                     PrepareBuilder();
                     result.hasCodecSettings = true;
                     result.codecSettings_ = value;
                     return this;
                   }
-                  public Builder SetCodecSettings(global::FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types.settings.Types.stream_out.Types.h264.Types.settings.Builder builderForValue) {
+                  public Builder SetCodecSettings(global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings.Builder builderForValue) {
                     pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
                     PrepareBuilder();
                     result.hasCodecSettings = true;
@@ -581,15 +581,15 @@ namespace FrameWork.Data.HardwareCodecs {
                     result.codecSettings_ = builderForValue.Build();
                     return this;
                   }
-                  public Builder MergeCodecSettings(global::FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types.settings.Types.stream_out.Types.h264.Types.settings value) {
+                  public Builder MergeCodecSettings(global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings value) {
                     pb::ThrowHelper.ThrowIfNull(value, "value");
                     PrepareBuilder();
                     // A current value that is unset or is the shared default has nothing worth
                     // keeping, so value is taken as is. Otherwise the two are combined in a new
                     // message and neither input is changed.
                     if (result.hasCodecSettings &&
-                        result.codecSettings_ != global::FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types.settings.Types.stream_out.Types.h264.Types.settings.DefaultInstance) {
-                      result.codecSettings_ = global::FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types.settings.Types.stream_out.Types.h264.Types.settings.CreateBuilder(result.codecSettings_).MergeFrom(value).BuildPartial();
+                        result.codecSettings_ != global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings.DefaultInstance) {
+                      result.codecSettings_ = global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings.CreateBuilder(result.codecSettings_).MergeFrom(value).BuildPartial();
                     } else {
                       result.codecSettings_ = value;
                     }

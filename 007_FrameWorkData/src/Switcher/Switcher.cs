@@ -2,15 +2,10 @@
 using pb = global::Google.ProtocolBuffers;
 
 namespace FrameWork.Data.Switcher {
-  [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   public sealed partial class input_settings : Google.ProtocolBuffers.GeneratedMessageLite<input_settings, input_settings.Builder> {
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     public static partial class Types {
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     public sealed partial class simulated_input_type : Google.ProtocolBuffers.GeneratedMessageLite<simulated_input_type, simulated_input_type.Builder> {
-      [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
       public sealed partial class Builder : Google.ProtocolBuffers.GeneratedBuilderLite<simulated_input_type, simulated_input_type.Builder> {
-        private simulated_input_type result;
         public simulated_input_type.Builder MergeCrop(global::FrameWork.Data.Switcher.input_settings.Types.cropping_type value) {
           pb::ThrowHelper.ThrowIfNull(value, "value");
           PrepareBuilder();
@@ -34,18 +29,18 @@ namespace FrameWork.Data.Switcher {
         public bool HasLut {
           get { return result.hasLut; }
         }
-        public global::FrameWork.Data.Switcher.input_settings.Types.lut_type Lut {
+        public global::FrameWork.Data.Switcher.display_settings.Types.lut_type Lut {
           get { return result.Lut; }
           set { SetLut(value); }
         }
-        public simulated_input_type.Builder SetLut(global::FrameWork.Data.Switcher.input_settings.Types.lut_type value) {
+        public simulated_input_type.Builder SetLut(global::FrameWork.Data.Switcher.display_settings.Types.lut_type value) {
           pb::ThrowHelper.ThrowIfNull(value, "value");
           PrepareBuilder();
           result.hasLut = true;
           result.lut_ = value;
           return this;
         }
-        public simulated_input_type.Builder SetLut(global::FrameWork.Data.Switcher.input_settings.Types.lut_type.Builder builderForValue) {
+        public simulated_input_type.Builder SetLut(global::FrameWork.Data.Switcher.display_settings.Types.lut_type.Builder builderForValue) {
           pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
           PrepareBuilder();
           result.hasLut = true;
@@ -54,13 +49,13 @@ namespace FrameWork.Data.Switcher {
           result.lut_ = builderForValue.Build();
           return this;
         }
-        public simulated_input_type.Builder MergeLut(global::FrameWork.Data.Switcher.input_settings.Types.lut_type value) {
+        public simulated_input_type.Builder MergeLut(global::FrameWork.Data.Switcher.display_settings.Types.lut_type value) {
           pb::ThrowHelper.ThrowIfNull(value, "value");
           PrepareBuilder();
           // Same rule as for crop: a missing or default lut is replaced outright by the value
           // passed in, and an existing one is merged field by field.
-          if (result.hasLut && result.lut_ != global::FrameWork.Data.Switcher.input_settings.Types.lut_type.DefaultInstance) {
-            result.lut_ = global::FrameWork.Data.Switcher.input_settings.Types.lut_type.CreateBuilder(result.lut_).MergeFrom(value).BuildPartial();
+          if (result.hasLut && result.lut_ != global::FrameWork.Data.Switcher.display_settings.Types.lut_type.DefaultInstance) {
+            result.lut_ = global::FrameWork.Data.Switcher.display_settings.Types.lut_type.CreateBuilder(result.lut_).MergeFrom(value).BuildPartial();
           } else {
             result.lut_ = value;
           }

@@ -512,7 +512,7 @@ namespace FrameWork.Data.Switcher {
             /// </summary>
             public const int ConfigGearColorFieldNumber = 191;
             private bool hasConfigGearColor;
-            private global::FrameWork.Data.Switcher.display_settings.Types.video_source_type.Types.window_settings_type.Types.color_type configGearColor_;
+            private global::FrameWork.Data.Switcher.input_settings.Types.color_type configGearColor_;
             public bool HasConfigGearColor {
               get { return hasConfigGearColor; }
             }
@@ -520,13 +520,13 @@ namespace FrameWork.Data.Switcher {
             /// An unset colour reads as the shared default instance, never null. Use
             /// HasConfigGearColor to tell an absent colour from a default one.
             /// </summary>
-            public global::FrameWork.Data.Switcher.display_settings.Types.video_source_type.Types.window_settings_type.Types.color_type ConfigGearColor {
-              get { return configGearColor_ ?? global::FrameWork.Data.Switcher.display_settings.Types.video_source_type.Types.window_settings_type.Types.color_type.DefaultInstance; }
+            public global::FrameWork.Data.Switcher.input_settings.Types.color_type ConfigGearColor {
+              get { return configGearColor_ ?? global::FrameWork.Data.Switcher.input_settings.Types.color_type.DefaultInstance; }
             }
             
             public const int ConfigCameraColorFieldNumber = 192;
             private bool hasConfigCameraColor;
-            private global::FrameWork.Data.Switcher.display_settings.Types.video_source_type.Types.window_settings_type.Types.color_type configCameraColor_;
+            private global::FrameWork.Data.Switcher.input_settings.Types.color_type configCameraColor_;
             public bool HasConfigCameraColor {
               get { return hasConfigCameraColor; }
             }
@@ -534,8 +534,8 @@ namespace FrameWork.Data.Switcher {
             /// As with ConfigGearColor, absence is reported only by HasConfigCameraColor, never by
             /// a null value.
             /// </summary>
-            public global::FrameWork.Data.Switcher.display_settings.Types.video_source_type.Types.window_settings_type.Types.color_type ConfigCameraColor {
-              get { return configCameraColor_ ?? global::FrameWork.Data.Switcher.display_settings.Types.video_source_type.Types.window_settings_type.Types.color_type.DefaultInstance; }
+            public global::FrameWork.Data.Switcher.input_settings.Types.color_type ConfigCameraColor {
+              get { return configCameraColor_ ?? global::FrameWork.Data.Switcher.input_settings.Types.color_type.DefaultInstance; }
             }
             
             public const int AudioSliderPositionFieldNumber = 230;

@@ -87,7 +87,7 @@ namespace FrameWork.Data.Switcher {
                     break;
                   }
                   case 970: {
-                    global::FrameWork.Data.Switcher.input_settings.Types.lut_type.Builder subBuilder = global::FrameWork.Data.Switcher.input_settings.Types.lut_type.CreateBuilder();
+                    global::FrameWork.Data.Switcher.display_settings.Types.lut_type.Builder subBuilder = global::FrameWork.Data.Switcher.display_settings.Types.lut_type.CreateBuilder();
                     if (result.hasLut) {
                       subBuilder.MergeFrom(Lut);
                     }
@@ -283,30 +283,30 @@ namespace FrameWork.Data.Switcher {
           public bool HasLut {
             get { return result.hasLut; }
           }
-          public global::FrameWork.Data.Switcher.input_settings.Types.lut_type Lut {
+          public global::FrameWork.Data.Switcher.display_settings.Types.lut_type Lut {
             get { return result.Lut; }
             set { SetLut(value); }
           }
-          public Builder SetLut(global::FrameWork.Data.Switcher.input_settings.Types.lut_type value) {
+          public Builder SetLut(global::FrameWork.Data.Switcher.display_settings.Types.lut_type value) {
             pb::ThrowHelper.ThrowIfNull(value, "value");
             PrepareBuilder();
             result.hasLut = true;
             result.lut_ = value;
             return this;
           }
-          public Builder SetLut(global::FrameWork.Data.Switcher.input_settings.Types.lut_type.Builder builderForValue) {
+          public Builder SetLut(global::FrameWork.Data.Switcher.display_settings.Types.lut_type.Builder builderForValue) {
             pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
             PrepareBuilder();
             result.hasLut = true;
             result.lut_ = builderForValue.Build();
             return this;
           }
-          public Builder MergeLut(global::FrameWork.Data.Switcher.input_settings.Types.lut_type value) {
+          public Builder MergeLut(global::FrameWork.Data.Switcher.display_settings.Types.lut_type value) {
             pb::ThrowHelper.ThrowIfNull(value, "value");
             PrepareBuilder();
             if (result.hasLut &&
-                result.lut_ != global::FrameWork.Data.Switcher.input_settings.Types.lut_type.DefaultInstance) {
-                result.lut_ = global::FrameWork.Data.Switcher.input_settings.Types.lut_type.CreateBuilder(result.lut_).MergeFrom(value).BuildPartial();
+                result.lut_ != global::FrameWork.Data.Switcher.display_settings.Types.lut_type.DefaultInstance) {
+                result.lut_ = global::FrameWork.Data.Switcher.display_settings.Types.lut_type.CreateBuilder(result.lut_).MergeFrom(value).BuildPartial();
             } else {
               result.lut_ = value;
             }
@@ -577,9 +577,9 @@ namespace FrameWork.Data.Switcher {
         public static partial class Types {
           [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
           public sealed partial class hot_spot_type : pb::GeneratedMessageLite<hot_spot_type, hot_spot_type.Builder> {
-            private static readonly hot_spot_type defaultInstance;
-            private static readonly string[] _hotSpotTypeFieldNames;
-            private static readonly uint[] _hotSpotTypeFieldTags;
+            private static readonly hot_spot_type defaultInstance = new hot_spot_type().MakeReadOnly();
+            private static readonly string[] _hotSpotTypeFieldNames = new string[] { "enabled", "size", "x", "y" };
+            private static readonly uint[] _hotSpotTypeFieldTags = new uint[] { 800, 885, 813, 821 };
 
             public const int EnabledFieldNumber = 100;
             private bool hasEnabled;

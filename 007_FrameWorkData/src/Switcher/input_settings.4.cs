@@ -245,12 +245,12 @@ namespace FrameWork.Data.Switcher
       public bool HasLut {
         get { return hasLut; }
       }
-      public global::FrameWork.Data.Switcher.input_settings.Types.lut_type Lut {
-        get { return lut_ ?? global::FrameWork.Data.Switcher.input_settings.Types.lut_type.DefaultInstance; }
+      public global::FrameWork.Data.Switcher.display_settings.Types.lut_type Lut {
+        get { return lut_ ?? global::FrameWork.Data.Switcher.display_settings.Types.lut_type.DefaultInstance; }
       }
       public const int LutFieldNumber = 121;
       private bool hasLut;
-      private global::FrameWork.Data.Switcher.input_settings.Types.lut_type lut_;
+      private global::FrameWork.Data.Switcher.display_settings.Types.lut_type lut_;
 
       public bool HasPremultipliedAlpha {
         get { return hasPremultipliedAlpha; }

@@ -187,7 +187,7 @@ namespace FrameWork.Data.Switcher {
         private global::FrameWork.Data.Switcher.input_settings.Types.cropping_type crop_;
         public const int LutFieldNumber = 121;
         private bool hasLut;
-        private global::FrameWork.Data.Switcher.input_settings.Types.lut_type lut_;
+        private global::FrameWork.Data.Switcher.display_settings.Types.lut_type lut_;
 
         public bool HasGenerateAlpha {
           get { return hasGenerateAlpha; }
@@ -222,8 +222,8 @@ namespace FrameWork.Data.Switcher {
         public bool HasLut {
           get { return hasLut; }
         }
-        public global::FrameWork.Data.Switcher.input_settings.Types.lut_type Lut {
-          get { return lut_ ?? global::FrameWork.Data.Switcher.input_settings.Types.lut_type.DefaultInstance; }
+        public global::FrameWork.Data.Switcher.display_settings.Types.lut_type Lut {
+          get { return lut_ ?? global::FrameWork.Data.Switcher.display_settings.Types.lut_type.DefaultInstance; }
         }
 
         public override bool IsInitialized {
@@ -564,7 +564,7 @@ namespace FrameWork.Data.Switcher {
                   break;
                 }
                 case 970: {
-                  global::FrameWork.Data.Switcher.input_settings.Types.lut_type.Builder subBuilder = global::FrameWork.Data.Switcher.input_settings.Types.lut_type.CreateBuilder();
+                  global::FrameWork.Data.Switcher.display_settings.Types.lut_type.Builder subBuilder = global::FrameWork.Data.Switcher.display_settings.Types.lut_type.CreateBuilder();
                   if (result.hasLut) {
                     subBuilder.MergeFrom(Lut);
                   }

@@ -890,9 +890,9 @@ namespace FrameWork.Data.Switcher
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public sealed partial class color_type : pb::GeneratedMessageLite<color_type, color_type.Builder>
             {
-                private static readonly color_type defaultInstance;
-                private static readonly string[] _colorTypeFieldNames;
-                private static readonly uint[] _colorTypeFieldTags;
+                private static readonly color_type defaultInstance = new color_type().MakeReadOnly();
+                private static readonly string[] _colorTypeFieldNames = new string[] { "blue", "green", "red" };
+                private static readonly uint[] _colorTypeFieldTags = new uint[] { 821, 813, 805 };
 
                 /// <summary>
                 /// These use the same numbers as cropping_type's first three fields, so red, green

@@ -9,15 +9,12 @@ namespace FrameWork.Data.Switcher {
   
   #region Messages
 
-  [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   public sealed partial class input_settings : pb::GeneratedMessageLite<input_settings,input_settings.Builder> {
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     public static partial class Types {
 
       #region Nested Messages
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
       public sealed partial class procamp_type : pb::GeneratedMessageLite<procamp_type, procamp_type.Builder> {
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         public sealed partial class Builder : pb::GeneratedBuilderLite<procamp_type, Builder> {
 
           public Builder ClearBrightness() {

@@ -414,6 +414,63 @@ namespace FrameWork.Data.Teleconferencing {
             return MergeFrom(input, pb::ExtensionRegistry.Empty);
           }
           
+          public override Builder MergeFrom(pb::ICodedInputStream input, pb::ExtensionRegistry extensionRegistry) {
+            PrepareBuilder();
+            uint tag;
+            string field_name;
+            while (input.ReadTag(out tag, out field_name)) {
+              if(tag == 0 && field_name != null) {
+                int field_ordinal = global::System.Array.BinarySearch(_applicationControlFieldNames, field_name, global::System.StringComparer.Ordinal);
+                if(field_ordinal >= 0)
+                  tag = _applicationControlFieldTags[field_ordinal];
+                else {
+                  ParseUnknownField(input, extensionRegistry, tag, field_name);
+                  continue;
+                }
+              }
+              switch (tag) {
+                case 0: {
+                  throw pb::InvalidProtocolBufferException.InvalidTag();
+                }
+                default: {
+                  if (pb::WireFormat.IsEndGroupTag(tag)) {
+                    return this;
+                  }
+                  ParseUnknownField(input, extensionRegistry, tag, field_name);
+                  break;
+                }
+                case 82: {
+                  result.hasError = input.ReadString(ref result.error_);
+                  break;
+                }
+                case 90: {
+                  result.hasCallId = input.ReadString(ref result.callId_);
+                  break;
+                }
+                case 98: {
+                  result.hasParameters = input.ReadString(ref result.parameters_);
+                  break;
+                }
+                case 104: {
+                  object unknown;
+                  if(input.ReadEnum(ref result.state_, out unknown)) {
+                    result.hasState = true;
+                  }
+                  break;
+                }
+                case 112: {
+                  object unknown;
+                  if(input.ReadEnum(ref result.action_, out unknown)) {
+                    result.hasAction = true;
+                  }
+                  break;
+                }
+              }
+            }
+            
+            return this;
+          }
+          
           public bool HasError {
             get { return result.hasError; }
           }
@@ -841,6 +898,59 @@ namespace FrameWork.Data.Teleconferencing {
           
           public override Builder MergeFrom(pb::ICodedInputStream input) {
             return MergeFrom(input, pb::ExtensionRegistry.Empty);
+          }
+          
+          public override Builder MergeFrom(pb::ICodedInputStream input, pb::ExtensionRegistry extensionRegistry) {
+            PrepareBuilder();
+            uint tag;
+            string field_name;
+            while (input.ReadTag(out tag, out field_name)) {
+              if(tag == 0 && field_name != null) {
+                int field_ordinal = global::System.Array.BinarySearch(_applicationAuthenticationFieldNames, field_name, global::System.StringComparer.Ordinal);
+                if(field_ordinal >= 0)
+                  tag = _applicationAuthenticationFieldTags[field_ordinal];
+                else {
+                  ParseUnknownField(input, extensionRegistry, tag, field_name);
+                  continue;
+                }
+              }
+              switch (tag) {
+                case 0: {
+                  throw pb::InvalidProtocolBufferException.InvalidTag();
+                }
+                default: {
+                  if (pb::WireFormat.IsEndGroupTag(tag)) {
+                    return this;
+                  }
+                  ParseUnknownField(input, extensionRegistry, tag, field_name);
+                  break;
+                }
+                case 82: {
+                  result.hasError = input.ReadString(ref result.error_);
+                  break;
+                }
+                case 90: {
+                  result.hasParameters = input.ReadString(ref result.parameters_);
+                  break;
+                }
+                case 96: {
+                  object unknown;
+                  if(input.ReadEnum(ref result.action_, out unknown)) {
+                    result.hasAction = true;
+                  }
+                  break;
+                }
+                case 104: {
+                  object unknown;
+                  if(input.ReadEnum(ref result.state_, out unknown)) {
+                    result.hasState = true;
+                  }
+                  break;
+                }
+              }
+            }
+            
+            return this;
           }
           
           public bool HasError {
@@ -1294,6 +1404,64 @@ namespace FrameWork.Data.Teleconferencing {
           
           public override Builder MergeFrom(pb::ICodedInputStream input) {
             return MergeFrom(input, pb::ExtensionRegistry.Empty);
+          }
+          
+          public override Builder MergeFrom(pb::ICodedInputStream input, pb::ExtensionRegistry extensionRegistry) {
+            PrepareBuilder();
+            uint tag;
+            string field_name;
+            while (input.ReadTag(out tag, out field_name)) {
+              if(tag == 0 && field_name != null) {
+                int field_ordinal = global::System.Array.BinarySearch(_callParticipantFieldNames, field_name, global::System.StringComparer.Ordinal);
+                if(field_ordinal >= 0)
+                  tag = _callParticipantFieldTags[field_ordinal];
+                else {
+                  ParseUnknownField(input, extensionRegistry, tag, field_name);
+                  continue;
+                }
+              }
+              switch (tag) {
+                case 0: {
+                  throw pb::InvalidProtocolBufferException.InvalidTag();
+                }
+                default: {
+                  if (pb::WireFormat.IsEndGroupTag(tag)) {
+                    return this;
+                  }
+                  ParseUnknownField(input, extensionRegistry, tag, field_name);
+                  break;
+                }
+                case 80: {
+                  result.hasUserId = input.ReadUInt32(ref result.userId_);
+                  break;
+                }
+                case 90: {
+                  result.hasAgentId = input.ReadString(ref result.agentId_);
+                  break;
+                }
+                case 98: {
+                  result.hasUserName = input.ReadString(ref result.userName_);
+                  break;
+                }
+                case 106: {
+                  result.hasSubGroup = input.ReadString(ref result.subGroup_);
+                  break;
+                }
+                case 112: {
+                  result.hasParticipantIndex = input.ReadUInt32(ref result.participantIndex_);
+                  break;
+                }
+                case 120: {
+                  object unknown;
+                  if(input.ReadEnum(ref result.status_, out unknown)) {
+                    result.hasStatus = true;
+                  }
+                  break;
+                }
+              }
+            }
+            
+            return this;
           }
           
           public bool HasUserId {

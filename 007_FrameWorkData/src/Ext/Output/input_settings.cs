@@ -350,7 +350,7 @@ namespace FrameWork.Data.Ext.Output {
         PrepareBuilder();
         uint tag = 0;
         string field_name = null;
-        while (input.ReadTag(ref tag, ref field_name)) {
+        while (input.ReadTag(out tag, out field_name)) {
           if (tag == 0 && field_name != null) {
             // A tag of 0 together with a field name comes from name-based input. The name is
             // looked up in _inputSettingsFieldNames, and the tag at the same index is used. The
@@ -958,7 +958,7 @@ namespace FrameWork.Data.Ext.Output {
             PrepareBuilder();
             uint tag = 0;
             string field_name = null;
-            while (input.ReadTag(ref tag, ref field_name)) {
+            while (input.ReadTag(out tag, out field_name)) {
               // Name-based input is mapped to a wire tag through the sorted names array and the
               // parallel tags array.
               if (tag == 0 && field_name != null) {
@@ -1604,7 +1604,7 @@ namespace FrameWork.Data.Ext.Output {
             PrepareBuilder();
             uint tag = 0;
             string field_name = null;
-            while (input.ReadTag(ref tag, ref field_name)) {
+            while (input.ReadTag(out tag, out field_name)) {
               if (tag == 0 && field_name != null) {
                 int field_ordinal = global::System.Array.BinarySearch(_audioInputTypeFieldNames, field_name, global::System.StringComparer.Ordinal);
                 if (field_ordinal >= 0) {
@@ -2268,7 +2268,7 @@ namespace FrameWork.Data.Ext.Output {
             PrepareBuilder();
             uint tag = 0;
             string field_name = null;
-            while (input.ReadTag(ref tag, ref field_name)) {
+            while (input.ReadTag(out tag, out field_name)) {
               if (tag == 0 && field_name != null) {
                 int field_ordinal = global::System.Array.BinarySearch(_genlockInputTypeFieldNames, field_name, global::System.StringComparer.Ordinal);
                 if (field_ordinal >= 0) {

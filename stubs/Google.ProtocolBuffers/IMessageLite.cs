@@ -1,0 +1,20 @@
+// Replacement for Google.ProtocolBuffers' IMessageLite, written from its callers.
+using System.IO;
+
+namespace Google.ProtocolBuffers
+{
+    /// <summary>A built message, whatever its type: what builders merge from and streams write.</summary>
+    public interface IMessageLite
+    {
+        bool IsInitialized { get; }
+
+        int SerializedSize { get; }
+
+        void WriteTo(ICodedOutputStream output);
+
+        void PrintTo(TextWriter writer);
+
+        /// <summary>A new builder of this message's type (used to parse repeated messages of that type).</summary>
+        IBuilderLite WeakCreateBuilderForType();
+    }
+}
