@@ -12,6 +12,9 @@ namespace Google.ProtocolBuffers
 
         void WriteTo(ICodedOutputStream output);
 
+        /// <summary>The message in the binary format.</summary>
+        byte[] ToByteArray();
+
         void PrintTo(TextWriter writer);
 
         /// <summary>A new builder of this message's type (used to parse repeated messages of that type).</summary>
