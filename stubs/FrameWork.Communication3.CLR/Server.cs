@@ -23,6 +23,14 @@ namespace FrameWork.Communication3.CLR
             }
         }
 
+        /// <summary>
+        /// The flag is an option of the engine's mailbox; within this process delivery is the same.
+        /// </summary>
+        public Server(string name, CommunicationsServerInterface receiver, bool flag)
+            : this(name, receiver)
+        {
+        }
+
         internal static bool Deliver(string destination, string data)
         {
             if (string.IsNullOrEmpty(destination) || !ms_servers.TryGetValue(destination, out Server server) || server.m_receiver == null)

@@ -2,9 +2,13 @@ using Components.UI.Controls;
 using Components.UI.Controls.Utilities;
 using Components.UI.Shortcuts;
 
+using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Text;
+using System.Threading;
 
 
 namespace Components.UI.Services.Services
@@ -333,7 +337,7 @@ namespace Components.UI.Services.Services
                         sbLCDText.Append(sbTop.ElementAt(Panel)).Append(sbBot.ElementAt(Panel));
                         // Each state carries the top row followed by the bottom row, which is 80
                         // characters with the defaults.
-                        Shortcuts.GetShortcuts().SetState(ShortCutState, sbLCDText.ToString(), null, true);
+                        Components.UI.Shortcuts.Shortcuts.GetShortcuts().SetState(ShortCutState, sbLCDText.ToString(), null, true);
                     }
                 }
             }

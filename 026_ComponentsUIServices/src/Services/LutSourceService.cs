@@ -1,6 +1,7 @@
 using Components.UI.Services.Entities;
 using Components.UI.Services.Interfaces.Services.InputService;
 
+using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 

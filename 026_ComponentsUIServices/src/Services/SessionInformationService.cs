@@ -1,4 +1,5 @@
 using Components.UI.Services.Interfaces.Services.SessionInformation;
+using FrameWork.Data.Launcher;
 
 namespace Components.UI.Services.Services;
 
@@ -6,6 +7,7 @@ public class SessionInformationService : ISessionInformationService
 {
     public bool IsSessionUsingSdrDisplay { get; set; }
     public IVideoSettings SessionVideoSettings { get; init; }
+    public bool IsHdrSession => SessionVideoSettings?.ColorSpace == configuration.Types.video_settings_type.Types.e_color_space.e_cs_hlg;
 
     public SessionInformationService(IConfiguration configuration)
     {

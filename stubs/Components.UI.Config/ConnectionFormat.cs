@@ -1,0 +1,22 @@
+// Stand-in for Components.UI.Config's table of video connection formats: the product's list of formats is not here, so the master list is empty.
+using System.Collections.Generic;
+
+namespace Components.UI.Config
+{
+    /// <summary>
+    /// One video connection format: its display name, kind and whether it is a PAL format.
+    /// </summary>
+    public class ConnectionFormat
+    {
+        private static readonly List<ConnectionFormat> ms_masterList = new List<ConnectionFormat>();
+
+        public string Friendly_Name;
+        public FormatType m_format_type;
+        public bool m_isPal;
+
+        public static List<ConnectionFormat> GetMasterList()
+        {
+            return ms_masterList;
+        }
+    }
+}

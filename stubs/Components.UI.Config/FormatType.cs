@@ -1,0 +1,9 @@
+// Stand-in for Components.UI.Config's connection format kinds: only the kinds that the parts name.
+namespace Components.UI.Config
+{
+    public enum FormatType
+    {
+        NDI,
+        MULTICAST
+    }
+}
