@@ -173,9 +173,9 @@ namespace Components.UI.Services.Services
                                     // If a second space falls within the first 4 characters, the
                                     // split moves to it. For example, "A B CDEF" splits into "A B"
                                     // and "CDEF".
-                                    int d = s1.IndexOf(' ', p + 1 - nOffset) + nOffset;
-                                    if (d >= 0 && d <= NumCharsAllowedPerSection)
-                                        p = d;
+                                    int d = s1.IndexOf(' ', p + 1 - nOffset);
+                                    if (d >= 0 && d + nOffset <= NumCharsAllowedPerSection)
+                                        p = d + nOffset;
 
                                     sbTop
                                         .Append(TruncateAndPadRight(evt.Substring(0, p), NumCharsAllowedPerSection))  // in case it is < NumCharsAllowedPerSection

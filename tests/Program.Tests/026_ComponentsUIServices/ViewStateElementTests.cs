@@ -1,0 +1,44 @@
+using System.Xml.Linq;
+using Components.UI.Services.Entities;
+using Components.UI.Services.Services;
+using Xunit;
+
+namespace Program.Tests.ComponentsUIServices
+{
+    // A view-state node over XML: children on demand, values and attributes, and the service's
+    // dirty flag.
+    public class ViewStateElementTests
+    {
+        [Fact]
+        public void ValueSetIsReadBackAndMarksTheStateDirty()
+        {
+            var service = new ViewStateService();
+            var root = new ViewStateElement(service, new XElement("views"));
+
+            Assert.Null(root.GetChild("switcher", false));
+            var switcher = root.GetChild("switcher", true);
+            Assert.Same(switcher, root.GetChild("switcher", false));
+            Assert.True(service.IsDirty);
+            Assert.False(service.IsLocked);
+
+            service.IsDirty = false;
+            switcher.SetValue(12.5);
+            switcher.SetAttribute("mode", "dsk");
+            Assert.True(service.IsDirty);
+            Assert.Equal(12.5, switcher.GetValue<double>());
+            Assert.Equal("dsk", switcher["mode"]);
+        }
+
+        [Fact]
+        public void SecondXmlValueIsTheOneReadBack()
+        {
+            var element = new ViewStateElement(new ViewStateService(), new XElement("layout"));
+
+            element.SetValue(new XElement("pane", new XAttribute("index", 1)));
+            Assert.Equal("1", (string)((XElement)element.GetValue(typeof(XElement))).Attribute("index"));
+
+            element.SetValue(new XElement("pane", new XAttribute("index", 2)));
+            Assert.Equal("2", (string)((XElement)element.GetValue(typeof(XElement))).Attribute("index"));
+        }
+    }
+}
