@@ -1,6 +1,6 @@
 using System.Security.AccessControl;
 
-namespace Video_Effect_Editor
+namespace Framework.UI.Admin
 {
     public class ZennoNiaRegistrySecurity
     {

@@ -3,9 +3,9 @@ using System.Diagnostics;
 using System.IO;
 using FrameWork.Win32Utilities;
 
-namespace XD300_Launcher
+namespace Framework.UI.Admin
 {
-    internal class SystemUtilities
+    public static partial class SystemUtilities
     {
         public const String BOOT_CONFIG_EXE_FILENAME = "bcdedit.exe";
 

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Microsoft.Win32;
 
 using Framework.UI.Graphics;
-using Framework.Versions;
 using System.Windows.Threading;
 using System;
 using Framework.UI.UnifiedDisplayManager;

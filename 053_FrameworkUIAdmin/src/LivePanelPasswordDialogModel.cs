@@ -6,7 +6,6 @@ namespace Framework.UI.Admin
     using Framework.UI.Commands;
     using System.IO;
     using System.Net.NetworkInformation;
-    using Framework.Versions;
     using System.Security.Cryptography;
 
 

@@ -78,7 +78,7 @@ namespace Framework.UI.Admin
 			{
 				return new List<TELDEVELProductCode>
 				{
-					TELDEVELProductCode.TcMiniS
+					TELDEVELProductCode.VL_TELDEVEL_ID_3_IXTEZO_MINI_CODE
 				};
 			}
 		}
@@ -93,7 +93,7 @@ namespace Framework.UI.Admin
 			{
 				return new List<TELDEVELProductCode>
 				{
-					TELDEVELProductCode.TC2EliteBundle
+					TELDEVELProductCode.VL_TELDEVEL_ID_3_IXTEZO_2_ELITE
 				};
 			}
 		}

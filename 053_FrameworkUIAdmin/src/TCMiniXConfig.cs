@@ -1,5 +1,4 @@
 using System;
-using System.Ext;
 using FrameWork.Debug;
 using FrameWork.Versions.Base.CLR;
 using Microsoft.Win32;

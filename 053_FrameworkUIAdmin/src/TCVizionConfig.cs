@@ -1,6 +1,5 @@
 using CommonVersion = FrameWork.Versions.Base.CLR;
 using System.Collections.Generic;
-using System.Ext;
 using FrameWork.Debug;
 using Framework.Licensing.TELDEVEL;
 
@@ -62,7 +61,7 @@ namespace Framework.UI.Admin
          {
             return new List<TELDEVELProductCode>()
             {
-                TELDEVELProductCode.eTELDEVELProducts_IxteZo_I
+                TELDEVELProductCode.VL_TELDEVEL_ID_3_IXTEZO_3
             };
          }
       }
@@ -76,7 +75,7 @@ namespace Framework.UI.Admin
          {
             return new List<TELDEVELProductCode>()
             {
-                 TELDEVELProductCode.eTELDEVELProducts_IxteZoVizion_NDIRecorders
+                 TELDEVELProductCode.VL_TELDEVEL_ID_NOT_SET
             };
          }
       }

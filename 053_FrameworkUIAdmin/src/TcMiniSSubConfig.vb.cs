@@ -94,7 +94,7 @@ namespace Framework.UI.Admin
 				// does not alter later results.
 				return new List<TELDEVELProductCode>
 				{
-					TELDEVELProductCode.TcMiniS
+					TELDEVELProductCode.VL_TELDEVEL_ID_3_IXTEZO_MINI_CODE
 				};
 			}
 		}
@@ -105,7 +105,7 @@ namespace Framework.UI.Admin
 			{
 				return new List<TELDEVELProductCode>
 				{
-					TELDEVELProductCode.TcMiniSSub
+					TELDEVELProductCode.VL_TELDEVEL_ID_NOT_SET
 				};
 			}
 		}

@@ -15,12 +15,6 @@ using Microsoft.Win32;
 namespace Framework.UI.Admin
 {
     /// <summary>
-    /// Selects which licensing service OpenDialogAndSendUserInfo contacts. All sends to both,
-    /// ZennoNia first and then Brivavan.
-    /// </summary>
-    public enum UserInfoDestination { ZennoNia, Brivavan, All };
-
-    /// <summary>
     /// Holds the contact and address fields for the registration dialog. It also loads and saves
     /// them under the UserInfo registry key and tracks per service whether they have been sent.
     /// </summary>

@@ -5,6 +5,11 @@ namespace FrameWork.Debug.CLR
 {
     public static class DebugOut
     {
+        public static void FrameworkDebugOutput(string message)
+        {
+            Trace.WriteLine(message);
+        }
+
         public static void FrameworkDebugOutput(string message, string category)
         {
             Trace.WriteLine(message, category);

@@ -5,10 +5,12 @@ namespace FrameWork.Versions.Base.CLR
     {
         private static Registration s_RegistrationObject;
 
+        private ProductCategory m_ProductCategory;
+
         // Makes the registration object of the process for a category; the stand-in holds no registration.
         public static Registration InitRegistrationObject(ProductCategory productCategory)
         {
-            s_RegistrationObject = new Registration();
+            s_RegistrationObject = new Registration { m_ProductCategory = productCategory };
             return s_RegistrationObject;
         }
 
@@ -35,6 +37,96 @@ namespace FrameWork.Versions.Base.CLR
         public string HardwareId()
         {
             return string.Empty;
+        }
+
+        // The category that the registration object was made for.
+        public ProductCategory ProductCategory()
+        {
+            return m_ProductCategory;
+        }
+
+        // Refuses: no product is registered on this machine.
+        public ProductType ProductType()
+        {
+            return CLR.ProductType.nullproduct;
+        }
+
+        public ProductSku ProductSku()
+        {
+            return CLR.ProductSku.None;
+        }
+
+        public ComputerPlatform ComputerPlatform()
+        {
+            return CLR.ComputerPlatform.None;
+        }
+
+        public ZennoNiaHardwareType ZennoNiaHardwareType()
+        {
+            return CLR.ZennoNiaHardwareType.INVALID;
+        }
+
+        // Refuses: nothing is registered, no mode that passes the check is on.
+        public bool IsRegistered()
+        {
+            return false;
+        }
+
+        public bool IsAvTestMode()
+        {
+            return false;
+        }
+
+        public bool IsDeveloperMode()
+        {
+            return false;
+        }
+
+        public bool PermanentDemo()
+        {
+            return false;
+        }
+
+        public bool IsTimeLimitedSystem()
+        {
+            return false;
+        }
+
+        public bool TimeLimitedSystemHasExpired()
+        {
+            return false;
+        }
+
+        public int TimeLimitedHoursLeft()
+        {
+            return 0;
+        }
+
+        // Refuses: no serial number is accepted.
+        public bool SetSerialNumber(string serialNumber)
+        {
+            return false;
+        }
+
+        public string RegistrationCode()
+        {
+            return string.Empty;
+        }
+
+        // Refuses: no registration code is accepted.
+        public bool SetRegistrationCode(string registrationCode)
+        {
+            return false;
+        }
+
+        // Refuses: no time is granted.
+        public void SetRegistrationTimeout(int days)
+        {
+        }
+
+        // There is no registration to remove.
+        public void NukeRegistration()
+        {
         }
     }
 }

@@ -17,5 +17,14 @@ namespace FrameWork.Win32Utilities
         {
             Trace.WriteLine(string.IsNullOrEmpty(category) ? message : "[" + category + "] " + message);
         }
+
+        /// <summary>
+        /// Whether the product's own video hardware is in this machine; the native hardware probe
+        /// is not here, so none is found.
+        /// </summary>
+        public static bool HasZennoNiaHardware()
+        {
+            return false;
+        }
     }
 }

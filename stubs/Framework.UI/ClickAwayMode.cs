@@ -6,6 +6,7 @@ namespace Framework.UI
     /// </summary>
     public enum ClickAwayMode
     {
-        Ignore
+        Ignore,
+        NoEffect
     }
 }

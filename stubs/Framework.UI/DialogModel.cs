@@ -6,14 +6,19 @@ using System.Windows.Controls;
 namespace Framework.UI
 {
     /// <summary>
-    /// Data of one dialog. OpenDialog shows the model in a plain modal window, through the
+    /// Data of one dialog (a DependencyObject, so that a model can have dependency properties). OpenDialog shows the model in a plain modal window, through the
     /// DataTemplate that the application defines for its type, with OK and Cancel.
     /// </summary>
-    public class DialogModel : ICloneable
+    public class DialogModel : DependencyObject, ICloneable
     {
         private Action _close;
 
         public bool? DialogResult { get; set; }
+
+        /// <summary>
+        /// The window that shows this model while it is open, else null.
+        /// </summary>
+        public Window TemplatedDialog { get; set; }
 
         public virtual object Clone()
         {
@@ -23,9 +28,33 @@ namespace Framework.UI
         /// <summary>
         /// Closes the window that shows this model, if one is open.
         /// </summary>
-        public void Close()
+        public virtual void Close()
         {
             _close?.Invoke();
+        }
+
+        /// <summary>
+        /// Accepts the dialog: its window closes as OK.
+        /// </summary>
+        public virtual void Ok()
+        {
+            DialogResult = true;
+            if (TemplatedDialog != null)
+            {
+                TemplatedDialog.DialogResult = true;
+            }
+        }
+
+        /// <summary>
+        /// Dismisses the dialog: its window closes as Cancel.
+        /// </summary>
+        public virtual void Cancel()
+        {
+            DialogResult = false;
+            if (TemplatedDialog != null)
+            {
+                TemplatedDialog.DialogResult = false;
+            }
         }
 
         /// <summary>
@@ -38,6 +67,11 @@ namespace Framework.UI
         public static DialogModel OpenDialog(DialogModel model, Window owner, ClickAwayMode clickAwayMode)
         {
             return OpenDialog(model, owner);
+        }
+
+        public static DialogModel OpenDialog(DialogModel model)
+        {
+            return OpenDialog(model, (Window)null);
         }
 
         public static DialogModel OpenDialog(DialogModel model, Window owner)
@@ -66,7 +100,9 @@ namespace Framework.UI
             ok.Click += (sender, e) => window.DialogResult = true;
 
             model._close = window.Close;
+            model.TemplatedDialog = window;
             bool accepted = window.ShowDialog() == true;
+            model.TemplatedDialog = null;
             model._close = null;
 
             if (accepted)

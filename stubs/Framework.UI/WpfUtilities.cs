@@ -1,5 +1,7 @@
 // Replacement for Framework.UI's type check (WpfUtilities.AreTypesConvertable), written from its callers.
 using System;
+using System.Windows;
+using System.Windows.Input;
 
 namespace Framework.UI
 {
@@ -17,6 +19,15 @@ namespace Framework.UI
                 return false;
             }
             return to.IsAssignableFrom(from) || (IsNumber(to) && IsNumber(from));
+        }
+
+        /// <summary>
+        /// Gives the element the keyboard focus.
+        /// </summary>
+        public static void FocusElement(this UIElement element)
+        {
+            element.Focus();
+            Keyboard.Focus(element);
         }
 
         private static bool IsNumber(Type type)

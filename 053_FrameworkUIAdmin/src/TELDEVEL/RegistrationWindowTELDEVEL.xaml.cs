@@ -19,14 +19,14 @@ using Framework.Licensing.Data;
 using Framework.Licensing.TELDEVEL.LicensingApi;
 using Framework.Licensing.TELDEVEL.MarketingAPI;
 using Framework.UI.Admin.LegacyRegistration;
-using Framework.UI.Admin.LegacyRegistration.Context;
-using Framework.UI.Admin.LegacyRegistration.Utils;
+using static Framework.UI.Admin.LegacyRegistration.Context;
+using static Framework.UI.Admin.LegacyRegistration.Utils;
 using Framework.UI.Graphics;
 using Framework.UI.Localization;
 using Framework.UI.UnifiedDisplayManager;
-using Framework.UI.Util;
 using FrameWork.Versions.Base.CLR;
 using FrameWork.Win32Utilities;
+using LicenseException = Framework.Licensing.Data.LicenseException;
 using WindowState = System.Windows.WindowState;
 using WpfApplication = System.Windows.Application;
 namespace Framework.UI.Admin.TELDEVEL

@@ -1,5 +1,6 @@
 // Stand-in for Framework.UI's unified display manager: the Windows display layer is not here.
 using System;
+using System.Windows;
 
 namespace Framework.UI.UnifiedDisplayManager
 {
@@ -12,6 +13,24 @@ namespace Framework.UI.UnifiedDisplayManager
         public static bool IsCreatorsUpdateOrLater()
         {
             return OperatingSystem.IsWindowsVersionAtLeast(10, 0, 15063);
+        }
+
+        /// <summary>
+        /// The display that shows a window; the stand-in knows only the primary one.
+        /// </summary>
+        public static Display GetDisplayFromHwnd(IntPtr hwnd)
+        {
+            return new Display();
+        }
+
+        /// <summary>
+        /// Puts the window in the middle of the primary display.
+        /// </summary>
+        public static void CenterWindowOnPrimaryDisplay(Window window)
+        {
+            Rect bounds = new Display().GetCurrentBoundsIgnoreDiscrepancy;
+            window.Left = bounds.Left + (bounds.Width - window.ActualWidth) / 2;
+            window.Top = bounds.Top + (bounds.Height - window.ActualHeight) / 2;
         }
     }
 }

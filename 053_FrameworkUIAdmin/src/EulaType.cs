@@ -1,0 +1,14 @@
+namespace Framework.UI.Admin
+{
+    /// <summary>
+    /// The licence agreements that a product shows: the brand's own or the generic one, for
+    /// software alone or for software with the product's hardware.
+    /// </summary>
+    public enum EulaType
+    {
+        GenericSoftware,
+        GenericHardwareAndSoftware,
+        SELROTOSoftware,
+        SELROTOHardwareAndSoftware
+    }
+}

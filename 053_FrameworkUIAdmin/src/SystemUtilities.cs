@@ -1,0 +1,51 @@
+using System.Diagnostics;
+using Microsoft.Win32;
+
+namespace Framework.UI.Admin
+{
+    /// <summary>
+    /// Starting Windows tools and the settings that the product's embedded browser needs. The
+    /// boot and shutdown helpers are the other piece of this class (039's SystemUtilities.cs).
+    /// </summary>
+    public static partial class SystemUtilities
+    {
+        private const string BrowserEmulationKey = @"Software\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION";
+
+        /// <summary>
+        /// The Internet Explorer 11 edge mode, the latest engine that the WebBrowser control has.
+        /// </summary>
+        private const int InternetExplorer11Edge = 11001;
+
+        /// <summary>
+        /// Starts a command (a program, or a tool on the path such as "control") with its
+        /// arguments, and does not wait for it.
+        /// </summary>
+        public static void RunCommandLine(string command, string arguments)
+        {
+            Process.Start(new ProcessStartInfo(command, arguments ?? string.Empty) { UseShellExecute = true });
+        }
+
+        /// <summary>
+        /// Lets the WebBrowser control of the program named executableFileName use the latest
+        /// Internet Explorer engine, for the current user. A machine-wide setting for the program
+        /// is kept as it is, unless denyMachineOverride is true.
+        /// </summary>
+        public static void SetBrowserVersionEmulation(string executableFileName, bool denyMachineOverride)
+        {
+            if (!denyMachineOverride)
+            {
+                using (RegistryKey machineKey = Registry.LocalMachine.OpenSubKey(BrowserEmulationKey))
+                {
+                    if (machineKey?.GetValue(executableFileName) != null)
+                    {
+                        return;
+                    }
+                }
+            }
+            using (RegistryKey userKey = Registry.CurrentUser.CreateSubKey(BrowserEmulationKey))
+            {
+                userKey.SetValue(executableFileName, InternetExplorer11Edge, RegistryValueKind.DWord);
+            }
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using System.Diagnostics;
+using Microsoft.Win32;
+
+namespace Framework.UI.Admin
+{
+    /// <summary>
+    /// The appliance's hold on the Windows desktop, and starting programs outside the product.
+    /// </summary>
+    public static class WindowsLock
+    {
+        /// <summary>
+        /// Whether the appliance keeps the Windows desktop locked away. The lock-down itself
+        /// (shell, keys, admin mode) belongs to the appliance's native tools, which are not here,
+        /// so the desktop counts as unlocked.
+        /// </summary>
+        public static bool ShouldWindowsBeLocked()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// The program of the user's default web browser, from the http handler that Windows
+        /// records for the user; fallback when there is none.
+        /// </summary>
+        public static string GetDefaultBrowserPath(string fallback)
+        {
+            using (RegistryKey choice = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\Shell\Associations\UrlAssociations\http\UserChoice"))
+            {
+                string progId = choice?.GetValue("ProgId") as string;
+                if (string.IsNullOrEmpty(progId))
+                {
+                    return fallback;
+                }
+                using (RegistryKey command = Registry.ClassesRoot.OpenSubKey(progId + @"\shell\open\command"))
+                {
+                    string line = command?.GetValue(null) as string;
+                    if (string.IsNullOrEmpty(line))
+                    {
+                        return fallback;
+                    }
+                    // The command is "<program>" <arguments>, the program quoted when it has spaces.
+                    line = line.Trim();
+                    if (line.StartsWith("\""))
+                    {
+                        int end = line.IndexOf('"', 1);
+                        return end > 1 ? line.Substring(1, end - 1) : fallback;
+                    }
+                    int space = line.IndexOf(' ');
+                    return space > 0 ? line.Substring(0, space) : line;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Starts a program with its arguments, on its own, so that it outlives the product.
+        /// </summary>
+        public static void StartBreakawayProcess(string path, string arguments)
+        {
+            Process.Start(new ProcessStartInfo(path, arguments ?? string.Empty) { UseShellExecute = true });
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using FrameWork.Versions.Base.CLR;
+
+namespace Framework.UI.Admin
+{
+    /// <summary>
+    /// Configuration for the SDI model of the IxteZo Mini; the HDMI model is XD40HdmiConfig.
+    /// </summary>
+    internal class XDMiniSdiConfig : ProductConfig
+    {
+        public override string Name { get { return "XDMINISDI"; } }
+        public override ProductType ProductType { get { return ProductType.XdMiniSdi; } }
+        public override string VerboseName { get { return "IxteZo Mini SDI"; } }
+        public override string GenericName { get { return "IxteZo"; } }
+        public override ProductCategory Category { get { return ProductCategory.IxteZo; } }
+        public override bool UsesTimecodePanel { get { return true; } }
+        public override bool UsesExportMedia { get { return true; } }
+        public override bool UsesImportMedia { get { return true; } }
+        public override bool UsesSocialMedia { get { return true; } }
+        public override bool DisableWhitelist { get { return false; } }
+        public override bool RequiresLatestSessionType { get { return true; } }
+        public override bool UsesAnimationStoreCreator { get { return true; } }
+        public override bool Supports4kp60 { get { return false; } }
+        public override bool Supports4kp30 { get { return false; } }
+        public override bool Supports1440_60p { get { return false; } }
+        public override bool Supports1080_60p { get { return true; } }
+        public override bool Supports1080_30p { get { return true; } }
+        public override bool Supports1080_24p { get { return true; } }
+        public override bool Supports720_30p { get { return true; } }
+        public override bool Supports720_24p { get { return true; } }
+        public override bool SupportsProgressiveSd { get { return false; } }
+        public override bool SupportsInterlacedSd { get { return true; } }
+        public override bool SupportsNtscJ { get { return false; } }
+        public override bool RequiresNvidiaGpu { get { return false; } }
+        public override string ProductID { get { return "??"; } }
+        public override string UpdateVersion { get { return "??"; } }
+        public override string UpdateLevel { get { return "??"; } }
+        public override int MinimumResX { get { return 1600; } }
+        public override int MinimumResY { get { return 1050; } }
+        public override bool SupportsKvm { get { return false; } }
+        public override string LauncherScriptPath { get { return @"IxteZoMini.xml"; } }
+        public override string AppSplashPath { get { return string.Empty; } }
+        public override string BrandingPath { get { return string.Empty; } }
+    }
+}

@@ -1,0 +1,56 @@
+// Stand-in for Framework.UI.Localization's string table (Strings): the product's translated texts are not here.
+namespace Framework.UI.Localization
+{
+    /// <summary>
+    /// Each text is its own key, as no string table is here (as LocalizedString in Framework.UI).
+    /// </summary>
+    public static class Strings
+    {
+        public static string ActivationCodeFieldCantBeEmpty => nameof(ActivationCodeFieldCantBeEmpty);
+        public static string AddressFieldCantBeEmpty => nameof(AddressFieldCantBeEmpty);
+        public static string BIMServerErrorCompanyName => nameof(BIMServerErrorCompanyName);
+        public static string BIMServerErrorCompanySize => nameof(BIMServerErrorCompanySize);
+        public static string BIMServerErrorCustomerEmail => nameof(BIMServerErrorCustomerEmail);
+        public static string BIMServerErrorCustomerFirstName => nameof(BIMServerErrorCustomerFirstName);
+        public static string BIMServerErrorUserCity => nameof(BIMServerErrorUserCity);
+        public static string BIMServerErrorUserPostalCode => nameof(BIMServerErrorUserPostalCode);
+        public static string CityFieldCantBeEmpty => nameof(CityFieldCantBeEmpty);
+        public static string CompanyNamefieldCantBeEmpty => nameof(CompanyNamefieldCantBeEmpty);
+        public static string CompanySizeFieldCantBeEmpty => nameof(CompanySizeFieldCantBeEmpty);
+        public static string EmailAddressHasAnInvalidFormat => nameof(EmailAddressHasAnInvalidFormat);
+        public static string EmailAndConfirmEmailFieldsDontMatch => nameof(EmailAndConfirmEmailFieldsDontMatch);
+        public static string EmailFieldCantBeEmpty => nameof(EmailFieldCantBeEmpty);
+        public static string Error => nameof(Error);
+        public static string FailedToContactTheRegistrationServer => nameof(FailedToContactTheRegistrationServer);
+        public static string FirstNameFieldCantBeEmpty => nameof(FirstNameFieldCantBeEmpty);
+        public static string InvalidRegistrationNumberPleaseContactYourReseller => nameof(InvalidRegistrationNumberPleaseContactYourReseller);
+        public static string InvalidValueInTheCompanySizeField => nameof(InvalidValueInTheCompanySizeField);
+        public static string LastNameFieldCantBeEmpty => nameof(LastNameFieldCantBeEmpty);
+        public static string LicenseActivationCantBeCompletedPleaseContactCustomerSupport => nameof(LicenseActivationCantBeCompletedPleaseContactCustomerSupport);
+        public static string LicenseActivationError => nameof(LicenseActivationError);
+        public static string LicenseRestorationError => nameof(LicenseRestorationError);
+        public static string MakeSelectionInTheCountryDropdown => nameof(MakeSelectionInTheCountryDropdown);
+        public static string MakeSelectionInTheIndustryDropdown => nameof(MakeSelectionInTheIndustryDropdown);
+        public static string MakeSelectionInTheProductionTypeDropdown => nameof(MakeSelectionInTheProductionTypeDropdown);
+        public static string MakeSelectionInTheStateRegionDropdown => nameof(MakeSelectionInTheStateRegionDropdown);
+        public static string NetworkError => nameof(NetworkError);
+        public static string PhoneFieldCantBeEmpty => nameof(PhoneFieldCantBeEmpty);
+        public static string PhoneNumberHasAnInvalidFormat => nameof(PhoneNumberHasAnInvalidFormat);
+        public static string PleaseContactCustomerSupport => nameof(PleaseContactCustomerSupport);
+        public static string PleaseWaitEllipsis => nameof(PleaseWaitEllipsis);
+        public static string PostalCodeFieldCantBeEmpty => nameof(PostalCodeFieldCantBeEmpty);
+        public static string Previous => nameof(Previous);
+        public static string Register => nameof(Register);
+        public static string RegistrationInThisRegionIsNotSupported => nameof(RegistrationInThisRegionIsNotSupported);
+        public static string RegistrationNumberFieldCantBeEmpty => nameof(RegistrationNumberFieldCantBeEmpty);
+        public static string StateSlashRegionFieldCantBeEmpty => nameof(StateSlashRegionFieldCantBeEmpty);
+        public static string TheActivationCodeEnteredIsInvalidPleaseCheckTheEmailYouReceived => nameof(TheActivationCodeEnteredIsInvalidPleaseCheckTheEmailYouReceived);
+        public static string ThisInputFieldContainsRestrictedCharacters => nameof(ThisInputFieldContainsRestrictedCharacters);
+        public static string ToContinueToActivateTheProductPleaseReviewThePrivacyPolicyAndCheckTheBoxToAcceptItsTerms => nameof(ToContinueToActivateTheProductPleaseReviewThePrivacyPolicyAndCheckTheBoxToAcceptItsTerms);
+        public static string WeAreUnableToProcessYourRequestAtThisTimePleaseTryAgainLater => nameof(WeAreUnableToProcessYourRequestAtThisTimePleaseTryAgainLater);
+        public static string YourRequestIsBeingProcessed => nameof(YourRequestIsBeingProcessed);
+        public static string ZIPPostcodeFieldCantBeEmpty => nameof(ZIPPostcodeFieldCantBeEmpty);
+        public static string PrivacyPolicyNotAccepted => nameof(PrivacyPolicyNotAccepted);
+        public static string ProductConfigError => nameof(ProductConfigError);
+    }
+}

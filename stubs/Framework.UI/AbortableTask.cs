@@ -1,0 +1,40 @@
+// Replacement for Framework.UI's AbortableTask, written from its callers.
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Framework.UI
+{
+    /// <summary>
+    /// Work that runs in the background and is stopped through the cancellation token it is given:
+    /// Abort cancels the token, and the work ends where it next looks at it. When the work has
+    /// returned, completed runs (if given).
+    /// </summary>
+    public class AbortableTask
+    {
+        private readonly Action<CancellationToken> m_work;
+        private readonly Action m_completed;
+        private readonly CancellationTokenSource m_cancel = new CancellationTokenSource();
+
+        public AbortableTask(Action<CancellationToken> work, Action completed)
+        {
+            m_work = work;
+            m_completed = completed;
+        }
+
+        public void StartVoid()
+        {
+            CancellationToken token = m_cancel.Token;
+            Task.Run(() =>
+            {
+                m_work(token);
+                m_completed?.Invoke();
+            });
+        }
+
+        public void Abort()
+        {
+            m_cancel.Cancel();
+        }
+    }
+}
