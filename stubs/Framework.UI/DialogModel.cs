@@ -1,17 +1,19 @@
 // Stand-in for Framework.UI's DialogModel: the product's dialog framework is not here.
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
 namespace Framework.UI
 {
     /// <summary>
-    /// Data of one dialog (a DependencyObject, so that a model can have dependency properties). OpenDialog shows the model in a plain modal window, through the
+    /// Data of one dialog. OpenDialog shows the model in a plain modal window, through the
     /// DataTemplate that the application defines for its type, with OK and Cancel.
     /// </summary>
-    public class DialogModel : DependencyObject, ICloneable
+    public class DialogModel : ICloneable
     {
         private Action _close;
+        private Dictionary<object, object> _values;
 
         public bool? DialogResult { get; set; }
 
@@ -22,7 +24,27 @@ namespace Framework.UI
 
         public virtual object Clone()
         {
-            return MemberwiseClone();
+            var copy = (DialogModel)MemberwiseClone();
+            copy._values = _values == null ? null : new Dictionary<object, object>(_values);
+            return copy;
+        }
+
+        /// <summary>
+        /// The value of a dependency property that a model registers for itself, or the default of
+        /// its metadata while it has none.
+        /// </summary>
+        protected object GetValue(DependencyProperty property)
+        {
+            if (_values != null && _values.TryGetValue(property, out object value))
+            {
+                return value;
+            }
+            return property.DefaultMetadata.DefaultValue;
+        }
+
+        protected void SetValue(DependencyProperty property, object value)
+        {
+            (_values ??= new Dictionary<object, object>())[property] = value;
         }
 
         /// <summary>

@@ -1,0 +1,36 @@
+using Framework.UI.Admin.SecureSettings;
+using Xunit;
+
+namespace Program.Tests.FrameworkUIAdmin
+{
+    // launcher_settings.xml: the settings as XML (XmlUtil) and their signed save.
+    public class SecureSettingsTests
+    {
+        private static readonly System.Type[] Known = { typeof(SecureSettings) };
+
+        [Fact]
+        public void SettingsComeBackFromTheirXml()
+        {
+            var settings = new SecureSettings { NetworkSettings = new NetworkSettings { EnableInsecureNetworking = true } };
+
+            string xml = XmlUtil<SecureSettings>.Serialize(settings, Known);
+
+            Assert.Contains("enable_insecure_networking=\"true\"", xml);
+            Assert.True(XmlUtil<SecureSettings>.Deserialize(xml, Known).NetworkSettings.EnableInsecureNetworking);
+        }
+
+        [Fact]
+        public void MissingNetworkSettingsKeepInsecureNetworkingOff()
+        {
+            Assert.False(XmlUtil<SecureSettings>.Deserialize("<secure_settings/>", Known).NetworkSettings.EnableInsecureNetworking);
+        }
+
+        // Without the signature in the registry the file could never be validated again, so the
+        // save fails (here there is no Windows registry to keep it in).
+        [Fact]
+        public void SaveFailsWhenTheSignatureCannotBeKept()
+        {
+            Assert.False(SecureSettingsHandler.TrySaveSecureSettings(new SecureSettings()));
+        }
+    }
+}
