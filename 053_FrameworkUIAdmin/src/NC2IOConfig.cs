@@ -3,42 +3,16 @@ using FrameWork.Versions.Base.CLR;
 namespace Framework.UI.Admin
 {
     /// <summary>
-    /// Configuration for the NC2 IO module.
+    /// Configuration for the NC2 IO module: the NC1 IO module's, with 4K.
     /// </summary>
-    internal class NC2IOConfig : ProductConfig
+    internal class NC2IOConfig : NC1IOConfig
     {
         public override string Name { get { return "NC2IO"; } }
         public override ProductType ProductType { get { return ProductType.NC2IO; } }
         public override string VerboseName { get { return "ZennoNia NC2 IO"; } }
         public override string GenericName { get { return "NC2"; } }
-        public override ProductCategory Category { get { return ProductCategory.Connect; } }
-        public override bool UsesTimecodePanel { get { return false; } }
-        public override bool UsesExportMedia { get { return false; } }
-        public override bool UsesImportMedia { get { return true; } }
-        public override bool UsesSocialMedia { get { return false; } }
-        public override bool DisableWhitelist { get { return false; } }
-        public override bool RequiresLatestSessionType { get { return false; } }
-        public override bool UsesAnimationStoreCreator { get { return false; } }
         public override bool Supports4kp60 { get { return true; } }
         public override bool Supports4kp30 { get { return true; } }
-        public override bool Supports1440_60p { get { return false; } }
-        public override bool Supports1080_60p { get { return true; } }
-        public override bool Supports1080_30p { get { return true; } }
-        public override bool Supports1080_24p { get { return true; } }
-        public override bool Supports720_30p { get { return true; } }
-        public override bool Supports720_24p { get { return true; } }
-        public override bool SupportsProgressiveSd { get { return false; } }
-        public override bool SupportsInterlacedSd { get { return true; } }
-        public override bool SupportsNtscJ { get { return false; } }
-        public override bool RequiresNvidiaGpu { get { return false; } }
-        public override string ProductID { get { return "??"; } }
-        public override string UpdateVersion { get { return "??"; } }
-        public override string UpdateLevel { get { return "??"; } }
-        public override int MinimumResX { get { return 1600; } }
-        public override int MinimumResY { get { return 1050; } }
-        public override bool SupportsKvm { get { return true; } }
         public override string LauncherScriptPath { get { return @"NC2IO.xml"; } }
-        public override string AppSplashPath { get { return string.Empty; } }
-        public override string BrandingPath { get { return string.Empty; } }
     }
 }
