@@ -1,5 +1,6 @@
 // Stand-in for Framework.UI's DialogModel: the product's dialog framework is not here.
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -12,20 +13,70 @@ namespace Framework.UI
     public class DialogModel : ICloneable
     {
         private Action _close;
+        private Dictionary<object, object> _values;
 
         public bool? DialogResult { get; set; }
 
+        /// <summary>
+        /// The window that shows this model while it is open, else null.
+        /// </summary>
+        public Window TemplatedDialog { get; set; }
+
         public virtual object Clone()
         {
-            return MemberwiseClone();
+            var copy = (DialogModel)MemberwiseClone();
+            copy._values = _values == null ? null : new Dictionary<object, object>(_values);
+            return copy;
+        }
+
+        /// <summary>
+        /// The value of a dependency property that a model registers for itself, or the default of
+        /// its metadata while it has none.
+        /// </summary>
+        protected object GetValue(DependencyProperty property)
+        {
+            if (_values != null && _values.TryGetValue(property, out object value))
+            {
+                return value;
+            }
+            return property.DefaultMetadata.DefaultValue;
+        }
+
+        protected void SetValue(DependencyProperty property, object value)
+        {
+            (_values ??= new Dictionary<object, object>())[property] = value;
         }
 
         /// <summary>
         /// Closes the window that shows this model, if one is open.
         /// </summary>
-        public void Close()
+        public virtual void Close()
         {
             _close?.Invoke();
+        }
+
+        /// <summary>
+        /// Accepts the dialog: its window closes as OK.
+        /// </summary>
+        public virtual void Ok()
+        {
+            DialogResult = true;
+            if (TemplatedDialog != null)
+            {
+                TemplatedDialog.DialogResult = true;
+            }
+        }
+
+        /// <summary>
+        /// Dismisses the dialog: its window closes as Cancel.
+        /// </summary>
+        public virtual void Cancel()
+        {
+            DialogResult = false;
+            if (TemplatedDialog != null)
+            {
+                TemplatedDialog.DialogResult = false;
+            }
         }
 
         /// <summary>
@@ -38,6 +89,11 @@ namespace Framework.UI
         public static DialogModel OpenDialog(DialogModel model, Window owner, ClickAwayMode clickAwayMode)
         {
             return OpenDialog(model, owner);
+        }
+
+        public static DialogModel OpenDialog(DialogModel model)
+        {
+            return OpenDialog(model, (Window)null);
         }
 
         public static DialogModel OpenDialog(DialogModel model, Window owner)
@@ -66,7 +122,9 @@ namespace Framework.UI
             ok.Click += (sender, e) => window.DialogResult = true;
 
             model._close = window.Close;
+            model.TemplatedDialog = window;
             bool accepted = window.ShowDialog() == true;
+            model.TemplatedDialog = null;
             model._close = null;
 
             if (accepted)
