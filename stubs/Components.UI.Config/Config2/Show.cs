@@ -12,7 +12,8 @@ namespace Components.UI.Config.Config2
     /// lists the drives that record the session's cameras. On each drive the session's recordings
     /// go to &lt;drive&gt;/&lt;name of the sessions folder&gt;/&lt;name&gt;, one file a camera and
     /// track (RecordedFilenameFormat). Primary drives come first, then the backup drives, which
-    /// record the same cameras again.
+    /// record the same cameras again. A saved state (LoadState) is &lt;id&gt;.xml in the session's
+    /// folder.
     /// </summary>
     public class Show
     {
@@ -20,6 +21,7 @@ namespace Components.UI.Config.Config2
 
         private readonly List<Drive> m_drives = new List<Drive>();
         private string m_dedicatedThumbnailDrive = "";
+        private string m_folder = "";
 
         private class Drive
         {
@@ -90,6 +92,7 @@ namespace Components.UI.Config.Config2
                 GUID = (string)xml.Attribute("guid") ?? "",
                 m_dedicatedThumbnailDrive = (string)xml.Attribute("thumbnail_drive") ?? ""
             };
+            show.m_folder = Path.Combine(sessionPath, sessionName);
             foreach (XElement drive in xml.Elements("drive"))
             {
                 show.m_drives.Add(new Drive
@@ -142,6 +145,7 @@ namespace Components.UI.Config.Config2
                 GUID = Guid.NewGuid().ToString(),
                 m_dedicatedThumbnailDrive = dedicatedThumbnailDrive ?? ""
             };
+            show.m_folder = folder;
             foreach (var (drive, primary) in primaryDrives.Select(d => (d, true)).Concat(backupDrives.Select(d => (d, false))))
             {
                 show.m_drives.Add(new Drive
@@ -224,6 +228,72 @@ namespace Components.UI.Config.Config2
                 return "";
             }
             return m_dedicatedThumbnailDrive;
+        }
+
+        /// <summary>
+        /// A saved state of the session (a clip list, the bucket...): the file &lt;id&gt;.xml in the
+        /// session's folder, or null when it was never saved or cannot be read.
+        /// </summary>
+        public XElement LoadState(string id)
+        {
+            string file = Path.Combine(m_folder, id + ".xml");
+            if (!File.Exists(file))
+            {
+                return null;
+            }
+            try
+            {
+                return XElement.Load(file);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The recording of a camera (input, from 1) on one track, on the first drive that is
+        /// there and records that camera (primary drives before backups); null when there is none.
+        /// </summary>
+        public string ToNativePath(int inputNo, int trackNo)
+        {
+            for (int driveNo = 0; driveNo < m_drives.Count; driveNo++)
+            {
+                if (IsDriveMounted(driveNo) && IsDriveRecordingInputNo(driveNo, inputNo))
+                {
+                    return Path.Combine(m_drives[driveNo].SessionPath, string.Format(RecordedFilenameFormat, inputNo, trackNo));
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A saved media path as it is found on this machine: the path itself when the file is
+        /// there, else the same folders and file under the root of another ready drive. missing
+        /// tells whether it was found; when not, the path is given back as it was.
+        /// </summary>
+        public string ToNativePath(string path, ref bool missing)
+        {
+            if (!string.IsNullOrEmpty(path))
+            {
+                if (File.Exists(path))
+                {
+                    missing = false;
+                    return path;
+                }
+                string relative = path.Substring(Path.GetPathRoot(path).Length);
+                foreach (DriveInfo drive in DiskManager.Inst.GetDrives(true))
+                {
+                    string candidate = Path.Combine(drive.RootDirectory.FullName, relative);
+                    if (File.Exists(candidate))
+                    {
+                        missing = false;
+                        return candidate;
+                    }
+                }
+            }
+            missing = true;
+            return path;
         }
     }
 }
