@@ -179,10 +179,8 @@ namespace Modules2.ListMedia
                             {
                                 root = DInfo.RootDirectory + @"3PLAY\" + m_directoriesHash["sessions"];
                             }
-                            // Any failure while listing sessions on one drive is rethrown and
-                            // caught by the outer catch, which skips the Send. One drive without
-                            // the sessions folder therefore stops the catalog from being sent at
-                            // all.
+                            // Any failure while listing sessions on one drive ends the listing
+                            // of that drive alone; the other drives are still catalogued and sent.
                             try
                             {
                                 // An exception occurs if a directory or a file cannot be found in a drive
@@ -218,9 +216,6 @@ namespace Modules2.ListMedia
                                 // IO.DriveNotFoundException	The drive is not ready or does not exist.
                                 // IO.FileNotFoundException	The file cannot be found.
                                 // IO.PathTooLongException	The specified path, file name, or both exceed the system-defined maximum length. For example, for Windows-based platforms, paths must be less than 248 characters, and file names must be less than 260 characters.
-                                throw new System.IO.DirectoryNotFoundException(
-                                    "The exception occurred if the directory or a file cannot be found in a drive",
-                                        ex);
                             }
                         }
                     }
