@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Framework.UI;
+using UnifiedDisplayManager = Framework.UI.UnifiedDisplayManager;
 
 namespace Components.UI.WebBrowser
 {

@@ -1,5 +1,5 @@
 using Components.UI.Config;
-using Components.UI.Controls.ControlsHelper;
+using static Components.UI.Controls.ControlsHelper;
 using Components.UI.WindowedControls;
 using Framework.UI;
 using Framework.UI.Admin;

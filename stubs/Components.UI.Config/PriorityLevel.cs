@@ -6,6 +6,8 @@ namespace Components.UI.Config
         Low,
         Medium,
         High,
-        Critical
+        Critical,
+        MediumHigh,
+        Plugin
     }
 }

@@ -27,5 +27,33 @@ namespace Components.UI.Controls
             }
             return source.Substring(0, end) + new string(' ', length - bytes);
         }
+
+        /// <summary>
+        /// A main window that knows the handle of the switcher's native window, to own the dialogs
+        /// that other parts open over it.
+        /// </summary>
+        public interface IHasSwitcherHwnd
+        {
+            System.IntPtr GetSwitcherHandle();
+        }
+
+        /// <summary>
+        /// The whole number that the text gives, spaces around it allowed; 0 when it gives none.
+        /// </summary>
+        public static int ToInteger(string value)
+        {
+            int.TryParse(value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out int result);
+            return result;
+        }
+
+        public static bool IsNullEmptyEmptySpace(string value)
+        {
+            return string.IsNullOrWhiteSpace(value);
+        }
+
+        public static bool IsNOTNullOrEmptyOrEmptySpace(string value)
+        {
+            return !string.IsNullOrWhiteSpace(value);
+        }
     }
 }

@@ -98,6 +98,17 @@ namespace Framework.UI
 
         public static DialogModel OpenDialog(DialogModel model, Window owner)
         {
+            return OpenDialog(model, owner, default(ClickAwayMode), null);
+        }
+
+        /// <summary>
+        /// A location puts the window's top left corner there; a window handle, given without an
+        /// owner window, becomes the window's native owner. The stand-in's window is always modal,
+        /// so the click-away mode, the mouse moves and the last options change nothing.
+        /// </summary>
+        public static DialogModel OpenDialog(DialogModel model, Window owner, ClickAwayMode clickAwayMode, Point? location,
+            bool receiveAllMouseMoves = false, IntPtr ownerHandle = default(IntPtr), bool option1 = true, bool option2 = false, bool option3 = false)
+        {
             var before = (DialogModel)model.Clone();
 
             var ok = new Button { Content = "OK", IsDefault = true, MinWidth = 80, Margin = new Thickness(4) };
@@ -120,6 +131,16 @@ namespace Framework.UI
                 WindowStartupLocation = owner != null ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen
             };
             ok.Click += (sender, e) => window.DialogResult = true;
+            if (location.HasValue)
+            {
+                window.WindowStartupLocation = WindowStartupLocation.Manual;
+                window.Left = location.Value.X;
+                window.Top = location.Value.Y;
+            }
+            if (owner == null && ownerHandle != IntPtr.Zero)
+            {
+                new System.Windows.Interop.WindowInteropHelper(window).Owner = ownerHandle;
+            }
 
             model._close = window.Close;
             model.TemplatedDialog = window;

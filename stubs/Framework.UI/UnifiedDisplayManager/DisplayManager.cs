@@ -24,6 +24,14 @@ namespace Framework.UI.UnifiedDisplayManager
         }
 
         /// <summary>
+        /// The primary display.
+        /// </summary>
+        public static Display GetPrimaryDisplay
+        {
+            get { return new Display(); }
+        }
+
+        /// <summary>
         /// Puts the window in the middle of the primary display.
         /// </summary>
         public static void CenterWindowOnPrimaryDisplay(Window window)

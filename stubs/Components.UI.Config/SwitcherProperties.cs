@@ -1,0 +1,16 @@
+// Replacement for Components.UI.Config's session format (SwitcherProperties), written from its callers.
+namespace Components.UI.Config
+{
+    /// <summary>
+    /// The session's video format, as the host sets it once the session is known; PropertiesSet
+    /// tells whether it has been.
+    /// </summary>
+    public static class SwitcherProperties
+    {
+        public static bool PropertiesSet { get; set; }
+        public static int XRes { get; set; }
+        public static int YRes { get; set; }
+        public static int AspectRatioX { get; set; }
+        public static int AspectRatioY { get; set; }
+    }
+}

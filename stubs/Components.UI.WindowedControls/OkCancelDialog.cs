@@ -1,0 +1,30 @@
+// Stand-in for Components.UI.WindowedControls' OkCancelDialog: the product's styled dialogs are not here.
+using Framework.UI;
+
+namespace Components.UI.WindowedControls
+{
+    /// <summary>
+    /// A question with a title and the captions of its OK and Cancel buttons (null keeps the
+    /// plain captions), shown by DialogModel.OpenDialog.
+    /// </summary>
+    public class OkCancelDialog : DialogModel
+    {
+        public OkCancelDialog(string message, string title, string okText = null, string cancelText = null)
+        {
+            Message = message;
+            Title = title;
+            OkText = okText;
+            CancelText = cancelText;
+        }
+
+        public string Message { get; }
+        public string Title { get; }
+        public string OkText { get; }
+        public string CancelText { get; }
+
+        public override string ToString()
+        {
+            return Title + "\n\n" + Message;
+        }
+    }
+}
