@@ -490,6 +490,11 @@ namespace Components.UI.WebBrowser
 		}
 
 
+		private void Password_Textbox_PasswordChanged(object sender, System.Windows.RoutedEventArgs e)
+		{
+			LoginPass = Password_Textbox.Password;
+		}
+
 		private void WindowMinimize_Clicked(object sender, System.Windows.RoutedEventArgs e)
 		{
 			if (WindowState == System.Windows.WindowState.Normal)
