@@ -39,6 +39,12 @@ namespace FrameWork.Versions.Base.CLR
             return string.Empty;
         }
 
+        // Refuses: no hardware id is read here, so its number is zero.
+        public uint HardwareIdDword()
+        {
+            return 0;
+        }
+
         // The category that the registration object was made for.
         public ProductCategory ProductCategory()
         {

@@ -1,5 +1,10 @@
-// Replacement for Framework.UI's dispatcher helpers (NetUtilities), written from its callers.
+// Replacement for Framework.UI's dispatcher and local-network helpers (NetUtilities), written from its callers.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Windows;
 using System.Windows.Threading;
 
@@ -39,6 +44,49 @@ namespace Framework.UI
             {
                 dispatcher.BeginInvoke(action);
             }
+        }
+
+        /// <summary>
+        /// The IPv4 addresses of this machine's network interfaces that are up.
+        /// </summary>
+        public static IEnumerable<IPAddress> GetLocalIPAddresses()
+        {
+            return LocalIPv4Addresses().Select(unicast => unicast.Address).ToList();
+        }
+
+        /// <summary>
+        /// Whether the address lies in the subnet of one of the given local addresses, each masked
+        /// with the mask of the interface that holds it (a local address that no interface holds
+        /// matches only itself).
+        /// </summary>
+        public static bool IsInSameSubnet(this IEnumerable<IPAddress> localAddresses, IPAddress address)
+        {
+            if (localAddresses == null || address == null || address.AddressFamily != AddressFamily.InterNetwork)
+            {
+                return false;
+            }
+
+            List<UnicastIPAddressInformation> unicasts = LocalIPv4Addresses().ToList();
+            byte[] remote = address.GetAddressBytes();
+            foreach (IPAddress local in localAddresses.Where(a => a != null && a.AddressFamily == AddressFamily.InterNetwork))
+            {
+                UnicastIPAddressInformation unicast = unicasts.FirstOrDefault(u => u.Address.Equals(local));
+                byte[] mask = unicast != null && unicast.IPv4Mask != null ? unicast.IPv4Mask.GetAddressBytes() : new byte[] { 255, 255, 255, 255 };
+                byte[] own = local.GetAddressBytes();
+                if (Enumerable.Range(0, 4).All(i => (own[i] & mask[i]) == (remote[i] & mask[i])))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private static IEnumerable<UnicastIPAddressInformation> LocalIPv4Addresses()
+        {
+            return NetworkInterface.GetAllNetworkInterfaces()
+                .Where(ni => ni.OperationalStatus == OperationalStatus.Up || ni.NetworkInterfaceType == NetworkInterfaceType.Loopback)
+                .SelectMany(ni => ni.GetIPProperties().UnicastAddresses)
+                .Where(unicast => unicast.Address.AddressFamily == AddressFamily.InterNetwork);
         }
     }
 }
