@@ -128,7 +128,7 @@ namespace PrisaDex.SurfaceConfiguration
                 // single surface goes on to the waiting panel.
                 if (probedSurfaces.Count == 1)
                 {
-					this.StartupUri = new System.Uri("WaitingPanel.xaml", System.UriKind.Relative);
+					this.StartupUri = new System.Uri("/Components.UI.SurfaceCommManager;component/WaitingPanel.xaml", System.UriKind.Relative);
 
 					// We are running silently before any UI has ever been shown. To make this instance of SurfaceConfiguration relatively innocuous
 					// we show a small waiting panel while the surfaces are refreshed to minimize the flicker of the UI being shown and destroyed

@@ -1,7 +1,7 @@
 using Components.UI.Controls;
 using Components.UI.Controls.Utilities;
 using Components.UI.WindowedControls;
-using FrameWork.UI.Localization;
+using Framework.UI.Localization;
 using FrameWork.Versions.Base.CLR;
 using FrameWork.Win32Utilities;
 using Microsoft.Win32;

@@ -1,5 +1,7 @@
-// Replacement for Components.UI.Controls' text helper (ControlsHelper), written from its callers.
+// Replacement for Components.UI.Controls' text and XML helpers (ControlsHelper), written from its callers.
+using System;
 using System.Text;
+using System.Xml.Linq;
 
 namespace Components.UI.Controls
 {
@@ -26,6 +28,30 @@ namespace Components.UI.Controls
                 end += chars;
             }
             return source.Substring(0, end) + new string(' ', length - bytes);
+        }
+
+        /// <summary>
+        /// Ordinal comparison of two texts, optionally ignoring case; two nulls are equal.
+        /// </summary>
+        public static bool FastEquals(this string source, string other, bool ignoreCase = false)
+        {
+            return string.Equals(source, other, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
+        }
+
+        /// <summary>
+        /// Whether the element has an attribute of that name.
+        /// </summary>
+        public static bool IsXAttributeExist(this XElement element, string name)
+        {
+            return element != null && element.Attribute(name) != null;
+        }
+
+        /// <summary>
+        /// The attribute's value, null when the element or the attribute is missing.
+        /// </summary>
+        public static string GetAttributeValue(this XElement element, string name)
+        {
+            return element?.Attribute(name)?.Value;
         }
     }
 }
