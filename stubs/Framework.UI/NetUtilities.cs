@@ -47,7 +47,7 @@ namespace Framework.UI
         }
 
         /// <summary>
-        /// The IPv4 addresses of this machine's network interfaces that are up.
+        /// The IPv4 addresses of this machine's network interfaces that are up, and of its loopback.
         /// </summary>
         public static IEnumerable<IPAddress> GetLocalIPAddresses()
         {
