@@ -3,10 +3,8 @@
     using System.IO;
     using System.Text;
     using System.Windows.Forms;
-    using Components.UI.Folders;
     using System.Windows;
     using System.Linq;
-    using Components.Communication;
     using System.Windows.Threading;
     using Components.UI.Macros;
     using System.Data;

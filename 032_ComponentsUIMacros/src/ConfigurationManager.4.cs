@@ -237,7 +237,7 @@ namespace Components.UI.Macros
             PlayByName(name, null, localVars);
         }
 
-        public static void PlayByName(string name, List<ShortcutArg> entries, List<KeyValuePair<string, string>> localVars)
+        public static void PlayByName(string name, List<ShortcutArg> entries = null, List<KeyValuePair<string, string>> localVars = null)
         {
             if (string.IsNullOrEmpty(name))
                 return;

@@ -8,12 +8,10 @@ using System.Collections.ObjectModel;
 
 using FrameWork.Win32Utilities;
 using FrameWork.Versions;
-using FrameWork.Communication;
 
 using Components.UI.Config;
 using Components.UI.Shortcuts;
 using Components.UI.Macros.Input;
-using Components.UI.Macros.Exports;
 
 namespace Components.UI.Macros
 {
@@ -239,7 +237,7 @@ namespace Components.UI.Macros
 		private static void DeleteFolder(MacroController item)
 		{
 			// System items are never deleted.
-			if (item == null || item.Type == ElementType.System)
+			if (item == null || item.Type == ElementType.SystemFolder)
 				return;
 
 			// Walks backwards so RemoveAt does not shift entries not yet visited. Read-only
@@ -312,7 +310,7 @@ namespace Components.UI.Macros
 		{
 			// Order is system items, then the session folder, then folders, then everything else,
 			// each group by name and then by creation time.
-			var sortedCollection = collection.OrderBy(controller => controller.Type == ElementType.System ? "0" : "1")
+			var sortedCollection = collection.OrderBy(controller => controller.Type == ElementType.SystemFolder ? "0" : "1")
 											.ThenBy(controller => controller.Type == ElementType.SessionFolder ? "0" : "1")
 											.ThenBy(controller => controller.Type == ElementType.Folder ? "0" : "1")
 											.ThenBy(controller => controller.Name)
@@ -503,7 +501,7 @@ namespace Components.UI.Macros
 					// KeyboardConfiguration.
 					if (Controllers.Count == 0)
 					{
-						MacroController systemFolder = new MacroController(MacroController.SystemCommandIdentifier, sendNotification: false) { Name = "System Commands", Type = ElementType.SystemFolder, IsReadOnly = true };
+						MacroController systemFolder = new MacroController(MacroController.SystemCommandIdentifier, forceID: false) { Name = "System Commands", Type = ElementType.SystemFolder, IsReadOnly = true };
 						foreach (KeyMapping item in KeyboardConfiguration)
 						{
 							MacroController child = CreateItemFromMapping(item);
@@ -536,7 +534,7 @@ namespace Components.UI.Macros
 					}
 					else if (SessionFolder == null)
 					{
-						SessionFolder = new MacroController(MacroController.SessionFolderIdentifier, sendNotification: false) { Name = SessionName, Type = ElementType.SessionFolder, IsReadOnly = false };
+						SessionFolder = new MacroController(MacroController.SessionFolderIdentifier, forceID: false) { Name = SessionName, Type = ElementType.SessionFolder, IsReadOnly = false };
 
 						// The session folder goes at index 1, right after the system folder.
 						if (Controllers.Count == 1)
@@ -565,7 +563,7 @@ namespace Components.UI.Macros
 					}
 
 					// Remove keyframes collection if the feature is not activated.
-					if (!AreKeyframesEnabled && item.Type == ElementType.System && item.Name == "System Commands")
+					if (!AreKeyframesEnabled && item.Type == ElementType.SystemFolder && item.Name == "System Commands")
 					{
 						RemoveKeyframesFromController(item);
 					}
@@ -959,7 +957,7 @@ namespace Components.UI.Macros
 					// rest.
 					try
 					{
-						MacroController controller = MacroController.Parse(element, sendNotification: false);
+						MacroController controller = MacroController.Parse(element, forceID: false);
 						if (controller != null)
 						{
 							Controllers.Add(controller);
@@ -1010,7 +1008,7 @@ namespace Components.UI.Macros
 			{
 				if (SessionFolder == null)
 				{
-					SessionFolder = new MacroController(MacroController.SessionFolderIdentifier, sendNotification: false) { Name = "Session Macros", Type = ElementType.SessionFolder, IsReadOnly = false };
+					SessionFolder = new MacroController(MacroController.SessionFolderIdentifier, forceID: false) { Name = "Session Macros", Type = ElementType.SessionFolder, IsReadOnly = false };
 
 					if (Controllers.Count == 1)
 					{
@@ -1093,7 +1091,7 @@ namespace Components.UI.Macros
 					// gestures are still tracked.
 					if (string.IsNullOrEmpty(item.Alias) || item.IsHidden)
 					{
-						MacroController controller = new MacroController(item.Identifier, sendNotification: false) { Name = item.Alias, Type = ElementType.Macro, IsReadOnly = true };
+						MacroController controller = new MacroController(item.Identifier, forceID: false) { Name = item.Alias, Type = ElementType.Macro, IsReadOnly = true };
 						controller.IsLooped = false;
 						controller.IsFavorite = false;
 						controller.IsHidden = false;
@@ -1160,7 +1158,7 @@ namespace Components.UI.Macros
 					// already, probably due to an update.
 					if (!foundItem && !string.IsNullOrEmpty(item.Alias) && !item.IsHidden)
 					{
-						MacroController child = new MacroController(item.Identifier, sendNotification: false) { Name = item.Alias, Type = ElementType.Macro, IsReadOnly = true };
+						MacroController child = new MacroController(item.Identifier, forceID: false) { Name = item.Alias, Type = ElementType.Macro, IsReadOnly = true };
 						child.IsLooped = false;
 						child.IsFavorite = false;
 						child.IsHidden = false;

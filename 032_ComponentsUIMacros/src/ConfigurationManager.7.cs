@@ -19,12 +19,9 @@ using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Shortcuts;
 using Components.UI.Macros.Input;
-using Components.UI.Macros.Util;
-using Components.UI.Macros.Visualization;
 using Components.UI.Macros.Controls;
 
 using Application = System.Windows.Application;
-using FrameWork.Communication;
 using Framework.UI.Localization;
 using MessageBox = System.Windows.MessageBox;
 

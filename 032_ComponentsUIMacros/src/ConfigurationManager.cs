@@ -63,7 +63,7 @@ using Framework.UI.Localization;
 
 namespace Components.UI.Macros
 {
-    public sealed class ConfigurationManager
+    public sealed partial class ConfigurationManager
     {
         // Removing Feature for Version 7.1 (additional QC required)
         private const bool EnableOSCFolders = false;

@@ -1,8 +1,6 @@
-using FrameWork.Configuration3.CLR;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Extensions;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,12 +1,9 @@
-using Components.UI.Inputs;
 using FrameWork.Communication3.CLR;
-using FrameWork.Configuration3.CLR;
 using Framework.UI.Localization;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
-using System.Extensions;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

@@ -9,7 +9,6 @@ using Shortcuts;
 
 using UI;
 using UI.Controls;
-using UI.Strings;
 
 /// <summary>
 /// View model for editing one macro. Commands holds detached copies of the referenced macro's

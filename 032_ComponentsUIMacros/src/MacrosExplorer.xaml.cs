@@ -77,7 +77,7 @@ namespace Components.UI.Macros
 			{
 				foreach (var folder in Controller.Items)
 				{
-					if (folder.Type == MacroType.System)
+					if (folder.Type == ElementType.SystemFolder)
 					{
 						ConfigurationManager.SelectFolder(folder, true);
 						break;

@@ -1,6 +1,5 @@
 using System;
 using Components.UI.Controls;
-using FrameWork.Principal;
 using Framework.UI.Localization;
 
 namespace Components.UI.Macros;

@@ -7,7 +7,9 @@ namespace Components.UI.Macros
         SystemFolder,
         SessionFolder,
         Folder,
-        Macro
+        Macro,
+        SessionMacro,
+        None
     }
     public enum GestureType
     {

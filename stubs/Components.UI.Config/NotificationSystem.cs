@@ -30,6 +30,11 @@ namespace Components.UI.Config
             AddMessage(message, priority, false, false);
         }
 
+        public void AddMessage(string message, bool isModal)
+        {
+            AddMessage(message, PriorityLevel.Medium, isModal, false);
+        }
+
         public void AddMessage(string message, bool isModal, bool displayInNLE)
         {
             AddMessage(message, PriorityLevel.Medium, isModal, displayInNLE);

@@ -6,6 +6,9 @@ namespace Components.UI.Config
         Low,
         Medium,
         High,
-        Critical
+        Critical,
+        Warning,
+        WARNING = Warning,
+        ERROR
     }
 }

@@ -43,6 +43,17 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// The folder that holds the session's file, or "" before the session is loaded.
+        /// </summary>
+        public string GetDirectory()
+        {
+            lock (m_lock)
+            {
+                return m_sessionFile == null ? string.Empty : Path.GetDirectoryName(m_sessionFile);
+            }
+        }
+
+        /// <summary>
         /// Loads the session named by the application from the sessions folder; a session that has
         /// no file yet starts empty.
         /// </summary>
@@ -74,6 +85,14 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// Sets an attribute of a section, creating the section; it is written at the next save.
+        /// </summary>
+        public void SetAttribute(string name, string value, string section)
+        {
+            SetAttribute(name, value, section, false);
+        }
+
+        /// <summary>
         /// Sets an attribute of a section, creating the section; with saveNow the file is written
         /// at once, otherwise at the next save.
         /// </summary>
@@ -92,6 +111,31 @@ namespace Components.UI.Config
             if (saveNow)
             {
                 SaveSession();
+            }
+        }
+
+        /// <summary>
+        /// A copy of the section with that name, or null when the session has none.
+        /// </summary>
+        public XElement GetXmlElement(string name)
+        {
+            lock (m_lock)
+            {
+                XElement element = m_session.Element(name);
+                return element == null ? null : new XElement(element);
+            }
+        }
+
+        /// <summary>
+        /// Puts a copy of the element in the session in place of the section of the same name; it
+        /// is written at the next save.
+        /// </summary>
+        public void SetXmlElement(XElement element)
+        {
+            lock (m_lock)
+            {
+                m_session.Element(element.Name)?.Remove();
+                m_session.Add(new XElement(element));
             }
         }
 

@@ -1,10 +1,20 @@
 // Replacement for Components.UI.Controls' text helper (ControlsHelper), written from its callers.
+using System;
 using System.Text;
 
 namespace Components.UI.Controls
 {
     public static class ControlsHelper
     {
+        /// <summary>
+        /// A main window that hosts the switcher and gives its window handle, so that dialogs can
+        /// be owned by it.
+        /// </summary>
+        public interface IHasSwitcherHwnd
+        {
+            IntPtr GetSwitcherHandle();
+        }
+
         /// <summary>
         /// Cuts the text to at most <paramref name="length"/> UTF-8 bytes, never inside a
         /// character, and pads it with spaces to exactly that many bytes (a null text is empty).

@@ -1,4 +1,6 @@
 // Stand-in for Components.UI.Controls' HierarchicalCombo: the product's shared WPF controls are not here.
+using System;
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Components.UI.Controls
@@ -8,6 +10,49 @@ namespace Components.UI.Controls
     /// </summary>
     public class HierarchicalCombo : ComboBox
     {
+        /// <summary>
+        /// Raised when the chosen item changes.
+        /// </summary>
+        public event EventHandler SelectedItemChanged;
+
+        /// <summary>
+        /// A text shown over the combo in place of the chosen item; null shows the item.
+        /// </summary>
+        public string SuperimposedLable { get; set; }
+
+        /// <summary>
+        /// Removes every category and item.
+        /// </summary>
+        public void Clear()
+        {
+            Items.Clear();
+        }
+
+        public MenuItem AddMenuItem(string title, object value)
+        {
+            return AddMenuItem(title, null, null, value);
+        }
+
+        public MenuItem AddMenuItem(string title, MenuItem category, object value)
+        {
+            return AddMenuItem(title, category, null, value);
+        }
+
+        /// <summary>
+        /// The index of the first top-level item whose value equals the given one, or -1.
+        /// </summary>
+        public int FindValue(object value)
+        {
+            for (int i = 0; i < Items.Count; i++)
+            {
+                if (Equals((Items[i] as FrameworkElement)?.Tag, value))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
         public MenuItem AddCategory(string title)
         {
             var category = new MenuItem { Header = title };
@@ -40,6 +85,12 @@ namespace Components.UI.Controls
                 Items.Add(item);
             }
             return item;
+        }
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            SelectedItemChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -31,6 +31,11 @@ namespace FrameWork.Communication3.CLR
             return Server.Deliver(destination, m_data);
         }
 
+        public bool Send(string destination, uint timeoutMs)
+        {
+            return Server.Deliver(destination, m_data);
+        }
+
         public void Dispose()
         {
         }

@@ -14,6 +14,7 @@ namespace Framework.UI.Localization
         public static string BIMServerErrorCustomerFirstName => nameof(BIMServerErrorCustomerFirstName);
         public static string BIMServerErrorUserCity => nameof(BIMServerErrorUserCity);
         public static string BIMServerErrorUserPostalCode => nameof(BIMServerErrorUserPostalCode);
+        public static string Cancel => nameof(Cancel);
         public static string CityFieldCantBeEmpty => nameof(CityFieldCantBeEmpty);
         public static string CompanyNamefieldCantBeEmpty => nameof(CompanyNamefieldCantBeEmpty);
         public static string CompanySizeFieldCantBeEmpty => nameof(CompanySizeFieldCantBeEmpty);
@@ -43,6 +44,8 @@ namespace Framework.UI.Localization
         public static string Register => nameof(Register);
         public static string RegistrationInThisRegionIsNotSupported => nameof(RegistrationInThisRegionIsNotSupported);
         public static string RegistrationNumberFieldCantBeEmpty => nameof(RegistrationNumberFieldCantBeEmpty);
+        public static string Reset => nameof(Reset);
+        public static string Snapshot => nameof(Snapshot);
         public static string StateSlashRegionFieldCantBeEmpty => nameof(StateSlashRegionFieldCantBeEmpty);
         public static string TheActivationCodeEnteredIsInvalidPleaseCheckTheEmailYouReceived => nameof(TheActivationCodeEnteredIsInvalidPleaseCheckTheEmailYouReceived);
         public static string ThisInputFieldContainsRestrictedCharacters => nameof(ThisInputFieldContainsRestrictedCharacters);

@@ -13,5 +13,29 @@ namespace Framework.UI
         {
             return Convert.ChangeType(value, conversionType, CultureInfo.InvariantCulture);
         }
+
+        public static string ToString(double value)
+        {
+            return value.ToString(CultureInfo.InvariantCulture);
+        }
+
+        public static double ToDouble(string value)
+        {
+            return double.Parse(value, NumberStyles.Float, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Reads the number into <paramref name="result"/>; text that is not a number leaves it as
+        /// it was and gives false.
+        /// </summary>
+        public static bool ToDoubleTry(string value, ref double result)
+        {
+            if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double parsed))
+            {
+                result = parsed;
+                return true;
+            }
+            return false;
+        }
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Media;
 
 namespace Framework.UI
 {
@@ -28,6 +29,23 @@ namespace Framework.UI
         {
             element.Focus();
             Keyboard.Focus(element);
+        }
+
+        /// <summary>
+        /// The first descendant of the given type in the visual tree, depth first, or null.
+        /// </summary>
+        public static T FindVisualChild<T>(DependencyObject parent) where T : DependencyObject
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                T found = child as T ?? FindVisualChild<T>(child);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
         }
 
         private static bool IsNumber(Type type)

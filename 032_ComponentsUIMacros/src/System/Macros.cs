@@ -244,7 +244,7 @@ namespace Components.UI.Macros
         /// This is the dispatcher of the thread that constructed the instance. Notifications are
         /// delivered on that thread.
         /// </summary>
-        protected Dispatcher aq;
+        protected Dispatcher _Dispatcher;
 
         public bool IgnoreRemoveHandlers { get; set; }
         public bool ForceNotification { get; set; }
@@ -276,25 +276,25 @@ namespace Components.UI.Macros
         {
             SyncObject = new object();
             ForceNotification = false;
-            aq = Dispatcher.CurrentDispatcher;
+            _Dispatcher = Dispatcher.CurrentDispatcher;
             Handlers = new List<PropertyChangedEventHandler>();
         }
 
-        protected void NotifyPropertyChanged(string propertyName)
+        protected void NotifyPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             if (PropertyChanged == null)
                 return;
 
             // Null or empty property names raise nothing.
-            if (!string.IsNullOrEmpty(propertyName) && aq != null && PropertyChanged != null)
+            if (!string.IsNullOrEmpty(propertyName) && _Dispatcher != null && PropertyChanged != null)
             {
                 var e = new PropertyChangedEventArgs(propertyName);
 
                 // marshall to the UI thread
-                if (aq.CheckAccess())
+                if (_Dispatcher.CheckAccess())
                     PropertyChanged(this, e);
                 else
-                    aq.BeginInvoke(PropertyChanged, this, e);
+                    _Dispatcher.BeginInvoke(PropertyChanged, this, e);
             }
         }
 

@@ -10,5 +10,7 @@ namespace Framework.UI.Graphics
         /// the stand-in never raises it.
         /// </summary>
         public static event EventHandler DisplaySettingChanged;
+
+        public static Display PrimaryDisplay { get; } = new Display();
     }
 }

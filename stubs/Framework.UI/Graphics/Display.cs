@@ -1,0 +1,23 @@
+// Stand-in for Framework.UI.Graphics' display: the product's display layer is not here.
+using System.Drawing;
+using System.Windows;
+
+namespace Framework.UI.Graphics
+{
+    /// <summary>
+    /// One display; the stand-in knows only the primary screen's size.
+    /// </summary>
+    public class Display
+    {
+        public DisplayMode CurrentDisplayMode
+        {
+            get
+            {
+                return new DisplayMode
+                {
+                    Bounds = new Rectangle(0, 0, (int)SystemParameters.PrimaryScreenWidth, (int)SystemParameters.PrimaryScreenHeight)
+                };
+            }
+        }
+    }
+}

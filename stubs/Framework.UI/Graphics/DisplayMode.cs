@@ -1,0 +1,43 @@
+// Stand-in for Framework.UI.Graphics' display mode: the product's display layer is not here.
+using System.Drawing;
+
+namespace Framework.UI.Graphics
+{
+    /// <summary>
+    /// The area of a display in its current mode, in pixels.
+    /// </summary>
+    public class DisplayMode
+    {
+        public Rectangle Bounds { get; set; }
+
+        public int Left
+        {
+            get { return Bounds.Left; }
+        }
+
+        public int Top
+        {
+            get { return Bounds.Top; }
+        }
+
+        public int Width
+        {
+            get { return Bounds.Width; }
+        }
+
+        public int Height
+        {
+            get { return Bounds.Height; }
+        }
+
+        public int Right
+        {
+            get { return Bounds.Right; }
+        }
+
+        public int Bottom
+        {
+            get { return Bounds.Bottom; }
+        }
+    }
+}

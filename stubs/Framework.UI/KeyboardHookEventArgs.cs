@@ -1,0 +1,16 @@
+// Stand-in for Framework.UI's low-level keyboard hook arguments: the Win32 keyboard hook is not here.
+using System;
+using System.Windows.Input;
+
+namespace Framework.UI
+{
+    /// <summary>
+    /// One key event caught by the keyboard hook.
+    /// </summary>
+    public class KeyboardHookEventArgs : EventArgs
+    {
+        public Key Key { get; set; }
+        public Key SystemKey { get; set; }
+        public bool IsRepeat { get; set; }
+    }
+}
