@@ -61,6 +61,32 @@ namespace Components.UI.Macros
 		private Key[] InputModifierKeys;
 		#endregion
 
+		#region Constructor
+
+		/// <summary>
+		/// The window shows the state of its own MacroExplorerController (its DataContext); the
+		/// keys in InputKeys move through and act on the macro list.
+		/// </summary>
+		public MacrosExplorer()
+		{
+			Controller = new MacroExplorerController();
+			InputKeys = new[] { Key.Down, Key.Up, Key.Home, Key.End, Key.PageDown, Key.PageUp, Key.Delete, Key.Escape, Key.Left, Key.Right };
+
+			if (!DesignerProperties.GetIsInDesignMode(this))
+			{
+				Loaded += OnLoaded;
+				Loaded += MacrosExplorer_Loaded;
+				IsVisibleChanged += OnVisibilityChanged;
+				Controller.TransportControl.RequestItemSourceRefresh += TransportControl_RequestItemSourceRefresh;
+				DataContext = Controller;
+			}
+
+			InitializeComponent();
+			positioner.PreviewMouseLeftButtonDown += OnPositionerPreviewMouseLeftButtonDown;
+		}
+
+		#endregion
+
 		#region Event Handlers
 
 		void TransportControl_RequestItemSourceRefresh(object sender, EventArgs e)
