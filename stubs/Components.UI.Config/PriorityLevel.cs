@@ -8,6 +8,9 @@ namespace Components.UI.Config
         High,
         Critical,
         MediumHigh,
-        Plugin
+        Plugin,
+        Warning,
+        WARNING = Warning,
+        ERROR
     }
 }

@@ -1,9 +1,10 @@
-// Replacement for Components.UI.Config's session format (SwitcherProperties), written from its callers.
+// Replacement for Components.UI.Config's switcher video properties (SwitcherProperties), written from its callers.
 namespace Components.UI.Config
 {
     /// <summary>
     /// The session's video format, as the host sets it once the session is known; PropertiesSet
-    /// tells whether it has been.
+    /// tells whether it has been. Frames per second are FramerateNumerator / FramerateDenominator
+    /// (30000 / 1001 for 29.97).
     /// </summary>
     public static class SwitcherProperties
     {
@@ -12,5 +13,7 @@ namespace Components.UI.Config
         public static int YRes { get; set; }
         public static int AspectRatioX { get; set; }
         public static int AspectRatioY { get; set; }
+        public static long FramerateNumerator { get; set; }
+        public static long FramerateDenominator { get; set; }
     }
 }
