@@ -73,7 +73,7 @@ namespace NdiToDante
             for (int i = 0; i < numberOfSources; i++)
             {
                 source_t s = (source_t)Marshal.PtrToStructure(p + i * ptrSize, typeof(source_t));
-                var key = Utf8.Utf8ToString(s.p_ndi_name);
+                var key = ZennoNia.NDI.UTF.Utf8ToString(s.p_ndi_name);
                 // Dictionary.Add throws if two sources report the same name.
                 _sources.Add(key, s);
                 _SourceNames.Add(key);

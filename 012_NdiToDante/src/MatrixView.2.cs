@@ -201,7 +201,7 @@ namespace NdiToDante
 
             foreach (var name in ndiOutputNames)
             {
-                IntPtr nameToPass = Framework.UI.Utf8.StringToUtf8(name);
+                IntPtr nameToPass = ZennoNia.NDI.UTF.StringToUtf8(name);
 
                 ZennoNia.NDIlib.send_create_t sendCreate = new ZennoNia.NDIlib.send_create_t
                 {

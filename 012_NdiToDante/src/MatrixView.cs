@@ -1,9 +1,9 @@
-using Components.UI.Controls.SignalRouting;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Xaml;
 using System.Xml.Linq;
@@ -445,8 +445,15 @@ namespace NdiToDante
             }
             catch
             {
-                MessageBox.Show("Error saving to disk.");
+                ShowSaveError();
             }
+        }
+
+        // Kept apart so that Serialize itself needs no WPF type (the tests run it on Linux).
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void ShowSaveError()
+        {
+            MessageBox.Show("Error saving to disk.");
         }
         protected void NotifyPropertyChanged(string prop)
         {

@@ -63,14 +63,14 @@ namespace NdiToDante
         // Which matrix row does this label correspond to
         public int RowIndex { get; set; }
 
-        public RowLabel(string text, int rowIndex, bool hasExpander, bool isExpanded, MatrixView parent)
+        public RowLabel(string text, int index, bool hasChildren, bool isExpanded, MatrixView parent)
         {
             Text = text;
-            RowIndex = rowIndex;
+            RowIndex = index;
             // The parent must be set before IsExpanded, since setting it true writes to the
             // parent.
             _Parent = parent;
-            HasExpander = hasExpander;
+            HasExpander = hasChildren;
             IsExpanded = isExpanded;
         }
         

@@ -160,7 +160,7 @@ namespace JaldeZo
 
         /// <summary>
         /// Places the preview for the current shape tool. startPt is the pointer-down point and
-        /// endPt is the current point. Normal (freehand) mode has no preview.
+        /// endPt is the current point. Draw (freehand) mode has no preview.
         /// </summary>
         public void PreviewDraw(Point startPt, Point endPt)
         {
@@ -168,7 +168,7 @@ namespace JaldeZo
             {
                 return;
             }
-            if (JaldeZoTools._toolMode == ToolModes.Normal)
+            if (JaldeZoTools._toolMode == ToolModes.Draw)
             {
                 return;
             }

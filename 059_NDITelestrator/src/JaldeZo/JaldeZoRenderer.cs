@@ -55,7 +55,7 @@ namespace JaldeZo
                 return;
             }
 
-            if (_parentCanvas.JaldeZoTools._toolMode == ToolModes.Normal)
+            if (_parentCanvas.JaldeZoTools._toolMode == ToolModes.Draw)
             {
                 base.OnDraw(drawingContext, stylusPoints, geometry, fillBrush);
             }

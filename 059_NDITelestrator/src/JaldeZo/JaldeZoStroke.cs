@@ -18,7 +18,8 @@ namespace JaldeZo
         Rectangle,
         Square,
         Ellipse,
-        Circle
+        Circle,
+        Image
     }
 
     /// <summary>

@@ -3,13 +3,6 @@ using System.Collections.Concurrent;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using static Util.TouchScreenTools;
-using static Util.FrameworkElementTools;
-using static Util.ImageTools;
-
-
-using TeleBrushes = Network.Telestrator.Brushes;
-using Telestrator2021.Net.Tools;
 
 namespace JaldeZo
 {

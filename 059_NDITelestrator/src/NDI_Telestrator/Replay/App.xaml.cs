@@ -20,6 +20,13 @@ namespace NDI_Telestrator.Replay
 
         public String VersionID => (Properties["version_id"] as string) + "-" + GetBuildDate();
 
+        public App()
+        {
+            // The window holds two outputs (A and B) and sixteen stamp preset slots.
+            Properties["Num_Outputs"] = "2";
+            Properties["Num_StampPresets"] = "16";
+        }
+
         // Event Triggers
         void ApplicationStart(Object sender, StartupEventArgs e)
         {

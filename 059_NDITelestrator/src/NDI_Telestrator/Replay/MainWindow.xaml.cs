@@ -18,7 +18,6 @@ using Framework.UI.Localization;
 using System.Linq;
 using System.ComponentModel;
 
-using ZennoNia.NDI.UI.WPF;
 using ZennoNia;
 using System.Windows.Threading;
 using System.Threading.Tasks;
