@@ -140,6 +140,7 @@ namespace NdiToDante
             }
 
             UpdateRows(ndiOutNames);
+            InitializeNdiOuts(ndiOutNames);
         }
 
         ~NdiOutMatrixView()

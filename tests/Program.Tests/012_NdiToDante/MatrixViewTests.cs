@@ -14,7 +14,7 @@ namespace Program.Tests.NdiToDante
     {
         private sealed class RecordingMatrixView : MatrixView
         {
-            [ThreadStatic]
+            // Read by the base constructor, before a field of this class could be set.
             public static string Path;
 
             public readonly List<(Row Row, AggregatedMapping Mapping)> Changes = new List<(Row, AggregatedMapping)>();

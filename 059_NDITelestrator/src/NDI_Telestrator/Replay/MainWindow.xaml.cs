@@ -279,6 +279,7 @@ namespace NDI_Telestrator.Replay
                 // The subscriptions and flags are indexed by output, which limits the count to the
                 // two entries of _IsReplayConnected.
                 _sharedViewboxCtrls[i].FeedbackModel.PropertyChanged += OnFeedbackModelPropertyChanged;
+                _sharedViewboxCtrls[i].SelectedSourceChanged += OnComboSelectedSourceChanged;
                 _IsReplayConnected[i] = false;
             }
 
