@@ -18,7 +18,6 @@ using Framework.UI.Localization;
 using System.Linq;
 using System.ComponentModel;
 
-using ZennoNia.NDI.UI.WPF;
 using ZennoNia;
 using System.Windows.Threading;
 using System.Threading.Tasks;
@@ -280,6 +279,7 @@ namespace NDI_Telestrator.Replay
                 // The subscriptions and flags are indexed by output, which limits the count to the
                 // two entries of _IsReplayConnected.
                 _sharedViewboxCtrls[i].FeedbackModel.PropertyChanged += OnFeedbackModelPropertyChanged;
+                _sharedViewboxCtrls[i].SelectedSourceChanged += OnComboSelectedSourceChanged;
                 _IsReplayConnected[i] = false;
             }
 
