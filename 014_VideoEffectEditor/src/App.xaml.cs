@@ -434,8 +434,8 @@ namespace Video_Effect_Editor
                     int days = ZennoNiaSubscriptionCheck.GetDaysLeft(
                         string.IsNullOrEmpty(reg_diag_model.RegistrationObject.SerialNumber())? "DEADBEEF": reg_diag_model.RegistrationObject.SerialNumber(),
                         reg_diag_model.RegistrationObject.HardwareId(),
-                        ref error,
-                        ref diagnostic);
+                        out error,
+                        out diagnostic);
 
                     
                     if (error == ZennoNiaLrsError.InvalidHardwareId) // if serial and hardware are mismatched, nuke the registration
@@ -576,7 +576,7 @@ namespace Video_Effect_Editor
                         int days = ZennoNiaSubscriptionCheck.GetDaysLeft(
                             string.IsNullOrEmpty(reg_diag_model.RegistrationObject.SerialNumber()) ? "DEADBEEF" : reg_diag_model.RegistrationObject.SerialNumber(),
                             reg_diag_model.RegistrationObject.HardwareId(),
-                            ref error, ref hardware);
+                            out error, out hardware);
 
                         if ((days > 0) && (days > reg_diag_model.RegistrationObject.TimeLimitedHoursLeft() / 24))
                         {

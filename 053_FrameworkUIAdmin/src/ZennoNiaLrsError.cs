@@ -28,6 +28,12 @@ namespace Framework.UI.Admin
 
         InvalidSerial = 10,
 
-        OK = 11
+        OK = 11,
+
+        None = 12,
+
+        InvalidHardwareId = 13,
+
+        InvalidProductID = 14
     }
 }

@@ -14,5 +14,14 @@ namespace FrameWork.Versions.Base.CLR
         {
             return new[] { Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ZennoNia") };
         }
+
+        /// <summary>
+        /// The folder where a product's applications are installed; the stand-in knows no installed
+        /// product and gives "".
+        /// </summary>
+        public static string GetApplicationPath(ProductCategory category, bool isZennoNiaProduct)
+        {
+            return "";
+        }
     }
 }

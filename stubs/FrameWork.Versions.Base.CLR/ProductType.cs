@@ -101,6 +101,7 @@ namespace FrameWork.Versions.Base.CLR
         VS100,
         VS4000,
         VS4000SW,
+        VideoSetEditor,
         VisionMixerControllerSoftware,
         VisionMixerControllerSoftware16PA,
         VisionMixerControllerSoftware44PA,

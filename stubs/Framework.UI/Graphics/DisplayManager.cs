@@ -10,5 +10,10 @@ namespace Framework.UI.Graphics
         /// the stand-in never raises it.
         /// </summary>
         public static event EventHandler DisplaySettingChanged;
+
+        /// <summary>
+        /// The primary display; the stand-in knows it only through WPF's system parameters.
+        /// </summary>
+        public static Display PrimaryDisplay { get; } = new Display();
     }
 }

@@ -1,0 +1,22 @@
+// Replacement for Framework.UI's UTF-8 helper (Utf8), written from its callers.
+using System;
+using System.Runtime.InteropServices;
+
+namespace Framework.UI
+{
+    public static class Utf8
+    {
+        /// <summary>
+        /// The text of a native UTF-8 string: up to its terminating zero, or of the given length in
+        /// bytes; null for a null pointer.
+        /// </summary>
+        public static string Utf8ToString(IntPtr nativeUtf8, uint? length)
+        {
+            if (nativeUtf8 == IntPtr.Zero)
+            {
+                return null;
+            }
+            return length.HasValue ? Marshal.PtrToStringUTF8(nativeUtf8, (int)length.Value) : Marshal.PtrToStringUTF8(nativeUtf8);
+        }
+    }
+}
