@@ -5,8 +5,9 @@ using System.IO;
 namespace Components.UI.Config
 {
     /// <summary>
-    /// The folders that the product uses for each kind of content, in order of preference. A
-    /// folder is given with its trailing separator, so callers may append a name to it.
+    /// The folders that the product uses for each kind of content, in order of preference
+    /// (ConfigParser fills it from the &lt;directories&gt; of the configuration). A folder is given
+    /// with its trailing separator, so callers may append a name to it.
     /// </summary>
     public static class DirectoryProperties
     {
@@ -14,11 +15,32 @@ namespace Components.UI.Config
         {
             Root,
             CONFIG,
-            Addon
+            Addon,
+            TemplateAnimationStore,
+            TemplateAnimationBuffer
         }
 
         private static readonly object ms_lock = new object();
         private static readonly Dictionary<ShortcutType, List<string>> ms_directories = new Dictionary<ShortcutType, List<string>>();
+
+        /// <summary>
+        /// Adds a folder for a kind of content; a folder already listed is not added again.
+        /// </summary>
+        internal static void AddDirectory(ShortcutType type, string path)
+        {
+            lock (ms_lock)
+            {
+                if (!ms_directories.TryGetValue(type, out List<string> paths))
+                {
+                    paths = new List<string>();
+                    ms_directories.Add(type, paths);
+                }
+                if (!paths.Contains(path))
+                {
+                    paths.Add(path);
+                }
+            }
+        }
 
         /// <summary>
         /// A copy of the folders of the kind, in order; empty when none are known.

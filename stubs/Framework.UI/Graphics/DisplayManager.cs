@@ -11,6 +11,9 @@ namespace Framework.UI.Graphics
         /// </summary>
         public static event EventHandler DisplaySettingChanged;
 
+        /// <summary>
+        /// The primary display; the stand-in knows it only through WPF's system parameters.
+        /// </summary>
         public static Display PrimaryDisplay { get; } = new Display();
     }
 }
