@@ -1,10 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Xml.Serialization;
-using Components.LiveSet.Settings;
 using Components.LiveSet.Preview;
 using Components.LiveSet.Preview.layer;
-using FrameWork.VectorMath;
 using FrameWork.OpenGL.resource;
 using FrameWork.Bitmaps;
 
@@ -732,6 +730,151 @@ namespace Components.LiveSet.Preview.CLR
 		{
 			m_pc = (PreviewControl)pc;
 			m_previewdevice = previewdevice;
+		}
+
+		/// <summary>
+		/// Loads the box for one angle: the three mapping layers read the UV image from the
+		/// angle's folder under the image base, then the proxies are read. Progress is reported
+		/// once for each of the three layers, as LayerGroup counts a box it skips.
+		/// </summary>
+		unsafe public void LoadImages(string imagebase, string rootdir, string anglename, image_access* p_shared_uv)
+		{
+			m_p_shared_uv = p_shared_uv;
+			m_imagebase = imagebase;
+			m_angle = anglename;
+
+			string dir = m_imagebase + "\\" + anglename;
+			MappingLayerEx[] layers = { m_videolayer, m_framelayer, m_backlayer };
+			for (int i = 0; i < layers.Length; i++)
+			{
+				layers[i].FileName = m_uvimagename;
+				layers[i].LoadImages(dir, p_shared_uv);
+				layers[i].Enabled = Enabled;
+				m_pc?.LoadProgress();
+			}
+
+			LoadProxies();
+			GC.KeepAlive(this);
+		}
+
+		/// <summary>
+		/// Reads the proxies again, after ProxyName, FrameName, BackName, VideoInput or Keyable has
+		/// changed.
+		/// </summary>
+		unsafe public void ReloadProxy()
+		{
+			m_loadedvideoproxy = string.Empty;
+			m_loadedframeproxy = string.Empty;
+			m_loadedbackproxy = string.Empty;
+			LoadProxies();
+		}
+
+		/// <summary>
+		/// Reads each proxy whose file has changed since it was last read; the video proxy also when
+		/// Keyable has. Names resolve as a mapping group's key proxy does: a rooted name as given,
+		/// any other under the "Proxy" folder of the image base. When no video proxy file can be
+		/// read, the picture of VideoInput is used. "none" as frame or background, and "black" or
+		/// "white" as background, name no file.
+		/// </summary>
+		unsafe void LoadProxies()
+		{
+			string video = ProxyPath(m_videoname);
+			if (m_loadedvideoproxy != video || m_lastkeyable != m_keyable)
+			{
+				m_loadedvideoproxy = video;
+				m_lastkeyable = m_keyable;
+				FreeProxy(ref m_videobmp, ref m_videorsc);
+				m_videobmp = ReadProxy(video);
+				if (m_videobmp == null)
+					m_videorsc = Module1.ReadInputResource(m_previewdevice, VideoInput, m_keyable);
+			}
+
+			string frame = m_framename.ToLower() == "none" ? string.Empty : ProxyPath(m_framename);
+			if (m_loadedframeproxy != frame)
+			{
+				m_loadedframeproxy = frame;
+				FreeProxy(ref m_framebmp, ref m_framersc);
+				m_framebmp = ReadProxy(frame);
+			}
+
+			string backname = m_backname.ToLower();
+			string back = (backname == "none" || backname == "black" || backname == "white") ? string.Empty : ProxyPath(m_backname);
+			if (m_loadedbackproxy != back)
+			{
+				m_loadedbackproxy = back;
+				FreeProxy(ref m_backbmp, ref m_backrsc);
+				m_backbmp = ReadProxy(back);
+			}
+			GC.KeepAlive(this);
+		}
+
+		private string ProxyPath(string name)
+		{
+			if (name == string.Empty || System.IO.Path.IsPathRooted(name))
+				return name;
+			return m_imagebase + "\\" + "Proxy" + "\\" + name;
+		}
+
+		/// <summary>
+		/// A proxy file that is missing or that the engine cannot read gives null.
+		/// </summary>
+		unsafe private ao* ReadProxy(string filename)
+		{
+			if (!System.IO.File.Exists(filename))
+				return null;
+			try
+			{
+				return Module1.ReadBitmap(filename, VideoInput, 3840, 2160, false);
+			}
+			catch (Exception)
+			{
+				return null;
+			}
+		}
+
+		unsafe private static void FreeProxy(ref ao* bmp, ref resource* rsc)
+		{
+			if (bmp != null)
+			{
+				Module1.btv(bmp);
+				Module1.delete((void*)bmp, 24);
+				bmp = null;
+			}
+			if (rsc != null)
+			{
+				Module1.btx(rsc);
+				Module1.delete((void*)rsc, 24);
+				rsc = null;
+			}
+		}
+
+		/// <summary>
+		/// Makes anglename the angle that the box is shown in. Its images are those that
+		/// LoadImages read for that angle.
+		/// </summary>
+		public void SelectAngle(string anglename)
+		{
+			m_angle = anglename;
+		}
+
+		private double m_highlight;
+
+		/// <summary>
+		/// How strongly the box is highlighted in the preview, set through the parent group while
+		/// it is picked in the layer list. It is not saved.
+		/// </summary>
+		[XmlIgnore]
+		public double Highlight
+		{
+			get
+			{
+				return m_highlight;
+			}
+
+			set
+			{
+				m_highlight = value;
+			}
 		}
 
 		/// <summary>

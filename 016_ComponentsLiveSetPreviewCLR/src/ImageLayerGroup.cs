@@ -587,6 +587,34 @@ namespace Components.LiveSet.Preview.CLR
 			GC.KeepAlive(this);
 		}
 
+		double m_highlight;
+
+		/// <summary>
+		/// How strongly the group is highlighted in the preview, set through the parent group while
+		/// it is picked in the layer list. It is not saved.
+		/// </summary>
+		[XmlIgnore]
+		public double Highlight
+		{
+			get
+			{
+				return m_highlight;
+			}
+			set
+			{
+				m_highlight = value;
+			}
+		}
+
+		/// <summary>
+		/// Makes anglename the angle that the group is shown in. Its layers' images are those that
+		/// LoadImages read for that angle.
+		/// </summary>
+		public void SelectAngle(string anglename)
+		{
+			m_angle = anglename;
+		}
+
 		private bool m_destructed;
 
 		private void DisposeManaged()

@@ -215,6 +215,15 @@ namespace Components.LiveSet.Preview.CLR
         private double m_alpha = 1.0;
         private bool m_destructed = false;
 
+        /// <summary>
+        /// Makes the native layer that holds the colour values, so they can be set and read (and
+        /// loaded from XML) before any image is loaded. _dtor frees it.
+        /// </summary>
+        public ImageLayerEx()
+        {
+            m_imagelayer = (Components.LiveSet.Preview.layer.image_ex*)Module1.@new(336UL);
+        }
+
         //
         // Properties
         //
@@ -264,6 +273,10 @@ namespace Components.LiveSet.Preview.CLR
             get
             {
                 return this.m_fade;
+            }
+            set
+            {
+                this.m_fade = value;
             }
         }
 
@@ -557,6 +570,14 @@ namespace Components.LiveSet.Preview.CLR
         private bool m_colorcorrect = false;
         private bool m_destructed = false;
 
+        /// <summary>
+        /// Makes the native layer that holds the colour values; _dtor frees it.
+        /// </summary>
+        public ImageLayer()
+        {
+            m_imagelayer = (Components.LiveSet.Preview.layer.image*)Module1.@new(264UL);
+        }
+
         //
         // Properties
         //
@@ -597,6 +618,10 @@ namespace Components.LiveSet.Preview.CLR
             get
             {
                 return this.m_fade;
+            }
+            set
+            {
+                this.m_fade = value;
             }
         }
 

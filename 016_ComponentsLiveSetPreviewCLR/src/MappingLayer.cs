@@ -40,6 +40,77 @@ namespace Components.LiveSet.Preview.CLR
 
 		float m_cropbottom;
 
+		/// <summary>
+		/// Makes the native layer that holds the placement; ReleaseResources frees it. Until the
+		/// group sets them, the layer is uncropped, fully opaque and on no video input.
+		/// </summary>
+		public unsafe MappingLayer()
+		{
+			m_mappinglayer = (mapping*)Module1.@new(320ul);
+			m_uvimagename = string.Empty;
+			m_fade = 1.0;
+			m_alpha = 1.0;
+			m_input = -1;
+			m_cropright = 1f;
+			m_cropbottom = 1f;
+		}
+
+		[XmlAttribute]
+		public unsafe double SizeX
+		{
+			get { return m_mappinglayer->size_x; }
+			set { m_mappinglayer->size_x = value; }
+		}
+
+		[XmlAttribute]
+		public unsafe double SizeY
+		{
+			get { return m_mappinglayer->size_y; }
+			set { m_mappinglayer->size_y = value; }
+		}
+
+		[XmlAttribute]
+		public unsafe double PositionX
+		{
+			get { return m_mappinglayer->position_x; }
+			set { m_mappinglayer->position_x = value; }
+		}
+
+		[XmlAttribute]
+		public unsafe double PositionY
+		{
+			get { return m_mappinglayer->position_y; }
+			set { m_mappinglayer->position_y = value; }
+		}
+
+		[XmlAttribute]
+		public unsafe double RotationX
+		{
+			get { return m_mappinglayer->rotation_x; }
+			set { m_mappinglayer->rotation_x = value; }
+		}
+
+		[XmlAttribute]
+		public unsafe double RotationY
+		{
+			get { return m_mappinglayer->rotation_y; }
+			set { m_mappinglayer->rotation_y = value; }
+		}
+
+		[XmlAttribute]
+		public unsafe double RotationZ
+		{
+			get { return m_mappinglayer->rotation_z; }
+			set { m_mappinglayer->rotation_z = value; }
+		}
+
+		[XmlAttribute]
+		public unsafe bool Keyable
+		{
+			get { return m_mappinglayer->keyable; }
+			set { m_mappinglayer->keyable = value; }
+		}
+
 		[XmlAttribute]
 		public float AspectRatio
 		{
@@ -109,6 +180,10 @@ namespace Components.LiveSet.Preview.CLR
 			{
 				return m_fade;
 			}
+			set
+			{
+				m_fade = value;
+			}
 		}
 
 		[XmlAttribute]
@@ -117,6 +192,10 @@ namespace Components.LiveSet.Preview.CLR
 			get
 			{
 				return m_input;
+			}
+			set
+			{
+				m_input = value;
 			}
 		}
 
@@ -141,6 +220,10 @@ namespace Components.LiveSet.Preview.CLR
 			get
 			{
 				return m_alpha;
+			}
+			set
+			{
+				m_alpha = value;
 			}
 		}
 

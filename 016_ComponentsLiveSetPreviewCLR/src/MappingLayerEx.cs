@@ -10,17 +10,131 @@ namespace Components.LiveSet.Preview.CLR;
 [Serializable]
 public class MappingLayerEx : Layer
 {
-	[System.Xml.Serialization.XmlAttribute]
-	public double CropLeft => m_cropleft;
+	/// <summary>
+	/// Makes the native layer that holds the colour values and placement; ReleaseNativeResources
+	/// frees it. Until they are set, the layer is uncropped, fully opaque and on no video input.
+	/// </summary>
+	public unsafe MappingLayerEx()
+	{
+		m_mappinglayer = (Components.LiveSet.Preview.layer.mapping_ex*)Module1.@new(400uL);
+		m_imagename = string.Empty;
+		m_uvimagename = string.Empty;
+		m_specularname = string.Empty;
+		m_diffusename = string.Empty;
+		m_fade = 1.0;
+		m_alpha = 1.0;
+		m_input = -1;
+		m_cropright = 1f;
+		m_cropbottom = 1f;
+	}
 
 	[System.Xml.Serialization.XmlAttribute]
-	public double CropTop => m_croptop;
+	public unsafe double SizeX
+	{
+		get { return m_mappinglayer->size_x; }
+		set { m_mappinglayer->size_x = value; }
+	}
 
 	[System.Xml.Serialization.XmlAttribute]
-	public double CropRight => m_cropright;
+	public unsafe double SizeY
+	{
+		get { return m_mappinglayer->size_y; }
+		set { m_mappinglayer->size_y = value; }
+	}
 
 	[System.Xml.Serialization.XmlAttribute]
-	public double CropBottom => m_cropbottom;
+	public unsafe double PositionX
+	{
+		get { return m_mappinglayer->position_x; }
+		set { m_mappinglayer->position_x = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe double PositionY
+	{
+		get { return m_mappinglayer->position_y; }
+		set { m_mappinglayer->position_y = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe double RotationX
+	{
+		get { return m_mappinglayer->rotation_x; }
+		set { m_mappinglayer->rotation_x = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe double RotationY
+	{
+		get { return m_mappinglayer->rotation_y; }
+		set { m_mappinglayer->rotation_y = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe double RotationZ
+	{
+		get { return m_mappinglayer->rotation_z; }
+		set { m_mappinglayer->rotation_z = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe bool Keyable
+	{
+		get { return m_mappinglayer->keyable; }
+		set { m_mappinglayer->keyable = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public double CropLeft
+	{
+		get
+		{
+			return m_cropleft;
+		}
+		set
+		{
+			m_cropleft = (float)value;
+		}
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public double CropTop
+	{
+		get
+		{
+			return m_croptop;
+		}
+		set
+		{
+			m_croptop = (float)value;
+		}
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public double CropRight
+	{
+		get
+		{
+			return m_cropright;
+		}
+		set
+		{
+			m_cropright = (float)value;
+		}
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public double CropBottom
+	{
+		get
+		{
+			return m_cropbottom;
+		}
+		set
+		{
+			m_cropbottom = (float)value;
+		}
+	}
 
 	[System.Xml.Serialization.XmlAttribute]
 	public string ProxyName
@@ -88,13 +202,43 @@ public class MappingLayerEx : Layer
 	}
 
 	[System.Xml.Serialization.XmlIgnore]
-	public double Fade => m_fade;
+	public double Fade
+	{
+		get
+		{
+			return m_fade;
+		}
+		set
+		{
+			m_fade = value;
+		}
+	}
 
 	[System.Xml.Serialization.XmlAttribute]
-	public double Alpha => m_alpha;
+	public double Alpha
+	{
+		get
+		{
+			return m_alpha;
+		}
+		set
+		{
+			m_alpha = value;
+		}
+	}
 
 	[System.Xml.Serialization.XmlAttribute]
-	public int VideoInput => m_input;
+	public int VideoInput
+	{
+		get
+		{
+			return m_input;
+		}
+		set
+		{
+			m_input = value;
+		}
+	}
 
 	[System.Xml.Serialization.XmlAttribute]
 	public bool AllowVideo

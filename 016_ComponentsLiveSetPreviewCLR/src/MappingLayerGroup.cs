@@ -4,8 +4,6 @@ using System.Collections;
 using System.Xml.Serialization;
 using FrameWork.OpenGL;
 using FrameWork.Bitmaps;
-using FrameWork.FileManagement;
-using unvell.Awesome;
 
 namespace Components.LiveSet.Preview.CLR
 {
@@ -1405,65 +1403,145 @@ namespace Components.LiveSet.Preview.CLR
 				}
 
 				// then the key proxy image if required
+				LoadProxy();
+			}
+		}
 
-				if (m_imagename != string.Empty)
+		/// <summary>
+		/// Reads the key proxy image named by ProxyName, when there is one, for LoadImages and
+		/// ReloadProxy.
+		/// </summary>
+		unsafe void LoadProxy()
+		{
+			if (m_imagename != string.Empty)
+			{
+				string buffer = string.Empty;
+
+				// A rooted proxy name is used as given. A relative one is resolved under the
+				// "Proxy" folder of the image base, for example base "D:\Show" and name
+				// "key.png" give "D:\Show\Proxy\key.png".
+				if (System.IO.Path.IsPathRooted(m_imagename))
 				{
-					string buffer = string.Empty;
+					buffer = m_imagename;
+				}
+				else
+				{
+					string last = m_imagename;
 
-					// A rooted proxy name is used as given. A relative one is resolved under the
-					// "Proxy" folder of the image base, for example base "D:\Show" and name
-					// "key.png" give "D:\Show\Proxy\key.png".
-					if (System.IO.Path.IsPathRooted(m_imagename))
+					buffer = m_imagebase + "\\" + "Proxy" + "\\" + last;
+				}
+
+				// The proxy is reloaded only when the resolved path or the keyable flag has
+				// changed since the last load, so calling LoadImages again for the same angle
+				// and settings keeps the current proxy.
+				if (m_loadedproxy != buffer || m_lastkeyable != m_keyable)
+				{
+					m_loadedproxy = buffer;
+					m_lastkeyable = m_keyable;
+
+					// Both native proxy objects are disposed, deleted and nulled before the
+					// new read. This keeps a failed read from leaving a pointer to freed
+					// memory behind.
+					if (m_colorbmp != null)
 					{
-						buffer = m_imagename;
+						m_colorbmp->Dispose();
+						delete(m_colorbmp, 24);
 					}
-					else
-					{
-						string last = m_imagename;
 
-						buffer = m_imagebase + "\\" + "Proxy" + "\\" + last;
+					m_colorbmp = null;
+
+					if (m_colorrsc != null)
+					{
+						m_colorrsc->Dispose();
+						delete(m_colorrsc, 24);
 					}
 
-					// The proxy is reloaded only when the resolved path or the keyable flag has
-					// changed since the last load, so calling LoadImages again for the same angle
-					// and settings keeps the current proxy.
-					if (m_loadedproxy != buffer || m_lastkeyable != m_keyable)
+					m_colorrsc = null;
+
+					// The proxy is read with a 3840 x 2160 size and the current video input.
+					// If that read returns null, a resource for the same input is read
+					// instead, with the keyable flag, so at most one of m_colorbmp and
+					// m_colorrsc ends up set.
+					m_colorbmp = SafeRead(m_loadedproxy, m_input, 3840, 2160, false);
+
+					if (m_colorbmp == null)
 					{
-						m_loadedproxy = buffer;
-						m_lastkeyable = m_keyable;
-
-						// Both native proxy objects are disposed, deleted and nulled before the
-						// new read. This keeps a failed read from leaving a pointer to freed
-						// memory behind.
-						if (m_colorbmp != null)
-						{
-							m_colorbmp->Dispose();
-							delete(m_colorbmp, 24);
-						}
-
-						m_colorbmp = null;
-
-						if (m_colorrsc != null)
-						{
-							m_colorrsc->Dispose();
-							delete(m_colorrsc, 24);
-						}
-
-						m_colorrsc = null;
-
-						// The proxy is read with a 3840 x 2160 size and the current video input.
-						// If that read returns null, a resource for the same input is read
-						// instead, with the keyable flag, so at most one of m_colorbmp and
-						// m_colorrsc ends up set.
-						m_colorbmp = SafeRead(m_loadedproxy, m_input, 3840, 2160, false);
-
-						if (m_colorbmp == null)
-						{
-							m_colorrsc = ReadResource(m_input, m_keyable);
-						}
+						m_colorrsc = ReadResource(m_input, m_keyable);
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// Reads the key proxy again, after ProxyName, VideoInput or Keyable has changed.
+		/// </summary>
+		public void ReloadProxy()
+		{
+			m_loadedproxy = string.Empty;
+			LoadProxy();
+		}
+
+		/// <summary>
+		/// Makes AngleName the angle that the group is shown in. Its layers' images are those that
+		/// LoadImages read for that angle.
+		/// </summary>
+		public void SelectAngle(string AngleName)
+		{
+			m_angle = AngleName;
+		}
+
+		/// <summary>
+		/// How strongly the group is highlighted in the preview, set through the parent group while
+		/// it is picked in the layer list. It is not saved.
+		/// </summary>
+		[XmlIgnore()]
+		public double Highlight
+		{
+			get
+			{
+				return m_highlight;
+			}
+
+			set
+			{
+				m_highlight = value;
+			}
+		}
+
+		private double m_highlight;
+
+		/// <summary>
+		/// Reads a proxy bitmap no larger than maxwidth x maxheight. A file that is missing or that
+		/// the engine cannot read gives null rather than an error.
+		/// </summary>
+		unsafe ao* SafeRead(string filename, int input, int maxwidth, int maxheight, bool keyable)
+		{
+			if (!System.IO.File.Exists(filename))
+			{
+				return null;
+			}
+
+			try
+			{
+				return Module1.ReadBitmap(filename, input, maxwidth, maxheight, keyable);
+			}
+			catch (Exception)
+			{
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// The picture of a live video input, through the preview device.
+		/// </summary>
+		unsafe FrameWork.OpenGL.resource.resource* ReadResource(int input, bool keyable)
+		{
+			return Module1.ReadInputResource(m_previewdevice, input, keyable);
+		}
+
+		unsafe static void delete(void* p, ulong size)
+		{
+			Module1.delete(p, size);
 		}
 
 		unsafe protected override void Dispose(bool disposing)

@@ -20,6 +20,17 @@ namespace Components.LiveSet.Preview.CLR
 
 		double m_alpha;
 
+		/// <summary>
+		/// Makes the native layer that holds the colour values; ReleaseResources frees it.
+		/// </summary>
+		public unsafe ShadowLayer()
+		{
+			m_imagelayer = (image*)Module1.@new(264ul);
+			m_imagename = string.Empty;
+			m_fade = 1.0;
+			m_alpha = 1.0;
+		}
+
 		[XmlAttribute]
 		public string FileName
 		{

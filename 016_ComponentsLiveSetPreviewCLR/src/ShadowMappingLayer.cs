@@ -9,6 +9,105 @@ namespace Components.LiveSet.Preview.CLR;
 [Serializable]
 public class ShadowMappingLayer : Layer
 {
+	/// <summary>
+	/// Makes the native layer that holds the placement and shadow colour; ReleaseNativeResources
+	/// frees it. Until they are set, the layer is uncropped, fully opaque and on no video input.
+	/// </summary>
+	public unsafe ShadowMappingLayer()
+	{
+		m_shadowmappinglayer = (Components.LiveSet.Preview.layer.mapping_shadow*)Module1.@new(656uL);
+		m_uvimagename = string.Empty;
+		m_fade = 1.0;
+		m_alpha = 1.0;
+		m_input = -1;
+		m_cropright = 1f;
+		m_cropbottom = 1f;
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe double SizeX
+	{
+		get { return m_shadowmappinglayer->size_x; }
+		set { m_shadowmappinglayer->size_x = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe double SizeY
+	{
+		get { return m_shadowmappinglayer->size_y; }
+		set { m_shadowmappinglayer->size_y = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe double PositionX
+	{
+		get { return m_shadowmappinglayer->position_x; }
+		set { m_shadowmappinglayer->position_x = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe double PositionY
+	{
+		get { return m_shadowmappinglayer->position_y; }
+		set { m_shadowmappinglayer->position_y = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe double RotationX
+	{
+		get { return m_shadowmappinglayer->rotation_x; }
+		set { m_shadowmappinglayer->rotation_x = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe double RotationY
+	{
+		get { return m_shadowmappinglayer->rotation_y; }
+		set { m_shadowmappinglayer->rotation_y = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe double RotationZ
+	{
+		get { return m_shadowmappinglayer->rotation_z; }
+		set { m_shadowmappinglayer->rotation_z = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe bool Keyable
+	{
+		get { return m_shadowmappinglayer->keyable; }
+		set { m_shadowmappinglayer->keyable = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe double ShadowColorR
+	{
+		get { return m_shadowmappinglayer->shadow_r; }
+		set { m_shadowmappinglayer->shadow_r = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe double ShadowColorG
+	{
+		get { return m_shadowmappinglayer->shadow_g; }
+		set { m_shadowmappinglayer->shadow_g = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe double ShadowColorB
+	{
+		get { return m_shadowmappinglayer->shadow_b; }
+		set { m_shadowmappinglayer->shadow_b = value; }
+	}
+
+	[System.Xml.Serialization.XmlAttribute]
+	public unsafe double ShadowColorA
+	{
+		get { return m_shadowmappinglayer->shadow_a; }
+		set { m_shadowmappinglayer->shadow_a = value; }
+	}
+
 	[System.Xml.Serialization.XmlIgnore]
 	public float AspectRatio
 	{
@@ -48,10 +147,30 @@ public class ShadowMappingLayer : Layer
 	}
 
 	[System.Xml.Serialization.XmlIgnore]
-	public double Fade => m_fade;
+	public double Fade
+	{
+		get
+		{
+			return m_fade;
+		}
+		set
+		{
+			m_fade = value;
+		}
+	}
 
 	[System.Xml.Serialization.XmlIgnore]
-	public int VideoInput => m_input;
+	public int VideoInput
+	{
+		get
+		{
+			return m_input;
+		}
+		set
+		{
+			m_input = value;
+		}
+	}
 
 	[System.Xml.Serialization.XmlIgnore]
 	public bool AllowVideo
@@ -69,7 +188,17 @@ public class ShadowMappingLayer : Layer
 	}
 
 	[System.Xml.Serialization.XmlIgnore]
-	public double Alpha => m_alpha;
+	public double Alpha
+	{
+		get
+		{
+			return m_alpha;
+		}
+		set
+		{
+			m_alpha = value;
+		}
+	}
 	private unsafe Components.LiveSet.Preview.layer.mapping_shadow* m_shadowmappinglayer;
 
 	private croppedimage m_uvfile;

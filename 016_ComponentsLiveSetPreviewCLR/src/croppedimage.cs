@@ -76,6 +76,30 @@ namespace Components.LiveSet.Preview.CLR
             return;
         }
 
+        /// <summary>
+        /// Opens the image file through the engine and keeps its name for findcolorxml. isvalid
+        /// tells whether the engine could read it; when it could not, format stays -1 and the
+        /// sizes and offsets stay 0. The native file is kept either way, and _dtor frees it.
+        /// </summary>
+        public void load(String filename)
+        {
+            m_filename = filename;
+            m_file = (FrameWork.OpenGL.resource.@file*)Module1.@new(40UL);
+            isvalid = Module1.ReadImageFile(m_file, filename);
+            if (isvalid)
+            {
+                m_format = m_file->format;
+                m_resX = m_file->resolution_x;
+                m_resY = m_file->resolution_y;
+                m_sizeX = m_file->size_x;
+                m_sizeY = m_file->size_y;
+                m_offsetX = m_file->offset_x;
+                m_offsetY = m_file->offset_y;
+                m_iscropped = m_file->cropped;
+            }
+            GC.KeepAlive(this);
+        }
+
         public Boolean iscropped()
         {
             return m_iscropped;

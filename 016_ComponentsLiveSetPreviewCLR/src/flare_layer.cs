@@ -26,6 +26,15 @@ namespace Components.LiveSet.Preview.CLR
         {
         }
 
+        /// <summary>
+        /// Loads the flare description file into a native renderer; error() tells whether that
+        /// worked.
+        /// </summary>
+        unsafe public FlareRender(string filename)
+        {
+            m_p_flarerender = Module1.CreateFlareRender(filename);
+        }
+
         ~FlareRender()
         {
             ReleaseUnmanaged();
@@ -138,9 +147,61 @@ namespace Components.LiveSet.Preview.CLR
 
 		private bool m_destructed;
 
-        public FlareLayer()
+        /// <summary>
+        /// Makes the native flare description that holds the flare's placement; ReleaseResources
+        /// frees it. A new flare sits at 0,0 at full size, opacity and offscreen fade, masked by
+        /// the video, as the host's flare panel resets it.
+        /// </summary>
+        unsafe public FlareLayer()
         {
             m_p_flare_render = null;
+            m_p_flarelayer = (lens_flare_desc*)Module1.@new(32);
+            m_p_flarelayer->scale = 1.0f;
+            m_p_flarelayer->transparency = 1.0f;
+            m_p_flarelayer->fade_offscreen = 1.0f;
+            m_p_flarelayer->masked = true;
+        }
+
+        [XmlAttribute]
+        unsafe public float PositionX
+        {
+            get { return m_p_flarelayer->position_x; }
+            set { m_p_flarelayer->position_x = value; }
+        }
+
+        [XmlAttribute]
+        unsafe public float PositionY
+        {
+            get { return m_p_flarelayer->position_y; }
+            set { m_p_flarelayer->position_y = value; }
+        }
+
+        [XmlAttribute]
+        unsafe public float Scale
+        {
+            get { return m_p_flarelayer->scale; }
+            set { m_p_flarelayer->scale = value; }
+        }
+
+        [XmlAttribute]
+        unsafe public float Transparency
+        {
+            get { return m_p_flarelayer->transparency; }
+            set { m_p_flarelayer->transparency = value; }
+        }
+
+        [XmlAttribute]
+        unsafe public float FadeOffscreen
+        {
+            get { return m_p_flarelayer->fade_offscreen; }
+            set { m_p_flarelayer->fade_offscreen = value; }
+        }
+
+        [XmlAttribute]
+        unsafe public bool Masked
+        {
+            get { return m_p_flarelayer->masked; }
+            set { m_p_flarelayer->masked = value; }
         }
 
         void Destroy()
