@@ -1,0 +1,143 @@
+using System;
+using System.IO;
+using System.Xml.Serialization;
+using Components.LiveSet.Preview.CLR;
+using Xunit;
+
+namespace Program.Tests.ComponentsLiveSetPreviewCLR
+{
+    // A live-set project file is VSEProject written by XmlSerializer (PreviewControl.SaveProjectAs and
+    // LoadProject). Its groups hold the WPF PreviewControl, so here the pieces that do not are read
+    // and written: the angles with their camera keys and lens flares, and the layers whose colour
+    // values and placement live in their native layer objects.
+    public sealed class LiveSetLayerFileTests : IDisposable
+    {
+        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "p016-" + Guid.NewGuid().ToString("N"));
+
+        public LiveSetLayerFileTests()
+        {
+            Directory.CreateDirectory(m_dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_dir, true);
+        }
+
+        private T RoundTrip<T>(T value)
+        {
+            string file = Path.Combine(m_dir, typeof(T).Name + ".xml");
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            TextWriter writer = new StreamWriter(file);
+            serializer.Serialize(writer, value);
+            writer.Close();
+            using (StreamReader reader = new StreamReader(file))
+                return (T)serializer.Deserialize(reader);
+        }
+
+        [Fact]
+        public void AngleKeepsItsCameraKeysAndLensFlares()
+        {
+            VSEAngle angle = new VSEAngle { DisplayName = "Front", Alias = "Wide", DefaultAngle = true, SelectedKeyframe = 1 };
+            angle.CameraKeyframes.Add(new PositionKey { UseDefaultZoom = false, ZoomLevel = 0.5, ZoomX = 0.25, ZoomY = 0.75, DefaultZoomLevel = 1 });
+            angle.CameraKeyframes.Add(new PositionKey { DefaultZoomX = 0.5 });
+            angle.LensFlares.Add(new FlareLayer { Filename = "sun.flare", DisplayName = "Flare (1)", Index = 0, PositionX = 0.3f, PositionY = 0.6f, Scale = 0.5f, Masked = false });
+
+            VSEAngle loaded = RoundTrip(angle);
+
+            Assert.Equal(("Front", "Wide", true, 0), (loaded.DisplayName, loaded.Alias, loaded.DefaultAngle, loaded.SelectedKeyframe));
+            Assert.Equal(2, loaded.CameraKeyframes.Count);
+            PositionKey custom = (PositionKey)loaded.CameraKeyframes[0];
+            Assert.Equal((false, 0.5, 0.25, 0.75, 1.0), (custom.UseDefaultZoom, custom.ZoomLevel, custom.ZoomX, custom.ZoomY, custom.DefaultZoomLevel));
+            PositionKey fallback = (PositionKey)loaded.CameraKeyframes[1];
+            Assert.Equal((true, 0.5), (fallback.UseDefaultZoom, fallback.DefaultZoomX));
+            FlareLayer flare = (FlareLayer)Assert.Single(loaded.LensFlares);
+            Assert.Equal(("sun.flare", "Flare (1)", 0.3f, 0.6f, 0.5f, false), (flare.Filename, flare.DisplayName, flare.PositionX, flare.PositionY, flare.Scale, flare.Masked));
+            // Not set, so still what a new flare starts with.
+            Assert.Equal((1f, 1f), (flare.Transparency, flare.FadeOffscreen));
+            loaded.Dispose();
+            angle.Dispose();
+        }
+
+        [Fact]
+        public void AngleFileNamesItsKeysAndFlaresByElement()
+        {
+            string file = Path.Combine(m_dir, "angle.xml");
+            File.WriteAllText(file,
+                "<VSEAngle DisplayName=\"Back\"><CameraKeyframes><PositionKey DefaultZoomLevel=\"0.5\" UseDefaultZoom=\"false\" /></CameraKeyframes>" +
+                "<LensFlares><FlareLayer Filename=\"a.flare\" Enabled=\"false\" FadeOffscreen=\"0.25\" /></LensFlares></VSEAngle>");
+
+            VSEAngle angle;
+            using (StreamReader reader = new StreamReader(file))
+                angle = (VSEAngle)new XmlSerializer(typeof(VSEAngle)).Deserialize(reader);
+
+            PositionKey key = (PositionKey)Assert.Single(angle.CameraKeyframes);
+            Assert.Equal((false, 0.5), (key.UseDefaultZoom, key.DefaultZoomLevel));
+            FlareLayer flare = (FlareLayer)Assert.Single(angle.LensFlares);
+            Assert.Equal(("a.flare", false, 0.25f), (flare.Filename, flare.Enabled, flare.FadeOffscreen));
+            angle.Dispose();
+        }
+
+        [Fact]
+        public void LayersKeepTheValuesHeldByTheirNativeLayers()
+        {
+            ImageLayerEx image = new ImageLayerEx { FileName = "layer 1 wall.png", DiffuseImage = "layer 11 wall diffuse.png", Contrast = 0.5, Hue = 0.25, VGain = 2 };
+            ShadowLayer shadow = new ShadowLayer { FileName = "shadow.png", Brightness = -0.5, Saturation = 0.75 };
+            MappingLayerEx mapping = new MappingLayerEx { FileName = "uv.dds", SpecularImage = "spec.png", SizeX = 0.5, PositionY = -0.25, RotationZ = 90, Keyable = true, VideoInput = 2, Alpha = 0.5, CropLeft = 0.1, UOffset = 0.125 };
+            ShadowMappingLayer shadowmapping = new ShadowMappingLayer { FileName = "shadow uv.dds", SizeY = 2, RotationX = 45, ShadowColorR = 0.5, ShadowColorA = 0.25 };
+
+            ImageLayerEx limage = RoundTrip(image);
+            Assert.Equal(("layer 1 wall.png", "layer 11 wall diffuse.png", 0.5, 0.25, 2.0, 0.0), (limage.FileName, limage.DiffuseImage, limage.Contrast, limage.Hue, limage.VGain, limage.Saturation));
+            ShadowLayer lshadow = RoundTrip(shadow);
+            Assert.Equal(("shadow.png", -0.5, 0.75), (lshadow.FileName, lshadow.Brightness, lshadow.Saturation));
+            MappingLayerEx lmapping = RoundTrip(mapping);
+            Assert.Equal(("uv.dds", "spec.png", 0.5, -0.25, 90.0, true), (lmapping.FileName, lmapping.SpecularImage, lmapping.SizeX, lmapping.PositionY, lmapping.RotationZ, lmapping.Keyable));
+            Assert.Equal((2, 0.5, (double)0.1f, 1.0, 0.125), (lmapping.VideoInput, lmapping.Alpha, lmapping.CropLeft, lmapping.CropRight, lmapping.UOffset));
+            ShadowMappingLayer lshadowmapping = RoundTrip(shadowmapping);
+            Assert.Equal(("shadow uv.dds", 2.0, 45.0, 0.5, 0.25), (lshadowmapping.FileName, lshadowmapping.SizeY, lshadowmapping.RotationX, lshadowmapping.ShadowColorR, lshadowmapping.ShadowColorA));
+
+            foreach (Layer layer in new Layer[] { image, shadow, mapping, shadowmapping, limage, lshadow, lmapping, lshadowmapping })
+                layer.Dispose();
+        }
+
+        [Fact]
+        public void ImageLayerTakesColourOnlyWhileColorCorrectIsOn()
+        {
+            ImageLayer layer = new ImageLayer();
+
+            layer.Contrast = 0.5;
+            Assert.Equal(0.0, layer.Contrast);
+
+            layer.ColorCorrect = true;
+            layer.Contrast = 0.5;
+            layer.Hue = 0.1;
+            Assert.Equal((0.5, (double)0.1f), (layer.Contrast, layer.Hue));
+            layer.Dispose();
+        }
+
+        [Fact]
+        public void FlareRendererCountsTheLayersThatShareIt()
+        {
+            FlareRender sun = new FlareRender();
+            FlareRender moon = new FlareRender();
+            FlareLayer first = new FlareLayer();
+            FlareLayer second = new FlareLayer();
+            VSEAngle angle = new VSEAngle();
+            angle.LensFlares.Add(first);
+            angle.LensFlares.Add(second);
+
+            first.SetFlareRender(sun);
+            second.SetFlareRender(sun);
+            second.SetFlareRender(sun);
+            Assert.Equal(2, sun.ref_count());
+
+            second.SetFlareRender(moon);
+            Assert.Equal((1, 1), (sun.ref_count(), moon.ref_count()));
+
+            // Disposing the angle disposes its flares, which give their renderers back.
+            angle.Dispose();
+            Assert.Equal((0, 0), (sun.ref_count(), moon.ref_count()));
+            Assert.Empty(angle.LensFlares);
+        }
+    }
+}
