@@ -51,14 +51,15 @@ namespace ZennoNia.Registration
                     {
                         ZennoNiaLrsError error = default;
                         string userMessage = default;
-                        int UpdatedSubscriptionTime = ZennoNiaSubscriptionCheck.GetDaysLeft(string.IsNullOrEmpty(dialog.RegistrationObject.SerialNumber()) ? "DEADBEEF" : dialog.RegistrationObject.SerialNumber(), dialog.RegistrationObject.HardwareId(), ref error, ref userMessage);
+                        int UpdatedSubscriptionTime = ZennoNiaSubscriptionCheck.GetDaysLeft(string.IsNullOrEmpty(dialog.RegistrationObject.SerialNumber()) ? "DEADBEEF" : dialog.RegistrationObject.SerialNumber(), dialog.RegistrationObject.HardwareId(), out error, out userMessage);
 
-                        if (error == ZennoNiaLrsError.LRS_SERIALNUMBER)
+                        // The serial is bound to another machine (the server's LicenseNotValidForDevice).
+                        if (error == ZennoNiaLrsError.LicenseNotValidForDevice)
                         {
                             //Nuke the registration;
                             dialog.RegistrationObject.NukeRegistration();
                         }
-                        else if (error == ZennoNiaLrsError.LRS_NO_SUBSCRIPTION_ERROR)
+                        else if (error == ZennoNiaLrsError.SubscriptionExpired)
                         {
                             dialog.RegistrationObject.SetRegistrationTimeout(0);
                         }
