@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Collections.ObjectModel;
 
-namespace XD300_Launcher
+namespace Framework.UI.Admin
 {
     public sealed class NTDriveInfo
     {

@@ -25,5 +25,20 @@ namespace Components.UI.Config
                 LogException(ex);
             }
         }
+
+        /// <summary>
+        /// Runs the action on the argument; an exception it throws is logged instead of passed on.
+        /// </summary>
+        public static void PerformActionAndLogExceptions<T>(Action<T> action, T argument)
+        {
+            try
+            {
+                action(argument);
+            }
+            catch (Exception ex)
+            {
+                LogException(ex);
+            }
+        }
     }
 }

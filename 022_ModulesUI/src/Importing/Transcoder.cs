@@ -1,4 +1,4 @@
-using System; using System.Diagnostics; using System.IO; using System.Threading; using System.Threading.Tasks; using Application.Models.TextualDescriptions.Configuration; using Components.UI.Config; 
+using System; using System.Diagnostics; using System.IO; using System.Threading; using System.Threading.Tasks; using Components.UI.Config; 
 
 
 namespace Modules.UI.Importing

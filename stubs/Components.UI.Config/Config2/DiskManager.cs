@@ -1,4 +1,5 @@
 // Replacement for Components.UI.Config's drive list (Config2.DiskManager), written from its callers.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -11,6 +12,11 @@ namespace Components.UI.Config.Config2
     public class DiskManager
     {
         public static DiskManager Inst { get; } = new DiskManager();
+
+        /// <summary>
+        /// Raised when the drives of the machine have changed, so that drive lists read them again.
+        /// </summary>
+        public event EventHandler DiskEnumEvent;
 
         /// <summary>
         /// Every drive, or with readyOnly only those that can be read now.
