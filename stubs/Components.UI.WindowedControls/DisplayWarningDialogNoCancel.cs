@@ -1,25 +1,14 @@
 // Stand-in for Components.UI.WindowedControls' DisplayWarningDialogNoCancel: the product's styled dialogs are not here.
-using Framework.UI;
-
 namespace Components.UI.WindowedControls
 {
     /// <summary>
-    /// A warning with a title and a text, which the user only acknowledges.
+    /// A warning with a title and a text, which the user only acknowledges: a plain message.
     /// </summary>
-    public class DisplayWarningDialogNoCancel : DialogModel
+    public class DisplayWarningDialogNoCancel : MessageDialogModel
     {
         public DisplayWarningDialogNoCancel(string title, string message)
+            : base(title, message)
         {
-            Title = title;
-            Message = message;
-        }
-
-        public string Title { get; }
-        public string Message { get; }
-
-        public override string ToString()
-        {
-            return Title + "\n\n" + Message;
         }
     }
 }

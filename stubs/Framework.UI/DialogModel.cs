@@ -110,6 +110,13 @@ namespace Framework.UI
             layout.Children.Add(buttons);
             layout.Children.Add(new ContentPresenter { Content = model });
 
+            // A window that was never shown cannot own another (054's cleanup warns before its
+            // window opens); the dialog is then centred on the screen.
+            if (owner != null && new System.Windows.Interop.WindowInteropHelper(owner).Handle == IntPtr.Zero)
+            {
+                owner = null;
+            }
+
             var window = new Window
             {
                 Content = layout,
