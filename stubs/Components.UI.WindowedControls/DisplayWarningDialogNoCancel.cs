@@ -1,0 +1,14 @@
+// Stand-in for Components.UI.WindowedControls' DisplayWarningDialogNoCancel: the product's styled dialogs are not here.
+namespace Components.UI.WindowedControls
+{
+    /// <summary>
+    /// A warning with a title and a text, which the user only acknowledges: a plain message.
+    /// </summary>
+    public class DisplayWarningDialogNoCancel : MessageDialogModel
+    {
+        public DisplayWarningDialogNoCancel(string title, string message)
+            : base(title, message)
+        {
+        }
+    }
+}
