@@ -96,6 +96,15 @@ namespace Framework.UI
             return OpenDialog(model, (Window)null);
         }
 
+        /// <summary>
+        /// The product's dialog also clears the owner's pending input first; the stand-in's modal
+        /// window leaves nothing to clear, so this is OpenDialog.
+        /// </summary>
+        public static DialogModel OpenDialogWithClear(DialogModel model, Window owner)
+        {
+            return OpenDialog(model, owner);
+        }
+
         public static DialogModel OpenDialog(DialogModel model, Window owner)
         {
             return OpenDialog(model, owner, default(ClickAwayMode), null);

@@ -31,7 +31,7 @@ public sealed class HostHXOutput : BaseEndpoint<HostModel>
         // member would store an undefined value.
         if (itemFound && itemValid && newItem is >= 0 and <= 2)
         {
-            Subject.Output = (NDIOutputType)newItem;
+            Subject.Output = (TORRALIXOutputType)newItem;
             // The response has the form "number : name", in the same way as the encoder endpoint.
             serviceResponse.SetContent($"{(uint)Subject.Output} : {Subject.Output}");
         }

@@ -1,4 +1,5 @@
 using System.Linq;
+using Application.TORRALIX.Bridge.Common.Data;
 using Application.TORRALIX.Bridge.Common.Models;
 using Application.TORRALIX.Bridge.Common.Services;
 using Web.NDI.Common.API;
@@ -16,7 +17,11 @@ namespace Application.TORRALIX.Bridge.Service.Api.Host;
 public sealed class HostHXSelectedGPU : BaseEndpoint<HostModel>
 {
     // Dependency injection.
-    private readonly ProxyHXTestService m_proxyHXTestService;
+    private readonly ProxyHXTestService m_proxyHXTestService = ProxyHXTestService.Instance;
+
+    public HostHXSelectedGPU(BridgeSettings subject) : base(subject.HostModel, x => nameof(HostModel.SelectedGPU))
+    {
+    }
 
     /// <summary>
     /// Gets the GPU device name. Use 'Auto' for automatic device selection.

@@ -13,7 +13,11 @@ namespace Application.TORRALIX.Bridge.Service.Api.Host;
 [Description("Starts the host and returns if the operation succeeded or not.")]
 public sealed class HostStart : BaseEndpoint<HostViewModel>
 {
-    private readonly RuntimeInformationService m_runtimeInformationService;
+    private readonly RuntimeInformationService m_runtimeInformationService = RuntimeInformationService.Instance;
+
+    public HostStart(HostViewModel subject) : base(subject, x => nameof(HostViewModel.IsRunning))
+    {
+    }
 
     protected override void Invoke(ServiceResponse serviceResponse)
     {

@@ -34,7 +34,7 @@ public sealed class JoinHXOutput(BridgeSettings subject) : BaseEndpoint<Connecti
         // widening this range and the error text.
         if (received && parsed && state is >= 0 and <= 2)
         {
-            Subject.Output = (NDIOutputType)state;
+            Subject.Output = (TORRALIXOutputType)state;
             serviceResponse.SetContent($"{(uint)Subject.Output} : {Subject.Output}");
         }
         else

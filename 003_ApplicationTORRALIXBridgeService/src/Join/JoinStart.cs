@@ -13,7 +13,11 @@ namespace Application.TORRALIX.Bridge.Service.Api.Join;
 [Description("Starts the join and returns if the operation succeeded or not.")]
 public sealed class JoinStart : BaseEndpoint<ConnectionViewModel>
 {
-    private readonly RuntimeInformationService m_runtimeInformationService;
+    private readonly RuntimeInformationService m_runtimeInformationService = RuntimeInformationService.Instance;
+
+    public JoinStart(ConnectionViewModel subject) : base(subject, x => nameof(ConnectionViewModel.IsRunning))
+    {
+    }
 
     protected override void Invoke(ServiceResponse serviceResponse)
     {

@@ -77,11 +77,11 @@ public partial class MainWindow : BaseWindow<MainWindowViewModel>, IDisposable
                 //otherwise close down windows for good
                 if (ViewModel.IsRunningAggregate)
                 {
-                    // Each process host maps to a flag that is true once it reaches Stopped, Error
-                    // or WarningInformation. Error and WarningInformation count as finished, so a
-                    // host that fails while stopping cannot hold the shutdown back.
+                    // Each process host maps to a flag that is true once it reaches Exited or
+                    // Faulted. Faulted counts as finished, so a host that fails while stopping
+                    // cannot hold the shutdown back.
                     var completionWatchers = ProcessHost._ProcessHosts.Select(x => x.WhenAnyValue(y => y.ProcessState)
-                        .Select(y => y is ProcessState.Stopped or ProcessState.Error or ProcessState.WarningInformation));
+                        .Select(y => y is ProcessState.Exited or ProcessState.Faulted));
 
                     //close down the Discovery process first and attempt to avoid any error in doing so
                     discoveryService.Kill();

@@ -48,11 +48,17 @@ public class ProxyHXTestService : ProcessHost, ISingletonService
     /// </summary>
     [Reactive]
     public IReadOnlyList<string> GPUList { get; private set; }
+
+    /// <summary>
+    /// The test service of this process, once the container has made it.
+    /// </summary>
+    public static ProxyHXTestService Instance { get; private set; }
         
     public ProxyHXTestService(
         ILogger<ProxyHXTestService> logger)
         : base("Application.Network.ProxyHX.x64.exe", logger, ["-ntk", "-exit"])
     {
+        Instance = this;
         string facilityName = "ProxyHX";
         // Tags the process-state, output and error logs. The summary lines below are logged
         // without it.

@@ -1,8 +1,5 @@
 using Application.TORRALIX.Common;
-using Application.TORRALIX.Common.Data;
 using Application.TORRALIX.Common.Attributes;
-using Application.TORRALIX.Common.Configuration;
-using Application.TORRALIX.Common.ValueConverters;
 using System;
 
 namespace Application.TORRALIX.Bridge.Common.Data

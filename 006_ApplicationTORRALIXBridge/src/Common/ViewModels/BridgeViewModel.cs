@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive;
+using System.Reactive.Linq;
+using Application.TORRALIX.Bridge.Common.Models;
+using Application.TORRALIX.Bridge.Common.Services;
+using Application.TORRALIX.Common;
+using Microsoft.Extensions.Logging;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+
+namespace Application.TORRALIX.Bridge.Common.ViewModels;
+
+/// <summary>
+/// What the three bridge modes share: the name and groups (kept in the mode's model), the status
+/// read-outs and the start command, which starts the mode's bridge process or, while it runs,
+/// stops it.
+/// </summary>
+public abstract class BridgeViewModel : BaseViewModel
+{
+    // This build's own name for the bridge engine program, after the ProxyHX helper's: no file of
+    // the repository names it.
+    public const string BridgeExecutable = "Application.Network.Bridge.x64.exe";
+
+    private readonly ILogger m_logger;
+    private ProcessHost m_bridge;
+
+    protected BridgeViewModel(BridgeModel model, ILogger logger)
+    {
+        Model = model;
+        m_logger = logger;
+
+        BridgeName = model.BridgeName;
+        GroupNames = model.GroupNames;
+        this.WhenAnyValue(x => x.BridgeName).BindTo(model, x => x.BridgeName).AddToDisposables(this);
+        this.WhenAnyValue(x => x.GroupNames).BindTo(model, x => x.GroupNames).AddToDisposables(this);
+
+        StartCommand = ReactiveCommand.Create(ToggleBridge).AddToDisposables(this);
+        HXEncoderSettingsCommand = ReactiveCommand.Create(() => { }).AddToDisposables(this);
+        StatisticsCommand = ReactiveCommand.Create(() => { }).AddToDisposables(this);
+        LoggingCommand = ReactiveCommand.Create(() => { }).AddToDisposables(this);
+    }
+
+    protected BridgeModel Model { get; }
+
+    [Reactive] public string BridgeName { get; set; }
+    [Reactive] public string GroupNames { get; set; }
+    [Reactive] public string StatusMessage { get; private set; } = string.Empty;
+    [Reactive] public string BandwidthMessage { get; private set; } = string.Empty;
+    [Reactive] public bool GPULimitsReached { get; private set; }
+    [Reactive] public bool IsRunning { get; private set; }
+    [Reactive] public bool IsShuttingDown { get; private set; }
+
+    /// <summary>
+    /// True while the mode's settings are complete enough to start it.
+    /// </summary>
+    [Reactive] public bool CanExecuteStartCommand { get; protected set; } = true;
+
+    public ReactiveCommand<Unit, Unit> StartCommand { get; }
+    public ReactiveCommand<Unit, Unit> HXEncoderSettingsCommand { get; }
+    public ReactiveCommand<Unit, Unit> StatisticsCommand { get; }
+    public ReactiveCommand<Unit, Unit> LoggingCommand { get; }
+
+    /// <summary>
+    /// The mode's part of the bridge engine's command line.
+    /// </summary>
+    protected abstract IEnumerable<string> ModeArguments();
+
+    private void ToggleBridge()
+    {
+        if (IsRunning)
+        {
+            IsShuttingDown = true;
+            m_bridge.StopAsync().ContinueWith(_ => IsShuttingDown = false);
+            return;
+        }
+
+        string[] arguments =
+        [
+            .. ModeArguments(),
+            "-name", BridgeName ?? string.Empty,
+            "-groups", GroupNames ?? string.Empty,
+            "-hx_quality", Model.Quality.ToString(),
+            "-hx_gpu", Model.SelectedGPU ?? "Auto",
+            "-hx_output", ((int)Model.Output).ToString(),
+            "-hx_encoder", ((int)Model.Encoder).ToString(),
+            .. Model.NDI4CompatibilityMode ? new[] { "-hx_ndi4_compatibility" } : []
+        ];
+        var bridge = new ProcessHost(BridgeExecutable, m_logger, arguments);
+        m_bridge = bridge;
+        bridge.AddToDisposables(this);
+        bridge.WhenAnyValue(x => x.ProcessState)
+            .Select(x => x == Application.TORRALIX.Common.ProcessState.Running)
+            .Subscribe(x => IsRunning = x)
+            .AddToDisposables(this);
+        bridge.Output.Subscribe(x => StatusMessage = x).AddToDisposables(this);
+        bridge.Errors.Subscribe(x =>
+        {
+            StatusMessage = x;
+            ErrorCommand.Execute(x).Subscribe();
+        }).AddToDisposables(this);
+        bridge.LaunchAsync();
+    }
+}
