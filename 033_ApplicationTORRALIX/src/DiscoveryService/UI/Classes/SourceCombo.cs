@@ -194,7 +194,7 @@ public class SourceCombo : Menu
         _rootMenu.Items.Clear();
         // The source list comes from the host's service container; with no host or no
         // FinderService the menu is left empty.
-        List<SourceViewModel> sources = TORRALIXApplication._Host?.Services.GetService<FinderService>()?.Sources;
+        List<SourceViewModel> sources = NDIApplication._Host?.Services.GetService<FinderService>()?.Sources;
         if (sources == null)
         {
             _alreadyBuilding = false;

@@ -1,5 +1,4 @@
 using Application.TORRALIX.Common;
-using Application.TORRALIX.Common.Logger;
 using Application.TORRALIX.DiscoveryService.UI.Models;
 using DynamicData.Binding;
 using ReactiveUI;

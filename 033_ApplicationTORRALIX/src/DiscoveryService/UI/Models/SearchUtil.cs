@@ -5,7 +5,7 @@ namespace Application.TORRALIX.DiscoveryService.UI.Models
         /// <summary>
         /// Checks if the search term matches any substring within the target string using Levenshtein distance.
         /// </summary>
-        public static bool IsSubstringMatch(string searchTerm, string targetString, int maxDistance = int.MaxValue)
+        public static bool IsSubstringMatch(this string searchTerm, string targetString, int maxDistance = int.MaxValue)
         {
             if (string.IsNullOrEmpty(searchTerm))
                 return targetString != null;

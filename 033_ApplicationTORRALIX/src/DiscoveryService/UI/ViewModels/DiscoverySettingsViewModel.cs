@@ -105,7 +105,7 @@ public sealed class DiscoverySettingsViewModel : BaseViewModel, IDiscoverySettin
     
     public void CheckIfDiscoveryAvailability()
     {
-        var torralixSettings = TORRALIXApplication._Host.Services.GetService<TORRALIXSettings>();
+        var torralixSettings = NDIApplication._Host.Services.GetService<TORRALIXSettings>();
 
         if (torralixSettings == null)
         {
@@ -220,8 +220,8 @@ public sealed class DiscoverySettingsViewModel : BaseViewModel, IDiscoverySettin
 
     public void Initialize()
     {
-        var listenerService = TORRALIXApplication._Host?.Services.GetService<ListenerService>();
-        var finderService = TORRALIXApplication._Host?.Services.GetService<FinderService>();
+        var listenerService = NDIApplication._Host?.Services.GetService<ListenerService>();
+        var finderService = NDIApplication._Host?.Services.GetService<FinderService>();
 
         // If either service is missing from the host the command completes without doing anything.
         ConnectCommand = ReactiveCommand.CreateFromTask(async () =>

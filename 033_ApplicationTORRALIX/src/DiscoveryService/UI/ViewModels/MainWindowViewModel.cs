@@ -2,6 +2,7 @@ using Application.TORRALIX.Common;
 using Application.TORRALIX.DiscoveryService.UI.Data;
 using Application.TORRALIX.DiscoveryService.UI.Services;
 
+using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 
 using System.Reactive;
@@ -26,7 +27,7 @@ public sealed class MainWindowViewModel : BaseWindowViewModel
         // binding starts.
         settings.DiscoverySettingsModel.CopyTo(SettingsViewModel);
         SettingsViewModel.CopyTo(settings.DiscoverySettingsModel);
-        SettingsViewModel.DiscoverySettingsModel.ReactiveBindTwoWay(settings.DiscoverySettingsModel).AddToDisposables(this);
+        SettingsViewModel.ReactiveBindTwoWay(settings.DiscoverySettingsModel).AddToDisposables(this);
 
         // Forwards settings errors to this window's error command so they surface in one place.
         SettingsViewModel.ErrorCommand.Subscribe(x => ErrorCommand.Execute(x).Subscribe()).AddToDisposables(this);

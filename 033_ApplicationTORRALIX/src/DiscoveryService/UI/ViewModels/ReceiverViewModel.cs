@@ -2,7 +2,7 @@ using System.Collections.ObjectModel;
 using Application.TORRALIX.Common;
 using Application.TORRALIX.DiscoveryService.PInvoke;
 using Application.TORRALIX.DiscoveryService.UI.Models;
-using Application.TORRALIX.DiscoveryService.PInvoke.NDIlibAdvanced;
+using static Application.TORRALIX.DiscoveryService.PInvoke.NDIlibAdvanced;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 

@@ -1,15 +1,5 @@
 using Application.TORRALIX.Common;
 
-namespace Application.TORRALIX.Common
-{
-    /// <summary>
-    /// Marker interface for data definitions
-    /// </summary>
-    public interface IDataDefinition
-    {
-    }
-}
-
 namespace Application.TORRALIX.Bridge.Common.Data
 {
     /// <summary>

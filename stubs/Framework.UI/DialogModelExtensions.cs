@@ -1,0 +1,17 @@
+// Stand-in for Framework.UI's dialog opening on a model instance: the product's dialog framework is not here.
+using System.Windows;
+
+namespace Framework.UI
+{
+    public static class DialogModelExtensions
+    {
+        /// <summary>
+        /// Shows the model through DialogModel.OpenDialog; the stand-in's window is always modal,
+        /// whatever isModal says.
+        /// </summary>
+        public static DialogModel OpenDialog(this DialogModel model, Window owner, bool isModal)
+        {
+            return DialogModel.OpenDialog(model, owner);
+        }
+    }
+}
