@@ -10,6 +10,9 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace Application.TORRALIX.Bridge.UI;
 
+// 033's Application.TORRALIX.DiscoveryService namespace would hide the bridge's service of that name.
+using DiscoveryService = Application.TORRALIX.Bridge.Common.Services.DiscoveryService;
+
 /// <summary>
 /// The bridge's start: registers the bridge's settings, services, view models and windows with
 /// the application host, runs the GPU test and shows the main window. The bridge settings are

@@ -21,6 +21,9 @@ using ProcessState = Application.TORRALIX.Common.ProcessState;
 
 namespace Application.TORRALIX.Bridge.UI;
 
+// 033's Application.TORRALIX.DiscoveryService namespace would hide the bridge's service of that name.
+using DiscoveryService = Application.TORRALIX.Bridge.Common.Services.DiscoveryService;
+
 /// <summary>
 ///     This is the main window for the Bridge application.
 /// </summary>

@@ -13,7 +13,7 @@ public class ProxyHXTestServiceTests
     public void GpuTestMapsExitFlagsAndListsGpus()
     {
         using var programs = new FakeHelperProgram();
-        // NO_HEVC_ENC (8) | NO_H264_DEC (64); "This" holds an "is" before the GPU's.
+        // NO_HEVC_ENC (8) | NO_H264_DEC (64); a GPU reported twice is listed once.
         programs.Write(ProxyHX, "echo 'GPU #0 is NVIDIA RTX 4000.'\necho 'GPU #1 is Intel UHD.'\necho 'GPU #0 is NVIDIA RTX 4000.'\nexit 72");
 
         var service = new ProxyHXTestService(NullLogger<ProxyHXTestService>.Instance);

@@ -1,5 +1,6 @@
 using Application.TORRALIX.Common;
 using Application.TORRALIX.Common.Attributes;
+using Application.TORRALIX.Common.ValueConverters;
 using System;
 
 namespace Application.TORRALIX.Bridge.Common.Data
