@@ -35,6 +35,11 @@ namespace Google.ProtocolBuffers
             return CreateBuilderForType();
         }
 
+        public IBuilderLite WeakToBuilder()
+        {
+            return ToBuilder();
+        }
+
         /// <summary>The message's bytes; fails if WriteTo writes another count than SerializedSize.</summary>
         public byte[] ToByteArray()
         {

@@ -9,5 +9,16 @@ namespace Google.ProtocolBuffers
         IBuilderLite WeakMergeFrom(ICodedInputStream input, ExtensionRegistry registry);
 
         IMessageLite WeakBuildPartial();
+
+        /// <summary>The message; refuses one whose required fields are not all set.</summary>
+        IMessageLite WeakBuild();
+
+        IBuilderLite WeakClear();
+
+        IBuilderLite WeakClone();
+
+        IBuilderLite WeakMergeFrom(ByteString data);
+
+        IMessageLite WeakDefaultInstanceForType { get; }
     }
 }

@@ -19,5 +19,8 @@ namespace Google.ProtocolBuffers
 
         /// <summary>A new builder of this message's type (used to parse repeated messages of that type).</summary>
         IBuilderLite WeakCreateBuilderForType();
+
+        /// <summary>A new builder that starts from this message.</summary>
+        IBuilderLite WeakToBuilder();
     }
 }

@@ -7,9 +7,10 @@ namespace Google.ProtocolBuffers.Collections
 {
     /// <summary>
     /// The list of a repeated field: changed freely while its message is being built, frozen by
-    /// MakeReadOnly when the message is built, after which any change throws.
+    /// MakeReadOnly when the message is built, after which any change throws. It is also a plain
+    /// IList, for callers that reach a field's list by reflection.
     /// </summary>
-    public sealed class PopsicleList<T> : IPopsicleList<T>
+    public sealed class PopsicleList<T> : IPopsicleList<T>, IList
     {
         private readonly List<T> items = new List<T>();
         private bool readOnly;
@@ -106,6 +107,61 @@ namespace Google.ProtocolBuffers.Collections
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
+        }
+    
+        bool IList.IsFixedSize
+        {
+            get { return readOnly; }
+        }
+
+        object IList.this[int index]
+        {
+            get { return this[index]; }
+            set { this[index] = (T)value; }
+        }
+
+        int IList.Add(object value)
+        {
+            Add((T)value);
+            return items.Count - 1;
+        }
+
+        bool IList.Contains(object value)
+        {
+            return value is T && Contains((T)value);
+        }
+
+        int IList.IndexOf(object value)
+        {
+            return value is T ? IndexOf((T)value) : -1;
+        }
+
+        void IList.Insert(int index, object value)
+        {
+            Insert(index, (T)value);
+        }
+
+        void IList.Remove(object value)
+        {
+            if (value is T)
+            {
+                Remove((T)value);
+            }
+        }
+
+        bool ICollection.IsSynchronized
+        {
+            get { return false; }
+        }
+
+        object ICollection.SyncRoot
+        {
+            get { return items; }
+        }
+
+        void ICollection.CopyTo(Array array, int index)
+        {
+            ((ICollection)items).CopyTo(array, index);
         }
     }
 }
