@@ -1,7 +1,6 @@
 using FrameWork.Communication3.CLR;
 using FrameWork.TimeCode.CLR;
 using FrameWork.Versions.CLR;
-using FrameWork.Win32Utilities.CLR;
 using System;
 using System.Linq;
 using System.Threading;

@@ -10,14 +10,14 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Services.Interfaces.Services.InputService;
+using InputService = Components.UI.Services.Interfaces.Services.InputService;
 using FrameWork.Data.Switcher;
 using static FrameWork.Data.Switcher.input_settings.Types;
 using Framework.UI.Localization;
-using Utilities.ProtocolBuffers.Common;
 using static FrameWork.Data.Switcher.input_settings.Types.physical_input_type.Types;
-using InputTallyMacros = Framework.UI.Video.InputSettings.InputTallyMacros;
-using InputTallyMacrosTriggers = Framework.UI.Video.InputSettings.InputTallyMacros.InputTallyMacrosTriggers;
-using InputAutomationTallyEventArgs = Framework.UI.Video.InputSettings.InputTallyMacros.InputAutomationTallyEventArgs;
+using InputTallyMacros = Framework.UI.Video.InputTallyMacros;
+using InputTallyMacrosTriggers = Framework.UI.Video.InputTallyMacros.InputTallyMacrosTriggers;
+using InputAutomationTallyEventArgs = Framework.UI.Video.InputTallyMacros.InputAutomationTallyEventArgs;
 using System.Diagnostics;
 using System.Windows.Threading;
 using Components.UI.Shortcuts;
@@ -140,12 +140,12 @@ namespace Framework.UI.Video
 
         private void InputTallyMacroChanged(object sender, InputAutomationTallyEventArgs e)
         {
-            // Recomputed before the IgnoreNotifications check, so the summary flag stays current
+            // Recomputed before the IgnoreSendToMacro check, so the summary flag stays current
             // even for changes that are not forwarded to macros.
             AreAnyTallyEventsEnabled = InputTallyMacrosS.Values.Any(ITM => ITM.IsEnabled
                                                                            && ITM.IsEnabledGlobally);
             InputTallyMacros changedSubInput = sender as InputTallyMacros;
-            if (changedSubInput == null || changedSubInput.IgnoreNotifications) return;
+            if (changedSubInput == null || changedSubInput.IgnoreSendToMacro) return;
 
             // Only these four property names are forwarded; any other property change only updates
             // AreAnyTallyEventsEnabled.

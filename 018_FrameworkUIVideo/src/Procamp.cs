@@ -1,12 +1,9 @@
 using System; 
 using Components.UI.Controls;
 using Components.UI.Shortcuts;
-using Utilities.ProtocolBuffers;
-using FrameWork.Data.Switcher.input_settings_ui.Types;
-using Components.UI.Localization;
+using static FrameWork.Data.Switcher.input_settings_ui.Types;
 using FrameWork.Win32Utilities;
 using Framework.UI;
-using static Framework.UI.SetParameterRequest<Framework.UI.RootViewModelImage>;
 
 namespace Framework.UI.Video {
     /// <summary>

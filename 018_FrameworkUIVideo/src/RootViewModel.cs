@@ -5,11 +5,8 @@ using Google.ProtocolBuffers;
 using FrameWork.Data.Switcher;
 using SB = System.Windows;
 using System.Collections;
-using FrameWork.Data.Overlay;
 using System.Threading.Tasks;
-using Framework.UI.Timeline;
 using Framework.UI.Video.Launcher;
-using FrameWork.Controllers.CLR;
 using FrameWork.Communication4.CLR;
 
 namespace Framework.UI.Video 

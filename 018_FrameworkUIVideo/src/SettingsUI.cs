@@ -3,7 +3,6 @@ using Google.ProtocolBuffers;
 using Framework.UI;
 using SB = System.Windows;
 using FrameWork.Communication4.CLR;
-using FrameWork.Win32Utilities.CLR;
 using FrameWork.Data.HardwareAssets;
 using FrameWork.Data.Switcher;
 

@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Components.UI.Shortcuts;
-using FrameWork.Data.Switcher.input_settings_ui.Types;
-using Utilities.ProtocolBuffers;
 using System.Windows.Threading;
-using FrameWork.Data.Switcher.input_settings.Types;
-using Components.UI.Localization;
+using static FrameWork.Data.Switcher.input_settings.Types;
 using FrameWork.Win32Utilities;
 using Framework.UI;
-using static Framework.UI.SetParameterRequest<Framework.UI.RootViewModelImage>;
 using static Framework.UI.Video.InputTallyMacros;
 
 namespace Framework.UI.Video {
@@ -81,9 +77,9 @@ namespace Framework.UI.Video {
             // and globally.
             AreAnyTallyEventsEnabled = InputTallyMacrosS.Values.Any(ITM => ITM.IsEnabled && ITM.IsEnabledGlobally);
 
-            // Changes that arrive while notifications are ignored are not forwarded to the macro
+            // Changes made while IgnoreSendToMacro is set are not forwarded to the macro
             // system.
-            if (sender is InputTallyMacros currentITM && !currentITM.IgnoreNotifications) {
+            if (sender is InputTallyMacros currentITM && !currentITM.IgnoreSendToMacro) {
                 if (e.PropertyName.Equals(IsEnabledGlobally)) {
                     // Deferred by 55.5 ms; each trigger raises its own global change, and the
                     // deferral is meant to collapse them into one send.

@@ -1,10 +1,7 @@
 using Components.UI.Shortcuts;
-using FrameWork.Data.Switcher.input_settings_ui.Types;
-using Utilities.ProtocolBuffers;
-using Components.UI.Localization;
+using static FrameWork.Data.Switcher.input_settings_ui.Types;
 using FrameWork.Win32Utilities;
 using Framework.UI;
-using static Framework.UI.SetParameterRequest<Framework.UI.RootViewModelImage>;
 
 namespace Framework.UI.Video {
     /// <summary>

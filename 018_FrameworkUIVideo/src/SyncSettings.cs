@@ -1,13 +1,10 @@
 using System; 
 using Components.UI.Shortcuts;
-using FrameWork.Data.Switcher.input_settings_ui.Types;
-using Utilities.ProtocolBuffers;
+using static FrameWork.Data.Switcher.input_settings_ui.Types;
 using System.Windows.Threading;
-using FrameWork.Data.Switcher.input_settings.Types;
-using Components.UI.Localization;
+using static FrameWork.Data.Switcher.input_settings.Types;
 using FrameWork.Win32Utilities;
 using Framework.UI;
-using static Framework.UI.SetParameterRequest<Framework.UI.RootViewModelImage>;
 
 namespace Framework.UI.Video {
     /// <summary>

@@ -1,5 +1,5 @@
 using FrameWork.Data.Launcher;
-using FrameWork.Data.Launcher.configuration.Types;
+using static FrameWork.Data.Launcher.configuration.Types;
 using Framework.UI.Admin;
 using System.Collections.Generic;
 using System.Linq;

@@ -12,6 +12,7 @@ using Components.UI.Shortcuts;
 using Components.UI.Controls;
 using System.Windows.Input;
 using Components.UI.Config;
+using Framework.UI.Commands;
 using System.Windows.Media;
 
 namespace Framework.UI.Video
@@ -1368,7 +1369,7 @@ namespace Framework.UI.Video
             {
                 // A delegate is built only to reach the getter's MethodInfo, which is then invoked
                 // directly with reflection.
-                string viewModelClassString = Delegate.CreateDelegate(typeof(Func<>).MakeGenericType(new Type[] { vmClassInfo.PropertyType }), msg, vmClassInfo.GetGetMethod()).Method.Invoke(msg, new object[0]) as string;
+                string viewModelClassString = System.Delegate.CreateDelegate(typeof(Func<>).MakeGenericType(new Type[] { vmClassInfo.PropertyType }), msg, vmClassInfo.GetGetMethod()).Method.Invoke(msg, new object[0]) as string;
                 if (!String.IsNullOrEmpty(viewModelClassString))
                 {
                     Type foundType = Type.GetType(viewModelClassString);
@@ -1770,6 +1771,12 @@ namespace Framework.UI.Video
         {
             get { return _isInitialized; }
         }
+
+        /// <summary>
+        /// Whether the model is in use; a model that is not keeps its UI-only state at its
+        /// defaults (see Matte).
+        /// </summary>
+        public bool IsActive { get; set; }
 
         protected bool _isInitialized = false;
 

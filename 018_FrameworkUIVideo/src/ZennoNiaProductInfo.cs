@@ -4,9 +4,6 @@ using System.Linq;
 using System.Text;
 using FrameWork.Communication4.CLR;
 using FrameWork.Data.HardwareAssets;
-using FrameWork.Win32Utilities.CLR;
-using ZennoNia.Common.Logging;
-using Framework.UI.Tools.Serialization;
 using Components.UI.Controls;
 
 namespace Framework.UI.Video

@@ -15,5 +15,11 @@ namespace Components.UI.Config
         public static int AspectRatioY { get; set; }
         public static long FramerateNumerator { get; set; }
         public static long FramerateDenominator { get; set; }
+
+        /// <summary>Frames per second, FramerateNumerator / FramerateDenominator; 0 while no denominator is set.</summary>
+        public static double Framerate
+        {
+            get { return FramerateDenominator == 0 ? 0 : (double)FramerateNumerator / FramerateDenominator; }
+        }
     }
 }

@@ -48,9 +48,15 @@ namespace Components.UI.Controls
             return result;
         }
 
-        public static bool IsNullEmptyEmptySpace(string value)
+        public static bool IsNullEmptyEmptySpace(this string value)
         {
             return string.IsNullOrWhiteSpace(value);
+        }
+
+        /// <summary>True when the builder holds at least one character.</summary>
+        public static bool NotNullAndEmpty(this StringBuilder value)
+        {
+            return value != null && value.Length > 0;
         }
 
         public static bool IsNOTNullOrEmptyOrEmptySpace(string value)

@@ -30,10 +30,24 @@ namespace Framework.UI
         }
 
         /// <summary>
+        /// Runs the function on the application's UI thread and gives its result; runs it at once
+        /// when already there or when there is no application.
+        /// </summary>
+        public static T InvokeIfNecessary<T>(Func<T> function)
+        {
+            Dispatcher dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher == null || dispatcher.CheckAccess())
+            {
+                return function();
+            }
+            return dispatcher.Invoke(function);
+        }
+
+        /// <summary>
         /// Queues the action on the application's UI thread without waiting; runs it at once when
         /// already there or when there is no application.
         /// </summary>
-        public static void BeginInvokeIfNecessary(Action action)
+        public static void BeginInvokeIfNecessary(this Action action)
         {
             Dispatcher dispatcher = Application.Current?.Dispatcher;
             if (dispatcher == null || dispatcher.CheckAccess())

@@ -472,9 +472,9 @@ namespace FrameWork.Data.HardwareCodecs {
           public sealed partial class settings : pb::GeneratedMessageLite<settings, settings.Builder> {
             private static readonly settings defaultInstance = new settings().MakeReadOnly();
 
-            private static readonly string[] _settingsFieldNames = new string[] { "aspect_ratio", "avg_bitrate", "framerate", "keyframe_rate", "lut", "max_bitrate", "progressive", "xres", "yres" };
+            private static readonly string[] _settingsFieldNames = new string[] { "aspect_ratio", "avg_bitrate", "codec_profile", "framerate", "keyframe_rate", "lut", "max_bitrate", "progressive", "xres", "yres" };
 
-            private static readonly uint[] _settingsFieldTags = new uint[] { 325, 560, 242, 480, 722, 640, 400, 80, 160 };
+            private static readonly uint[] _settingsFieldTags = new uint[] { 325, 560, 520, 242, 480, 722, 640, 400, 80, 160 };
 
             private settings() { }
 
@@ -574,6 +574,20 @@ namespace FrameWork.Data.HardwareCodecs {
               get { return keyframeRate_; }
             }
 
+            public const int CodecProfileFieldNumber = 65;
+
+            private bool hasCodecProfile;
+
+            private global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings.Types.e_codec_profile codecProfile_ = global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings.Types.e_codec_profile.k_baseline;
+
+            public bool HasCodecProfile {
+              get { return hasCodecProfile; }
+            }
+
+            public global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings.Types.e_codec_profile CodecProfile {
+              get { return codecProfile_; }
+            }
+
             public const int AvgBitrateFieldNumber = 70;
 
             private bool hasAvgBitrate;
@@ -626,31 +640,34 @@ namespace FrameWork.Data.HardwareCodecs {
               int size = SerializedSize;
               string[] field_names = _settingsFieldNames;
               if (hasXres) {
-                output.WriteInt32(10, field_names[7], Xres);
+                output.WriteInt32(10, field_names[8], Xres);
               }
               if (hasYres) {
-                output.WriteInt32(20, field_names[8], Yres);
+                output.WriteInt32(20, field_names[9], Yres);
               }
               if (hasFramerate) {
-                output.WriteMessage(30, field_names[2], Framerate);
+                output.WriteMessage(30, field_names[3], Framerate);
               }
               if (hasAspectRatio) {
                 output.WriteFloat(40, field_names[0], AspectRatio);
               }
               if (hasProgressive) {
-                output.WriteBool(50, field_names[6], Progressive);
+                output.WriteBool(50, field_names[7], Progressive);
               }
               if (hasKeyframeRate) {
-                output.WriteInt32(60, field_names[3], KeyframeRate);
+                output.WriteInt32(60, field_names[4], KeyframeRate);
+              }
+              if (hasCodecProfile) {
+                output.WriteEnum(65, field_names[2], (int) CodecProfile, CodecProfile);
               }
               if (hasAvgBitrate) {
                 output.WriteInt32(70, field_names[1], AvgBitrate);
               }
               if (hasMaxBitrate) {
-                output.WriteInt32(80, field_names[5], MaxBitrate);
+                output.WriteInt32(80, field_names[6], MaxBitrate);
               }
               if (hasLut) {
-                output.WriteMessage(90, field_names[4], Lut);
+                output.WriteMessage(90, field_names[5], Lut);
               }
             }
 
@@ -680,6 +697,9 @@ namespace FrameWork.Data.HardwareCodecs {
                 if (hasKeyframeRate) {
                   size += pb::CodedOutputStream.ComputeInt32Size(60, KeyframeRate);
                 }
+                if (hasCodecProfile) {
+                  size += pb::CodedOutputStream.ComputeEnumSize(65, (int) CodecProfile);
+                }
                 if (hasAvgBitrate) {
                   size += pb::CodedOutputStream.ComputeInt32Size(70, AvgBitrate);
                 }
@@ -702,6 +722,7 @@ namespace FrameWork.Data.HardwareCodecs {
               if (hasAspectRatio) hash ^= aspectRatio_.GetHashCode();
               if (hasProgressive) hash ^= progressive_.GetHashCode();
               if (hasKeyframeRate) hash ^= keyframeRate_.GetHashCode();
+              if (hasCodecProfile) hash ^= codecProfile_.GetHashCode();
               if (hasAvgBitrate) hash ^= avgBitrate_.GetHashCode();
               if (hasMaxBitrate) hash ^= maxBitrate_.GetHashCode();
               if (hasLut) hash ^= lut_.GetHashCode();
@@ -717,6 +738,7 @@ namespace FrameWork.Data.HardwareCodecs {
               if (hasAspectRatio != other.hasAspectRatio || (hasAspectRatio && !aspectRatio_.Equals(other.aspectRatio_))) return false;
               if (hasProgressive != other.hasProgressive || (hasProgressive && !progressive_.Equals(other.progressive_))) return false;
               if (hasKeyframeRate != other.hasKeyframeRate || (hasKeyframeRate && !keyframeRate_.Equals(other.keyframeRate_))) return false;
+              if (hasCodecProfile != other.hasCodecProfile || (hasCodecProfile && !codecProfile_.Equals(other.codecProfile_))) return false;
               if (hasAvgBitrate != other.hasAvgBitrate || (hasAvgBitrate && !avgBitrate_.Equals(other.avgBitrate_))) return false;
               if (hasMaxBitrate != other.hasMaxBitrate || (hasMaxBitrate && !maxBitrate_.Equals(other.maxBitrate_))) return false;
               if (hasLut != other.hasLut || (hasLut && !lut_.Equals(other.lut_))) return false;
@@ -730,6 +752,7 @@ namespace FrameWork.Data.HardwareCodecs {
               PrintField("aspect_ratio", hasAspectRatio, aspectRatio_, writer);
               PrintField("progressive", hasProgressive, progressive_, writer);
               PrintField("keyframe_rate", hasKeyframeRate, keyframeRate_, writer);
+              PrintField("codec_profile", hasCodecProfile, codecProfile_, writer);
               PrintField("avg_bitrate", hasAvgBitrate, avgBitrate_, writer);
               PrintField("max_bitrate", hasMaxBitrate, maxBitrate_, writer);
               PrintField("lut", hasLut, lut_, writer);
@@ -886,6 +909,9 @@ namespace FrameWork.Data.HardwareCodecs {
                 if (other.HasKeyframeRate) {
                   KeyframeRate = other.KeyframeRate;
                 }
+                if (other.HasCodecProfile) {
+                  CodecProfile = other.CodecProfile;
+                }
                 if (other.HasAvgBitrate) {
                   AvgBitrate = other.AvgBitrate;
                 }
@@ -954,6 +980,13 @@ namespace FrameWork.Data.HardwareCodecs {
                     }
                     case 480: {
                       result.hasKeyframeRate = input.ReadInt32(ref result.keyframeRate_);
+                      break;
+                    }
+                    case 520: {
+                      object unknown;
+                      if(input.ReadEnum(ref result.codecProfile_, out unknown)) {
+                        result.hasCodecProfile = true;
+                      }
                       break;
                     }
                     case 560: {
@@ -1139,6 +1172,29 @@ namespace FrameWork.Data.HardwareCodecs {
                 return this;
               }
 
+              public bool HasCodecProfile {
+                get { return result.hasCodecProfile; }
+              }
+
+              public global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings.Types.e_codec_profile CodecProfile {
+                get { return result.CodecProfile; }
+                set { SetCodecProfile(value); }
+              }
+
+              public Builder SetCodecProfile(global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings.Types.e_codec_profile value) {
+                PrepareBuilder();
+                result.hasCodecProfile = true;
+                result.codecProfile_ = value;
+                return this;
+              }
+
+              public Builder ClearCodecProfile() {
+                PrepareBuilder();
+                result.hasCodecProfile = false;
+                result.codecProfile_ = global::FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types.settings.Types.e_codec_profile.k_baseline;
+                return this;
+              }
+
               public bool HasAvgBitrate {
                 get { return result.hasAvgBitrate; }
               }
@@ -1232,6 +1288,14 @@ namespace FrameWork.Data.HardwareCodecs {
 
             }
             public static partial class Types {
+              public enum e_codec_profile {
+                k_baseline = 0,
+                k_main = 1,
+                k_high = 2,
+                k_hevc_main = 3,
+                k_hevc_main10 = 4,
+              }
+
               public sealed partial class frame_rate_type : pb::GeneratedMessageLite<frame_rate_type, frame_rate_type.Builder> {
                 private static readonly frame_rate_type defaultInstance = new frame_rate_type().MakeReadOnly();
 

@@ -22,6 +22,9 @@ namespace FrameWork.Data.Switcher {
             frame_sync_type_off = 0,
             frame_sync_type_on = 1,
             frame_sync_type_on_with_jitter = 2,
+            FrameSyncOff = 0,
+            FrameSyncOn = 1,
+            FrameSyncAuto = 2,
           }
 
           public sealed partial class object_tracking_type : pb::GeneratedMessageLite<object_tracking_type, object_tracking_type.Builder> {
@@ -35,6 +38,7 @@ namespace FrameWork.Data.Switcher {
                 preview_alpha = 1,
                 preview_outline = 2,
                 preview_all = 3,
+                INPUT = 4,
               }
 
               public sealed partial class constraints_type : pb::GeneratedMessageLite<constraints_type, constraints_type.Builder> {

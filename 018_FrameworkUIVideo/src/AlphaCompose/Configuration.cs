@@ -1,4 +1,3 @@
-using Utilities.ProtocolBuffers;
 using FrameWork.Data.AlphaCompose;
 using Wfr = FrameWork.Data.AlphaCompose;
 

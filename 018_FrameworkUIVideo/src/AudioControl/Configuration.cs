@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Runtime.CompilerServices;
 using FrameWork.Data.AudioControl;
-using Utilities.ProtocolBuffers;
 using System;
 
 namespace Framework.UI.Video.AudioControl

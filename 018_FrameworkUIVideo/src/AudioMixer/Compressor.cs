@@ -5,7 +5,6 @@ using FrameWork.Data.AudioMixer;
 using Components.UI.Macros;
 using Components.UI.Shortcuts;
 using Framework.UI;
-using Utilities.ProtocolBuffers;
 using Ui = FrameWork.Data.AudioMixer.ui_configuration;
 using System;
 

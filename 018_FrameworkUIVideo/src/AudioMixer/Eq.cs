@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
 using Components.UI.Shortcuts;
-using Utilities.ProtocolBuffers;
 using System.Xml.Linq;
 using System;
 using System.Collections.Specialized;

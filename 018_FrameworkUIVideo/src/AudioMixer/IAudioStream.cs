@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using Ui = FrameWork.Data.AudioMixer.ui_configuration;
+using Components.UI.AudioMixer;
 
 namespace Framework.UI.Video.AudioMixer
 {

@@ -4,7 +4,6 @@ using FrameWork.Data.AudioMixer;
 using Components.UI.Macros;
 using Components.UI.Shortcuts;
 using Framework.UI;
-using Utilities.ProtocolBuffers;
 
 namespace Framework.UI.Video.AudioMixer
 {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Framework.UI.Admin;
 using Components.UI.Shortcuts;
+using Framework.UI.Commands;
 
 namespace Framework.UI.Video.External
 {

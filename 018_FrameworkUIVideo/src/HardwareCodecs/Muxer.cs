@@ -1,4 +1,4 @@
-using FrameWork.Data.HardwareCodecs.muxer.Types;
+using static FrameWork.Data.HardwareCodecs.muxer.Types;
 
 namespace Framework.UI.Video.HardwareCodecs
 {

@@ -26,7 +26,7 @@ namespace Framework.UI.Video.InputSettings
         /// The default Id is a fixed GUID string, so LutWrapper.Id parses it.
         /// </summary>
         [Fc4Default(Fc4Default.DefaultType.UseCustomDefault, "00000000-0000-0000-0000-000000000001")]
-        [VmBinding("Id", typeof(FrameWork.Data.Switcher.input_settings.Types.lut_type.Builder))]
+        [VmBinding("Id", typeof(FrameWork.Data.Switcher.display_settings.Types.lut_type.Builder))]
         public String IdStr
         {
             get
@@ -44,7 +44,7 @@ namespace Framework.UI.Video.InputSettings
         }
 
         [Fc4Default(Fc4Default.DefaultType.UseCustomDefault, "")]
-        [VmBinding("Name", typeof(FrameWork.Data.Switcher.input_settings.Types.lut_type.Builder))]
+        [VmBinding("Name", typeof(FrameWork.Data.Switcher.display_settings.Types.lut_type.Builder))]
         public String Name
         {
             get
@@ -65,7 +65,7 @@ namespace Framework.UI.Video.InputSettings
         /// The default FilePath is the literal "None", not empty or null.
         /// </summary>
         [Fc4Default(Fc4Default.DefaultType.UseCustomDefault, "None")]
-        [VmBinding("FilePath", typeof(FrameWork.Data.Switcher.input_settings.Types.lut_type.Builder))]
+        [VmBinding("FilePath", typeof(FrameWork.Data.Switcher.display_settings.Types.lut_type.Builder))]
         public String FilePath
         {
             get

@@ -1,6 +1,6 @@
 using System;
 using Components.UI.Services.Interfaces.Services.SessionInformation;
-using FrameWork.Data.Launcher.configuration.Types;
+using static FrameWork.Data.Launcher.configuration.Types;
 
 namespace Framework.UI.Video.Launcher
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Services.Interfaces.Services.InputService;
+using Components.UI.Controls;
 
 namespace Framework.UI.Video.Lut
 {

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using Framework.UI.Video.HardwareCodecs.StreamOut.H264;
+using static Framework.UI.Video.HardwareCodecs.StreamOut.H264;
 
 namespace Framework.UI.Video.Lut
 {

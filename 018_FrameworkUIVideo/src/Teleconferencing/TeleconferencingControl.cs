@@ -3,7 +3,6 @@ using System;
 using static FrameWork.Data.Teleconferencing.teleconferencing_application.Types.application_control;
 using static FrameWork.Data.Teleconferencing.teleconferencing_application.Types.application_control.Types;
 
-using Utilities;
 
 namespace Framework.UI.Video.Teleconferencing
 {

@@ -3,7 +3,6 @@ using System;
 using static FrameWork.Data.Teleconferencing.teleconferencing_application.Types.call_participant;
 using static FrameWork.Data.Teleconferencing.teleconferencing_application.Types.call_participant.Types;
 
-using Utilities;
 
 namespace Framework.UI.Video.Teleconferencing
 {

@@ -1,4 +1,5 @@
 using FrameWork.Data.WebServer;
+using FrameWork.Communication4.CLR;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -19,5 +19,11 @@ namespace Framework.UI.Graphics
                 };
             }
         }
+
+        /// <summary>The name of the display adapter; empty, as the stand-in does not query the graphics driver.</summary>
+        public string AdapterName
+        {
+            get { return string.Empty; }
+        }
     }
 }

@@ -1,4 +1,4 @@
-using FrameWork.Data.HardwareCodecs.stream_out.Types.aac.Types;
+using static FrameWork.Data.HardwareCodecs.stream_out.Types.aac.Types;
 
 namespace Framework.UI.Video.HardwareCodecs.StreamOut
 {

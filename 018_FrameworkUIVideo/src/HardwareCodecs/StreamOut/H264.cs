@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using Components.UI.Controls;
 using Components.UI.Shortcuts;
-using FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types;
+using static FrameWork.Data.HardwareCodecs.stream_out.Types.h264.Types;
 using Components.UI.Services.Interfaces.Services.InputService;
 using Components.UI.Services.Interfaces.Services;
 using Framework.UI.Video.Lut;

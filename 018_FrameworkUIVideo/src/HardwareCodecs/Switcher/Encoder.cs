@@ -1,5 +1,5 @@
 using System.Collections.ObjectModel;
-using FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types;
+using static FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types;
 using Settings = FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types.settings;
 
 namespace Framework.UI.Video.HardwareCodecs.Switcher

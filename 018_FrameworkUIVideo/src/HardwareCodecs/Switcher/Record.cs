@@ -1,6 +1,6 @@
 using Framework.UI.Admin;
 using Components.UI.Shortcuts;
-using FrameWork.Data.HardwareCodecs.switcher.Types.ntrecord.Types;
+using static FrameWork.Data.HardwareCodecs.switcher.Types.ntrecord.Types;
 using Settings = FrameWork.Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings;
 using OutputType = FrameWork.Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type;
 using MuxerType = FrameWork.Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type;

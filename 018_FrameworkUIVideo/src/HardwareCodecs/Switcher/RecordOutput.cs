@@ -1,7 +1,7 @@
 using Framework.UI.Admin;
 using Components.UI.Shortcuts;
 using Framework.UI.Video.HardwareCodecs.StreamOut;
-using FrameWork.Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types;
+using static FrameWork.Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types;
 using OutputType = FrameWork.Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type;
 using MuxerType = FrameWork.Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type;
 

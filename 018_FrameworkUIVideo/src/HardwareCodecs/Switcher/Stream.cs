@@ -1,7 +1,7 @@
 using Framework.UI.Admin;
 using Components.UI.Shortcuts;
 using Framework.UI.Video.HardwareCodecs.StreamOut;
-using FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types;
+using static FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types;
 using OutputType =  FrameWork.Data.HardwareCodecs.switcher.Types.encoder.Types.settings.Types.stream_type;
 
 namespace Framework.UI.Video.HardwareCodecs.Switcher

@@ -1,5 +1,4 @@
 using System;
-using Framework.UI.Utilities.Helper;
 
 namespace Framework.UI.Video.Network.Input
 {

@@ -1,8 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Resources;
-using Framework.UI.Shortcuts;
 using Framework.UI.Video.Network;
-using FrameWork.Communication.CLR;
 using FrameWork.Data.Network;
 using FrameWork.Data.Network.Output;
 using FrameWork.Debug.CLR;

@@ -1,5 +1,4 @@
-using FrameWork.Data.Switcher.input_priority.Types.input_type.Types;
-using Framework.UI.Utilities.Helper;
+using static FrameWork.Data.Switcher.input_priority.Types.input_type.Types;
 
 namespace Framework.UI.Video.Network.Output
 {

@@ -1,6 +1,5 @@
 using System;
 
-using Utilities;
 
 namespace Framework.UI.Video.Switcher.DisplaySettings
 {

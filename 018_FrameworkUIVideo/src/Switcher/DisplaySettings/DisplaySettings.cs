@@ -6,7 +6,6 @@ using Components.UI.Services.Interfaces.Services.InputService;
 
 using Framework.UI.Video.Lut;
 
-using Utilities;
 
 namespace Framework.UI.Video.Switcher.DisplaySettings
 {

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 
-using Utilities;
 
 using static FrameWork.Data.Switcher.input_priority.Types.input_type;
 

@@ -3,11 +3,11 @@ using System.Windows;
 using System.Windows.Input;
 
 using Components.UI.Config;
+using Framework.UI.Commands;
 
 using static FrameWork.Data.Switcher.playback_settings.Types.physical_input_type;
 using static FrameWork.Data.Switcher.playback_settings.Types.physical_input_type.Types;
 
-using Utilities;
 
 namespace Framework.UI.Video.Switcher.PlaybackSettings
 {

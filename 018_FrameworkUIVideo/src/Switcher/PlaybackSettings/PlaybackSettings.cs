@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 
-using Utilities;
 
 namespace Framework.UI.Video.Switcher.PlaybackSettings
 {

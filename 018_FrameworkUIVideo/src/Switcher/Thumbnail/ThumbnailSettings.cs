@@ -1,4 +1,3 @@
-using Utilities;
 
 namespace Framework.UI.Video.Switcher.Thumbnail
 {

@@ -1,0 +1,43 @@
+namespace Framework.UI.Video.Switcher.DisplaySettings
+{
+	/// <summary>
+	/// The native window handles of the switcher display (display_settings switcher_windows_type).
+	/// </summary>
+	public class SwitcherWindows : ViewModel
+	{
+		#region members
+		private long _HwndPreviews;
+		private long _HwndContainer;
+		#endregion //members
+
+		public SwitcherWindows( RootViewModel owner, ViewModel parent ) : base( owner, parent ){ }
+
+		#region multiplexer properties
+
+		[VmBinding]
+		public long HwndPreviews
+		{
+			get { return _HwndPreviews; }
+			set
+			{
+				if (value == _HwndPreviews) return;
+				_HwndPreviews = value;
+				NotifyPropertyChanged(nameof(HwndPreviews));
+			}
+		}
+
+		[VmBinding]
+		public long HwndContainer
+		{
+			get { return _HwndContainer; }
+			set
+			{
+				if (value == _HwndContainer) return;
+				_HwndContainer = value;
+				NotifyPropertyChanged(nameof(HwndContainer));
+			}
+		}
+
+		#endregion //multiplexer properties
+	}
+}

@@ -1,0 +1,59 @@
+// Replacement for Framework.UI's DeferAction, written from its callers.
+using System;
+using System.Windows;
+using System.Windows.Threading;
+
+namespace Framework.UI
+{
+    /// <summary>
+    /// Runs an action once calls have stopped for the given time, with the value of the last call:
+    /// each Defer restarts the wait. The action runs on the application's dispatcher at the given
+    /// priority, or on a timer thread when there is no application.
+    /// </summary>
+    public class DeferAction<T>
+    {
+        private readonly Action<T> m_action;
+        private readonly DispatcherPriority m_priority;
+        private readonly object m_lock = new object();
+        private System.Threading.Timer m_timer;
+        private T m_value;
+
+        /// <summary>The last argument is the engine's own option; here every call is deferred alike.</summary>
+        public DeferAction(Action<T> action, DispatcherPriority priority, bool flag)
+        {
+            m_action = action;
+            m_priority = priority;
+        }
+
+        public void Defer(TimeSpan delay, T value)
+        {
+            lock (m_lock)
+            {
+                m_value = value;
+                if (m_timer == null)
+                {
+                    m_timer = new System.Threading.Timer(_ => Run());
+                }
+                m_timer.Change(delay, System.Threading.Timeout.InfiniteTimeSpan);
+            }
+        }
+
+        private void Run()
+        {
+            T value;
+            lock (m_lock)
+            {
+                value = m_value;
+            }
+            Dispatcher dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher == null)
+            {
+                m_action(value);
+            }
+            else
+            {
+                dispatcher.BeginInvoke(m_priority, m_action, value);
+            }
+        }
+    }
+}

@@ -1,0 +1,53 @@
+// Replacement for Framework.UI's DynamicBindableObject, written from its callers.
+using System.Collections.Generic;
+using System.ComponentModel;
+
+namespace Framework.UI
+{
+    /// <summary>
+    /// An object whose properties are kept by name: a subclass's properties read and write them
+    /// through GetPropertyValue and SetPropertyValue, and a change raises PropertyChanged.
+    /// </summary>
+    public class DynamicBindableObject : INotifyPropertyChanged
+    {
+        private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>The value stored under the name; null when none is.</summary>
+        public object GetPropertyValue(string propertyName)
+        {
+            lock (m_values)
+            {
+                m_values.TryGetValue(propertyName, out object value);
+                return value;
+            }
+        }
+
+        /// <summary>The value stored under the name; the type's default when none is.</summary>
+        public T GetPropertyValue<T>(string propertyName)
+        {
+            object value = GetPropertyValue(propertyName);
+            return value is T ? (T)value : default(T);
+        }
+
+        /// <summary>Stores the value; a value that differs from the stored one is notified.</summary>
+        public void SetPropertyValue(string propertyName, object value)
+        {
+            lock (m_values)
+            {
+                if (m_values.TryGetValue(propertyName, out object old) && Equals(old, value))
+                {
+                    return;
+                }
+                m_values[propertyName] = value;
+            }
+            NotifyPropertyChanged(propertyName);
+        }
+
+        protected virtual void NotifyPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}

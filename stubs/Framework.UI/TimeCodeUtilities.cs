@@ -1,0 +1,23 @@
+// Replacement for Framework.UI's timecode formatting (TimeCodeUtilities), written from its callers.
+using System;
+using System.Globalization;
+
+namespace Framework.UI
+{
+    public static class TimeCodeUtilities
+    {
+        /// <summary>
+        /// Seconds as "HH:MM:SS:FF" at the frame rate, the frame counted at the whole rate that is
+        /// nearest (30 for 29.97); for example 3661.5 s at 25 gives "01:01:01:12".
+        /// </summary>
+        public static string ConvertSecondsToString(double seconds, double framerate)
+        {
+            int rate = Math.Max(1, (int)Math.Round(framerate));
+            long totalFrames = (long)Math.Floor(Math.Max(0, seconds) * rate + 1e-6);
+            long frames = totalFrames % rate;
+            long totalSeconds = totalFrames / rate;
+            return string.Format(CultureInfo.InvariantCulture, "{0:00}:{1:00}:{2:00}:{3:00}",
+                totalSeconds / 3600, (totalSeconds / 60) % 60, totalSeconds % 60, frames);
+        }
+    }
+}
