@@ -1728,137 +1728,231 @@ namespace FrameWork.Data.AudioMixer {
         }
       }
       public sealed partial class audio_macro_data : pb::GeneratedMessageLite<audio_macro_data, audio_macro_data.Builder> {
-        private static readonly audio_macro_data defaultInstance = new audio_macro_data().MakeReadOnly();
-
-        private static readonly string[] _audioMacroDataFieldNames = new string[] {  };
-
-        private static readonly uint[] _audioMacroDataFieldTags = new uint[] {  };
-
         private audio_macro_data() { }
-
+        private static readonly audio_macro_data defaultInstance = new audio_macro_data().MakeReadOnly();
+        private static readonly string[] _audioMacroDataFieldNames = new string[] { "delay_ms", "is_enabled", "is_enabled_globally", "macro_threshold", "selected_off_event", "selected_on_event" };
+        private static readonly uint[] _audioMacroDataFieldTags = new uint[] { 48, 24, 32, 45, 18, 10 };
         public static audio_macro_data DefaultInstance {
           get { return defaultInstance; }
         }
-
+    
         public override audio_macro_data DefaultInstanceForType {
           get { return DefaultInstance; }
         }
-
+    
         protected override audio_macro_data ThisMessage {
           get { return this; }
         }
-
+    
+        public const int SelectedOnEventFieldNumber = 1;
+        private bool hasSelectedOnEvent;
+        private string selectedOnEvent_ = "";
+        public bool HasSelectedOnEvent {
+          get { return hasSelectedOnEvent; }
+        }
+        public string SelectedOnEvent {
+          get { return selectedOnEvent_; }
+        }
+    
+        public const int SelectedOffEventFieldNumber = 2;
+        private bool hasSelectedOffEvent;
+        private string selectedOffEvent_ = "";
+        public bool HasSelectedOffEvent {
+          get { return hasSelectedOffEvent; }
+        }
+        public string SelectedOffEvent {
+          get { return selectedOffEvent_; }
+        }
+    
+        public const int IsEnabledFieldNumber = 3;
+        private bool hasIsEnabled;
+        private bool isEnabled_ = false;
+        public bool HasIsEnabled {
+          get { return hasIsEnabled; }
+        }
+        public bool IsEnabled {
+          get { return isEnabled_; }
+        }
+    
+        public const int IsEnabledGloballyFieldNumber = 4;
+        private bool hasIsEnabledGlobally;
+        private bool isEnabledGlobally_ = false;
+        public bool HasIsEnabledGlobally {
+          get { return hasIsEnabledGlobally; }
+        }
+        public bool IsEnabledGlobally {
+          get { return isEnabledGlobally_; }
+        }
+    
+        public const int MacroThresholdFieldNumber = 5;
+        private bool hasMacroThreshold;
+        private float macroThreshold_ = 0F;
+        public bool HasMacroThreshold {
+          get { return hasMacroThreshold; }
+        }
+        public float MacroThreshold {
+          get { return macroThreshold_; }
+        }
+    
+        public const int DelayMsFieldNumber = 6;
+        private bool hasDelayMs;
+        private int delayMs_ = 0;
+        public bool HasDelayMs {
+          get { return hasDelayMs; }
+        }
+        public int DelayMs {
+          get { return delayMs_; }
+        }
+    
         public override bool IsInitialized {
           get {
             return true;
           }
         }
-
+    
         public override void WriteTo(pb::ICodedOutputStream output) {
           int size = SerializedSize;
           string[] field_names = _audioMacroDataFieldNames;
+          if (hasSelectedOnEvent) {
+            output.WriteString(1, field_names[5], SelectedOnEvent);
+          }
+          if (hasSelectedOffEvent) {
+            output.WriteString(2, field_names[4], SelectedOffEvent);
+          }
+          if (hasIsEnabled) {
+            output.WriteBool(3, field_names[1], IsEnabled);
+          }
+          if (hasIsEnabledGlobally) {
+            output.WriteBool(4, field_names[2], IsEnabledGlobally);
+          }
+          if (hasMacroThreshold) {
+            output.WriteFloat(5, field_names[3], MacroThreshold);
+          }
+          if (hasDelayMs) {
+            output.WriteInt32(6, field_names[0], DelayMs);
+          }
         }
-
+    
         private int memoizedSerializedSize = -1;
-
         public override int SerializedSize {
           get {
             int size = memoizedSerializedSize;
             if (size != -1) return size;
-            
+        
             size = 0;
+            if (hasSelectedOnEvent) {
+              size += pb::CodedOutputStream.ComputeStringSize(1, SelectedOnEvent);
+            }
+            if (hasSelectedOffEvent) {
+              size += pb::CodedOutputStream.ComputeStringSize(2, SelectedOffEvent);
+            }
+            if (hasIsEnabled) {
+              size += pb::CodedOutputStream.ComputeBoolSize(3, IsEnabled);
+            }
+            if (hasIsEnabledGlobally) {
+              size += pb::CodedOutputStream.ComputeBoolSize(4, IsEnabledGlobally);
+            }
+            if (hasMacroThreshold) {
+              size += pb::CodedOutputStream.ComputeFloatSize(5, MacroThreshold);
+            }
+            if (hasDelayMs) {
+              size += pb::CodedOutputStream.ComputeInt32Size(6, DelayMs);
+            }
             memoizedSerializedSize = size;
             return size;
           }
         }
-
+    
         public override int GetHashCode() {
           int hash = GetType().GetHashCode();
+          if (hasSelectedOnEvent) hash ^= selectedOnEvent_.GetHashCode();
+          if (hasSelectedOffEvent) hash ^= selectedOffEvent_.GetHashCode();
+          if (hasIsEnabled) hash ^= isEnabled_.GetHashCode();
+          if (hasIsEnabledGlobally) hash ^= isEnabledGlobally_.GetHashCode();
+          if (hasMacroThreshold) hash ^= macroThreshold_.GetHashCode();
+          if (hasDelayMs) hash ^= delayMs_.GetHashCode();
           return hash;
         }
-
+    
         public override bool Equals(object obj) {
           audio_macro_data other = obj as audio_macro_data;
           if (other == null) return false;
+          if (hasSelectedOnEvent != other.hasSelectedOnEvent || (hasSelectedOnEvent && !selectedOnEvent_.Equals(other.selectedOnEvent_))) return false;
+          if (hasSelectedOffEvent != other.hasSelectedOffEvent || (hasSelectedOffEvent && !selectedOffEvent_.Equals(other.selectedOffEvent_))) return false;
+          if (hasIsEnabled != other.hasIsEnabled || (hasIsEnabled && !isEnabled_.Equals(other.isEnabled_))) return false;
+          if (hasIsEnabledGlobally != other.hasIsEnabledGlobally || (hasIsEnabledGlobally && !isEnabledGlobally_.Equals(other.isEnabledGlobally_))) return false;
+          if (hasMacroThreshold != other.hasMacroThreshold || (hasMacroThreshold && !macroThreshold_.Equals(other.macroThreshold_))) return false;
+          if (hasDelayMs != other.hasDelayMs || (hasDelayMs && !delayMs_.Equals(other.delayMs_))) return false;
           return true;
         }
-
+    
         public override void PrintTo(global::System.IO.TextWriter writer) {
+          PrintField("selected_on_event", hasSelectedOnEvent, selectedOnEvent_, writer);
+          PrintField("selected_off_event", hasSelectedOffEvent, selectedOffEvent_, writer);
+          PrintField("is_enabled", hasIsEnabled, isEnabled_, writer);
+          PrintField("is_enabled_globally", hasIsEnabledGlobally, isEnabledGlobally_, writer);
+          PrintField("macro_threshold", hasMacroThreshold, macroThreshold_, writer);
+          PrintField("delay_ms", hasDelayMs, delayMs_, writer);
         }
-
+    
         public static audio_macro_data ParseFrom(pb::ByteString data) {
-          return ((Builder) CreateBuilder().MergeFrom(data)).BuildParsed();
+          return CreateBuilder().MergeFrom(data).BuildParsed();
         }
-
         public static audio_macro_data ParseFrom(pb::ByteString data, pb::ExtensionRegistry extensionRegistry) {
-          return ((Builder) CreateBuilder().MergeFrom(data, extensionRegistry)).BuildParsed();
+          return CreateBuilder().MergeFrom(data, extensionRegistry).BuildParsed();
         }
-
         public static audio_macro_data ParseFrom(byte[] data) {
-          return ((Builder) CreateBuilder().MergeFrom(data)).BuildParsed();
+          return CreateBuilder().MergeFrom(data).BuildParsed();
         }
-
         public static audio_macro_data ParseFrom(byte[] data, pb::ExtensionRegistry extensionRegistry) {
-          return ((Builder) CreateBuilder().MergeFrom(data, extensionRegistry)).BuildParsed();
+          return CreateBuilder().MergeFrom(data, extensionRegistry).BuildParsed();
         }
-
         public static audio_macro_data ParseFrom(global::System.IO.Stream input) {
-          return ((Builder) CreateBuilder().MergeFrom(input)).BuildParsed();
+          return CreateBuilder().MergeFrom(input).BuildParsed();
         }
-
         public static audio_macro_data ParseFrom(global::System.IO.Stream input, pb::ExtensionRegistry extensionRegistry) {
-          return ((Builder) CreateBuilder().MergeFrom(input, extensionRegistry)).BuildParsed();
+          return CreateBuilder().MergeFrom(input, extensionRegistry).BuildParsed();
         }
-
         public static audio_macro_data ParseDelimitedFrom(global::System.IO.Stream input) {
-          return ((Builder) CreateBuilder().MergeDelimitedFrom(input)).BuildParsed();
+          return CreateBuilder().MergeDelimitedFrom(input).BuildParsed();
         }
-
         public static audio_macro_data ParseDelimitedFrom(global::System.IO.Stream input, pb::ExtensionRegistry extensionRegistry) {
-          return ((Builder) CreateBuilder().MergeDelimitedFrom(input, extensionRegistry)).BuildParsed();
+          return CreateBuilder().MergeDelimitedFrom(input, extensionRegistry).BuildParsed();
         }
-
         public static audio_macro_data ParseFrom(pb::ICodedInputStream input) {
-          return ((Builder) CreateBuilder().MergeFrom(input)).BuildParsed();
+          return CreateBuilder().MergeFrom(input).BuildParsed();
         }
-
         public static audio_macro_data ParseFrom(pb::ICodedInputStream input, pb::ExtensionRegistry extensionRegistry) {
-          return ((Builder) CreateBuilder().MergeFrom(input, extensionRegistry)).BuildParsed();
+          return CreateBuilder().MergeFrom(input, extensionRegistry).BuildParsed();
         }
-
         private audio_macro_data MakeReadOnly() {
           return this;
         }
-
+    
         public static Builder CreateBuilder() { return new Builder(); }
-
         public override Builder ToBuilder() { return CreateBuilder(this); }
-
         public override Builder CreateBuilderForType() { return new Builder(); }
-
         public static Builder CreateBuilder(audio_macro_data prototype) {
           return new Builder(prototype);
         }
-
+    
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         public sealed partial class Builder : pb::GeneratedBuilderLite<audio_macro_data, Builder> {
           protected override Builder ThisBuilder {
             get { return this; }
           }
-
-          private bool resultIsReadOnly;
-
-          private audio_macro_data result;
-
           public Builder() {
             result = DefaultInstance;
             resultIsReadOnly = true;
           }
-
           internal Builder(audio_macro_data cloneFrom) {
             result = cloneFrom;
             resultIsReadOnly = true;
           }
-
+      
+          private bool resultIsReadOnly;
+          private audio_macro_data result;
+      
           private audio_macro_data PrepareBuilder() {
             if (resultIsReadOnly) {
               audio_macro_data original = result;
@@ -1868,21 +1962,21 @@ namespace FrameWork.Data.AudioMixer {
             }
             return result;
           }
-
+      
           public override bool IsInitialized {
             get { return result.IsInitialized; }
           }
-
+      
           protected override audio_macro_data MessageBeingBuilt {
             get { return PrepareBuilder(); }
           }
-
+      
           public override Builder Clear() {
             result = DefaultInstance;
             resultIsReadOnly = true;
             return this;
           }
-
+      
           public override Builder Clone() {
             if (resultIsReadOnly) {
               return new Builder(result);
@@ -1890,11 +1984,11 @@ namespace FrameWork.Data.AudioMixer {
               return new Builder().MergeFrom(result);
             }
           }
-
+      
           public override audio_macro_data DefaultInstanceForType {
             get { return global::FrameWork.Data.AudioMixer.ui_configuration.Types.audio_macro_data.DefaultInstance; }
           }
-
+      
           public override audio_macro_data BuildPartial() {
             if (resultIsReadOnly) {
               return result;
@@ -1902,7 +1996,7 @@ namespace FrameWork.Data.AudioMixer {
             resultIsReadOnly = true;
             return result.MakeReadOnly();
           }
-
+      
           public override Builder MergeFrom(pb::IMessageLite other) {
             if (other is audio_macro_data) {
               return MergeFrom((audio_macro_data) other);
@@ -1911,17 +2005,35 @@ namespace FrameWork.Data.AudioMixer {
               return this;
             }
           }
-
+      
           public override Builder MergeFrom(audio_macro_data other) {
             if (other == global::FrameWork.Data.AudioMixer.ui_configuration.Types.audio_macro_data.DefaultInstance) return this;
             PrepareBuilder();
+            if (other.HasSelectedOnEvent) {
+              SelectedOnEvent = other.SelectedOnEvent;
+            }
+            if (other.HasSelectedOffEvent) {
+              SelectedOffEvent = other.SelectedOffEvent;
+            }
+            if (other.HasIsEnabled) {
+              IsEnabled = other.IsEnabled;
+            }
+            if (other.HasIsEnabledGlobally) {
+              IsEnabledGlobally = other.IsEnabledGlobally;
+            }
+            if (other.HasMacroThreshold) {
+              MacroThreshold = other.MacroThreshold;
+            }
+            if (other.HasDelayMs) {
+              DelayMs = other.DelayMs;
+            }
             return this;
           }
-
+      
           public override Builder MergeFrom(pb::ICodedInputStream input) {
             return MergeFrom(input, pb::ExtensionRegistry.Empty);
           }
-
+      
           public override Builder MergeFrom(pb::ICodedInputStream input, pb::ExtensionRegistry extensionRegistry) {
             PrepareBuilder();
             uint tag;
@@ -1947,12 +2059,158 @@ namespace FrameWork.Data.AudioMixer {
                   ParseUnknownField(input, extensionRegistry, tag, field_name);
                   break;
                 }
+                case 10: {
+                  result.hasSelectedOnEvent = input.ReadString(ref result.selectedOnEvent_);
+                  break;
+                }
+                case 18: {
+                  result.hasSelectedOffEvent = input.ReadString(ref result.selectedOffEvent_);
+                  break;
+                }
+                case 24: {
+                  result.hasIsEnabled = input.ReadBool(ref result.isEnabled_);
+                  break;
+                }
+                case 32: {
+                  result.hasIsEnabledGlobally = input.ReadBool(ref result.isEnabledGlobally_);
+                  break;
+                }
+                case 45: {
+                  result.hasMacroThreshold = input.ReadFloat(ref result.macroThreshold_);
+                  break;
+                }
+                case 48: {
+                  result.hasDelayMs = input.ReadInt32(ref result.delayMs_);
+                  break;
+                }
               }
             }
-            
+        
             return this;
           }
-
+      
+      
+          public bool HasSelectedOnEvent {
+            get { return result.hasSelectedOnEvent; }
+          }
+          public string SelectedOnEvent {
+            get { return result.SelectedOnEvent; }
+            set { SetSelectedOnEvent(value); }
+          }
+          public Builder SetSelectedOnEvent(string value) {
+            pb::ThrowHelper.ThrowIfNull(value, "value");
+            PrepareBuilder();
+            result.hasSelectedOnEvent = true;
+            result.selectedOnEvent_ = value;
+            return this;
+          }
+          public Builder ClearSelectedOnEvent() {
+            PrepareBuilder();
+            result.hasSelectedOnEvent = false;
+            result.selectedOnEvent_ = "";
+            return this;
+          }
+      
+          public bool HasSelectedOffEvent {
+            get { return result.hasSelectedOffEvent; }
+          }
+          public string SelectedOffEvent {
+            get { return result.SelectedOffEvent; }
+            set { SetSelectedOffEvent(value); }
+          }
+          public Builder SetSelectedOffEvent(string value) {
+            pb::ThrowHelper.ThrowIfNull(value, "value");
+            PrepareBuilder();
+            result.hasSelectedOffEvent = true;
+            result.selectedOffEvent_ = value;
+            return this;
+          }
+          public Builder ClearSelectedOffEvent() {
+            PrepareBuilder();
+            result.hasSelectedOffEvent = false;
+            result.selectedOffEvent_ = "";
+            return this;
+          }
+      
+          public bool HasIsEnabled {
+            get { return result.hasIsEnabled; }
+          }
+          public bool IsEnabled {
+            get { return result.IsEnabled; }
+            set { SetIsEnabled(value); }
+          }
+          public Builder SetIsEnabled(bool value) {
+            PrepareBuilder();
+            result.hasIsEnabled = true;
+            result.isEnabled_ = value;
+            return this;
+          }
+          public Builder ClearIsEnabled() {
+            PrepareBuilder();
+            result.hasIsEnabled = false;
+            result.isEnabled_ = false;
+            return this;
+          }
+      
+          public bool HasIsEnabledGlobally {
+            get { return result.hasIsEnabledGlobally; }
+          }
+          public bool IsEnabledGlobally {
+            get { return result.IsEnabledGlobally; }
+            set { SetIsEnabledGlobally(value); }
+          }
+          public Builder SetIsEnabledGlobally(bool value) {
+            PrepareBuilder();
+            result.hasIsEnabledGlobally = true;
+            result.isEnabledGlobally_ = value;
+            return this;
+          }
+          public Builder ClearIsEnabledGlobally() {
+            PrepareBuilder();
+            result.hasIsEnabledGlobally = false;
+            result.isEnabledGlobally_ = false;
+            return this;
+          }
+      
+          public bool HasMacroThreshold {
+            get { return result.hasMacroThreshold; }
+          }
+          public float MacroThreshold {
+            get { return result.MacroThreshold; }
+            set { SetMacroThreshold(value); }
+          }
+          public Builder SetMacroThreshold(float value) {
+            PrepareBuilder();
+            result.hasMacroThreshold = true;
+            result.macroThreshold_ = value;
+            return this;
+          }
+          public Builder ClearMacroThreshold() {
+            PrepareBuilder();
+            result.hasMacroThreshold = false;
+            result.macroThreshold_ = 0F;
+            return this;
+          }
+      
+          public bool HasDelayMs {
+            get { return result.hasDelayMs; }
+          }
+          public int DelayMs {
+            get { return result.DelayMs; }
+            set { SetDelayMs(value); }
+          }
+          public Builder SetDelayMs(int value) {
+            PrepareBuilder();
+            result.hasDelayMs = true;
+            result.delayMs_ = value;
+            return this;
+          }
+          public Builder ClearDelayMs() {
+            PrepareBuilder();
+            result.hasDelayMs = false;
+            result.delayMs_ = 0;
+            return this;
+          }
         }
       }
       public sealed partial class compressor_type : pb::GeneratedMessageLite<compressor_type, compressor_type.Builder> {
