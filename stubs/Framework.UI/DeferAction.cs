@@ -18,8 +18,8 @@ namespace Framework.UI
         private System.Threading.Timer m_timer;
         private T m_value;
 
-        /// <summary>The last argument is the engine's own option; here every call is deferred alike.</summary>
-        public DeferAction(Action<T> action, DispatcherPriority priority, bool flag)
+        /// <summary>useCurrentIndexer is an option of the product's framework; here every call is deferred alike.</summary>
+        public DeferAction(Action<T> action, DispatcherPriority priority, bool useCurrentIndexer)
         {
             m_action = action;
             m_priority = priority;
