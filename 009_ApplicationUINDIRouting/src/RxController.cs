@@ -1,6 +1,6 @@
 using FrameWork.Communication4.CLR;
-using FrameWork.Data.Network.NDI.router;
-using FrameWork.Data.Network.NDI.router.Types;
+using static FrameWork.Data.Network.NDI.router;
+using static FrameWork.Data.Network.NDI.router.Types;
 using Framework.UI.Video;
 using System;
 using System.Collections.Concurrent;

@@ -61,6 +61,19 @@ namespace Framework.UI
         }
 
         /// <summary>
+        /// Makes the culture of the name (such as "en-US") the culture and UI culture of the
+        /// calling thread and of every thread started after.
+        /// </summary>
+        public static void SetApplicationLocale(string locale)
+        {
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.GetCultureInfo(locale);
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
+            System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = culture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            System.Threading.Thread.CurrentThread.CurrentUICulture = culture;
+        }
+
+        /// <summary>
         /// The IPv4 addresses of this machine's network interfaces that are up, and of its loopback.
         /// </summary>
         public static IEnumerable<IPAddress> GetLocalIPAddresses()

@@ -10,7 +10,7 @@ namespace Framework.UI
         /// The text of a native UTF-8 string: up to its terminating zero, or of the given length in
         /// bytes; null for a null pointer.
         /// </summary>
-        public static string Utf8ToString(IntPtr nativeUtf8, uint? length)
+        public static string Utf8ToString(IntPtr nativeUtf8, uint? length = null)
         {
             if (nativeUtf8 == IntPtr.Zero)
             {
