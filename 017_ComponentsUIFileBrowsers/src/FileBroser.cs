@@ -4,7 +4,6 @@ using Components.UI.Config;
 using Components.UI.Controls;
 using Framework.UI;
 using Framework.UI.Video;
-using Framework.Versions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,17 +1,10 @@
 using Components.UI;
 using Components.UI.Config;
 using Components.UI.Controls;
-using Components.UI.FileBrowsers.ThumbnailViews;
 using Components.UI.WindowedControls;
-using Framework.Input;
-using Framework.Main;
 using Framework.UI;
-using Framework.UI.Associations;
-using Framework.UI.Events;
 using Framework.UI.Localization;
-using Framework.UI.Main;
 using Framework.UI.Video;
-using Framework.Win32Utilities;
 using IWshRuntimeLibrary;
 using System;
 using System.Collections.Concurrent;
@@ -24,7 +17,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Runtime.Versioning;
-using Components.UI.WPF_Utilities_USING_WPFTOOLKIT;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -37,7 +29,7 @@ using System.Windows.Threading;
 using WindowsInput;
 using System.Windows.Markup;
 using System.ComponentModel.Design;
-using WPFAnimatedGif = Components.UI.WPF_Utilities_USING_WPFTOOLKIT.WPFAnimatedGif;
+using ShortcutType = Components.UI.Config.DirectoryProperties.ShortcutType;
 
 namespace Components.UI.FileBrowsers
 {
@@ -112,27 +104,27 @@ namespace Components.UI.FileBrowsers
 
                     // Removal only touches the CSSShortcuts category; locations held under other
                     // categories are left in the map.
-                    if (!DictCategoryMappedToDirectory[ShortcutType.CSSShortcuts].Remove(ml.Path))
+                    if (!DictCategoryMappedToDirectory[ShortcutType.MediaBrowserRecents].Remove(ml.Path))
                     {
                         string fp;
                         // Paths may be stored with or without a trailing backslash, so removal
                         // retries with the other form. For example, "C:\Media\" also tries
                         // "C:\Media", and "C:\Media" also tries "C:\Media\".
-                        if (!DictCategoryMappedToDirectory[ShortcutType.CSSShortcuts].Remove((ml.Path.EndsWith("\\")) ? ml.Path.TrimEnd('\\') : ml.Path + "\\"))
+                        if (!DictCategoryMappedToDirectory[ShortcutType.MediaBrowserRecents].Remove((ml.Path.EndsWith("\\")) ? ml.Path.TrimEnd('\\') : ml.Path + "\\"))
                         {
                             // If neither form matched, the entry is taken to be the parent folder
                             // of the location's path, again in both trailing-slash forms.
                             fp = Path.GetDirectoryName(ml.Path);
-                            if (!DictCategoryMappedToDirectory[ShortcutType.CSSShortcuts].Remove(fp))
+                            if (!DictCategoryMappedToDirectory[ShortcutType.MediaBrowserRecents].Remove(fp))
                             {
-                                DictCategoryMappedToDirectory[ShortcutType.CSSShortcuts].Remove(fp + "\\");
+                                DictCategoryMappedToDirectory[ShortcutType.MediaBrowserRecents].Remove(fp + "\\");
                             }
                         }
                     }
 
                     Pair<ShortcutType, string> paer = _directoriesVisited.FirstOrDefault(delegate (Pair<ShortcutType, string> paer)
                     {
-                        return paer.First.Equals(ShortcutType.CSSShortcuts) && paer.Second.Equals(ml.Path);
+                        return paer.First.Equals(ShortcutType.MediaBrowserRecents) && paer.Second.Equals(ml.Path);
                     });
 
                     if (paer != null)
@@ -143,7 +135,7 @@ namespace Components.UI.FileBrowsers
                         {
                             paer = _directoriesVisited.FirstOrDefault(delegate (Pair<ShortcutType, string> paer)
                             {
-                                return paer.First.Equals(ShortcutType.CSSShortcuts) && paer.Second.Equals((ml.Path.EndsWith("\\")) ? ml.Path.TrimEnd('\\') : (ml.Path + "\\"));
+                                return paer.First.Equals(ShortcutType.MediaBrowserRecents) && paer.Second.Equals((ml.Path.EndsWith("\\")) ? ml.Path.TrimEnd('\\') : (ml.Path + "\\"));
                             });
 
                             if (paer != null)
@@ -172,7 +164,7 @@ namespace Components.UI.FileBrowsers
 
                     if (LookUpMotherListBySideBarItemPath != null && LookUpMotherListBySideBarItemPath.Contains(ml.Path))
                     {
-                        CatTVINameFilesPerExpander c = LookUpMotherListBySideBarItemPath[ml.Path].FirstOrDefault(ccc => ccc.TheCat == ShortcutType.CSSShortcuts);
+                        CatTVINameFilesPerExpander c = LookUpMotherListBySideBarItemPath[ml.Path].FirstOrDefault(ccc => ccc.TheCat == ShortcutType.MediaBrowserRecents);
                         if (c != null) TheMotherList.TryRemove(c);
 
                         SyncMotherListItemAndCategory();

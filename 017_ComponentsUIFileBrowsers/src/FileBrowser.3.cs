@@ -332,7 +332,7 @@ namespace Components.UI.FileBrowsers
                         // anchor and the new end stored in the dictionary.
                         _listOfExpanders.All(Exp =>
                         {
-                            ((((ListBox)Exp.Content).SelectedItems.Clear()));
+                            ((ListBox)Exp.Content).SelectedItems.Clear();
 
                             return true;
                         });

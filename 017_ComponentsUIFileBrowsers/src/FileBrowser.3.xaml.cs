@@ -2,7 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Extensions;
+using static System.Extensions;
 using System.IO;
 using System.Linq;
 using System.Windows;

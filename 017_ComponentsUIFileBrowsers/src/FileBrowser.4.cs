@@ -1,17 +1,9 @@
-using Components.Services;
 using Components.UI.Controls;
 using Components.UI.Controls.Utilities;
-using Components.UI.Game;
-using Components.UI.Windows;
 using Components.UI.WindowedControls;
-using Framework.Common.Logging;
 using Framework.UI;
-using Framework.UI.Log;
 using Framework.UI.UnifiedDisplayManager;
 using Framework.UI.Video;
-using Framework.Versions;
-using Framework.Video;
-using Framework.Win32;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

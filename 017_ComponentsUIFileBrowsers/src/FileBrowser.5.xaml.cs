@@ -1,20 +1,11 @@
 using Components.UI;
 using Components.UI.Config;
-using Components.UI.Config.UserPreferences;
 using Components.UI.Controls;
-using Components.UI.Controls.Infrastructure.Tabs;
 using Components.UI.Controls.Utilities;
 using Components.UI.Macros;
-using Components.UI.MetaDataDictionaries;
-using Components.UI.ThumbnailGallery.Utilities;
-using Components.UI.ThumbnailGallery.VideoView;
-using Components.UI.Extensions;
 using Components.UI.WindowedControls;
 using Framework.UI;
-using Framework.UI.Localization.Language;
-using Framework.UI.SpecialProjectFileHandlers;
 using Framework.UI.Video;
-using Framework.Utilities.Progress;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -32,7 +23,6 @@ using System.Windows.Threading;
 using System.Xml.Linq;
 using WindowsInput;
 using WindowsInput.Native;
-using IUIUC = Framework.UI.Localization.Language.InterfaceUILangChange;
 
 namespace Components.UI.FileBrowsers
 {
@@ -340,7 +330,7 @@ namespace Components.UI.FileBrowsers
                         {
                             UserSelectionFound = true;
                             // alwasy clear out the two top controls on the folder release visible is different in either Stills or Clips
-                            ClearControls(true, includeColMaster: false);
+                            ClearControls(true, Ignore1stExpander: false);
                             // Session content is emptied first so ProcessNewMedia refills it,
                             // rather than adding to the entries from the last visit.
                             if (bOriginalSessionStill)
@@ -351,7 +341,7 @@ namespace Components.UI.FileBrowsers
                             // For the special folders the capture folder is the opposite of the
                             // category: a StillStore category loads CaptureClips, anything else
                             // loads CaptureStills. Ordinary folders load result.InitDir.
-                            string currentFolder = bOriginalStill | bOriginalSessionStill ? CurrentCategory == DirectoryProperties.ShortcutType.StillStore ? CaptureClips : CaptureStills : result.InitDir;
+                            string currentFolder = bOriginalStill | bOriginalSessionStill ? CurrentCategory == DirectoryProperties.ShortcutType.VideoClip ? CaptureClips : CaptureStills : result.InitDir;
                             ExpandFolder = currentFolder;
                             ProcessNewMedia(result.TheCat, currentFolder);
                         }
@@ -371,7 +361,7 @@ namespace Components.UI.FileBrowsers
                                 // With no filter text but items still marked filtered from before,
                                 // filtering is first run without selecting all, which clears the
                                 // old marks before the deferred pass.
-                                Filtering(bWillSelectAll: !true);
+                                Filtering(IsFiltering: !true);
                                 debounceTimer.Debounce(55, _deferFiltering);
                             }
                         }
@@ -428,7 +418,7 @@ namespace Components.UI.FileBrowsers
                         _tviExpCanTokenSrc.TryReset();
                     }
 
-                    ClearControls(true, includeColMaster: false);
+                    ClearControls(true, Ignore1stExpander: false);
 
                     var result1 = LookUpMotherListBySideBarItemPath[m_CurrentLocationPath].
                       Where(cCc => cCc.TheCat == CurrentCategory).FirstOrDefault();

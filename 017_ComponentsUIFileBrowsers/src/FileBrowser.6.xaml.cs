@@ -21,11 +21,9 @@ using Components.UI.WindowedControls;
 using Framework.UI;
 using Framework.UI.Localization;
 using Framework.UI.Video;
-using Framework.Versions;
 using Processing.Helpers;
 using Processing.QuickTime.CLR;
 using Components.UI.Controls.Utilities;
-using Size = Processing.Helpers.Size;
 
 namespace Components.UI.FileBrowsers;
 
@@ -437,7 +435,7 @@ namespace Components.UI.FileBrowsers;
                         // under any category except Volumes is selected instead of being added a
                         // second time.
                         if (DictCategoryMappedToDirectory
-                            .Where(dict => dict.Key != DirectoryProperties.ShortcutType.Volumes)
+                            .Where(dict => dict.Key != DirectoryProperties.ShortcutType.MediaBrowserRecents)
                             .Any(kv => kv.Value.Any(dir => string.Equals(dir, folderBrowserDialog.SelectedPath + "\\", StringComparison.OrdinalIgnoreCase))))
                         {
                             var existingCategory = CategoryCollection.FirstOrDefault(x => x.Locations.Any(y => string.Equals(y.Path, strDirectory)));
@@ -465,10 +463,10 @@ namespace Components.UI.FileBrowsers;
                         // If a Volumes entry already holds this folder as an expander key, its
                         // sidebar location is selected rather than re-added. The method returns
                         // even when no matching location is found.
-                        if (LookUpMotherListByCategory != null && LookUpMotherListByCategory.Contains(DirectoryProperties.ShortcutType.Volumes) &&
-                            LookUpMotherListByCategory[DirectoryProperties.ShortcutType.Volumes].Any(ccc => ccc.TheFilesPerExpander.ContainsKey(folderBrowserDialog.SelectedPath)))
+                        if (LookUpMotherListByCategory != null && LookUpMotherListByCategory.Contains(DirectoryProperties.ShortcutType.MediaBrowserRecents) &&
+                            LookUpMotherListByCategory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Any(ccc => ccc.TheFilesPerExpander.ContainsKey(folderBrowserDialog.SelectedPath)))
                         {
-                            var existingEntry = LookUpMotherListByCategory[DirectoryProperties.ShortcutType.Volumes]
+                            var existingEntry = LookUpMotherListByCategory[DirectoryProperties.ShortcutType.MediaBrowserRecents]
                                 .FirstOrDefault(ccc => ccc.TheFilesPerExpander.ContainsKey(folderBrowserDialog.SelectedPath));
 
                             if (existingEntry != null && !string.IsNullOrEmpty(existingEntry.SideBarItemPath) && existingEntry.TheFilesPerExpander != null)
@@ -478,7 +476,7 @@ namespace Components.UI.FileBrowsers;
                                 {
                                     foreach (var category in CategoryCollection)
                                     {
-                                        if (category.Locations.Count > 0 && category.Type == DirectoryProperties.ShortcutType.Volumes)
+                                        if (category.Locations.Count > 0 && category.Type == DirectoryProperties.ShortcutType.MediaBrowserRecents)
                                         {
                                             var location = category.Locations.FirstOrDefault(x => x.Path == key);
                                             if (location != null)
@@ -499,7 +497,7 @@ namespace Components.UI.FileBrowsers;
                         // without the trailing backslash, while the selected path is passed on as
                         // returned by the dialog.
                         m_isInitialSelection = true;
-                        CurrentCategory = DirectoryProperties.ShortcutType.Volumes;
+                        CurrentCategory = DirectoryProperties.ShortcutType.MediaBrowserRecents;
                         FolderName = ControlsHelper.TrimIfEndsWith(folderBrowserDialog.SelectedPath, "\\");
                         ClearControls(true);
                         ProcessNewMedia(CurrentCategory, folderBrowserDialog.SelectedPath);
@@ -576,7 +574,7 @@ namespace Components.UI.FileBrowsers;
                 // The main window is made hit-test invisible while the dialog runs, so that clicks
                 // do not reach it underneath. An exception from the dialog skips the re-enable.
                 System.Windows.Application.Current.MainWindow.IsHitTestVisible = false;
-                Win32OpenFileDialogUtil.ShowOpenFileDialogX(title, dir, "Media Files|" + sbExt.ToString(), allowMultiple, onFilesSelected, onCancelled, this);
+                Win32OpenFileDialogUtil.ShowOpenFileDialog(title, dir, "Media Files|" + sbExt.ToString(), allowMultiple, onFilesSelected, onCancelled, this);
                 System.Windows.Application.Current.MainWindow.IsHitTestVisible = true;
             }
             catch
@@ -604,24 +602,24 @@ namespace Components.UI.FileBrowsers;
                     // are ignored, and new entries are appended at the end.
                     if (camefrom == eCameFrom.CameFromConstructor || (camefrom == eCameFrom.CameFromAddMediaDlg && System.IO.Path.GetPathRoot(dir).Equals(dir)))
                     {
-                        if (!DictCategoryMappedToDirectory.ContainsKey(DirectoryProperties.ShortcutType.Volumes))
+                        if (!DictCategoryMappedToDirectory.ContainsKey(DirectoryProperties.ShortcutType.MediaBrowserRecents))
                         {
-                            DictCategoryMappedToDirectory.Add(DirectoryProperties.ShortcutType.Volumes, new List<string> { dir });
+                            DictCategoryMappedToDirectory.Add(DirectoryProperties.ShortcutType.MediaBrowserRecents, new List<string> { dir });
                         }
-                        else if (!DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.Volumes].Contains(dir))
+                        else if (!DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Contains(dir))
                         {
-                            DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.Volumes].Insert(DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.Volumes].Count, dir);
+                            DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Insert(DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Count, dir);
                         }
                     }
                     else if (camefrom == eCameFrom.CameFromAddMediaDlg)
                     {
-                        if (!DictCategoryMappedToDirectory.ContainsKey(DirectoryProperties.ShortcutType.Volumes))
+                        if (!DictCategoryMappedToDirectory.ContainsKey(DirectoryProperties.ShortcutType.MediaBrowserRecents))
                         {
-                            DictCategoryMappedToDirectory.Add(DirectoryProperties.ShortcutType.Volumes, new List<string> { dir + "\\" });
+                            DictCategoryMappedToDirectory.Add(DirectoryProperties.ShortcutType.MediaBrowserRecents, new List<string> { dir + "\\" });
                         }
-                        else if (!DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.Volumes].Contains(dir + "\\"))
+                        else if (!DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Contains(dir + "\\"))
                         {
-                            DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.Volumes].Insert(DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.Volumes].Count, dir + "\\");
+                            DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Insert(DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Count, dir + "\\");
                         }
                     }
                 }

@@ -3,13 +3,8 @@ using Components.UI.Controls;
 using Components.UI.Controls.Utilities;
 using Components.UI.Services;
 using Components.UI.WindowedControls;
-using Framework.Localization;
-using Framework.UI.Controls;
-using Framework.UI.Controls.Interfaces;
 using Framework.UI.Video;
 using FrameWork.Win32Utilities;
-using Modal = Components.UI.WindowedControls.Modal;
-using Framework.UI.Media;
 using IWshRuntimeLibrary;
 using System;
 using System.CodeDom.Compiler;
@@ -28,10 +23,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Components.UI.Macros;
-using Framework.Preferences;
-using Framework.Versions;
 using WindowsInput;
-using Messenger = Components.UI.Macros.Messenger;
 using Application = System.Windows.Application;
 using Button = System.Windows.Controls.Button;
 using ContextMenu = System.Windows.Controls.ContextMenu;
@@ -339,26 +331,26 @@ namespace Components.UI.FileBrowsers
 		private void FileBrowser_FileBrowserNewReceived(object sender, RecentFilesChangedEventArgs e)
 		{
 			bool FB_First = ControlsHelper.FastEquals(UserHandlerFolder, SessionName);
-			bool bMyTest = ControlsHelper.FastEquals(FolderName, "Recent") && CurrentCategory == DirectoryProperties.ShortcutType.Clips;
-			bool bMyTestV = ControlsHelper.FastEquals(FolderName, "Recent") && CurrentCategory == DirectoryProperties.ShortcutType.Stills;
+			bool bMyTest = ControlsHelper.FastEquals(FolderName, "Recent") && CurrentCategory == DirectoryProperties.ShortcutType.VideoClip;
+			bool bMyTestV = ControlsHelper.FastEquals(FolderName, "Recent") && CurrentCategory == DirectoryProperties.ShortcutType.Still;
 			CatTVINameFilesPerExpander catTVINamesPerExpander = null;
 			String recentsPath = String.Empty;
 			try
 			{
-				if ((FB_First && CurrentCategory == DirectoryProperties.ShortcutType.Clips) || bMyTest)
+				if ((FB_First && CurrentCategory == DirectoryProperties.ShortcutType.VideoClip) || bMyTest)
 				{
 					recentsPath = CaptureClips;
 					if (SyncMotherListItemAndCategory() && LookUpMotherListBySideBarItemPath != null && LookUpMotherListBySideBarItemPath.Contains(SessionName))
 					{
-						catTVINamesPerExpander = LookUpMotherListBySideBarItemPath[SessionName].FirstOrDefault(CCC => CCC?.TheCat == DirectoryProperties.ShortcutType.Clips);
+						catTVINamesPerExpander = LookUpMotherListBySideBarItemPath[SessionName].FirstOrDefault(CCC => CCC?.TheCat == DirectoryProperties.ShortcutType.VideoClip);
 					}
 				}
-				else if ((FB_First && (CurrentCategory == DirectoryProperties.ShortcutType.Stills)) || bMyTestV)
+				else if ((FB_First && (CurrentCategory == DirectoryProperties.ShortcutType.Still)) || bMyTestV)
 				{
 					recentsPath = CaptureStills;
 					if (SyncMotherListItemAndCategory() && LookUpMotherListBySideBarItemPath != null && LookUpMotherListBySideBarItemPath.Contains(SessionName))
 					{
-						catTVINamesPerExpander = LookUpMotherListBySideBarItemPath[SessionName].FirstOrDefault(CCC => CCC?.TheCat == DirectoryProperties.ShortcutType.Stills);
+						catTVINamesPerExpander = LookUpMotherListBySideBarItemPath[SessionName].FirstOrDefault(CCC => CCC?.TheCat == DirectoryProperties.ShortcutType.Still);
 					}
 				}
 
@@ -477,6 +469,10 @@ namespace Components.UI.FileBrowsers
 				}
 			}
 		}
+#if DECOMPILED_XAML_CONNECT
+		// The decompiled code that the markup compiler generates from FileBrowser.xaml
+		// (InitializeComponent and the two Connect methods) stays out of the build: this part's
+		// FileBrowser.xaml generates it.
 		[DebuggerNonUserCode]
 		[GeneratedCode("PresentationBuildTasks", "9.0.11.0")]
 		public void InitializeComponent()
@@ -811,5 +807,6 @@ namespace Components.UI.FileBrowsers
 					break;
 			}
 		}
+#endif
 	}
 }

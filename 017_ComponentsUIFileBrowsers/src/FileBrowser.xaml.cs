@@ -15,16 +15,13 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using Components.UI.Config;
-using Components.UI.Config.Extensions;
 using Components.UI.Services;
 using Components.UI.WebBrowser;
 using Components.UI.WindowedControls;
 using Framework.UI;
-using Framework.UI.Extensions;
 using Framework.UI.Localization;
 using Framework.UI.Video;
-using Framework.Win32Utilities.Display.Win32.VideoService;
-using Framework.Win32Utilities.Info.DiskInfo;
+using Modules2.Replay.WPF;
 using Debugger = System.Diagnostics.Debugger;
 using ShortcutType = Components.UI.Config.DirectoryProperties.ShortcutType;
 

@@ -11,13 +11,69 @@ namespace Components.UI.Config
     /// </summary>
     public static class DirectoryProperties
     {
+        /// <summary>
+        /// The kinds of folders. The media browser's categories are single bits that callers
+        /// combine into flags (017's FileBrowser.ValidateCategoryEnum gives 9158783, the 13 bits
+        /// of the categories it shows; its 11 older categories, which it refuses, take the other
+        /// bits below 24). Flags that are no category of their own lie in bits 24 to 28; every
+        /// other kind of folder sets bit 30, so that no category flags can hold it. The values are
+        /// this build's own.
+        /// </summary>
+        [System.Flags]
         public enum ShortcutType
         {
-            Root,
+            None = 0,
+            VideoClip = 1 << 0,
+            xdDevered = 1 << 1,
+            Still = 1 << 2,
+            AudioClip = 1 << 3,
+            TitleSchedule = 1 << 4,
+            MediaBrowserRecents = 1 << 5,
+            MediaBrowserDuDocs = 1 << 6,
+            Review = 1 << 7,
+            Import = 1 << 8,
+            Grabs = 1 << 9,
+            Scans = 1 << 10,
+            Motions = 1 << 11,
+            Masters = 1 << 12,
+            Timelines = 1 << 13,
+            PanelLights = 1 << 14,
+            Other = 1 << 15,
+            MDocs = 1 << 16,
+            Aux = 1 << 17,
+            Graphics = 1 << 18,
+            xdMasterClipLinksProj = 1 << 19,
+            Audios = 1 << 20,
+            Captures = 1 << 21,
+            Patterns = 1 << 22,
+            xdCGProj = 1 << 23,
+            Any = 1 << 24,
+            EveryCamera = 1 << 25,
+            EveryScreen = 1 << 26,
+            RecentLocations = (1 << 27) | EveryScreen,
+            Videolibraries = 1 << 28,
+            Root = 1 << 30,
             CONFIG,
             Addon,
             TemplateAnimationStore,
-            TemplateAnimationBuffer
+            TemplateAnimationBuffer,
+            SessionDirs,
+            Media_Explorer,
+            Media,
+            Video,
+            Transitions,
+            LiveSets,
+            OverlayEffects,
+            AnimationStores,
+            FramebufferAnimations,
+            Borders,
+            LensFlares,
+            AnimatedTitleEffects,
+            OfxPlugins,
+            ProjectFiles,
+            Photoshop,
+            EffectPresets,
+            Flares
         }
 
         private static readonly object ms_lock = new object();
@@ -51,6 +107,64 @@ namespace Components.UI.Config
             {
                 return ms_directories.TryGetValue(type, out List<string> directories) ? new List<string>(directories) : new List<string>();
             }
+        }
+
+        /// <summary>
+        /// The folders of the kind, as GetDirectories; <paramref name="name"/> is the kind's name,
+        /// as the configuration tags it.
+        /// </summary>
+        public static List<string> GetDirectories(ShortcutType type, ref string name)
+        {
+            name = type.ToString();
+            return GetDirectories(type);
+        }
+
+        /// <summary>
+        /// The folder that the session's recordings of the kind go to: "Capture" in its first
+        /// folder (recordings and grabs), with its trailing separator.
+        /// </summary>
+        public static string GetCaptureDirectory(ShortcutType type)
+        {
+            return Path.Combine(GetFirstDirectory(type), "Capture") + Path.DirectorySeparatorChar;
+        }
+
+        /// <summary>
+        /// The folder that imported media of the kind go to: "Import" in its first folder.
+        /// </summary>
+        public static string GetImportDirectory(ShortcutType type)
+        {
+            return Path.Combine(GetFirstDirectory(type), "Import") + Path.DirectorySeparatorChar;
+        }
+
+        /// <summary>
+        /// The folder that saved streams go to: "Encodings" in the first folder of the clips.
+        /// </summary>
+        public static string GetSavedStreamsDirectory()
+        {
+            return Path.Combine(GetFirstDirectory(ShortcutType.VideoClip), "Encodings") + Path.DirectorySeparatorChar;
+        }
+
+        /// <summary>
+        /// The capture folders of the kind, without a trailing separator: of its first folder, or
+        /// of each of its folders when <paramref name="allDirectories"/>; with
+        /// <paramref name="existingOnly"/>, only those that exist.
+        /// </summary>
+        public static List<string> GetAllRecordDirectories(ShortcutType type, bool allDirectories, bool existingOnly)
+        {
+            var records = new List<string>();
+            foreach (string directory in GetDirectories(type))
+            {
+                string record = Path.Combine(directory, "Capture");
+                if (!records.Contains(record) && (!existingOnly || Directory.Exists(record)))
+                {
+                    records.Add(record);
+                }
+                if (!allDirectories)
+                {
+                    break;
+                }
+            }
+            return records;
         }
 
         /// <summary>

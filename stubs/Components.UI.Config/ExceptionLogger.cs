@@ -6,6 +6,11 @@ namespace Components.UI.Config
 {
     public static class ExceptionLogger
     {
+        /// <summary>
+        /// Whether exceptions also go to the product's log file; no log file is kept here.
+        /// </summary>
+        public static bool EnableExceptionFileLogger { get; set; }
+
         public static void LogException(Exception ex)
         {
             Trace.WriteLine("Exception: " + ex);

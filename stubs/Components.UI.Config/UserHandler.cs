@@ -49,6 +49,14 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// Sets an attribute of a section, written at the next save.
+        /// </summary>
+        public void SetAttribute(string name, string value, string section)
+        {
+            SetAttribute(name, value, section, false);
+        }
+
+        /// <summary>
         /// Sets an attribute of a section, creating the section; with saveNow the file is written
         /// at once, otherwise at the next save.
         /// </summary>

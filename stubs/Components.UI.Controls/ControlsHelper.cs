@@ -5,7 +5,7 @@ using System.Xml.Linq;
 
 namespace Components.UI.Controls
 {
-    public static class ControlsHelper
+    public static partial class ControlsHelper
     {
         /// <summary>
         /// Cuts the text to at most <paramref name="length"/> UTF-8 bytes, never inside a
@@ -59,7 +59,7 @@ namespace Components.UI.Controls
             return value != null && value.Length > 0;
         }
 
-        public static bool IsNOTNullOrEmptyOrEmptySpace(string value)
+        public static bool IsNOTNullOrEmptyOrEmptySpace(this string value)
         {
             return !string.IsNullOrWhiteSpace(value);
         }

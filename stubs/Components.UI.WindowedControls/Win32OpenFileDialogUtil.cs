@@ -10,6 +10,11 @@ namespace Components.UI.WindowedControls
     public static class Win32OpenFileDialogUtil
     {
         /// <summary>
+        /// True while ShowOpenFileDialog shows its dialog.
+        /// </summary>
+        public static bool IsGetOpenFileNameAlreadyOpened { get; private set; }
+
+        /// <summary>
         /// Shows Windows' open-file dialog, owned by the window when one is given, in the folder
         /// and with the filter ("Name|*.ext|...") when given. The chosen files go to onFilesSelected;
         /// when the dialog is cancelled, onCancelled runs instead.
@@ -31,7 +36,16 @@ namespace Components.UI.WindowedControls
             {
                 dialog.Filter = filter;
             }
-            bool? result = owner != null ? dialog.ShowDialog(owner) : dialog.ShowDialog();
+            bool? result;
+            IsGetOpenFileNameAlreadyOpened = true;
+            try
+            {
+                result = owner != null ? dialog.ShowDialog(owner) : dialog.ShowDialog();
+            }
+            finally
+            {
+                IsGetOpenFileNameAlreadyOpened = false;
+            }
             if (result == true)
             {
                 onFilesSelected?.Invoke(dialog.FileNames.ToList());

@@ -119,5 +119,10 @@ namespace FrameWork.Versions.Base.CLR
         WZNVI,
         XdMini,
         XdMiniSdi,
+        SafeDisk,
+        // Its value is this build's own: 017's media browser leaves out of its categories the
+        // DirectoryProperties.ShortcutType values that lie within it (bits 25 to 30, which are
+        // no category of their own).
+        xdSbs = 0x7E000000,
     }
 }

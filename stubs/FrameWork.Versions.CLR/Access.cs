@@ -39,6 +39,14 @@ namespace FrameWork.Versions.CLR
             return Setting("/product/name");
         }
 
+        /// <summary>
+        /// The product type that /product/type names; UNKNOWN when it names none.
+        /// </summary>
+        public static FrameWork.Versions.Base.CLR.ProductType ProductType()
+        {
+            return Enum.TryParse(Setting("/product/type"), out FrameWork.Versions.Base.CLR.ProductType type) ? type : FrameWork.Versions.Base.CLR.ProductType.UNKNOWN;
+        }
+
         private static XElement LoadSettings()
         {
             string file = Path.Combine(AppContext.BaseDirectory, SettingsFileName);

@@ -10,13 +10,14 @@ namespace Framework.UI
     /// each Defer restarts the wait. The action runs on the application's dispatcher at the given
     /// priority, or on a timer thread when there is no application.
     /// </summary>
-    public class DeferAction<T>
+    public class DeferAction<T> : IDisposable
     {
         private readonly Action<T> m_action;
         private readonly DispatcherPriority m_priority;
         private readonly object m_lock = new object();
         private System.Threading.Timer m_timer;
         private T m_value;
+        private bool m_disposed;
 
         /// <summary>useCurrentIndexer is an option of the product's framework; here every call is deferred alike.</summary>
         public DeferAction(Action<T> action, DispatcherPriority priority, bool useCurrentIndexer)
@@ -25,10 +26,31 @@ namespace Framework.UI
             m_priority = priority;
         }
 
+        public DeferAction(Action<T> action, DispatcherPriority priority) : this(action, priority, false)
+        {
+        }
+
+        /// <summary>
+        /// Drops a pending run; later calls to Defer do nothing.
+        /// </summary>
+        public void Dispose()
+        {
+            lock (m_lock)
+            {
+                m_disposed = true;
+                m_timer?.Dispose();
+                m_timer = null;
+            }
+        }
+
         public void Defer(TimeSpan delay, T value)
         {
             lock (m_lock)
             {
+                if (m_disposed)
+                {
+                    return;
+                }
                 m_value = value;
                 if (m_timer == null)
                 {

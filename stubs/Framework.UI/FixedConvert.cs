@@ -19,7 +19,7 @@ namespace Framework.UI
             return value.ToString(CultureInfo.InvariantCulture);
         }
 
-        public static double ToDouble(string value)
+        public static double ToDouble(this string value)
         {
             return double.Parse(value, NumberStyles.Float, CultureInfo.InvariantCulture);
         }

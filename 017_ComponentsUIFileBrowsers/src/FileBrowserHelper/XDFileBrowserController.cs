@@ -11,10 +11,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 using Framework.UI;
-using FrameWork.API.Shared;
 using Components.UI.Controls;
 using Components.UI.Config;
-using Components.UI.FileBrowsers.ViewModel;
 using System.Windows.Input;
 using System.Reflection;
 using System.Windows.Media;
@@ -23,11 +21,8 @@ using System.Threading.Tasks;
 using System.Threading;
 using Framework.UI.Localization;
 using System.Diagnostics;
-using Components.UI.Services.Interfaces.Operations;
 using Framework.UI.UnifiedDisplayManager;
 using System.Windows.Media.Media3D;
-using Framework.UI.Draggable;
-using Framework.UI.Boundable;
 using System.Collections;
 using System.Drawing;
 using System.Windows.Threading;
@@ -565,7 +560,7 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
                 clear.WaitForExit();
                 NetUtilities.BeginInvokeIfNecessary(() =>
                 {
-                    var ListOfAssets = new List<ViewModel.Asset>();
+                    var ListOfAssets = new List<Asset>();
                     try
                     {
                         // The plugin is expected to write one XML document to standard output
@@ -580,7 +575,7 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
                             // when they are absent. The explicit (double?) conversion throws on a
                             // non-numeric value, which the surrounding catch absorbs, discarding
                             // the whole list.
-                            ListOfAssets.AddRange(xdoc_clips.Elements("clip").Where(x => x.Attribute("filename") != null).Select(x => new ViewModel.Asset
+                            ListOfAssets.AddRange(xdoc_clips.Elements("clip").Where(x => x.Attribute("filename") != null).Select(x => new Asset
                             {
                                 Name = x.Attribute("name") != null ? x.Attribute("name").Value : "",
                                 Filename = x.Attribute("filename").Value,
@@ -623,7 +618,7 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
             Dictionary<DirectoryProperties.ShortcutType, List<string>> DictShowEvenIfEmpty = new Dictionary<DirectoryProperties.ShortcutType, List<string>>();
             SetupCategoryExtensions(framework.Name, flags, CategoryDirLocations, CategoryExtensions, DictShowEvenIfEmpty);
 
-            List<ViewModel.Asset> ListOfSelectedItems = new List<ViewModel.Asset>();
+            List<Asset> ListOfSelectedItems = new List<Asset>();
 
             // Windows media types
             StringBuilder sbExt = new StringBuilder(1000);
@@ -700,7 +695,7 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
                 // Hit testing is switched off around the dialog call and switched back on right
                 // after it. This only locks input for as long as ShowOpenFileDialog blocks.
                 winOwner.IsHitTestVisible = false;
-                Components.UI.Config.Win32OpenFileDialogUtil.ShowOpenFileDialog(strTitleBar,
+                Components.UI.WindowedControls.Win32OpenFileDialogUtil.ShowOpenFileDialog(strTitleBar,
                                                Environment.SpecialFolder.MyComputer.ToString(),
                                                "Media Files|" + sbExt.ToString(),
                                                isMultiSelect,
@@ -734,7 +729,7 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
         {
             // Returns early while the native open-file dialog is already open, so a second dialog
             // of any kind cannot be started on top of it.
-            if (Components.UI.Config.Win32OpenFileDialogUtil.IsGetOpenFileNameAlreadyOpened)
+            if (Components.UI.WindowedControls.Win32OpenFileDialogUtil.IsGetOpenFileNameAlreadyOpened)
             {
                 return;
             }

@@ -14,6 +14,26 @@ namespace Framework.UI.UnifiedDisplayManager
         }
 
         /// <summary>
+        /// The display's area in screen pixels.
+        /// </summary>
+        public System.Drawing.Rectangle ScreenRect
+        {
+            get
+            {
+                Rect bounds = GetCurrentBoundsIgnoreDiscrepancy;
+                return new System.Drawing.Rectangle((int)bounds.Left, (int)bounds.Top, (int)bounds.Width, (int)bounds.Height);
+            }
+        }
+
+        /// <summary>
+        /// The multiview output that shows this display; 0, as the stand-in has no multiviews.
+        /// </summary>
+        public int MultiviewIndex
+        {
+            get { return 0; }
+        }
+
+        /// <summary>
         /// Puts the window in the middle of this display.
         /// </summary>
         public void CenterWindowOnDisplay(Window window)

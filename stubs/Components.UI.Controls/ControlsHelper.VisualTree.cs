@@ -1,0 +1,172 @@
+// Replacement for Components.UI.Controls' element tree helpers (ControlsHelper), written from its callers.
+using System;
+using System.Windows;
+using System.Windows.Media;
+
+namespace Components.UI.Controls
+{
+    public static partial class ControlsHelper
+    {
+        /// <summary>
+        /// Runs the action on the nearest ancestor of type T, going up through logical parents and
+        /// templated parents (then visual parents); nothing runs when there is none.
+        /// </summary>
+        public static void FindSpecificParentOrTemplatedParentAndDoAction<T>(this FrameworkElement element, Action<T> action) where T : DependencyObject
+        {
+            T parent = FindAncestor<T>(element, true, null);
+            if (parent != null)
+            {
+                action(parent);
+            }
+        }
+
+        /// <summary>
+        /// As FindSpecificParentOrTemplatedParentAndDoAction, going up the visual tree first.
+        /// </summary>
+        public static void FindSpecificParentOrTemplatedParentUsingVisualTreeAndDoAction<T>(this FrameworkElement element, Action<T> action) where T : DependencyObject
+        {
+            T parent = FindAncestor<T>(element, false, null);
+            if (parent != null)
+            {
+                action(parent);
+            }
+        }
+
+        public static void FindSpecificParentAndDoAction<T>(this DependencyObject element, Action<T> action) where T : DependencyObject
+        {
+            T parent = FindAncestor<T>(element, false, null);
+            if (parent != null)
+            {
+                action(parent);
+            }
+        }
+
+        /// <summary>
+        /// Runs the action on the nearest ancestor of type T whose name is <paramref name="name"/>.
+        /// </summary>
+        public static void FindSpecificParentByNameAndDoAction<T>(this DependencyObject element, string name, Action<T> action) where T : FrameworkElement
+        {
+            T parent = FindAncestor<T>(element, false, name);
+            if (parent != null)
+            {
+                action(parent);
+            }
+        }
+
+        /// <summary>
+        /// The first element of type T named <paramref name="name"/> below the parent in the
+        /// visual tree, or null.
+        /// </summary>
+        public static T FindChild<T>(DependencyObject parent, string name) where T : FrameworkElement
+        {
+            if (parent == null)
+            {
+                return null;
+            }
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                if (child is T found && found.Name == name)
+                {
+                    return found;
+                }
+                T below = FindChild<T>(child, name);
+                if (below != null)
+                {
+                    return below;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Runs the action on every element of type T below the parent in the visual tree, in
+        /// tree order.
+        /// </summary>
+        public static void FindAllCntrlsOfTypeTAndDoAction<T>(this DependencyObject parent, Action<T> action) where T : DependencyObject
+        {
+            if (parent == null)
+            {
+                return;
+            }
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                if (child is T found)
+                {
+                    action(found);
+                }
+                FindAllCntrlsOfTypeTAndDoAction(child, action);
+            }
+        }
+
+        /// <summary>
+        /// The first element of type T below the element in the visual tree (the element itself
+        /// when it is one), or null.
+        /// </summary>
+        public static T GetDescendantByType<T>(Visual element) where T : Visual
+        {
+            if (element == null)
+            {
+                return null;
+            }
+            if (element is T self)
+            {
+                return self;
+            }
+            if (element is FrameworkElement frameworkElement)
+            {
+                frameworkElement.ApplyTemplate();
+            }
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
+            {
+                T found = GetDescendantByType<T>(VisualTreeHelper.GetChild(element, i) as Visual);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Whether some of the element lies inside the container's bounds while both are shown.
+        /// </summary>
+        public static bool IsUserControlPartiallyVisible(FrameworkElement element, FrameworkElement container)
+        {
+            if (element == null || container == null || !element.IsVisible || !container.IsVisible || !container.IsAncestorOf(element))
+            {
+                return false;
+            }
+            Rect bounds = element.TransformToAncestor(container).TransformBounds(new Rect(0.0, 0.0, element.ActualWidth, element.ActualHeight));
+            return new Rect(0.0, 0.0, container.ActualWidth, container.ActualHeight).IntersectsWith(bounds);
+        }
+
+        public static Window GetParentWindow(this FrameworkElement element)
+        {
+            return element == null ? null : Window.GetWindow(element);
+        }
+
+        private static T FindAncestor<T>(DependencyObject element, bool logicalFirst, string name) where T : DependencyObject
+        {
+            DependencyObject current = element == null ? null : Parent(element, logicalFirst);
+            while (current != null)
+            {
+                if (current is T found && (name == null || (current is FrameworkElement fe && fe.Name == name)))
+                {
+                    return found;
+                }
+                current = Parent(current, logicalFirst);
+            }
+            return null;
+        }
+
+        private static DependencyObject Parent(DependencyObject element, bool logicalFirst)
+        {
+            DependencyObject logical = (element as FrameworkElement)?.Parent ?? (element as FrameworkContentElement)?.Parent;
+            DependencyObject templated = (element as FrameworkElement)?.TemplatedParent;
+            DependencyObject visual = element is Visual || element is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(element) : null;
+            return logicalFirst ? logical ?? templated ?? visual : visual ?? templated ?? logical;
+        }
+    }
+}

@@ -1,0 +1,32 @@
+// Replacement for Framework.UI's pair of values (Pair), written from its callers.
+using System.Collections.Generic;
+
+namespace Framework.UI
+{
+    /// <summary>
+    /// Two values; two pairs are equal when both values are.
+    /// </summary>
+    public class Pair<TFirst, TSecond>
+    {
+        public TFirst First { get; set; }
+        public TSecond Second { get; set; }
+
+        public Pair(TFirst first, TSecond second)
+        {
+            First = first;
+            Second = second;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Pair<TFirst, TSecond> other
+                && EqualityComparer<TFirst>.Default.Equals(First, other.First)
+                && EqualityComparer<TSecond>.Default.Equals(Second, other.Second);
+        }
+
+        public override int GetHashCode()
+        {
+            return System.HashCode.Combine(First, Second);
+        }
+    }
+}

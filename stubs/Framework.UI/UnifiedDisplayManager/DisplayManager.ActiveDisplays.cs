@@ -1,0 +1,27 @@
+// Stand-in for Framework.UI's unified display manager: the Windows display layer is not here.
+using System.Collections.Generic;
+using System.Windows;
+
+namespace Framework.UI.UnifiedDisplayManager
+{
+    public static partial class DisplayManager
+    {
+        /// <summary>
+        /// The displays in use; the stand-in knows only the primary one.
+        /// </summary>
+        public static IEnumerable<Display> GetActiveDisplays
+        {
+            get { return new[] { new Display() }; }
+        }
+
+        /// <summary>
+        /// Puts the window's top left corner at the point.
+        /// </summary>
+        public static void CenterWindowOnPoint(Window window, System.Drawing.Point point)
+        {
+            window.WindowStartupLocation = WindowStartupLocation.Manual;
+            window.Left = point.X;
+            window.Top = point.Y;
+        }
+    }
+}
