@@ -15,9 +15,10 @@ namespace Components.UI.Config
         /// The kinds of folders. The media browser's categories are single bits that callers
         /// combine into flags (017's FileBrowser.ValidateCategoryEnum gives 9158783, the 13 bits
         /// of the categories it shows; its 11 older categories, which it refuses, take the other
-        /// bits below 24). Flags that are no category of their own lie in bits 24 to 28; every
-        /// other kind of folder sets bit 30, so that no category flags can hold it. The values are
-        /// this build's own.
+        /// bits below 24). Flags that are no category of their own lie in bits 24 to 28. Every
+        /// other kind of folder sets bit 30 and is numbered in bits 24 to 29, clear of the
+        /// category bits, so that no category flags hold it and no category test (which masks
+        /// single bits such as Still's) takes it for one. The values are this build's own.
         /// </summary>
         [System.Flags]
         public enum ShortcutType
@@ -53,27 +54,27 @@ namespace Components.UI.Config
             RecentLocations = (1 << 27) | EveryScreen,
             Videolibraries = 1 << 28,
             Root = 1 << 30,
-            CONFIG,
-            Addon,
-            TemplateAnimationStore,
-            TemplateAnimationBuffer,
-            SessionDirs,
-            Media_Explorer,
-            Media,
-            Video,
-            Transitions,
-            LiveSets,
-            OverlayEffects,
-            AnimationStores,
-            FramebufferAnimations,
-            Borders,
-            LensFlares,
-            AnimatedTitleEffects,
-            OfxPlugins,
-            ProjectFiles,
-            Photoshop,
-            EffectPresets,
-            Flares
+            CONFIG = Root + (1 << 24),
+            Addon = CONFIG + (1 << 24),
+            TemplateAnimationStore = Addon + (1 << 24),
+            TemplateAnimationBuffer = TemplateAnimationStore + (1 << 24),
+            SessionDirs = TemplateAnimationBuffer + (1 << 24),
+            Media_Explorer = SessionDirs + (1 << 24),
+            Media = Media_Explorer + (1 << 24),
+            Video = Media + (1 << 24),
+            Transitions = Video + (1 << 24),
+            LiveSets = Transitions + (1 << 24),
+            OverlayEffects = LiveSets + (1 << 24),
+            AnimationStores = OverlayEffects + (1 << 24),
+            FramebufferAnimations = AnimationStores + (1 << 24),
+            Borders = FramebufferAnimations + (1 << 24),
+            LensFlares = Borders + (1 << 24),
+            AnimatedTitleEffects = LensFlares + (1 << 24),
+            OfxPlugins = AnimatedTitleEffects + (1 << 24),
+            ProjectFiles = OfxPlugins + (1 << 24),
+            Photoshop = ProjectFiles + (1 << 24),
+            EffectPresets = Photoshop + (1 << 24),
+            Flares = EffectPresets + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();
