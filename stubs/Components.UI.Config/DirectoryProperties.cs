@@ -122,11 +122,11 @@ namespace Components.UI.Config
 
         /// <summary>
         /// The folder that the session's recordings of the kind go to: "Capture" in its first
-        /// folder (recordings and grabs), with its trailing separator.
+        /// folder (recordings and grabs), with its trailing separator; "" when the kind has none.
         /// </summary>
         public static string GetCaptureDirectory(ShortcutType type)
         {
-            return Path.Combine(GetFirstDirectory(type), "Capture") + Path.DirectorySeparatorChar;
+            return SubDirectory(GetFirstDirectory(type), "Capture");
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace Components.UI.Config
         /// </summary>
         public static string GetImportDirectory(ShortcutType type)
         {
-            return Path.Combine(GetFirstDirectory(type), "Import") + Path.DirectorySeparatorChar;
+            return SubDirectory(GetFirstDirectory(type), "Import");
         }
 
         /// <summary>
@@ -142,7 +142,12 @@ namespace Components.UI.Config
         /// </summary>
         public static string GetSavedStreamsDirectory()
         {
-            return Path.Combine(GetFirstDirectory(ShortcutType.VideoClip), "Encodings") + Path.DirectorySeparatorChar;
+            return SubDirectory(GetFirstDirectory(ShortcutType.VideoClip), "Encodings");
+        }
+
+        private static string SubDirectory(string directory, string name)
+        {
+            return string.IsNullOrEmpty(directory) ? string.Empty : Path.Combine(directory, name) + Path.DirectorySeparatorChar;
         }
 
         /// <summary>
