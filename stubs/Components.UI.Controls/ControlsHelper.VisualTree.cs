@@ -11,7 +11,7 @@ namespace Components.UI.Controls
         /// Runs the action on the nearest ancestor of type T, going up through logical parents and
         /// templated parents (then visual parents); nothing runs when there is none.
         /// </summary>
-        public static void FindSpecificParentOrTemplatedParentAndDoAction<T>(this FrameworkElement element, Action<T> action) where T : DependencyObject
+        public static void FindSpecificParentOrTemplatedParentAndDoAction<T>(this FrameworkElement element, Action<T> action) where T : class
         {
             T parent = FindAncestor<T>(element, true, null);
             if (parent != null)
@@ -23,7 +23,7 @@ namespace Components.UI.Controls
         /// <summary>
         /// As FindSpecificParentOrTemplatedParentAndDoAction, going up the visual tree first.
         /// </summary>
-        public static void FindSpecificParentOrTemplatedParentUsingVisualTreeAndDoAction<T>(this FrameworkElement element, Action<T> action) where T : DependencyObject
+        public static void FindSpecificParentOrTemplatedParentUsingVisualTreeAndDoAction<T>(this FrameworkElement element, Action<T> action) where T : class
         {
             T parent = FindAncestor<T>(element, false, null);
             if (parent != null)
@@ -32,7 +32,7 @@ namespace Components.UI.Controls
             }
         }
 
-        public static void FindSpecificParentAndDoAction<T>(this DependencyObject element, Action<T> action) where T : DependencyObject
+        public static void FindSpecificParentAndDoAction<T>(this DependencyObject element, Action<T> action) where T : class
         {
             T parent = FindAncestor<T>(element, false, null);
             if (parent != null)
@@ -44,7 +44,7 @@ namespace Components.UI.Controls
         /// <summary>
         /// Runs the action on the nearest ancestor of type T whose name is <paramref name="name"/>.
         /// </summary>
-        public static void FindSpecificParentByNameAndDoAction<T>(this DependencyObject element, string name, Action<T> action) where T : FrameworkElement
+        public static void FindSpecificParentByNameAndDoAction<T>(this DependencyObject element, string name, Action<T> action) where T : class
         {
             T parent = FindAncestor<T>(element, false, name);
             if (parent != null)
@@ -57,7 +57,7 @@ namespace Components.UI.Controls
         /// The first element of type T named <paramref name="name"/> below the parent in the
         /// visual tree, or null.
         /// </summary>
-        public static T FindChild<T>(DependencyObject parent, string name) where T : FrameworkElement
+        public static T FindChild<T>(DependencyObject parent, string name) where T : class
         {
             if (parent == null)
             {
@@ -66,7 +66,7 @@ namespace Components.UI.Controls
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
             {
                 DependencyObject child = VisualTreeHelper.GetChild(parent, i);
-                if (child is T found && found.Name == name)
+                if (child is T found && child is FrameworkElement element && element.Name == name)
                 {
                     return found;
                 }
@@ -83,7 +83,7 @@ namespace Components.UI.Controls
         /// Runs the action on every element of type T below the parent in the visual tree, in
         /// tree order.
         /// </summary>
-        public static void FindAllCntrlsOfTypeTAndDoAction<T>(this DependencyObject parent, Action<T> action) where T : DependencyObject
+        public static void FindAllCntrlsOfTypeTAndDoAction<T>(this DependencyObject parent, Action<T> action) where T : class
         {
             if (parent == null)
             {
@@ -104,7 +104,7 @@ namespace Components.UI.Controls
         /// The first element of type T below the element in the visual tree (the element itself
         /// when it is one), or null.
         /// </summary>
-        public static T GetDescendantByType<T>(Visual element) where T : Visual
+        public static T GetDescendantByType<T>(Visual element) where T : class
         {
             if (element == null)
             {
@@ -147,7 +147,7 @@ namespace Components.UI.Controls
             return element == null ? null : Window.GetWindow(element);
         }
 
-        private static T FindAncestor<T>(DependencyObject element, bool logicalFirst, string name) where T : DependencyObject
+        private static T FindAncestor<T>(DependencyObject element, bool logicalFirst, string name) where T : class
         {
             DependencyObject current = element == null ? null : Parent(element, logicalFirst);
             while (current != null)
