@@ -11,13 +11,70 @@ namespace Components.UI.Config
     /// </summary>
     public static class DirectoryProperties
     {
+        /// <summary>
+        /// The kinds of folders. The media browser's categories are single bits that callers
+        /// combine into flags (017's FileBrowser.ValidateCategoryEnum gives 9158783, the 13 bits
+        /// of the categories it shows; its 11 older categories, which it refuses, take the other
+        /// bits below 24). Flags that are no category of their own lie in bits 24 to 28. Every
+        /// other kind of folder sets bit 30 and is numbered in bits 24 to 29, clear of the
+        /// category bits, so that no category flags hold it and no category test (which masks
+        /// single bits such as Still's) takes it for one. The values are this build's own.
+        /// </summary>
+        [System.Flags]
         public enum ShortcutType
         {
-            Root,
-            CONFIG,
-            Addon,
-            TemplateAnimationStore,
-            TemplateAnimationBuffer
+            None = 0,
+            VideoClip = 1 << 0,
+            xdDevered = 1 << 1,
+            Still = 1 << 2,
+            AudioClip = 1 << 3,
+            TitleSchedule = 1 << 4,
+            MediaBrowserRecents = 1 << 5,
+            MediaBrowserDuDocs = 1 << 6,
+            Review = 1 << 7,
+            Import = 1 << 8,
+            Grabs = 1 << 9,
+            Scans = 1 << 10,
+            Motions = 1 << 11,
+            Masters = 1 << 12,
+            Timelines = 1 << 13,
+            PanelLights = 1 << 14,
+            Other = 1 << 15,
+            MDocs = 1 << 16,
+            Aux = 1 << 17,
+            Graphics = 1 << 18,
+            xdMasterClipLinksProj = 1 << 19,
+            Audios = 1 << 20,
+            Captures = 1 << 21,
+            Patterns = 1 << 22,
+            xdCGProj = 1 << 23,
+            Any = 1 << 24,
+            EveryCamera = 1 << 25,
+            EveryScreen = 1 << 26,
+            RecentLocations = (1 << 27) | EveryScreen,
+            Videolibraries = 1 << 28,
+            Root = 1 << 30,
+            CONFIG = Root + (1 << 24),
+            Addon = CONFIG + (1 << 24),
+            TemplateAnimationStore = Addon + (1 << 24),
+            TemplateAnimationBuffer = TemplateAnimationStore + (1 << 24),
+            SessionDirs = TemplateAnimationBuffer + (1 << 24),
+            Media_Explorer = SessionDirs + (1 << 24),
+            Media = Media_Explorer + (1 << 24),
+            Video = Media + (1 << 24),
+            Transitions = Video + (1 << 24),
+            LiveSets = Transitions + (1 << 24),
+            OverlayEffects = LiveSets + (1 << 24),
+            AnimationStores = OverlayEffects + (1 << 24),
+            FramebufferAnimations = AnimationStores + (1 << 24),
+            Borders = FramebufferAnimations + (1 << 24),
+            LensFlares = Borders + (1 << 24),
+            AnimatedTitleEffects = LensFlares + (1 << 24),
+            OfxPlugins = AnimatedTitleEffects + (1 << 24),
+            ProjectFiles = OfxPlugins + (1 << 24),
+            Photoshop = ProjectFiles + (1 << 24),
+            EffectPresets = Photoshop + (1 << 24),
+            Flares = EffectPresets + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();
@@ -51,6 +108,69 @@ namespace Components.UI.Config
             {
                 return ms_directories.TryGetValue(type, out List<string> directories) ? new List<string>(directories) : new List<string>();
             }
+        }
+
+        /// <summary>
+        /// The folders of the kind, as GetDirectories; <paramref name="name"/> is the kind's name,
+        /// as the configuration tags it.
+        /// </summary>
+        public static List<string> GetDirectories(ShortcutType type, ref string name)
+        {
+            name = type.ToString();
+            return GetDirectories(type);
+        }
+
+        /// <summary>
+        /// The folder that the session's recordings of the kind go to: "Capture" in its first
+        /// folder (recordings and grabs), with its trailing separator; "" when the kind has none.
+        /// </summary>
+        public static string GetCaptureDirectory(ShortcutType type)
+        {
+            return SubDirectory(GetFirstDirectory(type), "Capture");
+        }
+
+        /// <summary>
+        /// The folder that imported media of the kind go to: "Import" in its first folder.
+        /// </summary>
+        public static string GetImportDirectory(ShortcutType type)
+        {
+            return SubDirectory(GetFirstDirectory(type), "Import");
+        }
+
+        /// <summary>
+        /// The folder that saved streams go to: "Encodings" in the first folder of the clips.
+        /// </summary>
+        public static string GetSavedStreamsDirectory()
+        {
+            return SubDirectory(GetFirstDirectory(ShortcutType.VideoClip), "Encodings");
+        }
+
+        private static string SubDirectory(string directory, string name)
+        {
+            return string.IsNullOrEmpty(directory) ? string.Empty : Path.Combine(directory, name) + Path.DirectorySeparatorChar;
+        }
+
+        /// <summary>
+        /// The capture folders of the kind, without a trailing separator: of its first folder, or
+        /// of each of its folders when <paramref name="allDirectories"/>; with
+        /// <paramref name="existingOnly"/>, only those that exist.
+        /// </summary>
+        public static List<string> GetAllRecordDirectories(ShortcutType type, bool allDirectories, bool existingOnly)
+        {
+            var records = new List<string>();
+            foreach (string directory in GetDirectories(type))
+            {
+                string record = Path.Combine(directory, "Capture");
+                if (!records.Contains(record) && (!existingOnly || Directory.Exists(record)))
+                {
+                    records.Add(record);
+                }
+                if (!allDirectories)
+                {
+                    break;
+                }
+            }
+            return records;
         }
 
         /// <summary>
