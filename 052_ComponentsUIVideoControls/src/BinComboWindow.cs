@@ -1,6 +1,6 @@
 namespace Components.UI.VideoControls
 {
-    using Components.UI.Controls.ControlsHelper;
+    using static Components.UI.Controls.ControlsHelper;
     using System;
     using System.ComponentModel;
     using System.Reflection;

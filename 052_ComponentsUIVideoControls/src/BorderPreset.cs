@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Media;
 using System.Windows.Controls.Primitives;
-using Framework.UI.AlternateStreams;
 using System.Windows;
 
 namespace Components.UI.VideoControls

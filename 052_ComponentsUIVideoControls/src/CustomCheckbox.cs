@@ -4,8 +4,7 @@ using System.Windows.Shapes;
 using Framework.UI.Admin;
 using Framework.UI.Video;
 using Components.UI.Shortcuts;
-using Framework.Data;
-using Framework.Utilities;
+using FrameWork.Data;
 
 namespace Components.UI.VideoControls
 {

@@ -1,14 +1,11 @@
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Shortcuts;
-using Components.UI.Shortcuts.CustomShortcutHandler;
-using Components.UI.Shortcuts.ProcessInternal;
 using Components.UI.VideoControls.CG;
 using Framework.UI;
 using Framework.UI.Localization;
 using Framework.UI.Video;
 using FrameWork.Versions;
-using Processing.Text.CLR;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

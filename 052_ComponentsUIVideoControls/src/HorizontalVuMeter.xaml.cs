@@ -5,7 +5,6 @@ namespace Components.UI.VideoControls
     using System.Windows.Controls;
     using System.Windows.Media;
     using Components.UI.Controls;
-    using Framework.i18n;
     using System.Collections.Generic;
 
     /// <summary>

@@ -10,7 +10,6 @@ using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Macros;
 using Components.UI.Shortcuts;
-using Components.UI.VideoControls.Extensions;
 using Framework.UI.Video;
 
 namespace Components.UI.VideoControls

@@ -4,24 +4,20 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using FrameWork.Versions.CLR;
-using Framework.UI.Prospect;
-using Framework.UI.Video.ReferenceObjects;
 using Framework.UI.Graphics;
 using Framework.UI.Video;
-using Framework.UI.Video.Multiview;
 using FrameWork.Data.Switcher.display_settings.Types.video_source_type.Types;
 using Components.UI.Controls;
-using Framework.UI.Collections;
 using Framework.UI.Video.Switcher;
 using Framework.UI.Video.Switcher.DisplaySettings;
-using Framework.Data.Switcher.display_settings;
+using FrameWork.Data.Switcher.display_settings;
 using Components.UI.Shortcuts;
 using Framework.UI;
 using System.ComponentModel;
-using Framework.UI.Video.NativeGeneratedClasses;
 using BindingMode = System.Windows.Data.BindingMode;
 using BindingOperations = System.Windows.Data.BindingOperations;
 using Components.UI.Config;
+using Modules2.Replay.WPF;
 
 namespace Components.UI.VideoControls
 {

@@ -1,5 +1,5 @@
 using System.Xml.Linq;
-using Framework.Communication;
+using Modules2.Replay.WPF;
 using System.Windows;
 using Components.UI.WindowedControls;
 

@@ -1,5 +1,6 @@
 using System.Xml;
 using System.Xml.Linq;
+using Modules2.Replay.WPF;
 using FrameWork.Communication3.CLR;
 
 namespace Components.UI.VideoControls

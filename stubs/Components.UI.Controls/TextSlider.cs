@@ -15,6 +15,64 @@ namespace Components.UI.Controls
 
         public event EventHandler<TextSliderValueChangedEventArgs> ValueChanged;
 
+        public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register(
+            "Minimum", typeof(double), typeof(TextSlider), new PropertyMetadata(0.0));
+
+        public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register(
+            "Maximum", typeof(double), typeof(TextSlider), new PropertyMetadata(1.0));
+
+        public static readonly DependencyProperty TitleProperty = DependencyProperty.Register(
+            "Title", typeof(string), typeof(TextSlider), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty TextOnlyProperty = DependencyProperty.Register(
+            "TextOnly", typeof(bool), typeof(TextSlider), new PropertyMetadata(false));
+
+        public static readonly DependencyProperty InputControlProperty = DependencyProperty.Register(
+            "InputControl", typeof(object), typeof(TextSlider), new PropertyMetadata(null));
+
+        /// <summary>
+        /// Raised while the value is dragged or typed.
+        /// </summary>
+        public event EventHandler DeltaChanged;
+
+        /// <summary>
+        /// Raised when the user lets go of the value.
+        /// </summary>
+        public event EventHandler<TextSliderFinishedEditingEventArgs> FinishedEditing;
+
+        public double Minimum
+        {
+            get { return (double)GetValue(MinimumProperty); }
+            set { SetValue(MinimumProperty, value); }
+        }
+
+        public double Maximum
+        {
+            get { return (double)GetValue(MaximumProperty); }
+            set { SetValue(MaximumProperty, value); }
+        }
+
+        public string Title
+        {
+            get { return (string)GetValue(TitleProperty); }
+            set { SetValue(TitleProperty, value); }
+        }
+
+        public bool TextOnly
+        {
+            get { return (bool)GetValue(TextOnlyProperty); }
+            set { SetValue(TextOnlyProperty, value); }
+        }
+
+        /// <summary>
+        /// The object whose value the slider edits.
+        /// </summary>
+        public object InputControl
+        {
+            get { return GetValue(InputControlProperty); }
+            set { SetValue(InputControlProperty, value); }
+        }
+
         public double Value
         {
             get { return (double)GetValue(ValueProperty); }

@@ -1,4 +1,7 @@
 // Stand-in for Components.UI.Controls' TimeCodeDisplay: the product's shared WPF controls are not here.
+using System;
+using System.Collections.Generic;
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Components.UI.Controls
@@ -8,5 +11,81 @@ namespace Components.UI.Controls
     /// </summary>
     public class TimeCodeDisplay : Control
     {
+        public static readonly DependencyProperty SecondsProperty = DependencyProperty.Register(
+            "Seconds", typeof(double), typeof(TimeCodeDisplay), new FrameworkPropertyMetadata(0.0,
+                FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSecondsChanged));
+
+        public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register(
+            "Minimum", typeof(double), typeof(TimeCodeDisplay), new PropertyMetadata(0.0));
+
+        public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register(
+            "Maximum", typeof(double), typeof(TimeCodeDisplay), new PropertyMetadata(double.MaxValue));
+
+        public static readonly DependencyProperty FrameRateProperty = DependencyProperty.Register(
+            "FrameRate", typeof(double), typeof(TimeCodeDisplay), new PropertyMetadata(30.0));
+
+        public static readonly DependencyProperty DisplayMultiplierProperty = DependencyProperty.Register(
+            "DisplayMultiplier", typeof(double), typeof(TimeCodeDisplay), new PropertyMetadata(1.0));
+
+        /// <summary>
+        /// Raised when the shown time changes.
+        /// </summary>
+        public event EventHandler<TimeDisplayChangedEventArgs> TimeChanged;
+
+        public double Seconds
+        {
+            get { return (double)GetValue(SecondsProperty); }
+            set { SetValue(SecondsProperty, value); }
+        }
+
+        public double Minimum
+        {
+            get { return (double)GetValue(MinimumProperty); }
+            set { SetValue(MinimumProperty, value); }
+        }
+
+        public double Maximum
+        {
+            get { return (double)GetValue(MaximumProperty); }
+            set { SetValue(MaximumProperty, value); }
+        }
+
+        public double FrameRate
+        {
+            get { return (double)GetValue(FrameRateProperty); }
+            set { SetValue(FrameRateProperty, value); }
+        }
+
+        public double DisplayMultiplier
+        {
+            get { return (double)GetValue(DisplayMultiplierProperty); }
+            set { SetValue(DisplayMultiplierProperty, value); }
+        }
+
+        /// <summary>
+        /// The time shown: Seconds times DisplayMultiplier.
+        /// </summary>
+        public double DisplaySeconds
+        {
+            get { return Seconds * DisplayMultiplier; }
+        }
+
+        /// <summary>
+        /// Texts shown in place of the time for given values of Seconds.
+        /// </summary>
+        public Dictionary<double, string> TimeCodeOverrides { get; set; } = new Dictionary<double, string>();
+
+        /// <summary>
+        /// Shows the given text; the stand-in shows nothing.
+        /// </summary>
+        public void SetSpeed(string speed)
+        {
+        }
+
+        private static void OnSecondsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var display = (TimeCodeDisplay)d;
+            display.TimeChanged?.Invoke(display, new TimeDisplayChangedEventArgs());
+        }
     }
 }

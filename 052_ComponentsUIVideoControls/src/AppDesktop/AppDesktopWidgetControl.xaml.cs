@@ -13,7 +13,6 @@ using Components.UI.Styles;
 using Components.UI.VideoControls.AppDesktop.Help;
 using Framework.UI;
 using Framework.UI.Localization;
-using Framework.UI.SlimMVVM;
 using Framework.UI.UnifiedDisplayManager;
 
 namespace Components.UI.VideoControls.AppDesktop

@@ -14,7 +14,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Components.UI.Shortcuts;
 
-using Framework.UI.Login;
 
 using Components.UI.Macros;
 using FrameWork.Versions.CLR;
@@ -28,16 +27,12 @@ using Components.UI.FileBrowsers;
 using Ionic.Zip;
 using Components.UI.Config;
 using FrameWork.Data.CLR;
-using Framework.Communication.CLR;
-using FrameWork.Win32Utilities.CLR.Functions;
-using StreamUpdate.Core;
 using System.Runtime;
 using static System.String;
 using System.Xml;
 using System.Xml.Serialization;
 using Components.UI.Controls;
 using Components.UI.VideoControls.AppDesktop.RegionCapture;
-using Framework.UI.Targeting;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Interop;

@@ -1,6 +1,7 @@
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.VideoControls.AppDesktop.RegionCapture;
+using Components.UI.VideoControls.AppDesktop.Zoom;
 using FrameWork.Versions.CLR;
 using Framework.UI.Admin;
 using Framework.UI.Localization;

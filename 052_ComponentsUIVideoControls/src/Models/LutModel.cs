@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Components.UI.Config;
-using Framework.UI.Helpers;
 
 namespace Components.UI.VideoControls.Models;
 

@@ -18,7 +18,7 @@ internal static class XmlUtil<T> where T : class
     public static string Serialize(T obj, Type[] knownTypes)
     {
         knownTypes = knownTypes.Where(x => x is not null).ToArray();
-        knownTypes.Add(typeof(T));
+        knownTypes = knownTypes.Append(typeof(T)).ToArray();
         var serializer = new XmlSerializer(typeof(T), knownTypes);
         using var w = new StringWriter();
         // The writer is disposed only at the end of the method, after ToString has run.
@@ -33,7 +33,7 @@ internal static class XmlUtil<T> where T : class
     public static T Deserialize(string data, Type[] knownTypes)
     {
         knownTypes = knownTypes.Where(x => x is not null).ToArray();
-        knownTypes.Add(typeof(T));
+        knownTypes = knownTypes.Append(typeof(T)).ToArray();
         var bob = new XmlSerializer(typeof(T), knownTypes);
         using var r = new StringReader(data);
         using var xmlReader = XmlReader.Create(r);

@@ -12,7 +12,7 @@ using Components.UI.Config;
 using System.Linq;
 using System.Collections.Generic;
 using System.Windows.Interop;
-using Components.UI.Controls.ControlsHelper;
+using static Components.UI.Controls.ControlsHelper;
 using FrameWork.Versions.CLR;
 using Framework.UI.Graphics;
 

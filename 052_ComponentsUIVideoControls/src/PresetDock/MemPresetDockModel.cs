@@ -1,6 +1,5 @@
 using Components.UI.Config;
 using Components.UI.Shortcuts;
-using FrameWork.Display.CLR;
 using FrameWork.Versions.Base.CLR;
 using Ionic.Zip;
 using Framework.UI;

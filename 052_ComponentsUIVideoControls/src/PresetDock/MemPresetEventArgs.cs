@@ -21,24 +21,6 @@ namespace Components.UI.VideoControls.PresetDock
       }
    }
 
-   /// <summary>
-   /// Unknown is the default value, so a zero or unset change type means a full refresh.
-   /// </summary>
-   public enum MemPresetChangeType
-   {
-      /// <summary>
-      /// Refresh all images and return to the default
-      /// </summary>
-      Unknown,
-      /// <summary>
-      /// Refresh this single image
-      /// </summary>
-      Updated,
-      Added,
-      Removed,
-      Clear
-   }
-
    public class MemPresetChangedEventArgs : EventArgs
    {
       public int MemPresetIndex { get; set; }

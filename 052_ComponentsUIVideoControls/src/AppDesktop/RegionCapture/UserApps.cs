@@ -8,6 +8,7 @@ using System.Xml.Serialization;
 using Components.UI.Config;
 using Components.UI.Controls;
 using FrameWork.Debug.CLR;
+using Components.UI.VideoControls.AppDesktop.Zoom;
 
 namespace Components.UI.VideoControls.AppDesktop.RegionCapture
 {

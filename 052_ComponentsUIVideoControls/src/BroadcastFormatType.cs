@@ -1,0 +1,18 @@
+using System;
+
+namespace Components.UI.VideoControls
+{
+    /// <summary>
+    /// The broadcast system of a video format, saved by name in its "broadcast_format" attribute:
+    /// NTSC (1001 frame-rate denominator), NTSC-J, NTSC-O (whole frame rates) and PAL.
+    /// </summary>
+    [Flags]
+    public enum BroadcastFormatType
+    {
+        Zero = 0,
+        NTSC = 1,
+        PAL = 2,
+        NTSCJ = 4,
+        NTSCO = 8
+    }
+}

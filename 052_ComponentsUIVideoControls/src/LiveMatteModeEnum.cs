@@ -1,0 +1,12 @@
+namespace Components.UI.VideoControls
+{
+    /// <summary>
+    /// The keyers a LiveMatte control can run.
+    /// </summary>
+    public enum LiveMatteModeEnum
+    {
+        LiveMatte,
+        LiveMatteUltra,
+        LumaKeyer
+    }
+}

@@ -1,0 +1,12 @@
+namespace Components.UI.VideoControls.PresetDock
+{
+    /// <summary>
+    /// Where a sliding preset dock is: shown, hidden, or not yet moved.
+    /// </summary>
+    public enum AnimatingState
+    {
+        NotAnimating,
+        On,
+        Off
+    }
+}

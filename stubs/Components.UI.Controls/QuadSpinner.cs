@@ -1,0 +1,39 @@
+// Stand-in for Components.UI.Controls' QuadSpinner: the product's shared WPF controls are not here.
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Components.UI.Controls
+{
+    /// <summary>
+    /// An X/Y pair of numbers that the user sets.
+    /// </summary>
+    public class QuadSpinner : Control
+    {
+        public static readonly DependencyProperty XValueProperty = DependencyProperty.Register(
+            "XValue", typeof(double), typeof(QuadSpinner), new PropertyMetadata(0.0));
+
+        public static readonly DependencyProperty YValueProperty = DependencyProperty.Register(
+            "YValue", typeof(double), typeof(QuadSpinner), new PropertyMetadata(0.0));
+
+        public event EventHandler<QuadChangedEventArgs> ValueChanged;
+
+        public event EventHandler FinishedEditing;
+
+        public double XValue
+        {
+            get { return (double)GetValue(XValueProperty); }
+            set { SetValue(XValueProperty, value); }
+        }
+
+        public double YValue
+        {
+            get { return (double)GetValue(YValueProperty); }
+            set { SetValue(YValueProperty, value); }
+        }
+
+        public double MinimumX { get; set; }
+
+        public double MaximumX { get; set; }
+    }
+}

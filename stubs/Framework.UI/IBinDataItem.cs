@@ -1,0 +1,11 @@
+// Replacement for Framework.UI's bin item contract, written from its callers.
+namespace Framework.UI
+{
+    /// <summary>
+    /// An item shown in a preset or media bin, which the bin can clear.
+    /// </summary>
+    public interface IBinDataItem
+    {
+        void Clear();
+    }
+}
