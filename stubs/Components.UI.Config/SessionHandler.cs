@@ -115,6 +115,32 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// Remembers which preset a tab (a preset dock's host, by name) has selected: its index
+        /// and the preset's name, in the "tab_elements" section.
+        /// </summary>
+        public void AddTabElement(string tabElement, int index, string preset, bool saveNow)
+        {
+            if (string.IsNullOrEmpty(tabElement))
+            {
+                return;
+            }
+            SetAttribute(tabElement, index.ToString(System.Globalization.CultureInfo.InvariantCulture), TabElementsSection, false);
+            SetAttribute(tabElement + "_preset", preset ?? "", TabElementsSection, saveNow);
+        }
+
+        /// <summary>
+        /// The preset index that AddTabElement saved for the tab (0 when none), and its name.
+        /// </summary>
+        public int LoadTabElement(string tabElement, ref string preset)
+        {
+            preset = GetAttribute(tabElement + "_preset", TabElementsSection);
+            int index;
+            return int.TryParse(GetAttribute(tabElement, TabElementsSection), out index) && index >= 0 ? index : 0;
+        }
+
+        private const string TabElementsSection = "tab_elements";
+
+        /// <summary>
         /// A copy of the section with that name, or null when the session has none.
         /// </summary>
         public XElement GetXmlElement(string name)

@@ -18,7 +18,6 @@ using Components.UI.Shortcuts;
 using Components.UI.Macros;
 using FrameWork.Versions.CLR;
 using Framework.UI;
-using UIAutomationClient;
 using Interop = System.Windows.Interop;
 using Components.UI.Styles;
 using Framework.UI.UnifiedDisplayManager;
