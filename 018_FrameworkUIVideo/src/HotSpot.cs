@@ -38,6 +38,15 @@ namespace Framework.UI.Video
 			}
 		}
 
+		/// <summary>
+		/// The name 052's hotspot panel uses for IsEnabled.
+		/// </summary>
+		public bool IsUiEnabled
+		{
+			get { return IsEnabled; }
+			set { IsEnabled = value; }
+		}
+
 		[VmBinding("X", typeof(FrameWork.Data.Switcher.input_settings.Types.physical_input_type.Types.hot_spot_type.Builder))]
 		public float X
 		{

@@ -38,6 +38,8 @@ namespace Framework.UI.Video
 			PREV_Row,
 			Preview_Tally,
 			ME_Row_A,
+			// The name 052's tally macro panel uses for the same row.
+			ME_Row = ME_Row_A,
 			ME_Any_Row,
 			DSK,
 			KEY

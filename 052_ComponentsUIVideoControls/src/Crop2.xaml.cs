@@ -87,7 +87,7 @@ namespace Components.UI.VideoControls
          TextSlider ts = sender as TextSlider;
          // The macro receives the slider value divided by 100, so a slider at 50 sends 0.5, keyed
          // as ShortcutsPrefix plus "_left". The other edges follow the same scale.
-         Shortcuts.GetShortcuts().SendShortcutToMacro( this.Crop.ShortcutsPrefix + "_left", ts.Value / 100.0 );
+         Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro( this.Crop.ShortcutsPrefix + "_left", ts.Value / 100.0 );
          }
 
 
@@ -97,7 +97,7 @@ namespace Components.UI.VideoControls
             this.Crop.IsUiEnabled = true;
 
          TextSlider ts = sender as TextSlider;
-         Shortcuts.GetShortcuts().SendShortcutToMacro( this.Crop.ShortcutsPrefix + "_right", ts.Value / 100.0 );
+         Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro( this.Crop.ShortcutsPrefix + "_right", ts.Value / 100.0 );
          }
 
 
@@ -107,7 +107,7 @@ namespace Components.UI.VideoControls
             this.Crop.IsUiEnabled = true;
 
          TextSlider ts = sender as TextSlider;
-         Shortcuts.GetShortcuts().SendShortcutToMacro( this.Crop.ShortcutsPrefix + "_top", ts.Value / 100.0 );
+         Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro( this.Crop.ShortcutsPrefix + "_top", ts.Value / 100.0 );
          }
 
 
@@ -117,7 +117,7 @@ namespace Components.UI.VideoControls
             this.Crop.IsUiEnabled = true;
 
          TextSlider ts = sender as TextSlider;
-         Shortcuts.GetShortcuts().SendShortcutToMacro( this.Crop.ShortcutsPrefix + "_bottom", ts.Value / 100.0 );
+         Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro( this.Crop.ShortcutsPrefix + "_bottom", ts.Value / 100.0 );
          }
 
 
@@ -128,7 +128,7 @@ namespace Components.UI.VideoControls
 
           TextSlider ts = sender as TextSlider;
           // Feathering uses the "_feathering" suffix and the same 0–1 scale as the edges.
-          Shortcuts.GetShortcuts().SendShortcutToMacro(this.Crop.ShortcutsPrefix + "_feathering", ts.Value / 100.0);
+          Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(this.Crop.ShortcutsPrefix + "_feathering", ts.Value / 100.0);
       }
 
 

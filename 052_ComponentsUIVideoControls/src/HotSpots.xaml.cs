@@ -298,7 +298,7 @@ namespace Components.UI.VideoControls
             // Nothing is sent until OnLoaded has set m_SessionLoaded, so values applied while the
             // control is being populated are not recorded as macro shortcuts.
             if ( m_SessionLoaded && Input.HotSpots[index] != null )
-                Shortcuts.GetShortcuts().SendShortcutToMacro(Input.HotSpots[index].ShortcutsPrefix + "_is_enabled", enabled);
+                Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(Input.HotSpots[index].ShortcutsPrefix + "_is_enabled", enabled);
         }
 
         /// <summary>
@@ -318,8 +318,8 @@ namespace Components.UI.VideoControls
                     RecordShortcutForHotspotEnabled(index, true);
                 }
 
-                Shortcuts.GetShortcuts().SendShortcutToMacro(Input.HotSpots[index].ShortcutsPrefix + "_x", spinner.XValue);
-                Shortcuts.GetShortcuts().SendShortcutToMacro(Input.HotSpots[index].ShortcutsPrefix + "_y", spinner.YValue);
+                Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(Input.HotSpots[index].ShortcutsPrefix + "_x", spinner.XValue);
+                Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(Input.HotSpots[index].ShortcutsPrefix + "_y", spinner.YValue);
             }
         }
 
@@ -339,7 +339,7 @@ namespace Components.UI.VideoControls
                 }
                 // Only the spinner's Y value is recorded as the size; the X half of the scale
                 // spinner is not sent.
-                Shortcuts.GetShortcuts().SendShortcutToMacro(Input.HotSpots[index].ShortcutsPrefix + "_size", spinner.YValue);
+                Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(Input.HotSpots[index].ShortcutsPrefix + "_size", spinner.YValue);
             }
         }
 
@@ -363,12 +363,12 @@ namespace Components.UI.VideoControls
                 // without changes records nothing for it.
                 if (eventButton.SelectedOnEvent != eventButton.OriginalSelectedOnEvent)
                 {
-                    Shortcuts.GetShortcuts().SendShortcutToMacro(Input.HotSpots[index].ShortcutsPrefix + "_selected_on_event", eventButton.SelectedOnEvent);
+                    Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(Input.HotSpots[index].ShortcutsPrefix + "_selected_on_event", eventButton.SelectedOnEvent);
                 }
 
                 if (eventButton.SelectedOffEvent != eventButton.OriginalSelectedOffEvent)
                 {
-                    Shortcuts.GetShortcuts().SendShortcutToMacro(
+                    Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(
                         Input.HotSpots[index].ShortcutsPrefix + "_selected_off_event", eventButton.SelectedOffEvent);
                 }
             }

@@ -7,6 +7,10 @@ namespace Framework.UI.Admin
     {
         Landscape,
         Portrait,
-        Square
+        Square,
+        // The names of 052's video formats: turned orientations, and square under another name.
+        PortraitFliped,
+        LandscapeFliped,
+        Squared = Square
     }
 }

@@ -11,6 +11,7 @@ namespace Components.UI.Config
         private static readonly List<ConnectionFormat> ms_masterList = new List<ConnectionFormat>();
 
         public string Friendly_Name;
+        public string XML_Friendly_Name;
         public FormatType m_format_type;
         public bool m_isPal;
 

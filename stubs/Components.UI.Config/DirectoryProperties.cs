@@ -74,7 +74,25 @@ namespace Components.UI.Config
             ProjectFiles = OfxPlugins + (1 << 24),
             Photoshop = ProjectFiles + (1 << 24),
             EffectPresets = Photoshop + (1 << 24),
-            Flares = EffectPresets + (1 << 24)
+            Flares = EffectPresets + (1 << 24),
+            Virtual_sets = Flares + (1 << 24),
+            Snippets = Virtual_sets + (1 << 24),
+            Projects = Snippets + (1 << 24),
+            PlayActions = Projects + (1 << 24),
+            Memory = PlayActions + (1 << 24),
+            Macros = Memory + (1 << 24),
+            Library = Macros + (1 << 24),
+            COMPANY = Library + (1 << 24),
+            Backgrounds = COMPANY + (1 << 24),
+            Background_3play = Backgrounds + (1 << 24),
+            Animations = Background_3play + (1 << 24),
+            static_current = Animations + (1 << 24),
+            Visual = static_current + (1 << 24),
+            Stream = Visual + (1 << 24),
+            IFR_CONFIG_FILE_DIR = Stream + (1 << 24),
+            Config = IFR_CONFIG_FILE_DIR + (1 << 24),
+            Audio = Config + (1 << 24),
+            Alpha = Audio + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();

@@ -30,7 +30,19 @@ namespace Components.UI.Config
             MediaBrowserRecents,
             MediaBrowserAny,
             MediaBrowserMasterClipLinkProjects,
-            MediaBrowserCGProjects
+            MediaBrowserCGProjects,
+            Visual,
+            Stream,
+            Snippets,
+            Projects,
+            Memory,
+            Macros,
+            Library,
+            Backgrounds,
+            Audio,
+            Animations,
+            Alpha,
+            Actions
         }
 
         private static readonly ExtensionHandler ms_instance = new ExtensionHandler();

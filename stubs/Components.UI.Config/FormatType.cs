@@ -4,6 +4,8 @@ namespace Components.UI.Config
     public enum FormatType
     {
         NDI,
-        MULTICAST
+        MULTICAST,
+        YUV8_271_486,
+        ST2110_20_DUMMY
     }
 }

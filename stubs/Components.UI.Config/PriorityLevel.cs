@@ -11,6 +11,17 @@ namespace Components.UI.Config
         Plugin,
         Warning,
         WARNING = Warning,
-        ERROR
+        ERROR,
+        None,
+        Normal,
+        Important,
+        Verbose,
+        Custom,
+        EMERGENCY,
+        MUST_REPORT_TO_USER,
+        Error = ERROR,
+        HIGH = High,
+        MEDIUM = Medium,
+        LOW = Low
     }
 }

@@ -21,5 +21,14 @@ namespace Components.UI.Config
         {
             get { return FramerateDenominator == 0 ? 0 : (double)FramerateNumerator / FramerateDenominator; }
         }
+
+        /// <summary>Whether the session format is interlaced.</summary>
+        public static bool Interlaced { get; set; }
+
+        /// <summary>AspectRatioX / AspectRatioY; 0 while no ratio is set.</summary>
+        public static double AspectRatioDouble
+        {
+            get { return AspectRatioY == 0 ? 0 : (double)AspectRatioX / AspectRatioY; }
+        }
     }
 }

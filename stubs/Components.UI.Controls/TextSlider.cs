@@ -40,6 +40,16 @@ namespace Components.UI.Controls
         /// </summary>
         public event EventHandler<TextSliderFinishedEditingEventArgs> FinishedEditing;
 
+        /// <summary>
+        /// The step of one arrow key or wheel notch.
+        /// </summary>
+        public double Increment { get; set; } = 1.0;
+
+        /// <summary>
+        /// The decimals the value is shown with.
+        /// </summary>
+        public int DecimalPlaces { get; set; }
+
         public double Minimum
         {
             get { return (double)GetValue(MinimumProperty); }

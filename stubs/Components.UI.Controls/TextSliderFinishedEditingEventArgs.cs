@@ -5,5 +5,9 @@ namespace Components.UI.Controls
 {
     public class TextSliderFinishedEditingEventArgs : EventArgs
     {
+        /// <summary>
+        /// True when the edit changed the value.
+        /// </summary>
+        public bool ValueChanged { get; set; }
     }
 }

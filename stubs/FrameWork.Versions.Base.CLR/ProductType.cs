@@ -120,6 +120,19 @@ namespace FrameWork.Versions.Base.CLR
         XdMini,
         XdMiniSdi,
         SafeDisk,
+        CaltaRelIxtezo2nd_Gen,
+        CaltaRelIxtezo2nd_GenHWKey,
+        Core,
+        Ixtezo,
+        IxtezoConnectONE_PRO,
+        pIxtezoVectar,
+        pIxtezoVectarHD,
+        pIxtezoVectarSD,
+        TriLight,
+        TriPresets,
+        ZennoNiaIxtezoMiniHWKeyAppliance,
+        ZennoNiaIxtezoMiniHWKeyDevice,
+        ZennoNiaIxtezoMiniKeyDevice,
         // Its value is this build's own: 017's media browser leaves out of its categories the
         // DirectoryProperties.ShortcutType values that lie within it (bits 25 to 30, which are
         // no category of their own).

@@ -478,6 +478,8 @@ namespace FrameWork.Data.Switcher {
             @VECTORSCOPE = 7,
             @ST_VIRTUAL_ISOMONITOR = 8,
             @IT_VIRTUAL_ISOMONITOR = 9,
+            // Nothing shown (a value of this build's own).
+            @Blank = 10,
           }
 
           public enum audio_source_enum {
@@ -499,6 +501,18 @@ namespace FrameWork.Data.Switcher {
             @CombinedMono1to8 = 13,
             @DelayedMono1to16 = 14,
             @CombinedMono1to16 = 15,
+            // The audio connections the preview's audio slider tells apart (values of this
+            // build's own).
+            @SDI = 16,
+            @AES = 17,
+            @Embedded = 18,
+            @Embedded6_3 = 19,
+            @Embedded8_1 = 20,
+            @MADI = 21,
+            @Reference = 22,
+            @Optional_In_HDMI_2 = 23,
+            @Optional_In_DisplayPort_2_Preview_Monitor = 24,
+            @Optional_In_DVI = 25,
           }
 
           public sealed partial class region_type : pb::GeneratedMessageLite<region_type, region_type.Builder> {

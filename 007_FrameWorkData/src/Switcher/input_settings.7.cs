@@ -39,6 +39,11 @@ namespace FrameWork.Data.Switcher {
                 preview_outline = 2,
                 preview_all = 3,
                 INPUT = 4,
+                // The names the tracker control uses for the same values.
+                PREVIEW_OFF = preview_none,
+                PREVIEW_ALPHA = preview_alpha,
+                PREVIEW_OUTLINE = preview_outline,
+                PREVIEW_ALL = preview_all,
               }
 
               public sealed partial class constraints_type : pb::GeneratedMessageLite<constraints_type, constraints_type.Builder> {

@@ -94,6 +94,11 @@ namespace FrameWork.Data.Teleconferencing {
             starting_call = 2,
             no_state = 0,
             errored = 2147483646,
+            // The names the app desktop's Zoom control uses for the same states.
+            ACTIVE = in_call,
+            Open = starting_call,
+            INACTIVE = no_state,
+            ERRORED = errored,
           }
           
           /// <summary>
@@ -107,6 +112,12 @@ namespace FrameWork.Data.Teleconferencing {
             focus_window = 4,
             position_window = 5,
             no_action = 0,
+            // The names the app desktop's Zoom control uses for the same actions.
+            RESUME = join_call,
+            START = start_call,
+            Start = start_call,
+            CHANGE_STATE = position_window,
+            NONE = no_action,
           }
           
           #endregion
@@ -625,6 +636,10 @@ namespace FrameWork.Data.Teleconferencing {
             authenticated = 2,
             no_state = 0,
             errored = 2147483646,
+            // The names the app desktop's Zoom control uses for the same states.
+            ACTIVE = authenticated,
+            INACTIVE = no_state,
+            ERRORED = errored,
           }
           
           /// <summary>
@@ -634,6 +649,9 @@ namespace FrameWork.Data.Teleconferencing {
             login = 1,
             logout = 2,
             no_action = 0,
+            // The names the app desktop's Zoom control uses for the same actions.
+            ADD = login,
+            NONE = no_action,
           }
           
           #endregion

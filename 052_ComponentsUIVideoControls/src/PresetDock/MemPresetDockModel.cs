@@ -160,27 +160,27 @@ namespace Components.UI.VideoControls.PresetDock
                 if (_ShortcutsPrefix != null)
                 {
                     // save to memory
-                    Shortcuts.GetShortcuts().AddShortcut(_ShortcutsPrefix.ToLower() + "_save_to_emem", typeof(int), typeof(int));
+                    Shortcuts.Shortcuts.GetShortcuts().AddShortcut(_ShortcutsPrefix.ToLower() + "_save_to_emem", typeof(int), typeof(int));
                     // load from memory
-                    Shortcuts.GetShortcuts().AddShortcut(_ShortcutsPrefix.ToLower() + "_load_from_emem", typeof(int), typeof(int));
+                    Shortcuts.Shortcuts.GetShortcuts().AddShortcut(_ShortcutsPrefix.ToLower() + "_load_from_emem", typeof(int), typeof(int));
                     // restore default
-                    Shortcuts.GetShortcuts().AddShortcut(_ShortcutsPrefix.ToLower() + "_restore_default_emem", typeof(int), typeof(int));
+                    Shortcuts.Shortcuts.GetShortcuts().AddShortcut(_ShortcutsPrefix.ToLower() + "_restore_default_emem", typeof(int), typeof(int));
                     // reset
-                    Shortcuts.GetShortcuts().AddShortcut(_ShortcutsPrefix.ToLower() + "_clear_emem", typeof(int), typeof(int));
+                    Shortcuts.Shortcuts.GetShortcuts().AddShortcut(_ShortcutsPrefix.ToLower() + "_clear_emem", typeof(int), typeof(int));
                     // import
-                    Shortcuts.GetShortcuts().AddDynamicShortcut(_ShortcutsPrefix.ToLower() + "_import_emem");
+                    Shortcuts.Shortcuts.GetShortcuts().AddDynamicShortcut(_ShortcutsPrefix.ToLower() + "_import_emem");
                     // export
-                    Shortcuts.GetShortcuts().AddDynamicShortcut(_ShortcutsPrefix.ToLower() + "_export_emem");
+                    Shortcuts.Shortcuts.GetShortcuts().AddDynamicShortcut(_ShortcutsPrefix.ToLower() + "_export_emem");
                     // rename
-                    Shortcuts.GetShortcuts().AddDynamicShortcut(_ShortcutsPrefix.ToLower() + "_rename_emem");
+                    Shortcuts.Shortcuts.GetShortcuts().AddDynamicShortcut(_ShortcutsPrefix.ToLower() + "_rename_emem");
 
-                    Shortcuts.GetShortcuts().AttachToShortcut(_ShortcutsPrefix.ToLower() + "_save_to_emem", HandleSaveShortcut);
-                    Shortcuts.GetShortcuts().AttachToShortcut(_ShortcutsPrefix.ToLower() + "_load_from_emem", HandleLoadShortcut);
-                    Shortcuts.GetShortcuts().AttachToShortcut(_ShortcutsPrefix.ToLower() + "_restore_default_emem", HandleRestoreShortcut);
-                    Shortcuts.GetShortcuts().AttachToShortcut(_ShortcutsPrefix.ToLower() + "_clear_emem", HandleClearShortcut);
-                    Shortcuts.GetShortcuts().AttachToShortcut(_ShortcutsPrefix.ToLower() + "_import_emem", HandleImportShortcut);
-                    Shortcuts.GetShortcuts().AttachToShortcut(_ShortcutsPrefix.ToLower() + "_export_emem", HandleExportShortcut);
-                    Shortcuts.GetShortcuts().AttachToShortcut(_ShortcutsPrefix.ToLower() + "_rename_emem", HandleRenameShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(_ShortcutsPrefix.ToLower() + "_save_to_emem", HandleSaveShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(_ShortcutsPrefix.ToLower() + "_load_from_emem", HandleLoadShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(_ShortcutsPrefix.ToLower() + "_restore_default_emem", HandleRestoreShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(_ShortcutsPrefix.ToLower() + "_clear_emem", HandleClearShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(_ShortcutsPrefix.ToLower() + "_import_emem", HandleImportShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(_ShortcutsPrefix.ToLower() + "_export_emem", HandleExportShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(_ShortcutsPrefix.ToLower() + "_rename_emem", HandleRenameShortcut);
                 }
             }
 
@@ -225,7 +225,7 @@ namespace Components.UI.VideoControls.PresetDock
 
             // Macros get the slot index. IndexOf returns -1 for a preset that is not in
             // MemPresets.
-            Shortcuts.GetShortcuts().SendShortcutToMacro(_ShortcutsPrefix.ToLower() + "_save_to_emem", MemPresets.IndexOf(memPreset));
+            Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(_ShortcutsPrefix.ToLower() + "_save_to_emem", MemPresets.IndexOf(memPreset));
            
             if (MemPresetChanged != null)
             {
@@ -243,7 +243,7 @@ namespace Components.UI.VideoControls.PresetDock
             {
                 MemPresetLoadRequest(memPreset, new MemPresetEventArgs(memPreset));
             }
-            Shortcuts.GetShortcuts().SendShortcutToMacro(_ShortcutsPrefix.ToLower() + "_load_from_emem", MemPresets.IndexOf(memPreset));
+            Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(_ShortcutsPrefix.ToLower() + "_load_from_emem", MemPresets.IndexOf(memPreset));
         }
         public void ProcessDefaultRequested(MemPreset memPreset)
         {
@@ -255,7 +255,7 @@ namespace Components.UI.VideoControls.PresetDock
             {
                 MemPresetRequestDefault(memPreset, new MemPresetEventArgs(memPreset));
             }
-            Shortcuts.GetShortcuts().SendShortcutToMacro(_ShortcutsPrefix.ToLower() + "_restore_default_emem", MemPresets.IndexOf(memPreset));
+            Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(_ShortcutsPrefix.ToLower() + "_restore_default_emem", MemPresets.IndexOf(memPreset));
             // The thumbnail is reset after the default handlers have run, so it reflects the
             // restored state.
             memPreset.LoadDefaultThumb();
@@ -310,7 +310,7 @@ namespace Components.UI.VideoControls.PresetDock
 				e.SetValue("path", ofd.FileName);
 				e.SetValue("index", MemPresets.IndexOf(memPreset));
 				e.ShortcutName = _ShortcutsPrefix.ToLower() + "_import_emem";
-                Shortcuts.GetShortcuts().SendShortcutToMacro(e.ShortcutName, e);
+                Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(e.ShortcutName, e);
                 // The folder is remembered only after a successful import.
                 SessionHandler.GetSessionHandler().SetAttribute("preset_export_directory", Path.GetDirectoryName(ofd.FileName), false);
             }
@@ -371,7 +371,7 @@ namespace Components.UI.VideoControls.PresetDock
 				e.SetValue("path", sfd.FileName);
 				e.SetValue("index", MemPresets.IndexOf(memPreset));
 				e.ShortcutName = _ShortcutsPrefix.ToLower() + "_export_emem";
-				Shortcuts.GetShortcuts().SendShortcutToMacro(e.ShortcutName, e);
+				Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(e.ShortcutName, e);
 
 				ExportPath(sfd.FileName, memPreset);
 
@@ -392,7 +392,7 @@ namespace Components.UI.VideoControls.PresetDock
             // Clears the slot, then tells macros and listeners the preset was removed.
             memPreset.Clear();
 			
-            Shortcuts.GetShortcuts().SendShortcutToMacro(_ShortcutsPrefix.ToLower() + "_clear_emem", MemPresets.IndexOf(memPreset));
+            Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(_ShortcutsPrefix.ToLower() + "_clear_emem", MemPresets.IndexOf(memPreset));
 
             if (MemPresetChanged != null)
             {
@@ -411,7 +411,7 @@ namespace Components.UI.VideoControls.PresetDock
             e.SetValue("new_name", displayNameString);
             e.SetValue("index", MemPresets.IndexOf(memPreset));
             e.ShortcutName = _ShortcutsPrefix.ToLower() + "_rename_emem";
-            Shortcuts.GetShortcuts().SendShortcutToMacro(e.ShortcutName, e);
+            Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(e.ShortcutName, e);
 
             if (MemPresetChanged != null)
             {

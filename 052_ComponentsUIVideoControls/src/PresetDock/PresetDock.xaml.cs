@@ -210,30 +210,30 @@ namespace Components.UI.VideoControls.PresetDock
                 if (!string.IsNullOrEmpty(oldPrefix))
                 {
                     if (!dock.DontHandlePresetSelection)
-                        Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_select_preset", dock.OnSelectPresetShortcut);
-                    Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_select_dockpreset", dock.OnSelectPresetShortcut);
-                    Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_previous_preset", dock.OnSelectPreviousPreset);
-                    Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_next_preset", dock.OnSelectNextPreset);
-                    Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_copy_preset", dock.OnCopyPresetShortcut);
-                    Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_paste_preset", dock.OnPastePresetShortcut);
-                    Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_delete_preset", dock.OnDeletePresetShortcut);
-                    Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_import_preset", dock.OnImportPresetShortcut);
-                    Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_export_preset", dock.OnExportPresetShortcut);
-                    Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_rename_preset", dock.OnRenamePresetShortcut);
+                        Shortcuts.Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_select_preset", dock.OnSelectPresetShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_select_dockpreset", dock.OnSelectPresetShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_previous_preset", dock.OnSelectPreviousPreset);
+                    Shortcuts.Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_next_preset", dock.OnSelectNextPreset);
+                    Shortcuts.Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_copy_preset", dock.OnCopyPresetShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_paste_preset", dock.OnPastePresetShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_delete_preset", dock.OnDeletePresetShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_import_preset", dock.OnImportPresetShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_export_preset", dock.OnExportPresetShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().RemoveFromShortcut(oldPrefix + "_rename_preset", dock.OnRenamePresetShortcut);
                 }
                 if (!string.IsNullOrEmpty(newPrefix))
                 {
                     if (!dock.DontHandlePresetSelection)
-                        Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_select_preset", dock.OnSelectPresetShortcut);
-                    Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_select_dockpreset", dock.OnSelectPresetShortcut);
-                    Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_previous_preset", dock.OnSelectPreviousPreset);
-                    Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_next_preset", dock.OnSelectNextPreset);
-                    Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_copy_preset", dock.OnCopyPresetShortcut);
-                    Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_paste_preset", dock.OnPastePresetShortcut);
-                    Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_delete_preset", dock.OnDeletePresetShortcut);
-                    Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_import_preset", dock.OnImportPresetShortcut);
-                    Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_export_preset", dock.OnExportPresetShortcut);
-                    Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_rename_preset", dock.OnRenamePresetShortcut);
+                        Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_select_preset", dock.OnSelectPresetShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_select_dockpreset", dock.OnSelectPresetShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_previous_preset", dock.OnSelectPreviousPreset);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_next_preset", dock.OnSelectNextPreset);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_copy_preset", dock.OnCopyPresetShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_paste_preset", dock.OnPastePresetShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_delete_preset", dock.OnDeletePresetShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_import_preset", dock.OnImportPresetShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_export_preset", dock.OnExportPresetShortcut);
+                    Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut(newPrefix + "_rename_preset", dock.OnRenamePresetShortcut);
                 }
             }
         }
@@ -333,7 +333,7 @@ namespace Components.UI.VideoControls.PresetDock
                     int index = this.m_presetList.IndexOf(this.SelectedPreset);
                     if (index >= 0 && !string.IsNullOrEmpty(this.ShortcutsPrefix))
                     {
-                        Shortcuts.GetShortcuts().SetState(this.ShortcutsPrefix + "_select_preset", index);
+                        Shortcuts.Shortcuts.GetShortcuts().SetState(this.ShortcutsPrefix + "_select_preset", index);
                     }
 
                     NotifyPropertyChanged("SelectedPreset");
@@ -620,7 +620,7 @@ namespace Components.UI.VideoControls.PresetDock
                 if( index >= 0 && !string.IsNullOrEmpty(this.ShortcutsPrefix))
                 {
                     ShortcutEventArgs e = new ShortcutEventArgs(this.ShortcutsPrefix + "_select_preset", index);
-                    Shortcuts.GetShortcuts().SendShortcutToMacro(e.ShortcutName, e);
+                    Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(e.ShortcutName, e);
                 }
                 SelectedPreset = newSelection;
             }
@@ -784,10 +784,10 @@ namespace Components.UI.VideoControls.PresetDock
         public void NotifyPresetDeleted(Preset deletedPres)
         {
             int index = m_presetList.IndexOf(deletedPres);
-            ShortcutHandlerPair deletePreset = Shortcuts.GetShortcuts().FindShortcutHandlerPair(this.ShortcutsPrefix + "_delete_preset", true);
+            ShortcutHandlerPair deletePreset = Shortcuts.Shortcuts.GetShortcuts().FindShortcutHandlerPair(this.ShortcutsPrefix + "_delete_preset", true);
             if (index > -1 && deletePreset != null)
             {
-                Shortcuts.GetShortcuts().SetState(deletePreset.Shortcut, index);
+                Shortcuts.Shortcuts.GetShortcuts().SetState(deletePreset.Shortcut, index);
             }
         }
 
@@ -797,7 +797,7 @@ namespace Components.UI.VideoControls.PresetDock
             int index = m_presetList.IndexOf(deletedPres);
             if (index > -1)
             {
-                Shortcuts.GetShortcuts().TriggerShortcut(this.ShortcutsPrefix + "_delete_preset", index);
+                Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(this.ShortcutsPrefix + "_delete_preset", index);
             }
         }
 
@@ -814,7 +814,7 @@ namespace Components.UI.VideoControls.PresetDock
                 e.SetValue("path", path);
                 e.SetValue("index", index);
                 e.ShortcutName = this.ShortcutsPrefix + "_import_preset";
-                Shortcuts.GetShortcuts().SendShortcutToMacro(e.ShortcutName, e);
+                Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(e.ShortcutName, e);
             }
         }
 
@@ -827,7 +827,7 @@ namespace Components.UI.VideoControls.PresetDock
                 e.SetValue("path", path);
                 e.SetValue("index", index);
                 e.ShortcutName = this.ShortcutsPrefix + "_export_preset";
-                Shortcuts.GetShortcuts().SendShortcutToMacro(e.ShortcutName, e);
+                Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(e.ShortcutName, e);
             }
         }
 
@@ -843,7 +843,7 @@ namespace Components.UI.VideoControls.PresetDock
                 e.SetValue("new_name", newName);
                 e.SetValue("index", index);
                 e.ShortcutName = this.ShortcutsPrefix + "_rename_preset";
-                Shortcuts.GetShortcuts().SendShortcutToMacro(e.ShortcutName, e);
+                Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(e.ShortcutName, e);
             }
         }
 

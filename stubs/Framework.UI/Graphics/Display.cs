@@ -1,4 +1,5 @@
 // Stand-in for Framework.UI.Graphics' display: the product's display layer is not here.
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows;
 
@@ -24,6 +25,44 @@ namespace Framework.UI.Graphics
         public string AdapterName
         {
             get { return string.Empty; }
+        }
+
+        public string DisplayName
+        {
+            get { return string.Empty; }
+        }
+
+        public bool IsPrimaryDisplay
+        {
+            get { return true; }
+        }
+
+        public bool IsAttached
+        {
+            get { return true; }
+        }
+
+        public int IndexOnDevice
+        {
+            get { return 0; }
+        }
+
+        /// <summary>
+        /// Only the current mode is known.
+        /// </summary>
+        public List<DisplayMode> SupportedDisplayModes
+        {
+            get { return new List<DisplayMode> { CurrentDisplayMode }; }
+        }
+
+        public bool IsCaseDisplay()
+        {
+            return false;
+        }
+
+        public float GetDPIDivisor()
+        {
+            return 1.0f;
         }
     }
 }

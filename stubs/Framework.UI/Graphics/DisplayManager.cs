@@ -1,5 +1,6 @@
 // Stand-in for Framework.UI.Graphics' display manager: the product's display layer is not here.
 using System;
+using System.Collections.Generic;
 
 namespace Framework.UI.Graphics
 {
@@ -15,5 +16,17 @@ namespace Framework.UI.Graphics
         /// The primary display; the stand-in knows it only through WPF's system parameters.
         /// </summary>
         public static Display PrimaryDisplay { get; } = new Display();
+
+        /// <summary>
+        /// The multiview outputs; none are known here.
+        /// </summary>
+        public static List<Display> MultiviewDisplays { get; } = new List<Display>();
+
+        public static List<Display> AttachedDisplays { get; } = new List<Display> { PrimaryDisplay };
+
+        public static Display GetDisplayFromPoint(System.Drawing.Point point)
+        {
+            return PrimaryDisplay;
+        }
     }
 }

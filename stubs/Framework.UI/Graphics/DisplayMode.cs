@@ -10,6 +10,11 @@ namespace Framework.UI.Graphics
     {
         public Rectangle Bounds { get; set; }
 
+        /// <summary>
+        /// The refresh rate in Hz (0 when unknown).
+        /// </summary>
+        public int Frequency { get; set; }
+
         public int Left
         {
             get { return Bounds.Left; }

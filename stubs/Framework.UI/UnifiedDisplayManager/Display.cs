@@ -28,6 +28,48 @@ namespace Framework.UI.UnifiedDisplayManager
         /// <summary>
         /// The multiview output that shows this display; 0, as the stand-in has no multiviews.
         /// </summary>
+        public Rect GetCurrentBounds
+        {
+            get { return GetCurrentBoundsIgnoreDiscrepancy; }
+        }
+
+        /// <summary>
+        /// The screen area of the display, in pixels.
+        /// </summary>
+        public DisplayScreen Screen
+        {
+            get { return new DisplayScreen(ScreenRect); }
+        }
+
+        /// <summary>
+        /// The scaling in percent (100 for none).
+        /// </summary>
+        public int? CurrentDPI
+        {
+            get { return 100; }
+        }
+
+        public string FriendlyName
+        {
+            get { return string.Empty; }
+        }
+
+        public bool Active
+        {
+            get { return true; }
+        }
+
+        public void CenterPopupOnDisplay(System.Windows.Controls.Primitives.Popup popup)
+        {
+            Rect bounds = GetCurrentBoundsIgnoreDiscrepancy;
+            var child = popup.Child as FrameworkElement;
+            double width = child == null ? 0 : child.ActualWidth;
+            double height = child == null ? 0 : child.ActualHeight;
+            popup.Placement = System.Windows.Controls.Primitives.PlacementMode.Absolute;
+            popup.HorizontalOffset = bounds.Left + (bounds.Width - width) / 2;
+            popup.VerticalOffset = bounds.Top + (bounds.Height - height) / 2;
+        }
+
         public int MultiviewIndex
         {
             get { return 0; }

@@ -9,9 +9,32 @@ namespace Framework.UI.UnifiedDisplayManager
         /// <summary>
         /// The displays in use; the stand-in knows only the primary one.
         /// </summary>
-        public static IEnumerable<Display> GetActiveDisplays
+        public static List<Display> GetActiveDisplays
         {
-            get { return new[] { new Display() }; }
+            get { return new List<Display> { new Display() }; }
+        }
+
+        public static List<Display> GetAllDisplays
+        {
+            get { return new List<Display> { new Display() }; }
+        }
+
+        public static bool CanUseUdm
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// The factor between WPF's and the screen's scaling; none here.
+        /// </summary>
+        public static float DPIDiscrepancyCheck()
+        {
+            return 1.0f;
+        }
+
+        public static Display GetDisplayFromWindow(Window window)
+        {
+            return new Display();
         }
 
         /// <summary>

@@ -313,5 +313,58 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
 		}
 
 		#endregion //multiplexer properties
+
+		#region names the preview controls use
+
+		/// <summary>
+		/// Which audio slider the preview shows over the video.
+		/// </summary>
+		public enum AudioSliderType
+		{
+			None,
+			AudioMixer,
+			Analog
+		}
+
+		private AudioSliderType _SupportsAudioSlider;
+
+		public AudioSliderType SupportsAudioSlider
+		{
+			get { return _SupportsAudioSlider; }
+			set
+			{
+				if (value == _SupportsAudioSlider) return;
+				_SupportsAudioSlider = value;
+				NotifyPropertyChanged(nameof(SupportsAudioSlider));
+			}
+		}
+
+		/// <summary>
+		/// The program tally of the source (Program).
+		/// </summary>
+		public bool IsSourceOnProgram
+		{
+			get { return Program; }
+			set { Program = value; }
+		}
+
+		/// <summary>
+		/// The preview tally of the source (Preview).
+		/// </summary>
+		public bool IsSourceOnPreview
+		{
+			get { return Preview; }
+			set { Preview = value; }
+		}
+
+		/// <summary>
+		/// The colour of the configuration gear (ConfigGearColor).
+		/// </summary>
+		public GearColor GearColor
+		{
+			get { return ConfigGearColor; }
+		}
+
+		#endregion
 	}
 }

@@ -15,6 +15,7 @@ namespace Components.UI.VideoControls.AppDesktop.RegionCapture
     using Framework.UI.Video;
     using FrameWork.Debug.CLR;
     using Framework.UI;
+    using Framework.UI.Commands;
     using Components.UI.Config;
     using Components.UI.Controls;
     using ComponentsShortcuts = Components.UI.Shortcuts;
