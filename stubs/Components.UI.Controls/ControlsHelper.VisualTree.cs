@@ -1,6 +1,7 @@
 // Replacement for Components.UI.Controls' element tree helpers (ControlsHelper), written from its callers.
 using System;
 using System.Windows;
+using System.Collections.Generic;
 using System.Windows.Media;
 
 namespace Components.UI.Controls
@@ -167,6 +168,50 @@ namespace Components.UI.Controls
             DependencyObject templated = (element as FrameworkElement)?.TemplatedParent;
             DependencyObject visual = element is Visual || element is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(element) : null;
             return logicalFirst ? logical ?? templated ?? visual : visual ?? templated ?? logical;
+        }
+
+        /// <summary>
+        /// The nearest ancestor of the type, through the visual tree and, where that ends (as in a
+        /// popup), the logical tree; null when there is none.
+        /// </summary>
+        public static T FindSpecificParent<T>(DependencyObject element) where T : class
+        {
+            DependencyObject current = element;
+            while (current != null)
+            {
+                DependencyObject parent = current is Visual ? VisualTreeHelper.GetParent(current) : null;
+                current = parent ?? LogicalTreeHelper.GetParent(current);
+                if (current is T found)
+                    return found;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Every visual descendant of the type, depth first.
+        /// </summary>
+        public static List<T> FindAllChildren<T>(DependencyObject parent) where T : DependencyObject
+        {
+            var found = new List<T>();
+            if (parent == null)
+                return found;
+            int count = VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                if (child is T match)
+                    found.Add(match);
+                found.AddRange(FindAllChildren<T>(child));
+            }
+            return found;
+        }
+
+        /// <summary>
+        /// A resource of the application's styles by key, or null when there is none of the type.
+        /// </summary>
+        public static T FindEntryOfTypeInZennoNiaStyles<T>(string key) where T : class
+        {
+            return Application.Current == null ? null : Application.Current.TryFindResource(key) as T;
         }
     }
 }

@@ -87,5 +87,25 @@ namespace Components.UI.Controls
         {
             return element?.Attribute(name)?.Value;
         }
+
+        /// <summary>
+        /// The number the digits of the text make ("2 rows" gives 2); 0 when it has none.
+        /// </summary>
+        public static int ExtractNumbersAsInt(string text)
+        {
+            var digits = new StringBuilder();
+            foreach (char c in text ?? string.Empty)
+            {
+                if (char.IsDigit(c))
+                    digits.Append(c);
+            }
+            int value;
+            return int.TryParse(digits.ToString(), out value) ? value : 0;
+        }
+
+        public static bool IsZeroOrNaN(double value)
+        {
+            return value == 0 || double.IsNaN(value);
+        }
     }
 }
