@@ -1,4 +1,5 @@
 using System;
+using Modules2.Replay.WPF;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;

@@ -14,5 +14,16 @@ namespace Components.UI.Config
 
         public string Message { get; }
         public PriorityLevel Priority { get; }
+
+        /// <summary>
+        /// The file or address the message names, if any.
+        /// </summary>
+        public string FilePath { get; set; }
+
+        public string Link { get; set; }
+
+        public bool IsRead { get; set; }
+
+        public bool ShouldHide { get; set; }
     }
 }

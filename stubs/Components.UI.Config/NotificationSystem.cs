@@ -47,5 +47,60 @@ namespace Components.UI.Config
                 MessageQueue.Add(new NotificationMessage(message, priority));
             }
         }
+
+        /// <summary>
+        /// Adds a message that names a file or link (its FilePath) and, for display, a link text.
+        /// </summary>
+        public void AddMessage(string message, PriorityLevel priority, string filePath, string link, bool isModal, bool displayInNLE)
+        {
+            lock (m_lock)
+            {
+                MessageQueue.Add(new NotificationMessage(message, priority) { FilePath = filePath, Link = link });
+            }
+        }
+
+        public void RemoveMessage(int index)
+        {
+            lock (m_lock)
+            {
+                if (index >= 0 && index < MessageQueue.Count)
+                {
+                    MessageQueue.RemoveAt(index);
+                }
+            }
+        }
+
+        public void ClearMessageQueue()
+        {
+            lock (m_lock)
+            {
+                MessageQueue.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Marks every message as read.
+        /// </summary>
+        public void MarkAllRead()
+        {
+            lock (m_lock)
+            {
+                foreach (NotificationMessage message in MessageQueue)
+                {
+                    message.IsRead = true;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Marks the message as one the user chose to hide.
+        /// </summary>
+        public static void SetShouldHideFlag(NotificationMessage message)
+        {
+            if (message != null)
+            {
+                message.ShouldHide = true;
+            }
+        }
     }
 }

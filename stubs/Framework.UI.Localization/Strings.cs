@@ -55,5 +55,13 @@ namespace Framework.UI.Localization
         public static string ZIPPostcodeFieldCantBeEmpty => nameof(ZIPPostcodeFieldCantBeEmpty);
         public static string PrivacyPolicyNotAccepted => nameof(PrivacyPolicyNotAccepted);
         public static string ProductConfigError => nameof(ProductConfigError);
+        public static string Preset1 => nameof(Preset1);
+        public static string Preset2 => nameof(Preset2);
+        public static string Preset3 => nameof(Preset3);
+        public static string Preset4 => nameof(Preset4);
+        public static string Preset5 => nameof(Preset5);
+        public static string Preset6 => nameof(Preset6);
+        public static string Preset7 => nameof(Preset7);
+        public static string Preset8 => nameof(Preset8);
     }
 }

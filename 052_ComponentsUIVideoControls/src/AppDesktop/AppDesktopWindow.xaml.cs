@@ -342,7 +342,7 @@ namespace Components.UI.VideoControls.AppDesktop
 
       if (ProcessOrchestrator.IsClosingApps)
       {
-        m_CaptureRegionPresetsModel?.DeactivatePresets(ignoreSavedState: false);
+        m_CaptureRegionPresetsModel?.DeactivatePresets(checkAppState: false);
       }
       else
       {

@@ -37,6 +37,10 @@ public partial class GlobalHelpLauncherWindow : Window, IComponentConnector {
     GlobalHelpModel.Instance.IsHelpEnabled = false;
   }
 
+  private void TheGlobalHelpLauncherWindow_Loaded(object sender, RoutedEventArgs e) {
+    SizeToScreenPercentage();
+  }
+
   private void DragRectangle_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
     DragMove();
   }
