@@ -1,7 +1,7 @@
 #region
 
 using Components.UI.Config;
-using Components.UI.FileBrowsers;
+using FileBrowserHelper = Components.UI.FileBrowsers.FileBrowserHelper;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
@@ -187,7 +187,7 @@ public partial class AccountConfigurationWatermarkControl
             // used when the items are built.
             if (itm.Content as string == "Browse ...")
             {
-                var rootmediadir = DirectoryProperties.ShortcutType.GraphicsDirectory;
+                var rootmediadir = DirectoryProperties.ShortcutType.Graphics;
                 var filesSelected = FileBrowserHelper.XDFileBrowserController.StartFileBrowser(this,
                                                                                                SelectionMode.Single,
                                                                                                rootmediadir, rootmediadir);

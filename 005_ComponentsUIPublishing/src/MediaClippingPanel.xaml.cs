@@ -4,6 +4,7 @@ using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Publishing.Data;
 using Framework.Publishing.Descriptors;
+using Modules.UI.Importing;
 using System;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;

@@ -20,11 +20,9 @@ using System.Windows.Shapes;
 using FrameWork.Versions.CLR;
 using Framework.Publishing;
 using Framework.Publishing.Descriptors;
-using Framework.UI.Controllers;
 using Framework.UI.Graphics;
 using Framework.UI.Localization;
 using Keys = System.Windows.Input.Key;
-using MessageBox = Components.UI.Controls.MessageBox;
 using System.Windows.Threading;
 using System.Runtime.Loader;
 using System.Reflection;
@@ -34,6 +32,7 @@ using Microsoft.Win32;
 using Components.UI.Shortcuts;
 using Components.UI.FileBrowsers.FileBrowserHelper;
 using Components.UI.Publishing.Data;
+using Modules.UI.Importing;
 using System.Threading.Tasks;
 using System.Security.AccessControl;
 using Processing.QuickTime.CLR;
@@ -649,8 +648,8 @@ public partial class PublishBinWindow : Window, INotifyPropertyChanged
             return;
         }
 
-        Action<QueueItem, Data.MediaContentReader> updateThumbnailAction =
-            (QueueItem item, Data.MediaContentReader contentReader) =>
+        Action<QueueItem, MediaContentReader> updateThumbnailAction =
+            (QueueItem item, MediaContentReader contentReader) =>
             {
                 if (contentReader != null && contentReader.ThumbnailSource != null)
                 {
@@ -670,7 +669,7 @@ public partial class PublishBinWindow : Window, INotifyPropertyChanged
                 this.Cursor = Cursors.Arrow;
             };
 
-        Data.MediaContentReader mediaContentReader = new Data.MediaContentReader(queueItem.MediaInfo.SourceLocation);
+        MediaContentReader mediaContentReader = new MediaContentReader(queueItem.MediaInfo.SourceLocation);
 
         // After the first failure, the reader is released and the whole thumbnail update is
         // retried once after 333 ms. After a second failure, the item is re-queued for media info
@@ -935,7 +934,7 @@ public partial class PublishBinWindow : Window, INotifyPropertyChanged
     /// A value starting with "**" always maps to "EXT". Otherwise the camera name is appended after
     /// a space, so "A12" with "Cam1" gives "A12 Cam1". Null or empty input gives an empty string.
     /// </summary>
-    public static string FormatClipIdOrTitle(string original, string camera)
+    public static string FormatClipIdOrTitle(string original, string camera = null)
     {
         if (string.IsNullOrEmpty(original))
         {

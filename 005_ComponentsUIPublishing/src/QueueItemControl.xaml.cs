@@ -3,6 +3,7 @@ using Framework.Publishing;
 using Framework.Publishing.Descriptors;
 using Framework.UI;
 using Framework.UI.Localization;
+using Modules.UI.Importing;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

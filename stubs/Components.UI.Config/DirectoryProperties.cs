@@ -53,6 +53,7 @@ namespace Components.UI.Config
             EveryScreen = 1 << 26,
             RecentLocations = (1 << 27) | EveryScreen,
             Videolibraries = 1 << 28,
+            ExportedFiles = 1 << 29,
             Root = 1 << 30,
             CONFIG = Root + (1 << 24),
             Addon = CONFIG + (1 << 24),

@@ -11,6 +11,7 @@ namespace Components.UI.Config
         Plugin,
         Warning,
         WARNING = Warning,
-        ERROR
+        ERROR,
+        Error = ERROR
     }
 }

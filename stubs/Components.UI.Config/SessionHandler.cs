@@ -115,6 +115,22 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// Sets an attribute of the session itself, outside any section; with saveNow the file is
+        /// written at once, otherwise at the next save.
+        /// </summary>
+        public void SetAttribute(string name, string value, bool saveNow)
+        {
+            lock (m_lock)
+            {
+                m_session.SetAttributeValue(name, value);
+            }
+            if (saveNow)
+            {
+                SaveSession();
+            }
+        }
+
+        /// <summary>
         /// A copy of the section with that name, or null when the session has none.
         /// </summary>
         public XElement GetXmlElement(string name)

@@ -1,5 +1,6 @@
 // Replacement for Components.UI.Controls' element tree helpers (ControlsHelper), written from its callers.
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 
@@ -124,6 +125,29 @@ namespace Components.UI.Controls
                 if (found != null)
                 {
                     return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The first descendant of type T in the visual tree, searched level by level, or null.
+        /// </summary>
+        public static T GetFirstDescendantBreadthFirst<T>(this DependencyObject element) where T : DependencyObject
+        {
+            Queue<DependencyObject> pending = new Queue<DependencyObject>();
+            pending.Enqueue(element);
+            while (pending.Count > 0)
+            {
+                DependencyObject current = pending.Dequeue();
+                for (int i = 0; i < VisualTreeHelper.GetChildrenCount(current); i++)
+                {
+                    DependencyObject child = VisualTreeHelper.GetChild(current, i);
+                    if (child is T found)
+                    {
+                        return found;
+                    }
+                    pending.Enqueue(child);
                 }
             }
             return null;

@@ -5,5 +5,9 @@ namespace Components.UI.Styles
 {
     public class OnyxButton : Button
     {
+        /// <summary>
+        /// Name of the look the button takes ("Light"); the plain button looks the same in each.
+        /// </summary>
+        public string Theme { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 // Replacement for Framework.Publishing's AccountManager, written from its callers.
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
@@ -24,6 +25,22 @@ namespace Framework.Publishing
     public static Account Find(Guid id)
     {
       return Accounts.FirstOrDefault(account => account != null && account.ID == id);
+    }
+
+    /// <summary>
+    /// The accounts that publish clips: those of media type Clips or Both.
+    /// </summary>
+    public static List<Account> GetClipAccounts()
+    {
+      return Accounts.Where(account => account != null && account.MediaType != MediaType.Stills).ToList();
+    }
+
+    /// <summary>
+    /// The accounts that publish stills: those of media type Stills or Both.
+    /// </summary>
+    public static List<Account> GetStillAccounts()
+    {
+      return Accounts.Where(account => account != null && account.MediaType != MediaType.Clips).ToList();
     }
 
     public static void TriggerAccountsPropertyChanged()

@@ -23,6 +23,12 @@ namespace Framework.Publishing
     public bool ForceNotifications { get; set; }
 
     /// <summary>
+    /// Set by a view that lets go of the instance, so that RemoveNotificationHandlers drops every
+    /// PropertyChanged handler.
+    /// </summary>
+    public bool RemoveHandlers { get; set; }
+
+    /// <summary>
     /// Dispatcher of the thread that created the instance, else of the calling thread. Looked up
     /// only when asked for, so notifications never need one.
     /// </summary>
@@ -31,9 +37,41 @@ namespace Framework.Publishing
       get { return Dispatcher.FromThread(_Owner) ?? Dispatcher.CurrentDispatcher; }
     }
 
+    public void RemoveNotificationHandlers()
+    {
+      if (RemoveHandlers)
+      { PropertyChanged = null; }
+    }
+
     protected void NotifyPropertyChanged(string propertyName)
     {
       PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
+
+    /// <summary>
+    /// Reads a backing field under SyncContext.
+    /// </summary>
+    protected T Get<T>(ref T field)
+    {
+      lock (SyncContext)
+      { return field; }
+    }
+
+    /// <summary>
+    /// Stores a backing field under SyncContext, then notifies outside the lock when the value
+    /// changed (or always, with ForceNotifications).
+    /// </summary>
+    protected void Set<T>(ref T field, T value, string propertyName)
+    {
+      bool changed;
+      lock (SyncContext)
+      {
+        changed = !Equals(field, value);
+        field = value;
+      }
+
+      if (ForceNotifications || changed)
+      { NotifyPropertyChanged(propertyName); }
     }
   }
 }

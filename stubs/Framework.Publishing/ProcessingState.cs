@@ -10,5 +10,10 @@ namespace Framework.Publishing
     Configured,
     Complete,
     Failed,
+    Error,
+    Online,
+    Pending,
+    Sent,
+    Queued,
   }
 }

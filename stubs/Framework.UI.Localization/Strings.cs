@@ -23,6 +23,8 @@ namespace Framework.UI.Localization
         public static string EmailFieldCantBeEmpty => nameof(EmailFieldCantBeEmpty);
         public static string Error => nameof(Error);
         public static string FailedToContactTheRegistrationServer => nameof(FailedToContactTheRegistrationServer);
+        public static string Export => nameof(Export);
+        public static string ExportMediaUnreadable => nameof(ExportMediaUnreadable);
         public static string FirstNameFieldCantBeEmpty => nameof(FirstNameFieldCantBeEmpty);
         public static string InvalidRegistrationNumberPleaseContactYourReseller => nameof(InvalidRegistrationNumberPleaseContactYourReseller);
         public static string InvalidValueInTheCompanySizeField => nameof(InvalidValueInTheCompanySizeField);

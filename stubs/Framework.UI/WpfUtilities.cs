@@ -48,6 +48,19 @@ namespace Framework.UI
             return null;
         }
 
+        /// <summary>
+        /// The nearest ancestor of the given type in the visual tree, or null.
+        /// </summary>
+        public static T FindVisualParent<T>(DependencyObject child) where T : DependencyObject
+        {
+            DependencyObject parent = child == null ? null : VisualTreeHelper.GetParent(child);
+            while (parent != null && !(parent is T))
+            {
+                parent = VisualTreeHelper.GetParent(parent);
+            }
+            return parent as T;
+        }
+
         private static bool IsNumber(Type type)
         {
             return (type.IsPrimitive && type != typeof(bool) && type != typeof(char) && type != typeof(IntPtr) && type != typeof(UIntPtr)) || type == typeof(decimal);

@@ -21,6 +21,14 @@ namespace Processing.QuickTime.CLR
             return false;
         }
 
+        /// <summary>
+        /// Length recorded so far, in seconds; without the engine none is known.
+        /// </summary>
+        public double Duration()
+        {
+            return 0;
+        }
+
         public void Dispose()
         {
         }

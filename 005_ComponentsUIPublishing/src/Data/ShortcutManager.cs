@@ -1,5 +1,6 @@
 using Framework.Publishing;
 using Framework.Publishing.Descriptors;
+using Modules.UI.Importing;
 using Processing.FileReader.Main.CLR.Base;
 using Processing.QuickTime.CLR;
 using System;

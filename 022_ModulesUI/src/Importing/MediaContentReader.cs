@@ -96,13 +96,17 @@ namespace Modules.UI.Importing
 				ErrorMessage = "Unable to find file @ " + fileLocation;
 			}
 		}
-		public void SetThumbnail(double framePosition)
+		/// <summary>
+		/// False when there is no reader or it is in error, so no thumbnail is made.
+		/// </summary>
+		public bool SetThumbnail(double framePosition)
 		{
-			if (FileReader == null || FileReader.Error()) return;
+			if (FileReader == null || FileReader.Error()) return false;
 			_ThumbnailResetEvent.Reset();
 			FileReader.UpdateThumb(framePosition);
 			// Blocks until OnThumbnailUpdated has produced ThumbnailSource.
 			_ThumbnailResetEvent.WaitOne();
+			return true;
 		}
 		public void UpdateCurrentFrame(float framePosition)
 		{

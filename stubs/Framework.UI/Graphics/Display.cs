@@ -20,6 +20,15 @@ namespace Framework.UI.Graphics
             }
         }
 
+        /// <summary>
+        /// The primary display's scale in percent (100 at 96 dots per inch). The stand-in's sizes are
+        /// WPF's own units, so its scale is 100.
+        /// </summary>
+        public static int PrimaryDpi
+        {
+            get { return 100; }
+        }
+
         /// <summary>The name of the display adapter; empty, as the stand-in does not query the graphics driver.</summary>
         public string AdapterName
         {

@@ -1,5 +1,4 @@
-// Replacement for Framework.Publishing's SelectionChangedEvent, written from its callers.
-namespace Framework.Publishing
+namespace Framework.Publishing.Descriptors
 {
   /// <summary>
   /// Raised by a queue item when one of its accounts is selected or deselected.

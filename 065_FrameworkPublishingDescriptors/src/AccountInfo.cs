@@ -1,7 +1,6 @@
-// Replacement for Framework.Publishing's AccountInfo, written from its callers.
 using System;
 
-namespace Framework.Publishing
+namespace Framework.Publishing.Descriptors
 {
   /// <summary>
   /// One account of a queue item: whether it is selected, and its upload's progress and state.
@@ -15,6 +14,17 @@ namespace Framework.Publishing
     public string PresetName { get; set; }
 
     public Guid SiteID { get; set; }
+
+    /// <summary>
+    /// The site the account publishes to, when the caller knows it.
+    /// </summary>
+    public Site Site { get; set; }
+
+    /// <summary>
+    /// A read-only entry (the local export that stands in when no account fits) cannot be
+    /// deselected.
+    /// </summary>
+    public bool IsReadOnly { get; set; }
 
     /// <summary>
     /// Notifies its change, which the queue item passes on as SelectionsChanged.

@@ -1,8 +1,8 @@
-// Replacement for Framework.UI's DynamicBindableObject, written from its callers.
+// Replacement for Components.UI.Controls' DynamicBindableObject, written from its callers.
 using System.Collections.Generic;
 using System.ComponentModel;
 
-namespace Framework.UI
+namespace Components.UI.Controls
 {
     /// <summary>
     /// An object whose properties are kept by name: a subclass's properties read and write them
@@ -11,6 +11,12 @@ namespace Framework.UI
     public class DynamicBindableObject : INotifyPropertyChanged
     {
         private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
+
+        /// <summary>Lock object for the fields of subclasses that keep their own values.</summary>
+        protected readonly object SyncContext = new object();
+
+        /// <summary>Subclass setters notify even when the value stays the same.</summary>
+        public bool ForceNotifications { get; set; }
 
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -1,0 +1,33 @@
+// Stand-in for Framework.Publishing's Site: the publishing sites (social, FTP, e-mail and file-copy plug-ins and their servers) are not here.
+using System;
+
+namespace Framework.Publishing
+{
+  /// <summary>
+  /// A site that accounts publish to. No site's plug-in is here, so a sign-in is always refused.
+  /// </summary>
+  public class Site
+  {
+    public Guid Identifier { get; set; }
+
+    public SiteMetadata Metadata { get; } = new SiteMetadata();
+
+    public SiteFormats Formats { get; } = new SiteFormats();
+
+    /// <summary>
+    /// Signs the account in with the site. There is no site to ask: the account is left not
+    /// authorized, with an error.
+    /// </summary>
+    public void TryAuthenticate(Account account)
+    {
+      if (account == null)
+      { return; }
+
+      account.IsAuthorizing = true;
+      account.IsAuthorized = false;
+      account.HasError = true;
+      account.ErrorMessage = "The publishing site is not available";
+      account.IsAuthorizing = false;
+    }
+  }
+}

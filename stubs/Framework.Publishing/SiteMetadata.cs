@@ -1,0 +1,14 @@
+// Stand-in for Framework.Publishing's SiteMetadata: the publishing sites' plug-ins are not here.
+namespace Framework.Publishing
+{
+  /// <summary>
+  /// What a site's plug-in says about how it signs in.
+  /// </summary>
+  public class SiteMetadata
+  {
+    /// <summary>
+    /// The site signs in through a web page rather than a user name and password.
+    /// </summary>
+    public bool UseWebAuthentication { get; set; }
+  }
+}
