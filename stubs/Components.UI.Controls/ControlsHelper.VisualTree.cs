@@ -133,7 +133,7 @@ namespace Components.UI.Controls
         /// <summary>
         /// The first descendant of type T in the visual tree, searched level by level, or null.
         /// </summary>
-        public static T GetFirstDescendantBreadthFirst<T>(this DependencyObject element) where T : DependencyObject
+        public static T GetFirstDescendantBreadthFirst<T>(this DependencyObject element) where T : class
         {
             Queue<DependencyObject> pending = new Queue<DependencyObject>();
             pending.Enqueue(element);
