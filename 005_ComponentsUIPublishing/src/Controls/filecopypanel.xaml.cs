@@ -16,8 +16,27 @@ using System.Windows.Threading;
 
 namespace Components.UI.Publishing.Controls
 {
-    public partial class FilecopyPanel : UserControl
+    public partial class FilecopyPanel : UserControl, IComponentConnector
     {
+#if DECOMPILED_XAML_CONNECT
+        // The decompiled generated code (these fields, InitializeComponent and Connect below) stays out
+        // of the build: this part's filecopypanel.xaml generates the same.
+        internal Rectangle dialog_outerwindow;
+        internal Grid FileCopyPanelMainGrid;
+        internal Grid PresetName_grd;
+        internal TextBox Presetname_tb;
+        internal Grid PathTextBlockAndButtons;
+        internal Grid PathTextBox;
+        internal TextBox RemoteMedia_tb1;
+        internal Components.UI.Styles.OnyxButton DirectoryPicker_btn;
+        internal Components.UI.Styles.OnyxButton DriveSpeedTestButton;
+        internal Grid Controls_grid;
+        internal Grid Textbox;
+        internal TextBox Presetname_tb1;
+        internal Components.UI.Styles.OnyxButton Auth_btn;
+        internal Grid Warning_grid;
+        private bool _contentLoaded;
+#endif
 
         public Account Account { get; set; }
 
@@ -101,5 +120,72 @@ namespace Components.UI.Publishing.Controls
                 return;
             this.Account.MediaType = this.Account.CanSetMediaType ? MediaType.Both : (this.Account.SelectedEncodingGroup.SupportsClips ? MediaType.Clips : MediaType.Stills);
         }
+
+#if DECOMPILED_XAML_CONNECT
+        [DebuggerNonUserCode]
+        [GeneratedCode("PresentationBuildTasks", "9.0.11.0")]
+        public void InitializeComponent()
+        {
+            if (this._contentLoaded)
+                return;
+            this._contentLoaded = true;
+            Application.LoadComponent((object)this, new Uri("/Components.UI.Publishing;component/controls/filecopypanel.xaml", UriKind.Relative));
+        }
+
+        [DebuggerNonUserCode]
+        [GeneratedCode("PresentationBuildTasks", "9.0.11.0")]
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        void IComponentConnector.Connect(int connectionId, object target)
+        {
+            switch (connectionId)
+            {
+                case 1:
+                    this.dialog_outerwindow = (Rectangle)target;
+                    break;
+                case 2:
+                    this.FileCopyPanelMainGrid = (Grid)target;
+                    break;
+                case 3:
+                    this.PresetName_grd = (Grid)target;
+                    break;
+                case 4:
+                    this.Presetname_tb = (TextBox)target;
+                    break;
+                case 5:
+                    this.PathTextBlockAndButtons = (Grid)target;
+                    break;
+                case 6:
+                    this.PathTextBox = (Grid)target;
+                    break;
+                case 7:
+                    this.RemoteMedia_tb1 = (TextBox)target;
+                    break;
+                case 8:
+                    this.DirectoryPicker_btn = (Components.UI.Styles.OnyxButton)target;
+                    break;
+                case 9:
+                    this.DriveSpeedTestButton = (Components.UI.Styles.OnyxButton)target;
+                    break;
+                case 10:
+                    this.Controls_grid = (Grid)target;
+                    break;
+                case 11:
+                    this.Textbox = (Grid)target;
+                    break;
+                case 12:
+                    this.Presetname_tb1 = (TextBox)target;
+                    break;
+                case 13:
+                    this.Auth_btn = (Components.UI.Styles.OnyxButton)target;
+                    break;
+                case 14:
+                    this.Warning_grid = (Grid)target;
+                    break;
+                default:
+                    this._contentLoaded = true;
+                    break;
+            }
+        }
+#endif
     }
 }

@@ -15,9 +15,24 @@ using System.Windows.Shapes;
 
 namespace Components.UI.Publishing.Controls
 {
-    public partial class FTPPanel : UserControl
+    public partial class FTPPanel : UserControl, IComponentConnector
     {
         private bool _IgnoreNotifications;
+#if DECOMPILED_XAML_CONNECT
+        // The decompiled generated code (these fields, InitializeComponent and Connect below) stays out
+        // of the build: this part's ftppanel.xaml generates the same.
+        internal Rectangle dialog_outerwindow;
+        internal Grid PresetName_grid;
+        internal TextBox Presetname_tb;
+        internal Grid Username_grd;
+        internal TextBox Username_tb2;
+        internal Grid Password_grd;
+        internal AccountConfigurationPasswordBox Password_tb1;
+        internal Grid RemoteMedia_grd;
+        internal TextBox RemoteMedia_tb;
+        internal Components.UI.Styles.OnyxButton Authorization_btn;
+        private bool _contentLoaded;
+#endif
 
         public Account Account { get; set; }
 
@@ -116,5 +131,64 @@ namespace Components.UI.Publishing.Controls
             this.Account.ErrorMessage = "Authentication Succeeded";
             this.SetIgnoreNotifications(false);
         }
+
+#if DECOMPILED_XAML_CONNECT
+        [DebuggerNonUserCode]
+        [GeneratedCode("PresentationBuildTasks", "9.0.11.0")]
+        public void InitializeComponent()
+        {
+            if (this._contentLoaded)
+                return;
+            this._contentLoaded = true;
+            Application.LoadComponent((object)this, new Uri("/Components.UI.Publishing;component/controls/ftppanel.xaml", UriKind.Relative));
+        }
+
+        [DebuggerNonUserCode]
+        [GeneratedCode("PresentationBuildTasks", "9.0.11.0")]
+        internal Delegate _CreateDelegate(Type delegateType, string handler) => Delegate.CreateDelegate(delegateType, (object)this, handler);
+
+        [DebuggerNonUserCode]
+        [GeneratedCode("PresentationBuildTasks", "9.0.11.0")]
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        void IComponentConnector.Connect(int connectionId, object target)
+        {
+            switch (connectionId)
+            {
+                case 1:
+                    this.dialog_outerwindow = (Rectangle)target;
+                    break;
+                case 2:
+                    this.PresetName_grid = (Grid)target;
+                    break;
+                case 3:
+                    this.Presetname_tb = (TextBox)target;
+                    break;
+                case 4:
+                    this.Username_grd = (Grid)target;
+                    break;
+                case 5:
+                    this.Username_tb2 = (TextBox)target;
+                    break;
+                case 6:
+                    this.Password_grd = (Grid)target;
+                    break;
+                case 7:
+                    this.Password_tb1 = (AccountConfigurationPasswordBox)target;
+                    break;
+                case 8:
+                    this.RemoteMedia_grd = (Grid)target;
+                    break;
+                case 9:
+                    this.RemoteMedia_tb = (TextBox)target;
+                    break;
+                case 10:
+                    this.Authorization_btn = (Components.UI.Styles.OnyxButton)target;
+                    break;
+                default:
+                    this._contentLoaded = true;
+                    break;
+            }
+        }
+#endif
     }
 }
