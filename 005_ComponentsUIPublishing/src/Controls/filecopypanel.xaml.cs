@@ -1,6 +1,5 @@
 #nullable disable
 using Framework;
-using Framework.IO;
 using Framework.Publishing;
 using Framework.Publishing.Descriptors;
 using System;
@@ -14,12 +13,14 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using ValidationRule = Framework.ValidationRule;
 
 namespace Components.UI.Publishing.Controls
 {
-    public class FilecopyPanel : UserControl, IComponentConnector
+    public partial class FilecopyPanel : UserControl, IComponentConnector
     {
+#if DECOMPILED_XAML_CONNECT
+        // The decompiled generated code (these fields, InitializeComponent and Connect below) stays out
+        // of the build: this part's filecopypanel.xaml generates the same.
         internal Rectangle dialog_outerwindow;
         internal Grid FileCopyPanelMainGrid;
         internal Grid PresetName_grd;
@@ -35,6 +36,7 @@ namespace Components.UI.Publishing.Controls
         internal Components.UI.Styles.OnyxButton Auth_btn;
         internal Grid Warning_grid;
         private bool _contentLoaded;
+#endif
 
         public Account Account { get; set; }
 
@@ -114,11 +116,12 @@ namespace Components.UI.Publishing.Controls
             if (this.Account.SelectedEncodingGroup == null)
                 return;
             this.Account.CanSetMediaType = this.Account.SelectedEncodingGroup.SupportsStills && this.Account.SelectedEncodingGroup.SupportsClips;
-            if (this.Account.MediaType != MediaType.PhotosAndClips)
+            if (this.Account.MediaType != MediaType.Both)
                 return;
-            this.Account.MediaType = this.Account.CanSetMediaType ? MediaType.PhotosAndClips : (this.Account.SelectedEncodingGroup.SupportsClips ? MediaType.Clips : MediaType.Photos);
+            this.Account.MediaType = this.Account.CanSetMediaType ? MediaType.Both : (this.Account.SelectedEncodingGroup.SupportsClips ? MediaType.Clips : MediaType.Stills);
         }
 
+#if DECOMPILED_XAML_CONNECT
         [DebuggerNonUserCode]
         [GeneratedCode("PresentationBuildTasks", "9.0.11.0")]
         public void InitializeComponent()
@@ -183,5 +186,6 @@ namespace Components.UI.Publishing.Controls
                     break;
             }
         }
+#endif
     }
 }

@@ -12,13 +12,15 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Shapes;
-using ValidationRule = Framework.ValidationRule;
 
 namespace Components.UI.Publishing.Controls
 {
-    public class FTPPanel : UserControl, IComponentConnector
+    public partial class FTPPanel : UserControl, IComponentConnector
     {
         private bool _IgnoreNotifications;
+#if DECOMPILED_XAML_CONNECT
+        // The decompiled generated code (these fields, InitializeComponent and Connect below) stays out
+        // of the build: this part's ftppanel.xaml generates the same.
         internal Rectangle dialog_outerwindow;
         internal Grid PresetName_grid;
         internal TextBox Presetname_tb;
@@ -30,6 +32,7 @@ namespace Components.UI.Publishing.Controls
         internal TextBox RemoteMedia_tb;
         internal Components.UI.Styles.OnyxButton Authorization_btn;
         private bool _contentLoaded;
+#endif
 
         public Account Account { get; set; }
 
@@ -129,6 +132,7 @@ namespace Components.UI.Publishing.Controls
             this.SetIgnoreNotifications(false);
         }
 
+#if DECOMPILED_XAML_CONNECT
         [DebuggerNonUserCode]
         [GeneratedCode("PresentationBuildTasks", "9.0.11.0")]
         public void InitializeComponent()
@@ -185,5 +189,6 @@ namespace Components.UI.Publishing.Controls
                     break;
             }
         }
+#endif
     }
 }
