@@ -172,7 +172,7 @@ public class OldWindow : System.Windows.Forms.IWin32Window
 }
 
 
-public partial class FileIconSource : IFileBinItem
+public partial class FileIconSource : IFileBinItem, IThumbnail
 {
     string _toolTipText;
     public string ToolTipText

@@ -4,13 +4,16 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Media.Imaging;
+using Framework.UI;
 
 namespace Components.UI.FileBrowsers
 {
     /// <summary>
-    /// Makes the browser's thumbnails on a thread of its own, in the order they are asked for. A
-    /// file's thumbnail is the .png of the same name beside it, else the picture itself for a
-    /// still; video thumbnails come from the engine, which is not here, so those files keep none.
+    /// Makes the thumbnails of the browser's files and of the bins' items (IThumbnail) on a thread
+    /// of its own, in the order they are asked for. A file's thumbnail is the .png of the same name
+    /// beside it, else the picture itself for a still; an item that renders its own (HasCustomRender)
+    /// is asked to; video thumbnails come from the engine, which is not here, so those files keep
+    /// none.
     /// </summary>
     public static class ThumbnailGenerator
     {
@@ -21,7 +24,7 @@ namespace Components.UI.FileBrowsers
 
         private static readonly string[] ms_stillExtensions = { ".bmp", ".jpg", ".jpeg", ".png", ".gif", ".tif", ".tiff", ".ico", ".jxr", ".wdp" };
 
-        private static readonly BlockingCollection<FileIconSource> ms_requests = new BlockingCollection<FileIconSource>();
+        private static readonly BlockingCollection<IThumbnail> ms_requests = new BlockingCollection<IThumbnail>();
 
         private static readonly Lazy<Thread> ms_thread = new Lazy<Thread>(() =>
         {
@@ -31,11 +34,13 @@ namespace Components.UI.FileBrowsers
         });
 
         /// <summary>
-        /// Queues the item's thumbnail; its IconImageSource is set once made.
+        /// Queues the item's thumbnail; its IconImageSource is set once made. A browser file that
+        /// already has one keeps it; a bin item's is made again, and cleared when its file gives
+        /// none.
         /// </summary>
-        public static void Add(FileIconSource item)
+        public static void Add(IThumbnail item)
         {
-            if (item == null || string.IsNullOrEmpty(item.ThumbnailFile))
+            if (item == null || (item is FileIconSource && string.IsNullOrEmpty(item.ThumbnailFile)))
             {
                 return;
             }
@@ -48,6 +53,10 @@ namespace Components.UI.FileBrowsers
         /// </summary>
         internal static string ThumbnailSource(string file)
         {
+            if (string.IsNullOrEmpty(file))
+            {
+                return null;
+            }
             string png = Path.ChangeExtension(file, ".png");
             if (!string.Equals(png, file, StringComparison.OrdinalIgnoreCase) && File.Exists(png))
             {
@@ -58,17 +67,27 @@ namespace Components.UI.FileBrowsers
 
         private static void Run()
         {
-            foreach (FileIconSource item in ms_requests.GetConsumingEnumerable())
+            foreach (IThumbnail item in ms_requests.GetConsumingEnumerable())
             {
-                if (item.Ctoken.IsCancellationRequested || item.IconImageSource != null)
+                var file = item as FileIconSource;
+                if (file != null && (file.Ctoken.IsCancellationRequested || file.IconImageSource != null))
                 {
                     continue;
                 }
                 try
                 {
+                    if (item.HasCustomRender)
+                    {
+                        item.CustomRender(ThumbnailWidth, ThumbnailWidth * 9 / 16);
+                        continue;
+                    }
                     string source = ThumbnailSource(item.ThumbnailFile);
                     if (source == null)
                     {
+                        if (file == null)
+                        {
+                            item.IconImageSource = null;
+                        }
                         continue;
                     }
                     var bitmap = new BitmapImage();

@@ -1,4 +1,5 @@
 using Framework.UI;
+using ThumbnailGenerator = Components.UI.FileBrowsers.ThumbnailGenerator;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -6,6 +7,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Media;
 using System.Windows.Controls.Primitives;
+using Framework.UI.AlternateStreams;
 using System.Windows;
 
 namespace Components.UI.VideoControls

@@ -205,6 +205,25 @@ namespace Components.UI.VideoControls
                     pop.IsOpen = false;
                 });
         }
+        /// <summary>
+        /// The chosen effect becomes the transition and goes to the top of the recent paths.
+        /// </summary>
+        private void OpenFileBrowser()
+        {
+            TransitionFileBrowser.Open(this, false, (sender, e) =>
+            {
+                if (!string.IsNullOrEmpty(e.Error))
+                {
+                    NotificationSystem.Instance.AddMessage("Unhandled Filebrowser Exception: " + e.Error, PriorityLevel.Important);
+                }
+                if (e.ListOfAssets.Count() == 1 && !string.IsNullOrEmpty(e.ListOfAssets[0].Filename))
+                {
+                    RecentPaths.Push(e.ListOfAssets[0].Filename);
+                    TransitionPath = e.ListOfAssets[0].Filename;
+                }
+            });
+        }
+
         private void PopupOpened(object sender, EventArgs e)
         {
             PopulateDropdownMenu();

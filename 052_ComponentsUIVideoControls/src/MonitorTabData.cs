@@ -1,3 +1,4 @@
+using Framework.UI;
 using Framework.UI.Graphics;
 using System.Collections.Generic;
 using System.Linq;

@@ -163,7 +163,7 @@ namespace Components.UI.VideoControls
         {
             // Get the overall display settings
             DisplaySettings displaySettings = new DisplaySettings("Switcher.display_settings", "Switcher.display_settings.UI");
-            IntPtr? switcherPreviewsHandle = displaySettings.SwitcherWindows.HwndPreviews;
+            IntPtr? switcherPreviewsHandle = (IntPtr)displaySettings.SwitcherWindows.HwndPreviews;
 
             // Show the update dialog over the previews window
             // If no window was grabbed, pass 0 to show over everything (this should not happen)

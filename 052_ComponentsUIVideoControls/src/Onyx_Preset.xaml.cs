@@ -186,7 +186,7 @@ namespace Components.UI.VideoControls
                   if (elem.Attribute("seconds") != null && !string.IsNullOrEmpty(elem.Attribute("seconds")!.Value))
                   {
                     double d = 1.0d;
-                    if (FixedConvert.ToDoubleTry(elem.Attribute("seconds")!.Value, out d))
+                    if (FixedConvert.ToDoubleTry(elem.Attribute("seconds")!.Value, ref d))
                       thumb.Duration = d;
                   }
                 }

@@ -105,7 +105,7 @@ namespace Components.UI.VideoControls
                                                 double val = 1.0;
                                                 // A seconds value that does not parse leaves the
                                                 // previous duration, which starts at 1.0.
-                                                if (FixedConvert.ToDoubleTry(durationElement.Attribute("seconds").Value, out val))
+                                                if (FixedConvert.ToDoubleTry(durationElement.Attribute("seconds").Value, ref val))
                                                 {
                                                     Duration = val;
                                                 }

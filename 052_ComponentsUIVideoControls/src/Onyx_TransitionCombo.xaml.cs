@@ -294,6 +294,28 @@ namespace Components.UI.VideoControls
             Browse(PresetItems[SelectedIndex]);
         }
 
+        /// <summary>
+        /// Lets the user choose the slot's effect file (a virtual set when BrowseVirtualSets); the
+        /// choice goes in the slot as SetEffect puts it, and PresetChanged tells of it. The fade
+        /// and cut slots keep their fixed behaviour.
+        /// </summary>
+        private void Browse(Preset preset)
+        {
+            if (preset == null || preset.IsFade || preset.IsCut)
+                return;
+            TransitionFileBrowser.Open(this, BrowseVirtualSets, (sender, e) =>
+            {
+                if (e.ListOfAssets.Count != 1 || string.IsNullOrEmpty(e.ListOfAssets[0].Filename))
+                    return;
+                string path = e.ListOfAssets[0].Filename;
+                int index = Array.IndexOf(PresetItems, preset);
+                preset.Filename = path;
+                if (index == SelectedIndex)
+                    UpdateEffectInfo();
+                OnPresetChanged(index, path);
+            });
+        }
+
         public Preset[] PresetItems { get; private set; }
 
         protected virtual void OnPresetChanged(int index, string path)

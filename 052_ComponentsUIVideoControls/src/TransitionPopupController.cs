@@ -162,6 +162,11 @@ namespace Components.UI.VideoControls
             this.MenuPopup.IsOpen = false;
         }
 
+        private void OpenFileBrowser()
+        {
+            TransitionFileBrowser.Open(this, false, FileBrowserChanges);
+        }
+
         private void AddMenuOption(string path, string header)
         {
             Style menuItemStyle = ControlsHelper.FindEntryOfTypeInZennoNiaStyles<Style>("DropDownMenuItem");

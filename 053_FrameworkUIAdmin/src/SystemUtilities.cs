@@ -26,6 +26,14 @@ namespace Framework.UI.Admin
         }
 
         /// <summary>
+        /// Opens a Windows Explorer window on the folder, and does not wait for it.
+        /// </summary>
+        public static void OpenExplorerWindow(string folder)
+        {
+            RunCommandLine("explorer.exe", "\"" + folder + "\"");
+        }
+
+        /// <summary>
         /// Lets the WebBrowser control of the program named executableFileName use the latest
         /// Internet Explorer engine, for the current user. A machine-wide setting for the program
         /// is kept as it is, unless denyMachineOverride is true.

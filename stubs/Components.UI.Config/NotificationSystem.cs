@@ -51,7 +51,7 @@ namespace Components.UI.Config
         /// <summary>
         /// Adds a message that names a file or link (its FilePath) and, for display, a link text.
         /// </summary>
-        public void AddMessage(string message, PriorityLevel priority, string filePath, string link, bool isModal, bool displayInNLE)
+        public void AddMessage(string message, PriorityLevel priority, string filePath, string link, bool isModal = false, bool displayInNLE = false)
         {
             lock (m_lock)
             {

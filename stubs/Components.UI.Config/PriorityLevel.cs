@@ -19,6 +19,7 @@ namespace Components.UI.Config
         Custom,
         EMERGENCY,
         MUST_REPORT_TO_USER,
+        Severe,
         Error = ERROR,
         HIGH = High,
         MEDIUM = Medium,

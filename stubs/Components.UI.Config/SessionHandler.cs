@@ -141,6 +141,18 @@ namespace Components.UI.Config
         private const string TabElementsSection = "tab_elements";
 
         /// <summary>
+        /// The value of an attribute of the session itself, outside any section, or "" when it has
+        /// none.
+        /// </summary>
+        public string GetAttribute(string name)
+        {
+            lock (m_lock)
+            {
+                return (string)m_session.Attribute(name) ?? "";
+            }
+        }
+
+        /// <summary>
         /// Sets an attribute of the session itself, outside any section; with saveNow the file is
         /// written at once, otherwise at the next save.
         /// </summary>
@@ -178,6 +190,18 @@ namespace Components.UI.Config
             {
                 m_session.Element(element.Name)?.Remove();
                 m_session.Add(new XElement(element));
+            }
+        }
+
+        /// <summary>
+        /// As SetXmlElement(element); with saveNow the file is written at once.
+        /// </summary>
+        public void SetXmlElement(XElement element, bool saveNow)
+        {
+            SetXmlElement(element);
+            if (saveNow)
+            {
+                SaveSession();
             }
         }
 

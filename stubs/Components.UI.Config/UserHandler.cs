@@ -49,6 +49,18 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// The value of an attribute of the user element itself, outside any section, or "" when
+        /// it has none.
+        /// </summary>
+        public string GetAttribute(string name)
+        {
+            lock (m_lock)
+            {
+                return (string)m_user.Attribute(name) ?? "";
+            }
+        }
+
+        /// <summary>
         /// Sets an attribute of a section, written at the next save.
         /// </summary>
         public void SetAttribute(string name, string value, string section)

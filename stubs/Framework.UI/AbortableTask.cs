@@ -15,8 +15,9 @@ namespace Framework.UI
         private readonly Action<CancellationToken> m_work;
         private readonly Action m_completed;
         private readonly CancellationTokenSource m_cancel = new CancellationTokenSource();
+        private Task m_task;
 
-        public AbortableTask(Action<CancellationToken> work, Action completed)
+        public AbortableTask(Action<CancellationToken> work, Action completed = null)
         {
             m_work = work;
             m_completed = completed;
@@ -25,11 +26,19 @@ namespace Framework.UI
         public void StartVoid()
         {
             CancellationToken token = m_cancel.Token;
-            Task.Run(() =>
+            m_task = Task.Run(() =>
             {
                 m_work(token);
                 m_completed?.Invoke();
             });
+        }
+
+        /// <summary>
+        /// True from StartVoid until the work (and completed) has returned.
+        /// </summary>
+        public bool IsAlive
+        {
+            get { return m_task != null && !m_task.IsCompleted; }
         }
 
         public void Abort()

@@ -25,6 +25,14 @@ namespace Framework.UI
         }
 
         /// <summary>
+        /// A boxed number, or its text, as a double read the same way on every machine.
+        /// </summary>
+        public static double ToDouble(object value)
+        {
+            return Convert.ToDouble(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// Reads the number into <paramref name="result"/>; text that is not a number leaves it as
         /// it was and gives false.
         /// </summary>

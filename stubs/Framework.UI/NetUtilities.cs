@@ -61,6 +61,40 @@ namespace Framework.UI
         }
 
         /// <summary>
+        /// Queues the action on the application's UI thread at the given priority without waiting;
+        /// runs it at once when there is no application.
+        /// </summary>
+        public static void BeginInvokeIfNecessary(this Action action, DispatcherPriority priority)
+        {
+            Dispatcher dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher == null)
+            {
+                action();
+            }
+            else
+            {
+                dispatcher.BeginInvoke(action, priority);
+            }
+        }
+
+        /// <summary>
+        /// Queues the action on the application's UI thread, so it runs after what that thread is
+        /// doing now (even when called from it); runs it at once when there is no application.
+        /// </summary>
+        public static void Dispatch(this Action action)
+        {
+            Dispatcher dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher == null)
+            {
+                action();
+            }
+            else
+            {
+                dispatcher.BeginInvoke(action);
+            }
+        }
+
+        /// <summary>
         /// Makes the culture of the name (such as "en-US") the culture and UI culture of the
         /// calling thread and of every thread started after.
         /// </summary>
@@ -106,6 +140,15 @@ namespace Framework.UI
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// The first IPv4 address of this machine's network interfaces that are up, other than a
+        /// loopback address, as text; null when there is none.
+        /// </summary>
+        public static string GetLocalIPAddressString()
+        {
+            return LocalIPv4Addresses().Select(unicast => unicast.Address).FirstOrDefault(address => !IPAddress.IsLoopback(address))?.ToString();
         }
 
         private static IEnumerable<UnicastIPAddressInformation> LocalIPv4Addresses()

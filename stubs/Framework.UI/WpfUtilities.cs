@@ -61,22 +61,57 @@ namespace Framework.UI
             return parent as T;
         }
 
+        /// <summary>
+        /// Runs the action once, on the element's thread, after a frame has been rendered with the
+        /// element loaded, shown on screen and measured (ActualWidth and screen positions valid).
+        /// When that has not happened within the timeout, the action runs then if runOnTimeout is
+        /// set, and never otherwise.
+        /// </summary>
+        public static void OnRenderComplete(this FrameworkElement element, Action action, TimeSpan timeout, bool runOnTimeout)
+        {
+            bool done = false;
+            var timer = new System.Windows.Threading.DispatcherTimer(System.Windows.Threading.DispatcherPriority.Normal, element.Dispatcher) { Interval = timeout };
+            EventHandler rendering = null;
+            Action finish = () =>
+            {
+                if (done)
+                {
+                    return;
+                }
+                done = true;
+                timer.Stop();
+                CompositionTarget.Rendering -= rendering;
+                action();
+            };
+            rendering = (sender, e) =>
+            {
+                if (element.IsLoaded && element.IsVisible && element.ActualWidth > 0 && PresentationSource.FromVisual(element) != null)
+                {
+                    CompositionTarget.Rendering -= rendering;
+                    // ContextIdle comes after the frame that is being rendered now.
+                    element.Dispatcher.BeginInvoke(finish, System.Windows.Threading.DispatcherPriority.ContextIdle);
+                }
+            };
+            timer.Tick += (sender, e) =>
+            {
+                timer.Stop();
+                CompositionTarget.Rendering -= rendering;
+                if (runOnTimeout)
+                {
+                    finish();
+                }
+                else
+                {
+                    done = true;
+                }
+            };
+            CompositionTarget.Rendering += rendering;
+            timer.Start();
+        }
+
         private static bool IsNumber(Type type)
         {
             return (type.IsPrimitive && type != typeof(bool) && type != typeof(char) && type != typeof(IntPtr) && type != typeof(UIntPtr)) || type == typeof(decimal);
-        }
-
-        /// <summary>
-        /// The nearest visual ancestor of the type, or null.
-        /// </summary>
-        public static T FindVisualParent<T>(DependencyObject child) where T : DependencyObject
-        {
-            DependencyObject parent = child == null ? null : System.Windows.Media.VisualTreeHelper.GetParent(child);
-            while (parent != null && !(parent is T))
-            {
-                parent = System.Windows.Media.VisualTreeHelper.GetParent(parent);
-            }
-            return parent as T;
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
     /// <summary>
     /// A class used to control and invoke asynchronous calls to a FileBrowser specific to the current XD react or radial instance.
     /// </summary>
-    public class XDFileBrowserController
+    public partial class XDFileBrowserController
     {
         /// <summary>
         /// Event payload carrying the chosen assets and an optional error text. Error stays null

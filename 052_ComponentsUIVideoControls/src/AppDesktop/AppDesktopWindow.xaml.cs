@@ -581,6 +581,31 @@ namespace Components.UI.VideoControls.AppDesktop
       catch { /* pass */ }
     }
 
+    /// <summary>
+    /// Publishes the screen capture that the capture menu turns on or off: the display this
+    /// window is on (when none is given) is captured while ScreenCaptureEnabled is set; turning it
+    /// off clears the capture of the display it was turned on for.
+    /// </summary>
+    private void SetRegionPresetsForCapture(Display display)
+    {
+      if (m_CaptureRegionPresetsModel == null)
+        return;
+
+      try
+      {
+        IntPtr handle = new WindowInteropHelper(this).Handle;
+        if (m_CaptureRegionPresetsModel.ScreenCaptureEnabled)
+        {
+          display = display ?? DisplayManager.GetDisplayFromHwnd(handle);
+          if (display == null)
+            return;
+          m_CaptureRegionPresetsModel.ScreenCaptureIndex = display.MultiviewIndex;
+        }
+        AppModel.UpdateFullScreenFc4(handle, m_CaptureRegionPresetsModel.ScreenCaptureEnabled, m_CaptureRegionPresetsModel.ScreenCaptureIndex);
+      }
+      catch { /* pass */ }
+    }
+
     private void Help_Click(object sender, RoutedEventArgs e)
     {
       AppDesktopHelpWindow.ShowHelpWindow(this);

@@ -985,7 +985,7 @@ namespace Components.UI.VideoControls.AppDesktop
                             var param = new ShortcutEventArgs();
                             param.ShortcutName = input_shortcut;
                             param.SetValue("source_name", webName);
-                            Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(param.ShortcutName, param, withNotifValidation: false);
+                            Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(param.ShortcutName, param);
                             input++;
                         }
                     }
@@ -999,7 +999,7 @@ namespace Components.UI.VideoControls.AppDesktop
                         var param = new ShortcutEventArgs();
                         param.ShortcutName = input_shortcut;
                         param.SetValue("source_name", callerName);
-                        Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(param.ShortcutName, param, withNotifValidation:false);
+                        Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(param.ShortcutName, param);
                         input++;
                     }
                 }

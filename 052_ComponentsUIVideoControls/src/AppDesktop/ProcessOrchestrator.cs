@@ -3,6 +3,7 @@ using Components.UI.Controls;
 using Components.UI.VideoControls.AppDesktop.RegionCapture;
 using Components.UI.VideoControls.AppDesktop.Zoom;
 using FrameWork.Versions.CLR;
+using Framework.UI;
 using Framework.UI.Admin;
 using Framework.UI.Localization;
 using Microsoft.Win32;
@@ -63,7 +64,7 @@ namespace Components.UI.VideoControls.AppDesktop
             }
             else
             {
-                var dirs = GetDirectories(ShortcutType.COMPANY);
+                IEnumerable<string> dirs = GetDirectories(ShortcutType.COMPANY);
                 var enumerable = dirs as string[] ?? dirs.ToArray();
                 foreach (var dir in enumerable)
                 {

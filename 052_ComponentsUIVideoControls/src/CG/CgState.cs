@@ -5,6 +5,7 @@ using System.Windows.Data;
 using System.Windows.Media;
 using Components.UI.Config;
 using Framework.UI;
+using ThumbnailGenerator = Components.UI.FileBrowsers.ThumbnailGenerator;
 
 namespace Components.UI.VideoControls.CG;
 

@@ -74,7 +74,7 @@ namespace Components.UI.VideoControls.LivePanel
 
             // Resets every button except the selected slot to visible and unselected. The selected
             // slot keeps its selection across rebuilds.
-            _listOfLivePanelToggleButton.Select((x, i) => new g<LivePanelToggleButton, int>(x, i)).ForEach(tb =>
+            _listOfLivePanelToggleButton.Select((x, i) => new { Value = x, Index = i }).ForEach(tb =>
             {
                 if (tb.Index != CurrentSlotSelectionIndex)
                 {

@@ -13,6 +13,7 @@ using Components.UI.Macros;
 using FrameWork.Win32Utilities;
 using Components.UI.Controls;
 using Components.UI.FileBrowsers;
+using FileBrowserHelper = Components.UI.FileBrowsers.FileBrowserHelper;
 using FrameWork.Versions.CLR;
 using Framework.UI;
 using Framework.UI.Localization;
@@ -392,7 +393,7 @@ namespace Components.UI.VideoControls.LivePanel
             foreach (var controller in ConfigurationManager.Controllers)
             {
                 var containsTag = false;
-                if (controller.Type == ElementType.Action)
+                if (controller.Type == ElementType.Macro)
                 {
                     // Check for existance in the single items first
                     foreach (MenuItem item in NormalStateMacroComboBox.Items)

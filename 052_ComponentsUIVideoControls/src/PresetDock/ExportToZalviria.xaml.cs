@@ -10,6 +10,7 @@ using System.Windows.Input;
 using Components.UI.Controls;
 using Framework.UI.Admin;
 using Framework.UI.Localization;
+using XD300_Launcher;
 
 
 namespace Components.UI.VideoControls.PresetDock

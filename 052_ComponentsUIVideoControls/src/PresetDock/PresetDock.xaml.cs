@@ -633,7 +633,7 @@ namespace Components.UI.VideoControls.PresetDock
             Framework.UI.NetUtilities.InvokeIfNecessary(() =>
             {
                 int index = 0;
-                if (ShortcutEventArgs.GetValueAsInteger(e, ref index))
+                if (ShortcutEventArgs.GetValueAsInteger(e, out index))
                 {
                     if (index >= 0 && index < m_presetList.Count && m_presetList[index] != null)
                     {

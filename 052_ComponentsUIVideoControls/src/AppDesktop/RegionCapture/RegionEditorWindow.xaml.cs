@@ -389,6 +389,67 @@ namespace Components.UI.VideoControls.AppDesktop.RegionCapture
 
         #endregion
 
+        #region Window Handlers
+
+        private void RegionEditorWin_Loaded(object sender, RoutedEventArgs e)
+        {
+            Loaded -= RegionEditorWin_Loaded;
+
+            // The region preview is kept directly beneath this editor (see RegionPreviewWndProc).
+            HwndSource previewSource = HwndSource.FromHwnd(new WindowInteropHelper(m_regionPreview).Handle);
+            if (previewSource != null)
+            {
+                m_regionPreviewHook = RegionPreviewWndProc;
+                previewSource.AddHook(m_regionPreviewHook);
+            }
+
+            IsBrowserPreset = EditorPreset.Application?.IsRegionBrowser ?? false;
+            if (!IsBrowserPreset)
+            {
+                return;
+            }
+
+            // A browser preset listens for the region browser's answers ("URL:<address>"), and asks
+            // for the open address whenever the editor comes back to the front, so OK can tell
+            // whether the user browsed away from the preset's address.
+            m_startingUrl = EditorPreset.BrowserUrl;
+            m_pipeServerCancellationToken = new CancellationTokenSource();
+            _ = PipeServerRunner("selroto.regionbrowser.resp", PipeDirection.In, HandleResponseMsg);
+            Activated += RegionEditorWin_Activated;
+        }
+
+        private void RegionEditorWin_Activated(object sender, EventArgs e)
+        {
+            if (EditorPreset.Application?.IsRunning == true)
+            {
+                RequestCurrentUrl();
+            }
+        }
+
+        private void RegionEditorWin_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            Activated -= RegionEditorWin_Activated;
+            m_pipeServerCancellationToken?.Cancel();
+            if (EditorPreset.Application != null)
+            {
+                EditorPreset.Application.IsRunningChanged -= AppStartupHandler;
+            }
+
+            if (m_activeRegionTool?.IsVisible == true)
+            {
+                m_activeRegionTool.Close();
+            }
+
+            if (m_regionPreviewHook != null)
+            {
+                HwndSource.FromHwnd(new WindowInteropHelper(m_regionPreview).Handle)?.RemoveHook(m_regionPreviewHook);
+                m_regionPreviewHook = null;
+            }
+            m_regionPreview.Close();
+        }
+
+        #endregion
+
         #region Dialog Button Controls
 
         private void CloseButton_Click(object sender, RoutedEventArgs e)
@@ -575,8 +636,7 @@ namespace Components.UI.VideoControls.AppDesktop.RegionCapture
                     SelectedRegion = EditorPreset.Regions[newIndex];
 
                     m_activeRegionTool.UpdateRegion(SelectedRegion.Name, new Rect(
-                        SelectedRegion.Left, SelectedRegion.Top, SelectedRegion.Width, SelectedRegion.Height),
-                        graphically: false);
+                        SelectedRegion.Left, SelectedRegion.Top, SelectedRegion.Width, SelectedRegion.Height));
                     SelectedRegion.IsEditing = true;
                 }
             });
@@ -600,8 +660,7 @@ namespace Components.UI.VideoControls.AppDesktop.RegionCapture
                     SelectedRegion = EditorPreset.Regions[newIndex];
 
                     m_activeRegionTool.UpdateRegion(SelectedRegion.Name, new Rect(
-                        SelectedRegion.Left, SelectedRegion.Top, SelectedRegion.Width, SelectedRegion.Height),
-                        graphically: false);
+                        SelectedRegion.Left, SelectedRegion.Top, SelectedRegion.Width, SelectedRegion.Height));
                     SelectedRegion.IsEditing = true;
                 }
             });
