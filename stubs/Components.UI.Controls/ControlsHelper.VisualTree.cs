@@ -214,7 +214,7 @@ namespace Components.UI.Controls
         /// <summary>
         /// Every visual descendant of the type, depth first.
         /// </summary>
-        public static List<T> FindAllChildren<T>(DependencyObject parent) where T : DependencyObject
+        public static List<T> FindAllChildren<T>(DependencyObject parent) where T : class
         {
             var found = new List<T>();
             if (parent == null)
