@@ -22,6 +22,7 @@ using System.Xml.Linq;
 using Microsoft.Win32;
 using Framework.UI.Localization;
 using System.Xml;
+using VizLicCntlr = Framework.UI.Admin.GalvavikLicCntlr;
 
 namespace PrisaDex.NC1IPConfiguration
 {
@@ -580,8 +581,8 @@ namespace PrisaDex.NC1IPConfiguration
             // registration.
             m_ProductConfig = ProductConfigRetriever.GetProductConfig(pType);
 
-            string pmod = registrationDialog.RegistrationObject.ComputerPlatform();
-            int hwtype = registrationDialog.RegistrationObject.ZennoNiaHardwareType();
+            string pmod = registrationDialog.RegistrationObject.ComputerPlatform().ToString();
+            int hwtype = (int)registrationDialog.RegistrationObject.ZennoNiaHardwareType();
             productSupported = m_ProductConfig != null;
 
             isOk = isRegistered;
@@ -616,8 +617,8 @@ namespace PrisaDex.NC1IPConfiguration
                             String.IsNullOrEmpty(registrationDialog.RegistrationObject.SerialNumber()) ?
                                 "DEADBEEF" : registrationDialog.RegistrationObject.SerialNumber(),
                             registrationDialog.RegistrationObject.HardwareId(),
-                            ref nwError,
-                            ref nwMessageString);
+                            out nwError,
+                            out nwMessageString);
 
                     Utilities.FrameworkDebugOutput(String.Format("1) ZennoNia registration -  error_code: {0}, error_string: {1}", nwError.ToString(), nwMessageString));
 
@@ -832,7 +833,7 @@ namespace PrisaDex.NC1IPConfiguration
             }
 
             containerTypes = containerTypes.GroupBy(x => new { x.Firmcode, x.CmActId }).Select(x => x.First()).ToList();
-            return CodeMeter.GetContainers(ProductConfig.CoreProductCodes.First(), ProductConfig.UseSelrotoTestEnvironment, ProductConfig.SelrotoLicensingLocalOnly, containerTypes).DistinctBy(x => x.ContainerSerial).ToList();
+            return Framework.Licensing.TELDEVEL.CodeMeter.GetContainers(ProductConfig.CoreProductCodes.First(), ProductConfig.UseSelrotoTestEnvironment, ProductConfig.SelrotoLicensingLocalOnly, containerTypes).DistinctBy(x => x.ContainerSerial).ToList();
         }
 
         // Open the NC1's live panels.

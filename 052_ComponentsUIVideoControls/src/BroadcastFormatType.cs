@@ -13,6 +13,9 @@ namespace Components.UI.VideoControls
         NTSC = 1,
         PAL = 2,
         NTSCJ = 4,
-        NTSCO = 8
+        NTSCO = 8,
+        // The broadcast (retail) formats that 029 looks through second; neither PAL nor NTSC-O,
+        // so they list as NTSC.
+        Broadcast = 16
     }
 }

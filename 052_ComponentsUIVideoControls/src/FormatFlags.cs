@@ -27,6 +27,11 @@ namespace Components.UI.VideoControls
         Uhd3840x1080p = 1 << 14,
         Uhd1920x2160p = 1 << 15,
         Uhd3840x2880p30 = 1 << 16,
-        Uhd3840x2880p60 = 1 << 17
+        Uhd3840x2880p60 = 1 << 17,
+        // Kinds of formats rather than single formats (029 passes them): no preset is left out
+        // for them.
+        HD = 1 << 18,
+        Video = 1 << 19,
+        NDI = 1 << 20
     }
 }

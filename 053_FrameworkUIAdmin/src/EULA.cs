@@ -43,6 +43,14 @@ namespace Framework.UI.Admin
         }
 
         /// <summary>
+        /// The agreement alone, for no product in particular.
+        /// </summary>
+        public EULA(EulaType eulaType)
+            : this(eulaType, null)
+        {
+        }
+
+        /// <summary>
         /// The third argument is false for every caller: the window asks for the acceptance.
         /// </summary>
         public EULA(EulaType eulaType, string productName, bool showOnly)
@@ -57,6 +65,15 @@ namespace Framework.UI.Admin
         public void SetMaskEnabled(bool enabled)
         {
             m_MaskEnabled = enabled;
+        }
+
+        /// <summary>
+        /// The agreement's text, a resource of this assembly. One text ships (Licenses/), so
+        /// every agreement points at it.
+        /// </summary>
+        public System.Uri GetUri()
+        {
+            return new System.Uri("pack://application:,,,/Framework.UI.Admin;component/Licenses/SELROTO Hardware-Software EULA.rtf");
         }
 
         public bool IsEULAAccepted()

@@ -11,6 +11,12 @@ namespace Framework.UI.Admin
         GenericHardwareAndSoftware,
         SELROTOSoftware,
         SELROTOHardwareAndSoftware,
-        LongFormEula
+        LongFormEula,
+        // The NC1 IO configurator's: NDI software, ZennoNia software, the Matrox LE4/LE5 card
+        // products, and the services agreement.
+        Ndi_Sw,
+        Zennonia_Sw,
+        Wow_Le4,
+        Svc
     }
 }

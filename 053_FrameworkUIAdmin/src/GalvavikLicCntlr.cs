@@ -1,4 +1,5 @@
 // Stand-in for the product's licence controller (the hosts name it VizLicCntlr): the licensing and marketing servers it talks to are not here; it always refuses: no serial is accepted, nothing is activated or restored, no licence is valid.
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
@@ -40,6 +41,20 @@ namespace Framework.UI.Admin
         public string TeldevelErrorCode { get; set; } = string.Empty;
 
         public bool SkipLicenseAndShowWatermark { get; set; }
+
+        /// <summary>
+        /// The licence agreement that the host hands over for the registration window; only kept.
+        /// </summary>
+        public Uri EULAUri { get; set; }
+
+        // Refuses: no licence is leased, so none asks for a watermark.
+        public bool WatermarkWithVizLicense => false;
+
+        // Refuses: no licence is leased.
+        public Task<bool> LeaseAsync(bool allowVideoControlAppLaunch)
+        {
+            return Task.FromResult(false);
+        }
 
         public LegacyRegistration.Context GetLegacyRegistrationContext()
         {

@@ -34,6 +34,15 @@ namespace Framework.UI.Admin
         }
 
         /// <summary>
+        /// Opens a document (a PDF manual) with the program that Windows associates with it, and
+        /// does not wait for it.
+        /// </summary>
+        public static void OpenPDFWindow(string path)
+        {
+            Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
+        }
+
+        /// <summary>
         /// Lets the WebBrowser control of the program named executableFileName use the latest
         /// Internet Explorer engine, for the current user. A machine-wide setting for the program
         /// is kept as it is, unless denyMachineOverride is true.

@@ -34,6 +34,12 @@ namespace Framework.UI.Admin
 
         InvalidHardwareId = 13,
 
-        InvalidProductID = 14
+        InvalidProductID = 14,
+
+        // 029's names for the two replies on which the registration is cleared and its timeout
+        // set to 0 (035's LicenseNotValidForDevice and SubscriptionExpired).
+        LRS_INVALID_PARAM = LicenseNotValidForDevice,
+
+        LRS_SERVER_ERR = SubscriptionExpired
     }
 }

@@ -17,6 +17,15 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// The product's build number: the build field of the version that the product's
+        /// assemblies share (as Framework.UI.Admin's BuildNumber).
+        /// </summary>
+        public int BuildNumber
+        {
+            get { return typeof(ConfigParser).Assembly.GetName().Version?.Build ?? 0; }
+        }
+
+        /// <summary>
         /// Reads the configuration. The callers pass false or null as the option; the directories
         /// are read either way.
         /// </summary>
@@ -32,11 +41,12 @@ namespace Components.UI.Config
                 {
                     string tag = ((string)dir.Attribute("tag") ?? "").Replace("_", "");
                     string path = (string)dir.Attribute("path");
-                    foreach (DirectoryProperties.ShortcutType type in Enum.GetValues(typeof(DirectoryProperties.ShortcutType)))
+                    // By name, so that a kind known under two names is found under either.
+                    foreach (string name in Enum.GetNames(typeof(DirectoryProperties.ShortcutType)))
                     {
-                        if (!string.IsNullOrEmpty(path) && string.Equals(type.ToString(), tag, StringComparison.OrdinalIgnoreCase))
+                        if (!string.IsNullOrEmpty(path) && string.Equals(name, tag, StringComparison.OrdinalIgnoreCase))
                         {
-                            DirectoryProperties.AddDirectory(type, path);
+                            DirectoryProperties.AddDirectory((DirectoryProperties.ShortcutType)Enum.Parse(typeof(DirectoryProperties.ShortcutType), name), path);
                         }
                     }
                 }

@@ -93,7 +93,10 @@ namespace Components.UI.Config
             IFR_CONFIG_FILE_DIR = Stream + (1 << 24),
             Config = IFR_CONFIG_FILE_DIR + (1 << 24),
             Audio = Config + (1 << 24),
-            Alpha = Audio + (1 << 24)
+            Alpha = Audio + (1 << 24),
+            // The sessions folder (the configuration's tag "sessions"); 029 names it SessionFiles.
+            Sessions = Alpha + (1 << 24),
+            SessionFiles = Sessions
         }
 
         private static readonly object ms_lock = new object();

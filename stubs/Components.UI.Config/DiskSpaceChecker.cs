@@ -12,5 +12,13 @@ namespace Components.UI.Config
         {
             return (ulong)new DriveInfo(Path.GetPathRoot(Path.GetFullPath(path))).AvailableFreeSpace;
         }
+
+        /// <summary>
+        /// The same, in whole megabytes.
+        /// </summary>
+        public static ulong MegabytesOnDriveForPath(string path)
+        {
+            return BytesOnDriveForPath(path) / (1024 * 1024);
+        }
     }
 }

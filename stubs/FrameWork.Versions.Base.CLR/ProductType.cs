@@ -9,14 +9,27 @@ namespace FrameWork.Versions.Base.CLR
         UNKNOWN,
         Invalid = UNKNOWN,
         nullproduct,
+        // 029's name for "no product": what the registration gives when none is registered.
+        NOT_CE_PRODUCT = nullproduct,
         invalidproduct,
         ConnectTetra3OHF,
         ConnectTetraOHF,
+        // 029's names for the NC1 IO (SDI) product, which 053's NC1IOConfig has.
+        NC1_SDI_IO = ConnectTetraOHF,
+        ZennoNiaConnect1 = ConnectTetraOHF,
         ConnectTetraOHFIP,
+        // 029's names for the NC1 IO IP (Studio) product, which 053's NC1IOIPConfig has.
+        NC1_IP_IO = ConnectTetraOHFIP,
+        ZennoNiaConnect1Studio = ConnectTetraOHFIP,
+        // Generic product lines that no ProductConfig stands for (029 looks their config up by
+        // the registry's product number instead).
+        LorraVel,
+        ZennoNiaConnect,
         HD,
         HlcAdmin,
         MDS1,
         NC2IO,
+        ZennoNiaConnect2 = NC2IO,
         NDIRec,
         NC2IOTest,
         NDIXD400,
@@ -38,10 +51,23 @@ namespace FrameWork.Versions.Base.CLR
         REPLAY_3P2_SW,
         PRODUCT_3PUPLAY_3P2_SW = REPLAY_3P2_SW,
         SELROTO_2110_IO,
+        // 029's names for the 2110 IO module: the -brand_viz IP card, and in its window.
+        SELROTO_SDI_IO_WOW_LE5 = SELROTO_2110_IO,
+        ZennoNiaConnect1_E_Studio = SELROTO_2110_IO,
         SELROTO_2110_IO_SW,
+        // 029's names for the 2110 IO software: the -brand_viz software-only IP product.
+        SELROTO_NDI_CONFIGURATOR_IP = SELROTO_2110_IO_SW,
+        LorraVel1_E_Studio = SELROTO_2110_IO_SW,
         SELROTO_CONNECT_TETRA,
+        LorraVelTetra = SELROTO_CONNECT_TETRA,
         SELROTO_SDI_IO,
+        // 029's names for the SDI IO module: the -brand_viz SDI card, and in its window.
+        SELROTO_SDI_IO_LE4 = SELROTO_SDI_IO,
+        ZennoNiaConnect1_E = SELROTO_SDI_IO,
         SELROTO_SDI_IO_SW,
+        // 029's names for the SDI IO software: the -brand_viz software-only SDI product.
+        SELROTO_NDI_CONFIGURATOR = SELROTO_SDI_IO_SW,
+        SelrotoConnect1 = SELROTO_SDI_IO_SW,
         Studio,
         TC1,
         TC1PRO,

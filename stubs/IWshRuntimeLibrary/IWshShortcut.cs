@@ -7,9 +7,14 @@ namespace IWshRuntimeLibrary
     public interface IWshShortcut
     {
         string FullName { get; }
-        string TargetPath { get; }
-        string WorkingDirectory { get; }
-        string IconLocation { get; }
-        string Arguments { get; }
+        string TargetPath { get; set; }
+        string WorkingDirectory { get; set; }
+        string IconLocation { get; set; }
+        string Arguments { get; set; }
+
+        /// <summary>
+        /// Writes the shortcut file.
+        /// </summary>
+        void Save();
     }
 }

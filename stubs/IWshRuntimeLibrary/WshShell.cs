@@ -24,6 +24,11 @@ namespace IWshRuntimeLibrary
         }
 
         /// <summary>
+        /// Windows' special folders (such as "Desktop"), by name.
+        /// </summary>
+        public IWshCollection SpecialFolders => new WshCollection(Invoke(m_shell, "SpecialFolders", BindingFlags.GetProperty));
+
+        /// <summary>
         /// The shortcut at the path (an IWshShortcut), read by Windows.
         /// </summary>
         public object CreateShortcut(string pathLink)
@@ -46,14 +51,39 @@ namespace IWshRuntimeLibrary
             }
 
             public string FullName => Get("FullName");
-            public string TargetPath => Get("TargetPath");
-            public string WorkingDirectory => Get("WorkingDirectory");
-            public string IconLocation => Get("IconLocation");
-            public string Arguments => Get("Arguments");
+            public string TargetPath { get => Get("TargetPath"); set => Set("TargetPath", value); }
+            public string WorkingDirectory { get => Get("WorkingDirectory"); set => Set("WorkingDirectory", value); }
+            public string IconLocation { get => Get("IconLocation"); set => Set("IconLocation", value); }
+            public string Arguments { get => Get("Arguments"); set => Set("Arguments", value); }
+
+            public void Save()
+            {
+                Invoke(m_shortcut, "Save", BindingFlags.InvokeMethod);
+            }
 
             private string Get(string property)
             {
                 return (string)Invoke(m_shortcut, property, BindingFlags.GetProperty);
+            }
+
+            private void Set(string property, string value)
+            {
+                Invoke(m_shortcut, property, BindingFlags.SetProperty, value);
+            }
+        }
+
+        private sealed class WshCollection : IWshCollection
+        {
+            private readonly object m_collection;
+
+            public WshCollection(object collection)
+            {
+                m_collection = collection;
+            }
+
+            public object Item(ref object index)
+            {
+                return Invoke(m_collection, "Item", BindingFlags.InvokeMethod, index);
             }
         }
     }
