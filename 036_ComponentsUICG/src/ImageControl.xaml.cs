@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 using Components.UI.Config;
 using Components.UI.FileBrowsers;
+using FileBrowserHelper = Components.UI.FileBrowsers.FileBrowserHelper;
 using Image = Processing.Text.CLR.Image;
 
 namespace Components.UI.CG
@@ -236,7 +237,7 @@ namespace Components.UI.CG
             });
 
             controller.OpenFileBrowser(sourceElement, System.Windows.Controls.SelectionMode.Single,
-                DirectoryProperties.ShortcutType.MEDIA, DirectoryProperties.ShortcutType.UNDEFINED, new System.Drawing.Point(0, 0), -1);
+                DirectoryProperties.ShortcutType.Still, DirectoryProperties.ShortcutType.None, new System.Drawing.Point(0, 0), -1);
         }
 
         public void SetFillMode(Image.fill_mode mode)

@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Input;
 using Components.UI.Config;
 using Components.UI.FileBrowsers;
+using FileBrowserHelper = Components.UI.FileBrowsers.FileBrowserHelper;
 
 namespace Components.UI.CG
 {
@@ -61,7 +62,8 @@ namespace Components.UI.CG
 
         private static void FillModeChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            ImageDialogModel dm = sender as ImageDialogModel;
+            // Cast through object: this build's DialogModel stand-in is no DependencyObject.
+            ImageDialogModel dm = (object)sender as ImageDialogModel;
             if (dm == null)
                 return;
 
@@ -111,7 +113,7 @@ namespace Components.UI.CG
             });
 
             controller.OpenFileBrowser(sourceElement, System.Windows.Controls.SelectionMode.Single,
-                DirectoryProperties.ShortcutType.MEDIA, DirectoryProperties.ShortcutType.UNDEFINED, new System.Drawing.Point(0, 0), -1);
+                DirectoryProperties.ShortcutType.Still, DirectoryProperties.ShortcutType.None, new System.Drawing.Point(0, 0), -1);
         }
 
         public override object Clone()

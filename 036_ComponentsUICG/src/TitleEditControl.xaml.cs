@@ -7,7 +7,6 @@ using Components.UI.CG.GDI;
 using Components.UI.Controls;
 using Components.UI.VideoControls;
 using Components.UI.VideoControls.CG;
-using Components.UI.VideoControls.Playlist;
 using Components.UI.Styles;
 using Components.UI.Shortcuts;
 using Processing.Text.CLR;
@@ -24,11 +23,10 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using FrameWork.Communication.CLR;
 using Components.UI.Config;
 using Components.UI.FileBrowsers;
+using FileBrowserHelper = Components.UI.FileBrowsers.FileBrowserHelper;
 using FrameWork.Versions.CLR;
-using Framework.UI.WPFWindows;
 using Google.ProtocolBuffers.Collections;
 
 namespace Components.UI.CG
@@ -902,12 +900,12 @@ namespace Components.UI.CG
             args.SetValue("playlist_index", index);
             args.SetValue("image_number", clickedOn.Index);
             args.SetValue("property", "ImageStretch");
-            // Fill mode names are mapped to WPF Stretch names: fill becomes Fill, aspect becomes
-            // Uniform, and any other mode becomes UniformToFill.
-            if (clickedOn.Image.FillMode == Processing.Text.CLR.Image.fill_mode.fill)
+            // Fill mode names are mapped to WPF Stretch names: stretch becomes Fill, show all image
+            // becomes Uniform, and any other mode becomes UniformToFill.
+            if (clickedOn.Image.FillMode == Processing.Text.CLR.Image.fill_mode.IMAGE_FILL_MODE_STRETCH)
                 args.SetValue("value", "Fill");
             else
-                if (clickedOn.Image.FillMode == Processing.Text.CLR.Image.fill_mode.aspect)
+                if (clickedOn.Image.FillMode == Processing.Text.CLR.Image.fill_mode.IMAGE_FILL_MODE_SHOW_ALL_IMAGE)
                     args.SetValue("value", "Uniform");
                 else
                     args.SetValue("value", "UniformToFill");
@@ -1032,9 +1030,9 @@ namespace Components.UI.CG
             // When animated titles are enabled in settings, the full CG file filter is offered;
             // otherwise the limited one is used.
             if (_supportsAnimatedTitles)
-                closeFileWindow.OpenFileBrowser(callingWindow, System.Windows.Controls.SelectionMode.Single, DirectoryProperties.ShortcutType.CGFiles, DirectoryProperties.ShortcutType.CGFiles);
+                closeFileWindow.OpenFileBrowser(callingWindow, System.Windows.Controls.SelectionMode.Single, DirectoryProperties.ShortcutType.TitleSchedule | DirectoryProperties.ShortcutType.xdCGProj, DirectoryProperties.ShortcutType.TitleSchedule | DirectoryProperties.ShortcutType.xdCGProj);
             else
-                closeFileWindow.OpenFileBrowser(callingWindow, System.Windows.Controls.SelectionMode.Single, DirectoryProperties.ShortcutType.CGFiles_LIMITED, DirectoryProperties.ShortcutType.CGFiles_LIMITED);
+                closeFileWindow.OpenFileBrowser(callingWindow, System.Windows.Controls.SelectionMode.Single, DirectoryProperties.ShortcutType.TitleSchedule, DirectoryProperties.ShortcutType.TitleSchedule);
         }
 
         private void OnClearButtonClicked(object sender, RoutedEventArgs e)

@@ -2628,13 +2628,13 @@ namespace Components.UI.CG
             imageArgs.SetValue("playlist_index", index);
             imageArgs.SetValue("image_number", imageControl.Index);
             imageArgs.SetValue("property", "ImageStretch");
-            // Fill and Uniform are named directly, and every other fill mode is sent as
-            // UniformToFill.
-            if (imageControl.Image.FillMode == Processing.Text.CLR.Image.fill_mode.Fill)
+            // Stretch is sent as Fill and show all image as Uniform; every other fill mode is sent
+            // as UniformToFill.
+            if (imageControl.Image.FillMode == Processing.Text.CLR.Image.fill_mode.IMAGE_FILL_MODE_STRETCH)
             {
                 imageArgs.SetValue("value", "Fill");
             }
-            else if (imageControl.Image.FillMode == Processing.Text.CLR.Image.fill_mode.Uniform)
+            else if (imageControl.Image.FillMode == Processing.Text.CLR.Image.fill_mode.IMAGE_FILL_MODE_SHOW_ALL_IMAGE)
             {
                 imageArgs.SetValue("value", "Uniform");
             }
@@ -2995,11 +2995,11 @@ namespace Components.UI.CG
             };
             if (_supportsAnimatedTitles)
             {
-                fileBrowser.OpenFileBrowser(mainWindow, System.Windows.Controls.SelectionMode.Single, Components.UI.Config.DirectoryProperties.ShortcutType.Titles, Components.UI.Config.DirectoryProperties.ShortcutType.Titles);
+                fileBrowser.OpenFileBrowser(mainWindow, System.Windows.Controls.SelectionMode.Single, Components.UI.Config.DirectoryProperties.ShortcutType.TitleSchedule | Components.UI.Config.DirectoryProperties.ShortcutType.xdCGProj, Components.UI.Config.DirectoryProperties.ShortcutType.TitleSchedule | Components.UI.Config.DirectoryProperties.ShortcutType.xdCGProj);
             }
             else
             {
-                fileBrowser.OpenFileBrowser(mainWindow, System.Windows.Controls.SelectionMode.Single, Components.UI.Config.DirectoryProperties.ShortcutType.LnkXML, Components.UI.Config.DirectoryProperties.ShortcutType.LnkXML);
+                fileBrowser.OpenFileBrowser(mainWindow, System.Windows.Controls.SelectionMode.Single, Components.UI.Config.DirectoryProperties.ShortcutType.TitleSchedule, Components.UI.Config.DirectoryProperties.ShortcutType.TitleSchedule);
             }
         }
 

@@ -8,6 +8,7 @@ using Components.UI.VideoControls;
 using Components.UI.VideoControls.CG;
 using Framework.UI;
 using Framework.UI.Commands;
+using ThumbnailGenerator = Components.UI.FileBrowsers.ThumbnailGenerator;
 
 namespace Components.UI.CG {
 	/// <summary>

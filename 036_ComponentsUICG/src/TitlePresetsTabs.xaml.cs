@@ -10,6 +10,7 @@ namespace Components.UI.CG
     using Components.UI.VideoControls.CG;
     using Framework.UI;
     using Framework.UI.Commands;
+    using ThumbnailGenerator = Components.UI.FileBrowsers.ThumbnailGenerator;
 
     public partial class TitlePresetsTabs : UserControl
     {

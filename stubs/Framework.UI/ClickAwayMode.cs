@@ -7,6 +7,7 @@ namespace Framework.UI
     public enum ClickAwayMode
     {
         Ignore,
-        NoEffect
+        NoEffect,
+        Normal
     }
 }

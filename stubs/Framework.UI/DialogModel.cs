@@ -20,7 +20,7 @@ namespace Framework.UI
         /// <summary>
         /// The window that shows this model while it is open, else null.
         /// </summary>
-        public Window TemplatedDialog { get; set; }
+        public TemplatedDialog TemplatedDialog { get; set; }
 
         public virtual object Clone()
         {
@@ -137,7 +137,7 @@ namespace Framework.UI
                 owner = null;
             }
 
-            var window = new Window
+            var window = new TemplatedDialog
             {
                 Content = layout,
                 Owner = owner,
