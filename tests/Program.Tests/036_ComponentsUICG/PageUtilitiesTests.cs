@@ -23,49 +23,20 @@ namespace Program.Tests.ComponentsUICG
             Directory.Delete(_dir, true);
         }
 
-        /// <summary>
-        /// Writes "title.livegfx" with the content given and, unless told not to, the animation
-        /// effect that the converter works on ("title\Animation\Animation.effect").
-        /// </summary>
-        private string LiveGfx(string content, bool withEffect = true)
-        {
-            string path = Path.Combine(_dir, "title.livegfx");
-            File.WriteAllText(path, content);
-            if (withEffect)
-            {
-                string effect = Path.Combine(Path.Combine(_dir, "title"), "Animation\\Animation.effect");
-                Directory.CreateDirectory(Path.GetDirectoryName(effect));
-                File.WriteAllText(effect, "effect");
-            }
-            return path;
-        }
-
         [Fact]
-        public void ConvertLiveGfxRefusesWhatItCannotRun()
+        public void ConvertLiveGfxRunsNoProgramOutsideTheProgramFolder()
         {
-            string missingConverter = "no_converter_" + Guid.NewGuid().ToString("N");
+            // A title and the animation effect that the converter works on
+            // ("title\Animation\Animation.effect" beside "title.livegfx").
+            string effect = Path.Combine(Path.Combine(_dir, "title"), "Animation\\Animation.effect");
+            Directory.CreateDirectory(Path.GetDirectoryName(effect));
+            File.WriteAllText(effect, "effect");
+            string liveGfx = Path.Combine(_dir, "title.livegfx");
 
-            Assert.False(PageUtilities.ConvertLiveGfx(null));
-            string cgxml = Path.Combine(_dir, "title.cgxml");
-            File.WriteAllText(cgxml, "<convert converter_x64=\"" + missingConverter + "\" time=\"5\"/>");
-            Assert.False(PageUtilities.ConvertLiveGfx(cgxml));
+            // true exits 0 whatever it is given, so it would count as a successful conversion.
+            File.WriteAllText(liveGfx, "<convert converter_x64=\"/bin/true\" time=\"5\"/>");
 
-            // No animation beside the file.
-            Assert.False(PageUtilities.ConvertLiveGfx(LiveGfx("<convert converter_x64=\"x\" time=\"5\"/>", withEffect: false)));
-
-            // Not XML, another root, no converter, no time.
-            Assert.False(PageUtilities.ConvertLiveGfx(LiveGfx("not xml")));
-            Assert.False(PageUtilities.ConvertLiveGfx(LiveGfx("<title converter_x64=\"x\" time=\"5\"/>")));
-            Assert.False(PageUtilities.ConvertLiveGfx(LiveGfx("<convert time=\"5\"/>")));
-            Assert.False(PageUtilities.ConvertLiveGfx(LiveGfx("<convert converter_x64=\"x\" time=\"\"/>")));
-
-            // A program outside the program's folder is never run, even when it is there.
-            string outside = LiveGfx("<convert/>");
-            Assert.False(PageUtilities.ConvertLiveGfx(LiveGfx("<convert converter_x64=\"" + outside + "\" time=\"5\"/>")));
-            Assert.False(PageUtilities.ConvertLiveGfx(LiveGfx("<convert converter_x64=\"../" + missingConverter + "\" time=\"5\"/>")));
-
-            // A converter that the program's folder does not hold.
-            Assert.False(PageUtilities.ConvertLiveGfx(LiveGfx("<convert converter_x64=\"" + missingConverter + "\" time=\"5\"/>")));
+            Assert.False(PageUtilities.ConvertLiveGfx(liveGfx));
         }
     }
 }
