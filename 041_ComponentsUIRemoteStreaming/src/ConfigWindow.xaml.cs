@@ -268,7 +268,7 @@ namespace Components.UI.RemoteStreaming
 			{
 				videoFormatController.CurrentFormat.IgnoreNotificationChanges = true;
 				videoFormatController.CurrentFormat.IsInterlaced = !selectedProfile.IsProgressive;
-				videoFormatController.CurrentFormat.BroadcastFormat = selectedProfile.BroadcastFormat;
+				videoFormatController.CurrentFormat.BroadcastFormat = (selectedProfile.BroadcastFormat & (ViewModels.BroadcastFormat.PAL | ViewModels.BroadcastFormat.XDCAM50_PAL)) != 0 ? BroadcastFormatType.SD576I25 : BroadcastFormatType.SD480I2997;
 				videoFormatController.CurrentFormat.SelectedAudioBitrate = audioBitrates.Where(item => item.Value == selectedProfile.AudioBitrate).FirstOrDefault() ?? defaultAudioBitrate;
 				videoFormatController.CurrentFormat.SelectedAudioChannelFormat = audioChannelFormats.Where(item => item.NumberOfChannels == selectedProfile.AudioChannels).FirstOrDefault() ?? defaultAudioChannels;
 				videoFormatController.CurrentFormat.SelectedAudioSampleRate = audioSampleRates.Where(item => item.SampleRate == selectedProfile.SampleRate).FirstOrDefault() ?? defaultSampleRate;
@@ -300,7 +300,7 @@ namespace Components.UI.RemoteStreaming
 					currentController.SelectedProfile.SampleRate = videoFormatDialog.Controller.CurrentFormat.SelectedAudioSampleRate.SampleRate;
 					currentController.SelectedProfile.KeyInterval = videoFormatDialog.Controller.CurrentFormat.SelectedKeyframeRate.Keyframes;
 					currentController.SelectedProfile.CodecMode = videoFormatDialog.Controller.CurrentFormat.SelectedMode.Mode;
-					currentController.SelectedProfile.BroadcastFormat = videoFormatDialog.Controller.CurrentFormat.BroadcastFormat;
+					currentController.SelectedProfile.BroadcastFormat = videoFormatDialog.Controller.CurrentFormat.IsPAL ? ViewModels.BroadcastFormat.PAL : ViewModels.BroadcastFormat.NTSC;
 					currentController.SelectedProfile.Framerate = new VideoFramerate(videoFormatDialog.Controller.CurrentFormat.Framerate.Numerator, videoFormatDialog.Controller.CurrentFormat.Framerate.Denominator);
 					currentController.SelectedProfile.Framesize = new ViewModels.Framesize { FrameWidth = videoFormatDialog.Controller.CurrentFormat.XRes, FrameHeight = videoFormatDialog.Controller.CurrentFormat.YRes };
 					currentController.SelectedProfile.IsProgressive = !videoFormatDialog.Controller.CurrentFormat.IsInterlaced;

@@ -498,7 +498,7 @@ namespace Components.UI.RemoteStreaming
                         // In qsvenc the muxer ratecontrol type is CRF when the encoder is configured for
                         // VBR and we need to ensure that only one "replica"/node is used for the max bitrate 
                         // to be respected. 
-                        if (controller.SelectedProfile.CodecMode == StreamingProfile.CodecModes.VBR)
+                        if (controller.SelectedProfile.CodecMode == EncoderMode.VBR)
                         {
                             // In VBR mode the max bitrate is twice the average. Example: 4000 kbps
                             // gives 8,000,000 bps max. In CBR mode it is 0.
@@ -509,7 +509,7 @@ namespace Components.UI.RemoteStreaming
                             output.VideoCodecSettings.MaxBitrate = 0;
                         }
 
-                        Utilities.FrameworkDebugOutput($"Start Streaming at {output.VideoCodecSettings.XRes}x{output.VideoCodecSettings.YRes}, {output.VideoCodecSettings.Framerate.N}/{output.VideoCodecSettings.Framerate.D} fps. VideoBitrate: {controller.SelectedProfile.VideoBitrate} Profile: {strProfile} Keyframes: {output.VideoCodecSettings.KeyframeRate} Rate Control: {((controller.SelectedProfile.CodecMode == StreamingProfile.CodecModes.VBR) ? "VBR" : "CBR")}", "STREAM" + controller.Index);
+                        Utilities.FrameworkDebugOutput($"Start Streaming at {output.VideoCodecSettings.XRes}x{output.VideoCodecSettings.YRes}, {output.VideoCodecSettings.Framerate.N}/{output.VideoCodecSettings.Framerate.D} fps. VideoBitrate: {controller.SelectedProfile.VideoBitrate} Profile: {strProfile} Keyframes: {output.VideoCodecSettings.KeyframeRate} Rate Control: {((controller.SelectedProfile.CodecMode == EncoderMode.VBR) ? "VBR" : "CBR")}", "STREAM" + controller.Index);
 
                         _RecordMuxers.Clear();
                         _StreamMuxers.Clear();
@@ -531,11 +531,11 @@ namespace Components.UI.RemoteStreaming
                                 // SRT URLs are muxed as MPEG-TS and all other stream URLs as FLV.
                                 if (strBroadcastUrl.ToLower().StartsWith("srt://"))
                                 {
-                                    recordMuxerItem.MuxerSettings.Format = Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.k_ts_mps;
+                                    recordMuxerItem.MuxerSettings.Format = Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.container_format_mpegts;
                                 }
                                 else
                                 {
-                                    recordMuxerItem.MuxerSettings.Format = Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.k_flv;
+                                    recordMuxerItem.MuxerSettings.Format = Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.container_format_flv;
                                 }
                                 recordMuxerItem.MuxerSettings.Metadata = SystemMetaData;
                                 recordMuxerItem.Filename = strBroadcastUrl;
@@ -552,7 +552,7 @@ namespace Components.UI.RemoteStreaming
 							{
 								_RecordMuxers.Add(new Tuple<RecordOutput.Muxer, StreamConnectionPreset>(recordMuxerItem, Item));
 								recordMuxerItem.Status.PropertyChanged += H264_File_Status_PropertyChanged;
-								recordMuxerItem.MuxerSettings.Format = Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.k_h264_mp4;
+								recordMuxerItem.MuxerSettings.Format = Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.container_format_mp4;
 								recordMuxerItem.Filename = strBroadcastUrl;
 							}
 						});
@@ -605,7 +605,7 @@ namespace Components.UI.RemoteStreaming
                             {
                                 Item.Item1.Filename = string.Empty;
                                 Item.Item1.Status.PropertyChanged -= H264_Status_PropertyChanged;
-                                Item.Item1.Status.State = Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.k_encoder_stopped;
+                                Item.Item1.Status.State = Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.codec_status_closed;
                             }
                             catch (Exception x)
                             {
@@ -630,7 +630,7 @@ namespace Components.UI.RemoteStreaming
                                     newlyRecordedFiles.Add(newFilename);
                                     Item.Item1.Filename = string.Empty;
                                     Item.Item1.Status.PropertyChanged -= H264_File_Status_PropertyChanged;
-                                    Item.Item1.Status.State = Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.k_encoder_stopped;
+                                    Item.Item1.Status.State = Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.codec_status_closed;
                                 }
                             }
                             catch (Exception x)
@@ -943,7 +943,7 @@ namespace Components.UI.RemoteStreaming
                             // In qsvenc the muxer ratecontrol type is CRF when the encoder is configured for
                             // VBR and we need to ensure that only one "replica"/node is used for the max bitrate 
                             // to be respected. 
-                            if (controller.SelectedProfile.CodecMode == StreamingProfile.CodecModes.VBR)
+                            if (controller.SelectedProfile.CodecMode == EncoderMode.VBR)
                             {
                                 output.VideoCodecSettings.MaxBitrate = controller.SelectedProfile.VideoBitrate * 1000 * 2;
                             }
@@ -952,7 +952,7 @@ namespace Components.UI.RemoteStreaming
                                 output.VideoCodecSettings.MaxBitrate = 0;
                             }
 
-                            Utilities.FrameworkDebugOutput($"Start Streaming at {output.VideoCodecSettings.XRes}x{output.VideoCodecSettings.YRes}, {output.VideoCodecSettings.Framerate.N}/{output.VideoCodecSettings.Framerate.D} fps. VideoBitrate: {controller.SelectedProfile.VideoBitrate} Profile: {strProfile} Keyframes: {output.VideoCodecSettings.KeyframeRate} Rate Control: {((controller.SelectedProfile.CodecMode == StreamingProfile.CodecModes.VBR)? "VBR" : "CBR")}", "STREAM" + _controller.Index);
+                            Utilities.FrameworkDebugOutput($"Start Streaming at {output.VideoCodecSettings.XRes}x{output.VideoCodecSettings.YRes}, {output.VideoCodecSettings.Framerate.N}/{output.VideoCodecSettings.Framerate.D} fps. VideoBitrate: {controller.SelectedProfile.VideoBitrate} Profile: {strProfile} Keyframes: {output.VideoCodecSettings.KeyframeRate} Rate Control: {((controller.SelectedProfile.CodecMode == EncoderMode.VBR)? "VBR" : "CBR")}", "STREAM" + _controller.Index);
                         }
 
                         if ((preset.Plugin is RecordFile) == false)
@@ -978,11 +978,11 @@ namespace Components.UI.RemoteStreaming
                                 recordMuxerItem.Status.PropertyChanged += H264_Status_PropertyChanged;
                                 if (strBroadcastUrl.ToLower().StartsWith("srt://"))
                                 {
-                                    recordMuxerItem.MuxerSettings.Format = Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.k_ts_mps;
+                                    recordMuxerItem.MuxerSettings.Format = Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.container_format_mpegts;
                                 }
                                 else
                                 { 
-                                    recordMuxerItem.MuxerSettings.Format = Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.k_flv;
+                                    recordMuxerItem.MuxerSettings.Format = Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.container_format_flv;
                                 }
                                 recordMuxerItem.Filename = strBroadcastUrl;
                             }
@@ -997,7 +997,7 @@ namespace Components.UI.RemoteStreaming
                             {
                                 _RecordMuxers.Add(new Tuple<RecordOutput.Muxer, StreamConnectionPreset>(recordMuxerItem, preset));
                                 recordMuxerItem.Status.PropertyChanged += H264_File_Status_PropertyChanged;
-                                recordMuxerItem.MuxerSettings.Format = Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.k_h264_mp4;
+                                recordMuxerItem.MuxerSettings.Format = Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.container_format_mp4;
                                 recordMuxerItem.MuxerSettings.Metadata = SystemMetaData;
                                 recordMuxerItem.Filename = strBroadcastUrl;
                             }
@@ -1057,7 +1057,7 @@ namespace Components.UI.RemoteStreaming
                                 {
                                     item.Item1.Filename = string.Empty;
                                     item.Item1.Status.PropertyChanged -= H264_Status_PropertyChanged;
-                                    item.Item1.Status.State = Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.k_encoder_stopped;
+                                    item.Item1.Status.State = Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.codec_status_closed;
                                     numberOfFramesRecorded = item.Item1.Status.NumFrames;
                                     streamItemIndex = _StreamMuxers.IndexOf(item);
                                     break;
@@ -1094,8 +1094,8 @@ namespace Components.UI.RemoteStreaming
                                     // The first muxer in the stopped or error state is removed,
                                     // and that is not necessarily the muxer found above. Only one
                                     // muxer is removed per pass.
-                                    if (output.Muxers[muxerIndex].Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.k_encoder_stopped ||
-                                        output.Muxers[muxerIndex].Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.k_encoder_error)
+                                    if (output.Muxers[muxerIndex].Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.codec_status_closed ||
+                                        output.Muxers[muxerIndex].Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.codec_status_error)
                                     {
                                         output.RemoveFromList(muxerIndex, nameof(output.Muxers));
                                         break;
@@ -1142,7 +1142,7 @@ namespace Components.UI.RemoteStreaming
                                         newlyRecordedFiles.Add(newFilename);
                                         item.Item1.Filename = string.Empty;
                                         item.Item1.Status.PropertyChanged -= H264_File_Status_PropertyChanged;
-                                        item.Item1.Status.State = Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.k_encoder_stopped;
+                                        item.Item1.Status.State = Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.codec_status_closed;
                                         numberOfFramesRecorded = item.Item1.Status.NumFrames;
                                         fileItemIndex = _RecordMuxers.IndexOf(item);
                                         break;
@@ -1176,8 +1176,8 @@ namespace Components.UI.RemoteStreaming
                                     int muxerIndex = 0;
                                     for (muxerIndex = 0; muxerIndex < output.Muxers.Count; muxerIndex++)
                                     {
-                                        if (output.Muxers[muxerIndex].Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.k_encoder_stopped ||
-                                            output.Muxers[muxerIndex].Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.k_encoder_error)
+                                        if (output.Muxers[muxerIndex].Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.codec_status_closed ||
+                                            output.Muxers[muxerIndex].Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.codec_status_error)
                                         {
                                             output.RemoveFromList(muxerIndex, nameof(output.Muxers));
                                             break;
@@ -1317,7 +1317,7 @@ namespace Components.UI.RemoteStreaming
                 // record muxer still reports the started state.
                 foreach (Tuple<RecordOutput.Muxer, StreamConnectionPreset> item in _StreamMuxers)
                 {
-                    if (item.Item1.Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.k_encoder_started)
+                    if (item.Item1.Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.codec_status_open)
                     {
                         bIsStreaming = true;
                         break;
@@ -1326,7 +1326,7 @@ namespace Components.UI.RemoteStreaming
 
                 foreach (Tuple<RecordOutput.Muxer, StreamConnectionPreset> item in _RecordMuxers)
                 {
-                    if (item.Item1.Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.k_encoder_started)
+                    if (item.Item1.Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.codec_status_open)
                     {
                         bIsStreaming = true;
                         break;
@@ -1385,7 +1385,7 @@ namespace Components.UI.RemoteStreaming
                         // claimed. Adding it to _PendingMuxers first means a repeated CodecError
                         // event for the same muxer does not start a second recovery thread.
                         // StopSingleStream removes it again once the muxer is closed.
-                        if (item.Item1.Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.k_encoder_error &&
+                        if (item.Item1.Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.codec_status_error &&
                             _PendingMuxers.Contains(item) == false)
                         {
                             _PendingMuxers.Add(item);
@@ -1537,7 +1537,7 @@ namespace Components.UI.RemoteStreaming
 
                     foreach (Tuple<RecordOutput.Muxer, StreamConnectionPreset> item in _RecordMuxers)
                     {
-                        if (item.Item1.Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.k_encoder_error &&
+                        if (item.Item1.Status.State == Data.HardwareCodecs.switcher.Types.ntrecord.Types.settings.Types.output_type.Types.muxer_type.Types.status_type.Types.e_codec_status.codec_status_error &&
                             _PendingMuxers.Contains(item) == false)
                         {
                             _PendingMuxers.Add(item);

@@ -31,19 +31,6 @@ using Components.UI.RemoteStreaming.Plugins;
 
 namespace Components.UI.RemoteStreaming
 {
-    /// <summary>
-    /// Delegate method signature to notify that the user selected an encoder
-    /// </summary>
-    public delegate void StreamProfileConfigurationEvent(StreamingProfile profile);
-
-    public delegate void ConnectionConfigurationEvent(StreamConnectionPreset preset);
-
-    public delegate void TimecodeUpdateEvent(Timecode timecode);
-
-    public delegate void BroadcastFormatChangedEvent();
-
-    public delegate void ConfigInitializedEvent();
-
     public delegate void ClearStreamSelectionEvent(int index, bool recording);
 
 

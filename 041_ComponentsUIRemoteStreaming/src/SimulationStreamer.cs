@@ -12,7 +12,6 @@ using Components.UI.Config;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Threading;
-using Framework.Versions;
 using Framework.UI.Localization;
 using FrameWork.Communication3.CLR;
 using System.Xml.Linq;

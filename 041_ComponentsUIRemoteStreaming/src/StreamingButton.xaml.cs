@@ -10,7 +10,7 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using Components.UI.Config;
 using Components.UI.Controls;
-using Components.UI.Controls.ControlsHelper;
+using static Components.UI.Controls.ControlsHelper;
 using Components.UI.Macros;
 using Components.UI.RemoteStreaming.ViewModels;
 using Components.UI.Services.Interfaces.Entities;
@@ -25,7 +25,6 @@ using Framework.UI.Localization;
 using Framework.UI.Video.HardwareCodecs.Switcher;
 using FrameWork.Win32Utilities;
 using System.ComponentModel;
-using Utilities.ProtocolBuffers;
 using System.Threading;
 using System.IO;
 using System.Reflection;
@@ -107,9 +106,9 @@ namespace Components.UI.RemoteStreaming
 				}
 				if (Streaming_Toggle_State == 3)
 				{
-					Shortcuts.GetShortcuts().SetState("streaming_toggle", 1);
+					Shortcuts.Shortcuts.GetShortcuts().SetState("streaming_toggle", 1);
 				}
-				Shortcuts.GetShortcuts().SetState("streaming_toggle", Streaming_Toggle_State);
+				Shortcuts.Shortcuts.GetShortcuts().SetState("streaming_toggle", Streaming_Toggle_State);
 			}
 		}
 
@@ -262,10 +261,10 @@ namespace Components.UI.RemoteStreaming
 				FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Exception connecting streaming config events.", "Streaming");
 			}
 			Streaming_Toggle_State = 0;
-			Shortcuts.GetShortcuts().SetState("streaming_toggle", 0);
-			Shortcuts.GetShortcuts().AttachToShortcut("toggle_streaming_preset", OnStreamPresetToggle);
-			Shortcuts.GetShortcuts().AttachToShortcut("encoder_setting", OnencoderSettingChange);
-			Shortcuts.GetShortcuts().AttachToShortcut("save_stream_settings", OnSaveConfig);
+			Shortcuts.Shortcuts.GetShortcuts().SetState("streaming_toggle", 0);
+			Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut("toggle_streaming_preset", OnStreamPresetToggle);
+			Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut("encoder_setting", OnencoderSettingChange);
+			Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut("save_stream_settings", OnSaveConfig);
 		}
 
 		private void OnencoderSettingChange(object sender, ShortcutEventArgs e)
@@ -564,7 +563,7 @@ namespace Components.UI.RemoteStreaming
 				}
 
 				// The macro receives 1 even when the start failed.
-				Shortcuts.GetShortcuts().SendShortcutToMacro("streaming_toggle", 1);
+				Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro("streaming_toggle", 1);
 				CanClick = true;
 			}
 		}
@@ -983,7 +982,7 @@ namespace Components.UI.RemoteStreaming
 			{
 				IsStreaming = (bool)anyStreaming;
 				IsChecked = IsStreaming;
-				Shortcuts.GetShortcuts().SetState("streaming_toggle",(IsStreaming? 1 : 0));
+				Shortcuts.Shortcuts.GetShortcuts().SetState("streaming_toggle",(IsStreaming? 1 : 0));
 				if (!IsStreaming)
 				{
 					CanClick = true;
@@ -1024,7 +1023,7 @@ namespace Components.UI.RemoteStreaming
 				IsChecked = true;
 				CanClick = false;
 				StopStreaming();
-				Shortcuts.GetShortcuts().SendShortcutToMacro("streaming_toggle", 0);
+				Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro("streaming_toggle", 0);
 				if (m_buttonTimer != null && m_buttonTimer.IsEnabled)
 				{
 					m_buttonTimer.Stop();

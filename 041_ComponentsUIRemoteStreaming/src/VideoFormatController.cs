@@ -137,6 +137,15 @@ namespace Components.UI.RemoteStreaming
     }
 
 
+    /// <summary>
+    /// While true, changes to the custom format do not re-run the preset compare.
+    /// </summary>
+    public bool IgnoreNotifications
+    {
+      get => _IgnorePropertyChanges;
+      set => _IgnorePropertyChanges = value;
+    }
+
     public int Index { get; set; }
     public H264 CodecSettings { get; set; }
 
@@ -457,7 +466,7 @@ namespace Components.UI.RemoteStreaming
       args.SetValue("name", e.Name);
       args.SetValue("value", e.Value);
       args.SetValue("encoder_index", Index);
-      Shortcuts.GetShortcuts().SendShortcutToMacro(args.ShortcutName, args);
+      Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(args.ShortcutName, args);
     }
 
     //Calculates the streaming quality of a format. 

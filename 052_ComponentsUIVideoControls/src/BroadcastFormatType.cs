@@ -13,6 +13,10 @@ namespace Components.UI.VideoControls
         NTSC = 1,
         PAL = 2,
         NTSCJ = 4,
-        NTSCO = 8
+        NTSCO = 8,
+        // Standard-definition formats of each system (041's streaming presets): they carry their
+        // system's flag, so IsPAL and IsNTSC answer for them.
+        SD480I2997 = NTSC | 16,
+        SD576I25 = PAL | 32
     }
 }

@@ -23,6 +23,12 @@ namespace Components.UI.Config
         Error = ERROR,
         HIGH = High,
         MEDIUM = Medium,
-        LOW = Low
+        LOW = Low,
+        VeryHigh,
+        Alert,
+        StreamInformation,
+        Priority,
+        RecordingCount,
+        CommandFeedback
     }
 }

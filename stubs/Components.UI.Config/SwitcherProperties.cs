@@ -13,8 +13,8 @@ namespace Components.UI.Config
         public static int YRes { get; set; }
         public static int AspectRatioX { get; set; }
         public static int AspectRatioY { get; set; }
-        public static long FramerateNumerator { get; set; }
-        public static long FramerateDenominator { get; set; }
+        public static int FramerateNumerator { get; set; }
+        public static int FramerateDenominator { get; set; }
 
         /// <summary>Frames per second, FramerateNumerator / FramerateDenominator; 0 while no denominator is set.</summary>
         public static double Framerate
@@ -24,6 +24,9 @@ namespace Components.UI.Config
 
         /// <summary>Whether the session format is interlaced.</summary>
         public static bool Interlaced { get; set; }
+
+        /// <summary>Whether the session is of the PAL family (25/50 fps) rather than NTSC.</summary>
+        public static bool PAL { get; set; }
 
         /// <summary>AspectRatioX / AspectRatioY; 0 while no ratio is set.</summary>
         public static double AspectRatioDouble

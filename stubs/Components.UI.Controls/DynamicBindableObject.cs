@@ -1,6 +1,7 @@
 // Replacement for Components.UI.Controls' DynamicBindableObject, written from its callers.
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 namespace Components.UI.Controls
 {
@@ -11,6 +12,9 @@ namespace Components.UI.Controls
     public class DynamicBindableObject : INotifyPropertyChanged
     {
         private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
+
+        /// <summary>The stored values by name, for subclasses that copy them from one object to another.</summary>
+        protected Dictionary<string, object> m_DictonaryValues => m_values;
 
         /// <summary>Lock object for the fields of subclasses that keep their own values.</summary>
         protected readonly object SyncContext = new object();
@@ -31,7 +35,7 @@ namespace Components.UI.Controls
         }
 
         /// <summary>The value stored under the name; the type's default when none is.</summary>
-        public T GetPropertyValue<T>(string propertyName)
+        public T GetPropertyValue<T>([CallerMemberName] string propertyName = null)
         {
             object value = GetPropertyValue(propertyName);
             return value is T ? (T)value : default(T);
@@ -49,6 +53,15 @@ namespace Components.UI.Controls
                 m_values[propertyName] = value;
             }
             NotifyPropertyChanged(propertyName);
+        }
+
+        /// <summary>
+        /// Stores the value under the calling property's name. The name is typed object so that a
+        /// call with a name and a text value still takes SetPropertyValue(string, object).
+        /// </summary>
+        protected void SetPropertyValue(object value, [CallerMemberName] object propertyName = null)
+        {
+            SetPropertyValue((string)propertyName, value);
         }
 
         protected virtual void NotifyPropertyChanged(string propertyName)

@@ -137,5 +137,11 @@ namespace FrameWork.Versions.Base.CLR
         // DirectoryProperties.ShortcutType values that lie within it (bits 25 to 30, which are
         // no category of their own).
         xdSbs = 0x7E000000,
+        eIO4K,
+        INDEPENDENT_WORKCENTER_PC,
+        LiveWave,
+        PTZTRACK_234,
+        StreamerPro,
+        Studio_Monitor,
     }
 }

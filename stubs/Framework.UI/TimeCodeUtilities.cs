@@ -19,5 +19,31 @@ namespace Framework.UI
             return string.Format(CultureInfo.InvariantCulture, "{0:00}:{1:00}:{2:00}:{3:00}",
                 totalSeconds / 3600, (totalSeconds / 60) % 60, totalSeconds % 60, frames);
         }
+
+        /// <summary>
+        /// Frames as seconds at the frame rate (frames / rate); 0 when the rate is not positive.
+        /// For example 2997 frames at 29.97 give 100 s.
+        /// </summary>
+        public static double ConvertFramesToSeconds(long frames, double framerate)
+        {
+            return framerate > 0 ? frames / framerate : 0;
+        }
+
+        /// <summary>
+        /// An "HH:MM:SS:FF" time without its leading zero fields, down to "MM:SS:FF": "00:01:05:10"
+        /// gives "01:05:10", "01:00:00:00" stays as it is.
+        /// </summary>
+        public static string TrimTimeString(string timecode)
+        {
+            if (string.IsNullOrEmpty(timecode))
+            {
+                return timecode;
+            }
+            while (timecode.Length > 8 && timecode.StartsWith("00:"))
+            {
+                timecode = timecode.Substring(3);
+            }
+            return timecode;
+        }
     }
 }

@@ -4,12 +4,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Framework.UI;
 using Framework.UI.Commands;
-using Framework.UI.Animations;
 using System.Windows.Media.Animation;
 using System.ComponentModel.Composition;
-using Framework.UI.Extensions;
 using FrameWork.Versions.Base.CLR;
-using Framework.FrameworkCLR;
 
 
 namespace Components.UI.RemoteStreaming.Controls

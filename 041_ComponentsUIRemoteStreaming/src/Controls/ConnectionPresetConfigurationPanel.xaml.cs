@@ -1,11 +1,7 @@
 using Components.UI.RemoteStreaming.Plugins;
 using Components.UI.RemoteStreaming.ViewModels;
-using Framework.FrameworkCLR;
 using Framework.UI;
-using Framework.UI.Animations;
 using Framework.UI.Commands;
-using Framework.UI.Controls;
-using Framework.UI.Extensions;
 using System;
 using System.ComponentModel.Composition;
 using System.Diagnostics;

@@ -1,7 +1,5 @@
 using Components.UI.Config;
 using Components.UI.Controls;
-using Components.UI.Localization;
-using Components.UI.Macros.ViewModels;
 using Components.UI.RemoteStreaming.ViewModels;
 using Components.UI.Shortcuts;
 using Components.UI.Styles;

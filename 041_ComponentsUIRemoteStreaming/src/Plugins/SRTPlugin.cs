@@ -12,8 +12,6 @@ using System.Windows.Threading;
 using System.Net.NetworkInformation;
 using Framework.UI;
 using Framework.UI.Commands;
-using Framework.UI.Extensions;
-using Framework.UI.Media;
 using Framework.UI.Localization;
 
 
@@ -335,6 +333,23 @@ namespace Components.UI.RemoteStreaming.Plugins
         void RefreshUserMessage()
         {
             UserMessage = UpdateUserString();
+        }
+
+        /// <summary>
+        /// The listener option of the preset (the command parameter) was toggled: the mode field is
+        /// taken again from the preset and the address preview rebuilt.
+        /// </summary>
+        void OptionChanged(object parameter)
+        {
+            if (parameter is Components.UI.RemoteStreaming.ViewModels.StreamConnectionPreset preset)
+            {
+                if (!preset.IsCtrlVisible || preset.Option)
+                    _listen_opt = "";
+                else
+                    _listen_opt = "?mode=listener";
+            }
+
+            RefreshUserMessage();
         }
     }
 }

@@ -6,7 +6,7 @@ namespace Components.UI.RemoteStreaming.ViewModels
     /// <summary>
     /// Shared instances, ascending order; this order is the display order.
     /// </summary>
-    public sealed class AudioBitrates : ReadOnlyCollection<Bitrate>
+    public sealed partial class AudioBitrates : ReadOnlyCollection<Bitrate>
     {
         /// <summary>
         /// Matches the Bitrate constructor default of 96.
@@ -15,11 +15,5 @@ namespace Components.UI.RemoteStreaming.ViewModels
         public static Bitrate _128 = new Bitrate(128);
         public static Bitrate _160 = new Bitrate(160);
         public static Bitrate _192 = new Bitrate(192);
-
-
-        public AudioBitrates()
-            : base(new List<Bitrate> { _96, _128, _160, _192})
-        {
-        }
     }
 }

@@ -17,7 +17,7 @@ namespace Components.UI.RemoteStreaming.ViewModels
     /// <summary>
     /// Remote Streaming Audio order matters!
     /// </summary>
-    public sealed class AudioBitrates : ReadOnlyCollection<Bitrate>
+    public sealed partial class AudioBitrates : ReadOnlyCollection<Bitrate>
     {
         /// <summary>
         /// The list order matters: the first entry (96) is the default choice in the
@@ -484,7 +484,7 @@ namespace Components.UI.RemoteStreaming.ViewModels
                     new XAttribute("audio_rate", SelectedAudioBitrate.Value),
                     new XAttribute("audio_channels", SelectedAudioChannelFormat.NumberOfChannels),
                     new XAttribute("samplerate", SelectedAudioSampleRate.SampleRate),
-                    new XAttribute("keyframes", SelectedKeyframeRate),
+                    new XAttribute("keyframes", SelectedKeyframeRate.Keyframes),
 
                     new XAttribute("mode", SelectedMode.Mode))
                 );

@@ -11,6 +11,8 @@ namespace Components.UI.RemoteStreaming.ViewModels
         NTSCJ = 2,
         PAL = 4,
         Custom = 8,
+        XDCAM50 = 16,
+        XDCAM50_PAL = 32,
     }
 
     public enum H264Profile
