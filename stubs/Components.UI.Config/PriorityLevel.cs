@@ -24,6 +24,15 @@ namespace Components.UI.Config
         HIGH = High,
         MEDIUM = Medium,
         LOW = Low,
+<<<<<<< HEAD
         CRITICAL = Critical
+=======
+        VeryHigh,
+        Alert,
+        StreamInformation,
+        Priority,
+        RecordingCount,
+        CommandFeedback
+>>>>>>> part041
     }
 }
