@@ -14,15 +14,12 @@ namespace Components.UI.VideoControls
         PAL = 2,
         NTSCJ = 4,
         NTSCO = 8,
-<<<<<<< HEAD
         // The broadcast (retail) formats that 029 looks through second; neither PAL nor NTSC-O,
         // so they list as NTSC.
-        Broadcast = 16
-=======
+        Broadcast = 16,
         // Standard-definition formats of each system (041's streaming presets): they carry their
         // system's flag, so IsPAL and IsNTSC answer for them.
-        SD480I2997 = NTSC | 16,
-        SD576I25 = PAL | 32
->>>>>>> part041
+        SD480I2997 = NTSC | 32,
+        SD576I25 = PAL | 64
     }
 }

@@ -94,13 +94,10 @@ namespace Components.UI.Config
             Config = IFR_CONFIG_FILE_DIR + (1 << 24),
             Audio = Config + (1 << 24),
             Alpha = Audio + (1 << 24),
-<<<<<<< HEAD
             // The sessions folder (the configuration's tag "sessions"); 029 names it SessionFiles.
             Sessions = Alpha + (1 << 24),
-            SessionFiles = Sessions
-=======
-            NDIE_MASTER = Alpha + (1 << 24)
->>>>>>> part041
+            SessionFiles = Sessions,
+            NDIE_MASTER = Sessions + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();

@@ -24,15 +24,12 @@ namespace Components.UI.Config
         HIGH = High,
         MEDIUM = Medium,
         LOW = Low,
-<<<<<<< HEAD
-        CRITICAL = Critical
-=======
+        CRITICAL = Critical,
         VeryHigh,
         Alert,
         StreamInformation,
         Priority,
         RecordingCount,
         CommandFeedback
->>>>>>> part041
     }
 }
