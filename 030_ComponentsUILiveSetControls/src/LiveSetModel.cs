@@ -1,3 +1,4 @@
+using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Interfaces.Services;
@@ -5,6 +6,7 @@ using Components.UI.Services.Views;
 using Components.UI.Shortcuts;
 using Components.UI.VideoControls;
 using Components.UI.VideoControls.Interfaces;
+using Point = System.Windows.Point;
 using Framework.UI;
 using Components.UI.LiveSetControls.Entities;
 using System;

@@ -4,6 +4,7 @@ using Components.UI.Services.Interfaces.Services;
 using Components.UI.Styles;
 using Components.UI.VideoControls;
 using Components.UI.VideoControls.Interfaces;
+using Point = System.Windows.Point;
 using System;
 using System.CodeDom.Compiler;
 using System.IO;
@@ -191,7 +192,7 @@ namespace Components.UI.LiveSetControls
         /// </summary>
         public void Browse()
         {
-            var shortcutType = DirectoryProperties.ShortcutType.LiveSet;
+            var shortcutType = DirectoryProperties.ShortcutType.LiveSets;
             SelectionMode selectationMode = SelectionMode.Single;
             System.Drawing.Point point = new System.Drawing.Point();
             var window = System.Windows.Application.Current.MainWindow;

@@ -16,6 +16,7 @@ using Framework.UI;
 using Components.UI.Styles;
 using Components.UI.Services;
 using Components.UI.VideoControls.Interfaces;
+using Point = System.Windows.Point;
 
 namespace Components.UI.LiveSetControls {
     /// <summary>

@@ -5,10 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Components.UI.Styles;
 using Components.UI.VideoControls;
-using Extensions;
 using Components.UI.VideoControls.Interfaces;
 using System.Windows.Media.Animation;
-using Shortcuts;
 
 namespace Components.UI.LiveSetControls;
 

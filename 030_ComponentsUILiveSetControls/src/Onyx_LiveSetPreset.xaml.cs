@@ -1,7 +1,9 @@
 using Components.UI.Shortcuts;
 using Components.UI.Styles;
 using Components.UI.VideoControls.Interfaces;
+using Point = System.Windows.Point;
 using Framework.UI;
+using Modules2.Replay.WPF;
 using System;
 using System.Windows;
 using System.Windows.Controls;

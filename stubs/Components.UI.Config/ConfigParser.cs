@@ -34,7 +34,7 @@ namespace Components.UI.Config
                     string path = (string)dir.Attribute("path");
                     foreach (DirectoryProperties.ShortcutType type in Enum.GetValues(typeof(DirectoryProperties.ShortcutType)))
                     {
-                        if (!string.IsNullOrEmpty(path) && string.Equals(type.ToString(), tag, StringComparison.OrdinalIgnoreCase))
+                        if (!string.IsNullOrEmpty(path) && string.Equals(type.ToString().Replace("_", ""), tag, StringComparison.OrdinalIgnoreCase))
                         {
                             DirectoryProperties.AddDirectory(type, path);
                         }

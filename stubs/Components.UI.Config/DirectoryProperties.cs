@@ -93,7 +93,9 @@ namespace Components.UI.Config
             IFR_CONFIG_FILE_DIR = Stream + (1 << 24),
             Config = IFR_CONFIG_FILE_DIR + (1 << 24),
             Audio = Config + (1 << 24),
-            Alpha = Audio + (1 << 24)
+            Alpha = Audio + (1 << 24),
+            Custom = Alpha + (1 << 24),
+            holoset_projects = Custom + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();

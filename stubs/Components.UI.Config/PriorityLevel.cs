@@ -23,6 +23,7 @@ namespace Components.UI.Config
         Error = ERROR,
         HIGH = High,
         MEDIUM = Medium,
-        LOW = Low
+        LOW = Low,
+        Critical_Message = Critical
     }
 }

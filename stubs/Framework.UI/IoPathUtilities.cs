@@ -39,5 +39,41 @@ namespace Framework.UI
                 CopyDirectory(directory, Path.Combine(destinationDirectory, Path.GetFileName(directory)), overwrite);
             }
         }
+
+        /// <summary>
+        /// The path itself when the file exists; otherwise the same path under the root of the
+        /// first other ready drive that holds the file; null when none does, or for an empty or
+        /// relative path.
+        /// </summary>
+        public static string FindFilePathAmongDrives(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                return null;
+            }
+            if (File.Exists(path))
+            {
+                return path;
+            }
+            string root = Path.GetPathRoot(path);
+            if (string.IsNullOrEmpty(root))
+            {
+                return null;
+            }
+            string relativePath = path.Substring(root.Length);
+            foreach (DriveInfo drive in DriveInfo.GetDrives())
+            {
+                if (!drive.IsReady)
+                {
+                    continue;
+                }
+                string candidate = Path.Combine(drive.RootDirectory.FullName, relativePath);
+                if (File.Exists(candidate))
+                {
+                    return candidate;
+                }
+            }
+            return null;
+        }
     }
 }
