@@ -10,8 +10,8 @@ using Components.UI.Config;
 using System.IO;
 using Components.UI.Controls;
 using Components.UI.FileBrowsers;
+using FileBrowserHelper = Components.UI.FileBrowsers.FileBrowserHelper;
 using Components.UI.Holoset.Helpers;
-using Components.UI.Styles.Controls;
 using Components.UI.WindowedControls;
 using MessageBox = System.Windows.MessageBox;
 
@@ -102,7 +102,7 @@ namespace Components.UI.Holoset
         /// An empty or null path adds nothing and returns null. No check is made for a path that is
         /// already listed; SetItem does that first.
         /// </summary>
-        public MenuItem AddItem(string path, DateTime lastUse, bool select)
+        public MenuItem AddItem(string path, DateTime lastUse, bool select = false)
         {
             if (String.IsNullOrEmpty(path))
             {
@@ -168,7 +168,7 @@ namespace Components.UI.Holoset
         /// An empty path clears the selection. A path already listed is reselected and its LastUse
         /// refreshed; otherwise it is added only when add is true.
         /// </summary>
-        public void SetItem(string path, bool add)
+        public void SetItem(string path, bool add = true)
         {
             if (String.IsNullOrEmpty(path))
             {
@@ -211,7 +211,7 @@ namespace Components.UI.Holoset
         /// are never evicted. Clicking one clears SelectedFile, which sets the header to EmptyText,
         /// and then the header is set to text.
         /// </summary>
-        public void InsertMenuItem(int index, string text, EventHandler click)
+        public void InsertMenuItem(int index, string text, EventHandler click = null)
         {
             var branch = new MenuItem { Header = text };
             var i = branch;

@@ -20,6 +20,7 @@ using System.Threading;
 using Components.UI.Controls;
 using Components.UI.FileBrowsers;
 using Components.UI.Holoset.Models;
+using Components.UI.Holoset.Helpers;
 using Components.UI.LiveSetControls;
 using Components.UI.VideoControls;
 using Components.UI.WindowedControls;

@@ -1,4 +1,4 @@
-// Stand-in for the native holoset renderer (the engine's cube-map preview and live-set compiler, not here): it renders and writes nothing.
+// Stand-in for the native holoset renderer (the engine's cube-map preview and live-set compiler, not here): it renders, reads and writes no image.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -7,13 +7,16 @@ using System.Windows.Media.Imaging;
 namespace Components.UI.LiveSetControls
 {
     /// <summary>
-    /// Keeps the output states it is given (so thumbnail and preview bitmaps get their sizes),
-    /// but loads no cube map (every load gives IntPtr.Zero, the engine's failure), draws nothing
-    /// into the bitmaps and compiles no live set.
+    /// Keeps the output states it is given (so thumbnail and preview bitmaps get their sizes) and
+    /// the size of each picture handed to it as pixels, under a handle of its own; it reads no
+    /// image file (such a load gives IntPtr.Zero, the engine's failure), draws nothing into the
+    /// bitmaps and compiles no live set.
     /// </summary>
     public class HolosetPreview
     {
         private readonly Dictionary<string, HolosetOutputState> _outputStates = new Dictionary<string, HolosetOutputState>();
+        private readonly Dictionary<IntPtr, System.Drawing.Size> _cubeMaps = new Dictionary<IntPtr, System.Drawing.Size>();
+        private int _lastCubeMap;
 
         public void AddOutputState(string name, int width, int height)
         {
@@ -34,7 +37,12 @@ namespace Components.UI.LiveSetControls
 
         public IntPtr LoadCubeMapImage(IntPtr pixels, int width, int height)
         {
-            return IntPtr.Zero;
+            lock (_cubeMaps)
+            {
+                IntPtr cubeMapState = new IntPtr(++_lastCubeMap);
+                _cubeMaps[cubeMapState] = new System.Drawing.Size(width, height);
+                return cubeMapState;
+            }
         }
 
         public IntPtr LoadCubeMapImage(string imageFile, string alphaImageFile, bool invertAlpha)
@@ -42,13 +50,23 @@ namespace Components.UI.LiveSetControls
             return IntPtr.Zero;
         }
 
+        /// <summary>
+        /// The size of the picture the state was loaded from; empty for an unknown state.
+        /// </summary>
         public System.Drawing.Size CubeMapSize(IntPtr cubeMapState)
         {
-            return System.Drawing.Size.Empty;
+            lock (_cubeMaps)
+            {
+                return _cubeMaps.TryGetValue(cubeMapState, out System.Drawing.Size size) ? size : System.Drawing.Size.Empty;
+            }
         }
 
         public void ReleaseCubeMapState(IntPtr cubeMapState)
         {
+            lock (_cubeMaps)
+            {
+                _cubeMaps.Remove(cubeMapState);
+            }
         }
 
         public void SetCubeMapImage(IntPtr cubeMapState, bool async, double xFov, bool perspective, double yFov, int resolution)

@@ -227,6 +227,14 @@ namespace Components.UI.Config
             SaveSession();
         }
 
+        /// <summary>
+        /// Writes the file; the session stays loaded.
+        /// </summary>
+        public void Dispose()
+        {
+            SaveSession();
+        }
+
         private static string ApplicationSessionName()
         {
             return Application.Current?.Properties["Session"] as string;

@@ -38,6 +38,51 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// Loads the user's settings from %APPDATA%\ZennoNia when no folder has been named yet;
+        /// otherwise keeps the settings already loaded.
+        /// </summary>
+        public void InitUserHandler()
+        {
+            lock (m_lock)
+            {
+                if (m_userFile != null)
+                {
+                    return;
+                }
+            }
+            InitUserHandler(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "ZennoNia"));
+        }
+
+        /// <summary>
+        /// The section with that name itself (what is changed in it is kept and saved), or null
+        /// when the user has none.
+        /// </summary>
+        public XElement GetXmlElement(string name)
+        {
+            lock (m_lock)
+            {
+                return m_user.Element(name);
+            }
+        }
+
+        /// <summary>
+        /// Puts the element in place of the section of the same name; with saveNow the file is
+        /// written at once, otherwise at the next save.
+        /// </summary>
+        public void SetXmlElement(XElement element, bool saveNow)
+        {
+            lock (m_lock)
+            {
+                m_user.Element(element.Name)?.Remove();
+                m_user.Add(element);
+            }
+            if (saveNow)
+            {
+                SaveUser();
+            }
+        }
+
+        /// <summary>
         /// The value of an attribute of a section, or "" when either is missing.
         /// </summary>
         public string GetAttribute(string name, string section)
@@ -93,7 +138,7 @@ namespace Components.UI.Config
         /// <summary>
         /// Writes the file; nothing is written before InitUserHandler has named the folder.
         /// </summary>
-        private void SaveUser()
+        public void SaveUser()
         {
             lock (m_lock)
             {
@@ -107,6 +152,14 @@ namespace Components.UI.Config
         }
 
         public void TriggerSaveForExit()
+        {
+            SaveUser();
+        }
+
+        /// <summary>
+        /// Writes the file; the settings stay loaded.
+        /// </summary>
+        public void Dispose()
         {
             SaveUser();
         }

@@ -11,10 +11,11 @@ namespace Components.UI.WindowedControls
     {
         public readonly Label Dialog_Title = new Label();
         public readonly TextBlock Dialog_Message = new TextBlock { TextWrapping = TextWrapping.Wrap };
+        public readonly Button Button_1 = new Button { Content = "OK", IsDefault = true, MinWidth = 80, HorizontalAlignment = HorizontalAlignment.Right };
 
         public OKDialog()
         {
-            var ok = new Button { Content = "OK", IsDefault = true, MinWidth = 80, HorizontalAlignment = HorizontalAlignment.Right };
+            var ok = Button_1;
             ok.Click += (sender, e) => DialogResult = true;
             var layout = new StackPanel { Margin = new Thickness(10) };
             layout.Children.Add(Dialog_Title);
