@@ -44,7 +44,7 @@ namespace Components.UI.Config
                     // By name, so that a kind known under two names is found under either.
                     foreach (string name in Enum.GetNames(typeof(DirectoryProperties.ShortcutType)))
                     {
-                        if (!string.IsNullOrEmpty(path) && string.Equals(name, tag, StringComparison.OrdinalIgnoreCase))
+                        if (!string.IsNullOrEmpty(path) && string.Equals(name.Replace("_", ""), tag, StringComparison.OrdinalIgnoreCase))
                         {
                             DirectoryProperties.AddDirectory((DirectoryProperties.ShortcutType)Enum.Parse(typeof(DirectoryProperties.ShortcutType), name), path);
                         }

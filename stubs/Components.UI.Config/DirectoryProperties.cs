@@ -97,7 +97,9 @@ namespace Components.UI.Config
             // The sessions folder (the configuration's tag "sessions"); 029 names it SessionFiles.
             Sessions = Alpha + (1 << 24),
             SessionFiles = Sessions,
-            NDIE_MASTER = Sessions + (1 << 24)
+            NDIE_MASTER = Sessions + (1 << 24),
+            Custom = NDIE_MASTER + (1 << 24),
+            holoset_projects = Custom + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();

@@ -30,6 +30,7 @@ namespace Components.UI.Config
         StreamInformation,
         Priority,
         RecordingCount,
-        CommandFeedback
+        CommandFeedback,
+        Critical_Message = Critical
     }
 }
