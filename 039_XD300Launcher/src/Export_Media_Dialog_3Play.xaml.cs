@@ -26,6 +26,7 @@ using Components.UI.WindowedControls;
 using Components.UI.Config;
 using System.Text.RegularExpressions;
 using Components.UI.Styles;
+using Modules2.Replay.WPF;
 
 namespace XD300_Launcher {
 public partial class Export_Media_Dialog_3Play : Window {
@@ -752,7 +753,7 @@ public partial class Export_Media_Dialog_3Play : Window {
 				Header = new T(),
 				Items = new List<U>()
 			};
-			if(!IndexLoader.Load(path, ref index.Header, index.Items)) {
+			if(!IndexLoader.Load(path, ref index.Header, index.Items, int.MaxValue)) {
 				return false;
 			}
 			indexes.Add(path, index);

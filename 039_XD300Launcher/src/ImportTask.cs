@@ -8,13 +8,14 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using System.Text.RegularExpressions;
-using Framework.UI.Language;
 using System.Xml.Serialization;
 using System.Security.AccessControl;
 using Microsoft.Win32.SafeHandles;
 using System.Windows.Media.Animation;
 
 using Framework.UI;
+using Framework.UI.Admin;
+using Framework.Publishing.Descriptors;
 using Components.UI.Config;
 
 namespace XD300_Launcher

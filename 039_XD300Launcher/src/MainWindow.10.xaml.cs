@@ -5,9 +5,6 @@ using Components.UI.Styles;
 
 
 
-using Framework.FileWriting;
-using Framework.FileWriting.CleanUpLogger;
-using Framework.FileWriting.FlashRecovery;
 using Framework.Licensing;
 using Framework.UI;
 using Framework.UI.Admin;
@@ -16,7 +13,6 @@ using Framework.UI.UnifiedDisplayManager;
 
 using Microsoft.Win32;
 
-using OpenSource;
 
 using System;
 using System.ComponentModel;
@@ -28,6 +24,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Threading;
+using GenlockSettings = PrisaDex.NC1IPConfiguration.GenlockSettings;
 
 namespace XD300_Launcher
 {
@@ -67,12 +64,6 @@ namespace XD300_Launcher
             Count
         }
 
-        private enum LiveTabStatus
-        {
-            WaitingOnLiveTabToOpen,
-            WaitingOnLiveTabToClose,
-            NotWaitingOnLiveTab
-        }
         private enum AppType
         {
             LiveText,

@@ -16,11 +16,8 @@ using System.Windows.Media.Media3D;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using Components.UI.MacroViewerControl;
 using Components.UI.VideoControls;
 using Components.UI.WindowedControls;
-using Components.UI.WindowedControls.Modeled;
-using Components.UI.WindowedControls.ViewModel;
 using Framework.UI;
 using Framework.UI.Admin;
 using Framework.UI.Admin.SecureSettings;
@@ -28,7 +25,6 @@ using Framework.UI.Localization;
 using Framework.UI.UnifiedDisplayManager;
 using FrameWork.Versions.CLR;
 using Microsoft.Win32;
-using Components.UI.RoundedControls;
 
 namespace XD300_Launcher
 {

@@ -16,9 +16,7 @@ using System.Windows.Threading;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using Components.UI.Controls;
-using Components.UI.MacrosControl;
 using Components.UI.VideoControls;
-using Components.UI.Windowed;
 using Components.UI.WindowedControls;
 using Framework.Licensing;
 using Framework.UI;
@@ -27,11 +25,11 @@ using FrameWork.Versions.Base.CLR;
 using FrameWork.Win32Utilities;
 using Ionic.Zip;
 using Microsoft.Win32;
-using Utilities.HardwareInfo.CLR;
 using System.Windows.Interop;
 using Components.UI.Config.Config2;
 using System.Runtime.Versioning;
 using Components.UI.Config;
+using GenlockSettings = PrisaDex.NC1IPConfiguration.GenlockSettings;
 
 namespace XD300_Launcher
 {

@@ -1,8 +1,4 @@
 #if !WPFSCRATCH
-using DialogController=Framework.UI.Localization.Strings.DialogController;
-using ExperienceController=Framework.UI.Localization.Strings.ExperienceController;
-using ProductController=Framework.UI.Localization.Strings.ProductController;
-using MetadataController=Framework.UI.Localization.Strings.MetaFolderController;
 #endif
 
 using System;
@@ -20,20 +16,16 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 
 using Framework.UI.Admin;
-using Framework.Versions;
 
 using Components.UI.Config;
 using Components.UI.WindowedControls;
 
 using MIConvexHull;
 
-using Utilities.GenericFunctions;
-using Utilities.Hardware.HardwareInfo;
 using System.Windows.Input;
 using System.Xml.Linq;
 using System.Xml;
 using Framework.UI;
-using Framework.Win32Utilities;
 
 namespace XD300_Launcher
 {

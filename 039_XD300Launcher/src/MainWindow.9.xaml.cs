@@ -11,18 +11,13 @@ using System.Windows.Threading;
 
 using MIConvexHull;
 
-using Framework.Win32Utilities.OS.Unmanaged;
 using Microsoft.Win32;
 using Components.UI.Styles;
-using Utilities.HardwareInfo;
 using Components.UI.Macros;
-using Framework.Logging;
 using Components.UI.Config;
 using Components.UI.VideoControls;
 using Components.UI.WindowedControls;
 using Components.UI.Controls;
-using Framework.Versions;
-using Framework.Versions.Base;
 using Framework.Licensing;
 using Framework.UI.Admin;
 using System.Security.AccessControl;

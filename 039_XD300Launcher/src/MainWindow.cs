@@ -16,28 +16,18 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using Application.XDControlPanel.Properties;
 using Components.UI.Config;
 using Components.UI.Config.Config2;
 using Components.UI.Controls;
 using Components.UI.VideoControls;
 using Components.UI.WindowedControls;
-using Framework.Configurations;
 using Framework.Licensing;
 using Framework.UI;
 using Framework.UI.Admin;
-using Framework.UI.Admin.PropertyPanels;
-using Framework.UI.Animations;
-using Framework.UI.Imaging;
-using Framework.UI.Imaging.Conversions;
 using Framework.UI.Localization;
-using Framework.UI.LocalizationModels.Builders;
 using Framework.UI.UnifiedDisplayManager;
 using Framework.UI.Video;
-using Framework.UI.XMLConfigEditors;
-using Framework.Versions;
 using MIConvexHull;
-using Win32Utilities;
 
 namespace XD300_Launcher
 {
@@ -129,7 +119,7 @@ namespace XD300_Launcher
 
 		private void EnterTextBox(KeyboardMenu menu)
 		{
-			var keyboardIndicatorGroup = m_NewSessionKeyboardIndicators;
+			KeyboardIndicatorGroup keyboardIndicatorGroup = m_NewSessionKeyboardIndicators;
 			var textBoxGrid = TextBox_grid;
 			var textBox = Session_Name1;
 			var button = EnterSession_Button;
@@ -167,7 +157,7 @@ namespace XD300_Launcher
 
 		private void LeaveSessionTextBox(KeyboardMenu menu, bool continueDown, bool setButtonName)
 		{
-			var keyboardIndicatorGroup = m_NewSessionKeyboardIndicators;
+			KeyboardIndicatorGroup keyboardIndicatorGroup = m_NewSessionKeyboardIndicators;
 			var textBoxGrid = TextBox_grid;
 			var textBox = Session_Name1;
 			var button = EnterSession_Button;

@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using PrisaDex.Launcher;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using System.Xml.Linq;
@@ -25,15 +24,11 @@ using Framework.Licensing;
 using Framework.UI;
 using Framework.UI.Admin;
 using Framework.UI.Localization;
-using Framework.Versions.Base;
 using Microsoft.Win32;
 using PrisaDex.XDControlPanel;
-using UtilitiesBase;
-using Utilities.HardwareInfo;
 using Components.UI.VideoControls;
-using Framework.UI.Confirmation_Dialogs;
-using VersionsControl;
 using Components.UI.WindowedControls;
+using GenlockSettings = PrisaDex.NC1IPConfiguration.GenlockSettings;
 
 namespace XD300_Launcher
 {

@@ -8,7 +8,6 @@ using dotnet_ui = Framework.UI;
 using dotnet_ControlPanelEnums = Components.UI.Config;
 using Microsoft.Win32;
 using FrameWork.Versions.Base.CLR;
-using FrameWork.Win32Utilities.CLR;
 
 namespace XD300_Launcher
 {

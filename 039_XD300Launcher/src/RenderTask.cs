@@ -14,6 +14,8 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 using System.Windows.Markup;
 using Framework.UI;
+using Framework.UI.Admin;
+using Framework.Publishing.Descriptors;
 
 namespace XD300_Launcher
 {

@@ -13,6 +13,7 @@ using Components.UI.Config;
 using Framework.UI;
 using Framework.UI.Admin;
 using FrameWork.Versions.Base.CLR;
+using Modules2.Replay.WPF;
 
 namespace XD300_Launcher
 {

@@ -44,9 +44,32 @@ namespace Framework.UI.UnifiedDisplayManager
         /// <summary>
         /// The scaling in percent (100 for none).
         /// </summary>
-        public int? CurrentDPI
+        public DPI CurrentDPI
         {
-            get { return 100; }
+            get { return DPI.DPI_100; }
+        }
+
+        /// <summary>The scaling the display had when the program started; none here.</summary>
+        public DPI OriginalDPI
+        {
+            get { return DPI.DPI_100; }
+        }
+
+        /// <summary>Sets the display's scaling; the stand-in cannot, so false.</summary>
+        public bool SetDPI(DPI dpi)
+        {
+            return false;
+        }
+
+        /// <summary>The stand-in's one display is the primary one.</summary>
+        public bool IsPrimary
+        {
+            get { return true; }
+        }
+
+        public bool Is4KOrLarger
+        {
+            get { return ScreenRect.Width >= 3840 && ScreenRect.Height >= 2160; }
         }
 
         public string FriendlyName
