@@ -515,6 +515,13 @@ namespace XD300_Launcher
 
     private static async Task HandleStartupAsync()
     {
+			// The product type comes from the registration window; unless the user confirms a
+			// registered product there, the start stops here.
+			if (!Registration())
+			{
+				ms_AbortingStartup = true;
+				return;
+			}
 			m_ProductConfig = ProductConfigRetriever.GetProductConfig(m_ProductType);
 
             // disable the 3.1.43 warning every time 3play launches (admin request)
@@ -597,6 +604,8 @@ namespace XD300_Launcher
 	private static bool Registration()
 	{
 		bool rslt = false;
+		// The registration object that the window reads: the replay product's.
+		FrameWork.Versions.Base.CLR.Registration.InitRegistrationObject(ProductCategory.Replay);
 		using (RegistrationWindow rw = new RegistrationWindow())
 		{
 			rw.SetMaskEnabled(false);

@@ -3,6 +3,7 @@
 
 using Components.UI.Config;
 using Framework.UI;
+using Framework.UI.Admin;
 using Ionic.Zip;
 using System;
 using System.Collections;
@@ -50,7 +51,7 @@ namespace XD300_Launcher
             }
 
             // strip filename out
-            ArrayList folders = DirectoryProperties.GetSessionSearchPaths(m_SessionName);
+            ArrayList folders = new ArrayList(DirectoryProperties.GetSessionSearchPaths(m_SessionName));
 
             foreach (string folder in folders)
             {

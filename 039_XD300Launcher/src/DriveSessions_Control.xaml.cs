@@ -7,6 +7,7 @@ using System.Linq;
 using System.IO;
 using Framework.UI.Admin;
 using Components.UI.Config;
+using Config2 = Components.UI.Config.Config2;
 
 namespace XD300_Launcher
 {

@@ -27,6 +27,7 @@ using Components.UI.Config;
 using System.Text.RegularExpressions;
 using Components.UI.Styles;
 using Modules2.Replay.WPF;
+using Framework.Publishing.Descriptors;
 
 namespace XD300_Launcher {
 public partial class Export_Media_Dialog_3Play : Window {
@@ -1285,6 +1286,11 @@ public partial class Export_Media_Dialog_3Play : Window {
 	/// start of the next export. Completed tasks are removed on the UI thread. The OK dialog
 	/// appears only when the list has emptied and nothing is still exporting.
 	/// </summary>
+	private void Close_Click(object sender, RoutedEventArgs e)
+	{
+		Close();
+	}
+
 	private void RenderComplete(object sender, EventArgs e)
 	{
 		lock(locknewrender) { // render complete has the possibility of being on multiple threads.

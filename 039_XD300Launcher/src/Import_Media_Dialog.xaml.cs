@@ -173,7 +173,7 @@ namespace XD300_Launcher
             string folder = "";
             // The first folder holding import_cfg.xml wins, and later folders are not checked even
             // if that file fails to parse.
-            string[] folders = DirectoryProperties.GetDirectories(DirectoryProperties.ShortcutType.XD_CONFIG);
+            string[] folders = DirectoryProperties.GetDirectories(DirectoryProperties.ShortcutType.XD_CONFIG).ToArray();
             foreach (string f in folders)
             {
                 folder = f + "\\import_cfg.xml";
@@ -328,6 +328,48 @@ namespace XD300_Launcher
             IsImporting = false;
 
             SetButtons();
+        }
+
+        /// <summary>
+        /// Raised by each task when its import ends: a completed task leaves the list, and while
+        /// importing the next waiting task starts, so the number running stays as Import_Click
+        /// set it. Tasks end on their own threads, so one completion is handled at a time.
+        /// </summary>
+        private void RenderComplete(object sender, EventArgs e)
+        {
+            lock (tasks)
+            {
+                ImportTask done = sender as ImportTask;
+                if (done != null && done.Status == ImportStatus.Complete)
+                {
+                    tasks.Remove(done);
+                }
+
+                if (IsImporting)
+                {
+                    bool stillImporting = false;
+                    foreach (ImportTask task in tasks)
+                    {
+                        if (task.Status == ImportStatus.Waiting)
+                        {
+                            stillImporting = true;
+                            task.DoConversion();
+                            break;
+                        }
+                        if (task.Status == ImportStatus.Importing)
+                        {
+                            stillImporting = true;
+                        }
+                    }
+                    IsImporting = stillImporting;
+                }
+                SetButtons();
+            }
+        }
+
+        private void Close_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
         }
 
         #endregion

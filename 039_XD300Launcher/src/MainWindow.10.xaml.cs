@@ -73,6 +73,7 @@ namespace XD300_Launcher
             AddOn,
             NoLauncherXML,
             Other,
+            Old,
         }
         /// <summary>
         /// Members carry fixed uint values rather than 0, 1, 2, so stored or compared values must
@@ -92,7 +93,7 @@ namespace XD300_Launcher
         /// This default instance is shared by every MainWindow that never sets its own value.
         /// </summary>
         public static readonly DependencyProperty GenlockSettingsProperty = DependencyProperty.Register("GenlockSettings", typeof(GenlockSettings), typeof(MainWindow),
-            new PropertyMetadata(new GenlockSettings()));
+            new PropertyMetadata(new GenlockSettings(true)));
 
         public static readonly DependencyProperty HasAddonsProperty = DependencyProperty.Register("HasAddons", typeof(bool), typeof(MainWindow),
             new PropertyMetadata(false));

@@ -25,6 +25,7 @@ using Framework.UI.Localization;
 using Framework.UI.UnifiedDisplayManager;
 using FrameWork.Versions.CLR;
 using Microsoft.Win32;
+using Components.UI.Config;
 
 namespace XD300_Launcher
 {
@@ -626,16 +627,18 @@ namespace XD300_Launcher
 
 				XElement launcher = XElement.Parse(reader.ReadToEnd());
 
-				SecureSettings securesettings = new SecureSettings();
-				securesettings.NetworkSettings = new NetworkSettings()
+				SecureSettings securesettings = new SecureSettings
 				{
-					EnableInsecureNetworking = true
+					NetworkSettings = new NetworkSettings()
+					{
+						EnableInsecureNetworking = true
+					}
 				};
 
 				// The secure settings go under product/message/config of the raw document before a
 				// product is picked. They are then carried along with that product's children.
 				XElement secForChromeCEF = launcher.XPathSelectElement("./product/message/config");
-				XElement settingToAdd = XElement.Parse(XmlUtil<SecureSettings>.Serialize(securesettings, typeof(SecureSettings)));
+				XElement settingToAdd = XElement.Parse(XmlUtil<SecureSettings>.Serialize(securesettings, new[] { typeof(SecureSettings) }));
 				secForChromeCEF.Add(settingToAdd);
 
 				try

@@ -142,11 +142,11 @@ namespace XD300_Launcher
                 }
                 // The new show is created on the template's validated drives, so spanned
                 // recordings land on the same drive set.
-                Show oldshow = Show.Load(empty, empty2);
+                Show oldshow = Components.UI.Config.Config2.Show.Load(empty, empty2);
                 oldshow.ValidateDrives();
                 List<ShowDrive> showDrives = oldshow.GetShowDrives(true);
                 string dedicatedThumbnailDrive = oldshow.GetDedicatedThumbnailDrive(true, true);
-                Show newShow = Show.New(m_SessionsPath, targetName, showDrives, dedicatedThumbnailDrive, false);
+                Show newShow = Components.UI.Config.Config2.Show.New(m_SessionsPath, targetName, showDrives, dedicatedThumbnailDrive, false);
                 LoadBucket(oldshow, newShow);
             }
             catch
@@ -320,7 +320,7 @@ namespace XD300_Launcher
                 // Each spanned folder is renamed in place on its own drive. It is skipped if it is
                 // absent or if the target already exists. A failed move shows the disk-space
                 // warning and the loop goes on.
-                string[] diskSpanningPaths = m_ProductConfig.GetDiskSpanningPaths(m_SessionsPath, sessionName);
+                string[] diskSpanningPaths = m_ProductConfig.GetDiskSpanningPaths(m_SessionsPath, sessionName).ToArray();
                 foreach (string text4 in diskSpanningPaths)
                 {
                     string path = Path.Combine(Path.GetDirectoryName(text4), desiredName);

@@ -30,6 +30,7 @@ using Components.UI.Config.Config2;
 using System.Runtime.Versioning;
 using Components.UI.Config;
 using GenlockSettings = PrisaDex.NC1IPConfiguration.GenlockSettings;
+using PrisaDex.XDControlPanel;
 
 namespace XD300_Launcher
 {
@@ -74,7 +75,7 @@ namespace XD300_Launcher
 			    // and any genlock_type already in the settings is left as it is.
 			    if (m_ProductConfig.UsingMatroxSdiCard)
 			    {
-			        genlockType = GenlockSettings.Genlock ? "blackburst" : "internal";
+			        genlockType = GenlockSettings.GenlockType == "Blackburst" ? "blackburst" : "internal";
 			    }
 			}
 
@@ -603,8 +604,8 @@ namespace XD300_Launcher
 		{
 			// The registration object is released before the child process starts. The saved
 			// product category is not used later in this method.
-			var savedProductCat = Registration.GetRegistrationObject().ProductCategory();
-			Registration.KillRegistrationObject();
+			var savedProductCat = FrameWork.Versions.Base.CLR.Registration.GetRegistrationObject().ProductCategory();
+			FrameWork.Versions.Base.CLR.Registration.KillRegistrationObject();
 
 			SystemUtilities.KillAllPDFs();
 			SerializeSettings();
@@ -751,7 +752,7 @@ namespace XD300_Launcher
 						((Action)(() =>
 						{
 							// Clean up on app exit
-							Registration.KillRegistrationObject();
+							FrameWork.Versions.Base.CLR.Registration.KillRegistrationObject();
 							CleanupAfterEXEClose();
 						})));
 				});
@@ -879,13 +880,13 @@ namespace XD300_Launcher
 				System.Threading.Thread.Sleep(150);
 			}
 
-			if (UnifiedDisplayManager.DisplayManager.CanUseUdm && UnifiedDisplayManager.DisplayManager.GetPrimaryDisplay != null)
+			if (Framework.UI.UnifiedDisplayManager.DisplayManager.CanUseUdm && Framework.UI.UnifiedDisplayManager.DisplayManager.GetPrimaryDisplay != null)
 			{
 				this.Hide();
 				m_MainWindowIsHidden = true;
 				this.WindowState = WindowState.Normal;
  				
-				Size size = UnifiedDisplayManager.DisplayManager.GetPrimaryDisplay.GetCurrentBounds;
+				Size size = Framework.UI.UnifiedDisplayManager.DisplayManager.GetPrimaryDisplay.GetCurrentBounds.Size;
 				this.Top = 0; 
 				this.Left = 0; 
 

@@ -17,6 +17,7 @@ using Framework.UI;
 using Framework.UI.Admin;
 using Framework.UI.Localization;
 using FrameWork.Versions.Base.CLR;
+using PrisaDex.XDControlPanel;
 
 namespace XD300_Launcher
 {
@@ -37,7 +38,7 @@ namespace XD300_Launcher
 
 			Backup_Dialog bd = new Backup_Dialog();
 
-			ArrayList restoreCandidates = backup.SearchForExternalMedia( showMediaFoundDialog : false );
+			ArrayList restoreCandidates = backup.SearchForExternalMedia( false );
 
 			int count = 0;
 			
@@ -82,7 +83,7 @@ namespace XD300_Launcher
 				if( fbd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 				{
 					if( userSelection == Backup_Dialog.UserSelectionState.Import )
-						backup.SearchForExternalMedia( showMediaFoundDialog: true );
+						backup.SearchForExternalMedia( true );
 
 					string destinationPath = fbd.SelectedPath + @"\";
 
@@ -258,7 +259,7 @@ namespace XD300_Launcher
 
 		private void OnUtilityClicked( object sender, ItemEventArgs e )
 		{
-			if( e.Index >= (int)UtilitiesBox.Option.Max )
+			if( e.Index >= (int)UtilitiesBox.Option.Count )
 				return;
 
 			UtilitiesBox.Option utility = (UtilitiesBox.Option)e.Index;
@@ -415,7 +416,7 @@ namespace XD300_Launcher
 									// reenable control panel
 									Dispatcher.Invoke(() => Window.IsEnabled = true);
 
-									SetSessionCleanupActive();
+									SetSessionCleanupActive(null);
 								}
 							});
 						}
@@ -436,7 +437,7 @@ namespace XD300_Launcher
 
 		private void Replay_OnDocsClicked( object sender, ItemEventArgs e )
 		{
-			if( e.Index < (int)Replay_DocsBox.Option.Max)
+			if( e.Index < (int)Replay_DocsBox.Option.Count)
 			{
 				
 				Replay_DocsBox.Option item = (Replay_DocsBox.Option)e.Index;
@@ -552,7 +553,7 @@ namespace XD300_Launcher
 
 		private void OnShutdownClicked( object sender, ItemEventArgs e )
 		{
-			if( e.Index >= (int)ShutdownBox.Option.Max)
+			if( e.Index >= (int)ShutdownBox.Option.Count)
 				return;
 
 			ShutdownBox.Option shutdownOption = (ShutdownBox.Option)e.Index;
@@ -880,7 +881,7 @@ namespace XD300_Launcher
 				// was written.
 				if( CreateLauncherScript() )
 				{
-					ConfigParser parser = new ConfigParser( m_ProductConfig.Name, m_SessionName );
+					ConfigParser parser = new ConfigParser( m_ProductConfig.Name, m_SessionName, null );
 					parser.Parse( m_Launcher, false );
                    
                     TheSessionNameTextBlock.Text = m_SessionName;

@@ -266,7 +266,7 @@ namespace XD300_Launcher
                     IsEnabled = true;
 
                     NativeMethods.SetParent(mine.Handle, owner.Handle);
-                    if (deleteSessionDialog.UserSelection == DeleteSessionDialog.UserSelectionEnum.DELETE_PRESSED)
+                    if (deleteSessionDialog.UserSelection == DeleteSessionDialog.UserSelectionState.Delete)
                     {
                         DeleteSession(e.Name);
                         // After a delete, the session list, the drive session list and the

@@ -107,7 +107,7 @@ namespace XD300_Launcher
             {
                 // Each active display gets back the DPI it had originally. This only happens when
                 // the display manager is usable.
-                Extensions.ForEach(DisplayManager.GetActiveDisplays, x => x.SetDPI(x.OriginalDPI));
+                DisplayManager.GetActiveDisplays.ForEach(x => x.SetDPI(x.OriginalDPI));
             }
             CloseBrowser();
         }

@@ -1,6 +1,9 @@
 #nullable disable
 using System;
+using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -72,6 +75,57 @@ namespace XD300_Launcher
     }
 
     public override int GetDefaultIndex() => 0;
+
+    /// <summary>The sessions that the last Populate listed (the restore row aside).</summary>
+    public int NumSessions { get; private set; }
+
+    /// <summary>
+    /// Lists the sessions of a sessions folder, by name: each subfolder holding its
+    /// &lt;name&gt;.Session file is a row, with the session's format and its cleanup protection
+    /// (on unless the file's exclude_from_cleanup is true); a file that cannot be read gives a row
+    /// with the name alone. The last row restores a backup. DriveLetter becomes the folder's drive
+    /// root ("E:\").
+    /// </summary>
+    public override void Populate(string path)
+    {
+      this.Items.Clear();
+      this.DriveLetter = string.IsNullOrEmpty(path) ? string.Empty : Path.GetPathRoot(path);
+      int count = 0;
+      if (!string.IsNullOrEmpty(path) && Directory.Exists(path))
+      {
+        foreach (string folder in Directory.GetDirectories(path).OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
+        {
+          string name = Path.GetFileName(folder);
+          string file = Path.Combine(folder, name + ".Session");
+          if (!File.Exists(file))
+            continue;
+          XElement session = null;
+          try
+          {
+            session = XElement.Load(file);
+          }
+          catch (Exception)
+          {
+          }
+          SessionListBoxItem item = new SessionListBoxItem();
+          item.SessionName = name;
+          item.Content = (object) name;
+          item.FormatString = (string) session?.Attribute("format") ?? string.Empty;
+          item.CleanupProtectionState = !((bool?) session?.Attribute("exclude_from_cleanup") ?? false);
+          item.PreviewMouseDown += new MouseButtonEventHandler(this.ListBoxItemMouseDown);
+          this.Items.Add((object) item);
+          ++count;
+        }
+      }
+      this.NumSessions = count;
+      this.IsEmpty = count == 0;
+      SessionListBoxItem restore = new SessionListBoxItem();
+      restore.SessionName = RESTORE_SESSION_STRING;
+      restore.Content = (object) RESTORE_SESSION_STRING;
+      restore.PreviewMouseDown += new MouseButtonEventHandler(this.RestoreSessionItemMouseDown);
+      this.Items.Add((object) restore);
+      base.Populate(path);
+    }
 
     public void DeleteCurrentItem(object sender, RoutedEventArgs e)
     {

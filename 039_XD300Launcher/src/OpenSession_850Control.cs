@@ -343,6 +343,35 @@ namespace XD300_Launcher
         }
         #endregion Public Functions
 
+        /// <summary>
+        /// Hands the session box's events on as this control's, with the box as sender (its
+        /// DriveLetter tells the drive); each handler is removed before it is added, so repeated
+        /// calls attach it once.
+        /// </summary>
+        public void ConnectEvents()
+        {
+            TheOpenSessionBox.ItemClicked -= OnBoxItemClicked;
+            TheOpenSessionBox.ItemDeleteClicked -= OnBoxItemDeleteClicked;
+            TheOpenSessionBox.ItemRenameClicked -= OnBoxItemRenameClicked;
+            TheOpenSessionBox.ItemToggleCleanupExclusion -= OnBoxItemToggleCleanupExclusion;
+            TheOpenSessionBox.RestoreSessionClicked -= OnBoxRestoreSessionClicked;
+            TheOpenSessionBox.ItemClicked += OnBoxItemClicked;
+            TheOpenSessionBox.ItemDeleteClicked += OnBoxItemDeleteClicked;
+            TheOpenSessionBox.ItemRenameClicked += OnBoxItemRenameClicked;
+            TheOpenSessionBox.ItemToggleCleanupExclusion += OnBoxItemToggleCleanupExclusion;
+            TheOpenSessionBox.RestoreSessionClicked += OnBoxRestoreSessionClicked;
+        }
+
+        private void OnBoxItemClicked(object sender, ItemEventArgs e) => ItemClicked?.Invoke(sender, e);
+
+        private void OnBoxItemDeleteClicked(object sender, ItemEventArgs e) => ItemDeleteClicked?.Invoke(sender, e);
+
+        private void OnBoxItemRenameClicked(object sender, ItemEventArgs e) => ItemRenameClicked?.Invoke(sender, e);
+
+        private void OnBoxItemToggleCleanupExclusion(object sender, ItemEventArgs e) => ItemToggleCleanupExclusion?.Invoke(sender, e);
+
+        private void OnBoxRestoreSessionClicked(object sender, EventArgs e) => RestoreSessionClicked?.Invoke(sender, e);
+
         private void OnPreviewMouseMove(object sender, MouseEventArgs e)
         {
             // Mouse movement over the control is treated as it gaining general focus.

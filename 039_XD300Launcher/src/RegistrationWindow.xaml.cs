@@ -189,6 +189,16 @@ namespace XD300_Launcher
 			base.DialogResult = true;
 		}
 
+		/// <summary>
+		/// Opens the registration web page for this serial number and this machine's hardware id
+		/// (MainWindow.REGISTRATION_URL).
+		/// </summary>
+		private void RegWebsiteButton_Click(object sender, RoutedEventArgs e)
+		{
+			System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(
+				string.Format(MainWindow.REGISTRATION_URL, SerialNumberBox.Text, HardwareIdBox.Text)) { UseShellExecute = true });
+		}
+
 		private void QuitButton_Click(object sender, RoutedEventArgs e)
 		{
 			Close();
@@ -246,20 +256,4 @@ namespace XD300_Launcher
 			}
 		}
 	} 
-
-	public class ZennoNiaRegistrySecurity
-	{
-		public static System.Security.AccessControl.RegistrySecurity GetZennoNiaRegistrySecurity()
-		{
-			if( m_RegistrySecurity == null )
-			{
-				m_RegistrySecurity = new System.Security.AccessControl.RegistrySecurity();
-				System.Security.AccessControl.RegistryAccessRule accessRule = new System.Security.AccessControl.RegistryAccessRule("Everyone",System.Security.AccessControl.RegistryRights.FullControl, System.Security.AccessControl.InheritanceFlags.ContainerInherit, System.Security.AccessControl.PropagationFlags.None, System.Security.AccessControl.AccessControlType.Allow);
-				m_RegistrySecurity.AddAccessRule( accessRule );
-			 }
-			return m_RegistrySecurity;
-		}
-
-		private static System.Security.AccessControl.RegistrySecurity m_RegistrySecurity;
-	}
 }

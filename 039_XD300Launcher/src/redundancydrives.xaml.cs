@@ -14,6 +14,7 @@ using Framework.UI;
 using Framework.UI.Admin;
 using FrameWork.Versions.Base.CLR;
 using Modules2.Replay.WPF;
+using Config2 = Components.UI.Config.Config2;
 
 namespace XD300_Launcher
 {

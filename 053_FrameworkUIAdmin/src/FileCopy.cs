@@ -1,11 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 
 namespace Framework.UI.Admin
 {
     /// <summary>
     /// A background file copy or delete: its events report progress as a fraction from 0 to 1, then
     /// completion, and a listener sets pbCancel to a non-zero value to stop it. Only the members
-    /// that the build's callers use are here; none of them starts a copy or a delete yet.
+    /// that the build's callers use are here; a delete is not started by any of them.
     /// </summary>
     public class FileCopy
     {
@@ -45,5 +47,64 @@ namespace Framework.UI.Admin
         public event EventHandler<DeleteProgressEventArgs> DeleteProgress;
 
         public event FileDeleteCompletedEventHandler FileDeleteCompleted;
+
+        private const int BufferSize = 1 << 20;
+
+        /// <summary>
+        /// Copies one file, replacing the destination; raises CopyProgress after each block and
+        /// FileCopyCompleted at the end (not successful when the copy failed or was stopped, in
+        /// which case the part written is deleted).
+        /// </summary>
+        public void CopyFile(string source, string destination)
+        {
+            CopyMultifile(new List<string> { source }, new List<string> { destination });
+        }
+
+        /// <summary>
+        /// Copies each source to the destination at the same place in the second list, as one
+        /// copy: progress counts the bytes of all of them, and FileCopyCompleted is raised once.
+        /// </summary>
+        public void CopyMultifile(List<string> sources, List<string> destinations)
+        {
+            bool successful = true;
+            try
+            {
+                long total = 0;
+                foreach (string source in sources)
+                {
+                    total += new FileInfo(source).Length;
+                }
+                long done = 0;
+                var buffer = new byte[BufferSize];
+                for (int i = 0; i < sources.Count && successful; i++)
+                {
+                    using (var input = new FileStream(sources[i], FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    using (var output = new FileStream(destinations[i], FileMode.Create, FileAccess.Write))
+                    {
+                        int read;
+                        while ((read = input.Read(buffer, 0, buffer.Length)) > 0)
+                        {
+                            output.Write(buffer, 0, read);
+                            done += read;
+                            CopyProgress?.Invoke(this, new CopyProgressEventArgs { percentage = total == 0 ? 1.0 : (double)done / total });
+                            if (pbCancel != 0)
+                            {
+                                successful = false;
+                                break;
+                            }
+                        }
+                    }
+                    if (!successful)
+                    {
+                        File.Delete(destinations[i]);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                successful = false;
+            }
+            FileCopyCompleted?.Invoke(this, new FileCopyCompletedEventArgs { Successful = successful });
+        }
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Windows;
 using Microsoft.Win32;
 
 namespace Framework.UI.Admin
@@ -39,7 +41,103 @@ namespace Framework.UI.Admin
         /// </summary>
         public static void OpenPDFWindow(string path)
         {
-            Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
+            Process viewer = Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
+            if (viewer != null)
+            {
+                lock (s_PdfViewers)
+                {
+                    s_PdfViewers.Add(viewer);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The viewers that OpenPDFWindow started (a document opened in a viewer already running
+        /// starts none).
+        /// </summary>
+        private static readonly List<Process> s_PdfViewers = new List<Process>();
+
+        /// <summary>
+        /// Closes the document viewers that OpenPDFWindow started and that still run.
+        /// </summary>
+        public static void KillAllPDFs()
+        {
+            lock (s_PdfViewers)
+            {
+                foreach (Process viewer in s_PdfViewers)
+                {
+                    try
+                    {
+                        if (!viewer.HasExited)
+                        {
+                            viewer.Kill();
+                        }
+                    }
+                    catch (System.Exception)
+                    {
+                        // Gone already, or not ours to stop.
+                    }
+                }
+                s_PdfViewers.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Opens the product's registration window; with shutDownWhenFailed the program ends when
+        /// the product stays unregistered.
+        /// </summary>
+        public static void OpenRegistrationWindow(bool shutDownWhenFailed)
+        {
+            using (var registrationWindow = new RegistrationWindow(shutDownWhenFailed))
+            {
+                registrationWindow.ShowDialog();
+            }
+        }
+
+        /// <summary>
+        /// Stand-in for the product's online update dialog (the updater and its server are not
+        /// here): it tells the user that no update can be fetched for the product.
+        /// </summary>
+        public static void OpenUpdateDialog(ProductConfig productConfig)
+        {
+            MessageBox.Show("No update can be fetched for " + productConfig?.Name + " here.", "Update");
+        }
+
+        /// <summary>
+        /// Sets the priority of the Windows shell (explorer.exe) processes.
+        /// </summary>
+        public static void SetExplorerPriority(ProcessPriorityClass priority)
+        {
+            foreach (Process explorer in Process.GetProcessesByName("explorer"))
+            {
+                try
+                {
+                    explorer.PriorityClass = priority;
+                }
+                catch (System.Exception)
+                {
+                    // Another user's shell: left as it is.
+                }
+            }
+        }
+
+        /// <summary>
+        /// The browser engine that the WebBrowser control uses, as Internet Explorer writes it
+        /// (the svcVersion under HKLM\Software\Microsoft\Internet Explorer, 11001 for 11.0.1):
+        /// major * 1000 + minor; 0 when none is recorded.
+        /// </summary>
+        public static int GetIEVersion()
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Internet Explorer"))
+            {
+                string version = (key?.GetValue("svcVersion") ?? key?.GetValue("Version")) as string;
+                string[] parts = (version ?? "").Split('.');
+                if (parts.Length < 2 || !int.TryParse(parts[0], out int major) || !int.TryParse(parts[1], out int minor))
+                {
+                    return 0;
+                }
+                return major * 1000 + minor;
+            }
         }
 
         /// <summary>

@@ -19,6 +19,15 @@ namespace Framework.UI.Admin
         }
 
         /// <summary>
+        /// Locks the Windows desktop away while the product runs (true) and gives it back (false).
+        /// The lock-down belongs to the appliance's native tools, which are not here, so nothing is
+        /// locked.
+        /// </summary>
+        public static void LockOutWindows(bool lockOut)
+        {
+        }
+
+        /// <summary>
         /// The program of the user's default web browser, from the http handler that Windows
         /// records for the user; fallback when there is none.
         /// </summary>

@@ -28,8 +28,6 @@ using Framework.UI.Admin;
 using Framework.UI.Graphics;
 using Framework.UI.Localization;
 using Microsoft.Win32;
-using Utilities.HardwareInfo.CLR.GpuInfo;
-using Utilities.HardwareInfo.CLR.GpuInfo.gpuInfoCLR;
 
 namespace PrisaDex.XDControlPanel
 {

@@ -13,7 +13,6 @@ using System.Windows.Input;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using Framework.Debug;
 using Framework.Licensing;
 using Framework.UI;
 using Framework.UI.Admin;
@@ -35,6 +34,8 @@ namespace PrisaDex.XDControlPanel
     /// </summary>
     public partial class MainWindow : INotifyPropertyChanged, ICancelsStartupEvents
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
         // This is used to try to make Surface Configuration run silently in the background as the Control Surface is
         // started, so the surface is usable by the application. Surface Configuration will be able to update
         // the condition of the surface as its own ui is passively started. This runs asynchronously, and does not

@@ -14,17 +14,13 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Shapes;
 using Framework.UI;
-using Framework.UI.Diagnostics;
 using Framework.UI.Graphics;
-using Framework.UI.Animation;
 using Framework.UI.Localization;
 
 using Components.UI.Controls;
 using Components.UI.Config;
 using Components.UI.VideoControls;
-using ErrorHandler = Components.UI.Controls.ErrorHandler;
 using Components.UI.FileBrowsers;
-using Utilities.HardwareInfo;
 using PrisaDex.XDControlPanel.CustomControls;
 using Path = System.IO.Path;
 using File = System.IO.File;

@@ -9,33 +9,11 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Xml.Serialization;
 using Microsoft.Win32;
-using PrisaDex.XDControlPanel.AppManager;
-using PrisaDex.XDControlPanel.Backups;
-using PrisaDex.XDControlPanel.Converters;
-using PrisaDex.XDControlPanel.LogManager;
-using PrisaDex.XDControlPanel.PanelManager;
-using PrisaDex.XDControlPanel.PresetManager;
-using PrisaDex.XDControlPanel.SettingsManager;
-using PrisaDex.XDControlPanel.Utilities;
-using ZennoNiaWhiteboard.XDControlPanel.PresetManager;
 using Components.UI.Controls;
 using Components.UI.WindowedControls;
-using Framework.Debug;
 using Framework.Licensing;
 using Framework.UI.Admin;
-using Framework.UI.Admin.Help;
-using Framework.UI.Admin.NDIOutputQuality;
-using Framework.UI.Admin.Settings;
-using Framework.UI.Admin.SoundBackdrop;
-using Framework.UI.DriveSelection;
 using Framework.UI.Localization;
-using Framework.UtilityMethods;
-using ZennoNia;
-using ZennoNia.ConnectionHandler;
-using ZennoNia.Converters;
-using ZennoNia.InfoClasses;
-using ZennoNia.UtilityMethods;
-using XDCExitOptions = Framework.UI.Admin.Exit.XDCExitOptions;
 
 namespace PrisaDex.XDControlPanel
 {

@@ -1,29 +1,17 @@
-using adsklib;
 using Components.UI;
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.VideoControls;
 using Components.UI.WindowedControls;
-using Framework.Debug;
 using Framework.Licensing.TELDEVEL;
-using Framework.Licensing.TELDEVEL.Model;
 using Framework.UI;
 using Framework.UI.Admin;
 using Framework.UI.Graphics;
-using Framework.UI.Logging;
 using Framework.UI.Localization;
-using Framework.UI.Validation;
 using FrameWork.Versions.Base.CLR;
-using Framework.Versions;
 using FrameWork.Win32Utilities;
 using Microsoft.Win32;
 using PrisaDex.Updater;
-using PrisaDex.XDControlPanel.Embedded;
-using PrisaDex.XDControlPanel.Licensing;
-using PrisaDex.XDControlPanel.Logs;
-using PrisaDex.XDControlPanel.Session;
-using PrisaDex.XDControlPanel.Test_Card_Capture;
-using PrisaDex.XDControlPanel.Validation;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -45,15 +33,9 @@ using System.Windows.Input;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using Utilities.HardwareInfo;
-using VizVerdiConfigurationTool;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
-using DialogResult = PrisaDex.XDControlPanel.Licensing.DialogResult;
-using interop.ADSKNTLicMgr;
-using PrisaDex.XDControlPanel.ConnectionsAndSettings;
 using Formatting = System.Xml.Formatting;
-using FeatureCollection = adsklib.FeatureCollection;
 
 #pragma warning disable CS0168
 #pragma warning disable CS0219

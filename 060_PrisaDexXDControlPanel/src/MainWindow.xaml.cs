@@ -30,30 +30,18 @@ using Framework.UI;
 using Framework.UI.Admin;
 using Framework.UI.Localization;
 using Framework.UI.UnifiedDisplayManager;
-using Framework.Debug.CLR;
-using System.Extensions;
 using System.Windows.Markup;
 using System.Xaml;
 using System.Security.Cryptography;
-using Components.UI.VideoControls.TimebewDeviceClient;
 using Components.UI.VideoControls.AppDesktop;
 using static Components.UI.Config.Config2.DiskManager;
 using Components.UI.Macros;
-using Components.UI.Macros.VizGraphics;
 using System.Windows.Resources;
-using Framework.UI.DynamicControls;
 
 using System.Windows.Interop;
 
 namespace PrisaDex.XDControlPanel
 {
-    enum VizAIPluginStep
-    {
-        None,
-        Downloading,
-        Installing
-    }
-
     public partial class MainWindow : Window, INotifyPropertyChanged, ICancelsStartupEvents
     {
         VizAIPluginsInstaller m_vizAIPluginInstaller = new VizAIPluginsInstaller();

@@ -18,6 +18,7 @@ namespace PrisaDex.XDControlPanel
         public readonly string[] DOCS_NAMES = new string[]{
             "Documentation",
             "3Play Manual",
+            "Automation and Integration Guide",
             "License Agreement",
             "About 3Play"
         };
@@ -26,6 +27,7 @@ namespace PrisaDex.XDControlPanel
         {
             TitleSeparator,
             Manual,
+            AutomationIntegrationControlGuide,
             LicenceAgreement,
             AboutBox,
             /// <summary>

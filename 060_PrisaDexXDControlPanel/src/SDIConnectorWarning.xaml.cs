@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 
 using FrameWork.Win32Utilities;
-using FrameWork.Win32Utilities.StackCapture;
 
 using Components.UI.Config;
 using Components.UI.Controls;

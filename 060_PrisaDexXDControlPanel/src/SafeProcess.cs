@@ -11,7 +11,7 @@ namespace PrisaDex.XDControlPanel
     /// against service names.
     /// </summary>
     [Serializable()]
-    public class Task
+    public class SafeProcessTask
     {
         [XmlAttribute]
         public string Name;
@@ -30,7 +30,7 @@ namespace PrisaDex.XDControlPanel
         /// XmlSerializer needs the element type declared, because the untyped ArrayList holds only
         /// Task entries.
         /// </summary>
-        [XmlArray("Tasks"), XmlArrayItem(typeof(Task), ElementName = "Task")]
+        [XmlArray("Tasks"), XmlArrayItem(typeof(SafeProcessTask), ElementName = "Task")]
         public ArrayList Tasks = new ArrayList();
     }
 
@@ -73,7 +73,7 @@ namespace PrisaDex.XDControlPanel
                     // loop.
                     ServiceController[] services = ServiceController.GetServices();
 
-                    foreach (Task task in PList.Tasks)
+                    foreach (SafeProcessTask task in PList.Tasks)
                     {
                         if (!string.IsNullOrEmpty(task.Name))
                         {

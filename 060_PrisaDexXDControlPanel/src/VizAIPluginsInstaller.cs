@@ -1,10 +1,8 @@
 using Framework.UI;
-using PrisaDex.XDControlPanel.Pages;
 using System;
 using System.Diagnostics;
 using System.Net.Http;
 using System.Windows;
-using static Framework.Debug.CLR.Live.DebugCLR;
 
 namespace PrisaDex.XDControlPanel {
     public class VizAIPluginsInstaller {

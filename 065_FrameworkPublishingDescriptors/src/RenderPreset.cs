@@ -258,6 +258,23 @@ namespace Framework.Publishing.Descriptors
         { NotifyPropertyChanged(nameof(IsNTSC)); }
       }
     }
+    /// <summary>
+    /// Gets or sets the program that renders with the preset (the replay launcher's presets name
+    /// ffmpeg.exe, ffmbc.exe or the product's transcoder)
+    /// </summary>
+    public string Executable { get; set; } = string.Empty;
+
+    /// <summary>
+    /// Gets or sets the session format the replay launcher's preset is for: "Any", "PAL", "NTSC"
+    /// or a format's short name
+    /// </summary>
+    public string SessionFormat { get; set; } = string.Empty;
+
+    /// <summary>
+    /// Gets or sets the name of the ffmpeg preset file (without .ffpreset) that the preset adds
+    /// </summary>
+    public string FFpreset { get; set; } = string.Empty;
+
     #endregion // Properties
 
     #region Constructors

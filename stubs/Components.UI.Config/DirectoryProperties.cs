@@ -99,7 +99,31 @@ namespace Components.UI.Config
             SessionFiles = Sessions,
             NDIE_MASTER = Sessions + (1 << 24),
             Custom = NDIE_MASTER + (1 << 24),
-            holoset_projects = Custom + (1 << 24)
+            holoset_projects = Custom + (1 << 24),
+            // The launchers' names for kinds above (039, 060).
+            Session = Sessions,
+            SESSIONROOT = Sessions,
+            Clips = VideoClip,
+            Stills = Still,
+            Image = Still,
+            SoundAndMusic = AudioClip,
+            Title = TitleSchedule,
+            Macro = Macros,
+            PSDParts = Photoshop,
+            XD_CONFIG = CONFIG,
+            Effects = holoset_projects + (1 << 24),
+            Masks = Effects + (1 << 24),
+            Preset = Masks + (1 << 24),
+            Browse = Preset + (1 << 24),
+            Extra = Browse + (1 << 24),
+            SavedStreamsShortcut = Extra + (1 << 24),
+            Backups = SavedStreamsShortcut + (1 << 24),
+            // The live text projects (039 reads them under both names).
+            ExportDir = Backups + (1 << 24),
+            LT_Projects = ExportDir,
+            // The speed edit projects (039 reads them under both names).
+            ReviewDir = ExportDir + (1 << 24),
+            SE_Projects = ReviewDir
         }
 
         private static readonly object ms_lock = new object();
@@ -122,6 +146,35 @@ namespace Components.UI.Config
                     paths.Add(path);
                 }
             }
+        }
+
+        /// <summary>
+        /// Adds a folder for a kind of content, as the configuration's &lt;dir&gt; does; false
+        /// (and nothing added) for an empty path. The callers' third argument names the
+        /// subfolders to show, which no caller here reads.
+        /// </summary>
+        public static bool SetProperties(ShortcutType type, string path, string subFolders = "")
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                return false;
+            }
+            AddDirectory(type, path);
+            return true;
+        }
+
+        /// <summary>
+        /// The folders of one session's media: the session's folder in each folder of the kind
+        /// SessionDirs (the configuration's tag "session_dirs"), without a trailing separator.
+        /// </summary>
+        public static string[] GetSessionSearchPaths(string sessionName)
+        {
+            var paths = new List<string>();
+            foreach (string directory in GetDirectories(ShortcutType.SessionDirs))
+            {
+                paths.Add(Path.Combine(directory, sessionName));
+            }
+            return paths.ToArray();
         }
 
         /// <summary>
@@ -160,6 +213,14 @@ namespace Components.UI.Config
         public static string GetImportDirectory(ShortcutType type)
         {
             return SubDirectory(GetFirstDirectory(type), "Import");
+        }
+
+        /// <summary>
+        /// The folder that the replay product's imports of the kind go to: as GetImportDirectory.
+        /// </summary>
+        public static string Get3PlayImportDirectory(ShortcutType type)
+        {
+            return GetImportDirectory(type);
         }
 
         /// <summary>

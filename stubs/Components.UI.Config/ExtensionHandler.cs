@@ -42,7 +42,16 @@ namespace Components.UI.Config
             Audio,
             Animations,
             Alpha,
-            Actions
+            Actions,
+            // The launchers' names for kinds above (039).
+            Video = MediaBrowserVideoClips,
+            Stills = MediaBrowserStills,
+            Image = MediaBrowserStills,
+            Title = MediaBrowserTitles,
+            PSD,
+            IxteZo,
+            Effects,
+            Mask
         }
 
         private static readonly ExtensionHandler ms_instance = new ExtensionHandler();
@@ -82,6 +91,26 @@ namespace Components.UI.Config
                     m_extensions[type] = extensions;
                 }
             }
+        }
+
+        /// <summary>
+        /// The first kind (in the order above) whose extensions hold the extension (with its dot,
+        /// any case); Unknown when none does.
+        /// </summary>
+        public FilterType GetExtensionType(string extension)
+        {
+            string ext = (extension ?? "").Trim().ToLowerInvariant();
+            lock (m_lock)
+            {
+                foreach (FilterType type in Enum.GetValues(typeof(FilterType)))
+                {
+                    if (m_extensions.TryGetValue(type, out List<string> extensions) && extensions.Contains(ext))
+                    {
+                        return type;
+                    }
+                }
+            }
+            return FilterType.Unknown;
         }
 
         /// <summary>

@@ -27,6 +27,12 @@ namespace Components.UI.Config
         public event EventHandler Initialized;
         public event EventHandler SaveForExit;
 
+        /// <summary>
+        /// The layout of session files that this store writes and reads, as the launchers record
+        /// it in a new session's session_type (this build's own number).
+        /// </summary>
+        public const int SESSION_TYPE_NUMBER = 1;
+
         public static SessionHandler GetSessionHandler()
         {
             return m_SessionHandlerSingleton;

@@ -54,6 +54,21 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// Reads the user's file again (another program may have changed it since); nothing
+        /// changes before InitUserHandler or while the file is missing.
+        /// </summary>
+        public void LoadUserFromDisk()
+        {
+            lock (m_lock)
+            {
+                if (m_userFile != null && File.Exists(m_userFile))
+                {
+                    m_user = XElement.Load(m_userFile);
+                }
+            }
+        }
+
+        /// <summary>
         /// The section with that name itself (what is changed in it is kept and saved), or null
         /// when the user has none.
         /// </summary>
@@ -102,6 +117,22 @@ namespace Components.UI.Config
             lock (m_lock)
             {
                 return (string)m_user.Attribute(name) ?? "";
+            }
+        }
+
+        /// <summary>
+        /// Sets an attribute of the user element itself (where GetAttribute(name) reads it); with
+        /// saveNow the file is written at once, otherwise at the next save.
+        /// </summary>
+        public void SetAttribute(string name, string value, bool saveNow)
+        {
+            lock (m_lock)
+            {
+                m_user.SetAttributeValue(name, value);
+            }
+            if (saveNow)
+            {
+                SaveUser();
             }
         }
 

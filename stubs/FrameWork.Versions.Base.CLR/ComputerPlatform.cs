@@ -8,5 +8,6 @@ namespace FrameWork.Versions.Base.CLR
         T1,
         View,
         Wildcat,
+        PhysicalLLoydStatic,
     }
 }

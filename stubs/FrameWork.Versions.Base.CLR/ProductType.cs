@@ -11,6 +11,8 @@ namespace FrameWork.Versions.Base.CLR
         nullproduct,
         // 029's name for "no product": what the registration gives when none is registered.
         NOT_CE_PRODUCT = nullproduct,
+        // 039's name for "no product".
+        None = nullproduct,
         invalidproduct,
         ConnectTetra3OHF,
         ConnectTetraOHF,
@@ -43,11 +45,17 @@ namespace FrameWork.Versions.Base.CLR
         REC,
         REPLAY_3P1,
         eProductType_THREEPLAY3P1 = REPLAY_3P1,
+        // 039's names for the replay products (3P1, 3P2 and 3P2 Pro).
+        ThreePlayHD = REPLAY_3P1,
         REPLAY_3P2,
         eProductType_THREEPLAY3P2 = REPLAY_3P2,
+        ThreePlayHD3P2 = REPLAY_3P2,
         REPLAY_3P2_OS,
         REPLAY_3P2_PRO,
         eProductType_THREEPLAY3P2PRO = REPLAY_3P2_PRO,
+        ThreePlayHDX_3P2 = REPLAY_3P2_PRO,
+        // The recording engine of the media hub, which 039's redundancy drives set-up knows.
+        MediaHubMediaRecordingEngine,
         REPLAY_3P2_SW,
         PRODUCT_3PUPLAY_3P2_SW = REPLAY_3P2_SW,
         SELROTO_2110_IO,

@@ -20,6 +20,12 @@ namespace FrameWork.Versions.Base.CLR
             return s_RegistrationObject;
         }
 
+        // Lets the registration object of the process go; GetRegistrationObject is null after it.
+        public static void KillRegistrationObject()
+        {
+            s_RegistrationObject = null;
+        }
+
         // A category by its name, case-insensitively; a name that is none gives default(ProductCategory).
         public static ProductCategory ParseProductCategory(string productCategory)
         {
@@ -37,6 +43,21 @@ namespace FrameWork.Versions.Base.CLR
         public string HardwareId()
         {
             return string.Empty;
+        }
+
+        // Refuses: no product is registered, so it has no model number.
+        public string ModelNumber()
+        {
+            return "";
+        }
+
+        // Refuses: there is no registration to read again.
+        public void RefetchRegistration(ProductCategory productCategory)
+        {
+        }
+
+        public void Dispose()
+        {
         }
 
         // Refuses: no hardware id is read here, so its number is zero.

@@ -4,5 +4,6 @@ namespace FrameWork.Versions.Base.CLR
     public enum ZennoNiaHardwareType
     {
         INVALID,
+        FailedEasyCap,
     }
 }

@@ -17,6 +17,18 @@ namespace Framework.UI
 
         public static event EventHandler<IntPtr> ActiveWindowChanged;
 
+        private static readonly IntPtr HWND_TOPMOST = new IntPtr(-1);
+
+        [DllImport("user32.dll")]
+        private static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, uint flags);
+
+        /// <summary>Puts another program's window above all others that are not topmost (user32).</summary>
+        public static void SetWindowTopmost(IntPtr window)
+        {
+            const uint SWP_NOSIZE = 0x0001, SWP_NOMOVE = 0x0002;
+            SetWindowPos(window, HWND_TOPMOST, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE);
+        }
+
         public static bool IsInitialized()
         {
             return false;

@@ -438,6 +438,12 @@ namespace XD300_Launcher.Properties {
             }
         }
         
+        internal static string STR_NO_DXGI {
+            get {
+                return ResourceManager.GetString("STR_NO_DXGI", resourceCulture);
+            }
+        }
+        
         internal static string Exit_Message {
             get {
                 return ResourceManager.GetString("Exit_Message", resourceCulture);

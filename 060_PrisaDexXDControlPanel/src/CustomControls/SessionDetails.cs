@@ -2,7 +2,6 @@ using Components.UI.Config;
 using Components.UI.VideoControls;
 using System;
 using System.Collections.Generic;
-using System.Extensions;
 using System.IO;
 using System.Xml.Linq;
 

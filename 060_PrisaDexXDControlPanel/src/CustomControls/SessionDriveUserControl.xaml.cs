@@ -8,19 +8,15 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml.Linq;
-using System.Extensions;
 
 using Framework.UI.Admin;
 
-using Components.UI.ExtensionMethods;
 using Components.UI.VideoControls;
 using Components.UI.FileBrowsers;
 using Components.UI.Config;
 using Components.UI.Controls;
 using FrameWork.Win32Utilities;
 
-using static Components.UI.VideoControls.EDLParser;
-using static Framework.Debug.CLR.Live.DebugCLR;
 using FrameWork.Versions.Base.CLR;
 using System.CodeDom.Compiler;
 using System.Windows.Media;

@@ -268,6 +268,42 @@ namespace Components.UI.Config.Config2
         }
 
         /// <summary>
+        /// A saved media path as it is found on this machine, as the form with missing.
+        /// </summary>
+        public string ToNativePath(string path)
+        {
+            bool missing = false;
+            return ToNativePath(path, ref missing);
+        }
+
+        /// <summary>
+        /// The session's drives with the cameras each records, primary drives first; with
+        /// onlyIfMounted, only those that are there now.
+        /// </summary>
+        public List<ShowDrive> GetShowDrives(bool onlyIfMounted)
+        {
+            return m_drives.Where(d => !onlyIfMounted || d.Mounted)
+                .Select(d => new ShowDrive { m_drive_name = d.Name, m_camA = d.CamA, m_camB = d.CamB }).ToList();
+        }
+
+        /// <summary>
+        /// The cameras (inputs, from 1) that some drive of the session records, in order.
+        /// </summary>
+        public List<int> GetRecordedInputs()
+        {
+            return m_drives.SelectMany(d => new[] { d.CamA, d.CamB }).Where(cam => cam > 0).Distinct().OrderBy(cam => cam).ToList();
+        }
+
+        /// <summary>
+        /// Saves a state of the session as &lt;id&gt;.xml in its folder, where LoadState reads it.
+        /// </summary>
+        public void SaveState(string id, XElement state)
+        {
+            Directory.CreateDirectory(m_folder);
+            state.Save(Path.Combine(m_folder, id + ".xml"));
+        }
+
+        /// <summary>
         /// A saved media path as it is found on this machine: the path itself when the file is
         /// there, else the same folders and file under the root of another ready drive. missing
         /// tells whether it was found; when not, the path is given back as it was.

@@ -24,6 +24,23 @@ namespace Framework.UI.Graphics
 
         public static List<Display> AttachedDisplays { get; } = new List<Display> { PrimaryDisplay };
 
+        /// <summary>
+        /// Starts the product's display layer; the stand-in has nothing to start.
+        /// </summary>
+        public static void Initialize(bool option = false, int value = 0)
+        {
+        }
+
+        /// <summary>
+        /// Whether the primary display reaches the product's smallest resolution. The product
+        /// warns the user when it does not; the stand-in only answers.
+        /// </summary>
+        public static bool CheckResolutionAndShowWarning(System.Windows.Window owner, int minimumX, int minimumY, int warningX, int warningY, string product = null)
+        {
+            System.Drawing.Rectangle bounds = PrimaryDisplay.CurrentDisplayMode.Bounds;
+            return bounds.Width >= minimumX && bounds.Height >= minimumY;
+        }
+
         public static Display GetDisplayFromPoint(System.Drawing.Point point)
         {
             return PrimaryDisplay;

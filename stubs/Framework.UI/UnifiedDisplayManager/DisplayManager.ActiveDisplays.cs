@@ -19,6 +19,23 @@ namespace Framework.UI.UnifiedDisplayManager
             get { return new List<Display> { new Display() }; }
         }
 
+        /// <summary>
+        /// The largest scaling at which every active display still shows the product's smallest
+        /// resolution (in WPF units); 100 when none does.
+        /// </summary>
+        public static DPI GetHighestCommonDPI(int minimumX, int minimumY)
+        {
+            DPI best = DPI.DPI_100;
+            foreach (DPI step in new[] { DPI.DPI_125, DPI.DPI_150, DPI.DPI_175, DPI.DPI_200 })
+            {
+                bool fits = GetActiveDisplays.TrueForAll(display =>
+                    display.ScreenRect.Width * 100 / step.Value >= minimumX && display.ScreenRect.Height * 100 / step.Value >= minimumY);
+                if (fits)
+                    best = step;
+            }
+            return best;
+        }
+
         public static bool CanUseUdm
         {
             get { return true; }
