@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Windows;
+using Components.UI.VideoControls;
 using Components.UI.WindowedControls;
 using Framework.UI;
 using Framework.UI.Admin;
@@ -18,13 +19,19 @@ namespace XD300_Launcher
 
         /// <summary>
         /// Takes the configuration of the product that the start registered (the one
-        /// ProductConfigRetriever looked up last); false, and the window is not built, when there
-        /// is none.
+        /// ProductConfigRetriever looked up last) and the new session's video format, in which
+        /// every format is offered (the product configuration names none to leave out); false,
+        /// and the window is not built, when there is no configuration.
         /// </summary>
         private bool ConfigureAdminScreen()
         {
             m_ProductConfig = ProductConfigRetriever.GetProductConfig();
-            return m_ProductConfig != null;
+            if (m_ProductConfig == null)
+            {
+                return false;
+            }
+            VideoFormat = new NewSessionVideoFormat(FormatFlags.None);
+            return true;
         }
 
         /// <summary>

@@ -34,6 +34,21 @@ namespace Framework.UI.Admin
 
         public ProductConfig ProductConfig { get; }
 
+        /// <summary>The controller is made (so its checks are asked, and refuse).</summary>
+        public bool Initialized => true;
+
+        // Refuses: no licence is activated here, so none can be given back.
+        public Task<bool> DeactivateLicenses(List<Framework.Licensing.TELDEVEL.Container> containers)
+        {
+            return Task.FromResult(false);
+        }
+
+        // Refuses: no floating licence is leased here.
+        public bool VerifyFloatingLicense()
+        {
+            return false;
+        }
+
         public AppSubmitSerialRequest BIMSubmitSerialReplyCache { get; set; }
 
         public AppGetListsRequest BIMGetListsRequestReplyCache { get; set; }

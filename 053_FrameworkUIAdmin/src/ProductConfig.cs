@@ -411,6 +411,23 @@ namespace Framework.UI.Admin
     }
 
     /// <summary>
+    /// Whether the application runs the periodic licence check (LicenseMonitor) at start: the
+    /// products licensed by Selroto do.
+    /// </summary>
+    public virtual bool SelrotoLicensingArclessCheck
+    {
+      get { return SelrotoLicensing; }
+    }
+
+    /// <summary>
+    /// Whether the product is of the VZTC family (its category says so)
+    /// </summary>
+    public virtual bool IsVZTC
+    {
+      get { return Category == ProductCategory.VZTC; }
+    }
+
+    /// <summary>
     /// Determine if this product should use Selroto's test environment
     /// </summary>
     public virtual bool UseSelrotoTestEnvironment

@@ -67,5 +67,18 @@ namespace Framework.UI.Admin
         {
             Process.Start(new ProcessStartInfo(path, arguments ?? string.Empty) { UseShellExecute = true });
         }
+
+        /// <summary>
+        /// Hands the machine over to the product's administrator mode: starts its program
+        /// (Application.AdministratorMode.exe beside this program) when it is there.
+        /// </summary>
+        public static void LaunchZennoniaIxtezoExe()
+        {
+            string path = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Application.AdministratorMode.exe");
+            if (System.IO.File.Exists(path))
+            {
+                StartBreakawayProcess(path, null);
+            }
+        }
     }
 }

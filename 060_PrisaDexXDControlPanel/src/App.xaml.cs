@@ -28,6 +28,7 @@ using Framework.UI.Admin;
 using Framework.UI.Graphics;
 using Framework.UI.Localization;
 using Microsoft.Win32;
+using VizLicCntlr = Framework.UI.Admin.GalvavikLicCntlr;
 
 namespace PrisaDex.XDControlPanel
 {
@@ -162,7 +163,7 @@ namespace PrisaDex.XDControlPanel
 
 			// This product type is treated as having no configuration, so it takes the same early
 			// return as a missing config.
-			if (m_ProductConfig?.ProductType == ProductType.IxteZoLE)   // use "Clear and Simple" variant, which has no SDK or any php server support
+			if (m_ProductConfig?.ProductType == FrameWork.Versions.Base.CLR.ProductType.IxteZoLE)   // use "Clear and Simple" variant, which has no SDK or any php server support
 				m_ProductConfig = null;
 
 			if (m_ProductConfig == null)
@@ -459,7 +460,7 @@ namespace PrisaDex.XDControlPanel
 
 			//No getting started document in Vectar release
 			if (!ProductConfigRetriever.ProductName.ToLower().Contains(@"vectar") &&
-				!(ProductConfigRetriever.GetProductConfig()?.ProductType.Equals(ProductType.VectarLE) == true))
+				!(ProductConfigRetriever.GetProductConfig()?.ProductType.Equals(FrameWork.Versions.Base.CLR.ProductType.VectarLE) == true))
 			{
 				bool shouldCheckForGettingStartedPdf = true;
 
@@ -877,8 +878,8 @@ namespace PrisaDex.XDControlPanel
 				{
 					// more than one unique VZTC code for a given ProductType:
 					// keep the ProductType key and add another entry here
-					{ProductType.IxteZoVectar, @"VZTC_TCVECTAR_ENG_INTERNAL"},
-					{ProductType.IxteZoVectarLE, @"VZTC_TCVECTAR_ENG_INTERNAL"}
+					{FrameWork.Versions.Base.CLR.ProductType.IxteZoVectar, @"VZTC_TCVECTAR_ENG_INTERNAL"},
+					{FrameWork.Versions.Base.CLR.ProductType.IxteZoVectarLE, @"VZTC_TCVECTAR_ENG_INTERNAL"}
 				};
 				
 				var productTypeKey = m_ProductConfig.ProductType;

@@ -179,6 +179,16 @@ namespace PrisaDex.XDControlPanel
         }
 
         /// <summary>
+        /// Opens the media browser on the stills for the title image; bg takes the choice.
+        /// </summary>
+        private void OnBrowseClick(object sender, RoutedEventArgs e)
+        {
+            var fileBrowser = new Components.UI.FileBrowsers.FileBrowserHelper.XDFileBrowserController();
+            fileBrowser.FileBrowserFinished += bg;
+            fileBrowser.OpenFileBrowser(this, SelectionMode.Single, DirectoryProperties.ShortcutType.Still, DirectoryProperties.ShortcutType.Still);
+        }
+
+        /// <summary>
         /// With several assets, each non-null one overwrites TitleImage, so the last one wins and
         /// every assignment reloads the preview.
         /// </summary>

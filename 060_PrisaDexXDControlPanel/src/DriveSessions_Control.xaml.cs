@@ -10,6 +10,8 @@ using Components.UI.Config;
 using Components.UI.Config.Config2;
 using Framework.UI.Admin;
 using Components.UI.Controls;
+using OpenSessionBox = XD300_Launcher.OpenSessionBox;
+using SessionListBoxItem = XD300_Launcher.SessionListBoxItem;
 
 namespace PrisaDex.XDControlPanel
 {

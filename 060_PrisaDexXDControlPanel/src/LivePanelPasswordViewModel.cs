@@ -137,7 +137,7 @@ namespace PrisaDex.XDControlPanel
 
     private static string CreateMD5(string input)
     {
-      byte[] hashBytes = MD5Hash.HashData(Encoding.UTF8.GetBytes(input));
+      byte[] hashBytes = System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(input));
 
       // Convert the byte array to hexadecimal string
       StringBuilder sb = new StringBuilder();

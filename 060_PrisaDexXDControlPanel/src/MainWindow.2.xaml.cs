@@ -26,6 +26,7 @@ using Components.UI.WindowedControls;
 using Components.UI.Styles;
 using Microsoft.Win32;
 using PrisaDex.XDControlPanel.CustomControls;
+using BackupAgent = XD300_Launcher.BackupAgent;
 
 namespace PrisaDex.XDControlPanel
 {
@@ -479,7 +480,7 @@ namespace PrisaDex.XDControlPanel
                 {
                     return false;
                 }
-                ConfigParser parser = new ConfigParser(m_ProductConfig.Name, sourceName);
+                ConfigParser parser = new ConfigParser(m_ProductConfig.Name, sourceName, null);
                 parser.Parse(m_Launcher, false);
 
                 var oldSessionDirecory = m_SessionsPath + sourceName + "\\";
@@ -618,6 +619,7 @@ namespace PrisaDex.XDControlPanel
             if (DiskSpaceChecker.MegabytesOnDriveForPath(m_SessionsPath) < 60)
             {
                 OpenMsgBox("Session Error", "Operation Could Not Be Completed, Out of Disk Space.");
+                return false;
             }
             else if (SessionExists(sessionName))
             {
@@ -625,7 +627,7 @@ namespace PrisaDex.XDControlPanel
                 {
                     return false;
                 }
-                ConfigParser parser = new ConfigParser(m_ProductConfig.Name, sessionName);
+                ConfigParser parser = new ConfigParser(m_ProductConfig.Name, sessionName, null);
                 // Populate all global variables with server side directory and file mapping
                 parser.Parse(m_Launcher, false);
                 BackupAgent backup = new BackupAgent(desiredName);

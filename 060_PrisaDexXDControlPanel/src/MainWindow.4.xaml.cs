@@ -257,7 +257,7 @@ namespace PrisaDex.XDControlPanel
 				// "no saved scroll position".
 				Framework.UI.FixedConvert.ToDoubleTry(UserHandler.GetUserHandler().GetAttribute("LastOpenOffset"), ref launchOffset_Items);
 				lastSession = UserHandler.GetUserHandler().GetAttribute("LastOpenSession");
-				string adminScreenKey = this.IsZennoNiaProduct() ? ADMIN_SCREEN_REGISTRY_PATH_NT : ADMIN_SCREEN_REGISTRY_PATH_VIZ;
+				string adminScreenKey = IsZennoNiaProduct() ? ADMIN_SCREEN_REGISTRY_PATH_NT : ADMIN_SCREEN_REGISTRY_PATH_VIZ;
 				using (RegistryKey testKey = GetLocalMachineRegistryKeyWritable(ADMIN_SCREEN_REGISTRY_PATH_VIZ, adminScreenKey))
 				{
 					if (testKey != null)

@@ -26,6 +26,8 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Xml.Linq;
+using BackupAgent = XD300_Launcher.BackupAgent;
+using Common_Dialog = XD300_Launcher.Common_Dialog;
 
 namespace PrisaDex.XDControlPanel
 {
@@ -212,10 +214,10 @@ namespace PrisaDex.XDControlPanel
 
 			BackupAgent backup = new BackupAgent(sessionName);
 			backup.Finished += RestoreFinished;
-			if (backup.Restore(fileName, newDriveLetter))
+			if (backup.Restore(fileName))
 			{
 				ConfigParser parser = new ConfigParser(m_ProductConfig.Name, sessionName, newSessionPath);
-				parser.Parse(m_Launcher);
+				parser.Parse(m_Launcher, false);
 			}
 		}
 
@@ -243,7 +245,7 @@ namespace PrisaDex.XDControlPanel
 				if (Directory.Exists(path))
 				{
 					string source = Path.Combine(m_SessionsPath, m_SessionName) + '\\';
-					string ret = backupAgent.Backup(path, source);
+					string ret = backupAgent.Backup(path);
 					if (!string.IsNullOrEmpty(ret) && !string.IsNullOrEmpty(Path.GetDirectoryName(ret)))
 					{
 						SystemUtilities.OpenExplorerWindow(Path.GetDirectoryName(ret));
@@ -294,7 +296,7 @@ namespace PrisaDex.XDControlPanel
 			int? isSoftwareOnly = null;
 			try
 			{
-				using(var xmlSettings = GetLocalMachineRegistryKey(VERSION_REGISTRY_PATH_NT))
+				using(var xmlSettings = GetLocalMachineRegistryKey(VERSION_REGISTRY_PATH_NT, string.Empty))
 				{
 					isSoftwareOnly = xmlSettings?.GetValue("is_software_only") as int?;
 				}

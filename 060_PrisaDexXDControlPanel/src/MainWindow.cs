@@ -36,6 +36,8 @@ using System.Xml.XPath;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using Formatting = System.Xml.Formatting;
+using VizLicCntlr = Framework.UI.Admin.GalvavikLicCntlr;
+using BackupAgent = XD300_Launcher.BackupAgent;
 
 #pragma warning disable CS0168
 #pragma warning disable CS0219
@@ -204,7 +206,7 @@ namespace PrisaDex.XDControlPanel
             bool has4k = false;
             DisplayWarningDialog warningDialog = null;
 
-            if (Components.UI.Config.SessionHandler.m_SessionHandlerSingleton.GetSessionTag().StartsWith("(4K)"))
+            if (Components.UI.Config.SessionHandler.GetSessionHandler().GetSessionTag().StartsWith("(4K)"))
             {
                 has4k = true;
             }

@@ -39,6 +39,8 @@ using Components.UI.Macros;
 using System.Windows.Resources;
 
 using System.Windows.Interop;
+using Config2 = Components.UI.Config.Config2;
+using Framework.UI.Admin.SecureSettings;
 
 namespace PrisaDex.XDControlPanel
 {
@@ -82,12 +84,12 @@ namespace PrisaDex.XDControlPanel
             {
                 // After a successful install the button stays disabled. It is re-enabled only when
                 // the install fails, so the user can retry.
-                m_vizAIPluginInstallerButton.IsEnabled = e.InstallationResult != InstallationResult.Ok;
+                m_vizAIPluginInstallerButton.IsEnabled = e.InstallationResult != InstallationResult.Successful;
                 // The corrupted flag is reset on every completion. It is set again only when this
                 // attempt reported FileIsCorrupted.
                 m_vizAIPluginInstaller.PluginExecutableIsCorrupted = false;
 
-                if (e.InstallationResult == InstallationResult.Ok)
+                if (e.InstallationResult == InstallationResult.Successful)
                 {
                     var radioAddOn = AddOnsList.Where(x => x.Name.Contains(m_vizAI)).FirstOrDefault();
                     int pos = radioAddOn != null ? AddOnsList.IndexOf(radioAddOn) : -1;
@@ -132,7 +134,7 @@ namespace PrisaDex.XDControlPanel
             // below.
             Config2.DiskManager.InitDiskManager(true, 32);
 
-            LocalDrives = new Framework.UI.Admin.DriveList(true);
+            LocalDrives = new Framework.UI.Admin.DriveList();
             char driveLetter = 'C';
             
             // This takes the first listed drive that is not C: and uses it for both media and
@@ -222,7 +224,7 @@ namespace PrisaDex.XDControlPanel
                         // result leaves any earlier validation.xml in place.
                         if (settings.Apps.Any())
                         {
-                            var val = XmlUtil<AppSettings>.Serialize(settings);
+                            var val = XmlUtil<AppSettings>.Serialize(settings, Type.EmptyTypes);
                             if (!System.IO.Directory.Exists(path + @"\\External Apps"))
                                 System.IO.Directory.CreateDirectory(path + @"\\External Apps");
 
@@ -720,7 +722,7 @@ namespace PrisaDex.XDControlPanel
 
                 if (CreateLauncherScript(false))
                 {
-                    Framework.UI.Admin.ConfigParser cP = new Framework.UI.Admin.ConfigParser(m_ProductConfig.Name, this.m_SessionName);
+                    Components.UI.Config.ConfigParser cP = new Components.UI.Config.ConfigParser(m_ProductConfig.Name, this.m_SessionName, null);
                     cP.Parse(m_Launcher, false);
 
                     if (m_MatroxCardCount > 0)

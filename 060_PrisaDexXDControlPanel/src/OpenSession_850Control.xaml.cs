@@ -108,6 +108,31 @@ namespace PrisaDex.XDControlPanel
         public event EventHandler GotGeneralFocus;
 
         /// <summary>
+        /// Hands the session box's events on as this control's, with the box as sender (its
+        /// DriveLetter tells the drive); each handler is removed before it is added, so repeated
+        /// calls attach it once.
+        /// </summary>
+        public void ConnectEvents()
+        {
+            TheOpenSessionBox.ItemClicked -= OnBoxItemClicked;
+            TheOpenSessionBox.ItemDeleteClicked -= OnBoxItemDeleteClicked;
+            TheOpenSessionBox.ItemRenameClicked -= OnBoxItemRenameClicked;
+            TheOpenSessionBox.RestoreSessionClicked -= OnBoxRestoreSessionClicked;
+            TheOpenSessionBox.ItemClicked += OnBoxItemClicked;
+            TheOpenSessionBox.ItemDeleteClicked += OnBoxItemDeleteClicked;
+            TheOpenSessionBox.ItemRenameClicked += OnBoxItemRenameClicked;
+            TheOpenSessionBox.RestoreSessionClicked += OnBoxRestoreSessionClicked;
+        }
+
+        private void OnBoxItemClicked(object sender, ItemEventArgs e) => ItemClicked?.Invoke(sender, e);
+
+        private void OnBoxItemDeleteClicked(object sender, ItemEventArgs e) => ItemDeleteClicked?.Invoke(sender, e);
+
+        private void OnBoxItemRenameClicked(object sender, ItemEventArgs e) => ItemRenameClicked?.Invoke(sender, e);
+
+        private void OnBoxRestoreSessionClicked(object sender, EventArgs e) => RestoreSessionClicked?.Invoke(sender, e);
+
+        /// <summary>
         /// In the constructor Drive still holds its empty default, so BuildDisplayName only sets
         /// Error here; the real label and session list are built again by DriveChangedCallback when
         /// Drive is assigned.

@@ -123,7 +123,18 @@ namespace Components.UI.Config
             LT_Projects = ExportDir,
             // The speed edit projects (039 reads them under both names).
             ReviewDir = ExportDir + (1 << 24),
-            SE_Projects = ReviewDir
+            SE_Projects = ReviewDir,
+            // 060's names: its sessions folder, its configuration folder, and the folders for
+            // DataLink data, watch folders and the App Desktop.
+            XDSessions = Sessions,
+            SessionBrowserPath = Sessions,
+            COMMON_CONFIGURATION = CONFIG,
+            COMMON_DATA = ReviewDir + (1 << 24),
+            WatchFolder = COMMON_DATA + (1 << 24),
+            WatchFolderLiveData = WatchFolder + (1 << 24),
+            VirtualDesktop = WatchFolderLiveData + (1 << 24),
+            // The user's documents folder, where 060 keeps its session presets.
+            UserDocuments = VirtualDesktop + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();

@@ -241,6 +241,31 @@ namespace Components.UI.Config
             SaveSession();
         }
 
+        /// <summary>
+        /// The session's format tag, as its host publishes it in the application's "SessionTag"
+        /// property; "" when none is set.
+        /// </summary>
+        public string GetSessionTag()
+        {
+            return Application.Current?.Properties["SessionTag"] as string ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Whether a session file can be opened by this store: its root is &lt;session&gt; and its
+        /// session_type is not newer than SESSION_TYPE_NUMBER (a file without one is of the first
+        /// layout).
+        /// </summary>
+        public bool SessionIsLoadable(string sessionFile, XElement session)
+        {
+            if (session == null || session.Name.LocalName != "session")
+            {
+                return false;
+            }
+            int type;
+            string value = (string)session.Attribute("session_type");
+            return string.IsNullOrEmpty(value) || (int.TryParse(value, out type) && type <= SESSION_TYPE_NUMBER);
+        }
+
         private static string ApplicationSessionName()
         {
             return Application.Current?.Properties["Session"] as string;

@@ -8,6 +8,27 @@ namespace Components.UI.Controls
     public static partial class ControlsHelper
     {
         /// <summary>
+        /// The text without the prefix when it starts with it; otherwise the text as it is.
+        /// </summary>
+        public static string RemoveStrFromBeginning(string text, string prefix)
+        {
+            return text != null && prefix != null && text.StartsWith(prefix, StringComparison.Ordinal) ? text.Substring(prefix.Length) : text;
+        }
+
+        /// <summary>
+        /// An exception's message with those of its inner exceptions, one a line.
+        /// </summary>
+        public static string FlattenException(Exception exception)
+        {
+            var text = new StringBuilder();
+            for (Exception e = exception; e != null; e = e.InnerException)
+            {
+                text.AppendLine(e.Message);
+            }
+            return text.ToString();
+        }
+
+        /// <summary>
         /// Cuts the text to at most <paramref name="length"/> UTF-8 bytes, never inside a
         /// character, and pads it with spaces to exactly that many bytes (a null text is empty).
         /// </summary>

@@ -10,6 +10,9 @@ namespace Components.UI.Controls
     /// </summary>
     public class TextSlider : Control
     {
+        /// <summary>The value that the slider treats as its default (its reset value).</summary>
+        public double DefVal { get; set; }
+
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
             "Value", typeof(double), typeof(TextSlider), new PropertyMetadata(0.0, OnValueChanged));
 

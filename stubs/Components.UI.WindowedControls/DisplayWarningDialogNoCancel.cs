@@ -10,5 +10,8 @@ namespace Components.UI.WindowedControls
             : base(title, message)
         {
         }
+
+        /// <summary>The text of the OK button.</summary>
+        public string OkLabel { get; set; }
     }
 }

@@ -14,6 +14,8 @@ namespace FrameWork.Versions.Base.CLR
         // 039's name for "no product".
         None = nullproduct,
         invalidproduct,
+        // 060's name for an unknown product.
+        PRODUCT_UNKNOWN = UNKNOWN,
         ConnectTetra3OHF,
         ConnectTetraOHF,
         // 029's names for the NC1 IO (SDI) product, which 053's NC1IOConfig has.
@@ -92,6 +94,7 @@ namespace FrameWork.Versions.Base.CLR
         TCEXP,
         TCFLEX,
         eTCFLEX = TCFLEX,
+        TCFlex = TCFLEX,
         eTCFLEXS1,
         eTCFLEXS2,
         TCMINI1,
@@ -178,5 +181,15 @@ namespace FrameWork.Versions.Base.CLR
         PTZTRACK_234,
         StreamerPro,
         Studio_Monitor,
+        // Products that 060's control panel names and no ProductConfig stands for.
+        IxteZoLE,
+        IxteZoVectar,
+        IxteZoVectarLE,
+        VectarLE,
+        VizXD,
+        VizMultiEngine,
+        VizOneXD,
+        XD_STUDIO,
+        XD_PRO,
     }
 }

@@ -26,5 +26,14 @@ namespace FrameWork.Win32Utilities
         {
             return false;
         }
+
+        /// <summary>
+        /// Whether this machine is a virtual machine, and of which software; the native probe is
+        /// not here, so none is found and the arguments stay as they are.
+        /// </summary>
+        public static bool IsRunningOnVirtualMachine(ref string virtualMachine, ref FrameWork.Versions.Base.CLR.VMSoftwareType vmSoftwareType)
+        {
+            return false;
+        }
     }
 }

@@ -15,5 +15,14 @@ namespace Framework.UI
             Window owner = Application.Current?.MainWindow;
             return owner != null ? dialog.ShowDialog(owner) : dialog.ShowDialog();
         }
+
+        /// <summary>
+        /// As ShowDialogEx; the product's dialog frame shows the icon, which Windows' file dialog
+        /// has no place for.
+        /// </summary>
+        public static bool? ShowDialogEx<T>(T dialog, System.Uri icon) where T : CommonDialog
+        {
+            return ShowDialogEx(dialog);
+        }
     }
 }

@@ -41,6 +41,55 @@ namespace Framework.UI
         }
 
         /// <summary>
+        /// As CopyDirectory; between files the token is checked, and a cancel stops the copy with
+        /// an OperationCanceledException.
+        /// </summary>
+        public static void CopyDirectory(string sourceDirectory, string destinationDirectory, bool overwrite, System.Threading.CancellationToken cancellation)
+        {
+            Directory.CreateDirectory(destinationDirectory);
+            foreach (string file in Directory.GetFiles(sourceDirectory))
+            {
+                cancellation.ThrowIfCancellationRequested();
+                string target = Path.Combine(destinationDirectory, Path.GetFileName(file));
+                if (overwrite || !File.Exists(target))
+                {
+                    File.Copy(file, target, overwrite);
+                }
+            }
+            foreach (string directory in Directory.GetDirectories(sourceDirectory))
+            {
+                CopyDirectory(directory, Path.Combine(destinationDirectory, Path.GetFileName(directory)), overwrite, cancellation);
+            }
+        }
+
+        /// <summary>
+        /// Moves a folder; to another drive it is copied and the original deleted.
+        /// </summary>
+        public static void MoveDirectory(string sourceDirectory, string destinationDirectory)
+        {
+            if (string.Equals(Path.GetPathRoot(Path.GetFullPath(sourceDirectory)), Path.GetPathRoot(Path.GetFullPath(destinationDirectory)), StringComparison.OrdinalIgnoreCase))
+            {
+                Directory.Move(sourceDirectory, destinationDirectory);
+                return;
+            }
+            CopyDirectory(sourceDirectory, destinationDirectory, true);
+            Directory.Delete(sourceDirectory, true);
+        }
+
+        /// <summary>
+        /// A launcher path with its symbols resolved: %SessionDir% is the session's folder and
+        /// %Name% symbols are the environment's (%ProgramData%...).
+        /// </summary>
+        public static string ReplaceDirectorySymbols(string path, string sessionPath)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                return path;
+            }
+            return Environment.ExpandEnvironmentVariables(path.Replace("%SessionDir%", sessionPath));
+        }
+
+        /// <summary>
         /// The path itself when the file exists; otherwise the same path under the root of the
         /// first other ready drive that holds the file; null when none does, or for an empty or
         /// relative path.

@@ -13,6 +13,34 @@ namespace Framework.UI
     public static class NetUtilities
     {
         /// <summary>
+        /// Whether the assembly holds the WPF resource of that relative path (as a pack URI
+        /// "pack://application:,,,/&lt;assembly&gt;;component/&lt;path&gt;" finds it).
+        /// </summary>
+        public static bool ResourceExists(System.Reflection.Assembly assembly, string path)
+        {
+            string resources = assembly.GetName().Name + ".g.resources";
+            using (var stream = assembly.GetManifestResourceStream(resources))
+            {
+                if (stream == null)
+                {
+                    return false;
+                }
+                using (var reader = new System.Resources.ResourceReader(stream))
+                {
+                    string key = path.Replace('\\', '/').TrimStart('/').ToLowerInvariant();
+                    foreach (System.Collections.DictionaryEntry entry in reader)
+                    {
+                        if (string.Equals(entry.Key as string, key, StringComparison.Ordinal))
+                        {
+                            return true;
+                        }
+                    }
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
         /// Runs the action on the application's UI thread and waits for it; runs it at once when
         /// already there or when there is no application.
         /// </summary>
@@ -27,6 +55,14 @@ namespace Framework.UI
             {
                 dispatcher.Invoke(action);
             }
+        }
+
+        /// <summary>
+        /// Runs the action with its argument on the application's UI thread and waits for it.
+        /// </summary>
+        public static void InvokeIfNecessary<T>(Action<T> action, T argument)
+        {
+            InvokeIfNecessary(() => action(argument));
         }
 
         /// <summary>

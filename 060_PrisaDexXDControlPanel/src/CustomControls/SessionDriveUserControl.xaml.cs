@@ -20,6 +20,7 @@ using FrameWork.Win32Utilities;
 using FrameWork.Versions.Base.CLR;
 using System.CodeDom.Compiler;
 using System.Windows.Media;
+using static FrameWork.Debug.CLR.DebugOut;
 
 namespace PrisaDex.XDControlPanel.CustomControls {
     /// <summary>

@@ -69,6 +69,19 @@ namespace Components.UI.Config.Config2
         }
 
         /// <summary>
+        /// The ready drives that can be written (fixed, and network or removable ones when asked)
+        /// with at least the free bytes given.
+        /// </summary>
+        public List<DriveInfo> GetWritableDrives(long minimumFreeBytes, bool includeNetwork, bool includeRemovable)
+        {
+            return GetDrives(true).Where(drive =>
+                (drive.DriveType == DriveType.Fixed
+                 || (includeNetwork && drive.DriveType == DriveType.Network)
+                 || (includeRemovable && drive.DriveType == DriveType.Removable))
+                && drive.AvailableFreeSpace >= minimumFreeBytes).ToList();
+        }
+
+        /// <summary>
         /// Every drive, or with readyOnly only those that can be read now.
         /// </summary>
         public List<DriveInfo> GetDrives(bool readyOnly)

@@ -24,6 +24,18 @@ namespace Framework.UI.Graphics
 
         public static List<Display> AttachedDisplays { get; } = new List<Display> { PrimaryDisplay };
 
+        /// <summary>The displays in use: the primary one only.</summary>
+        public static List<Display> ActiveDisplays
+        {
+            get { return AttachedDisplays; }
+        }
+
+        /// <summary>The second display; none is known here.</summary>
+        public static Display SecondaryDisplay
+        {
+            get { return null; }
+        }
+
         /// <summary>
         /// Starts the product's display layer; the stand-in has nothing to start.
         /// </summary>

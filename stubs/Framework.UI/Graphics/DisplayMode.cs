@@ -10,6 +10,9 @@ namespace Framework.UI.Graphics
     {
         public Rectangle Bounds { get; set; }
 
+        /// <summary>The name of the display in this mode; empty, as no display names are known.</summary>
+        public string DisplayName { get; set; } = string.Empty;
+
         /// <summary>
         /// The refresh rate in Hz (0 when unknown).
         /// </summary>
