@@ -1,4 +1,4 @@
-// Stand-in for Components.UI.Config's table of video connection formats: the product's list of formats is not here, so the master list is empty.
+// Stand-in for Components.UI.Config's table of video connection formats: no file of the repo lists them (the code names only the kinds below and the connection type "CV"), so the master list is empty.
 using System.Collections.Generic;
 
 namespace Components.UI.Config

@@ -1,5 +1,7 @@
 // Stand-in for Components.UI.WindowedControls' MessageDialogModel: the product's styled dialogs are not here.
+using System.Windows.Input;
 using Framework.UI;
+using Framework.UI.Commands;
 
 namespace Components.UI.WindowedControls
 {
@@ -16,6 +18,11 @@ namespace Components.UI.WindowedControls
 
         public string Title { get; }
         public string Message { get; }
+
+        /// <summary>
+        /// The view's OK button: accepts through the model's own Ok().
+        /// </summary>
+        public ICommand OkCommand => new DelegateCommand(Ok);
 
         public override string ToString()
         {

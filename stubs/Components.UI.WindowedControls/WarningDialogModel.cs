@@ -1,6 +1,8 @@
 // Stand-in for Components.UI.WindowedControls' WarningDialogModel: the product's styled dialogs are not here.
 using System.Windows;
+using System.Windows.Input;
 using Framework.UI;
+using Framework.UI.Commands;
 
 namespace Components.UI.WindowedControls
 {
@@ -21,6 +23,11 @@ namespace Components.UI.WindowedControls
         public string Message { get; }
         public string ButtonText { get; }
         public Visibility ButtonVisibility { get; }
+
+        /// <summary>
+        /// The view's OK button: accepts through the model's own Ok().
+        /// </summary>
+        public ICommand OkCommand => new DelegateCommand(Ok);
 
         public override string ToString()
         {

@@ -1,4 +1,4 @@
-// Replacement for FrameWork.Win32Utilities' debug output (FrameworkDebugOutput), written from its callers.
+// Replacement for FrameWork.Win32Utilities' debug output (FrameworkDebugOutput), written from its callers; stand-in for its native hardware probe (HasZennoNiaHardware: no product hardware is here, so none is found).
 using System.Diagnostics;
 
 namespace FrameWork.Win32Utilities

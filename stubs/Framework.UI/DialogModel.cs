@@ -8,7 +8,7 @@ namespace Framework.UI
 {
     /// <summary>
     /// Data of one dialog. OpenDialog shows the model in a plain modal window, through the
-    /// DataTemplate that the application defines for its type, with OK and Cancel.
+    /// DataTemplate defined for its type, with Cancel: only the model's own Ok() accepts it.
     /// </summary>
     public class DialogModel : ICloneable
     {
@@ -80,10 +80,6 @@ namespace Framework.UI
         }
 
         /// <summary>
-        /// The dialog edits the model itself: OK returns it, any other close returns the copy
-        /// taken before the dialog opened, so the caller can put the unedited values back.
-        /// </summary>
-        /// <summary>
         /// The window is modal, so a click outside it never reaches the owner whatever the mode.
         /// </summary>
         public static DialogModel OpenDialog(DialogModel model, Window owner, ClickAwayMode clickAwayMode)
@@ -111,6 +107,9 @@ namespace Framework.UI
         }
 
         /// <summary>
+        /// The dialog edits the model itself: accepted through its Ok(), the model is returned;
+        /// any other close returns the copy taken before the dialog opened, so the caller can put
+        /// the unedited values back.
         /// A location puts the window's top left corner there; a window handle, given without an
         /// owner window, becomes the window's native owner. The stand-in's window is always modal,
         /// so the click-away mode, the mouse moves and the last options change nothing.
@@ -120,10 +119,8 @@ namespace Framework.UI
         {
             var before = (DialogModel)model.Clone();
 
-            var ok = new Button { Content = "OK", IsDefault = true, MinWidth = 80, Margin = new Thickness(4) };
             var cancel = new Button { Content = "Cancel", IsCancel = true, MinWidth = 80, Margin = new Thickness(4) };
             var buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
-            buttons.Children.Add(ok);
             buttons.Children.Add(cancel);
             var layout = new DockPanel { Margin = new Thickness(10) };
             DockPanel.SetDock(buttons, Dock.Bottom);
@@ -146,7 +143,6 @@ namespace Framework.UI
                 SizeToContent = SizeToContent.WidthAndHeight,
                 WindowStartupLocation = owner != null ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen
             };
-            ok.Click += (sender, e) => window.DialogResult = true;
             if (location.HasValue)
             {
                 window.WindowStartupLocation = WindowStartupLocation.Manual;
