@@ -15,5 +15,14 @@ namespace Components.LiveSet.Preview.CLR
         {
             return;
         }
+
+        /// <summary>
+        /// Why this machine's video card cannot run the preview, or an empty text when it can, as
+        /// the engine reports it.
+        /// </summary>
+        public static string IsDeviceSupported()
+        {
+            return Module1.CheckDeviceSupport();
+        }
     }
 }

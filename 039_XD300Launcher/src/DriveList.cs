@@ -93,6 +93,16 @@ namespace Framework.UI.Admin
             // or not a disk event ever fires.
             Components.UI.Config.Config2.DiskManager.Inst.DiskEnumEvent += UpdateEvent;
         }
+        /// <summary>
+        /// With <paramref name="once"/> the list is read once and does not follow later disk
+        /// changes (046 reads it once, to find a projects folder).
+        /// </summary>
+        public DriveList(bool once)
+        {
+            RefreshList();
+            if (!once)
+                Components.UI.Config.Config2.DiskManager.Inst.DiskEnumEvent += UpdateEvent;
+        }
         public void RefreshList()
         {
             lock (lockThis)

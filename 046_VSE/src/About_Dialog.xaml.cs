@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Windows;
-using Windows = System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
 using VSE;
@@ -17,6 +16,8 @@ using Framework.UI;
 
 namespace VSE
 {
+	using Windows = System.Windows;
+
 	/// <summary>
 	/// Interaction logic for About_Dialog.xaml
 	/// </summary>

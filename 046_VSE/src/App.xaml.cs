@@ -263,6 +263,23 @@ namespace VSE
             return true;
         }
 
+        /// <summary>
+        /// Application Entry Point. Application_Startup sets the palette, checks the registration,
+        /// the subscription and the EULA, then creates and shows the main window.
+        /// </summary>
+        [System.STAThreadAttribute()]
+        public static void Main()
+        {
+            App app = new App();
+
+            if (ms_AbortingStartup == false)
+            {
+                app.Startup += new StartupEventHandler(Application_Startup);
+                app.Run();
+                app.Shutdown(0);
+            }
+        }
+
         protected void App_Exit(object sender, ExitEventArgs e)
         {
         }
@@ -631,6 +648,7 @@ namespace VSE
                 subDlgModel.ProductId = m_ProductConfig == null ? "" : m_ProductConfig.ProductID;
                 DialogModel.OpenDialog(subDlgModel);
             }
+            (Application.Current as App).MainWindow = new MainWindow(m_PaletteName);
             (Application.Current as App).MainWindow.Show();
 
             if (ms_splashWindows != null)

@@ -17,6 +17,9 @@ using Components.UI.Styles;
 using Components.UI.Config;
 using Components.UI.FileBrowsers;
 using Components.UI.LiveSetControls;
+using Components.UI.IsoMonitors;
+using Components.UI.WindowedControls;
+using FileBrowserHelper = Components.UI.FileBrowsers.FileBrowserHelper;
 
 namespace VSE
 {

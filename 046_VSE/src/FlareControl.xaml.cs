@@ -18,6 +18,9 @@ using Components.UI.FileBrowsers.FileBrowserHelper;
 using Components.UI.Styles;
 using Framework.UI;
 using static Framework.UI.Localization.LocalizedString;
+using VSE.Models;
+using Components.UI.IsoMonitors;
+using Components.UI.WindowedControls;
 
 namespace VSE
 {

@@ -9,6 +9,9 @@ using System.Media;
 using System.Windows;
 using System.Windows.Controls;
 using Components.LiveSet.Preview.CLR;
+using Components.UI.Controls;
+using Components.UI.IsoMonitors;
+using System.Windows.Data;
 
 namespace VSE
 {
@@ -109,6 +112,36 @@ namespace VSE
             set => MyLayer.Index = value;
         }
         #endregion
+
+        /// <summary>
+        /// Shows an image layer group: its name, whether its shadow is on, and its colour
+        /// correction (contrast, brightness and saturation in percent, hue as is) bound both ways.
+        /// </summary>
+        public void SetLayer(object layer)
+        {
+            MyLayer = layer as ImageLayerGroup;
+            if (MyLayer == null)
+                return;
+            Visibility = MyLayer.UserVisible ? Visibility.Visible : Visibility.Collapsed;
+            NameHeader.Content = MyLayer.DisplayName;
+            BindLayer(ShadowEnabledButton, CheckBox.IsCheckedProperty, "ShadowEnabled", false);
+            BindLayer(ContrastSlider, TextSlider.ValueProperty, "Contrast", true);
+            BindLayer(BrightnessSlider, TextSlider.ValueProperty, "Brightness", true);
+            BindLayer(HueSlider, TextSlider.ValueProperty, "Hue", false);
+            BindLayer(SaturationSlider, TextSlider.ValueProperty, "Saturation", true);
+            ContrastSlider.ChangeDefault(defContrast);
+            BrightnessSlider.ChangeDefault(defBrightness);
+            HueSlider.ChangeDefault(defHue);
+            SaturationSlider.ChangeDefault(defSaturation);
+        }
+
+        private void BindLayer(FrameworkElement target, DependencyProperty property, string path, bool percent)
+        {
+            var binding = new Binding(path) { Source = MyLayer, Mode = BindingMode.TwoWay, NotifyOnTargetUpdated = true, NotifyOnSourceUpdated = true };
+            if (percent)
+                binding.Converter = new FloatToPercentageConverter();
+            target.SetBinding(property, binding);
+        }
 
         #region Callbacks
         // Careful to not pick the same name as the static dependency property!

@@ -11,6 +11,8 @@ using Components.LiveSet.Preview.CLR;
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.FileBrowsers;
+using Components.UI.IsoMonitors;
+using FileBrowserHelper = Components.UI.FileBrowsers.FileBrowserHelper;
 using Framework.UI;
 using Framework.UI.Localization;
 using Microsoft.Win32;
@@ -620,7 +622,7 @@ namespace VSE
 						Mouse.OverrideCursor = null;
 					};
 
-					Components.UI.Config.Win32OpenFileDialogUtil.ShowOpenFileDialog("Select Image", null, filter, false, action, null, Application.Current.MainWindow);
+					Components.UI.WindowedControls.Win32OpenFileDialogUtil.ShowOpenFileDialog("Select Image", null, filter, false, action, null, Application.Current.MainWindow);
 				}
 				else
 				{

@@ -12,8 +12,6 @@ using Components.UI.Config;
 using Components.UI.Styles;
 using Components.UI.Controls;
 using Framework.UI;
-using Framework.UI.Controls;
-using FrameWork.Versions3;
 using System.Management;
 
 namespace VSE

@@ -11,13 +11,12 @@ using System.Net.Cache;
 
 using Components.UI.Controls;
 using Components.UI.Styles;
-using Components.UI.TextBlocks;
 using Microsoft.Win32;
 using System.Windows.Input;
 using Components.UI.Config;
 using Components.UI.FileBrowsers.FileBrowserHelper;
 using Framework.UI.Localization;
-using Framework.UI.Admin.NumericKeyPad;
+using Components.UI.WindowedControls;
 
 namespace VSE
 {

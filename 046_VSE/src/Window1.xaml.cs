@@ -30,7 +30,10 @@ using System.Windows.Interop;
 using Components.UI.WindowedControls;
 using System.Drawing;
 using VSE;
+using VSE.Models;
 using Components.UI.FileBrowsers;
+using FileBrowserHelper = Components.UI.FileBrowsers.FileBrowserHelper;
+using SaveCheckDialog = Video_Effect_Editor.SaveCheckDialog;
 using Components.UI.LiveSetControls;
 using System.Windows.Input;
 using System.Xml.Linq;
@@ -789,6 +792,37 @@ namespace VSE
         delegate void EndLoadDelegate(bool arg);
 
         /// <summary>
+        /// Opens a project (.lsproj) under the progress window: BeginLoad reads it through the
+        /// preview on a worker thread, names the project after it and adds it to the recent
+        /// projects, then EndLoad closes the progress. A Photoshop file (.psd) is first converted
+        /// into a project of its name beside it.
+        /// </summary>
+        public void FileLoad(string filename)
+        {
+            if (string.IsNullOrEmpty(filename))
+                return;
+            if (System.IO.Path.GetExtension(filename).ToLower() == ".psd")
+            {
+                OpenProgress("Importing", System.IO.Path.GetFileName(filename), false, false);
+                bool converted = MainPreview.ConvertPSD(filename, System.IO.Path.GetDirectoryName(filename));
+                CloseProgressThread();
+                if (!converted)
+                {
+                    OKDialog failed = new OKDialog();
+                    failed.Owner = this;
+                    failed.Dialog_Title.Content = LocalizedString.GetStringResource("Error");
+                    failed.Dialog_Message.Text = filename;
+                    failed.ShowDialog();
+                    return;
+                }
+                filename = System.IO.Path.ChangeExtension(filename, ".lsproj");
+            }
+            filetoload = filename;
+            OpenProgress("Loading Project", System.IO.Path.GetFileNameWithoutExtension(filename), true, false);
+            new Thread(new ThreadStart(new BeginLoadDelegate(BeginLoad))) { IsBackground = true }.Start();
+        }
+
+        /// <summary>
         /// This may be called off the UI thread. The layout reset is posted asynchronously, while
         /// the rest of the UI rebuild uses a synchronous Invoke so it completes before EndLoad is
         /// queued.
@@ -1250,7 +1284,7 @@ namespace VSE
                     mapgroup.Indent = indent;
                     parentstack.Children.Add(mapgroup);
                     // A parent group is marked as having children only for user-visible layers.
-                    if (parentgroup != null && group.Layers[l].UserVisible == true)
+                    if (parentgroup != null && ((Layer)group.Layers[l]).UserVisible == true)
                         parentgroup.haschildren(true);
 
                     mapgroup.TargetUpdated += new EventHandler<DataTransferEventArgs>(LayerChanged);
@@ -1263,7 +1297,7 @@ namespace VSE
                     imagegroup.SetLayer(group.Layers[l]);
                     parentstack.Children.Add(imagegroup);
 
-                    if (parentgroup != null && group.Layers[l].UserVisible == true)
+                    if (parentgroup != null && ((Layer)group.Layers[l]).UserVisible == true)
                         parentgroup.haschildren(true);
 
                     imagegroup.TargetUpdated += new EventHandler<DataTransferEventArgs>(LayerChanged);
@@ -1277,7 +1311,7 @@ namespace VSE
                     boxgroup.SetLayer(group.Layers[l] as BoxLayer, MRUimages, new RoutedEventHandler(this.HideGroupEvent));
                     boxgroup.Indent = indent;
                     parentstack.Children.Add(boxgroup);
-                    if (parentgroup != null && group.Layers[l].UserVisible == true)
+                    if (parentgroup != null && ((Layer)group.Layers[l]).UserVisible == true)
                         parentgroup.haschildren(true);
 
 
@@ -1293,7 +1327,7 @@ namespace VSE
                     layergroup.Indent = indent;
                     parentstack.Children.Add(layergroup);
 
-                    if (parentgroup != null && group.Layers[l].UserVisible == true)
+                    if (parentgroup != null && ((Layer)group.Layers[l]).UserVisible == true)
                         parentgroup.haschildren(true);
 
                     SetUILayers(curgroup, layergroup, indent + 1);
@@ -1608,6 +1642,50 @@ namespace VSE
                 MainPreview.RequestRefresh();
                 Mouse.OverrideCursor = null;
             });
+        }
+
+        /// <summary>
+        /// Content-department Save As: asks for the file name, then saves as OnContentFileSave.
+        /// </summary>
+        private void OnContentFileSaveAs(object sender, RoutedEventArgs e)
+        {
+            string newprojectname = ProjectName;
+            if (!RequestFilename(LocalizedString.GetStringResource("SaveProject"), ref newprojectname))
+                return;
+            SetProjectName(newprojectname);
+            OnContentFileSave(sender, e);
+        }
+
+        /// <summary>
+        /// Saves the project as a .lsproj with its images beside it. A project still Untitled, or
+        /// Save As, first asks for the file name; false when that is cancelled or the save fails.
+        /// </summary>
+        bool FileSaveProject(bool saveAs)
+        {
+            string newprojectname = ProjectName;
+            if (saveAs || ProjectName == "Untitled")
+            {
+                if (!RequestFilename(LocalizedString.GetStringResource("SaveProject"), ref newprojectname))
+                    return false;
+            }
+            OpenProgress("Saving Project", "Please wait ...", false, false);
+            bool saved = MainPreview.SaveProjectAs(newprojectname, false, true);
+            CloseProgressThread();
+            if (!saved)
+            {
+                OKDialog question = new OKDialog();
+                question.Owner = this;
+                question.Dialog_Title.Content = LocalizedString.GetStringResource("Error");
+                question.Dialog_Message.Text = LocalizedString.GetStringResource("FailedToSaveProperlyPeriod");
+                question.ShowDialog();
+                MainPreview.RequestRefresh();
+                return false;
+            }
+            m_lastProjecDir = System.IO.Path.GetDirectoryName(newprojectname);
+            SetProjectName(newprojectname);
+            ProjectChanged = false;
+            MainPreview.RequestRefresh();
+            return true;
         }
 
         /// <summary>

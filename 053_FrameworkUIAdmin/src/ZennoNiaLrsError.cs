@@ -40,6 +40,11 @@ namespace Framework.UI.Admin
         // set to 0 (035's LicenseNotValidForDevice and SubscriptionExpired).
         LRS_INVALID_PARAM = LicenseNotValidForDevice,
 
-        LRS_SERVER_ERR = SubscriptionExpired
+        LRS_SERVER_ERR = SubscriptionExpired,
+
+        // 046's names: the registration is cleared on the first, its timeout set to 0 on the second.
+        A_NLA_LICENSE_SERVER_FAILED_TO_VALIDATE = LicenseNotValidForDevice,
+
+        NLA_SERVER_HAS_NO_RECORD_OF_SERIAL = NoActiveLicenseForSerial
     }
 }

@@ -77,6 +77,9 @@ public static unsafe class Module1
     /// <summary>The texture of a live video input. No input is here: null.</summary>
     public static resource* ReadInputResource(device* dev, int input, bool keyable) { return null; }
 
+    /// <summary>Why the video card cannot run the preview, or "" when it can. No card is tested here: "".</summary>
+    public static string CheckDeviceSupport() { return string.Empty; }
+
     /// <summary>Loads a lens-flare description file. The flare renderer is not here: null.</summary>
     public static lens_flare_render* CreateFlareRender(string filename) { return null; }
 

@@ -99,7 +99,15 @@ namespace Components.UI.Config
             SessionFiles = Sessions,
             NDIE_MASTER = Sessions + (1 << 24),
             Custom = NDIE_MASTER + (1 << 24),
-            holoset_projects = Custom + (1 << 24)
+            holoset_projects = Custom + (1 << 24),
+            // 046's folders: live-input previews, lens flares, frame templates, the default
+            // folder, the session folder and effects.
+            PreviewSource = holoset_projects + (1 << 24),
+            VSELensFlares = PreviewSource + (1 << 24),
+            FrameTemplate = VSELensFlares + (1 << 24),
+            Default = FrameTemplate + (1 << 24),
+            SessionFolder = Default + (1 << 24),
+            Effect = SessionFolder + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();
@@ -122,6 +130,23 @@ namespace Components.UI.Config
                     paths.Add(path);
                 }
             }
+        }
+
+        /// <summary>
+        /// Makes <paramref name="path"/> the one folder of the kind (with its trailing separator);
+        /// false when no path is given. Every caller gives an empty name, which is not kept.
+        /// </summary>
+        public static bool SetProperties(ShortcutType type, string path, string name = "")
+        {
+            if (string.IsNullOrEmpty(path))
+                return false;
+            if (!path.EndsWith(Path.DirectorySeparatorChar.ToString()) && !path.EndsWith("\\"))
+                path += Path.DirectorySeparatorChar;
+            lock (ms_lock)
+            {
+                ms_directories[type] = new List<string> { path };
+            }
+            return true;
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 // Stand-in for Components.UI.Controls' QuadSpinner: the product's shared WPF controls are not here.
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -16,7 +17,21 @@ namespace Components.UI.Controls
         public static readonly DependencyProperty YValueProperty = DependencyProperty.Register(
             "YValue", typeof(double), typeof(QuadSpinner), new PropertyMetadata(0.0));
 
+        public static readonly DependencyProperty ZValueProperty = DependencyProperty.Register(
+            "ZValue", typeof(double), typeof(QuadSpinner), new PropertyMetadata(0.0));
+
         public event EventHandler<QuadChangedEventArgs> ValueChanged;
+
+        /// <summary>
+        /// Sets the value that a reset returns the given axis (XValueProperty, YValueProperty or
+        /// ZValueProperty) to.
+        /// </summary>
+        public void ChangeDefault(double defaultValue, DependencyProperty axis)
+        {
+            m_defaults[axis] = defaultValue;
+        }
+
+        private readonly Dictionary<DependencyProperty, double> m_defaults = new Dictionary<DependencyProperty, double>();
 
         public event EventHandler FinishedEditing;
 

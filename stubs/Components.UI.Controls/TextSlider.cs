@@ -89,6 +89,16 @@ namespace Components.UI.Controls
             set { SetValue(ValueProperty, value); }
         }
 
+        /// <summary>
+        /// The value that a reset of the slider returns to.
+        /// </summary>
+        public double DefaultValue { get; private set; }
+
+        public void ChangeDefault(double defaultValue)
+        {
+            DefaultValue = defaultValue;
+        }
+
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var slider = (TextSlider)d;

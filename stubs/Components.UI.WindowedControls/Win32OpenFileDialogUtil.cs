@@ -20,7 +20,7 @@ namespace Components.UI.WindowedControls
         /// when the dialog is cancelled, onCancelled runs instead.
         /// </summary>
         public static void ShowOpenFileDialog(string title, string initialDirectory, string filter, bool allowMultiple,
-            Action<List<string>> onFilesSelected, Action onCancelled, Window owner)
+            Action<List<string>> onFilesSelected, Action onCancelled, Window owner = null)
         {
             var dialog = new OpenFileDialog
             {

@@ -16,6 +16,14 @@ namespace FrameWork.Versions.Base.CLR
         }
 
         /// <summary>
+        /// The product's configuration folder: the first of GetConfigurationPaths.
+        /// </summary>
+        public static string GetConfigurationPath(ProductCategory category, bool lw = false)
+        {
+            return GetConfigurationPaths(category, lw)[0];
+        }
+
+        /// <summary>
         /// The folder where a product's applications are installed; the stand-in knows no installed
         /// product and gives "".
         /// </summary>

@@ -160,6 +160,7 @@ namespace FrameWork.Versions.Base.CLR
         ZennoNiaIxtezoMiniHWKeyDevice,
         ZennoNiaIxtezoMiniKeyDevice,
         VSE,
+        VirtualSetEditor_1_0,
         // Its value is this build's own: 017's media browser leaves out of its categories the
         // DirectoryProperties.ShortcutType values that lie within it (bits 25 to 30, which are
         // no category of their own).

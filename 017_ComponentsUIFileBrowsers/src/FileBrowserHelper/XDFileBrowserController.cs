@@ -91,6 +91,14 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
         public static event EventHandler RequestClose;
 
         /// <summary>
+        /// The browser for one kind of file whose thumbnails come from the same kind (046's form).
+        /// </summary>
+        public static List<string> StartFileBrowser(FrameworkElement framework, SelectionMode selectmode, DirectoryProperties.ShortcutType flags)
+        {
+            return StartFileBrowser(framework, selectmode, flags, flags);
+        }
+
+        /// <summary>
         /// Initializes a new file browser with parameters for a single-select operation.
         /// </summary>
         /// <param name="framework">Parent framework element used in displaying the parent instance name </param>

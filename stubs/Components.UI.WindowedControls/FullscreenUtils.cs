@@ -1,7 +1,7 @@
-// Stand-in for Framework.UI.Graphics' FullscreenUtils: the product's window framework is not here.
+// Stand-in for Components.UI.WindowedControls' FullscreenUtils: the product's window framework is not here.
 using System;
 
-namespace Framework.UI.Graphics
+namespace Components.UI.WindowedControls
 {
     public static class FullscreenUtils
     {
