@@ -8,8 +8,8 @@ using Xunit;
 
 namespace Program.Tests.ComponentsUIPublishing
 {
-  // The e-mail account panel stores its settings with SMTPData and tests the server with
-  // NetworkSocketManager before the account is saved.
+  // The e-mail account panel (SMTPPanel, WPF) stores its settings with SMTPData and tests the server
+  // with NetworkSocketManager before the account is saved.
   public class SmtpAccountTests
   {
     private static SMTPData Settings(bool useAuthentication)
@@ -69,38 +69,20 @@ namespace Program.Tests.ComponentsUIPublishing
       return await reader.ReadLineAsync();
     }
 
+    // Stands for SMTPPanel's server test (005's first-commit caller, WPF, so it does not run here):
+    // its result becomes the account's IsAuthenticated.
     [Fact]
-    public async Task ServerTestPassesOnAGreetingAndSaysQuit()
-    {
-      var listener = new TcpListener(IPAddress.Loopback, 0);
-      listener.Start();
-      try
-      {
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        Task<string> server = Serve(listener, "220 mail.example ESMTP");
-
-        bool passed = await NetworkSocketManager.TestSMTP_Async(new SMTPData { Host = "127.0.0.1", Port = port });
-
-        Assert.True(passed);
-        Assert.Equal("QUIT", await server);
-      }
-      finally
-      {
-        listener.Stop();
-      }
-    }
-
-    [Fact]
-    public async Task ServerTestFailsOnARefusalOrNoServer()
+    public async Task ServerTestPassesOnAGreetingAndFailsWithNoServer()
     {
       var listener = new TcpListener(IPAddress.Loopback, 0);
       listener.Start();
       int port = ((IPEndPoint)listener.LocalEndpoint).Port;
       try
       {
-        Task<string> server = Serve(listener, "554 no service");
-        Assert.False(await NetworkSocketManager.TestSMTP_Async(new SMTPData { Host = "127.0.0.1", Port = port }));
-        await server;
+        Task<string> server = Serve(listener, "220 mail.example ESMTP");
+
+        Assert.True(await NetworkSocketManager.TestSMTP_Async(new SMTPData { Host = "127.0.0.1", Port = port }));
+        Assert.Equal("QUIT", await server);
       }
       finally
       {

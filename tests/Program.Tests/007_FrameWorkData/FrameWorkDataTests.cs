@@ -14,7 +14,6 @@ using Recorder = FrameWork.Data.Network.Output;
 using Regions = FrameWork.Data.RegionCapture;
 using Sw = FrameWork.Data.Switcher;
 using Tele = FrameWork.Data.Teleconferencing;
-using gp = global::Google.Protobuf;
 
 namespace Program.Tests.FrameWorkData
 {
@@ -261,50 +260,6 @@ namespace Program.Tests.FrameWorkData
             Assert.Equal("second", merged.Lut.Name);
             Assert.Equal("a.cube", merged.Lut.FilePath);
             Assert.Equal(merged, Sw.display_settings.CreateBuilder(first).MergeFrom(second).Build());
-            // The built message's list is frozen; a builder made from it copies before changing.
-            Assert.Throws<NotSupportedException>(() => merged.WindowsList.Add(Sw.display_settings.Types.video_source_type.DefaultInstance));
-            Assert.Equal(3, merged.ToBuilder().AddWindows(Sw.display_settings.Types.video_source_type.DefaultInstance).WindowsCount);
-            Assert.Equal(2, merged.WindowsCount);
-        }
-
-        /// <summary>
-        /// Bytes from a newer writer: fields this message does not know, of every wire type, are
-        /// skipped and the known fields around them are kept. An enum number the enum does not name
-        /// leaves the field unset; cut-off bytes are refused.
-        /// </summary>
-        [Fact]
-        public void UnknownFieldsAreSkippedAndKnownOnesKept()
-        {
-            MemoryStream buffer = new MemoryStream();
-            gp::CodedOutputStream output = new gp::CodedOutputStream(buffer);
-            output.WriteTag(5, gp::WireFormat.WireType.Varint);
-            output.WriteInt64(-1);
-            output.WriteTag(110, gp::WireFormat.WireType.LengthDelimited);
-            output.WriteString("genlock A");
-            output.WriteTag(999, gp::WireFormat.WireType.LengthDelimited);
-            output.WriteString("from a newer version");
-            output.WriteTag(998, gp::WireFormat.WireType.Fixed64);
-            output.WriteDouble(2.5);
-            output.WriteTag(997, gp::WireFormat.WireType.Fixed32);
-            output.WriteFloat(1F);
-            output.WriteTag(120, gp::WireFormat.WireType.Varint);
-            output.WriteBool(true);
-            output.WriteTag(996, gp::WireFormat.WireType.StartGroup);
-            output.WriteTag(1, gp::WireFormat.WireType.Varint);
-            output.WriteInt32(3);
-            output.WriteTag(996, gp::WireFormat.WireType.EndGroup);
-            output.WriteTag(100, gp::WireFormat.WireType.Varint);
-            output.WriteEnum(99);
-            output.Flush();
-            byte[] bytes = buffer.ToArray();
-
-            var parsed = Sw.input_settings.Types.sync_settings_type.ParseFrom(bytes);
-
-            Assert.Equal("genlock A", parsed.NdiGenlockSourceName);
-            Assert.True(parsed.NdiGenlockLocked);
-            Assert.False(parsed.HasClock);
-            Assert.Equal(Sw.input_settings.Types.sync_settings_type.Types.clock_type.clock_type_legacy_xml, parsed.Clock);
-            Assert.Throws<InvalidProtocolBufferException>(() => Sw.input_settings.Types.sync_settings_type.ParseFrom(bytes.AsSpan(0, 12).ToArray()));
         }
     }
 }

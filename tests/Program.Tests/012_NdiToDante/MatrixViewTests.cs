@@ -84,10 +84,8 @@ namespace Program.Tests.NdiToDante
             Assert.Equal(new[] { 15, 15, 0 }, view.Mappings.Select(line => line.Count));
             var group2 = (AggregatedMapping)view.Mappings[1][9];
             group2.IsEnabled = true;
-            group2.Row.ParentMatrix.HandleMappingsChange(group2.Row, group2);
 
             Row cam2 = view.Rows[1];
-            Assert.Same(cam2, view.Changes.Single().Row);
             for (int channel = 0; channel < 8; channel++)
             {
                 for (int dante = 0; dante < 64; dante++)

@@ -1,45 +1,45 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
 using Utilities.NDI.DiskSpeedCheck;
-using Utilities.NDI.DiskSpeedCheck.Tests;
 using Xunit;
 
 namespace Program.Tests.DiskSpeedCheck
 {
+    [Collection("Console")]
     public class DiskSpeedCheckTests
     {
+        // The program's Main, on a path that no drive holds (as a missing drive letter on Windows), so
+        // the test file goes to the temporary folder, here one of the test's own. /size=2048 is above
+        // the 512 MB maximum: without the clamp the reader's buffer size (the size as an int) would be
+        // negative and the run would throw.
         [Fact]
-        public void WriterThenReaderMeasureA32MegabyteFile()
+        public void RunAboveTheMaximumSizeReportsBothSpeedsAndDeletesItsTestFile()
         {
-            string folder = Directory.CreateTempSubdirectory().FullName;
-            string file = Path.Combine(folder, "test.ndst");
-            const long size = 32 * 1024 * 1024;
-
+            string folder = Directory.CreateTempSubdirectory("ndidiskspeed").FullName;
+            string temp = Environment.GetEnvironmentVariable("TMPDIR");
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
             try
             {
-                var writer = new DiskSpeedWriter(file, size);
-                var reader = new DiskSpeedReader(file, size);
-                writer.Execute();
-                long written = new FileInfo(file).Length;
-                reader.Execute();
-
-                Assert.Equal(size, written);
-                Assert.True(writer.CalculatedSpeed > 0 && writer.TestDuration > 0);
-                Assert.True(reader.CalculatedSpeed > 0 && reader.TestDuration > 0);
+                Environment.SetEnvironmentVariable("TMPDIR", folder);
+                Console.SetOut(output);
+                Assembly.Load(new AssemblyName("DiskSpeedCheck")).EntryPoint.Invoke(null, new object[] { new[] { "/path=x:", "/size=2048" } });
             }
             finally
             {
-                Directory.Delete(folder, true);
+                Console.SetOut(console);
+                Environment.SetEnvironmentVariable("TMPDIR", temp);
             }
-        }
 
-        [Fact]
-        public void ReaderWithoutAFileMeasuresNothing()
-        {
-            var reader = new DiskSpeedReader(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ndst"), 32 * 1024 * 1024);
-            reader.Execute();
-
-            Assert.Equal(0f, reader.CalculatedSpeed);
+            XElement result = XElement.Parse(output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries).Last());
+            Assert.Equal("complete", (string)result.Attribute("result"));
+            Assert.True(double.Parse((string)result.Element("reader").Attribute("value")) > 0);
+            Assert.True(double.Parse((string)result.Element("recording").Attribute("value")) > 0);
+            Assert.Empty(Directory.GetFileSystemEntries(folder));
+            Directory.Delete(folder);
         }
 
         [Fact]

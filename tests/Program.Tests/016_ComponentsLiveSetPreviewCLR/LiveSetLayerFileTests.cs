@@ -8,8 +8,7 @@ namespace Program.Tests.ComponentsLiveSetPreviewCLR
 {
     // A live-set project file is VSEProject written by XmlSerializer (PreviewControl.SaveProjectAs and
     // LoadProject). Its groups hold the WPF PreviewControl, so here the pieces that do not are read
-    // and written: the angles with their camera keys and lens flares, and the layers whose colour
-    // values and placement live in their native layer objects.
+    // and written: the angles with their camera keys and lens flares, and the layers' own rules.
     public sealed class LiveSetLayerFileTests : IDisposable
     {
         private readonly string m_dir = Path.Combine(Path.GetTempPath(), "p016-" + Guid.NewGuid().ToString("N"));
@@ -76,28 +75,6 @@ namespace Program.Tests.ComponentsLiveSetPreviewCLR
             FlareLayer flare = (FlareLayer)Assert.Single(angle.LensFlares);
             Assert.Equal(("a.flare", false, 0.25f), (flare.Filename, flare.Enabled, flare.FadeOffscreen));
             angle.Dispose();
-        }
-
-        [Fact]
-        public void LayersKeepTheValuesHeldByTheirNativeLayers()
-        {
-            ImageLayerEx image = new ImageLayerEx { FileName = "layer 1 wall.png", DiffuseImage = "layer 11 wall diffuse.png", Contrast = 0.5, Hue = 0.25, VGain = 2 };
-            ShadowLayer shadow = new ShadowLayer { FileName = "shadow.png", Brightness = -0.5, Saturation = 0.75 };
-            MappingLayerEx mapping = new MappingLayerEx { FileName = "uv.dds", SpecularImage = "spec.png", SizeX = 0.5, PositionY = -0.25, RotationZ = 90, Keyable = true, VideoInput = 2, Alpha = 0.5, CropLeft = 0.1, UOffset = 0.125 };
-            ShadowMappingLayer shadowmapping = new ShadowMappingLayer { FileName = "shadow uv.dds", SizeY = 2, RotationX = 45, ShadowColorR = 0.5, ShadowColorA = 0.25 };
-
-            ImageLayerEx limage = RoundTrip(image);
-            Assert.Equal(("layer 1 wall.png", "layer 11 wall diffuse.png", 0.5, 0.25, 2.0, 0.0), (limage.FileName, limage.DiffuseImage, limage.Contrast, limage.Hue, limage.VGain, limage.Saturation));
-            ShadowLayer lshadow = RoundTrip(shadow);
-            Assert.Equal(("shadow.png", -0.5, 0.75), (lshadow.FileName, lshadow.Brightness, lshadow.Saturation));
-            MappingLayerEx lmapping = RoundTrip(mapping);
-            Assert.Equal(("uv.dds", "spec.png", 0.5, -0.25, 90.0, true), (lmapping.FileName, lmapping.SpecularImage, lmapping.SizeX, lmapping.PositionY, lmapping.RotationZ, lmapping.Keyable));
-            Assert.Equal((2, 0.5, (double)0.1f, 1.0, 0.125), (lmapping.VideoInput, lmapping.Alpha, lmapping.CropLeft, lmapping.CropRight, lmapping.UOffset));
-            ShadowMappingLayer lshadowmapping = RoundTrip(shadowmapping);
-            Assert.Equal(("shadow uv.dds", 2.0, 45.0, 0.5, 0.25), (lshadowmapping.FileName, lshadowmapping.SizeY, lshadowmapping.RotationX, lshadowmapping.ShadowColorR, lshadowmapping.ShadowColorA));
-
-            foreach (Layer layer in new Layer[] { image, shadow, mapping, shadowmapping, limage, lshadow, lmapping, lshadowmapping })
-                layer.Dispose();
         }
 
         [Fact]

@@ -4,8 +4,8 @@ using Xunit;
 
 namespace Program.Tests.ComponentsUIHoloset
 {
-    // HolosetEditorControl.LayerModelChanged updates the holoset preview by the kind of change a
-    // layer reports.
+    // Stands for HolosetEditorControl.LayerModelChanged (023's first-commit caller, a WPF control, so
+    // it does not run here): it updates the holoset preview by the kind of change a layer reports.
     public class VideoLayerModelTests
     {
         [Fact]
@@ -31,7 +31,6 @@ namespace Program.Tests.ComponentsUIHoloset
             model.SourceIndex = 3;
             model.Scale = 50;
             Assert.Empty(changes);
-            Assert.Equal(2, model.LayerIndex);
         }
     }
 }

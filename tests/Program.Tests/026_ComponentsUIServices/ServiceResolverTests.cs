@@ -1,44 +1,45 @@
-using System.Collections.Generic;
-using System.Linq;
-using Components.UI.Services.Entities;
-using Components.UI.Services.Interfaces.Entities;
+using System;
+using System.ComponentModel;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Services.Interfaces.Services.InputService;
 using Components.UI.Services.Services;
+using Framework.UI.Video.Lut;
 using Xunit;
 
 namespace Program.Tests.ComponentsUIServices
 {
-    // Hosts register services by contract and the parts resolve them, or leave a notifier when the
-    // host has not registered the service yet.
+    // The host (022) registers the LUT service by contract; 018's DisplayLutSourceWrapper (which 052's
+    // monitor procamp panel shows) resolves it and reads and writes the display sources' LUTs.
     public class ServiceResolverTests
     {
-        [Fact]
-        public void WhatIsRegisteredUnderAContractIsWhatIsResolved()
+        private sealed class Lut : ILut
         {
-            var inputs = new SourceCategory("Inputs") { Sources = new ISource[0], Categories = new ISourceCategory[0] };
-            var connections = new ConnectionsService(new ISource[0], new[] { inputs }, new IHardwarePort[0], null);
+            public event PropertyChangedEventHandler PropertyChanged;
+            public Guid Id => Guid.Empty;
+            public string Name { get; set; }
+            public string IdStr { get; set; }
+            public string FilePath { get; set; }
+        }
 
-            ServiceResolver.Register<IConnectionsService>(connections);
-
-            Assert.Same(connections, ServiceResolver.ResolveService<IConnectionsService>());
-            Assert.Same(inputs, ServiceResolver.ResolveService<IConnectionsService>().SourceCategories.Single());
-            Assert.Null(ServiceResolver.ResolveService<ITranscodingService>());
+        // As 018's DisplaySettings, which registers itself as a display source (a WPF object).
+        private sealed class Display : ILutSource
+        {
+            public ILut Lut { get; } = new Lut { Name = "Rec709" };
         }
 
         [Fact]
-        public void NotifierGetsTheServiceWhenItIsRegisteredOrAtOnce()
+        public void DisplayLutWrapperWorksOnTheLutServiceTheHostRegistered()
         {
-            var early = new List<ILutSourceService>();
-            ServiceResolver.AddServiceNotifier<ILutSourceService>(early.Add);
-
             var service = new LutSourceService();
             ServiceResolver.Register<ILutSourceService>(service);
-            Assert.Same(service, early.Last());
+            var display = new Display();
+            service.RegisterDisplayLutSource(display);
 
-            var late = new List<ILutSourceService>();
-            ServiceResolver.AddServiceNotifier<ILutSourceService>(late.Add);
-            Assert.Equal(new ILutSourceService[] { service }, late);
+            var wrapper = new DisplayLutSourceWrapper();
+            Assert.Equal("Rec709", wrapper.Name);
+
+            wrapper.Name = "HLG";
+            Assert.Equal("HLG", display.Lut.Name);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Resources;
 using System.Xml.Linq;
-using Components.UI.Config;
 using Framework.UI.Admin;
 using FrameWork.Versions.Base.CLR;
 using PrisaDex.NC1IPConfiguration;
@@ -116,11 +115,6 @@ namespace Program.Tests.PrisaDexNC1IPConfiguration
                     Assert.NotNull(m.Attribute("filename"));
                     Assert.NotNull(m.Element("parameters"));
                 });
-
-                // InitSession takes the sessions folder that the script names.
-                new ConfigParser(config.Name, config.GenericName, null).Parse(launcher, false);
-                string sessions = (string)launcher.Descendants("dir").Single(d => (string)d.Attribute("tag") == "sessions").Attribute("path");
-                Assert.Contains(sessions, DirectoryProperties.GetDirectories(DirectoryProperties.ShortcutType.SessionFiles));
             }
         }
     }

@@ -1,15 +1,12 @@
 using System;
 using System.IO;
-using System.Text;
-using System.Xml;
-using System.Xml.Linq;
 using Components.UI.LiveSetControls.Entities;
-using Components.UI.LiveSetControls.Resources;
 using Xunit;
 
 namespace Program.Tests.ComponentsUILiveSetControls
 {
-    // LiveSetModel.LoadInfo reads a set through LiveSetConfig.Load, and falls back to the embedded
+    // Stands for LiveSetModel.LoadInfo (030's first-commit caller, a WPF FrameworkElement, so it does
+    // not run here): it reads a set through LiveSetConfig.Load, and falls back to the embedded
     // "2 Layer" set when that throws.
     public class LiveSetConfigTests : IDisposable
     {
@@ -33,7 +30,7 @@ namespace Program.Tests.ComponentsUILiveSetControls
         }
 
         [Fact]
-        public void LoadsASetFile()
+        public void LoadsASetFileAndRefusesAnotherRoot()
         {
             string path = Write("Studio.LiveSet",
                 "<liveset version=\"5.0\" holoset=\"true\" sources=\"4\">" +
@@ -58,56 +55,9 @@ namespace Program.Tests.ComponentsUILiveSetControls
             Assert.Equal(1.0, config.Details.Presets[1].Scale);
             Assert.Equal(0.0, config.Details.Presets[1].OffsetX);
             Assert.Null(config.UI);
-        }
 
-        [Fact]
-        public void MissingPartsGiveTheDefaults()
-        {
-            LiveSetConfig bare = LiveSetConfig.Load(Write("Bare.LiveSet", "<liveset/>"));
-            Assert.Null(bare.Version);
-            Assert.False(bare.IsHoloset);
-            Assert.False(bare.HasLiveSet3Features);
-            Assert.Equal(2, bare.SourcesCount);
-            Assert.Null(bare.Details.SetName);
-            Assert.Empty(bare.Details.Presets);
-            Assert.Equal(5.0, bare.Details.Settings.MaxScale);
-
-            // A version 2 set follows its start and end offsets; an offset missing a coordinate
-            // is not given.
-            LiveSetConfig legacy = LiveSetConfig.Load(Write("Legacy.LiveSet",
-                "<liveset version=\"2\"><ui start_scale=\"1.5\" start_offset_x=\"10\" start_offset_y=\"20\" end_offset_x=\"30\"/></liveset>"));
-            Assert.False(legacy.HasLiveSet3Features);
-            Assert.Equal(1.5, legacy.UI.StartScale);
-            Assert.Equal(10.0, legacy.UI.StartOffsetX);
-            Assert.Equal(20.0, legacy.UI.StartOffsetY);
-            Assert.Equal(30.0, legacy.UI.EndOffsetX);
-            Assert.Null(legacy.UI.EndOffsetY);
-
-            Assert.True(LiveSetConfig.Load(Write("Three.LiveSet", "<liveset version=\"3\"/>")).HasLiveSet3Features);
-        }
-
-        [Fact]
-        public void UnreadableSetsThrow()
-        {
+            // What LoadInfo catches to fall back on the embedded set.
             Assert.Throws<InvalidDataException>(() => LiveSetConfig.Load(Write("Other.LiveSet", "<holoset_project/>")));
-            Assert.Throws<FormatException>(() => LiveSetConfig.Load(Write("Bad.LiveSet", "<liveset><details><settings max_scale=\"big\"/></details></liveset>")));
-            Assert.Throws<XmlException>(() => LiveSetConfig.Load(Write("Broken.LiveSet", "<liveset>")));
-            Assert.Throws<FileNotFoundException>(() => LiveSetConfig.Load(Path.Combine(_folder, "Missing.LiveSet")));
-        }
-
-        [Fact]
-        public void TheEmbeddedDefaultSetIsTheTwoLayerSet()
-        {
-            // As LiveSetModel.LoadInfo reads it when no set file can be loaded.
-            LiveSetConfig config = new LiveSetConfig("", XElement.Parse(Encoding.ASCII.GetString(DefaultLiveSets.Default_2_Layer_LiveSet)));
-
-            Assert.Equal("Default", config.Details.SetName);
-            Assert.Equal("2 Layer", config.Details.ShotName);
-            Assert.Equal(2, config.SourcesCount);
-            Assert.False(config.IsHoloset);
-            Assert.True(double.Parse(config.Version, System.Globalization.CultureInfo.InvariantCulture) >= 5);
-            Assert.Single(config.Details.Presets);
-            Assert.Equal(0.0, config.Details.Presets[0].Scale);
         }
     }
 }

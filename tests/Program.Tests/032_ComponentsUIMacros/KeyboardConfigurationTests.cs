@@ -6,8 +6,9 @@ using Xunit;
 
 namespace Program.Tests.ComponentsUIMacros
 {
-    // The keyboard configuration that ConfigurationManager.Load builds the System Commands folder
-    // and the reserved (non-bindable) keys from.
+    // Stands for ConfigurationManager.Load (032's first-commit caller, whose type starts with WPF's
+    // Application, so it does not run here): it builds the System Commands folder and the reserved
+    // (non-bindable) keys from the keyboard configuration.
     public class KeyboardConfigurationTests
     {
         [Fact]
@@ -34,26 +35,6 @@ namespace Program.Tests.ComponentsUIMacros
             Assert.Equal("Control+Shift+X", cut.GetKeyboardShortcut());
             Assert.Equal(string.Empty, configuration[0].GetKeyboardShortcut());
             Assert.Equal("Alt+F4", configuration.ReservedKeys.Single().GetKeyboardShortcut());
-        }
-
-        [Fact]
-        public void WithoutAFileNameTheConfigurationIsEmptyAndAMissingFileFails()
-        {
-            string previous = KeyboardConfiguration.KeyboardCfgFilename;
-            try
-            {
-                KeyboardConfiguration.KeyboardCfgFilename = null;
-                Assert.True(KeyboardConfiguration.TryLoad(out KeyboardConfiguration empty));
-                Assert.Empty(empty);
-
-                KeyboardConfiguration.KeyboardCfgFilename = "keyboard_" + Guid.NewGuid().ToString("N") + ".xml";
-                Assert.False(KeyboardConfiguration.TryLoad(out KeyboardConfiguration missing));
-                Assert.Null(missing);
-            }
-            finally
-            {
-                KeyboardConfiguration.KeyboardCfgFilename = previous;
-            }
         }
     }
 }

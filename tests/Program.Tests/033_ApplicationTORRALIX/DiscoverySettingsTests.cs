@@ -1,17 +1,17 @@
 using System;
 using System.IO;
-using System.Text.Json;
 using Application.TORRALIX.Common;
 using Application.TORRALIX.DiscoveryService.UI.Data;
 using Application.TORRALIX.DiscoveryService.UI.Services;
 using Application.TORRALIX.DiscoveryService.UI.ViewModels;
+using Microsoft.Extensions.Hosting;
 using Xunit;
 
 namespace Program.Tests.ApplicationTORRALIX
 {
-    // The discovery tool's settings: the settings view model is bound to the saved model as
-    // MainWindowViewModel binds them, and SettingsService saves discovery_service_settings.json on
-    // every change. The services' timers are WPF's, so only the paths that reach no service run here.
+    // The discovery tool's settings: MainWindowViewModel binds the settings view model to the saved
+    // model, and SettingsService saves discovery_service_settings.json on every change. The services'
+    // timers are WPF's, so only the paths that reach no service run here.
     public class DiscoverySettingsTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "discovery-settings-" + Guid.NewGuid().ToString("N"));
@@ -25,28 +25,27 @@ namespace Program.Tests.ApplicationTORRALIX
         }
 
         [Fact]
-        public void EditingTheSettingsViewModelSavesTheSettingsFile()
+        public void EditingTheMainWindowsSettingsSavesTheSettingsFile()
         {
+            // App's start builds the host with NDIApplication.Build, which needs WPF's types; an empty
+            // host stands for it (no Access Manager settings).
+            typeof(NDIApplication).GetProperty(nameof(NDIApplication._Host)).SetValue(null, new HostBuilder().Build());
             var store = new ApplicationSettingsService(_folder);
             var settings = store.Load<DiscoveryServiceSettings>();
+            // No valid address, so the window's start contacts no service (their timers are WPF's).
+            settings.DiscoverySettingsModel.IPAddressString = "";
             _ = new SettingsService(store, settings);
-            var viewModel = new DiscoverySettingsViewModel();
+            var listener = new ListenerService();
+            // Its finaliser would reach the WPF timer, which is not on this machine.
+            GC.SuppressFinalize(listener);
 
-            settings.DiscoverySettingsModel.CopyTo(viewModel);
-            viewModel.CopyTo(settings.DiscoverySettingsModel);
-            using var binding = viewModel.ReactiveBindTwoWay(settings.DiscoverySettingsModel);
+            var main = new MainWindowViewModel(new DiscoverySettingsViewModel(), settings, new FinderService(), listener, new NDILauncherService("help"));
+            Assert.Equal(2u, main.SelectedTab);
+            Assert.Equal(EConnectionState.Disconnected, main.SettingsViewModel.ConnectionState);
 
-            viewModel.UseLocalHost = true;
-            viewModel.IPAddressString = "discovery.example";
-            settings.SelectedTab = 1;
-
-            var path = Path.Combine(_folder, "discovery_service_settings.json");
-            using (var saved = JsonDocument.Parse(File.ReadAllText(path)))
-            {
-                var model = saved.RootElement.GetProperty("DiscoverySettingsModel");
-                Assert.True(model.GetProperty("uselocalhost").GetBoolean());
-                Assert.Equal("discovery.example", model.GetProperty("ipaddressstring").GetString());
-            }
+            main.SettingsViewModel.UseLocalHost = true;
+            main.SettingsViewModel.IPAddressString = "discovery.example";
+            main.SelectedTab = 1;
 
             var reloaded = new ApplicationSettingsService(_folder).Load<DiscoveryServiceSettings>();
             Assert.Equal(1u, reloaded.SelectedTab);
@@ -55,7 +54,7 @@ namespace Program.Tests.ApplicationTORRALIX
 
             // A change on the saved side reaches the view model too.
             settings.DiscoverySettingsModel.ShowSenderAdvertiserOnly = true;
-            Assert.True(viewModel.ShowSenderAdvertiserOnly);
+            Assert.True(main.SettingsViewModel.ShowSenderAdvertiserOnly);
         }
 
         [Fact]

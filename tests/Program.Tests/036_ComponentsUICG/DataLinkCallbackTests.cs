@@ -1,15 +1,16 @@
 using System;
 using System.Threading;
 using Components.UI.CG;
-using FrameWork.Communication4.CLR;
 using FrameWork.Data.DataLink;
 using Framework.UI.Video;
+using Framework.UI.Video.DataLink;
 using Xunit;
 
 namespace Program.Tests.ComponentsUICG
 {
     /// <summary>
-    /// The title editors watch the DataLink settings through a state that calls their
+    /// Stands for TitleEditWindow and TitleEditControl (036's first-commit callers, WPF, so they do
+    /// not run here): they watch the DataLink settings through a state that calls their
     /// OnDataLinkChanged, so a title's DataLink images are redrawn when a key changes.
     /// </summary>
     public class DataLinkCallbackTests
@@ -31,9 +32,8 @@ namespace Program.Tests.ComponentsUICG
             // As TitleEditWindow and TitleEditControl make it.
             var editorState = new VmStateData<settings.Builder>("DataLink.settings", new DataLinkCallback(editor));
 
-            var writer = new StateData<settings.Builder>("DataLink.settings", settings.CreateBuilder());
-            writer.GetData().AddDatabase(settings.Types.key_value_type.CreateBuilder().SetKey("Title" + Guid.NewGuid().ToString("N")).SetValue("logo.png"));
-            Assert.True(writer.ChangedAndSync());
+            // A key set through 018's DataLink, as the DataLink panels set it.
+            DataLinkStateData.GetDataLinkStateData().SetKey("Title" + Guid.NewGuid().ToString("N"), "logo.png");
 
             Assert.True(editor.Changed.Wait(TimeSpan.FromSeconds(10)));
             GC.KeepAlive(editorState);

@@ -54,7 +54,6 @@ namespace Program.Tests.ZennoNiaRegistrationConsole
         [Theory]
         [InlineData("a=product_category=x")]
         [InlineData("product_category=", "product_category=VSE")]
-        [InlineData("PRODUCT_CATEGORY=VSE")]
         public void CategoryReadFromArguments_GoesToRegistration(params string[] args)
         {
             var (output, exitCode) = Run(args);

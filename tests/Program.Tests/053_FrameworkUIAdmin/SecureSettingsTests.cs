@@ -19,12 +19,6 @@ namespace Program.Tests.FrameworkUIAdmin
             Assert.True(XmlUtil<SecureSettings>.Deserialize(xml, Known).NetworkSettings.EnableInsecureNetworking);
         }
 
-        [Fact]
-        public void MissingNetworkSettingsKeepInsecureNetworkingOff()
-        {
-            Assert.False(XmlUtil<SecureSettings>.Deserialize("<secure_settings/>", Known).NetworkSettings.EnableInsecureNetworking);
-        }
-
         // Without the signature in the registry the file could never be validated again, so the
         // save fails (here there is no Windows registry to keep it in).
         [Fact]

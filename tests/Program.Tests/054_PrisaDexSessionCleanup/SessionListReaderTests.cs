@@ -5,8 +5,10 @@ using Xunit;
 
 namespace Program.Tests.PrisaDexSessionCleanup
 {
-    // The cleanup exports every clip of a session's clip lists and playlists, as the replay saves
-    // them, before it deletes the session.
+    // Stands for ProgressWindow's cleanup run (054's first-commit caller, a WPF window, so it does not
+    // run here): GatherClipLists/GatherPlaylists and ExtractFromCliplist/ExtractFromPlaylist export
+    // every clip of a session's clip lists and playlists, as the replay saves them, before the
+    // session is deleted.
     public sealed class SessionListReaderTests : IDisposable
     {
         private readonly string m_dir = Path.Combine(Path.GetTempPath(), "p054-" + Guid.NewGuid().ToString("N"));
@@ -57,6 +59,9 @@ namespace Program.Tests.PrisaDexSessionCleanup
             Assert.Equal(@"*0*\imports\a.mov", imported.FilePath);
             // A clip still open at the end of its file runs to the last frame.
             Assert.Equal((30, int.MaxValue), imported.GetInOutFrames("a.mov"));
+
+            // Read as empty, a damaged list would let its session be deleted with nothing exported.
+            Assert.ThrowsAny<Exception>(() => new ClipListReader(Write("ClipList1", "<clip_list name=\"CLIPS 2\"><clip id=\"1\"")));
         }
 
         [Fact]
@@ -85,17 +90,8 @@ namespace Program.Tests.PrisaDexSessionCleanup
             Assert.Equal(-1, file.InputNum);
             Assert.Equal(@"?MEDIA01?clips\b.mov", file.FilePath);
             Assert.Equal((0, 50), file.GetInOutFrames("b.mov"));
-        }
 
-        [Fact]
-        public void UnreadableListThrowsRatherThanReadingAsEmpty()
-        {
-            // Read as empty, a damaged list would let its session be deleted with nothing exported.
-            string clips = Write("ClipList1", "<clip_list name=\"CLIPS 2\"><clip id=\"1\"");
-            string playlist = Write("Playlist1", "");
-
-            Assert.ThrowsAny<Exception>(() => new ClipListReader(clips));
-            Assert.ThrowsAny<Exception>(() => new PlayListReader(playlist));
+            Assert.ThrowsAny<Exception>(() => new PlayListReader(Write("Playlist1", "")));
         }
     }
 }

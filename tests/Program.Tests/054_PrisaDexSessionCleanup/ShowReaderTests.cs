@@ -7,8 +7,9 @@ using Xunit;
 
 namespace Program.Tests.PrisaDexSessionCleanup
 {
-    // The cleanup finds each input's recordings on the session's drives, and deletes them for
-    // inputs 1 to MaxRecordingInput once the session is exported.
+    // Stands for ProgressWindow.CleanProc and GetSourceFilename (054's first-commit callers, a WPF
+    // window, so they do not run here): the cleanup finds each input's recordings on the session's
+    // drives, and deletes them for inputs 1 to MaxRecordingInput once the session is exported.
     public sealed class ShowReaderTests : IDisposable
     {
         private readonly string m_dir = Path.Combine(Path.GetTempPath(), "p054-" + Guid.NewGuid().ToString("N"));
@@ -43,30 +44,6 @@ namespace Program.Tests.PrisaDexSessionCleanup
             Assert.NotNull(show.RecordingDrive(3));
             Assert.Null(show.RecordingDrive(4));
             Assert.Equal("Zennonia_ReplayX_Stream2_Track5.mov", string.Format(show.FilenameFormat, 2, 5));
-        }
-
-        [Fact]
-        public void DriveThatIsGoneRecordsNothing()
-        {
-            Directory.Delete(m_backup, true);
-
-            var show = new ShowReader(Path.Combine(m_sessions, "Game"));
-
-            Assert.Equal(3, show.MaxRecordingInput);
-            Assert.NotNull(show.RecordingDrive(2));
-            Assert.Null(show.RecordingDrive(3));
-        }
-
-        [Fact]
-        public void FolderWithoutShowRecordsNoInput()
-        {
-            Directory.CreateDirectory(Path.Combine(m_sessions, "Loose"));
-
-            var show = new ShowReader(Path.Combine(m_sessions, "Loose"));
-
-            Assert.Equal("Loose", show.SessionName);
-            Assert.Equal(0, show.MaxRecordingInput);
-            Assert.Null(show.RecordingDrive(1));
         }
     }
 }

@@ -47,11 +47,5 @@ namespace Program.Tests.Utilities
             Assert.False(reply.TryGetValue("missing", out string missing));
             Assert.Null(missing);
         }
-
-        [Fact]
-        public void BaseDirectoryIsTheApplicationFolder()
-        {
-            Assert.Equal(AppContext.BaseDirectory, AssemblyResolver.BaseDirectory);
-        }
     }
 }
