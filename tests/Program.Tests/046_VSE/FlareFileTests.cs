@@ -5,9 +5,10 @@ using Xunit;
 
 namespace Program.Tests.VSE
 {
-    // Lens flares: FlareControl and MainWindow.OnAddFlareClicked open a .flare as a FlareFile; the
-    // layer keeps its FilePath and the flare menu shows its BaseName. An invalid file throws, and
-    // the callers then leave the flare unset.
+    // Lens flares. FlareFile stands for its first-commit callers, which need WPF: FlareControl
+    // (SetLayer, Browse_Click, RecentMenu_Click) and MainWindow.OnAddFlareClicked open a .flare as a
+    // FlareFile, the layer keeps its FilePath and the flare menu shows its BaseName; an invalid file
+    // throws, and they then leave the flare unset.
     public class FlareFileTests : IDisposable
     {
         private readonly string m_dir = Path.Combine(Path.GetTempPath(), "p046_" + Guid.NewGuid().ToString("N"));
@@ -23,28 +24,21 @@ namespace Program.Tests.VSE
         }
 
         [Fact]
-        public void OpensAFlareUnderItsPathAndName()
+        public void OpensAValidFlareAndRefusesAnInvalidOne()
         {
-            string path = Path.Combine(m_dir, "sun_flare.flare");
-            File.WriteAllText(path, "flare");
+            string valid = Path.Combine(m_dir, "sun_flare.flare");
+            File.WriteAllText(valid, "flare");
+            string empty = Path.Combine(m_dir, "empty.flare");
+            File.WriteAllText(empty, "");
+            string picture = Path.Combine(m_dir, "picture.png");
+            File.WriteAllText(picture, "not a flare");
 
-            var flare = new FlareFile(path);
+            var flare = new FlareFile(valid);
 
-            Assert.Equal(path, flare.FilePath);
-            Assert.Equal("sun_flare", flare.BaseName);
-        }
-
-        [Theory]
-        [InlineData("empty.flare", "")]
-        [InlineData("picture.png", "not a flare")]
-        [InlineData("missing.flare", null)]
-        public void RefusesAnInvalidFlare(string name, string content)
-        {
-            string path = Path.Combine(m_dir, name);
-            if (content != null)
-                File.WriteAllText(path, content);
-
-            Assert.ThrowsAny<Exception>(() => new FlareFile(path));
+            Assert.Equal((valid, "sun_flare"), (flare.FilePath, flare.BaseName));
+            Assert.ThrowsAny<Exception>(() => new FlareFile(empty));
+            Assert.ThrowsAny<Exception>(() => new FlareFile(picture));
+            Assert.ThrowsAny<Exception>(() => new FlareFile(Path.Combine(m_dir, "missing.flare")));
         }
     }
 }

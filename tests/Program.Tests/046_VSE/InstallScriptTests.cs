@@ -7,9 +7,10 @@ using Xunit;
 
 namespace Program.Tests.VSE
 {
-    // Create installer: Installer loads the shipped template (VSE.Resources.InstallerTemplate.iss)
-    // and writes InstallScript.iss into the build folder, its #define lines ahead of the template,
-    // for Inno Setup's ISCC.exe to compile.
+    // Create installer: the Installer window (Create_Button_Click, WPF) loads the shipped template
+    // (VSE.Resources.InstallerTemplate.iss) and writes InstallScript.iss into the build folder
+    // through InstallScript.Write, its #define lines ahead of the template, for Inno Setup's
+    // ISCC.exe to compile.
     public class InstallScriptTests : IDisposable
     {
         private readonly string m_dir = Path.Combine(Path.GetTempPath(), "p046_" + Guid.NewGuid().ToString("N"));
@@ -65,13 +66,9 @@ namespace Program.Tests.VSE
             var used = Regex.Matches(string.Join("\n", lines), @"\{#(\w+)\}").Select(m => m.Groups[1].Value);
             Assert.All(used, name => Assert.True(defined.Contains(name) || guarded.Contains(name), name));
             Assert.Contains("[Files]", script);
-        }
 
-        [Fact]
-        public void ChosenFilesAddTheirDefines()
-        {
-            string script = Write(false);
-
+            // The files the user chose (not the defaults) add their defines.
+            script = Write(false);
             Assert.Contains("#define UseCustomBackground 1", script);
             Assert.Contains("#define ZennoNiaLicense \"eula.rtf\"", script);
             Assert.Contains("#define ZennoNiaReadme \"readme.txt\"", script);
