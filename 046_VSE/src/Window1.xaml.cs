@@ -819,7 +819,7 @@ namespace VSE
             }
             filetoload = filename;
             OpenProgress("Loading Project", System.IO.Path.GetFileNameWithoutExtension(filename), true, false);
-            new Thread(new ThreadStart(new BeginLoadDelegate(BeginLoad))) { IsBackground = true }.Start();
+            new Thread(new ThreadStart(BeginLoad)) { IsBackground = true }.Start();
         }
 
         /// <summary>
