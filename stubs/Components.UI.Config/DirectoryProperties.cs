@@ -100,6 +100,14 @@ namespace Components.UI.Config
             NDIE_MASTER = Sessions + (1 << 24),
             Custom = NDIE_MASTER + (1 << 24),
             holoset_projects = Custom + (1 << 24),
+            // 046's folders: live-input previews, lens flares, frame templates, the default
+            // folder, the session folder and effects.
+            PreviewSource = holoset_projects + (1 << 24),
+            VSELensFlares = PreviewSource + (1 << 24),
+            FrameTemplate = VSELensFlares + (1 << 24),
+            Default = FrameTemplate + (1 << 24),
+            SessionFolder = Default + (1 << 24),
+            Effect = SessionFolder + (1 << 24),
             // The launchers' names for kinds above (039, 060).
             Session = Sessions,
             SESSIONROOT = Sessions,
@@ -111,8 +119,8 @@ namespace Components.UI.Config
             Macro = Macros,
             PSDParts = Photoshop,
             XD_CONFIG = CONFIG,
-            Effects = holoset_projects + (1 << 24),
-            Masks = Effects + (1 << 24),
+            Effects = Effect,
+            Masks = Effect + (1 << 24),
             Preset = Masks + (1 << 24),
             Browse = Preset + (1 << 24),
             Extra = Browse + (1 << 24),
@@ -160,17 +168,19 @@ namespace Components.UI.Config
         }
 
         /// <summary>
-        /// Adds a folder for a kind of content, as the configuration's &lt;dir&gt; does; false
-        /// (and nothing added) for an empty path. The callers' third argument names the
-        /// subfolders to show, which no caller here reads.
+        /// Makes <paramref name="path"/> the one folder of the kind (with its trailing separator);
+        /// false when no path is given. Every caller gives an empty name, which is not kept.
         /// </summary>
-        public static bool SetProperties(ShortcutType type, string path, string subFolders = "")
+        public static bool SetProperties(ShortcutType type, string path, string name = "")
         {
             if (string.IsNullOrEmpty(path))
-            {
                 return false;
+            if (!path.EndsWith(Path.DirectorySeparatorChar.ToString()) && !path.EndsWith("\\"))
+                path += Path.DirectorySeparatorChar;
+            lock (ms_lock)
+            {
+                ms_directories[type] = new List<string> { path };
             }
-            AddDirectory(type, path);
             return true;
         }
 

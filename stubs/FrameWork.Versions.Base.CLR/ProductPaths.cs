@@ -18,9 +18,9 @@ namespace FrameWork.Versions.Base.CLR
         /// <summary>
         /// The product's configuration folder: the first of GetConfigurationPaths.
         /// </summary>
-        public static string GetConfigurationPath(ProductCategory category, bool isZennoNiaProduct)
+        public static string GetConfigurationPath(ProductCategory category, bool lw = false)
         {
-            return GetConfigurationPaths(category)[0];
+            return GetConfigurationPaths(category, lw)[0];
         }
 
         /// <summary>
