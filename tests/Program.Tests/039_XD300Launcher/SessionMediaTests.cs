@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Xml.Linq;
+using Components.UI.Config;
+using Modules2.Replay.WPF;
+using XD300_Launcher;
+using Xunit;
+
+namespace Program.Tests.XD300Launcher
+{
+    // A session's media lie in its folder in each "session_dirs" folder of the launcher
+    // configuration, which the launcher reads with ConfigParser.
+    public sealed class SessionMediaTests : IDisposable
+    {
+        private readonly string m_root = Directory.CreateTempSubdirectory("p039").FullName;
+        private readonly string m_clips;
+
+        public SessionMediaTests()
+        {
+            m_clips = Path.Combine(m_root, "Clips");
+            new ConfigParser("3P2", "Game", null).Parse(new XElement("product",
+                new XElement("directories", new XElement("dir", new XAttribute("tag", "session_dirs"), new XAttribute("path", m_clips)))), false);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_root, true);
+        }
+
+        // A backup copies the session's folder away; a restore merges the copy back over it, so
+        // lost files return and the copy is gone.
+        [Fact]
+        public void BackedUpSessionFolderIsRestored()
+        {
+            string session = Path.Combine(m_clips, "Game");
+            Directory.CreateDirectory(Path.Combine(session, "Take 1"));
+            File.WriteAllText(Path.Combine(session, "a.mov"), "clip");
+            File.WriteAllText(Path.Combine(session, "Take 1", "b.mov"), "take");
+            var agent = new BackupAgent("Game");
+            Assert.True(agent.IsFileInternalToSession(Path.Combine(session, "Take 1", "b.mov")));
+
+            string backup = Path.Combine(m_root, "backup", "Clips");
+            agent.CopyDirectory(session, backup);
+            File.Delete(Path.Combine(session, "a.mov"));
+            Directory.Delete(Path.Combine(session, "Take 1"), true);
+            agent.MoveDirectory(backup, session);
+
+            Assert.Equal("clip", File.ReadAllText(Path.Combine(session, "a.mov")));
+            Assert.Equal("take", File.ReadAllText(Path.Combine(session, "Take 1", "b.mov")));
+            Assert.False(Directory.Exists(backup));
+        }
+
+        [Fact]
+        public void FilesOutsideTheSessionOrMissingAreExternal()
+        {
+            File.WriteAllText(Path.Combine(m_root, "outside.mov"), "clip");
+            var agent = new BackupAgent("Game");
+            Assert.False(agent.IsFileInternalToSession(Path.Combine(m_root, "outside.mov")));
+            Assert.False(agent.IsFileInternalToSession(Path.Combine(m_clips, "Game", "gone.mov")));
+            Assert.Throws<DirectoryNotFoundException>(() => agent.CopyDirectory(Path.Combine(m_root, "none"), Path.Combine(m_root, "copy")));
+        }
+
+        // Exporting reads the recording's index: the 16-byte header packs the frame rate code and
+        // the scan; a cut-off record is refused.
+        [Fact]
+        public void IndexHeaderGivesTheFrameRateAndScan()
+        {
+            var bytes = new byte[16];
+            BitConverter.GetBytes((ushort)1920).CopyTo(bytes, 8);
+            BitConverter.GetBytes((ushort)1080).CopyTo(bytes, 10);
+            BitConverter.GetBytes((ushort)((7 << 6) | (1 << 10))).CopyTo(bytes, 12);
+            using (var reader = new BinaryReader(new MemoryStream(bytes)))
+            {
+                Assert.True(IndexLoader.Read(reader, out MpgHeader header));
+                Assert.Equal(1080, header.yRes);
+                Assert.Equal(60000.0 / 1001.0, header.FrameRate, 6);
+                Assert.True(header.Progressive);
+            }
+            using (var reader = new BinaryReader(new MemoryStream(new byte[10])))
+            {
+                Assert.False(IndexLoader.Read(reader, out MpgHeader header));
+            }
+        }
+    }
+}
