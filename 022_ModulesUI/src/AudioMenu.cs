@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Components.UI.Ext;
-using SurfaceMenu;
+using static Modules.UI.SurfaceMenu;
 using Framework.UI.Video.External;
 using Components.UI.Shortcuts;
 

@@ -11,13 +11,11 @@ using ColumnList = Components.UI.Switcher.ColumnList;
 using Microsoft.Win32;
 using System.Windows.Media;
 using System.ComponentModel;
-using Components.UI.Config.Interfaces;
 using System.Xml.Linq;
 using Components.UI.DDR;
 using Components.UI.Services.Interfaces.Entities;
 using Framework.UI;
 using System.Windows;
-using Components.UI.Macros.Gestures;
 using System.Diagnostics;
 using Components.UI.Ext;
 

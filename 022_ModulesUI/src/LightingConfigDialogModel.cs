@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using Framework.UI;
-using LEDControl;
+using static Modules.UI.LEDControl;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;

@@ -10,7 +10,6 @@ using Components.UI.Styles;
 using Components.UI.Switcher;
 using Components.UI.WindowedControls;
 using Framework.UI;
-using Framework.UI.Converters;
 using Framework.UI.Graphics;
 using Framework.UI.Video.Events;
 using FrameWork.Versions.CLR;

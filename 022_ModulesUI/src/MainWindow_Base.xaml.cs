@@ -12,15 +12,12 @@ using System.Windows.Threading;
 
 using Microsoft.Win32;
 
-using Modules.UI.TitlePanel;
 using Modules.UI.Importing;
 using Modules.UI.OutputConfig;
 
-using FrameWork.Communication.CLR;
 using FrameWork.Versions.CLR;
 using FrameWork.Versions.Base.CLR;
 using FrameWork.Win32Utilities;
-using FrameWork.Win32Utilities.CLR;
 
 using Framework.UI;
 using Framework.UI.Admin;
@@ -30,8 +27,6 @@ using Framework.UI.Video;
 using Framework.UI.Video.External;
 using Framework.UI.Video.Macros;
 using Framework.UI.Video.Switcher;
-using Framework.UI.Video.__Status;
-using Framework.UI.Video.__Main;
 using Framework.Publishing;
 using Framework.Versions;
 
@@ -45,7 +40,6 @@ using Components.UI.Macros;
 using Components.UI.Publishing;
 using Components.UI.Record;
 using Components.UI.RemoteStreaming;
-using Components.UI.Services.Interfaces.Core.Surfaces;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Services.Services;
@@ -53,7 +47,6 @@ using Components.UI.Shortcuts;
 using Components.UI.Styles;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces;
-using Components.UI.UpdateStream;
 using Components.UI.VideoControls;
 using Components.UI.WindowedControls;
 
@@ -62,18 +55,11 @@ using Components.UI.StreamUpdate;
 using Components.UI.FileBrowsers;
 
 
-using ZennoNiaTopBar.Messages.Incoming;
 
-using Components.UI.WindowedControls.Views;
-using Components.UI.WindowedControls.VideoFilterControls;
 
-using Modules.UI.Web;
 
-using Framework.UI.Video.Presets;
 using System.ComponentModel;
-using Framework.UI.BusinessLogic;
 using System.Collections.Immutable;
-using Components.UI.LiveStory.BusinessLogic;
 
 namespace Modules.UI
 {

@@ -15,7 +15,6 @@ using Components.UI.Styles;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Interfaces.Views;
-using FrameWork.Versions.CLR.Interfaces;
 using Framework.UI.Localization;
 using Strings = Framework.UI.Localization.Strings;
 

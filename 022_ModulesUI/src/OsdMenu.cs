@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 
 using Components.UI.PTZ.Models;
-using SurfaceMenu;
+using static Modules.UI.SurfaceMenu;
 using Components.UI.Shortcuts;
 using Components.UI.Config;
 

@@ -24,7 +24,6 @@ namespace Modules.UI
     using Framework.UI.Localization;
     using Framework.UI.Video;
     using Framework.UI.Video.HardwareCodecs.Switcher;
-    using Framework.UI.Video.HardwareCodecs.Xml;
     using Modules.UI.OutputConfig;
     using Microsoft.Win32;
     

@@ -15,15 +15,12 @@ using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Ext;
 using Components.UI.Ext.Controls;
-using Components.UI.Ext.Controls.Video;
-using Components.UI.Helpers;
 using Components.UI.Macros;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
 
-using Framework.UI.Video.Ext;
 using Framework.UI.Video.HardwareCodecs.Switcher;
 using Framework.UI.Video.Network.Output;
 using Framework.UI.Video.WebServer;

@@ -1,6 +1,6 @@
 using System;
 using Components.UI.Shortcuts;
-using SurfaceMenu;
+using static Modules.UI.SurfaceMenu;
 
 namespace Modules.UI
 {

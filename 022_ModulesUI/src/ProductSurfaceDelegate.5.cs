@@ -4,7 +4,6 @@ using Components.UI.Services.Services;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
 using FrameWork.Debug.CLR;
-using Framework.Macros;
 using Framework.UI.Localization;
 using Modules.UI.Shortcut_Delegates.StripMacroUtil;
 using System;
@@ -13,7 +12,6 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
 using System.Text;
-using static Modules.UI.NxGenCSBanks;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 
 namespace Modules.UI

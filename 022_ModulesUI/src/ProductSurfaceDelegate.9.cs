@@ -5,36 +5,19 @@ using System.Collections.Concurrent;
 
 
 using FrameWork.Win32Utilities;
-using FrameWork.Communication;
 using FrameWork.Versions.Base.CLR;
 
-using Components.UI.AudioMixer.Entities;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Entities;
 using Components.UI.CG;
-using Components.UI.CG.Entities;
-using Components.UI.CG.Entities.Templates.Parameters;
-using Components.UI.Config.Entities;
-using Components.UI.DDR.Entities;
 using Components.UI.IsoMonitors;
-using Components.UI.Ext.Entities;
-using Components.UI.Ext.Templates;
-using Components.UI.Ext.Templates.Age;
 using Components.UI.LiveStory;
-using Components.UI.Publishing.Entities;
-using Components.UI.Publishing.Entities.Templates;
-using Components.UI.Publishing.Entities.Templates.Parameters;
-using Modules.UI.Entities;
 using Components.UI.Macros;
 using Components.UI.Macros.Controls;
-using Components.UI.Macros.Services;
 using Components.UI.Config;
-using Components.UI.Switcher.TwoMEs;
 using Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 using Components.UI.Controls;
-using Modules.UI.Shortcut_Delegates.Macros;
 using Components.UI.PTZ;
-using Modules.UI.Entities.Templates;
 
 namespace Modules.UI
 {

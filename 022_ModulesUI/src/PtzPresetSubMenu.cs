@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using SurfaceMenu;
+using static Modules.UI.SurfaceMenu;
 using Components.UI.Shortcuts;
 
 namespace Modules.UI

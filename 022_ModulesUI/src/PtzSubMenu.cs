@@ -1,6 +1,6 @@
 using System;
 
-using SurfaceMenu;
+using static Modules.UI.SurfaceMenu;
 using Components.UI.Shortcuts;
 
 namespace Modules.UI

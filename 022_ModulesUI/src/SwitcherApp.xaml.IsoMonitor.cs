@@ -15,7 +15,6 @@ using System.Collections.Specialized;
 using System.Windows.Automation;
 using System.Windows.Data;
 using Components.UI.VideoControls;
-using Components.UI.LiveStory.Controls.MultipleTraces;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Components.UI.Switcher.Interfaces.Constants;

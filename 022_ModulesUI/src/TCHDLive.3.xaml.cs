@@ -16,9 +16,7 @@ using System.Windows.Media.Animation;
 using System.Xaml;
 using Components.UI.CG;
 using Components.UI.Config;
-using Components.UI.Control;
 using Components.UI.Controls.ControlsHelper;
-using Components.UI.Controls.TextEffects;
 using Components.UI.Ext;
 using Components.UI.IsoMonitors;
 using Components.UI.Macros;
@@ -26,8 +24,6 @@ using Components.UI.Publishing;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
 using Components.UI.VideoControls;
-using Components.UI.Video.Switcher;
-using FrameWork.Win32Utilities.CLR;
 using Framework.UI.Video;
 using FrameWork.Versions.CLR;
 using System.Timers;
@@ -40,18 +36,9 @@ using Components.UI.Services.Interfaces.Services;
 using Components.UI.Switcher.Interfaces;
 using FrameWork.Data.CLR;
 using Framework.UI.Graphics;
-using Framework.UI.Security;
 using System.Net.Http;
-using Components.UI.Switcher.Machina;
 using Components.UI.LiveStory;
-using Framework.UI.CustomIo;
-using Components.UI.Services.Interfaces.Controllers;
-using Components.UI.IsoMonitors.Interfaces;
-using Components.UI.Switcher.Command;
-using Framework.UI.Video.Interfaces;
-using Components.UI.ResourceLoader;
 using Components.UI.PTZ;
-using Components.UI.Events;
 
 namespace Modules.UI
 {

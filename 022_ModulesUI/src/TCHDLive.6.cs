@@ -20,11 +20,7 @@ namespace Modules.UI
 
   using FrameWork;
   using FrameWork.Communication4.CLR;
-  using FrameWork.Communications4;
-  using FrameWork.Runtime;
-  using FrameWork.UI;
   using FrameWork.Win32Utilities;
-  using FrameWork.Win32Utilities.CLR;
   using FrameWork.Data.WebServer.dictionary;
   using Framework.Licensing;
   using Framework.Licensing.Data;
@@ -32,7 +28,6 @@ namespace Modules.UI
   using Framework.UI.Admin;
   using Framework.UI.Localization;
 
-  using Components.UI.InputsCrosspoint;
   using Components.UI.CG;
   using Components.UI.Config;
   using Components.UI.Controls;

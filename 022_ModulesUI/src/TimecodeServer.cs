@@ -9,7 +9,6 @@ namespace Modules.UI {
     using FrameWork.Communication3.CLR;
     using Components.UI.DDR;
     using Framework.UI;
-    using Framework.UI.Video.WebServer.Controls;
     using Framework.UI.Video.WebServer;
     using Framework.UI.Video;
     using Components.UI.Config;

@@ -2,7 +2,6 @@ using Components.UI.Shortcuts;
 using Framework.Licensing;
 using System;
 using System.Runtime.CompilerServices;
-using Modules.UI.ModifierKeyDefinitions;
 using System.Windows.Forms;
 using Framework.UI.Admin;
 using Delegate = Components.UI.Shortcuts.Delegate;

@@ -10,9 +10,7 @@ namespace Modules.UI
     using FrameWork.Communication3.CLR;
     using FrameWork.Communication4.CLR;
     using FrameWork.Data;
-    using FrameWork.UI.Localization;
     using FrameWork.Versions.CLR;
-    using FrameWork.IO.CLR;
     using Components.UI.Config;
     using Components.UI.Shortcuts;
     using Components.UI.Controls;

@@ -9,7 +9,6 @@ using Components.UI.Controls;
 using Components.UI.Macros;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
-using Framework.Communication;
 using Framework.UI;
 using Framework.UI.Localization;
 

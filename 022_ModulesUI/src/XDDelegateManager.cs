@@ -3,9 +3,7 @@ using Components.UI.LiveStory;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
 using Components.UI.AudioMixer;
-using FrameWork.Data.CLR.Constants;
 using FrameWork.Win32Utilities;
-using Modules.UI.Macros;
 using Components.UI.Config;
 using FrameWork.Versions.CLR;
 using System;
@@ -18,8 +16,6 @@ using System.Windows.Data;
 using NDIResource = Components.UI.Shortcuts.Delegate;
 using Message = FrameWork.Communication.CLR.Message;
 using LazyNDItoSurfaceConnection = Components.UI.Controls.Utilities.LazySingleton<Modules.UI.Shortcut_Delegates.NxGenCS.NDItoSurfaceConnection>;
-using Component.UI.Base;
-using Modules.UI.ShortcutDelegates.Delegates;
 using Modules.UI.Shortcut_Delegates.NxGenCS;
 
 using Components.UI.Switcher.Entities;

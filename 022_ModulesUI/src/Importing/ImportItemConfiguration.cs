@@ -4,7 +4,6 @@ using Components.UI.Controls;
 using Components.UI.Services.Interfaces.Entities;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using Components.UI.Services.Interfaces.Messages;
 using Modules.UI.Importing;
 using System.Diagnostics;
 

@@ -1,5 +1,4 @@
 using System.Collections;
-using Framework.Log;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Services.Interfaces.Services.InputService;

@@ -1,4 +1,4 @@
-using System; using System.Collections.Generic; using System.Linq; using System.Text; using System.Threading.Tasks; using Application.Resources; using Components.UI.Controls; using Components.UI.Services.Interfaces.Services; using Components.UI.Services.Interfaces.Entities;
+using System; using System.Collections.Generic; using System.Linq; using System.Text; using System.Threading.Tasks; using Components.UI.Controls; using Components.UI.Services.Interfaces.Services; using Components.UI.Services.Interfaces.Entities;
 
 
 namespace Modules.UI.Importing.ViewModels

@@ -2,7 +2,6 @@ using Components.UI.Switcher;
 using Components.UI.Shortcuts;
 using FrameWork.Win32Utilities;
 using Modules.UI.ViewModels;
-using Modules.UI.Views.Control;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -12,7 +12,6 @@ using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Interfaces.Constants;
 using FrameWork.Versions.Base.CLR;
 using FrameWork.Versions.CLR;
-using Components.UI.Shortcuts.Interfaces;
 using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS

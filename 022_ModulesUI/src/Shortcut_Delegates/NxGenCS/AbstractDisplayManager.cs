@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FrameWork.UI.Shortcuts;
 using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro;
 using Components.UI.Switcher;
 

@@ -1,5 +1,4 @@
 using Components.UI.Controls;
-using Components.UI.Ext.Config;
 using Components.UI.Switcher.Entities;
 using Components.UI.Record;
 using Components.UI.Record.Models;
@@ -13,7 +12,7 @@ using FrameWork.Win32Utilities;
 using Modules.UI;
 using Modules.UI.Shortcut_Delegates.NxGenCS;
 using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro;
-using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.StripeRow;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.StripeRow;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -6,10 +6,8 @@ using Components.UI.Switcher;
 using Components.UI.PTZ.Models;
 
 using static Modules.UI.Shortcut_Delegates.NxGenCS.ProcessOutgoingMsgs;
-using static Modules.UI.Shortcut_Delegates.NxGenCS.SurfaceButtons;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.ShortcutGenerator;
 using Components.UI.Switcher.Models;
-using Modules.UI.Shortcut_Delegates.NxGenCS.Fairlight;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {

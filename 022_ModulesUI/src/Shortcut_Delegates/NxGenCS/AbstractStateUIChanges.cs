@@ -17,9 +17,7 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Linq;
 
-using static FrameWork.Win32Utilities.Interop.User32Methods;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.ProcessOutgoingMsgs;
-using static Modules.UI.Shortcut_Delegates.NxGenCS.SurfaceButtons;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {

@@ -4,11 +4,10 @@ using Ext = Components.UI.Controls.ControlsHelper;
 using Components.UI.Switcher;
 using FrameWork.Win32Utilities;
 
-using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.StripeRow;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.StripeRow;
 
 
 using static Modules.UI.Shortcut_Delegates.NxGenCS.ShortcutGenerator;
-using static Modules.UI.Shortcut_Delegates.NxGenCS.SurfaceButtons;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {

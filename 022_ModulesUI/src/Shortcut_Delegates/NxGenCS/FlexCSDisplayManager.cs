@@ -9,15 +9,12 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
 using System.Windows.Controls;
-using static JoystickMode;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.JoystickMode;
 using static Components.UI.Switcher.Interfaces.Constants;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 using Components.UI.PTZ.Models;
 using Components.UI.Controls;
 using System.Diagnostics;
-using static Components.UI.PTZ.Controls.clsVideoTCZoomCameraControlView;
-using static Components.UI.Switcher.Stripe;
-using Components.UI.Macros.Entities;
 using Components.UI.Switcher.Entities;
 using System.Xml.Linq;
 

@@ -1,4 +1,3 @@
-using Modules.UI.Shortcut_Delegates.NxGenCS.HelperClasses;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {

@@ -1,4 +1,3 @@
-using Modules.UI.Shortcut_Delegates.NxGenCS.HelperClasses;
 using System.Collections.Generic;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS

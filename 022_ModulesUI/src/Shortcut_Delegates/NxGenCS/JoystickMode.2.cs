@@ -1,5 +1,4 @@
 using Framework.UI;
-using FrameWork.Communication.CLR.x64;
 using Components.UI.Controls;
 using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro;
 using System;

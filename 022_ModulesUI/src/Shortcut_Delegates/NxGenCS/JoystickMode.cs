@@ -15,35 +15,14 @@ using Components.UI.Switcher;
 using Components.UI.VideoControls;
 using Components.UI.WebBrowser;
 using Components.UI.WindowedControls;
-using Framework.Communication.CLR.x64;
-using Framework.Control;
-using Framework.Control.XInputBridge;
-using Framework.Data;
-using Framework.Publishing.Recycling;
-using Framework.Video;
-using Modules.UI.Audio_Delegates.NxGenCS;
-using Modules.UI.CG_Delegates.NxGenCS;
-using Modules.UI.Macro_Delegates.NxGenCS;
-using Modules.UI.PTZ_Delegates.NxGenCS;
-using Modules.UI.PVMs.Bindings;
-using Modules.UI.Record_Delegates.NxGenCS;
-using Modules.UI.RemoteStreaming_Delegates.NxGenCS;
 using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro;
-using Modules.UI.Switcher_Delegates.NxGenCS;
-using Modules.UI.VideoControls_Delegates.NxGenCS;
 using Modules.UI.ViewModels;
-using Modules.UI.WindowedControls_Delegates.NxGenCS;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO.Pipes;
 using System.Windows;
 using System.Windows.Controls;
-using Framework.Data.NxGenCS;
-using Components.UI.DirectoryBrowser;
-using Framework.ViewModels;
-using Framework.Versions.Base;
-using Modules.UI.Searching_Delegates.NxGenCS;
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {
     public partial class JoystickMode

@@ -12,16 +12,13 @@ using System.Windows;
 using System.Xml.Linq;
 using Components.UI.AudioMixer;
 using Components.UI.Controls;
-using Components.UI.Controls.Settings;
-using Components.UI.Entities.Switcher;
 using Components.UI.Record;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Entities;
-using Components.UI.Switcher.Interfaces.Commands;
 using Components.UI.Switcher.Interfaces.Constants;
 using Framework.UI;
-using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.StripeRow;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.StripeRow;
 using Processing.Ndi;
 using FlipControl = Components.UI.Switcher.FlipControl;
 

@@ -7,7 +7,6 @@ global using DS = Modules.UI.Shortcut_Delegates.NxGenCS.ProcessOutgoingMsgs;
 #region Using Directives
 
 using Components.UI.CG;
-using Components.UI.CG.CG2011;
 using Components.UI.Controls;
 using FrameWork.Versions.Base.CLR;
 using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro;

@@ -1,6 +1,3 @@
-using Directory_Service;
-using NxConsts;
-using NxNet;
 using System;
 using System.Drawing.Drawing2D;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.ButtonCS;

@@ -1,4 +1,3 @@
-using Framework.UI.Switcher;
 using Components.UI;
 using System;
 

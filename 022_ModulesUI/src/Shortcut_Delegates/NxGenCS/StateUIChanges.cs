@@ -8,12 +8,9 @@ using System.Threading.Tasks;
 using Components.UI.AudioMixer;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher;
-using Components.UI.Switcher.ViewModels;
 using Components.UI.Shortcuts;
 using Components.UI.Config;
 using Components.UI.Controls;
-using Modules.UI.Stripes;
-using Modules.UI.Stripes.Data;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS

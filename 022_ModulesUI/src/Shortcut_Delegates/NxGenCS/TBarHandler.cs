@@ -8,20 +8,16 @@ using System.Text;
 using System.Windows;
 using System.Windows.Media.Converters;
 using FrameWork.Win32Utilities;
-using IFrameWork.UI.Admin;
-using IFrameWork.UI;
 using Constants = Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher;
 using Components.UI.Config;
-using Modules.UI.Switcher;
 using Components.UI.VideoControls.Interfaces;
 using Components.UI.Controls;
 using Components.UI.Controls.Utilities;
 
 using Controls = Components.UI.Controls;
 using Components.UI.Switcher.Interfaces.Models;
-using Components.UI.Controls.Samples.Movies;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {

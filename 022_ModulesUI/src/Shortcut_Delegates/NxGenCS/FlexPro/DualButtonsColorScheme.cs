@@ -1,9 +1,4 @@
 using FrameWork;
-using FrameWork.GPIO;
-using FrameWork.Ready;
-using FrameWork.UI.Video.ConfidenceMonitors;
-using FrameWork.UI.Video.FrameGrab;
-using Modules.UI.Shortcuts;
 using Components.UI.CG;
 using Components.UI.Config;
 using Components.UI.RemoteStreaming;
@@ -13,27 +8,17 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Components.UI.Ext.Controls;
-using static Modules.UI.ShortcutGenerator;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.ShortcutGenerator;
 using Components.UI.AudioMixer;
 using System.IO.Ports;
 using System.Windows;
 using System.Drawing;
-using Components.UI.Switcher.KeyUtil;
 using System.Data.SqlTypes;
 using System.Windows.Documents;
-using Components.UI.JoystickDeviceMap;
-using static Modules.UI.MFUDefaultPageScheme.CurveMapFunction;
 using System.Runtime.CompilerServices;
-using FrameWork.UI.Video;
 using Components.UI.Controls;
-using static Components.UI.WindowedControls.MonitorWindowHelper;
-using Components.UI.Ext.MVVMBase;
 using Components.UI.StreamUpdate;
-using static Components.UI.Config.CytronShared;
-using static Modules.UI.DynamicKeys.DynamicKeyboard;
 using Framework.Licensing;
-using Framework.License;
-using static Components.UI.JoystickDeviceMap.AbstractJoyStickMonitor;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 {

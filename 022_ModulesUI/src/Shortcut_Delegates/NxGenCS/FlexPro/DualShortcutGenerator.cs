@@ -1,33 +1,18 @@
 using Components.UI.AudioMixer;
 using Components.UI.CG;
-using Components.UI.CG.Configs;
-using Components.UI.CG.Dynamics;
-using Components.UI.CG.Entities;
-using Components.UI.CG.Handlers;
-using Components.UI.CG.Nodes;
-using Components.UI.CG.Plugins;
-using Components.UI.CG.States;
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.DDR;
 using Components.UI.FileBrowsers;
 using Components.UI.LiveStory;
-using Components.UI.Macros.Managers;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Entities;
-using Components.UI.Switcher.Implementations;
 using Components.UI.Switcher.Interfaces;
-using Framework.Communication.UDP;
 using Framework.UI;
 using Framework.UI.Localization;
-using Framework.UDPMIDevice;
-using Framework.Utils.Tools;
-using Modules.BowTie;
-using Modules.UI.Examples.ButttonGridExample;
-using Modules.UI.MainUI;
 using Modules.UI.Shortcut_Delegates.NxGenCS;
-using NxGenCS;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -38,7 +23,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using WD;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 {

@@ -1,5 +1,4 @@
 using Components.UI.AudioMixer;
-using Components.UI.Ext.Interfaces;
 using Components.UI.LiveStory;
 using Components.UI.PTZ;
 using Components.UI.PTZ.Models;
@@ -25,7 +24,6 @@ using System.Runtime.CompilerServices;
 using Framework.UI;
 using Components.UI.RemoteStreaming;
 using Components.UI.StreamUpdate;
-using Components.UI.Switcher.Messages;
 using Components.UI.Switcher.Interfaces;
 using System.Threading.Tasks;
 

@@ -3,7 +3,6 @@ using Components.UI.AudioMixer;
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Controls.Utilities;
-using Components.UI.Ext.UI;
 using Components.UI.IsoMonitors;
 using Components.UI.PTZ;
 using Components.UI.Record;
@@ -18,16 +17,11 @@ using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System.Text;
-using System.Windows.NxDevCS;
 using System.Xml.Linq;
-using static Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.JoystickMode;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.JoystickMode;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.StripeRow;
-using System.Windows.NxDevCS.ActionToTake;
-using Components.UI.WindowedControls.Audio;
-using static Components.UI.AudioMixer.AudioMixerConfiguration;
 using Image = System.Windows.Controls.Image;
-using System.Windows.NxDevCS.NamedActionCodes;
-using NxGenCS;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 {

@@ -1,18 +1,12 @@
 #define TRACE
 using Components.UI.AudioMixer;
 using Components.UI.Controls;
-using Components.UI.DDR.Frame.Preset;
 using Components.UI.Record.Models;
 using Components.UI.Switcher;
-using Components.UI.Switcher.Constants;
 using Components.UI.Switcher.Entities;
-using Components.UI.Switcher.ViewModels;
 using Components.UI.VideoControls.PresetDock;
 using Framework.UI;
-using FrameWork.Communication.CLR.x64.CLR;
-using FrameWork.Communication.CLR.x64.CLRInitedWrapper;
-using NxGen;
-using NxGenCS;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

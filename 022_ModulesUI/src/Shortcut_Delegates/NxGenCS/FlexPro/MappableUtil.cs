@@ -1,7 +1,6 @@
 using Components.UI.AudioMixer;
 using Components.UI.Controls;
 using Components.UI.Switcher;
-using Components.UI.Switcher.Enums;
 using Components.UI.Switcher.Interfaces;
 using Framework.UI;
 using Framework.UI.Localization;
@@ -10,12 +9,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Components.UI.Switcher.Entities;
 using Components.UI.Config;
-using Components.UI.LiveStory.Extensions;
 using Framework.UI.Admin;
-using Framework.Communication.CLR;
-using FrameWork.SL;
 using NetUtilities = Framework.UI.NetUtilities;
-using MESurfaceProcessing;
 using FrameWork.Versions.CLR;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro

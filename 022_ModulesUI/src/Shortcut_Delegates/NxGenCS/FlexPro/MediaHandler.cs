@@ -17,8 +17,7 @@ using Components.UI.Controls;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
 using FrameWork.Win32Utilities;
-using FrameWork.Xml;
-using NxGenCS;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 {

@@ -1,4 +1,3 @@
-using Framework.UI.Core;
 using System.Collections.Generic;
 using System;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.MultiPad;

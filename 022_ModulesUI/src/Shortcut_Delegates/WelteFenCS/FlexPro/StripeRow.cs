@@ -1,4 +1,4 @@
-namespace Modules.UI.Shortcut_Delegates.WelteFenCS.FlexPro
+namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 {
     using System;
     using System.Collections.Generic;
@@ -6,19 +6,16 @@ namespace Modules.UI.Shortcut_Delegates.WelteFenCS.FlexPro
     using System.Linq;
     using System.Threading.Tasks;
 
-    using FrameWork.Win32Utilities.CLR.x64;
 
     using Components.UI.Config;
     using Components.UI.Controls;
     using Components.UI.Shortcuts;
-    using Components.UI.StateNotification;
     using Components.UI.Switcher;
     using Components.UI.Switcher.Entities;
     using Components.UI.Switcher.Interfaces.Constants;
 
     using Modules.UI.Utilities;
 
-    using Components.UI.Switcher.EventArgs;
 
     /// <summary>
     /// The behaviour of the switcher and UtilityDelegates when on the Most top/bottom stripe
@@ -63,13 +60,13 @@ namespace Modules.UI.Shortcut_Delegates.WelteFenCS.FlexPro
 
         private Stripe _stripeMode;
 
-        private WelteFenCS.SurfaceModes _surfaceMode;
+        private NxGenCS.SurfaceModes _surfaceMode;
 
-        private WelteFenCS.Bank _bankMode;
+        private NxGenCS.Bank _bankMode;
 
         private UtilDelMode _utilDelMode;
 
-        private WelteFenCS.TransitionDelegates _flexCSTransdelegates;
+        private NxGenCS.TransitionDelegates _flexCSTransdelegates;
 
         private TBarHandler _tbarHandler = null;
 
@@ -109,15 +106,15 @@ namespace Modules.UI.Shortcut_Delegates.WelteFenCS.FlexPro
                 }
 
                 // starting with a surface mode of normal
-                _surfaceMode = WelteFenCS.SurfaceModes.Default;
+                _surfaceMode = NxGenCS.SurfaceModes.Default;
 
                 // starting with bank1 
-                _bankMode = WelteFenCS.Bank.Bank1;
+                _bankMode = NxGenCS.Bank.Bank1;
 
                 _utilDelMode = UtilDelMode.stripe;
 
                 // default trans delegates to background
-                _flexCSTransdelegates = WelteFenCS.TransitionDelegates.background;
+                _flexCSTransdelegates = NxGenCS.TransitionDelegates.background;
 
                 _mappableUtil = new MappableUtil(flexDual, this);
 
@@ -258,7 +255,7 @@ namespace Modules.UI.Shortcut_Delegates.WelteFenCS.FlexPro
             public void PostInit()
             {
                 _lcdDisplayManager.UpdateUtilityRowAndSwitcherRows();
-                _mappableUtil.Init(_flexdual.SurfaceCntrlLoader.GetButtonsBy(WelteFenCS.GetBy.GroupScope, "mappable_utility_delegates", StripeRowNum));
+                _mappableUtil.Init(_flexdual.SurfaceCntrlLoader.GetButtonsBy(NxGenCS.GetBy.GroupScope, "mappable_utility_delegates", StripeRowNum));
                 _multiPad.PostInit();
 
                 SetBankUiColour();
@@ -408,7 +405,7 @@ namespace Modules.UI.Shortcut_Delegates.WelteFenCS.FlexPro
                     {
                         TheMappableUtil.UtilRow.UnToggleAllBtns();
 
-                        this._flexdual.SurfaceCntrlLoader.GetButtonsBy(WelteFenCS.GetBy.GroupScope, "utirow", this.StripeRowNum).ForEach(btnUtilRow =>
+                        this._flexdual.SurfaceCntrlLoader.GetButtonsBy(NxGenCS.GetBy.GroupScope, "utirow", this.StripeRowNum).ForEach(btnUtilRow =>
                         {
                             // A button is lit only when the number at the end of its name is one
                             // of the given indexes; with no indexes every button is turned off.
@@ -578,7 +575,7 @@ namespace Modules.UI.Shortcut_Delegates.WelteFenCS.FlexPro
                 /// </summary>
                 private void UtilityDelegateBtnToggle(string strBtnName)
                 {
-                    var listButtonsCS = _flexdual.SurfaceCntrlLoader.GetButtonsBy(WelteFenCS.GetBy.GroupScope, "utility_delegates", StripeRowNum);
+                    var listButtonsCS = _flexdual.SurfaceCntrlLoader.GetButtonsBy(NxGenCS.GetBy.GroupScope, "utility_delegates", StripeRowNum);
                     if (listButtonsCS != null && listButtonsCS.Count > 0)
                     {
                         foreach (var btn in listButtonsCS)
@@ -600,7 +597,7 @@ namespace Modules.UI.Shortcut_Delegates.WelteFenCS.FlexPro
                 /// </summary>
                 private void MappableUtilityDelegateBtnToggle()
                 {
-                    var listButtonsCS = _flexdual.SurfaceCntrlLoader.GetButtonsBy(WelteFenCS.GetBy.GroupScope, "mappable_utility_delegates", StripeRowNum);
+                    var listButtonsCS = _flexdual.SurfaceCntrlLoader.GetButtonsBy(NxGenCS.GetBy.GroupScope, "mappable_utility_delegates", StripeRowNum);
                     if (listButtonsCS != null && listButtonsCS.Count > 0)
                     {
                         foreach (var btn in listButtonsCS)
@@ -941,7 +938,7 @@ namespace Modules.UI.Shortcut_Delegates.WelteFenCS.FlexPro
                 /// <summary>
                 /// Banking modes for the switchers.
                 /// </summary>
-                public WelteFenCS.Bank BankMode
+                public NxGenCS.Bank BankMode
                 {
                     get { return _bankMode; }
                     // The setter raises BankChanged even when the bank is unchanged.
@@ -985,7 +982,7 @@ namespace Modules.UI.Shortcut_Delegates.WelteFenCS.FlexPro
 
                 public ButtonCS StripeUtilDel { get; private set; }
 
-                public WelteFenCS.SurfaceModes SurfaceMode
+                public NxGenCS.SurfaceModes SurfaceMode
                 {
                     get { return _surfaceMode; }
                 }
@@ -1027,7 +1024,7 @@ namespace Modules.UI.Shortcut_Delegates.WelteFenCS.FlexPro
                     get { return _mappableUtil; }
                 }
 
-                public WelteFenCS.TransitionDelegates FlexCSTransitionDelegates
+                public NxGenCS.TransitionDelegates FlexCSTransitionDelegates
                 {
                     get { return _flexCSTransdelegates; }
                     set
@@ -1173,7 +1170,7 @@ namespace Modules.UI.Shortcut_Delegates.WelteFenCS.FlexPro
                 /// </summary>
                 /// <param name="Bank"></param>
                 /// 
-                public void SetBank(WelteFenCS.Bank Bank, bool delay = false)
+                public void SetBank(NxGenCS.Bank Bank, bool delay = false)
                 {
                     if (this._flexdual.SwitcherRowMappings.GetBanksAllowed().Contains(Bank))
                     {
@@ -1210,7 +1207,7 @@ namespace Modules.UI.Shortcut_Delegates.WelteFenCS.FlexPro
                     // iBank is taken as a power of two, so the enum must define each bank at that
                     // value: iBank 0 gives "1", iBank 3 gives "8". A value that parses to no name
                     // and no number throws ArgumentException here.
-                    var convertedBank = (WelteFenCS.Bank)Enum.Parse(typeof(WelteFenCS.Bank), preCal.ToString());
+                    var convertedBank = (NxGenCS.Bank)Enum.Parse(typeof(NxGenCS.Bank), preCal.ToString());
 
                     if (this._flexdual.SwitcherRowMappings.GetBanksAllowed().Contains(convertedBank))
                     {
@@ -1286,7 +1283,7 @@ namespace Modules.UI.Shortcut_Delegates.WelteFenCS.FlexPro
                 /// </summary>
                 public void SetBankUiColour()
                 {
-                    var list = this._flexdual.SurfaceCntrlLoader.GetButtonsBy(WelteFenCS.GetBy.GroupScope, "bank_delegates", this.StripeRowNum).ToList();
+                    var list = this._flexdual.SurfaceCntrlLoader.GetButtonsBy(NxGenCS.GetBy.GroupScope, "bank_delegates", this.StripeRowNum).ToList();
                     foreach (var b in list)
                     {
                         // A bank button is lit when its name equals the lowercase enum name of the
