@@ -66,38 +66,9 @@ namespace Modules.UI
         ITCHDLiveService, IExtApp, IHasSwitcherHwnd
 
     {
-        public XDDelegateManager DelegateManager { get; set; }
-        public TcModel _TcModel;
-        private bool m_SwitcherLoaded = false;
-        private ProcessAutoPlay? processAutoPlay = null;
-        private ProcessSourceChanges process_Incoming_MainANDPreview_Changes = null!;
-        public readonly ConfigPanel InputConfigPanel;
-        private LowerTabPane m_LowerTabPane;
-        private ColumnList m_ColumnList;
 
         #region ExternalControllers
 
-        private List<ExternalInputSourceController> m_ExtInputVideoSourceControllerList = null;
-        private ExternalInputFormatController m_ExtInputVideoFormatController = null;
-
-        private List<ExternalInputSourceController> m_ExtInputAudioSourceControllerList = null;
-        private TimecodeController m_TimecodeController = null;
-        private ExternalInputSourceController m_ExternalAudioTimeCodeController = null;
-        protected List<ExternalOutputSourceController> m_ExtOutputAudioSourceControllerList = null;
-
-        public TimecodeController TimecodeController => m_TimecodeController;
-
-        int m_num_video_inputs = 0;
-        int m_num_audio_inputs = 0;
-        int m_timecode_index = 0;
-
-        private Dictionary<int, ExternalSourceModel> m_HW_ExternalInputModel = null;
-
-        XElement xeTally;
-         
-        public List<ExternalInputSourceController> ExtInputVideoSourceControllerList { get => m_ExtInputVideoSourceControllerList; }
-        public List<ExternalInputSourceController> ExtInputAudioSourceControllerList { get => m_ExtInputAudioSourceControllerList; }
-        bool _isHLC100 = false;
 
         #endregion External Stuff
 
@@ -237,9 +208,6 @@ namespace Modules.UI
             m_LEDControl?.MouseMove(mousePos);
         }
 
-        LEDControl m_LEDControl = null;
-        static bool m_MacrosInitialized = false;
-        static MacrosExplorer? m_Editor = null;
 
         private void Switcher_SwitcherViewModelsCreated(object sender, EventArgs e)
         {
@@ -688,14 +656,5 @@ namespace Modules.UI
         }
 
         #endregion External Input Handling
-        /// <summary>
-        /// These configurations are static and shared by every window instance, and are created
-        /// lazily on first use.
-        /// </summary>
-        protected static Configuration m_combineVideoConfiguration = null!;
-        protected static InputPriority m_switcherInputPriority = null!;
-
-        bool _hasBiDirectionalSDICard = false;
-
     }
 }

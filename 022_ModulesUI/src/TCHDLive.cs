@@ -46,7 +46,6 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         private TopBar _TopBarControl;
         private Components.UI.StreamUpdate.Updater UpdaterInstance;
         
-        private Dictionary<OnyxLowerTabItem, string> megaTabTabs;
         private DispatcherTimer _auto_close_timer;
         private DateTime _auto_close_last_update;
         bool m_completelyLoaded;
@@ -210,7 +209,6 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         /// depend on the configured input count.
         /// </summary>
         private const int m_num_no_follow_audio_inputs = 2;
-        private int m_timecode_index;
 
         /// <summary>
         /// Together, these two calls find the native window under the mouse cursor.
@@ -315,8 +313,6 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
 
         bool _isHLC100 = false;
 
-        int _mainIndex = 0, _previewIndex = 0;
-
         public TopBar TopBarControl { get { return _TopBarControl; } set { _TopBarControl = value; } }
         
        /// <summary>
@@ -335,6 +331,10 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         private static bool m_MacrosInitialized = false;
         private static MacrosExplorer m_Editor = null;
         private bool _process1stTally;
+        /// <summary>
+        /// These configurations are static and shared by every window instance, and are created
+        /// lazily on first use.
+        /// </summary>
         protected static Framework.UI.Video.CombineVideo.Configuration m_combineVideoConfiguration = null;
         protected static Framework.UI.Video.Switcher.InputPriority.InputPriority m_switcherInputPriority = null;
         protected static DriveSpeedResultsWindow DiagnosticWindow = null;

@@ -661,7 +661,5 @@ namespace Modules.UI
 		}
 
 		#endregion VizAI - Methods
-
-		bool _isHLC100 = false;
 	}
 }
