@@ -18,6 +18,7 @@ using Framework.UI;
 using Components.UI.Controls;
 using System.Threading.Tasks;
 using Components.UI.Controls.Utilities;
+using Modules2.Replay.WPF;
 
 namespace Modules.UI
 {

@@ -1,4 +1,5 @@
 using Components.UI.Controls;
+using Framework.UI;
 using Components.UI.Styles;
 using Components.UI.Switcher.Entities;
 using System.Collections.Generic;

@@ -28,10 +28,10 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Threading;
+using Modules2.Replay.WPF;
 using Cursor=System.Windows.Forms.Cursor;
 using Keyboard = System.Windows.Input.Keyboard;
 using Point = System.Windows.Point;
-using MessageBox = Framework.UI.MessageBox;
 using Screen = System.Windows.Forms.Screen;
 using Rectangle = System.Drawing.Rectangle;
 

@@ -33,7 +33,7 @@ using Framework.Versions;
 using Components.UI.CG;
 using Components.UI.Config;
 using Components.UI.Controls;
-using Components.UI.Controls.ControlsHelper;
+using static Components.UI.Controls.ControlsHelper;
 using Components.UI.Ext;
 using Components.UI.IsoMonitors;
 using Components.UI.Macros;
@@ -60,6 +60,7 @@ using Components.UI.FileBrowsers;
 
 using System.ComponentModel;
 using System.Collections.Immutable;
+using Modules2.Replay.WPF;
 
 namespace Modules.UI
 {

@@ -295,15 +295,15 @@ namespace Modules.UI
 
             foreach (var row in otherAIData)
             {
-                if (row.GazeCorrection == true && GalvavikAIPluginChecker.IsGazePluginValid)
+                if (row.GazeCorrection == true && VizAIPluginChecker.IsGazePluginValid)
                 {
                     aggregatedAIData.GazeCorrection = true;
                 }
-                else if (row.GreenScreenBlurred == true && GalvavikAIPluginChecker.IsGreenRoomPluginValid)
+                else if (row.GreenScreenBlurred == true && VizAIPluginChecker.IsGreenRoomPluginValid)
                 {
                     aggregatedAIData.GreenScreenBlurred = true;
                 }
-                else if (row.GreenScreenRemoved == true && GalvavikAIPluginChecker.IsGreenRoomPluginValid)
+                else if (row.GreenScreenRemoved == true && VizAIPluginChecker.IsGreenRoomPluginValid)
                 {
                     aggregatedAIData.GreenScreenRemoved = true;
                 }

@@ -20,16 +20,11 @@ using Components.UI.Services.Interfaces.Entities;
 using Components.UI.VideoControls;
 using Framework.UI.Video.WebServer;
 using Components.UI.Services.Interfaces.Constants;
-using ExtVideoSetup = FrameWork.NetUtility.CLR.ExtVideoSetup;
-using ExternalXmlData = Framework.UI.Video.External.ExternalXmlData;
-using PresetComboBoxVirtualizationHelpers = Modules.UI.Controls.Interfaces.PresetComboBoxVirtualizationHelpers;
 using VideoConfigServices = Components.UI.Ext.Media.VideoConfigServices;
 using Components.UI.VideoControls.Interfaces;
 using System.Linq;
-using GraphicsCard = FrameWork.NetUtility.CLR.GraphicsCard;
 using FrameWork.Data.CLR;
 using Components.UI.Controls;
-using PlanarEnums = Planar_CATS.RouterLib.PlanarEnums;
 
 namespace Modules.UI
 {

@@ -454,7 +454,7 @@ namespace Modules.UI
             // the flag is only set after this test.
             if (AICheckForMissingPlugins && EnableGalvavikAI && CheckGalvavikAIPluginsWhenSetupIsOpened && ((_lastDateTimePluginsWereChecked + _tsCheckPlugins) < DateTime.Now))
             {
-                if (GalvavikAIPluginChecker.WasGalvavikAIPluginEverInstalled())
+                if (VizAIPluginChecker.WasVizAIPluginEverInstalled())
                 {
                     Task.Run(() =>
                     {
@@ -479,16 +479,16 @@ namespace Modules.UI
         {
             lock (_lockGalvavikAIPlugins)
             {
-                GalvavikAIPluginChecker.ProcessSwitcherAIMessage(plugin, errorDetected);
+                VizAIPluginChecker.ProcessSwitcherAIMessage(plugin, errorDetected);
                 // Validity flags are bound to the UI, so they are set on the dispatcher thread;
                 // Invoke blocks while the lock is still held.
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    IsAIGazeCorrectionValid = GalvavikAIPluginChecker.IsGazePluginValid;
-                    IsAIGreenRoomValid = GalvavikAIPluginChecker.IsGreenRoomPluginValid;
+                    IsAIGazeCorrectionValid = VizAIPluginChecker.IsGazePluginValid;
+                    IsAIGreenRoomValid = VizAIPluginChecker.IsGreenRoomPluginValid;
                     // The library warning shows when the core plugin is invalid, or when both the
                     // gaze and green-room plugins are invalid.
-                    ShowAILibraryWarning = !GalvavikAIPluginChecker.IsCorePluginValid || (!GalvavikAIPluginChecker.IsGazePluginValid && !GalvavikAIPluginChecker.IsGreenRoomPluginValid);
+                    ShowAILibraryWarning = !VizAIPluginChecker.IsCorePluginValid || (!VizAIPluginChecker.IsGazePluginValid && !VizAIPluginChecker.IsGreenRoomPluginValid);
                     return;
                 }));
             }
@@ -496,11 +496,11 @@ namespace Modules.UI
 
         private void RunStatusCheckOnGalvavikAIPlugins()
         {
-            (Dictionary<GalvavikAIPluginName, string> results, bool changed) = GalvavikAIPluginChecker.ValidateAllPlugins();
-            foreach (KeyValuePair<GalvavikAIPluginName, string> pluginMsg in results)
+            (Dictionary<VizAIPluginName, string> results, bool changed) = VizAIPluginChecker.ValidateAllPlugins();
+            foreach (KeyValuePair<VizAIPluginName, string> pluginMsg in results)
             {
                 NotificationSystem.Instance.AddMessage(pluginMsg.Value, PriorityLevel.High, false, transient: true);
-                GalvavikAIPlugin plugin = GalvavikAIPluginChecker.GetPluginByName(pluginMsg.Key);
+                GalvavikAIPlugin plugin = VizAIPluginChecker.GetPluginByName(pluginMsg.Key);
                 plugin.IsNotificationPosted = true;
                 plugin.IsShowingNotification = true;
                 // Any posted message counts as a change, so the current states are saved
@@ -509,15 +509,15 @@ namespace Modules.UI
             }
             this.Dispatcher.Invoke(new Action(() =>
             {
-                IsAIGazeCorrectionValid = GalvavikAIPluginChecker.IsGazePluginValid;
-                IsAIGreenRoomValid = GalvavikAIPluginChecker.IsGreenRoomPluginValid;
-                ShowAILibraryWarning = !GalvavikAIPluginChecker.IsCorePluginValid || (!GalvavikAIPluginChecker.IsGazePluginValid && !GalvavikAIPluginChecker.IsGreenRoomPluginValid);
+                IsAIGazeCorrectionValid = VizAIPluginChecker.IsGazePluginValid;
+                IsAIGreenRoomValid = VizAIPluginChecker.IsGreenRoomPluginValid;
+                ShowAILibraryWarning = !VizAIPluginChecker.IsCorePluginValid || (!VizAIPluginChecker.IsGazePluginValid && !VizAIPluginChecker.IsGreenRoomPluginValid);
                 return;
             }));
 
             if (changed)
             {
-                GalvavikAIPluginChecker.SaveAIPluginsCurrentStates();
+                VizAIPluginChecker.SaveAIPluginsCurrentStates();
                 foreach (GalvavikAIPlugin plugin in GalvavikAIPlugins)
                 {
                     // The current missing state becomes the baseline for the next comparison.

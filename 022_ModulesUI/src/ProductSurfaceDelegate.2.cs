@@ -3,7 +3,7 @@ using Components.UI.Controls;
 using Components.UI.Controls.Utilities;
 using Components.UI.LiveStory;
 using Components.UI.Macros;
-using Components.UI.Macros.Macros;
+using static Components.UI.Macros.Macros;
 using Components.UI.Publishing;
 using Components.UI.Record;
 using Components.UI.Services.Interfaces.Services;
@@ -32,6 +32,7 @@ using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using System.Text;
 using System.Windows;
+using Modules2.Replay.WPF;
 
 namespace Modules.UI
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using Modules.UI.Shortcut_Delegates.StripMacroUtil;
 using Framework.UI;
-using Components.UI.Macros.Macros;
+using static Components.UI.Macros.Macros;
 
 using Components.UI.Services.Services;
 using Components.UI.Config;

@@ -15,7 +15,7 @@ using Components.UI.LiveStory;
 using Components.UI.Macros;
 using Components.UI.Macros.Controls;
 using Components.UI.Config;
-using Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 using Components.UI.Controls;
 using Components.UI.PTZ;
 

@@ -11,6 +11,7 @@ using Components.UI.Switcher.Interfaces.Constants;
 using Framework.UI;
 using Framework.UI.Video;
 using Framework.UI.Video.Network.Output;
+using Modules2.Replay.WPF;
 
 namespace Modules.UI
 {

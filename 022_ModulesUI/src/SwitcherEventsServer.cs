@@ -1,7 +1,8 @@
 using Components.UI.Controls;
+using Framework.UI;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces;
-using Framework.UI.Video.InputTallyMacros;
+using static Framework.UI.Video.InputTallyMacros;
 using FrameWork.Communication3.CLR;
 using FrameWork.Versions.CLR;
 using System;

@@ -16,7 +16,7 @@ using System.Windows.Media.Animation;
 using System.Xaml;
 using Components.UI.CG;
 using Components.UI.Config;
-using Components.UI.Controls.ControlsHelper;
+using static Components.UI.Controls.ControlsHelper;
 using Components.UI.Ext;
 using Components.UI.IsoMonitors;
 using Components.UI.Macros;

@@ -51,7 +51,6 @@ using System.Windows.Input;
 using Modules.UI.Shortcut_Delegates;
 using Components.UI.PTZ;
 using Services = Components.UI.Services;
-using ExtCore = Components.UI.Services.Core;
 using Components.UI.Shortcuts;
 using static Components.UI.Controls.ControlsHelper;
 using Components.UI.Controls.Utilities;

@@ -32,7 +32,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Automation;
 using Components.UI.DDR;
 using Framework.Licensing;
-using Text = Components.UI.CG.Text;
 using TextBlock = System.Windows.Controls.TextBlock;
 using Timer = System.Timers.Timer;
 using MessageBox = System.Windows.Forms.MessageBox;
@@ -47,7 +46,7 @@ using System.Security.Cryptography;
 using System.Threading;
 using System.Collections.ObjectModel;
 using Components.UI.Switcher.Interfaces;
-using Components.UI.Macros.Macros;
+using static Components.UI.Macros.Macros;
 using Modules.UI.Common;
 
 namespace Modules.UI

@@ -25,10 +25,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using CG = Components.UI.CG;
-using CGNode = Components.UI.CG.CGNode;
-using CGParameters = FrameWork.Communication3.CLR.CGParameters;
-using CGVariableEditor = Components.UI.CG.CGVariableEditor;
-using CGWindow = Components.UI.CG.CGWindow;
 using Common = Modules.UI.Common;
 
 using Components.UI.Config;

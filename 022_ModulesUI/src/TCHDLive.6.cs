@@ -21,7 +21,7 @@ namespace Modules.UI
   using FrameWork;
   using FrameWork.Communication4.CLR;
   using FrameWork.Win32Utilities;
-  using FrameWork.Data.WebServer.dictionary;
+  using static FrameWork.Data.WebServer.dictionary;
   using Framework.Licensing;
   using Framework.Licensing.Data;
   using Framework.UI;

@@ -26,12 +26,10 @@ using Components.UI.IsoMonitors;
 using Components.UI.Services;
 using Framework.UI.Video.Switcher.InputPriority;
 using Components.UI.Switcher.Interfaces.Constants;
-using LogLevel = Framework.UI.LogLevel;
 using Components.UI.Shortcuts;
-using Framework.UI.Video.Switcher.InputPriority.Input;
+using static Framework.UI.Video.Switcher.InputPriority.Input;
 using Modules.UI.OutputConfig;
 using Components.UI.CG;
-using Framework.UI.Video.Switcher.InputPriority.Input.Channel;
 using Components.UI.StreamUpdate;
 
 namespace Modules.UI

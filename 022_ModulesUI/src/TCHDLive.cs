@@ -27,6 +27,7 @@ using Framework.Licensing;
 using Framework.UI;
 using Framework.UI.Video.WebServer;
 using Modules.UI.Utilities.DriveDiagnostic.Controls;
+using Modules2.Replay.WPF;
 
 namespace Modules.UI
 {
@@ -393,7 +394,7 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         public static bool IsSocialMediaPluginsAuthorized { get; set; }
 
         private LicenseMonitor m_licenseMonitor;
-        private List<VizAIPlugin> lstVizAIPlugins;
+        private List<GalvavikAIPlugin> lstVizAIPlugins;
         private DispatcherOperation _currInputChangedOp;
         private bool _hasBiDirectionalSDICard;
     }

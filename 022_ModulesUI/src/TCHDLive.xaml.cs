@@ -31,7 +31,7 @@ using Framework.UI.Video.Launcher;
 using Framework.UI.Video.WebServer;
 using FrameWork.Data;
 using FrameWork.Win32Utilities;
-using FrameWork.Win32Utilities.Utilities;
+using static FrameWork.Win32Utilities.Utilities;
 using Microsoft.Win32;
 using Modules.UI.Common;
 using Modules.UI.Importing;
@@ -364,10 +364,10 @@ namespace Modules.UI
 			{
                 Switcher.Switcher.AIMessageReceived += Switcher_AIMessageReceived;
 
-				lstVizAIPlugins = new List<VizAIPlugin>();
-				lstVizAIPlugins.Add(new VizAIPlugin() { PluginName = VizAIPluginName.VizAiCorePlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiCorePlugin", AIFeatureAffected = VizAIFeatureAffected.All });
-				lstVizAIPlugins.Add(new VizAIPlugin() { PluginName = VizAIPluginName.VizAiNvVFXPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiNvVFXPlugin", AIFeatureAffected = VizAIFeatureAffected.GreenRoom });
-				lstVizAIPlugins.Add(new VizAIPlugin() { PluginName = VizAIPluginName.VizAiPoseTrackerPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiPoseTrackerPlugin", AIFeatureAffected = VizAIFeatureAffected.GazeRedirect });
+				lstVizAIPlugins = new List<GalvavikAIPlugin>();
+				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiCorePlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiCorePlugin", AIFeatureAffected = VizAIFeatureAffected.All });
+				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiNvVFXPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiNvVFXPlugin", AIFeatureAffected = VizAIFeatureAffected.GreenRoom });
+				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiPoseTrackerPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiPoseTrackerPlugin", AIFeatureAffected = VizAIFeatureAffected.GazeRedirect });
 				OutputConfigPanel.VizAIPlugins = lstVizAIPlugins;
 
 				VizAIPluginChecker.VizAIPlugins = lstVizAIPlugins;
@@ -382,7 +382,7 @@ namespace Modules.UI
 						// A completed installer clears every plugin's missing, notification and
 						// error flags. The registry install requests are reset, and the new state
 						// must be saved.
-						foreach (VizAIPlugin plugin in lstVizAIPlugins)
+						foreach (GalvavikAIPlugin plugin in lstVizAIPlugins)
 						{
 							plugin.IsPluginMissing = false;
 							plugin.IsNotificationPosted = false;
@@ -405,7 +405,7 @@ namespace Modules.UI
 					foreach (var pair in plugingsWithProblems)
 					{
 						Components.UI.Config.NotificationSystem.Instance.AddMessage(pair.Value, Components.UI.Config.PriorityLevel.HighestPriority, false, true);
-						VizAIPlugin plugin = VizAIPluginChecker.GetPluginByName(pair.Key);
+						GalvavikAIPlugin plugin = VizAIPluginChecker.GetPluginByName(pair.Key);
 						// A plugin that fails validation posts a high-priority notification once
 						// here and is marked so the state is saved.
 						plugin.IsNotificationPosted = true;
@@ -429,7 +429,7 @@ namespace Modules.UI
 						SessionHandler.GetSessionHandler().SuppressSaving = false;
 						VizAIPluginChecker.SaveAIPluginsCurrentStates();
 						SessionHandler.GetSessionHandler().SuppressSaving = true;
-						foreach (VizAIPlugin plugin in lstVizAIPlugins)
+						foreach (GalvavikAIPlugin plugin in lstVizAIPlugins)
 						{
 							// After a save, the previous state matches the current one, so the
 							// next start compares against what was just written.
@@ -465,7 +465,7 @@ namespace Modules.UI
 
 				if (Enum.TryParse<VizAIPluginName>(pluginName, out vizAIPluginName))
 				{
-					VizAIPlugin plugin = VizAIPluginChecker.GetPluginByName(vizAIPluginName);
+					GalvavikAIPlugin plugin = VizAIPluginChecker.GetPluginByName(vizAIPluginName);
 					OutputConfigPanel.SwitcherAIMessageReceived(plugin, errors == "1" ? true : false);
 				}
 			}
@@ -513,7 +513,7 @@ namespace Modules.UI
 				{
 					// A stored name must parse to VizAIPluginName and also match a plugin in
 					// lstVizAIPlugins, or First() throws.
-					VizAIPlugin plugin = lstVizAIPlugins.Where(x => x.PluginName == pluginName).First();
+					GalvavikAIPlugin plugin = lstVizAIPlugins.Where(x => x.PluginName == pluginName).First();
 					plugin.IsPluginPreviousStateMissing = (isPluginMissing == "1" ? true : false);
 					plugin.IsNotificationPosted = (isNotificationPosted == "1" ? true : false);
 					plugin.SwitcherReportedError = (switcherReportedError == "1" ? true : false);

@@ -15,7 +15,7 @@ namespace Modules.UI
 		public static bool IsCorePluginValid { get; set; } = true;
 		public static bool IsGazePluginValid { get; set; } = true;
 		public static bool IsGreenRoomPluginValid { get; set; } = true;
-		public static List<VizAIPlugin> VizAIPlugins { get; set; } = null;
+		public static List<GalvavikAIPlugin> VizAIPlugins { get; set; } = null;
 
 		public static string GetPluginNotificationMessage( VizAIPluginName pluginName, bool switcherError )
 		{
@@ -197,7 +197,7 @@ namespace Modules.UI
 			bool anyAiPluginReportedError = false;
 			bool aPluginStateWasRestored = false;
 
-			VizAIPlugin pluginToPost = null;
+			GalvavikAIPlugin pluginToPost = null;
 
 			foreach ( var plugin in VizAIPlugins )
 			{
@@ -318,7 +318,7 @@ namespace Modules.UI
 			return Tuple.Create( pluginsToShow, aPluginStateWasRestored );
 		}
 
-		public static VizAIPlugin GetPluginByName( VizAIPluginName pluginName )
+		public static GalvavikAIPlugin GetPluginByName( VizAIPluginName pluginName )
 		{
 			return VizAIPlugins.Where( x => x.PluginName == pluginName ).FirstOrDefault();
 		}
@@ -327,9 +327,9 @@ namespace Modules.UI
 		/// Applies one error report from the switcher. Feature validity always includes core
 		/// validity, so a core failure also disables gaze and green room.
 		/// </summary>
-		public static void ProcessSwitcherAIMessage( VizAIPlugin plugin, bool errorDetected )
+		public static void ProcessSwitcherAIMessage( GalvavikAIPlugin plugin, bool errorDetected )
 		{
-			VizAIPlugin pluginToPost = null;
+			GalvavikAIPlugin pluginToPost = null;
 
 			bool detectedAnAIPluginError = errorDetected;
 
@@ -344,8 +344,8 @@ namespace Modules.UI
 
 				IsCorePluginValid = ( !detectedAnAIPluginError && !plugin.IsPluginMissing );
 
-				VizAIPlugin pluginPoseTracker = GetPluginByName( VizAIPluginName.VizAiPoseTrackerPlugin );
-				VizAIPlugin pluginZennoNiaVfx = GetPluginByName( VizAIPluginName.VizAiNvVFXPlugin );
+				GalvavikAIPlugin pluginPoseTracker = GetPluginByName( VizAIPluginName.VizAiPoseTrackerPlugin );
+				GalvavikAIPlugin pluginZennoNiaVfx = GetPluginByName( VizAIPluginName.VizAiNvVFXPlugin );
 
 				if ( pluginPoseTracker != null )
 				{

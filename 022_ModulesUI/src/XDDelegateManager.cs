@@ -14,7 +14,6 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Windows.Data;
 using NDIResource = Components.UI.Shortcuts.Delegate;
-using Message = FrameWork.Communication.CLR.Message;
 using LazyNDItoSurfaceConnection = Components.UI.Controls.Utilities.LazySingleton<Modules.UI.Shortcut_Delegates.NxGenCS.NDItoSurfaceConnection>;
 using Modules.UI.Shortcut_Delegates.NxGenCS;
 

@@ -46,6 +46,7 @@ using Framework.UI.Video.Events;
 using Modules.UI.Importing.Controls;
 
 namespace Modules.UI;
+using Modules2.Replay.WPF;
 
 public partial class ZennoniaTopBar : TopBar, IComponentConnector
 {

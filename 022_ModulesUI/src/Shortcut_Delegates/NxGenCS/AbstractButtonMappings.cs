@@ -14,6 +14,7 @@ using FrameWork.Versions.Base.CLR;
 using FrameWork.Versions.CLR;
 using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro;
 
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {
     public abstract class AbstractButtonMappings : IButtonMappings

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using FrameWork.Win32Utilities;
 
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {
     /// <summary>

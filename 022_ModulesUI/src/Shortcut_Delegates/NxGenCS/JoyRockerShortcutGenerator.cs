@@ -8,7 +8,7 @@ using Components.UI.Ext;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
 using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro;
-using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.FlexDictionaryExtension;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.FlexDictionaryExtension;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {

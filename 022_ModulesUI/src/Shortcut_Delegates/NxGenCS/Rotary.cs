@@ -1,8 +1,9 @@
 using System;
 using System.Drawing.Drawing2D;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.ButtonCS;
-using static Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro;
+using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro;
 
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {
     /// <summary>

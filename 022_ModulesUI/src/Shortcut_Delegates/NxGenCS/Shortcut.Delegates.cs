@@ -31,11 +31,10 @@ using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.VideoControls;
 using Framework.UI.Video;
-using Configuration = Framework.UI.Admin.Configuration;
 using System.Collections.Concurrent;
 using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.ShortcutGenerator;
-using LayerSelection = ShortcutGenerator.LayerSelection;
+using LayerSelection = Modules.UI.Shortcut_Delegates.NxGenCS.ShortcutGenerator.LayerSelection;
 #pragma warning disable 414
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {

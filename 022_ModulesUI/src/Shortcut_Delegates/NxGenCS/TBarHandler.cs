@@ -19,6 +19,7 @@ using Components.UI.Controls.Utilities;
 using Controls = Components.UI.Controls;
 using Components.UI.Switcher.Interfaces.Models;
 
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {
     //Used for Flex Panels        

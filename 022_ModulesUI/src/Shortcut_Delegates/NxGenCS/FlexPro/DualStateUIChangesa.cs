@@ -33,7 +33,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 	{
 		private StripeRow _stripeRow;
 		private static bool HasSentFlexConnected;
-		private Framework.UI.DeferredAction _deferFlexDualConnected;
+		private Modules2.Replay.WPF.DeferredAction _deferFlexDualConnected;
 		private string _previous_background_value = String.Empty;
 		private string _previous_dsk1_value = String.Empty;
 		private string _previous_dsk2_value = String.Empty;
@@ -64,7 +64,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 			// Deferred action, restarted by each DDR that reports its first Model. It runs once
 			// about 555 ms after the last such report, then unhooks the DDR listeners. The flag is
 			// static, so this happens once for all rows until ResetHasSentFlexConnected clears it.
-			_deferFlexDualConnected = Framework.UI.DeferredAction.Create(() =>
+			_deferFlexDualConnected = Modules2.Replay.WPF.DeferredAction.Create(() =>
 			{
 				if (!HasSentFlexConnected)
 				{

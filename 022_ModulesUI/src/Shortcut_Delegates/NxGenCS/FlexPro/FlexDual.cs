@@ -13,6 +13,8 @@ using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces.Constants;
 using FrameWork.Win32Utilities;
 using Processing.Ndi;
+using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;

@@ -14,6 +14,7 @@ using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Windows.Controls;
 
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 {
     public class FlexDualButtonMappings : AbstractButtonMappings

@@ -10,7 +10,7 @@ using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Extensions;
+using static System.Extensions;
 using System.Linq;
 using System.Text;
 using System.Windows;

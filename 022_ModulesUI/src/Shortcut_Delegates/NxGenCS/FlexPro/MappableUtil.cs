@@ -13,6 +13,7 @@ using Framework.UI.Admin;
 using NetUtilities = Framework.UI.NetUtilities;
 using FrameWork.Versions.CLR;
 
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 {
     public class MappableUtil

@@ -6,6 +6,8 @@ using Framework.UI;
 using Components.UI.Config;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.FlexDual;
+using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Text;
