@@ -28,6 +28,7 @@ using Components.UI.WindowedControls;
 using System.Diagnostics;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
+using XD300_Launcher;
 
 namespace PrisaDex.HlcAdmin
 {
@@ -1154,7 +1155,7 @@ namespace PrisaDex.HlcAdmin
             bool[] broadcastFormatsToCheck = new bool[] { false, true };
             foreach (bool isNtsc in broadcastFormatsToCheck)
             {
-                 format.BroadcastFormat = isNtsc ? BroadcastFormatType.NTSC : BroadcastFormatType.PAL_Square_Pixel;
+                 format.BroadcastFormat = isNtsc ? BroadcastFormatType.NTSC : BroadcastFormatType.PAL;
                 
                 foreach (XDFormat preset in format.FormatPresets)
                 {

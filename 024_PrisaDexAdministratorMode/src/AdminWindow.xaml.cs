@@ -19,6 +19,7 @@ namespace PrisaDex.AdministratorMode
     using System.Windows.Media.Imaging;
     using System.Windows.Threading;
     using System.Xml.Linq;
+    using Components.UI.Config;
     using Components.UI.WindowedControls;
     using FrameWork.Versions.Base.CLR;
     using FrameWork.Win32Utilities;
@@ -28,9 +29,11 @@ namespace PrisaDex.AdministratorMode
     using Framework.UI.Graphics;
     using Framework.UI.Localization;
     using Microsoft.Win32;
+    using XD300_Launcher;
 
     using DisplayManager = Framework.UI.Graphics.DisplayManager;
     using UnifiedDisplayManager = Framework.UI.UnifiedDisplayManager.DisplayManager;
+    using VizLicCntlr = Framework.UI.Admin.GalvavikLicCntlr;
 
     /// <summary>
     /// Interaction logic for AdminWindow.xaml

@@ -32,6 +32,12 @@ namespace Components.UI.VideoControls
         // for them.
         HD = 1 << 18,
         Video = 1 << 19,
-        NDI = 1 << 20
+        NDI = 1 << 20,
+        // The panel options that 002 passes with its exclusions (the colour space and capture rate,
+        // the resolution and picture aspect): no preset is left out for them either.
+        XDROCK_ALL = 1 << 21,
+        CaptureFps = 1 << 22,
+        Resolution = 1 << 23,
+        PictureAspectRatio = 1 << 24
     }
 }

@@ -8,8 +8,8 @@ namespace Framework.UI.Admin
     /// <summary>
     /// One licence agreement and whether this machine's user has accepted it. The acceptance is
     /// kept under HKLM\Software\ZennoNia\EULA, one DWORD per agreement (and product, when one is
-    /// named), 1 once accepted. As a window it asks for the acceptance: Accept records it and gives
-    /// DialogResult true, Exit gives false.
+    /// named), the number of times it has been accepted. As a window it asks for the acceptance:
+    /// Accept records it and gives DialogResult true, Exit gives false.
     /// </summary>
     public class EULA : Window
     {
@@ -85,11 +85,24 @@ namespace Framework.UI.Admin
             }
         }
 
+        /// <summary>
+        /// How many times the agreement has been accepted on this machine (002 asks again until it
+        /// has been accepted ten times).
+        /// </summary>
+        public int EULAAcceptedCount()
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(EulaKey))
+            {
+                return key?.GetValue(m_ValueName) as int? ?? 0;
+            }
+        }
+
         public void EULAAccepted()
         {
+            int count = EULAAcceptedCount();
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(EulaKey, RegistryKeyPermissionCheck.ReadWriteSubTree, ZennoNiaRegistrySecurity.GetZennoNiaRegistrySecurity()))
             {
-                key.SetValue(m_ValueName, 1, RegistryValueKind.DWord);
+                key.SetValue(m_ValueName, count + 1, RegistryValueKind.DWord);
             }
         }
     }

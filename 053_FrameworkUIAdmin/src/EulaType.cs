@@ -17,6 +17,8 @@ namespace Framework.UI.Admin
         Ndi_Sw,
         Zennonia_Sw,
         Wow_Le4,
-        Svc
+        Svc,
+        // The HLC100's, which 002 shows.
+        HLC
     }
 }

@@ -25,12 +25,46 @@ namespace Framework.UI.Admin
             Process.Start(new ProcessStartInfo(command, arguments ?? string.Empty) { UseShellExecute = true });
         }
 
+        public static void RunCommandLine(string command)
+        {
+            RunCommandLine(command, null);
+        }
+
         /// <summary>
         /// Opens a Windows Explorer window on the folder, and does not wait for it.
         /// </summary>
         public static void OpenExplorerWindow(string folder)
         {
             RunCommandLine("explorer.exe", "\"" + folder + "\"");
+        }
+
+        /// <summary>
+        /// Opens a Windows Explorer window on its default place, and does not wait for it.
+        /// </summary>
+        public static void OpenExplorerWindow()
+        {
+            RunCommandLine("explorer.exe");
+        }
+
+        /// <summary>
+        /// Ends every running process of the program (its file name, such as "App.exe").
+        /// </summary>
+        public static void KillTask(string executableFileName)
+        {
+            foreach (Process process in Process.GetProcessesByName(System.IO.Path.GetFileNameWithoutExtension(executableFileName)))
+            {
+                using (process)
+                {
+                    try
+                    {
+                        process.Kill();
+                    }
+                    catch (System.InvalidOperationException)
+                    {
+                        // It has ended already.
+                    }
+                }
+            }
         }
 
         /// <summary>

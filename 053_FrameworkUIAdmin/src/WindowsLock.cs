@@ -8,14 +8,43 @@ namespace Framework.UI.Admin
     /// </summary>
     public static class WindowsLock
     {
+        private const string LockKey = @"Software\ZennoNia\Version";
+
         /// <summary>
-        /// Whether the appliance keeps the Windows desktop locked away. The lock-down itself
-        /// (shell, keys, admin mode) belongs to the appliance's native tools, which are not here,
-        /// so the desktop counts as unlocked.
+        /// Whether the appliance keeps the Windows desktop locked away: its embedded lock is on and
+        /// it is not in admin mode (the state that SetWindowsEmbeddedLock and SetAdminMode keep in
+        /// HKLM, value names of this build's own). Nothing set means unlocked.
         /// </summary>
         public static bool ShouldWindowsBeLocked()
         {
-            return false;
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(LockKey))
+            {
+                return (key?.GetValue("windows_embedded_lock") as int? ?? 0) > 0 && (key?.GetValue("admin_mode") as int? ?? 0) == 0;
+            }
+        }
+
+        /// <summary>
+        /// Turns the appliance's embedded lock of the Windows desktop on or off.
+        /// </summary>
+        public static void SetWindowsEmbeddedLock(bool locked)
+        {
+            SetLockValue("windows_embedded_lock", locked);
+        }
+
+        /// <summary>
+        /// Records whether the appliance is in admin mode, where the desktop is not locked.
+        /// </summary>
+        public static void SetAdminMode(bool adminMode)
+        {
+            SetLockValue("admin_mode", adminMode);
+        }
+
+        private static void SetLockValue(string name, bool on)
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(LockKey, RegistryKeyPermissionCheck.ReadWriteSubTree, ZennoNiaRegistrySecurity.GetZennoNiaRegistrySecurity()))
+            {
+                key.SetValue(name, on ? 1 : 0, RegistryValueKind.DWord);
+            }
         }
 
         /// <summary>

@@ -99,7 +99,11 @@ namespace Components.UI.Config
             SessionFiles = Sessions,
             NDIE_MASTER = Sessions + (1 << 24),
             Custom = NDIE_MASTER + (1 << 24),
-            holoset_projects = Custom + (1 << 24)
+            holoset_projects = Custom + (1 << 24),
+            // 002's still snapshots (its App points them at C:\Media\Stills) and the title images
+            // that its new sessions offer.
+            SNAPSHOT = holoset_projects + (1 << 24),
+            NewSessionHlcBackgroundImages = SNAPSHOT + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();

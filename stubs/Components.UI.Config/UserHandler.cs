@@ -106,6 +106,19 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// Sets an attribute of the user element itself, outside any section, and writes the file
+        /// at once.
+        /// </summary>
+        public void SetAttribute(string name, string value)
+        {
+            lock (m_lock)
+            {
+                m_user.SetAttributeValue(name, value);
+            }
+            SaveUser();
+        }
+
+        /// <summary>
         /// Sets an attribute of a section, written at the next save.
         /// </summary>
         public void SetAttribute(string name, string value, string section)

@@ -23,5 +23,10 @@ namespace FrameWork.Versions.Base.CLR
         {
             return "";
         }
+
+        public static string GetApplicationPath(ProductCategory category)
+        {
+            return "";
+        }
     }
 }

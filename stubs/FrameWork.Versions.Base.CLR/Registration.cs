@@ -134,5 +134,11 @@ namespace FrameWork.Versions.Base.CLR
         public void NukeRegistration()
         {
         }
+
+        // Reads the registration again under another category; the stand-in has none to read.
+        public void RefetchRegistration(ProductCategory productCategory)
+        {
+            m_ProductCategory = productCategory;
+        }
     }
 }

@@ -5,6 +5,11 @@ namespace Framework.UI
 {
     public static class DialogModelExtensions
     {
+        public static DialogModel OpenDialog(this DialogModel model, Window owner)
+        {
+            return DialogModel.OpenDialog(model, owner);
+        }
+
         /// <summary>
         /// Shows the model through DialogModel.OpenDialog; the stand-in's window is always modal,
         /// whatever isModal says.

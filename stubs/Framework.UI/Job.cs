@@ -35,6 +35,14 @@ namespace Framework.UI
             return AssignProcessToJobObject(_handle, processHandle);
         }
 
+        /// <summary>
+        /// Whether this process already runs inside a job object (a launcher's, for instance).
+        /// </summary>
+        public static bool IsCurrentProcessInAJob()
+        {
+            return IsProcessInJob(System.Diagnostics.Process.GetCurrentProcess().Handle, IntPtr.Zero, out bool inJob) && inJob;
+        }
+
         public void Dispose()
         {
             if (_handle != IntPtr.Zero)
@@ -93,5 +101,8 @@ namespace Framework.UI
 
         [DllImport("kernel32.dll", SetLastError = true)]
         private static extern bool CloseHandle(IntPtr hObject);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        private static extern bool IsProcessInJob(IntPtr hProcess, IntPtr hJob, out bool result);
     }
 }

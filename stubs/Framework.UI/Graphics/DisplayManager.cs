@@ -28,5 +28,13 @@ namespace Framework.UI.Graphics
         {
             return PrimaryDisplay;
         }
+
+        /// <summary>
+        /// Makes the next attached display the primary one; the stand-in knows the primary display
+        /// only, so there is none to swap with.
+        /// </summary>
+        public static void SwapPrimary()
+        {
+        }
     }
 }
