@@ -4,7 +4,8 @@ using Framework.UI;
 namespace Components.UI.WindowedControls
 {
     /// <summary>
-    /// A message with a progress figure and Cancel; the work it waits for closes it with Ok.
+    /// A message with a progress figure and Cancel; the work it waits for closes it with Ok (its
+    /// plain view in Themes/Generic.xaml has no OK of its own).
     /// </summary>
     public class CancelWithProgressDialogModel : DialogModel
     {

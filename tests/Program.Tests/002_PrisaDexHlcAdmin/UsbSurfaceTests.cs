@@ -1,0 +1,219 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+using Framework.UI.Admin;
+using FrameWork.Versions.Base.CLR;
+using PrisaDex.HlcAdmin;
+using Xunit;
+
+namespace Program.Tests.PrisaDexHlcAdmin
+{
+    // The HLC surface's serial handshake and the port it talks through, against a pseudo-terminal:
+    // the surface's end is the terminal's master side, the program opens the slave as its COM port.
+    public class UsbSurfaceTests
+    {
+        private sealed class FakeSurfaceLine : IDisposable
+        {
+            [DllImport("libc", SetLastError = true)] private static extern int posix_openpt(int flags);
+            [DllImport("libc", SetLastError = true)] private static extern int grantpt(int fd);
+            [DllImport("libc", SetLastError = true)] private static extern int unlockpt(int fd);
+            [DllImport("libc", SetLastError = true)] private static extern IntPtr ptsname(int fd);
+            [DllImport("libc", SetLastError = true)] private static extern nint read(int fd, byte[] buffer, nint count);
+            [DllImport("libc", SetLastError = true)] private static extern nint write(int fd, byte[] buffer, nint count);
+            [DllImport("libc", SetLastError = true)] private static extern int poll(PollFd[] fds, uint count, int timeout);
+            [DllImport("libc", SetLastError = true)] private static extern int close(int fd);
+
+            [StructLayout(LayoutKind.Sequential)]
+            private struct PollFd { public int Fd; public short Events; public short Revents; }
+
+            private readonly int _master;
+
+            public FakeSurfaceLine()
+            {
+                _master = posix_openpt(2 | 0x100); // O_RDWR | O_NOCTTY
+                Assert.True(_master >= 0 && grantpt(_master) == 0 && unlockpt(_master) == 0);
+                PortName = Marshal.PtrToStringAnsi(ptsname(_master));
+            }
+
+            public string PortName { get; }
+
+            // What the program sent, up to the first pause of 300 ms (or the timeout while nothing came).
+            public string Read(int timeoutMs = 2000)
+            {
+                var received = new StringBuilder();
+                var buffer = new byte[4096];
+                while (poll(new[] { new PollFd { Fd = _master, Events = 1 } }, 1, received.Length == 0 ? timeoutMs : 300) > 0)
+                {
+                    nint count = read(_master, buffer, buffer.Length);
+                    if (count <= 0) break;
+                    received.Append(Encoding.ASCII.GetString(buffer, 0, (int)count));
+                }
+                return received.ToString();
+            }
+
+            public void Write(string text)
+            {
+                byte[] bytes = Encoding.ASCII.GetBytes(text);
+                Assert.Equal(bytes.Length, (int)write(_master, bytes, bytes.Length));
+            }
+
+            public void Dispose()
+            {
+                close(_master);
+            }
+        }
+
+        private static UsbSurface Scan(FakeSurfaceLine line, ManualResetEventSlim complete)
+        {
+            var surface = new UsbSurface(line.PortName, App.HLC_ID);
+            surface.ScanComplete += (s, e) => complete.Set();
+            return surface;
+        }
+
+        // OnStartup's scan: "I\r" must be answered with the HLC's id within 200 ms, then "V\r" gives
+        // the version that decides the firmware update offer.
+        [Fact]
+        public void SurfaceAnswersItsIdAndVersion()
+        {
+            using (var line = new FakeSurfaceLine())
+            using (var complete = new ManualResetEventSlim())
+            {
+                UsbSurface surface = Scan(line, complete);
+                Assert.Equal("I\r", line.Read());
+                line.Write("~013\r");
+                Assert.Equal("V\r", line.Read());
+                line.Write("~021\r");
+
+                Assert.True(complete.Wait(2000));
+                Assert.Equal(UsbSurface.UsbSurfaceMode.GotVerResp, surface.Mode);
+                Assert.Equal("021", surface.VersionString);
+                Assert.True(surface.VersionInt < App.CURRENT_HLC_FIRMWARE_VERSION);
+                Assert.True(surface.IsConnectionOpen);
+                surface.CloseConnection();
+                Assert.False(surface.IsConnectionOpen);
+            }
+        }
+
+        [Fact]
+        public void OtherDevicesAndBadVersionsAreRefused()
+        {
+            using (var line = new FakeSurfaceLine())
+            using (var complete = new ManualResetEventSlim())
+            {
+                UsbSurface surface = Scan(line, complete);
+                Assert.Equal("I\r", line.Read());
+                line.Write("~099\r");
+                Assert.True(complete.Wait(2000));
+                Assert.Equal(UsbSurface.UsbSurfaceMode.ErrorNonMatchingId, surface.Mode);
+                Assert.Equal(-1, surface.VersionInt);
+                // No version is asked of a device that is not the surface.
+                Assert.Equal("", line.Read(500));
+                surface.CloseConnection();
+            }
+
+            using (var line = new FakeSurfaceLine())
+            using (var complete = new ManualResetEventSlim())
+            {
+                UsbSurface surface = Scan(line, complete);
+                line.Read();
+                line.Write("~013\r");
+                line.Read();
+                line.Write("~2\r");
+                Assert.True(complete.Wait(2000));
+                Assert.Equal(UsbSurface.UsbSurfaceMode.UnknownVersion, surface.Mode);
+                Assert.Equal(-1, surface.VersionInt);
+                surface.CloseConnection();
+            }
+        }
+
+        // A port where nothing answers closes itself, without ScanComplete, so that OnStartup's wait
+        // for open connections ends and the main window opens.
+        [Fact]
+        public void SilentPortClosesWithoutCompletingTheScan()
+        {
+            using (var line = new FakeSurfaceLine())
+            using (var complete = new ManualResetEventSlim())
+            {
+                UsbSurface surface = Scan(line, complete);
+                Assert.Equal("I\r", line.Read());
+                SpinWait.SpinUntil(() => !surface.IsConnectionOpen, 3000);
+                Assert.False(surface.IsConnectionOpen);
+                Assert.Equal(UsbSurface.UsbSurfaceMode.ErrorNoResponse, surface.Mode);
+                Assert.False(complete.IsSet);
+            }
+        }
+
+        // What UpdateFirmware rests on: the firmware bytes go out as written, and the reply is read
+        // byte by byte until the port has been quiet for a second, when ReadByte times out.
+        [Fact]
+        public void PortSendsTheFirmwareAndReadsTheReplyUntilItGoesQuiet()
+        {
+            using (var line = new FakeSurfaceLine())
+            using (var port = new SerialPortIo(new SerialPortConfig(line.PortName, 115200, 8, System.IO.Ports.StopBits.One, System.IO.Ports.Parity.None, false, false)))
+            {
+                byte[] firmware = Encoding.ASCII.GetBytes(":10000000\r:00000001FF\r");
+                port.Write(firmware, 0, firmware.Length);
+                Assert.Equal(":10000000\r:00000001FF\r", line.Read());
+
+                line.Write("SUCCESS\r");
+                var reply = new StringBuilder();
+                Assert.Throws<TimeoutException>(() =>
+                {
+                    while (true) reply.Append((char)port.ReadByte());
+                });
+                Assert.Contains("SUCCESS", reply.ToString());
+            }
+        }
+
+        // GenerateLauncherScript edits the HLC100 config's launcher script (a resource of
+        // Framework.UI.Admin): every config needs its session tag and name, every output setting the
+        // eight format attributes, and the first directories element takes the sessions folder.
+        [Fact]
+        public void TheHlcLauncherScriptHoldsWhatTheFormatIsWrittenInto()
+        {
+            Type[] types;
+            try
+            {
+                types = typeof(ProductConfig).Assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types;
+            }
+            ProductConfig config = types
+                .Where(t => t != null && typeof(ProductConfig).IsAssignableFrom(t) && !t.IsAbstract)
+                .Select(t => (ProductConfig)Activator.CreateInstance(t, nonPublic: true))
+                .Single(c => c.ProductType == ProductType.HlcAdmin);
+            Assembly assembly = typeof(ProductConfig).Assembly;
+            XElement launcher;
+            using (var resources = new ResourceReader(assembly.GetManifestResourceStream(assembly.GetName().Name + ".g.resources")))
+            {
+                object stream = resources.Cast<System.Collections.DictionaryEntry>()
+                    .SingleOrDefault(e => (string)e.Key == config.LauncherScriptPath.ToLowerInvariant()).Value;
+                Assert.NotNull(stream);
+                launcher = XElement.Load((Stream)stream);
+            }
+
+            Assert.All(launcher.Descendants("config"), c =>
+            {
+                Assert.NotNull(c.Attribute("session_tag"));
+                Assert.NotNull(c.Attribute("session_name"));
+            });
+            XElement[] settings = launcher.Descendants("output_format").Descendants("settings").ToArray();
+            Assert.NotEmpty(settings);
+            foreach (string name in new[] { "xres", "yres", "interlaced", "aspect_ratio", "frame_rate_numerator", "frame_rate_denominator", "encoding_system", "color_space" })
+            {
+                Assert.All(settings, s => Assert.NotNull(s.Attribute(name)));
+            }
+            Assert.NotNull(launcher.Descendants("directories").FirstOrDefault());
+            Assert.All(launcher.Descendants("module"), m => Assert.NotNull(m.Attribute("filename")));
+            Assert.Contains(launcher.Descendants("module"), m => (string)m.Attribute("filename") == "Module.Switcher.x64.dll");
+        }
+    }
+}
