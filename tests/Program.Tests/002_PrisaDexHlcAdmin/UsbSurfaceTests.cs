@@ -43,12 +43,12 @@ namespace Program.Tests.PrisaDexHlcAdmin
 
             public string PortName { get; }
 
-            // What the program sent, up to the first pause of 300 ms (or the timeout while nothing came).
+            // What the program sent, up to the first pause of 20 ms ("" when nothing came in time).
             public string Read(int timeoutMs = 2000)
             {
                 var received = new StringBuilder();
                 var buffer = new byte[4096];
-                while (poll(new[] { new PollFd { Fd = _master, Events = 1 } }, 1, received.Length == 0 ? timeoutMs : 300) > 0)
+                while (poll(new[] { new PollFd { Fd = _master, Events = 1 } }, 1, received.Length == 0 ? timeoutMs : 20) > 0)
                 {
                     nint count = read(_master, buffer, buffer.Length);
                     if (count <= 0) break;
