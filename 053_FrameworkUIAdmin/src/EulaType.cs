@@ -18,6 +18,8 @@ namespace Framework.UI.Admin
         Zennonia_Sw,
         Wow_Le4,
         Svc,
+        // The Virtual Set Editor's (046).
+        VirtualSetEditor,
         // The HLC100's, which 002 shows.
         HLC
     }
