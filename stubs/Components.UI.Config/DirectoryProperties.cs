@@ -108,10 +108,46 @@ namespace Components.UI.Config
             Default = FrameTemplate + (1 << 24),
             SessionFolder = Default + (1 << 24),
             Effect = SessionFolder + (1 << 24),
-            // 002's still snapshots (its App points them at C:\Media\Stills) and the title images
-            // that its new sessions offer.
-            SNAPSHOT = Effect + (1 << 24),
-            NewSessionHlcBackgroundImages = SNAPSHOT + (1 << 24)
+            // The launchers' names for kinds above (039, 060).
+            Session = Sessions,
+            SESSIONROOT = Sessions,
+            Clips = VideoClip,
+            Stills = Still,
+            Image = Still,
+            SoundAndMusic = AudioClip,
+            Title = TitleSchedule,
+            Macro = Macros,
+            PSDParts = Photoshop,
+            XD_CONFIG = CONFIG,
+            Effects = Effect,
+            Masks = Effect + (1 << 24),
+            Preset = Masks + (1 << 24),
+            Browse = Preset + (1 << 24),
+            Extra = Browse + (1 << 24),
+            SavedStreamsShortcut = Extra + (1 << 24),
+            Backups = SavedStreamsShortcut + (1 << 24),
+            // The live text projects (039 reads them under both names).
+            ExportDir = Backups + (1 << 24),
+            LT_Projects = ExportDir,
+            // The speed edit projects (039 reads them under both names).
+            ReviewDir = ExportDir + (1 << 24),
+            SE_Projects = ReviewDir,
+            // 060's names: its sessions folder, its configuration folder, and the folders for
+            // DataLink data, watch folders and the App Desktop.
+            XDSessions = Sessions,
+            SessionBrowserPath = Sessions,
+            COMMON_CONFIGURATION = CONFIG,
+            COMMON_DATA = ReviewDir + (1 << 24),
+            WatchFolder = COMMON_DATA + (1 << 24),
+            WatchFolderLiveData = WatchFolder + (1 << 24),
+            VirtualDesktop = WatchFolderLiveData + (1 << 24),
+            // The user's documents folder, where 060 keeps its session presets.
+            UserDocuments = VirtualDesktop + (1 << 24),
+            // 002's still snapshots (its App points them at C:\Media\Stills): the grabs kind; and
+            // the title images that its new sessions offer (the last number that bits 24 to 29
+            // give).
+            SNAPSHOT = Grabs,
+            NewSessionHlcBackgroundImages = UserDocuments + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();
@@ -154,6 +190,20 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// The folders of one session's media: the session's folder in each folder of the kind
+        /// SessionDirs (the configuration's tag "session_dirs"), without a trailing separator.
+        /// </summary>
+        public static string[] GetSessionSearchPaths(string sessionName)
+        {
+            var paths = new List<string>();
+            foreach (string directory in GetDirectories(ShortcutType.SessionDirs))
+            {
+                paths.Add(Path.Combine(directory, sessionName));
+            }
+            return paths.ToArray();
+        }
+
+        /// <summary>
         /// A copy of the folders of the kind, in order; empty when none are known.
         /// </summary>
         public static List<string> GetDirectories(ShortcutType type)
@@ -189,6 +239,14 @@ namespace Components.UI.Config
         public static string GetImportDirectory(ShortcutType type)
         {
             return SubDirectory(GetFirstDirectory(type), "Import");
+        }
+
+        /// <summary>
+        /// The folder that the replay product's imports of the kind go to: as GetImportDirectory.
+        /// </summary>
+        public static string Get3PlayImportDirectory(ShortcutType type)
+        {
+            return GetImportDirectory(type);
         }
 
         /// <summary>
