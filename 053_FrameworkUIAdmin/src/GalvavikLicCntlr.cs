@@ -105,12 +105,6 @@ namespace Framework.UI.Admin
             return Task.FromResult(false);
         }
 
-        // Refuses: no licence is deactivated.
-        public Task<bool> DeactivateLicenses(List<Framework.Licensing.TELDEVEL.Container> containers)
-        {
-            return Task.FromResult(false);
-        }
-
         // Refuses: no licence of the ticket is found.
         public Task<List<LicenseData>> FindLicDataFromTiketIDAsync(string serial, bool activated, bool notActivated)
         {
