@@ -87,9 +87,8 @@ namespace PrisaDex.HlcAdmin {
 		/// </summary>
 		public int VersionInt {
 			get { 
-				int versionValue = -1;
-				int.TryParse(VersionString, out versionValue);
-				return versionValue;
+				int versionValue;
+				return int.TryParse(VersionString, out versionValue) ? versionValue : -1;
 			}
 		}
 

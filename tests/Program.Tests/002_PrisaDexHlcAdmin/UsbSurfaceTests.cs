@@ -100,6 +100,24 @@ namespace Program.Tests.PrisaDexHlcAdmin
             }
         }
 
+        // The surface's mode and version after it answers the id and then the version request.
+        private static UsbSurface Handshake(string versionReply)
+        {
+            using (var line = new FakeSurfaceLine())
+            using (var complete = new ManualResetEventSlim())
+            {
+                UsbSurface surface = Scan(line, complete);
+                line.Read();
+                line.Write("~013\r");
+                line.Read();
+                line.Write(versionReply);
+                Assert.True(complete.Wait(2000));
+                surface.CloseConnection();
+                return surface;
+            }
+        }
+
+        // OnStartup offers the update only for a version read as a number (VersionInt >= 0).
         [Fact]
         public void OtherDevicesAndBadVersionsAreRefused()
         {
@@ -117,19 +135,14 @@ namespace Program.Tests.PrisaDexHlcAdmin
                 surface.CloseConnection();
             }
 
-            using (var line = new FakeSurfaceLine())
-            using (var complete = new ManualResetEventSlim())
-            {
-                UsbSurface surface = Scan(line, complete);
-                line.Read();
-                line.Write("~013\r");
-                line.Read();
-                line.Write("~2\r");
-                Assert.True(complete.Wait(2000));
-                Assert.Equal(UsbSurface.UsbSurfaceMode.UnknownVersion, surface.Mode);
-                Assert.Equal(-1, surface.VersionInt);
-                surface.CloseConnection();
-            }
+            UsbSurface shortReply = Handshake("~2\r");
+            Assert.Equal(UsbSurface.UsbSurfaceMode.UnknownVersion, shortReply.Mode);
+            Assert.Equal(-1, shortReply.VersionInt);
+
+            UsbSurface garbled = Handshake("~1x2\r");
+            Assert.Equal(UsbSurface.UsbSurfaceMode.GotVerResp, garbled.Mode);
+            Assert.Equal("1x2", garbled.VersionString);
+            Assert.Equal(-1, garbled.VersionInt);
         }
 
         // A port where nothing answers closes itself, without ScanComplete, so that OnStartup's wait
@@ -163,10 +176,11 @@ namespace Program.Tests.PrisaDexHlcAdmin
 
                 line.Write("SUCCESS\r");
                 var reply = new StringBuilder();
-                Assert.Throws<TimeoutException>(() =>
+                Action readUntilQuiet = () =>
                 {
                     while (true) reply.Append((char)port.ReadByte());
-                });
+                };
+                Assert.Throws<TimeoutException>(readUntilQuiet);
                 Assert.Contains("SUCCESS", reply.ToString());
             }
         }
