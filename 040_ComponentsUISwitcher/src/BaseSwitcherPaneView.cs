@@ -30,7 +30,6 @@ using Components.UI.WindowedControls;
 
 using Framework.UI;
 using Framework.UI.Localization;
-using Framework.UI.Video.Entities;
 
 namespace Components.UI.Switcher
 {

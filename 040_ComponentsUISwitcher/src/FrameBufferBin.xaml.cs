@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
-using Components.UI.CG.pf5.ML;
 using Components.UI.Config;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher.Entities;

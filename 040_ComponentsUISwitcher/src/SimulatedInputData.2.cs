@@ -8,9 +8,7 @@ using Framework.UI;
 using TemplateType = Components.UI.Macros.MacrosData.eRTType;
 using Components.UI.Controls;
 using System.Linq.Expressions;
-using Components.UI.Services.Models;
 using System.Drawing.Drawing2D;
-using Components.UI.Switcher.MultiInput;
 using System.Windows.Media.TextFormatting;
 
 namespace Components.UI.Switcher

@@ -3,8 +3,6 @@ using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.VideoControls;
 using FrameWork.Communication.CLR;
 using FrameWork.Data.CLR;
-using FrameWork.Data.CLR.Comparison;
-using FrameWork.Data.CLR.Structures;
 using System;
 using System.Linq;
 using System.Security.Cryptography;

@@ -19,7 +19,6 @@
  using Components.UI.Switcher.Interfaces.Data;
  using Components.UI.Switcher.Interfaces.Views;
  using Components.UI.Switcher.Models;
- using Components.UI.Switcher.Presenters.Themes;
  using Components.UI.VideoControls;
  using Framework.UI;
  using Framework.Versions;

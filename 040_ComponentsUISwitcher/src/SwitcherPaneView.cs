@@ -1,17 +1,7 @@
-using Charts = Components.Charts;
-using CompMsgs = FrameWork.CompMsgs;
 using CSCOntrol = Components.UI.Controls;
-using CV = FrameWork.Chroma.CLR.Values;
 using Dbg = FrameWork.Debug;
-using Dom = FrameWork.DOM;
 using FWProtoBuf = Utilities.ProtocolBuffers;
-using GPIMsgs = FrameWork.ParameterMessages;
-using MPCMsgs = FrameWork.FieldComposition;
-using parms = FrameWork.Parameters;
-using Props = Components.UI.Interfaces.Properties;
 using SimInp = Components.UI.Switcher.SimulatedInputData;
-using SubTypes = FrameWork.SubTypes;
-using Win32Util = FW.Win32Utilities;
 using WindowShortcuts = Components.UI.Shortcuts;
 
 using FrameWork.Versions.CLR;
@@ -32,7 +22,6 @@ using System.Linq;
 
 // Mpc files
 using Components.UI.Switcher.Models;
-using Components.Titling;
 using Components.UI.Controls;
 using Components.UI.Switcher;
 using Components.UI.VideoControls.PresetDock;

@@ -1,6 +1,5 @@
 using Components.UI.Services;
 using Components.UI.Services.Interfaces.Entities;
-using Components.UI.Services.Interfaces.Styles;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;

@@ -1,5 +1,4 @@
 using Components.UI.Shortcuts;
-using Components.UI.Utilities.Helpers;
 using Components.UI.VideoControls.PresetDock;
 using FrameWork.Data.CLR;
 using FrameWork.Win32Utilities;
@@ -18,16 +17,11 @@ using static Components.UI.LiveSetControls.TimingPropertyButton;
 
 namespace Components.UI.Switcher
 {
-    using Components.UI.Core;
     using Components.UI.Config;
     using Framework.UI;
     using Components.UI.Macros;
     using Components.UI.Services.Interfaces.Entities;
-    using Components.UI.VideoControls.BackColorControl;
-    using Components.UI.VideoControls.DeviceControls;
     using Components.UI.VideoControls.Interfaces;
-    using Components.UI.VideoControls.ProcessingUtilities;
-    using Components.UI.VideoControls.Properties;
     using Framework.UI.Video;
     using System.Windows;
     using System.Windows.Threading;

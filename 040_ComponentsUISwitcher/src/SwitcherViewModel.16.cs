@@ -8,7 +8,6 @@ using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Interfaces.Models;
 using Components.UI.VideoControls;
 using Components.UI.VideoControls.Interfaces;
-using Framework.Communication.CLR;
 using Framework.UI;
 using System;
 using System.Collections.Generic;

@@ -8,7 +8,6 @@ using Components.UI.Controls;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Shortcuts;
-using Components.UI.Switcher.Enums;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Models;
 using Components.UI.VideoControls.Interfaces;

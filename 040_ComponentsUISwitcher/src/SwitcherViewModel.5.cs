@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Components.UI.Config.Interfaces;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher.Entities;
 using Components.UI.Switcher.Interfaces.Constants;
 using Framework.UI.Localization;
-using Components.UI.WindowedControls.Interfaces.Constants;
 using Components.UI.Services;
 using Framework.UI;
 using Components.UI.VideoControls.Interfaces;
@@ -15,8 +13,6 @@ using System.Runtime.CompilerServices;
 using static Components.UI.Switcher.Interfaces.Constants.SwitcherEnums;
 using System.Linq.Expressions;
 using static Components.UI.Macros.Macros.OpenRequest;
-using Utilities.LiveSet.Interfaces;
-using Utilities.LiveSet.Data;
 using Utilities.ProtocolBuffers;
 using System.Threading.Tasks.Sources;
 

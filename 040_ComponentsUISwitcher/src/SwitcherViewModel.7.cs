@@ -1,7 +1,5 @@
 using Components.UI.Config;
 using Components.UI.Controls;
-using Components.UI.Messages.Config;
-using Components.UI.Messages.Presentation;
 using Components.UI.Services.Interfaces.Constants;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Shortcuts;
@@ -12,7 +10,6 @@ using Components.UI.Switcher.Interfaces.Views;
 using Components.UI.Switcher.Models;
 using Components.UI.VideoControls;
 using Components.UI.VideoControls.Interfaces;
-using Shortcut.Event.Data;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

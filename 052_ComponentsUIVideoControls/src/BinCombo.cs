@@ -119,6 +119,21 @@ namespace Components.UI.VideoControls
         public static readonly DependencyProperty ClosePopupOnClickProperty = DependencyProperty.Register("ClosePopupOnClick", typeof(bool), typeof(BinCombo), new PropertyMetadata(true) );
         public static readonly DependencyProperty SpecialKeyBoardFocusOnProperty = DependencyProperty.Register("SpecialKeyBoardFocusOn", typeof(bool), typeof(BinCombo), new PropertyMetadata(false) );
         
+        // Display settings that the hosts' XAML sets on the combo (040's LiveSet_DSK_Toggle_Control); the theme's template reads them.
+        public static readonly DependencyProperty DisplayModeProperty = DependencyProperty.Register("DisplayMode", typeof(string), typeof(BinCombo));
+        public static readonly DependencyProperty TitleModeProperty = DependencyProperty.Register("TitleMode", typeof(string), typeof(BinCombo));
+        public static readonly DependencyProperty BinModeProperty = DependencyProperty.Register("BinMode", typeof(string), typeof(BinCombo));
+        public static readonly DependencyProperty ActiveImageOnlyProperty = DependencyProperty.Register("ActiveImageOnly", typeof(bool), typeof(BinCombo), new PropertyMetadata(false));
+
+        [Category("ZennoNia")]
+        public string DisplayMode { get { return (string)GetValue(DisplayModeProperty); } set { SetValue(DisplayModeProperty, value); } }
+        [Category("ZennoNia")]
+        public string TitleMode { get { return (string)GetValue(TitleModeProperty); } set { SetValue(TitleModeProperty, value); } }
+        [Category("ZennoNia")]
+        public string BinMode { get { return (string)GetValue(BinModeProperty); } set { SetValue(BinModeProperty, value); } }
+        [Category("ZennoNia")]
+        public bool ActiveImageOnly { get { return (bool)GetValue(ActiveImageOnlyProperty); } set { SetValue(ActiveImageOnlyProperty, value); } }
+
         public static readonly DependencyProperty OptionsDataModelProperty = DependencyProperty.Register(
             "OptionsDataModel", typeof (object), typeof (BinCombo));
 

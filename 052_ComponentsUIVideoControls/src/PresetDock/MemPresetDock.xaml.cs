@@ -103,6 +103,15 @@ namespace Components.UI.VideoControls.PresetDock
             set { SetValue(HasSnapshotProperty, value); }
         }
 
+        /// <summary>Dependency properties for the bin size and the saved view state name that the hosts' XAML sets (040's SimpleSwitcherPaneView).</summary>
+        public static readonly DependencyProperty DockBinWidthProperty = DependencyProperty.Register("DockBinWidth", typeof(double), typeof(MemPresetDock), new PropertyMetadata(double.NaN));
+        public static readonly DependencyProperty DockBinHeightProperty = DependencyProperty.Register("DockBinHeight", typeof(double), typeof(MemPresetDock), new PropertyMetadata(double.NaN));
+        public static readonly DependencyProperty ViewStateNameProperty = DependencyProperty.Register("ViewStateName", typeof(string), typeof(MemPresetDock));
+
+        public double DockBinWidth { get { return (double)GetValue(DockBinWidthProperty); } set { SetValue(DockBinWidthProperty, value); } }
+        public double DockBinHeight { get { return (double)GetValue(DockBinHeightProperty); } set { SetValue(DockBinHeightProperty, value); } }
+        public string ViewStateName { get { return (string)GetValue(ViewStateNameProperty); } set { SetValue(ViewStateNameProperty, value); } }
+
         /// <summary>Determines whether the context menu has an option to export a zalviria profile.</summary>
         public bool SupportsExportToZalviria
         {
