@@ -19,8 +19,6 @@ using Components.UI.Controls.Utilities;
 using Components.UI.Shortcuts;
 using Components.UI.Styles;
 using Components.UI.Switcher;
-using Components.UI.Switcher.Extensions;
-using Components.UI.Switcher.Helpers;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Models;

@@ -12,6 +12,7 @@ using Components.UI.VideoControls;
 using Components.UI.WindowedControls;
 using Components.UI.Switcher.Interfaces;
 using System.Reflection;
+using Modules2.Replay.WPF;
 
 namespace Components.UI.Switcher
 {

@@ -14,7 +14,6 @@ using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.FileBrowsers;
 using Components.UI.FileBrowsers.FileBrowserHelper;
-using Components.UI.FileBrowsers.FileBrowserHelper.XDFileBrowserController;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher.Interfaces;
@@ -23,7 +22,6 @@ using Components.UI.VideoControls;
 using Components.UI.VideoControls.Interfaces;
 using Framework.UI;
 using EventArgs = System.EventArgs;
-using Span = Components.UI.VideoControls.Meta.Span;
 
 namespace Components.UI.Switcher;
 

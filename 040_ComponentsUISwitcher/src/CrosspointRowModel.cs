@@ -7,7 +7,6 @@ using Framework.UI.Localization;
 using Components.UI.VideoControls;
 using Components.UI.Config;
 using Components.UI.Shortcuts;
-using Processing.Ndi;
 using ZennoNia;
 
 namespace Components.UI.Switcher

@@ -17,6 +17,7 @@ using Components.UI.VideoControls;
 using Framework.UI;
 using Framework.UI.Localization;
 using Color = System.Windows.Media.Color;
+using Modules2.Replay.WPF;
 
 namespace Components.UI.Switcher
 {

@@ -88,7 +88,7 @@ namespace Components.UI.Switcher
 
         #region Lut
 
-        public InputSettings.InputLut InputLut
+        public Framework.UI.Video.InputSettings.InputLut InputLut
         {
             get { return SourceA?.InputLut; }
             set

@@ -18,7 +18,6 @@ using System.Windows.Documents;
 using System.Windows.Threading;
 using System.Xml.Linq;
 
-using Shell32;
 
 using Components.UI.CG;
 using Components.UI.Config;

@@ -36,6 +36,7 @@ using WindowsInput;
 using WindowsInput.Native;
 using Components.UI.VideoControls;
 using Components.UI.Controls.Utilities;
+using Modules2.Replay.WPF;
 
 namespace Components.UI.Switcher
 {

@@ -8,7 +8,6 @@ using Components.UI.Switcher.Interfaces.Entities;
 using Components.UI.Switcher.Interfaces.Models;
 using Components.UI.VideoControls;
 using Framework.UI;
-using Utilities.LiveSet.Compiler.CLR.Borders;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,6 +22,7 @@ using Access = FrameWork.Versions.CLR.Access;
 using Application = System.Windows.Application;
 using Binding = System.Windows.Data.Binding;
 using Grid = System.Windows.Controls.Grid;
+using Components.UI.VideoControls.PositioningData;
 
 #nullable disable
 namespace Components.UI.Switcher;

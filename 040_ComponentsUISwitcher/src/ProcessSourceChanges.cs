@@ -22,6 +22,7 @@ using Framework.UI.Video.Network.Output;
 using Components.UI.Switcher.Entities;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Interfaces.Constants;
+using Modules2.Replay.WPF;
 
 namespace Components.UI.Switcher
 {

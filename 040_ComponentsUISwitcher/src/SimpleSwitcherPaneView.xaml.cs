@@ -46,16 +46,14 @@ using Framework.UI.Localization;
 using Framework.UI.Video;
 using Framework.UI.Video.Switcher.Thumbnail;
 using FrameWork.Versions.Base.CLR;
-using Processing.Ndi.Interop.CLR;
-using Processing.Ndi.Interop.CLR.X64.LibNdiDynamic;
 using Processing.Text.CLR;
 using static Framework.UI.NetUtilities;
-using FrameworkDebugging = Utilities.LiveSet.Compiler.CLR.X64.Debug;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 using Keyboard = System.Windows.Input.Keyboard;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using Path = System.IO.Path;
 using UserControl = System.Windows.Controls.UserControl;
+using Modules2.Replay.WPF;
 
 namespace Components.UI.Switcher
 {

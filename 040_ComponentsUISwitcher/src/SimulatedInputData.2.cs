@@ -1,11 +1,9 @@
 using Components.UI.Switcher.SimulatedInputNS;
-using Utilities.LiveSet.Compiler.Evaluator;
 
 using System;
 using System.Linq;
 
 using Framework.UI;
-using TemplateType = Components.UI.Macros.MacrosData.eRTType;
 using Components.UI.Controls;
 using System.Linq.Expressions;
 using System.Drawing.Drawing2D;

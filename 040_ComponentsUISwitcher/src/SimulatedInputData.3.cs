@@ -1,7 +1,6 @@
 using Components.UI.Controls;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.VideoControls;
-using FrameWork.Communication.CLR;
 using FrameWork.Data.CLR;
 using System;
 using System.Linq;

@@ -2,7 +2,6 @@ using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Controls.Utilities;
 using Components.UI.Switcher.Interfaces.Constants;
-using Components.UI.Switcher.Interfaces.Media;
 using Components.UI.Switcher.SimulatedInputNS;
 using System;
 using System.Collections.Concurrent;

@@ -13,9 +13,7 @@ using Components.UI.Switcher.Interfaces.Views;
 using Components.UI.Switcher.Models;
 using Components.UI.VideoControls.Interfaces;
 using Framework.UI.Localization;
-using Processing.Ndi.Structs;
 using Processing.Text;
-using FrameWork.Communication.CLR;
 using FrameWork.Data.CLR;
 using FrameWork.Versions.Base.CLR;
 using FrameWork.Versions.CLR;
@@ -41,7 +39,6 @@ using Components.UI.VideoControls;
 using WPF = System.Windows;
 using System.Windows.Data;
 using System.Windows.Media.Animation;
-using Processing.Ndi.Interop;
 
 namespace Components.UI.Switcher
 {

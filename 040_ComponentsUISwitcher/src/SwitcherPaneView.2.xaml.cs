@@ -21,6 +21,7 @@ using Components.UI.Controls;
 using Components.UI.Controls.Utilities;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.VideoControls.Interfaces;
+using Point = System.Windows.Point;
 
 
 #endregion

@@ -16,17 +16,14 @@
  using Components.UI.Shortcuts;
  using Components.UI.Switcher.Interfaces;
  using Components.UI.Switcher.Interfaces.Constants;
- using Components.UI.Switcher.Interfaces.Data;
  using Components.UI.Switcher.Interfaces.Views;
  using Components.UI.Switcher.Models;
  using Components.UI.VideoControls;
  using Framework.UI;
- using Framework.Versions;
  using Framework.UI.Localization;
  using Components.UI.Styles;
  using System.ComponentModel;
  using Components.UI.VideoControls.PresetDock;
- using static Components.UI.LiveSetControls.LiveSetCaptureInfo;
 
                
 

@@ -13,12 +13,7 @@ using Components.UI.Switcher.Entities;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Interfaces.Models;
-using Components.UI.Switcher.Interfaces.Providers;
 using Components.UI.Switcher.Interfaces.Views;
-using Components.UI.Switcher.Shortcuts;
-using Components.UI.Switcher.Extensions;
-using Components.UI.Switcher.Helpers;
-using Components.UI.Switcher.ViewModels;
 using Components.UI.VideoControls;
 using Components.UI.Shortcuts;
 using Components.UI.Controls;
@@ -27,8 +22,6 @@ using Components.UI.Services;
 using Components.UI.Styles;
 using Components.UI.WindowedControls;
 using Components.UI.CG;
-using Processing.Ndi.Structs;
-using Processing.Ndi;
 using Components.UI.WebBrowser;
 
 namespace Components.UI.Switcher

@@ -1,6 +1,5 @@
 using CSCOntrol = Components.UI.Controls;
 using Dbg = FrameWork.Debug;
-using FWProtoBuf = Utilities.ProtocolBuffers;
 using SimInp = Components.UI.Switcher.SimulatedInputData;
 using WindowShortcuts = Components.UI.Shortcuts;
 
@@ -27,10 +26,11 @@ using Components.UI.Switcher;
 using Components.UI.VideoControls.PresetDock;
 using Framework.UI;
 using Framework.UI.Localization;
+using Modules2.Replay.WPF;
 
 namespace Components.UI.Switcher
 {
-    public sealed partial class SwitcherPaneView : BaseSwitcherPaneView, Interfaces.Views.ISwitcherView, ShortCuts.ISwitcherPaneShortCuts, Interfaces.Views.IVirtualInput, Interfaces.Views.ISwticherViewPane
+    public sealed partial class SwitcherPaneView : BaseSwitcherPaneView, Interfaces.Views.ISwitcherView, ISwitcherPaneShortCuts, Interfaces.Views.IVirtualInput, Interfaces.Views.ISwticherViewPane
     {
         private void TheSwitcherPane_Initialized(object sender, EventArgs e)
         {

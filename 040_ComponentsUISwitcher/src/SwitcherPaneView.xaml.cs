@@ -9,11 +9,7 @@ using Components.UI.Shortcuts;
 using Components.UI.Styles;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Interfaces.Constants;
-using Components.UI.Switcher.Interfaces.Controllers;
-using Components.UI.Switcher.Interfaces.ControlServices;
-using Components.UI.Switcher.Interfaces.ControlServices.Messengers;
 using Components.UI.Switcher.Interfaces.Models;
-using Components.UI.Switcher.Interfaces.Transitions;
 using Components.UI.Switcher.Interfaces.Views;
 using Components.UI.VideoControls.PresetDock;
 using Framework.UI;
@@ -31,6 +27,7 @@ using System.Linq;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Runtime.InteropServices;
+using Modules2.Replay.WPF;
 
 namespace Components.UI.Switcher
 {

@@ -10,14 +10,11 @@ using Components.UI.Shortcuts;
 using Components.UI.Switcher.Entities;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Models;
-using Components.UI.Switcher.ViewModels;
-using Components.UI.Switcher.ViewModels.Menu;
 using Components.UI.VideoControls;
 using Components.UI.VideoControls.Interfaces;
 using Components.UI.VideoControls.Models;
 using Framework.UI;
 using FrameWork.Win32Utilities;
-using Processing.Ndi.Interop.Routing;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -29,11 +26,6 @@ using System.Windows;
 using System.Windows.Markup;
 using System.Xml.Linq;
 using System.Xml.Schema;
-using Utilities.ProtocolBuffers;
-using Utilities.ProtocolBuffers.ConvertionTools;
-using Utilities.ProtocolBuffers.ConvertionTools.Messages;
-using Utilities.ProtocolBuffers.Messages;
-using WPF.JoshSmith.ServiceProviders.UI;
 using Application = System.Windows.Application;
 
 namespace Components.UI.Switcher

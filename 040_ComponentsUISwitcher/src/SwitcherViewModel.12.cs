@@ -2,7 +2,6 @@ using Components.UI.Shortcuts;
 using Components.UI.VideoControls.PresetDock;
 using FrameWork.Data.CLR;
 using FrameWork.Win32Utilities;
-using Processing.Ndi.Structs;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -13,7 +12,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using static Components.UI.LiveSetControls.TimingPropertyButton;
 
 namespace Components.UI.Switcher
 {
@@ -25,7 +23,6 @@ namespace Components.UI.Switcher
     using Framework.UI.Video;
     using System.Windows;
     using System.Windows.Threading;
-    using Ndi = Processing.Ndi;
     using P = Properties;
 
     public sealed partial class SwitcherViewModel : ViewModelBase, ISwitcherViewModel, IPreviewModeSupport, IShortcutProvider, ISwitcherPane

@@ -13,7 +13,6 @@ using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Models;
 using Components.UI.VideoControls;
 using Components.UI.WebBrowser;
-using FrameWork.Communication.Client;
 using FrameWork.Win32Utilities;
 using System;
 using System.Collections.Concurrent;
@@ -24,7 +23,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
-using SizeRect = Framework.UI.SizeRect;
 
 namespace Components.UI.Switcher
 {

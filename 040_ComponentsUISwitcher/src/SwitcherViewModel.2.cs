@@ -7,18 +7,11 @@ using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Services;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher.Entities;
-using Components.UI.Switcher.Entities.MessageCreators;
-using Components.UI.Switcher.Entities.Ndi;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Interfaces.Entities;
-using Components.UI.Switcher.Interfaces.Functionality;
 using Components.UI.Switcher.Interfaces.Models;
 using Components.UI.Switcher.Interfaces.Views;
-using Components.UI.Switcher.Interfaces.XMEM;
 using Components.UI.Switcher.Models;
-using Components.UI.Switcher.Models.GpiRules;
-using Components.UI.Switcher.ViewModels;
-using Components.UI.Switcher.Views;
 using Components.UI.VideoControls.Interfaces;
 using Components.UI.VideoControls.Models;
 using Components.UI.VideoControls.PresetDock;
@@ -37,6 +30,7 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using System.Xml.XPath;
+using Modules2.Replay.WPF;
 
 namespace Components.UI.Switcher;
 

@@ -26,7 +26,6 @@ using Components.UI.Switcher.Models;
 using Components.UI.VideoControls;
 using Components.UI.VideoControls.Interfaces;
 using Framework.UI;
-using Processing.Ndi;
 
 using WindowsInput.Native;
 

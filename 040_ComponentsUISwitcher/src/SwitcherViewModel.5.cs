@@ -10,10 +10,7 @@ using Components.UI.Services;
 using Framework.UI;
 using Components.UI.VideoControls.Interfaces;
 using System.Runtime.CompilerServices;
-using static Components.UI.Switcher.Interfaces.Constants.SwitcherEnums;
 using System.Linq.Expressions;
-using static Components.UI.Macros.Macros.OpenRequest;
-using Utilities.ProtocolBuffers;
 using System.Threading.Tasks.Sources;
 
 namespace Components.UI.Switcher

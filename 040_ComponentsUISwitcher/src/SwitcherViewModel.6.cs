@@ -17,7 +17,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
-using static Components.UI.Switcher.Models.BinViewModel;
 using static Components.UI.Switcher.Switcher;
 using static Components.UI.Switcher.SwitcherPaneData;
 

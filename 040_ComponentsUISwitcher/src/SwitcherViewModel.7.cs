@@ -16,9 +16,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using static Components.UI.VideoControls.Interfaces.VideoControlHelper;
-using static Components.UI.VideoControls.PlayControl2;
-using static Scte.Core.Interfaces.IEntity;
 
 namespace Components.UI.Switcher
 {

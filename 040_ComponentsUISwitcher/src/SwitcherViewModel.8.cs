@@ -17,7 +17,6 @@ using Components.UI.Macros;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Shortcuts;
-using Components.UI.Switcher.Commands;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Interfaces.Models;
@@ -27,7 +26,6 @@ using Components.UI.VideoControls.Interfaces;
 using Components.UI.VideoControls.Models;
 using Framework.UI;
 using Framework.UI.Localization;
-using Framework.Versions;
 using WindowsInput;
 using WindowsInput.Native;
 

@@ -18,7 +18,6 @@ using System.Diagnostics;
 using System.Text;
 using FrameWork.Win32Utilities;
 using System.Xml;
-using Switcher.Interfaces.Constants;
 using System.Collections.Generic;
 using Framework.UI;
 

@@ -12,23 +12,17 @@ using Framework.UI.Localization;
 using Framework.UI.Video;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Services;
-using FrameWork.Communication;
 using Components.UI.CG;
 using Components.UI.Macros;
 using System.Xml;
 using System.Windows;
 using Components.UI.VideoControls;
-using static Utilities.ProtocolBuffers.MatrixPosSpeedControl.Types;
 using Components.UI.VideoControls.PresetDock;
 using Components.UI.VideoControls.Interfaces;
-using static Utilities.ProtocolBuffers.MemPreset.Types;
-using static Utilities.ProtocolBuffers.TransitionType.Types;
-using Utilities.ProtocolBuffers;
-using static Utilities.ProtocolBuffers.KeyGroup.Types;
-using static Utilities.ProtocolBuffers.MixType.Types;
 using Components.UI.Switcher.Interfaces.Models;
 using System.Xml.Schema;
 using System.Xml.XPath;
+using Modules2.Replay.WPF;
 
 namespace Components.UI.Switcher
 {

@@ -1,0 +1,87 @@
+// Written from its callers: the switcher's column, layer and t-bar kinds (the part's Interfaces.Constants namespace).
+namespace Components.UI.Switcher.Interfaces.Constants
+{
+    /// <summary>
+    /// Kind of a switcher column. ColumnList maps the engine's input types onto it; HardwareInput
+    /// is 0 (Column tests the raw value) and Count stands for "any type" in the lookups.
+    /// Source and VideoSource are the names the PTZ part asks for (cameras and network sources).
+    /// </summary>
+    public enum ColumnType
+    {
+        HardwareInput = 0,
+        Network,
+        PhysicalDdr,
+        RawDdr,
+        DDR,
+        VirtualInput,
+        ProgrammableVirtualInput,
+        FrameBuffer,
+        Previews,
+        Audio,
+        Graphics,
+        ExternalSource,
+        HardwareInputDevice,
+        INPUT,
+        Color,
+        Other,
+        Empty,
+        Count,
+        Source = HardwareInput,
+        VideoSource = Network,
+    }
+
+    /// <summary>Which switcher input list a column's input number belongs to.</summary>
+    public enum SwitcherType
+    {
+        Physical,
+        Simulated,
+        Dsk,
+    }
+
+    /// <summary>What the effects row (FX/MIX) of a pane configures.</summary>
+    public enum SwitcherConfigurationMode
+    {
+        None,
+        Background,
+        Dsk,
+        Keyer,
+        DualKeyer,
+        LiveSet,
+    }
+
+    /// <summary>Direction of a t-bar as reported by the engine.</summary>
+    public enum TBarDirection
+    {
+        NOT_SET,
+        AT_TOP,
+        AT_BOTTOM,
+        GOING_UP,
+        GOING_DOWN,
+        HELD_IN_MIDDLE,
+    }
+
+    /// <summary>The switcher pane layouts the host can show.</summary>
+    public enum SwitcherViewType
+    {
+        Main,
+        Simple,
+        ME,
+        LiveSet,
+        HLC100,
+    }
+
+    /// <summary>
+    /// The t-bars of one layer in order: background, four keyers, fade to black. Dsk1Bkgd is the
+    /// start of the block (ProcessSourceChanges adds a keyer's position within its layer to it).
+    /// </summary>
+    public enum eTBarType
+    {
+        BKGD = 0,
+        DSK1,
+        DSK2,
+        DSK3,
+        DSK4,
+        FTB,
+        Dsk1Bkgd = BKGD,
+    }
+}

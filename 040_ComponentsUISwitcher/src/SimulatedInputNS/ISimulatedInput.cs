@@ -1,0 +1,42 @@
+// Written from its callers: the contracts of the simulated-input XML builders (SimulatedInputNS).
+using System.Collections.Generic;
+using System.Xml.Linq;
+
+namespace Components.UI.Switcher.SimulatedInputNS
+{
+    /// <summary>A piece of a simulated input that builds the XML of its own changed attributes.</summary>
+    public interface IXmlPartialBuilder
+    {
+        bool XmlAttributeChanged { get; set; }
+
+        XElement CurrentXml { get; set; }
+
+        List<IXmlPartialBuilder> ListOfXmlPartialBuilders { get; set; }
+
+        XElement BuildAttributeXml(out bool changeExists);
+
+        void ClearCurrentXml();
+    }
+
+    /// <summary>A whole simulated input: its children report their attribute changes to it.</summary>
+    public interface ISimulatedInput
+    {
+        void OnAttributeChanged(AttributeChangedEventArgs e);
+    }
+
+    /// <summary>An M/E (virtual input) simulated input, addressed by its number.</summary>
+    public interface IMESimulatedInput : ISimulatedInput
+    {
+        int simulated_input_number { get; set; }
+    }
+
+    /// <summary>The main (program) simulated input.</summary>
+    public interface IMASimulatedInput : ISimulatedInput
+    {
+    }
+
+    /// <summary>A DDR's simulated input.</summary>
+    public interface IDDRSimulatedInput : ISimulatedInput
+    {
+    }
+}

@@ -1,0 +1,67 @@
+// Written from its callers.
+using System;
+
+namespace Components.UI.Switcher
+{
+    public class ColorInputSource : IColorInputSource
+    {
+    }
+
+    public class ColumnEventArgs : EventArgs
+    {
+    }
+
+    public class StringChangedEventArgs : EventArgs
+    {
+    }
+
+    public class SwitcherColumn
+    {
+    }
+
+    public class Transition
+    {
+    }
+
+    /// <summary>The look-ahead preview carried by LookAheadPreviewEventArgs.</summary>
+    public enum LAP
+    {
+    }
+
+    /// <summary>The host's source data (022 binds it as TCHDLive.XDSourceData); Switcher keeps it for the panes.</summary>
+    public class SourceData
+    {
+    }
+
+    public class Compositions
+    {
+    }
+
+    public class EffectMixTogglerModel
+    {
+    }
+
+    public class StaticFrameBuffer
+    {
+    }
+
+    public static class SwitcherInputs
+    {
+    }
+
+    public class PhysicalInputSwitcher
+    {
+    }
+
+    public class SimulatedInputSwitcher
+    {
+    }
+
+    public class StackSizeLimited<T>
+    {
+    }
+
+    public class UpdateBufferXmlEventArgs : EventArgs
+    {
+    }
+}
