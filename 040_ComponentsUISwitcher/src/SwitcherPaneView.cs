@@ -30,7 +30,7 @@ using Modules2.Replay.WPF;
 
 namespace Components.UI.Switcher
 {
-    public sealed partial class SwitcherPaneView : BaseSwitcherPaneView, Interfaces.Views.ISwitcherView, ISwitcherPaneShortCuts, Interfaces.Views.IVirtualInput, Interfaces.Views.ISwticherViewPane
+    public sealed partial class SwitcherPaneView : BaseSwitcherPaneView, Interfaces.Views.ISwitcherView, Interfaces.Views.ISwitcherPaneShortCuts, Interfaces.Views.IVirtualInput, Interfaces.Views.ISwticherViewPane
     {
         private void TheSwitcherPane_Initialized(object sender, EventArgs e)
         {
