@@ -117,7 +117,7 @@ namespace Components.UI.Switcher
             if (LookAheadPreview == null)
                 return;
 
-            this.SwitcherOutXmlMsg.BeginChanges();
+            SwitcherOutXmlMsg.BeginChanges();
             // Source A becomes this simulated input, as "v" plus its number. For example, input 3
             // gives "v3".
             LookAheadPreview.SourceASource = "v"+SwitModel.TheSwitcherPaneData.iSimulatedInputNumber;            
@@ -161,7 +161,7 @@ namespace Components.UI.Switcher
             LookAheadPreview.FTBTBarPosition = 0.0;
             /*Be Careful...Never set the other Transition Bars' Speed here to zero...we need it for saving presets...and it's a good idea to have it for 
              * the off-screen LookAheadPreview*/
-            this.SwitcherOutXmlMsg.FinishChanges();
+            SwitcherOutXmlMsg.FinishChanges();
         }
 
         /// <summary>

@@ -552,6 +552,7 @@ namespace Components.UI.Switcher
 				// for every name.
 				if (this.DataChangeToESIDC.TryGetValue(this.xmlChged.ToString(), out changedKey))
 				{
+					this.RecordPreviousValue(changedKey, e.OldValue);
 					string text = e.NewValue as string;
 					if (text != null)
 					{
