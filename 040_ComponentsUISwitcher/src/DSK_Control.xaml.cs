@@ -18,6 +18,7 @@ using Framework.UI;
 using Framework.UI.Localization;
 using Color = System.Windows.Media.Color;
 using Modules2.Replay.WPF;
+using Components.UI.VideoControls.Interfaces;
 
 namespace Components.UI.Switcher
 {

@@ -19,6 +19,7 @@ using System.Timers;
 using System.Windows;
 using static Components.UI.Switcher.Switcher;
 using static Components.UI.Switcher.SwitcherPaneData;
+using Components.UI.VideoControls.Interfaces;
 
 namespace Components.UI.Switcher
 {

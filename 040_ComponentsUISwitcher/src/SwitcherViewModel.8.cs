@@ -28,6 +28,7 @@ using Framework.UI;
 using Framework.UI.Localization;
 using WindowsInput;
 using WindowsInput.Native;
+using App = System.Windows.Application;
 
 
 namespace Components.UI.Switcher
