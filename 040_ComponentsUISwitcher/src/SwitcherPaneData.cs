@@ -10,7 +10,7 @@ using Components.UI.Switcher.Models;
 using Components.UI.VideoControls.Interfaces;
 using Framework.UI;
 using NeoSmart.AsyncLock;
-using Nito.AsyncEx;
+using AsyncAutoResetEvent = Nito.AsyncEx.AsyncAutoResetEvent;
 
 namespace Components.UI.Switcher
 {
@@ -39,7 +39,7 @@ namespace Components.UI.Switcher
         public int iSimulatedInputNumber { get; set; }
 
         /// <summary>The layout the host shows this pane in (022 sets it through SetSwitcherView).</summary>
-        public SwitcherViewType DaSwitcherViewType { get; private set; }
+        public SwitcherViewType DaSwitcherViewType { get; set; }
         public SwitcherViewType TcsActivatedSwitcherViewType { get; set; }
 
         public void SetSwitcherView(SwitcherViewType switcherViewType)

@@ -10,6 +10,7 @@ using Components.UI.Shortcuts;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.VideoControls.Interfaces;
 using FrameWork.Versions.Base.CLR;
+using Components.UI.Switcher.Models;
 
 namespace Components.UI.Switcher
 {
