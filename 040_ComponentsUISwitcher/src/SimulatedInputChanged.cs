@@ -18,7 +18,11 @@ namespace Components.UI.Switcher
         FGKEY2TBarAutoDirn, FGKEY2TBarBarrier, FGKEY2TBarPosition, FGKEY2TBarRate, FGKEY2TBarSmooth, FGKEY2TBarSpeed, FGKEY2TBarSwapAtEnd, fgkeyer2DefaultEffect,
         FGKEY3TBarAutoDirn, FGKEY3TBarBarrier, FGKEY3TBarPosition, FGKEY3TBarRate, FGKEY3TBarSmooth, FGKEY3TBarSpeed, FGKEY3TBarSwapAtEnd, fgkeyer3DefaultEffect,
         FGKEY4TBarAutoDirn, FGKEY4TBarBarrier, FGKEY4TBarPosition, FGKEY4TBarRate, FGKEY4TBarSmooth, FGKEY4TBarSpeed, FGKEY4TBarSwapAtEnd, fgkeyer4DefaultEffect,
-        FGKEY1Positioning, FGKEY2Positioning, FGKEY3Positioning, FGKEY4Positioning
+        FGKEY1Positioning, FGKEY2Positioning, FGKEY3Positioning, FGKEY4Positioning,
+        SourceASource, SourceBSource, SourceCSource, SourceDSource, Dsk1Source, Dsk2Source, Dsk3Source, Dsk4Source,
+        BkgdTBarPos, Dsk1TBarPos, Dsk2TBarPos, Dsk3TBarPos, Dsk4TBarPos, FtbTBarPos,
+        BkgdTBarSpd, Dsk1TBarSpd, Dsk2TBarSpd, Dsk3TBarSpd, Dsk4TBarSpd, FtbTBarSpd,
+        Dsk1UpdateWithTransition, Dsk2UpdateWithTransition, Dsk3UpdateWithTransition, Dsk4UpdateWithTransition
     }
 
     /// <summary>

@@ -21,6 +21,8 @@ namespace Components.UI.Switcher.Models
     /// <summary>The keyer side of a pane that the views drive: its transition, t-bar, positioning and preview mode.</summary>
     public interface IDsk : IShortcutProvider
     {
+        int LayerIndex { get; }
+
         ITransition Transition { get; }
 
         ITBar TBar { get; }
