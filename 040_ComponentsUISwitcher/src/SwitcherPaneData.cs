@@ -112,7 +112,16 @@ namespace Components.UI.Switcher
         public Position_Value<double> CompSpeed { get; set; } = new Position_Value<double>(1.0);
         public bool CompSpeedApplyToDSKs { get; set; }
         public bool CompWithKeys { get; set; }
-        public CompositionEventArgs.CompositionAction CompActStatus { get; set; }
+        /// <summary>The state of the pane's composition (kept by the Compositions object, when the pane has one).</summary>
+        public CompositionEventArgs.CompositionAction CompActStatus
+        {
+            get { return Composition?.CompositionActinStatus ?? CompositionEventArgs.CompositionAction.None; }
+            set
+            {
+                if (Composition != null)
+                    Composition.CompositionActinStatus = value;
+            }
+        }
         public XElement SaveCurrentPresetState { get; set; }
         public XElement SaveCurrentPresetStateWithNames { get; set; }
         public Func<bool, XElement> SaveUIExtraInfo { get; set; }

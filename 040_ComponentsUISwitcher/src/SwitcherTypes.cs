@@ -33,13 +33,6 @@ namespace Components.UI.Switcher
     {
     }
 
-    public class Compositions
-    {
-    }
-
-    public class EffectMixTogglerModel
-    {
-    }
 
     public class StaticFrameBuffer
     {

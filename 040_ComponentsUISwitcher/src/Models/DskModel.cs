@@ -484,7 +484,10 @@ namespace Components.UI.Switcher.Models
             }
         }
 
-        /// <summary>The keyer as saved with a preset: source, preset, presets bin and, with withExtra, the views' settings.</summary>
+        /// <summary>
+        /// The keyer as saved with a preset: source, preset, the presets bin, the positioning
+        /// and, with withExtra, the views' settings.
+        /// </summary>
         public XElement SaveState(bool withExtra)
         {
             var state = new XElement("dsk",
@@ -492,13 +495,124 @@ namespace Components.UI.Switcher.Models
                 new XAttribute("source_index", SourceIndex),
                 new XAttribute("preset_index", PresetIndex),
                 new XAttribute("checkerboard", Checkerboard),
-                new XAttribute("upstream_enabled", UpstreamEnabled));
+                new XAttribute("upstream", UpstreamEnabled),
+                new XAttribute("speed", Transition.Speed.ToString(CultureInfo.InvariantCulture)),
+                new XAttribute("reverse", Transition.Reverse),
+                new XAttribute("pingpong", Transition.PingPong));
             if (ColorGroupIndex.HasValue)
                 state.SetAttributeValue("color_group_index", ColorGroupIndex.Value);
             state.Add(new XElement("presets", CompPresets.Select(preset => preset.SaveState())));
+            state.Add(SavePositioning());
             if (withExtra && Extra != null)
                 state.Add(new XElement(Extra));
             return state;
+        }
+
+        private XElement SavePositioning()
+        {
+            PositioningHandler p = _positioning;
+            return new XElement("positioning",
+                new XAttribute("isPositioningEnabled", p.IsPositioningEnabled),
+                new XAttribute("x", p.Position.X.ToString(CultureInfo.InvariantCulture)),
+                new XAttribute("y", p.Position.Y.ToString(CultureInfo.InvariantCulture)),
+                new XAttribute("scale", p.Scale.GetSerialization()),
+                new XAttribute("rotation", p.Rotation.GetSerialization()),
+                new XAttribute("crop", p.Crop.GetSerialization()),
+                new XAttribute("isCropEnabled", p.IsCropEnabled),
+                new XAttribute("isBorderEnabled", p.IsBorderEnabled),
+                new XAttribute("borderIndex", p.BorderIndex),
+                new XAttribute("isApplyToCompsEnabled", p.IsApplyToCompsEnabled),
+                new XAttribute("keepAspectRatio", p.KeepAspectRatio),
+                new XAttribute("isTrackingEnabled", p.IsTrackingEnabled),
+                new XAttribute("trackingSource", p.TrackingSource),
+                new XAttribute("isLockedToVirtualSet", p.IsLockedToVirtualSet),
+                new XAttribute("parallex", p.Parallex.ToString(CultureInfo.InvariantCulture)),
+                new XAttribute("zIndex", p.ZIndex));
+        }
+
+        private void LoadPositioning(XElement positioning)
+        {
+            if (positioning == null)
+                return;
+            PositioningHandler p = _positioning;
+            p.IsPositioningEnabled = (bool?)positioning.Attribute("isPositioningEnabled") ?? p.IsPositioningEnabled;
+            if (positioning.Attribute("x") != null && positioning.Attribute("y") != null)
+                p.Position = new System.Drawing.PointF((float)(double)positioning.Attribute("x"), (float)(double)positioning.Attribute("y"));
+            if (positioning.Attribute("scale") != null) p.Scale.LoadSerialization((string)positioning.Attribute("scale"));
+            if (positioning.Attribute("rotation") != null) p.Rotation.LoadSerialization((string)positioning.Attribute("rotation"));
+            if (positioning.Attribute("crop") != null) p.Crop.LoadSerialization((string)positioning.Attribute("crop"));
+            p.IsCropEnabled = (bool?)positioning.Attribute("isCropEnabled") ?? p.IsCropEnabled;
+            p.IsBorderEnabled = (bool?)positioning.Attribute("isBorderEnabled") ?? p.IsBorderEnabled;
+            p.BorderIndex = (int?)positioning.Attribute("borderIndex") ?? p.BorderIndex;
+            p.IsApplyToCompsEnabled = (bool?)positioning.Attribute("isApplyToCompsEnabled") ?? p.IsApplyToCompsEnabled;
+            p.KeepAspectRatio = (bool?)positioning.Attribute("keepAspectRatio") ?? p.KeepAspectRatio;
+            p.IsTrackingEnabled = (bool?)positioning.Attribute("isTrackingEnabled") ?? p.IsTrackingEnabled;
+            p.TrackingSource = (int?)positioning.Attribute("trackingSource") ?? p.TrackingSource;
+            p.IsLockedToVirtualSet = (bool?)positioning.Attribute("isLockedToVirtualSet") ?? p.IsLockedToVirtualSet;
+            p.Parallex = (double?)positioning.Attribute("parallex") ?? p.Parallex;
+            p.ZIndex = (int?)positioning.Attribute("zIndex") ?? p.ZIndex;
+        }
+
+        /// <summary>
+        /// Restores a keyer saved by SaveState. The flags keep parts as they are: the running
+        /// take (keepTake), the source, the preset and the transition; with positionOnly only the
+        /// positioning is read; a composition (applyingComposition) moves the positioning only
+        /// when the keyer takes part in compositions.
+        /// </summary>
+        public void LoadState(XElement state, bool keepTake, bool applyingComposition, bool keepSource, bool keepPreset, bool keepTransition, bool positionOnly, bool keepColorGroup)
+        {
+            if (state == null)
+                return;
+            SuspendChanges();
+            IsLoading = true;
+            try
+            {
+                if (!positionOnly)
+                {
+                    if (!keepSource && state.Attribute("source_index") != null)
+                        SourceIndex = (int)state.Attribute("source_index");
+                    if (!keepColorGroup)
+                        ColorGroupIndex = (int?)state.Attribute("color_group_index");
+                    Checkerboard = (bool?)state.Attribute("checkerboard") ?? Checkerboard;
+                    UpstreamEnabled = (bool?)state.Attribute("upstream") ?? UpstreamEnabled;
+                    XElement presets = state.Element("presets");
+                    if (presets != null)
+                    {
+                        foreach (XElement preset in presets.Elements("preset"))
+                        {
+                            int index = ((int?)preset.Attribute("index") ?? 0) - 2;
+                            if (index < 0 || index >= CompPresets.Length)
+                                continue;
+                            CompPresets[index].Alias = (string)preset.Attribute("alias");
+                            CompPresets[index].Filename = (string)preset.Attribute("filename");
+                            CompPresets[index].Speed = (double?)preset.Attribute("speed");
+                            CompPresets[index].Reverse = (bool?)preset.Attribute("reverse");
+                            CompPresets[index].PingPong = (bool?)preset.Attribute("pingpong");
+                        }
+                    }
+                    if (!keepPreset && state.Attribute("preset_index") != null)
+                        PresetIndex = (int)state.Attribute("preset_index");
+                    if (!keepTransition)
+                    {
+                        UpdateTransition(PresetIndex, false);
+                        if (state.Attribute("speed") != null) Transition.Speed = (double)state.Attribute("speed");
+                        if (state.Attribute("reverse") != null) Transition.Reverse = (bool)state.Attribute("reverse");
+                        if (state.Attribute("pingpong") != null) Transition.PingPong = (bool)state.Attribute("pingpong");
+                    }
+                    if (state.Element("extra") != null)
+                        Extra = new XElement(state.Element("extra"));
+                }
+                XElement positioning = state.Element("positioning");
+                if (!applyingComposition || positioning == null || ((bool?)positioning.Attribute("isApplyToCompsEnabled") ?? true))
+                    LoadPositioning(positioning);
+            }
+            finally
+            {
+                IsLoading = false;
+                ResumeChanges();
+            }
+            if (!keepTake && !keepTransition)
+                Transition.PropagateChange();
         }
 
         /// <summary>
