@@ -137,13 +137,13 @@ namespace Components.UI.Switcher
                                             string shortcutName1 = input.AttachedShortCuts[0];
                                             if (shortcutName1 != null)
                                             {
-                                                Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName1, new ShortcutEventArgs(shortcutName1, col.Id), silent: false);
+                                                Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName1, new ShortcutEventArgs(shortcutName1, col.Id));
                                             }
 
                                             string shortcutName2 = input.AttachedShortCuts[1];
                                             if (shortcutName2 != null)
                                             {
-                                                Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName2, new ShortcutEventArgs(shortcutName2, col.ColumnIndex), silent: false);
+                                                Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName2, new ShortcutEventArgs(shortcutName2, col.ColumnIndex));
                                             }
                                         }
                                         else
@@ -199,13 +199,13 @@ namespace Components.UI.Switcher
                                                     string shortcutName1 = input.AttachedShortCuts[0];
                                                     if (shortcutName1 != null)
                                                     {
-                                                        Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName1, new ShortcutEventArgs(shortcutName1, col.Id), silent: false);
+                                                        Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName1, new ShortcutEventArgs(shortcutName1, col.Id));
                                                     }
 
                                                     string shortcutName2 = input.AttachedShortCuts[1];
                                                     if (shortcutName2 != null)
                                                     {
-                                                        Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName2, new ShortcutEventArgs(shortcutName2, col.ColumnIndex), silent: false);
+                                                        Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName2, new ShortcutEventArgs(shortcutName2, col.ColumnIndex));
                                                     }
                                                 }
                                             }

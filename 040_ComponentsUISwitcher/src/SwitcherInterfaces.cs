@@ -1,4 +1,5 @@
 // Written from its callers: the contracts of the switcher view models and rows.
+using System;
 namespace Components.UI.Switcher
 {
     public interface ISwitcherViewModel
@@ -17,8 +18,16 @@ namespace Components.UI.Switcher
     {
     }
 
+    /// <summary>A colour group: the rows attached to it show the same source.</summary>
     public interface IColorInputSource
     {
+        int Index { get; }
+
+        int? SelectedInput { get; }
+
+        string SelectedNamedInput { get; }
+
+        event EventHandler SourceChanged;
     }
 
     public interface ICrosspointRow

@@ -3,9 +3,6 @@ using System;
 
 namespace Components.UI.Switcher
 {
-    public class ColorInputSource : IColorInputSource
-    {
-    }
 
     public class ColumnEventArgs : EventArgs
     {
@@ -38,17 +35,8 @@ namespace Components.UI.Switcher
     {
     }
 
-    public static class SwitcherInputs
-    {
-    }
 
-    public class PhysicalInputSwitcher
-    {
-    }
 
-    public class SimulatedInputSwitcher
-    {
-    }
 
     public class StackSizeLimited<T>
     {

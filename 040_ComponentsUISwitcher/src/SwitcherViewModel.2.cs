@@ -254,7 +254,7 @@ public sealed partial class SwitcherViewModel : ViewModelBase, ISwitcherViewMode
 			shortCuts.TriggerShortcut("switcher_saveall", new ShortcutEventArgs
 			{
 				ShortcutName = "switcher_saveall"
-			}, invokeFromAnyThread: false);
+			});
 		});
 		// HAF16 is treated the same as NX1440 for this flag.
 		TheSwitcherPaneData.IsNX1440 = Access.ProductType() == ProductType.NX1440 || Access.ProductType() == ProductType.HAF16;

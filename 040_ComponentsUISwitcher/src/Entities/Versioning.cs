@@ -1,4 +1,4 @@
-// Written from its callers: the switcher's feature switches. The keyer counts come from the engine's switcher definition; the rest are product settings read from settings.xml under /features (names of this build's own), with the defaults below.
+// Written from its callers: the switcher's feature switches. The keyer counts come from the engine's input definition (InputConfiguration); the rest are product settings read from settings.xml under /features (names of this build's own), with the defaults below.
 using System.Linq;
 using Components.UI.Switcher.Interfaces.Constants;
 using FrameWork.Versions.CLR;
@@ -19,10 +19,10 @@ namespace Components.UI.Switcher.Entities
             return int.TryParse(value, out int result) ? result : defaultValue;
         }
 
-        /// <summary>The keyers of the main layer and of an M/E, as the switcher reports them.</summary>
-        public static int MainNumDSKs => Switcher.iMain_num_dsks;
+        /// <summary>The keyers of the main layer and of an M/E, as the engine's input definition gives them.</summary>
+        public static int MainNumDSKs => InputConfiguration.MainNumDSKs;
 
-        public static int MENumDSKs => Switcher.iME_num_dsks;
+        public static int MENumDSKs => InputConfiguration.MENumDSKs;
 
         public static bool ShowPrevizTab => Feature("show_previz_tab", false);
 
