@@ -31,7 +31,7 @@ using Framework.UI.Localization;
 
 namespace Components.UI.Switcher
 {
-    public class BaseSwitcherPaneView : System.Windows.Controls.UserControl
+    public partial class BaseSwitcherPaneView : System.Windows.Controls.UserControl
     {
         internal const string _path = "path";
         internal const string _effect = "effect";

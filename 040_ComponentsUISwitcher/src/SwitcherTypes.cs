@@ -12,8 +12,14 @@ namespace Components.UI.Switcher
     {
     }
 
-    public class SwitcherColumn
+    /// <summary>Columns the keyers take as their default source; the names are the columns' names.</summary>
+    public enum SwitcherColumn
     {
+        DDR,
+        DDR2,
+        Stills,
+        Titles,
+        BFR1,
     }
 
     public class Transition
@@ -38,8 +44,12 @@ namespace Components.UI.Switcher
 
 
 
-    public class StackSizeLimited<T>
+    /// <summary>The undo and redo stacks: the fixed-size stack of the switcher (newest first; pushing past the limit drops the oldest).</summary>
+    public class StackSizeLimited<T> : Switcher.FixedSizeStack<T>
     {
+        public StackSizeLimited(int maxSize) : base(maxSize)
+        {
+        }
     }
 
     public class UpdateBufferXmlEventArgs : EventArgs

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Media;
+using System.Xml.Linq;
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Shortcuts;
@@ -194,6 +195,23 @@ namespace Components.UI.Switcher
         }
 
         #endregion
+
+        /// <summary>Loads this pane's preset saved in the session (see SaveSession), marked as coming from the given place.</summary>
+        internal void LoadSession(LoadSwitcherXml from)
+        {
+            LoadSwitcherXml previous = LoadSwitcherXmlStatus;
+            LoadSwitcherXmlStatus = from;
+            try
+            {
+                XElement saved = RetrieveSessionXml();
+                if (saved != null && saved.HasElements && saved.Elements().First().Name.LocalName.Equals("preset"))
+                    LoadSession(saved.Elements().First());
+            }
+            finally
+            {
+                LoadSwitcherXmlStatus = previous;
+            }
+        }
 
         private void OnTCHDExit(object sender, EventArgs e)
         {

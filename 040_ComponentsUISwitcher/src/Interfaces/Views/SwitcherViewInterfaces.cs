@@ -1,4 +1,6 @@
 // Written from its callers: the contracts of the switcher panes (Interfaces.Views).
+using Components.UI.Styles;
+using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Interfaces.Models;
 
 namespace Components.UI.Switcher.Interfaces.Views
@@ -7,8 +9,19 @@ namespace Components.UI.Switcher.Interfaces.Views
     {
     }
 
+    /// <summary>A switcher pane on screen: its layout, bank buttons and button pages.</summary>
     public interface ISwticherViewPane
     {
+        SwitcherViewType TheSwitcherViewType { get; set; }
+
+        OnyxToggleButton Bank1 { get; set; }
+        OnyxToggleButton Bank2 { get; set; }
+        OnyxToggleButton Bank3 { get; set; }
+
+        void ShowSwitcherBtnPage(Switcher.SwitBtnPage pagina, bool UseIncSimInpData = false);
+
+        /// <summary>Reloads the pane from its view model's session preset.</summary>
+        void LoadSession(SwitcherViewModel.LoadSwitcherXml from);
     }
 
     public interface IVirtualInput
