@@ -24,6 +24,7 @@
  using Components.UI.Styles;
  using System.ComponentModel;
  using Components.UI.VideoControls.PresetDock;
+ using QColumn = Components.UI.Switcher.Column;
 
                
 

@@ -22,9 +22,6 @@ namespace Components.UI.Switcher
         BFR1,
     }
 
-    public class Transition
-    {
-    }
 
     /// <summary>The look-ahead preview carried by LookAheadPreviewEventArgs.</summary>
     public enum LAP

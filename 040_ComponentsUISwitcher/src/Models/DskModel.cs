@@ -19,13 +19,11 @@ using Framework.UI;
 namespace Components.UI.Switcher.Models
 {
     /// <summary>The keyer side of a pane that the views drive: its transition, t-bar, positioning and preview mode.</summary>
-    public interface IDsk : IShortcutProvider
+    public interface IDsk : IShortcutProvider, ITBarSupport
     {
         int LayerIndex { get; }
 
         ITransition Transition { get; }
-
-        ITBar TBar { get; }
 
         IPositioning Positioning { get; }
 

@@ -46,6 +46,12 @@ namespace Components.UI.Switcher.Interfaces.Models
         bool IsLoading { get; set; }
     }
 
+    /// <summary>A model with a t-bar (the keyers).</summary>
+    public interface ITBarSupport
+    {
+        ITBar TBar { get; }
+    }
+
     /// <summary>A keyer's t-bar.</summary>
     public interface ITBar
     {

@@ -1,0 +1,27 @@
+// Written from its callers (the panes' IVirtualInput.InputSources): one row of a pane as a source of its virtual input.
+using Components.UI.Switcher.Interfaces.Models;
+
+namespace Components.UI.Switcher.Entities
+{
+    public class SwitcherRowInputSource : IInputSource
+    {
+        public SwitcherRowInputSource(string switcherName, IUISwitcherRow row, string rowLabel, int index)
+        {
+            SwitcherName = switcherName;
+            Row = row;
+            RowLabel = rowLabel;
+            Index = index;
+        }
+
+        public string SwitcherName { get; private set; }
+
+        public IUISwitcherRow Row { get; private set; }
+
+        public string RowLabel { get; private set; }
+
+        public int Index { get; private set; }
+
+        /// <summary>The row's shortcut that selects its source by column name.</summary>
+        public string NamedInputShortcut => Row?.ViewModelSwitcherRow?.RowNamedInput;
+    }
+}
