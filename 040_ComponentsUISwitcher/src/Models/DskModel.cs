@@ -235,7 +235,7 @@ namespace Components.UI.Switcher.Models
 
         ITransition IDsk.Transition => _transition;
 
-        ITBar IDsk.TBar => _tbar;
+        ITBar ITBarSupport.TBar => _tbar;
 
         IPositioning IDsk.Positioning => _positioning;
 
