@@ -121,7 +121,7 @@ namespace Components.UI.Switcher
 
                             Column col;
                             col = Switcher.TheColumnList.FirstOrDefault(x => x.CurrentIpSourceFullName.ToLower() == ipsrc_name.ToLower());
-                            if (col != null && col.Type == Column.ColumnType.INPUT)
+                            if (col != null && col.Type == Interfaces.Constants.ColumnType.HardwareInput)
                             {
                                 if (input.Color.Title.ToLower().Equals(color.ToLower()))
                                 {
@@ -185,7 +185,7 @@ namespace Components.UI.Switcher
                                 {
                                     Column col;
                                     col = Switcher.TheColumnList.FirstOrDefault(x => x.ColumnIndex == ColumnIndex);
-                                    if (col != null && col.Type == Column.ColumnType.INPUT)
+                                    if (col != null && col.Type == Interfaces.Constants.ColumnType.HardwareInput)
                                     {
                                         if (input.Color.Title.ToLower().Equals(color.ToLower()))
                                         {

@@ -175,7 +175,7 @@ namespace Components.UI.Switcher
 		{
 			// Mode decides the preset speed scale: LiveSet uses 5, 10 and 20 with a maximum of
 			// 59.59, every other mode uses 0.5, 1 and 2 with a maximum of 30.
-			this.IsLiveSetMode = (this._viewModel.TheSwitcherPaneData.SwitcherPaneMode == Constants.SwitcherConfigurationMode.LiveSet) ? true : false;
+			this.IsLiveSetMode = (this._viewModel.TheSwitcherPaneData.SwitcherPaneMode == Interfaces.Constants.SwitcherConfigurationMode.LiveSet) ? true : false;
 			if (this.IsLiveSetMode)
 			{
 				this.SpeedCombo.FastSpeed = 5.0;

@@ -510,7 +510,7 @@ public partial class CompactDSK : INotifyPropertyChanged
             return;
         // A title PiP showing a frame buffer opens the title editor. Every other source opens the
         // config panel on the UI thread once the live service is available.
-        if (IsTitlePip && Model.SourceColumnType == Constants.ColumnType.FrameBuffer)
+        if (IsTitlePip && Model.SourceColumnType == Interfaces.Constants.ColumnType.FrameBuffer)
         {
             if (TitleEditOwner == null || _frameBuffer == null)
                 return;

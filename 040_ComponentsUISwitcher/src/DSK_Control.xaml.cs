@@ -374,7 +374,7 @@ namespace Components.UI.Switcher
 			bool isPip = false, 
 			int bufferNum = 0)
 		{
-			if (DSKSourceCombobox.Items.Length != 0)
+			if (DSKSourceCombobox.Items.Count != 0)
 			{
 				return;
 			}

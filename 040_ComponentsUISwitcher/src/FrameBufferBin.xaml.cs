@@ -108,7 +108,7 @@ namespace Components.UI.Switcher
 			// therefore list them before the static ones.
 			for (int i = 0; i < TrueNumOfFrmBfrsSupportAnim; i++)
 			{
-				Column column = ColumnList.GetColumnList(Constants.ColumnType.FrameBuffer)[i];
+				Column column = ColumnList.GetColumnList(Interfaces.Constants.ColumnType.FrameBuffer)[i];
 
 				// Pads PhysicalInputs with default entries until ColumnIndex is a valid index.
 				// Example: Count 2 and ColumnIndex 4 adds three entries.
@@ -195,7 +195,7 @@ namespace Components.UI.Switcher
 			// and 5 total makes buffers 4 and 5 static.
 			for (int i = TrueNumOfFrmBfrsSupportAnim; i < Versioning.TotalFrmBfrs; i++)
 			{
-				Column column = ColumnList.GetColumnList(Constants.ColumnType.FrameBuffer)[i];
+				Column column = ColumnList.GetColumnList(Interfaces.Constants.ColumnType.FrameBuffer)[i];
 
 				while (m_PlaybackSettings.PhysicalInputs.Count - 1 < column.ColumnIndex)
 				{

@@ -449,7 +449,9 @@ namespace Components.UI.Switcher
         {
             Full,
             PartialFull,
-            ChangesOnly
+            ChangesOnly,
+            Delta = PartialFull,
+            Minimal = ChangesOnly
         }
 
         public enum eElements

@@ -33,7 +33,7 @@ namespace Components.UI.Switcher {
 	using IShortcutProvider = Components.UI.Services.Interfaces.Entities.IShortcutProvider;
 
 
-	public class Switcher {
+	public partial class Switcher {
 		/// <summary>
 		/// this list keeps track of the virtual inputs that have changed before and after SwitRow gets changed
 		/// </summary>
@@ -1604,6 +1604,7 @@ namespace Components.UI.Switcher {
 			mem_cache = 2,
 			mem_upload = 3,
 			error = 4,
+			hdd_load = 5,
 		}
 
 		public enum previewIncTBarAttrMsg {

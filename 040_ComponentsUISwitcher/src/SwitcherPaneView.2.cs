@@ -216,11 +216,11 @@ namespace Components.UI.Switcher
             // A null TBarSpeed counts as not equal to 0, so a null speed also passes this check.
             if (TBarSpeed != 0 && Value.Equals("0.000000"))
             {
-                this.SwitcherOutXmlMsg.BeginChanges();
+                SwitcherOutXmlMsg.BeginChanges();
                 // This assigns to the parameter only, so the caller's value and the outgoing
                 // message are not changed between BeginChanges and FinishChangesSilently.
                 TBarSpeed = 0;
-                this.SwitcherOutXmlMsg.FinishChangesSilently();
+                SwitcherOutXmlMsg.FinishChangesSilently();
             }
         }
 

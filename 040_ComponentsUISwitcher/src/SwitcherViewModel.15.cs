@@ -532,9 +532,9 @@ namespace Components.UI.Switcher
             // IsLoadingPreset and the Begin/FinishChanges pair surround the load. The flag blocks
             // re-entry, and the change bracket groups the outgoing XML updates.
             this.TheSwitcherPaneData.IsLoadingPreset = true;
-            this.SwitcherOutXmlMsg.BeginChanges();
+            SwitcherOutXmlMsg.BeginChanges();
             LoadSession(xElement, true, e.MemPreset.Index);
-            this.SwitcherOutXmlMsg.FinishChanges();
+            SwitcherOutXmlMsg.FinishChanges();
             this.TheSwitcherPaneData.IsLoadingPreset = false;
         }
 

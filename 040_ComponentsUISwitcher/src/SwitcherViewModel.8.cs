@@ -410,7 +410,7 @@ namespace Components.UI.Switcher
                         rowIndex = iRowIndex;
                         action = simInpData.SetSourceABCDScaleByIndex;
                     }
-                    _positioningDataChanged |= action(rowIndex, positioning.Scale.Horizontoal, positioning.Scale.Vertical);
+                    _positioningDataChanged |= action(rowIndex, positioning.Scale.X, positioning.Scale.Y);
                 }
 
                 //qt-3514

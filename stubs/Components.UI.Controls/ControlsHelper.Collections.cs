@@ -23,12 +23,12 @@ namespace Components.UI.Controls
             return string.Equals(source, other, StringComparison.Ordinal);
         }
 
-        public static bool FastNotEquals(this string source, string other)
+        public static bool FastNotEquals(this string source, string other, bool ignoreCase = false)
         {
-            return !FastEquals(source, other);
+            return !string.Equals(source, other, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
         }
 
-        public static bool NotEquals(string source, string other)
+        public static bool NotEquals(this string source, string other)
         {
             return !FastEquals(source, other);
         }

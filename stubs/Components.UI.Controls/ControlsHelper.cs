@@ -42,7 +42,7 @@ namespace Components.UI.Controls
         /// <summary>
         /// The whole number that the text gives, spaces around it allowed; 0 when it gives none.
         /// </summary>
-        public static int ToInteger(string value)
+        public static int ToInteger(this string value)
         {
             int.TryParse(value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out int result);
             return result;

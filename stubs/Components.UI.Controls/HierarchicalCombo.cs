@@ -20,6 +20,27 @@ namespace Components.UI.Controls
         /// </summary>
         public string SuperimposedLable { get; set; }
 
+        public static readonly DependencyProperty OverlayLabelTextProperty = DependencyProperty.Register("OverlayLabelText", typeof(string), typeof(HierarchicalCombo));
+
+        /// <summary>A label shown over the combo (a colour group's source), with its colour.</summary>
+        public string OverlayLabelText
+        {
+            get { return (string)GetValue(OverlayLabelTextProperty); }
+            set { SetValue(OverlayLabelTextProperty, value); }
+        }
+
+        public System.Windows.Media.Brush OverlayLabelColor { get; set; }
+
+        /// <summary>The number of top-level entries.</summary>
+        public int ItemsCount => Items.Count;
+
+        /// <summary>The chosen menu item.</summary>
+        public new MenuItem SelectedItem
+        {
+            get { return base.SelectedItem as MenuItem; }
+            set { base.SelectedItem = value; }
+        }
+
         /// <summary>
         /// Removes every category and item.
         /// </summary>

@@ -75,5 +75,18 @@ namespace Framework.UI
             }
             return null;
         }
+
+        /// <summary>Compares two file paths as the file system does on Windows (full paths, case ignored); 0 when they name the same file.</summary>
+        public static int ComparePaths(string path, string other)
+        {
+            if (string.IsNullOrEmpty(path) || string.IsNullOrEmpty(other))
+                return string.Compare(path, other, System.StringComparison.OrdinalIgnoreCase);
+            string Normalize(string p)
+            {
+                try { return System.IO.Path.GetFullPath(p).TrimEnd('\\', '/'); }
+                catch (System.Exception) { return p.TrimEnd('\\', '/'); }
+            }
+            return string.Compare(Normalize(path), Normalize(other), System.StringComparison.OrdinalIgnoreCase);
+        }
     }
 }
