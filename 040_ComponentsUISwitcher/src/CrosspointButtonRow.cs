@@ -13,6 +13,7 @@ using Framework.UI.Video.Network;
 using Components.UI.VideoControls.Interfaces;
 using Framework.UI.Video.Network.Output;
 using System.CodeDom.Compiler;
+using Components.UI.Styles;
 
 namespace Components.UI.Switcher
 {

@@ -8,6 +8,8 @@ using Components.UI.VideoControls;
 using Components.UI.Config;
 using Components.UI.Shortcuts;
 using ZennoNia;
+using Processing.Ndi;
+using Components.UI.Switcher.Interfaces.Constants;
 
 namespace Components.UI.Switcher
 {

@@ -111,8 +111,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 	{
 		_scale = new Scale
 		{
-			Horizontoal = 1.0,
-			Vertical = 1.0
+			X = 1.0,
+			Y = 1.0
 		};
 		View = view;
 		// Each shortcut directory is searched in its "Default" subfolder.
@@ -474,8 +474,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 			{
 				return new Scale
 				{
-					Horizontoal = 1.0,
-					Vertical = 1.0
+					X = 1.0,
+					Y = 1.0
 				};
 			}
 			return _scale;
@@ -488,19 +488,19 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 				_scale = value;
 				if ((object)View.ShortcutsService != null)
 				{
-					View.ShortcutsService.UpdateState(View, "scale_x", value.Horizontoal);
-					View.ShortcutsService.UpdateState(View, "scale_y", value.Vertical);
+					View.ShortcutsService.UpdateState(View, "scale_x", value.X);
+					View.ShortcutsService.UpdateState(View, "scale_y", value.Y);
 				}
 				if (IsPositioningEnabled)
 				{
 					OnChange(PositioningChangeType.Scale);
 				}
 				NotifyPropertyChange("Scale");
-				if (scale.Horizontoal != value.Horizontoal)
+				if (scale.X != value.X)
 				{
 					NotifyPropertyChange("ScaleH");
 				}
-				if (scale.Vertical != value.Vertical)
+				if (scale.Y != value.Y)
 				{
 					NotifyPropertyChange("ScaleV");
 				}
@@ -510,8 +510,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 				{
 					ShortcutName = "scale_all"
 				};
-				shortcutEventArgs.SetValue("x", value.Horizontoal);
-				shortcutEventArgs.SetValue("y", value.Vertical);
+				shortcutEventArgs.SetValue("x", value.X);
+				shortcutEventArgs.SetValue("y", value.Y);
 				SendToMacro("scale_all", shortcutEventArgs);
 				UpdateIndicator();
 			}
@@ -522,12 +522,12 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 	{
 		get
 		{
-			return _scale.Horizontoal;
+			return _scale.X;
 		}
 		set
 		{
 			Scale scale = Scale;
-			if (scale.Horizontoal != value)
+			if (scale.X != value)
 			{
 				// 1.0 is the neutral scale, so only a value other than 1.0 turns positioning on.
 				if (value != 1.0)
@@ -536,8 +536,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 				}
 				Scale = new Scale
 				{
-					Horizontoal = value,
-					Vertical = Scale.Vertical
+					X = value,
+					Y = Scale.Y
 				};
 			}
 		}
@@ -547,12 +547,12 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 	{
 		get
 		{
-			return _scale.Vertical;
+			return _scale.Y;
 		}
 		set
 		{
 			Scale scale = Scale;
-			if (scale.Vertical != value)
+			if (scale.Y != value)
 			{
 				if (value != 1.0)
 				{
@@ -560,8 +560,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 				}
 				Scale = new Scale
 				{
-					Horizontoal = Scale.Horizontoal,
-					Vertical = value
+					X = Scale.X,
+					Y = value
 				};
 			}
 		}
@@ -1188,8 +1188,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 		Rotation = default(Rotation);
 		Scale = new Scale
 		{
-			Horizontoal = 1.0,
-			Vertical = 1.0
+			X = 1.0,
+			Y = 1.0
 		};
 		KeepAspectRatio = true;
 		IsPositioningEnabled = false;
@@ -1423,7 +1423,7 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 	/// </summary>
 	private void UncheckPositionEnabledIfAllAtDefault()
 	{
-		if (DoubleApproxEquals(Position.X, 0.0) && DoubleApproxEquals(Position.Y, 0.0) && DoubleApproxEquals(Rotation.X, 0.0) && DoubleApproxEquals(Rotation.Y, 0.0) && DoubleApproxEquals(Scale.Horizontoal, 1.0) && DoubleApproxEquals(Scale.Vertical, 1.0))
+		if (DoubleApproxEquals(Position.X, 0.0) && DoubleApproxEquals(Position.Y, 0.0) && DoubleApproxEquals(Rotation.X, 0.0) && DoubleApproxEquals(Rotation.Y, 0.0) && DoubleApproxEquals(Scale.X, 1.0) && DoubleApproxEquals(Scale.Y, 1.0))
 		{
 			IsPositioningEnabled = false;
 		}
@@ -1572,8 +1572,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 			}
 			UpdateScale(new Scale
 			{
-				Horizontoal = FixedConvert.ToDouble(dictionary["x"]),
-				Vertical = FixedConvert.ToDouble(dictionary["y"])
+				X = FixedConvert.ToDouble(dictionary["x"]),
+				Y = FixedConvert.ToDouble(dictionary["y"])
 			});
 		}
 		catch
@@ -1587,8 +1587,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 		{
 			UpdateScale(new Scale
 			{
-				Horizontoal = Convert.ToDouble(state.Value),
-				Vertical = Scale.Vertical
+				X = Convert.ToDouble(state.Value),
+				Y = Scale.Y
 			});
 		}
 		catch
@@ -1602,8 +1602,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 		{
 			UpdateScale(new Scale
 			{
-				Horizontoal = Scale.Horizontoal,
-				Vertical = Convert.ToDouble(state.Value)
+				X = Scale.X,
+				Y = Convert.ToDouble(state.Value)
 			});
 		}
 		catch
@@ -1617,8 +1617,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 		{
 			UpdateScale(new Scale
 			{
-				Horizontoal = Scale.Horizontoal + Convert.ToDouble(state.Value) / 100.0,
-				Vertical = Scale.Vertical
+				X = Scale.X + Convert.ToDouble(state.Value) / 100.0,
+				Y = Scale.Y
 			});
 		}
 		catch
@@ -1633,8 +1633,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 			IsPositioningEnabled = true;
 			UpdateScale(new Scale
 			{
-				Horizontoal = Scale.Horizontoal,
-				Vertical = Scale.Vertical + Convert.ToDouble(state.Value) / 100.0
+				X = Scale.X,
+				Y = Scale.Y + Convert.ToDouble(state.Value) / 100.0
 			});
 		}
 		catch
@@ -1650,10 +1650,10 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 	{
 		try
 		{
-			double ratio = Scale.Horizontoal / Scale.Vertical;
+			double ratio = Scale.X / Scale.Y;
 			Scale scale = default(Scale);
-			scale.Vertical = Scale.Vertical + Convert.ToDouble(state.Value) / 100.0;
-			scale.Horizontoal = (KeepAspectRatio ? (scale.Vertical * ratio) : (Scale.Horizontoal + Convert.ToDouble(state.Value) / 100.0));
+			scale.Y = Scale.Y + Convert.ToDouble(state.Value) / 100.0;
+			scale.X = (KeepAspectRatio ? (scale.Y * ratio) : (Scale.X + Convert.ToDouble(state.Value) / 100.0));
 			UpdateScale(scale);
 		}
 		catch
@@ -1665,8 +1665,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 	{
 		Scale = new Scale
 		{
-			Horizontoal = 1.0,
-			Vertical = 1.0
+			X = 1.0,
+			Y = 1.0
 		};
 		KeepPreview();
 		UncheckPositionEnabledIfAllAtDefault();
@@ -2179,8 +2179,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 			View.ShortcutsService.UpdateState(View, "rotation_x", _rotation.X);
 			View.ShortcutsService.UpdateState(View, "rotation_y", _rotation.Y);
 			View.ShortcutsService.UpdateState(View, "rotation_z", _rotation.Z);
-			View.ShortcutsService.UpdateState(View, "scale_x", _scale.Horizontoal);
-			View.ShortcutsService.UpdateState(View, "scale_y", _scale.Vertical);
+			View.ShortcutsService.UpdateState(View, "scale_x", _scale.X);
+			View.ShortcutsService.UpdateState(View, "scale_y", _scale.Y);
 			View.ShortcutsService.UpdateState(View, "parallex_delta_value", _parallex);
 			View.ShortcutsService.UpdateState(View, "zindex_set_value", _zindex);
 			View.ShortcutsService.UpdateState(View, "border_enable", _isBorderEnabled);

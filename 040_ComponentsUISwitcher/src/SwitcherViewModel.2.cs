@@ -31,6 +31,7 @@ using System.Windows.Threading;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using Modules2.Replay.WPF;
+using AsyncAutoResetEvent = Nito.AsyncEx.AsyncAutoResetEvent;
 
 namespace Components.UI.Switcher;
 

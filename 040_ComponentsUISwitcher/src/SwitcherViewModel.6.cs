@@ -20,6 +20,7 @@ using System.Windows;
 using static Components.UI.Switcher.Switcher;
 using static Components.UI.Switcher.SwitcherPaneData;
 using Components.UI.VideoControls.Interfaces;
+using AsyncAutoResetEvent = Nito.AsyncEx.AsyncAutoResetEvent;
 
 namespace Components.UI.Switcher
 {
