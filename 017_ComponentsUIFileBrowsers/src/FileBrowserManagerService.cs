@@ -1,5 +1,9 @@
 // Written from its callers (040's CompactDSK): the service through which a host shares its preset-grid file browser; it passes on the browser's results.
 using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using Components.UI.Config;
 using Components.UI.FileBrowsers.FileBrowserHelper;
 
 namespace Components.UI.FileBrowsers
@@ -18,10 +22,46 @@ namespace Components.UI.FileBrowsers
     /// <summary>The preset-grid browser: each finished browse is raised as FileBrowserChanged.</summary>
     public class FileBrowserPresetGrid
     {
+        private readonly XDFileBrowserController m_controller;
+        private readonly List<KeyValuePair<string, object>> m_history = new List<KeyValuePair<string, object>>();
+
         public FileBrowserPresetGrid(XDFileBrowserController controller)
         {
+            m_controller = controller;
             if (controller != null)
                 controller.FileBrowserFinished += (sender, e) => FileBrowserChanged?.Invoke(this, e);
+        }
+
+        /// <summary>What the next browse is for: the action that takes the chosen file (e.g.
+        /// "FileMuxer") and the item it is chosen for (a keyer's transition preset).</summary>
+        public string FileModifierAction { get; private set; }
+
+        public object FileModifierSubject { get; private set; }
+
+        /// <summary>The browses asked for, oldest first (action and item).</summary>
+        public IReadOnlyList<KeyValuePair<string, object>> History
+        {
+            get { return m_history; }
+        }
+
+        public void SetFileModifierAction(string action, object subject)
+        {
+            FileModifierAction = action;
+            FileModifierSubject = subject;
+        }
+
+        /// <summary>
+        /// Records the browse set by SetFileModifierAction and opens the preset grid's browser on
+        /// the transition effects over the main window; the choice comes back as
+        /// FileBrowserChanged. Without a window (or a controller) only the record is made.
+        /// </summary>
+        public void AddToHistory()
+        {
+            m_history.Add(new KeyValuePair<string, object>(FileModifierAction, FileModifierSubject));
+            FrameworkElement owner = Application.Current?.MainWindow;
+            if (owner == null || m_controller == null)
+                return;
+            m_controller.OpenFileBrowser(owner, SelectionMode.Single, DirectoryProperties.ShortcutType.Transitions, DirectoryProperties.ShortcutType.Transitions);
         }
 
         public event EventHandler<XDFileBrowserController.FileBrowserChangedEventArgs> FileBrowserChanged;

@@ -13,6 +13,7 @@ using Framework.UI.Localization;
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Services;
+using Components.UI.FileBrowsers;
 
 namespace Components.UI.Switcher
 {

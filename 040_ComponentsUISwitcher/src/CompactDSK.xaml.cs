@@ -22,6 +22,7 @@ using Components.UI.VideoControls;
 using Components.UI.VideoControls.Interfaces;
 using Framework.UI;
 using EventArgs = System.EventArgs;
+using Components.UI.Services.Interfaces.Entities;
 
 namespace Components.UI.Switcher;
 
@@ -407,22 +408,21 @@ public partial class CompactDSK : INotifyPropertyChanged
 
     private void SetPreset(object oitem)
     {
-        var radioButton = oitem as FBRadioButton;
-        BinItem item = null;
-        if (radioButton != null)
-        {
-            item = (BinItem)radioButton.DataContext;
-        }
+        // The bin's browse gives the preset itself, or the radio button (or an element inside it)
+        // that shows it.
+        var item = oitem as DskModel.TransitionPreset;
         if (item == null)
         {
-            object parent = LogicalTreeHelper.GetParent(oitem as FrameworkElement);
+            var radioButton = oitem as FBRadioButton;
+            object parent = radioButton ?? LogicalTreeHelper.GetParent(oitem as FrameworkElement);
             // A click may come from an element nested inside the radio button, so the code walks
-            // up the logical tree until it finds the FBRadioButton that carries the BinItem.
+            // up the logical tree until it finds the FBRadioButton that carries the preset.
             while (!(parent is FBRadioButton) && parent != null)
                 parent = LogicalTreeHelper.GetParent(parent as FrameworkElement);
             if (!(parent is FBRadioButton))
                 return;
-            item = (BinItem)((FBRadioButton)parent).DataContext;
+            item = ((FBRadioButton)parent).DataContext as DskModel.TransitionPreset;
+            oitem = item;
         }
         if (item == null)
             return;
@@ -453,7 +453,7 @@ public partial class CompactDSK : INotifyPropertyChanged
                     }
                     CompCombo.CloseWindow();
                 };
-                service.FileBrowserPresetGrid.SetFileModifierAction("FileMuxer", item.Metadata);
+                service.FileBrowserPresetGrid.SetFileModifierAction("FileMuxer", item);
                 service.FileBrowserPresetGrid.AddToHistory();
             });
     }

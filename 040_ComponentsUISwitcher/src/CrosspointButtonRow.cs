@@ -430,7 +430,7 @@ namespace Components.UI.Switcher
 						{
 							// A "MIX n" id maps to the output whose Index is n-1, e.g. "MIX 3"
 							// gives output Index 2.
-							Output output = OutputList.Instance == null || OutputList.Instance.Count == 0 ? null : OutputList.Instance.FirstOrDefault(o => o.Index == Controls.ControlsHelper.ExtractNumbersAsInt(button_id.Value) - 1);
+							SwitcherOutput output = OutputList.Instance == null || OutputList.Instance.Count == 0 ? null : OutputList.Instance.FirstOrDefault(o => o.Index == Controls.ControlsHelper.ExtractNumbersAsInt(button_id.Value) - 1);
 							if (output != null)
 							{
 								Binding chosenN = new Binding("DisplayName") { Converter = new ColumnShortNameToMultilineConverter(), Source = output };

@@ -112,7 +112,7 @@ namespace Components.UI.Switcher
                     {
                         sourceType = (int)OpenGLPreview.VideoSourceHwOutput;
 
-                        Output localOutput = OutputList.Instance.Where(outp => string.Equals(outp.DisplayName, _Rows[rowIndex].Selection)).FirstOrDefault();
+                        SwitcherOutput localOutput = OutputList.Instance.Where(outp => string.Equals(outp.DisplayName, _Rows[rowIndex].Selection)).FirstOrDefault();
 
                         // Quad-linked or unmatched outputs yield -1 while the type stays hardware
                         // output, so callers must check the index.

@@ -18,16 +18,18 @@ namespace Components.UI.Switcher
     }
 
     /// <summary>
+    /// (Named SwitcherOutput here, where the crosspoints call it Output: 018's network Output
+    /// is imported beside this namespace by 031 and 061, and one name would be ambiguous there.)
     /// One switcher output (a "MIX"): its 0-based index, the name the output configuration gives
     /// it and whether it is one quarter of a quad-linked UHD output (then it cannot be routed on
     /// its own).
     /// </summary>
-    public class Output : INotifyPropertyChanged
+    public class SwitcherOutput : INotifyPropertyChanged
     {
         private string _displayName;
         private bool _isQuadLinked;
 
-        public Output(int index)
+        public SwitcherOutput(int index)
         {
             Index = index;
             _displayName = OutputList.DefaultDisplayName(index);
@@ -74,7 +76,7 @@ namespace Components.UI.Switcher
     /// output it shows and writes the names and quad links; the crosspoint rows, grab sources and
     /// monitors read and bind to it (by index: <c>Item[(0)].DisplayName</c>).
     /// </summary>
-    public class OutputList : ObservableCollection<Output>
+    public class OutputList : ObservableCollection<SwitcherOutput>
     {
         private static readonly object _lock = new object();
         private static OutputList _instance;
@@ -102,7 +104,7 @@ namespace Components.UI.Switcher
             lock (_lock)
             {
                 while (Count <= index)
-                    Add(new Output(Count));
+                    Add(new SwitcherOutput(Count));
             }
         }
 

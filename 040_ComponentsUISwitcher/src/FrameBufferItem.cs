@@ -31,6 +31,8 @@ using Framework.UI;
 using Framework.UI.Video.Switcher.PlaybackSettings;
 using FrameWork.Communication3.CLR;
 using FrameWork.Versions.CLR;
+using Components.UI.FileBrowsers;
+using Shell32;
 
 namespace Components.UI.Switcher
 {
@@ -2445,7 +2447,7 @@ namespace Components.UI.Switcher
                     if (_compilerProcess.ExitCode == 0)
                     {
                         string msg = string.Format("{0} import as effect complete.", Path.GetFileName(srcfile));
-                        NotificationSystem.Instance.AddMessage(msg, destFile, new Thumbnail(destFile, true), false, false);
+                        NotificationSystem.Instance.AddMessage(msg, PriorityLevel.Low, destFile, null);
                         // When the compile succeeds, the generated effect replaces the buffer's
                         // content.
                         PresetAssign(0, destFile, true);

@@ -37,6 +37,8 @@ using WindowsInput.Native;
 using Components.UI.VideoControls;
 using Components.UI.Controls.Utilities;
 using Modules2.Replay.WPF;
+using Point = System.Windows.Point;
+using UserControl = System.Windows.Controls.UserControl;
 
 namespace Components.UI.Switcher
 {

@@ -1,3 +1,4 @@
+extern alias LiveSetCompiler;
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Services.Interfaces.Entities;
@@ -23,6 +24,7 @@ using Application = System.Windows.Application;
 using Binding = System.Windows.Data.Binding;
 using Grid = System.Windows.Controls.Grid;
 using Components.UI.VideoControls.PositioningData;
+using LiveSetCompiler::Utilities.LiveSet.Compiler.CLR.Borders;
 
 #nullable disable
 namespace Components.UI.Switcher;

@@ -100,7 +100,7 @@ namespace Components.UI.Switcher
 		{
 			// Only the first incoming batch triggers this full send; later sends come from
 			// ProcessFC3Tally.
-			if (!bOnly1Time && e.Direction == ProtocolDirection.Incoming)
+			if (!bOnly1Time && e.Direction == ProcessSourceChanges.xml_direction.Incoming)
 			{
 				SendFC3Tally();
 				bOnly1Time = true;

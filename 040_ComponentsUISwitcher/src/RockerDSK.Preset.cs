@@ -1,21 +1,20 @@
-// Written from its callers: a rocker combo's browse on a preset selects that preset for the keyer.
-using System.Windows;
+// Written from its callers: a rocker combo's browse on a preset chooses that preset's effect, as the other keyers' bins do.
 using Components.UI.Switcher.Models;
 
 namespace Components.UI.Switcher
 {
     public partial class RockerDsk
     {
-        /// <summary>The item is the preset (or an element showing it); it becomes the keyer's preset.</summary>
+        /// <summary>The item is the preset (or an element showing it); the chosen file becomes its effect and the preset is selected.</summary>
         private void SetPresetInternal(object oitem)
         {
-            DskModel.TransitionPreset preset = oitem as DskModel.TransitionPreset ?? (oitem as FrameworkElement)?.DataContext as DskModel.TransitionPreset;
-            if (preset == null || Model == null || Model.IsChangesLocked)
+            if (Model == null || Model.IsChangesLocked)
                 return;
-            if (Model.ShortcutsService != null)
-                Model.ShortcutsService.TriggerCommand(Model, "select_index", preset.Index - 2, true);
-            else
-                Model.PresetIndex = preset.Index - 2;
+            DskPresetBrowse.Browse(Model, DskPresetBrowse.PresetOf(oitem), () =>
+            {
+                CompCombo_left.CloseWindow();
+                CompCombo_right.CloseWindow();
+            });
         }
     }
 }

@@ -62,4 +62,41 @@ namespace Components.UI.Switcher
 
         DirectoryProperties.ShortcutType Type { get; set; }
     }
+
+    /// <summary>
+    /// The speed a keyer's speed control shows: the selected preset's own speed when it has one,
+    /// else the keyer's transition speed (values: the model, the selected preset, the preset's
+    /// speed, the transition's speed). One-way: the control sets the speed through the model.
+    /// </summary>
+    public class SpeedConverter : IMultiValueConverter
+    {
+        public static readonly SpeedConverter Instance = new SpeedConverter();
+
+        public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (values == null)
+                return Binding.DoNothing;
+            double? presetSpeed = values.Length > 2 ? ToDouble(values[2]) : null;
+            if (values.Length > 1 && values[1] != null && presetSpeed.HasValue)
+                return presetSpeed.Value;
+            double? transitionSpeed = values.Length > 3 ? ToDouble(values[3]) : null;
+            return transitionSpeed.HasValue ? (object)transitionSpeed.Value : Binding.DoNothing;
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+
+        private static double? ToDouble(object value)
+        {
+            if (value is double d)
+                return d;
+            if (value is float f)
+                return f;
+            if (value is int n)
+                return n;
+            return null;
+        }
+    }
 }

@@ -100,6 +100,19 @@ namespace Components.UI.Switcher
         PREVIEW,
         PROGRAM,
         FX,
+        Output,
+    }
+
+    /// <summary>
+    /// The switcher's source rows A to D, as the button rows' 0-based index (row A is the first
+    /// row of buttons).
+    /// </summary>
+    public enum SwticherModuleIdRow
+    {
+        A = 0,
+        B = 1,
+        C = 2,
+        D = 3,
     }
 
     /// <summary>

@@ -314,8 +314,8 @@ namespace Components.UI.Switcher
                 _xePhysicalInputs.Add(element.x);
             }
 
-            Shortcuts.GetShortcuts().AttachToShortcut(Delegate.SWITCHER_BEGIN_CHANGES, OnSwitcherBeginChanges);
-            Shortcuts.GetShortcuts().AttachToShortcut(Delegate.SWITCHER_FINISH_CHANGES, OnSwitcherFinishChanges);
+            Shortcuts.GetShortcuts().AttachToShortcut(Components.UI.Shortcuts.Delegate.SWITCHER_BEGIN_CHANGES, OnSwitcherBeginChanges);
+            Shortcuts.GetShortcuts().AttachToShortcut(Components.UI.Shortcuts.Delegate.SWITCHER_FINISH_CHANGES, OnSwitcherFinishChanges);
         }
 
 

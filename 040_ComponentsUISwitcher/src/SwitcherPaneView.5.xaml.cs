@@ -377,7 +377,7 @@ namespace Components.UI.Switcher
             {
                 args.SetValue("dur_factor", 2.0);
             }
-            Shortcuts.GetShortcuts().TriggerShortcut(args.ShortcutName, args);
+            Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(args.ShortcutName, args);
         }
 
         private static bool GetKeyboardState(byte[] keyStates)
@@ -651,8 +651,8 @@ namespace Components.UI.Switcher
             if (service != null)
             {
                 // get input and output recorder
-                InputRecordRow = service.GetRecorderByColumnId(Column.Id, GetRecorderTypeEnum.Input);
-                OutputRecordRow = service.GetRecorderByColumnId(Column.Id, GetRecorderTypeEnum.Output);
+                InputRecordRow = service.GetRecorderByColumnId(Column.Id, GetRecorderTypeEnum.OnlyInput);
+                OutputRecordRow = service.GetRecorderByColumnId(Column.Id, GetRecorderTypeEnum.OnlyOutput);
             }
         }
 

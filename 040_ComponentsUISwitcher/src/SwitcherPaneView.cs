@@ -387,7 +387,7 @@ namespace Components.UI.Switcher
             if (DesignerProperties.GetIsInDesignMode(this)) return;
 
             //update the program and preview outputs only once after preset is loaded or when a router input changes
-            if (e.Direction == Interfaces.Providers.IParameterModelProvider.Directions.Input &&
+            if (e.Direction == ProcessSourceChanges.xml_direction.Incoming &&
                 m_ViewModel != null && m_ViewModel.TheSwitcherPaneData.OutSimInpData.PreLoad)
             {
                 // The flag change is wrapped in a change block finished silently so that clearing

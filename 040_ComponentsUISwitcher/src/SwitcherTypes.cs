@@ -1,15 +1,42 @@
 // Written from its callers.
 using System;
+using System.Xml.Linq;
 
 namespace Components.UI.Switcher
 {
 
+    /// <summary>A request about one switcher column (e.g. to open its configuration).</summary>
     public class ColumnEventArgs : EventArgs
     {
+        public ColumnEventArgs()
+        {
+        }
+
+        public ColumnEventArgs(Column column)
+        {
+            Column = column;
+        }
+
+        public Column Column { get; set; }
     }
 
+    /// <summary>
+    /// A name about to change (or changed): the old and the new text. A listener of a "preview"
+    /// event may set Cancel to keep the old one.
+    /// </summary>
     public class StringChangedEventArgs : EventArgs
     {
+        public StringChangedEventArgs(string oldValue, string newValue)
+        {
+            OldValue = oldValue;
+            NewValue = newValue;
+        }
+
+        public string OldValue { get; private set; }
+
+        public string NewValue { get; private set; }
+
+        public bool Cancel { get; set; }
     }
 
     /// <summary>Columns the keyers take as their default source; the names are the columns' names.</summary>
@@ -26,6 +53,10 @@ namespace Components.UI.Switcher
     /// <summary>The look-ahead preview carried by LookAheadPreviewEventArgs.</summary>
     public enum LAP
     {
+        /// <summary>The preview shows the preview row.</summary>
+        Off,
+        /// <summary>The preview looks ahead: it shows what the next take puts on program.</summary>
+        On,
     }
 
     /// <summary>The host's source data (022 binds it as TCHDLive.XDSourceData); Switcher keeps it for the panes.</summary>
@@ -33,10 +64,6 @@ namespace Components.UI.Switcher
     {
     }
 
-
-    public class StaticFrameBuffer
-    {
-    }
 
 
 
@@ -49,7 +76,9 @@ namespace Components.UI.Switcher
         }
     }
 
+    /// <summary>A frame buffer's current state as the web server page shows it (its lnkxml, with speed and play state).</summary>
     public class UpdateBufferXmlEventArgs : EventArgs
     {
+        public XElement LnkXml { get; set; }
     }
 }

@@ -423,7 +423,7 @@ namespace Components.UI.Switcher
                 {
                     // A background auto runs only in Dsk configuration mode. A layer of any other
                     // type still reaches the deferred save below.
-                    if (dsk.TransitionType == eTransitionTypes.BKGD && SwitcherPaneMode == Constants.SwitcherConfigurationMode.Dsk)
+                    if (dsk.TransitionType == eTransitionTypes.BKGD && SwitcherPaneMode == Interfaces.Constants.SwitcherConfigurationMode.Dsk)
                         BKGD_Auto(dsk.TransitionType, TheSwitcherPaneData.SwitcherName.ToString(), dsk.TBar.IsReverse, dsk.Transition.Reverse, TBarSpeedd,
                             null, null, false);
                     else if (dsk.TransitionType == eTransitionTypes.DSK)

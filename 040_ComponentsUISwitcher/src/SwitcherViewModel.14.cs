@@ -246,7 +246,7 @@ namespace Components.UI.Switcher
                     }
                     catch (Exception e)
                     {
-                        Utilities.FrameworkDebugOutput(e.ToString(), "SwitcherPaneViewModel.StartSerialization");
+                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(e.ToString(), "SwitcherPaneViewModel.StartSerialization");
                     }
                 }
             }

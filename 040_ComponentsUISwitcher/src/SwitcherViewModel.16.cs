@@ -442,7 +442,7 @@ namespace Components.UI.Switcher
                 // changes mark the step as SourceA; otherwise it is Other.
                 if (UndoStack.Count() > 0 || (UndoStack.Count() == 0 && listOfChangedViewModels ))
                 {
-                    urss.SICT = listOfChangedViewModels?SaveOriginatingFrom.SourceA:SaveOriginatingFrom.Other;
+                    urss.SICT = listOfChangedViewModels?SaveOriginatingFrom.MainSourceA:SaveOriginatingFrom.Other;
                     bool stackEmpty = RedoStack.Count() == 0;
                     bool noRedoSave = false;
                     if (stackEmpty)

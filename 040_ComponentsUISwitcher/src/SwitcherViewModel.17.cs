@@ -232,7 +232,7 @@ namespace Components.UI.Switcher
             if (urss.SICT == default(SaveOriginatingFrom) && urss.URST == UndoRedoSaveState.UndoRedoSaveType.SaveA2)
                 return true;
 
-            if (urss.SICT == SaveOriginatingFrom.MainPresetLoad && urss.URST == UndoRedoSaveState.UndoRedoSaveType.Default)
+            if (urss.SICT == SaveOriginatingFrom.MainPresetLoad && urss.URST == UndoRedoSaveState.UndoRedoSaveType.None)
                 return true;
 
             return LastUndoRedoAction == UndoRedoLastAction.Redo && urss.URST == UndoRedoSaveState.UndoRedoSaveType.SaveUndo;
@@ -258,7 +258,7 @@ namespace Components.UI.Switcher
 
             if (urss.PresetToSaveToUndoOrRedoStack != null && urss.PresetToSaveToUndoOrRedoStack.Count() != 0)
             {
-                if (urss.URST == UndoRedoSaveState.UndoRedoSaveType.Default ||
+                if (urss.URST == UndoRedoSaveState.UndoRedoSaveType.None ||
                     urss.URST == UndoRedoSaveState.UndoRedoSaveType.SaveA2)
                 {
                     // Picks the prepared snapshot whose mix_effect/switcher index equals this

@@ -12,6 +12,16 @@ namespace Components.UI.Shortcuts
         Immediate,
         Threaded,
         ThreadedAndInvoke,
-        Sync = Immediate
+        Sync = Immediate,
+        // The other names the callers give the same modes: on the UI thread, waited for;
+        // queued for the one shortcut thread without waiting; and the shortcut's own setting
+        // (passed through; a forwarded call that must not be delegated again is marked by its
+        // ShortcutEventArgs.CreatedByDelegate).
+        RUN_IN_UI_THREAD = Immediate,
+        NonBlocking = Threaded,
+        SingleThread = Threaded,
+        SingleThreaded = Threaded,
+        passthru = NotSpecified,
+        ExcludeDelegates = NotSpecified
     }
 }

@@ -107,7 +107,14 @@ namespace Components.UI.Config
             FrameTemplate = VSELensFlares + (1 << 24),
             Default = FrameTemplate + (1 << 24),
             SessionFolder = Default + (1 << 24),
-            Effect = SessionFolder + (1 << 24)
+            Effect = SessionFolder + (1 << 24),
+            // 040's: the frame buffers' media folder, the shortcut (macro) folders, and the kinds
+            // of source item a frame buffer takes from the clipboard.
+            FrameBufferMedia = Effect + (1 << 24),
+            ShortCuts = FrameBufferMedia + (1 << 24),
+            NDIVideoSender = ShortCuts + (1 << 24),
+            VideoSourceNdi = NDIVideoSender + (1 << 24),
+            VideoSourceScreenCapture = VideoSourceNdi + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();

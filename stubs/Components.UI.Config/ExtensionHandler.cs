@@ -42,7 +42,13 @@ namespace Components.UI.Config
             Audio,
             Animations,
             Alpha,
-            Actions
+            Actions,
+            // The kinds a frame buffer accepts by drop (040).
+            Animation,
+            Image,
+            Media,
+            MotionBlend,
+            Url
         }
 
         private static readonly ExtensionHandler ms_instance = new ExtensionHandler();

@@ -31,6 +31,9 @@ namespace Components.UI.Config
         Priority,
         RecordingCount,
         CommandFeedback,
-        Critical_Message = Critical
+        Critical_Message = Critical,
+        high = High,
+        // A message the operator must acknowledge (shown modally).
+        Modal
     }
 }

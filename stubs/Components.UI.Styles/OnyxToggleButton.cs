@@ -15,6 +15,8 @@ namespace Components.UI.Styles
         public static readonly DependencyProperty MouseActiveBorderThicknessProperty = DependencyProperty.Register("MouseActiveBorderThickness", typeof(double), typeof(OnyxToggleButton));
         public static readonly DependencyProperty GroupColorOriginProperty = DependencyProperty.Register("GroupColorOrigin", typeof(Color), typeof(OnyxToggleButton));
         public static readonly DependencyProperty MouseActiveStrokeMarginProperty = DependencyProperty.Register("MouseActiveStrokeMargin", typeof(Thickness), typeof(OnyxToggleButton));
+        // Marks a switcher button whose external source is sending black.
+        public static readonly DependencyProperty IsExtSrcBlackProperty = DependencyProperty.Register("IsExtSrcBlack", typeof(bool), typeof(OnyxToggleButton));
 
         public Brush OnColor { get { return (Brush)GetValue(OnColorProperty); } set { SetValue(OnColorProperty, value); } }
         public Brush OffColor { get { return (Brush)GetValue(OffColorProperty); } set { SetValue(OffColorProperty, value); } }
@@ -23,5 +25,6 @@ namespace Components.UI.Styles
         public double MouseActiveBorderThickness { get { return (double)GetValue(MouseActiveBorderThicknessProperty); } set { SetValue(MouseActiveBorderThicknessProperty, value); } }
         public Color GroupColorOrigin { get { return (Color)GetValue(GroupColorOriginProperty); } set { SetValue(GroupColorOriginProperty, value); } }
         public Thickness MouseActiveStrokeMargin { get { return (Thickness)GetValue(MouseActiveStrokeMarginProperty); } set { SetValue(MouseActiveStrokeMarginProperty, value); } }
+        public bool IsExtSrcBlack { get { return (bool)GetValue(IsExtSrcBlackProperty); } set { SetValue(IsExtSrcBlackProperty, value); } }
     }
 }

@@ -61,6 +61,23 @@ namespace Framework.UI
         }
 
         /// <summary>
+        /// Runs the action with the value on the application's UI thread: at once when called from
+        /// it (or when there is no application), else queued without waiting.
+        /// </summary>
+        public static void BeginInvokeIfNecessary<T>(Action<T> action, T value)
+        {
+            Dispatcher dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher == null || dispatcher.CheckAccess())
+            {
+                action(value);
+            }
+            else
+            {
+                dispatcher.BeginInvoke(action, value);
+            }
+        }
+
+        /// <summary>
         /// Queues the action on the application's UI thread at the given priority without waiting;
         /// runs it at once when there is no application.
         /// </summary>

@@ -45,5 +45,53 @@ namespace Framework.UI
             }
             return timecode;
         }
+
+        /// <summary>
+        /// A typed time in seconds: "HH:MM:SS:FF" or its right-hand fields ("SS:FF", "MM:SS:FF";
+        /// ';' may stand for ':'), the frame counted at the nearest whole rate as in
+        /// ConvertSecondsToString, or plain seconds ("2.5"). A leading '+' or '-' makes it a change
+        /// of current; text that is not a time gives current. For example "00:00:02:12" at 25
+        /// gives 2.48, and "+1" with current 4 gives 5.
+        /// </summary>
+        public static double ConvertStringToSeconds(string text, double framerate, double current = 0)
+        {
+            if (string.IsNullOrWhiteSpace(text))
+            {
+                return current;
+            }
+            string s = text.Trim();
+            int sign = 0;
+            if (s.StartsWith("+", StringComparison.Ordinal) || s.StartsWith("-", StringComparison.Ordinal))
+            {
+                sign = s[0] == '-' ? -1 : 1;
+                s = s.Substring(1).Trim();
+            }
+
+            double seconds;
+            if (s.IndexOf(':') >= 0 || s.IndexOf(';') >= 0)
+            {
+                string[] fields = s.Split(':', ';');
+                if (fields.Length > 4)
+                {
+                    return current;
+                }
+                int rate = Math.Max(1, (int)Math.Round(framerate));
+                double[] values = new double[4];
+                for (int i = 0; i < fields.Length; i++)
+                {
+                    if (!double.TryParse(fields[fields.Length - 1 - i], NumberStyles.Float, CultureInfo.InvariantCulture, out values[i]) || values[i] < 0)
+                    {
+                        return current;
+                    }
+                }
+                seconds = values[3] * 3600 + values[2] * 60 + values[1] + values[0] / rate;
+            }
+            else if (!double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0)
+            {
+                return current;
+            }
+
+            return sign == 0 ? seconds : current + sign * seconds;
+        }
     }
 }

@@ -18,5 +18,22 @@ namespace Framework.UI
             }
             return length.HasValue ? Marshal.PtrToStringUTF8(nativeUtf8, (int)length.Value) : Marshal.PtrToStringUTF8(nativeUtf8);
         }
+
+        /// <summary>
+        /// A native zero-terminated UTF-8 copy of the text, allocated with AllocHGlobal (the
+        /// caller frees it with Marshal.FreeHGlobal); IntPtr.Zero for null.
+        /// </summary>
+        public static IntPtr StringToUtf8(string text)
+        {
+            if (text == null)
+            {
+                return IntPtr.Zero;
+            }
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(text);
+            IntPtr native = Marshal.AllocHGlobal(bytes.Length + 1);
+            Marshal.Copy(bytes, 0, native, bytes.Length);
+            Marshal.WriteByte(native, bytes.Length, 0);
+            return native;
+        }
     }
 }

@@ -19,6 +19,15 @@ namespace Processing.Text.CLR
         }
 
         /// <summary>
+        /// Writes the page that the "lnkxml" text describes to a .png of the size given; false
+        /// here, no file is written.
+        /// </summary>
+        public static bool RenderPng(string lnkXml, string destFile, int xres, int yres)
+        {
+            return false;
+        }
+
+        /// <summary>
         /// One image a layer of the page, at the size given; null here.
         /// </summary>
         public static ImageSource[] RenderLnkXmlLayers(string lnkXml, int xres, int yres)

@@ -1,7 +1,8 @@
 namespace Components.UI.Services.Interfaces.Entities
 {
     /// <summary>
-    /// Disconnect and Silence are source types alongside Network and Hardware.
+    /// Disconnect and Silence are source types alongside Network and Hardware; Remote is a source
+    /// reached by its URL (040's columns take its address).
     /// </summary>
     public enum TypeEnum
     {
@@ -9,6 +10,7 @@ namespace Components.UI.Services.Interfaces.Entities
         Network,
         Hardware,
         Disconnect,
-        Silence
+        Silence,
+        Remote
     }
 }

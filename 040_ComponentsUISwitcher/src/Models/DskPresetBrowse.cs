@@ -1,0 +1,57 @@
+// Written from its callers (the keyers' preset bins: DSK_Control, LiveSet_DSK_Toggle_Control, RockerDsk, as CompactDSK does it): browsing for a preset's effect.
+using System;
+using System.Windows;
+using Components.UI.Config;
+using Components.UI.FileBrowsers;
+using Components.UI.Services.Interfaces.Services;
+using Components.UI.Shortcuts;
+using Framework.UI;
+
+namespace Components.UI.Switcher.Models
+{
+    public static class DskPresetBrowse
+    {
+        /// <summary>
+        /// The preset a bin's browse names: the preset itself, or the element (or the data
+        /// context of the element) that shows it.
+        /// </summary>
+        public static DskModel.TransitionPreset PresetOf(object oitem)
+        {
+            return oitem as DskModel.TransitionPreset ?? (oitem as FrameworkElement)?.DataContext as DskModel.TransitionPreset;
+        }
+
+        /// <summary>
+        /// Opens the preset grid's file browser for the preset; when one file is chosen the keyer
+        /// selects that preset ("select_index", the bin position less 2) and takes the file as its
+        /// effect ("set_transition" with index and path). done runs after every answer of the
+        /// browser (the bin closes its window). Each browse adds its own handler, as CompactDSK's.
+        /// </summary>
+        public static void Browse(DskModel model, DskModel.TransitionPreset preset, Action done)
+        {
+            if (model == null || preset == null)
+                return;
+
+            ServiceResolver.AddServiceNotifier<FileBrowserManagerService>(
+                delegate (FileBrowserManagerService service)
+                {
+                    service.FileBrowserPresetGrid.FileBrowserChanged += (s, ee) =>
+                    {
+                        if (!string.IsNullOrEmpty(ee.Error))
+                            NotificationSystem.Instance.AddMessage("Unhandled Filebrowser Exception: " + ee.Error, PriorityLevel.Critical);
+                        if (ee.ListOfAssets != null && ee.ListOfAssets.Count == 1 && model.ShortcutsService != null)
+                        {
+                            var index = preset.Index - 2;
+                            model.ShortcutsService.TriggerCommand(model, "select_index", index, true);
+                            var args = new ShortcutEventArgs();
+                            args.SetValue("index", index);
+                            args.SetValue("path", ee.ListOfAssets[0].Filename);
+                            model.ShortcutsService.TriggerCommand(model, "set_transition", args, true);
+                        }
+                        done?.Invoke();
+                    };
+                    service.FileBrowserPresetGrid.SetFileModifierAction("FileMuxer", preset);
+                    service.FileBrowserPresetGrid.AddToHistory();
+                });
+        }
+    }
+}
