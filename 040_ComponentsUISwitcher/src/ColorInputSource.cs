@@ -29,9 +29,9 @@ namespace Components.UI.Switcher
         /// <summary>The group's colour and name (Green, Gold, Blue, Red).</summary>
         public ColorPack Color { get; set; }
 
-        public int? SelectedInput { get; private set; }
+        public int? SelectedInput { get; set; }
 
-        public string SelectedNamedInput { get; private set; }
+        public string SelectedNamedInput { get; set; }
 
         /// <summary>The column the group shows ("black" until one is picked).</summary>
         public string AvailableNamedInput => string.IsNullOrEmpty(SelectedNamedInput) ? "black" : SelectedNamedInput;

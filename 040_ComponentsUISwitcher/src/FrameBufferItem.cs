@@ -1944,7 +1944,7 @@ namespace Components.UI.Switcher
         {
             if (_fbDataItem != null && _fbDataItem.IsHtml)
             {
-                WebBrowser.Controller.OpenWebBrowser(Application.Current.MainWindow, BufferNumber - 1, _fbDataItem.Filename, _fbDataItem.HtmlWidth, _fbDataItem.HtmlHeight, _fbDataItem.HtmlPortrait);
+                WebBrowser.Controller.OpenWebBrowser(Application.Current.MainWindow, BufferNumber - 1, _fbDataItem.Filename, _fbDataItem.HtmlWidth, _fbDataItem.HtmlHeight, _fbDataItem.HtmlPortrait, false);
             }
         }
 

@@ -416,7 +416,7 @@ namespace Components.UI.Switcher
 
       private void FinishedProcessingIncXml(object sender, FinishedProcessingMsgsEventArgs e)
       {
-         if (e.Direction == FinishedProcessingMsgsEventArgs.Direction.Incoming)
+         if (e.Direction == ProcessSourceChanges.xml_direction.Incoming)
          {
             if ((m_ViewModel != null) && m_ViewModel.TheSwitcherPaneData.OutSimInpData.PreLoad)
             {

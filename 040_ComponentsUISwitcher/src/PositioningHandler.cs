@@ -23,7 +23,6 @@ using Access = FrameWork.Versions.CLR.Access;
 using Application = System.Windows.Application;
 using Binding = System.Windows.Data.Binding;
 using Grid = System.Windows.Controls.Grid;
-using Components.UI.VideoControls.PositioningData;
 using LiveSetCompiler::Utilities.LiveSet.Compiler.CLR.Borders;
 
 #nullable disable
@@ -113,8 +112,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 	{
 		_scale = new Scale
 		{
-			X = 1.0,
-			Y = 1.0
+			Horizontoal = 1.0,
+			Vertical = 1.0
 		};
 		View = view;
 		// Each shortcut directory is searched in its "Default" subfolder.
@@ -476,8 +475,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 			{
 				return new Scale
 				{
-					X = 1.0,
-					Y = 1.0
+					Horizontoal = 1.0,
+					Vertical = 1.0
 				};
 			}
 			return _scale;
@@ -490,19 +489,19 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 				_scale = value;
 				if ((object)View.ShortcutsService != null)
 				{
-					View.ShortcutsService.UpdateState(View, "scale_x", value.X);
-					View.ShortcutsService.UpdateState(View, "scale_y", value.Y);
+					View.ShortcutsService.UpdateState(View, "scale_x", value.Horizontoal);
+					View.ShortcutsService.UpdateState(View, "scale_y", value.Vertical);
 				}
 				if (IsPositioningEnabled)
 				{
 					OnChange(PositioningChangeType.Scale);
 				}
 				NotifyPropertyChange("Scale");
-				if (scale.X != value.X)
+				if (scale.Horizontoal != value.Horizontoal)
 				{
 					NotifyPropertyChange("ScaleH");
 				}
-				if (scale.Y != value.Y)
+				if (scale.Vertical != value.Vertical)
 				{
 					NotifyPropertyChange("ScaleV");
 				}
@@ -512,8 +511,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 				{
 					ShortcutName = "scale_all"
 				};
-				shortcutEventArgs.SetValue("x", value.X);
-				shortcutEventArgs.SetValue("y", value.Y);
+				shortcutEventArgs.SetValue("x", value.Horizontoal);
+				shortcutEventArgs.SetValue("y", value.Vertical);
 				SendToMacro("scale_all", shortcutEventArgs);
 				UpdateIndicator();
 			}
@@ -524,12 +523,12 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 	{
 		get
 		{
-			return _scale.X;
+			return _scale.Horizontoal;
 		}
 		set
 		{
 			Scale scale = Scale;
-			if (scale.X != value)
+			if (scale.Horizontoal != value)
 			{
 				// 1.0 is the neutral scale, so only a value other than 1.0 turns positioning on.
 				if (value != 1.0)
@@ -538,8 +537,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 				}
 				Scale = new Scale
 				{
-					X = value,
-					Y = Scale.Y
+					Horizontoal = value,
+					Vertical = Scale.Vertical
 				};
 			}
 		}
@@ -549,12 +548,12 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 	{
 		get
 		{
-			return _scale.Y;
+			return _scale.Vertical;
 		}
 		set
 		{
 			Scale scale = Scale;
-			if (scale.Y != value)
+			if (scale.Vertical != value)
 			{
 				if (value != 1.0)
 				{
@@ -562,8 +561,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 				}
 				Scale = new Scale
 				{
-					X = Scale.X,
-					Y = value
+					Horizontoal = Scale.Horizontoal,
+					Vertical = value
 				};
 			}
 		}
@@ -1190,8 +1189,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 		Rotation = default(Rotation);
 		Scale = new Scale
 		{
-			X = 1.0,
-			Y = 1.0
+			Horizontoal = 1.0,
+			Vertical = 1.0
 		};
 		KeepAspectRatio = true;
 		IsPositioningEnabled = false;
@@ -1425,7 +1424,7 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 	/// </summary>
 	private void UncheckPositionEnabledIfAllAtDefault()
 	{
-		if (DoubleApproxEquals(Position.X, 0.0) && DoubleApproxEquals(Position.Y, 0.0) && DoubleApproxEquals(Rotation.X, 0.0) && DoubleApproxEquals(Rotation.Y, 0.0) && DoubleApproxEquals(Scale.X, 1.0) && DoubleApproxEquals(Scale.Y, 1.0))
+		if (DoubleApproxEquals(Position.X, 0.0) && DoubleApproxEquals(Position.Y, 0.0) && DoubleApproxEquals(Rotation.X, 0.0) && DoubleApproxEquals(Rotation.Y, 0.0) && DoubleApproxEquals(Scale.Horizontoal, 1.0) && DoubleApproxEquals(Scale.Vertical, 1.0))
 		{
 			IsPositioningEnabled = false;
 		}
@@ -1574,8 +1573,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 			}
 			UpdateScale(new Scale
 			{
-				X = FixedConvert.ToDouble(dictionary["x"]),
-				Y = FixedConvert.ToDouble(dictionary["y"])
+				Horizontoal = FixedConvert.ToDouble(dictionary["x"]),
+				Vertical = FixedConvert.ToDouble(dictionary["y"])
 			});
 		}
 		catch
@@ -1589,8 +1588,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 		{
 			UpdateScale(new Scale
 			{
-				X = Convert.ToDouble(state.Value),
-				Y = Scale.Y
+				Horizontoal = Convert.ToDouble(state.Value),
+				Vertical = Scale.Vertical
 			});
 		}
 		catch
@@ -1604,8 +1603,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 		{
 			UpdateScale(new Scale
 			{
-				X = Scale.X,
-				Y = Convert.ToDouble(state.Value)
+				Horizontoal = Scale.Horizontoal,
+				Vertical = Convert.ToDouble(state.Value)
 			});
 		}
 		catch
@@ -1619,8 +1618,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 		{
 			UpdateScale(new Scale
 			{
-				X = Scale.X + Convert.ToDouble(state.Value) / 100.0,
-				Y = Scale.Y
+				Horizontoal = Scale.Horizontoal + Convert.ToDouble(state.Value) / 100.0,
+				Vertical = Scale.Vertical
 			});
 		}
 		catch
@@ -1635,8 +1634,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 			IsPositioningEnabled = true;
 			UpdateScale(new Scale
 			{
-				X = Scale.X,
-				Y = Scale.Y + Convert.ToDouble(state.Value) / 100.0
+				Horizontoal = Scale.Horizontoal,
+				Vertical = Scale.Vertical + Convert.ToDouble(state.Value) / 100.0
 			});
 		}
 		catch
@@ -1652,10 +1651,10 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 	{
 		try
 		{
-			double ratio = Scale.X / Scale.Y;
+			double ratio = Scale.Horizontoal / Scale.Vertical;
 			Scale scale = default(Scale);
-			scale.Y = Scale.Y + Convert.ToDouble(state.Value) / 100.0;
-			scale.X = (KeepAspectRatio ? (scale.Y * ratio) : (Scale.X + Convert.ToDouble(state.Value) / 100.0));
+			scale.Vertical = Scale.Vertical + Convert.ToDouble(state.Value) / 100.0;
+			scale.Horizontoal = (KeepAspectRatio ? (scale.Vertical * ratio) : (Scale.Horizontoal + Convert.ToDouble(state.Value) / 100.0));
 			UpdateScale(scale);
 		}
 		catch
@@ -1667,8 +1666,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 	{
 		Scale = new Scale
 		{
-			X = 1.0,
-			Y = 1.0
+			Horizontoal = 1.0,
+			Vertical = 1.0
 		};
 		KeepPreview();
 		UncheckPositionEnabledIfAllAtDefault();
@@ -2181,8 +2180,8 @@ public abstract partial class PositioningHandler : Interfaces.Models.IPositionin
 			View.ShortcutsService.UpdateState(View, "rotation_x", _rotation.X);
 			View.ShortcutsService.UpdateState(View, "rotation_y", _rotation.Y);
 			View.ShortcutsService.UpdateState(View, "rotation_z", _rotation.Z);
-			View.ShortcutsService.UpdateState(View, "scale_x", _scale.X);
-			View.ShortcutsService.UpdateState(View, "scale_y", _scale.Y);
+			View.ShortcutsService.UpdateState(View, "scale_x", _scale.Horizontoal);
+			View.ShortcutsService.UpdateState(View, "scale_y", _scale.Vertical);
 			View.ShortcutsService.UpdateState(View, "parallex_delta_value", _parallex);
 			View.ShortcutsService.UpdateState(View, "zindex_set_value", _zindex);
 			View.ShortcutsService.UpdateState(View, "border_enable", _isBorderEnabled);

@@ -723,8 +723,8 @@ namespace Components.UI.Switcher
 				f("select_color_group", SelectedColorIndex);
 				f("position_x", this.Positioning.Position.X);
 				f("position_y", this.Positioning.Position.Y);
-				f("scale_x", this.Positioning.Scale.X);
-				f("scale_y", this.Positioning.Scale.Y);
+				f("scale_x", this.Positioning.Scale.Horizontoal);
+				f("scale_y", this.Positioning.Scale.Vertical);
 				f("rotation_x", this.Positioning.Rotation.X);
 				f("rotation_y", this.Positioning.Rotation.Y);
 				f("rotation_z", this.Positioning.Rotation.Z);

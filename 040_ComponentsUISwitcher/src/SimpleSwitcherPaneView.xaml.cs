@@ -1056,7 +1056,7 @@ namespace Components.UI.Switcher
             // Shift plus a double left-click on the zoom grid performs an immediate cut.
             if (shiftDown && isLeftButton && isDoubleClick)
             {
-                m_ViewModel.LiveSetTBarCut(m_ViewModel.TheSwitcherPaneData.OutSimInpData);
+                m_ViewModel.LiveSetTBarCut(m_ViewModel.TheSwitcherPaneData.OutSimInpData, 0d, 0d, 0d);
             }
         }
 

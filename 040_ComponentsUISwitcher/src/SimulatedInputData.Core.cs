@@ -20,7 +20,7 @@ namespace Components.UI.Switcher
     /// </summary>
     public partial class SimulatedInputData
     {
-        private static readonly XElement _defXml = new XElement("simulated_input");
+        private readonly XElement _defXml = new XElement("simulated_input");
 
         internal static Timer TBarChangingTimer;
 
@@ -125,11 +125,19 @@ namespace Components.UI.Switcher
 
         public SwitcherConfigurationMode SwitcherPaneMode { get; set; }
 
-        /// <summary>The view model whose pane uses this input (or its twin), found among the panes.</summary>
+        private SwitcherViewModel _switModel;
+
+        /// <summary>
+        /// The view model whose pane uses this input: the one that set itself here, else the one
+        /// found among the panes.
+        /// </summary>
         public SwitcherViewModel SwitModel
         {
+            set { _switModel = value; }
             get
             {
+                if (_switModel != null)
+                    return _switModel;
                 IEnumerable<SwitcherViewModel> models = Switcher.ListOfTheSwitcherViewModels ?? new List<SwitcherViewModel>();
                 if (Switcher.PREVIZSwitcherVIewModel != null)
                     models = models.Concat(new[] { Switcher.PREVIZSwitcherVIewModel });
@@ -223,6 +231,21 @@ namespace Components.UI.Switcher
         public void FinishChanges()
         {
             SwitcherOutXmlMsg.FinishChanges();
+        }
+
+        /// <summary>Opens a batch as BeginChanges(); the flag is FinishChanges' (whether the batch ends silently).</summary>
+        public void BeginChanges(bool silently)
+        {
+            SwitcherOutXmlMsg.BeginChanges();
+        }
+
+        /// <summary>Closes a batch: silently ends it without sending what it held (FinishChangesSilently), else sends it.</summary>
+        public void FinishChanges(bool silently)
+        {
+            if (silently)
+                SwitcherOutXmlMsg.FinishChangesSilently();
+            else
+                SwitcherOutXmlMsg.FinishChanges();
         }
 
         protected virtual void OnSimulatedInputDataChanged(SimulatedInputDataChangedEventArgs e)
@@ -922,6 +945,25 @@ namespace Components.UI.Switcher
                         : data.DSK4_DSK_ShortCutName;
             return name != null && SelectedDelegates.Any(del => del.Equals(name, StringComparison.OrdinalIgnoreCase));
         }
+
+        /// <summary>
+        /// The pane's delegates changed (del is their piped list, as the pane's SelectedDelegates
+        /// now holds them): the delegate flags are read again and, for an outgoing input with a
+        /// look-ahead preview, the preview is set up to show what the next take brings.
+        /// </summary>
+        public void ProcessDelegateSelection(string del)
+        {
+            SelectedDelegates = string.IsNullOrEmpty(del) ? new List<string>() : del.Split('|').Where(s => s.Length > 0).ToList();
+            PrepareDelegatesInRegularModeAndRossMode(false);
+            if (IsProcessing4LookAheadPreviewOK())
+                SetupLookAheadPreview();
+        }
+
+        /// <summary>
+        /// For the look-ahead preview of a main or M/E pane: the simulated input whose next take it
+        /// shows (null while no pane uses it).
+        /// </summary>
+        public SimulatedInputData LookAheadMAMEPreviewParent { get; set; }
 
         /// <summary>True while a take also takes keyers off (the "Ross" take mode).</summary>
         public bool IsInRossMode { get; set; }

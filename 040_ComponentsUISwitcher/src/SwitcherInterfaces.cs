@@ -28,12 +28,14 @@ namespace Components.UI.Switcher
     public interface IViewSwitcherRow
     {
         List<SwitcherButton> GetSwitcherButtons();
+
+        /// <summary>The row state the buttons show (the panes hand a row its state through this).</summary>
+        IViewModelSwitcherRow ViewModelSwitcherRow { get; set; }
     }
 
     /// <summary>A row of switcher buttons bound to its row state.</summary>
     public interface IUISwitcherRow : IViewSwitcherRow
     {
-        IViewModelSwitcherRow ViewModelSwitcherRow { get; set; }
     }
 
     /// <summary>A colour group: the rows attached to it show the same source.</summary>

@@ -83,6 +83,18 @@ namespace Components.UI.Switcher
         public List<RowOptionsModel> RowModels { get; set; }
         public EffectMixTogglerModel FXMIXModel { get; set; }
         public SwitcherConfigurationMode SwitcherPaneMode { get; set; }
+
+        /// <summary>
+        /// True while a preset is being pasted into the pane: its composition items then change
+        /// as a whole and are not each saved back to their preset slot.
+        /// </summary>
+        public bool IsPresetPasting { get; set; }
+
+        /// <summary>
+        /// Whether the latest engine update moved the background T-bar (null until one is known);
+        /// an auto that has started redraws the progress bars only when it did.
+        /// </summary>
+        public bool? bBKGDTBarPosChanged { get; set; }
         public List<string> SelectedDelegates { get; set; }
         public ConcurrentDictionary<string, (Directionaltype, bool, AsyncLock, AsyncAutoResetEvent)> DskDirectional { get; set; }
         public bool TBarManuallyGrabbed { get; set; }

@@ -63,7 +63,7 @@ namespace Components.UI.Switcher
                     // Walking right to left, the first button whose left edge lies left of the
                     // pointer is the one under it; a forward walk would always stop at the first
                     // button.
-                    foreach (var SwitcherButton in ((IViewSwitcherRow)m_RowControls[0]).GetSwitcherButtons().Reverse())
+                    foreach (var SwitcherButton in ((IViewSwitcherRow)m_RowControls[0]).GetSwitcherButtons().AsEnumerable().Reverse())
                     {
                         Point ButtonLocationWithinWindow = ControlsHelper.GetPosition(this, SwitcherButton);
 

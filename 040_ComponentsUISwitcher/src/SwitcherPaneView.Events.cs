@@ -143,7 +143,7 @@ namespace Components.UI.Switcher
                     _dSK1_Control.Model = m_ViewModel.TheSwitcherPaneData.DSKs[1];
                     // The title prefix follows the pane type, so a Dsk pane gives "DSK 1" and any
                     // other type gives "KEY 1".
-                    _dSK1_Control.Title = m_ViewModel.SwitcherPaneType == SwitcherType.Dsk ? "DSK " + 1 : "KEY " + 1;
+                    _dSK1_Control.Title = m_ViewModel.SwitcherPaneMode == SwitcherConfigurationMode.Dsk ? "DSK " + 1 : "KEY " + 1;
                     _dSK1_Control.Model.DefaultSource = SwitcherColumn.Stills;
                     _dSK1_Control.Model.SwitcherPane =  m_ViewModel;
                 }
@@ -163,7 +163,7 @@ namespace Components.UI.Switcher
                         Switcher.ListOfTheSwitcherViewModels.Take(1).ForEach(SwitViewModel => SwitViewModel.TheSwitcherPaneData.DSKs.ElementAt(2).DSKSourceCombobox = _dSK2_Control.DSK_Source_Combobox);
                     else Switcher.ListOfTheSwitcherViewModels.Skip(1).ForEach(SwitViewModel => SwitViewModel.TheSwitcherPaneData.DSKs.ElementAt(2).DSKSourceCombobox = _dSK2_Control.DSK_Source_Combobox);
                     _dSK2_Control.Model = m_ViewModel.TheSwitcherPaneData.DSKs[2];
-                    _dSK2_Control.Title = m_ViewModel.SwitcherPaneType == SwitcherType.Dsk ? "DSK " + 2 : "KEY " + 2;
+                    _dSK2_Control.Title = m_ViewModel.SwitcherPaneMode == SwitcherConfigurationMode.Dsk ? "DSK " + 2 : "KEY " + 2;
                     _dSK2_Control.Model.DefaultSource = SwitcherColumn.Titles;
                     _dSK2_Control.Model.SwitcherPane = m_ViewModel;
                 }
@@ -178,7 +178,7 @@ namespace Components.UI.Switcher
                         Switcher.ListOfTheSwitcherViewModels.Take(1).ForEach(SwitViewModel => SwitViewModel.TheSwitcherPaneData.DSKs.ElementAt(3).DSKSourceCombobox = _dSK3_Control.DSK_Source_Combobox);
                     else Switcher.ListOfTheSwitcherViewModels.Skip(1).ForEach(SwitViewModel => SwitViewModel.TheSwitcherPaneData.DSKs.ElementAt(3).DSKSourceCombobox = _dSK3_Control.DSK_Source_Combobox);
                     _dSK3_Control.Model = m_ViewModel.TheSwitcherPaneData.DSKs[3];
-                    _dSK3_Control.Title = m_ViewModel.SwitcherPaneType == SwitcherType.Dsk ? "DSK " + 3 : "KEY " + 3;
+                    _dSK3_Control.Title = m_ViewModel.SwitcherPaneMode == SwitcherConfigurationMode.Dsk ? "DSK " + 3 : "KEY " + 3;
                     _dSK3_Control.Model.DefaultSource = SwitcherColumn.DDR;
                     _dSK3_Control.Model.SwitcherPane = m_ViewModel;
                 }
@@ -193,7 +193,7 @@ namespace Components.UI.Switcher
                         Switcher.ListOfTheSwitcherViewModels.Take(1).ForEach(SwitViewModel => SwitViewModel.TheSwitcherPaneData.DSKs.ElementAt(4).DSKSourceCombobox = _dSK4_Control.DSK_Source_Combobox);
                     else Switcher.ListOfTheSwitcherViewModels.Skip(1).ForEach(SwitViewModel => SwitViewModel.TheSwitcherPaneData.DSKs.ElementAt(4).DSKSourceCombobox = _dSK4_Control.DSK_Source_Combobox);
                     _dSK4_Control.Model = m_ViewModel.TheSwitcherPaneData.DSKs[4];
-                    _dSK4_Control.Title = m_ViewModel.SwitcherPaneType == SwitcherType.Dsk ? "DSK " + 4 : "KEY " + 4;
+                    _dSK4_Control.Title = m_ViewModel.SwitcherPaneMode == SwitcherConfigurationMode.Dsk ? "DSK " + 4 : "KEY " + 4;
                     _dSK4_Control.Model.DefaultSource = SwitcherColumn.DDR2;
                     _dSK4_Control.Model.SwitcherPane = m_ViewModel;
                 }

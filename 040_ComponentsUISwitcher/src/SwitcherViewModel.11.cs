@@ -106,7 +106,7 @@ namespace Components.UI.Switcher
             var sbTemp = new StringBuilder();
             // An entry whose LayerPrefix equals the switcher name is qualified with its
             // ShortcutPrefix; others use the bare prefix. The trailing '|' is trimmed below.
-            TheSwitcherPaneData.DSKs.Where(@delegate => @delegate.IsDelegated).ForEach(Delegate => sbTemp.Append((Delegate.LayerPrefix == SwitcherName ? Delegate.LayerPrefix + "_" + Delegate.ShortcutPrefix : Delegate.LayerPrefix.ToString())).Append('|'));
+            TheSwitcherPaneData.DSKs.Where(@delegate => @delegate.IsDelegated).ForEach(Delegate => sbTemp.Append((Delegate.LayerPrefix == SwitcherName.ToString() ? Delegate.LayerPrefix + "_" + Delegate.ShortcutPrefix : Delegate.LayerPrefix.ToString())).Append('|'));
 
             shortCuts.TriggerShortcut(SwitcherName + "_delegate", sbTemp.ToString().Trim('|'));
         }

@@ -477,7 +477,7 @@ namespace Components.UI.Switcher
                         try
                         {
 
-                            await cdiIso.SetDirectThumbnailFileAsync(cdiIso.SavedThumbFilename, ct, () =>
+                            await cdiIso.RefreshThumbnail(false, ct, () =>
                             {
                                 return;
                             }).ConfigureAwait(continueOnCapturedContext: false);

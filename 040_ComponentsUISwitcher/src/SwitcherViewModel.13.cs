@@ -28,14 +28,14 @@ namespace Components.UI.Switcher
 {
     public sealed partial class SwitcherViewModel : ViewModelBase, ISwitcherViewModel
     {
-        internal XElement SaveSession(IsNewPreset isNewPreset, SimulatedInputData.SaveSourceAsInputName ssain = SimulatedInputData.SaveSourceAsInputName.Yes, XElement SessionXml = null)
+        internal XElement SaveSession(IsNewPreset isNewPreset = IsNewPreset.No, SimulatedInputData.SaveSourceAsInputName ssain = SimulatedInputData.SaveSourceAsInputName.Yes, XElement SessionXml = null)
         {
             // The session element name comes from SwitcherName.
             String StringSessionName = SwitcherName.ToString();
             // With no XML given, the preset is built from the live pane. New presets get defaults,
             // and the others get the current state with button colours.
             if (SessionXml == null)
-                SessionXml = isNewPreset == IsNewPreset.Yes ? SaveNewStateToPreset(ssain) : SaveCurrentStateToPreset(ssain, SaveButtonColorStateData: true, IsBasicSave: false);
+                SessionXml = isNewPreset == IsNewPreset.Yes ? SaveNewStateToPreset(ssain) : SaveCurrentStateToPreset(ssain, true, false);
             else if (!SessionXml.Name.LocalName.Equals("preset"))
             {
                 // A wrapper whose root is not "preset" is accepted only if it has a direct
@@ -69,7 +69,7 @@ namespace Components.UI.Switcher
             {
                 // The main pane routes simulated input with no column. ME panes, below, use the
                 // column of their own output.
-                SimulatedInp = SimulatedInputData.CreateSimInpInOutXml(theeColumn: null, SimulatedInput: SimulatedInputData.SimulatedInputType.Main, SimInpSourceToInputIndex: SaveAsInputName);
+                SimulatedInp = SimulatedInputData.CreateSimInpInOutXml(null, SimulatedInputData.SimulatedInputType.Main, SaveAsInputName);
                 // When sources are saved as input names, the XML is only written into the preset
                 // and is not loaded back into the live output routing.
                 if (SaveAsInputName == SimulatedInputData.SaveSourceAsInputName.No)
@@ -77,7 +77,7 @@ namespace Components.UI.Switcher
             }
             else
             {
-                SimulatedInp = SimulatedInputData.CreateSimInpInOutXml(TheSwitcherPaneData.OutSimInpData.TheeColumn, SimulatedInput: SimulatedInputData.SimulatedInputType.ME, SimInpSourceToInputIndex: SaveAsInputName);
+                SimulatedInp = SimulatedInputData.CreateSimInpInOutXml(TheSwitcherPaneData.OutSimInpData.TheeColumn, SimulatedInputData.SimulatedInputType.ME, SaveAsInputName);
                 if (SaveAsInputName == SimulatedInputData.SaveSourceAsInputName.No)
                     TheSwitcherPaneData.OutSimInpData.LoadSimulatedInput(siminpXml: SimulatedInp, false, false);
                 GrabTbar(new List<string>() { "background", "dsk1", "dsk2", "dsk3", "dsk4", "ftb", });

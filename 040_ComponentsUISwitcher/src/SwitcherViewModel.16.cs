@@ -181,8 +181,8 @@ namespace Components.UI.Switcher
 
             xePositioningData.SetAttributeValue("offset_x", positioning.Position.X);
             xePositioningData.SetAttributeValue("offset_y", positioning.Position.Y);
-            xePositioningData.SetAttributeValue("scale_x", positioning.Scale.X);
-            xePositioningData.SetAttributeValue("scale_y", positioning.Scale.Y);
+            xePositioningData.SetAttributeValue("scale_x", positioning.Scale.Horizontoal);
+            xePositioningData.SetAttributeValue("scale_y", positioning.Scale.Vertical);
             xePositioningData.SetAttributeValue("rotation_x", positioning.Rotation.X);
             xePositioningData.SetAttributeValue("rotation_y", positioning.Rotation.Y);
             xePositioningData.SetAttributeValue("rotation_z", positioning.Rotation.Z);

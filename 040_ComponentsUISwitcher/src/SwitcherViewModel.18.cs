@@ -171,12 +171,12 @@ namespace Components.UI.Switcher
                                     RowOpt.Positioning.Position = new PointF(
                                         xPos.IsXAttributeExist("offset_x") ? (float?)xPos.Attribute("offset_x") ?? 0 : 0,
                                         xPos.IsXAttributeExist("offset_y") ? (float?)xPos.Attribute("offset_y") ?? 0 : 0);
-                                    RowOpt.Positioning.Scale = new Components.UI.VideoControls.PositioningData.Scale
+                                    RowOpt.Positioning.Scale = new Components.UI.Switcher.Interfaces.Entities.Scale
                                     {
-                                        X = xPos.Attribute("scale_x").GetXAttrValueOrDefault(1d),
-                                        Y = xPos.Attribute("scale_y").GetXAttrValueOrDefault(1d)
+                                        Horizontoal = xPos.Attribute("scale_x").GetXAttrValueOrDefault(1d),
+                                        Vertical = xPos.Attribute("scale_y").GetXAttrValueOrDefault(1d)
                                     };
-                                    RowOpt.Positioning.Rotation = new Components.UI.VideoControls.PositioningData.Rotation
+                                    RowOpt.Positioning.Rotation = new Components.UI.Switcher.Interfaces.Entities.Rotation
                                     {
                                         X = xPos.Attribute("rotation_x").GetXAttrValueOrDefault(0d),
                                         Y = xPos.Attribute("rotation_y").GetXAttrValueOrDefault(0d),
@@ -185,7 +185,7 @@ namespace Components.UI.Switcher
                                     // Crop edges are stored as fractions and held as percentages,
                                     // so a saved crop_left of 0.25 becomes 25. Feather is copied
                                     // as stored, without scaling.
-                                    RowOpt.Positioning.Crop = new Components.UI.VideoControls.PositioningData.Crop
+                                    RowOpt.Positioning.Crop = new Components.UI.Switcher.Interfaces.Entities.Crop
                                     {
                                         Left = xPos.Attribute("crop_left").GetXAttrValueOrDefault(0d) * 100,
                                         Top = xPos.Attribute("crop_top").GetXAttrValueOrDefault(0d) * 100,

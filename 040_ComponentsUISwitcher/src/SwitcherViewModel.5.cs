@@ -162,14 +162,14 @@ namespace Components.UI.Switcher
             // The value looked up by name is replaced on the next line. The returned index always
             // comes from the module id of the row's current source.
             int selectionIndex = _columnList.GetColumnByName("Black").ColumnIndex;
-            selectionIndex = _columnList.GetColumnByInternalSwitcherModuleId((int)TheSwitcherPaneData.OutSimInpData.SourceASource).ColumnIndex;
+            selectionIndex = _columnList.GetColumnByInternalSwitcherModuleId(TheSwitcherPaneData.OutSimInpData.SourceASource).ColumnIndex;
             return selectionIndex;
 
         }
         public int RowBSelection()
         {
             int selectionIndex = _columnList.GetColumnByName("Black").ColumnIndex;
-            selectionIndex = _columnList.GetColumnByInternalSwitcherModuleId((int)TheSwitcherPaneData.OutSimInpData.SourceBSource).ColumnIndex;
+            selectionIndex = _columnList.GetColumnByInternalSwitcherModuleId(TheSwitcherPaneData.OutSimInpData.SourceBSource).ColumnIndex;
             return selectionIndex;
 
         }
@@ -334,7 +334,7 @@ namespace Components.UI.Switcher
                     // Otherwise its entry is ignored entirely.
                     if (dsk1TBarUpdateWithTransition == 0)
                     {
-                        int dsk1ReverseInt =  shortCuts.GetState(PList.Key + "_direction") ?? 0 ;
+                        int dsk1ReverseInt = Convert.ToInt32(shortCuts.GetState(PList.Key + "_direction") ?? 0);
                         double ClampedValue = PList.Value;
                         double prevPosition = TheSwitcherPaneData.OutSimInpData.DSK1TBarPosition;
                         bool cond = TheSwitcherPaneData.OutSimInpData.ShouldDskInRossModeAndNOTInTransitionWithBackgroundTBarValuesBeReversed(PList.Key);
@@ -385,7 +385,7 @@ namespace Components.UI.Switcher
                 {
                     if (dsk2TBarUpdateWithTransition == 0)
                     {
-                        int dsk2ReverseInt = shortCuts.GetState(PList.Key + "_direction") ?? 0;
+                        int dsk2ReverseInt = Convert.ToInt32(shortCuts.GetState(PList.Key + "_direction") ?? 0);
                         double pos = PList.Value;
                         double prevPosition = TheSwitcherPaneData.OutSimInpData.DSK2TBarPosition;
                         bool cond = TheSwitcherPaneData.OutSimInpData.ShouldDskInRossModeAndNOTInTransitionWithBackgroundTBarValuesBeReversed(PList.Key);
@@ -426,7 +426,7 @@ namespace Components.UI.Switcher
                 {
                     if (dsk3TBarUpdateWithTransition == 0)
                     {
-                        int dsk3ReverseInt = shortCuts.GetState(PList.Key + "_direction") ?? 0;
+                        int dsk3ReverseInt = Convert.ToInt32(shortCuts.GetState(PList.Key + "_direction") ?? 0);
                         double pos = PList.Value;
                         double prevPosition = TheSwitcherPaneData.OutSimInpData.DSK3TBarPosition;
                         bool cond = TheSwitcherPaneData.OutSimInpData.ShouldDskInRossModeAndNOTInTransitionWithBackgroundTBarValuesBeReversed(PList.Key);
@@ -465,7 +465,7 @@ namespace Components.UI.Switcher
                 {
                     if (dsk4TBarUpdateWithTransition == 0)
                     {
-                        int dsk4ReverseInt = shortCuts.GetState(PList.Key + "_direction") ?? 0;
+                        int dsk4ReverseInt = Convert.ToInt32(shortCuts.GetState(PList.Key + "_direction") ?? 0);
                         double pos = PList.Value;
                         double prevPosition = TheSwitcherPaneData.OutSimInpData.DSK4TBarPosition;
                         bool cond = TheSwitcherPaneData.OutSimInpData.ShouldDskInRossModeAndNOTInTransitionWithBackgroundTBarValuesBeReversed(PList.Key);

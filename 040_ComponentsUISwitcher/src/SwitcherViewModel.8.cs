@@ -410,7 +410,7 @@ namespace Components.UI.Switcher
                         rowIndex = iRowIndex;
                         action = simInpData.SetSourceABCDScaleByIndex;
                     }
-                    _positioningDataChanged |= action(rowIndex, positioning.Scale.X, positioning.Scale.Y);
+                    _positioningDataChanged |= action(rowIndex, positioning.Scale.Horizontoal, positioning.Scale.Vertical);
                 }
 
                 //qt-3514

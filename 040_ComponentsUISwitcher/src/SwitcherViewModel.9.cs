@@ -345,7 +345,7 @@ public partial class SwitcherViewModel
         }
     }
 
-    public void ManualGrabTbar(bool grab)
+    public void ManualGrabTbar(bool grab = false)
     {
         // Fires only when the grab state really changes, so repeated calls with the same value
         // raise nothing.

@@ -80,6 +80,26 @@ namespace Components.UI.Switcher
             TheSwitcherPaneData.OutSimInpData.WasBKGDAUTOing = running;
         }
 
+        /// <summary>
+        /// Called by a view after the background auto has ended (its speed fell to 0) and the
+        /// view has redrawn its buttons: an AUTO still marked as running while the engine no
+        /// longer runs one is cleared, and the rows' button states and colour groups are
+        /// refreshed. While the engine still reports an auto, nothing changes.
+        /// </summary>
+        internal void VerifyAutoCompletion()
+        {
+            SimulatedInputData inc = TheSwitcherPaneData?.IncSimInpData;
+            if (inc == null || inc.IsBKGDAUTOing)
+                return;
+            if (GetAUTOState(string.Empty, eTransitionTypes.BKGD) || GetAUTOState(string.Empty, eTransitionTypes.Background))
+            {
+                SetBKGDAUTOState(false);
+                SetAUTOState(string.Empty, eTransitionTypes.Background, false);
+            }
+            UpdateSwitBtnStateAndColorGrp(0);
+            UpdateSwitBtnStateAndColorGrp(1);
+        }
+
         #endregion
 
         #region T-bar helpers
@@ -276,7 +296,7 @@ namespace Components.UI.Switcher
             done?.Invoke();
         }
 
-        public double TBarPosition => TheSwitcherPaneData.IncSimInpData?.BKGDTBarPositionDbl ?? 0.0;
+        public double TBarPosition { get; set; }
 
         public double TBarSpeed => TheSwitcherPaneData.IncSimInpData?.BKGDTBarSpeedDbl ?? 0.0;
 

@@ -14,5 +14,8 @@ namespace Components.UI.Controls
         public Brush Brush { get; }
 
         public string Name { get; }
+
+        /// <summary>The name as a menu or label shows it (the same text as Name).</summary>
+        public string Title => Name;
     }
 }

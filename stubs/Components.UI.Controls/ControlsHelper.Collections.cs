@@ -15,6 +15,67 @@ namespace Components.UI.Controls
             return !string.IsNullOrEmpty(value);
         }
 
+        /// <summary>A collection that is there and holds something.</summary>
+        public static bool NotNullAndEmpty(this System.Collections.ICollection values)
+        {
+            return values != null && values.Count > 0;
+        }
+
+        /// <summary>
+        /// Anything else: there (a string or collection as the overloads above, so called through
+        /// an object it still looks inside them).
+        /// </summary>
+        public static bool NotNullAndEmpty(this object value)
+        {
+            if (value is string text)
+                return NotNullAndEmpty(text);
+            if (value is System.Collections.ICollection values)
+                return NotNullAndEmpty(values);
+            return value != null;
+        }
+
+        /// <summary>FastEquals by the given comparer (null compares by ordinal).</summary>
+        public static bool FastEquals(this string source, string other, IEqualityComparer<string> comparer)
+        {
+            return (comparer ?? EqualityComparer<string>.Default).Equals(source, other);
+        }
+
+        public static bool NotEquals(this string source, string other, IEqualityComparer<string> comparer)
+        {
+            return !FastEquals(source, other, comparer);
+        }
+
+        /// <summary>
+        /// The text without every trailing <paramref name="end"/> ("a|b||" gives "a|b" for "|");
+        /// a null text stays null, an empty end changes nothing.
+        /// </summary>
+        public static string TrimEnd(string value, string end)
+        {
+            if (value == null || string.IsNullOrEmpty(end))
+                return value;
+            while (value.EndsWith(end, StringComparison.Ordinal))
+                value = value.Substring(0, value.Length - end.Length);
+            return value;
+        }
+
+        /// <summary>Removes the key; true when it was there.</summary>
+        public static bool Remove<TKey, TValue>(this ConcurrentDictionary<TKey, TValue> dictionary, TKey key)
+        {
+            return dictionary != null && dictionary.TryRemove(key, out _);
+        }
+
+        /// <summary>Adds the values to the end of the key's list, creating it.</summary>
+        public static void AddOrUpdateList<TKey, TValue>(this IDictionary<TKey, List<TValue>> dictionary, TKey key, IEnumerable<TValue> values)
+        {
+            if (!dictionary.TryGetValue(key, out List<TValue> list) || list == null)
+            {
+                list = new List<TValue>();
+                dictionary[key] = list;
+            }
+            if (values != null)
+                list.AddRange(values);
+        }
+
         /// <summary>
         /// FastEquals for a call that names no string to extend (through "using static").
         /// </summary>

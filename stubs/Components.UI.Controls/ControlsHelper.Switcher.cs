@@ -168,5 +168,34 @@ namespace Components.UI.Controls
         {
             return Task.WhenAll(source.Select(work).ToList());
         }
+
+        /// <summary>
+        /// As ForEachAsyncConcurrent, at most maxDegreeOfParallelism items at a time (null: all at
+        /// once); a cancelled token stops starting further items and cancels the returned task.
+        /// </summary>
+        public static async Task ForEachAsyncConcurrent<T>(this IEnumerable<T> source, Func<T, Task> work, CancellationTokenSource cts, int? maxDegreeOfParallelism = null)
+        {
+            CancellationToken token = cts?.Token ?? CancellationToken.None;
+            using (var gate = new SemaphoreSlim(Math.Max(1, maxDegreeOfParallelism ?? int.MaxValue)))
+            {
+                var tasks = new List<Task>();
+                foreach (T item in source)
+                {
+                    await gate.WaitAsync(token).ConfigureAwait(false);
+                    tasks.Add(Task.Run(async () =>
+                    {
+                        try
+                        {
+                            await work(item).ConfigureAwait(false);
+                        }
+                        finally
+                        {
+                            gate.Release();
+                        }
+                    }, token));
+                }
+                await Task.WhenAll(tasks).ConfigureAwait(false);
+            }
+        }
     }
 }

@@ -1,5 +1,6 @@
 // Replacement for Components.UI.Controls' dictionary helper (AddOrUpdate), written from its callers.
 using System.Collections.Generic;
+using Components.UI.Controls.Utilities;
 
 namespace Components.UI.Controls
 {
@@ -11,6 +12,15 @@ namespace Components.UI.Controls
         public static void AddOrUpdate<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue value)
         {
             dictionary[key] = value;
+        }
+
+        /// <summary>
+        /// ValueWrapperExtensions.TryGetWrappedValue for callers that name this class (not an
+        /// extension here, so the two never compete).
+        /// </summary>
+        public static bool TryGetWrappedValue<TKey, T>(IDictionary<TKey, IValueWrapper> dictionary, TKey key, out ValueWrapper<T> value)
+        {
+            return ValueWrapperExtensions.TryGetWrappedValue(dictionary, key, out value);
         }
     }
 }

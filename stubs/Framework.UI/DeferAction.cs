@@ -18,6 +18,7 @@ namespace Framework.UI
         private System.Threading.Timer m_timer;
         private T m_value;
         private bool m_disposed;
+        private bool m_pending;
 
         /// <summary>useCurrentIndexer is an option of the product's framework; here every call is deferred alike.</summary>
         public DeferAction(Action<T> action, DispatcherPriority priority, bool useCurrentIndexer)
@@ -38,6 +39,7 @@ namespace Framework.UI
             lock (m_lock)
             {
                 m_disposed = true;
+                m_pending = false;
                 m_timer?.Dispose();
                 m_timer = null;
             }
@@ -52,11 +54,32 @@ namespace Framework.UI
                     return;
                 }
                 m_value = value;
+                m_pending = true;
                 if (m_timer == null)
                 {
                     m_timer = new System.Threading.Timer(_ => Run());
                 }
                 m_timer.Change(delay, System.Threading.Timeout.InfiniteTimeSpan);
+            }
+        }
+
+        /// <summary>Defers again with the value of the last call (default(T) before any).</summary>
+        public void Defer(TimeSpan delay)
+        {
+            T value;
+            lock (m_lock)
+            {
+                value = m_value;
+            }
+            Defer(delay, value);
+        }
+
+        /// <summary>True while a run is waiting for its delay to pass.</summary>
+        public bool IsCurrentlyDeferring()
+        {
+            lock (m_lock)
+            {
+                return m_pending;
             }
         }
 
@@ -66,6 +89,7 @@ namespace Framework.UI
             lock (m_lock)
             {
                 value = m_value;
+                m_pending = false;
             }
             Dispatcher dispatcher = Application.Current?.Dispatcher;
             if (dispatcher == null)

@@ -17,6 +17,13 @@ namespace Framework.UI
             Second = second;
         }
 
+        /// <summary>Sets both values.</summary>
+        public void Update(TFirst first, TSecond second)
+        {
+            First = first;
+            Second = second;
+        }
+
         public override bool Equals(object obj)
         {
             return obj is Pair<TFirst, TSecond> other

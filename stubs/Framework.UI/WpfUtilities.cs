@@ -51,7 +51,7 @@ namespace Framework.UI
         /// <summary>
         /// The nearest ancestor of the given type in the visual tree, or null.
         /// </summary>
-        public static T FindVisualParent<T>(DependencyObject child) where T : DependencyObject
+        public static T FindVisualParent<T>(this DependencyObject child) where T : DependencyObject
         {
             DependencyObject parent = child == null ? null : VisualTreeHelper.GetParent(child);
             while (parent != null && !(parent is T))

@@ -302,6 +302,69 @@ namespace Components.UI.Switcher.Models
         /// <summary>The keyer may follow the background transition (transition with background).</summary>
         public bool UpstreamEnabled { get; set; }
 
+        private bool _isTallyOn;
+        private bool _isHalfDelegated;
+        private bool _showTransitionWithBackground;
+        private Components.UI.Controls.HierarchicalCombo _dskSourceCombobox;
+
+        /// <summary>
+        /// The keyer is on air (or on its way there or off): its tally light. The engine's on/off
+        /// state sets it; a keyer reported off keeps it until its T-bar is back at 0.
+        /// </summary>
+        public bool IsTallyOn
+        {
+            get { return _isTallyOn; }
+            set
+            {
+                if (_isTallyOn == value)
+                    return;
+                _isTallyOn = value;
+                RaisePropertyChanged("IsTallyOn");
+            }
+        }
+
+        /// <summary>
+        /// The background keyer is delegated only because no other keyer is (the fallback of the
+        /// delegation buttons); a click on it makes it fully delegated.
+        /// </summary>
+        public bool IsHalfDelegated
+        {
+            get { return _isHalfDelegated; }
+            set
+            {
+                if (_isHalfDelegated == value)
+                    return;
+                _isHalfDelegated = value;
+                RaisePropertyChanged("IsHalfDelegated");
+            }
+        }
+
+        /// <summary>The keyer's transition is shown with the background's (the pane is in DSK mode).</summary>
+        public bool ShowTransitionWithBackground
+        {
+            get { return _showTransitionWithBackground; }
+            set
+            {
+                if (_showTransitionWithBackground == value)
+                    return;
+                _showTransitionWithBackground = value;
+                RaisePropertyChanged("ShowTransitionWithBackground");
+            }
+        }
+
+        /// <summary>The source picker of the keyer control that shows this keyer (one control may serve the keyers of several panes).</summary>
+        public Components.UI.Controls.HierarchicalCombo DSKSourceCombobox
+        {
+            get { return _dskSourceCombobox; }
+            set
+            {
+                if (ReferenceEquals(_dskSourceCombobox, value))
+                    return;
+                _dskSourceCombobox = value;
+                RaisePropertyChanged("DSKSourceCombobox");
+            }
+        }
+
         /// <summary>Free-form settings of the views that show the keyer (a rocker's selections), saved with it.</summary>
         public XElement Extra { get; private set; }
 
@@ -374,6 +437,12 @@ namespace Components.UI.Switcher.Models
         }
 
         public string EffectName => _transition.EffectName;
+
+        /// <summary>
+        /// The keyer's effect as the engine's simulated input holds it: the transition's effect
+        /// file (hides FrameworkElement.Effect, the WPF pixel shader, which a model has none of).
+        /// </summary>
+        public new string Effect => _transition?.EffectPath;
 
         private void OnPresetIndexChanged(int presetIndex)
         {
@@ -474,7 +543,7 @@ namespace Components.UI.Switcher.Models
                 }
                 Checkerboard = false;
                 Extra = null;
-                _positioning.Reset();
+                _positioning.ResetPositionAndCropData();
             }
             finally
             {
@@ -536,9 +605,9 @@ namespace Components.UI.Switcher.Models
             p.IsPositioningEnabled = (bool?)positioning.Attribute("isPositioningEnabled") ?? p.IsPositioningEnabled;
             if (positioning.Attribute("x") != null && positioning.Attribute("y") != null)
                 p.Position = new System.Drawing.PointF((float)(double)positioning.Attribute("x"), (float)(double)positioning.Attribute("y"));
-            if (positioning.Attribute("scale") != null) p.Scale.LoadSerialization((string)positioning.Attribute("scale"));
-            if (positioning.Attribute("rotation") != null) p.Rotation.LoadSerialization((string)positioning.Attribute("rotation"));
-            if (positioning.Attribute("crop") != null) p.Crop.LoadSerialization((string)positioning.Attribute("crop"));
+            if (Interfaces.Entities.Scale.TryParse((string)positioning.Attribute("scale"), out var scale)) p.Scale = scale;
+            if (Interfaces.Entities.Rotation.TryParse((string)positioning.Attribute("rotation"), out var rotation)) p.Rotation = rotation;
+            if (Interfaces.Entities.Crop.TryParse((string)positioning.Attribute("crop"), out var crop)) p.Crop = crop;
             p.IsCropEnabled = (bool?)positioning.Attribute("isCropEnabled") ?? p.IsCropEnabled;
             p.IsBorderEnabled = (bool?)positioning.Attribute("isBorderEnabled") ?? p.IsBorderEnabled;
             p.BorderIndex = (int?)positioning.Attribute("borderIndex") ?? p.BorderIndex;

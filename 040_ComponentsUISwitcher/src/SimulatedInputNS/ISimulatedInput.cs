@@ -30,9 +30,17 @@ namespace Components.UI.Switcher.SimulatedInputNS
         int simulated_input_number { get; set; }
     }
 
-    /// <summary>The main (program) simulated input.</summary>
+    /// <summary>
+    /// The main (program) simulated input: it carries the message id and the ids of the updates
+    /// the engine is to confirm (&lt;update_ids&gt;&lt;id&gt;..&lt;/id&gt;&lt;/update_ids&gt;).
+    /// </summary>
     public interface IMASimulatedInput : ISimulatedInput
     {
+        string id { get; set; }
+
+        List<string> update_ids { get; set; }
+
+        void AddToIdArry(string guid);
     }
 
     /// <summary>A DDR's simulated input.</summary>

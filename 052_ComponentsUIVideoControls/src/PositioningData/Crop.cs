@@ -15,9 +15,6 @@ namespace Components.UI.VideoControls.PositioningData
         public static readonly DependencyProperty TopProperty = DependencyProperty.Register(nameof(Top), typeof(double), typeof(Crop), new UIPropertyMetadata(0D, OnValueChanged));
         public static readonly DependencyProperty RightProperty = DependencyProperty.Register(nameof(Right), typeof(double), typeof(Crop), new UIPropertyMetadata(0D, OnValueChanged));
         public static readonly DependencyProperty BottomProperty = DependencyProperty.Register(nameof(Bottom), typeof(double), typeof(Crop), new UIPropertyMetadata(0D, OnValueChanged));
-        // Edge softness that the switcher's positioning sends as crop_smooth_horizontal/vertical;
-        // it raises no event and is not part of the four-field serialization.
-        public static readonly DependencyProperty FeatherProperty = DependencyProperty.Register(nameof(Feather), typeof(double), typeof(Crop), new UIPropertyMetadata(0D));
 
         public EventHandler LeftChanged;
         public EventHandler TopChanged;
@@ -48,12 +45,6 @@ namespace Components.UI.VideoControls.PositioningData
         {
             get => (double)GetValue(BottomProperty);
             set => SetValue(BottomProperty, value);
-        }
-
-        public double Feather
-        {
-            get => (double)GetValue(FeatherProperty);
-            set => SetValue(FeatherProperty, value);
         }
 
         #endregion

@@ -357,6 +357,38 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
 			set { Preview = value; }
 		}
 
+		private bool _HasRolloverGear = true;
+		private bool _HasRolloverCamera = true;
+
+		/// <summary>
+		/// Whether the configuration gear shows when the mouse rolls over the window (a preview
+		/// inside a keyer or crosspoint control has none).
+		/// </summary>
+		public bool HasRolloverGear
+		{
+			get { return _HasRolloverGear; }
+			set
+			{
+				if (value == _HasRolloverGear) return;
+				_HasRolloverGear = value;
+				NotifyPropertyChanged(nameof(HasRolloverGear));
+			}
+		}
+
+		/// <summary>
+		/// Whether the camera (grab) icon shows when the mouse rolls over the window.
+		/// </summary>
+		public bool HasRolloverCamera
+		{
+			get { return _HasRolloverCamera; }
+			set
+			{
+				if (value == _HasRolloverCamera) return;
+				_HasRolloverCamera = value;
+				NotifyPropertyChanged(nameof(HasRolloverCamera));
+			}
+		}
+
 		/// <summary>
 		/// The colour of the configuration gear (ConfigGearColor).
 		/// </summary>

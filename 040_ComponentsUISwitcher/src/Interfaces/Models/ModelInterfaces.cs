@@ -3,8 +3,7 @@ using System;
 using System.Drawing;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.VideoControls;
-using Components.UI.VideoControls.PositioningData;
-using Crop = Components.UI.VideoControls.PositioningData.Crop;
+using Components.UI.Switcher.Interfaces.Entities;
 
 namespace Components.UI.Switcher.Interfaces.Models
 {
