@@ -114,7 +114,11 @@ namespace Components.UI.Config
             ShortCuts = FrameBufferMedia + (1 << 24),
             NDIVideoSender = ShortCuts + (1 << 24),
             VideoSourceNdi = NDIVideoSender + (1 << 24),
-            VideoSourceScreenCapture = VideoSourceNdi + (1 << 24)
+            VideoSourceScreenCapture = VideoSourceNdi + (1 << 24),
+            // 028's: the folder shared by every session of the machine, and the folder that
+            // holds the sessions' own folders.
+            SharedSystem = VideoSourceScreenCapture + (1 << 24),
+            ActiveSession = SharedSystem + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();

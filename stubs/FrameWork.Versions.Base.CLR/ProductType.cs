@@ -191,5 +191,7 @@ namespace FrameWork.Versions.Base.CLR
         PRODUCT_HD4,
         SuiteLT,
         psAirSpeed,
+        // 028's: the product whose PTZ snapshots are taken from the keys.
+        SvsPro,
     }
 }

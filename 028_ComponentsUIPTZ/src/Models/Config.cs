@@ -1,4 +1,3 @@
-using FrameWork.Communication.CLR;
 using FrameWork.Versions.CLR;
 
 using Framework.UI;

@@ -1,4 +1,4 @@
-using FrameWork.Data.PTZ.config.Types;
+using static FrameWork.Data.PTZ.config.Types;
 
 using Framework.UI;
 using Framework.UI.Video;
@@ -116,7 +116,7 @@ namespace Components.UI.PTZ.Models
 		public Connection_Serial(RootViewModel owner, ViewModel parent) : base(owner, parent) { }
 	}
 
-	public class Connection_IP : ViewModel<connection_serial_setting.Builder>
+	public class Connection_IP : ViewModel<connection_ip_setting.Builder>
 	{
 		string _address;[VmBinding]
 		public string Address

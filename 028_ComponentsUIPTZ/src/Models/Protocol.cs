@@ -1,5 +1,5 @@
 using System.Collections.ObjectModel;
-using FrameWork.Data.PTZ.config.Types;
+using static FrameWork.Data.PTZ.config.Types;
 using Framework.UI.Video;
 
 namespace Components.UI.PTZ.Models

@@ -1,4 +1,4 @@
-using FrameWork.Data.PTZ.config.Types;
+using static FrameWork.Data.PTZ.config.Types;
 using Framework.UI.Video;
 
 namespace Components.UI.PTZ.Models
