@@ -3,7 +3,7 @@ namespace Components.UI.Switcher
 {
     public partial class Switcher
     {
-        /// <summary>Traces every value the simulated-input builders set (off by default, like the other bPrint switches).</summary>
-        internal static bool bPrintXml = false;
+        /// <summary>Traces every value the simulated-input builders set: off, and a constant, so that the builders never start the switcher's own initialisation (they also run without it, as in the tests).</summary>
+        internal const bool bPrintXml = false;
     }
 }

@@ -117,15 +117,19 @@ namespace Components.UI.Switcher
 
     /// <summary>
     /// The stripes (rows) of a control surface; a surface can show several at once, so the values
-    /// are bits. The names are the lower-case layer names (Enum.TryParse of a layer prefix).
+    /// are bits. The names are the lower-case layer names (Enum.TryParse of a layer prefix); the
+    /// keyers of the M/Es (DSK1ME1..8) and the surface's special rows (Sp1..8) follow. Built once
+    /// here for 040 and 022's control-surface delegates (which name it from this namespace).
     /// </summary>
     [Flags]
-    public enum Stripe
+    public enum Stripe : long
     {
         None = 0,
-        main = 1 << 0,
-        previz = 1 << 1,
-        v1 = 1 << 2, v2 = 1 << 3, v3 = 1 << 4, v4 = 1 << 5, v5 = 1 << 6, v6 = 1 << 7, v7 = 1 << 8, v8 = 1 << 9,
-        me1 = 1 << 10, me2 = 1 << 11, me3 = 1 << 12, me4 = 1 << 13, me5 = 1 << 14, me6 = 1 << 15, me7 = 1 << 16, me8 = 1 << 17,
+        main = 1L << 0,
+        previz = 1L << 1,
+        v1 = 1L << 2, v2 = 1L << 3, v3 = 1L << 4, v4 = 1L << 5, v5 = 1L << 6, v6 = 1L << 7, v7 = 1L << 8, v8 = 1L << 9,
+        me1 = 1L << 10, me2 = 1L << 11, me3 = 1L << 12, me4 = 1L << 13, me5 = 1L << 14, me6 = 1L << 15, me7 = 1L << 16, me8 = 1L << 17,
+        DSK1ME1 = 1L << 18, DSK1ME2 = 1L << 19, DSK1ME3 = 1L << 20, DSK1ME4 = 1L << 21, DSK1ME5 = 1L << 22, DSK1ME6 = 1L << 23, DSK1ME7 = 1L << 24, DSK1ME8 = 1L << 25,
+        Sp1 = 1L << 26, Sp2 = 1L << 27, Sp3 = 1L << 28, Sp4 = 1L << 29, Sp5 = 1L << 30, Sp6 = 1L << 31, Sp7 = 1L << 32, Sp8 = 1L << 33,
     }
 }

@@ -68,11 +68,45 @@ namespace Components.UI.Switcher
 
 
 
-    /// <summary>The undo and redo stacks: the fixed-size stack of the switcher (newest first; pushing past the limit drops the oldest).</summary>
-    public class StackSizeLimited<T> : Switcher.FixedSizeStack<T>
+    /// <summary>
+    /// The undo and redo stacks: newest first, and a push past the size limit drops the oldest.
+    /// (The same rule as Switcher.FixedSizeStack, kept apart from Switcher so that the stacks do
+    /// not load the switcher's WPF-bound type.)
+    /// </summary>
+    public class StackSizeLimited<T> : System.Collections.Generic.LinkedList<T>
     {
-        public StackSizeLimited(int maxSize) : base(maxSize)
+        private readonly int _maxSize;
+
+        public StackSizeLimited(int maxSize)
         {
+            _maxSize = maxSize;
+        }
+
+        public int MaxSize => _maxSize;
+
+        public void Push(T item)
+        {
+            AddFirst(item);
+            while (Count > _maxSize)
+                RemoveLast();
+        }
+
+        /// <summary>Takes the newest entry; an empty stack throws.</summary>
+        public T Pop()
+        {
+            if (First == null)
+                throw new InvalidOperationException("The stack is empty.");
+            T first = First.Value;
+            RemoveFirst();
+            return first;
+        }
+
+        /// <summary>The newest entry; an empty stack throws.</summary>
+        public T Peek()
+        {
+            if (First == null)
+                throw new InvalidOperationException("The stack is empty.");
+            return First.Value;
         }
     }
 

@@ -255,7 +255,7 @@ namespace Components.UI.PTZ.Models
 
 				// Publishes the selection as a one-bit mask, for example index 3 gives 8; index -1
 				// gives 0.5, which Convert rounds to 0.
-				Shortcuts.Shortcuts.GetShortcuts().SetState("ptzs_delegate_flags", Convert.ToInt64(Math.Pow(2, value)));
+				Shortcuts.Shortcuts.GetShortcuts().SetState("ptzs_delegate_flags", PtzSelection.CameraMask(value));
 			}
 		}
 		public Camera SelectedCamera
@@ -329,22 +329,17 @@ namespace Components.UI.PTZ.Models
 			try { feedback = (string)fb.Value; }
 			catch { return; }
 
-			if (feedback == null)
+			int? input = PtzSelection.ParseInputFeedback(feedback);
+			if (input == null)
 				return;
-
-			if (!feedback.StartsWith("input", StringComparison.OrdinalIgnoreCase))
-				return;
-
-			int index;
-			if (!int.TryParse(feedback.Remove(0, "input".Length), out index))
-				return;
+			int index = input.Value;
 
 			for (int s = 0; s < Cameras.Count; s++)
 			{
 				if (Cameras[s].IsEnabled && Cameras[s].InputIndex == index - 1)
 				{
 					CameraIndex = s;
-					Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut("ptzs_delegate_flags", Convert.ToInt64(Math.Pow(2, s)));
+					Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut("ptzs_delegate_flags", PtzSelection.CameraMask(s));
 					return;
 				}
 			}
@@ -369,14 +364,7 @@ namespace Components.UI.PTZ.Models
 			if (feedback < 0)
 				return;
 
-			var cam_index = -1;
-			for (int s = 0; s < Cameras.Count; s++)
-			{
-				if (((long)Math.Pow(2, s) & feedback) > 0)
-					cam_index = s;
-			}
-
-			CameraIndex = cam_index;
+			CameraIndex = PtzSelection.CameraIndexFromMask(feedback, Cameras.Count);
 		}
 
 		Framework.UI.Video.WebServer.PageDictionary _PageDictionary;
@@ -409,7 +397,7 @@ namespace Components.UI.PTZ.Models
 			{
 				IPresetSource source = new _Source()
 				{
-					SwitcherId = camera?.Column.Id,
+					SwitcherId = camera?.Column?.Id,
 					ShortcutPrefix = camera.ShortcutPrefix,
 				};
 
