@@ -19,6 +19,15 @@ namespace Framework.UI.Admin
         }
 
         /// <summary>
+        /// Locks the Windows desktop away while the product runs (true) and gives it back (false).
+        /// The lock-down belongs to the appliance's native tools, which are not here, so nothing is
+        /// locked.
+        /// </summary>
+        public static void LockOutWindows(bool lockOut)
+        {
+        }
+
+        /// <summary>
         /// The program of the user's default web browser, from the http handler that Windows
         /// records for the user; fallback when there is none.
         /// </summary>
@@ -57,6 +66,19 @@ namespace Framework.UI.Admin
         public static void StartBreakawayProcess(string path, string arguments)
         {
             Process.Start(new ProcessStartInfo(path, arguments ?? string.Empty) { UseShellExecute = true });
+        }
+
+        /// <summary>
+        /// Hands the machine over to the product's administrator mode: starts its program
+        /// (Application.AdministratorMode.exe beside this program) when it is there.
+        /// </summary>
+        public static void LaunchZennoniaIxtezoExe()
+        {
+            string path = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Application.AdministratorMode.exe");
+            if (System.IO.File.Exists(path))
+            {
+                StartBreakawayProcess(path, null);
+            }
         }
     }
 }

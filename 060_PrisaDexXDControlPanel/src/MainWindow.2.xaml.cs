@@ -13,7 +13,6 @@ using System.Windows.Input;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using Framework.Debug;
 using Framework.Licensing;
 using Framework.UI;
 using Framework.UI.Admin;
@@ -27,6 +26,7 @@ using Components.UI.WindowedControls;
 using Components.UI.Styles;
 using Microsoft.Win32;
 using PrisaDex.XDControlPanel.CustomControls;
+using BackupAgent = XD300_Launcher.BackupAgent;
 
 namespace PrisaDex.XDControlPanel
 {
@@ -35,6 +35,8 @@ namespace PrisaDex.XDControlPanel
     /// </summary>
     public partial class MainWindow : INotifyPropertyChanged, ICancelsStartupEvents
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
         // This is used to try to make Surface Configuration run silently in the background as the Control Surface is
         // started, so the surface is usable by the application. Surface Configuration will be able to update
         // the condition of the surface as its own ui is passively started. This runs asynchronously, and does not
@@ -478,7 +480,7 @@ namespace PrisaDex.XDControlPanel
                 {
                     return false;
                 }
-                ConfigParser parser = new ConfigParser(m_ProductConfig.Name, sourceName);
+                ConfigParser parser = new ConfigParser(m_ProductConfig.Name, sourceName, null);
                 parser.Parse(m_Launcher, false);
 
                 var oldSessionDirecory = m_SessionsPath + sourceName + "\\";
@@ -617,6 +619,7 @@ namespace PrisaDex.XDControlPanel
             if (DiskSpaceChecker.MegabytesOnDriveForPath(m_SessionsPath) < 60)
             {
                 OpenMsgBox("Session Error", "Operation Could Not Be Completed, Out of Disk Space.");
+                return false;
             }
             else if (SessionExists(sessionName))
             {
@@ -624,7 +627,7 @@ namespace PrisaDex.XDControlPanel
                 {
                     return false;
                 }
-                ConfigParser parser = new ConfigParser(m_ProductConfig.Name, sessionName);
+                ConfigParser parser = new ConfigParser(m_ProductConfig.Name, sessionName, null);
                 // Populate all global variables with server side directory and file mapping
                 parser.Parse(m_Launcher, false);
                 BackupAgent backup = new BackupAgent(desiredName);

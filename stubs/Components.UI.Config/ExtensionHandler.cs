@@ -43,9 +43,17 @@ namespace Components.UI.Config
             Animations,
             Alpha,
             Actions,
-            // The kinds a frame buffer accepts by drop (040).
+            // The launchers' names for kinds above (039).
+            Video = MediaBrowserVideoClips,
+            Stills = MediaBrowserStills,
+            Image = MediaBrowserStills,
+            Title = MediaBrowserTitles,
+            PSD,
+            IxteZo,
+            Effects,
+            Mask,
+            // The kinds a frame buffer accepts by drop (040; Image is the stills above).
             Animation,
-            Image,
             Media,
             MotionBlend,
             Url
@@ -88,6 +96,26 @@ namespace Components.UI.Config
                     m_extensions[type] = extensions;
                 }
             }
+        }
+
+        /// <summary>
+        /// The first kind (in the order above) whose extensions hold the extension (with its dot,
+        /// any case); Unknown when none does.
+        /// </summary>
+        public FilterType GetExtensionType(string extension)
+        {
+            string ext = (extension ?? "").Trim().ToLowerInvariant();
+            lock (m_lock)
+            {
+                foreach (FilterType type in Enum.GetValues(typeof(FilterType)))
+                {
+                    if (m_extensions.TryGetValue(type, out List<string> extensions) && extensions.Contains(ext))
+                    {
+                        return type;
+                    }
+                }
+            }
+            return FilterType.Unknown;
         }
 
         /// <summary>
