@@ -58,14 +58,6 @@ namespace Components.UI.Controls
             return value.Substring(0, maxLength);
         }
 
-        /// <summary>The text without the given start ("framebuffer_select" gives "_select" for "framebuffer").</summary>
-        public static string RemoveStrFromBeginning(string value, string start)
-        {
-            if (value != null && !string.IsNullOrEmpty(start) && value.StartsWith(start, StringComparison.Ordinal))
-                return value.Substring(start.Length);
-            return value;
-        }
-
         /// <summary>Compares two file paths as the file system does on Windows (full paths, case ignored); 0 when they name the same file.</summary>
         public static int ComparePaths(this string path, string other)
         {
@@ -128,7 +120,7 @@ namespace Components.UI.Controls
         }
 
         /// <summary>The nearest visual ancestor of type T, or null.</summary>
-        public static T FindSpecificVisualParent<T>(DependencyObject element) where T : DependencyObject
+        public static T FindSpecificVisualParent<T>(DependencyObject element) where T : class
         {
             while (element != null && !(element is T))
                 element = VisualTreeHelper.GetParent(element);

@@ -79,15 +79,6 @@ namespace Framework.UI
             return dispatcher.Invoke(function);
         }
 
-        /// <summary>
-        /// Runs the action with the value on the application's UI thread and waits for it (at
-        /// once when already there or when there is no application).
-        /// </summary>
-        public static void InvokeIfNecessary<T>(Action<T> action, T value)
-        {
-            InvokeIfNecessary(() => action(value));
-        }
-
         /// <summary>As InvokeIfNecessary(Action&lt;T&gt;, T), with two values.</summary>
         public static void InvokeIfNecessary<T1, T2>(Action<T1, T2> action, T1 value1, T2 value2)
         {
