@@ -121,7 +121,7 @@ namespace Components.UI.Switcher
 
                             Column col;
                             col = Switcher.TheColumnList.FirstOrDefault(x => x.CurrentIpSourceFullName.ToLower() == ipsrc_name.ToLower());
-                            if (col != null && col.Type == Column.ColumnType.INPUT)
+                            if (col != null && col.Type == Interfaces.Constants.ColumnType.HardwareInput)
                             {
                                 if (input.Color.Title.ToLower().Equals(color.ToLower()))
                                 {
@@ -137,13 +137,13 @@ namespace Components.UI.Switcher
                                             string shortcutName1 = input.AttachedShortCuts[0];
                                             if (shortcutName1 != null)
                                             {
-                                                Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName1, new ShortcutEventArgs(shortcutName1, col.Id), silent: false);
+                                                Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName1, new ShortcutEventArgs(shortcutName1, col.Id));
                                             }
 
                                             string shortcutName2 = input.AttachedShortCuts[1];
                                             if (shortcutName2 != null)
                                             {
-                                                Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName2, new ShortcutEventArgs(shortcutName2, col.ColumnIndex), silent: false);
+                                                Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName2, new ShortcutEventArgs(shortcutName2, col.ColumnIndex));
                                             }
                                         }
                                         else
@@ -185,7 +185,7 @@ namespace Components.UI.Switcher
                                 {
                                     Column col;
                                     col = Switcher.TheColumnList.FirstOrDefault(x => x.ColumnIndex == ColumnIndex);
-                                    if (col != null && col.Type == Column.ColumnType.INPUT)
+                                    if (col != null && col.Type == Interfaces.Constants.ColumnType.HardwareInput)
                                     {
                                         if (input.Color.Title.ToLower().Equals(color.ToLower()))
                                         {
@@ -199,13 +199,13 @@ namespace Components.UI.Switcher
                                                     string shortcutName1 = input.AttachedShortCuts[0];
                                                     if (shortcutName1 != null)
                                                     {
-                                                        Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName1, new ShortcutEventArgs(shortcutName1, col.Id), silent: false);
+                                                        Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName1, new ShortcutEventArgs(shortcutName1, col.Id));
                                                     }
 
                                                     string shortcutName2 = input.AttachedShortCuts[1];
                                                     if (shortcutName2 != null)
                                                     {
-                                                        Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName2, new ShortcutEventArgs(shortcutName2, col.ColumnIndex), silent: false);
+                                                        Components.UI.Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(shortcutName2, new ShortcutEventArgs(shortcutName2, col.ColumnIndex));
                                                     }
                                                 }
                                             }

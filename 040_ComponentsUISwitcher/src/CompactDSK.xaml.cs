@@ -14,7 +14,6 @@ using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.FileBrowsers;
 using Components.UI.FileBrowsers.FileBrowserHelper;
-using Components.UI.FileBrowsers.FileBrowserHelper.XDFileBrowserController;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher.Interfaces;
@@ -23,7 +22,7 @@ using Components.UI.VideoControls;
 using Components.UI.VideoControls.Interfaces;
 using Framework.UI;
 using EventArgs = System.EventArgs;
-using Span = Components.UI.VideoControls.Meta.Span;
+using Components.UI.Services.Interfaces.Entities;
 
 namespace Components.UI.Switcher;
 
@@ -409,22 +408,21 @@ public partial class CompactDSK : INotifyPropertyChanged
 
     private void SetPreset(object oitem)
     {
-        var radioButton = oitem as FBRadioButton;
-        BinItem item = null;
-        if (radioButton != null)
-        {
-            item = (BinItem)radioButton.DataContext;
-        }
+        // The bin's browse gives the preset itself, or the radio button (or an element inside it)
+        // that shows it.
+        var item = oitem as DskModel.TransitionPreset;
         if (item == null)
         {
-            object parent = LogicalTreeHelper.GetParent(oitem as FrameworkElement);
+            var radioButton = oitem as FBRadioButton;
+            object parent = radioButton ?? LogicalTreeHelper.GetParent(oitem as FrameworkElement);
             // A click may come from an element nested inside the radio button, so the code walks
-            // up the logical tree until it finds the FBRadioButton that carries the BinItem.
+            // up the logical tree until it finds the FBRadioButton that carries the preset.
             while (!(parent is FBRadioButton) && parent != null)
                 parent = LogicalTreeHelper.GetParent(parent as FrameworkElement);
             if (!(parent is FBRadioButton))
                 return;
-            item = (BinItem)((FBRadioButton)parent).DataContext;
+            item = ((FBRadioButton)parent).DataContext as DskModel.TransitionPreset;
+            oitem = item;
         }
         if (item == null)
             return;
@@ -455,7 +453,7 @@ public partial class CompactDSK : INotifyPropertyChanged
                     }
                     CompCombo.CloseWindow();
                 };
-                service.FileBrowserPresetGrid.SetFileModifierAction("FileMuxer", item.Metadata);
+                service.FileBrowserPresetGrid.SetFileModifierAction("FileMuxer", item);
                 service.FileBrowserPresetGrid.AddToHistory();
             });
     }
@@ -512,7 +510,7 @@ public partial class CompactDSK : INotifyPropertyChanged
             return;
         // A title PiP showing a frame buffer opens the title editor. Every other source opens the
         // config panel on the UI thread once the live service is available.
-        if (IsTitlePip && Model.SourceColumnType == Constants.ColumnType.FrameBuffer)
+        if (IsTitlePip && Model.SourceColumnType == Interfaces.Constants.ColumnType.FrameBuffer)
         {
             if (TitleEditOwner == null || _frameBuffer == null)
                 return;

@@ -9,21 +9,12 @@ using Components.UI.Controls;
 using Components.UI.FileBrowsers;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Switcher.Entities;
-using Components.UI.Switcher.Entities.ProgrammedAutomation;
 using Components.UI.Switcher.Interfaces.Constants;
-using Components.UI.VideoControls.Viewmodels;
-using Components.UI.VideoControls.GraphicsProcessorsLicenses.Entities;
 using Components.UI.VideoControls.Interfaces;
 using Components.UI.VideoControls.PresetDock;
-using Components.UI.VideoControls.Utilities;
-using Components.UI.VideoControls.Xmlbuilders;
-using Components.UI.VideoControls.Usercontrols;
 using Components.UI.Shortcuts;
 using Framework.UI;
 using Framework.UI.Localization;
-using Framework.UI.Controls;
-using Formats = Components.UI.Switcher.Interfaces.Constants.Formats;
-using PresetModes = Components.UI.VideoControls.PresetDock.PresetModes;
 using Window = System.Windows.Window;
 using Path = System.IO.Path;
 using Components.UI.Services.Interfaces;
@@ -541,9 +532,9 @@ namespace Components.UI.Switcher
             // IsLoadingPreset and the Begin/FinishChanges pair surround the load. The flag blocks
             // re-entry, and the change bracket groups the outgoing XML updates.
             this.TheSwitcherPaneData.IsLoadingPreset = true;
-            this.SwitcherOutXmlMsg.BeginChanges();
+            SwitcherOutXmlMsg.BeginChanges();
             LoadSession(xElement, true, e.MemPreset.Index);
-            this.SwitcherOutXmlMsg.FinishChanges();
+            SwitcherOutXmlMsg.FinishChanges();
             this.TheSwitcherPaneData.IsLoadingPreset = false;
         }
 

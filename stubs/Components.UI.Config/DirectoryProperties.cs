@@ -147,7 +147,19 @@ namespace Components.UI.Config
             // the title images that its new sessions offer (the last number that bits 24 to 29
             // give).
             SNAPSHOT = Grabs,
-            NewSessionHlcBackgroundImages = UserDocuments + (1 << 24)
+            NewSessionHlcBackgroundImages = UserDocuments + (1 << 24),
+            // Kinds past the 63 that bit 30 numbers set bit 31 instead, numbered in bits 24 to 30
+            // the same way (still clear of the category bits). 040's: the frame buffers' media
+            // folder, the shortcut (macro) folders, and the kinds of source item a frame buffer
+            // takes from the clipboard; 028's: the folder shared by every session of the
+            // machine. 028's ActiveSession is the folder that holds the sessions' own folders.
+            FrameBufferMedia = unchecked((int)0x80000000) + (1 << 24),
+            ShortCuts = FrameBufferMedia + (1 << 24),
+            NDIVideoSender = ShortCuts + (1 << 24),
+            VideoSourceNdi = NDIVideoSender + (1 << 24),
+            VideoSourceScreenCapture = VideoSourceNdi + (1 << 24),
+            SharedSystem = VideoSourceScreenCapture + (1 << 24),
+            ActiveSession = Sessions
         }
 
         private static readonly object ms_lock = new object();
