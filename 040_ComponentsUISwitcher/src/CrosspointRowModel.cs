@@ -7,8 +7,9 @@ using Framework.UI.Localization;
 using Components.UI.VideoControls;
 using Components.UI.Config;
 using Components.UI.Shortcuts;
-using Processing.Ndi;
 using ZennoNia;
+using Processing.Ndi;
+using Components.UI.Switcher.Interfaces.Constants;
 
 namespace Components.UI.Switcher
 {

@@ -39,7 +39,6 @@ using Components.UI.VideoControls.Interfaces;
 using Components.UI.VideoControls.PresetDock;
 using Components.UI.WebBrowser;
 using Components.UI.WindowedControls;
-using Components.UI.WindowedControls.Els;
 using FrameWork.Data.CLR;
 using FrameWork.Versions.CLR;
 using Framework.UI;
@@ -47,17 +46,14 @@ using Framework.UI.Localization;
 using Framework.UI.Video;
 using Framework.UI.Video.Switcher.Thumbnail;
 using FrameWork.Versions.Base.CLR;
-using Processing.Ndi.Interop.CLR;
-using Processing.Ndi.Interop.CLR.X64.LibNdiDynamic;
 using Processing.Text.CLR;
-using Processing.Text.CLR.X64.SkiaNative;
 using static Framework.UI.NetUtilities;
-using FrameworkDebugging = Utilities.LiveSet.Compiler.CLR.X64.Debug;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 using Keyboard = System.Windows.Input.Keyboard;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using Path = System.IO.Path;
 using UserControl = System.Windows.Controls.UserControl;
+using Modules2.Replay.WPF;
 
 namespace Components.UI.Switcher
 {
@@ -1060,7 +1056,7 @@ namespace Components.UI.Switcher
             // Shift plus a double left-click on the zoom grid performs an immediate cut.
             if (shiftDown && isLeftButton && isDoubleClick)
             {
-                m_ViewModel.LiveSetTBarCut(m_ViewModel.TheSwitcherPaneData.OutSimInpData);
+                m_ViewModel.LiveSetTBarCut(m_ViewModel.TheSwitcherPaneData.OutSimInpData, 0d, 0d, 0d);
             }
         }
 
@@ -1727,7 +1723,7 @@ namespace Components.UI.Switcher
             // The main pane captures program output and passes -1 for the input number. Other
             // panes capture the PreViz output for their own simulated input number. The thumbnail
             // is refreshed on the UI thread when the snapshot callback fires.
-            TeeManager.SingletonInstance.TakeSnapshot(IsMain ? Thumbnail.VideoSourceType.Pgm : Thumbnail.VideoSourceType.PrevizMain, IsMain ? -1 : m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber,
+            TeeManager.SingletonInstance.TakeSnapshot(IsMain ? Thumbnail.VideoSourceType.video_source_output : Thumbnail.VideoSourceType.video_source_simulated, IsMain ? -1 : m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber,
                                                       CompletePath, null, 90, true, true, (a, b, c, d) =>
                                                       {
                                                           InvokeIfNecessary(() => { memPreset.RefreshThumbnail(); });

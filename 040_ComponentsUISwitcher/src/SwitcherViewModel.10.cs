@@ -1,12 +1,8 @@
 using Components.UI.CG;
 using Components.UI.Config;
 using Components.UI.Controls;
-using Components.UI.Controls.Behaviors;
-using Components.UI.Controls.Buttons;
-using Components.UI.Controls.Widgets;
 using Components.UI.LiveSetControls;
 using Components.UI.Macros;
-using Components.UI.Macros.Models;
 using Components.UI.Services;
 using Components.UI.Services.Interfaces;
 using Components.UI.Services.Interfaces.Entities;
@@ -14,18 +10,11 @@ using Components.UI.Shortcuts;
 using Components.UI.Switcher.Entities;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Models;
-using Components.UI.Switcher.ViewModels;
-using Components.UI.Switcher.ViewModels.Menu;
 using Components.UI.VideoControls;
-using Components.UI.VideoControls.Common;
 using Components.UI.VideoControls.Interfaces;
 using Components.UI.VideoControls.Models;
-using Components.UI.VideoControls.Transitions;
-using Components.UI.WindowedControls.ViewModels;
 using Framework.UI;
 using FrameWork.Win32Utilities;
-using Processing.Ndi.Interop.Routing;
-using Processing.Text.V1.Base;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -37,11 +26,6 @@ using System.Windows;
 using System.Windows.Markup;
 using System.Xml.Linq;
 using System.Xml.Schema;
-using Utilities.ProtocolBuffers;
-using Utilities.ProtocolBuffers.ConvertionTools;
-using Utilities.ProtocolBuffers.ConvertionTools.Messages;
-using Utilities.ProtocolBuffers.Messages;
-using WPF.JoshSmith.ServiceProviders.UI;
 using Application = System.Windows.Application;
 
 namespace Components.UI.Switcher
@@ -439,7 +423,7 @@ namespace Components.UI.Switcher
                 {
                     // A background auto runs only in Dsk configuration mode. A layer of any other
                     // type still reaches the deferred save below.
-                    if (dsk.TransitionType == eTransitionTypes.BKGD && SwitcherPaneMode == Constants.SwitcherConfigurationMode.Dsk)
+                    if (dsk.TransitionType == eTransitionTypes.BKGD && SwitcherPaneMode == Interfaces.Constants.SwitcherConfigurationMode.Dsk)
                         BKGD_Auto(dsk.TransitionType, TheSwitcherPaneData.SwitcherName.ToString(), dsk.TBar.IsReverse, dsk.Transition.Reverse, TBarSpeedd,
                             null, null, false);
                     else if (dsk.TransitionType == eTransitionTypes.DSK)

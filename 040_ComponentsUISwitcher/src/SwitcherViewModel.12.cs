@@ -1,9 +1,7 @@
 using Components.UI.Shortcuts;
-using Components.UI.Utilities.Helpers;
 using Components.UI.VideoControls.PresetDock;
 using FrameWork.Data.CLR;
 using FrameWork.Win32Utilities;
-using Processing.Ndi.Structs;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -14,24 +12,17 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using static Components.UI.LiveSetControls.TimingPropertyButton;
 
 namespace Components.UI.Switcher
 {
-    using Components.UI.Core;
     using Components.UI.Config;
     using Framework.UI;
     using Components.UI.Macros;
     using Components.UI.Services.Interfaces.Entities;
-    using Components.UI.VideoControls.BackColorControl;
-    using Components.UI.VideoControls.DeviceControls;
     using Components.UI.VideoControls.Interfaces;
-    using Components.UI.VideoControls.ProcessingUtilities;
-    using Components.UI.VideoControls.Properties;
     using Framework.UI.Video;
     using System.Windows;
     using System.Windows.Threading;
-    using Ndi = Processing.Ndi;
     using P = Properties;
 
     public sealed partial class SwitcherViewModel : ViewModelBase, ISwitcherViewModel, IPreviewModeSupport, IShortcutProvider, ISwitcherPane
@@ -486,7 +477,7 @@ namespace Components.UI.Switcher
                         try
                         {
 
-                            await cdiIso.SetDirectThumbnailFileAsync(cdiIso.SavedThumbFilename, ct, () =>
+                            await cdiIso.RefreshThumbnail(false, ct, () =>
                             {
                                 return;
                             }).ConfigureAwait(continueOnCapturedContext: false);

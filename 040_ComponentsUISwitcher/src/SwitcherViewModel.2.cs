@@ -7,28 +7,17 @@ using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Services;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher.Entities;
-using Components.UI.Switcher.Entities.MessageCreators;
-using Components.UI.Switcher.Entities.Ndi;
-using Components.UI.Switcher.Exolink;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Interfaces.Entities;
-using Components.UI.Switcher.Interfaces.Functionality;
 using Components.UI.Switcher.Interfaces.Models;
 using Components.UI.Switcher.Interfaces.Views;
-using Components.UI.Switcher.Interfaces.XMEM;
 using Components.UI.Switcher.Models;
-using Components.UI.Switcher.Models.GpiRules;
-using Components.UI.Switcher.Update;
-using Components.UI.Switcher.ViewModels;
-using Components.UI.Switcher.Views;
 using Components.UI.VideoControls.Interfaces;
 using Components.UI.VideoControls.Models;
 using Components.UI.VideoControls.PresetDock;
-using Components.UI.VideoControls.Services;
 using Framework.UI;
 using FrameWork.Versions.Base.CLR;
 using FrameWork.Versions.CLR;
-using LiveSet.Compiler.CLR;
 using NeoSmart.AsyncLock;
 using System;
 using System.Collections.Concurrent;
@@ -41,6 +30,8 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using System.Xml.XPath;
+using Modules2.Replay.WPF;
+using AsyncAutoResetEvent = Nito.AsyncEx.AsyncAutoResetEvent;
 
 namespace Components.UI.Switcher;
 
@@ -264,7 +255,7 @@ public sealed partial class SwitcherViewModel : ViewModelBase, ISwitcherViewMode
 			shortCuts.TriggerShortcut("switcher_saveall", new ShortcutEventArgs
 			{
 				ShortcutName = "switcher_saveall"
-			}, invokeFromAnyThread: false);
+			});
 		});
 		// HAF16 is treated the same as NX1440 for this flag.
 		TheSwitcherPaneData.IsNX1440 = Access.ProductType() == ProductType.NX1440 || Access.ProductType() == ProductType.HAF16;

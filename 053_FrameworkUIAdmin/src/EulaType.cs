@@ -19,6 +19,8 @@ namespace Framework.UI.Admin
         Wow_Le4,
         Svc,
         // The Virtual Set Editor's (046).
-        VirtualSetEditor
+        VirtualSetEditor,
+        // The HLC100's, which 002 shows.
+        HLC
     }
 }

@@ -51,7 +51,12 @@ namespace Components.UI.Config
             PSD,
             IxteZo,
             Effects,
-            Mask
+            Mask,
+            // The kinds a frame buffer accepts by drop (040; Image is the stills above).
+            Animation,
+            Media,
+            MotionBlend,
+            Url
         }
 
         private static readonly ExtensionHandler ms_instance = new ExtensionHandler();
