@@ -866,7 +866,7 @@ namespace Modules.UI
 
         #region SWITCHER RECORD
 
-        private static Record GetSwitcherRecord()
+        private static Framework.UI.Video.HardwareCodecs.Switcher.Record GetSwitcherRecord()
         {
             // The shared record is created lazily under a lock, so concurrent callers get the same
             // instance.
@@ -874,7 +874,7 @@ namespace Modules.UI
             {
                 if (_switcherRecord == null)
                 {
-                    _switcherRecord = new Record();
+                    _switcherRecord = new Framework.UI.Video.HardwareCodecs.Switcher.Record();
                 }
             }
 

@@ -8,7 +8,7 @@ using System.Windows.Threading;
 
 namespace Modules.UI
 {
-    public class Swit45Delegate : Delegate
+    public class Swit45Delegate : Components.UI.Shortcuts.Delegate
     {
         private readonly string Prefix = "swit45";
         private readonly string delegateName = "swit45_delegate";

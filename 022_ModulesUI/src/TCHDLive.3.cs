@@ -69,7 +69,7 @@ namespace Modules.UI
     /// <summary>
     /// Interaction logic for TCHDLive.xaml
     /// </summary>
-    public partial class TCHDLive : Window, I_PreviewHandler, ITitleEditOwner, IMacroVarsDatalink, Components.UI.Services.Interfaces.Entities.IShortcutProvider, ITCHDLiveService, IExtApp, IHasSwitcherHwnd
+    public partial class TCHDLive : Window, I_PreviewHandler, ITitleEditOwner, IMacroVarsDatalink, Components.UI.Services.Interfaces.Entities.IShortcutProvider, ITCHDLiveService, IExtApp, ControlsHelper.IHasSwitcherHwnd
     {
         private void SetUpAudiomixer()
         {

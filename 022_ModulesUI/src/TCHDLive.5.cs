@@ -331,6 +331,20 @@ namespace Modules.UI
             CloseTitleEditWindow();
         }
 
+        /// <summary>
+        /// Opens the title editor on a frame buffer's title (040's FrameBufferTitle, sent by a DSK's
+        /// gear): the frame buffer is the title host, its bin item the title file. A buffer's title
+        /// is not playing out of a player, and it takes its DataLink values.
+        /// </summary>
+        public void OpenTitleEditor(object itemToUpdate)
+        {
+            var frameBufferTitle = itemToUpdate as FrameBufferTitle;
+            if (frameBufferTitle == null || frameBufferTitle.BinItem == null)
+                return;
+
+            OpenTitleWindow(frameBufferTitle.Host, frameBufferTitle.BinItem, frameBufferTitle.BinItem.Filename, true, false, frameBufferTitle.SimplePresets);
+        }
+
         public string UpdateVariables(string stringFragment, ref Dictionary<string, string> localVars)
         {
             string retVal = stringFragment;

@@ -573,7 +573,7 @@ namespace Modules.UI
       private BlockingCollection<WndProcMsg> _WindProcMsgs;
 
       private bool _IsExiting;
-      private Point _mouseDownLocation;
+      private System.Windows.Point _mouseDownLocation;
       private float _audioSliderAccumulatedDelta;
       private DateTime _lastSliderUpdate;
 

@@ -19,6 +19,7 @@ namespace Modules.UI {
     using FrameWork.Win32Utilities;
     using Google.ProtocolBuffers;
     using Components.UI.Services.Interfaces.Services;
+    using TimeCode = FrameWork.Data.WebServer.TimeCode;
 
     //This class receives client registrations via a FrameWork.Communication3.CLR.Server object,
     //collects timecode and playlist updates from the DDRs, puts them in XML format, and sends them

@@ -37,7 +37,7 @@ namespace Modules.UI
         /// The default adds no gain, meaning non-native clips are not boosted unless a subclass
         /// overrides this.
         /// </summary>
-        virtual public double BoostNonNativeClipsDb { get { return 0; } }
+        virtual public double BoostNonNativeClipsDb { get { return 0; } set { } }
 
         /// <summary>
         /// Always reports visible and ignores any value set on it, unless a subclass overrides it.
@@ -45,5 +45,27 @@ namespace Modules.UI
         virtual public bool UIVisible { get { return true; } set { } }
 
         virtual public void ClipToPrimary(bool turnOn) { }
+
+        virtual public TcMenuController MenuController { get { return null; } }
+
+        virtual public RecordConfiguration RecordConfig { get { return null; } }
+
+        virtual public MenuItem WorkspacesMenu { get { return null; } }
+
+        virtual public OnyxToggleButton RecordButton { get { return null; } }
+
+        virtual public StreamingButton StreamingButton { get { return null; } }
+
+        virtual public ProcessAutoPlay ProcAutoPlay { get { return null; } set { } }
+
+        virtual public SwitcherEventsServer SwitEventServer { get { return null; } set { } }
+
+        virtual public IAudioMixer Audiomixer { get { return null; } set { } }
+
+        virtual public void AddValueChangedToBoostNonNative(object sender, System.EventHandler handler) { }
+
+        virtual public bool GetOption(MenuOption option) { return false; }
+
+        virtual public bool RequestExit() { return true; }
     }
 }

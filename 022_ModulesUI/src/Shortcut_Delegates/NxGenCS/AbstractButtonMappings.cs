@@ -618,7 +618,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         /// list that callers may change. An unknown row type, or a column with no buttons, gives an
         /// empty list.
         /// </summary>
-        public virtual List<(int colID, ButtonCS buttonCS, Bank TheBank)> GetButtonCSbyColumnIndex(IButtonMappings.FlexCSRowType rowtype, int ColIndex, StripeRow.StripeRowType stripeRowType = StripeRow.StripeRowType.None )
+        public virtual List<(int colID, ButtonCS btn, Bank bank)> GetButtonCSbyColumnIndex(IButtonMappings.FlexCSRowType rowtype, int ColIndex, StripeRow.StripeRowType stripeRowType = StripeRow.StripeRowType.None )
         {
             if(_listOfDskBtnsPerBank != null && rowtype == IButtonMappings.FlexCSRowType.dskrow)
                 return _listOfDskBtnsPerBank.Where( colBtn => colBtn.colID == ColIndex).ToList();
@@ -636,7 +636,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         /// This returns a copy, so callers can filter or sort it without touching the stored
         /// mappings. The stripe row argument plays no part in the lookup.
         /// </summary>
-        public virtual List<(int colID, ButtonCS buttonCS, Bank TheBank)> GetButtonCSbyRowType( IButtonMappings.FlexCSRowType rowtype, StripeRow.StripeRowType stripeRowType = StripeRow.StripeRowType.None)
+        public virtual List<(int colID, ButtonCS btn, Bank bank)> GetButtonCSbyRowType( IButtonMappings.FlexCSRowType rowtype, StripeRow.StripeRowType stripeRowType = StripeRow.StripeRowType.None)
         {
             if (_listOfDskBtnsPerBank != null && rowtype == IButtonMappings.FlexCSRowType.dskrow)
                 return _listOfDskBtnsPerBank.ToList();

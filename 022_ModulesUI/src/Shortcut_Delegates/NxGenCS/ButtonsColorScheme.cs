@@ -34,7 +34,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
     /// <summary>
 	/// Default button scheme
 	/// </summary>
-	public class ButtonsColorScheme : AbstractButtonsColorScheme
+	public partial class ButtonsColorScheme : AbstractButtonsColorScheme
     {
         public static Dictionary<string, bool> StartButtonValues { get; set; }
         static ButtonsColorScheme()

@@ -10,7 +10,7 @@ using System.Linq.Expressions;
 using System.Text;
 using System.Windows.Controls;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.JoystickMode;
-using static Components.UI.Switcher.Interfaces.Constants;
+using Components.UI.Switcher.Interfaces.Constants;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 using Components.UI.PTZ.Models;
 using Components.UI.Controls;

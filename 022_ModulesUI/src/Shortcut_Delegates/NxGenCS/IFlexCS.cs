@@ -136,7 +136,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         bool DeSelectAllSwitcherButtonsInRow(IButtonMappings.FlexCSRowType rowtype, FlexPro.StripeRow.StripeRowType stripeRowType = FlexPro.StripeRow.StripeRowType.None);
         bool PulseSelectedAndDeSelectRest(List<ButtonCS> btnsToPulse, FlexPro.StripeRow.StripeRowType stripeRowType = FlexPro.StripeRow.StripeRowType.None);
         bool UnPulseAllBtnsInRowType(IButtonMappings.FlexCSRowType rowtype, FlexPro.StripeRow.StripeRowType stripeRowType = FlexPro.StripeRow.StripeRowType.None);
-        List<(Stripe Stripe, SwitcherViewModel SwitcherView)> GetActiveSwitcherModel(int? striperow = null);
+        List<(Stripe stripe, SwitcherViewModel switcherModel)> GetActiveSwitcherModel(int? striperow = null);
         void SetFollowPreview();
         void OnDDrModeChanged();
         void OnShuttleChanged();

@@ -596,7 +596,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         /// <param name="ColIndex">The column index.</param>
         /// <param name="stripeRowType">The stripe row type.</param>
         /// <returns>Button.</returns>
-        List<(int MultiCamColIndex, ButtonCS, NxGenCS.Bank)> GetButtonCSbyColumnIndex(FlexCSRowType rowtype, int ColIndex, StripeRow.StripeRowType stripeRowType = StripeRow.StripeRowType.None);
+        List<(int colID, ButtonCS btn, NxGenCS.Bank bank)> GetButtonCSbyColumnIndex(FlexCSRowType rowtype, int ColIndex, StripeRow.StripeRowType stripeRowType = StripeRow.StripeRowType.None);
 
         /// <summary>
         /// Finds all the buttons under a row type.
@@ -604,11 +604,11 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         /// <param name="rowtype">The row type.</param>
         /// <param name="stripeRowType">The stripe row type.</param>
         /// <returns>Button.</returns>
-        List<(int MultiCamColIndex, ButtonCS, NxGenCS.Bank)> GetButtonCSbyRowType(FlexCSRowType rowtype, StripeRow.StripeRowType stripeRowType = StripeRow.StripeRowType.None);
+        List<(int colID, ButtonCS btn, NxGenCS.Bank bank)> GetButtonCSbyRowType(FlexCSRowType rowtype, StripeRow.StripeRowType stripeRowType = StripeRow.StripeRowType.None);
 
         /// <summary>
         /// Used for default banks and the arrangement of buttons and columns found for each bank.
         /// </summary>
-        FlexDictionaryExtension.NestedDictionary<NxGenCS.Bank, FlexDictionaryExtension.NestedDictionary<StripeRow.StripeRowType, FlexDictionaryExtension.NestedDictionary<FlexCSRowType, List<(Components.UI.Switcher.Column, ButtonCS)>>>> BtnsAndColumnsPerBank { get; set; }
+        FlexDictionaryExtension.NestedDictionary<NxGenCS.Bank, FlexDictionaryExtension.NestedDictionary<StripeRow.StripeRowType, FlexDictionaryExtension.NestedDictionary<FlexCSRowType, List<(Components.UI.Switcher.Column column, ButtonCS btn)>>>> BtnsAndColumnsPerBank { get; set; }
     }
 }

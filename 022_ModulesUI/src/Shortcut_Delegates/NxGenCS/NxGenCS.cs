@@ -1365,7 +1365,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS {
             }
         }
 
-        public override List<(Stripe Item1, SwitcherViewModel)> GetActiveSwitcherModel(int? striperow = null)
+        public override List<(Stripe stripe, SwitcherViewModel switcherModel)> GetActiveSwitcherModel(int? striperow = null)
         {
             var holder = new List<(Stripe, SwitcherViewModel)>();
             // View model slots: 0 is main, 1 to 8 are ME1 to ME8, and Previz sits right after the

@@ -8,11 +8,11 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS {
             // One lock covers every surface, so events from different hardware are dispatched one
             // at a time, in order.
             lock(_lockObject){
-                Framework.UI.Switcher.NxGenCS.IParent eqSurf = ihw.Owner;
+                NxGenCS.IParent eqSurf = ihw.Owner;
                 int index = ihw.Index;
-                Framework.UI.Switcher.NxGenCS.HWType hWType = ihw.HWMode;
-                Framework.UI.Switcher.NxGenCS.SurfaceModes surfaceModes = iShortCutProc.SurfaceMode;
-                Framework.UI.Switcher.NxGenCS.Bank bank = Framework.UI.Switcher.NxGenCS.Bank.BankNone;
+                NxGenCS.HWType hWType = ihw.HWMode;
+                NxGenCS.SurfaceModes surfaceModes = iShortCutProc.SurfaceMode;
+                NxGenCS.Bank bank = NxGenCS.Bank.BankNone;
                 bank = iShortCutProc.BankMode;
 
 
@@ -23,13 +23,13 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS {
                 // This stays null for hardware that is not a ButtonCS, and null means "no press or
                 // release state", which the dispatch below uses to fire unconditionally.
                 var bIsBtnPressed = bCS?.IsBtnPressed;
-                if (bCS != null && bCS.HWMode != Framework.UI.Switcher.NxGenCS.HWType.Modifier) {
+                if (bCS != null && bCS.HWMode != NxGenCS.HWType.Modifier) {
                     #region Doulbe Punch and Long Press Mode Change Scenario
                     // For long-press or double-punch buttons, the mode captured at press time wins
                     // over the live mode so the release resolves against the same mapping as the
                     // press. The snapshot is then swapped with the live mode for the next event.
                     if (bCS.IsLongPressEnabled || bCS.IsDoublePunchEnabled) {
-                        if (bCS.SurfaceModeSnapshot != Framework.UI.Switcher.NxGenCS.SurfaceModes.None &&
+                        if (bCS.SurfaceModeSnapshot != NxGenCS.SurfaceModes.None &&
                             bCS.SurfaceModeSnapshot != surfaceModes) {
                             surfaceModes = bCS.SurfaceModeSnapshot;
                             bCS.SurfaceModeSnapshot = iShortCutProc.SurfaceMode;
@@ -50,19 +50,19 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS {
                     // exist for this index and hardware type; otherwise the event is dropped
                     // silently.
                     if (shrtData != null && entryCfg != null) {
-                        if (shrtData.ButtonProcess == Framework.UI.Switcher.NxGenCS.BtnProcess.ProcessBeginningBtnPress) {
+                        if (shrtData.ButtonProcess == NxGenCS.BtnProcess.ProcessBeginningBtnPress) {
                             if (bIsBtnPressed == null || bIsBtnPressed.Value) {
-                                ShortcutActionToPerform(iShortCutProc.ShrtCutGenerator, ihw, shrtData, entryCfg, Framework.UI.Switcher.NxGenCS.BtnProcess.ProcessBeginningBtnPress);
+                                ShortcutActionToPerform(iShortCutProc.ShrtCutGenerator, ihw, shrtData, entryCfg, NxGenCS.BtnProcess.ProcessBeginningBtnPress);
                             }
-                        } else if (shrtData.ButtonProcess == Framework.UI.Switcher.NxGenCS.BtnProcess.ProcessEndingBtnPress) {
+                        } else if (shrtData.ButtonProcess == NxGenCS.BtnProcess.ProcessEndingBtnPress) {
                             if (bIsBtnPressed == null || !bIsBtnPressed.Value) {
-                                ShortcutActionToPerform(iShortCutProc.ShrtCutGenerator, ihw, shrtData, entryCfg, Framework.UI.Switcher.NxGenCS.BtnProcess.ProcessEndingBtnPress);
+                                ShortcutActionToPerform(iShortCutProc.ShrtCutGenerator, ihw, shrtData, entryCfg, NxGenCS.BtnProcess.ProcessEndingBtnPress);
                             }
-                        } else if (shrtData.ButtonProcess == Framework.UI.Switcher.NxGenCS.BtnProcess.ProcessBothBegEndBtnPress) {
+                        } else if (shrtData.ButtonProcess == NxGenCS.BtnProcess.ProcessBothBegEndBtnPress) {
                             // Non-button hardware passes the combined flag through unchanged.
                             // Buttons pass down the concrete phase, so the generator sees
                             // Beginning on press and Ending on release.
-                            ShortcutActionToPerform(iShortCutProc.ShrtCutGenerator, ihw, shrtData, entryCfg, bIsBtnPressed == null ? Framework.UI.Switcher.NxGenCS.BtnProcess.ProcessBothBegEndBtnPress : bIsBtnPressed.Value ? Framework.UI.Switcher.NxGenCS.BtnProcess.ProcessBeginningBtnPress : Framework.UI.Switcher.NxGenCS.BtnProcess.ProcessEndingBtnPress);
+                            ShortcutActionToPerform(iShortCutProc.ShrtCutGenerator, ihw, shrtData, entryCfg, bIsBtnPressed == null ? NxGenCS.BtnProcess.ProcessBothBegEndBtnPress : bIsBtnPressed.Value ? NxGenCS.BtnProcess.ProcessBeginningBtnPress : NxGenCS.BtnProcess.ProcessEndingBtnPress);
                         }
                     }
                 }
@@ -72,7 +72,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS {
         /// A full shortcut takes precedence over a suffix shortcut. If both are empty, nothing
         /// happens.
         /// </summary>
-        public static void ShortcutActionToPerform<T>(IShortcutGenerator ishrtcutGen, IHardware<T> ihw, shorcut_map shrtMap, SurfaceConfigEntry surfConfEnt, Framework.UI.Switcher.NxGenCS.BtnProcess btnProcess = Framework.UI.Switcher.NxGenCS.BtnProcess.ProcessBeginningBtnPress) where T : struct {
+        public static void ShortcutActionToPerform<T>(IShortcutGenerator ishrtcutGen, IHardware<T> ihw, shorcut_map shrtMap, SurfaceConfigEntry surfConfEnt, NxGenCS.BtnProcess btnProcess = NxGenCS.BtnProcess.ProcessBeginningBtnPress) where T : struct {
             if (!string.IsNullOrEmpty(shrtMap.shortcut)) {
                 ishrtcutGen.ShortCutProcessing<T>(ihw, surfConfEnt, shrtMap, string.Empty, btnProcess);
             }else if (!string.IsNullOrEmpty(shrtMap.suffix_shortcut)) {

@@ -1119,7 +1119,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             if (btnCSColSel.Any(selectedBtn => tempBank == selectedBtn.bank))
             {
                 if (TheFlex.SelectAndDeSelectSwitcherButtons(
-            btnCSColSel.Where(btns => (btns.bank == tempBank)).Select(b => b.btncs).ToList()))
+            btnCSColSel.Where(btns => (btns.bank == tempBank)).Select(b => b.btn).ToList()))
                 {
                     //sends colour values later
                 }

@@ -17,6 +17,7 @@ using Components.UI.Controls;
 using Components.UI.Controls.Utilities;
 
 using Controls = Components.UI.Controls;
+using Shortcuts = Components.UI.Shortcuts;
 using Components.UI.Switcher.Interfaces.Models;
 
 using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;

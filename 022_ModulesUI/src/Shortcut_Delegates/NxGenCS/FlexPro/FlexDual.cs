@@ -1206,7 +1206,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 		}
 
 
-		public override List<(Stripe stripe, SwitcherViewModel)> GetActiveSwitcherModel(int? striperow = null)
+		public override List<(Stripe stripe, SwitcherViewModel switcherModel)> GetActiveSwitcherModel(int? striperow = null)
 		{
 			var res = new List<(Stripe, SwitcherViewModel)>();
 
