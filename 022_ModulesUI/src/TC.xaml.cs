@@ -15,6 +15,7 @@ using Components.UI.Controls;
 using Components.UI.Styles;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
+using Switcher = Components.UI.Switcher;
 using Components.UI.Switcher.Entities;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.IsoMonitors;

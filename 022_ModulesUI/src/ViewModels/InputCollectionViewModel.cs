@@ -8,6 +8,7 @@ using Components.UI.VideoControls.ViewModels;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Modules.UI.ViewModels;
 

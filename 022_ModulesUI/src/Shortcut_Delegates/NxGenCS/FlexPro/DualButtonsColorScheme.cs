@@ -2219,7 +2219,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                            
                             // Only utilrow_btn1 on Bank1 is shown red. Every other button,
                             // including btn1 on the other banks, is light blue.
-                            if (stripe.BankMode == Components.UI.Switcher.NxGenCS.Bank.Bank1 && ControlsHelper.FastEquals(btnDsk.Name, "utilrow_btn1"))
+                            if (stripe.BankMode == NxGenCS.Bank.Bank1 && ControlsHelper.FastEquals(btnDsk.Name, "utilrow_btn1"))
                             {
                                 btnDsk.ColourOn = Red_SELECTED;
                                 btnDsk.ColourOff = Red_DESELECTED;
