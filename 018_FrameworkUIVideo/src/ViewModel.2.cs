@@ -114,7 +114,7 @@ namespace Framework.UI.Video
 	/// </summary>
 	public class Fc4Default : Attribute
 	{
-		public enum DefaultType { UseProtoDefault, UseCustomDefault, None };
+		public enum DefaultType { UseProtoDefault, UseCustomDefault, None, Preset };
 		/// <summary>
 		/// CustomDefault is only meaningful with UseCustomDefault; the single-argument constructor
 		/// leaves it null.

@@ -21,7 +21,6 @@ using System.Windows.Media.Effects;
 using System.Xml.Linq;
 using Components.UI.DDR.Models;
 using Components.UI.DDR.Interfaces;
-using Components.UI.Utils;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Models;
 using Framework.UI;
@@ -34,7 +33,7 @@ using MessageBox = System.Windows.MessageBox;
 namespace Components.UI.DDR
 {
     public partial class DDR : UserControl,
-        IHasDeck, PresetDock.I_TabWithPresets,
+        IHasDeck, Components.UI.VideoControls.PresetDock.I_TabWithPresets,
         INotifyPropertyChanged, IDDRSwitchedOnOffMain
     {
         #region Public event handlers

@@ -11,41 +11,28 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using System.Text.RegularExpressions;
-using Framework.UI.VidUtil2;
-using Framework.Win32Utilities;
 using Framework.UI;
 
 using ShortcutEventArgs = Components.UI.Shortcuts.ShortcutEventArgs;
-using Framework.UI.ReverbClient.Filters;
-using Framework.UI.ReverbClient;
-using Framework.UI.VideoControls;
 using Components.UI.VideoControls;
 
 using Point = System.Windows.Point;
 using System.Windows.Interop;
-using Framework.UI.Overlay;
 
 
 using Components.UI.Styles;
-using Framework.UI.ReverbClient.DeckControl;
-using Components.UI.Diagnostics;
 using Components.UI.CG;
 using Components.UI.Config;
 using Components.UI.VideoControls.PresetDock;
 using Components.UI.FileBrowsers;
-using Framework.UI.Shared;
 using Components.UI.DDR.Models;
 using Components.UI.DDR.Interfaces;
 using System.Windows.Input;
-using static Components.UI.Config.Data;
 using Image = System.Windows.Controls.Image;
-using TextWithArithmeticConverter = Framework.UI.TextWithArithmeticConverter;
 using System.Windows.Markup;
 using Components.UI.Macros;
 using static Framework.UI.NetUtilities;
-using Components.UI.App;
 using Components.UI.Controls;
-using static Components.UI.Config.ConfigDataManagerEx;
 using Framework.UI.Localization;
 
 #endregion Imports

@@ -10,13 +10,13 @@ using System.Windows.Input;
 using Framework.UI;
 using FrameWork.Debug.CLR;
 
-using Utilities.ProtocolBuffers;
 
 using Components.UI.Config;
-using Components.UI.Config.DirectoryProperties;
+using static Components.UI.Config.DirectoryProperties;
 
 using Components.UI.Controls;
 using Components.UI.DDR.Models;
+using Components.UI.DDR.Interfaces;
 
 using Components.UI.Services;
 using Components.UI.FileBrowsers;
@@ -27,10 +27,7 @@ using Components.UI.Switcher.Interfaces;
 
 using Components.UI.Shortcuts;
 
-using Components.UI.Macros.Statements;
-using Components.UI.Macros.Interfaces;
 
-using Processing.FileReader.Main.CLR.Base.FileReader.Interfaces;
 
 namespace Components.UI.DDR
 {
@@ -43,8 +40,7 @@ namespace Components.UI.DDR
         /// transition type and index. It is marked Serializable so runtime serialization accepts
         /// it.
         /// </summary>
-        [Serializable]
-        public class PresetDataObject
+        public partial class PresetDataObject
         {
             public bool AutoPlayEnabled { get; set; }
 

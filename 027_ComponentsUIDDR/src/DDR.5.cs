@@ -16,20 +16,14 @@ using Components.UI.VideoControls.PresetDock;
 using Components.UI.Controls;
 using Components.UI.Config;
 using Components.UI.DDR.Models;
-using ShortcutContainer = System.Collections.Generic.Dictionary<string, Components.UI.Shortcuts.Shortcut>;
 using FrameWork.Win32Utilities;
-using FrameWork.UI;
 using Components.UI.Macros;
-using Components.UI.mc.GlosserInstaller;
 using Components.UI.Switcher;
-using Components.UI.Labels;
 using Components.UI.Services;
 using System.Diagnostics.CodeAnalysis;
 using Components.UI.Styles;
 using Components.UI.FileBrowsers;
-using FrameWork.Data.DDR.all_switches.Types.switches_type;
-using Components.UI.TG;
-using FrameWork.Data.DDR.all_ddrs.Types.ddr_type;
+using static FrameWork.Data.DDR.all_ddrs.Types.ddr_type;
 using System.Windows.Markup;
 using System.IO;
 using Components.UI.DDR.Interfaces;
@@ -807,25 +801,6 @@ namespace Components.UI.DDR
             SessionHandler.GetSessionHandler().SetAttribute(Name.ToLower() + "_audio_delay", Model.AudioDelay.ToString(), false);
         }
 
-        private void TitleGearMouseUp(object sender, MouseButtonEventArgs e)
-        {
-            var shortcut = Shortcuts.Shortcuts.GetShortcuts();
-
-            if (this.TitleGear.IsChecked == true)
-                shortcut.TriggerShortcut("toolbar_settings_on");
-            else
-                shortcut.TriggerShortcut("toolbar_settings_off");
-        }
-
-        private void MouseDownSpeaker(object sender, MouseButtonEventArgs e)
-        {
-          
-        }
-
-        private void MouseUpSpeaker(object sender, MouseButtonEventArgs e)
-        {
-           
-        }
 
 
 

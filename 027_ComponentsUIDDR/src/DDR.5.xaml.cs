@@ -12,22 +12,16 @@ using Components.UI.DDR.Models;
 using Components.UI.VideoControls.PresetDock;
 using FrameWork.Win32Utilities;
 using Framework.UI;
-using Components.UI.Audios;
 using System.Windows.Automation;
 using System.Linq;
 using SIDD = Components.UI.Switcher.SimulatedInputDataDefs;
-using Components.Controls_CLR;
 using Components.UI.Macros;
-using Framework.Versions;
 using Ionic.Zip;
-using Components.UI.Applications;
 using Components.UI.FileBrowsers;
-using Components.UI.TMDisplayPanel;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.VideoControls;
-using Components.UI.Controls.ListViewSelectionHelper;
 using Components.UI.DDR.Interfaces;
 
 namespace Components.UI.DDR

@@ -16,44 +16,28 @@ using System.Windows.Threading;
 
 using Components.UI.Controls;
 using Components.UI.DDR.Models;
+using Components.UI.DDR.Interfaces;
 using Components.UI.Macros;
 using Components.UI.Services;
-using Components.UI.Services.Advertize;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
 using Components.UI.VideoControls;
 
 using Framework.UI.Video;
 
-using Utilities.ProtocolBuffers.CLR;
 using Framework.UI;
 using System.Collections.Immutable;
 using System.Text.Json.Serialization;
-using Components.UI.Controls.Collections;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using FrameWork.Data.CLR;
 using System.Windows.Data;
 using System.Xml.Linq;
-using Components.UI.Controls.Converters;
-using Components.UI.Controls.Utils;
 using Components.UI.Controls.Utilities;
 using FrameWork.Versions.CLR;
-using Framework.Notifications;
 using System.Media;
 
-using DoubleExtensions = Components.UI.Controls.DoubleExtensions;
 using MissionControlHotspotEventArgs = Components.UI.Switcher.MissionControlHotspotEventArgs;
-using Utilities.ProtocolBuffers;
-using Components.UI.Controls.MacroEditor;
-using static Components.UI.DDR.DDRListBoxDragDrop;
-using Framework.UI.Localization.Controls;
-using Components.UI.Windows;
-using Components.UI.Controls.Popups;
-using PressedButtonEventArgs = Components.UI.Controls.PressedButtonEventArgs;
-using DDR_PropValues = Components.UI.DDR.DDRListBox.PropertyValues;
-using LayoutDirection = System.Windows.LayoutDirection;
-using static Components.UI.DDR.LoadingIndicator;
 using Framework.UI.Localization;
 
 
@@ -61,7 +45,7 @@ using Framework.UI.Localization;
 
 namespace Components.UI.DDR
 {
-	public partial class DDR : UserControl, IHasDeck, PresetDock.I_TabWithPresets, INotifyPropertyChanged, Components.UI.DDR.Interfaces.IDDRSwitchedOnOffMain
+	public partial class DDR : UserControl, IHasDeck, Components.UI.VideoControls.PresetDock.I_TabWithPresets, INotifyPropertyChanged, Components.UI.DDR.Interfaces.IDDRSwitchedOnOffMain
 	{
 		public DDR()
 		{

@@ -1,8 +1,6 @@
 using Components.UI.Config;
 using Components.UI.DDR.Models;
 using Components.UI.DDR.Properties;
-using Components.UI.DDR.Styles;
-using Framework.Communication.CLR;
 using System;
 using System.Linq;
 using System.Windows;
@@ -13,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Input.StylusPlugIns;
 using Framework.UI;
 using System.Windows.Threading;
-using Framework.UI.LoadingIndicator;
 using System.Windows.Interop;
 
 namespace Components.UI.DDR

@@ -32,6 +32,8 @@ using Framework.UI.Localization;
 namespace Components.UI.DDR
 {
 	using Shortcuts = Components.UI.Shortcuts.Shortcuts;
+	using ClipDataObject = DDR.ClipDataObject;
+	using NearEndPlaylistEventArgs = DDR.NearEndPlaylistEventArgs;
 
 	public partial class DDR_HLC : UserControl, INotifyPropertyChanged, IHasDeck, IDDRSwitchedOnOffMain
 	{
@@ -2426,7 +2428,7 @@ namespace Components.UI.DDR
 		}
 		#endregion
 
-		private void OnFolderSelected(object browser, FileBrowserHelper.XDFileBrowserController.FileBrowserChangedEventArgs args)
+		private void OnFolderSelected(object browser, Components.UI.FileBrowsers.FileBrowserHelper.XDFileBrowserController.FileBrowserChangedEventArgs args)
 		{
 			try
 			{

@@ -2,7 +2,6 @@ using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.DDR.Models;
 using Components.UI.DDR.QuickTimeStubs;
-using Components.UI.DDR.QuickTimeStubs.Enums;
 using Components.UI.FileBrowsers;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Interfaces.Services;

@@ -1,5 +1,6 @@
 using Components.UI.Config;
 using Components.UI.Controls;
+using Components.UI.DDR.Interfaces;
 using Components.UI.DDR.QuickTimeStubs;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Interfaces.Services;

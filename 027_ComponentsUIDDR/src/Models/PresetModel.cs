@@ -8,8 +8,8 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using FrameWork.Data.DDR.all_ddrs.Types;
-using FrameWork.Data.DDR.all_ddrs.Types.ddr_type.Types.preset_type.Types;
+using static FrameWork.Data.DDR.all_ddrs.Types;
+using static FrameWork.Data.DDR.all_ddrs.Types.ddr_type.Types.preset_type.Types;
 using System.IO;
 
 namespace Components.UI.DDR.Models

@@ -1,0 +1,21 @@
+// Replacement for the product's API.NativeMethods file streams, written from its callers.
+using System.IO;
+
+namespace API
+{
+    /// <summary>
+    /// Opens a file or one of its NTFS streams ("file:stream") for the clip side data.
+    /// </summary>
+    public static class NativeMethods
+    {
+        /// <summary>
+        /// Append is opened as OpenOrCreate: the stream starts at offset 0, not at the end.
+        /// </summary>
+        public static FileStream CreateFileStream(string path, FileAccess access, FileMode mode, FileShare share)
+        {
+            if (mode == FileMode.Append)
+                mode = FileMode.OpenOrCreate;
+            return new FileStream(path, mode, access, share);
+        }
+    }
+}
