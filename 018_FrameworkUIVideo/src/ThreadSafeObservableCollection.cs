@@ -536,6 +536,20 @@ namespace Framework.UI.Video
 		}
 
 		/// <summary>
+		/// Moves the item at oldIndex to newIndex (as ObservableCollection.Move): one Move
+		/// notification. Indexes outside the list change nothing.
+		/// </summary>
+		public void Move(int oldIndex, int newIndex)
+		{
+			DoReadWriteNotify(
+				() => oldIndex >= 0 && oldIndex < _internalCollection.Count ? _internalCollection[oldIndex] : default,
+				item => oldIndex < 0 || oldIndex >= _internalCollection.Count || newIndex < 0 || newIndex >= _internalCollection.Count || oldIndex == newIndex
+					? _internalCollection
+					: _internalCollection.RemoveAt(oldIndex).Insert(newIndex, item!),
+				item => new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Move, item, newIndex, oldIndex));
+		}
+
+		/// <summary>
 		/// Inserts multiple items into the collection at the specified index.
 		/// </summary>
 		/// <param name="index">The zero-based index at which the new elements should be inserted.</param>

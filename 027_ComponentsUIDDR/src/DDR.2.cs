@@ -23,9 +23,10 @@ using FrameWork.Win32Utilities;
 using Framework.UI;
 using Framework.UI.Video;
 using Framework.UI.Localization;
-using Macro = Components.UI.DDR.Macros.Macro;
+using Macro = Components.UI.Macros.MacroController;
 using X = Framework.Versions;
 using MC = Components.UI.MediaPool;
+using AutoplayTransitionTypeEnum = FrameWork.Data.DDR.all_ddrs.Types.ddr_type.Types.preset_type.Types.autoplay_transition_type_enum;
 
 namespace Components.UI.DDR
 {
@@ -195,12 +196,12 @@ namespace Components.UI.DDR
 
             Model.AttachToShortcut(prefix + "_play", TransportPlay);
             // Stop only fires while the application window is active.
-            Model.AttachToShortcut(prefix + "_stop", TransportStop, (o) => ApplicationWindow.Current.IsActive, () => null, 1000);
+            Model.AttachToShortcut(prefix + "_stop", TransportStop, (o) => Application.Current.MainWindow.IsActive, () => null, 1000);
             // Back and forward are offered only when the model allows them.
             Model.AttachToShortcut(prefix + "_back", TransportBackward, (e) => { return Model.CanTransportBackward; });
             Model.AttachToShortcut(prefix + "_forward", TransportForward, (e) => { return Model.CanTransportForward; });
             Model.AttachToShortcut(prefix + "_select_playhead", (s, e) => ShortcutHelper(s, e, () => {
-                Model.CurrentPreset.SelectedClip = Model.CurrentPreset.CurrentClip;
+                Model.CurrentPreset.SelectedClip = Model.CurrentPreset.PlayingClip;
             
             if (MyListBox.SelectedItem != null)
             {
@@ -262,7 +263,7 @@ namespace Components.UI.DDR
                     }
                 }
             }));
-            Model.AttachToShortcut(prefix + "_remove_currently_selected_clips", (s, e) => ShortcutHelper(s, e, () => RemoveItems(null, force:true)));
+            Model.AttachToShortcut(prefix + "_remove_currently_selected_clips", (s, e) => ShortcutHelper(s, e, () => RemoveSelectedClips()));
             Model.AttachToShortcut(prefix + "_shuttle", Shuttle);
             Model.AttachToShortcut(prefix + "_play_toggle", (s, e) => ShortcutHelper(s, e, () => { if (Model.IsPlaying == false) TransportPlay(s, e); else if (Model.IsPlaying == true) TransportStop(s, e); }));
 
@@ -271,7 +272,7 @@ namespace Components.UI.DDR
                 if (Model.CurrentPreset == null) {
                     return;
                 }
-                var clip = Model.CurrentPreset.CurrentClip;
+                var clip = Model.CurrentPreset.PlayingClip;
                 // Stills cannot be scrubbed from the beginning. Only a from-end request reaches
                 // them.
                 if ((clip == null) || (clip.IsStill == true && fromEnd == false))
@@ -280,7 +281,7 @@ namespace Components.UI.DDR
                 }
                 // From-end scrubs count back from the effective end, which uses the smaller of
                 // Duration and MaxDuration. For stills the seconds value is used as given.
-                double seconds = fromEnd && clip.IsStill == false ? ClipModel.EffectiveDurationInSec(System.Math.Min(clip.Duration, clip.MaxDuration)) - secs : secs;
+                double seconds = fromEnd && clip.IsStill == false ? ClipModel.EffectiveDurationInSec(System.Math.Min(clip.OutOffsetDuration, clip.MaxDuration)) - secs : secs;
                 // The override frame is rendered directly only while the player is idle. During
                 // play or render, the next reported position is marked to be ignored instead.
                 if (Model.IsPlaying == false && Model.IsRendering == false)
@@ -289,7 +290,7 @@ namespace Components.UI.DDR
                     // InOffsetDuration 20, seconds giving 30 frames: -(100 - 20 - 30) = -50. Since
                     // -50 + 20 < 0, the offset is forced to 0. Otherwise the override becomes the
                     // absolute frame of 'seconds'.
-                    int offset = -(clip.Duration - clip.InOffsetDuration - clip.FromFrames(seconds));
+                    int offset = -(clip.OutOffsetDuration - clip.InOffsetDuration - clip.FromFrames(seconds));
                     if (offset + clip.InOffsetDuration < 0)
                     {
                         offset = 0;
@@ -324,7 +325,7 @@ namespace Components.UI.DDR
             {
                 // Relative seek: the shortcut's seconds are added to the current playhead time,
                 // then scrubbed from the beginning. A negative value moves backwards.
-                var secs = Convert.ToDouble(e.GetValue("seconds")) + (double)Model.CurrentPreset.CurrentTimeInSec;
+                var secs = Convert.ToDouble(e.GetValue("seconds")) + (double)Model.CurrentPreset.CurrentTime;
                 Scrub(secs, false);
             }));
             
@@ -333,7 +334,7 @@ namespace Components.UI.DDR
                 {
                     return;
                 }
-                var clip = Model.CurrentPreset.CurrentClip;
+                var clip = Model.CurrentPreset.PlayingClip;
                 if (clip == null)
                 {
                     return;
@@ -345,7 +346,7 @@ namespace Components.UI.DDR
 
                 if (Model.IsPlaying == false && Model.IsRendering == false)
                 {
-                    Model.CurrentPreset.TimecodeOverrideOffset = (int)clip.ToFrames(Model.CurrentPreset.CurrentTimeInSec) + frames;
+                    Model.CurrentPreset.TimecodeOverrideOffset = (int)clip.ToFrames(Model.CurrentPreset.CurrentTime) + frames;
                     Model.IgnoreNextPositionForTimecodeOverride(false);
                     Model.RenderFrame();
                 }
@@ -359,7 +360,7 @@ namespace Components.UI.DDR
                 if (Model.CurrentPreset == null) {
                     return;
                 }
-                var clip = Model.CurrentPreset.CurrentClip;
+                var clip = Model.CurrentPreset.PlayingClip;
                 if (clip == null)
                 {
                     return;
@@ -369,7 +370,7 @@ namespace Components.UI.DDR
                     return;
                 // Unlike "_relative_frame", this step renders even while playing or rendering, and
                 // it uses ToFramesFull for the conversion.
-                Model.CurrentPreset.TimecodeOverrideOffset = (int)clip.ToFramesFull(Model.CurrentPreset.CurrentTimeInSec) + frames;
+                Model.CurrentPreset.TimecodeOverrideOffset = (int)clip.ToFramesFull(Model.CurrentPreset.CurrentTime) + frames;
                 Model.IgnoreNextPositionForTimecodeOverride(false);
                 Model.RenderFrame();
             }));
@@ -381,11 +382,11 @@ namespace Components.UI.DDR
                 if (Model.CurrentPreset.SelectedClip.IsStill == true)
                     return;
                 // Mark-in only applies while the in-point is still before the clip end.
-                if (clip.InOffsetDuration < clip.Duration) {
+                if (clip.InOffsetDuration < clip.OutOffsetDuration) {
                     clip.Velocity = Model.LastSetPlayerSpeed;
                     bool isRev = (clip.Velocity < 0) ? true : false;
                     if (isRev == false) {
-                        clip.InOffsetDuration = clip.ToFrames(Model.CurrentPreset.CurrentTimeInSec);
+                        clip.InOffsetDuration = clip.ToFrames(Model.CurrentPreset.CurrentTime);
                         if (!Model.IsInRangeOutPoint(clip.InOffsetDuration)) {
                             // If the new in-point is out of range, it is pulled back to one
                             // FrameInSec before the out-point.
@@ -395,15 +396,15 @@ namespace Components.UI.DDR
                             // Duration is reduced by how far the in-point moved from its previous
                             // value, but it never falls below InOffsetDuration + 1, so at least
                             // one frame remains.
-                            clip.Duration = System.Math.Max(clip.Duration - (clip.InOffsetDuration - clip.PreviousInOffsetDuration), clip.InOffsetDuration + 1);
+                            clip.OutOffsetDuration = System.Math.Max(clip.OutOffsetDuration - (clip.InOffsetDuration - clip.PreviousInOffsetDuration), clip.InOffsetDuration + 1);
                         }
                     } else {
                         // In reverse, a playhead earlier than the in-point shortens the clip to
                         // end one frame after the playhead. The in-point then takes the old out
                         // offset.
-                        var calc_newInTime = clip.ToFrames(Model.CurrentPreset.CurrentTimeInSec) + 1;
+                        var calc_newInTime = clip.ToFrames(Model.CurrentPreset.CurrentTime) + 1;
                         if (calc_newInTime < clip.InOffsetDuration) {
-                            clip.Duration = calc_newInTime;
+                            clip.OutOffsetDuration = calc_newInTime;
                             clip.InOffsetDuration = clip.OutOffsetDuration;
                         }
                     }
@@ -421,11 +422,11 @@ namespace Components.UI.DDR
                 // clips are left unchanged.
                 if (durVal == null) {
                     if (clip.IsStill == true) {
-                        clip.Duration = clip.ToFrames(DefaultStillDuration);
+                        clip.OutOffsetDuration = clip.ToFrames(DefaultStillDuration);
                     }
                     return;
                 }
-                Model.ResetClock();
+                Model.ResetRecordUpdateTimer();
                 // The "duration" value is converted to an int before ToFrames, so fractional
                 // seconds are dropped.
                 var dur = clip.ToFrames(Convert.ToInt32(durVal));
@@ -434,15 +435,15 @@ namespace Components.UI.DDR
                 if (Math.Abs(dur) < 1) {
                     dur = 1;
                 }
-                var tf = clip.ToFrames(Model.CurrentPreset.CurrentTimeInSec);
+                var tf = clip.ToFrames(Model.CurrentPreset.CurrentTime);
                 // If the playhead would sit past the new end, the timecode override moves it back
                 // onto the last frame. The offset is the new end minus the current frame, so it is
                 // zero or negative.
                 if (dur < tf) {
                     tf = dur;
-                    Model.CurrentPreset.TimecodeOverrideOffset = tf - clip.ToFrames((double)Model.CurrentPreset.CurrentTimeInSec);
+                    Model.CurrentPreset.TimecodeOverrideOffset = tf - clip.ToFrames((double)Model.CurrentPreset.CurrentTime);
                 }
-                clip.Duration = dur;
+                clip.OutOffsetDuration = dur;
             }));
             Model.AttachToShortcut(prefix + "_mark_out", (s, e) => ShortcutHelper(s, e, () => {
                 if(Model.CurrentPreset == null || Model.CurrentPreset.SelectedClip == null)
@@ -451,7 +452,7 @@ namespace Components.UI.DDR
                 if (Model.CurrentPreset.SelectedClip.IsStill == true)
                     return;
 
-                if (clip.Duration < clip.MaxDuration)
+                if (clip.OutOffsetDuration < clip.MaxDuration)
                 {
                     bool isRev = false;
                     // Only update Velocity if current player speed is set
@@ -467,16 +468,16 @@ namespace Components.UI.DDR
                     }
 
                     if (isRev == false) {
-                        var newOut = clip.ToFrames(Model.CurrentPreset.CurrentTimeInSec);
+                        var newOut = clip.ToFrames(Model.CurrentPreset.CurrentTime);
                         // The out-point only moves when it lands after the in-point. The resulting
                         // duration is at least InOffsetDuration + 1.
                         if (newOut > clip.InOffsetDuration)
-                            clip.Duration = Math.Max(newOut, clip.InOffsetDuration + 1);
+                            clip.OutOffsetDuration = Math.Max(newOut, clip.InOffsetDuration + 1);
                     }
                     else
                     {
                         // In reverse, the in-point is placed one frame past the playhead.
-                        clip.InOffsetDuration = 1 + clip.ToFrames(Model.CurrentPreset.CurrentTimeInSec);
+                        clip.InOffsetDuration = 1 + clip.ToFrames(Model.CurrentPreset.CurrentTime);
                     }
                 }
             }));
@@ -484,7 +485,7 @@ namespace Components.UI.DDR
             {
                 await ShortcutHelperAsync(s, e, async () =>
                 {
-                    if (!(s is ShortcutsHandler)) { // macros are passed into shortcuts. we are testing to see if this is not a macro and releasing the shortcut
+                    if (!(s is Shortcuts.Shortcuts)) { // macros are passed into shortcuts. we are testing to see if this is not a macro and releasing the shortcut
                         await Shortcuts.Shortcuts.GetShortcuts().ReleaseShortcutHeld();
                     }
                     if (Model.CurrentPreset == null || Model.CurrentPreset.SelectedClip == null) {
@@ -497,8 +498,8 @@ namespace Components.UI.DDR
                         return;
                     }
 
-                    if (clip.InOffsetDuration < clip.Duration) {
-                        double playerPosition = Model.CurrentPreset.CurrentTimeInSec;                     
+                    if (clip.InOffsetDuration < clip.OutOffsetDuration) {
+                        double playerPosition = Model.CurrentPreset.CurrentTime;                     
                         
                         ulong desiredOffset;
                         bool inPoint = true;
@@ -516,19 +517,19 @@ namespace Components.UI.DDR
                             desiredOffset = Convert.ToUInt64(playerPosition * 1000);
                             inPoint = false;
                         }
-                        ClipModel newClip = await Model.CurrentPreset.CurrentlyPlayingClip.ClipHandle.DuplicateClipOnTimeline(
+                        ClipModel newClip = await Model.CurrentPreset.PlayingClip.ClipHandle.DuplicateClipOnTimeline(
                             (out bool newClipAdded, out int clipIndex) =>
                             {
-                                clipIndex = Model.CurrentPreset.Clips.IndexOf(Model.CurrentPreset.CurrentlyPlayingClip) + 1;
-                                Model.CurrentPreset.Clips.Insert(clipIndex, new ClipModel(Model, Model.CurrentPreset.CurrentlyPlayingClip));
+                                clipIndex = Model.CurrentPreset.Clips.IndexOf(Model.CurrentPreset.PlayingClip) + 1;
+                                Model.CurrentPreset.Clips.Insert(clipIndex, new ClipModel(Model, Model.CurrentPreset.PlayingClip));
                                 newClipAdded = true;
                             });
-                        ((DDRApp)Application.Current).MainModel.Players[DDRIndex].LoadClip(Model.CurrentPreset.Clips[Model.CurrentPreset.Clips.IndexOf(Model.CurrentPreset.CurrentlyPlayingClip) + 1]);
+                        ((DDRApp)Application.Current).MainModel.Players[DDRIndex].LoadClip(Model.CurrentPreset.Clips[Model.CurrentPreset.Clips.IndexOf(Model.CurrentPreset.PlayingClip) + 1]);
                         Model.CurrentPreset.PreloadedClip = null;
                         // In the in-point case the original clip ends on the frame at
                         // desiredOffset. In the out-point case it ends one frame later, so the new
                         // clip starts one frame after that.
-                        clip.OutOffsetDuration = inPoint ? Model.CurrentPreset.CurrentlyPlayingClip.ToFrames((double)desiredOffset / 1000.0) : (1 + Model.CurrentPreset.CurrentlyPlayingClip.ToFrames((double)desiredOffset / 1000.0));
+                        clip.OutOffsetDuration = inPoint ? Model.CurrentPreset.PlayingClip.ToFrames((double)desiredOffset / 1000.0) : (1 + Model.CurrentPreset.PlayingClip.ToFrames((double)desiredOffset / 1000.0));
                         // The new clip begins where the original now ends (in-point case) or one
                         // frame past it (out-point case). This keeps the two halves adjacent on
                         // the timeline.
@@ -552,21 +553,21 @@ namespace Components.UI.DDR
                 if(Model.CurrentPreset == null || Model.CurrentPreset.SelectedClip == null)
                     return;
                 ClipModel clip = Model.CurrentPreset.SelectedClip;
-                clip.Duration = clip.MaxDuration;
+                clip.OutOffsetDuration = clip.MaxDuration;
             }));
             Model.AttachToShortcut(prefix + "_mark_in_out_clear", (s, e) => ShortcutHelper(s, e, () => {
                 if(Model.CurrentPreset == null || Model.CurrentPreset.SelectedClip == null)
                     return;
                 ClipModel clip = Model.CurrentPreset.SelectedClip;
                 clip.InOffsetDuration = 0;
-                clip.Duration = clip.MaxDuration;
+                clip.OutOffsetDuration = clip.MaxDuration;
             }));
 
             #region Add Clip
             // Adding the selection to the playlist requires the application window to be active.
-            Model.AttachToShortcut(prefix + "_add_clips", (s, e) => ShortcutHelper(s, e, () => Model.AddSelectionToPlaylist()), (o) => ApplicationWindow.Current.IsActive, () => null);
+            Model.AttachToShortcut(prefix + "_add_clips", (s, e) => ShortcutHelper(s, e, () => Model.AddSelectionToPlaylist()), (o) => Application.Current.MainWindow.IsActive, () => null);
 
-            Func<ShortcutEventArgs, ClipModel[]> FindClips = (e) => { return e.FindValueOrDefault("items") as ClipModel[]; };
+            Func<ShortcutEventArgs, ClipModel[]> FindClips = (e) => { return e.GetValue("items") as ClipModel[]; };
 
             Model.AttachToShortcut(prefix + "_add_clip", (s, e) => ShortcutHelper(s, e, () =>
             {
@@ -632,7 +633,7 @@ namespace Components.UI.DDR
 
                     // An index of "all" applies the value to every clip in the preset. Anything
                     // else applies it only to the selected clips.
-                    var clips = index == "all" ? Model.CurrentPreset.Clips : Model.CurrentPreset.SelectedClips;
+                    var clips = index == "all" ? Model.CurrentPreset.Clips : SelectedItems;
                     foreach (var clip in clips)
                     {
                         if (theSet != null)
@@ -673,7 +674,7 @@ namespace Components.UI.DDR
                 }
             });
             #region Move, Copy, Paste, and Duplicate Clips
-            Model.AttachToShortcut(prefix + "_move_playhead_to_clip", (s, e) => ShortcutHelper(s, e, () => Model.CurrentPreset.CurrentClip = Model.CurrentPreset.Clips[Convert.ToInt32(e.GetValue("index"))]));
+            Model.AttachToShortcut(prefix + "_move_playhead_to_clip", (s, e) => ShortcutHelper(s, e, () => Model.CurrentPreset.PlayingClip = Model.CurrentPreset.Clips[Convert.ToInt32(e.GetValue("index"))]));
 
             Action<object, ShortcutEventArgs> MoveButtonClicked = async (s, e) =>
             {
@@ -715,7 +716,7 @@ namespace Components.UI.DDR
                         if (selectedClipIndex < 0)
                             return;
                         Model.CurrentPreset.SelectedClip = null;
-                        await Model.CurrentPreset.CurrentlyPlayingClip.ClipHandle.MoveClipOnTimeLine(
+                        await Model.CurrentPreset.PlayingClip.ClipHandle.MoveClipOnTimeLine(
                             (int num_bytes, out bool newClipAdded) =>
                             {
                                 Model.CurrentPreset.Clips.Move(Model.CurrentPreset.Clips.IndexOf(origin), selectedClipIndex);
@@ -779,7 +780,7 @@ namespace Components.UI.DDR
                 }
                 // A value that parses as a DuplicateType pastes relative to the selected clip. An
                 // empty or other value pastes relative to the clip currently playing.
-                var srcDest = ((Enum.TryParse(typeof(DuplicateType), e.GetValue("value") as string, true, out _))&&(e.GetValue("value") as string  != "")) ? Model.CurrentPreset.SelectedClip : Model.CurrentPreset.CurrentlyPlayingClip;
+                var srcDest = ((Enum.TryParse(typeof(DuplicateType), e.GetValue("value") as string, true, out _))&&(e.GetValue("value") as string  != "")) ? Model.CurrentPreset.SelectedClip : Model.CurrentPreset.PlayingClip;
                 await ShortcutHelperAsync(s, e, async () =>
                 {
                     var c = ((DDRApp)Application.Current).MainModel.ClipCache.Get();
@@ -838,7 +839,7 @@ namespace Components.UI.DDR
                         var renderChanged = new RoutedEventHandler((renderChangedS, renderChangedE) => { srcDest.IsRenderNeeded = true; });
                         srcDest.IsRenderNeededChanged += renderChanged;
                         var enableAfterMove = srcDest.Enabled;
-                        foreach (var copiedClip in Model.CurrentPreset.CurrentlyPlayingClip.ClipHandle.DuplicatedClipHandles.ToList())
+                        foreach (var copiedClip in Model.CurrentPreset.PlayingClip.ClipHandle.DuplicatedClipHandles.ToList())
                         {
                             try
                             {
@@ -858,7 +859,7 @@ namespace Components.UI.DDR
                     Model.CurrentPreset.SelectedClip.ClipHandle.ActivateDuplicateClip();
                     // When the pasted clip is the only one and nothing is playing, the paste flag
                     // is dropped during LoadPositionOnTimeline and set again afterwards.
-                    if((Model.CurrentPreset.Clips.Count == 1) && (Model.CurrentPreset.CurrentlyPlayingClip == null)){
+                    if((Model.CurrentPreset.Clips.Count == 1) && (Model.CurrentPreset.PlayingClip == null)){
                         Model.IsPasteInProgress = false;
                         Model.CurrentPreset.IsSelectionOnlyMode = false;
                         Model.LoadPositionOnTimeline(Model.CurrentPreset, Model.CurrentPreset.SelectedClip, 0);
@@ -880,7 +881,7 @@ namespace Components.UI.DDR
                     if (wasPlayingOnEntry)
                     {
                         // Playback stopped on entry is resumed from the clip that was playing.
-                        Model.CurrentPreset.CurrentClip = Model.CurrentPreset.CurrentlyPlayingClip;
+                        Model.CurrentPreset.PlayingClip = Model.CurrentPreset.PlayingClip;
                         Model.Play(false);
                     }
                     if (e.GetValue("index") != null)
@@ -928,11 +929,11 @@ namespace Components.UI.DDR
 
             #region Port Button
             Model.AttachToShortcut(prefix + "_show_on_switcher", AutoPlayButtonClicked);
-            Model.AttachToShortcut(prefix + "_set_show_on_switcher_index", (s, e) => ShortcutHelper(s, e, () => { AutoPlayButton.Index = Convert.ToInt32(e.Value); }));
-            Model.AttachToShortcut(prefix + "_set_show_on_switcher_in_transition_type", (s, e) => ShortcutHelper(s, e, () => { AutoPlayButton.ReadConfig("In", (string)e.Value); }));
-            Model.AttachToShortcut(prefix + "_set_show_on_switcher_in_transition_index", (s, e) => ShortcutHelper(s, e, () => { AutoPlayButton.ConfigIn = Convert.ToInt32(e.Value); }));
-            Model.AttachToShortcut(prefix + "_set_show_on_switcher_out_transition_type", (s, e) => ShortcutHelper(s, e, () => { AutoPlayButton.ReadConfig("Out", (string)e.Value); }));
-            Model.AttachToShortcut(prefix + "_set_show_on_switcher_out_transition_index", (s, e) => ShortcutHelper(s, e, () => { AutoPlayButton.ConfigOut = Convert.ToInt32(e.Value); }));
+            Model.AttachToShortcut(prefix + "_set_show_on_switcher_index", (s, e) => ShortcutHelper(s, e, () => { Model.PlayingPreset.AutoPlaySwitcherIndex = Convert.ToInt32(e.Value); }));
+            Model.AttachToShortcut(prefix + "_set_show_on_switcher_in_transition_type", (s, e) => ShortcutHelper(s, e, () => { Model.PlayingPreset.AutoPlayInTransitionType = (AutoplayTransitionTypeEnum)Enum.Parse(typeof(AutoplayTransitionTypeEnum), e.Value.ToString(), true); }));
+            Model.AttachToShortcut(prefix + "_set_show_on_switcher_in_transition_index", (s, e) => ShortcutHelper(s, e, () => { Model.PlayingPreset.AutoPlayInSelectedTransitionIndex = Convert.ToInt32(e.Value); }));
+            Model.AttachToShortcut(prefix + "_set_show_on_switcher_out_transition_type", (s, e) => ShortcutHelper(s, e, () => { Model.PlayingPreset.AutoPlayOutTransitionType = (AutoplayTransitionTypeEnum)Enum.Parse(typeof(AutoplayTransitionTypeEnum), e.Value.ToString(), true); }));
+            Model.AttachToShortcut(prefix + "_set_show_on_switcher_out_transition_index", (s, e) => ShortcutHelper(s, e, () => { Model.PlayingPreset.AutoPlayOutSelectedTransitionIndex = Convert.ToInt32(e.Value); }));
             #endregion
 
             #region Audio Level
@@ -982,9 +983,9 @@ namespace Components.UI.DDR
                 // A repeat command goes straight to the player while rendering, or while playing
                 // when the trigger is an internal macro. The mode flags below change in every
                 // case.
-                if (Model.IsRendering || (Model.IsPlaying && (e.IsFromInternalMacro)))
+                if (Model.IsRendering || (Model.IsPlaying && (s is Macro)))
                 {
-                    ((DDRApp)Application.Current).MainModel.Players[DDRIndex].Player.AddController(new EngineController.Commands.Extend.Repeat(Model.CurrentPreset.CurrentClip.ClipHandle.Id));
+                    ((DDRApp)Application.Current).MainModel.Players[DDRIndex].Player.AddController(new EngineController.Commands.Extend.Repeat(Model.CurrentPreset.PlayingClip.ClipHandle.Id));
                 }
                 // Loop and autoplay exclude each other: turning looping on or off always clears
                 // autoplay.
@@ -1011,14 +1012,14 @@ namespace Components.UI.DDR
                 DistributedPostProcessingService.GetDistributedPostProcessingService().IsTimelineUpdating = true;
                 Model.CurrentPreset.CopyCacheToClips(f);
 
-                Model.CurrentPreset.CurrentClip = null;
+                Model.CurrentPreset.PlayingClip = null;
                 DistributedPostProcessingService.GetDistributedPostProcessingService().IsTimelineUpdating = false;
             }));
             #endregion
 
-            Model.AttachToShortcut(prefix + "_remove_from_playlist", (s, e) => ShortcutHelper(s, e, () => RemoveItems()));
+            Model.AttachToShortcut(prefix + "_remove_from_playlist", (s, e) => ShortcutHelper(s, e, () => RemoveSelectedClips()));
 
-            Model.AttachToShortcut(prefix + "_cache_currently_selected_clips", (s, e) => ShortcutHelper(s, e, () => { _cachedItems = Model.CurrentPreset.SelectedClips.ToArray(); }));
+            Model.AttachToShortcut(prefix + "_cache_currently_selected_clips", (s, e) => ShortcutHelper(s, e, () => { _cachedItems = SelectedItems.ToArray(); }));
             Model.AttachToShortcut(prefix + "_remove_currently_cached_clips", (s, e) => ShortcutHelper(s, e, () => RemoveCurrentlyCachedClips()));
 
             Model.AttachToShortcut(prefix + "_set_fade_transition_to_currently_selected_clips", (s, e) => ShortcutHelper(s, e, () => { SetFadeTransition(Convert.ToBoolean(e.GetValue("value"))); }));

@@ -174,7 +174,7 @@ namespace Components.UI.DDR
                 if (Preset_Dock.SelectedPreset != null
                     && (_canSetPresetBinThumbnail
                         || Preset_Dock.SelectedPreset
-                            .ThumbnailImageSource == null))
+                            .Thumbnail == null))
                 {
                     _canSetPresetBinThumbnail = false;
                     GenerateThumbnailForPreset(Preset_Dock.SelectedPreset);

@@ -251,7 +251,7 @@ namespace Components.UI.DDR
                             // Double-clicking the clip that is already playing restarts it from
                             // zero; any other clip switches playback to the preset being shown.
                             if (Model.PlayingClip != null && Model.PlayingClip == item)
-                                Model.Seek(Model.PlayingPreset, 0);
+                                Model.Seek(Model.PlayingPreset, 0, true);
                             else
                                 Model.PlayingPreset = Model.CurrentPreset;
 
@@ -507,7 +507,7 @@ namespace Components.UI.DDR
                     {
                         // With resumePlay false, the first argument asks Play to hold paused at
                         // the current time; with true it forces a reload and keeps playing.
-                        Model.PlayingPreset.DDR.Play(Model.PlayingPreset.PlayingClip, !resumePlay, seekToCurrentTime:true, forceReload:resumePlay);
+                        Model.PlayingPreset.DDR.Play(Model.PlayingPreset.PlayingClip, !resumePlay, sameClipDrag: resumePlay, wasPlayingBeforeDragAndDrop: true);
                     }
                 }
                 res = effects;
@@ -531,7 +531,7 @@ namespace Components.UI.DDR
                     Framework.UI.NetUtilities.InvokeIfNecessary(new Action(() =>
                     {
                         var root = FindRootPanel(Model.CurrentPreset.Clips[0]);
-                        Preset_Dock.SelectedPreset.ThumbnailImageSource = Model.CurrentPreset.Clips.Count < 1 || root == null ? null : root.Thumbnail;
+                        Preset_Dock.SelectedPreset.Thumbnail = Model.CurrentPreset.Clips.Count < 1 || root == null ? null : root.Thumbnail;
                         GenerateThumbnailForPreset(Preset_Dock.SelectedPreset);
                     }));
                 // A drop with no index appends to the end, and the macro gets "-2" before the
@@ -675,7 +675,7 @@ namespace Components.UI.DDR
                 var p = Model.Presets[Preset_Dock.GetPresetIndex(pres)];
                 var first = p.Clips.Count > 0 ? this.GetRootPanelFromItem(p.Clips[0]) : null;
                 ImageSource img = first == null ? null : first.Thumbnail;
-                pres.SetPresetThumbnailSource(img);
+                pres.Thumbnail = img;
 
                 // A playlist with no first clip thumbnail removes the stored thumbnail instead of
                 // saving one.

@@ -26,6 +26,7 @@ using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces;
 
 using Components.UI.Shortcuts;
+using Components.UI.Macros.Statements;
 
 
 
@@ -328,7 +329,7 @@ namespace Components.UI.DDR
                             // The selected clip is the target. The playing clip is used only when
                             // the current preset has no selection.
                             var playingClip = Model.CurrentPreset?.SelectedClip ?? Model.PlayingClip;
-                            if (playingClip == null || playingClip.IsTitle || playingClip.Type == ShortcutType.COMPONENT)
+                            if (playingClip == null || playingClip.IsTitle || playingClip.Type == DirectoryProperties.ShortcutType.COMPONENT)
                                 return;
 
                             // check if the clip behaves like a playingClip , also it handles empty clips
@@ -382,7 +383,7 @@ namespace Components.UI.DDR
                         try
                         {
                             var playingClip = Model.CurrentPreset?.SelectedClip ?? Model.PlayingClip;
-                            if (playingClip == null || playingClip.IsTitle || playingClip.Type == ShortcutType.COMPONENT)
+                            if (playingClip == null || playingClip.IsTitle || playingClip.Type == DirectoryProperties.ShortcutType.COMPONENT)
                                 return;
                             // check if the clip behaves like a playingClip , also it handles empty clips
                             if (Model.PlayingClip != null
@@ -766,7 +767,7 @@ namespace Components.UI.DDR
 
                         // Non-negative indexes inside the list are applied here. Negative ones
                         // fail the range check and keep the choice made above.
-                        if (ShortcutEventArgs.GetValueAsInteger(data, ref clipIndex))
+                        if (ShortcutEventArgs.GetValueAsInteger(data, out clipIndex))
                             if (clipIndex >= 0 && clipIndex < Model.CurrentPreset.Clips.Count)
                                 Model.CurrentPreset.SelectedClipIndex = clipIndex;
                     },

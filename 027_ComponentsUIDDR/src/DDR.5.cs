@@ -753,7 +753,7 @@ namespace Components.UI.DDR
                         // is rounded to an int. For example, 0.5 gives about -6.02 dB here and
                         // "-6" is stored, so while that clip plays the level compares as changed
                         // on every tick and the whole block is re-queued.
-                        flexDualInfoChanged = prevClipAudioLevel != null && ControlsHelper.FastNotEquals(prevClipAudioLevel, Model.PlayingClip.AudioLevel.RatioToDB().ToString());
+                        flexDualInfoChanged = prevClipAudioLevel != null && ControlsHelper.FastNotEquals(prevClipAudioLevel, AudioUtilities.RatioToDB(Model.PlayingClip.AudioLevel).ToString());
                     }
                     if (!flexDualInfoChanged)
                     {
@@ -772,7 +772,7 @@ namespace Components.UI.DDR
                     {
                         _shortcutFlexDualMediaLcdInfo.SetValue(clip_id_and_name, _sbClipName.ToString());
                         _shortcutFlexDualMediaLcdInfo.SetValue(clip_playback_speed, (playingClipNull ? String.Empty : Model.PlayingClip.Speed.ToString()));
-                        _shortcutFlexDualMediaLcdInfo.SetValue(clip_audio_level, (playingClipNull ? String.Empty : Convert.ToInt32(Model.PlayingClip.AudioLevel.RatioToDB()).ToString()));
+                        _shortcutFlexDualMediaLcdInfo.SetValue(clip_audio_level, (playingClipNull ? String.Empty : Convert.ToInt32(AudioUtilities.RatioToDB(Model.PlayingClip.AudioLevel)).ToString()));
                         _shortcutFlexDualMediaLcdInfo.SetValue(clip_preset, (playingClipNull ? String.Empty : Model.PlayingClip.Preset.Name));
                         // The timecode is stored from _sbTimeCode1, which is the same text as
                         // TheTimeCodeDisplay.OutputString used in the compare above, so the two

@@ -132,6 +132,7 @@ namespace Components.UI.DDR
         [Flags]
         private enum SurfaceDisplay
         {
+            Terminal = -1, // before the control has set its surface displays
             None = 0,
             GeminiMediaDisplay1 = 1,
             GeminiMediaDisplay2 = 2,

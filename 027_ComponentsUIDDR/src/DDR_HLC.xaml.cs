@@ -34,6 +34,7 @@ namespace Components.UI.DDR
 	using Shortcuts = Components.UI.Shortcuts.Shortcuts;
 	using ClipDataObject = DDR.ClipDataObject;
 	using NearEndPlaylistEventArgs = DDR.NearEndPlaylistEventArgs;
+	using PresetDataObject = DDR.PresetDataObject;
 
 	public partial class DDR_HLC : UserControl, INotifyPropertyChanged, IHasDeck, IDDRSwitchedOnOffMain
 	{
@@ -2118,7 +2119,7 @@ namespace Components.UI.DDR
 
 					
 					int val = 0;
-					if (ShortcutEventArgs.GetValueAsInteger(e, ref val) && val >= 0 && val < Model.CurrentPreset.Clips.Count)
+					if (ShortcutEventArgs.GetValueAsInteger(e, out val) && val >= 0 && val < Model.CurrentPreset.Clips.Count)
 					{
 						Model.CurrentPreset.SelectedClipIndex = val;
 					}
@@ -2205,7 +2206,7 @@ namespace Components.UI.DDR
 						return;
 
 					int val = 0;
-					if (ShortcutEventArgs.GetValueAsInteger(e, ref val) && val < Model.PlayingPreset.Clips.Count && Model.PlayingPreset.Clips.Count > 0)
+					if (ShortcutEventArgs.GetValueAsInteger(e, out val) && val < Model.PlayingPreset.Clips.Count && Model.PlayingPreset.Clips.Count > 0)
 					{
 						if (val < 0)
 							val = Model.PlayingPreset.Clips.Count - 1;

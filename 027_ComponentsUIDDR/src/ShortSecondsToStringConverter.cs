@@ -2,6 +2,8 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using Components.UI.Switcher;
+using Components.UI.Config;
+using Framework.UI;
 
 namespace Components.UI.DDR
 {

@@ -67,7 +67,7 @@ namespace Components.UI.DDR
 
             thread.Start(null);
         }
-        public bool Add(ClipPanel clipPanel, ClipModel clip, bool fromPopup)
+        public bool Add(ClipPanel clipPanel, ClipModel clip, bool fromPopup = false)
         {
             // A false return means no request was queued, for example when the clip's file is
             // missing.
@@ -252,7 +252,7 @@ namespace Components.UI.DDR
                                     {
                                         // For cgxml pages, the stored thumbnail is refreshed
                                         // first, then loading is tried again before rendering.
-                                        PageUtilities.UpdateWelledexThumbnail(item.ClipPath);
+                                        PageUtilities.UpdateNtkThumbnail(item.ClipPath);
                                         if (await TryToLoadExistingThumbnailAsync(item.ClipPanel, item.ThumbnailPath, item.ClipPath))
                                         {
                                             // The loader has already set the panel, so nothing is

@@ -12,6 +12,12 @@ namespace Components.UI.Shortcuts
         Immediate,
         Threaded,
         ThreadedAndInvoke,
-        Sync = Immediate
+        Sync = Immediate,
+        // Other names the parts give these: Auto and AllowProcessing leave it to the shortcut,
+        // ProcessWithMacro too (the trigger is logged for the macro recorder), Background queues it.
+        Auto = NotSpecified,
+        AllowProcessing = NotSpecified,
+        ProcessWithMacro = NotSpecified,
+        Background = Threaded
     }
 }

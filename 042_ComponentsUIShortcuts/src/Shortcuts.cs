@@ -1031,7 +1031,7 @@ namespace Components.UI.Shortcuts
             }
         }
 
-        public bool SendShortcutToMacro(string shortcut, object val)
+        public bool SendShortcutToMacro(string shortcut, object val = null)
         {
             ShortcutEventArgs e = new ShortcutEventArgs();
             e.ShortcutName = shortcut;

@@ -99,7 +99,35 @@ namespace Components.UI.Config
             SessionFiles = Sessions,
             NDIE_MASTER = Sessions + (1 << 24),
             Custom = NDIE_MASTER + (1 << 24),
-            holoset_projects = Custom + (1 << 24)
+            holoset_projects = Custom + (1 << 24),
+            // The DDR's clip kinds and content flags (027 names each kind in several ways): video,
+            // still and title clips are the media browser's categories, audio and transitions the
+            // folder kinds; fades, stingers, filters, sources and shows are kinds of their own.
+            NONE = None,
+            MEDIA = VideoClip,
+            Clips = VideoClip,
+            Clip = VideoClip,
+            video = VideoClip,
+            disk = VideoClip,
+            STILL = Still,
+            Stills = Still,
+            StillImage = Still,
+            graphic = Still,
+            TITLE = TitleSchedule,
+            Titles = TitleSchedule,
+            Title = TitleSchedule,
+            title = TitleSchedule,
+            AUDIO = Audio,
+            TRANS = Transitions,
+            Transition = Transitions,
+            transition = Transitions,
+            Still2 = holoset_projects + (1 << 24),
+            Fade = Still2 + (1 << 24),
+            Stinger = Fade + (1 << 24),
+            Filter = Stinger + (1 << 24),
+            Source = Filter + (1 << 24),
+            ShortcutShow = Source + (1 << 24),
+            COMPONENT = ShortcutShow + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();

@@ -59,7 +59,7 @@ namespace Components.UI.Controls
         /// The first element of type T named <paramref name="name"/> below the parent in the
         /// visual tree, or null.
         /// </summary>
-        public static T FindChild<T>(DependencyObject parent, string name) where T : class
+        public static T FindChild<T>(this DependencyObject parent, string name) where T : class
         {
             if (parent == null)
             {
@@ -198,14 +198,22 @@ namespace Components.UI.Controls
         /// The nearest ancestor of the type, through the visual tree and, where that ends (as in a
         /// popup), the logical tree; null when there is none.
         /// </summary>
-        public static T FindSpecificParent<T>(DependencyObject element) where T : class
+        public static T FindSpecificParent<T>(this DependencyObject element) where T : class
+        {
+            return FindSpecificParent<T>(element, null);
+        }
+
+        /// <summary>
+        /// The nearest ancestor of the type that the predicate accepts (any, when it is null).
+        /// </summary>
+        public static T FindSpecificParent<T>(this DependencyObject element, Func<T, bool> predicate) where T : class
         {
             DependencyObject current = element;
             while (current != null)
             {
                 DependencyObject parent = current is Visual ? VisualTreeHelper.GetParent(current) : null;
                 current = parent ?? LogicalTreeHelper.GetParent(current);
-                if (current is T found)
+                if (current is T found && (predicate == null || predicate(found)))
                     return found;
             }
             return null;

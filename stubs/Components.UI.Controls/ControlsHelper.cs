@@ -107,5 +107,41 @@ namespace Components.UI.Controls
         {
             return value == 0 || double.IsNaN(value);
         }
+    
+
+        /// <summary>
+        /// The text cut to at most length characters.
+        /// </summary>
+        public static string Truncate(this string value, int length)
+        {
+            if (value == null || value.Length <= length)
+            {
+                return value;
+            }
+            return value.Substring(0, Math.Max(0, length));
+        }
+
+        /// <summary>
+        /// The attribute's value converted to T (invariant culture); false, with the default,
+        /// when the attribute is missing or does not convert.
+        /// </summary>
+        public static bool TryGetValueFromAttribute<T>(this XElement element, string name, out T value)
+        {
+            value = default(T);
+            XAttribute attribute = element == null ? null : element.Attribute(name);
+            if (attribute == null)
+            {
+                return false;
+            }
+            try
+            {
+                value = (T)Convert.ChangeType(attribute.Value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
     }
 }

@@ -39,6 +39,16 @@ namespace Components.UI.Controls
         }
 
         /// <summary>
+        /// As AddMenuItem, the item enabled or not.
+        /// </summary>
+        public MenuItem AddMenuItem(string title, MenuItem category, bool isEnabled, ColorPack colorPack, object value)
+        {
+            MenuItem item = AddMenuItem(title, category, colorPack, value);
+            item.IsEnabled = isEnabled;
+            return item;
+        }
+
+        /// <summary>
         /// The index of the first top-level item whose value equals the given one, or -1.
         /// </summary>
         public int FindValue(object value)

@@ -108,5 +108,26 @@ namespace Components.UI.Controls
             get { return (double)GetValue(DurationProperty); }
             set { SetValue(DurationProperty, value); }
         }
+
+        /// <summary>
+        /// Whether the time is shown counting down (the user's choice; the stand-in shows it the
+        /// same way).
+        /// </summary>
+        public bool IsCountdown { get; set; } = true;
+
+        /// <summary>
+        /// The shown time as text, "HH:MM:SS:FF" at the frame rate.
+        /// </summary>
+        public string OutputString
+        {
+            get
+            {
+                int rate = Math.Max(1, (int)Math.Round(FrameRate));
+                long totalFrames = (long)Math.Floor(Math.Max(0, DisplaySeconds) * rate + 1e-6);
+                long totalSeconds = totalFrames / rate;
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:00}:{1:00}:{2:00}:{3:00}",
+                    totalSeconds / 3600, (totalSeconds / 60) % 60, totalSeconds % 60, totalFrames % rate);
+            }
+        }
     }
 }

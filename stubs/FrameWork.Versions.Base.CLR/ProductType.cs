@@ -170,5 +170,9 @@ namespace FrameWork.Versions.Base.CLR
         PTZTRACK_234,
         StreamerPro,
         Studio_Monitor,
+        // The DDR (027) asks for these products.
+        HLC,
+        Canvas,
+        Director,
     }
 }

@@ -72,5 +72,8 @@ namespace Framework.UI.Localization
         public static string Preset6 => nameof(Preset6);
         public static string Preset7 => nameof(Preset7);
         public static string Preset8 => nameof(Preset8);
+        public static string NoPlaylistHostsFound => nameof(NoPlaylistHostsFound);
+        public static string NoPlaylistsAvailable => nameof(NoPlaylistsAvailable);
+        public static string TranscodeError => nameof(TranscodeError);
     }
 }

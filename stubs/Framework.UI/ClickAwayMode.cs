@@ -8,6 +8,7 @@ namespace Framework.UI
     {
         Ignore,
         NoEffect,
-        Normal
+        Normal,
+        MouseClick
     }
 }

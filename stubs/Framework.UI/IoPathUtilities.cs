@@ -9,7 +9,7 @@ namespace Framework.UI
         /// <summary>
         /// Whether the path is a network (UNC) path such as \\server\share\file.
         /// </summary>
-        public static bool PathIsUNC(string path)
+        public static bool PathIsUNC(this string path)
         {
             if (string.IsNullOrEmpty(path))
             {
@@ -74,6 +74,49 @@ namespace Framework.UI
                 }
             }
             return null;
+        }
+    
+
+        /// <summary>
+        /// Compares two paths as the file system sees them: full paths, without regard to case or
+        /// a trailing separator. 0 when they name the same file.
+        /// </summary>
+        public static int ComparePaths(string path1, string path2)
+        {
+            return string.Compare(NormalizePath(path1), NormalizePath(path2), StringComparison.OrdinalIgnoreCase);
+        }
+
+        private static string NormalizePath(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                return string.Empty;
+            }
+            try
+            {
+                path = Path.GetFullPath(path);
+            }
+            catch (Exception)
+            {
+                // not a valid path: compared as written
+            }
+            return path.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+        }
+
+        /// <summary>
+        /// Whether the drive that holds the path is formatted NTFS (so a file can carry named
+        /// streams); whenUnknown is the answer when the drive cannot be read.
+        /// </summary>
+        public static bool DriveIsNTFS(string path, bool whenUnknown)
+        {
+            try
+            {
+                return string.Equals(new DriveInfo(Path.GetPathRoot(Path.GetFullPath(path))).DriveFormat, "NTFS", StringComparison.OrdinalIgnoreCase);
+            }
+            catch (Exception)
+            {
+                return whenUnknown;
+            }
         }
     }
 }

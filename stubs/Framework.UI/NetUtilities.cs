@@ -158,5 +158,18 @@ namespace Framework.UI
                 .SelectMany(ni => ni.GetIPProperties().UnicastAddresses)
                 .Where(unicast => unicast.Address.AddressFamily == AddressFamily.InterNetwork);
         }
+    
+
+        /// <summary>
+        /// Whether the application has begun to shut down (its dispatcher is ending).
+        /// </summary>
+        public static bool ApplicationExited
+        {
+            get
+            {
+                Application application = Application.Current;
+                return application != null && application.Dispatcher.HasShutdownStarted;
+            }
+        }
     }
 }

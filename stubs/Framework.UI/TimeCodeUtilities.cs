@@ -45,5 +45,32 @@ namespace Framework.UI
             }
             return timecode;
         }
+    
+
+        /// <summary>
+        /// The inverse of ConvertSecondsToString: "HH:MM:SS:FF" (leading fields may be left out)
+        /// at the frame rate, counted at the whole rate that is nearest; for example "01:01:01:12"
+        /// at 25 gives 3661.48 s. Text that does not parse gives 0.
+        /// </summary>
+        public static double ConvertStringToSeconds(string timecode, double framerate)
+        {
+            if (string.IsNullOrWhiteSpace(timecode))
+            {
+                return 0;
+            }
+            int rate = Math.Max(1, (int)Math.Round(framerate));
+            string[] fields = timecode.Trim().Split(':', ';', '.');
+            double[] weights = { 1.0 / rate, 1, 60, 3600 };
+            double seconds = 0;
+            for (int i = 0; i < fields.Length && i < weights.Length; i++)
+            {
+                if (!int.TryParse(fields[fields.Length - 1 - i], NumberStyles.Integer, CultureInfo.InvariantCulture, out int value))
+                {
+                    return 0;
+                }
+                seconds += value * weights[i];
+            }
+            return seconds;
+        }
     }
 }

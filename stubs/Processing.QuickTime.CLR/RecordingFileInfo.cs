@@ -21,6 +21,21 @@ namespace Processing.QuickTime.CLR
             return false;
         }
 
+        public bool HasPreviewStream()
+        {
+            return false;
+        }
+
+        public bool HasVideoIndexStream()
+        {
+            return false;
+        }
+
+        public bool CanPlayWhileRecording()
+        {
+            return false;
+        }
+
         /// <summary>
         /// Length recorded so far, in seconds; without the engine none is known.
         /// </summary>

@@ -1624,6 +1624,10 @@ namespace FrameWork.Data.Playback {
             public static partial class Types {
               public enum e_media_type {
                 e_media_type_unknown = 0,
+                e_media_type_video = 1,
+                e_media_type_audio = 2,
+                e_media_type_still = 3,
+                e_media_type_title = 4,
               }
               
             }

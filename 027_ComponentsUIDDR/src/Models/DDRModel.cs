@@ -748,7 +748,7 @@ namespace Components.UI.DDR.Models
 
             if (usercol.SwitcherInputNumber != null)
             {
-                TeeManager.SingletonInstance.TakeSnapshot(VideoSourceType.VideoInput3G, (int)usercol.SwitcherInputNumber, destFile, width: 200, continuous: true, callback: (path, warning, error, data) =>
+                TeeManager.SingletonInstance.TakeSnapshot(VideoSourceType.video_source_physical, (int)usercol.SwitcherInputNumber, destFile, width: 200, continuous: true, callback: (path, warning, error, data) =>
                 {
                     if (!string.IsNullOrEmpty(error)) return;
 
@@ -1320,7 +1320,7 @@ namespace Components.UI.DDR.Models
             DoTransport(seed, false, false);
         }
 
-        public void DoTransport(int seed, bool forcePause, bool transition = false, ClipModel index_clip = null)
+        public void DoTransport(int seed, bool forcePause = false, bool transition = false, ClipModel index_clip = null)
         {
             if (this == null ||
                 PlayingPreset == null ||
@@ -1891,7 +1891,7 @@ namespace Components.UI.DDR.Models
 
             // In single mode an explicit clip wins over the selection. A clip that is not in this
             // preset yields an empty list, which sends black and resets the preset's times.
-            var clips = forceSingle || preset.SingleClipEnabled ? ((clip ?? preset.SelectedClip) != null && preset.Clips.Contains(clip ?? preset.SelectedClip) ? new[] { clip ?? preset.SelectedClip } : new ClipModel[0]) : preset.Clips;
+            var clips = forceSingle || preset.SingleClipEnabled ? ((clip ?? preset.SelectedClip) != null && preset.Clips.Contains(clip ?? preset.SelectedClip) ? new[] { clip ?? preset.SelectedClip } : new ClipModel[0]) : (IEnumerable<ClipModel>)preset.Clips;
             var clips2 = clips.ToArray();
 
             if (clips2.Length > 0)

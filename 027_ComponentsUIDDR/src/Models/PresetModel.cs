@@ -14,7 +14,7 @@ using System.IO;
 
 namespace Components.UI.DDR.Models
 {
-    public class PresetModel : ViewModel
+    public partial class PresetModel : ViewModel
     {
         #region fields
 
@@ -414,7 +414,7 @@ namespace Components.UI.DDR.Models
             }
         }
 
-        private void UpdatePlaylist()
+        internal void UpdatePlaylist()
         {
             DDR.UpdatePlaylist(this);
         }
@@ -816,11 +816,11 @@ namespace Components.UI.DDR.Models
             {
                 ++count;
                 if (index < old_count)
-                    Clips[index++].SetXML(x);
+                    Clips[index++].SetXML(x, path_converter);
                 else
                 {
                     var clip = new ClipModel(Owner, this);
-                    clip.SetXML(x);
+                    clip.SetXML(x, path_converter);
                     Clips.Add(clip);
                 }
 

@@ -48,7 +48,7 @@ namespace Components.UI.DDR.QuickTimeStubs
                     "CreateRecordingFileInfo",
                     typeof(Processing.QuickTime.CLR.RecordingFileInfo),
                     new Type[] { typeof(string) },
-                    skipVisibility: false
+                    restrictedSkipVisibility: false
                 );
 
                 ILGenerator il = method.GetILGenerator();

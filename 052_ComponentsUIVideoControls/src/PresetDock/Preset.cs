@@ -32,6 +32,13 @@ namespace Components.UI.VideoControls.PresetDock
         public static readonly DependencyProperty ThumbnailProperty = DependencyProperty.Register(
             "Thumbnail", typeof(ImageSource), typeof(Preset), new PropertyMetadata(null));
 
+        /// <summary>
+        /// Whether the preset holds saved content (its owner keeps it, a DDR binds it to its
+        /// playlist's Enabled).
+        /// </summary>
+        public static readonly DependencyProperty ExistsOnDiskProperty = DependencyProperty.Register(
+            "ExistsOnDisk", typeof(bool), typeof(Preset), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
         private I_TabWithPresets m_AncestorTab;
         private bool m_OnRight;
 
@@ -162,6 +169,37 @@ namespace Components.UI.VideoControls.PresetDock
         public bool HasFile
         {
             get { return !string.IsNullOrEmpty(Filename) && File.Exists(Filename); }
+        }
+
+        public bool ExistsOnDisk
+        {
+            get { return (bool)GetValue(ExistsOnDiskProperty); }
+            set { SetValue(ExistsOnDiskProperty, value); }
+        }
+
+        /// <summary>
+        /// Writes the shown thumbnail as PresetN.png beside the preset's file; with no thumbnail
+        /// (or no file name) nothing is written.
+        /// </summary>
+        public void SaveThumbnailToDisk()
+        {
+            var image = Thumbnail as BitmapSource;
+            string file = ThumbnailFilename;
+            if (image == null || string.IsNullOrEmpty(file))
+                return;
+
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            var encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(image));
+            using (var stream = File.Create(file))
+                encoder.Save(stream);
+        }
+
+        public void DeleteThumbnailFromDisk()
+        {
+            string file = ThumbnailFilename;
+            if (!string.IsNullOrEmpty(file) && File.Exists(file))
+                File.Delete(file);
         }
 
         public void SetAncestorTab(I_TabWithPresets tab)
