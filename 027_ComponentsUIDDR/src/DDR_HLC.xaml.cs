@@ -217,7 +217,7 @@ namespace Components.UI.DDR
 						ddrModel.UpdatePlaylist(ddrModel.PlayingPreset);
 						this.DataContext = ddrModel;
 
-						var columns = Components.UI.Switcher.ColumnList.GetColumnList(Constants.ColumnType.DDR).OrderBy(x=>x.ColumnIndex).ToList();
+						var columns = Components.UI.Switcher.ColumnList.GetColumnList(Components.UI.Switcher.Interfaces.Constants.ColumnType.DDR).OrderBy(x=>x.ColumnIndex).ToList();
 						if (columns != null && Model.DDRIndex < columns.Count)
 						{
 							var myColumn = columns[Model.DDRIndex];

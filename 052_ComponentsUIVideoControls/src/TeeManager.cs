@@ -1,4 +1,4 @@
-// Stand-in for the engine's tee manager (video snapshots): the native video engine is not here.
+// Stand-in for the engine's tee manager and tee settings (video snapshots): the native video engine is not here.
 using System;
 using Components.UI.VideoControls.Entities;
 using Framework.UI.Video.Switcher.Thumbnail;
@@ -26,6 +26,20 @@ namespace Components.UI.VideoControls
         public void TakeSnapshot(TeeSource source, string file, int? width = null, int? height = null,
             bool continuous = false, bool background = false, Action<string, string, string, object> callback = null)
         {
+        }
+    }
+
+    /// <summary>
+    /// The engine's tee settings (which switcher sources it taps, at what quality). No engine is
+    /// here, so they are the settings this process has made.
+    /// </summary>
+    public class SwitcherTeeSettings
+    {
+        private static readonly SwitcherTeeSettings ms_instance = new SwitcherTeeSettings();
+
+        public static SwitcherTeeSettings Instance
+        {
+            get { return ms_instance; }
         }
     }
 }

@@ -77,7 +77,7 @@ namespace Components.UI.Record
                     // losing focus to the dialog.
                     HasFolderDialogOpen = true;
                     // Show our folder select dialog
-                    var hwndWrap = new Components.UI.Config.FormsWindow(mainHandle);                   
+                    var hwndWrap = new Components.UI.FileBrowsers.OldWindow(mainHandle);
                     if (dialog.ShowDialog(hwndWrap) == System.Windows.Forms.DialogResult.OK)
                     {
                         gitem.Folder = dialog.SelectedPath;
@@ -320,7 +320,7 @@ namespace Components.UI.Record
             // menu item without a matching GrabSources entry shifts every later source.
             for (int i = 0; i < grabSourcesCombobox.Combo.ItemsCount; ++i)
             {
-                MenuItem item = grabSourcesCombobox.Combo.Items[i];
+                if (!(grabSourcesCombobox.Combo.Items[i] is MenuItem item)) continue;
                 if (ConfigurationData.GrabSources != null && ConfigurationData.GrabSources.Length > i)
                 {
                     ConfigurationData.GrabSources[i].PropertyChanged += (s, args) =>
@@ -555,7 +555,7 @@ namespace Components.UI.Record
             {
                 if (!addGrabToComboBox.Items.OfType<MenuItem>().Any(x => x.IsChecked))
                 {
-                    addGrabToComboBox.Items[0].IsChecked = true;
+                    ((MenuItem)addGrabToComboBox.Items[0]).IsChecked = true;
                     OnCurrentItemClicked(addGrabToComboBox.Items[0], null);
                 }
             }

@@ -38,7 +38,6 @@ using Framework.UI;
 using FrameWork.Communication4.CLR;
 using FrameWork.Data.Network.Output;
 using Framework.UI.Video.Network.Output;
-using Framework.UI.Video.Network.Panel;
 using Framework.UI.Video.WebServer;
 using FrameWork.Debug.CLR;
 using FrameWork.Versions.CLR;
@@ -393,10 +392,10 @@ namespace Components.UI.Record
         /// <param name="type">Specifies which type of recorder we looking for - network input, output or both</param>
         /// <param name="must_be_enabled">Indicates that row must be checked and ColumId in it is replayable for being retrived</param>
         /// <returns></returns>
-        public Services.Interfaces.Services.IRecordRow GetRecorderByColumnId(string colId, Services.Interfaces.Services.GetRecorderTypeEnum type = Services.Interfaces.Services.GetRecorderTypeEnum.Both,
+        public Services.Interfaces.Services.IRecordRow GetRecorderByColumnId(string colId, Services.Interfaces.Services.GetRecorderTypeEnum type = Services.Interfaces.Services.GetRecorderTypeEnum.InputThenOutput,
                                                                              bool must_be_enabled = false)
         {
-            if (type != Services.Interfaces.Services.GetRecorderTypeEnum.Output)
+            if (type != Services.Interfaces.Services.GetRecorderTypeEnum.OnlyOutput)
             {
                 var row = NDIInputRecordRows.FirstOrDefault(x =>
                 {
@@ -413,7 +412,7 @@ namespace Components.UI.Record
                     return row;
             }
 
-            if (type != Services.Interfaces.Services.GetRecorderTypeEnum.Input)
+            if (type != Services.Interfaces.Services.GetRecorderTypeEnum.OnlyInput)
             {
                 var row = NDIOutputRecordRows.FirstOrDefault(x =>
                 {
@@ -532,6 +531,7 @@ namespace Components.UI.Record
                     XElement recordRowItem = new XElement("recorder",
                                                      new XAttribute("type", rr.RecordType),
                                                      new XAttribute("index", rr.LocalIndex),
+                                                     new XAttribute("source_index", rr.SourceIndex),
                                                      new XAttribute("checked", rr.IsChecked),
                                                      new XAttribute("folder", folder),
                                                      new XAttribute("base_name", rr.BaseName ?? String.Empty),
@@ -577,17 +577,17 @@ namespace Components.UI.Record
 
                 if (root.Attribute("clip_duration") != null)
                 {
-                    double v;
-                    // If parsing fails, the out value is 0, so a corrupt attribute sets the
-                    // duration to 0 rather than keeping the default.
-                    FixedConvert.ToDoubleTry(root.Attribute("clip_duration").Value, out v);
+                    double v = 0;
+                    // If parsing fails, the value is 0, so a corrupt attribute sets the duration
+                    // to 0 rather than keeping the default.
+                    FixedConvert.ToDoubleTry(root.Attribute("clip_duration").Value, ref v);
                     ReplayDuration = v;
                 }
 
                 if (root.Attribute("clip_speed") != null)
                 {
-                    double v;
-                    FixedConvert.ToDoubleTry(root.Attribute("clip_speed").Value, out v);
+                    double v = 0;
+                    FixedConvert.ToDoubleTry(root.Attribute("clip_speed").Value, ref v);
                     // The saved speed is truncated to a whole number, for example 75.6 becomes 75.
                     ReplaySpeed = (int)v;
                 }
@@ -894,7 +894,7 @@ namespace Components.UI.Record
 
                             // schedule the thumbnail image for deletion
                             if (thumbnailPath != null)
-                                ThumbnailGenerator.Instance.DeferedDeleteThumbnail(thumbnailPath);
+                                Components.UI.DDR.ThumbnailGenerator.Instance.DeferedDeleteThumbnail(thumbnailPath);
                         }
                     }
                     catch
@@ -1280,7 +1280,7 @@ namespace Components.UI.Record
             {
                 // A row chosen by name must be checked and able to replay. Input rows are searched
                 // before output rows.
-                row = GetRecorderByColumnId(row_name, Services.Interfaces.Services.GetRecorderTypeEnum.Both, true) as RecordRow;
+                row = GetRecorderByColumnId(row_name, Services.Interfaces.Services.GetRecorderTypeEnum.InputThenOutput, true) as RecordRow;
             }
             else if (row_index != null && row_index >= 0 && row_index < rows.Length)
             {
@@ -1658,7 +1658,7 @@ namespace Components.UI.Record
             if (button == null)
                 return;
 
-            var row = button.DataContext as IRecordRow;
+            var row = button.DataContext as RecordRow;
             if (row == null || row.Recorder == null || !row.Recorder.HasOptions)
                 return;
 

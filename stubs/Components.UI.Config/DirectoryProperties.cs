@@ -118,6 +118,9 @@ namespace Components.UI.Config
             video = VideoClip,
             disk = VideoClip,
             STILL = Still,
+            // 061's grabs go to the stills' capture folders under this name (their fallback is
+            // Stills\Capture).
+            Desktop = Still,
             Stills = Still,
             StillImage = Still,
             graphic = Still,
@@ -249,6 +252,24 @@ namespace Components.UI.Config
                 }
             }
             return records;
+        }
+
+        /// <summary>
+        /// The capture folders of the video clips (where recordings go), as GetAllRecordDirectories
+        /// of VideoClip, whether or not they exist yet.
+        /// </summary>
+        public static List<string> GetAllRecordDirectories(bool allDirectories)
+        {
+            return GetAllRecordDirectories(ShortcutType.VideoClip, allDirectories, false);
+        }
+
+        /// <summary>
+        /// The capture folders of the audio clips (where audio-only recordings go), whether or not
+        /// they exist yet.
+        /// </summary>
+        public static List<string> GetAllRecordDirectoriesForAudio(bool allDirectories)
+        {
+            return GetAllRecordDirectories(ShortcutType.AudioClip, allDirectories, false);
         }
 
         /// <summary>

@@ -22,6 +22,15 @@ namespace Components.UI.Config
 
         public string Link { get; set; }
 
+        /// <summary>
+        /// The thumbnail of the file the message names, if any; IsClip or IsStill tells its kind.
+        /// </summary>
+        public Framework.UI.Thumbnail Thumbnail { get; set; }
+
+        public bool IsClip { get; set; }
+
+        public bool IsStill { get; set; }
+
         public bool IsRead { get; set; }
 
         public bool ShouldHide { get; set; }

@@ -49,6 +49,18 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// Adds a message about a new file (a clip or a still) with its thumbnail; FilePath names
+        /// the file.
+        /// </summary>
+        public void AddMessage(string message, string filePath, Framework.UI.Thumbnail thumbnail, bool isClip, bool isStill, bool isModal = false, bool displayInNLE = false)
+        {
+            lock (m_lock)
+            {
+                MessageQueue.Add(new NotificationMessage(message, PriorityLevel.Medium) { FilePath = filePath, Thumbnail = thumbnail, IsClip = isClip, IsStill = isStill });
+            }
+        }
+
+        /// <summary>
         /// Adds a message that names a file or link (its FilePath) and, for display, a link text.
         /// </summary>
         public void AddMessage(string message, PriorityLevel priority, string filePath, string link, bool isModal = false, bool displayInNLE = false)

@@ -56,6 +56,30 @@ namespace Components.UI.Controls
         }
 
         /// <summary>
+        /// The top of the element's tree: the last ancestor reached through visual parents (then
+        /// logical parents), which is the window or the popup's root; the element itself when it
+        /// has no parent.
+        /// </summary>
+        public static DependencyObject FindVisualRoot(DependencyObject element)
+        {
+            DependencyObject current = element;
+            while (current != null)
+            {
+                DependencyObject parent = current is Visual || current is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(current) : null;
+                if (parent == null)
+                {
+                    parent = LogicalTreeHelper.GetParent(current);
+                }
+                if (parent == null)
+                {
+                    return current;
+                }
+                current = parent;
+            }
+            return null;
+        }
+
+        /// <summary>
         /// The first element of type T named <paramref name="name"/> below the parent in the
         /// visual tree, or null.
         /// </summary>

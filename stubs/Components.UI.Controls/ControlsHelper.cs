@@ -73,6 +73,26 @@ namespace Components.UI.Controls
         }
 
         /// <summary>
+        /// The text without its white space (spaces, tabs, line breaks), wherever it is.
+        /// </summary>
+        public static string RemoveWhitespaceFast(this string source)
+        {
+            if (string.IsNullOrEmpty(source))
+            {
+                return source;
+            }
+            var result = new System.Text.StringBuilder(source.Length);
+            foreach (char c in source)
+            {
+                if (!char.IsWhiteSpace(c))
+                {
+                    result.Append(c);
+                }
+            }
+            return result.ToString();
+        }
+
+        /// <summary>
         /// Whether the element has an attribute of that name.
         /// </summary>
         public static bool IsXAttributeExist(this XElement element, string name)

@@ -39,13 +39,37 @@ namespace Components.UI.Controls
         }
 
         /// <summary>
-        /// As AddMenuItem, the item enabled or not.
+        /// As AddMenuItem; a selectable item becomes the combo's choice when clicked, while an
+        /// item that is not selectable (a toggle or a command such as Browse...) leaves the
+        /// choice as it was.
         /// </summary>
-        public MenuItem AddMenuItem(string title, MenuItem category, bool isEnabled, ColorPack colorPack, object value)
+        public MenuItem AddMenuItem(string title, MenuItem category, bool isSelectable, ColorPack colorPack = null, object tag = null)
         {
-            MenuItem item = AddMenuItem(title, category, colorPack, value);
-            item.IsEnabled = isEnabled;
+            MenuItem item = AddMenuItem(title, category, colorPack, tag);
+            if (!isSelectable)
+            {
+                _notSelectable.Add(item);
+            }
             return item;
+        }
+
+        private readonly System.Collections.Generic.HashSet<MenuItem> _notSelectable = new System.Collections.Generic.HashSet<MenuItem>();
+
+        /// <summary>
+        /// The number of top-level entries, separators included.
+        /// </summary>
+        public int ItemsCount => Items.Count;
+
+        public static readonly DependencyProperty FormatStringProperty =
+            DependencyProperty.Register(nameof(FormatString), typeof(string), typeof(HierarchicalCombo), new PropertyMetadata(null));
+
+        /// <summary>
+        /// The text the closed combo shows in place of its chosen item; null shows the item.
+        /// </summary>
+        public string FormatString
+        {
+            get => (string)GetValue(FormatStringProperty);
+            set => SetValue(FormatStringProperty, value);
         }
 
         /// <summary>
@@ -99,6 +123,12 @@ namespace Components.UI.Controls
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
+            if (e.AddedItems.Count == 1 && e.AddedItems[0] is MenuItem added && _notSelectable.Contains(added))
+            {
+                // Not a choice: put the previous choice back.
+                SelectedItem = e.RemovedItems.Count == 1 ? e.RemovedItems[0] : null;
+                return;
+            }
             base.OnSelectionChanged(e);
             SelectedItemChanged?.Invoke(this, EventArgs.Empty);
         }

@@ -8,15 +8,18 @@ namespace FrameWork.Communication3.CLR
     /// A named mailbox. Within this process, an <see cref="Xml"/> sent to the name is handed to the
     /// receiver; nothing arrives from outside the process.
     /// </summary>
-    public class Server
+    public class Server : IDisposable
     {
         private static readonly ConcurrentDictionary<string, Server> ms_servers = new ConcurrentDictionary<string, Server>(StringComparer.OrdinalIgnoreCase);
 
         private readonly CommunicationsServerInterface m_receiver;
 
+        private readonly string m_name;
+
         public Server(string name, CommunicationsServerInterface receiver)
         {
             m_receiver = receiver;
+            m_name = name;
             if (!string.IsNullOrEmpty(name))
             {
                 ms_servers[name] = this;
@@ -29,6 +32,17 @@ namespace FrameWork.Communication3.CLR
         public Server(string name, CommunicationsServerInterface receiver, bool flag)
             : this(name, receiver)
         {
+        }
+
+        /// <summary>
+        /// Closes the mailbox: nothing sent to its name arrives any more.
+        /// </summary>
+        public void Dispose()
+        {
+            if (!string.IsNullOrEmpty(m_name))
+            {
+                ((System.Collections.Generic.ICollection<System.Collections.Generic.KeyValuePair<string, Server>>)ms_servers).Remove(new System.Collections.Generic.KeyValuePair<string, Server>(m_name, this));
+            }
         }
 
         internal static bool Deliver(string destination, string data)

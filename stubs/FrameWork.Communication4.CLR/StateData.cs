@@ -10,7 +10,7 @@ namespace FrameWork.Communication4.CLR
     /// shares what is published: <see cref="ChangedAndSync"/> publishes the builder, <see cref="Sync"/>
     /// reads the last published state back into it. Nothing arrives from outside the process.
     /// </summary>
-    public class StateData<T> where T : IBuilderLite
+    public class StateData<T> : IDisposable where T : IBuilderLite
     {
         private readonly string m_name;
         private readonly IBuilderLite m_data;
@@ -114,6 +114,22 @@ namespace FrameWork.Communication4.CLR
                     }
                 }
                 return true;
+            }
+        }
+
+        /// <summary>
+        /// Lets go of the state: this holder's callback is told of no more changes. What was
+        /// published stays for the other holders of the name.
+        /// </summary>
+        public void Dispose()
+        {
+            if (m_callback == null)
+            {
+                return;
+            }
+            lock (SharedState.Lock)
+            {
+                SharedState.Get(m_name).Callbacks.RemoveAll(reference => !reference.TryGetTarget(out ICallbackInterface callback) || callback == m_callback);
             }
         }
 

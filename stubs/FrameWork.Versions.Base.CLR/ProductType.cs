@@ -175,5 +175,7 @@ namespace FrameWork.Versions.Base.CLR
         HLC,
         Canvas,
         Director,
+        // The recorder (061) asks for this product.
+        APM,
     }
 }

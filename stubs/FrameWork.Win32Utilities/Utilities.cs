@@ -1,4 +1,4 @@
-// Replacement for FrameWork.Win32Utilities' debug output (FrameworkDebugOutput), written from its callers; stand-in for its native hardware probe (HasZennoNiaHardware: no product hardware is here, so none is found).
+// Replacement for FrameWork.Win32Utilities' debug output (FrameworkDebugOutput), written from its callers; stand-in for its native hardware probe (HasZennoNiaHardware: no product hardware is here, so none is found) and for its native record-level tag (SetRecordLevel: nothing is written).
 using System.Diagnostics;
 
 namespace FrameWork.Win32Utilities
@@ -25,6 +25,14 @@ namespace FrameWork.Win32Utilities
         public static bool HasZennoNiaHardware()
         {
             return false;
+        }
+
+        /// <summary>
+        /// Tags a recording with the level (in dB) its audio was recorded at; the native writer is
+        /// not here, so the file is left as it is.
+        /// </summary>
+        public static void SetRecordLevel(string recordPath, float levelDb)
+        {
         }
     }
 }

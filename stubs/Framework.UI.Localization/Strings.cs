@@ -75,5 +75,14 @@ namespace Framework.UI.Localization
         public static string NoPlaylistHostsFound => nameof(NoPlaylistHostsFound);
         public static string NoPlaylistsAvailable => nameof(NoPlaylistsAvailable);
         public static string TranscodeError => nameof(TranscodeError);
+        public static string Preview => nameof(Preview);
+        public static string Program => nameof(Program);
+        public static string DrivePreFatalMessage => nameof(DrivePreFatalMessage);
+        public static string DriveNotReadyMessage => nameof(DriveNotReadyMessage);
+        public static string DriveFatalErrorMessage => nameof(DriveFatalErrorMessage);
+        public static string DriveSpaceWarning => nameof(DriveSpaceWarning);
+        public static string CaptureAppRecordingErrorMessage => nameof(CaptureAppRecordingErrorMessage);
+        public static string IpCameraSourceRecordingErrorMessage => nameof(IpCameraSourceRecordingErrorMessage);
+        public static string HEVCRecordingErrorMessage => nameof(HEVCRecordingErrorMessage);
     }
 }

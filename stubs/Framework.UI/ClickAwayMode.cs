@@ -9,6 +9,8 @@ namespace Framework.UI
         Ignore,
         NoEffect,
         Normal,
-        MouseClick
+        MouseClick,
+        // A left click outside closes the dialog (061's recorder options).
+        Left
     }
 }

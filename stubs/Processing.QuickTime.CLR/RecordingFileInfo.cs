@@ -44,6 +44,23 @@ namespace Processing.QuickTime.CLR
             return 0;
         }
 
+        /// <summary>
+        /// Frames recorded so far; without the engine none is known.
+        /// </summary>
+        public long NumberOfFrames()
+        {
+            return 0;
+        }
+
+        /// <summary>
+        /// Writes the picture of the frame to the image file; without the engine nothing is written
+        /// and false is returned.
+        /// </summary>
+        public bool RenderIcon(string imagePath, int frame)
+        {
+            return false;
+        }
+
         public void Dispose()
         {
         }

@@ -54,7 +54,7 @@ namespace Components.UI.Record.Models
 
         #region Constructors
 
-        public NDIStandaloneRecorder(IRecordService recordService, DataLinkDataProvider dtp, IRecordRow row, int index, Column column = null)
+        public NDIStandaloneRecorder(IRecordService recordService, DataLinkDataProvider dtp, RecordRow row, int index, Column column = null)
         {
             _dtp = dtp;
             RecordService = recordService;
@@ -179,7 +179,7 @@ namespace Components.UI.Record.Models
             }
         }
 
-        public IRecordRow Row { get; private set; }
+        public RecordRow Row { get; private set; }
 
         public IList<IRecordSource> Sources { get; private set; }
 
@@ -325,7 +325,7 @@ namespace Components.UI.Record.Models
                             var columnOffset = Column.ColumnIndex - firstInSameRow.ColumnIndex;
 
                             // SDI INPUT
-                            if (Column.Type == Constants.ColumnType.SDI)
+                            if (Column.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.SDI)
                             {
                                 string hostForConst = host;
                                 var input = RecordService?.InputConfigPanel?.NetoutInputClones?.Count > columnOffset ? RecordService?.InputConfigPanel?.NetoutInputClones?[columnOffset] as Framework.UI.Video.Network.Output.Output : null;
@@ -337,7 +337,7 @@ namespace Components.UI.Record.Models
                             }
 
                             // DDR INPUT
-                            if (Column.Type == Constants.ColumnType.DDR)
+                            if (Column.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.DDR)
                             {
                                 var input = RecordService?.InputConfigPanel?.NetoutDDRClones?.Count > columnOffset ? RecordService?.InputConfigPanel?.NetoutDDRClones?[columnOffset] as Framework.UI.Video.Network.Output.Output : null;
                                 if (input != null)
