@@ -108,12 +108,46 @@ namespace Components.UI.Config
             Default = FrameTemplate + (1 << 24),
             SessionFolder = Default + (1 << 24),
             Effect = SessionFolder + (1 << 24),
+            // The launchers' names for kinds above (039, 060).
+            Session = Sessions,
+            SESSIONROOT = Sessions,
+            Clips = VideoClip,
+            Stills = Still,
+            Image = Still,
+            SoundAndMusic = AudioClip,
+            Title = TitleSchedule,
+            Macro = Macros,
+            PSDParts = Photoshop,
+            XD_CONFIG = CONFIG,
+            Effects = Effect,
+            Masks = Effect + (1 << 24),
+            Preset = Masks + (1 << 24),
+            Browse = Preset + (1 << 24),
+            Extra = Browse + (1 << 24),
+            SavedStreamsShortcut = Extra + (1 << 24),
+            Backups = SavedStreamsShortcut + (1 << 24),
+            // The live text projects (039 reads them under both names).
+            ExportDir = Backups + (1 << 24),
+            LT_Projects = ExportDir,
+            // The speed edit projects (039 reads them under both names).
+            ReviewDir = ExportDir + (1 << 24),
+            SE_Projects = ReviewDir,
+            // 060's names: its sessions folder, its configuration folder, and the folders for
+            // DataLink data, watch folders and the App Desktop.
+            XDSessions = Sessions,
+            SessionBrowserPath = Sessions,
+            COMMON_CONFIGURATION = CONFIG,
+            COMMON_DATA = ReviewDir + (1 << 24),
+            WatchFolder = COMMON_DATA + (1 << 24),
+            WatchFolderLiveData = WatchFolder + (1 << 24),
+            VirtualDesktop = WatchFolderLiveData + (1 << 24),
+            // The user's documents folder, where 060 keeps its session presets.
+            UserDocuments = VirtualDesktop + (1 << 24),
             // The DDR's clip kinds and content flags (027 names each kind in several ways): video,
             // still and title clips are the media browser's categories, audio and transitions the
             // folder kinds; fades, stingers, filters, sources and shows are kinds of their own.
             NONE = None,
             MEDIA = VideoClip,
-            Clips = VideoClip,
             Clip = VideoClip,
             video = VideoClip,
             disk = VideoClip,
@@ -121,19 +155,18 @@ namespace Components.UI.Config
             // 061's grabs go to the stills' capture folders under this name (their fallback is
             // Stills\Capture).
             Desktop = Still,
-            Stills = Still,
             StillImage = Still,
             graphic = Still,
             TITLE = TitleSchedule,
             Titles = TitleSchedule,
-            Title = TitleSchedule,
             title = TitleSchedule,
             AUDIO = Audio,
             TRANS = Transitions,
             Transition = Transitions,
             transition = Transitions,
-            Still2 = Effect + (1 << 24),
-            Fade = Still2 + (1 << 24),
+            Still2 = UserDocuments + (1 << 24),
+            // The int range ends here: the kinds go on from its lowest value.
+            Fade = unchecked(Still2 + (1 << 24)),
             Stinger = Fade + (1 << 24),
             Filter = Stinger + (1 << 24),
             Source = Filter + (1 << 24),
@@ -181,6 +214,20 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// The folders of one session's media: the session's folder in each folder of the kind
+        /// SessionDirs (the configuration's tag "session_dirs"), without a trailing separator.
+        /// </summary>
+        public static string[] GetSessionSearchPaths(string sessionName)
+        {
+            var paths = new List<string>();
+            foreach (string directory in GetDirectories(ShortcutType.SessionDirs))
+            {
+                paths.Add(Path.Combine(directory, sessionName));
+            }
+            return paths.ToArray();
+        }
+
+        /// <summary>
         /// A copy of the folders of the kind, in order; empty when none are known.
         /// </summary>
         public static List<string> GetDirectories(ShortcutType type)
@@ -216,6 +263,14 @@ namespace Components.UI.Config
         public static string GetImportDirectory(ShortcutType type)
         {
             return SubDirectory(GetFirstDirectory(type), "Import");
+        }
+
+        /// <summary>
+        /// The folder that the replay product's imports of the kind go to: as GetImportDirectory.
+        /// </summary>
+        public static string Get3PlayImportDirectory(ShortcutType type)
+        {
+            return GetImportDirectory(type);
         }
 
         /// <summary>
