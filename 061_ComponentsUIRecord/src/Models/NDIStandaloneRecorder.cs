@@ -723,7 +723,7 @@ namespace Components.UI.Record.Models
         }
 
         // Escape a value placed between quotes on the recorder's command line
-        private static string EscapeArgument(string value)
+        internal static string EscapeArgument(string value)
         {
             if (string.IsNullOrEmpty(value))
                 return value;
