@@ -77,10 +77,11 @@ namespace Framework.UI.Localization
         public static string TranscodeError => nameof(TranscodeError);
         public static string Preview => nameof(Preview);
         public static string Program => nameof(Program);
-        public static string DrivePreFatalMessage => nameof(DrivePreFatalMessage);
-        public static string DriveNotReadyMessage => nameof(DriveNotReadyMessage);
-        public static string DriveFatalErrorMessage => nameof(DriveFatalErrorMessage);
-        public static string DriveSpaceWarning => nameof(DriveSpaceWarning);
+        // Recording-drive warnings; {0} is the drive, {1} the recorders stopped (1-based, "1,3").
+        public static string DrivePreFatalMessage => nameof(DrivePreFatalMessage) + " {0}";
+        public static string DriveNotReadyMessage => nameof(DriveNotReadyMessage) + " {0} {1}";
+        public static string DriveFatalErrorMessage => nameof(DriveFatalErrorMessage) + " {0} {1}";
+        public static string DriveSpaceWarning => nameof(DriveSpaceWarning) + " {0}";
         public static string CaptureAppRecordingErrorMessage => nameof(CaptureAppRecordingErrorMessage);
         public static string IpCameraSourceRecordingErrorMessage => nameof(IpCameraSourceRecordingErrorMessage);
         public static string HEVCRecordingErrorMessage => nameof(HEVCRecordingErrorMessage);
