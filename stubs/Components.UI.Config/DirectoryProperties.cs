@@ -143,6 +143,11 @@ namespace Components.UI.Config
             VirtualDesktop = WatchFolderLiveData + (1 << 24),
             // The user's documents folder, where 060 keeps its session presets.
             UserDocuments = VirtualDesktop + (1 << 24),
+            // 002's still snapshots (its App points them at C:\Media\Stills): the grabs kind; and
+            // the title images that its new sessions offer (the last number that bits 24 to 29
+            // give).
+            SNAPSHOT = Grabs,
+            NewSessionHlcBackgroundImages = UserDocuments + (1 << 24),
             // The DDR's clip kinds and content flags (027 names each kind in several ways): video,
             // still and title clips are the media browser's categories, audio and transitions the
             // folder kinds; fades, stingers, filters, sources and shows are kinds of their own.
@@ -164,9 +169,9 @@ namespace Components.UI.Config
             TRANS = Transitions,
             Transition = Transitions,
             transition = Transitions,
-            Still2 = UserDocuments + (1 << 24),
             // The int range ends here: the kinds go on from its lowest value.
-            Fade = unchecked(Still2 + (1 << 24)),
+            Still2 = unchecked(NewSessionHlcBackgroundImages + (1 << 24)),
+            Fade = Still2 + (1 << 24),
             Stinger = Fade + (1 << 24),
             Filter = Stinger + (1 << 24),
             Source = Filter + (1 << 24),
