@@ -18,7 +18,6 @@ using System.Windows.Documents;
 using System.Windows.Threading;
 using System.Xml.Linq;
 
-using Shell32;
 
 using Components.UI.CG;
 using Components.UI.Config;
@@ -32,6 +31,8 @@ using Framework.UI;
 using Framework.UI.Video.Switcher.PlaybackSettings;
 using FrameWork.Communication3.CLR;
 using FrameWork.Versions.CLR;
+using Components.UI.FileBrowsers;
+using Shell32;
 
 namespace Components.UI.Switcher
 {
@@ -1943,7 +1944,7 @@ namespace Components.UI.Switcher
         {
             if (_fbDataItem != null && _fbDataItem.IsHtml)
             {
-                WebBrowser.Controller.OpenWebBrowser(Application.Current.MainWindow, BufferNumber - 1, _fbDataItem.Filename, _fbDataItem.HtmlWidth, _fbDataItem.HtmlHeight, _fbDataItem.HtmlPortrait);
+                WebBrowser.Controller.OpenWebBrowser(Application.Current.MainWindow, BufferNumber - 1, _fbDataItem.Filename, _fbDataItem.HtmlWidth, _fbDataItem.HtmlHeight, _fbDataItem.HtmlPortrait, false);
             }
         }
 
@@ -2446,7 +2447,7 @@ namespace Components.UI.Switcher
                     if (_compilerProcess.ExitCode == 0)
                     {
                         string msg = string.Format("{0} import as effect complete.", Path.GetFileName(srcfile));
-                        NotificationSystem.Instance.AddMessage(msg, destFile, new Thumbnail(destFile, true), false, false);
+                        NotificationSystem.Instance.AddMessage(msg, PriorityLevel.Low, destFile, null);
                         // When the compile succeeds, the generated effect replaces the buffer's
                         // content.
                         PresetAssign(0, destFile, true);

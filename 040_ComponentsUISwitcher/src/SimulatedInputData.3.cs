@@ -1,10 +1,7 @@
 using Components.UI.Controls;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.VideoControls;
-using FrameWork.Communication.CLR;
 using FrameWork.Data.CLR;
-using FrameWork.Data.CLR.Comparison;
-using FrameWork.Data.CLR.Structures;
 using System;
 using System.Linq;
 using System.Security.Cryptography;

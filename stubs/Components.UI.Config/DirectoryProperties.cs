@@ -148,6 +148,18 @@ namespace Components.UI.Config
             // give).
             SNAPSHOT = Grabs,
             NewSessionHlcBackgroundImages = UserDocuments + (1 << 24),
+            // Kinds past the 63 that bit 30 numbers set bit 31 instead, numbered in bits 24 to 30
+            // the same way (still clear of the category bits). 040's: the frame buffers' media
+            // folder, the shortcut (macro) folders, and the kinds of source item a frame buffer
+            // takes from the clipboard; 028's: the folder shared by every session of the
+            // machine. 028's ActiveSession is the folder that holds the sessions' own folders.
+            FrameBufferMedia = unchecked((int)0x80000000) + (1 << 24),
+            ShortCuts = FrameBufferMedia + (1 << 24),
+            NDIVideoSender = ShortCuts + (1 << 24),
+            VideoSourceNdi = NDIVideoSender + (1 << 24),
+            VideoSourceScreenCapture = VideoSourceNdi + (1 << 24),
+            SharedSystem = VideoSourceScreenCapture + (1 << 24),
+            ActiveSession = Sessions,
             // The DDR's clip kinds and content flags (027 names each kind in several ways): video,
             // still and title clips are the media browser's categories, audio and transitions the
             // folder kinds; fades, stingers, filters, sources and shows are kinds of their own.
@@ -169,8 +181,8 @@ namespace Components.UI.Config
             TRANS = Transitions,
             Transition = Transitions,
             transition = Transitions,
-            // The int range ends here: the kinds go on from its lowest value.
-            Still2 = unchecked(NewSessionHlcBackgroundImages + (1 << 24)),
+            // Past 040's and 028's kinds with bit 31 set.
+            Still2 = SharedSystem + (1 << 24),
             Fade = Still2 + (1 << 24),
             Stinger = Fade + (1 << 24),
             Filter = Stinger + (1 << 24),

@@ -63,7 +63,7 @@ namespace Components.UI.Controls
         /// <summary>
         /// The whole number that the text gives, spaces around it allowed; 0 when it gives none.
         /// </summary>
-        public static int ToInteger(string value)
+        public static int ToInteger(this string value)
         {
             int.TryParse(value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out int result);
             return result;
@@ -149,18 +149,6 @@ namespace Components.UI.Controls
             return value == 0 || double.IsNaN(value);
         }
     
-
-        /// <summary>
-        /// The text cut to at most length characters.
-        /// </summary>
-        public static string Truncate(this string value, int length)
-        {
-            if (value == null || value.Length <= length)
-            {
-                return value;
-            }
-            return value.Substring(0, Math.Max(0, length));
-        }
 
         /// <summary>
         /// The attribute's value converted to T (invariant culture); false, with the default,

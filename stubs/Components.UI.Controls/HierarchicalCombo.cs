@@ -20,6 +20,27 @@ namespace Components.UI.Controls
         /// </summary>
         public string SuperimposedLable { get; set; }
 
+        public static readonly DependencyProperty OverlayLabelTextProperty = DependencyProperty.Register("OverlayLabelText", typeof(string), typeof(HierarchicalCombo));
+
+        /// <summary>A label shown over the combo (a colour group's source), with its colour.</summary>
+        public string OverlayLabelText
+        {
+            get { return (string)GetValue(OverlayLabelTextProperty); }
+            set { SetValue(OverlayLabelTextProperty, value); }
+        }
+
+        public System.Windows.Media.Brush OverlayLabelColor { get; set; }
+
+        /// <summary>The number of top-level entries.</summary>
+        public int ItemsCount => Items.Count;
+
+        /// <summary>The chosen menu item.</summary>
+        public new MenuItem SelectedItem
+        {
+            get { return base.SelectedItem as MenuItem; }
+            set { base.SelectedItem = value; }
+        }
+
         /// <summary>
         /// Removes every category and item.
         /// </summary>
@@ -54,11 +75,6 @@ namespace Components.UI.Controls
         }
 
         private readonly System.Collections.Generic.HashSet<MenuItem> _notSelectable = new System.Collections.Generic.HashSet<MenuItem>();
-
-        /// <summary>
-        /// The number of top-level entries, separators included.
-        /// </summary>
-        public int ItemsCount => Items.Count;
 
         public static readonly DependencyProperty FormatStringProperty =
             DependencyProperty.Register(nameof(FormatString), typeof(string), typeof(HierarchicalCombo), new PropertyMetadata(null));
@@ -126,7 +142,7 @@ namespace Components.UI.Controls
             if (e.AddedItems.Count == 1 && e.AddedItems[0] is MenuItem added && _notSelectable.Contains(added))
             {
                 // Not a choice: put the previous choice back.
-                SelectedItem = e.RemovedItems.Count == 1 ? e.RemovedItems[0] : null;
+                base.SelectedItem = e.RemovedItems.Count == 1 ? e.RemovedItems[0] : null;
                 return;
             }
             base.OnSelectionChanged(e);

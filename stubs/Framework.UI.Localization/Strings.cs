@@ -85,5 +85,8 @@ namespace Framework.UI.Localization
         public static string CaptureAppRecordingErrorMessage => nameof(CaptureAppRecordingErrorMessage);
         public static string IpCameraSourceRecordingErrorMessage => nameof(IpCameraSourceRecordingErrorMessage);
         public static string HEVCRecordingErrorMessage => nameof(HEVCRecordingErrorMessage);
+        public static string Black => nameof(Black);
+        public static string CaptureAppNDIOutputWarningMessage => nameof(CaptureAppNDIOutputWarningMessage);
+        public static string Configure_Ell => nameof(Configure_Ell);
     }
 }

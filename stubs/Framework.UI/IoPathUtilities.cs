@@ -124,32 +124,18 @@ namespace Framework.UI
             }
             return null;
         }
-    
 
-        /// <summary>
-        /// Compares two paths as the file system sees them: full paths, without regard to case or
-        /// a trailing separator. 0 when they name the same file.
-        /// </summary>
-        public static int ComparePaths(string path1, string path2)
+        /// <summary>Compares two file paths as the file system does on Windows (full paths, case ignored); 0 when they name the same file.</summary>
+        public static int ComparePaths(string path, string other)
         {
-            return string.Compare(NormalizePath(path1), NormalizePath(path2), StringComparison.OrdinalIgnoreCase);
-        }
-
-        private static string NormalizePath(string path)
-        {
-            if (string.IsNullOrEmpty(path))
+            if (string.IsNullOrEmpty(path) || string.IsNullOrEmpty(other))
+                return string.Compare(path, other, System.StringComparison.OrdinalIgnoreCase);
+            string Normalize(string p)
             {
-                return string.Empty;
+                try { return System.IO.Path.GetFullPath(p).TrimEnd('\\', '/'); }
+                catch (System.Exception) { return p.TrimEnd('\\', '/'); }
             }
-            try
-            {
-                path = Path.GetFullPath(path);
-            }
-            catch (Exception)
-            {
-                // not a valid path: compared as written
-            }
-            return path.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            return string.Compare(Normalize(path), Normalize(other), System.StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
