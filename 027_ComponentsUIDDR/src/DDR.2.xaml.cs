@@ -26,8 +26,6 @@ using Components.UI.PTZ;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Shortcuts;
 using Components.UI.Styles;
-using Components.UI.Switcher.Services.EventArgs;
-using Components.UI.Switcher.SwitcherPanes.Interfaces.Entities;
 using Components.UI.VideoControls;
 using Components.UI.VideoControls.PresetDock;
 using Framework.UI;

@@ -30,6 +30,8 @@ using Components.UI.DDR.Interfaces;
 
 namespace Components.UI.DDR
 {
+    using Utilities = FrameWork.Win32Utilities.Utilities;
+
     /// <summary>
     /// Interaction logic for DDR.xaml
     /// </summary>
@@ -663,12 +665,12 @@ namespace Components.UI.DDR
         }
 
         /// <summary>
-        /// Only GEMINI_1 events are handled, and only while no display is active, so a reconnect
+        /// Only connect events are handled, and only while no display is active, so a reconnect
         /// does not reset flags that are already in use.
         /// </summary>
         private void OnGeminiConnectionChanged(object s, Components.UI.Switcher.GeminiEventArgs e)
         {
-            if (e.GeminiConnected == GeminiEventArgs.Geminis.GEMINI_1 && SurfacePlayaFlag == SurfaceDisplay.None)
+            if (e.GeminiConnected == GeminiEventArgs.Geminis.Connected && SurfacePlayaFlag == SurfaceDisplay.None)
                 SetGeminiFlags();
         }
 

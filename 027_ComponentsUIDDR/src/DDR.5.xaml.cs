@@ -14,7 +14,6 @@ using FrameWork.Win32Utilities;
 using Framework.UI;
 using System.Windows.Automation;
 using System.Linq;
-using SIDD = Components.UI.Switcher.SimulatedInputDataDefs;
 using Components.UI.Macros;
 using Ionic.Zip;
 using Components.UI.FileBrowsers;

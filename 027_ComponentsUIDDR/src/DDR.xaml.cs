@@ -37,7 +37,6 @@ using Components.UI.Controls.Utilities;
 using FrameWork.Versions.CLR;
 using System.Media;
 
-using MissionControlHotspotEventArgs = Components.UI.Switcher.MissionControlHotspotEventArgs;
 using Framework.UI.Localization;
 
 
@@ -141,7 +140,7 @@ namespace Components.UI.DDR
 			// yet.
 			Switcher.Switcher.GeminiChanged += (s, e) =>
 			{
-				if (e.GeminiConnected == GeminiEventArgs.Geminis.Gemini && SurfacePlayaFlag == SurfaceDisplay.None)
+				if (e.GeminiConnected == GeminiEventArgs.Geminis.Connected && SurfacePlayaFlag == SurfaceDisplay.None)
 				{
 					SetGeminiFlags();
 				}
@@ -432,13 +431,13 @@ namespace Components.UI.DDR
 				// and DDR as the column's active source.
 				double fieldOffsetVal = Convert.ToDouble(fieldOffsetValueWrapper.Value.Split(',')[0]);
 				// Reset to Idle if disabled for, must be AFTER DDR updates
-				if (column.DdrActiveSource != Column.ActiveSource.IDLE && fieldOffsetVal < 0.5)
+				if (column.DdrActiveSource != Column.ActiveSource.None && fieldOffsetVal < 0.5)
 				{
-					column.DdrActiveSource = Column.ActiveSource.IDLE;
+					column.DdrActiveSource = Column.ActiveSource.None;
 				}
-				else if (column.DdrActiveSource != Column.ActiveSource.DDR && fieldOffsetVal >= 0.5)
+				else if (column.DdrActiveSource != Column.ActiveSource.SourceA && fieldOffsetVal >= 0.5)
 				{
-					column.DdrActiveSource = Column.ActiveSource.DDR;
+					column.DdrActiveSource = Column.ActiveSource.SourceA;
 				}
 			}
 		}
@@ -726,7 +725,7 @@ namespace Components.UI.DDR
 					}
 					if (Model.PlayingPreset.SingleClipEnabled || aiManuallyOff)
 					{
-						Model.DoTransport(Components.UI.Switcher.Constants.TransportType.Forward, true, false, autoPlayClip);
+						Model.DoTransport(1, true, false, autoPlayClip);
 					}
 					Model.Pause();
 				}

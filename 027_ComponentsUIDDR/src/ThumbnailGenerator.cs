@@ -271,7 +271,7 @@ namespace Components.UI.DDR
                                     }
                                     else
                                     {
-                                        res.Add(new KeyValuePair<ClipPanel, ImageSource>(item.ClipPanel, await Framework.UI.ThumbnailGenerator.GenerateThumbnail_DontUseMe_LegacyAsync(item.ClipPath, 210)));
+                                        res.Add(new KeyValuePair<ClipPanel, ImageSource>(item.ClipPanel, await Components.UI.FileBrowsers.ThumbnailGenerator.GenerateThumbnail_DontUseMe_LegacyAsync(item.ClipPath, 210)));
                                     }
                                 }
                             }

@@ -22,7 +22,9 @@ namespace Components.UI.Switcher
         SourceASource, SourceBSource, SourceCSource, SourceDSource, Dsk1Source, Dsk2Source, Dsk3Source, Dsk4Source,
         BkgdTBarPos, Dsk1TBarPos, Dsk2TBarPos, Dsk3TBarPos, Dsk4TBarPos, FtbTBarPos,
         BkgdTBarSpd, Dsk1TBarSpd, Dsk2TBarSpd, Dsk3TBarSpd, Dsk4TBarSpd, FtbTBarSpd,
-        Dsk1UpdateWithTransition, Dsk2UpdateWithTransition, Dsk3UpdateWithTransition, Dsk4UpdateWithTransition
+        Dsk1UpdateWithTransition, Dsk2UpdateWithTransition, Dsk3UpdateWithTransition, Dsk4UpdateWithTransition,
+        // A DDR's field offset (027 reads which player is active from it).
+        FieldOffsetRound
     }
 
     /// <summary>

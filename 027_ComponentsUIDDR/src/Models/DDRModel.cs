@@ -739,7 +739,7 @@ namespace Components.UI.DDR.Models
             var usercol = col[DDRIndex];
             if (usercol == null) return;
 
-            if (usercol.DdrActiveSource == Switcher.Column.ActiveSource.Player_B) return;
+            if (usercol.DdrActiveSource == Switcher.Column.ActiveSource.SourceB) return;
 
             var itemPath = PlayingPreset.PlayingClip.Path;
             var sessionDir = Path.Combine(SessionHandler.GetSessionHandler().GetDirectory(), string.Format("presets\\{0}\\thumbnails", Name));

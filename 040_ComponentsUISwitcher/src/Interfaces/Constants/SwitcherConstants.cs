@@ -28,6 +28,20 @@ namespace Components.UI.Switcher.Interfaces.Constants
         Count,
         Source = HardwareInput,
         VideoSource = Network,
+        // The names the DDR (027) and the recorder (061) give: SDI inputs are the hardware inputs,
+        // the system DDRs and a DDR's own column the DDR kind, M/E columns the virtual inputs (the
+        // re-entrant mixes), overlay columns the frame buffers. The grab menus' image stores,
+        // graphics stores and M/E frame buffers are kinds that none of the engine's input types
+        // (ColumnList's map) gives, so they have no columns.
+        SDI = HardwareInput,
+        SystemDDR = DDR,
+        DDRColumn = DDR,
+        ME = VirtualInput,
+        MEColumn = VirtualInput,
+        Overlay = FrameBuffer,
+        ImageStore = Count + 1,
+        GfxStore,
+        ME_FrameBuffer,
     }
 
     /// <summary>Which switcher input list a column's input number belongs to.</summary>
