@@ -26,6 +26,8 @@ using Framework.UI.Localization;
 
 namespace Components.UI.Record.Models
 {
+    using Utilities = FrameWork.Win32Utilities.Utilities;
+
     // used for streaming to stand-alone NDIRecording app
     public class NDIStandaloneRecorder : IRecorder, INotifyPropertyChanged, IAnglesSupporter
     {
