@@ -255,7 +255,7 @@ namespace Components.UI.PTZ.Models
 
 				// Publishes the selection as a one-bit mask, for example index 3 gives 8; index -1
 				// gives 0.5, which Convert rounds to 0.
-				Shortcuts.Shortcuts.GetShortcuts().SetState("ptzs_delegate_flags", PtzSelection.CameraMask(value));
+				Shortcuts.Shortcuts.GetShortcuts().SetState("ptzs_delegate_flags", Convert.ToInt64(Math.Pow(2, value)));
 			}
 		}
 		public Camera SelectedCamera
@@ -329,17 +329,22 @@ namespace Components.UI.PTZ.Models
 			try { feedback = (string)fb.Value; }
 			catch { return; }
 
-			int? input = PtzSelection.ParseInputFeedback(feedback);
-			if (input == null)
+			if (feedback == null)
 				return;
-			int index = input.Value;
+
+			if (!feedback.StartsWith("input", StringComparison.OrdinalIgnoreCase))
+				return;
+
+			int index;
+			if (!int.TryParse(feedback.Remove(0, "input".Length), out index))
+				return;
 
 			for (int s = 0; s < Cameras.Count; s++)
 			{
 				if (Cameras[s].IsEnabled && Cameras[s].InputIndex == index - 1)
 				{
 					CameraIndex = s;
-					Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut("ptzs_delegate_flags", PtzSelection.CameraMask(s));
+					Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut("ptzs_delegate_flags", Convert.ToInt64(Math.Pow(2, s)));
 					return;
 				}
 			}
@@ -364,7 +369,14 @@ namespace Components.UI.PTZ.Models
 			if (feedback < 0)
 				return;
 
-			CameraIndex = PtzSelection.CameraIndexFromMask(feedback, Cameras.Count);
+			var cam_index = -1;
+			for (int s = 0; s < Cameras.Count; s++)
+			{
+				if (((long)Math.Pow(2, s) & feedback) > 0)
+					cam_index = s;
+			}
+
+			CameraIndex = cam_index;
 		}
 
 		Framework.UI.Video.WebServer.PageDictionary _PageDictionary;

@@ -97,10 +97,61 @@ namespace Components.UI.PTZ.Models
 		/// </summary>
 		public string GenerateThumbnailPath()
 		{
-			return PtzThumbnailPaths.Generate(Camera.GlobalId, Camera.Index, Index,
-				DirectoryProperties.GetFirstDirectory(DirectoryProperties.ShortcutType.SharedSystem),
-				DirectoryProperties.GetFirstDirectory(DirectoryProperties.ShortcutType.ActiveSession),
-				SessionHandler.GetSessionHandler().GetSessionName());
+			var global_id = Camera.GlobalId;
+			if (global_id != null)
+			{
+				var dir_ext = "";
+
+				var invalid_char = Path.GetInvalidFileNameChars();
+
+				for (int i = 0; i < global_id.Length; i++)
+				{
+					string n = global_id[i];
+
+					if (String.IsNullOrEmpty(n))
+						continue;
+
+					{
+						int n_number = 0;
+
+						// check to see if n is an integer
+						if (String.IsNullOrEmpty(n) || !int.TryParse(n, out n_number) || n_number != Camera.Index)
+						{
+							foreach (char c in invalid_char)
+								n = n.Replace(c, '-');
+
+							dir_ext = Path.Combine(dir_ext, n);
+						}
+					}
+				}
+
+				if (!String.IsNullOrEmpty(dir_ext))
+				{
+					var ret = Path.Combine(DirectoryProperties.GetFirstDirectory(DirectoryProperties.ShortcutType.SharedSystem),
+										String.Format("Ptz\\{0}\\{1}.png",
+										dir_ext, Index));
+					if (!File.Exists(ret))
+					{
+						var f = ret.Replace(".png", ".jpg");
+						if (File.Exists(f))
+							ret = f;
+					}
+					return ret;
+				}
+			}
+
+			var output = Path.Combine(DirectoryProperties.GetFirstDirectory(DirectoryProperties.ShortcutType.ActiveSession),
+				String.Format("{0}\\Ptz\\{1}\\{2}.png",
+							SessionHandler.GetSessionHandler().GetSessionName(),
+							Camera.Index,
+							Index));
+			if (!File.Exists(output))
+			{
+				var f = output.Replace(".png", ".jpg");
+				if (File.Exists(f))
+					output = f;
+			}
+			return output;
 		}
 
 		public void LoadMetadata()
@@ -115,13 +166,19 @@ namespace Components.UI.PTZ.Models
 
 			try
 			{
-				if (!PtzPresetMetadata.Load(path, out string alias, out string comment))
+				var meta_path = path + ".xml";
+
+				if (!File.Exists(meta_path))
 					return;
 
-				if (alias != null)
-					Alias = alias;
-				if (comment != null)
-					Comment = comment;
+				var doc = XElement.Load(meta_path);
+
+				var alias_elem = doc.Element("alias");
+				if (alias_elem != null)
+					Alias = alias_elem.Value.ToString();
+				var comment_elem = doc.Element("comment");
+				if (comment_elem != null)
+					Comment = comment_elem.Value.ToString();
 			}
 			catch { }
 			finally
@@ -141,7 +198,15 @@ namespace Components.UI.PTZ.Models
 
 			try
 			{
-				PtzPresetMetadata.Save(path, Alias, Comment);
+				string meta_path = path;
+
+				var directory = Path.GetDirectoryName(meta_path);
+				if (!Directory.Exists(directory))
+					Directory.CreateDirectory(directory);
+				new XElement("metadata",
+						new XElement("alias", Alias ?? String.Empty),
+						new XElement("comment", Comment ?? String.Empty)
+					).Save(meta_path + ".xml");
 			}
 			catch (Exception) { }
 		}
