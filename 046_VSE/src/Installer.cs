@@ -1096,8 +1096,38 @@ namespace VSE
                 // All #define lines are written before the template text, so the template can
                 // refer to every one of them. The template is appended exactly as it was loaded
                 // from the resource.
-                InstallScript.Write(tempdir + @"\" + @"InstallScript.iss", InstallerEffectName, InstallerCompanyName, InstallerURL, outputdirectory, outputname,
-                    InstallerDefaultBackground, InstallerDefaultEULA, tempEULAname, InstallerDefaultReadMe, tempREADMEname, InstallerDefaultIcon, InstallerTemplate);
+                StreamWriter iss = File.CreateText(tempdir + @"\" + @"InstallScript.iss");
+                // Values go between double quotes exactly as typed, with no escaping.
+                iss.WriteLine(@"#define ZennoNiaAppName """ + InstallerEffectName + @"""");
+                iss.WriteLine(@"#define ZennoNiaMyAppVerName """ + InstallerEffectName + @"""");
+                // A new GUID is made on every build, so each generated installer gets a different
+                // AppId. Braces are added around the GUID text.
+                iss.WriteLine(@"#define ZennoNiaAppId_raw """ + @"{" + Guid.NewGuid().ToString() + @"}""");
+                iss.WriteLine(@"#define ZennoNiaAppPublisher """ + InstallerCompanyName + @"""");
+                iss.WriteLine(@"#define ZennoNiaAppURL """ + InstallerURL + @"""");
+                iss.WriteLine(@"#define ZennoNiaOutputDir """ + outputdirectory + @"""");
+                iss.WriteLine(@"#define ZennoNiaOutputName """ + outputname + @"""");
+                // This is the literal folder text; it has the same value as EFFECTLOCATION.
+                iss.WriteLine(@"#define ZennoNiaTCDir """ + @"Effects\LiveSets" + @"""");
+                if (!InstallerDefaultBackground)
+                {
+                    iss.WriteLine(@"#define UseCustomBackground 1");
+                }
+
+                if (!InstallerDefaultEULA)
+                {
+                    iss.WriteLine(@"#define ZennoNiaLicense " + @"""" + tempEULAname + @"""");
+                }
+                if (!InstallerDefaultReadMe)
+                {
+                    iss.WriteLine(@"#define ZennoNiaReadme " + @"""" + tempREADMEname + @"""");
+                }
+                if (!InstallerDefaultIcon)
+                {
+                    iss.WriteLine(@"#define ZennoNiaIcon " + @"""" + @"InstallIcon.ico" + @"""");
+                }
+                iss.Write(InstallerTemplate);
+                iss.Close();
             }
             catch { return; }
 
