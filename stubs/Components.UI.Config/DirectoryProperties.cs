@@ -159,7 +159,36 @@ namespace Components.UI.Config
             VideoSourceNdi = NDIVideoSender + (1 << 24),
             VideoSourceScreenCapture = VideoSourceNdi + (1 << 24),
             SharedSystem = VideoSourceScreenCapture + (1 << 24),
-            ActiveSession = Sessions
+            ActiveSession = Sessions,
+            // The DDR's clip kinds and content flags (027 names each kind in several ways): video,
+            // still and title clips are the media browser's categories, audio and transitions the
+            // folder kinds; fades, stingers, filters, sources and shows are kinds of their own.
+            NONE = None,
+            MEDIA = VideoClip,
+            Clip = VideoClip,
+            video = VideoClip,
+            disk = VideoClip,
+            STILL = Still,
+            // 061's grabs go to the stills' capture folders under this name (their fallback is
+            // Stills\Capture).
+            Desktop = Still,
+            StillImage = Still,
+            graphic = Still,
+            TITLE = TitleSchedule,
+            Titles = TitleSchedule,
+            title = TitleSchedule,
+            AUDIO = Audio,
+            TRANS = Transitions,
+            Transition = Transitions,
+            transition = Transitions,
+            // Past 040's and 028's kinds with bit 31 set.
+            Still2 = SharedSystem + (1 << 24),
+            Fade = Still2 + (1 << 24),
+            Stinger = Fade + (1 << 24),
+            Filter = Stinger + (1 << 24),
+            Source = Filter + (1 << 24),
+            ShortcutShow = Source + (1 << 24),
+            COMPONENT = ShortcutShow + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();
@@ -295,6 +324,24 @@ namespace Components.UI.Config
                 }
             }
             return records;
+        }
+
+        /// <summary>
+        /// The capture folders of the video clips (where recordings go), as GetAllRecordDirectories
+        /// of VideoClip, whether or not they exist yet.
+        /// </summary>
+        public static List<string> GetAllRecordDirectories(bool allDirectories)
+        {
+            return GetAllRecordDirectories(ShortcutType.VideoClip, allDirectories, false);
+        }
+
+        /// <summary>
+        /// The capture folders of the audio clips (where audio-only recordings go), whether or not
+        /// they exist yet.
+        /// </summary>
+        public static List<string> GetAllRecordDirectoriesForAudio(bool allDirectories)
+        {
+            return GetAllRecordDirectories(ShortcutType.AudioClip, allDirectories, false);
         }
 
         /// <summary>
