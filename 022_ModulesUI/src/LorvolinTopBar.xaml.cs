@@ -1,4 +1,5 @@
 using Components.UI.AudioMixer;
+using Components.UI.Record;
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Macros;

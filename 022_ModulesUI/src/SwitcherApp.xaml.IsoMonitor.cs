@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using Components.UI.Controls;
+using Components.UI.DDR.Interfaces;
 using Framework.UI.Video;
 using Framework.UI;
 using Components.UI.Switcher;

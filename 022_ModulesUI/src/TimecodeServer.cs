@@ -8,6 +8,7 @@ namespace Modules.UI {
     using System.Timers;
     using FrameWork.Communication3.CLR;
     using Components.UI.DDR;
+    using Components.UI.DDR.Interfaces;
     using Framework.UI;
     using Framework.UI.Video.WebServer;
     using Framework.UI.Video;

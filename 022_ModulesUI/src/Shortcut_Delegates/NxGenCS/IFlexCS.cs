@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro;
 using Components.UI.Switcher;
+using Components.UI.Record;
 using Components.UI.Record.Models;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS

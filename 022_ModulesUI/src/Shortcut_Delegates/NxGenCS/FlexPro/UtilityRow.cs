@@ -837,7 +837,7 @@ public class UtilityRow
 					}
 					else
 					{
-						foreach (Components.UI.Record.Models.RecordRow row in _flexdual.GetListOfRecordableSources())
+						foreach (Components.UI.Record.RecordRow row in _flexdual.GetListOfRecordableSources())
 						{
 							// Source names are matched in the short form: for "Output" names,
 							// "Output" is replaced with "Mix ", and for "Input" names the word
