@@ -89,7 +89,7 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
 
         public static double MEDIA_PANE_DEFAULT_HEIGHT = 410;
         
-        public TcModel _TcModel;
+        public TcModel _TcModel = new TcModel();
         private bool m_SwitcherLoaded;
         private bool m_Loaded;
         private bool m_XamlInitialized;

@@ -12,5 +12,11 @@ namespace Framework.UI
         public Key Key { get; set; }
         public Key SystemKey { get; set; }
         public bool IsRepeat { get; set; }
+
+        /// <summary>The hook's key combination that ends the program at once.</summary>
+        public bool ForceAppExit { get; set; }
+
+        /// <summary>Set by a handler that took the key, so it goes no further.</summary>
+        public bool Handled { get; set; }
     }
 }

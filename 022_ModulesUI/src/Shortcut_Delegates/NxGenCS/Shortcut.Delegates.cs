@@ -70,7 +70,15 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             Dsk4 = 2048,
             Key3 = 4096,
             Key4 = 8192,
-            None = 131072
+            None = 131072,
+            // The joystick table of JoystickMode.3.cs names the layers A-D and adds the matte and
+            // the PTZ camera as rockers of their own.
+            A = LayerA,
+            B = LayerB,
+            C = LayerC,
+            D = LayerD,
+            Matte = 16384,
+            Ptz = 32768
         }
         
         [Flags]
@@ -81,7 +89,12 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             Rot = 4,
             Focus = 8,
             Reset = 16,
-            None = 32
+            None = 32,
+            // The names JoystickMode.3.cs gives the same modes: Effect moves and scales, Surface
+            // rotates, Crop crops.
+            Effect = PosScale,
+            Surface = Rot,
+            Crop = Crap
         }
         
         public enum XYZRetAxis

@@ -148,7 +148,7 @@ namespace Modules.UI.Utilities.DriveDiagnostic.Models
                         // thread and abandons the remaining pass.
                         if (RunningProcess.ExitCode != 0)
                         {
-                            base.Dispatcher.Invoke(() =>
+                            System.Windows.Application.Current.Dispatcher.Invoke(() =>
                             {
                                 OnCompleteEvent?.Invoke(this);
                                 IsCurrentlyTesting = Properties.IsCurrentlyTesting = false;
@@ -167,11 +167,11 @@ namespace Modules.UI.Utilities.DriveDiagnostic.Models
                         RunningProcess.WaitForExit();
                         if (RunningProcess.ExitCode != -1)
                         {
-                            // A drive with no cached entry gets the fresh entry, which carries no
-                            // stream count for this pass.
+                            // A drive with no cached entry gets the fresh entry, then the pass's
+                            // stream count is recorded on it.
                             if (!DrivespeedResultsMapping.ContainsKey(TestResult.DriveRoot))
                                 DrivespeedResultsMapping.Add(TestResult.DriveRoot, TestResult);
-                            else if (i == 0)
+                            if (i == 0)
                                 DrivespeedResultsMapping[TestResult.DriveRoot].FHDStreams = int.Parse(Result);
                             else
                                 DrivespeedResultsMapping[TestResult.DriveRoot].UHDStreams = int.Parse(Result);
@@ -182,7 +182,7 @@ namespace Modules.UI.Utilities.DriveDiagnostic.Models
 
                 // Completion and the flag reset are marshalled to the UI thread since bound
                 // properties change.
-                base.Dispatcher.Invoke(() =>
+                System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
                     OnCompleteEvent?.Invoke(this);
                     IsCurrentlyTesting = Properties.IsCurrentlyTesting = false;
