@@ -5,6 +5,7 @@ using FrameWork.Communication3.CLR;
 using Components.UI.VideoControls;
 using Components.UI.Config;
 
+using Modules2.Replay.WPF;
 namespace Components.UI.Ext
 {
     /// <summary>

@@ -9,7 +9,15 @@ namespace Components.UI.Ext
         HWFormatType,
         NDIType,
         MediaType,
-        None
+        None,
+        // Named by the hosts' source menus (022, 043, 049, 051, 055).
+        TestPattern,
+        MediaFile,
+        Audio,
+        Video,
+        HardwareInput,
+        DdrInput,
+        NDIOnly
     }
 
     /// <summary>
@@ -20,6 +28,12 @@ namespace Components.UI.Ext
         AddMedia,
         AddIpCamera,
         ConfigureRemoteSources,
-        AddFlowics
+        AddFlowics,
+        // Named by the hosts' source menus (022, 043, 049, 051, 055).
+        Browse,
+        BrowseMedia,
+        SelectionChange,
+        PLAYBACK,
+        MEDIA
     }
 }

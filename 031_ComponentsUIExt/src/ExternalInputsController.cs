@@ -22,6 +22,7 @@ using Components.UI.Config;
 using FrameWork.Win32Utilities;
 using static Framework.UI.KeyingViewModel;
 
+using Modules2.Replay.WPF;
 namespace Components.UI.Ext
 {
     public struct SerializedObject

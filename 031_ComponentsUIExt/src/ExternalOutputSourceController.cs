@@ -129,7 +129,7 @@ namespace Components.UI.Ext
         private string m_SaveName = "";
         private IExtApp m_App;
         private bool m_EnableFollowSrc;
-        private InputPriority.Input m_switcherInputPriority = null;
+        private Framework.UI.Video.Switcher.InputPriority.Input m_switcherInputPriority = null;
         private bool m_includeDefaultAudioDevice;
         private bool m_includeZennoNiaSources;
         /// <summary>
@@ -195,7 +195,7 @@ namespace Components.UI.Ext
             get { return m_input_num; }
         }
 
-        public InputPriority.Input SwitcherInputPriority
+        public Framework.UI.Video.Switcher.InputPriority.Input SwitcherInputPriority
         {
             get { return m_switcherInputPriority; }
         }
@@ -1547,7 +1547,7 @@ namespace Components.UI.Ext
                 }
                 if (displayRefCount != 0)
                 {
-                    using (var block = new InputPriority.ChangeBlock(m_App.SwitcherInputPriority))
+                    using (var block = new RootViewModel.ChangeBlock(m_App.SwitcherInputPriority))
                     {
                         do
                         {

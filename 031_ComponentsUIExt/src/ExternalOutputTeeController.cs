@@ -1,5 +1,6 @@
 using Framework.UI.Video;
 using Framework.UI.Video.External;
+using External = Framework.UI.Video.External;
 using Framework.UI.Video.Switcher.InputPriority;
 using System;
 using System.Collections.Generic;
@@ -197,7 +198,7 @@ namespace Components.UI.Ext
         }
 
         public int InputNum { get { return m_input_num; } }
-        public InputPriority.Input SwitcherInputPriority { get { return m_switcherInputPriority; } }
+        public Framework.UI.Video.Switcher.InputPriority.Input SwitcherInputPriority { get { return m_switcherInputPriority; } }
         public bool UseHighQuality { get; set; }
 
         public event EventHandler<DependencyPropertyChangedEventArgs> SelectedSourceChanged;
@@ -1314,7 +1315,7 @@ namespace Components.UI.Ext
 
         public enum ExtOutModelType { Video, Audio };
         bool m_includeZennoNiaSources;
-        InputPriority.Input m_switcherInputPriority = new InputPriority.Input();
+        Framework.UI.Video.Switcher.InputPriority.Input m_switcherInputPriority = new Framework.UI.Video.Switcher.InputPriority.Input();
         /// <summary>
         ///  Determines whether the object has been disposed
         /// </summary>

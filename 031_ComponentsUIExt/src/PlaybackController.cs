@@ -381,7 +381,7 @@ namespace Components.UI.Ext
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        UpdatePlayerStates(sender as Tally);
+                        UpdatePlayerStates(sender as Framework.UI.Video.Network.Tally);
 
                     }));
                 }
@@ -395,7 +395,7 @@ namespace Components.UI.Ext
         /// if only on output, then play, pause or stop.
         /// </summary>
         /// <param name="networkTally"></param>
-        private void UpdatePlayerStates(Tally networkTally)
+        private void UpdatePlayerStates(Framework.UI.Video.Network.Tally networkTally)
         {
             if (networkTally != null && m_Player != null)
             {

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Xml.Linq;
 
+using Modules2.Replay.WPF;
 namespace Components.UI.Ext
 {
     /// <summary>

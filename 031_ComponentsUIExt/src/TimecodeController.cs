@@ -5,6 +5,7 @@ using System;
 using System.ComponentModel;
 using System.Xml.Linq;
 
+using Modules2.Replay.WPF;
 namespace Components.UI.Ext
 {
     /// <summary>

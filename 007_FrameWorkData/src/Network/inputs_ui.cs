@@ -693,8 +693,8 @@ namespace FrameWork.Data.Network {
       public sealed partial class source_type : pb::GeneratedMessageLite<source_type, source_type.Builder> {
         private source_type() { }
         private static readonly source_type defaultInstance = new source_type().MakeReadOnly();
-        private static readonly string[] _sourceTypeFieldNames = new string[] { "hw_index", "ip_address", "machine_name", "online", "type" };
-        private static readonly uint[] _sourceTypeFieldTags = new uint[] { 16, 26, 34, 40, 8 };
+        private static readonly string[] _sourceTypeFieldNames = new string[] { "hw_index", "input_id", "ip_address", "machine_name", "ndi_monitor_enabled", "ndi_monitor_mode", "online", "type" };
+        private static readonly uint[] _sourceTypeFieldTags = new uint[] { 16, 50, 26, 34, 56, 64, 40, 8 };
         public static source_type DefaultInstance {
           get { return defaultInstance; }
         }
@@ -757,6 +757,36 @@ namespace FrameWork.Data.Network {
           get { return online_; }
         }
         
+        public const int InputIdFieldNumber = 6;
+        private bool hasInputId;
+        private string inputId_ = "";
+        public bool HasInputId {
+          get { return hasInputId; }
+        }
+        public string InputId {
+          get { return inputId_; }
+        }
+        
+        public const int NdiMonitorEnabledFieldNumber = 7;
+        private bool hasNdiMonitorEnabled;
+        private bool ndiMonitorEnabled_ = false;
+        public bool HasNdiMonitorEnabled {
+          get { return hasNdiMonitorEnabled; }
+        }
+        public bool NdiMonitorEnabled {
+          get { return ndiMonitorEnabled_; }
+        }
+        
+        public const int NdiMonitorModeFieldNumber = 8;
+        private bool hasNdiMonitorMode;
+        private global::FrameWork.Data.Network.inputs_ui.Types.source_type.Types.e_mode ndiMonitorMode_ = global::FrameWork.Data.Network.inputs_ui.Types.source_type.Types.e_mode.green;
+        public bool HasNdiMonitorMode {
+          get { return hasNdiMonitorMode; }
+        }
+        public global::FrameWork.Data.Network.inputs_ui.Types.source_type.Types.e_mode NdiMonitorMode {
+          get { return ndiMonitorMode_; }
+        }
+        
         public override bool IsInitialized {
           get {
             return true;
@@ -767,19 +797,28 @@ namespace FrameWork.Data.Network {
           int size = SerializedSize;
           string[] field_names = _sourceTypeFieldNames;
           if (hasType) {
-            output.WriteEnum(1, field_names[4], (int) Type, Type);
+            output.WriteEnum(1, field_names[7], (int) Type, Type);
           }
           if (hasHwIndex) {
             output.WriteInt32(2, field_names[0], HwIndex);
           }
           if (hasIpAddress) {
-            output.WriteString(3, field_names[1], IpAddress);
+            output.WriteString(3, field_names[2], IpAddress);
           }
           if (hasMachineName) {
-            output.WriteString(4, field_names[2], MachineName);
+            output.WriteString(4, field_names[3], MachineName);
           }
           if (hasOnline) {
-            output.WriteBool(5, field_names[3], Online);
+            output.WriteBool(5, field_names[6], Online);
+          }
+          if (hasInputId) {
+            output.WriteString(6, field_names[1], InputId);
+          }
+          if (hasNdiMonitorEnabled) {
+            output.WriteBool(7, field_names[4], NdiMonitorEnabled);
+          }
+          if (hasNdiMonitorMode) {
+            output.WriteEnum(8, field_names[5], (int) NdiMonitorMode, NdiMonitorMode);
           }
         }
         
@@ -805,6 +844,15 @@ namespace FrameWork.Data.Network {
             if (hasOnline) {
               size += pb::CodedOutputStream.ComputeBoolSize(5, Online);
             }
+            if (hasInputId) {
+              size += pb::CodedOutputStream.ComputeStringSize(6, InputId);
+            }
+            if (hasNdiMonitorEnabled) {
+              size += pb::CodedOutputStream.ComputeBoolSize(7, NdiMonitorEnabled);
+            }
+            if (hasNdiMonitorMode) {
+              size += pb::CodedOutputStream.ComputeEnumSize(8, (int) NdiMonitorMode);
+            }
             memoizedSerializedSize = size;
             return size;
           }
@@ -817,6 +865,9 @@ namespace FrameWork.Data.Network {
           if (hasIpAddress) hash ^= ipAddress_.GetHashCode();
           if (hasMachineName) hash ^= machineName_.GetHashCode();
           if (hasOnline) hash ^= online_.GetHashCode();
+          if (hasInputId) hash ^= inputId_.GetHashCode();
+          if (hasNdiMonitorEnabled) hash ^= ndiMonitorEnabled_.GetHashCode();
+          if (hasNdiMonitorMode) hash ^= ndiMonitorMode_.GetHashCode();
           return hash;
         }
         
@@ -828,6 +879,9 @@ namespace FrameWork.Data.Network {
           if (hasIpAddress != other.hasIpAddress || (hasIpAddress && !ipAddress_.Equals(other.ipAddress_))) return false;
           if (hasMachineName != other.hasMachineName || (hasMachineName && !machineName_.Equals(other.machineName_))) return false;
           if (hasOnline != other.hasOnline || (hasOnline && !online_.Equals(other.online_))) return false;
+          if (hasInputId != other.hasInputId || (hasInputId && !inputId_.Equals(other.inputId_))) return false;
+          if (hasNdiMonitorEnabled != other.hasNdiMonitorEnabled || (hasNdiMonitorEnabled && !ndiMonitorEnabled_.Equals(other.ndiMonitorEnabled_))) return false;
+          if (hasNdiMonitorMode != other.hasNdiMonitorMode || (hasNdiMonitorMode && !ndiMonitorMode_.Equals(other.ndiMonitorMode_))) return false;
           return true;
         }
         
@@ -837,6 +891,9 @@ namespace FrameWork.Data.Network {
           PrintField("ip_address", hasIpAddress, ipAddress_, writer);
           PrintField("machine_name", hasMachineName, machineName_, writer);
           PrintField("online", hasOnline, online_, writer);
+          PrintField("input_id", hasInputId, inputId_, writer);
+          PrintField("ndi_monitor_enabled", hasNdiMonitorEnabled, ndiMonitorEnabled_, writer);
+          PrintField("ndi_monitor_mode", hasNdiMonitorMode, ndiMonitorMode_, writer);
         }
         
         public static source_type ParseFrom(pb::ByteString data) {
@@ -968,6 +1025,15 @@ namespace FrameWork.Data.Network {
             if (other.HasOnline) {
               Online = other.Online;
             }
+            if (other.HasInputId) {
+              InputId = other.InputId;
+            }
+            if (other.HasNdiMonitorEnabled) {
+              NdiMonitorEnabled = other.NdiMonitorEnabled;
+            }
+            if (other.HasNdiMonitorMode) {
+              NdiMonitorMode = other.NdiMonitorMode;
+            }
             return this;
           }
           
@@ -1021,6 +1087,21 @@ namespace FrameWork.Data.Network {
                 }
                 case 40: {
                   result.hasOnline = input.ReadBool(ref result.online_);
+                  break;
+                }
+                case 50: {
+                  result.hasInputId = input.ReadString(ref result.inputId_);
+                  break;
+                }
+                case 56: {
+                  result.hasNdiMonitorEnabled = input.ReadBool(ref result.ndiMonitorEnabled_);
+                  break;
+                }
+                case 64: {
+                  object unknown;
+                  if(input.ReadEnum(ref result.ndiMonitorMode_, out unknown)) {
+                    result.hasNdiMonitorMode = true;
+                  }
                   break;
                 }
               }
@@ -1131,6 +1212,67 @@ namespace FrameWork.Data.Network {
             result.online_ = false;
             return this;
           }
+          
+          public bool HasInputId {
+            get { return result.hasInputId; }
+          }
+          public string InputId {
+            get { return result.InputId; }
+            set { SetInputId(value); }
+          }
+          public Builder SetInputId(string value) {
+            pb::ThrowHelper.ThrowIfNull(value, "value");
+            PrepareBuilder();
+            result.hasInputId = true;
+            result.inputId_ = value;
+            return this;
+          }
+          public Builder ClearInputId() {
+            PrepareBuilder();
+            result.hasInputId = false;
+            result.inputId_ = "";
+            return this;
+          }
+          
+          public bool HasNdiMonitorEnabled {
+            get { return result.hasNdiMonitorEnabled; }
+          }
+          public bool NdiMonitorEnabled {
+            get { return result.NdiMonitorEnabled; }
+            set { SetNdiMonitorEnabled(value); }
+          }
+          public Builder SetNdiMonitorEnabled(bool value) {
+            PrepareBuilder();
+            result.hasNdiMonitorEnabled = true;
+            result.ndiMonitorEnabled_ = value;
+            return this;
+          }
+          public Builder ClearNdiMonitorEnabled() {
+            PrepareBuilder();
+            result.hasNdiMonitorEnabled = false;
+            result.ndiMonitorEnabled_ = false;
+            return this;
+          }
+          
+          public bool HasNdiMonitorMode {
+            get { return result.hasNdiMonitorMode; }
+          }
+          public global::FrameWork.Data.Network.inputs_ui.Types.source_type.Types.e_mode NdiMonitorMode {
+            get { return result.NdiMonitorMode; }
+            set { SetNdiMonitorMode(value); }
+          }
+          public Builder SetNdiMonitorMode(global::FrameWork.Data.Network.inputs_ui.Types.source_type.Types.e_mode value) {
+            PrepareBuilder();
+            result.hasNdiMonitorMode = true;
+            result.ndiMonitorMode_ = value;
+            return this;
+          }
+          public Builder ClearNdiMonitorMode() {
+            PrepareBuilder();
+            result.hasNdiMonitorMode = false;
+            result.ndiMonitorMode_ = global::FrameWork.Data.Network.inputs_ui.Types.source_type.Types.e_mode.green;
+            return this;
+          }
         }
         static source_type() {
           object.ReferenceEquals(global::FrameWork.Data.Network.NetworkInputsUi.Descriptor, null);
@@ -1142,6 +1284,12 @@ namespace FrameWork.Data.Network {
           public enum e_type {
             HW = 0,
             URL = 1,
+          }
+          
+          public enum e_mode {
+            green = 0,
+            preview = 1,
+            control = 2,
           }
           
         }

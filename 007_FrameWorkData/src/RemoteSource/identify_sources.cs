@@ -22,8 +22,8 @@ namespace FrameWork.Data.RemoteSource {
   public sealed partial class identify_sources : pb::GeneratedMessageLite<identify_sources, identify_sources.Builder> {
     private identify_sources() { }
     private static readonly identify_sources defaultInstance = new identify_sources().MakeReadOnly();
-    private static readonly string[] _identifySourcesFieldNames = new string[] {  };
-    private static readonly uint[] _identifySourcesFieldTags = new uint[] {  };
+    private static readonly string[] _identifySourcesFieldNames = new string[] { "sources" };
+    private static readonly uint[] _identifySourcesFieldTags = new uint[] { 10 };
     public static identify_sources DefaultInstance {
       get { return defaultInstance; }
     }
@@ -36,6 +36,18 @@ namespace FrameWork.Data.RemoteSource {
       get { return this; }
     }
     
+    public const int SourcesFieldNumber = 1;
+    private pbc::PopsicleList<global::FrameWork.Data.RemoteSource.identify_sources.Types.source_type> sources_ = new pbc::PopsicleList<global::FrameWork.Data.RemoteSource.identify_sources.Types.source_type>();
+    public scg::IList<global::FrameWork.Data.RemoteSource.identify_sources.Types.source_type> SourcesList {
+      get { return sources_; }
+    }
+    public int SourcesCount {
+      get { return sources_.Count; }
+    }
+    public global::FrameWork.Data.RemoteSource.identify_sources.Types.source_type GetSources(int index) {
+      return sources_[index];
+    }
+    
     public override bool IsInitialized {
       get {
         return true;
@@ -45,6 +57,9 @@ namespace FrameWork.Data.RemoteSource {
     public override void WriteTo(pb::ICodedOutputStream output) {
       int size = SerializedSize;
       string[] field_names = _identifySourcesFieldNames;
+      if (sources_.Count > 0) {
+        output.WriteMessageArray(1, field_names[0], sources_);
+      }
     }
     
     private int memoizedSerializedSize = -1;
@@ -54,6 +69,9 @@ namespace FrameWork.Data.RemoteSource {
         if (size != -1) return size;
         
         size = 0;
+        foreach (global::FrameWork.Data.RemoteSource.identify_sources.Types.source_type element in SourcesList) {
+          size += pb::CodedOutputStream.ComputeMessageSize(1, element);
+        }
         memoizedSerializedSize = size;
         return size;
       }
@@ -61,16 +79,22 @@ namespace FrameWork.Data.RemoteSource {
     
     public override int GetHashCode() {
       int hash = GetType().GetHashCode();
+      foreach(global::FrameWork.Data.RemoteSource.identify_sources.Types.source_type i in sources_)
+        hash ^= i.GetHashCode();
       return hash;
     }
     
     public override bool Equals(object obj) {
       identify_sources other = obj as identify_sources;
       if (other == null) return false;
+      if(sources_.Count != other.sources_.Count) return false;
+      for (int ix=0; ix < sources_.Count; ix++)
+        if(!sources_[ix].Equals(other.sources_[ix])) return false;
       return true;
     }
     
     public override void PrintTo(global::System.IO.TextWriter writer) {
+      PrintField("sources", sources_, writer);
     }
     
     public static identify_sources ParseFrom(pb::ByteString data) {
@@ -104,6 +128,7 @@ namespace FrameWork.Data.RemoteSource {
       return CreateBuilder().MergeFrom(input, extensionRegistry).BuildParsed();
     }
     private identify_sources MakeReadOnly() {
+      sources_.MakeReadOnly();
       return this;
     }
     
@@ -187,6 +212,9 @@ namespace FrameWork.Data.RemoteSource {
       public override Builder MergeFrom(identify_sources other) {
         if (other == global::FrameWork.Data.RemoteSource.identify_sources.DefaultInstance) return this;
         PrepareBuilder();
+        if (other.sources_.Count != 0) {
+          result.sources_.Add(other.sources_);
+        }
         return this;
       }
       
@@ -219,12 +247,60 @@ namespace FrameWork.Data.RemoteSource {
               ParseUnknownField(input, extensionRegistry, tag, field_name);
               break;
             }
+            case 10: {
+              input.ReadMessageArray(tag, field_name, result.sources_, global::FrameWork.Data.RemoteSource.identify_sources.Types.source_type.DefaultInstance, extensionRegistry);
+              break;
+            }
           }
         }
         
         return this;
       }
       
+      
+      public pbc::IPopsicleList<global::FrameWork.Data.RemoteSource.identify_sources.Types.source_type> SourcesList {
+        get { return PrepareBuilder().sources_; }
+      }
+      public int SourcesCount {
+        get { return result.SourcesCount; }
+      }
+      public global::FrameWork.Data.RemoteSource.identify_sources.Types.source_type GetSources(int index) {
+        return result.GetSources(index);
+      }
+      public Builder SetSources(int index, global::FrameWork.Data.RemoteSource.identify_sources.Types.source_type value) {
+        pb::ThrowHelper.ThrowIfNull(value, "value");
+        PrepareBuilder();
+        result.sources_[index] = value;
+        return this;
+      }
+      public Builder SetSources(int index, global::FrameWork.Data.RemoteSource.identify_sources.Types.source_type.Builder builderForValue) {
+        pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
+        PrepareBuilder();
+        result.sources_[index] = builderForValue.Build();
+        return this;
+      }
+      public Builder AddSources(global::FrameWork.Data.RemoteSource.identify_sources.Types.source_type value) {
+        pb::ThrowHelper.ThrowIfNull(value, "value");
+        PrepareBuilder();
+        result.sources_.Add(value);
+        return this;
+      }
+      public Builder AddSources(global::FrameWork.Data.RemoteSource.identify_sources.Types.source_type.Builder builderForValue) {
+        pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
+        PrepareBuilder();
+        result.sources_.Add(builderForValue.Build());
+        return this;
+      }
+      public Builder AddRangeSources(scg::IEnumerable<global::FrameWork.Data.RemoteSource.identify_sources.Types.source_type> values) {
+        PrepareBuilder();
+        result.sources_.Add(values);
+        return this;
+      }
+      public Builder ClearSources() {
+        PrepareBuilder();
+        result.sources_.Clear();
+        return this;
+      }
     }
     static identify_sources() {
       object.ReferenceEquals(global::FrameWork.Data.RemoteSource.RemoteSourceIdentifySources.Descriptor, null);

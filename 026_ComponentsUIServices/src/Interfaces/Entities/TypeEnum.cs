@@ -9,6 +9,14 @@ namespace Components.UI.Services.Interfaces.Entities
         Network,
         Hardware,
         Disconnect,
-        Silence
+        Silence,
+        // Kinds of source that 031's source models and input controllers name.
+        NdiSource,
+        SERVER,
+        PLATFORM,
+        Internal,
+        Black,
+        Media,
+        HTML
     }
 }

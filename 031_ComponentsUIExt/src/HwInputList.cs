@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+
+namespace Components.UI.Ext
+{
+    /// <summary>
+    /// One hardware input as the operator names it.
+    /// </summary>
+    public class HwInput
+    {
+        public string DisplayName { get; set; } = string.Empty;
+    }
+
+    /// <summary>
+    /// The process-wide list of hardware inputs, indexed by input number; the input configuration
+    /// panels write each input's display name into it.
+    /// </summary>
+    public class HwInputList
+    {
+        private readonly List<HwInput> m_Inputs = new List<HwInput>();
+        private static readonly object m_Lock = new object();
+
+        public static HwInputList Instance { get; } = new HwInputList();
+
+        public int Count
+        {
+            get { lock (m_Lock) return m_Inputs.Count; }
+        }
+
+        public HwInput this[int index]
+        {
+            get { lock (m_Lock) return m_Inputs[index]; }
+        }
+
+        /// <summary>
+        /// Adds empty entries until index is a valid position.
+        /// </summary>
+        public void GrowToIndex(int index)
+        {
+            lock (m_Lock)
+            {
+                while (m_Inputs.Count <= index)
+                    m_Inputs.Add(new HwInput());
+            }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+namespace Components.UI.Ext
+{
+    /// <summary>
+    /// Kind of source a source model stands for and an input controller has selected.
+    /// </summary>
+    public enum InputSourceType
+    {
+        None,
+        ExtSource,
+        NDISource,
+        MediaSource,
+        HtmlSource,
+        FollowSource
+    }
+
+    /// <summary>
+    /// Who asks for a source list refresh; the audio mixer's lists keep the feeds that video lists
+    /// hide.
+    /// </summary>
+    public enum RefreshReqComingFrom
+    {
+        NotImportant,
+        AudioMixer
+    }
+}
