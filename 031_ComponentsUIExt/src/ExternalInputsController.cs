@@ -1,5 +1,4 @@
 using Components.UI.Services;
-using Components.UI.Services.Interfaces.Datatypes;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.VideoControls;
 using FrameWork.Communication3.CLR;
@@ -10,7 +9,6 @@ using FrameWork.Versions.Base.CLR;
 using System;
 using System.ComponentModel;
 using System.Windows;
-using Processing.Ndi.Structs;
 using FrameWork.Communication4.CLR;
 using FrameWork.Data.Network;
 using FrameWork.Data.RemoteSource;
@@ -20,7 +18,6 @@ using System.Windows.Threading;
 using System.Xml.Linq;
 using Components.UI.Config;
 using FrameWork.Win32Utilities;
-using static Framework.UI.KeyingViewModel;
 
 using Modules2.Replay.WPF;
 namespace Components.UI.Ext

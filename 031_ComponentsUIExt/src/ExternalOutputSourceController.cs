@@ -13,7 +13,6 @@ using Framework.UI.Localization;
 using Framework.UI.Video;
 using Framework.UI.Video.External;
 using Framework.UI.Video.Network.Output;
-using Framework.UI.Video.Recorder;
 using Framework.UI.Video.Switcher;
 using System;
 using System.Collections.Generic;
@@ -29,7 +28,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ProductType = FrameWork.Versions.Base.CLR.ProductType;
 using ExternalOutput = Framework.UI.Video.External;
-using Framework.UI.Video.ProtoBuff.UHD;
 using System.Xml.Linq;
 
 

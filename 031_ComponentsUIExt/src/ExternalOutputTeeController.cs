@@ -9,7 +9,6 @@ using System.Collections.Specialized;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Linq;
-using Framework.ReCompLib.Types;
 using Components.UI.Shortcuts;
 using Components.UI.VideoControls;
 using FrameWork.Versions.Base.CLR;
@@ -1315,7 +1314,7 @@ namespace Components.UI.Ext
 
         public enum ExtOutModelType { Video, Audio };
         bool m_includeZennoNiaSources;
-        Framework.UI.Video.Switcher.InputPriority.Input m_switcherInputPriority = new Framework.UI.Video.Switcher.InputPriority.Input();
+        Framework.UI.Video.Switcher.InputPriority.Input m_switcherInputPriority = new Framework.UI.Video.Switcher.InputPriority.Input(null, null);
         /// <summary>
         ///  Determines whether the object has been disposed
         /// </summary>

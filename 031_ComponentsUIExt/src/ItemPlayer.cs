@@ -1,6 +1,5 @@
 using System;
 
-using Framework.Data;
 using Components.UI.Config;
 
 namespace Components.UI.Ext

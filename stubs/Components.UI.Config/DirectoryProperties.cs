@@ -99,7 +99,9 @@ namespace Components.UI.Config
             SessionFiles = Sessions,
             NDIE_MASTER = Sessions + (1 << 24),
             Custom = NDIE_MASTER + (1 << 24),
-            holoset_projects = Custom + (1 << 24)
+            holoset_projects = Custom + (1 << 24),
+            // The folders of NDI source thumbnails (031's NDISourceModel).
+            NdiSource = holoset_projects + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();

@@ -31,6 +31,8 @@ namespace Components.UI.Config
         Priority,
         RecordingCount,
         CommandFeedback,
-        Critical_Message = Critical
+        Critical_Message = Critical,
+        Default = Normal,
+        INFORMATIONAL
     }
 }

@@ -10,7 +10,7 @@ namespace FrameWork.Communication4.CLR
     /// shares what is published: <see cref="ChangedAndSync"/> publishes the builder, <see cref="Sync"/>
     /// reads the last published state back into it. Nothing arrives from outside the process.
     /// </summary>
-    public class StateData<T> where T : IBuilderLite
+    public class StateData<T> : IDisposable where T : IBuilderLite
     {
         private readonly string m_name;
         private readonly IBuilderLite m_data;
@@ -39,6 +39,19 @@ namespace FrameWork.Communication4.CLR
                     entry.Callbacks.Add(new WeakReference<ICallbackInterface>(m_callback));
                 }
                 Pull(entry);
+            }
+        }
+
+        /// <summary>
+        /// Lets go of the named state: this holder's callback is no longer told of changes.
+        /// </summary>
+        public void Dispose()
+        {
+            if (m_callback == null)
+                return;
+            lock (SharedState.Lock)
+            {
+                SharedState.Get(m_name).Callbacks.RemoveAll(reference => reference.TryGetTarget(out ICallbackInterface target) && ReferenceEquals(target, m_callback));
             }
         }
 

@@ -170,5 +170,12 @@ namespace FrameWork.Versions.Base.CLR
         PTZTRACK_234,
         StreamerPro,
         Studio_Monitor,
+        // Products that 031's external input and output controllers single out.
+        IO3TR,
+        IO3TRRevB,
+        KALYPSO,
+        HERMES,
+        OXP,
+        OXPA,
     }
 }

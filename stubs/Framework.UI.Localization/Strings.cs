@@ -72,5 +72,9 @@ namespace Framework.UI.Localization
         public static string Preset6 => nameof(Preset6);
         public static string Preset7 => nameof(Preset7);
         public static string Preset8 => nameof(Preset8);
+        public static string Main => nameof(Main);
+        public static string AddMedia => nameof(AddMedia);
+        public static string AddIPSource => nameof(AddIPSource);
+        public static string AddHTML => nameof(AddHTML);
     }
 }

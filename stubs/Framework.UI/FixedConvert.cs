@@ -9,6 +9,11 @@ namespace Framework.UI
     /// </summary>
     public static class FixedConvert
     {
+        /// <summary>
+        /// The culture the product formats numbers in for the engine's messages.
+        /// </summary>
+        public static readonly CultureInfo Cult = CultureInfo.InvariantCulture;
+
         public static object ChangeType(object value, Type conversionType)
         {
             return Convert.ChangeType(value, conversionType, CultureInfo.InvariantCulture);

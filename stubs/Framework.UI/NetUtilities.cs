@@ -13,6 +13,15 @@ namespace Framework.UI
     public static class NetUtilities
     {
         /// <summary>
+        /// The endpoint written as "address:port" (IPv6 in brackets); null when the text is not
+        /// one.
+        /// </summary>
+        public static IPEndPoint CreateIPEndPoint(string endPoint)
+        {
+            return IPEndPoint.TryParse(endPoint ?? string.Empty, out IPEndPoint result) ? result : null;
+        }
+
+        /// <summary>
         /// Runs the action on the application's UI thread and waits for it; runs it at once when
         /// already there or when there is no application.
         /// </summary>

@@ -482,6 +482,12 @@ namespace FrameWork.Data.Switcher {
         @clock_type_internal_GPU_clock = 3,
         @clock_type_external_video_clock = 4,
         @clock_type_external_NDI_genlock = 5,
+        // The names 031's synchronization panel gives the clocks.
+        Internal = clock_type_internal_video_clock,
+        Internal_System = clock_type_internal_system_clock,
+        Internal_GPU = clock_type_internal_GPU_clock,
+        Ext = clock_type_external_video_clock,
+        NDI_Genlock = clock_type_external_NDI_genlock,
       }
       
       }

@@ -22,7 +22,6 @@ using static ZennoNia.NDIlib;
 using Framework.UI;
 using Framework.UI.Video;
 using Framework.UI.Video.External;
-using FrameWork.Communication.CLR;
 using Framework.UI.Video.Network.Output;
 using System.Windows.Markup;
 using Framework.UI.Localization;
