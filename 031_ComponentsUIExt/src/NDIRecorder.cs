@@ -252,11 +252,8 @@ namespace Components.UI.Ext
             }
 
             // ProcessStartInfo
-            string recorderArgs = $"-i \"{EscapeArgument(ndiName)}\" -o \"{EscapeArgument(outputPath)}\" {(string.IsNullOrEmpty(urlAddress) ? string.Empty : "-u \"" + EscapeArgument(urlAddress) + "\"")} -zennonia -higher_priority -no_channels \"{_LauncherConfiguration.AudioSettings.NumChannels}\"";
-            if (_TimecodeController != null && _TimecodeController.EnableLTC)
-            {
-                recorderArgs += " -usetimecodeclock";
-            }
+            string recorderArgs = RecorderArguments(ndiName, outputPath, urlAddress, _LauncherConfiguration.AudioSettings.NumChannels,
+                _TimecodeController != null && _TimecodeController.EnableLTC);
             ProcessStartInfo procStartInfo = new ProcessStartInfo(recordingExePath, recorderArgs)
             {
                 UseShellExecute = false,
@@ -293,9 +290,23 @@ namespace Components.UI.Ext
         }
 
         /// <summary>
+        /// The recorder's command line: the NDI source (and its address when known), the output
+        /// file, the audio channel count and, with LTC on, the timecode clock.
+        /// </summary>
+        internal static string RecorderArguments(string ndiName, string outputPath, string urlAddress, int numChannels, bool useTimecodeClock)
+        {
+            string recorderArgs = $"-i \"{EscapeArgument(ndiName)}\" -o \"{EscapeArgument(outputPath)}\" {(string.IsNullOrEmpty(urlAddress) ? string.Empty : "-u \"" + EscapeArgument(urlAddress) + "\"")} -zennonia -higher_priority -no_channels \"{numChannels}\"";
+            if (useTimecodeClock)
+            {
+                recorderArgs += " -usetimecodeclock";
+            }
+            return recorderArgs;
+        }
+
+        /// <summary>
         /// Escape a value so it is passed as a single quoted command line argument.
         /// </summary>
-        private static string EscapeArgument(string value)
+        internal static string EscapeArgument(string value)
         {
             // Null and empty values are returned unchanged, so the surrounding quotes yield an
             // empty argument.
@@ -458,7 +469,15 @@ namespace Components.UI.Ext
         /// </summary>
         private void OnProcess_OutputDataReceived(object sender, DataReceivedEventArgs e)
         {
-            if (e.Data == null || _NDIRecorderModel == null)
+            ProcessRecorderOutput(e.Data);
+        }
+
+        /// <summary>
+        /// Takes one line of the recorder's output into the model.
+        /// </summary>
+        internal void ProcessRecorderOutput(string data)
+        {
+            if (data == null || _NDIRecorderModel == null)
                 return;
 
             Components.UI.Config.ExceptionLogger.PerformActionAndLogExceptions(outputData => {
@@ -590,7 +609,7 @@ namespace Components.UI.Ext
                         }
                         break;
                 }
-            }, e.Data);
+            }, data);
         }
 
 
