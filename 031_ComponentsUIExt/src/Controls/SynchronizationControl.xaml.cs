@@ -333,9 +333,7 @@ namespace Components.UI.Ext.Controls
                 for (int i = 0; i < NDIGenlockSources.Count; i++)
                 {
                     ExternalSourceModel sm = NDIGenlockSources.ElementAt(i);
-                    // Matched by Name, while UpdateNDIGenlockSetting stores a composed "Category
-                    // (Sub (Label))" string, so the value saved through UpdateNDIGenlockSources
-                    // may not match any Name here.
+                    // Matched by Name, which UpdateNDIGenlockSources saves.
                     if (!string.IsNullOrEmpty(ndiGenlockSourceName) && sm.Name == ndiGenlockSourceName)
                     {
                         SetComboSelectedItem(sm);
@@ -386,8 +384,9 @@ namespace Components.UI.Ext.Controls
         private void UpdateNDIGenlockSources()
         {
             UpdateNDIGenlockSetting();
-            // Persists the label composed by UpdateNDIGenlockSetting, not the source Name.
-            SerializeSelectedNdiSource(_SwitcherInputSettings.SyncSetting.NdiGenlockSourceName);
+            // The engine gets the label composed by UpdateNDIGenlockSetting; the session keeps the
+            // source's Name, by which LoadNDIGenlockSettings finds it again.
+            SerializeSelectedNdiSource(_NDIGenlockSource?.Name);
             UpdateNDIGenlockComboSources();
         }
 
