@@ -1,4 +1,4 @@
-using Components.UI.Switcher.ColumnList;
+using static Components.UI.Switcher.ColumnList;
 using FrameWork.Communication3.CLR;
 using System;
 using System.Collections.Generic;
