@@ -30,30 +30,20 @@ using Framework.UI;
 using Framework.UI.Admin;
 using Framework.UI.Localization;
 using Framework.UI.UnifiedDisplayManager;
-using Framework.Debug.CLR;
-using System.Extensions;
 using System.Windows.Markup;
 using System.Xaml;
 using System.Security.Cryptography;
-using Components.UI.VideoControls.TimebewDeviceClient;
 using Components.UI.VideoControls.AppDesktop;
 using static Components.UI.Config.Config2.DiskManager;
 using Components.UI.Macros;
-using Components.UI.Macros.VizGraphics;
 using System.Windows.Resources;
-using Framework.UI.DynamicControls;
 
 using System.Windows.Interop;
+using Config2 = Components.UI.Config.Config2;
+using Framework.UI.Admin.SecureSettings;
 
 namespace PrisaDex.XDControlPanel
 {
-    enum VizAIPluginStep
-    {
-        None,
-        Downloading,
-        Installing
-    }
-
     public partial class MainWindow : Window, INotifyPropertyChanged, ICancelsStartupEvents
     {
         VizAIPluginsInstaller m_vizAIPluginInstaller = new VizAIPluginsInstaller();
@@ -94,12 +84,12 @@ namespace PrisaDex.XDControlPanel
             {
                 // After a successful install the button stays disabled. It is re-enabled only when
                 // the install fails, so the user can retry.
-                m_vizAIPluginInstallerButton.IsEnabled = e.InstallationResult != InstallationResult.Ok;
+                m_vizAIPluginInstallerButton.IsEnabled = e.InstallationResult != InstallationResult.Successful;
                 // The corrupted flag is reset on every completion. It is set again only when this
                 // attempt reported FileIsCorrupted.
                 m_vizAIPluginInstaller.PluginExecutableIsCorrupted = false;
 
-                if (e.InstallationResult == InstallationResult.Ok)
+                if (e.InstallationResult == InstallationResult.Successful)
                 {
                     var radioAddOn = AddOnsList.Where(x => x.Name.Contains(m_vizAI)).FirstOrDefault();
                     int pos = radioAddOn != null ? AddOnsList.IndexOf(radioAddOn) : -1;
@@ -144,7 +134,7 @@ namespace PrisaDex.XDControlPanel
             // below.
             Config2.DiskManager.InitDiskManager(true, 32);
 
-            LocalDrives = new Framework.UI.Admin.DriveList(true);
+            LocalDrives = new Framework.UI.Admin.DriveList();
             char driveLetter = 'C';
             
             // This takes the first listed drive that is not C: and uses it for both media and
@@ -234,7 +224,7 @@ namespace PrisaDex.XDControlPanel
                         // result leaves any earlier validation.xml in place.
                         if (settings.Apps.Any())
                         {
-                            var val = XmlUtil<AppSettings>.Serialize(settings);
+                            var val = XmlUtil<AppSettings>.Serialize(settings, Type.EmptyTypes);
                             if (!System.IO.Directory.Exists(path + @"\\External Apps"))
                                 System.IO.Directory.CreateDirectory(path + @"\\External Apps");
 
@@ -732,7 +722,7 @@ namespace PrisaDex.XDControlPanel
 
                 if (CreateLauncherScript(false))
                 {
-                    Framework.UI.Admin.ConfigParser cP = new Framework.UI.Admin.ConfigParser(m_ProductConfig.Name, this.m_SessionName);
+                    Components.UI.Config.ConfigParser cP = new Components.UI.Config.ConfigParser(m_ProductConfig.Name, this.m_SessionName, null);
                     cP.Parse(m_Launcher, false);
 
                     if (m_MatroxCardCount > 0)

@@ -27,6 +27,12 @@ namespace Components.UI.Config
         public event EventHandler Initialized;
         public event EventHandler SaveForExit;
 
+        /// <summary>
+        /// The layout of session files that this store writes and reads, as the launchers record
+        /// it in a new session's session_type (this build's own number).
+        /// </summary>
+        public const int SESSION_TYPE_NUMBER = 1;
+
         public static SessionHandler GetSessionHandler()
         {
             return m_SessionHandlerSingleton;
@@ -233,6 +239,31 @@ namespace Components.UI.Config
         public void Dispose()
         {
             SaveSession();
+        }
+
+        /// <summary>
+        /// The session's format tag, as its host publishes it in the application's "SessionTag"
+        /// property; "" when none is set.
+        /// </summary>
+        public string GetSessionTag()
+        {
+            return Application.Current?.Properties["SessionTag"] as string ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Whether a session file can be opened by this store: its root is &lt;session&gt; and its
+        /// session_type is not newer than SESSION_TYPE_NUMBER (a file without one is of the first
+        /// layout).
+        /// </summary>
+        public bool SessionIsLoadable(string sessionFile, XElement session)
+        {
+            if (session == null || session.Name.LocalName != "session")
+            {
+                return false;
+            }
+            int type;
+            string value = (string)session.Attribute("session_type");
+            return string.IsNullOrEmpty(value) || (int.TryParse(value, out type) && type <= SESSION_TYPE_NUMBER);
         }
 
         private static string ApplicationSessionName()

@@ -11,7 +11,11 @@ namespace FrameWork.Versions.Base.CLR
         nullproduct,
         // 029's name for "no product": what the registration gives when none is registered.
         NOT_CE_PRODUCT = nullproduct,
+        // 039's name for "no product".
+        None = nullproduct,
         invalidproduct,
+        // 060's name for an unknown product.
+        PRODUCT_UNKNOWN = UNKNOWN,
         ConnectTetra3OHF,
         ConnectTetraOHF,
         // 029's names for the NC1 IO (SDI) product, which 053's NC1IOConfig has.
@@ -43,11 +47,17 @@ namespace FrameWork.Versions.Base.CLR
         REC,
         REPLAY_3P1,
         eProductType_THREEPLAY3P1 = REPLAY_3P1,
+        // 039's names for the replay products (3P1, 3P2 and 3P2 Pro).
+        ThreePlayHD = REPLAY_3P1,
         REPLAY_3P2,
         eProductType_THREEPLAY3P2 = REPLAY_3P2,
+        ThreePlayHD3P2 = REPLAY_3P2,
         REPLAY_3P2_OS,
         REPLAY_3P2_PRO,
         eProductType_THREEPLAY3P2PRO = REPLAY_3P2_PRO,
+        ThreePlayHDX_3P2 = REPLAY_3P2_PRO,
+        // The recording engine of the media hub, which 039's redundancy drives set-up knows.
+        MediaHubMediaRecordingEngine,
         REPLAY_3P2_SW,
         PRODUCT_3PUPLAY_3P2_SW = REPLAY_3P2_SW,
         SELROTO_2110_IO,
@@ -84,6 +94,7 @@ namespace FrameWork.Versions.Base.CLR
         TCEXP,
         TCFLEX,
         eTCFLEX = TCFLEX,
+        TCFlex = TCFLEX,
         eTCFLEXS1,
         eTCFLEXS2,
         TCMINI1,
@@ -171,6 +182,16 @@ namespace FrameWork.Versions.Base.CLR
         PTZTRACK_234,
         StreamerPro,
         Studio_Monitor,
+        // Products that 060's control panel names and no ProductConfig stands for.
+        IxteZoLE,
+        IxteZoVectar,
+        IxteZoVectarLE,
+        VectarLE,
+        VizXD,
+        VizMultiEngine,
+        VizOneXD,
+        XD_STUDIO,
+        XD_PRO,
         // Products that 031's external input and output controllers single out.
         IO3TR,
         IO3TRRevB,
