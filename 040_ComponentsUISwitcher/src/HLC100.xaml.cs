@@ -36,6 +36,9 @@ using WindowsInput;
 using WindowsInput.Native;
 using Components.UI.VideoControls;
 using Components.UI.Controls.Utilities;
+using Modules2.Replay.WPF;
+using Point = System.Windows.Point;
+using UserControl = System.Windows.Controls.UserControl;
 
 namespace Components.UI.Switcher
 {
@@ -413,7 +416,7 @@ namespace Components.UI.Switcher
 
       private void FinishedProcessingIncXml(object sender, FinishedProcessingMsgsEventArgs e)
       {
-         if (e.Direction == FinishedProcessingMsgsEventArgs.Direction.Incoming)
+         if (e.Direction == ProcessSourceChanges.xml_direction.Incoming)
          {
             if ((m_ViewModel != null) && m_ViewModel.TheSwitcherPaneData.OutSimInpData.PreLoad)
             {
@@ -2537,7 +2540,7 @@ namespace Components.UI.Switcher
 
       private void CreateMemPresetThumbnail(MemPreset memPreset, string CompletePath)
       {
-         TeeManager.SingletonInstance.TakeSnapshot(IsMain ? Thumbnail.VideoSourceType.Switcher : Thumbnail.VideoSourceType.Ui, IsMain ? -1 : m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber, CompletePath, null, 90, true, true, (_, __, ___, ____) =>
+         TeeManager.SingletonInstance.TakeSnapshot(IsMain ? Thumbnail.VideoSourceType.video_source_output : Thumbnail.VideoSourceType.video_source_simulated, IsMain ? -1 : m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber, CompletePath, null, 90, true, true, (_, __, ___, ____) =>
          {
             NetUtilities.InvokeIfNecessary(() => memPreset.RefreshThumbnail());
          }, null);

@@ -1,3 +1,4 @@
+extern alias LiveSetCompiler;
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Services.Interfaces.Entities;
@@ -8,7 +9,6 @@ using Components.UI.Switcher.Interfaces.Entities;
 using Components.UI.Switcher.Interfaces.Models;
 using Components.UI.VideoControls;
 using Framework.UI;
-using Utilities.LiveSet.Compiler.CLR.Borders;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,6 +23,7 @@ using Access = FrameWork.Versions.CLR.Access;
 using Application = System.Windows.Application;
 using Binding = System.Windows.Data.Binding;
 using Grid = System.Windows.Controls.Grid;
+using LiveSetCompiler::Utilities.LiveSet.Compiler.CLR.Borders;
 
 #nullable disable
 namespace Components.UI.Switcher;

@@ -18,46 +18,24 @@ using Components.UI.Shortcuts;
 using Components.UI.Switcher.Entities;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Interfaces.Models;
-using Components.UI.Switcher.Interfaces.ViewModels;
 using Components.UI.Switcher.Interfaces.Views;
 using Components.UI.VideoControls.PresetDock;
-using Components.UI.VideoControls.VideoPlayers.Recorder;
-using Components.UI.VideoControls.VideoPlayers.Recorder.Interfaces;
-using Framework.Versions;
 using System.Windows.Input;
-using Framework.UI.Video.Splash;
-using Framework.Data;
 using WindowsInput;
 using WindowsInput.Native;
-using Framework.Data.Capabilities;
-using Components.UI.Styles.Dialog;
 using Components.UI.Styles;
-using Framework.Data.UserPreferences;
 using static Components.UI.Shortcuts.Shortcuts;
 using Components.UI.FileBrowsers;
-using Components.UI.CG.DDR2;
 using System.Xml.Linq;
 using Framework.UI.Video;
-using Framework.UI.Video.Interfaces;
-using Framework.UI.Video.VideoEngines;
 using Components.UI.Macros;
-using Core.Commands.Local;
 using Components.UI.Services.Interfaces;
-using Framework.UI.MediaPool;
-using Framework.Data.Common;
 using System.ComponentModel;
-using AsyncLock;
+using NeoSmart.AsyncLock;
 using Framework.UI;
 using Framework.UI.Localization;
-using Framework.Data.Common.Messages;
 using Components.UI.WindowedControls;
-using Utilities.ProtocolBuffers;
-using Utilities.LiveSet.Compiler;
-using GraphicsSolution.LiveSets.SetDocument;
-using GraphicsSolution.LiveSets;
 using System.Windows.Threading;
-using FrameWork.Communication;
-using Framework.Data.Common.Messages.Confirmations;
 using System.Windows.Markup;
 using Components.UI.WebBrowser;
 
@@ -399,7 +377,7 @@ namespace Components.UI.Switcher
             {
                 args.SetValue("dur_factor", 2.0);
             }
-            Shortcuts.GetShortcuts().TriggerShortcut(args.ShortcutName, args);
+            Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(args.ShortcutName, args);
         }
 
         private static bool GetKeyboardState(byte[] keyStates)
@@ -673,8 +651,8 @@ namespace Components.UI.Switcher
             if (service != null)
             {
                 // get input and output recorder
-                InputRecordRow = service.GetRecorderByColumnId(Column.Id, GetRecorderTypeEnum.Input);
-                OutputRecordRow = service.GetRecorderByColumnId(Column.Id, GetRecorderTypeEnum.Output);
+                InputRecordRow = service.GetRecorderByColumnId(Column.Id, GetRecorderTypeEnum.OnlyInput);
+                OutputRecordRow = service.GetRecorderByColumnId(Column.Id, GetRecorderTypeEnum.OnlyOutput);
             }
         }
 

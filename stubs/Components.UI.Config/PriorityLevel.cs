@@ -32,6 +32,9 @@ namespace Components.UI.Config
         RecordingCount,
         CommandFeedback,
         Critical_Message = Critical,
+        high = High,
+        // A message the operator must acknowledge (shown modally).
+        Modal,
         Default = Normal,
         INFORMATIONAL
     }

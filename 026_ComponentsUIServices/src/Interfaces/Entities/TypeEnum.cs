@@ -1,7 +1,8 @@
 namespace Components.UI.Services.Interfaces.Entities
 {
     /// <summary>
-    /// Disconnect and Silence are source types alongside Network and Hardware.
+    /// Disconnect and Silence are source types alongside Network and Hardware; Remote is a source
+    /// reached by its URL (040's columns take its address).
     /// </summary>
     public enum TypeEnum
     {
@@ -10,6 +11,7 @@ namespace Components.UI.Services.Interfaces.Entities
         Hardware,
         Disconnect,
         Silence,
+        Remote,
         // Kinds of source that 031's source models and input controllers name.
         NdiSource,
         SERVER,
