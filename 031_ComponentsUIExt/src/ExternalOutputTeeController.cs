@@ -795,7 +795,7 @@ namespace Components.UI.Ext
                         {
                             if (device_names.All(m_ExtOutputSettings.AudioOutputs[idev].Name.ToLower().Contains))
                             {
-                                Utilities.FrameworkDebugOutput(string.Format("Using {0} as line_out_device: {1}", m_ExtOutputSettings.AudioOutputs[idev].Name, line_out_device), "CUIEXT");
+                                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(string.Format("Using {0} as line_out_device: {1}", m_ExtOutputSettings.AudioOutputs[idev].Name, line_out_device), "CUIEXT");
                                 state.Name = m_ExtOutputSettings.AudioOutputs[idev].Name;
                                 state.SrcType = InputSourceType.ExtSource;
                                 break;

@@ -298,7 +298,7 @@ namespace Components.UI.Ext.Controls
             }
             else
             {
-                if(Utilities.HasZennoNiaHardware())
+                if(FrameWork.Win32Utilities.Utilities.HasZennoNiaHardware())
                 {
                     ClockTypeStr = LocalizedString.GetStringResource("InternalVideoClock");
                 }
@@ -417,7 +417,7 @@ namespace Components.UI.Ext.Controls
                     continue;
                 }
 
-                if (!Utilities.HasZennoNiaHardware())
+                if (!FrameWork.Win32Utilities.Utilities.HasZennoNiaHardware())
                 {
                     if(_UsingThirdPartyHardware)
                     {
