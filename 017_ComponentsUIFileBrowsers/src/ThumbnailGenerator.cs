@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Framework.UI;
 
@@ -46,6 +48,32 @@ namespace Components.UI.FileBrowsers
             }
             _ = ms_thread.Value;
             ms_requests.Add(item);
+        }
+
+        /// <summary>
+        /// A thumbnail xres pixels wide of the file, made at once on the calling thread (031's
+        /// media sources ask for it): from the picture ThumbnailSource gives, else null.
+        /// </summary>
+        public static BitmapSource GenerateThumbnail_DontUseMe_Legacy(string file, int xres)
+        {
+            string source = ThumbnailSource(file);
+            if (source == null)
+            {
+                return null;
+            }
+            var bitmap = new BitmapImage();
+            bitmap.BeginInit();
+            bitmap.CacheOption = BitmapCacheOption.OnLoad;
+            bitmap.DecodePixelWidth = xres;
+            bitmap.UriSource = new Uri(source, UriKind.Absolute);
+            bitmap.EndInit();
+            bitmap.Freeze();
+            return bitmap;
+        }
+
+        public static Task<ImageSource> GenerateThumbnail_DontUseMe_LegacyAsync(string file, int xres)
+        {
+            return Task.Run(() => (ImageSource)GenerateThumbnail_DontUseMe_Legacy(file, xres));
         }
 
         /// <summary>

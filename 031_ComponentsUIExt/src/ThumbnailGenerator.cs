@@ -212,7 +212,7 @@ namespace Components.UI.Ext
                             // Generated thumbnails are 118 wide; per-item errors are swallowed so
                             // one bad file does not stop the batch.
                             if (!await TryToLoadExistingThumbnailAsync(kv.MediaFileModel, kv.ClipPath))
-                                res.Add(new KeyValuePair<MediaFileModel, ImageSource>(kv.MediaFileModel, await Framework.UI.ThumbnailGenerator.GenerateThumbnail_DontUseMe_LegacyAsync(kv.ClipPath, 118)));
+                                res.Add(new KeyValuePair<MediaFileModel, ImageSource>(kv.MediaFileModel, await Components.UI.FileBrowsers.ThumbnailGenerator.GenerateThumbnail_DontUseMe_LegacyAsync(kv.ClipPath, 118)));
                         }
                         catch
                         {
@@ -248,7 +248,7 @@ namespace Components.UI.Ext
         static public Task<BitmapSource> GenerateThumbnailInternalAsync(string filename , int xres, int yres, bool invoke = false)
         {
             // The yres and invoke arguments are ignored; only the filename and xres are passed on.
-            return System.Threading.Tasks.Task.Factory.StartNew(() => Framework.UI.ThumbnailGenerator.GenerateThumbnail_DontUseMe_Legacy(filename, xres));
+            return System.Threading.Tasks.Task.Factory.StartNew(() => Components.UI.FileBrowsers.ThumbnailGenerator.GenerateThumbnail_DontUseMe_Legacy(filename, xres));
         }
     }
 }

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Media;
 using System.Windows.Controls.Primitives;
-using Framework.UI.AlternateStreams;
+using static Framework.UI.AlternateStreams;
 using System.Windows;
 
 namespace Components.UI.VideoControls
