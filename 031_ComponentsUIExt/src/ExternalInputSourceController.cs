@@ -537,7 +537,7 @@ namespace Components.UI.Ext
         /// <summary>
         /// Writes an input's selected source into its session section.
         /// </summary>
-        internal static void WriteSerializedObject(string section, SerializedObject source)
+        private static void WriteSerializedObject(string section, SerializedObject source)
         {
             SessionHandler session = SessionHandler.GetSessionHandler();
             session.SetAttribute("SourceName", source.Name ?? string.Empty, section);
@@ -553,7 +553,7 @@ namespace Components.UI.Ext
         /// Reads an input's selected source from its session section; Name stays null when none
         /// (or an unreadable one) was saved.
         /// </summary>
-        internal static SerializedObject ReadSerializedObject(string section)
+        private static SerializedObject ReadSerializedObject(string section)
         {
             SessionHandler session = SessionHandler.GetSessionHandler();
             var source = new SerializedObject();
