@@ -252,8 +252,11 @@ namespace Components.UI.Ext
             }
 
             // ProcessStartInfo
-            string recorderArgs = RecorderText.Arguments(ndiName, outputPath, urlAddress, _LauncherConfiguration.AudioSettings.NumChannels,
-                _TimecodeController != null && _TimecodeController.EnableLTC);
+            string recorderArgs = $"-i \"{EscapeArgument(ndiName)}\" -o \"{EscapeArgument(outputPath)}\" {(string.IsNullOrEmpty(urlAddress) ? string.Empty : "-u \"" + EscapeArgument(urlAddress) + "\"")} -zennonia -higher_priority -no_channels \"{_LauncherConfiguration.AudioSettings.NumChannels}\"";
+            if (_TimecodeController != null && _TimecodeController.EnableLTC)
+            {
+                recorderArgs += " -usetimecodeclock";
+            }
             ProcessStartInfo procStartInfo = new ProcessStartInfo(recordingExePath, recorderArgs)
             {
                 UseShellExecute = false,
@@ -287,6 +290,41 @@ namespace Components.UI.Ext
             // process that has just started.
             SetAGC();
             SetLevel();
+        }
+
+        /// <summary>
+        /// Escape a value so it is passed as a single quoted command line argument.
+        /// </summary>
+        private static string EscapeArgument(string value)
+        {
+            // Null and empty values are returned unchanged, so the surrounding quotes yield an
+            // empty argument.
+            if (string.IsNullOrEmpty(value))
+                return value;
+
+            StringBuilder escaped = new StringBuilder();
+            int backslashes = 0;
+            // Windows command-line rules: backslashes are literal unless they precede a quote.
+            // Before a quote they are doubled and one more is added. For example, a\"b becomes
+            // a\\\"b.
+            foreach (char ch in value)
+            {
+                if (ch == '\\')
+                {
+                    backslashes++;
+                    continue;
+                }
+                if (ch == '"')
+                    escaped.Append('\\', backslashes * 2 + 1);
+                else
+                    escaped.Append('\\', backslashes);
+                backslashes = 0;
+                escaped.Append(ch);
+            }
+            // Trailing backslashes are doubled so that they do not escape the closing quote the
+            // caller adds. For example, C:\dir\ becomes C:\dir\\.
+            escaped.Append('\\', backslashes * 2);
+            return escaped.ToString();
         }
 
         /// <summary>
@@ -420,19 +458,21 @@ namespace Components.UI.Ext
         /// </summary>
         private void OnProcess_OutputDataReceived(object sender, DataReceivedEventArgs e)
         {
-            ProcessRecorderOutput(e.Data);
-        }
-
-        /// <summary>
-        /// Takes one line of the recorder's output into the model.
-        /// </summary>
-        internal void ProcessRecorderOutput(string data)
-        {
-            if (data == null || _NDIRecorderModel == null)
+            if (e.Data == null || _NDIRecorderModel == null)
                 return;
 
             Components.UI.Config.ExceptionLogger.PerformActionAndLogExceptions(outputData => {
-                XElement xmlResult = RecorderText.ReadOutputLine(_NDIRecorderModel, outputData);
+                int startIndex = outputData.IndexOf('<');
+                int stopIndex = outputData.IndexOf('>');
+                XElement xmlResult = null;
+                try
+                {
+                    // With no '<' or '>' the indices are -1 and Substring throws. The empty catch
+                    // turns that into a skipped line.
+                    xmlResult = XElement.Parse(outputData.Substring(startIndex, ((stopIndex - startIndex) + 1)));
+                }
+                catch { }
+
                 if (xmlResult == null)
                 {
                     return;
@@ -450,8 +490,82 @@ namespace Components.UI.Ext
                             FrameWork.Win32Utilities.Utilities.SetRecordLevel(RecordingPath, 20.0f);
 
                         }
+                        if (xmlResult.Attribute("frame_rate_n") != null)
+                        {
+                            try
+                            {
+                                // Each attribute has its own try block, so one malformed value
+                                // does not drop the remaining fields.
+                                _NDIRecorderModel.FrameRateN = (int)xmlResult.Attribute("frame_rate_n");
+                            }
+                            catch { }
+                        }
+                        if (xmlResult.Attribute("frame_rate_d") != null)
+                        {
+                            try
+                            {
+                                _NDIRecorderModel.FrameRateD = (int)xmlResult.Attribute("frame_rate_d");
+                            }
+                            catch { }
+                        }
+                        if (xmlResult.Attribute("xres") != null)
+                        {
+                            try
+                            {
+                                _NDIRecorderModel.XRes = (int)xmlResult.Attribute("xres");
+                            }
+                            catch { }
+                        }
+                        if (xmlResult.Attribute("yres") != null)
+                        {
+                            try
+                            {
+                                _NDIRecorderModel.YRes = (int)xmlResult.Attribute("yres");
+                            }
+                            catch { }
+                        }
+
                         // If the source is 4K and H264(then show the FourKRecordWarning icon)
                         Show4KH264RecordWarnings();
+                        break;
+                    case "recording":
+                        if (xmlResult.Attribute("no_frames") != null)
+                        {
+                            try
+                            {
+                                // Convert to int as the value is an uint
+                                var val = (int)xmlResult.Attribute("no_frames");
+                                if (val != _NDIRecorderModel.NumFramesWritten)
+                                {
+                                    _NDIRecorderModel.NumFramesWritten = val;
+                                }
+                            }
+                            catch { }
+                        }
+                        if (xmlResult.Attribute("start_timecode") != null)
+                        {
+                            try
+                            {
+                                var val = (long)xmlResult.Attribute("start_timecode");
+                                if (val != _NDIRecorderModel.StartTimecode)
+                                {
+                                    _NDIRecorderModel.StartTimecode = val;
+                                }
+                            }
+                            catch { }
+                        }
+                        if (xmlResult.Attribute("timecode") != null)
+                        {
+                            try
+                            {
+                                var val = (long)xmlResult.Attribute("timecode");
+                                if (val != _NDIRecorderModel.LastTimecode)
+                                {
+                                    _NDIRecorderModel.LastTimecode = val;
+                                }
+                            }
+                            catch { }
+                        }
                         break;
                     case "record_stopped":
                         RecordStopped();
@@ -476,7 +590,7 @@ namespace Components.UI.Ext
                         }
                         break;
                 }
-            }, data);
+            }, e.Data);
         }
 
 
@@ -529,165 +643,4 @@ namespace Components.UI.Ext
     }
 
 
-
-    /// <summary>
-    /// The text NDIRecorder exchanges with the recorder program: its command line and its output
-    /// lines.
-    /// </summary>
-    internal static class RecorderText
-    {
-        /// <summary>
-        /// The recorder's command line: the NDI source (and its address when known), the output
-        /// file, the audio channel count and, with LTC on, the timecode clock.
-        /// </summary>
-        internal static string Arguments(string ndiName, string outputPath, string urlAddress, int numChannels, bool useTimecodeClock)
-        {
-            string recorderArgs = $"-i \"{EscapeArgument(ndiName)}\" -o \"{EscapeArgument(outputPath)}\" {(string.IsNullOrEmpty(urlAddress) ? string.Empty : "-u \"" + EscapeArgument(urlAddress) + "\"")} -zennonia -higher_priority -no_channels \"{numChannels}\"";
-            if (useTimecodeClock)
-            {
-                recorderArgs += " -usetimecodeclock";
-            }
-            return recorderArgs;
-        }
-
-        /// <summary>
-        /// Escape a value so it is passed as a single quoted command line argument.
-        /// </summary>
-        internal static string EscapeArgument(string value)
-        {
-            // Null and empty values are returned unchanged, so the surrounding quotes yield an
-            // empty argument.
-            if (string.IsNullOrEmpty(value))
-                return value;
-
-            StringBuilder escaped = new StringBuilder();
-            int backslashes = 0;
-            // Windows command-line rules: backslashes are literal unless they precede a quote.
-            // Before a quote they are doubled and one more is added. For example, a\"b becomes
-            // a\\\"b.
-            foreach (char ch in value)
-            {
-                if (ch == '\\')
-                {
-                    backslashes++;
-                    continue;
-                }
-                if (ch == '"')
-                    escaped.Append('\\', backslashes * 2 + 1);
-                else
-                    escaped.Append('\\', backslashes);
-                backslashes = 0;
-                escaped.Append(ch);
-            }
-            // Trailing backslashes are doubled so that they do not escape the closing quote the
-            // caller adds. For example, C:\dir\ becomes C:\dir\\.
-            escaped.Append('\\', backslashes * 2);
-            return escaped.ToString();
-        }
-
-        /// <summary>
-        /// Reads the first &lt;...&gt; element of one line of the recorder's output and takes its
-        /// frame rate, size, frame count and timecodes into the model; null for a line that holds
-        /// no element.
-        /// </summary>
-        internal static XElement ReadOutputLine(NDIRecorderModel model, string outputData)
-        {
-            int startIndex = outputData.IndexOf('<');
-            int stopIndex = outputData.IndexOf('>');
-            XElement xmlResult = null;
-            try
-            {
-                // With no '<' or '>' the indices are -1 and Substring throws. The empty catch
-                // turns that into a skipped line.
-                xmlResult = XElement.Parse(outputData.Substring(startIndex, ((stopIndex - startIndex) + 1)));
-            }
-            catch { }
-
-            if (xmlResult == null)
-            {
-                return null;
-            }
-
-            switch (xmlResult.Name.LocalName)
-            {
-                case "record_started":
-                    if (xmlResult.Attribute("frame_rate_n") != null)
-                    {
-                        try
-                        {
-                            // Each attribute has its own try block, so one malformed value
-                            // does not drop the remaining fields.
-                            model.FrameRateN = (int)xmlResult.Attribute("frame_rate_n");
-                        }
-                        catch { }
-                    }
-                    if (xmlResult.Attribute("frame_rate_d") != null)
-                    {
-                        try
-                        {
-                            model.FrameRateD = (int)xmlResult.Attribute("frame_rate_d");
-                        }
-                        catch { }
-                    }
-                    if (xmlResult.Attribute("xres") != null)
-                    {
-                        try
-                        {
-                            model.XRes = (int)xmlResult.Attribute("xres");
-                        }
-                        catch { }
-                    }
-                    if (xmlResult.Attribute("yres") != null)
-                    {
-                        try
-                        {
-                            model.YRes = (int)xmlResult.Attribute("yres");
-                        }
-                        catch { }
-                    }
-
-                    break;
-                case "recording":
-                    if (xmlResult.Attribute("no_frames") != null)
-                    {
-                        try
-                        {
-                            // Convert to int as the value is an uint
-                            var val = (int)xmlResult.Attribute("no_frames");
-                            if (val != model.NumFramesWritten)
-                            {
-                                model.NumFramesWritten = val;
-                            }
-                        }
-                        catch { }
-                    }
-                    if (xmlResult.Attribute("start_timecode") != null)
-                    {
-                        try
-                        {
-                            var val = (long)xmlResult.Attribute("start_timecode");
-                            if (val != model.StartTimecode)
-                            {
-                                model.StartTimecode = val;
-                            }
-                        }
-                        catch { }
-                    }
-                    if (xmlResult.Attribute("timecode") != null)
-                    {
-                        try
-                        {
-                            var val = (long)xmlResult.Attribute("timecode");
-                            if (val != model.LastTimecode)
-                            {
-                                model.LastTimecode = val;
-                            }
-                        }
-                        catch { }
-                    }
-                    break;
-            }
-            return xmlResult;
-        }
-    }
 }
