@@ -51,6 +51,38 @@ namespace Components.UI.FileBrowsers
         }
 
         /// <summary>
+        /// The file's thumbnail, width pixels wide, made on a pool thread from the same picture as
+        /// the browser's (027's DDR clips ask for it); null when the file has none.
+        /// </summary>
+        public static Task<ImageSource> GenerateThumbnail_DontUseMe_LegacyAsync(string path, int width)
+        {
+            return Task.Run(() =>
+            {
+                string source = ThumbnailSource(path);
+                if (source == null)
+                {
+                    return (ImageSource)null;
+                }
+                try
+                {
+                    var bitmap = new BitmapImage();
+                    bitmap.BeginInit();
+                    bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                    bitmap.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
+                    bitmap.DecodePixelWidth = width;
+                    bitmap.UriSource = new Uri(source, UriKind.Absolute);
+                    bitmap.EndInit();
+                    bitmap.Freeze();
+                    return bitmap;
+                }
+                catch (Exception)
+                {
+                    return null;
+                }
+            });
+        }
+
+        /// <summary>
         /// A thumbnail xres pixels wide of the file, made at once on the calling thread (031's
         /// media sources ask for it): from the picture ThumbnailSource gives, else null.
         /// </summary>
@@ -69,11 +101,6 @@ namespace Components.UI.FileBrowsers
             bitmap.EndInit();
             bitmap.Freeze();
             return bitmap;
-        }
-
-        public static Task<ImageSource> GenerateThumbnail_DontUseMe_LegacyAsync(string file, int xres)
-        {
-            return Task.Run(() => (ImageSource)GenerateThumbnail_DontUseMe_Legacy(file, xres));
         }
 
         /// <summary>

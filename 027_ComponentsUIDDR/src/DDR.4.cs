@@ -11,41 +11,28 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using System.Text.RegularExpressions;
-using Framework.UI.VidUtil2;
-using Framework.Win32Utilities;
 using Framework.UI;
 
 using ShortcutEventArgs = Components.UI.Shortcuts.ShortcutEventArgs;
-using Framework.UI.ReverbClient.Filters;
-using Framework.UI.ReverbClient;
-using Framework.UI.VideoControls;
 using Components.UI.VideoControls;
 
 using Point = System.Windows.Point;
 using System.Windows.Interop;
-using Framework.UI.Overlay;
 
 
 using Components.UI.Styles;
-using Framework.UI.ReverbClient.DeckControl;
-using Components.UI.Diagnostics;
 using Components.UI.CG;
 using Components.UI.Config;
 using Components.UI.VideoControls.PresetDock;
 using Components.UI.FileBrowsers;
-using Framework.UI.Shared;
 using Components.UI.DDR.Models;
 using Components.UI.DDR.Interfaces;
 using System.Windows.Input;
-using static Components.UI.Config.Data;
 using Image = System.Windows.Controls.Image;
-using TextWithArithmeticConverter = Framework.UI.TextWithArithmeticConverter;
 using System.Windows.Markup;
 using Components.UI.Macros;
 using static Framework.UI.NetUtilities;
-using Components.UI.App;
 using Components.UI.Controls;
-using static Components.UI.Config.ConfigDataManagerEx;
 using Framework.UI.Localization;
 
 #endregion Imports
@@ -264,7 +251,7 @@ namespace Components.UI.DDR
                             // Double-clicking the clip that is already playing restarts it from
                             // zero; any other clip switches playback to the preset being shown.
                             if (Model.PlayingClip != null && Model.PlayingClip == item)
-                                Model.Seek(Model.PlayingPreset, 0);
+                                Model.Seek(Model.PlayingPreset, 0, true);
                             else
                                 Model.PlayingPreset = Model.CurrentPreset;
 
@@ -520,7 +507,7 @@ namespace Components.UI.DDR
                     {
                         // With resumePlay false, the first argument asks Play to hold paused at
                         // the current time; with true it forces a reload and keeps playing.
-                        Model.PlayingPreset.DDR.Play(Model.PlayingPreset.PlayingClip, !resumePlay, seekToCurrentTime:true, forceReload:resumePlay);
+                        Model.PlayingPreset.DDR.Play(Model.PlayingPreset.PlayingClip, !resumePlay, sameClipDrag: resumePlay, wasPlayingBeforeDragAndDrop: true);
                     }
                 }
                 res = effects;
@@ -544,7 +531,7 @@ namespace Components.UI.DDR
                     Framework.UI.NetUtilities.InvokeIfNecessary(new Action(() =>
                     {
                         var root = FindRootPanel(Model.CurrentPreset.Clips[0]);
-                        Preset_Dock.SelectedPreset.ThumbnailImageSource = Model.CurrentPreset.Clips.Count < 1 || root == null ? null : root.Thumbnail;
+                        Preset_Dock.SelectedPreset.Thumbnail = Model.CurrentPreset.Clips.Count < 1 || root == null ? null : root.Thumbnail;
                         GenerateThumbnailForPreset(Preset_Dock.SelectedPreset);
                     }));
                 // A drop with no index appends to the end, and the macro gets "-2" before the
@@ -688,7 +675,7 @@ namespace Components.UI.DDR
                 var p = Model.Presets[Preset_Dock.GetPresetIndex(pres)];
                 var first = p.Clips.Count > 0 ? this.GetRootPanelFromItem(p.Clips[0]) : null;
                 ImageSource img = first == null ? null : first.Thumbnail;
-                pres.SetPresetThumbnailSource(img);
+                pres.Thumbnail = img;
 
                 // A playlist with no first clip thumbnail removes the stored thumbnail instead of
                 // saving one.

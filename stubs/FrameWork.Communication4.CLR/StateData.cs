@@ -130,6 +130,22 @@ namespace FrameWork.Communication4.CLR
             }
         }
 
+        /// <summary>
+        /// Lets go of the state: this holder's callback is told of no more changes. What was
+        /// published stays for the other holders of the name.
+        /// </summary>
+        public void Dispose()
+        {
+            if (m_callback == null)
+            {
+                return;
+            }
+            lock (SharedState.Lock)
+            {
+                SharedState.Get(m_name).Callbacks.RemoveAll(reference => !reference.TryGetTarget(out ICallbackInterface callback) || callback == m_callback);
+            }
+        }
+
         private void Pull(SharedState.Entry entry)
         {
             m_version = entry.Version;

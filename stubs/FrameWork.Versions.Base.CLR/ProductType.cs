@@ -182,6 +182,12 @@ namespace FrameWork.Versions.Base.CLR
         PTZTRACK_234,
         StreamerPro,
         Studio_Monitor,
+        // The DDR (027) asks for these products.
+        HLC,
+        Canvas,
+        Director,
+        // The recorder (061) asks for this product.
+        APM,
         // Products that 060's control panel names and no ProductConfig stands for.
         IxteZoLE,
         IxteZoVectar,

@@ -8,6 +8,9 @@ namespace Framework.UI
     {
         Ignore,
         NoEffect,
-        Normal
+        Normal,
+        MouseClick,
+        // A left click outside closes the dialog (061's recorder options).
+        Left
     }
 }
