@@ -42,19 +42,6 @@ namespace FrameWork.Communication4.CLR
             }
         }
 
-        /// <summary>
-        /// Lets go of the named state: this holder's callback is no longer told of changes.
-        /// </summary>
-        public void Dispose()
-        {
-            if (m_callback == null)
-                return;
-            lock (SharedState.Lock)
-            {
-                SharedState.Get(m_name).Callbacks.RemoveAll(reference => reference.TryGetTarget(out ICallbackInterface target) && ReferenceEquals(target, m_callback));
-            }
-        }
-
         /// <summary>The builder given to the constructor; <see cref="Sync"/> changes it in place.</summary>
         public T GetData()
         {

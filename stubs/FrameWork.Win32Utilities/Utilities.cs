@@ -19,14 +19,6 @@ namespace FrameWork.Win32Utilities
         }
 
         /// <summary>
-        /// Sets the audio record level (in dB) of a recording; the native utility is not here, so
-        /// nothing is changed.
-        /// </summary>
-        public static void SetRecordLevel(string path, float levelDb)
-        {
-        }
-
-        /// <summary>
         /// Whether the product's own video hardware is in this machine; the native hardware probe
         /// is not here, so none is found.
         /// </summary>
