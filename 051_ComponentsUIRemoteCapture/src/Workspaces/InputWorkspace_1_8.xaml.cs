@@ -6,20 +6,20 @@ namespace Components.UI.RemoteCapture.Workspaces
     /// <summary>
     /// Description for InputWorkspace_1_8.
     /// </summary>
-    public partial class InputWorkspace_1_8 : Components.UI.WindowedControls.WorkspaceBase
+    public partial class InputWorkspace_1_8 : WorkspaceBase
     {
 
         /// <summary>
         /// Each constructor must call InitializeComponent so the eight previews named in the XAML
         /// exist before the workspace is shown.
         /// </summary>
-        public InputWorkspace_1_8(Components.UI.WindowedControls.TeldeFenWindow parentWindow)
+        public InputWorkspace_1_8(TeldeFenWindow parentWindow)
             : base(parentWindow)
         {
             this.InitializeComponent();
         }
 
-        public InputWorkspace_1_8(Components.UI.WindowedControls.TeldeFenWindow parentWindow, int inputPreviewOffset)
+        public InputWorkspace_1_8(TeldeFenWindow parentWindow, int inputPreviewOffset)
             : base(parentWindow)
         {
             // Set before InitializeComponent so the value is already in place while the XAML
@@ -29,7 +29,7 @@ namespace Components.UI.RemoteCapture.Workspaces
             this.InitializeComponent();
         }
 
-        public InputWorkspace_1_8(Components.UI.WindowedControls.RemoteCaptureWindow parentWindow)
+        public InputWorkspace_1_8(RemoteCaptureWindow parentWindow)
             : base(parentWindow)
         {
             this.InitializeComponent();

@@ -6,7 +6,7 @@ namespace Components.UI.RemoteCapture.Workspaces
     /// <summary>
     /// Description for InputWorkspace_3_4.
     /// </summary>
-    public partial class InputWorkSpace_3_4 : Components.UI.WindowedControls.WorkspaceBase
+    public partial class InputWorkSpace_3_4 : WorkspaceBase
     {
         #region # Constructors #
 
@@ -15,7 +15,7 @@ namespace Components.UI.RemoteCapture.Workspaces
         /// Constructor
         /// </summary>
         /// <param name="parentWindow"></param>
-        public InputWorkSpace_3_4(Components.UI.WindowedControls.TeldeFenWindow parentWindow)
+        public InputWorkSpace_3_4(TeldeFenWindow parentWindow)
 			:base(parentWindow)
         {
             // Only Input3_Monitor and Input4_Monitor (TargetIndex 2 and 3) exist in this layout,

@@ -6,15 +6,15 @@ namespace Components.UI.RemoteCapture.Workspaces
     /// <summary>
     /// Interaction logic for InputWorkspace_FullScreen.xaml
     /// </summary>
-    public partial class InputWorkspace_FullScreen : Components.UI.WindowedControls.WorkspaceBase
+    public partial class InputWorkspace_FullScreen : WorkspaceBase
     {
-        public InputWorkspace_FullScreen(Components.UI.WindowedControls.RemoteCaptureWindow parentWindow)
+        public InputWorkspace_FullScreen(RemoteCaptureWindow parentWindow)
             : base(parentWindow)
         {
             this.InitializeComponent();
         } //end constructor
 
-        public InputWorkspace_FullScreen(Components.UI.WindowedControls.TeldeFenWindow parentWindow)
+        public InputWorkspace_FullScreen(TeldeFenWindow parentWindow)
             : base(parentWindow)
         {
             this.InitializeComponent();

@@ -6,26 +6,26 @@ namespace Components.UI.RemoteCapture.Workspaces
     /// <summary>
     /// Description for NetProgramInputWorkspace_1_2.
     /// </summary>
-    public partial class NetProgramInputWorkspace_1_2 : Components.UI.WindowedControls.WorkspaceBase
+    public partial class NetProgramInputWorkspace_1_2 : WorkspaceBase
     {
 
         /// <summary>
         /// A RemoteCaptureWindow parent gets no offset overload, so InputPreviewOffset stays zero
         /// for it.
         /// </summary>
-        public NetProgramInputWorkspace_1_2(Components.UI.WindowedControls.RemoteCaptureWindow parentWindow)
+        public NetProgramInputWorkspace_1_2(RemoteCaptureWindow parentWindow)
             : base(parentWindow)
         {
             this.InitializeComponent();
         } //end constructor - RemoteCaptureWindow
 
-        public NetProgramInputWorkspace_1_2(Components.UI.WindowedControls.TeldeFenWindow parentWindow)
+        public NetProgramInputWorkspace_1_2(TeldeFenWindow parentWindow)
             : base(parentWindow)
         {
             this.InitializeComponent();
         } //end constructor
 
-        public NetProgramInputWorkspace_1_2(Components.UI.WindowedControls.TeldeFenWindow parentWindow, int inputPreviewOffset)
+        public NetProgramInputWorkspace_1_2(TeldeFenWindow parentWindow, int inputPreviewOffset)
             : base(parentWindow)
         {
             // Stored ahead of InitializeComponent so the value is already set while the program

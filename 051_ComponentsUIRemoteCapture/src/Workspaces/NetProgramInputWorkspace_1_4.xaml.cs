@@ -6,15 +6,15 @@ namespace Components.UI.RemoteCapture.Workspaces
     /// <summary>
     /// Description for NetProgramInputWorkspace_1_4.
     /// </summary>
-    public partial class NetProgramInputWorkspace_1_4 : Components.UI.WindowedControls.WorkspaceBase
+    public partial class NetProgramInputWorkspace_1_4 : WorkspaceBase
     {
-        public NetProgramInputWorkspace_1_4(Components.UI.WindowedControls.RemoteCaptureWindow parentWindow)
+        public NetProgramInputWorkspace_1_4(RemoteCaptureWindow parentWindow)
             : base(parentWindow)
         {
             this.InitializeComponent();
         } //end constructor RemoteCaptureWindow
 
-        public NetProgramInputWorkspace_1_4(Components.UI.WindowedControls.TeldeFenWindow parentWindow)
+        public NetProgramInputWorkspace_1_4(TeldeFenWindow parentWindow)
             : base(parentWindow)
         {
             this.InitializeComponent();
@@ -24,7 +24,7 @@ namespace Components.UI.RemoteCapture.Workspaces
         /// The only constructor that sets an offset; the other two leave InputPreviewOffset at
         /// zero.
         /// </summary>
-        public NetProgramInputWorkspace_1_4(Components.UI.WindowedControls.TeldeFenWindow parentWindow, int inputPreviewOffset)
+        public NetProgramInputWorkspace_1_4(TeldeFenWindow parentWindow, int inputPreviewOffset)
             : base(parentWindow)
         {
             // Set before InitializeComponent so it is in place while the program preview (Tag

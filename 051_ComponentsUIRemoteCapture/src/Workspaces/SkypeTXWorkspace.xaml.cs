@@ -10,11 +10,11 @@ namespace Components.UI.RemoteCapture.Workspaces
     /// <summary>
     /// Interaction logic for SkypeTXWorkspace.xaml
     /// </summary>
-    public partial class SkypeTXWorkspace : Components.UI.WindowedControls.WorkspaceBase
+    public partial class SkypeTXWorkspace : WorkspaceBase
     {
-        private Components.UI.WindowedControls.TeldeFenWindow m_ParentWindow;
+        private TeldeFenWindow m_ParentWindow;
         private Border m_BorderHostElement;
-        public SkypeTXWorkspace(Components.UI.WindowedControls.TeldeFenWindow parentWindow)
+        public SkypeTXWorkspace(TeldeFenWindow parentWindow)
             :base(parentWindow)
         {
             InitializeComponent();

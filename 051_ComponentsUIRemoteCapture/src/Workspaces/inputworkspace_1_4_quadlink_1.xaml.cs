@@ -6,7 +6,7 @@ namespace Components.UI.RemoteCapture.Workspaces
     /// <summary>
     /// Description for InputWorkspace_1_4_QuadLink_1.
     /// </summary>
-    public partial class InputWorkspace_1_4_QuadLink_1 : Components.UI.WindowedControls.WorkspaceBase
+    public partial class InputWorkspace_1_4_QuadLink_1 : WorkspaceBase
     {
         /// <summary>
         /// Private setter: the value is fixed at construction, and the one-argument constructor
@@ -19,7 +19,7 @@ namespace Components.UI.RemoteCapture.Workspaces
         /// Constructor
         /// </summary>
         /// <param name="parentWindow"></param>
-        public InputWorkspace_1_4_QuadLink_1(Components.UI.WindowedControls.TeldeFenWindow parentWindow)
+        public InputWorkspace_1_4_QuadLink_1(TeldeFenWindow parentWindow)
 			: base(parentWindow)
         {
             // Builds the two previews tagged 9 and 10 above the eight-input grid tagged 1 to 8.
@@ -32,7 +32,7 @@ namespace Components.UI.RemoteCapture.Workspaces
         /// Constructor
         /// </summary>
         /// <param name="parentWindow"></param>
-        public InputWorkspace_1_4_QuadLink_1(Components.UI.WindowedControls.TeldeFenWindow parentWindow, bool showReverseWorkspace)
+        public InputWorkspace_1_4_QuadLink_1(TeldeFenWindow parentWindow, bool showReverseWorkspace)
 			: base(parentWindow)
         {
             // Assigned before InitializeComponent so the flag already holds its value while the
