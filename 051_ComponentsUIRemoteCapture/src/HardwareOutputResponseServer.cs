@@ -3,6 +3,7 @@ using System.Xml.Linq;
 
 using Components.UI.VideoControls;
 using Components.UI.Config;
+using Modules2.Replay.WPF;
 
 namespace Components.UI.RemoteCapture
 {

@@ -95,6 +95,20 @@ namespace Components.UI.RemoteCapture
                                         new UIPropertyMetadata(false));
         private bool m_holdingTalkback = false;
 
+        /// <summary>
+        /// The preview's place among the inputs of its workspace (-1: none); the workspace tags the
+        /// preview with its first input plus this index.
+        /// </summary>
+        public static readonly DependencyProperty TargetIndexProperty =
+            DependencyProperty.Register("TargetIndex", typeof(int), typeof(InputVideoPreview),
+                                        new UIPropertyMetadata(-1));
+
+        public int TargetIndex
+        {
+            get { return (int)GetValue(TargetIndexProperty); }
+            set { SetValue(TargetIndexProperty, value); }
+        }
+
         private FrameworkElement m_PreviewArea;
         private FrameworkElement m_HudArea;
         private Storyboard m_MouseEnterStoryboard;

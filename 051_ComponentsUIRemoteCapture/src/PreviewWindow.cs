@@ -8,24 +8,6 @@ using System.Windows.Controls.Primitives;
 using Framework.UI.Video;
 using Framework.UI.Video.AutoColor;
 using Framework.UI.Video.Switcher.DisplaySettings;
-using Framework.UI.Video.SwitcherProxy;
-using Framework.UI.Video.Switcher.Audio;
-using Framework.UI.Video.Switcher.Record;
-using Framework.UI.Video.Switcher.Stream;
-using FrameWork.Communication;
-using FrameWork.Communication.Utilities;
-using static FrameWork.Communication.Controls.ICommRecordStreamControl;
-using static FrameWork.Data.Switcher.record.disk.Types.modify_custom_action;
-using static FrameWork.Data.Switcher.record.disk.Types.starting_time_type;
-using static FrameWork.Data.Switcher.record.disk.Types.stopping_time_type;
-using static FrameWork.Data.Switcher.record.media_transport.Types.transport_modes_type;
-using static FrameWork.Data.Switcher.stream.Types.error_reason_type;
-using static FrameWork.Data.Switcher.stream.Types.protocol_type;
-using static FrameWork.Data.Switcher.stream.Types.operation_state_type;
-using static FrameWork.Data.Switcher.stream.Types.stop_streaming_state_type;
-using static FrameWork.Data.Switcher.stream.Types;
-using Processing.Baseband.Interop;
-using Framework.UI.Video.Switcher.Common;
 using System.Windows.Threading;
 
 namespace Components.UI.RemoteCapture

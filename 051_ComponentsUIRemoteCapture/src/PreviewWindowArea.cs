@@ -1,5 +1,4 @@
 using System;
-using Framework.UI.EventExtensions;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

@@ -6,9 +6,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using FrameWork.Versions.CLR;
 using Framework.UI;
-using Framework.UI.EventExtensions;
 using Framework.UI.Video;
 using Framework.UI.Video.AutoColor;
+using Color = System.Windows.Media.Color;
 
 namespace Components.UI.RemoteCapture
 {

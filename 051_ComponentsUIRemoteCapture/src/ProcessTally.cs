@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Framework.UI;
-using Framework.UI.EventExtensions;
 using System.Linq;
 using System.Threading.Tasks;
 using Framework.UI.Video;
 using Framework.UI.Video.Network;
+using Tally = Framework.UI.Video.Network.Tally;
 using FrameWork.Communication3.CLR;
 using System.Xml.Linq;
 

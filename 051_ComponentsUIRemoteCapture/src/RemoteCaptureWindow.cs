@@ -18,42 +18,31 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using FrameWork.Data;
-using FrameWork.Data.Generic;
-using FrameWork.Device3D.CLR;
 using FrameWork.Display.CLR;
-using FrameWork.Communication.CLR;
 using FrameWork.Communication3.CLR;
 using FrameWork.Communication4.CLR;
 using Framework.UI;
 using Framework.UI.Admin;
-using Framework.UI.AudioMeters;
 using Framework.UI.Commands;
 using Framework.UI.Localization;
 using Framework.UI.Video;
-using Framework.UI.Screens;
 using Components.UI.Ext;
 using Components.UI.Services;
 using Components.UI.Config;
 using Components.UI.Shortcuts;
 using Components.UI.VideoControls; 
-using Components.UI.VideoControls.Events;
 using Components.UI.FileBrowsers;
 using FrameWork.Data.Switcher;
 using FrameWork.Win32Utilities;
-using FrameWork.Versions.CLR.x64;
-using Processing.NDI;
-using Processing.NDI.Structs;
 using Framework.Licensing;
 using Framework.Licensing.Data;
 using Framework.Licensing.TELDEVEL;
-using Framework.Versions.Base.CLR.x64;
 using Components.UI.WindowedControls;
 using Google.ProtocolBuffers;
-using Utilities.ProtocolBuffers.CLR;
-using Components.UI.VideoControls.API;
 using System.IO.Pipes;
 using Components.UI.Record;
 using Microsoft.Win32;
+using VizLicCntlr = Framework.UI.Admin.GalvavikLicCntlr;
   
 namespace Components.UI.RemoteCapture
 {
@@ -1186,8 +1175,6 @@ namespace Components.UI.RemoteCapture
         /// </summary>
         private void RegisterForLicensing()
         {
-            var dict = Framework.UI.Admin.ProductConfigRetriever.ReadXml();
-
             var prodConfig = Framework.UI.Admin.ProductConfigRetriever.GetProductConfig(((Components.UI.RemoteCapture.RemoteCaptureApp)(System.Windows.Application.Current)).ProductType);
 
             // Without a product config the window closes and no licensing is set up.

@@ -6,8 +6,8 @@ namespace Components.UI.RemoteCapture
     using Framework.UI.Video;
 
     /// <summary>
-    /// Monitor workspaces, record folder and folder sharing persisted through the session handler;
-    /// GrabFolder is neither loaded nor saved here.
+    /// Monitor workspaces, record and grab folders and folder sharing persisted through the session
+    /// handler.
     /// </summary>
     public class SerializedSettings
     {
@@ -53,6 +53,12 @@ namespace Components.UI.RemoteCapture
                 RecordFolder = ((string)attribute);
             } // end if
 
+            attribute = SessionHandler.GetSessionHandler().GetAttribute("GrabFolderPath");
+            if (!string.IsNullOrEmpty(attribute))
+            {
+                GrabFolder = attribute;
+            }
+
             attribute = SessionHandler.GetSessionHandler().GetAttribute("CanShareRecFolders");
             if (!string.IsNullOrEmpty(attribute))
             {
@@ -76,6 +82,9 @@ namespace Components.UI.RemoteCapture
 
             SessionHandler.GetSessionHandler().SetAttribute("RecordFolderPath",
                 (string)RecordFolder, true);
+
+            SessionHandler.GetSessionHandler().SetAttribute("GrabFolderPath",
+                GrabFolder, true);
 
             // bool.ToString yields "True" or "False", which bool.Parse in the constructor accepts.
             SessionHandler.GetSessionHandler().SetAttribute("CanShareRecFolders",

@@ -11,7 +11,6 @@ namespace Components.UI.RemoteCapture
     using Framework.UI.Video.Network.Output;
 
 
-    using static Components.UI.VideoControls.VideoDisplay;
 
     /// <summary>
     /// Binds named shortcuts to channel playback, recording, grab, media and gain actions. Channel

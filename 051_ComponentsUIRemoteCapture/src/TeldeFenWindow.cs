@@ -23,7 +23,6 @@ namespace Components.UI.RemoteCapture {
     using Components.UI.Record.Drives;
     using Components.UI.RemoteCapture.Workspaces;
     using Components.UI.Services.Interfaces.Entities;
-    using Components.UI.Utilities;
     using Components.UI.WindowedControls;
     using FrameWork.Communication3.CLR;
     using Framework.UI;
@@ -35,7 +34,7 @@ namespace Components.UI.RemoteCapture {
         protected nint m_WpfWindowHwnd = IntPtr.Zero;
         protected System.Windows.Interop.HwndSourceHook m_hwndSourceHook;
         protected Framework.UI.Video.Switcher.DisplaySettings.DisplaySettings m_SwitcherDisplaySettings;
-        protected Framework.UI.DeferredAction m_DeferredRefresh;
+        protected Modules2.Replay.WPF.DeferredAction m_DeferredRefresh;
         protected MachineInfo m_MachineInfo;
         protected HeadPhoneVolumeController m_HeadPhoneVolumeController;
         protected AudioController m_AudioController;
@@ -267,7 +266,7 @@ namespace Components.UI.RemoteCapture {
         /// </summary>
         public void DeferRefresh(int delay = 100) {
             if (m_DeferredRefresh == null) {
-                m_DeferredRefresh = Framework.UI.DeferredAction.Create(() => {
+                m_DeferredRefresh = Modules2.Replay.WPF.DeferredAction.Create(() => {
                     NativeMethods.InvalidateRect(m_WpfWindowHwnd, IntPtr.Zero, true);
                     NativeMethods.UpdateWindow(m_WpfWindowHwnd);
                 });

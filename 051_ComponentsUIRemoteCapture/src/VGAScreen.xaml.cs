@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using Components.UI.RemoteCapture.Workspaces;
 using Components.UI.Styles;
 using Components.UI.Shortcuts;
-using Styles;
 using Components.UI.Ext;
 using System.Windows;
 using Framework.UI.Video.AutoColor;

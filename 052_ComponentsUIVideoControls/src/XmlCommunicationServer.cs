@@ -57,6 +57,15 @@ namespace Components.UI.VideoControls
             s.Send(destination);
         }
 
+        /// <summary>
+        /// Stops handing messages to the receiver; the server is let go.
+        /// </summary>
+        public void Dispose()
+        {
+            _receiver = null;
+            _server = null;
+        }
+
         public override void ProcessXml(Xml msg)
         {
             if (_receiver == null)

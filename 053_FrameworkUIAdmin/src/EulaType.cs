@@ -17,6 +17,12 @@ namespace Framework.UI.Admin
         Ndi_Sw,
         Zennonia_Sw,
         Wow_Le4,
-        Svc
+        Svc,
+        // 051's remote-capture applications': the generic agreement, the one for the capture-card
+        // products, NDI 4.5's and the Viz one.
+        eTypeGeneric,
+        eTypeMatrox,
+        eTypeNDIVersion4_5,
+        eTypeViz
     }
 }

@@ -99,7 +99,13 @@ namespace Components.UI.Config
             SessionFiles = Sessions,
             NDIE_MASTER = Sessions + (1 << 24),
             Custom = NDIE_MASTER + (1 << 24),
-            holoset_projects = Custom + (1 << 24)
+            holoset_projects = Custom + (1 << 24),
+            // The media browser's categories under the names that 051's MediaBrowser gives them;
+            // web pages are among the other files.
+            videoFiles = VideoClip,
+            stillFiles = Still,
+            audioFiles = AudioClip,
+            websiteFiles = Other
         }
 
         private static readonly object ms_lock = new object();
@@ -121,6 +127,19 @@ namespace Components.UI.Config
                 {
                     paths.Add(path);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Gives the kind a folder (as AddDirectory) when the folder is named; the host sets its
+        /// session's folders and the media browser its default ones this way. The labels are the
+        /// names that the browser shows for its places ("Videos|Downloads"), not folders.
+        /// </summary>
+        public static void SetProperties(ShortcutType type, string path, string labels)
+        {
+            if (!string.IsNullOrEmpty(path))
+            {
+                AddDirectory(type, path);
             }
         }
 

@@ -1,4 +1,6 @@
 // Stand-in for Components.UI.Controls' PopupHelper: the product's shared popup handling is not here.
+using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 
@@ -21,5 +23,12 @@ namespace Components.UI.Controls
         {
             return (bool)popup.GetValue(AttachProperty);
         }
+
+        /// <summary>
+        /// What each window (by its key) asks to be done when a followed popup opens, and when it
+        /// closes (with whether the mouse closed it). The stand-in follows no popup, so none runs.
+        /// </summary>
+        public static readonly Dictionary<int, Action<Popup>> ListOfActions2PerformWhenIsOpened = new Dictionary<int, Action<Popup>>();
+        public static readonly Dictionary<int, Action<Popup, bool>> ListOfActions2PerformWhenIsClosed = new Dictionary<int, Action<Popup, bool>>();
     }
 }

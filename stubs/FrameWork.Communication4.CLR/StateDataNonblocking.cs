@@ -7,10 +7,17 @@ namespace FrameWork.Communication4.CLR
     /// A shared state whose publishing does not wait on the engine; within this process it works as
     /// <see cref="StateData{T}"/>.
     /// </summary>
-    public class StateDataNonblocking<T> : StateData<T> where T : IBuilderLite
+    public class StateDataNonblocking<T> : StateData<T>, System.IDisposable where T : IBuilderLite
     {
         public StateDataNonblocking(string name, IBuilderLite data)
             : base(name, data)
+        {
+        }
+
+        /// <summary>
+        /// Releases the engine's handle of the state; within this process nothing is held.
+        /// </summary>
+        public void Dispose()
         {
         }
     }

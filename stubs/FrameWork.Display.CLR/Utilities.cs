@@ -16,5 +16,13 @@ namespace FrameWork.Display.CLR
         {
             return false;
         }
+
+        /// <summary>
+        /// Brings the window to the foreground even when Windows would refuse it; the native layer
+        /// that does so is not here, so the window is left where it is.
+        /// </summary>
+        public static void SetForegroundWindowEvil(System.IntPtr hwnd)
+        {
+        }
     }
 }

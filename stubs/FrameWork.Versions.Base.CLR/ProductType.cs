@@ -170,5 +170,15 @@ namespace FrameWork.Versions.Base.CLR
         PTZTRACK_234,
         StreamerPro,
         Studio_Monitor,
+        // The products that 051's remote-capture applications name: their licence agreements and
+        // capture driver check depend on them.
+        ProductType_Unknown = UNKNOWN,
+        ProductType_LorraVel = LorraVel,
+        ProductType_Iso,
+        ProductType_IsoFX,
+        ProductType_IsoFX4,
+        ProductType_XtMulti,
+        ProductType_MVP_HD,
+        ProductType_MVP3_HD,
     }
 }

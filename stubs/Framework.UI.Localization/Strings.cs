@@ -72,5 +72,11 @@ namespace Framework.UI.Localization
         public static string Preset6 => nameof(Preset6);
         public static string Preset7 => nameof(Preset7);
         public static string Preset8 => nameof(Preset8);
+        public static string NDIToolsBridgeIsAlreadyRunningMsg => nameof(NDIToolsBridgeIsAlreadyRunningMsg);
+        // Recording-drive warnings; {0} is the drive, {1} the recorders stopped (1-based, "1,3").
+        public static string DrivePreFatalMessage => nameof(DrivePreFatalMessage) + " {0}";
+        public static string DriveNotReadyMessage => nameof(DriveNotReadyMessage) + " {0} {1}";
+        public static string DriveFatalErrorMessage => nameof(DriveFatalErrorMessage) + " {0} {1}";
+        public static string DriveSpaceWarning => nameof(DriveSpaceWarning) + " {0}";
     }
 }

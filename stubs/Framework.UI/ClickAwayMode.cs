@@ -8,6 +8,8 @@ namespace Framework.UI
     {
         Ignore,
         NoEffect,
-        Normal
+        Normal,
+        // The framework's usual behaviour.
+        Default = Normal
     }
 }

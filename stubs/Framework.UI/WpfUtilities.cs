@@ -9,6 +9,17 @@ namespace Framework.UI
     public static class WpfUtilities
     {
         /// <summary>
+        /// The parent (or owner) of a native window; IntPtr.Zero for a top-level window.
+        /// </summary>
+        public static IntPtr GetParent(IntPtr hwnd)
+        {
+            return NativeGetParent(hwnd);
+        }
+
+        [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "GetParent")]
+        private static extern IntPtr NativeGetParent(IntPtr hwnd);
+
+        /// <summary>
         /// True when a value of type <paramref name="from"/> can stand for type
         /// <paramref name="to"/>: the same or a derived type, or two number types (an int sent to a
         /// double shortcut, a long to an int one).

@@ -14,6 +14,7 @@ namespace Components.UI.RemoteCapture.Workspaces
             : base(parentWindow)
         {
             this.InitializeComponent();
+            TagInputPreviews(0);
         }
     }
 }

@@ -17,6 +17,7 @@ namespace Components.UI.RemoteCapture.Workspaces
             : base(parentWindow)
         {
             this.InitializeComponent();
+            TagInputPreviews(InputPreviewOffset);
         }
         public InputWorkspace_1_4(TeldeFenWindow parentWindow, int inputPreviewOffset)
             : base(parentWindow)
@@ -25,6 +26,7 @@ namespace Components.UI.RemoteCapture.Workspaces
             // offset.
             this.InputPreviewOffset = inputPreviewOffset;
             this.InitializeComponent();
+            TagInputPreviews(InputPreviewOffset);
         }
         /// <summary>
         /// This overload sets no InputPreviewOffset, so it stays 0.
@@ -33,6 +35,7 @@ namespace Components.UI.RemoteCapture.Workspaces
             : base(parentWindow)
         {
             this.InitializeComponent();
+            TagInputPreviews(InputPreviewOffset);
         }
 
     }

@@ -17,6 +17,7 @@ namespace Components.UI.RemoteCapture.Workspaces
             : base(parentWindow)
         {
             this.InitializeComponent();
+            TagInputPreviews(InputPreviewOffset);
         }
 
         public InputWorkspace_1_8(TeldeFenWindow parentWindow, int inputPreviewOffset)
@@ -27,12 +28,14 @@ namespace Components.UI.RemoteCapture.Workspaces
             // constructors.
             InputPreviewOffset = inputPreviewOffset;
             this.InitializeComponent();
+            TagInputPreviews(InputPreviewOffset);
         }
 
         public InputWorkspace_1_8(RemoteCaptureWindow parentWindow)
             : base(parentWindow)
         {
             this.InitializeComponent();
+            TagInputPreviews(InputPreviewOffset);
         } //end constructor
 
         public int InputPreviewOffset

@@ -21,6 +21,7 @@ namespace Components.UI.RemoteCapture.Workspaces
             // Only Input3_Monitor and Input4_Monitor (TargetIndex 2 and 3) exist in this layout,
             // so just those two previews get created.
             this.InitializeComponent();
+            TagInputPreviews(0);
         } //end constructor
         #endregion # public InputWorkSpace_3_4(TeldeFenWindow parentWindow) #
         #endregion # Constructors #

@@ -17,21 +17,24 @@ namespace Components.UI.RemoteCapture.Workspaces
             : base(parentWindow)
         {
             this.InitializeComponent();
+            TagInputPreviews(InputPreviewOffset);
         } //end constructor - RemoteCaptureWindow
 
         public NetProgramInputWorkspace_1_2(TeldeFenWindow parentWindow)
             : base(parentWindow)
         {
             this.InitializeComponent();
+            TagInputPreviews(InputPreviewOffset);
         } //end constructor
 
         public NetProgramInputWorkspace_1_2(TeldeFenWindow parentWindow, int inputPreviewOffset)
             : base(parentWindow)
         {
-            // Stored ahead of InitializeComponent so the value is already set while the program
-            // preview (Tag 1000) and the two inputs (Tags 2, 3) are built.
+            // The program preview is tagged "Net" and the two inputs are tagged from the offset
+            // on, once they are built.
             InputPreviewOffset = inputPreviewOffset;
             this.InitializeComponent();
+            TagInputPreviews(InputPreviewOffset);
         } //end constructor
 
         public int InputPreviewOffset

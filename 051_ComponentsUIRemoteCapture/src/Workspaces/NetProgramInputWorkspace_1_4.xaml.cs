@@ -12,12 +12,14 @@ namespace Components.UI.RemoteCapture.Workspaces
             : base(parentWindow)
         {
             this.InitializeComponent();
+            TagInputPreviews(InputPreviewOffset);
         } //end constructor RemoteCaptureWindow
 
         public NetProgramInputWorkspace_1_4(TeldeFenWindow parentWindow)
             : base(parentWindow)
         {
             this.InitializeComponent();
+            TagInputPreviews(InputPreviewOffset);
         } //end constructor TeldeFenWindow
 
         /// <summary>
@@ -27,10 +29,11 @@ namespace Components.UI.RemoteCapture.Workspaces
         public NetProgramInputWorkspace_1_4(TeldeFenWindow parentWindow, int inputPreviewOffset)
             : base(parentWindow)
         {
-            // Set before InitializeComponent so it is in place while the program preview (Tag
-            // 2000) and the inputs tagged 3000 to 6000 are built.
+            // The program preview is tagged "Net" and the four inputs are tagged from the offset
+            // on, once they are built.
             InputPreviewOffset = inputPreviewOffset;
             this.InitializeComponent();
+            TagInputPreviews(InputPreviewOffset);
         } //end constructor TeldeFenWindow plus
         
         public int InputPreviewOffset 

@@ -22,8 +22,9 @@ namespace Components.UI.RemoteCapture.Workspaces
         public InputWorkspace_1_4_QuadLink_1(TeldeFenWindow parentWindow)
 			: base(parentWindow)
         {
-            // Builds the two previews tagged 9 and 10 above the eight-input grid tagged 1 to 8.
+            // Builds the two previews tagged 9 and 10 above the eight-input grid tagged 0 to 7.
             this.InitializeComponent();
+            TagInputPreviews(0);
         } //end constructor
         #endregion # public InputWorkspace_1_4_QuadLink_1(TeldeFenWindow parentWindow) #
 
@@ -39,6 +40,7 @@ namespace Components.UI.RemoteCapture.Workspaces
             // XAML builds the previews.
             ShowReverseWorkspace = showReverseWorkspace;
             this.InitializeComponent();
+            TagInputPreviews(0);
         } //end constructor
         #endregion # public InputWorkspace_1_4_QuadLink_1(TeldeFenWindow parentWindow, bool showReverseWorkspace) #
     } //end class InputWorkspace_1_4_QuadLink_1

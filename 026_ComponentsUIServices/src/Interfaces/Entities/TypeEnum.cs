@@ -9,6 +9,12 @@ namespace Components.UI.Services.Interfaces.Entities
         Network,
         Hardware,
         Disconnect,
-        Silence
+        Silence,
+        // Kinds of NDI source that 051's and 055's windows single out; the source reached by its
+        // URL, whose snapshot is taken from it, is BlueFin to 051 and URLBURL to 055.
+        NDI,
+        Audio,
+        BlueFin,
+        URLBURL = BlueFin
     }
 }
