@@ -793,18 +793,20 @@ namespace NDIIsoCorder
             if (btn.Tag.ToString() == "Record")
             {
                 bool startRecording = true;
-                // Any input with an empty path triggers the warning. Only an explicit false answer
-                // cancels; true or null go on to record.
+                int inputWithoutPath = -1;
+                // Any input with an empty path triggers the warning, which names the first such
+                // input. Only an explicit false answer cancels; true or null go on to record.
                 for (int i = 0; i < m_App.NumInputs; ++i)
                 {
                     if (String.IsNullOrEmpty(m_App.RecordConfiguration.Recorders[i].Path))
                     {
                         startRecording = false;
+                        inputWithoutPath = i;
                         break;
                     }
                 }
 
-                if (!startRecording && ShowRecordPathNotSetWarningDialog() == false)
+                if (!startRecording && ShowRecordPathNotSetWarningDialog(inputWithoutPath) == false)
                     return;
 
                 StartStopRecording(true);

@@ -159,7 +159,7 @@ namespace NDIIsoCorder
         /// e.g. "cam.mov" becomes "cam (2).mov" when "cam.mov" and "cam (1).mov" exist. Only the
         /// directory is created; no file is.
         /// </summary>
-        static private string CreateAutoIncrementedFile(string baseFilename)
+        static internal string CreateAutoIncrementedFile(string baseFilename)
         {
             var result = baseFilename;
 
@@ -307,6 +307,15 @@ namespace NDIIsoCorder
                 return;
             }
 
+            new Xml(RecordMessage(filename, m_record_alpha).ToString()).Send(address);
+        }
+
+        /// <summary>
+        /// The recorder's start message: the file, two files per drive, 4:2:2 video and audio, no
+        /// SHQ, and the alpha channel when it is recorded.
+        /// </summary>
+        internal static XElement RecordMessage(string filename, bool recordAlpha)
+        {
             var body = new XElement("record");
             {
                 body.SetAttributeValue("filename", filename);
@@ -315,13 +324,13 @@ namespace NDIIsoCorder
                 body.SetAttributeValue("video", "true");
                 body.SetAttributeValue("audio", "true");
                 body.SetAttributeValue("is_shq", "false");
-                if (m_record_alpha)
+                if (recordAlpha)
                 {
                     body.SetAttributeValue("support_alpha", "true");
                 }
                 
             }
-            new Xml(body.ToString()).Send(address);
+            return body;
         }
 
         public void StopRecording(int id)
