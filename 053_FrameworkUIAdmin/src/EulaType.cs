@@ -23,6 +23,8 @@ namespace Framework.UI.Admin
         eTypeGeneric,
         eTypeMatrox,
         eTypeNDIVersion4_5,
-        eTypeViz
+        eTypeViz,
+        // The Virtual Set Editor's (046).
+        VirtualSetEditor
     }
 }

@@ -105,7 +105,15 @@ namespace Components.UI.Config
             videoFiles = VideoClip,
             stillFiles = Still,
             audioFiles = AudioClip,
-            websiteFiles = Other
+            websiteFiles = Other,
+            // 046's folders: live-input previews, lens flares, frame templates, the default
+            // folder, the session folder and effects.
+            PreviewSource = holoset_projects + (1 << 24),
+            VSELensFlares = PreviewSource + (1 << 24),
+            FrameTemplate = VSELensFlares + (1 << 24),
+            Default = FrameTemplate + (1 << 24),
+            SessionFolder = Default + (1 << 24),
+            Effect = SessionFolder + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();
@@ -131,16 +139,20 @@ namespace Components.UI.Config
         }
 
         /// <summary>
-        /// Gives the kind a folder (as AddDirectory) when the folder is named; the host sets its
-        /// session's folders and the media browser its default ones this way. The labels are the
-        /// names that the browser shows for its places ("Videos|Downloads"), not folders.
+        /// Makes <paramref name="path"/> the one folder of the kind (with its trailing separator);
+        /// false when no path is given. Every caller gives an empty name, which is not kept.
         /// </summary>
-        public static void SetProperties(ShortcutType type, string path, string labels)
+        public static bool SetProperties(ShortcutType type, string path, string name = "")
         {
-            if (!string.IsNullOrEmpty(path))
+            if (string.IsNullOrEmpty(path))
+                return false;
+            if (!path.EndsWith(Path.DirectorySeparatorChar.ToString()) && !path.EndsWith("\\"))
+                path += Path.DirectorySeparatorChar;
+            lock (ms_lock)
             {
-                AddDirectory(type, path);
+                ms_directories[type] = new List<string> { path };
             }
+            return true;
         }
 
         /// <summary>
