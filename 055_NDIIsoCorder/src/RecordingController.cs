@@ -16,6 +16,7 @@ using FrameWork.Communication3.CLR;
 using Components.UI.Ext;
 
 using Components.UI.Config;
+using Modules2.Replay.WPF;
 
 namespace NDIIsoCorder
 {

@@ -1,4 +1,5 @@
 // Replacement for Components.UI.Config's notification list (NotificationSystem), written from its callers.
+using System;
 using System.Collections.Generic;
 
 namespace Components.UI.Config
@@ -19,6 +20,21 @@ namespace Components.UI.Config
         }
 
         public List<NotificationMessage> MessageQueue { get; } = new List<NotificationMessage>();
+
+        /// <summary>
+        /// The product that the notifications are about, as the host names it.
+        /// </summary>
+        public string ProductName { get; set; }
+
+        /// <summary>
+        /// When the host's start began (StartBootTimer), from which the start-up time is told.
+        /// </summary>
+        public DateTime? BootStartTime { get; private set; }
+
+        public void StartBootTimer(DateTime start)
+        {
+            BootStartTime = start;
+        }
 
         public void AddMessage(string message)
         {
