@@ -5,9 +5,6 @@ using Components.UI.Styles;
 
 
 
-using Framework.FileWriting;
-using Framework.FileWriting.CleanUpLogger;
-using Framework.FileWriting.FlashRecovery;
 using Framework.Licensing;
 using Framework.UI;
 using Framework.UI.Admin;
@@ -16,7 +13,6 @@ using Framework.UI.UnifiedDisplayManager;
 
 using Microsoft.Win32;
 
-using OpenSource;
 
 using System;
 using System.ComponentModel;
@@ -28,6 +24,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Threading;
+using GenlockSettings = PrisaDex.NC1IPConfiguration.GenlockSettings;
 
 namespace XD300_Launcher
 {
@@ -67,12 +64,6 @@ namespace XD300_Launcher
             Count
         }
 
-        private enum LiveTabStatus
-        {
-            WaitingOnLiveTabToOpen,
-            WaitingOnLiveTabToClose,
-            NotWaitingOnLiveTab
-        }
         private enum AppType
         {
             LiveText,
@@ -82,6 +73,7 @@ namespace XD300_Launcher
             AddOn,
             NoLauncherXML,
             Other,
+            Old,
         }
         /// <summary>
         /// Members carry fixed uint values rather than 0, 1, 2, so stored or compared values must
@@ -101,7 +93,7 @@ namespace XD300_Launcher
         /// This default instance is shared by every MainWindow that never sets its own value.
         /// </summary>
         public static readonly DependencyProperty GenlockSettingsProperty = DependencyProperty.Register("GenlockSettings", typeof(GenlockSettings), typeof(MainWindow),
-            new PropertyMetadata(new GenlockSettings()));
+            new PropertyMetadata(new GenlockSettings(true)));
 
         public static readonly DependencyProperty HasAddonsProperty = DependencyProperty.Register("HasAddons", typeof(bool), typeof(MainWindow),
             new PropertyMetadata(false));
