@@ -19,8 +19,6 @@ using Components.UI.Controls.Utilities;
 using Components.UI.Shortcuts;
 using Components.UI.Styles;
 using Components.UI.Switcher;
-using Components.UI.Switcher.Extensions;
-using Components.UI.Switcher.Helpers;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Models;
@@ -30,11 +28,10 @@ using Components.UI.WindowedControls;
 
 using Framework.UI;
 using Framework.UI.Localization;
-using Framework.UI.Video.Entities;
 
 namespace Components.UI.Switcher
 {
-    public class BaseSwitcherPaneView : System.Windows.Controls.UserControl
+    public partial class BaseSwitcherPaneView : System.Windows.Controls.UserControl
     {
         internal const string _path = "path";
         internal const string _effect = "effect";

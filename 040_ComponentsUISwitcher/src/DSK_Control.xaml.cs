@@ -17,6 +17,8 @@ using Components.UI.VideoControls;
 using Framework.UI;
 using Framework.UI.Localization;
 using Color = System.Windows.Media.Color;
+using Modules2.Replay.WPF;
+using Components.UI.VideoControls.Interfaces;
 
 namespace Components.UI.Switcher
 {
@@ -372,7 +374,7 @@ namespace Components.UI.Switcher
 			bool isPip = false, 
 			int bufferNum = 0)
 		{
-			if (DSKSourceCombobox.Items.Length != 0)
+			if (DSKSourceCombobox.Items.Count != 0)
 			{
 				return;
 			}

@@ -1,17 +1,6 @@
-using Charts = Components.Charts;
-using CompMsgs = FrameWork.CompMsgs;
 using CSCOntrol = Components.UI.Controls;
-using CV = FrameWork.Chroma.CLR.Values;
 using Dbg = FrameWork.Debug;
-using Dom = FrameWork.DOM;
-using FWProtoBuf = Utilities.ProtocolBuffers;
-using GPIMsgs = FrameWork.ParameterMessages;
-using MPCMsgs = FrameWork.FieldComposition;
-using parms = FrameWork.Parameters;
-using Props = Components.UI.Interfaces.Properties;
 using SimInp = Components.UI.Switcher.SimulatedInputData;
-using SubTypes = FrameWork.SubTypes;
-using Win32Util = FW.Win32Utilities;
 using WindowShortcuts = Components.UI.Shortcuts;
 
 using FrameWork.Versions.CLR;
@@ -32,16 +21,16 @@ using System.Linq;
 
 // Mpc files
 using Components.UI.Switcher.Models;
-using Components.Titling;
 using Components.UI.Controls;
 using Components.UI.Switcher;
 using Components.UI.VideoControls.PresetDock;
 using Framework.UI;
 using Framework.UI.Localization;
+using Modules2.Replay.WPF;
 
 namespace Components.UI.Switcher
 {
-    public sealed partial class SwitcherPaneView : BaseSwitcherPaneView, Interfaces.Views.ISwitcherView, ShortCuts.ISwitcherPaneShortCuts, Interfaces.Views.IVirtualInput, Interfaces.Views.ISwticherViewPane
+    public sealed partial class SwitcherPaneView : BaseSwitcherPaneView, Interfaces.Views.ISwitcherView, Interfaces.Views.ISwitcherPaneShortCuts, Interfaces.Views.IVirtualInput, Interfaces.Views.ISwticherViewPane
     {
         private void TheSwitcherPane_Initialized(object sender, EventArgs e)
         {
@@ -398,7 +387,7 @@ namespace Components.UI.Switcher
             if (DesignerProperties.GetIsInDesignMode(this)) return;
 
             //update the program and preview outputs only once after preset is loaded or when a router input changes
-            if (e.Direction == Interfaces.Providers.IParameterModelProvider.Directions.Input &&
+            if (e.Direction == ProcessSourceChanges.xml_direction.Incoming &&
                 m_ViewModel != null && m_ViewModel.TheSwitcherPaneData.OutSimInpData.PreLoad)
             {
                 // The flag change is wrapped in a change block finished silently so that clearing

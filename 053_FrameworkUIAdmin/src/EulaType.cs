@@ -25,6 +25,8 @@ namespace Framework.UI.Admin
         eTypeNDIVersion4_5,
         eTypeViz,
         // The Virtual Set Editor's (046).
-        VirtualSetEditor
+        VirtualSetEditor,
+        // The HLC100's, which 002 shows.
+        HLC
     }
 }

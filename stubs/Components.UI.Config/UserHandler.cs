@@ -137,6 +137,14 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// Sets an attribute of the user element itself and writes the file at once.
+        /// </summary>
+        public void SetAttribute(string name, string value)
+        {
+            SetAttribute(name, value, true);
+        }
+
+        /// <summary>
         /// Sets an attribute of a section, written at the next save.
         /// </summary>
         public void SetAttribute(string name, string value, string section)

@@ -78,5 +78,8 @@ namespace Framework.UI.Localization
         public static string DriveNotReadyMessage => nameof(DriveNotReadyMessage) + " {0} {1}";
         public static string DriveFatalErrorMessage => nameof(DriveFatalErrorMessage) + " {0} {1}";
         public static string DriveSpaceWarning => nameof(DriveSpaceWarning) + " {0}";
+        public static string Black => nameof(Black);
+        public static string CaptureAppNDIOutputWarningMessage => nameof(CaptureAppNDIOutputWarningMessage);
+        public static string Configure_Ell => nameof(Configure_Ell);
     }
 }

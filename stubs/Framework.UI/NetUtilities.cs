@@ -79,6 +79,12 @@ namespace Framework.UI
             return dispatcher.Invoke(function);
         }
 
+        /// <summary>As InvokeIfNecessary(Action&lt;T&gt;, T), with two values.</summary>
+        public static void InvokeIfNecessary<T1, T2>(Action<T1, T2> action, T1 value1, T2 value2)
+        {
+            InvokeIfNecessary(() => action(value1, value2));
+        }
+
         /// <summary>
         /// Queues the action on the application's UI thread without waiting; runs it at once when
         /// already there or when there is no application.
@@ -93,6 +99,23 @@ namespace Framework.UI
             else
             {
                 dispatcher.BeginInvoke(action);
+            }
+        }
+
+        /// <summary>
+        /// Runs the action with the value on the application's UI thread: at once when called from
+        /// it (or when there is no application), else queued without waiting.
+        /// </summary>
+        public static void BeginInvokeIfNecessary<T>(Action<T> action, T value)
+        {
+            Dispatcher dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher == null || dispatcher.CheckAccess())
+            {
+                action(value);
+            }
+            else
+            {
+                dispatcher.BeginInvoke(action, value);
             }
         }
 

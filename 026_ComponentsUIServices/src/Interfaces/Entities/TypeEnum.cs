@@ -1,7 +1,8 @@
 namespace Components.UI.Services.Interfaces.Entities
 {
     /// <summary>
-    /// Disconnect and Silence are source types alongside Network and Hardware.
+    /// Disconnect and Silence are source types alongside Network and Hardware; Remote is a source
+    /// reached by its URL (040's columns take its address).
     /// </summary>
     public enum TypeEnum
     {
@@ -15,6 +16,7 @@ namespace Components.UI.Services.Interfaces.Entities
         NDI,
         Audio,
         BlueFin,
-        URLBURL = BlueFin
+        URLBURL = BlueFin,
+        Remote
     }
 }
