@@ -16,26 +16,22 @@ using Components.UI.VideoControls.PresetDock;
 using Components.UI.Controls;
 using Components.UI.Config;
 using Components.UI.DDR.Models;
-using ShortcutContainer = System.Collections.Generic.Dictionary<string, Components.UI.Shortcuts.Shortcut>;
 using FrameWork.Win32Utilities;
-using FrameWork.UI;
 using Components.UI.Macros;
-using Components.UI.mc.GlosserInstaller;
 using Components.UI.Switcher;
-using Components.UI.Labels;
 using Components.UI.Services;
 using System.Diagnostics.CodeAnalysis;
 using Components.UI.Styles;
 using Components.UI.FileBrowsers;
-using FrameWork.Data.DDR.all_switches.Types.switches_type;
-using Components.UI.TG;
-using FrameWork.Data.DDR.all_ddrs.Types.ddr_type;
+using static FrameWork.Data.DDR.all_ddrs.Types.ddr_type;
 using System.Windows.Markup;
 using System.IO;
 using Components.UI.DDR.Interfaces;
 
 namespace Components.UI.DDR
 {
+    using Utilities = FrameWork.Win32Utilities.Utilities;
+
     /// <summary>
     /// Interaction logic for DDR.xaml
     /// </summary>
@@ -669,12 +665,12 @@ namespace Components.UI.DDR
         }
 
         /// <summary>
-        /// Only GEMINI_1 events are handled, and only while no display is active, so a reconnect
+        /// Only connect events are handled, and only while no display is active, so a reconnect
         /// does not reset flags that are already in use.
         /// </summary>
         private void OnGeminiConnectionChanged(object s, Components.UI.Switcher.GeminiEventArgs e)
         {
-            if (e.GeminiConnected == GeminiEventArgs.Geminis.GEMINI_1 && SurfacePlayaFlag == SurfaceDisplay.None)
+            if (e.GeminiConnected == GeminiEventArgs.Geminis.Connected && SurfacePlayaFlag == SurfaceDisplay.None)
                 SetGeminiFlags();
         }
 
@@ -759,7 +755,7 @@ namespace Components.UI.DDR
                         // is rounded to an int. For example, 0.5 gives about -6.02 dB here and
                         // "-6" is stored, so while that clip plays the level compares as changed
                         // on every tick and the whole block is re-queued.
-                        flexDualInfoChanged = prevClipAudioLevel != null && ControlsHelper.FastNotEquals(prevClipAudioLevel, Model.PlayingClip.AudioLevel.RatioToDB().ToString());
+                        flexDualInfoChanged = prevClipAudioLevel != null && ControlsHelper.FastNotEquals(prevClipAudioLevel, AudioUtilities.RatioToDB(Model.PlayingClip.AudioLevel).ToString());
                     }
                     if (!flexDualInfoChanged)
                     {
@@ -778,7 +774,7 @@ namespace Components.UI.DDR
                     {
                         _shortcutFlexDualMediaLcdInfo.SetValue(clip_id_and_name, _sbClipName.ToString());
                         _shortcutFlexDualMediaLcdInfo.SetValue(clip_playback_speed, (playingClipNull ? String.Empty : Model.PlayingClip.Speed.ToString()));
-                        _shortcutFlexDualMediaLcdInfo.SetValue(clip_audio_level, (playingClipNull ? String.Empty : Convert.ToInt32(Model.PlayingClip.AudioLevel.RatioToDB()).ToString()));
+                        _shortcutFlexDualMediaLcdInfo.SetValue(clip_audio_level, (playingClipNull ? String.Empty : Convert.ToInt32(AudioUtilities.RatioToDB(Model.PlayingClip.AudioLevel)).ToString()));
                         _shortcutFlexDualMediaLcdInfo.SetValue(clip_preset, (playingClipNull ? String.Empty : Model.PlayingClip.Preset.Name));
                         // The timecode is stored from _sbTimeCode1, which is the same text as
                         // TheTimeCodeDisplay.OutputString used in the compare above, so the two
@@ -807,25 +803,6 @@ namespace Components.UI.DDR
             SessionHandler.GetSessionHandler().SetAttribute(Name.ToLower() + "_audio_delay", Model.AudioDelay.ToString(), false);
         }
 
-        private void TitleGearMouseUp(object sender, MouseButtonEventArgs e)
-        {
-            var shortcut = Shortcuts.Shortcuts.GetShortcuts();
-
-            if (this.TitleGear.IsChecked == true)
-                shortcut.TriggerShortcut("toolbar_settings_on");
-            else
-                shortcut.TriggerShortcut("toolbar_settings_off");
-        }
-
-        private void MouseDownSpeaker(object sender, MouseButtonEventArgs e)
-        {
-          
-        }
-
-        private void MouseUpSpeaker(object sender, MouseButtonEventArgs e)
-        {
-           
-        }
 
 
 

@@ -1,4 +1,4 @@
-// Stand-in for the engine's tee (snapshot) manager: the native video engine that grabs stills from its tees is not here.
+// Stand-in for the engine's tee (snapshot) manager and tee settings: the native video engine that grabs stills from its tees is not here.
 using System;
 using System.Windows;
 using Components.UI.VideoControls.Entities;
@@ -35,6 +35,36 @@ namespace Components.UI.VideoControls
                                  Action<string, string, string, object> callback = null)
         {
             callback?.Invoke(null, null, NoEngineError, null);
+        }
+
+        /// <summary>
+        /// The forms 027, 061 and 025 call: a still of the given size (or the source's), once or
+        /// continuously, in the background or not; answered as the others.
+        /// </summary>
+        public void TakeSnapshot(Thumbnail.VideoSourceType type, int index, string file, int? width = null, int? height = null,
+            bool continuous = false, bool background = false, Action<string, string, string, object> callback = null, object data = null)
+        {
+            callback?.Invoke(null, null, NoEngineError, data);
+        }
+
+        public void TakeSnapshot(TeeSource source, string file, int? width = null, int? height = null,
+            bool continuous = false, bool background = false, Action<string, string, string, object> callback = null)
+        {
+            callback?.Invoke(null, null, NoEngineError, null);
+        }
+    }
+
+    /// <summary>
+    /// The engine's tee settings (which switcher sources it taps, at what quality). No engine is
+    /// here, so they are the settings this process has made.
+    /// </summary>
+    public class SwitcherTeeSettings
+    {
+        private static readonly SwitcherTeeSettings ms_instance = new SwitcherTeeSettings();
+
+        public static SwitcherTeeSettings Instance
+        {
+            get { return ms_instance; }
         }
     }
 }

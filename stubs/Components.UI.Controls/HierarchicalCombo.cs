@@ -60,6 +60,35 @@ namespace Components.UI.Controls
         }
 
         /// <summary>
+        /// As AddMenuItem; a selectable item becomes the combo's choice when clicked, while an
+        /// item that is not selectable (a toggle or a command such as Browse...) leaves the
+        /// choice as it was.
+        /// </summary>
+        public MenuItem AddMenuItem(string title, MenuItem category, bool isSelectable, ColorPack colorPack = null, object tag = null)
+        {
+            MenuItem item = AddMenuItem(title, category, colorPack, tag);
+            if (!isSelectable)
+            {
+                _notSelectable.Add(item);
+            }
+            return item;
+        }
+
+        private readonly System.Collections.Generic.HashSet<MenuItem> _notSelectable = new System.Collections.Generic.HashSet<MenuItem>();
+
+        public static readonly DependencyProperty FormatStringProperty =
+            DependencyProperty.Register(nameof(FormatString), typeof(string), typeof(HierarchicalCombo), new PropertyMetadata(null));
+
+        /// <summary>
+        /// The text the closed combo shows in place of its chosen item; null shows the item.
+        /// </summary>
+        public string FormatString
+        {
+            get => (string)GetValue(FormatStringProperty);
+            set => SetValue(FormatStringProperty, value);
+        }
+
+        /// <summary>
         /// The index of the first top-level item whose value equals the given one, or -1.
         /// </summary>
         public int FindValue(object value)
@@ -110,6 +139,12 @@ namespace Components.UI.Controls
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
+            if (e.AddedItems.Count == 1 && e.AddedItems[0] is MenuItem added && _notSelectable.Contains(added))
+            {
+                // Not a choice: put the previous choice back.
+                base.SelectedItem = e.RemovedItems.Count == 1 ? e.RemovedItems[0] : null;
+                return;
+            }
             base.OnSelectionChanged(e);
             SelectedItemChanged?.Invoke(this, EventArgs.Empty);
         }

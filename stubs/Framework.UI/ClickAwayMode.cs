@@ -9,6 +9,9 @@ namespace Framework.UI
         Ignore,
         NoEffect,
         Normal,
+        MouseClick,
+        // A left click outside closes the dialog (061's recorder options).
+        Left,
         // The framework's usual behaviour.
         Default = Normal
     }

@@ -9,7 +9,7 @@ namespace Framework.UI
         /// <summary>
         /// Whether the path is a network (UNC) path such as \\server\share\file.
         /// </summary>
-        public static bool PathIsUNC(string path)
+        public static bool PathIsUNC(this string path)
         {
             if (string.IsNullOrEmpty(path))
             {
@@ -136,6 +136,22 @@ namespace Framework.UI
                 catch (System.Exception) { return p.TrimEnd('\\', '/'); }
             }
             return string.Compare(Normalize(path), Normalize(other), System.StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Whether the drive that holds the path is formatted NTFS (so a file can carry named
+        /// streams); whenUnknown is the answer when the drive cannot be read.
+        /// </summary>
+        public static bool DriveIsNTFS(string path, bool whenUnknown)
+        {
+            try
+            {
+                return string.Equals(new DriveInfo(Path.GetPathRoot(Path.GetFullPath(path))).DriveFormat, "NTFS", StringComparison.OrdinalIgnoreCase);
+            }
+            catch (Exception)
+            {
+                return whenUnknown;
+            }
         }
     }
 }

@@ -11,12 +11,21 @@ namespace Components.UI.Services.Interfaces.Entities
         Hardware,
         Disconnect,
         Silence,
-        // Kinds of NDI source that 051's and 055's windows single out; the source reached by its
-        // URL, whose snapshot is taken from it, is BlueFin to 051 and URLBURL to 055.
-        NDI,
+        Remote,
+        // Kinds of source that 031's source models and input controllers name.
+        NdiSource,
+        SERVER,
+        PLATFORM,
+        Internal,
+        Black,
+        Media,
+        HTML,
+        // Kinds of NDI source that 051's and 055's windows single out: NDI is 031's NdiSource;
+        // the source reached by its URL, whose snapshot is taken from it, is BlueFin to 051 and
+        // URLBURL to 055.
+        NDI = NdiSource,
         Audio,
         BlueFin,
-        URLBURL = BlueFin,
-        Remote
+        URLBURL = BlueFin
     }
 }
