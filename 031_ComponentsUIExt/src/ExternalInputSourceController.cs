@@ -223,6 +223,90 @@ namespace Components.UI.Ext
             RefreshSourceList();
         }
 
+        /// <summary>
+        /// The web page shown on this input: its option and the size it is shown at (width, height,
+        /// portrait); all zero when the input shows no web page.
+        /// </summary>
+        public void GetHtmlProperties(out int htmlOption, out int width, out int height, out bool isPortrait)
+        {
+            HtmlSourceModel page = CurrentExternalSource as HtmlSourceModel;
+            htmlOption = page?.HtmlOption ?? 0;
+            width = page?.Width ?? 0;
+            height = page?.Height ?? 0;
+            isPortrait = page?.IsPortrait ?? false;
+        }
+
+        /// <summary>
+        /// Shows the web page on this input: the page of this input's list with that address, a new
+        /// page added to the list, or (without select) the page the input already shows, moved to
+        /// the address. The option and size (width, height, portrait) are kept with the page when
+        /// given.
+        /// </summary>
+        public void AddOrUpdateHtmlSource(string url, bool select = true, int htmlOption = 0, Tuple<int, int, bool> size = null)
+        {
+            if (string.IsNullOrEmpty(url))
+                return;
+
+            HtmlSourceModel page = select
+                ? m_ExtInputVM.ExtInSourceList.OfType<HtmlSourceModel>().FirstOrDefault(p => p.URL == url)
+                : CurrentExternalSource as HtmlSourceModel;
+            if (page == null)
+            {
+                page = new HtmlSourceModel(url);
+                m_ExtInputVM.ExtInSourceList.Add(page);
+            }
+            else
+            {
+                page.UpdateUrl(url);
+            }
+
+            page.HtmlOption = htmlOption;
+            if (size != null)
+            {
+                page.Width = size.Item1;
+                page.Height = size.Item2;
+                page.IsPortrait = size.Item3;
+            }
+
+            if (select || CurrentExternalSource == page)
+            {
+                CurrentExternalSource = page;
+            }
+        }
+
+        /// <summary>
+        /// The address the web-page host reports for this input's page (after the page moved on).
+        /// </summary>
+        public void UpdateUrlData(string url)
+        {
+            HtmlSourceModel page = CurrentExternalSource as HtmlSourceModel;
+            if (page != null && !string.IsNullOrEmpty(url))
+            {
+                page.UpdateUrl(url);
+            }
+        }
+
+        /// <summary>
+        /// A new source starts with no added delay: the input's latency on the switcher (video) or
+        /// the mixer (audio) is set back to 0.
+        /// </summary>
+        public void ProcessLatencyChanges(bool isVideo)
+        {
+            if (isVideo)
+                m_NetworkInputControl.SetSwitcherInputLatency(m_SwitcherIn, 0f);
+            else
+                m_NetworkInputControl.SetMixerInputLatency(m_SwitcherIn, 0f);
+        }
+
+        /// <summary>
+        /// The sources of that kind in this input's list, less those of the excluded type (the
+        /// local inputs' NDI sources without the audio-only ones, in input order).
+        /// </summary>
+        public System.Collections.Generic.IEnumerable<ExternalSourceModel> GetHWSourceList(InputSourceType sourceType, TypeEnum excludedType)
+        {
+            return m_ExtInputVM.ExtInSourceList.Where(s => s != null && s.InputSourceType == sourceType && s.Type != excludedType).ToList();
+        }
+
         public InputSourceType GetSelectedSourceType()
         {
             switch (CurrentExternalSource)

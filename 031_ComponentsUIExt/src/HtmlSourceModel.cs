@@ -59,6 +59,15 @@ namespace Components.UI.Ext
 			this.DisplayItemLabel = name;
 		}
 
+		/// <summary>
+		/// The page's option (the host's index for it) and the size it is shown at: width, height
+		/// and whether it is portrait; the web browser opens the page at that size.
+		/// </summary>
+		public int HtmlOption { get; set; }
+		public int Width { get; set; }
+		public int Height { get; set; }
+		public bool IsPortrait { get; set; }
+
 		public override ImageSource Thumbnail { get { return DefaultThumbnail; } }
 
 		public int Id { get; private set; }

@@ -10,7 +10,14 @@ namespace Components.UI.Ext
         NDISource,
         MediaSource,
         HtmlSource,
-        FollowSource
+        FollowSource,
+        // The names 051's windows give them; a test pattern is a source of its own.
+        NDI = NDISource,
+        MediaFile = MediaSource,
+        Media = MediaSource,
+        HTML = HtmlSource,
+        Follow = FollowSource,
+        TestPattern
     }
 
     /// <summary>
@@ -20,6 +27,8 @@ namespace Components.UI.Ext
     public enum RefreshReqComingFrom
     {
         NotImportant,
-        AudioMixer
+        AudioMixer,
+        // The overlay panel's (palette's) source menu, a video list like any other.
+        PALETTE = NotImportant
     }
 }

@@ -5,5 +5,16 @@ namespace Components.UI.Ext
     /// </summary>
     public class MediaController
     {
+        /// <summary>
+        /// Raised when media is added to the host's sources (051's main windows listen to it).
+        /// </summary>
+        public event System.EventHandler<MediaAddedEventArgs> MediaAddedEvent;
+    }
+
+    /// <summary>
+    /// What MediaController.MediaAddedEvent tells its listeners.
+    /// </summary>
+    public class MediaAddedEventArgs : System.EventArgs
+    {
     }
 }

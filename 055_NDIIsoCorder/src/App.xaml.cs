@@ -302,10 +302,10 @@ namespace NDIIsoCorder
 
             for (int i = 0; i < m_no_inputs; ++i)
             {
-                m_ExtInputVideoSourceControllerList.Add(new ExternalInputSourceController(this, i, "Video", ExternalInputSourceController.ExtInModelType.ExtInModelType_Switcher, true, false, false, null, false, false));
-                m_ExtInputAudioSourceControllerList.Add(new ExternalInputSourceController(this, i, "Audio", ExternalInputSourceController.ExtInModelType.ExtInModelType_AudioVuMeters, true, false, false, null, false, false));
-                m_ExtOutputVideoSourceControllerList.Add(new ExternalOutputSourceController(this, i, "Video", ExternalOutputSourceController.ExtOutModelType.ExtOutModelType_NDIOut, true, true, true, ""));
-                m_ExtOutputAudioSourceControllerList.Add(new ExternalOutputSourceController(this, i, "Audio", ExternalOutputSourceController.ExtOutModelType.ExtOutModelType_AudioProgram, false, false, false, ""));
+                m_ExtInputVideoSourceControllerList.Add(new ExternalInputSourceController(this, i, "Video", ExternalInputSourceController.ExtInModelType.Video, true, false, false, null, false, false));
+                m_ExtInputAudioSourceControllerList.Add(new ExternalInputSourceController(this, i, "Audio", ExternalInputSourceController.ExtInModelType.Audio, true, false, false, null, false, false));
+                m_ExtOutputVideoSourceControllerList.Add(new ExternalOutputSourceController(this, i, "Video", ExternalOutputSourceController.ExtOutModelType.Video, true, true, true, ""));
+                m_ExtOutputAudioSourceControllerList.Add(new ExternalOutputSourceController(this, i, "Audio", ExternalOutputSourceController.ExtOutModelType.Audio, false, false, false, ""));
             }
         }
 

@@ -402,6 +402,29 @@ namespace NDIIsoCorder
             }
         }
 
+        /// <summary>
+        /// Moves one scope window to an input of the current group: it remembers the input and,
+        /// when it follows the selection (its tag is no input number, as the waveform's and the
+        /// vectorscope's), shows that input.
+        /// </summary>
+        private void SyncScopeSelectionToCurrentDisplayGroup(PreviewWindow scopesWindow, int input)
+        {
+            scopesWindow.PreviousScopeInput = input;
+
+            int tagNum;
+            if (int.TryParse(scopesWindow.Tag as string, out tagNum))
+            {
+                return;
+            }
+
+            WaveformVectorscopeControl scopes = scopesWindow as WaveformVectorscopeControl;
+            if (scopes != null && input < m_App.NetworkOutputConfiguration.Outputs.Count)
+            {
+                scopes.Title = m_App.NetworkOutputConfiguration.Outputs[input].Id;
+            }
+            scopesWindow.UpdatePreviewSource();
+        }
+
         public override void OnScopesPreviewLoaded(object sender, RoutedEventArgs e)
         {
             PreviewWindow win = sender as PreviewWindow;

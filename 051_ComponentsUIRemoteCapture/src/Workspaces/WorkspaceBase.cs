@@ -32,6 +32,14 @@ namespace Components.UI.RemoteCapture.Workspaces
     /// </summary>
     public class WorkspaceBase : UserControl
     {
+        /// <summary>
+        /// A workspace of no window (XAML names workspaces, which needs this constructor).
+        /// </summary>
+        public WorkspaceBase()
+            : this(null)
+        {
+        }
+
         public WorkspaceBase(IContainer parentContainer)
         {
             ParentContainer = parentContainer;
