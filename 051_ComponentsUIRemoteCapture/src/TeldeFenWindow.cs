@@ -1648,7 +1648,7 @@ namespace Components.UI.RemoteCapture {
             if (recordPaths == null || recordPaths.Length == 0) return;
 
             String driveName = null;
-            var error = DriveManager.Singleton.GetDrviesRestriction(recordPaths, ref driveName);
+            var error = DriveManager.Singleton.GetDrviesRestriction(recordPaths, out driveName);
             if (driveName != null) {
                 driveName = driveName.ToLower(); // GetDrviesRestriction returns upper-case, but the record paths are compared in lower-case
             }

@@ -14,7 +14,14 @@ namespace Components.UI.Record.Drives
         Warning,
         PreFatal,
         NotReady,
-        Fatal
+        Fatal,
+        // The names 051's main window gives them: no restriction, free space low (the space
+        // warning), about to fail, not ready, failed.
+        Unknown = None,
+        Available = Warning,
+        NA = PreFatal,
+        Disabled = NotReady,
+        Disconnected = Fatal
     }
 
     /// <summary>
