@@ -1,5 +1,6 @@
 using Framework.UI.Video;
 using Framework.UI.Video.External;
+using External = Framework.UI.Video.External;
 using Framework.UI.Video.Switcher.InputPriority;
 using System;
 using System.Collections.Generic;
@@ -8,7 +9,6 @@ using System.Collections.Specialized;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Linq;
-using Framework.ReCompLib.Types;
 using Components.UI.Shortcuts;
 using Components.UI.VideoControls;
 using FrameWork.Versions.Base.CLR;
@@ -197,7 +197,7 @@ namespace Components.UI.Ext
         }
 
         public int InputNum { get { return m_input_num; } }
-        public InputPriority.Input SwitcherInputPriority { get { return m_switcherInputPriority; } }
+        public Framework.UI.Video.Switcher.InputPriority.Input SwitcherInputPriority { get { return m_switcherInputPriority; } }
         public bool UseHighQuality { get; set; }
 
         public event EventHandler<DependencyPropertyChangedEventArgs> SelectedSourceChanged;
@@ -795,7 +795,7 @@ namespace Components.UI.Ext
                         {
                             if (device_names.All(m_ExtOutputSettings.AudioOutputs[idev].Name.ToLower().Contains))
                             {
-                                Utilities.FrameworkDebugOutput(string.Format("Using {0} as line_out_device: {1}", m_ExtOutputSettings.AudioOutputs[idev].Name, line_out_device), "CUIEXT");
+                                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(string.Format("Using {0} as line_out_device: {1}", m_ExtOutputSettings.AudioOutputs[idev].Name, line_out_device), "CUIEXT");
                                 state.Name = m_ExtOutputSettings.AudioOutputs[idev].Name;
                                 state.SrcType = InputSourceType.ExtSource;
                                 break;
@@ -1314,7 +1314,7 @@ namespace Components.UI.Ext
 
         public enum ExtOutModelType { Video, Audio };
         bool m_includeZennoNiaSources;
-        InputPriority.Input m_switcherInputPriority = new InputPriority.Input();
+        Framework.UI.Video.Switcher.InputPriority.Input m_switcherInputPriority = new Framework.UI.Video.Switcher.InputPriority.Input(null, null);
         /// <summary>
         ///  Determines whether the object has been disposed
         /// </summary>

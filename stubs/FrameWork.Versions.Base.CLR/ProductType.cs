@@ -182,6 +182,16 @@ namespace FrameWork.Versions.Base.CLR
         PTZTRACK_234,
         StreamerPro,
         Studio_Monitor,
+        // The products that 051's remote-capture applications name: their licence agreements and
+        // capture driver check depend on them.
+        ProductType_Unknown = UNKNOWN,
+        ProductType_LorraVel = LorraVel,
+        ProductType_Iso,
+        ProductType_IsoFX,
+        ProductType_IsoFX4,
+        ProductType_XtMulti,
+        ProductType_MVP_HD,
+        ProductType_MVP3_HD,
         // The DDR (027) asks for these products.
         HLC,
         Canvas,
@@ -243,5 +253,12 @@ namespace FrameWork.Versions.Base.CLR
         psAirSpeed,
         // 028's: the product whose PTZ snapshots are taken from the keys.
         SvsPro,
+        // Products that 031's external input and output controllers single out.
+        IO3TR,
+        IO3TRRevB,
+        KALYPSO,
+        HERMES,
+        OXP,
+        OXPA,
     }
 }

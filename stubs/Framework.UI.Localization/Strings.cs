@@ -72,6 +72,7 @@ namespace Framework.UI.Localization
         public static string Preset6 => nameof(Preset6);
         public static string Preset7 => nameof(Preset7);
         public static string Preset8 => nameof(Preset8);
+        public static string NDIToolsBridgeIsAlreadyRunningMsg => nameof(NDIToolsBridgeIsAlreadyRunningMsg);
         public static string NoPlaylistHostsFound => nameof(NoPlaylistHostsFound);
         public static string NoPlaylistsAvailable => nameof(NoPlaylistsAvailable);
         public static string TranscodeError => nameof(TranscodeError);
@@ -88,5 +89,9 @@ namespace Framework.UI.Localization
         public static string Black => nameof(Black);
         public static string CaptureAppNDIOutputWarningMessage => nameof(CaptureAppNDIOutputWarningMessage);
         public static string Configure_Ell => nameof(Configure_Ell);
+        public static string Main => nameof(Main);
+        public static string AddMedia => nameof(AddMedia);
+        public static string AddIPSource => nameof(AddIPSource);
+        public static string AddHTML => nameof(AddHTML);
     }
 }

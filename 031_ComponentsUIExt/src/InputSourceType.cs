@@ -1,0 +1,34 @@
+namespace Components.UI.Ext
+{
+    /// <summary>
+    /// Kind of source a source model stands for and an input controller has selected.
+    /// </summary>
+    public enum InputSourceType
+    {
+        None,
+        ExtSource,
+        NDISource,
+        MediaSource,
+        HtmlSource,
+        FollowSource,
+        // The names 051's windows give them; a test pattern is a source of its own.
+        NDI = NDISource,
+        MediaFile = MediaSource,
+        Media = MediaSource,
+        HTML = HtmlSource,
+        Follow = FollowSource,
+        TestPattern
+    }
+
+    /// <summary>
+    /// Who asks for a source list refresh; the audio mixer's lists keep the feeds that video lists
+    /// hide.
+    /// </summary>
+    public enum RefreshReqComingFrom
+    {
+        NotImportant,
+        AudioMixer,
+        // The overlay panel's (palette's) source menu, a video list like any other.
+        PALETTE = NotImportant
+    }
+}
