@@ -54,7 +54,7 @@ namespace Modules.UI
     /// <summary>
     /// Root user interface.
     /// </summary>
-    public partial class TCHDLive : Window, I_PreviewHandler, ITitleEditOwner, IMacroVarsDatalink, IShortcutProvider, ITCHDLiveService, IExtApp, Components.UI.Controls.ControlsHelper.IHasSwitcherHwnd
+    public partial class TCHDLive : Window, I_PreviewHandler, ITitleEditOwner, IMacroVarsDatalink, IShortcutProvider, ITCHDLiveService, Components.UI.Ext.IExtApp, Components.UI.Controls.ControlsHelper.IHasSwitcherHwnd
     {
         private void OnKeyboardHookKeyDown(object sender, KeyboardHookEventArgs e)
         {
