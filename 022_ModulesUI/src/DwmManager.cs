@@ -38,7 +38,7 @@ namespace Modules.UI
 
         public void SetDwm(bool dwmEnable)
         {
-            Utilities.FrameworkDebugOutput("Setting DWM to " + dwmEnable.ToString(), "DWM");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Setting DWM to " + dwmEnable.ToString(), "DWM");
 
             try
             {
@@ -52,7 +52,7 @@ namespace Modules.UI
 
         public void RestoreDwm()
         {
-            Utilities.FrameworkDebugOutput("Setting DWM to " + m_OriginalSetting.ToString(), "DWM");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Setting DWM to " + m_OriginalSetting.ToString(), "DWM");
 
             try
             {

@@ -91,7 +91,7 @@ namespace Modules.UI
         public GeminiKeypad(string name, string displayName, bool isNumLockAlwaysOn)
         {
             // altered for new UI framework update
-            _CS = Utilities.LazySingleton<Components.UI.Services.Services.ControlSurface>.Instance;
+            _CS = Components.UI.Controls.Utilities.LazySingleton<Components.UI.Services.Services.ControlSurface>.Instance;
 
             _KeypadTimeoutTimer = new Timer { Interval = KeypadTimeoutMilliseconds };
             _KeypadTimeoutTimer.Tick += (sender, args) => ResetDigits();
@@ -181,7 +181,7 @@ namespace Modules.UI
 
                             if (stateObject != null && stateObject != null && stateObject.Value > 0)
                             {
-                                Utilities.PeriodicTask.RunSuccessive(
+                                Components.UI.Controls.Utilities.PeriodicTask.RunSuccessive(
                                     TimeSpan.FromMilliseconds(KeypadTimeoutMilliseconds),
                                     new System.Threading.CancellationToken(),
                                     () => { Shortcuts.GetShortcuts().SetState("gemini_shift_blink", true); },

@@ -155,10 +155,10 @@ namespace Modules.UI
             {
                 if (value == true)
                 {
-                    Utilities.FrameworkDebugOutput("System loaded: clear display", "LED");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("System loaded: clear display", "LED");
                     this.ClearDisplay();
                     Thread.Sleep(250);
-                    Utilities.FrameworkDebugOutput("System loaded: light logos", "LED");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("System loaded: light logos", "LED");
                     LightLogos();
                 }
                 _loaded = value;
@@ -1194,7 +1194,7 @@ namespace Modules.UI
             int wait_tries = 20;
             foreach (string port in portNames)
             {
-                Utilities.FrameworkDebugOutput("trying com port " + port, "LED");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("trying com port " + port, "LED");
 
                 try
                 {
@@ -1222,7 +1222,7 @@ namespace Modules.UI
                         {
                             if (timeout_tries > 0)
                             {
-                                Utilities.FrameworkDebugOutput("Request ID...", "LED");
+                                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Request ID...", "LED");
                                 timeout_tries--;
                                 _serialPort.WriteLine("I");
                             }
@@ -1249,7 +1249,7 @@ namespace Modules.UI
             }
 
             if (_display_found != 1)
-                Utilities.FrameworkDebugOutput("no display found.", "LED");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("no display found.", "LED");
             else
             {
                 //got the id, get the version
@@ -1274,7 +1274,7 @@ namespace Modules.UI
                     {
                         if (timeout_tries > 0)
                         {
-                            Utilities.FrameworkDebugOutput("Request version...", "LED");
+                            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Request version...", "LED");
                             timeout_tries--;
                             _serialPort.WriteLine("V");
                         }
@@ -1293,7 +1293,7 @@ namespace Modules.UI
 
                 // Only from this point do the draw callbacks start sending frames.
                 Interlocked.Exchange(ref _display_found, 1);
-                Utilities.FrameworkDebugOutput(string.Format("found on port {0} ID: {1} firmware version: {2}", _serialPort.PortName, _display_ID, _display_Vers), "LED");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(string.Format("found on port {0} ID: {1} firmware version: {2}", _serialPort.PortName, _display_ID, _display_Vers), "LED");
 
                 readHandshakeThread = new Thread(ReadHandshake);
                 readHandshakeThread.Start();
@@ -1320,7 +1320,7 @@ namespace Modules.UI
                         if (_serialPort.BytesToRead > 0)
                         {
 
-                            Utilities.FrameworkDebugOutput("ReadID: port open bytes to read " + _serialPort.BytesToRead.ToString(), "LED");
+                            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("ReadID: port open bytes to read " + _serialPort.BytesToRead.ToString(), "LED");
 
                             msg = _serialPort.ReadLine().Replace("\r", "");
                             //read the display id and match with the devices we expect to see
@@ -1372,7 +1372,7 @@ namespace Modules.UI
                         if (_serialPort.BytesToRead > 0)
                         {
 
-                            Utilities.FrameworkDebugOutput("ReadVers: port open bytes to read " + _serialPort.BytesToRead.ToString(), "LED");
+                            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("ReadVers: port open bytes to read " + _serialPort.BytesToRead.ToString(), "LED");
 
                             msg = _serialPort.ReadLine().Replace("\r", "");
                             FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("message: " + msg, "LED");

@@ -443,14 +443,14 @@ namespace Modules.UI
 
 				// The sessions drive is still listed but disabled, so it cannot be ejected while
 				// sessions live on it.
-				driveNumsToExclude.Add(Utilities.GetDriveNumber(str[0]));
+				driveNumsToExclude.Add(FrameWork.Win32Utilities.Utilities.GetDriveNumber(str[0]));
 
 				EjectMenu.Items.Clear();
 
 				// The system drive and the drive the application runs from are never offered. If
 				// either letter cannot be read, 'C' is assumed.
-				var systemDriveNum = Utilities.GetDriveNumber(Environment.GetEnvironmentVariable("SystemDrive")?[0] ?? 'C');
-				var systemBaseDriveNum = Utilities.GetDriveNumber(new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Root.ToString()?[0] ?? 'C');
+				var systemDriveNum = FrameWork.Win32Utilities.Utilities.GetDriveNumber(Environment.GetEnvironmentVariable("SystemDrive")?[0] ?? 'C');
+				var systemBaseDriveNum = FrameWork.Win32Utilities.Utilities.GetDriveNumber(new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Root.ToString()?[0] ?? 'C');
 
 
 				foreach (var dri in drives)
@@ -462,7 +462,7 @@ namespace Modules.UI
 
 					if (dri.DriveType == DriveType.Removable || dri.DriveType == DriveType.Fixed)
 					{
-						var driNum = Utilities.GetDriveNumber(dri.Name[0]);
+						var driNum = FrameWork.Win32Utilities.Utilities.GetDriveNumber(dri.Name[0]);
 						if (driNum == systemDriveNum || driNum == systemBaseDriveNum)
 							continue;
 

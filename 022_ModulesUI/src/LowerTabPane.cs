@@ -225,7 +225,7 @@ namespace Modules.UI
             set
             {
                 _CurrentSelectedDdr = value;
-                Utilities.FrameworkDebugOutput(_CurrentSelectedDdr == null ? "(empty)" : _CurrentSelectedDdr.Value.Name, "CurrentSelectedDdr");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(_CurrentSelectedDdr == null ? "(empty)" : _CurrentSelectedDdr.Value.Name, "CurrentSelectedDdr");
             }
         }
         private DdrInfo _CurrentSelectedDdr = new DdrInfo();

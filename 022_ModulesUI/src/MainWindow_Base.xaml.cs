@@ -78,7 +78,7 @@ namespace Modules.UI
 
             WindowsUtilities.CleanFileDialogPositioning();
 
-            Utilities.FrameworkDebugOutput("UI has processed config script.  Now rendering UI.", "UI");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("UI has processed config script.  Now rendering UI.", "UI");
 
             m_Columns = (Components.UI.Switcher.Switcher.TheColumnList);
 
@@ -657,7 +657,7 @@ namespace Modules.UI
             }
             catch
             {
-                Utilities.FrameworkDebugOutput("Exception setting streaming update check.", "Streaming");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Exception setting streaming update check.", "Streaming");
             }
 
             _TcModel.UpdateSkypeTallyImage();

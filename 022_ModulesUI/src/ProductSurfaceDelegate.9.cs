@@ -82,7 +82,7 @@ namespace Modules.UI
             {
                 // Exceptions are only logged, so a bad lookup yields a partial or empty dictionary
                 // rather than a failure.
-                Utilities.FrameworkDebugOutput(string.Format("{0}:{1}", "Exception", e.Message));
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(string.Format("{0}:{1}", "Exception", e.Message));
             }
 
             return gemini_dictUI2SurfaceMappings;

@@ -28,7 +28,7 @@ namespace Modules.UI
                         }
                         catch(Exception ex)
                         {
-                            Utilities.FrameworkDebugOutput($"Failed to share {shareName} at {Path} due to exception: {ex.Message}", "SHARE");
+                            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"Failed to share {shareName} at {Path} due to exception: {ex.Message}", "SHARE");
                             return;
                         }
                         
@@ -54,7 +54,7 @@ namespace Modules.UI
                     }
                     catch
                     {
-                        Utilities.FrameworkDebugOutput("Failed to share " + shareName);
+                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Failed to share " + shareName);
                     }
                 });
             }
@@ -76,7 +76,7 @@ namespace Modules.UI
             }
             catch
             {
-                Utilities.FrameworkDebugOutput("Failed to unshare " + shareName);
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Failed to unshare " + shareName);
             }
         }
 

@@ -174,7 +174,7 @@ namespace Modules.UI
             {
                 // The value 27 is the Escape virtual-key code, so this button acts as the keyboard
                 // Escape key.
-                Utilities.SendVirtualKey(27);
+                FrameWork.Win32Utilities.Utilities.SendVirtualKey(27);
             }
             else
             {

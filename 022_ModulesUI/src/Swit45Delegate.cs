@@ -278,7 +278,7 @@ namespace Modules.UI
                     {
                         double.TryParse((string)e.Value, out newTbarValue);
                     }
-                    Utilities.FrameworkDebugOutput($"tbar: {newTbarValue}", "TBAR");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"tbar: {newTbarValue}", "TBAR");
 
                     // Buses that are not selected still track the T-bar position without sending
                     // it back, so their handles stay in step with the panel.

@@ -174,7 +174,7 @@ namespace Modules.UI
             }
 
             DebugOut.FrameworkDebugOutput("Exception on Line Number: " + lineNumber.ToString(), "WPF");
-            Utilities.FrameworkDebugOutput(e.Exception.ToString(), "WPF");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(e.Exception.ToString(), "WPF");
 
             Components.UI.Config.NotificationSystem.Instance.AddMessage("Exception Logged.", Components.UI.Config.PriorityLevel.High, failure: false, system: false);
 
@@ -214,7 +214,7 @@ namespace Modules.UI
                 }
 
                 DebugOut.FrameworkDebugOutput("Exception on Line Number: " + lineNumber.ToString(), "WPF");
-                Utilities.FrameworkDebugOutput(ex.ToString(), "WPF");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(ex.ToString(), "WPF");
 
                 Components.UI.Config.NotificationSystem.Instance.AddMessage("Exception Logged.", Components.UI.Config.PriorityLevel.High, failure: false, system: false);
             }

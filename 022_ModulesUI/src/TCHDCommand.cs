@@ -94,7 +94,7 @@ namespace Modules.UI
                     separateVgaHwnd = (string)el.Attribute("separate_vga_hwnd");
                 }
 
-                Utilities.FrameworkDebugOutput("SETUP Input Config", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Input Config", "STARTUP");
                 foreach (XElement x in el.Elements("input_config"))
                 {
                     // Every input_config is given the first audiomixer_config, so input setup can
@@ -107,7 +107,7 @@ namespace Modules.UI
                 * can rely on data (e.g. number of inputs) that may not be
                 * available until the input_configs are processed.
                 */
-                Utilities.FrameworkDebugOutput("SETUP Audio Mixer Config", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Audio Mixer Config", "STARTUP");
                 foreach (XElement xe in el.Elements("audiomixer_config"))
                 {
                     XElement xeudoMixerConfig = xe;
@@ -131,19 +131,19 @@ namespace Modules.UI
                     }));
                 }
 
-                Utilities.FrameworkDebugOutput("SETUP Switcher Columns Config", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Switcher Columns Config", "STARTUP");
                 foreach (XElement sc_el in el.Elements("switcher_column_config"))
                 {
                     InputConfiguration.SetupInputSwitcherBtnOrder(sc_el);
                 }
 
-                Utilities.FrameworkDebugOutput("SETUP Switcher Cross Point Config", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Switcher Cross Point Config", "STARTUP");
                 foreach (XElement sxp_el in el.Elements("switcher_cross_point_button_layout_config"))
                 {
                     InputConfiguration.SetupCrossPointInputSwitcherBtnOrder(sxp_el);
                 }
 
-                Utilities.FrameworkDebugOutput("SETUP Mappable Hardware Config", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Mappable Hardware Config", "STARTUP");
                 foreach (XElement hw_el in el.Elements("mappable_hardware_config"))
                 {
                     HwInputList.Instance.InitializeWithConfig(hw_el);
@@ -152,7 +152,7 @@ namespace Modules.UI
                 // every one of them.
                 AppModel.SetNumHWInputs(HwInputList.Instance.Count);
 
-                Utilities.FrameworkDebugOutput("SETUP Network Output Config", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Network Output Config", "STARTUP");
                 foreach (XElement x in el.Elements("network_output_config"))
                 {
                     var netoutHwEnabled = FrameWork.Versions.CLR.Access.Setting("/output_hw/is_enabled");
@@ -275,7 +275,7 @@ namespace Modules.UI
                     }));
                 }
 
-                Utilities.FrameworkDebugOutput("SETUP Output Formats Config", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Output Formats Config", "STARTUP");
                 foreach (XElement x in el.Elements("output_format"))
                 {
                     foreach (XElement settings_el in x.Elements())
@@ -395,30 +395,30 @@ namespace Modules.UI
                                 {
                                     if (FrameWork.Versions.Base.CLR.Registration.GetRegistrationObject().IsAvTestMode())
                                     {
-                                        Utilities.FrameworkDebugOutput("AV Test Mode.", "TCXDINFO");
+                                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("AV Test Mode.", "TCXDINFO");
                                     }
 
-                                    Utilities.FrameworkDebugOutput("Product: " + FrameWork.Versions.CLR.Access.ProductName(), "TCXDINFO");
-                                    Utilities.FrameworkDebugOutput("XRes: " + x_res.ToString(), "TCXDINFO");
-                                    Utilities.FrameworkDebugOutput("YRes: " + y_res.ToString(), "TCXDINFO");
-                                    Utilities.FrameworkDebugOutput("Framerate: " + SwitcherProperties.Framerate.ToString(), "TCXDINFO");
-                                    Utilities.FrameworkDebugOutput("Interlaced: " + interlaced.ToString(), "TCXDINFO");
-                                    Utilities.FrameworkDebugOutput("BroadcastFormat: " + (PAL ? "PAL" : "NTSC"), "TCXDINFO");
-                                    Utilities.FrameworkDebugOutput("Aspect: " + aspect_h.ToString() + "x" + aspect_v.ToString(), "TCXDINFO");
-                                    Utilities.FrameworkDebugOutput("Serial: " + FrameWork.Versions.Base.CLR.Registration.GetRegistrationObject().SerialNumber(), "TCXDINFO");
-                                    Utilities.FrameworkDebugOutput("HardwareId: " + FrameWork.Versions.Base.CLR.Registration.GetRegistrationObject().HardwareId(), "TCXDINFO");
+                                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Product: " + FrameWork.Versions.CLR.Access.ProductName(), "TCXDINFO");
+                                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("XRes: " + x_res.ToString(), "TCXDINFO");
+                                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("YRes: " + y_res.ToString(), "TCXDINFO");
+                                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Framerate: " + SwitcherProperties.Framerate.ToString(), "TCXDINFO");
+                                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Interlaced: " + interlaced.ToString(), "TCXDINFO");
+                                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("BroadcastFormat: " + (PAL ? "PAL" : "NTSC"), "TCXDINFO");
+                                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Aspect: " + aspect_h.ToString() + "x" + aspect_v.ToString(), "TCXDINFO");
+                                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Serial: " + FrameWork.Versions.Base.CLR.Registration.GetRegistrationObject().SerialNumber(), "TCXDINFO");
+                                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("HardwareId: " + FrameWork.Versions.Base.CLR.Registration.GetRegistrationObject().HardwareId(), "TCXDINFO");
 
                                 }
                                 catch (Exception exc)
                                 {
-                                    Utilities.FrameworkDebugOutput(exc.GetType().ToString() + " Exception when printing TCXDINFO.", "TCXDINFO");
+                                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(exc.GetType().ToString() + " Exception when printing TCXDINFO.", "TCXDINFO");
                                 }
                             }
                         }
                     }
                 }
 
-                Utilities.FrameworkDebugOutput("SETUP Audio Formats Config", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Audio Formats Config", "STARTUP");
                 foreach (XElement x in el.Elements("audio_format"))
                 {
                     foreach (XElement settings_el in x.Elements())
@@ -446,7 +446,7 @@ namespace Modules.UI
                 }
 
 
-                Utilities.FrameworkDebugOutput("SETUP Surface Config", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Surface Config", "STARTUP");
                 foreach (XElement x in el.Elements("surface_config"))
                 {
                     // Setting() is compared with Equals on the returned value, so a null setting
@@ -511,7 +511,7 @@ namespace Modules.UI
                 }
 
 
-                Utilities.FrameworkDebugOutput("SETUP Keyboard Config", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Keyboard Config", "STARTUP");
                 foreach (XElement keyboard_config in el.Elements("keyboard_config"))
                 {
                     if (keyboard_config.HasAttribute("filename"))
@@ -527,7 +527,7 @@ namespace Modules.UI
                     }
                 }
 
-                Utilities.FrameworkDebugOutput("SETUP Filename Extensions Config", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Filename Extensions Config", "STARTUP");
                 foreach (XElement extensions_config in el.Elements("extensions"))
                 {
                     if (extensions_config.HasAttribute("filename"))
@@ -541,7 +541,7 @@ namespace Modules.UI
                     }
                 }
 
-                Utilities.FrameworkDebugOutput("SETUP Filebrowser Config", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Filebrowser Config", "STARTUP");
                 foreach (XElement fb_cfg in el.Elements("filebrowser"))
                 {
                     if (fb_cfg.HasAttribute("filename"))
@@ -555,7 +555,7 @@ namespace Modules.UI
                     }
                 }
 
-                Utilities.FrameworkDebugOutput("SETUP Product Surface Config", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Product Surface Config", "STARTUP");
                 foreach (XElement product_surface_cfg in el.Elements("product_surface_config"))
                 {
                     if (product_surface_cfg.HasAttribute("filename"))
@@ -570,7 +570,7 @@ namespace Modules.UI
                 }
 
 
-                Utilities.FrameworkDebugOutput("SETUP Shortcuts Config", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Shortcuts Config", "STARTUP");
                 foreach (XElement shortcuts_config in el.Elements("shortcuts_config"))
                 {
                     if (shortcuts_config.HasAttribute("filename"))
@@ -630,7 +630,7 @@ namespace Modules.UI
                 }
 
                 // Check for 'tee' mappings, detach outputs from the switcher if found
-                Utilities.FrameworkDebugOutput("SETUP Tee Mappings Config", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Tee Mappings Config", "STARTUP");
                 TeeManager.SetMappings(el.Element("tee_mappings"));
 
                 if (!string.IsNullOrEmpty(separateVgaHwnd))
@@ -672,15 +672,15 @@ namespace Modules.UI
 
                     if (foundConfig)
                     {
-                        Utilities.FrameworkDebugOutput("SETUP Shortcut Config Found", "STARTUP");
+                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Shortcut Config Found", "STARTUP");
                     }
                     else
                     {
-                        Utilities.FrameworkDebugOutput("Shortcuts config not found", "WPF");
+                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Shortcuts config not found", "WPF");
                         System.Windows.MessageBox.Show("Shortcuts config not found");
                     }
 
-                    Utilities.FrameworkDebugOutput("SETUP Macros Keyboard Config", "STARTUP");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Macros Keyboard Config", "STARTUP");
                     if (!string.IsNullOrEmpty(keyboardConfigFilename))
                     {
                         KeyboardConfiguration.KeyboardCfgFilename = keyboardConfigFilename;
@@ -721,7 +721,7 @@ namespace Modules.UI
                             var dirs = DirectoryProperties.GetDirectories(productSurfaceConfigType);
                             foreach (var tmp in dirs)
                             {
-                                Utilities.FrameworkDebugOutput(tmp, "config_files.received");
+                                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(tmp, "config_files.received");
                             }
                             vsDelegate.InitLookupDictionary(productSurfaceConfigFilename, dirs);
 
@@ -731,7 +731,7 @@ namespace Modules.UI
                                     StringComparison.OrdinalIgnoreCase);
                             if (nxGenCS)
                             {
-                                Utilities.FrameworkDebugOutput(
+                                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(
                                         string.Format("{0}:{1}", "/surface/uses_nxgencs", nxGenCS.ToString()), "FlexCS");
 
                                 bool foundFlexConfigFilePath = false;
@@ -751,7 +751,7 @@ namespace Modules.UI
                                                 // names are recorded with non-empty directories.
                                                 if (AbstractFlex.FlexCSesConfigPath.TryAdd(fileName, dir))
                                                 {                                      
-                                                    Utilities.FrameworkDebugOutput(
+                                                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(
                                                         string.Format("{0}", "AbstractFlex.FlexConfigFilePath set"), 
                                                         "FlexCS");
 

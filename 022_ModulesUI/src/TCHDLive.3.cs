@@ -481,12 +481,12 @@ namespace Modules.UI
         {
             if (OutputConfigPanel != null)
             {
-                Utilities.FrameworkDebugOutput(" OnHWOutRefreshRequested: sending", "AUXoutUI");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(" OnHWOutRefreshRequested: sending", "AUXoutUI");
                 OutputConfigPanel.UpdatePhysicalOutputs();
             }
             else
             {
-                Utilities.FrameworkDebugOutput(" OnHWOutRefreshRequested: null detected!", "AUXoutUI");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(" OnHWOutRefreshRequested: null detected!", "AUXoutUI");
             }
         }
 
@@ -546,7 +546,7 @@ namespace Modules.UI
                         var readableName = SurfaceLookupTable.GetHumanReadable(strValue);
                         var msg = $"Surface: {readableName} NON-SUPPORTED.";
                         sys.AddMessage(msg, PriorityLevel.CRITICAL, false, false);
-                        Utilities.FrameworkDebugOutput(msg, "SURFACE");
+                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(msg, "SURFACE");
                         break;
                     }
                 }

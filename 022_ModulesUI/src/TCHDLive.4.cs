@@ -77,7 +77,7 @@ namespace Modules.UI
             // duplicate every event.
             if (!m_SwitcherLoaded)
             {
-                Utilities.FrameworkDebugOutput("SETUP OnSwitcherLoaded Started", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP OnSwitcherLoaded Started", "STARTUP");
                 process_Incoming_MainANDPreview_Changes.InputChanged +=
                     new EventHandler<InputChangedArgs>(InputsChanged);
 
@@ -110,7 +110,7 @@ namespace Modules.UI
                     while (MePane == null || !Components.UI.Switcher.Switcher.ListOfTheSwitcherViewModels.All(vi_switpane => vi_switpane != null && vi_switpane.SwitcherViewModelFinishedSetup))
                     {
                         Thread.Sleep(25);
-                        Utilities.FrameworkDebugOutput("SETUP OnSwitcherLoaded Sleeping", "STARTUP");
+                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP OnSwitcherLoaded Sleeping", "STARTUP");
                     }
 
 
@@ -178,7 +178,7 @@ namespace Modules.UI
                         }
                     });
                 }
-                Utilities.FrameworkDebugOutput("SETUP OnSwitcherLoaded Completed", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP OnSwitcherLoaded Completed", "STARTUP");
             }
         }
 
@@ -531,7 +531,7 @@ namespace Modules.UI
             catch (System.Exception exH)
             {
                 NotificationSystem.Instance.AddMessage("Exception Logged Setting up Tally.", PriorityLevel.Critical);
-                Utilities.FrameworkDebugOutput(exH.ToString());
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(exH.ToString());
             }
 
             // The refresh request goes through the first video controller only and is ignored when
@@ -578,7 +578,7 @@ namespace Modules.UI
                 else
                 {
                     NotificationSystem.Instance.AddMessage("SetupHWExtInputs4Tally() initialization failed.", PriorityLevel.Critical);
-                    Utilities.FrameworkDebugOutput("SetupHWExtInputs4Tally() initialization failed.");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SetupHWExtInputs4Tally() initialization failed.");
                 }
             }
 

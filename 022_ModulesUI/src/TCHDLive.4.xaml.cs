@@ -257,7 +257,7 @@ namespace Modules.UI
 
         private static void ExitFromLauncher()
         {
-            Utilities.FrameworkDebugOutput("Exit sent: " + DateTime.Now.TimeOfDay);
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Exit sent: " + DateTime.Now.TimeOfDay);
             using (FrameWork.Communication3.CLR.Xml launcher = new FrameWork.Communication3.CLR.Xml("<exit />"))
             {
                 launcher.Send("Application.Launcher");
@@ -337,7 +337,7 @@ namespace Modules.UI
             }
 
             m_TCHDCommand = new TCHDCommand("UI:command", this);
-            Utilities.FrameworkDebugOutput("Created TCHDCommand Server: " + DateTime.Now.Second + " " + DateTime.Now.Millisecond, "STARTUP");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Created TCHDCommand Server: " + DateTime.Now.Second + " " + DateTime.Now.Millisecond, "STARTUP");
             this._StartupTime = DateTime.Now;
             // The guard flag makes the macro name check run only on the first config processed,
             // even if the event fires again.
@@ -391,7 +391,7 @@ namespace Modules.UI
             this.ContentRendered -= OnContentRendered;
             m_ConfiguredEvent = NativeMethods.CreateEvent(IntPtr.Zero, true, false, "NTK_UI_CONFIGURED");
             var retval = NativeMethods.SetEvent(m_ConfiguredEvent);
-            Utilities.FrameworkDebugOutput("NTK_UI_CONFIGURED SetEvent returned " + retval);
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("NTK_UI_CONFIGURED SetEvent returned " + retval);
             SessionHandler.GetSessionHandler();
 
             UserHandler.GetUserHandler();
@@ -428,14 +428,14 @@ namespace Modules.UI
             // nothing.
             List<DDR> DDRList = m_LowerTabPane == null || m_LowerTabPane.DdrList == null ? new List<DDR>() : m_LowerTabPane.DdrList.Select(x => x.Ddr).ToList();
 
-            Utilities.FrameworkDebugOutput("SETUP OnContentRendered DDR Columns", "STARTUP");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP OnContentRendered DDR Columns", "STARTUP");
             foreach (Column curCol in Components.UI.Switcher.Switcher.TheColumnList)
             {
                 if (curCol != null && curCol.IsUserDdr)
                     ColIndexList.Add(curCol.ColumnIndex);
             }
 
-            Utilities.FrameworkDebugOutput("SETUP OnContentRendered DDR Workspaces", "STARTUP");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP OnContentRendered DDR Workspaces", "STARTUP");
 
             foreach (DDR curDDR in DDRList)
             {

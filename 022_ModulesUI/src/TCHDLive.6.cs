@@ -658,7 +658,7 @@ namespace Modules.UI
         }
         catch
         {
-          Utilities.FrameworkDebugOutput("Unable to load cursor: " + resourceName, FrameWork.Runtime.DebugManager.ModuleName_Enum.WPF.ToString());
+          FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Unable to load cursor: " + resourceName, FrameWork.Runtime.DebugManager.ModuleName_Enum.WPF.ToString());
         }
 
         return ptr;
@@ -699,7 +699,7 @@ namespace Modules.UI
       // A missing product config is treated as unlicensed, and the application exits.
       if (conf == null)
       {
-        Utilities.FrameworkDebugOutput("Failed to find the product config. Forcing live exit.", DebugManager.ModuleName_Enum.VIZ_LIC.ToString());
+        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Failed to find the product config. Forcing live exit.", DebugManager.ModuleName_Enum.VIZ_LIC.ToString());
         ForceLiveExit();
         return;
       }
@@ -708,7 +708,7 @@ namespace Modules.UI
       // even when runtime checks are skipped.
       LicensingCommunicationServer.Subscribe((Framework.Licensing.Data.LicenseObject obj) =>
       {
-        Utilities.FrameworkDebugOutput($" [TCHD] {obj}", "VIZ_LIC");
+        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($" [TCHD] {obj}", "VIZ_LIC");
       });
 
       // Runtime license checks are set up only when the product uses this licensing, does not

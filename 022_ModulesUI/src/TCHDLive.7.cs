@@ -489,7 +489,7 @@ namespace Modules.UI
 
                         DebugOut.FrameworkDebugOutput("Exception on Line Number: " + line.ToString(), "WPF");
 
-                        Utilities.FrameworkDebugOutput(e.ToString(), "WPF");
+                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(e.ToString(), "WPF");
                         NotificationSystem.Instance.AddMessage("Wndproc Exception Logged.");
                     }
 
@@ -648,7 +648,7 @@ namespace Modules.UI
                 }
                 catch (Exception)
                 {
-                    Utilities.FrameworkDebugOutput("Exception attempting to return from WndProc", "WPF");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Exception attempting to return from WndProc", "WPF");
                 }
                 return IntPtr.Zero;
             }

@@ -86,7 +86,7 @@ namespace Modules.UI
 
 				System.Windows.Application.Current.Properties["build_number"] = BuildNumber.GetBuildNumber();
 				string productVersion = Access.Setting("/product/version_id");
-				Utilities.FrameworkDebugOutput("Build : " + (!string.IsNullOrEmpty(productVersion) ? productVersion + "-" : "") + System.Windows.Application.Current.Properties["build_number"]?.ToString(), "TCXDINFO");
+				FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Build : " + (!string.IsNullOrEmpty(productVersion) ? productVersion + "-" : "") + System.Windows.Application.Current.Properties["build_number"]?.ToString(), "TCXDINFO");
 
 				// User Session and paths
 				var sessionsConfig = _launcherConfiguration.Directories.Where(dir => "sessions".Equals(dir.Tag, StringComparison.OrdinalIgnoreCase));
@@ -273,7 +273,7 @@ namespace Modules.UI
 			if (!Entities.Versioning.SwitcherUndo)
 				Undo_Redo_grid.Visibility = Visibility.Collapsed;
 
-			Utilities.FrameworkDebugOutput("SETUP Switcher Construct Start", "STARTUP");
+			FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Switcher Construct Start", "STARTUP");
 			// The switcher is constructed after the XAML exists, and the nxgencs input-change hook
 			// is attached only once the switcher has been built.
 			Components.UI.Switcher.Switcher.Construct();
@@ -286,7 +286,7 @@ namespace Modules.UI
 				};
 			}
 
-			Utilities.FrameworkDebugOutput("SETUP Switcher Construct Complete", "STARTUP");
+			FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Switcher Construct Complete", "STARTUP");
 
 			if (Entities.Versioning.SimpleUI)
 			{
@@ -443,7 +443,7 @@ namespace Modules.UI
 
 			#endregion VizAI - Initialize
 
-			Utilities.FrameworkDebugOutput("SETUP TCHDLive Constructor Complete.", "STARTUP");
+			FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP TCHDLive Constructor Complete.", "STARTUP");
 
 			this.Loaded += TCHDLive_Loaded;
 		}

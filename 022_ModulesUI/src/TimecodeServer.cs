@@ -332,7 +332,7 @@ namespace Modules.UI {
                                         entryToUpdate.Timecode = Convert.ToInt64(ddrTC);
                                     } catch {
                                         entryToUpdate.Timecode = 0;
-                                        Utilities.FrameworkDebugOutput(String.Format("TimeCodeServer Overflow: {0} clip index {1}\n    tc={2} FileDurationInSeconds={3}", update.DdrName, update.ClipIndex, kvp.Value, update.FileDurationInSeconds), "TCS");
+                                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(String.Format("TimeCodeServer Overflow: {0} clip index {1}\n    tc={2} FileDurationInSeconds={3}", update.DdrName, update.ClipIndex, kvp.Value, update.FileDurationInSeconds), "TCS");
                                     }
                                     entryToUpdate.FrameRate = update.ClipFrameRate;
 

@@ -37,7 +37,7 @@ namespace Modules.UI
                 watch.Stop();
                 if (watch.ElapsedMilliseconds > m_ThresholdMs)
                 {
-                    Utilities.FrameworkDebugOutput($"UI thread blocked for {watch.ElapsedMilliseconds} ms", "UIBLOCK");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"UI thread blocked for {watch.ElapsedMilliseconds} ms", "UIBLOCK");
                 }
                 Interlocked.Exchange(ref m_ProbePending, 0);
             }));

@@ -107,7 +107,7 @@ namespace Modules.UI
 
 				if (isUsesNxGenCS)
 				{
-					Utilities.FrameworkDebugOutput($"{nameof(LazyNDItoSurfaceConnection)}.{nameof(LazyNDItoSurfaceConnection.Instance)}", "FlexCS");
+					FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{nameof(LazyNDItoSurfaceConnection)}.{nameof(LazyNDItoSurfaceConnection.Instance)}", "FlexCS");
 					_ndiToSurfaceConnection = LazyNDItoSurfaceConnection.Instance;
 
 					// NxGenCS gets the mixer only if the lazy connection yielded an instance.

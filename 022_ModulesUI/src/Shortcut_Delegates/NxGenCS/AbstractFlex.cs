@@ -98,7 +98,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 if (_surfaceManuallyDisconnected != value)
                 {
                     _surfaceManuallyDisconnected = value;
-                    Utilities.FrameworkDebugOutput($"{SurfaceID}:{nameof(SurfaceManuallyDisconnected)}",
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{SurfaceID}:{nameof(SurfaceManuallyDisconnected)}",
                         "FlexCS");
 
                     Trace.WriteLineIf(PrintHeartTick, $"{SurfaceID}:{nameof(SurfaceManuallyDisconnected)}",
@@ -599,7 +599,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             var ipUrl = $" http://{this.SurfaceIp}";
             Components.UI.Config.NotificationSystem.Instance.AddMessage(sMessage, Components.UI.Config.PriorityLevel.MODULE, ipUrl, ipUrl);
             
-            Utilities.FrameworkDebugOutput($"{SurfaceID}:Connection Established", 
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{SurfaceID}:Connection Established", 
                 "FlexCS");
         }
 
@@ -615,7 +615,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 string sMessage = string.Format("Flex Control Panel {0} Disconnected.", sSurfaceName);
                 Components.UI.Config.NotificationSystem.Instance.AddMessage(sMessage, Components.UI.Config.PriorityLevel.HIGH);
 
-                Utilities.FrameworkDebugOutput($"{SurfaceID}:Disconnected", 
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{SurfaceID}:Disconnected", 
                     "FlexCS");
             }
         }
@@ -644,12 +644,12 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             {
                 if (!string.IsNullOrEmpty(iflexcs.Config))
                 {
-                    Utilities.FrameworkDebugOutput(
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(
                         $"{SurfaceID}:{nameof(iflexcs.Config)} path not empty:{iflexcs.Config}", "FlexCS");
 
                     if (File.Exists(iflexcs.Config)) // Does file exist
                     {
-                        Utilities.FrameworkDebugOutput(
+                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(
                             $"{SurfaceID}:{nameof(iflexcs.Config)} path exists", "FlexCS");
 
                         SurfaceCntrlLoader.InitConfig(iflexcs);
@@ -743,7 +743,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         /// </summary>
         public void ButtonCSChanged(int index, bool pressed, double duration)
         {
-            Utilities.FrameworkDebugOutput($"{SurfaceID}:{index}:{pressed}:{duration}", "FlexCS");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{SurfaceID}:{index}:{pressed}:{duration}", "FlexCS");
             if (IsInLockBtnMode)
             {
                 ButtonCS btn = this.SurfaceCntrlLoader.GetBtnCS(index);
@@ -823,7 +823,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         public void RotaryChanged(int index, int dir)
         {
             Trace.WriteLine(dir, index.ToString());
-            Utilities.FrameworkDebugOutput($"Rotary Index {index} Value {dir}", "FlexCS");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"Rotary Index {index} Value {dir}", "FlexCS");
             // Unlike AnalogChanged, this assumes the rotary list is not null.
             Rotary rot = SurfaceCntrlLoader.ListOfRotaries.Find(Rot => Rot.Index == index);
             if (rot != null)

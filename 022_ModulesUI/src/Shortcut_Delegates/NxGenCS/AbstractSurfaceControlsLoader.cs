@@ -105,7 +105,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         /// </summary>
         public void InitConfig(IFlexCS iflexcs)
         {
-            Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:SurfaceControlsLoader InitConfig", "FlexCS");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:SurfaceControlsLoader InitConfig", "FlexCS");
 
             lock (ObjListCreastionLOCK)
             {
@@ -211,7 +211,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                     catch (Exception exc)
                     {
                         Trace.WriteLine(exc.Message);
-                        Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{exc.Message}", "FlexCS");
+                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{exc.Message}", "FlexCS");
                     }
                 }
             }

@@ -82,7 +82,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             if (Name == "tbar")
             {
                 var status = Switcher.bLoadedAllSwitcherPresetSpecial; // whenever we switch users or reload presets let this class know 
-                Utilities.FrameworkDebugOutput($"tbar:{Value}", "FlexCSIncTBar");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"tbar:{Value}", "FlexCSIncTBar");
                 AnalogDoubleValue = invertIt * 100.0;
             }
             else

@@ -69,7 +69,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             IsTicking = true;
             _timerTask = DoHeartBeatAckAsync();
             Trace.WriteLineIf(NxGenCS.PrintHeartTick, $"{"HeartBeat"}:{"Ticking"}", "FlexDual");
-            Utilities.FrameworkDebugOutput($"{"Start FlexDual Heartbeat"}:{string.Empty}", "FlexCS");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{"Start FlexDual Heartbeat"}:{string.Empty}", "FlexCS");
         }
 
         private async Task DoHeartBeatAckAsync()
@@ -201,7 +201,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 }
                 if (NxGenCS.SendHeartTick)
                 {
-                    Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{DateTime.Now.ToString("hh:mm:ss")}:{"ack_enable+"}", "FlexCSHeartbeat");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{DateTime.Now.ToString("hh:mm:ss")}:{"ack_enable+"}", "FlexCSHeartbeat");
                     ProcessOutgoingMessage(iflexcs, MsgType.ack_enable);
                     // if Timer was Stopped restart
                     if (!LazyFlexHeartbeat.Instance.IsTicking)
@@ -225,7 +225,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             }
             if (isThere)
             {
-                Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"ack_disable-"}", "FlexCS");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"ack_disable-"}", "FlexCS");
                 ProcessOutgoingMessage(iflexcs, MsgType.ack_disable);
             }
         }

@@ -139,7 +139,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 		/// <param name="duration">Button press duration.</param>
 		public void ButtonCSChanged(IFlexCS iflexCS, int index, bool pressed, double duration)
 		{			
-			Utilities.FrameworkDebugOutput($"{index}:{pressed}:{duration}","FlexCSBtns");
+			FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{index}:{pressed}:{duration}","FlexCSBtns");
 
 			// Serialises all button changes for this handler so the double punch timer, pressed
 			// state and action assignment on a button are not raced by another surface thread.

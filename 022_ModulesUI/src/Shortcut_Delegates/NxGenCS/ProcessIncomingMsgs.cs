@@ -134,21 +134,21 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 {
                     iflexcs.SurfaceIp = SurfIp;
 
-                    Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Ip"}:{iflexcs.SurfaceIp}", "FlexCS");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Ip"}:{iflexcs.SurfaceIp}", "FlexCS");
                 }
 
                 if (xeIncMsg.TryGetValueFromAttribute(surface_version, out string SurfVersion) && iflexcs.SurfaceVersion.FastNotEquals(SurfVersion))
                 {
                     iflexcs.SurfaceVersion = SurfVersion;
 
-                    Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Version"}:{iflexcs.SurfaceVersion}", "FlexCS");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Version"}:{iflexcs.SurfaceVersion}", "FlexCS");
                 }
 
                 // Setup runs before any message type is handled, so colour and font data exist by
                 // the time a config or mapping is applied.
                 if (!iflexcs.HasTCFlexSetConfigPath)
                 {
-                    Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Preparing to set Config"}", "FlexCS");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Preparing to set Config"}", "FlexCS");
                     iflexcs.SetupConfig(iflexcs); // prepare iflexcs for full dispatch to surface. It contains color data and fonts needed by flex
                     iflexcs.HasPerformedSetupConfig = true; // confirms to DelayConnectionNotification that it is safe to call Surface Config
                 }
@@ -176,7 +176,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                             //-// notify
                             Trace.WriteLine(iflexcs.FlexCSConnectedTo, "FlexCS connected to");
 
-                            Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Product Name Received"}:{iflexcs.FlexCSConnectedTo}", "FlexCS");
+                            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Product Name Received"}:{iflexcs.FlexCSConnectedTo}", "FlexCS");
                         }
                         else if (xeIncMsg.Name.LocalName == connect)
                         {
@@ -190,13 +190,13 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                             // and replayed when the surface config is accepted.
                             if (!iflexcs.HasPerformedSetupConfig || !iflexcs.HasReceivedSurfaceConfig)
                             {
-                                Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Mapping On Hold"}", "FlexCS");
+                                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Mapping On Hold"}", "FlexCS");
                                 iflexcs.SurfaceMappingOnHold = new XElement(ele);
                             }
                             else
                             {
                                 iflexcs.SurfaceMappingOnHold = null;
-                                Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Mapping Called"}", "FlexCS");
+                                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Mapping Called"}", "FlexCS");
                                 SurfaceMappings(iflexcs, ele);
                             }
                         }
@@ -204,7 +204,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                         {
                             iflexcs.HasReceivedSurfaceConfig = true;
 
-                            Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Config Received"}", "FlexCS");
+                            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Config Received"}", "FlexCS");
 
                             // Within the time limit the config is skipped entirely, including the
                             // held mapping and the connected notification.
@@ -212,13 +212,13 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                             {
                                 if (iflexcs.SurfaceMappingOnHold != null && iflexcs.SurfaceMappingOnHold.HasElements)
                                 {
-                                    Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Mapping Hold Called"}", "FlexCS");
+                                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Mapping Hold Called"}", "FlexCS");
                                     // The held mapping is applied before SurfaceConfig so that
                                     // config processing already sees the user mappings.
                                     SurfaceMappings(iflexcs, iflexcs.SurfaceMappingOnHold);
                                 }
 
-                                Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Config Called"}", "FlexCS");
+                                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Config Called"}", "FlexCS");
                                 SurfaceConfig(iflexcs, ele);
 
                                 DelayConnectionNotification(iflexcs, true);
@@ -252,7 +252,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 }
                 else if (xeIncMsg.Name.LocalName == surface_mapping)
                 {
-                    Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Mapping Received"}", "FlexCS");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"Surface Mapping Received"}", "FlexCS");
                     SurfaceMappings(iflexcs, xeIncMsg);
                 }
                 else if (xeIncMsg.Name.LocalName == surface_config)
@@ -313,7 +313,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                             int blocks = (int)xeIncMsg.Attribute("blocks");
                             int blocksize = (int)xeIncMsg.Attribute("block_size");
                             Trace.WriteLine($"{filename}:{slotsize}:{blocks}:{blocksize}", "transfer_start");
-                            Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"GETFILE"}:{DateTime.Now}:{filename}:{slotsize}:{blocks}:{(blocksize).ToSize(ControlsHelper.SizeUnits.KB,"0")}:{DateTime.Now}", "FlexCS");
+                            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"GETFILE"}:{DateTime.Now}:{filename}:{slotsize}:{blocks}:{(blocksize).ToSize(ControlsHelper.SizeUnits.KB,"0")}:{DateTime.Now}", "FlexCS");
                             try
                             {
                                 // The task is not awaited, so the catch blocks here only see
@@ -350,7 +350,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                             if (failMessage != null)
                             {
                                 Trace.WriteLine($"{failMessage}", "transfer_failed");
-                                Utilities.FrameworkDebugOutput($"{failMessage}", "FlexCS");
+                                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{failMessage}", "FlexCS");
                             }
                         }
                     }
@@ -388,12 +388,12 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             }
             catch (Exception ex)
             {
-                Utilities.FrameworkDebugOutput("ProcessIncomingMessage: " + ex.Message, "FlexCS");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("ProcessIncomingMessage: " + ex.Message, "FlexCS");
                 Trace.WriteLine(ex.Message);
 
                 if (ex.InnerException != null && !string.IsNullOrEmpty(ex.InnerException.Message))
                 {
-                    Utilities.FrameworkDebugOutput("ProcessIncomingMessage:InnerException: " + ex.InnerException.Message, "FlexCS");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("ProcessIncomingMessage:InnerException: " + ex.InnerException.Message, "FlexCS");
                     Trace.WriteLine(ex.InnerException.Message);
                 }
             }
@@ -416,7 +416,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 if (ControlsHelper.IsEmpty(iflexcs.InitConnectionTime))
                 {
                     iflexcs.InitConnectionTime = DateTime.Now;
-                    Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"iflexcs.InitConnectionTime"}:{iflexcs.InitConnectionTime}", "FlexCS");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"iflexcs.InitConnectionTime"}:{iflexcs.InitConnectionTime}", "FlexCS");
 
                     sendConfig = true;
 
@@ -424,7 +424,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 }
                 else
                 {
-                    Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"iflexcs.InitConnectionTime.before"}:{iflexcs.InitConnectionTime}", "FlexCS");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"iflexcs.InitConnectionTime.before"}:{iflexcs.InitConnectionTime}", "FlexCS");
 
                     var InitConnectTime = DateTime.Now;
                     TimeSpan diffTime = InitConnectTime.Subtract(iflexcs.InitConnectionTime);
@@ -445,8 +445,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                     // The timestamp moves forward even when config is skipped, so repeated configs
                     // keep extending the window.
                     iflexcs.InitConnectionTime = InitConnectTime;
-                    Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"time diff"}:{diffTime}", "FlexCS");
-                    Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"iflexcs.InitConnectionTime.after"}:{iflexcs.InitConnectionTime}", "FlexCS");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"time diff"}:{diffTime}", "FlexCS");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{"iflexcs.InitConnectionTime.after"}:{iflexcs.InitConnectionTime}", "FlexCS");
                 }
             }
 
@@ -467,7 +467,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         {
             iflexCS.InsideSurfaceConfigMethod = true;
             iflexCS.NumOfTimesConnected++;
-            Utilities.FrameworkDebugOutput($"{iflexCS.SurfaceID}:NumOfTimesConnected:{iflexCS.NumOfTimesConnected}", "FlexCS");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexCS.SurfaceID}:NumOfTimesConnected:{iflexCS.NumOfTimesConnected}", "FlexCS");
 
             AbstractFlex.FlexSurfaceConfig = xeIncMsg;
 
@@ -480,7 +480,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             // load deinitialized config
             iflexCS.ConfirmConfigIndexes(iflexCS, xeIncMsg);
 
-            Utilities.FrameworkDebugOutput($"{iflexCS.SurfaceID}:{"ConfirmConfigIndexes"}", "FlexCS");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexCS.SurfaceID}:{"ConfirmConfigIndexes"}", "FlexCS");
 
 
 
@@ -495,7 +495,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             if (iflexCS is NxGenCS)
             {
                 // ask analog here abecaus we needed to know if config hw announced analog controls 
-                Utilities.FrameworkDebugOutput($"{"SurfaceConfig"}:{"getanalog"}", "FlexCS");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{"SurfaceConfig"}:{"getanalog"}", "FlexCS");
                 // Analog values are requested only after the config is confirmed, because the
                 // config tells which analog controls the hardware has.
                 ProcessOutgoingMsgs.ProcessOutgoingMessage(iflexCS, ProcessOutgoingMsgs.MsgType.getanalog, 1);
@@ -536,7 +536,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         }
         private static void SetIncHeartPulse(IFlexCS iflexcs)
         {
-            Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{DateTime.Now.ToString("hh:mm:ss")}:{"inc.ack"}", "FlexCSHeartbeat");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{DateTime.Now.ToString("hh:mm:ss")}:{"inc.ack"}", "FlexCSHeartbeat");
             iflexcs.IncHeartTickTime = DateTime.Now;
         }
         #endregion

@@ -125,7 +125,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             {
                 actionInit = new Action(() =>
                 {
-                    Utilities.FrameworkDebugOutput($"{_iflexcs.SurfaceID}:{"TbarHandler-Init"}", "FlexCS");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{_iflexcs.SurfaceID}:{"TbarHandler-Init"}", "FlexCS");
                     if (_dictSwitModelANDTbarState == null || _dictSwitModelANDTbarState.Count == 0)
                     {
                         _dictSwitModelANDTbarState = new Dictionary<Stripe, (ISwitcherViewModel, List<FlexTBarState>)>();
@@ -196,7 +196,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                     double flexTbarValue = analog.GetShortCutDoubleValue();
                     Trace.WriteLine($"Index:{analog.Index} Value:{flexTbarValue} FlexType:{_iflexcs.SurfaceType} FlexId:{_iflexcs.SurfaceID}", "Flex Tbar");
 
-                    Utilities.FrameworkDebugOutput($"Name:{analog.Name} Index:{analog.Index} Value:{flexTbarValue} FlexType:{_iflexcs.SurfaceType} FlexId:{_iflexcs.SurfaceID}", $"FlexCS:{_iflexcs.SurfaceID}");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"Name:{analog.Name} Index:{analog.Index} Value:{flexTbarValue} FlexType:{_iflexcs.SurfaceType} FlexId:{_iflexcs.SurfaceID}", $"FlexCS:{_iflexcs.SurfaceID}");
 
                     _initFlexTbar = flexTbarValue;
                     ProcessFlexTbarValueAsync(_initFlexTbar.Value);
@@ -221,7 +221,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             var activeSwitModels = _iflexcs.GetActiveSwitcherModel(((int)_stripeRow)) ?? new List<(Stripe, SwitcherViewModel)>();
             foreach (var (stripe, switModel) in activeSwitModels)
             {
-                Utilities.FrameworkDebugOutput($"TbarHandler:StripeModeChanged:{stripe}", $"FlexCS:{_iflexcs.SurfaceID}");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"TbarHandler:StripeModeChanged:{stripe}", $"FlexCS:{_iflexcs.SurfaceID}");
 
                 // Stripes without an entry in the table are skipped, so they get no fader
                 // handlers.

@@ -771,7 +771,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 					}
 				}
 
-				Utilities.FrameworkDebugOutput($"{SurfaceID}:{"Verified Config Indexes And Types"}", "FlexCS");
+				FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{SurfaceID}:{"Verified Config Indexes And Types"}", "FlexCS");
 			}
 		}
 

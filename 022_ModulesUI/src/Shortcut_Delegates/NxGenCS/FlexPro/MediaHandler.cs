@@ -749,7 +749,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 				    }
 				    catch (Exception e)
 				    {
-					   Utilities.FrameworkDebugOutput($"{flexdual.SurfaceID}:{"CREATE.FILE.Excetion"}:{e.Message}", "FlexCS");
+					   FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{flexdual.SurfaceID}:{"CREATE.FILE.Excetion"}:{e.Message}", "FlexCS");
 					   Trace.WriteLine($"{flexdual.SurfaceID}:{"CREATE.FILE.Excetion"}:{e.Message}");
 					   CloseFileTransfer(flexdual);
 				    }
@@ -769,13 +769,13 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 				}
 				catch (OperationCanceledException e) when (e.CancellationToken == flexdual.TheMediaHandler.Cts.Token)
 				{
-				    Utilities.FrameworkDebugOutput($"{flexdual.SurfaceID}:{"CREATE.FILE.CANCELED.Excetion"}:{e.Message}", "FlexCS");
+				    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{flexdual.SurfaceID}:{"CREATE.FILE.CANCELED.Excetion"}:{e.Message}", "FlexCS");
 				    Trace.WriteLine($"{flexdual.SurfaceID}:{"CREATE.FILE.CANCELED.Excetion"}:{e.Message}");
 				    CloseFileTransfer(flexdual);
 				}
 				catch (Exception e)
 				{
-				    Utilities.FrameworkDebugOutput($"{flexdual.SurfaceID}:{"CREATE.FILE.Excetion"}:{e.Message}", "FlexCS");
+				    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{flexdual.SurfaceID}:{"CREATE.FILE.Excetion"}:{e.Message}", "FlexCS");
 				    Trace.WriteLine($"{flexdual.SurfaceID}:{"CREATE.FILE.Excetion"}:{e.Message}");
 				    CloseFileTransfer(flexdual);
 				}
@@ -787,7 +787,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 			 {
 				if (flexdual.TheMediaHandler.MediaHanderFileStream != null)
 				{
-				    Utilities.FrameworkDebugOutput($"{flexdual.SurfaceID}:{"CREATED.FILE"}:{flexdual.TheMediaHandler.MediaHanderFileStream.Name}", "FlexCS");
+				    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{flexdual.SurfaceID}:{"CREATED.FILE"}:{flexdual.TheMediaHandler.MediaHanderFileStream.Name}", "FlexCS");
 				    Trace.WriteLineIf(flexdual.TheMediaHandler.MediaHanderFileStream != null, $"{flexdual.SurfaceID}:{"CREATED.FILE"}:{flexdual.TheMediaHandler.MediaHanderFileStream.Name}");
 				}
 				string ddr = string.Empty;
@@ -955,7 +955,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 				    {
 					   ProcessOutgoingMsgs.ProcessOutgoingMessage(flexdual, ProcessOutgoingMsgs.MsgType.lcdclear, flexdual.LcdMediaDisplayBlock.ID, string.Empty);
 
-					   Utilities.FrameworkDebugOutput($"startTime->{DateTime.Now.ToString()}:file->{file}:block->{block}:blockSize->{blocks}", "FlexCSXFer");
+					   FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"startTime->{DateTime.Now.ToString()}:file->{file}:block->{block}:blockSize->{blocks}", "FlexCSXFer");
 				    }
 				    else
 				    {
@@ -981,7 +981,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 				if (block + 1 == blocks)
 				{
 				    _previousPct = null;
-				    Utilities.FrameworkDebugOutput($"endTime->{DateTime.Now.ToString()}:file->{file}:block->{block}:blockSize->{blocks}", "FlexCSXFer");
+				    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"endTime->{DateTime.Now.ToString()}:file->{file}:block->{block}:blockSize->{blocks}", "FlexCSXFer");
 				}
 			 }
 		  }
