@@ -31,6 +31,10 @@ namespace Modules.UI
     {
         #region Methods
 
+#if DECOMPILED_XAML_CONNECT
+        // The decompiled InitializeComponent that the markup compiler generates from
+        // outputconfigpanel.xaml stays out of the build: this part's outputconfigpanel.xaml
+        // generates it.
         public void InitializeComponent()
         {
             if (_contentLoaded)
@@ -40,6 +44,7 @@ namespace Modules.UI
             System.Windows.Application.LoadComponent(this, resourceLocater);
             //Do not add any other code here!
         }
+#endif
 
         private void ExtOutputVideoSourcesCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
