@@ -710,7 +710,50 @@ namespace Components.UI.RemoteCapture
         /// </summary>
         protected void LoadRoutingMasks(int numBits)
         {
-            if (!RoutingMaskStore.Load(SessionHandler.GetSessionHandler(), GetXmlSerializeName(), _routingMasks))
+            ulong num;
+            bool foundMask = false;
+
+            string xmlTag = GetXmlSerializeName();
+            // Empty entries are removed, so an empty or missing attribute yields no masks and
+            // falls through to the default.
+            string[] masksArray = SessionHandler.GetSessionHandler().GetAttribute("value", xmlTag).Split(new char[] { '#' }, StringSplitOptions.RemoveEmptyEntries);
+            try
+            {
+                for (int ii = 0; ii < masksArray.Length; ii++)
+                {
+                    string[] segments = masksArray[ii].Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+
+                    for (int tt = 0; tt < segments.Length; tt++)
+                    {
+                        // A segment that does not parse is skipped and its 64 bits stay clear, but
+                        // a later segment keeps its own position because the offset comes from the
+                        // segment index.
+                        if (ulong.TryParse(segments[tt], out num))
+                        {
+                            foundMask = true;
+                            ulong mask = 0x8000000000000000;
+                            int startIndex = tt * ALL_64_BITS;                           
+                            int endIndex = startIndex + ALL_64_BITS;
+                            for (int jj = startIndex; jj < endIndex; ++jj)
+                            {
+                                if ((num & mask) != 0)
+                                {
+                                    // More display entries or segments than the masks hold throw
+                                    // here, and the catch then applies the default on top of any
+                                    // bits already set.
+                                    _routingMasks[ii][jj] = true;                                   
+                                }                              
+                                mask >>= 1;
+                            }
+                        }
+                    }
+                }
+                if (!foundMask)
+                {
+                    LoadDefaultMask(numBits);
+                }
+            }
+            catch
             {
                 LoadDefaultMask(numBits);
             }
@@ -741,8 +784,55 @@ namespace Components.UI.RemoteCapture
         /// </summary>
         protected void SaveRoutingMasks()
         {
-            RoutingMaskStore.Save(SessionHandler.GetSessionHandler(), GetXmlSerializeName(), _routingMasks, NumChannels, m_App.NumInputs);
+            int channels = NumChannels;
+
+            ulong num;
+            BitArray bits;
+            int inputs = m_App.NumInputs;
+            // Only a capacity hint; the builder grows if the text is longer.
+            StringBuilder sb = new StringBuilder(channels == 8 ? 21 * inputs: 84 * inputs);  
+             
+            for (int ii = 0; ii < _routingMasks.Count; ii++)
+            {
+                bits = _routingMasks[ii];
+                
+                ulong mask = 0x8000000000000000;
+                num = 0;
+                for (int jj = 0; jj < bits.Count; jj++)
+                {
+                    // The mask is checked before each bit, so a full 64-bit block is written only
+                    // once the next bit starts; the last block is written after the loop.
+                    if (mask == 0)
+                    {
+                        sb.Append(num);
+                        if (jj + 1 < bits.Count)
+                        {
+                            sb.Append('|');
+                        }
+                        mask = 0x8000000000000000;
+                        num = 0;
+                    }
+
+                    if (bits[jj])
+                    {
+                        num |= mask;
+                    }
+                    mask >>= 1;
+                }
+
+                sb.Append(num);
+                if (ii + 1 < _routingMasks.Count)
+                {
+                    sb.Append('#');
+                }
+            }
+
+            string xmlTag = GetXmlSerializeName();
+            string attribute = sb.ToString();
+            SessionHandler.GetSessionHandler().SetAttribute("value", attribute, xmlTag, false);
         }
+
+      
 
         /// <summary>
         /// NumChannels is read on the calling thread and the message is built and sent on a worker

@@ -308,15 +308,6 @@ namespace NDIIsoCorder
                 return;
             }
 
-            new Xml(RecordMessage(filename, m_record_alpha).ToString()).Send(address);
-        }
-
-        /// <summary>
-        /// The recorder's start message: the file, two files per drive, 4:2:2 video and audio, no
-        /// SHQ, and the alpha channel when it is recorded.
-        /// </summary>
-        internal static XElement RecordMessage(string filename, bool recordAlpha)
-        {
             var body = new XElement("record");
             {
                 body.SetAttributeValue("filename", filename);
@@ -325,13 +316,13 @@ namespace NDIIsoCorder
                 body.SetAttributeValue("video", "true");
                 body.SetAttributeValue("audio", "true");
                 body.SetAttributeValue("is_shq", "false");
-                if (recordAlpha)
+                if (m_record_alpha)
                 {
                     body.SetAttributeValue("support_alpha", "true");
                 }
                 
             }
-            return body;
+            new Xml(body.ToString()).Send(address);
         }
 
         public void StopRecording(int id)

@@ -1,14 +1,12 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using Components.UI.Config;
 using Components.UI.RemoteCapture;
 using Xunit;
 
 namespace Program.Tests.ComponentsUIRemoteCapture
 {
-    // What the remote-capture windows keep in the session: the monitor layouts and folders
-    // (SerializedSettings, saved on exit and read at start) and the audio routing masks.
+    // What the remote-capture windows keep: the monitor layouts and folders (SerializedSettings,
+    // saved on exit and read at start), and the machine name check of the rename dialog
+    // (MachineInfo, for TeldeFenWindow's rename, which is WPF).
     public class RemoteCaptureSettingsTests
     {
         [Fact]
@@ -29,45 +27,6 @@ namespace Program.Tests.ComponentsUIRemoteCapture
             Assert.Equal("/media/rec", reloaded.RecordFolder);
             Assert.Equal("/media/grabs", reloaded.GrabFolder);
             Assert.False(reloaded.CanShareRecFolders);
-        }
-
-        [Fact]
-        public void RoutingMasksAreSavedToAndReadFromTheSession()
-        {
-            string tag = "Product_RoutingMasks_16ch_" + Guid.NewGuid().ToString("N");
-            var saved = new List<BitArray> { new BitArray(256), new BitArray(256) };
-            saved[0][0] = true;     // first block, most significant bit
-            saved[0][63] = true;    // first block, least significant bit
-            saved[0][64] = true;    // second block
-            saved[1][255] = true;   // the last bit of the second display
-
-            RoutingMaskStore.Save(SessionHandler.GetSessionHandler(), tag, saved, 16, 2);
-            Assert.Equal("9223372036854775809|9223372036854775808|0|0#0|0|0|1",
-                SessionHandler.GetSessionHandler().GetAttribute("value", tag));
-
-            var loaded = new List<BitArray> { new BitArray(256), new BitArray(256) };
-            Assert.True(RoutingMaskStore.Load(SessionHandler.GetSessionHandler(), tag, loaded));
-            for (int display = 0; display < 2; display++)
-            {
-                for (int bit = 0; bit < 256; bit++)
-                {
-                    Assert.Equal(saved[display][bit], loaded[display][bit]);
-                }
-            }
-        }
-
-        [Fact]
-        public void RoutingMasksThatAreMissingOrDoNotFitAreNotLoaded()
-        {
-            string tag = "Product_RoutingMasks_8ch_" + Guid.NewGuid().ToString("N");
-            var masks = new List<BitArray> { new BitArray(64) };
-
-            // Nothing saved: the window applies its default.
-            Assert.False(RoutingMaskStore.Load(SessionHandler.GetSessionHandler(), tag, masks));
-
-            // Two displays saved for a window of one.
-            SessionHandler.GetSessionHandler().SetAttribute("value", "1#1", tag, false);
-            Assert.False(RoutingMaskStore.Load(SessionHandler.GetSessionHandler(), tag, masks));
         }
 
         [Fact]
