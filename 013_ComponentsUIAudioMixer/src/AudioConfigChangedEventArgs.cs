@@ -1,7 +1,4 @@
 using System;
-using Framework.Diagnostics.Log;
-using Utilities;
-using FrameWork.Data.AudioMixer.ui_configuration;
 
 namespace Components.UI.AudioMixer
 {

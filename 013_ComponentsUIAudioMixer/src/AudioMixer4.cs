@@ -162,6 +162,9 @@ namespace Components.UI.AudioMixer
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         public event System.EventHandler DisplayNamesChanged;
         public event System.EventHandler RequestHardwareConfigPopup;
+        public event EventHandler<AudioConfigChangedEventArgs> AudioConfigChanged;
+        public event EventHandler<SDIAudioEventArgs> AudioGroupingChanged;
+        public event EventHandler<Tuple<int, bool>> EnableLtcRequest;
         public EventHandler<EventArgs> AgcSettingChanged;
 
 
@@ -1226,7 +1229,7 @@ namespace Components.UI.AudioMixer
                         // m_RadioSilence suppresses per-change engine commands during the merge.
                         // One SendAllLevels after the load pushes the final state instead.
                         m_RadioSilence = true;
-                        _AudioMixerConfiguration.ActivePreset.SetNewData(setter: null, value: gottenData[i]);
+                        _AudioMixerConfiguration.ActivePreset.SetNewData(null, gottenData[i]);
                         _AudioMixerConfiguration.ActivePreset.RequiresSync = true;
                     } while(!_AudioMixerConfiguration.ChangedAndSync());
 
@@ -1371,7 +1374,7 @@ namespace Components.UI.AudioMixer
                         var bStr = Google.ProtocolBuffers.ByteString.CopyFrom(StringToByteArray(buffers[i].Value));
                         gottenData[i].WeakClear();
                         gottenData[i].WeakMergeFrom(bStr);
-                        _AudioMixerConfiguration.Presets[index].SetNewData(setter: null, value: gottenData[i]);
+                        _AudioMixerConfiguration.Presets[index].SetNewData(null, gottenData[i]);
                         _AudioMixerConfiguration.Presets[index].RequiresSync = true;
                     } while (!_AudioMixerConfiguration.ChangedAndSync());
 
@@ -1417,7 +1420,7 @@ namespace Components.UI.AudioMixer
                             var bStr = Google.ProtocolBuffers.ByteString.CopyFrom(StringToByteArray(buffers[presetDataGotIdx].Value));
                             gottenData[presetDataGotIdx].WeakClear();
                             gottenData[presetDataGotIdx].WeakMergeFrom(bStr);
-                            _AudioMixerConfiguration.Presets[index].SetNewData(setter: null, value: gottenData[presetDataGotIdx]);
+                            _AudioMixerConfiguration.Presets[index].SetNewData(null, gottenData[presetDataGotIdx]);
                             _AudioMixerConfiguration.Presets[index].RequiresSync = true;
                         } while (!_AudioMixerConfiguration.ChangedAndSync());
 
@@ -2160,6 +2163,7 @@ namespace Components.UI.AudioMixer
 
         public void OnAllowSDIEmbeddedChanged(object sender, SDIAudioEventArgs e)
         {
+            AudioGroupingChanged?.Invoke(this, e);
         }
 
         public bool CurrentlyRecording
@@ -2461,6 +2465,7 @@ namespace Components.UI.AudioMixer
 
         public void EnableLtc(int inputNumber)
         {
+            EnableLtcRequest?.Invoke(this, Tuple.Create(inputNumber, true));
         }
 
         /// <summary>
@@ -3115,6 +3120,8 @@ namespace Components.UI.AudioMixer
                 InvalidateCacheForInput(args.Index);
             }
 
+            AudioConfigChanged?.Invoke(sender, args);
+
             if (!m_RadioSilence)
             {
                 if (args.Type == AudioConfigChangedEventArgs.ChangedType.Levels)
@@ -3130,7 +3137,7 @@ namespace Components.UI.AudioMixer
                         SendXMLSwitcherVuCommand(GetAllVuLevelsXML());
                         SendXMLCommand(GetAllThresholds());
                     }
-                    else if (args.Type == AudioConfigChangedEventArgs.ChangedType.Advanced)
+                    else if (args.Type == AudioConfigChangedEventArgs.ChangedType.AdvancedAudio)
                     {
                         SendAdvAudioSettings();
                     }

@@ -2,7 +2,7 @@ using Components.UI.Controls;
 using Components.UI.Shortcuts;
 using Components.UI.WindowedControls;
 using Framework.UI.Video;
-using FrameWork.Data.AudioMixer.ui_configuration;
+using static FrameWork.Data.AudioMixer.ui_configuration;
 using System.Collections.ObjectModel;
 
 namespace Components.UI.AudioMixer

@@ -1,7 +1,5 @@
-using Framework.Services.FTMControl;
 using Framework.UI;
 using System.Windows;
-using Framework.UI.Effects;
 using FrameWork.Data.AudioMixer;
 
 namespace Components.UI.AudioMixer

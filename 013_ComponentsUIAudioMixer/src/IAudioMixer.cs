@@ -1,5 +1,3 @@
-using FrameWork.Comm.VPB;
-using FrameWork.Communication;
 using FrameWork.Data;
 using FrameWork.Win32Utilities;
 using System;
@@ -7,24 +5,14 @@ using System.Collections.Generic;
 using System.Windows;
 using Components.UI.Config;
 using Components.UI.Controls;
-using Components.UI.Localization;
 using Components.UI.Macros;
-using Components.UI.Services.Interfaces.Data;
 using Components.UI.Shortcuts;
-using Common.UI.Video;
-using Framework.UI.Components;
 using Framework.UI.Video;
 using Framework.UI.Video.AudioMixer;
-using Framework.UI.WindowedControls;
-using Video.Protocol;
 using System.Linq.Expressions;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.VideoControls;
-using ProtoBuf;
-using Utilities.ProtocolBuffers;
-using Components.UI.Customizations;
 using static Components.UI.AudioMixer.OutputStream;
-using Components.UI.AudioMixer.Helpers;
 using Framework.UI;
 namespace Components.UI.AudioMixer
 {

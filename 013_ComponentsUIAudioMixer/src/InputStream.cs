@@ -644,7 +644,7 @@ namespace Components.UI.AudioMixer
         /// The backing fields for Pan0.
         /// </summary>
         [VmBinding]
-        [Fc4Default(Fc4Default.DefaultType.Value, -100f)]
+        [Fc4Default(Fc4Default.DefaultType.UseCustomDefault, -100f)]
         [ShortcutsSuffix("_pan_0")]
         public float Pan0
         {
@@ -670,7 +670,7 @@ namespace Components.UI.AudioMixer
         /// The backing fields for Pan1.
         /// </summary>
         [VmBinding]
-        [Fc4Default(Fc4Default.DefaultType.Value, 100f)]
+        [Fc4Default(Fc4Default.DefaultType.UseCustomDefault, 100f)]
         [ShortcutsSuffix("_pan_1")]
         public float Pan1
         {
@@ -712,7 +712,7 @@ namespace Components.UI.AudioMixer
         /// <summary>
         /// The backing fields for NoiseGateThreshold.
         /// </summary>
-        [Fc4Default(Fc4Default.DefaultType.Value, -50f)]
+        [Fc4Default(Fc4Default.DefaultType.UseCustomDefault, -50f)]
         [VmBinding]
         [ShortcutsSuffix("_noisegate_level")]
         public float NoiseGateThreshold
@@ -738,7 +738,7 @@ namespace Components.UI.AudioMixer
         /// <summary>
         /// The backing fields for IsNoiseGateEnabled.
         /// </summary>
-        [Fc4Default(Fc4Default.DefaultType.Value, false)]
+        [Fc4Default(Fc4Default.DefaultType.UseCustomDefault, false)]
         [VmBinding]
         [ShortcutsSuffix("_enable_noisegate")]
         public bool IsNoiseGateEnabled
@@ -764,7 +764,7 @@ namespace Components.UI.AudioMixer
         /// <summary>
         /// Per channel enable of Neural Voice Isolation
         /// </summary>
-        [Fc4Default(Fc4Default.DefaultType.Value, false)]
+        [Fc4Default(Fc4Default.DefaultType.UseCustomDefault, false)]
         [VmBinding]
         [ShortcutsSuffix("_enable_voiceisolation")]
         public bool IsNeuralVoiceIsolationEnabled

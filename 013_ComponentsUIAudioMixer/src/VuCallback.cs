@@ -1,9 +1,7 @@
-using Framework.Services.FTMControl;
 using FrameWork.Communication4.CLR;
 using Components.UI.AudioMixer;
 using FrameWork.Data.AudioMixer;
 
-using Log = global::Framework.Diagnostics.Log.Logger4;
 
 namespace Components.UI.AudioMixer
 {

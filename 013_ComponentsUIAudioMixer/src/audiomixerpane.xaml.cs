@@ -6,10 +6,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Framework.UI;
-using FrameWork.Data.AudioMixer.ui_configuration;
+using static FrameWork.Data.AudioMixer.ui_configuration;
 
-using Log = global::Framework.Diagnostics.Log.Logger4;
-using Log4 = global::FrameWork.Data.Logging.Log4__;
 using System.Windows.Data;
 using Components.UI.Config;
 using Components.UI.Switcher;

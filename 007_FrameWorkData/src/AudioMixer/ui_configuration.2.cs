@@ -6,15 +6,11 @@ using pbc = global::Google.ProtocolBuffers.Collections;
 using scg = global::System.Collections.Generic;
 namespace FrameWork.Data.AudioMixer {
   public sealed partial class ui_configuration : pb::GeneratedMessageLite<ui_configuration, ui_configuration.Builder> {
-    public const int PresetsFieldNumber = 11;
-    public const int ActivePresetFieldNumber = 21;
-    public const int DefaultPresetFieldNumber = 22;
-    
     private static readonly ui_configuration defaultInstance = new ui_configuration().MakeReadOnly();
 
-    private static readonly string[] _uiConfigurationFieldNames = new string[] {  };
+    private static readonly string[] _uiConfigurationFieldNames = new string[] { "active_preset", "default_preset", "presets", "selected_vu_label_index" };
 
-    private static readonly uint[] _uiConfigurationFieldTags = new uint[] {  };
+    private static readonly uint[] _uiConfigurationFieldTags = new uint[] { 170, 178, 90, 248 };
 
     private ui_configuration() { }
 
@@ -30,6 +26,64 @@ namespace FrameWork.Data.AudioMixer {
       get { return this; }
     }
 
+    public const int PresetsFieldNumber = 11;
+
+    private pbc::PopsicleList<global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset> presets_ = new pbc::PopsicleList<global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset>();
+
+    public scg::IList<global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset> PresetsList {
+      get { return presets_; }
+    }
+
+    public int PresetsCount {
+      get { return presets_.Count; }
+    }
+
+    public global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset GetPresets(int index) {
+      return presets_[index];
+    }
+
+    public const int ActivePresetFieldNumber = 21;
+
+    private bool hasActivePreset;
+
+    private global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset activePreset_;
+
+    public bool HasActivePreset {
+      get { return hasActivePreset; }
+    }
+
+    public global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset ActivePreset {
+      get { return activePreset_ ?? global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.DefaultInstance; }
+    }
+
+    public const int DefaultPresetFieldNumber = 22;
+
+    private bool hasDefaultPreset;
+
+    private global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset defaultPreset_;
+
+    public bool HasDefaultPreset {
+      get { return hasDefaultPreset; }
+    }
+
+    public global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset DefaultPreset {
+      get { return defaultPreset_ ?? global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.DefaultInstance; }
+    }
+
+    public const int SelectedVuLabelIndexFieldNumber = 31;
+
+    private bool hasSelectedVuLabelIndex;
+
+    private int selectedVuLabelIndex_;
+
+    public bool HasSelectedVuLabelIndex {
+      get { return hasSelectedVuLabelIndex; }
+    }
+
+    public int SelectedVuLabelIndex {
+      get { return selectedVuLabelIndex_; }
+    }
+
     public override bool IsInitialized {
       get {
         return true;
@@ -39,6 +93,18 @@ namespace FrameWork.Data.AudioMixer {
     public override void WriteTo(pb::ICodedOutputStream output) {
       int size = SerializedSize;
       string[] field_names = _uiConfigurationFieldNames;
+      if (presets_.Count > 0) {
+        output.WriteMessageArray(11, field_names[2], presets_);
+      }
+      if (hasActivePreset) {
+        output.WriteMessage(21, field_names[0], ActivePreset);
+      }
+      if (hasDefaultPreset) {
+        output.WriteMessage(22, field_names[1], DefaultPreset);
+      }
+      if (hasSelectedVuLabelIndex) {
+        output.WriteInt32(31, field_names[3], SelectedVuLabelIndex);
+      }
     }
 
     private int memoizedSerializedSize = -1;
@@ -49,6 +115,18 @@ namespace FrameWork.Data.AudioMixer {
         if (size != -1) return size;
         
         size = 0;
+        foreach (global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset element in PresetsList) {
+          size += pb::CodedOutputStream.ComputeMessageSize(11, element);
+        }
+        if (hasActivePreset) {
+          size += pb::CodedOutputStream.ComputeMessageSize(21, ActivePreset);
+        }
+        if (hasDefaultPreset) {
+          size += pb::CodedOutputStream.ComputeMessageSize(22, DefaultPreset);
+        }
+        if (hasSelectedVuLabelIndex) {
+          size += pb::CodedOutputStream.ComputeInt32Size(31, SelectedVuLabelIndex);
+        }
         memoizedSerializedSize = size;
         return size;
       }
@@ -56,16 +134,31 @@ namespace FrameWork.Data.AudioMixer {
 
     public override int GetHashCode() {
       int hash = GetType().GetHashCode();
+      foreach(global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset i in presets_)
+        hash ^= i.GetHashCode();
+      if (hasActivePreset) hash ^= activePreset_.GetHashCode();
+      if (hasDefaultPreset) hash ^= defaultPreset_.GetHashCode();
+      if (hasSelectedVuLabelIndex) hash ^= selectedVuLabelIndex_.GetHashCode();
       return hash;
     }
 
     public override bool Equals(object obj) {
       ui_configuration other = obj as ui_configuration;
       if (other == null) return false;
+      if(presets_.Count != other.presets_.Count) return false;
+      for (int ix=0; ix < presets_.Count; ix++)
+        if(!presets_[ix].Equals(other.presets_[ix])) return false;
+      if (hasActivePreset != other.hasActivePreset || (hasActivePreset && !activePreset_.Equals(other.activePreset_))) return false;
+      if (hasDefaultPreset != other.hasDefaultPreset || (hasDefaultPreset && !defaultPreset_.Equals(other.defaultPreset_))) return false;
+      if (hasSelectedVuLabelIndex != other.hasSelectedVuLabelIndex || (hasSelectedVuLabelIndex && !selectedVuLabelIndex_.Equals(other.selectedVuLabelIndex_))) return false;
       return true;
     }
 
     public override void PrintTo(global::System.IO.TextWriter writer) {
+      PrintField("presets", presets_, writer);
+      PrintField("active_preset", hasActivePreset, activePreset_, writer);
+      PrintField("default_preset", hasDefaultPreset, defaultPreset_, writer);
+      PrintField("selected_vu_label_index", hasSelectedVuLabelIndex, selectedVuLabelIndex_, writer);
     }
 
     public static ui_configuration ParseFrom(pb::ByteString data) {
@@ -109,6 +202,7 @@ namespace FrameWork.Data.AudioMixer {
     }
 
     private ui_configuration MakeReadOnly() {
+      presets_.MakeReadOnly();
       return this;
     }
 
@@ -197,6 +291,18 @@ namespace FrameWork.Data.AudioMixer {
       public override Builder MergeFrom(ui_configuration other) {
         if (other == global::FrameWork.Data.AudioMixer.ui_configuration.DefaultInstance) return this;
         PrepareBuilder();
+        if (other.presets_.Count != 0) {
+          result.presets_.Add(other.presets_);
+        }
+        if (other.HasActivePreset) {
+          MergeActivePreset(other.ActivePreset);
+        }
+        if (other.HasDefaultPreset) {
+          MergeDefaultPreset(other.DefaultPreset);
+        }
+        if (other.HasSelectedVuLabelIndex) {
+          SelectedVuLabelIndex = other.SelectedVuLabelIndex;
+        }
         return this;
       }
 
@@ -229,9 +335,200 @@ namespace FrameWork.Data.AudioMixer {
               ParseUnknownField(input, extensionRegistry, tag, field_name);
               break;
             }
+            case 90: {
+              input.ReadMessageArray(tag, field_name, result.presets_, global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.DefaultInstance, extensionRegistry);
+              break;
+            }
+            case 170: {
+              global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.Builder subBuilder = global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.CreateBuilder();
+              if (result.hasActivePreset) {
+                subBuilder.MergeFrom(ActivePreset);
+              }
+              input.ReadMessage(subBuilder, extensionRegistry);
+              ActivePreset = subBuilder.BuildPartial();
+              break;
+            }
+            case 178: {
+              global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.Builder subBuilder = global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.CreateBuilder();
+              if (result.hasDefaultPreset) {
+                subBuilder.MergeFrom(DefaultPreset);
+              }
+              input.ReadMessage(subBuilder, extensionRegistry);
+              DefaultPreset = subBuilder.BuildPartial();
+              break;
+            }
+            case 248: {
+              result.hasSelectedVuLabelIndex = input.ReadInt32(ref result.selectedVuLabelIndex_);
+              break;
+            }
           }
         }
         
+        return this;
+      }
+
+      public pbc::IPopsicleList<global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset> PresetsList {
+        get { return PrepareBuilder().presets_; }
+      }
+
+      public int PresetsCount {
+        get { return result.PresetsCount; }
+      }
+
+      public global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset GetPresets(int index) {
+        return result.GetPresets(index);
+      }
+
+      public Builder SetPresets(int index, global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset value) {
+        pb::ThrowHelper.ThrowIfNull(value, "value");
+        PrepareBuilder();
+        result.presets_[index] = value;
+        return this;
+      }
+
+      public Builder SetPresets(int index, global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.Builder builderForValue) {
+        pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
+        PrepareBuilder();
+        result.presets_[index] = builderForValue.Build();
+        return this;
+      }
+
+      public Builder AddPresets(global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset value) {
+        pb::ThrowHelper.ThrowIfNull(value, "value");
+        PrepareBuilder();
+        result.presets_.Add(value);
+        return this;
+      }
+
+      public Builder AddPresets(global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.Builder builderForValue) {
+        pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
+        PrepareBuilder();
+        result.presets_.Add(builderForValue.Build());
+        return this;
+      }
+
+      public Builder AddRangePresets(scg::IEnumerable<global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset> values) {
+        PrepareBuilder();
+        result.presets_.Add(values);
+        return this;
+      }
+
+      public Builder ClearPresets() {
+        PrepareBuilder();
+        result.presets_.Clear();
+        return this;
+      }
+
+      public bool HasActivePreset {
+        get { return result.hasActivePreset; }
+      }
+
+      public global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset ActivePreset {
+        get { return result.ActivePreset; }
+        set { SetActivePreset(value); }
+      }
+
+      public Builder SetActivePreset(global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset value) {
+        pb::ThrowHelper.ThrowIfNull(value, "value");
+        PrepareBuilder();
+        result.hasActivePreset = true;
+        result.activePreset_ = value;
+        return this;
+      }
+
+      public Builder SetActivePreset(global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.Builder builderForValue) {
+        pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
+        PrepareBuilder();
+        result.hasActivePreset = true;
+        result.activePreset_ = builderForValue.Build();
+        return this;
+      }
+
+      public Builder MergeActivePreset(global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset value) {
+        pb::ThrowHelper.ThrowIfNull(value, "value");
+        PrepareBuilder();
+        if (result.hasActivePreset &&
+            result.activePreset_ != global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.DefaultInstance) {
+            result.activePreset_ = global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.CreateBuilder(result.activePreset_).MergeFrom(value).BuildPartial();
+        } else {
+          result.activePreset_ = value;
+        }
+        result.hasActivePreset = true;
+        return this;
+      }
+
+      public Builder ClearActivePreset() {
+        PrepareBuilder();
+        result.hasActivePreset = false;
+        result.activePreset_ = null;
+        return this;
+      }
+
+      public bool HasDefaultPreset {
+        get { return result.hasDefaultPreset; }
+      }
+
+      public global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset DefaultPreset {
+        get { return result.DefaultPreset; }
+        set { SetDefaultPreset(value); }
+      }
+
+      public Builder SetDefaultPreset(global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset value) {
+        pb::ThrowHelper.ThrowIfNull(value, "value");
+        PrepareBuilder();
+        result.hasDefaultPreset = true;
+        result.defaultPreset_ = value;
+        return this;
+      }
+
+      public Builder SetDefaultPreset(global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.Builder builderForValue) {
+        pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
+        PrepareBuilder();
+        result.hasDefaultPreset = true;
+        result.defaultPreset_ = builderForValue.Build();
+        return this;
+      }
+
+      public Builder MergeDefaultPreset(global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset value) {
+        pb::ThrowHelper.ThrowIfNull(value, "value");
+        PrepareBuilder();
+        if (result.hasDefaultPreset &&
+            result.defaultPreset_ != global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.DefaultInstance) {
+            result.defaultPreset_ = global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.CreateBuilder(result.defaultPreset_).MergeFrom(value).BuildPartial();
+        } else {
+          result.defaultPreset_ = value;
+        }
+        result.hasDefaultPreset = true;
+        return this;
+      }
+
+      public Builder ClearDefaultPreset() {
+        PrepareBuilder();
+        result.hasDefaultPreset = false;
+        result.defaultPreset_ = null;
+        return this;
+      }
+
+      public bool HasSelectedVuLabelIndex {
+        get { return result.hasSelectedVuLabelIndex; }
+      }
+
+      public int SelectedVuLabelIndex {
+        get { return result.SelectedVuLabelIndex; }
+        set { SetSelectedVuLabelIndex(value); }
+      }
+
+      public Builder SetSelectedVuLabelIndex(int value) {
+        PrepareBuilder();
+        result.hasSelectedVuLabelIndex = true;
+        result.selectedVuLabelIndex_ = value;
+        return this;
+      }
+
+      public Builder ClearSelectedVuLabelIndex() {
+        PrepareBuilder();
+        result.hasSelectedVuLabelIndex = false;
+        result.selectedVuLabelIndex_ = 0;
         return this;
       }
 
@@ -2211,6 +2508,1330 @@ namespace FrameWork.Data.AudioMixer {
             result.delayMs_ = 0;
             return this;
           }
+        }
+      }
+      public sealed partial class preset : pb::GeneratedMessageLite<preset, preset.Builder> {
+        private static readonly preset defaultInstance = new preset().MakeReadOnly();
+
+        private static readonly string[] _presetFieldNames = new string[] { "inputs", "outputs" };
+
+        private static readonly uint[] _presetFieldTags = new uint[] { 82, 162 };
+
+        private preset() { }
+
+        public static preset DefaultInstance {
+          get { return defaultInstance; }
+        }
+
+        public override preset DefaultInstanceForType {
+          get { return DefaultInstance; }
+        }
+
+        protected override preset ThisMessage {
+          get { return this; }
+        }
+
+        public const int InputsFieldNumber = 10;
+
+        private pbc::PopsicleList<global::FrameWork.Data.AudioMixer.ui_configuration.Types.input_stream> inputs_ = new pbc::PopsicleList<global::FrameWork.Data.AudioMixer.ui_configuration.Types.input_stream>();
+
+        public scg::IList<global::FrameWork.Data.AudioMixer.ui_configuration.Types.input_stream> InputsList {
+          get { return inputs_; }
+        }
+
+        public int InputsCount {
+          get { return inputs_.Count; }
+        }
+
+        public global::FrameWork.Data.AudioMixer.ui_configuration.Types.input_stream GetInputs(int index) {
+          return inputs_[index];
+        }
+
+        public const int OutputsFieldNumber = 20;
+
+        private pbc::PopsicleList<global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream> outputs_ = new pbc::PopsicleList<global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream>();
+
+        public scg::IList<global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream> OutputsList {
+          get { return outputs_; }
+        }
+
+        public int OutputsCount {
+          get { return outputs_.Count; }
+        }
+
+        public global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream GetOutputs(int index) {
+          return outputs_[index];
+        }
+
+        public override bool IsInitialized {
+          get {
+            return true;
+          }
+        }
+
+        public override void WriteTo(pb::ICodedOutputStream output) {
+          int size = SerializedSize;
+          string[] field_names = _presetFieldNames;
+          if (inputs_.Count > 0) {
+            output.WriteMessageArray(10, field_names[0], inputs_);
+          }
+          if (outputs_.Count > 0) {
+            output.WriteMessageArray(20, field_names[1], outputs_);
+          }
+        }
+
+        private int memoizedSerializedSize = -1;
+
+        public override int SerializedSize {
+          get {
+            int size = memoizedSerializedSize;
+            if (size != -1) return size;
+            
+            size = 0;
+            foreach (global::FrameWork.Data.AudioMixer.ui_configuration.Types.input_stream element in InputsList) {
+              size += pb::CodedOutputStream.ComputeMessageSize(10, element);
+            }
+            foreach (global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream element in OutputsList) {
+              size += pb::CodedOutputStream.ComputeMessageSize(20, element);
+            }
+            memoizedSerializedSize = size;
+            return size;
+          }
+        }
+
+        public override int GetHashCode() {
+          int hash = GetType().GetHashCode();
+          foreach(global::FrameWork.Data.AudioMixer.ui_configuration.Types.input_stream i in inputs_)
+            hash ^= i.GetHashCode();
+          foreach(global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream i in outputs_)
+            hash ^= i.GetHashCode();
+          return hash;
+        }
+
+        public override bool Equals(object obj) {
+          preset other = obj as preset;
+          if (other == null) return false;
+          if(inputs_.Count != other.inputs_.Count) return false;
+          for (int ix=0; ix < inputs_.Count; ix++)
+            if(!inputs_[ix].Equals(other.inputs_[ix])) return false;
+          if(outputs_.Count != other.outputs_.Count) return false;
+          for (int ix=0; ix < outputs_.Count; ix++)
+            if(!outputs_[ix].Equals(other.outputs_[ix])) return false;
+          return true;
+        }
+
+        public override void PrintTo(global::System.IO.TextWriter writer) {
+          PrintField("inputs", inputs_, writer);
+          PrintField("outputs", outputs_, writer);
+        }
+
+        public static preset ParseFrom(pb::ByteString data) {
+          return ((Builder) CreateBuilder().MergeFrom(data)).BuildParsed();
+        }
+
+        public static preset ParseFrom(pb::ByteString data, pb::ExtensionRegistry extensionRegistry) {
+          return ((Builder) CreateBuilder().MergeFrom(data, extensionRegistry)).BuildParsed();
+        }
+
+        public static preset ParseFrom(byte[] data) {
+          return ((Builder) CreateBuilder().MergeFrom(data)).BuildParsed();
+        }
+
+        public static preset ParseFrom(byte[] data, pb::ExtensionRegistry extensionRegistry) {
+          return ((Builder) CreateBuilder().MergeFrom(data, extensionRegistry)).BuildParsed();
+        }
+
+        public static preset ParseFrom(global::System.IO.Stream input) {
+          return ((Builder) CreateBuilder().MergeFrom(input)).BuildParsed();
+        }
+
+        public static preset ParseFrom(global::System.IO.Stream input, pb::ExtensionRegistry extensionRegistry) {
+          return ((Builder) CreateBuilder().MergeFrom(input, extensionRegistry)).BuildParsed();
+        }
+
+        public static preset ParseDelimitedFrom(global::System.IO.Stream input) {
+          return ((Builder) CreateBuilder().MergeDelimitedFrom(input)).BuildParsed();
+        }
+
+        public static preset ParseDelimitedFrom(global::System.IO.Stream input, pb::ExtensionRegistry extensionRegistry) {
+          return ((Builder) CreateBuilder().MergeDelimitedFrom(input, extensionRegistry)).BuildParsed();
+        }
+
+        public static preset ParseFrom(pb::ICodedInputStream input) {
+          return ((Builder) CreateBuilder().MergeFrom(input)).BuildParsed();
+        }
+
+        public static preset ParseFrom(pb::ICodedInputStream input, pb::ExtensionRegistry extensionRegistry) {
+          return ((Builder) CreateBuilder().MergeFrom(input, extensionRegistry)).BuildParsed();
+        }
+
+        private preset MakeReadOnly() {
+          inputs_.MakeReadOnly();
+          outputs_.MakeReadOnly();
+          return this;
+        }
+
+        public static Builder CreateBuilder() { return new Builder(); }
+
+        public override Builder ToBuilder() { return CreateBuilder(this); }
+
+        public override Builder CreateBuilderForType() { return new Builder(); }
+
+        public static Builder CreateBuilder(preset prototype) {
+          return new Builder(prototype);
+        }
+
+        public sealed partial class Builder : pb::GeneratedBuilderLite<preset, Builder> {
+          protected override Builder ThisBuilder {
+            get { return this; }
+          }
+
+          private bool resultIsReadOnly;
+
+          private preset result;
+
+          public Builder() {
+            result = DefaultInstance;
+            resultIsReadOnly = true;
+          }
+
+          internal Builder(preset cloneFrom) {
+            result = cloneFrom;
+            resultIsReadOnly = true;
+          }
+
+          private preset PrepareBuilder() {
+            if (resultIsReadOnly) {
+              preset original = result;
+              result = new preset();
+              resultIsReadOnly = false;
+              MergeFrom(original);
+            }
+            return result;
+          }
+
+          public override bool IsInitialized {
+            get { return result.IsInitialized; }
+          }
+
+          protected override preset MessageBeingBuilt {
+            get { return PrepareBuilder(); }
+          }
+
+          public override Builder Clear() {
+            result = DefaultInstance;
+            resultIsReadOnly = true;
+            return this;
+          }
+
+          public override Builder Clone() {
+            if (resultIsReadOnly) {
+              return new Builder(result);
+            } else {
+              return new Builder().MergeFrom(result);
+            }
+          }
+
+          public override preset DefaultInstanceForType {
+            get { return global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.DefaultInstance; }
+          }
+
+          public override preset BuildPartial() {
+            if (resultIsReadOnly) {
+              return result;
+            }
+            resultIsReadOnly = true;
+            return result.MakeReadOnly();
+          }
+
+          public override Builder MergeFrom(pb::IMessageLite other) {
+            if (other is preset) {
+              return MergeFrom((preset) other);
+            } else {
+              base.MergeFrom(other);
+              return this;
+            }
+          }
+
+          public override Builder MergeFrom(preset other) {
+            if (other == global::FrameWork.Data.AudioMixer.ui_configuration.Types.preset.DefaultInstance) return this;
+            PrepareBuilder();
+            if (other.inputs_.Count != 0) {
+              result.inputs_.Add(other.inputs_);
+            }
+            if (other.outputs_.Count != 0) {
+              result.outputs_.Add(other.outputs_);
+            }
+            return this;
+          }
+
+          public override Builder MergeFrom(pb::ICodedInputStream input) {
+            return MergeFrom(input, pb::ExtensionRegistry.Empty);
+          }
+
+          public override Builder MergeFrom(pb::ICodedInputStream input, pb::ExtensionRegistry extensionRegistry) {
+            PrepareBuilder();
+            uint tag;
+            string field_name;
+            while (input.ReadTag(out tag, out field_name)) {
+              if(tag == 0 && field_name != null) {
+                int field_ordinal = global::System.Array.BinarySearch(_presetFieldNames, field_name, global::System.StringComparer.Ordinal);
+                if(field_ordinal >= 0)
+                  tag = _presetFieldTags[field_ordinal];
+                else {
+                  ParseUnknownField(input, extensionRegistry, tag, field_name);
+                  continue;
+                }
+              }
+              switch (tag) {
+                case 0: {
+                  throw pb::InvalidProtocolBufferException.InvalidTag();
+                }
+                default: {
+                  if (pb::WireFormat.IsEndGroupTag(tag)) {
+                    return this;
+                  }
+                  ParseUnknownField(input, extensionRegistry, tag, field_name);
+                  break;
+                }
+                case 82: {
+                  input.ReadMessageArray(tag, field_name, result.inputs_, global::FrameWork.Data.AudioMixer.ui_configuration.Types.input_stream.DefaultInstance, extensionRegistry);
+                  break;
+                }
+                case 162: {
+                  input.ReadMessageArray(tag, field_name, result.outputs_, global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream.DefaultInstance, extensionRegistry);
+                  break;
+                }
+              }
+            }
+            
+            return this;
+          }
+
+          public pbc::IPopsicleList<global::FrameWork.Data.AudioMixer.ui_configuration.Types.input_stream> InputsList {
+            get { return PrepareBuilder().inputs_; }
+          }
+
+          public int InputsCount {
+            get { return result.InputsCount; }
+          }
+
+          public global::FrameWork.Data.AudioMixer.ui_configuration.Types.input_stream GetInputs(int index) {
+            return result.GetInputs(index);
+          }
+
+          public Builder SetInputs(int index, global::FrameWork.Data.AudioMixer.ui_configuration.Types.input_stream value) {
+            pb::ThrowHelper.ThrowIfNull(value, "value");
+            PrepareBuilder();
+            result.inputs_[index] = value;
+            return this;
+          }
+
+          public Builder SetInputs(int index, global::FrameWork.Data.AudioMixer.ui_configuration.Types.input_stream.Builder builderForValue) {
+            pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
+            PrepareBuilder();
+            result.inputs_[index] = builderForValue.Build();
+            return this;
+          }
+
+          public Builder AddInputs(global::FrameWork.Data.AudioMixer.ui_configuration.Types.input_stream value) {
+            pb::ThrowHelper.ThrowIfNull(value, "value");
+            PrepareBuilder();
+            result.inputs_.Add(value);
+            return this;
+          }
+
+          public Builder AddInputs(global::FrameWork.Data.AudioMixer.ui_configuration.Types.input_stream.Builder builderForValue) {
+            pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
+            PrepareBuilder();
+            result.inputs_.Add(builderForValue.Build());
+            return this;
+          }
+
+          public Builder AddRangeInputs(scg::IEnumerable<global::FrameWork.Data.AudioMixer.ui_configuration.Types.input_stream> values) {
+            PrepareBuilder();
+            result.inputs_.Add(values);
+            return this;
+          }
+
+          public Builder ClearInputs() {
+            PrepareBuilder();
+            result.inputs_.Clear();
+            return this;
+          }
+
+          public pbc::IPopsicleList<global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream> OutputsList {
+            get { return PrepareBuilder().outputs_; }
+          }
+
+          public int OutputsCount {
+            get { return result.OutputsCount; }
+          }
+
+          public global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream GetOutputs(int index) {
+            return result.GetOutputs(index);
+          }
+
+          public Builder SetOutputs(int index, global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream value) {
+            pb::ThrowHelper.ThrowIfNull(value, "value");
+            PrepareBuilder();
+            result.outputs_[index] = value;
+            return this;
+          }
+
+          public Builder SetOutputs(int index, global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream.Builder builderForValue) {
+            pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
+            PrepareBuilder();
+            result.outputs_[index] = builderForValue.Build();
+            return this;
+          }
+
+          public Builder AddOutputs(global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream value) {
+            pb::ThrowHelper.ThrowIfNull(value, "value");
+            PrepareBuilder();
+            result.outputs_.Add(value);
+            return this;
+          }
+
+          public Builder AddOutputs(global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream.Builder builderForValue) {
+            pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
+            PrepareBuilder();
+            result.outputs_.Add(builderForValue.Build());
+            return this;
+          }
+
+          public Builder AddRangeOutputs(scg::IEnumerable<global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream> values) {
+            PrepareBuilder();
+            result.outputs_.Add(values);
+            return this;
+          }
+
+          public Builder ClearOutputs() {
+            PrepareBuilder();
+            result.outputs_.Clear();
+            return this;
+          }
+
+        }
+      }
+      public sealed partial class output_stream : pb::GeneratedMessageLite<output_stream, output_stream.Builder> {
+        private static readonly output_stream defaultInstance = new output_stream().MakeReadOnly();
+
+        private static readonly string[] _outputStreamFieldNames = new string[] { "compressor", "display_name", "eq", "fader_level_db", "id", "index", "is_agc_enabled", "is_noise_gate_enabled", "mute", "noise_gate_threshold", "solo", "supports_agc" };
+
+        private static readonly uint[] _outputStreamFieldTags = new uint[] { 2162, 2082, 2242, 325, 82, 160, 2400, 1600, 400, 1525, 480, 2320 };
+
+        private output_stream() { }
+
+        public static output_stream DefaultInstance {
+          get { return defaultInstance; }
+        }
+
+        public override output_stream DefaultInstanceForType {
+          get { return DefaultInstance; }
+        }
+
+        protected override output_stream ThisMessage {
+          get { return this; }
+        }
+
+        public const int IdFieldNumber = 10;
+
+        private bool hasId;
+
+        private string id_ = "";
+
+        public bool HasId {
+          get { return hasId; }
+        }
+
+        public string Id {
+          get { return id_; }
+        }
+
+        public const int IndexFieldNumber = 20;
+
+        private bool hasIndex;
+
+        private int index_;
+
+        public bool HasIndex {
+          get { return hasIndex; }
+        }
+
+        public int Index {
+          get { return index_; }
+        }
+
+        public const int FaderLevelDbFieldNumber = 40;
+
+        private bool hasFaderLevelDb;
+
+        private float faderLevelDb_;
+
+        public bool HasFaderLevelDb {
+          get { return hasFaderLevelDb; }
+        }
+
+        public float FaderLevelDb {
+          get { return faderLevelDb_; }
+        }
+
+        public const int MuteFieldNumber = 50;
+
+        private bool hasMute;
+
+        private bool mute_;
+
+        public bool HasMute {
+          get { return hasMute; }
+        }
+
+        public bool Mute {
+          get { return mute_; }
+        }
+
+        public const int SoloFieldNumber = 60;
+
+        private bool hasSolo;
+
+        private bool solo_;
+
+        public bool HasSolo {
+          get { return hasSolo; }
+        }
+
+        public bool Solo {
+          get { return solo_; }
+        }
+
+        public const int NoiseGateThresholdFieldNumber = 190;
+
+        private bool hasNoiseGateThreshold;
+
+        private float noiseGateThreshold_;
+
+        public bool HasNoiseGateThreshold {
+          get { return hasNoiseGateThreshold; }
+        }
+
+        public float NoiseGateThreshold {
+          get { return noiseGateThreshold_; }
+        }
+
+        public const int IsNoiseGateEnabledFieldNumber = 200;
+
+        private bool hasIsNoiseGateEnabled;
+
+        private bool isNoiseGateEnabled_;
+
+        public bool HasIsNoiseGateEnabled {
+          get { return hasIsNoiseGateEnabled; }
+        }
+
+        public bool IsNoiseGateEnabled {
+          get { return isNoiseGateEnabled_; }
+        }
+
+        public const int DisplayNameFieldNumber = 260;
+
+        private bool hasDisplayName;
+
+        private string displayName_ = "";
+
+        public bool HasDisplayName {
+          get { return hasDisplayName; }
+        }
+
+        public string DisplayName {
+          get { return displayName_; }
+        }
+
+        public const int CompressorFieldNumber = 270;
+
+        private bool hasCompressor;
+
+        private global::FrameWork.Data.AudioMixer.ui_configuration.Types.compressor_type compressor_;
+
+        public bool HasCompressor {
+          get { return hasCompressor; }
+        }
+
+        public global::FrameWork.Data.AudioMixer.ui_configuration.Types.compressor_type Compressor {
+          get { return compressor_ ?? global::FrameWork.Data.AudioMixer.ui_configuration.Types.compressor_type.DefaultInstance; }
+        }
+
+        public const int EqFieldNumber = 280;
+
+        private bool hasEq;
+
+        private global::FrameWork.Data.AudioMixer.ui_configuration.Types.eq_type eq_;
+
+        public bool HasEq {
+          get { return hasEq; }
+        }
+
+        public global::FrameWork.Data.AudioMixer.ui_configuration.Types.eq_type Eq {
+          get { return eq_ ?? global::FrameWork.Data.AudioMixer.ui_configuration.Types.eq_type.DefaultInstance; }
+        }
+
+        public const int SupportsAgcFieldNumber = 290;
+
+        private bool hasSupportsAgc;
+
+        private bool supportsAgc_;
+
+        public bool HasSupportsAgc {
+          get { return hasSupportsAgc; }
+        }
+
+        public bool SupportsAgc {
+          get { return supportsAgc_; }
+        }
+
+        public const int IsAgcEnabledFieldNumber = 300;
+
+        private bool hasIsAgcEnabled;
+
+        private bool isAgcEnabled_;
+
+        public bool HasIsAgcEnabled {
+          get { return hasIsAgcEnabled; }
+        }
+
+        public bool IsAgcEnabled {
+          get { return isAgcEnabled_; }
+        }
+
+        public override bool IsInitialized {
+          get {
+            return true;
+          }
+        }
+
+        public override void WriteTo(pb::ICodedOutputStream output) {
+          int size = SerializedSize;
+          string[] field_names = _outputStreamFieldNames;
+          if (hasId) {
+            output.WriteString(10, field_names[4], Id);
+          }
+          if (hasIndex) {
+            output.WriteInt32(20, field_names[5], Index);
+          }
+          if (hasFaderLevelDb) {
+            output.WriteFloat(40, field_names[3], FaderLevelDb);
+          }
+          if (hasMute) {
+            output.WriteBool(50, field_names[8], Mute);
+          }
+          if (hasSolo) {
+            output.WriteBool(60, field_names[10], Solo);
+          }
+          if (hasNoiseGateThreshold) {
+            output.WriteFloat(190, field_names[9], NoiseGateThreshold);
+          }
+          if (hasIsNoiseGateEnabled) {
+            output.WriteBool(200, field_names[7], IsNoiseGateEnabled);
+          }
+          if (hasDisplayName) {
+            output.WriteString(260, field_names[1], DisplayName);
+          }
+          if (hasCompressor) {
+            output.WriteMessage(270, field_names[0], Compressor);
+          }
+          if (hasEq) {
+            output.WriteMessage(280, field_names[2], Eq);
+          }
+          if (hasSupportsAgc) {
+            output.WriteBool(290, field_names[11], SupportsAgc);
+          }
+          if (hasIsAgcEnabled) {
+            output.WriteBool(300, field_names[6], IsAgcEnabled);
+          }
+        }
+
+        private int memoizedSerializedSize = -1;
+
+        public override int SerializedSize {
+          get {
+            int size = memoizedSerializedSize;
+            if (size != -1) return size;
+            
+            size = 0;
+            if (hasId) {
+              size += pb::CodedOutputStream.ComputeStringSize(10, Id);
+            }
+            if (hasIndex) {
+              size += pb::CodedOutputStream.ComputeInt32Size(20, Index);
+            }
+            if (hasFaderLevelDb) {
+              size += pb::CodedOutputStream.ComputeFloatSize(40, FaderLevelDb);
+            }
+            if (hasMute) {
+              size += pb::CodedOutputStream.ComputeBoolSize(50, Mute);
+            }
+            if (hasSolo) {
+              size += pb::CodedOutputStream.ComputeBoolSize(60, Solo);
+            }
+            if (hasNoiseGateThreshold) {
+              size += pb::CodedOutputStream.ComputeFloatSize(190, NoiseGateThreshold);
+            }
+            if (hasIsNoiseGateEnabled) {
+              size += pb::CodedOutputStream.ComputeBoolSize(200, IsNoiseGateEnabled);
+            }
+            if (hasDisplayName) {
+              size += pb::CodedOutputStream.ComputeStringSize(260, DisplayName);
+            }
+            if (hasCompressor) {
+              size += pb::CodedOutputStream.ComputeMessageSize(270, Compressor);
+            }
+            if (hasEq) {
+              size += pb::CodedOutputStream.ComputeMessageSize(280, Eq);
+            }
+            if (hasSupportsAgc) {
+              size += pb::CodedOutputStream.ComputeBoolSize(290, SupportsAgc);
+            }
+            if (hasIsAgcEnabled) {
+              size += pb::CodedOutputStream.ComputeBoolSize(300, IsAgcEnabled);
+            }
+            memoizedSerializedSize = size;
+            return size;
+          }
+        }
+
+        public override int GetHashCode() {
+          int hash = GetType().GetHashCode();
+          if (hasId) hash ^= id_.GetHashCode();
+          if (hasIndex) hash ^= index_.GetHashCode();
+          if (hasFaderLevelDb) hash ^= faderLevelDb_.GetHashCode();
+          if (hasMute) hash ^= mute_.GetHashCode();
+          if (hasSolo) hash ^= solo_.GetHashCode();
+          if (hasNoiseGateThreshold) hash ^= noiseGateThreshold_.GetHashCode();
+          if (hasIsNoiseGateEnabled) hash ^= isNoiseGateEnabled_.GetHashCode();
+          if (hasDisplayName) hash ^= displayName_.GetHashCode();
+          if (hasCompressor) hash ^= compressor_.GetHashCode();
+          if (hasEq) hash ^= eq_.GetHashCode();
+          if (hasSupportsAgc) hash ^= supportsAgc_.GetHashCode();
+          if (hasIsAgcEnabled) hash ^= isAgcEnabled_.GetHashCode();
+          return hash;
+        }
+
+        public override bool Equals(object obj) {
+          output_stream other = obj as output_stream;
+          if (other == null) return false;
+          if (hasId != other.hasId || (hasId && !id_.Equals(other.id_))) return false;
+          if (hasIndex != other.hasIndex || (hasIndex && !index_.Equals(other.index_))) return false;
+          if (hasFaderLevelDb != other.hasFaderLevelDb || (hasFaderLevelDb && !faderLevelDb_.Equals(other.faderLevelDb_))) return false;
+          if (hasMute != other.hasMute || (hasMute && !mute_.Equals(other.mute_))) return false;
+          if (hasSolo != other.hasSolo || (hasSolo && !solo_.Equals(other.solo_))) return false;
+          if (hasNoiseGateThreshold != other.hasNoiseGateThreshold || (hasNoiseGateThreshold && !noiseGateThreshold_.Equals(other.noiseGateThreshold_))) return false;
+          if (hasIsNoiseGateEnabled != other.hasIsNoiseGateEnabled || (hasIsNoiseGateEnabled && !isNoiseGateEnabled_.Equals(other.isNoiseGateEnabled_))) return false;
+          if (hasDisplayName != other.hasDisplayName || (hasDisplayName && !displayName_.Equals(other.displayName_))) return false;
+          if (hasCompressor != other.hasCompressor || (hasCompressor && !compressor_.Equals(other.compressor_))) return false;
+          if (hasEq != other.hasEq || (hasEq && !eq_.Equals(other.eq_))) return false;
+          if (hasSupportsAgc != other.hasSupportsAgc || (hasSupportsAgc && !supportsAgc_.Equals(other.supportsAgc_))) return false;
+          if (hasIsAgcEnabled != other.hasIsAgcEnabled || (hasIsAgcEnabled && !isAgcEnabled_.Equals(other.isAgcEnabled_))) return false;
+          return true;
+        }
+
+        public override void PrintTo(global::System.IO.TextWriter writer) {
+          PrintField("id", hasId, id_, writer);
+          PrintField("index", hasIndex, index_, writer);
+          PrintField("fader_level_db", hasFaderLevelDb, faderLevelDb_, writer);
+          PrintField("mute", hasMute, mute_, writer);
+          PrintField("solo", hasSolo, solo_, writer);
+          PrintField("noise_gate_threshold", hasNoiseGateThreshold, noiseGateThreshold_, writer);
+          PrintField("is_noise_gate_enabled", hasIsNoiseGateEnabled, isNoiseGateEnabled_, writer);
+          PrintField("display_name", hasDisplayName, displayName_, writer);
+          PrintField("compressor", hasCompressor, compressor_, writer);
+          PrintField("eq", hasEq, eq_, writer);
+          PrintField("supports_agc", hasSupportsAgc, supportsAgc_, writer);
+          PrintField("is_agc_enabled", hasIsAgcEnabled, isAgcEnabled_, writer);
+        }
+
+        public static output_stream ParseFrom(pb::ByteString data) {
+          return ((Builder) CreateBuilder().MergeFrom(data)).BuildParsed();
+        }
+
+        public static output_stream ParseFrom(pb::ByteString data, pb::ExtensionRegistry extensionRegistry) {
+          return ((Builder) CreateBuilder().MergeFrom(data, extensionRegistry)).BuildParsed();
+        }
+
+        public static output_stream ParseFrom(byte[] data) {
+          return ((Builder) CreateBuilder().MergeFrom(data)).BuildParsed();
+        }
+
+        public static output_stream ParseFrom(byte[] data, pb::ExtensionRegistry extensionRegistry) {
+          return ((Builder) CreateBuilder().MergeFrom(data, extensionRegistry)).BuildParsed();
+        }
+
+        public static output_stream ParseFrom(global::System.IO.Stream input) {
+          return ((Builder) CreateBuilder().MergeFrom(input)).BuildParsed();
+        }
+
+        public static output_stream ParseFrom(global::System.IO.Stream input, pb::ExtensionRegistry extensionRegistry) {
+          return ((Builder) CreateBuilder().MergeFrom(input, extensionRegistry)).BuildParsed();
+        }
+
+        public static output_stream ParseDelimitedFrom(global::System.IO.Stream input) {
+          return ((Builder) CreateBuilder().MergeDelimitedFrom(input)).BuildParsed();
+        }
+
+        public static output_stream ParseDelimitedFrom(global::System.IO.Stream input, pb::ExtensionRegistry extensionRegistry) {
+          return ((Builder) CreateBuilder().MergeDelimitedFrom(input, extensionRegistry)).BuildParsed();
+        }
+
+        public static output_stream ParseFrom(pb::ICodedInputStream input) {
+          return ((Builder) CreateBuilder().MergeFrom(input)).BuildParsed();
+        }
+
+        public static output_stream ParseFrom(pb::ICodedInputStream input, pb::ExtensionRegistry extensionRegistry) {
+          return ((Builder) CreateBuilder().MergeFrom(input, extensionRegistry)).BuildParsed();
+        }
+
+        private output_stream MakeReadOnly() {
+          return this;
+        }
+
+        public static Builder CreateBuilder() { return new Builder(); }
+
+        public override Builder ToBuilder() { return CreateBuilder(this); }
+
+        public override Builder CreateBuilderForType() { return new Builder(); }
+
+        public static Builder CreateBuilder(output_stream prototype) {
+          return new Builder(prototype);
+        }
+
+        public sealed partial class Builder : pb::GeneratedBuilderLite<output_stream, Builder> {
+          protected override Builder ThisBuilder {
+            get { return this; }
+          }
+
+          private bool resultIsReadOnly;
+
+          private output_stream result;
+
+          public Builder() {
+            result = DefaultInstance;
+            resultIsReadOnly = true;
+          }
+
+          internal Builder(output_stream cloneFrom) {
+            result = cloneFrom;
+            resultIsReadOnly = true;
+          }
+
+          private output_stream PrepareBuilder() {
+            if (resultIsReadOnly) {
+              output_stream original = result;
+              result = new output_stream();
+              resultIsReadOnly = false;
+              MergeFrom(original);
+            }
+            return result;
+          }
+
+          public override bool IsInitialized {
+            get { return result.IsInitialized; }
+          }
+
+          protected override output_stream MessageBeingBuilt {
+            get { return PrepareBuilder(); }
+          }
+
+          public override Builder Clear() {
+            result = DefaultInstance;
+            resultIsReadOnly = true;
+            return this;
+          }
+
+          public override Builder Clone() {
+            if (resultIsReadOnly) {
+              return new Builder(result);
+            } else {
+              return new Builder().MergeFrom(result);
+            }
+          }
+
+          public override output_stream DefaultInstanceForType {
+            get { return global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream.DefaultInstance; }
+          }
+
+          public override output_stream BuildPartial() {
+            if (resultIsReadOnly) {
+              return result;
+            }
+            resultIsReadOnly = true;
+            return result.MakeReadOnly();
+          }
+
+          public override Builder MergeFrom(pb::IMessageLite other) {
+            if (other is output_stream) {
+              return MergeFrom((output_stream) other);
+            } else {
+              base.MergeFrom(other);
+              return this;
+            }
+          }
+
+          public override Builder MergeFrom(output_stream other) {
+            if (other == global::FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream.DefaultInstance) return this;
+            PrepareBuilder();
+            if (other.HasId) {
+              Id = other.Id;
+            }
+            if (other.HasIndex) {
+              Index = other.Index;
+            }
+            if (other.HasFaderLevelDb) {
+              FaderLevelDb = other.FaderLevelDb;
+            }
+            if (other.HasMute) {
+              Mute = other.Mute;
+            }
+            if (other.HasSolo) {
+              Solo = other.Solo;
+            }
+            if (other.HasNoiseGateThreshold) {
+              NoiseGateThreshold = other.NoiseGateThreshold;
+            }
+            if (other.HasIsNoiseGateEnabled) {
+              IsNoiseGateEnabled = other.IsNoiseGateEnabled;
+            }
+            if (other.HasDisplayName) {
+              DisplayName = other.DisplayName;
+            }
+            if (other.HasCompressor) {
+              MergeCompressor(other.Compressor);
+            }
+            if (other.HasEq) {
+              MergeEq(other.Eq);
+            }
+            if (other.HasSupportsAgc) {
+              SupportsAgc = other.SupportsAgc;
+            }
+            if (other.HasIsAgcEnabled) {
+              IsAgcEnabled = other.IsAgcEnabled;
+            }
+            return this;
+          }
+
+          public override Builder MergeFrom(pb::ICodedInputStream input) {
+            return MergeFrom(input, pb::ExtensionRegistry.Empty);
+          }
+
+          public override Builder MergeFrom(pb::ICodedInputStream input, pb::ExtensionRegistry extensionRegistry) {
+            PrepareBuilder();
+            uint tag;
+            string field_name;
+            while (input.ReadTag(out tag, out field_name)) {
+              if(tag == 0 && field_name != null) {
+                int field_ordinal = global::System.Array.BinarySearch(_outputStreamFieldNames, field_name, global::System.StringComparer.Ordinal);
+                if(field_ordinal >= 0)
+                  tag = _outputStreamFieldTags[field_ordinal];
+                else {
+                  ParseUnknownField(input, extensionRegistry, tag, field_name);
+                  continue;
+                }
+              }
+              switch (tag) {
+                case 0: {
+                  throw pb::InvalidProtocolBufferException.InvalidTag();
+                }
+                default: {
+                  if (pb::WireFormat.IsEndGroupTag(tag)) {
+                    return this;
+                  }
+                  ParseUnknownField(input, extensionRegistry, tag, field_name);
+                  break;
+                }
+                case 82: {
+                  result.hasId = input.ReadString(ref result.id_);
+                  break;
+                }
+                case 160: {
+                  result.hasIndex = input.ReadInt32(ref result.index_);
+                  break;
+                }
+                case 325: {
+                  result.hasFaderLevelDb = input.ReadFloat(ref result.faderLevelDb_);
+                  break;
+                }
+                case 400: {
+                  result.hasMute = input.ReadBool(ref result.mute_);
+                  break;
+                }
+                case 480: {
+                  result.hasSolo = input.ReadBool(ref result.solo_);
+                  break;
+                }
+                case 1525: {
+                  result.hasNoiseGateThreshold = input.ReadFloat(ref result.noiseGateThreshold_);
+                  break;
+                }
+                case 1600: {
+                  result.hasIsNoiseGateEnabled = input.ReadBool(ref result.isNoiseGateEnabled_);
+                  break;
+                }
+                case 2082: {
+                  result.hasDisplayName = input.ReadString(ref result.displayName_);
+                  break;
+                }
+                case 2162: {
+                  global::FrameWork.Data.AudioMixer.ui_configuration.Types.compressor_type.Builder subBuilder = global::FrameWork.Data.AudioMixer.ui_configuration.Types.compressor_type.CreateBuilder();
+                  if (result.hasCompressor) {
+                    subBuilder.MergeFrom(Compressor);
+                  }
+                  input.ReadMessage(subBuilder, extensionRegistry);
+                  Compressor = subBuilder.BuildPartial();
+                  break;
+                }
+                case 2242: {
+                  global::FrameWork.Data.AudioMixer.ui_configuration.Types.eq_type.Builder subBuilder = global::FrameWork.Data.AudioMixer.ui_configuration.Types.eq_type.CreateBuilder();
+                  if (result.hasEq) {
+                    subBuilder.MergeFrom(Eq);
+                  }
+                  input.ReadMessage(subBuilder, extensionRegistry);
+                  Eq = subBuilder.BuildPartial();
+                  break;
+                }
+                case 2320: {
+                  result.hasSupportsAgc = input.ReadBool(ref result.supportsAgc_);
+                  break;
+                }
+                case 2400: {
+                  result.hasIsAgcEnabled = input.ReadBool(ref result.isAgcEnabled_);
+                  break;
+                }
+              }
+            }
+            
+            return this;
+          }
+
+          public bool HasId {
+            get { return result.hasId; }
+          }
+
+          public string Id {
+            get { return result.Id; }
+            set { SetId(value); }
+          }
+
+          public Builder SetId(string value) {
+            pb::ThrowHelper.ThrowIfNull(value, "value");
+            PrepareBuilder();
+            result.hasId = true;
+            result.id_ = value;
+            return this;
+          }
+
+          public Builder ClearId() {
+            PrepareBuilder();
+            result.hasId = false;
+            result.id_ = "";
+            return this;
+          }
+
+          public bool HasIndex {
+            get { return result.hasIndex; }
+          }
+
+          public int Index {
+            get { return result.Index; }
+            set { SetIndex(value); }
+          }
+
+          public Builder SetIndex(int value) {
+            PrepareBuilder();
+            result.hasIndex = true;
+            result.index_ = value;
+            return this;
+          }
+
+          public Builder ClearIndex() {
+            PrepareBuilder();
+            result.hasIndex = false;
+            result.index_ = 0;
+            return this;
+          }
+
+          public bool HasFaderLevelDb {
+            get { return result.hasFaderLevelDb; }
+          }
+
+          public float FaderLevelDb {
+            get { return result.FaderLevelDb; }
+            set { SetFaderLevelDb(value); }
+          }
+
+          public Builder SetFaderLevelDb(float value) {
+            PrepareBuilder();
+            result.hasFaderLevelDb = true;
+            result.faderLevelDb_ = value;
+            return this;
+          }
+
+          public Builder ClearFaderLevelDb() {
+            PrepareBuilder();
+            result.hasFaderLevelDb = false;
+            result.faderLevelDb_ = 0F;
+            return this;
+          }
+
+          public bool HasMute {
+            get { return result.hasMute; }
+          }
+
+          public bool Mute {
+            get { return result.Mute; }
+            set { SetMute(value); }
+          }
+
+          public Builder SetMute(bool value) {
+            PrepareBuilder();
+            result.hasMute = true;
+            result.mute_ = value;
+            return this;
+          }
+
+          public Builder ClearMute() {
+            PrepareBuilder();
+            result.hasMute = false;
+            result.mute_ = false;
+            return this;
+          }
+
+          public bool HasSolo {
+            get { return result.hasSolo; }
+          }
+
+          public bool Solo {
+            get { return result.Solo; }
+            set { SetSolo(value); }
+          }
+
+          public Builder SetSolo(bool value) {
+            PrepareBuilder();
+            result.hasSolo = true;
+            result.solo_ = value;
+            return this;
+          }
+
+          public Builder ClearSolo() {
+            PrepareBuilder();
+            result.hasSolo = false;
+            result.solo_ = false;
+            return this;
+          }
+
+          public bool HasNoiseGateThreshold {
+            get { return result.hasNoiseGateThreshold; }
+          }
+
+          public float NoiseGateThreshold {
+            get { return result.NoiseGateThreshold; }
+            set { SetNoiseGateThreshold(value); }
+          }
+
+          public Builder SetNoiseGateThreshold(float value) {
+            PrepareBuilder();
+            result.hasNoiseGateThreshold = true;
+            result.noiseGateThreshold_ = value;
+            return this;
+          }
+
+          public Builder ClearNoiseGateThreshold() {
+            PrepareBuilder();
+            result.hasNoiseGateThreshold = false;
+            result.noiseGateThreshold_ = 0F;
+            return this;
+          }
+
+          public bool HasIsNoiseGateEnabled {
+            get { return result.hasIsNoiseGateEnabled; }
+          }
+
+          public bool IsNoiseGateEnabled {
+            get { return result.IsNoiseGateEnabled; }
+            set { SetIsNoiseGateEnabled(value); }
+          }
+
+          public Builder SetIsNoiseGateEnabled(bool value) {
+            PrepareBuilder();
+            result.hasIsNoiseGateEnabled = true;
+            result.isNoiseGateEnabled_ = value;
+            return this;
+          }
+
+          public Builder ClearIsNoiseGateEnabled() {
+            PrepareBuilder();
+            result.hasIsNoiseGateEnabled = false;
+            result.isNoiseGateEnabled_ = false;
+            return this;
+          }
+
+          public bool HasDisplayName {
+            get { return result.hasDisplayName; }
+          }
+
+          public string DisplayName {
+            get { return result.DisplayName; }
+            set { SetDisplayName(value); }
+          }
+
+          public Builder SetDisplayName(string value) {
+            pb::ThrowHelper.ThrowIfNull(value, "value");
+            PrepareBuilder();
+            result.hasDisplayName = true;
+            result.displayName_ = value;
+            return this;
+          }
+
+          public Builder ClearDisplayName() {
+            PrepareBuilder();
+            result.hasDisplayName = false;
+            result.displayName_ = "";
+            return this;
+          }
+
+          public bool HasCompressor {
+            get { return result.hasCompressor; }
+          }
+
+          public global::FrameWork.Data.AudioMixer.ui_configuration.Types.compressor_type Compressor {
+            get { return result.Compressor; }
+            set { SetCompressor(value); }
+          }
+
+          public Builder SetCompressor(global::FrameWork.Data.AudioMixer.ui_configuration.Types.compressor_type value) {
+            pb::ThrowHelper.ThrowIfNull(value, "value");
+            PrepareBuilder();
+            result.hasCompressor = true;
+            result.compressor_ = value;
+            return this;
+          }
+
+          public Builder SetCompressor(global::FrameWork.Data.AudioMixer.ui_configuration.Types.compressor_type.Builder builderForValue) {
+            pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
+            PrepareBuilder();
+            result.hasCompressor = true;
+            result.compressor_ = builderForValue.Build();
+            return this;
+          }
+
+          public Builder MergeCompressor(global::FrameWork.Data.AudioMixer.ui_configuration.Types.compressor_type value) {
+            pb::ThrowHelper.ThrowIfNull(value, "value");
+            PrepareBuilder();
+            if (result.hasCompressor &&
+                result.compressor_ != global::FrameWork.Data.AudioMixer.ui_configuration.Types.compressor_type.DefaultInstance) {
+                result.compressor_ = global::FrameWork.Data.AudioMixer.ui_configuration.Types.compressor_type.CreateBuilder(result.compressor_).MergeFrom(value).BuildPartial();
+            } else {
+              result.compressor_ = value;
+            }
+            result.hasCompressor = true;
+            return this;
+          }
+
+          public Builder ClearCompressor() {
+            PrepareBuilder();
+            result.hasCompressor = false;
+            result.compressor_ = null;
+            return this;
+          }
+
+          public bool HasEq {
+            get { return result.hasEq; }
+          }
+
+          public global::FrameWork.Data.AudioMixer.ui_configuration.Types.eq_type Eq {
+            get { return result.Eq; }
+            set { SetEq(value); }
+          }
+
+          public Builder SetEq(global::FrameWork.Data.AudioMixer.ui_configuration.Types.eq_type value) {
+            pb::ThrowHelper.ThrowIfNull(value, "value");
+            PrepareBuilder();
+            result.hasEq = true;
+            result.eq_ = value;
+            return this;
+          }
+
+          public Builder SetEq(global::FrameWork.Data.AudioMixer.ui_configuration.Types.eq_type.Builder builderForValue) {
+            pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
+            PrepareBuilder();
+            result.hasEq = true;
+            result.eq_ = builderForValue.Build();
+            return this;
+          }
+
+          public Builder MergeEq(global::FrameWork.Data.AudioMixer.ui_configuration.Types.eq_type value) {
+            pb::ThrowHelper.ThrowIfNull(value, "value");
+            PrepareBuilder();
+            if (result.hasEq &&
+                result.eq_ != global::FrameWork.Data.AudioMixer.ui_configuration.Types.eq_type.DefaultInstance) {
+                result.eq_ = global::FrameWork.Data.AudioMixer.ui_configuration.Types.eq_type.CreateBuilder(result.eq_).MergeFrom(value).BuildPartial();
+            } else {
+              result.eq_ = value;
+            }
+            result.hasEq = true;
+            return this;
+          }
+
+          public Builder ClearEq() {
+            PrepareBuilder();
+            result.hasEq = false;
+            result.eq_ = null;
+            return this;
+          }
+
+          public bool HasSupportsAgc {
+            get { return result.hasSupportsAgc; }
+          }
+
+          public bool SupportsAgc {
+            get { return result.SupportsAgc; }
+            set { SetSupportsAgc(value); }
+          }
+
+          public Builder SetSupportsAgc(bool value) {
+            PrepareBuilder();
+            result.hasSupportsAgc = true;
+            result.supportsAgc_ = value;
+            return this;
+          }
+
+          public Builder ClearSupportsAgc() {
+            PrepareBuilder();
+            result.hasSupportsAgc = false;
+            result.supportsAgc_ = false;
+            return this;
+          }
+
+          public bool HasIsAgcEnabled {
+            get { return result.hasIsAgcEnabled; }
+          }
+
+          public bool IsAgcEnabled {
+            get { return result.IsAgcEnabled; }
+            set { SetIsAgcEnabled(value); }
+          }
+
+          public Builder SetIsAgcEnabled(bool value) {
+            PrepareBuilder();
+            result.hasIsAgcEnabled = true;
+            result.isAgcEnabled_ = value;
+            return this;
+          }
+
+          public Builder ClearIsAgcEnabled() {
+            PrepareBuilder();
+            result.hasIsAgcEnabled = false;
+            result.isAgcEnabled_ = false;
+            return this;
+          }
+
         }
       }
       public sealed partial class compressor_type : pb::GeneratedMessageLite<compressor_type, compressor_type.Builder> {

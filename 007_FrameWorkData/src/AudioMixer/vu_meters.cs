@@ -37,26 +37,26 @@ namespace FrameWork.Data.AudioMixer {
     }
     
     public const int InputFieldNumber = 1;
-    private pbc::PopsicleList<global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type> input_ = new pbc::PopsicleList<global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type>();
-    public scg::IList<global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type> InputList {
+    private pbc::PopsicleList<global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level> input_ = new pbc::PopsicleList<global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level>();
+    public scg::IList<global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level> InputList {
       get { return input_; }
     }
     public int InputCount {
       get { return input_.Count; }
     }
-    public global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type GetInput(int index) {
+    public global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level GetInput(int index) {
       return input_[index];
     }
     
     public const int OutputFieldNumber = 2;
-    private pbc::PopsicleList<global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type> output_ = new pbc::PopsicleList<global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type>();
-    public scg::IList<global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type> OutputList {
+    private pbc::PopsicleList<global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level> output_ = new pbc::PopsicleList<global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level>();
+    public scg::IList<global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level> OutputList {
       get { return output_; }
     }
     public int OutputCount {
       get { return output_.Count; }
     }
-    public global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type GetOutput(int index) {
+    public global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level GetOutput(int index) {
       return output_[index];
     }
     
@@ -84,10 +84,10 @@ namespace FrameWork.Data.AudioMixer {
         if (size != -1) return size;
         
         size = 0;
-        foreach (global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type element in InputList) {
+        foreach (global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level element in InputList) {
           size += pb::CodedOutputStream.ComputeMessageSize(1, element);
         }
-        foreach (global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type element in OutputList) {
+        foreach (global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level element in OutputList) {
           size += pb::CodedOutputStream.ComputeMessageSize(2, element);
         }
         memoizedSerializedSize = size;
@@ -97,9 +97,9 @@ namespace FrameWork.Data.AudioMixer {
     
     public override int GetHashCode() {
       int hash = GetType().GetHashCode();
-      foreach(global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type i in input_)
+      foreach(global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level i in input_)
         hash ^= i.GetHashCode();
-      foreach(global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type i in output_)
+      foreach(global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level i in output_)
         hash ^= i.GetHashCode();
       return hash;
     }
@@ -276,11 +276,11 @@ namespace FrameWork.Data.AudioMixer {
               break;
             }
             case 10: {
-              input.ReadMessageArray(tag, field_name, result.input_, global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type.DefaultInstance, extensionRegistry);
+              input.ReadMessageArray(tag, field_name, result.input_, global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level.DefaultInstance, extensionRegistry);
               break;
             }
             case 18: {
-              input.ReadMessageArray(tag, field_name, result.output_, global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type.DefaultInstance, extensionRegistry);
+              input.ReadMessageArray(tag, field_name, result.output_, global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level.DefaultInstance, extensionRegistry);
               break;
             }
           }
@@ -290,40 +290,40 @@ namespace FrameWork.Data.AudioMixer {
       }
       
       
-      public pbc::IPopsicleList<global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type> InputList {
+      public pbc::IPopsicleList<global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level> InputList {
         get { return PrepareBuilder().input_; }
       }
       public int InputCount {
         get { return result.InputCount; }
       }
-      public global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type GetInput(int index) {
+      public global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level GetInput(int index) {
         return result.GetInput(index);
       }
-      public Builder SetInput(int index, global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type value) {
+      public Builder SetInput(int index, global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level value) {
         pb::ThrowHelper.ThrowIfNull(value, "value");
         PrepareBuilder();
         result.input_[index] = value;
         return this;
       }
-      public Builder SetInput(int index, global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type.Builder builderForValue) {
+      public Builder SetInput(int index, global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level.Builder builderForValue) {
         pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
         PrepareBuilder();
         result.input_[index] = builderForValue.Build();
         return this;
       }
-      public Builder AddInput(global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type value) {
+      public Builder AddInput(global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level value) {
         pb::ThrowHelper.ThrowIfNull(value, "value");
         PrepareBuilder();
         result.input_.Add(value);
         return this;
       }
-      public Builder AddInput(global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type.Builder builderForValue) {
+      public Builder AddInput(global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level.Builder builderForValue) {
         pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
         PrepareBuilder();
         result.input_.Add(builderForValue.Build());
         return this;
       }
-      public Builder AddRangeInput(scg::IEnumerable<global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type> values) {
+      public Builder AddRangeInput(scg::IEnumerable<global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level> values) {
         PrepareBuilder();
         result.input_.Add(values);
         return this;
@@ -334,40 +334,40 @@ namespace FrameWork.Data.AudioMixer {
         return this;
       }
       
-      public pbc::IPopsicleList<global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type> OutputList {
+      public pbc::IPopsicleList<global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level> OutputList {
         get { return PrepareBuilder().output_; }
       }
       public int OutputCount {
         get { return result.OutputCount; }
       }
-      public global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type GetOutput(int index) {
+      public global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level GetOutput(int index) {
         return result.GetOutput(index);
       }
-      public Builder SetOutput(int index, global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type value) {
+      public Builder SetOutput(int index, global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level value) {
         pb::ThrowHelper.ThrowIfNull(value, "value");
         PrepareBuilder();
         result.output_[index] = value;
         return this;
       }
-      public Builder SetOutput(int index, global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type.Builder builderForValue) {
+      public Builder SetOutput(int index, global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level.Builder builderForValue) {
         pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
         PrepareBuilder();
         result.output_[index] = builderForValue.Build();
         return this;
       }
-      public Builder AddOutput(global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type value) {
+      public Builder AddOutput(global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level value) {
         pb::ThrowHelper.ThrowIfNull(value, "value");
         PrepareBuilder();
         result.output_.Add(value);
         return this;
       }
-      public Builder AddOutput(global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type.Builder builderForValue) {
+      public Builder AddOutput(global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level.Builder builderForValue) {
         pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
         PrepareBuilder();
         result.output_.Add(builderForValue.Build());
         return this;
       }
-      public Builder AddRangeOutput(scg::IEnumerable<global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type> values) {
+      public Builder AddRangeOutput(scg::IEnumerable<global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level> values) {
         PrepareBuilder();
         result.output_.Add(values);
         return this;
@@ -386,20 +386,20 @@ namespace FrameWork.Data.AudioMixer {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     public static partial class Types {
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-      public sealed partial class level_type : pb::GeneratedMessageLite<level_type, level_type.Builder> {
-        private level_type() { }
-        private static readonly level_type defaultInstance = new level_type().MakeReadOnly();
-        private static readonly string[] _levelTypeFieldNames = new string[] { "level" };
-        private static readonly uint[] _levelTypeFieldTags = new uint[] { 13 };
-        public static level_type DefaultInstance {
+      public sealed partial class vu_level : pb::GeneratedMessageLite<vu_level, vu_level.Builder> {
+        private vu_level() { }
+        private static readonly vu_level defaultInstance = new vu_level().MakeReadOnly();
+        private static readonly string[] _vuLevelFieldNames = new string[] { "is_muted", "level" };
+        private static readonly uint[] _vuLevelFieldTags = new uint[] { 16, 13 };
+        public static vu_level DefaultInstance {
           get { return defaultInstance; }
         }
         
-        public override level_type DefaultInstanceForType {
+        public override vu_level DefaultInstanceForType {
           get { return DefaultInstance; }
         }
         
-        protected override level_type ThisMessage {
+        protected override vu_level ThisMessage {
           get { return this; }
         }
         
@@ -415,6 +415,16 @@ namespace FrameWork.Data.AudioMixer {
           return level_[index];
         }
         
+        public const int IsMutedFieldNumber = 2;
+        private bool hasIsMuted;
+        private bool isMuted_;
+        public bool HasIsMuted {
+          get { return hasIsMuted; }
+        }
+        public bool IsMuted {
+          get { return isMuted_; }
+        }
+        
         public override bool IsInitialized {
           get {
             return true;
@@ -423,9 +433,12 @@ namespace FrameWork.Data.AudioMixer {
         
         public override void WriteTo(pb::ICodedOutputStream output) {
           int size = SerializedSize;
-          string[] field_names = _levelTypeFieldNames;
+          string[] field_names = _vuLevelFieldNames;
           if (level_.Count > 0) {
-            output.WriteFloatArray(1, field_names[0], level_);
+            output.WriteFloatArray(1, field_names[1], level_);
+          }
+          if (hasIsMuted) {
+            output.WriteBool(2, field_names[0], IsMuted);
           }
         }
         
@@ -442,6 +455,9 @@ namespace FrameWork.Data.AudioMixer {
               size += dataSize;
               size += 1 * level_.Count;
             }
+            if (hasIsMuted) {
+              size += pb::CodedOutputStream.ComputeBoolSize(2, IsMuted);
+            }
             memoizedSerializedSize = size;
             return size;
           }
@@ -451,53 +467,56 @@ namespace FrameWork.Data.AudioMixer {
           int hash = GetType().GetHashCode();
           foreach(float i in level_)
             hash ^= i.GetHashCode();
+          if (hasIsMuted) hash ^= isMuted_.GetHashCode();
           return hash;
         }
         
         public override bool Equals(object obj) {
-          level_type other = obj as level_type;
+          vu_level other = obj as vu_level;
           if (other == null) return false;
           if(level_.Count != other.level_.Count) return false;
           for (int ix=0; ix < level_.Count; ix++)
             if(!level_[ix].Equals(other.level_[ix])) return false;
+          if (hasIsMuted != other.hasIsMuted || (hasIsMuted && !isMuted_.Equals(other.isMuted_))) return false;
           return true;
         }
         
         public override void PrintTo(global::System.IO.TextWriter writer) {
           PrintField("level", level_, writer);
+          PrintField("is_muted", hasIsMuted, isMuted_, writer);
         }
         
-        public static level_type ParseFrom(pb::ByteString data) {
+        public static vu_level ParseFrom(pb::ByteString data) {
           return CreateBuilder().MergeFrom(data).BuildParsed();
         }
-        public static level_type ParseFrom(pb::ByteString data, pb::ExtensionRegistry extensionRegistry) {
+        public static vu_level ParseFrom(pb::ByteString data, pb::ExtensionRegistry extensionRegistry) {
           return CreateBuilder().MergeFrom(data, extensionRegistry).BuildParsed();
         }
-        public static level_type ParseFrom(byte[] data) {
+        public static vu_level ParseFrom(byte[] data) {
           return CreateBuilder().MergeFrom(data).BuildParsed();
         }
-        public static level_type ParseFrom(byte[] data, pb::ExtensionRegistry extensionRegistry) {
+        public static vu_level ParseFrom(byte[] data, pb::ExtensionRegistry extensionRegistry) {
           return CreateBuilder().MergeFrom(data, extensionRegistry).BuildParsed();
         }
-        public static level_type ParseFrom(global::System.IO.Stream input) {
+        public static vu_level ParseFrom(global::System.IO.Stream input) {
           return CreateBuilder().MergeFrom(input).BuildParsed();
         }
-        public static level_type ParseFrom(global::System.IO.Stream input, pb::ExtensionRegistry extensionRegistry) {
+        public static vu_level ParseFrom(global::System.IO.Stream input, pb::ExtensionRegistry extensionRegistry) {
           return CreateBuilder().MergeFrom(input, extensionRegistry).BuildParsed();
         }
-        public static level_type ParseDelimitedFrom(global::System.IO.Stream input) {
+        public static vu_level ParseDelimitedFrom(global::System.IO.Stream input) {
           return CreateBuilder().MergeDelimitedFrom(input).BuildParsed();
         }
-        public static level_type ParseDelimitedFrom(global::System.IO.Stream input, pb::ExtensionRegistry extensionRegistry) {
+        public static vu_level ParseDelimitedFrom(global::System.IO.Stream input, pb::ExtensionRegistry extensionRegistry) {
           return CreateBuilder().MergeDelimitedFrom(input, extensionRegistry).BuildParsed();
         }
-        public static level_type ParseFrom(pb::ICodedInputStream input) {
+        public static vu_level ParseFrom(pb::ICodedInputStream input) {
           return CreateBuilder().MergeFrom(input).BuildParsed();
         }
-        public static level_type ParseFrom(pb::ICodedInputStream input, pb::ExtensionRegistry extensionRegistry) {
+        public static vu_level ParseFrom(pb::ICodedInputStream input, pb::ExtensionRegistry extensionRegistry) {
           return CreateBuilder().MergeFrom(input, extensionRegistry).BuildParsed();
         }
-        private level_type MakeReadOnly() {
+        private vu_level MakeReadOnly() {
           level_.MakeReadOnly();
           return this;
         }
@@ -505,12 +524,12 @@ namespace FrameWork.Data.AudioMixer {
         public static Builder CreateBuilder() { return new Builder(); }
         public override Builder ToBuilder() { return CreateBuilder(this); }
         public override Builder CreateBuilderForType() { return new Builder(); }
-        public static Builder CreateBuilder(level_type prototype) {
+        public static Builder CreateBuilder(vu_level prototype) {
           return new Builder(prototype);
         }
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public sealed partial class Builder : pb::GeneratedBuilderLite<level_type, Builder> {
+        public sealed partial class Builder : pb::GeneratedBuilderLite<vu_level, Builder> {
           protected override Builder ThisBuilder {
             get { return this; }
           }
@@ -518,18 +537,18 @@ namespace FrameWork.Data.AudioMixer {
             result = DefaultInstance;
             resultIsReadOnly = true;
           }
-          internal Builder(level_type cloneFrom) {
+          internal Builder(vu_level cloneFrom) {
             result = cloneFrom;
             resultIsReadOnly = true;
           }
           
           private bool resultIsReadOnly;
-          private level_type result;
+          private vu_level result;
           
-          private level_type PrepareBuilder() {
+          private vu_level PrepareBuilder() {
             if (resultIsReadOnly) {
-              level_type original = result;
-              result = new level_type();
+              vu_level original = result;
+              result = new vu_level();
               resultIsReadOnly = false;
               MergeFrom(original);
             }
@@ -540,7 +559,7 @@ namespace FrameWork.Data.AudioMixer {
             get { return result.IsInitialized; }
           }
           
-          protected override level_type MessageBeingBuilt {
+          protected override vu_level MessageBeingBuilt {
             get { return PrepareBuilder(); }
           }
           
@@ -558,11 +577,11 @@ namespace FrameWork.Data.AudioMixer {
             }
           }
           
-          public override level_type DefaultInstanceForType {
-            get { return global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type.DefaultInstance; }
+          public override vu_level DefaultInstanceForType {
+            get { return global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level.DefaultInstance; }
           }
           
-          public override level_type BuildPartial() {
+          public override vu_level BuildPartial() {
             if (resultIsReadOnly) {
               return result;
             }
@@ -571,19 +590,22 @@ namespace FrameWork.Data.AudioMixer {
           }
           
           public override Builder MergeFrom(pb::IMessageLite other) {
-            if (other is level_type) {
-              return MergeFrom((level_type) other);
+            if (other is vu_level) {
+              return MergeFrom((vu_level) other);
             } else {
               base.MergeFrom(other);
               return this;
             }
           }
           
-          public override Builder MergeFrom(level_type other) {
-            if (other == global::FrameWork.Data.AudioMixer.vu_meters.Types.level_type.DefaultInstance) return this;
+          public override Builder MergeFrom(vu_level other) {
+            if (other == global::FrameWork.Data.AudioMixer.vu_meters.Types.vu_level.DefaultInstance) return this;
             PrepareBuilder();
             if (other.level_.Count != 0) {
               result.level_.Add(other.level_);
+            }
+            if (other.HasIsMuted) {
+              IsMuted = other.IsMuted;
             }
             return this;
           }
@@ -598,9 +620,9 @@ namespace FrameWork.Data.AudioMixer {
             string field_name;
             while (input.ReadTag(out tag, out field_name)) {
               if(tag == 0 && field_name != null) {
-                int field_ordinal = global::System.Array.BinarySearch(_levelTypeFieldNames, field_name, global::System.StringComparer.Ordinal);
+                int field_ordinal = global::System.Array.BinarySearch(_vuLevelFieldNames, field_name, global::System.StringComparer.Ordinal);
                 if(field_ordinal >= 0)
-                  tag = _levelTypeFieldTags[field_ordinal];
+                  tag = _vuLevelFieldTags[field_ordinal];
                 else {
                   ParseUnknownField(input, extensionRegistry, tag, field_name);
                   continue;
@@ -620,6 +642,10 @@ namespace FrameWork.Data.AudioMixer {
                 case 10:
                 case 13: {
                   input.ReadFloatArray(tag, field_name, result.level_);
+                  break;
+                }
+                case 16: {
+                  result.hasIsMuted = input.ReadBool(ref result.isMuted_);
                   break;
                 }
               }
@@ -658,8 +684,28 @@ namespace FrameWork.Data.AudioMixer {
             result.level_.Clear();
             return this;
           }
+          
+          public bool HasIsMuted {
+            get { return result.hasIsMuted; }
+          }
+          public bool IsMuted {
+            get { return result.IsMuted; }
+            set { SetIsMuted(value); }
+          }
+          public Builder SetIsMuted(bool value) {
+            PrepareBuilder();
+            result.hasIsMuted = true;
+            result.isMuted_ = value;
+            return this;
+          }
+          public Builder ClearIsMuted() {
+            PrepareBuilder();
+            result.hasIsMuted = false;
+            result.isMuted_ = false;
+            return this;
+          }
         }
-        static level_type() {
+        static vu_level() {
           object.ReferenceEquals(global::FrameWork.Data.AudioMixer.AudioMixerVuMeters.Descriptor, null);
         }
       }
