@@ -3528,7 +3528,7 @@ namespace Components.UI.AudioMixer
                                     // Both the output stream and the input must be audible. The
                                     // output's mute check is skipped in solo or app-desktop solo
                                     // modes and while talkback is routed from a talkback source.
-                                    if (!sOut.GetIsSilent(soloOverride, !appDesktopSolo && (!input.IsTalkbackSource || talkbackInputs.Count <= 0)) && !input.GetIsSilent(soloOverride, checkMuteButton: true))
+                                    if (!sOut.GetIsSilent(soloOverride, !appDesktopSolo && (!input.IsTalkbackSource || talkbackInputs.Count <= 0)) && !input.GetIsSilent(soloOverride, applyMute: true))
                                     {
                                         if (masterOrAux == null || !masterOrAux.GetIsSilent(soloOverride, !appDesktopSolo))
                                         {

@@ -5,6 +5,7 @@ using Components.UI.Switcher;
 using Components.UI.VideoControls;
 
 using Framework.UI;
+using Framework.UI.Commands;
 using Framework.UI.Video;
 using Framework.UI.Video.AudioMixer;
 using Framework.UI.Video.External;

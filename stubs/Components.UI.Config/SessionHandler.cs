@@ -153,6 +153,15 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// Sets an attribute of the session itself, outside any section; it is written at the next
+        /// save.
+        /// </summary>
+        public void SetAttribute(string name, string value)
+        {
+            SetAttribute(name, value, false);
+        }
+
+        /// <summary>
         /// Sets an attribute of the session itself, outside any section; with saveNow the file is
         /// written at once, otherwise at the next save.
         /// </summary>

@@ -13,6 +13,16 @@ namespace Components.UI.Controls
         private bool m_dirty;
 
         /// <summary>
+        /// The number of bars the cover is split into.
+        /// </summary>
+        public int NumChannels { get; set; } = 1;
+
+        /// <summary>
+        /// The width of one bar, in pixels.
+        /// </summary>
+        public double VuWidth { get; set; }
+
+        /// <summary>
         /// Sets the covered part (0 to 1) of a bar.
         /// </summary>
         public void SetVu(int index, double value)

@@ -12,6 +12,8 @@ namespace FrameWork.Versions.Base.CLR
         // 029's name for "no product": what the registration gives when none is registered.
         NOT_CE_PRODUCT = nullproduct,
         invalidproduct,
+        // The product whose master meter 013's mixer shows on the control surface's LEDs.
+        LSF4,
         ConnectTetra3OHF,
         ConnectTetraOHF,
         // 029's names for the NC1 IO (SDI) product, which 053's NC1IOConfig has.

@@ -8,6 +8,7 @@ namespace Framework.UI.Localization
     {
         public static string ActivationCodeFieldCantBeEmpty => nameof(ActivationCodeFieldCantBeEmpty);
         public static string AddressFieldCantBeEmpty => nameof(AddressFieldCantBeEmpty);
+        public static string AppDesktopAudioAllCaps => nameof(AppDesktopAudioAllCaps);
         public static string BIMServerErrorCompanyName => nameof(BIMServerErrorCompanyName);
         public static string BIMServerErrorCompanySize => nameof(BIMServerErrorCompanySize);
         public static string BIMServerErrorCustomerEmail => nameof(BIMServerErrorCustomerEmail);

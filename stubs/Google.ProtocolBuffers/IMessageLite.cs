@@ -15,6 +15,9 @@ namespace Google.ProtocolBuffers
         /// <summary>The message in the binary format.</summary>
         byte[] ToByteArray();
 
+        /// <summary>The message in the binary format, as immutable bytes.</summary>
+        ByteString ToByteString();
+
         void PrintTo(TextWriter writer);
 
         /// <summary>A new builder of this message's type (used to parse repeated messages of that type).</summary>

@@ -17,5 +17,18 @@ namespace Framework.UI.Localization
         {
             return Strings.TryGetValue(key, out string text) ? text : key;
         }
+
+        /// <summary>
+        /// Text written as "{Key}" is the string resource of Key; any other text (or null) comes
+        /// back as it is.
+        /// </summary>
+        public static string GetStringResourceIfInsideCurlies(string text)
+        {
+            if (text != null && text.Length > 2 && text.StartsWith("{") && text.EndsWith("}"))
+            {
+                return GetStringResource(text.Substring(1, text.Length - 2));
+            }
+            return text;
+        }
     }
 }
