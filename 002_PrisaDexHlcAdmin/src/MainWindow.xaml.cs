@@ -28,6 +28,7 @@ using Components.UI.WindowedControls;
 using System.Diagnostics;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
+using XD300_Launcher;
 
 namespace PrisaDex.HlcAdmin
 {
@@ -135,7 +136,7 @@ namespace PrisaDex.HlcAdmin
 
             // Only BuildNumber is read from this parse, and it is used for the about text. It uses
             // slot 0's name whatever session is selected.
-            ConfigParser parser = new ConfigParser(_hlcProductConfig.Name, SessionSlots[0].SessionName);
+            ConfigParser parser = new ConfigParser(_hlcProductConfig.Name, SessionSlots[0].SessionName, null);
             parser.Parse(RetrieveLauncherXML(), false);
 
             // the about text properties
@@ -819,7 +820,7 @@ namespace PrisaDex.HlcAdmin
 
                     // fill out the default element before starting so
                     // references are overwritten where needed.
-                    ConfigParser existingSettings = new ConfigParser(_hlcProductConfig.Name, sessionName);
+                    ConfigParser existingSettings = new ConfigParser(_hlcProductConfig.Name, sessionName, null);
                     existingSettings.Parse(RetrieveLauncherXML(), false);
 
                     BackupAgent ba = new BackupAgent(desiredName);
@@ -1154,7 +1155,7 @@ namespace PrisaDex.HlcAdmin
             bool[] broadcastFormatsToCheck = new bool[] { false, true };
             foreach (bool isNtsc in broadcastFormatsToCheck)
             {
-                 format.BroadcastFormat = isNtsc ? BroadcastFormatType.NTSC : BroadcastFormatType.PAL_Square_Pixel;
+                 format.BroadcastFormat = isNtsc ? BroadcastFormatType.NTSC : BroadcastFormatType.PAL;
                 
                 foreach (XDFormat preset in format.FormatPresets)
                 {
@@ -1176,7 +1177,7 @@ namespace PrisaDex.HlcAdmin
         private void InitDataLink()
         {
             string defaultTitleImage = string.Empty;
-            string[] searchPaths = DirectoryProperties.GetDirectories(DirectoryProperties.ShortcutType.NewSessionHlcBackgroundImages);
+            string[] searchPaths = DirectoryProperties.GetDirectories(DirectoryProperties.ShortcutType.NewSessionHlcBackgroundImages).ToArray();
   
             foreach (string path in searchPaths)
             {

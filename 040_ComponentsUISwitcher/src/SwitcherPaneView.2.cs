@@ -1,57 +1,22 @@
 using Components.UI.Controls;
-using Components.UI.CG.Definitions;
-using Components.UI.CG.Factory;
-using Components.UI.CG.Helpers;
-using Components.UI.CG.Interactions;
-using Components.UI.CG.Interfaces;
-using Components.UI.CG.ViewModels;
-using Components.UI.CG.Views;
-using Components.UI.Config.Xml.Outgoing;
-using Components.UI.CG.Services;
 using Components.UI.FileBrowsers;
 using Components.UI.LiveSetControls;
-using Components.UI.Macros.Output;
 using Components.UI.Services;
 using Components.UI.Shortcuts;
-using Components.UI.Shortcuts.Controls;
-using Components.UI.Shortcuts.Controls.Menu;
 using Components.UI.Styles;
 using Components.UI.Switcher;
-using Components.UI.Switcher.Constants;
-using Components.UI.Switcher.Descriptors;
 using Components.UI.Switcher.Entities;
-using Components.UI.Switcher.FrameMemory.Models;
-using Components.UI.Switcher.FrameMemory.View;
-using Components.UI.Switcher.FrameMemory.ViewModel;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Interfaces.Models;
 using Components.UI.Switcher.Interfaces.Views;
 using Components.UI.Switcher.Models;
-using Components.UI.Switcher.Utilities;
-using Components.UI.Switcher.ViewModel;
-using Components.UI.Utils;
-using Components.UI.VideoControls.Enums;
 using Components.UI.VideoControls.Interfaces;
-using Components.UI.WindowedControls.Helpers;
-using Components.UI.WindowedControls.Interfaces;
-using Components.UI.WindowedControls.Moveable;
-using Components.UI.WindowedControls.VideoWindows;
-using Components.UI.WindowedControls.VideoWindows.Moveable;
-using Framework.UI.Attributes;
 using Framework.UI.Localization;
-using Framework.UI.Utilities;
-using Framework.UI.Video.Enums;
-using Framework.UI.Video.Extensions;
-using Framework.UI.Video.VideoFormats;
-using Processing.Ndi.Structs;
 using Processing.Text;
-using Processing.Text.WPF;
-using FrameWork.Communication.CLR;
 using FrameWork.Data.CLR;
 using FrameWork.Versions.Base.CLR;
 using FrameWork.Versions.CLR;
-using FrameWork.Win32Utilities.CLR;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -70,14 +35,10 @@ using System.Xml.Linq;
 using Color = System.Windows.Media.Color;
 using Colors = System.Windows.Media.Colors;
 using Cursors = System.Windows.Input.Cursors;
-using Components.UI.Switcher.Serialization;
-using Components.UI.Utils.Cameo;
-using Components.UI.Services.Interfaces.Enum;
 using Components.UI.VideoControls;
 using WPF = System.Windows;
 using System.Windows.Data;
 using System.Windows.Media.Animation;
-using Processing.Ndi.Interop;
 
 namespace Components.UI.Switcher
 {
@@ -255,11 +216,11 @@ namespace Components.UI.Switcher
             // A null TBarSpeed counts as not equal to 0, so a null speed also passes this check.
             if (TBarSpeed != 0 && Value.Equals("0.000000"))
             {
-                this.SwitcherOutXmlMsg.BeginChanges();
+                SwitcherOutXmlMsg.BeginChanges();
                 // This assigns to the parameter only, so the caller's value and the outgoing
                 // message are not changed between BeginChanges and FinishChangesSilently.
                 TBarSpeed = 0;
-                this.SwitcherOutXmlMsg.FinishChangesSilently();
+                SwitcherOutXmlMsg.FinishChangesSilently();
             }
         }
 

@@ -1,4 +1,3 @@
-using Components.UI.CG.CQB;
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.FileBrowsers;
@@ -14,23 +13,7 @@ using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Models;
 using Components.UI.VideoControls;
 using Components.UI.WebBrowser;
-using Framework.UI.VideoPanel.Delegates;
-using FrameWork.Communication.Client;
-using FrameWork.Data.Compatible;
-using FrameWork.Data.Enumeration;
-using FrameWork.DTO2.Enumerations;
-using FrameWork.UI.Messaging;
-using FrameWork.UI.Nodes;
 using FrameWork.Win32Utilities;
-using Processing.FeatherinAndFeatheroutId;
-using Processing.Image.Interop;
-using Processing.Search;
-using PelsaTor.ToolBox.Compiler;
-using PelsaTor.Utilities;
-using PelsaTor.Utilities.LiveSet;
-using PelsaTor.Utilities.ProtocolBuffers;
-using PelsaTor.Utilities.ProtocolBuffers.Messaging;
-using PelsaTor.Versions;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -40,7 +23,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
-using SizeRect = Framework.UI.SizeRect;
 
 namespace Components.UI.Switcher
 {
@@ -264,7 +246,7 @@ namespace Components.UI.Switcher
                     }
                     catch (Exception e)
                     {
-                        Utilities.FrameworkDebugOutput(e.ToString(), "SwitcherPaneViewModel.StartSerialization");
+                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(e.ToString(), "SwitcherPaneViewModel.StartSerialization");
                     }
                 }
             }

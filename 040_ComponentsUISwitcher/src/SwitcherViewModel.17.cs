@@ -1,40 +1,16 @@
 using Components.UI.CG;
-using Components.UI.CG.Interfaces;
-using Components.UI.CG.Interfaces.Enums;
-using Components.UI.CG.Interfaces.Models;
 using Components.UI.Config;
-using Components.UI.Config.Interfaces;
-using Components.UI.Config.Interfaces.Entities;
 using Components.UI.Controls;
 using Components.UI.Controls.Utilities;
-using Components.UI.FileBrowsers.Interfaces;
-using Components.UI.LiveSetControls.ViewModels;
 using Components.UI.Macros;
 using Components.UI.Services;
-using Components.UI.Services.Interfaces.Enums;
 using Components.UI.Shortcuts;
-using Components.UI.Styles.Interfaces;
-using Components.UI.Switcher.Commands;
 using Components.UI.Switcher.Entities;
-using Components.UI.Switcher.Entities.Entities;
-using Components.UI.Switcher.Entities.Enum;
-using Components.UI.Switcher.Events.EventArgs;
-using Components.UI.Switcher.Events.EventHandlers;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Interfaces.Constants;
-using Components.UI.Switcher.PresetHelpers;
-using Components.UI.Switcher.ViewModels.WrapperObjects;
-using Components.UI.Switcher.Views;
 using Components.UI.VideoControls.Interfaces;
-using Components.UI.VideoControls.Interfaces.Services;
-using Components.UI.WindowedControls.ViewModels;
-using Framework.Common.Interfaces.Entities;
-using Framework.CommonInterfaces.Enums;
 using Framework.UI;
-using Framework.UI.Input.Enum;
-using Framework.UI.Primitives;
 using FrameWork.Win32Utilities;
-using Processing.Ndi.Interop.Enums;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -256,7 +232,7 @@ namespace Components.UI.Switcher
             if (urss.SICT == default(SaveOriginatingFrom) && urss.URST == UndoRedoSaveState.UndoRedoSaveType.SaveA2)
                 return true;
 
-            if (urss.SICT == SaveOriginatingFrom.MainPresetLoad && urss.URST == UndoRedoSaveState.UndoRedoSaveType.Default)
+            if (urss.SICT == SaveOriginatingFrom.MainPresetLoad && urss.URST == UndoRedoSaveState.UndoRedoSaveType.None)
                 return true;
 
             return LastUndoRedoAction == UndoRedoLastAction.Redo && urss.URST == UndoRedoSaveState.UndoRedoSaveType.SaveUndo;
@@ -282,7 +258,7 @@ namespace Components.UI.Switcher
 
             if (urss.PresetToSaveToUndoOrRedoStack != null && urss.PresetToSaveToUndoOrRedoStack.Count() != 0)
             {
-                if (urss.URST == UndoRedoSaveState.UndoRedoSaveType.Default ||
+                if (urss.URST == UndoRedoSaveState.UndoRedoSaveType.None ||
                     urss.URST == UndoRedoSaveState.UndoRedoSaveType.SaveA2)
                 {
                     // Picks the prepared snapshot whose mix_effect/switcher index equals this

@@ -1,7 +1,5 @@
 using Components.UI.Config;
 using Components.UI.Controls;
-using Components.UI.Messages.Config;
-using Components.UI.Messages.Presentation;
 using Components.UI.Services.Interfaces.Constants;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Shortcuts;
@@ -12,16 +10,12 @@ using Components.UI.Switcher.Interfaces.Views;
 using Components.UI.Switcher.Models;
 using Components.UI.VideoControls;
 using Components.UI.VideoControls.Interfaces;
-using Shortcut.Event.Data;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using static Components.UI.VideoControls.Interfaces.VideoControlHelper;
-using static Components.UI.VideoControls.PlayControl2;
-using static Scte.Core.Interfaces.IEntity;
 
 namespace Components.UI.Switcher
 {
