@@ -26,6 +26,7 @@ namespace Components.UI.AudioMixer
     using Framework.UI;
     using Framework.UI.Video;
     using Framework.UI.Video.External;
+    using AudioInput = Framework.UI.Video.External.AudioInput;
     using Components.UI.Shortcuts;    //For ShortcutEventArgs
 
     using static Components.UI.Config.AudioProperties;

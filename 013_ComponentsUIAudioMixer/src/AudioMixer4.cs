@@ -20,6 +20,7 @@ using System.ComponentModel;
 using System.Windows;
 using Framework.UI;
 using Framework.UI.Video.External;
+using AudioInput = Framework.UI.Video.External.AudioInput;
 using System.Collections.ObjectModel;
 using System.Text.RegularExpressions;
 using System.Windows.Controls;

@@ -9,6 +9,7 @@ using Framework.UI.Commands;
 using Framework.UI.Video;
 using Framework.UI.Video.AudioMixer;
 using Framework.UI.Video.External;
+using AudioInput = Framework.UI.Video.External.AudioInput;
 
 using Microsoft.Win32;
 

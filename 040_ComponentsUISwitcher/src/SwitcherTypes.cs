@@ -28,13 +28,13 @@ namespace Components.UI.Switcher
     {
         public StringChangedEventArgs(string oldValue, string newValue)
         {
-            OldValue = oldValue;
-            NewValue = newValue;
+            OldString = oldValue;
+            NewString = newValue;
         }
 
-        public string OldValue { get; private set; }
+        public string OldString { get; private set; }
 
-        public string NewValue { get; private set; }
+        public string NewString { get; private set; }
 
         public bool Cancel { get; set; }
     }

@@ -36,5 +36,17 @@ namespace Components.UI.VideoControls
         {
             callback?.Invoke(null, null, NoEngineError, null);
         }
+
+        /// <summary>
+        /// The audio latency (milliseconds) of a source's tee, which SendXml hands to the engine;
+        /// without the engine both are dropped.
+        /// </summary>
+        public void SetAudioFormat(TeeSource source, double latencyMillisecs)
+        {
+        }
+
+        public void SendXml()
+        {
+        }
     }
 }

@@ -25,6 +25,7 @@ namespace Components.UI.Switcher.Interfaces.Constants
         Color,
         Other,
         Empty,
+        Matte,
         Count,
         Source = HardwareInput,
         VideoSource = Network,
