@@ -2801,12 +2801,22 @@ namespace Components.UI.AudioMixer
 
                     if (producttype == ProductType.LSF4 && string.Equals(_AudioMixerConfiguration.ActivePreset.Outputs[outIdx].Id, "master", StringComparison.OrdinalIgnoreCase))
                     {
-                        int ledCount = GetHlcLedCount(audioMixerOutputCurrentVuLevel[outIdx, 0], audioMixerOutputCurrentVuLevel[outIdx, 1]);
+                        // This maps the louder master channel onto a 0 to 6 LED count over -60 to
+                        // +20 dB, and the flags set bits 0 through ledCount. For example, at -20
+                        // dB: floor(40/80 × 6) = 3, so the flags are 1+2+4+8 = 15. Even at silence
+                        // bit 0 stays set (value 1).
+                        int ledCount = Math.Max((int)Math.Floor((Math.Max(audioMixerOutputCurrentVuLevel[outIdx, 0], audioMixerOutputCurrentVuLevel[outIdx, 1]) - -60) / 80 * 6), 0);
                         // LED updates are throttled to 100 ms using the XML-update timestamp. A
                         // fall to zero LEDs is always sent at once.
                         if(ledCount == 0 || m_LastVuFc3Update.AddMilliseconds(100) < DateTime.Now)
                         {
-                            Components.UI.Shortcuts.Shortcuts.GetShortcuts().SetState("hlc_vu_light_flags", GetHlcVuLightFlags(ledCount));
+                            int totalLedValue = 0;
+                            for (int ledIter = ledCount; ledIter >= 0; ledIter--)
+                            {
+                                totalLedValue += (int)Math.Pow(2, ledIter);
+                            }
+
+                            Components.UI.Shortcuts.Shortcuts.GetShortcuts().SetState("hlc_vu_light_flags", totalLedValue);
                         }
                     }
 
@@ -3004,30 +3014,6 @@ namespace Components.UI.AudioMixer
                 }
             }
 
-        }
-
-        /// <summary>
-        /// This maps the louder master channel onto a 0 to 6 LED count over -60 to +20 dB. For
-        /// example, at -20 dB: floor(40/80 × 6) = 3.
-        /// </summary>
-        internal static int GetHlcLedCount(double leftDb, double rightDb)
-        {
-            return Math.Max((int)Math.Floor((Math.Max(leftDb, rightDb) - -60) / 80 * 6), 0);
-        }
-
-        /// <summary>
-        /// The flags set bits 0 through ledCount, so 3 LEDs give 1+2+4+8 = 15. Even at silence bit
-        /// 0 stays set (value 1).
-        /// </summary>
-        internal static int GetHlcVuLightFlags(int ledCount)
-        {
-            int totalLedValue = 0;
-            for (int ledIter = ledCount; ledIter >= 0; ledIter--)
-            {
-                totalLedValue += (int)Math.Pow(2, ledIter);
-            }
-
-            return totalLedValue;
         }
 
         /// <summary>
