@@ -32,6 +32,9 @@ using Framework.UI.Localization;
 namespace Components.UI.DDR
 {
 	using Shortcuts = Components.UI.Shortcuts.Shortcuts;
+	using ClipDataObject = DDR.ClipDataObject;
+	using NearEndPlaylistEventArgs = DDR.NearEndPlaylistEventArgs;
+	using PresetDataObject = DDR.PresetDataObject;
 
 	public partial class DDR_HLC : UserControl, INotifyPropertyChanged, IHasDeck, IDDRSwitchedOnOffMain
 	{
@@ -214,7 +217,7 @@ namespace Components.UI.DDR
 						ddrModel.UpdatePlaylist(ddrModel.PlayingPreset);
 						this.DataContext = ddrModel;
 
-						var columns = Components.UI.Switcher.ColumnList.GetColumnList(Constants.ColumnType.DDR).OrderBy(x=>x.ColumnIndex).ToList();
+						var columns = Components.UI.Switcher.ColumnList.GetColumnList(Components.UI.Switcher.Interfaces.Constants.ColumnType.DDR).OrderBy(x=>x.ColumnIndex).ToList();
 						if (columns != null && Model.DDRIndex < columns.Count)
 						{
 							var myColumn = columns[Model.DDRIndex];
@@ -2116,7 +2119,7 @@ namespace Components.UI.DDR
 
 					
 					int val = 0;
-					if (ShortcutEventArgs.GetValueAsInteger(e, ref val) && val >= 0 && val < Model.CurrentPreset.Clips.Count)
+					if (ShortcutEventArgs.GetValueAsInteger(e, out val) && val >= 0 && val < Model.CurrentPreset.Clips.Count)
 					{
 						Model.CurrentPreset.SelectedClipIndex = val;
 					}
@@ -2203,7 +2206,7 @@ namespace Components.UI.DDR
 						return;
 
 					int val = 0;
-					if (ShortcutEventArgs.GetValueAsInteger(e, ref val) && val < Model.PlayingPreset.Clips.Count && Model.PlayingPreset.Clips.Count > 0)
+					if (ShortcutEventArgs.GetValueAsInteger(e, out val) && val < Model.PlayingPreset.Clips.Count && Model.PlayingPreset.Clips.Count > 0)
 					{
 						if (val < 0)
 							val = Model.PlayingPreset.Clips.Count - 1;
@@ -2426,7 +2429,7 @@ namespace Components.UI.DDR
 		}
 		#endregion
 
-		private void OnFolderSelected(object browser, FileBrowserHelper.XDFileBrowserController.FileBrowserChangedEventArgs args)
+		private void OnFolderSelected(object browser, Components.UI.FileBrowsers.FileBrowserHelper.XDFileBrowserController.FileBrowserChangedEventArgs args)
 		{
 			try
 			{

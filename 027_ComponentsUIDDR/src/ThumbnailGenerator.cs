@@ -1,8 +1,6 @@
 namespace Components.UI.DDR
 {
-    using Framework.Win32;
     using Framework.UI;
-    using Components.UI.DDR.ViewModels;
     using Components.UI.DDR.Models;
     using System.Linq;
 
@@ -69,7 +67,7 @@ namespace Components.UI.DDR
 
             thread.Start(null);
         }
-        public bool Add(ClipPanel clipPanel, ClipModel clip, bool fromPopup)
+        public bool Add(ClipPanel clipPanel, ClipModel clip, bool fromPopup = false)
         {
             // A false return means no request was queued, for example when the clip's file is
             // missing.
@@ -80,8 +78,7 @@ namespace Components.UI.DDR
         }
         async Task<bool> TryToLoadExistingThumbnailAsync(ClipPanel clipPanel, string thumbnailPath, string clipPath)
         {
-            // This does not return, so for "fade" the lookups below still run and may replace the
-            // preset image.
+            // A fade has no file: it always shows the preset image.
             if (clipPath == "fade")
             {
                 NetUtilities.InvokeIfNecessary(new Action(() =>
@@ -89,6 +86,7 @@ namespace Components.UI.DDR
                     clipPanel.Thumbnail = Onyx_Preset.DefaultThumbnailSource;
                     clipPanel.HasThumbnail = true;
                 }));
+                return true;
             }
             // Lookup order: the clip's own thumbnail file, then the image stored with the clip,
             // then the "<clip>.Thumbnail" sidecar file. The first image that loads wins and is
@@ -254,7 +252,7 @@ namespace Components.UI.DDR
                                     {
                                         // For cgxml pages, the stored thumbnail is refreshed
                                         // first, then loading is tried again before rendering.
-                                        PageUtilities.UpdateWelledexThumbnail(item.ClipPath);
+                                        PageUtilities.UpdateNtkThumbnail(item.ClipPath);
                                         if (await TryToLoadExistingThumbnailAsync(item.ClipPanel, item.ThumbnailPath, item.ClipPath))
                                         {
                                             // The loader has already set the panel, so nothing is
@@ -273,7 +271,7 @@ namespace Components.UI.DDR
                                     }
                                     else
                                     {
-                                        res.Add(new KeyValuePair<ClipPanel, ImageSource>(item.ClipPanel, await Framework.UI.ThumbnailGenerator.GenerateThumbnail_DontUseMe_LegacyAsync(item.ClipPath, 210)));
+                                        res.Add(new KeyValuePair<ClipPanel, ImageSource>(item.ClipPanel, await Components.UI.FileBrowsers.ThumbnailGenerator.GenerateThumbnail_DontUseMe_LegacyAsync(item.ClipPath, 210)));
                                     }
                                 }
                             }

@@ -1,4 +1,4 @@
-// Stand-in for the engine's tee (snapshot) manager: the native video engine that grabs stills from its tees is not here.
+// Stand-in for the engine's tee (snapshot) manager and tee settings: the native video engine that grabs stills from its tees is not here.
 using System;
 using System.Windows;
 using Components.UI.VideoControls.Entities;
@@ -38,6 +38,22 @@ namespace Components.UI.VideoControls
         }
 
         /// <summary>
+        /// The forms 027, 061 and 025 call: a still of the given size (or the source's), once or
+        /// continuously, in the background or not; answered as the others.
+        /// </summary>
+        public void TakeSnapshot(Thumbnail.VideoSourceType type, int index, string file, int? width = null, int? height = null,
+            bool continuous = false, bool background = false, Action<string, string, string, object> callback = null, object data = null)
+        {
+            callback?.Invoke(null, null, NoEngineError, data);
+        }
+
+        public void TakeSnapshot(TeeSource source, string file, int? width = null, int? height = null,
+            bool continuous = false, bool background = false, Action<string, string, string, object> callback = null)
+        {
+            callback?.Invoke(null, null, NoEngineError, null);
+        }
+
+        /// <summary>
         /// The audio latency (milliseconds) of a source's tee, which SendXml hands to the engine;
         /// without the engine both are dropped.
         /// </summary>
@@ -47,6 +63,20 @@ namespace Components.UI.VideoControls
 
         public void SendXml()
         {
+        }
+    }
+
+    /// <summary>
+    /// The engine's tee settings (which switcher sources it taps, at what quality). No engine is
+    /// here, so they are the settings this process has made.
+    /// </summary>
+    public class SwitcherTeeSettings
+    {
+        private static readonly SwitcherTeeSettings ms_instance = new SwitcherTeeSettings();
+
+        public static SwitcherTeeSettings Instance
+        {
+            get { return ms_instance; }
         }
     }
 }

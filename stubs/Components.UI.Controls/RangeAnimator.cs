@@ -7,8 +7,9 @@ using System.Windows.Input;
 namespace Components.UI.Controls
 {
     /// <summary>
-    /// A value within a range that the user drags, a plain slider: DeltaChanged while the value
-    /// moves, FinishedEditing when the thumb is let go, RequestDefault on a double click.
+    /// A slider that tells when its value moves (DeltaChanged) and when the user has finished moving
+    /// it (thumb released, or a click or key on the track); a double click puts its default value
+    /// back and asks its owner for the default (RequestDefault).
     /// </summary>
     public class RangeAnimator : Slider
     {
@@ -23,10 +24,31 @@ namespace Components.UI.Controls
         /// </summary>
         public double MouseSensitivity { get; set; } = 1.0;
 
+        /// <summary>
+        /// The value a double click puts back.
+        /// </summary>
+        public double DefaultValue { get; private set; }
+
+        /// <summary>
+        /// Makes the value the one a double click puts back.
+        /// </summary>
+        public void ChangeDefault(double value)
+        {
+            DefaultValue = value;
+        }
+
         protected override void OnValueChanged(double oldValue, double newValue)
         {
             base.OnValueChanged(oldValue, newValue);
             DeltaChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected override void OnMouseDoubleClick(MouseButtonEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            Value = DefaultValue;
+            FinishedEditing?.Invoke(this, EventArgs.Empty);
+            RequestDefault?.Invoke(this, EventArgs.Empty);
         }
 
         protected override void OnThumbDragCompleted(DragCompletedEventArgs e)
@@ -35,10 +57,16 @@ namespace Components.UI.Controls
             FinishedEditing?.Invoke(this, EventArgs.Empty);
         }
 
-        protected override void OnMouseDoubleClick(MouseButtonEventArgs e)
+        protected override void OnPreviewMouseLeftButtonUp(MouseButtonEventArgs e)
         {
-            base.OnMouseDoubleClick(e);
-            RequestDefault?.Invoke(this, EventArgs.Empty);
+            base.OnPreviewMouseLeftButtonUp(e);
+            FinishedEditing?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected override void OnKeyUp(KeyEventArgs e)
+        {
+            base.OnKeyUp(e);
+            FinishedEditing?.Invoke(this, EventArgs.Empty);
         }
     }
 }

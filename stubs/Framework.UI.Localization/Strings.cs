@@ -73,6 +73,19 @@ namespace Framework.UI.Localization
         public static string Preset6 => nameof(Preset6);
         public static string Preset7 => nameof(Preset7);
         public static string Preset8 => nameof(Preset8);
+        public static string NoPlaylistHostsFound => nameof(NoPlaylistHostsFound);
+        public static string NoPlaylistsAvailable => nameof(NoPlaylistsAvailable);
+        public static string TranscodeError => nameof(TranscodeError);
+        public static string Preview => nameof(Preview);
+        public static string Program => nameof(Program);
+        // Recording-drive warnings; {0} is the drive, {1} the recorders stopped (1-based, "1,3").
+        public static string DrivePreFatalMessage => nameof(DrivePreFatalMessage) + " {0}";
+        public static string DriveNotReadyMessage => nameof(DriveNotReadyMessage) + " {0} {1}";
+        public static string DriveFatalErrorMessage => nameof(DriveFatalErrorMessage) + " {0} {1}";
+        public static string DriveSpaceWarning => nameof(DriveSpaceWarning) + " {0}";
+        public static string CaptureAppRecordingErrorMessage => nameof(CaptureAppRecordingErrorMessage);
+        public static string IpCameraSourceRecordingErrorMessage => nameof(IpCameraSourceRecordingErrorMessage);
+        public static string HEVCRecordingErrorMessage => nameof(HEVCRecordingErrorMessage);
         public static string Black => nameof(Black);
         public static string CaptureAppNDIOutputWarningMessage => nameof(CaptureAppNDIOutputWarningMessage);
         public static string Configure_Ell => nameof(Configure_Ell);
