@@ -245,5 +245,12 @@ namespace FrameWork.Versions.Base.CLR
         psAirSpeed,
         // 028's: the product whose PTZ snapshots are taken from the keys.
         SvsPro,
+        // Products that 031's external input and output controllers single out.
+        IO3TR,
+        IO3TRRevB,
+        KALYPSO,
+        HERMES,
+        OXP,
+        OXPA,
     }
 }

@@ -35,7 +35,7 @@ namespace Framework.UI
             return GetWelledexStreamPath(path, "WELLEDEX_Thumbnail") != null;
         }
 
-        public static Task<ImageSource> LoadWelledexThumbnailAsync(string path)
+        public static Task<BitmapSource> LoadWelledexThumbnailAsync(string path)
         {
             return Task.Run(() =>
             {
@@ -48,7 +48,7 @@ namespace Framework.UI
         /// Decodes the picture in the file (or stream); frozen, so any thread can use it. Null when
         /// there is nothing to read.
         /// </summary>
-        public static ImageSource LoadImage(string path)
+        public static BitmapSource LoadImage(string path)
         {
             using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
