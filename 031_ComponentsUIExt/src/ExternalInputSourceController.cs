@@ -30,7 +30,9 @@ namespace Components.UI.Ext
         public enum ExtInModelType
         {
             Video,
-            Audio
+            Audio,
+            // 013's name for the mixer's (audio) input controllers.
+            Input = Audio
         }
 
         /// <summary>
@@ -227,6 +229,7 @@ namespace Components.UI.Ext
         {
             switch (CurrentExternalSource)
             {
+                case ExternalInputModel ext when ext.IsTeleconferencingApp: return InputSourceType.VoIPapp;
                 case ExternalInputModel _: return InputSourceType.ExtSource;
                 case NDISourceModel _: return InputSourceType.NDISource;
                 case MediaFileModel _: return InputSourceType.MediaSource;

@@ -10,7 +10,9 @@ namespace Components.UI.Ext
         NDISource,
         MediaSource,
         HtmlSource,
-        FollowSource
+        FollowSource,
+        // A teleconferencing (VoIP) app's sound, an external input that the mixer treats as a caller.
+        VoIPapp
     }
 
     /// <summary>
@@ -20,6 +22,8 @@ namespace Components.UI.Ext
     public enum RefreshReqComingFrom
     {
         NotImportant,
-        AudioMixer
+        AudioMixer,
+        // The mixer's settings panel, when it opens or its source list drops down.
+        UI
     }
 }

@@ -1,14 +1,32 @@
 // Stand-in for Components.UI.Controls' GearStyleHierarchicalCombo: the product's shared WPF controls are not here.
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
 namespace Components.UI.Controls
 {
     /// <summary>
-    /// A HierarchicalCombo shown as a gear button.
+    /// A HierarchicalCombo shown as a gear button; ChecksChanged is raised when one of its menu
+    /// items is checked or unchecked.
     /// </summary>
     public class GearStyleHierarchicalCombo : HierarchicalCombo
     {
+        public GearStyleHierarchicalCombo()
+        {
+            AddHandler(MenuItem.CheckedEvent, new RoutedEventHandler(OnItemCheckChanged));
+            AddHandler(MenuItem.UncheckedEvent, new RoutedEventHandler(OnItemCheckChanged));
+        }
+
+        public event EventHandler ChecksChanged;
+
         /// <summary>
         /// The combo behind the gear, where the menu items are added.
         /// </summary>
         public HierarchicalCombo Combo => this;
+
+        private void OnItemCheckChanged(object sender, RoutedEventArgs e)
+        {
+            ChecksChanged?.Invoke(this, EventArgs.Empty);
+        }
     }
 }
