@@ -6,9 +6,10 @@ namespace Framework.UI
 {
     /// <summary>
     /// A list whose every operation holds a lock, so several threads can use it; enumeration goes
-    /// over a copy taken at its start.
+    /// over a copy taken at its start. It is a plain IList too, as the view models' list bindings
+    /// (018) fill it through that.
     /// </summary>
-    public class ThreadSafeList<T> : IList<T>
+    public class ThreadSafeList<T> : IList<T>, IList
     {
         private readonly List<T> m_items = new List<T>();
 
@@ -78,6 +79,64 @@ namespace Framework.UI
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
+        }
+
+        bool IList.IsFixedSize
+        {
+            get { return false; }
+        }
+
+        bool ICollection.IsSynchronized
+        {
+            get { return true; }
+        }
+
+        object ICollection.SyncRoot
+        {
+            get { return m_items; }
+        }
+
+        object IList.this[int index]
+        {
+            get { return this[index]; }
+            set { this[index] = (T)value; }
+        }
+
+        int IList.Add(object value)
+        {
+            lock (m_items)
+            {
+                m_items.Add((T)value);
+                return m_items.Count - 1;
+            }
+        }
+
+        bool IList.Contains(object value)
+        {
+            return value is T item && Contains(item);
+        }
+
+        int IList.IndexOf(object value)
+        {
+            return value is T item ? IndexOf(item) : -1;
+        }
+
+        void IList.Insert(int index, object value)
+        {
+            Insert(index, (T)value);
+        }
+
+        void IList.Remove(object value)
+        {
+            if (value is T item)
+            {
+                Remove(item);
+            }
+        }
+
+        void ICollection.CopyTo(System.Array array, int index)
+        {
+            lock (m_items) { ((ICollection)m_items).CopyTo(array, index); }
         }
     }
 }
