@@ -20,6 +20,7 @@ using System.ComponentModel;
 using System.Windows;
 using Framework.UI;
 using Framework.UI.Video.External;
+using AudioInput = Framework.UI.Video.External.AudioInput;
 using System.Collections.ObjectModel;
 using System.Text.RegularExpressions;
 using System.Windows.Controls;
@@ -162,6 +163,9 @@ namespace Components.UI.AudioMixer
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         public event System.EventHandler DisplayNamesChanged;
         public event System.EventHandler RequestHardwareConfigPopup;
+        public event EventHandler<AudioConfigChangedEventArgs> AudioConfigChanged;
+        public event EventHandler<SDIAudioEventArgs> AudioGroupingChanged;
+        public event EventHandler<Tuple<int, bool>> EnableLtcRequest;
         public EventHandler<EventArgs> AgcSettingChanged;
 
 
@@ -1226,7 +1230,7 @@ namespace Components.UI.AudioMixer
                         // m_RadioSilence suppresses per-change engine commands during the merge.
                         // One SendAllLevels after the load pushes the final state instead.
                         m_RadioSilence = true;
-                        _AudioMixerConfiguration.ActivePreset.SetNewData(setter: null, value: gottenData[i]);
+                        _AudioMixerConfiguration.ActivePreset.SetNewData(null, gottenData[i]);
                         _AudioMixerConfiguration.ActivePreset.RequiresSync = true;
                     } while(!_AudioMixerConfiguration.ChangedAndSync());
 
@@ -1371,7 +1375,7 @@ namespace Components.UI.AudioMixer
                         var bStr = Google.ProtocolBuffers.ByteString.CopyFrom(StringToByteArray(buffers[i].Value));
                         gottenData[i].WeakClear();
                         gottenData[i].WeakMergeFrom(bStr);
-                        _AudioMixerConfiguration.Presets[index].SetNewData(setter: null, value: gottenData[i]);
+                        _AudioMixerConfiguration.Presets[index].SetNewData(null, gottenData[i]);
                         _AudioMixerConfiguration.Presets[index].RequiresSync = true;
                     } while (!_AudioMixerConfiguration.ChangedAndSync());
 
@@ -1417,7 +1421,7 @@ namespace Components.UI.AudioMixer
                             var bStr = Google.ProtocolBuffers.ByteString.CopyFrom(StringToByteArray(buffers[presetDataGotIdx].Value));
                             gottenData[presetDataGotIdx].WeakClear();
                             gottenData[presetDataGotIdx].WeakMergeFrom(bStr);
-                            _AudioMixerConfiguration.Presets[index].SetNewData(setter: null, value: gottenData[presetDataGotIdx]);
+                            _AudioMixerConfiguration.Presets[index].SetNewData(null, gottenData[presetDataGotIdx]);
                             _AudioMixerConfiguration.Presets[index].RequiresSync = true;
                         } while (!_AudioMixerConfiguration.ChangedAndSync());
 
@@ -2160,6 +2164,7 @@ namespace Components.UI.AudioMixer
 
         public void OnAllowSDIEmbeddedChanged(object sender, SDIAudioEventArgs e)
         {
+            AudioGroupingChanged?.Invoke(this, e);
         }
 
         public bool CurrentlyRecording
@@ -2461,6 +2466,7 @@ namespace Components.UI.AudioMixer
 
         public void EnableLtc(int inputNumber)
         {
+            EnableLtcRequest?.Invoke(this, Tuple.Create(inputNumber, true));
         }
 
         /// <summary>
@@ -2838,7 +2844,7 @@ namespace Components.UI.AudioMixer
 
                         if(m_VuMeters.GetData().InputList[currentIndice].LevelCount >= 2)
                         {
-                            right = AudioUtilities.RatioToDB(m_VuMeters.GetData().InputList[currentIndice].GetLevel(2));
+                            right = AudioUtilities.RatioToDB(m_VuMeters.GetData().InputList[currentIndice].GetLevel(1));
                         }
 
                         VuLookup[key] = (left, right);
@@ -3115,6 +3121,8 @@ namespace Components.UI.AudioMixer
                 InvalidateCacheForInput(args.Index);
             }
 
+            AudioConfigChanged?.Invoke(sender, args);
+
             if (!m_RadioSilence)
             {
                 if (args.Type == AudioConfigChangedEventArgs.ChangedType.Levels)
@@ -3130,7 +3138,7 @@ namespace Components.UI.AudioMixer
                         SendXMLSwitcherVuCommand(GetAllVuLevelsXML());
                         SendXMLCommand(GetAllThresholds());
                     }
-                    else if (args.Type == AudioConfigChangedEventArgs.ChangedType.Advanced)
+                    else if (args.Type == AudioConfigChangedEventArgs.ChangedType.AdvancedAudio)
                     {
                         SendAdvAudioSettings();
                     }
@@ -3521,7 +3529,7 @@ namespace Components.UI.AudioMixer
                                     // Both the output stream and the input must be audible. The
                                     // output's mute check is skipped in solo or app-desktop solo
                                     // modes and while talkback is routed from a talkback source.
-                                    if (!sOut.GetIsSilent(soloOverride, !appDesktopSolo && (!input.IsTalkbackSource || talkbackInputs.Count <= 0)) && !input.GetIsSilent(soloOverride, checkMuteButton: true))
+                                    if (!sOut.GetIsSilent(soloOverride, !appDesktopSolo && (!input.IsTalkbackSource || talkbackInputs.Count <= 0)) && !input.GetIsSilent(soloOverride, applyMute: true))
                                     {
                                         if (masterOrAux == null || !masterOrAux.GetIsSilent(soloOverride, !appDesktopSolo))
                                         {

@@ -17,7 +17,9 @@ namespace Components.UI.Ext
         Media = MediaSource,
         HTML = HtmlSource,
         Follow = FollowSource,
-        TestPattern
+        TestPattern,
+        // A teleconferencing (VoIP) app's sound, an external input that the mixer treats as a caller.
+        VoIPapp
     }
 
     /// <summary>
@@ -29,6 +31,8 @@ namespace Components.UI.Ext
         NotImportant,
         AudioMixer,
         // The overlay panel's (palette's) source menu, a video list like any other.
-        PALETTE = NotImportant
+        PALETTE = NotImportant,
+        // The mixer's settings panel, when it opens or its source list drops down.
+        UI
     }
 }

@@ -14,6 +14,8 @@ namespace FrameWork.Versions.Base.CLR
         // 039's name for "no product".
         None = nullproduct,
         invalidproduct,
+        // The product whose master meter 013's mixer shows on the control surface's LEDs.
+        LSF4,
         // 060's name for an unknown product.
         PRODUCT_UNKNOWN = UNKNOWN,
         ConnectTetra3OHF,
