@@ -28,6 +28,27 @@ namespace Components.UI.Shortcuts
         SingleThread = Threaded,
         SingleThreaded = Threaded,
         passthru = NotSpecified,
-        ExcludeDelegates = NotSpecified
+        ExcludeDelegates = NotSpecified,
+        // 022's names: run on the UI thread and waited for (Synchronous), queued for the
+        // shortcut thread (Asynchronous, Sequential, AsyncUsingCommand); the routing and origin
+        // names of its delegates and surfaces leave the running to the shortcut's own setting.
+        Synchronous = Immediate,
+        Asynchronous = Threaded,
+        Sequential = Threaded,
+        AsyncUsingCommand = Threaded,
+        None = NotSpecified,
+        Router = NotSpecified,
+        All = NotSpecified,
+        Handle = NotSpecified,
+        Input = NotSpecified,
+        Local = NotSpecified,
+        Request = NotSpecified,
+        Special = NotSpecified,
+        OnlyListeners = NotSpecified,
+        ProcessOriginal = NotSpecified,
+        AfterRevisit = NotSpecified,
+        CreatedByLogic = NotSpecified,
+        GeminiShortcutHandler = NotSpecified,
+        ePrimary = NotSpecified
     }
 }
