@@ -196,7 +196,24 @@ namespace Components.UI.Config
             ShortcutShow = Source + (1 << 24),
             COMPONENT = ShortcutShow + (1 << 24),
             // The folders of NDI source thumbnails (031's NDISourceModel).
-            NdiSource = COMPONENT + (1 << 24)
+            NdiSource = COMPONENT + (1 << 24),
+            // The folder kinds 022 (the switcher module) names: media homes and imports, the
+            // engine's modules, data, cache and DataLink watch folders, frame buffers, live sets,
+            // shortcuts, sound effects and workspaces.
+            AudioImportHome = NdiSource + (1 << 24),
+            Cache = AudioImportHome + (1 << 24),
+            ClipHome = Cache + (1 << 24),
+            ClipImportHome = ClipHome + (1 << 24),
+            Data = ClipImportHome + (1 << 24),
+            DataLinkWatch = Data + (1 << 24),
+            EVSHome = DataLinkWatch + (1 << 24),
+            EVSImportHome = EVSHome + (1 << 24),
+            FrameBuffer = EVSImportHome + (1 << 24),
+            Livesets = FrameBuffer + (1 << 24),
+            Modules = Livesets + (1 << 24),
+            Shortcuts = Modules + (1 << 24),
+            SoundFx = Shortcuts + (1 << 24),
+            Workspaces = SoundFx + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();

@@ -36,6 +36,15 @@ namespace Components.UI.Config
         // A message the operator must acknowledge (shown modally).
         Modal,
         Default = Normal,
-        INFORMATIONAL
+        INFORMATIONAL,
+        // 022's names for the same levels, and the kinds of its engine and module messages.
+        HighestPriority = Critical,
+        NORMAL_PRIORITY_LEVEL = Normal,
+        LOW_PRIORITY_LEVEL = Low,
+        Info = INFORMATIONAL,
+        RSC_IFNO = INFORMATIONAL,
+        Temporary,
+        DisconnectEvent,
+        MODULE
     }
 }
