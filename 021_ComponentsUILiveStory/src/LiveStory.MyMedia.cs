@@ -5,7 +5,7 @@ namespace Components.UI.LiveStory
     using System.IO;
     using System.Linq;
     using Components.UI.Config;
-    using Components.UI.Config.DirectoryProperties;
+    using static Components.UI.Config.DirectoryProperties;
     using Components.UI.FileBrowsers.FileBrowserHelper;
 
     /// <summary>

@@ -22,7 +22,6 @@ using Components.UI.Shortcuts;
 using Components.UI.Switcher;
 using Framework.UI;
 using Framework.UI.Localization;
-using Framework.Video.Payload;
 using FrameWork.Versions.CLR;
 
 namespace Components.UI.LiveStory
