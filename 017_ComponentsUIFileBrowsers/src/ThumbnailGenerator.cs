@@ -83,6 +83,27 @@ namespace Components.UI.FileBrowsers
         }
 
         /// <summary>
+        /// A thumbnail xres pixels wide of the file, made at once on the calling thread (031's
+        /// media sources ask for it): from the picture ThumbnailSource gives, else null.
+        /// </summary>
+        public static BitmapSource GenerateThumbnail_DontUseMe_Legacy(string file, int xres)
+        {
+            string source = ThumbnailSource(file);
+            if (source == null)
+            {
+                return null;
+            }
+            var bitmap = new BitmapImage();
+            bitmap.BeginInit();
+            bitmap.CacheOption = BitmapCacheOption.OnLoad;
+            bitmap.DecodePixelWidth = xres;
+            bitmap.UriSource = new Uri(source, UriKind.Absolute);
+            bitmap.EndInit();
+            bitmap.Freeze();
+            return bitmap;
+        }
+
+        /// <summary>
         /// The picture a file's thumbnail is made from, or null when it has none.
         /// </summary>
         internal static string ThumbnailSource(string file)

@@ -188,7 +188,9 @@ namespace Components.UI.Config
             Filter = Stinger + (1 << 24),
             Source = Filter + (1 << 24),
             ShortcutShow = Source + (1 << 24),
-            COMPONENT = ShortcutShow + (1 << 24)
+            COMPONENT = ShortcutShow + (1 << 24),
+            // The folders of NDI source thumbnails (031's NDISourceModel).
+            NdiSource = COMPONENT + (1 << 24)
         }
 
         private static readonly object ms_lock = new object();

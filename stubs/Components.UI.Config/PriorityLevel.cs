@@ -34,6 +34,8 @@ namespace Components.UI.Config
         Critical_Message = Critical,
         high = High,
         // A message the operator must acknowledge (shown modally).
-        Modal
+        Modal,
+        Default = Normal,
+        INFORMATIONAL
     }
 }

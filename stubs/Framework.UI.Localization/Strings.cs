@@ -88,5 +88,9 @@ namespace Framework.UI.Localization
         public static string Black => nameof(Black);
         public static string CaptureAppNDIOutputWarningMessage => nameof(CaptureAppNDIOutputWarningMessage);
         public static string Configure_Ell => nameof(Configure_Ell);
+        public static string Main => nameof(Main);
+        public static string AddMedia => nameof(AddMedia);
+        public static string AddIPSource => nameof(AddIPSource);
+        public static string AddHTML => nameof(AddHTML);
     }
 }

@@ -13,6 +13,15 @@ namespace Framework.UI
     public static class NetUtilities
     {
         /// <summary>
+        /// The endpoint written as "address:port" (IPv6 in brackets); null when the text is not
+        /// one.
+        /// </summary>
+        public static IPEndPoint CreateIPEndPoint(string endPoint)
+        {
+            return IPEndPoint.TryParse(endPoint ?? string.Empty, out IPEndPoint result) ? result : null;
+        }
+
+        /// <summary>
         /// Whether the assembly holds the WPF resource of that relative path (as a pack URI
         /// "pack://application:,,,/&lt;assembly&gt;;component/&lt;path&gt;" finds it).
         /// </summary>

@@ -11,6 +11,14 @@ namespace Components.UI.Services.Interfaces.Entities
         Hardware,
         Disconnect,
         Silence,
-        Remote
+        Remote,
+        // Kinds of source that 031's source models and input controllers name.
+        NdiSource,
+        SERVER,
+        PLATFORM,
+        Internal,
+        Black,
+        Media,
+        HTML
     }
 }
