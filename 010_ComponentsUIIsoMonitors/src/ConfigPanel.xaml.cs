@@ -18,7 +18,6 @@ using Components.UI.Controls;
 using Components.UI.DDR;
 using Components.UI.Ext;
 using Components.UI.Ext.Controls;
-using Components.UI.Ext.Converters;
 using Components.UI.FileBrowsers;
 using Components.UI.IsoMonitors;
 using Components.UI.Record;

@@ -10,6 +10,7 @@ using System.Windows.Threading;
 using Components.UI.Controls;
 using Components.UI.Shortcuts;
 using Components.UI.VideoControls;
+using Components.UI.DDR.Interfaces;
 
 using FrameWork.Versions.CLR;
 

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Controls;
 using Framework.UI;
-using Framework.DataObjects.Common;
 using Components.UI.Switcher;
 using Components.UI.Styles;
 using FrameWork.Communication3.CLR;

@@ -16,15 +16,14 @@ using Components.UI.Controls;
 using Components.UI.Ext;
 using Components.UI.Switcher;
 using Components.UI.VideoControls;
+using Components.UI.DDR.Interfaces;
 using Components.UI.PTZ.Models;
 using Components.UI.WindowedControls;
 using Components.UI.Shortcuts;
 using Components.UI.VideoControls.Interfaces;
-using Components.UI.Switcher.AutoColor;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Services.Interfaces.Entities;
-using Components.UI.Services.Interfaces.Models;
 using Framework.UI.Converters;
 using Framework.UI.Video.AutoColor;
 using FrameWork.Versions.CLR;
@@ -478,7 +477,7 @@ namespace Components.UI.IsoMonitors
             });
         }
         private Components.UI.Record.RecordConfiguration m_recordConfig { get; set; }
-        private Components.UI.Record.Models.RecordRow m_recorder { get; set; }
+        private Components.UI.Record.RecordRow m_recorder { get; set; }
         private void OnRecordServicePropertyChanged(object sender, PropertyChangedEventArgs args)
         {
             updateReplayStatus();

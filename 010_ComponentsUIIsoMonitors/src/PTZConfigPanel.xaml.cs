@@ -8,25 +8,18 @@ using System.Windows.Controls;
 
 using Components.UI.Controls;
 using Components.UI.PTZ.Models;
-using FrameWork.Communication;
 using FrameWork.Versions;
 using FrameWork.Versions.CLR;
 using Components.UI.Shortcuts;
 using Components.UI.PTZ.Constants;
-using FrameWork.Data.PTZ.config;
+using static FrameWork.Data.PTZ.config;
 using Components.UI.WindowedControls;
 using System.IO.Ports;
-using Components.UI.Ext.NewBaseClasses;
 using Components.UI.PTZ;
-using Components.UI.PTZ.Interfaces;
-using Components.UI.Switcher.Entities.ModeSettings;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Entities;
 using Components.UI.Switcher.Interfaces.Constants;
-using Components.UI.Switcher.Interfaces.IEntities;
 using Components.UI.Switcher.Interfaces.Models;
-using Components.UI.Switcher.Interfaces.Settings;
-using Components.UI.Switcher.Interfaces.ViewModels;
 
 namespace Components.UI.IsoMonitors
 {

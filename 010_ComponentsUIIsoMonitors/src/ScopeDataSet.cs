@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Media;
-using Framework.DataObjects.Common;
 using Components.UI.Shortcuts;
 
 namespace Components.UI.IsoMonitors

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Framework.DataObjects.Common;
 using Components.UI.Switcher;
 using FrameWork.Versions.CLR;  
 

@@ -50,5 +50,57 @@ namespace Components.UI.Controls
         public double MinimumX { get; set; }
 
         public double MaximumX { get; set; }
+
+        // The two values as 010's positioning panel binds them (ScaleX/ScaleY), the step the user
+        // last moved by (IncrementX/IncrementY), whether the two move together and whether the
+        // arrows are off; StartedEditing is raised when the user starts dragging.
+        public static readonly DependencyProperty ScaleXProperty = DependencyProperty.Register(
+            "ScaleX", typeof(double), typeof(QuadSpinner), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public static readonly DependencyProperty ScaleYProperty = DependencyProperty.Register(
+            "ScaleY", typeof(double), typeof(QuadSpinner), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public static readonly DependencyProperty IncrementXProperty = DependencyProperty.Register(
+            "IncrementX", typeof(double), typeof(QuadSpinner), new PropertyMetadata(0.0));
+
+        public static readonly DependencyProperty IncrementYProperty = DependencyProperty.Register(
+            "IncrementY", typeof(double), typeof(QuadSpinner), new PropertyMetadata(0.0));
+
+        public static readonly DependencyProperty DisableButtonsProperty = DependencyProperty.Register(
+            "DisableButtons", typeof(bool), typeof(QuadSpinner), new PropertyMetadata(false));
+
+        public event EventHandler StartedEditing;
+
+        public double ScaleX
+        {
+            get { return (double)GetValue(ScaleXProperty); }
+            set { SetValue(ScaleXProperty, value); }
+        }
+
+        public double ScaleY
+        {
+            get { return (double)GetValue(ScaleYProperty); }
+            set { SetValue(ScaleYProperty, value); }
+        }
+
+        public double IncrementX
+        {
+            get { return (double)GetValue(IncrementXProperty); }
+            set { SetValue(IncrementXProperty, value); }
+        }
+
+        public double IncrementY
+        {
+            get { return (double)GetValue(IncrementYProperty); }
+            set { SetValue(IncrementYProperty, value); }
+        }
+
+        public bool DisableButtons
+        {
+            get { return (bool)GetValue(DisableButtonsProperty); }
+            set { SetValue(DisableButtonsProperty, value); }
+        }
+
+        public bool LinkedSize { get; set; }
     }
 }

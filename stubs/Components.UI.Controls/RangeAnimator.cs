@@ -52,4 +52,11 @@ namespace Components.UI.Controls
             FinishedEditing?.Invoke(this, EventArgs.Empty);
         }
     }
+
+    /// <summary>
+    /// The arguments of a RangeAnimator's change (010's scope brightness handler takes them).
+    /// </summary>
+    public class RangeAnimatorChangedEventArgs : EventArgs
+    {
+    }
 }

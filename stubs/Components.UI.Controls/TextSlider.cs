@@ -107,5 +107,30 @@ namespace Components.UI.Controls
             var slider = (TextSlider)d;
             slider.ValueChanged?.Invoke(slider, new TextSliderValueChangedEventArgs());
         }
+
+        // As 010's positioning panel binds it: the value (ChangedValue), the step the user last
+        // moved by (IncrementValue), the rule that corrects a typed value (Validation) and whether
+        // focusing selects the text.
+        public static readonly DependencyProperty ChangedValueProperty = DependencyProperty.Register(
+            "ChangedValue", typeof(double), typeof(TextSlider), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public static readonly DependencyProperty IncrementValueProperty = DependencyProperty.Register(
+            "IncrementValue", typeof(double), typeof(TextSlider), new PropertyMetadata(0.0));
+
+        public double ChangedValue
+        {
+            get { return (double)GetValue(ChangedValueProperty); }
+            set { SetValue(ChangedValueProperty, Validation != null ? Validation(value) : value); }
+        }
+
+        public double IncrementValue
+        {
+            get { return (double)GetValue(IncrementValueProperty); }
+            set { SetValue(IncrementValueProperty, value); }
+        }
+
+        public Func<double, double> Validation { get; set; }
+
+        public bool SelectOnFocus { get; set; }
     }
 }

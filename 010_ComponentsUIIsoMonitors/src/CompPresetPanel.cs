@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Components.UI.IsoMonitors
+{
+    /// <summary>
+    /// The PTZ tab's comp preset area of the input configuration window (ConfigPanel.xaml), in
+    /// its plainest form: no code of the window fills it.
+    /// </summary>
+    public class CompPresetPanel : UserControl
+    {
+    }
+}
