@@ -128,6 +128,33 @@ namespace Components.UI.Ext
 
         public ExtInModelType ModelType => m_ModelType;
 
+        /// <summary>The NDI monitor mode of this switcher input (010's input configuration window).</summary>
+        public FrameWork.Data.Network.inputs_ui.Types.source_type.Types.e_mode CurrentNdiMonitorMode
+        {
+            get { return m_NetworkInputControl.GetNdiMonitorMode(m_SwitcherIn); }
+            set { m_NetworkInputControl.SetNdiMonitorMode(m_SwitcherIn, value); }
+        }
+
+        /// <summary>The NDI monitor (control) of this switcher input is on (010's input configuration window).</summary>
+        public bool NdiMonitorEnabled
+        {
+            get { return m_NetworkInputControl.GetNdiMonitorEnabled(m_SwitcherIn); }
+            set { m_NetworkInputControl.SetNdiMonitorEnabled(m_SwitcherIn, value); }
+        }
+
+        /// <summary>This input's entry of the engine's combined-video configuration, or null.</summary>
+        public Framework.UI.Video.CombineVideo.Input CombineVideoInput
+        {
+            get
+            {
+                var inputs = m_App?.CombineVideoConfiguration?.Inputs;
+                return inputs != null && m_SwitcherIn >= 0 && m_SwitcherIn < inputs.Count ? inputs[m_SwitcherIn] : null;
+            }
+        }
+
+        /// <summary>This input can act as another's alpha: the combined-video configuration lists it.</summary>
+        public bool HasActAsAlpha => CombineVideoInput != null;
+
         public string SaveName => m_SaveName;
 
         private string FullSaveName => string.Format("ExternalInputs{0}_{1}", m_SaveName, m_SwitcherIn);

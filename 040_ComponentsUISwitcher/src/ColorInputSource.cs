@@ -22,7 +22,7 @@ namespace Components.UI.Switcher
             Index = index;
         }
 
-        public event EventHandler SourceChanged;
+        public event EventHandler<Components.UI.Services.Interfaces.Entities.SourceChangeArgs> SourceChanged;
 
         public int Index { get; private set; }
 
@@ -109,7 +109,7 @@ namespace Components.UI.Switcher
                 row.SelectedInput = SelectedInput;
                 row.SelectedNameInput = SelectedNamedInput;
             }
-            SourceChanged?.Invoke(this, EventArgs.Empty);
+            SourceChanged?.Invoke(this, new Components.UI.Services.Interfaces.Entities.SourceChangeArgs(AvailableNamedInput));
         }
     }
 }

@@ -78,6 +78,8 @@ namespace Components.UI.Switcher
 
         #region Public Methods
 
+        object IHasCrosspointRows.GetRow(int rowIndex) => GetRow(rowIndex);
+
         public ICrosspointRow GetRow(int index)
         {
             // Returns null rather than throwing for an out-of-range index.

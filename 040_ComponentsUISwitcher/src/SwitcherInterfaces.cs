@@ -47,7 +47,7 @@ namespace Components.UI.Switcher
 
         string SelectedNamedInput { get; }
 
-        event EventHandler SourceChanged;
+        event EventHandler<Components.UI.Services.Interfaces.Entities.SourceChangeArgs> SourceChanged;
     }
 
     public interface ICrosspointRow

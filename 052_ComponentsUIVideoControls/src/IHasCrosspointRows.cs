@@ -17,5 +17,8 @@ namespace Components.UI.VideoControls
         /// The source type and index the row is routed to (a negative type when none).
         /// </summary>
         void GetCrosspointSource(int rowIndex, out int sourceType, out int sourceIndex);
+
+        /// <summary>The row at rowIndex (its DisplayName names it), or null (010 binds monitor labels to it).</summary>
+        object GetRow(int rowIndex);
     }
 }

@@ -28,6 +28,14 @@ namespace Components.UI.VideoControls
             /// Lorvolin camera configuration.
             /// </summary>
             LorvolinCamera = 2,
+            /// <summary>
+            /// An NDI source named by address (010's network source menu); set up as the generic form.
+            /// </summary>
+            NDITarget = 3,
+            /// <summary>
+            /// Any NDI source named by address (010's network source menu); set up as the generic form.
+            /// </summary>
+            NdiAnyTarget = 4,
         }
 
         bool m_result = false;
@@ -142,7 +150,7 @@ namespace Components.UI.VideoControls
         /// <param name="callback">Callback invoked when the user completes or cancels the dialog.</param>
         /// <param name="netInput">The <see cref="NetInput"/> used for validation against existing names.</param>
         /// <param name="type">The specific dialog configuration to display.</param>
-        public void ShowPopup(CompletedResults callback, NetInput netInput, DialogType type)
+        public void ShowPopup(CompletedResults callback, NetInput netInput, DialogType type = DialogType.IpCamera)
         {
             m_callback = callback;
             IpCameraPopup.IsOpen = true;

@@ -32,7 +32,7 @@ namespace Components.UI.Controls
         public System.Windows.Media.Brush OverlayLabelColor { get; set; }
 
         /// <summary>The number of top-level entries.</summary>
-        public int ItemsCount => Items.Count;
+        public int ItemsCount => base.Items.Count;
 
         /// <summary>The chosen menu item.</summary>
         public new MenuItem SelectedItem
@@ -46,7 +46,18 @@ namespace Components.UI.Controls
         /// </summary>
         public void Clear()
         {
-            Items.Clear();
+            base.Items.Clear();
+        }
+
+        /// <summary>
+        /// The combo's menu items (separators left out), as 010's panels read and tick them.
+        /// </summary>
+        public new MenuItem[] Items => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OfType<MenuItem>(base.Items));
+
+        /// <summary>An item whose title is also its value (010's protocol list: "NDI", "None").</summary>
+        public MenuItem AddMenuItem(string title)
+        {
+            return AddMenuItem(title, null, null, title);
         }
 
         public MenuItem AddMenuItem(string title, object value)
@@ -93,9 +104,9 @@ namespace Components.UI.Controls
         /// </summary>
         public int FindValue(object value)
         {
-            for (int i = 0; i < Items.Count; i++)
+            for (int i = 0; i < base.Items.Count; i++)
             {
-                if (Equals((Items[i] as FrameworkElement)?.Tag, value))
+                if (Equals((base.Items[i] as FrameworkElement)?.Tag, value))
                 {
                     return i;
                 }
@@ -106,13 +117,13 @@ namespace Components.UI.Controls
         public MenuItem AddCategory(string title)
         {
             var category = new MenuItem { Header = title };
-            Items.Add(category);
+            base.Items.Add(category);
             return category;
         }
 
         public void AddSeperator()
         {
-            Items.Add(new Separator());
+            base.Items.Add(new Separator());
         }
 
         /// <summary>
@@ -132,7 +143,7 @@ namespace Components.UI.Controls
             }
             else
             {
-                Items.Add(item);
+                base.Items.Add(item);
             }
             return item;
         }

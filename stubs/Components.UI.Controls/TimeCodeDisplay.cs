@@ -129,5 +129,70 @@ namespace Components.UI.Controls
                     totalSeconds / 3600, (totalSeconds / 60) % 60, totalSeconds % 60, totalFrames % rate);
             }
         }
+
+        private readonly List<TimeCodeDisplay> _slaves = new List<TimeCodeDisplay>();
+
+        /// <summary>A display that shows this one's time too (010's monitor tiles follow a DDR's display).</summary>
+        public void AddSlave(TimeCodeDisplay slave)
+        {
+            if (slave == null || slave == this || _slaves.Contains(slave))
+                return;
+            _slaves.Add(slave);
+            CopyTo(slave);
+        }
+
+        public void RemoveSlave(TimeCodeDisplay slave)
+        {
+            _slaves.Remove(slave);
+        }
+
+        /// <summary>Lets go of every display that followed this one.</summary>
+        public void Cleanup()
+        {
+            _slaves.Clear();
+        }
+
+        /// <summary>The range the time runs over (the stand-in has no offsets: Minimum and Maximum).</summary>
+        public double CalculatedMinimum => Minimum;
+
+        public double CalculatedMaximum => Maximum;
+
+        /// <summary>The warning colour of the time left: ten and five seconds before the end.</summary>
+        public TimecodeBrush TimecodeBrush
+        {
+            get
+            {
+                double left = Maximum - Seconds;
+                if (Maximum <= 0 || left > 10.0)
+                    return TimecodeBrush.Normal;
+                return left > 5.0 ? TimecodeBrush.TenSeconds : TimecodeBrush.FiveSeconds;
+            }
+        }
+
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property == SecondsProperty || e.Property == MinimumProperty || e.Property == MaximumProperty || e.Property == FrameRateProperty)
+            {
+                foreach (TimeCodeDisplay slave in _slaves.ToArray())
+                    CopyTo(slave);
+            }
+        }
+
+        private void CopyTo(TimeCodeDisplay slave)
+        {
+            slave.FrameRate = FrameRate;
+            slave.Minimum = Minimum;
+            slave.Maximum = Maximum;
+            slave.Seconds = Seconds;
+        }
+    }
+
+    /// <summary>The time display's warning colours.</summary>
+    public enum TimecodeBrush
+    {
+        Normal,
+        TenSeconds,
+        FiveSeconds,
     }
 }

@@ -250,5 +250,9 @@ namespace FrameWork.Versions.Base.CLR
         HERMES,
         OXP,
         OXPA,
+        // Products that 010's monitors and panels single out.
+        HyperLiveCore,
+        Mini4K,
+        vp1000,
     }
 }

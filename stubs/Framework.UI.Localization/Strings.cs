@@ -92,5 +92,10 @@ namespace Framework.UI.Localization
         public static string AddMedia => nameof(AddMedia);
         public static string AddIPSource => nameof(AddIPSource);
         public static string AddHTML => nameof(AddHTML);
+        // 010's white balance labels.
+        public static string Indoor => nameof(Indoor);
+        public static string Outdoor => nameof(Outdoor);
+        public static string P3200K => nameof(P3200K);
+        public static string P5600K => nameof(P5600K);
     }
 }

@@ -13,6 +13,23 @@ namespace Framework.UI
         /// <paramref name="to"/>: the same or a derived type, or two number types (an int sent to a
         /// double shortcut, a long to an int one).
         /// </summary>
+        /// <summary>Every logical descendant of parent that is a T, depth first (010's monitor menu).</summary>
+        public static System.Collections.Generic.IEnumerable<T> FindLogicalChildren<T>(DependencyObject parent) where T : DependencyObject
+        {
+            if (parent == null)
+                yield break;
+            foreach (object child in LogicalTreeHelper.GetChildren(parent))
+            {
+                if (child is DependencyObject element)
+                {
+                    if (element is T match)
+                        yield return match;
+                    foreach (T descendant in FindLogicalChildren<T>(element))
+                        yield return descendant;
+                }
+            }
+        }
+
         public static bool AreTypesConvertable(Type to, Type from)
         {
             if (to == null || from == null)

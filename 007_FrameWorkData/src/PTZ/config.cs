@@ -398,6 +398,9 @@ namespace FrameWork.Data.PTZ {
         connection_serial = 0,
         connection_ip = 1,
         connection_ndi = 2,
+        // The names 010's PTZ set-up panel gives them.
+        SERIAL = connection_serial,
+        ETHERNET = connection_ip,
       }
 
       /// <summary>

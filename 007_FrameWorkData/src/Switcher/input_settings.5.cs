@@ -451,6 +451,13 @@ namespace FrameWork.Data.Switcher {
                 rotation_270_degrees = 270,
                 rotation_flip_horizontal = -180,
                 rotation_flip_vertical = -90,
+                // The names 010's input configuration window gives them.
+                ROTATION_TYPE_0 = rotation_0_degrees,
+                ROTATION_TYPE_90 = rotation_90_degrees,
+                ROTATION_TYPE_180 = rotation_180_degrees,
+                ROTATION_TYPE_270 = rotation_270_degrees,
+                ROTATION_TYPE_HFLIP = rotation_flip_horizontal,
+                ROTATION_TYPE_VFLIP = rotation_flip_vertical,
               }
               
             }

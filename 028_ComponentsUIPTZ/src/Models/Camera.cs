@@ -30,6 +30,40 @@ namespace Components.UI.PTZ.Models
 		/// <summary>The id of the NDI protocol: an NDI camera is known by its source name.</summary>
 		public static readonly string NDI_PROTOCOL_ID = "84D4B708-6C3B-4CF4-8D38-07A47B086BBC";
 
+		/// <summary>
+		/// The ids of the PTZ protocol generations that 010's PTZ set-up labels (PTZ1, PTZ2, PTZ3,
+		/// PTZUHD); ids of this build's own, as the protocol list comes from the engine.
+		/// </summary>
+		public static readonly string PTZ1_PROTOCOL_ID = "5C1E2B7A-0F1D-4E55-9C61-2A1B8E3F0001";
+		public static readonly string PTZ2_PROTOCOL_ID = "5C1E2B7A-0F1D-4E55-9C61-2A1B8E3F0002";
+		public static readonly string PTZ3_PROTOCOL_ID = "5C1E2B7A-0F1D-4E55-9C61-2A1B8E3F0003";
+		public static readonly string PTZUHD_PROTOCOL_ID = "5C1E2B7A-0F1D-4E55-9C61-2A1B8E3F0004";
+
+		private bool _preventPTZCommands;
+
+		/// <summary>
+		/// Set when the user picks no protocol ("None" in 010's PTZ set-up): the camera then takes
+		/// no PTZ commands.
+		/// </summary>
+		public bool PreventPTZCommands
+		{
+			get { return _preventPTZCommands; }
+			set
+			{
+				if (value == _preventPTZCommands)
+					return;
+				_preventPTZCommands = value;
+				NotifyPropertyChanged("PreventPTZCommands");
+				NotifyPropertyChanged("PTZ");
+			}
+		}
+
+		/// <summary>The camera takes PTZ commands: it has a known protocol and they are not turned off.</summary>
+		public bool PTZ
+		{
+			get { return !_preventPTZCommands && Protocol != null; }
+		}
+
 		private string _protocolId = string.Empty;
 		private Connection _connection;
 		private bool _enabled;

@@ -101,6 +101,15 @@ namespace Framework.UI.UnifiedDisplayManager
         /// <summary>
         /// Puts the window in the middle of this display.
         /// </summary>
+        /// <summary>Centres the window on this display once it has its size (010's input configuration window).</summary>
+        public void CenterWindowOnDisplayDesired(Window window)
+        {
+            if (window.IsLoaded)
+                CenterWindowOnDisplay(window);
+            else
+                window.Loaded += (s, e) => CenterWindowOnDisplay(window);
+        }
+
         public void CenterWindowOnDisplay(Window window)
         {
             Rect bounds = GetCurrentBoundsIgnoreDiscrepancy;

@@ -339,6 +339,53 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
 			}
 		}
 
+		/// <summary>How the colour picker's cursor is drawn (010 hides it while a colour is picked).</summary>
+		public enum BlueCursorModeType
+		{
+			Visible,
+			Hidden,
+		}
+
+		private BlueCursorModeType _BlueCursorMode;
+		private bool _AreTallyOverlaysEnabled;
+		private bool _IsMouseOver;
+
+		/// <summary>The colour picker's cursor (set by 010's monitor tile; the window's own state).</summary>
+		public BlueCursorModeType BlueCursorMode
+		{
+			get { return _BlueCursorMode; }
+			set
+			{
+				if (value == _BlueCursorMode) return;
+				_BlueCursorMode = value;
+				NotifyPropertyChanged(nameof(BlueCursorMode));
+			}
+		}
+
+		/// <summary>The tally borders are drawn (010's monitor option).</summary>
+		public bool AreTallyOverlaysEnabled
+		{
+			get { return _AreTallyOverlaysEnabled; }
+			set
+			{
+				if (value == _AreTallyOverlaysEnabled) return;
+				_AreTallyOverlaysEnabled = value;
+				NotifyPropertyChanged(nameof(AreTallyOverlaysEnabled));
+			}
+		}
+
+		/// <summary>The mouse is over the window (010's monitor tile tells it).</summary>
+		public bool IsMouseOver
+		{
+			get { return _IsMouseOver; }
+			set
+			{
+				if (value == _IsMouseOver) return;
+				_IsMouseOver = value;
+				NotifyPropertyChanged(nameof(IsMouseOver));
+			}
+		}
+
 		/// <summary>
 		/// The program tally of the source (Program).
 		/// </summary>

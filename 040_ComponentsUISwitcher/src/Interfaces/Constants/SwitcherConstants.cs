@@ -42,6 +42,18 @@ namespace Components.UI.Switcher.Interfaces.Constants
         ImageStore = Count + 1,
         GfxStore,
         ME_FrameBuffer,
+        // The names the ISO monitors (010) give: cameras and inputs are the hardware inputs, Ddr
+        // the DDRs, External the external sources, 3G inputs the network inputs. User DDRs, IRO
+        // camera nodes and MS 10000 series inputs are kinds that none of the engine's input types
+        // gives, so they have no columns.
+        Camera = HardwareInput,
+        Input = HardwareInput,
+        Ddr = DDR,
+        External = ExternalSource,
+        Type_3G = Network,
+        User_DDR = ME_FrameBuffer + 1,
+        IroNode,
+        MS_10000_Series,
     }
 
     /// <summary>Which switcher input list a column's input number belongs to.</summary>
@@ -50,6 +62,13 @@ namespace Components.UI.Switcher.Interfaces.Constants
         Physical,
         Simulated,
         Dsk,
+        // The names the ISO monitors (010) give a column's switcher: Main the physical inputs,
+        // MixEffect the simulated (M/E) ones; Modular and Compact are the product builds its input
+        // configuration window tells apart (no column has them).
+        Main = Physical,
+        MixEffect = Simulated,
+        Modular,
+        Compact,
     }
 
     /// <summary>What the effects row (FX/MIX) of a pane configures.</summary>

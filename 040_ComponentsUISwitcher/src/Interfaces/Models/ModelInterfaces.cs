@@ -8,7 +8,7 @@ using Components.UI.Switcher.Interfaces.Entities;
 namespace Components.UI.Switcher.Interfaces.Models
 {
     /// <summary>The placement of a source or keyer in the picture (position, scale, crop, border, tracking).</summary>
-    public interface IPositioning
+    public interface IPositioning : System.ComponentModel.INotifyPropertyChanged
     {
         event EventHandler<PositioningChangedEventArgs> Changed;
 
@@ -29,6 +29,9 @@ namespace Components.UI.Switcher.Interfaces.Models
         bool IsLockedToVirtualSet { get; set; }
         double Parallex { get; set; }
         int ZIndex { get; set; }
+        bool IsPositionAndCropEnabled { get; set; }
+        void ResetPositionAndCropData();
+        System.Collections.ArrayList CopyPositionAndCropData(System.Collections.ArrayList DataList = null);
     }
 
     /// <summary>A keyer's transition: effect, speed (the effective speed) and direction.</summary>
