@@ -7,6 +7,7 @@ using Components.UI.Shortcuts;
 using Components.UI.Styles;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces;
+using Constants = Components.UI.Switcher.Interfaces.Constants;
 
 using Framework.UI.Video.Switcher.DisplaySettings;
 

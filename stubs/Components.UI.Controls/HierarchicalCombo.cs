@@ -50,9 +50,10 @@ namespace Components.UI.Controls
         }
 
         /// <summary>
-        /// The combo's menu items (separators left out), as 010's panels read and tick them.
+        /// The combo's entries, as its callers read and tick them (040 counts them, 010 indexes
+        /// them as menu items).
         /// </summary>
-        public new MenuItem[] Items => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OfType<MenuItem>(base.Items));
+        public new HierarchicalComboItems Items => new HierarchicalComboItems(base.Items);
 
         /// <summary>An item whose title is also its value (010's protocol list: "NDI", "None").</summary>
         public MenuItem AddMenuItem(string title)
@@ -159,5 +160,36 @@ namespace Components.UI.Controls
             base.OnSelectionChanged(e);
             SelectedItemChanged?.Invoke(this, EventArgs.Empty);
         }
+    }
+
+    /// <summary>
+    /// A HierarchicalCombo's entries: Count (or Length) entries, each read as a menu item (null
+    /// for a separator); enumerating gives the menu items.
+    /// </summary>
+    public class HierarchicalComboItems : System.Collections.Generic.IEnumerable<MenuItem>
+    {
+        private readonly ItemCollection _items;
+
+        public HierarchicalComboItems(ItemCollection items)
+        {
+            _items = items;
+        }
+
+        public int Count => _items.Count;
+
+        public int Length => _items.Count;
+
+        public MenuItem this[int index] => _items[index] as MenuItem;
+
+        public void Add(object item) => _items.Add(item);
+
+        public void Clear() => _items.Clear();
+
+        public System.Collections.Generic.IEnumerator<MenuItem> GetEnumerator()
+        {
+            return System.Linq.Enumerable.OfType<MenuItem>(_items).GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

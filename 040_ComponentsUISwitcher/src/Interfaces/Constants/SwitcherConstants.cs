@@ -43,17 +43,19 @@ namespace Components.UI.Switcher.Interfaces.Constants
         GfxStore,
         ME_FrameBuffer,
         // The names the ISO monitors (010) give: cameras and inputs are the hardware inputs, Ddr
-        // the DDRs, External the external sources, 3G inputs the network inputs. User DDRs, IRO
-        // camera nodes and MS 10000 series inputs are kinds that none of the engine's input types
-        // gives, so they have no columns.
+        // the DDRs, External the external sources, 3G and IP inputs the network inputs. User DDRs,
+        // IRO camera nodes, MS 10000 series inputs and menu sources are kinds that none of the
+        // engine's input types gives, so they have no columns.
         Camera = HardwareInput,
         Input = HardwareInput,
         Ddr = DDR,
         External = ExternalSource,
         Type_3G = Network,
+        IpInput = Network,
         User_DDR = ME_FrameBuffer + 1,
         IroNode,
         MS_10000_Series,
+        Menus,
     }
 
     /// <summary>Which switcher input list a column's input number belongs to.</summary>
