@@ -22,8 +22,6 @@ using API;
 using Framework.UI;
 using Framework.UI.Video;
 using Components.UI.RemoteCapture;
-using Components.UI.RemoteCapture.CompanionServer;
-using Components.UI.RemoteCapture.ExternalConnect;
 using Components.UI;
 using Components.UI.Ext;
 using Components.UI.Ext.Controls;
@@ -34,7 +32,6 @@ using static Framework.UI.Graphics.DisplayManager;
 using static System.Runtime.InteropServices.Marshal;
 using ComboBox = System.Windows.Controls.ComboBox;
 using static Components.UI.RemoteCapture.NativeMethods;
-using static FrameWork.Win32Utilities.FrameworkConstants;
 using Framework.UI.Video.Network.Output;
 using InfoWidget = Components.UI.WindowedControls.InfoWidget;
 using WindowDragger = Framework.UI.WindowDragger;
@@ -403,6 +400,29 @@ namespace NDIIsoCorder
                     SyncScopeSelectionToCurrentDisplayGroup(win, newInput);
                 }
             }
+        }
+
+        /// <summary>
+        /// Moves one scope window to an input of the current group: it remembers the input and,
+        /// when it follows the selection (its tag is no input number, as the waveform's and the
+        /// vectorscope's), shows that input.
+        /// </summary>
+        private void SyncScopeSelectionToCurrentDisplayGroup(PreviewWindow scopesWindow, int input)
+        {
+            scopesWindow.PreviousScopeInput = input;
+
+            int tagNum;
+            if (int.TryParse(scopesWindow.Tag as string, out tagNum))
+            {
+                return;
+            }
+
+            WaveformVectorscopeControl scopes = scopesWindow as WaveformVectorscopeControl;
+            if (scopes != null && input < m_App.NetworkOutputConfiguration.Outputs.Count)
+            {
+                scopes.Title = m_App.NetworkOutputConfiguration.Outputs[input].Id;
+            }
+            scopesWindow.UpdatePreviewSource();
         }
 
         public override void OnScopesPreviewLoaded(object sender, RoutedEventArgs e)
@@ -793,18 +813,20 @@ namespace NDIIsoCorder
             if (btn.Tag.ToString() == "Record")
             {
                 bool startRecording = true;
-                // Any input with an empty path triggers the warning. Only an explicit false answer
-                // cancels; true or null go on to record.
+                int inputWithoutPath = -1;
+                // Any input with an empty path triggers the warning, which names the first such
+                // input. Only an explicit false answer cancels; true or null go on to record.
                 for (int i = 0; i < m_App.NumInputs; ++i)
                 {
                     if (String.IsNullOrEmpty(m_App.RecordConfiguration.Recorders[i].Path))
                     {
                         startRecording = false;
+                        inputWithoutPath = i;
                         break;
                     }
                 }
 
-                if (!startRecording && ShowRecordPathNotSetWarningDialog() == false)
+                if (!startRecording && ShowRecordPathNotSetWarningDialog(inputWithoutPath) == false)
                     return;
 
                 StartStopRecording(true);

@@ -1,4 +1,4 @@
-// Stand-in for Components.UI.Controls' RangeAnimator: the product's shared WPF controls are not here.
+// Stand-in for Components.UI.Controls' RangeAnimator (the styled knob and slider): the product's shared WPF controls are not here.
 using System;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -7,12 +7,22 @@ using System.Windows.Input;
 namespace Components.UI.Controls
 {
     /// <summary>
-    /// A slider that tells when the user has finished moving it (thumb released, or a click or
-    /// key on the track); a double click puts its default value back.
+    /// A slider that tells when its value moves (DeltaChanged) and when the user has finished moving
+    /// it (thumb released, or a click or key on the track); a double click puts its default value
+    /// back and asks its owner for the default (RequestDefault).
     /// </summary>
     public class RangeAnimator : Slider
     {
+        public event EventHandler DeltaChanged;
+
         public event EventHandler FinishedEditing;
+
+        public event EventHandler RequestDefault;
+
+        /// <summary>
+        /// How far the value moves for a pixel of mouse travel; the plain slider keeps it only.
+        /// </summary>
+        public double MouseSensitivity { get; set; } = 1.0;
 
         /// <summary>
         /// The value a double click puts back.
@@ -27,11 +37,18 @@ namespace Components.UI.Controls
             DefaultValue = value;
         }
 
+        protected override void OnValueChanged(double oldValue, double newValue)
+        {
+            base.OnValueChanged(oldValue, newValue);
+            DeltaChanged?.Invoke(this, EventArgs.Empty);
+        }
+
         protected override void OnMouseDoubleClick(MouseButtonEventArgs e)
         {
             base.OnMouseDoubleClick(e);
             Value = DefaultValue;
             FinishedEditing?.Invoke(this, EventArgs.Empty);
+            RequestDefault?.Invoke(this, EventArgs.Empty);
         }
 
         protected override void OnThumbDragCompleted(DragCompletedEventArgs e)

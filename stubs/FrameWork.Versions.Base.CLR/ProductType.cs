@@ -14,6 +14,8 @@ namespace FrameWork.Versions.Base.CLR
         // 039's name for "no product".
         None = nullproduct,
         invalidproduct,
+        // The product whose master meter 013's mixer shows on the control surface's LEDs.
+        LSF4,
         // 060's name for an unknown product.
         PRODUCT_UNKNOWN = UNKNOWN,
         ConnectTetra3OHF,
@@ -182,6 +184,16 @@ namespace FrameWork.Versions.Base.CLR
         PTZTRACK_234,
         StreamerPro,
         Studio_Monitor,
+        // The products that 051's remote-capture applications name: their licence agreements and
+        // capture driver check depend on them.
+        ProductType_Unknown = UNKNOWN,
+        ProductType_LorraVel = LorraVel,
+        ProductType_Iso,
+        ProductType_IsoFX,
+        ProductType_IsoFX4,
+        ProductType_XtMulti,
+        ProductType_MVP_HD,
+        ProductType_MVP3_HD,
         // The DDR (027) asks for these products.
         HLC,
         Canvas,

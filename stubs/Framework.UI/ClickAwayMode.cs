@@ -11,6 +11,8 @@ namespace Framework.UI
         Normal,
         MouseClick,
         // A left click outside closes the dialog (061's recorder options).
-        Left
+        Left,
+        // The framework's usual behaviour.
+        Default = Normal
     }
 }

@@ -6,31 +6,34 @@ namespace Components.UI.RemoteCapture.Workspaces
     /// <summary>
     /// Description for NetProgramInputWorkspace_1_4.
     /// </summary>
-    public partial class NetProgramInputWorkspace_1_4 : Components.UI.WindowedControls.WorkspaceBase
+    public partial class NetProgramInputWorkspace_1_4 : WorkspaceBase
     {
-        public NetProgramInputWorkspace_1_4(Components.UI.WindowedControls.RemoteCaptureWindow parentWindow)
+        public NetProgramInputWorkspace_1_4(RemoteCaptureWindow parentWindow)
             : base(parentWindow)
         {
             this.InitializeComponent();
+            TagInputPreviews(InputPreviewOffset);
         } //end constructor RemoteCaptureWindow
 
-        public NetProgramInputWorkspace_1_4(Components.UI.WindowedControls.TeldeFenWindow parentWindow)
+        public NetProgramInputWorkspace_1_4(TeldeFenWindow parentWindow)
             : base(parentWindow)
         {
             this.InitializeComponent();
+            TagInputPreviews(InputPreviewOffset);
         } //end constructor TeldeFenWindow
 
         /// <summary>
         /// The only constructor that sets an offset; the other two leave InputPreviewOffset at
         /// zero.
         /// </summary>
-        public NetProgramInputWorkspace_1_4(Components.UI.WindowedControls.TeldeFenWindow parentWindow, int inputPreviewOffset)
+        public NetProgramInputWorkspace_1_4(TeldeFenWindow parentWindow, int inputPreviewOffset)
             : base(parentWindow)
         {
-            // Set before InitializeComponent so it is in place while the program preview (Tag
-            // 2000) and the inputs tagged 3000 to 6000 are built.
+            // The program preview is tagged "Net" and the four inputs are tagged from the offset
+            // on, once they are built.
             InputPreviewOffset = inputPreviewOffset;
             this.InitializeComponent();
+            TagInputPreviews(InputPreviewOffset);
         } //end constructor TeldeFenWindow plus
         
         public int InputPreviewOffset 
