@@ -20,6 +20,7 @@ using Components.UI.Macros;
 using Components.UI.Services;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
+using Components.UI.WindowedControls;
 using Framework.UI;
 using Framework.UI.Localization;
 using FrameWork.Versions.CLR;
@@ -193,9 +194,9 @@ namespace Components.UI.LiveStory
         /// </summary>
         private bool DeserializeDouble(string attribute, string element, ref double val)
         {
-            double res;
+            double res = 0;
             string attVal = SessionHandler.GetSessionHandler().GetAttribute(attribute, element);
-            if (!string.IsNullOrEmpty(attVal) && FixedConvert.ToDoubleTry(attVal, out res))
+            if (!string.IsNullOrEmpty(attVal) && FixedConvert.ToDoubleTry(attVal, ref res))
             {
                 val = res;
                 return true;

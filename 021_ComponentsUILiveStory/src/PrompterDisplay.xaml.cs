@@ -1015,7 +1015,7 @@ namespace Components.UI.LiveStory
         {
             double v = 0.0;
             string str = SessionHandler.GetSessionHandler().GetAttribute(attribute, element);
-            if (!string.IsNullOrEmpty(str) && FixedConvert.ToDoubleTry(str, out v))
+            if (!string.IsNullOrEmpty(str) && FixedConvert.ToDoubleTry(str, ref v))
             {
                 val = v;
                 return true;

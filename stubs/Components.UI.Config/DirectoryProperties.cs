@@ -196,7 +196,23 @@ namespace Components.UI.Config
             ShortcutShow = Source + (1 << 24),
             COMPONENT = ShortcutShow + (1 << 24),
             // The folders of NDI source thumbnails (031's NDISourceModel).
-            NdiSource = COMPONENT + (1 << 24)
+            NdiSource = COMPONENT + (1 << 24),
+            // 021's asset categories (MyMedia): video, image and audio files are the media
+            // browser's categories; animations the motions; the graphics, data, scroll, newsroom
+            // and preset kinds are kinds of their own (no folder or filter for them here).
+            VideoExtensions = VideoClip,
+            ImageExtensions = Still,
+            AudioExtensions = AudioClip,
+            GFXAnimationExtensions = Motions,
+            PaintCGAppAnimationExtensions = NdiSource + (1 << 24),
+            PaintCGAppVectorExtensions = PaintCGAppAnimationExtensions + (1 << 24),
+            PaintCGAppPSDExtensions = PaintCGAppVectorExtensions + (1 << 24),
+            PaintCGAppBitmapExtensions = PaintCGAppPSDExtensions + (1 << 24),
+            DatasetTemplateExtensions = PaintCGAppBitmapExtensions + (1 << 24),
+            DatasetExtensions = DatasetTemplateExtensions + (1 << 24),
+            ScrollExtensions = DatasetExtensions + (1 << 24),
+            NewsroomAssets = ScrollExtensions + (1 << 24),
+            PreSettings = NewsroomAssets + (1 << 24),
         }
 
         private static readonly object ms_lock = new object();

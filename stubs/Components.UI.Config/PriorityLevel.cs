@@ -26,6 +26,9 @@ namespace Components.UI.Config
         LOW = Low,
         CRITICAL = Critical,
         VeryHigh,
+        // 021's names for it.
+        VERYHIGH = VeryHigh,
+        VHIGH = VeryHigh,
         Alert,
         StreamInformation,
         Priority,
