@@ -262,6 +262,10 @@ namespace FrameWork.Versions.Base.CLR
         HERMES,
         OXP,
         OXPA,
+        // Products that 010's monitors and panels single out.
+        HyperLiveCore,
+        Mini4K,
+        vp1000,
         // The products 022 (the switcher module) picks its panes, surfaces and workspaces by.
         Cloud,
         D3Micro,

@@ -1,23 +1,8 @@
-// Replacement for Framework.UI's InvertedBoolConverter, written from its callers.
-using System;
-using System.Globalization;
-using System.Windows.Data;
-
+// Replacement for Framework.UI.Converters' InvertedBoolConverter, written from its callers: BooleanInverterConverter under the name 021 gives it.
 namespace Framework.UI.Converters
 {
-    /// <summary>
-    /// Binds a flag inverted, both ways; a value that is no bool gives true.
-    /// </summary>
-    public class InvertedBoolConverter : IValueConverter
+    /// <summary>Binds a flag inverted (021's DDRInfo: a paused clip is not playing).</summary>
+    public class InvertedBoolConverter : BooleanInverterConverter
     {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            return !(value is bool && (bool)value);
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            return !(value is bool && (bool)value);
-        }
     }
 }
