@@ -20,7 +20,6 @@ using Components.UI.Services.Interfaces.Entities;
 using Components.UI.VideoControls;
 using Framework.UI.Video.WebServer;
 using Components.UI.Services.Interfaces.Constants;
-using VideoConfigServices = Components.UI.Ext.Media.VideoConfigServices;
 using Components.UI.VideoControls.Interfaces;
 using System.Linq;
 using FrameWork.Data.CLR;

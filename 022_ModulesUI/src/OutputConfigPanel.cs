@@ -452,7 +452,7 @@ namespace Modules.UI
             }
         }
 
-        public List<Output> NetoutOutputClones { get; set; }
+        public List<Framework.UI.Video.Network.Output.Output> NetoutOutputClones { get; set; }
         IList IOutputConfigPanel.NetoutOutputClones { get { return NetoutOutputClones; } }
 
 

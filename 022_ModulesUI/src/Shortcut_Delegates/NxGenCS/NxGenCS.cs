@@ -20,7 +20,6 @@ using Components.UI.Switcher.Interfaces.Constants;
 using Framework.UI;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.StripeRow;
 using Processing.Ndi;
-using FlipControl = Components.UI.Switcher.FlipControl;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS {
     /// <summary>
