@@ -119,16 +119,16 @@ namespace Modules.UI
             // DDR columns map to "ptz_" followed by their id. Duplicate ids across these types
             // make Add throw.
             int count = 1;
-            foreach (Column ptzCol in ColumnList.GetColumnList().GetColumnByType(Constants.ColumnType.Program))
+            foreach (Column ptzCol in ColumnList.GetColumnList().GetColumnByType(Components.UI.Switcher.Interfaces.Constants.ColumnType.Program))
             {
                 DictColIdPerPTZIndex.Add(ptzCol.Id.ToLower(), $"{_ptz_input}{count++}");
             }
 
-            foreach (Column ddrCol in ColumnList.GetColumnList().GetColumnByType(Constants.ColumnType.BFR))
+            foreach (Column ddrCol in ColumnList.GetColumnList().GetColumnByType(Components.UI.Switcher.Interfaces.Constants.ColumnType.BFR))
             {
                 DictColIdPerPTZIndex.Add(ddrCol.Id.ToLower(), $"{_ptz}_{ddrCol.Id.ToLower()}");
             }
-            foreach (Column ddrCol in ColumnList.GetColumnList().GetColumnByType(Constants.ColumnType.DDR))
+            foreach (Column ddrCol in ColumnList.GetColumnList().GetColumnByType(Components.UI.Switcher.Interfaces.Constants.ColumnType.DDR))
             {
                 DictColIdPerPTZIndex.Add(ddrCol.Id.ToLower(), $"{_ptz}_{ddrCol.Id.ToLower()}");
             }
@@ -1211,7 +1211,7 @@ namespace Modules.UI
             Column _selectedColumn = ColumnList.GetColumnList().GetColumnById(aString);
             if (_selectedColumn != null)
             {
-                if (_selectedColumn.Type == Constants.ColumnType.Program)
+                if (_selectedColumn.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.Program)
                 {
                     IsSelectedInputDDR = IsSelectedInputBFR = IsSelectedInputME = false;
                     if (_selectedColumn.SwitcherInputNumber.HasValue)
@@ -1258,7 +1258,7 @@ namespace Modules.UI
                     }
                     SetMEDelegates(SwitcherData.bLoadedAllSwitcherPreset ? 555 : 1555, _MeDelegate.GeminiJoystickMeOptions.Count());
                 }
-                else if (_selectedColumn.Type == Constants.ColumnType.ME)
+                else if (_selectedColumn.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.ME)
                 {
                     InPtzMode = IsSelectedInputPTZ = IsSelectedInputDDR = IsSelectedInputBFR = false;
                     IsSelectedInputME = true;
@@ -1271,7 +1271,7 @@ namespace Modules.UI
 
                     SetMEDelegates(1555, IndexOfDelegate);                    
                 }
-                else if (_selectedColumn.Type == Constants.ColumnType.DDR)
+                else if (_selectedColumn.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.DDR)
                 {
                     InPtzMode = IsSelectedInputPTZ = IsSelectedInputME = IsSelectedInputBFR = false;
                     IsSelectedInputDDR = true;
@@ -1280,7 +1280,7 @@ namespace Modules.UI
                              
                     SetMEDelegates(SwitcherData.bLoadedAllSwitcherPreset ? 555 : 1555, _MeDelegate.GeminiJoystickMeOptions.Count());
                 }
-                else if (_selectedColumn.Type == Constants.ColumnType.BFR)
+                else if (_selectedColumn.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.BFR)
                 {
                     InPtzMode = IsSelectedInputPTZ = IsSelectedInputME = IsSelectedInputDDR = false;
                     IsSelectedInputBFR = true;

@@ -41,8 +41,8 @@ namespace Modules.UI
 
             // each DDR channel has two passthroughs before any switch destinations
 
-            int numDdrs = m_Columns.CountOfType(Constants.ColumnType.DDR);
-            var ddrTransColumns = m_Columns.Where(col => col.Type == Constants.ColumnType.DDR).ToList();
+            int numDdrs = m_Columns.CountOfType(Components.UI.Switcher.Interfaces.Constants.ColumnType.DDR);
+            var ddrTransColumns = m_Columns.Where(col => col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.DDR).ToList();
 
             // With 2 DDRs, 1 switch destination and no audio passthroughs: video = 2*2*2 + 2*1 =
             // 10 destinations, audio = 0.
@@ -264,7 +264,7 @@ namespace Modules.UI
                 var column = m_Columns.GetColumn(m_PreviewRow);
                 if (column != null)
                 {
-                    Constants.ColumnType type = column.Type;
+                    Components.UI.Switcher.Interfaces.Constants.ColumnType type = column.Type;
                     // Offset is the column's position among columns of its own type, matched
                     // against the nth input of the mapped source type.
                     int offset = ColumnList.GetColumnList(type).IndexOf(column);
@@ -275,10 +275,10 @@ namespace Modules.UI
                     switch (type)
                     {
                         // Program is excluded, so no reason to...
-                        case Constants.ColumnType.Source: row = TeeSourceType.CamInput; break;
-                        case Constants.ColumnType.Dsk: row = TeeSourceType.ExtInput; break;
-                        case Constants.ColumnType.DDR: row = TeeSourceType.DdrOutput; break;
-                        case Constants.ColumnType.Effects: row = TeeSourceType.LSCamInput; break;
+                        case Components.UI.Switcher.Interfaces.Constants.ColumnType.Source: row = TeeSourceType.CamInput; break;
+                        case Components.UI.Switcher.Interfaces.Constants.ColumnType.Dsk: row = TeeSourceType.ExtInput; break;
+                        case Components.UI.Switcher.Interfaces.Constants.ColumnType.DDR: row = TeeSourceType.DdrOutput; break;
+                        case Components.UI.Switcher.Interfaces.Constants.ColumnType.Effects: row = TeeSourceType.LSCamInput; break;
                     }
 
                     int used = 0;

@@ -58,7 +58,7 @@ namespace Modules.UI
             Shortcuts shortcuts = Shortcuts.GetShortcuts();
 
             // Register all show tab shortcuts.
-            colList.Where(col => col.Type == Constants.ColumnType.DDR).ToList().ForEach(column =>
+            colList.Where(col => col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.DDR).ToList().ForEach(column =>
             {
                 shortcuts.AttachToShortcut(@"show_" + column.Id.ToLower() + @"_tab", ShowTabShortcut);
             }
@@ -273,8 +273,8 @@ namespace Modules.UI
             {
                 // A frame buffer input has no tab of its own, so it opens the buffers tab. The
                 // left group wins when both groups hold a match.
-                OnyxLowerTabItem leftTabToSelect = LeftTabItems.Where(tab => col.Id.Equals(tab.Tag as string, StringComparison.OrdinalIgnoreCase) || (col.Type == Constants.ColumnType.FB && tab == BuffersTabControl)).FirstOrDefault();
-                OnyxLowerTabItem rightTabToSelect = RightTabItems.Where(tab => col.Id.Equals(tab.Tag as string, StringComparison.OrdinalIgnoreCase) || (col.Type == Constants.ColumnType.FB && tab == BuffersTabControl)).FirstOrDefault();
+                OnyxLowerTabItem leftTabToSelect = LeftTabItems.Where(tab => col.Id.Equals(tab.Tag as string, StringComparison.OrdinalIgnoreCase) || (col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.FB && tab == BuffersTabControl)).FirstOrDefault();
+                OnyxLowerTabItem rightTabToSelect = RightTabItems.Where(tab => col.Id.Equals(tab.Tag as string, StringComparison.OrdinalIgnoreCase) || (col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.FB && tab == BuffersTabControl)).FirstOrDefault();
 
                 if (leftTabToSelect != null)
                 {

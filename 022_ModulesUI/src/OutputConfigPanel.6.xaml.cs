@@ -39,8 +39,8 @@ namespace Modules.UI
                 ? 0
                 : int.Parse (Access.Setting ("/output_panel/connections/num_case_displays"));
 
-        public static int NumStandardOutputs = Constants.NumStandardOutputs;
-        public static int NumberOfHdmiOutputs = Constants.NumStandardHdmiOutputs;
+        public static int NumStandardOutputs = Components.UI.VideoControls.Interfaces.Constants.NumStandardOutputs;
+        public static int NumberOfHdmiOutputs = Components.UI.VideoControls.Interfaces.Constants.NumStandardHdmiOutputs;
         /// <summary>
         /// Only the exact text "true", in any letter case, adds the extra encoder. Any other value
         /// adds none.
@@ -79,7 +79,7 @@ namespace Modules.UI
         /// </summary>
         public static bool SDIOnly = !Access.Setting ("/hardware/supports_component_yc").Equals ("true") || HDMIOnly;
         public static readonly bool IsHLC = Access.ProductType () == ProductType.HLC;
-        public static int NumberOfNetworkOutputs = Constants.NumberOfNetworkOutputs;
+        public static int NumberOfNetworkOutputs = Components.UI.VideoControls.Interfaces.Constants.NumberOfNetworkOutputs;
         public static readonly bool EnabledAppDesktop = Access.Setting ("/features/desktop_app_as_workspace").Equals ("true");
         public static bool IsVMC1 = Access.ProductType () == ProductType.VMC1;
         public static bool IsTC410Plus = Access.ProductType () == ProductType.TC410Plus;

@@ -125,7 +125,7 @@ namespace Modules.UI
                 OutputConfigInfo.Text = LocalizedString.GetStringResource("InfoMsg29");
             }
 
-            if (!Constants.SupportsAudio)
+            if (!Components.UI.VideoControls.Interfaces.Constants.SupportsAudio)
             {
                 Audio_Textblock.Visibility = Visibility.Collapsed;
                 MainGrid.Width = 496;

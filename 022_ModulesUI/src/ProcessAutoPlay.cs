@@ -89,7 +89,7 @@ namespace Modules.UI
             m_SwitcherViewModels = MEPanes;
             xeFollowForNonDDRs = new XElement("follow");
 
-            m_ColumnList.Where(col => col.Type == Constants.ColumnType.Source || col.Type == Constants.ColumnType.DDR || col.Type == Constants.ColumnType.MEClean || col.Type == Constants.ColumnType.AudioChannel || (col.Type == Constants.ColumnType.PGM && col.Id.Equals("Black"))).ForEach(
+            m_ColumnList.Where(col => col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.Source || col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.DDR || col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.MEClean || col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.AudioChannel || (col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.PGM && col.Id.Equals("Black"))).ForEach(
                 Col => { xeFollowForNonDDRs.Add(new XElement(Col.Id, new XAttribute("column_index", Col.ColumnIndex), new XAttribute("audio_index", Col.AudioNum))); });
 
             if (Switcher.process_Outgoing_Source_Changes != null)
@@ -301,7 +301,7 @@ namespace Modules.UI
                     Column col = m_ColumnList.GetColumnByColumnIndex(outputPair.Key);
                     if (col != null)
                     {
-                        if (col.Type == Constants.ColumnType.Source) //HW/NDIHUB ASSUMED
+                        if (col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.Source) //HW/NDIHUB ASSUMED
                         {
                             if (!outputPair.Value) //OFF CHANGED TO
                             {

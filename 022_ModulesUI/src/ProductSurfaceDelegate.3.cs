@@ -588,7 +588,7 @@ namespace Modules.UI
                     }
                     string columnName = value.ElementAt((int)e.Value);
                     Column columnByName = ColumnList.GetColumnList().GetColumnByName(columnName);
-                    if (columnByName != null && columnByName.Type != Constants.ColumnType.GPI)
+                    if (columnByName != null && columnByName.Type != Components.UI.Switcher.Interfaces.Constants.ColumnType.GPI)
                     {
                         ShortcutEventArgs evntArgs = new ShortcutEventArgs
                         {

@@ -33,7 +33,7 @@ namespace Modules.UI
         static SchedulerController()
         {
             HardwareItem hardwareItem;
-			const Constants.ColumnType nativeDdr = Constants.ColumnType.DDR;
+			const Components.UI.Switcher.Interfaces.Constants.ColumnType nativeDdr = Components.UI.Switcher.Interfaces.Constants.ColumnType.DDR;
 
             ColumnListSource columnSource = new ColumnListSource();
             foreach (Column column in columnSource.ColumnList)

@@ -412,10 +412,10 @@ namespace Modules.UI
 
                         // A PST column is swapped for the first DdrColor column that uses this
                         // input as source A or B.
-                        if (col != null && col.Type == Constants.ColumnType.PST)
+                        if (col != null && col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.PST)
                         {
                             //Find ddr colors that match
-                            foreach (Column c in ColumnList.GetColumnList().Where(c => c.Type == (Constants.ColumnType.DdrColor)))
+                            foreach (Column c in ColumnList.GetColumnList().Where(c => c.Type == (Components.UI.Switcher.Interfaces.Constants.ColumnType.DdrColor)))
                             {
                                 if (c.DdrSourceA == input_num || c.DdrSourceB == input_num)
                                 {
@@ -452,7 +452,7 @@ namespace Modules.UI
 
                                 // For a DdrColor column, an event from the side that is not active
                                 // is ignored.
-                                if (col.Type == Constants.ColumnType.DdrColor && ((col.DdrSourceA != null && col.DdrSourceA == input_num && col.DdrActiveSource != Column.ActiveSource.A) || (col.DdrSourceB != null && col.DdrSourceB == input_num && col.DdrActiveSource != Column.ActiveSource.B)))
+                                if (col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.DdrColor && ((col.DdrSourceA != null && col.DdrSourceA == input_num && col.DdrActiveSource != Column.ActiveSource.A) || (col.DdrSourceB != null && col.DdrSourceB == input_num && col.DdrActiveSource != Column.ActiveSource.B)))
                                 {
                                     //Ignore the graphic change since the active ddr source does not match the graphic that has just fired
                                     return;

@@ -578,7 +578,7 @@ namespace Modules.UI
         {
             // Without VTR columns, no ghost buttons are wired, and that includes the out and
             // previz buttons.
-            if (!m_Columns.Where(col => col.Type == Constants.ColumnType.VTR).Any())
+            if (!m_Columns.Where(col => col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.VTR).Any())
             {
                 return;
             }

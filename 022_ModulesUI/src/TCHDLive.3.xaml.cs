@@ -334,7 +334,7 @@ namespace Modules.UI
                             var vs = 0;
                             // TalliedProTarga columns are sent with a different source code from
                             // other simulated columns.
-                            if (column.SwitcherType == Constants.SwitcherType.TalliedProTarga)
+                            if (column.SwitcherType == Components.UI.Switcher.Interfaces.Constants.SwitcherType.TalliedProTarga)
                                 vs = 6;
                             else
                                 vs = 5;
@@ -513,7 +513,7 @@ namespace Modules.UI
 
         private void OnRequestBufferConfig(object sender, RequestConfigArgs e)
         {
-            if (e.Column == null || e.Column.Type != Constants.ColumnType.FrameBuffer)
+            if (e.Column == null || e.Column.Type != Components.UI.Switcher.Interfaces.Constants.ColumnType.FrameBuffer)
                 return;
 
             OpenInputConfig(e.Column, sender as FrameworkElement);
@@ -551,7 +551,7 @@ namespace Modules.UI
             else if (iso.IsoMonitorData.IsoType == IsoType.FrameBuffer)
             {
                 // Frame buffers are numbered the same way, counting only frame buffer columns.
-                var fbColumns = ColumnList.GetColumnList().GetColumnByType(Constants.ColumnType.FrameBuffer).OrderBy(x => x.ColumnIndex).ToList();
+                var fbColumns = ColumnList.GetColumnList().GetColumnByType(Components.UI.Switcher.Interfaces.Constants.ColumnType.FrameBuffer).OrderBy(x => x.ColumnIndex).ToList();
                 Column fbColumn = ColumnList.GetColumnList().GetColumn(iso.SwitcherIoIndex);
                 if (fbColumn != null && fbColumns.Contains(fbColumn))
                 {

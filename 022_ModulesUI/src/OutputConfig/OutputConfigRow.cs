@@ -357,8 +357,8 @@ namespace Modules.UI.OutputConfig
 					} else {
 						var column = VideoSource?.Column;
 						if (column != null) {
-							if (column.Type == Constants.ColumnType.PlaceHolder ||
-							    (column.Type == Constants.ColumnType.MultichromakeyLayer && ControlsHelper.FastEquals(column.Id, "PREVIZ"))) {
+							if (column.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.PlaceHolder ||
+							    (column.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.MultichromakeyLayer && ControlsHelper.FastEquals(column.Id, "PREVIZ"))) {
 								pvbase = column.SwitcherModuleId;
 							}
 						}
@@ -384,8 +384,8 @@ namespace Modules.UI.OutputConfig
 			get {
 				if (OutputConfigPanel.SupportsProgrammableInputs) {
 					return VideoSource?.Bus?.Row == Rows.First ||
-					       VideoSource?.Column?.Type == Constants.ColumnType.PlaceHolder ||
-					       (VideoSource?.Column?.Type == Constants.ColumnType.MultichromakeyLayer && ControlsHelper.FastEquals(VideoSource?.Column?.Id, "PREVIZ"));
+					       VideoSource?.Column?.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.PlaceHolder ||
+					       (VideoSource?.Column?.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.MultichromakeyLayer && ControlsHelper.FastEquals(VideoSource?.Column?.Id, "PREVIZ"));
 				} else {
 					return false;
 				}
@@ -1326,14 +1326,14 @@ namespace Modules.UI.OutputConfig
 					FillProgrammableSimInputs("output", Versioning.MainNumDSKs);
 				} else {
 					var column = _source?.Column;
-					if (column?.Type == Constants.ColumnType.PlaceHolder) {
+					if (column?.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.PlaceHolder) {
 						FillProgrammableSimInputs(column.SwitcherModuleId, Versioning.MENumDSKs);
 					}
 				}
 
 				// supports
 				bool outputsupports = _source?.Bus?.Row == Rows.First || _source?.Bus?.Row == Rows.Second;
-				bool mesupports = _source?.Column?.Type == Constants.ColumnType.PlaceHolder || _source?.Column?.Id == "PREVIZ";
+				bool mesupports = _source?.Column?.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.PlaceHolder || _source?.Column?.Id == "PREVIZ";
 
 				SupportsKeyerOne = IsSourcePVReady && (outputsupports && Versioning.MainNumDSKs > 0 || mesupports && Versioning.MENumDSKs > 0);
 				if (SupportsKeyerOne) {
@@ -1341,7 +1341,7 @@ namespace Modules.UI.OutputConfig
 						CheckedKeyerOne = GetOverlayKeyChecked("output", 0);
 					} else {
 						var column = _source?.Column;
-						if (column?.Type == Constants.ColumnType.PlaceHolder) {
+						if (column?.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.PlaceHolder) {
 							CheckedKeyerOne = GetOverlayKeyChecked(column.SwitcherModuleId, 0);
 						}
 					}
@@ -1356,7 +1356,7 @@ namespace Modules.UI.OutputConfig
 						CheckedKeyerTwo = GetOverlayKeyChecked("output", 1);
 					} else {
 						var column = _source?.Column;
-						if (column?.Type == Constants.ColumnType.PlaceHolder) {
+						if (column?.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.PlaceHolder) {
 							CheckedKeyerTwo = GetOverlayKeyChecked(column.SwitcherModuleId, 1);
 						}
 					}
@@ -1370,7 +1370,7 @@ namespace Modules.UI.OutputConfig
 						CheckedKeyerThree = GetOverlayKeyChecked("output", 2);
 					} else {
 						var column = _source?.Column;
-						if (column?.Type == Constants.ColumnType.PlaceHolder) {
+						if (column?.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.PlaceHolder) {
 							CheckedKeyerThree = GetOverlayKeyChecked(column.SwitcherModuleId, 2);
 						}
 					}
@@ -1385,7 +1385,7 @@ namespace Modules.UI.OutputConfig
 						CheckedKeyerFour = GetOverlayKeyChecked("output", 3);
 					} else {
 						var column = _source?.Column;
-						if (column?.Type == Constants.ColumnType.PlaceHolder) {
+						if (column?.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.PlaceHolder) {
 							CheckedKeyerFour = GetOverlayKeyChecked(column.SwitcherModuleId, 3);
 						}
 					}

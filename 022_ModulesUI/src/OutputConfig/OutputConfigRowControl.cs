@@ -538,7 +538,7 @@ namespace Modules.UI.OutputConfig
         /// </summary>
         private void InitAudioCombo(HierarchicalCombo combo, bool onlyMain = false)
         {
-            if (!Constants.SupportsAudio || !model.HasAudio)
+            if (!Components.UI.VideoControls.Interfaces.Constants.SupportsAudio || !model.HasAudio)
             {
                 combo.Visibility = Visibility.Collapsed;
                 return;
@@ -549,11 +549,11 @@ namespace Modules.UI.OutputConfig
 
             var categoryOutputs = onlyMain ? null : combo.AddCategory("Outputs");
             combo.AddMenuItem("Master", categoryOutputs, "master");
-            for (int idx = 0; idx < Constants.NumberOfAuxAudios; idx++)
+            for (int idx = 0; idx < Components.UI.VideoControls.Interfaces.Constants.NumberOfAuxAudios; idx++)
             {
                 // A single aux is labelled "AUX"; with several they are numbered from 1, with tags
                 // "aux1", "aux2" and so on.
-                string label = Constants.NumberOfAuxAudios == 1 ? "AUX" : "AUX " + (idx + 1);
+                string label = Components.UI.VideoControls.Interfaces.Constants.NumberOfAuxAudios == 1 ? "AUX" : "AUX " + (idx + 1);
                 combo.AddMenuItem(label, categoryOutputs, "aux" + (idx + 1));
             }
 

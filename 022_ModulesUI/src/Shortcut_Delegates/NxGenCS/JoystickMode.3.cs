@@ -265,7 +265,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             switModel.TheSwitcherPaneData.LiveSet.First().Changed += (s, e) => { 
                 // A live-set change re-runs the mode handler only in InternalDskFill mode, passing
                 // the view model as sender. In all other modes it is ignored.
-                if(switModel.SwitcherPaneMode == Constants.SwitcherConfigurationMode.InternalDskFill)
+                if(switModel.SwitcherPaneMode == Components.UI.Switcher.Interfaces.Constants.SwitcherConfigurationMode.InternalDskFill)
                     SwitModel_SwitcherPaneModeChanged(switModel, e); 
             };
         }

@@ -497,7 +497,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         {
             if (tbarState.TransDelegateID == TransitionDelegates.background)
             {
-                if (switModel.SwitcherPaneMode == Constants.SwitcherConfigurationMode.X)
+                if (switModel.SwitcherPaneMode == Components.UI.Switcher.Interfaces.Constants.SwitcherConfigurationMode.X)
                 {
                     // In X mode only the fader end decides: at 100 zero counts from Bottom, at 0
                     // from Top.
@@ -508,7 +508,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                         tbarState.FlexTbarZeroAt = temp;
                     }
                 }
-                else if (switModel.SwitcherPaneMode == Constants.SwitcherConfigurationMode.ME2)
+                else if (switModel.SwitcherPaneMode == Components.UI.Switcher.Interfaces.Constants.SwitcherConfigurationMode.ME2)
                 {
                     // In ME2 mode, and for the downstream keyers below, the fader end is compared
                     // with the on-screen value. Opposite ends (100 against 0, or 0 against 1)

@@ -601,7 +601,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                             {
                                 // c is rebuilt on every press, so adding or removing program
                                 // inputs shifts which button maps to stripe 0.
-                                int c = ColumnList.GetColumnList().GetColumnByType(Constants.ColumnType.program_input).Count;
+                                int c = ColumnList.GetColumnList().GetColumnByType(Components.UI.Switcher.Interfaces.Constants.ColumnType.program_input).Count;
                                 c++;
                                 if (Versioning.ShowPrevizTab)
                                     ++c;
@@ -1760,7 +1760,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     {
                         if (analogHW.Name.FastEquals("joystick_top_bottom"))
                         {
-                            if (col.Type == Constants.ColumnType.program_input || col.Type == Constants.ColumnType.preview_input)
+                            if (col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.program_input || col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.preview_input)
                             {
                                 // The vertical joystick axis is inverted for program and preview
                                 // inputs. For example, a raw value of 56 is sent as 256 - 56 =

@@ -1049,7 +1049,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                                     // example, 4 M/E columns give stripe 5. Without the previz tab
                                     // it stays 0.
                                     var camerasBeforePreviz = 1;
-                                    var camerasOnMEColumns = ColumnList.GetColumnList().GetColumnByType(Constants.ColumnType.MEEffect).Count;
+                                    var camerasOnMEColumns = ColumnList.GetColumnList().GetColumnByType(Components.UI.Switcher.Interfaces.Constants.ColumnType.MEEffect).Count;
                                     swNum = camerasOnMEColumns + camerasBeforePreviz;
                                 }
                             }
@@ -1061,7 +1061,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
                         // This skips stripes beyond the M/E columns present, plus one for previz
                         // when that tab is shown.
-                        if(swNum <= ColumnList.GetColumnList().GetColumnByType(Constants.ColumnType.MEEffect).Count + (Versioning.ShowPrevizTab ? 1 : 0))
+                        if(swNum <= ColumnList.GetColumnList().GetColumnByType(Components.UI.Switcher.Interfaces.Constants.ColumnType.MEEffect).Count + (Versioning.ShowPrevizTab ? 1 : 0))
                         {
                             _stripeRow.SetStripe(swNum);
                         }
@@ -1255,11 +1255,11 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 }
                 // This guards ElementAt against a group that doesn't exist. For example, 7 buffer
                 // columns give 2 chunks, so BFR11_BFR15 (index 2) lights nothing.
-                if (setIndex < ColumnList.GetColumnList().GetColumnByType(Constants.ColumnType.BufferMediaPlayer).Chunk(5).Count())
+                if (setIndex < ColumnList.GetColumnList().GetColumnByType(Components.UI.Switcher.Interfaces.Constants.ColumnType.BufferMediaPlayer).Chunk(5).Count())
                 {
                     // Index is 1-based within the chunk, so the fourth buffer of any group lights
                     // utilrow_btn4.
-                    foreach (var bfrSets in ColumnList.GetColumnList().GetColumnByType(Constants.ColumnType.BufferMediaPlayer).Chunk(5).ElementAt(setIndex).Select((bfr, i) => new { Col = bfr, Index = i + 1 }))
+                    foreach (var bfrSets in ColumnList.GetColumnList().GetColumnByType(Components.UI.Switcher.Interfaces.Constants.ColumnType.BufferMediaPlayer).Chunk(5).ElementAt(setIndex).Select((bfr, i) => new { Col = bfr, Index = i + 1 }))
                     {
                         if (setIndex == 0 && ControlsHelper.FastEquals(_buffer_1_5_layer_name.Item1, bfrSets.Col.Id,true))
                         {
@@ -1317,9 +1317,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 }
                 // Same chunk-count guard as the layer presets: a missing group of five skips the
                 // lights.
-                if (setIndex < ColumnList.GetColumnList().GetColumnByType(Constants.ColumnType.BufferMediaPlayer).Chunk(5).Count())
+                if (setIndex < ColumnList.GetColumnList().GetColumnByType(Components.UI.Switcher.Interfaces.Constants.ColumnType.BufferMediaPlayer).Chunk(5).Count())
                 {
-                    foreach (var bfrSets in ColumnList.GetColumnList().GetColumnByType(Constants.ColumnType.BufferMediaPlayer).Chunk(5).ElementAt(setIndex).Select((bfr, i) => new { Col = bfr, Index = i + 1 }))
+                    foreach (var bfrSets in ColumnList.GetColumnList().GetColumnByType(Components.UI.Switcher.Interfaces.Constants.ColumnType.BufferMediaPlayer).Chunk(5).ElementAt(setIndex).Select((bfr, i) => new { Col = bfr, Index = i + 1 }))
                     {
                         if (setIndex == 0 && ControlsHelper.FastEquals(_buffer_1_5_data_name.Item1, bfrSets.Col.Id, true))
                         {
@@ -1900,7 +1900,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     }
 
                     var selectedCols = new List<Column>();
-                    selectedCols.AddRange(ColumnList.GetColumnList().Where(col => col.Type == Constants.ColumnType.Input || col.Type == Constants.ColumnType.Background || col.Type == Constants.ColumnType.MEEffect || col.Type == Constants.ColumnType.BufferMediaPlayer));
+                    selectedCols.AddRange(ColumnList.GetColumnList().Where(col => col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.Input || col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.Background || col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.MEEffect || col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.BufferMediaPlayer));
                     #region On off colors depending on bank mode ...
                     // The table is built once, from the columns in place at the first ONOFF use.
                     // Each bank takes 3 Black placeholders for the feature selectors, then 21
@@ -2117,7 +2117,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
         /// </summary>
         public void SetMainPreviewRow(Column prvCol)
         {
-            if (prvCol.Type == Constants.ColumnType.MEEffect)
+            if (prvCol.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.MEEffect)
             {
                 // If no stripe maps to the column, FirstOrDefault returns the default key.
                 var stripeMEorPrev = ProcessSourceChanges.ColumnPerStripe.FirstOrDefault(kv => kv.Value == prvCol);
