@@ -15,6 +15,7 @@ using Output = Framework.UI.Video.Network.Output.Output;
 
 using Components.UI.AudioMixer;
 using Components.UI.Controls;
+using Components.UI.Controls.Utilities;
 using Components.UI.DDR;
 using Components.UI.DDR.Interfaces;
 using Components.UI.DDR.Models;

@@ -395,6 +395,55 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// The kind that a configuration's directory tag names (case and underscores aside, as
+        /// ConfigParser reads them); None for a tag that names no kind.
+        /// </summary>
+        public static ShortcutType GetShortcutType(string tag)
+        {
+            string name = (tag ?? "").Replace("_", "");
+            foreach (string kind in System.Enum.GetNames(typeof(ShortcutType)))
+            {
+                if (string.Equals(kind.Replace("_", ""), name, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    return (ShortcutType)System.Enum.Parse(typeof(ShortcutType), kind);
+                }
+            }
+            return ShortcutType.None;
+        }
+
+        /// <summary>
+        /// The folder of the kind that is shared on the network: its first folder, without the
+        /// trailing separator; "" when none is known.
+        /// </summary>
+        public static string GetShareDirectory(ShortcutType type)
+        {
+            return GetFirstDirectory(type).TrimEnd('\\', '/');
+        }
+
+        /// <summary>
+        /// The drive (its root, such as "D:\") that holds the first folder of the kind; "" when
+        /// none is known.
+        /// </summary>
+        public static string GetDrive(ShortcutType type)
+        {
+            string directory = GetFirstDirectory(type);
+            return string.IsNullOrEmpty(directory) ? string.Empty : Path.GetPathRoot(directory) ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Raised when the host has set every folder (InvokeDirectoriesSet).
+        /// </summary>
+        public static event System.EventHandler DirectoriesSet;
+
+        /// <summary>
+        /// Tells the listeners that the host has set the folders of its configuration.
+        /// </summary>
+        public static void InvokeDirectoriesSet(object sender)
+        {
+            DirectoriesSet?.Invoke(sender, System.EventArgs.Empty);
+        }
+
+        /// <summary>
         /// The full path of the first file <paramref name="relativePath"/> that exists under a
         /// folder of the kind, or "" when no folder holds it.
         /// </summary>

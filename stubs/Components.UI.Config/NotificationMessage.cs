@@ -25,5 +25,13 @@ namespace Components.UI.Config
         public bool IsRead { get; set; }
 
         public bool ShouldHide { get; set; }
+
+        public bool Failure { get; set; }
+        public bool System { get; set; }
+        public bool Transient { get; set; }
+        public string LinkText { get; set; }
+        public Thumbnail Thumbnail { get; set; }
+        public bool IsClip { get; set; }
+        public bool IsStill { get; set; }
     }
 }

@@ -5,6 +5,39 @@ using System.Collections.Generic;
 namespace Components.UI.Config
 {
     /// <summary>
+    /// The media players and graphics buffers that the host's switcher has.
+    /// </summary>
+    public class NotificationSystemConfig
+    {
+        public NotificationSystemConfig(bool hasDdr1, bool hasDdr2, bool hasDdr3, bool hasDdr4, bool hasGfx1, bool hasGfx2, bool hasGfx3, bool hasGfx4)
+        {
+            HasDdrs = new[] { hasDdr1, hasDdr2, hasDdr3, hasDdr4 };
+            HasGfxs = new[] { hasGfx1, hasGfx2, hasGfx3, hasGfx4 };
+        }
+
+        public bool[] HasDdrs { get; }
+        public bool[] HasGfxs { get; }
+    }
+
+    /// <summary>
+    /// The picture shown beside a message: an icon, or the file the message names.
+    /// </summary>
+    public class Thumbnail
+    {
+        public Thumbnail()
+        {
+        }
+
+        public Thumbnail(string fileLocation)
+        {
+            FileLocation = fileLocation;
+        }
+
+        public string FileLocation { get; }
+        public System.Windows.Media.ImageSource IconImageSource { get; set; }
+    }
+
+    /// <summary>
     /// The messages shown to the operator, oldest first. A message given without a priority is
     /// Medium.
     /// </summary>
@@ -35,6 +68,29 @@ namespace Components.UI.Config
         {
             BootStartTime = start;
         }
+
+        /// <summary>
+        /// As StartBootTimer(start), with the product, its version, the NDI runtime's version and
+        /// the brand that the start-up message names.
+        /// </summary>
+        public void StartBootTimer(DateTime start, string productName, string productVersion, string ndiVersion, string brand)
+        {
+            ProductName = productName;
+            ProductVersion = productVersion;
+            NdiVersion = ndiVersion;
+            Brand = brand;
+            StartBootTimer(start);
+        }
+
+        public string ProductVersion { get; private set; }
+        public string NdiVersion { get; private set; }
+        public string Brand { get; private set; }
+
+        /// <summary>
+        /// Which media players and graphics buffers the host's switcher has (022 sets it once its
+        /// columns are known), so messages about absent ones can be told apart.
+        /// </summary>
+        public NotificationSystemConfig NotificationSystemConfig { get; set; }
 
         public void AddMessage(string message)
         {
@@ -72,6 +128,40 @@ namespace Components.UI.Config
             lock (m_lock)
             {
                 MessageQueue.Add(new NotificationMessage(message, priority) { FilePath = filePath, Link = link });
+            }
+        }
+
+        /// <summary>
+        /// Adds a message, marked as a failure and as a system message as the caller says; a
+        /// transient message is one that goes once it has been read.
+        /// </summary>
+        public void AddMessage(string message, PriorityLevel priority, bool failure, bool system = false, bool transient = false)
+        {
+            lock (m_lock)
+            {
+                MessageQueue.Add(new NotificationMessage(message, priority) { Failure = failure, System = system, Transient = transient });
+            }
+        }
+
+        /// <summary>
+        /// Adds a message about a new media file (its path and thumbnail), a clip or a still.
+        /// </summary>
+        public void AddMessage(string message, string filePath, Thumbnail thumbnail, bool isClip, bool isStill)
+        {
+            lock (m_lock)
+            {
+                MessageQueue.Add(new NotificationMessage(message, PriorityLevel.Medium) { FilePath = filePath, Thumbnail = thumbnail, IsClip = isClip, IsStill = isStill });
+            }
+        }
+
+        /// <summary>
+        /// Adds a message with a thumbnail and a link (its address and the text shown for it).
+        /// </summary>
+        public void AddMessage(string message, string filePath, Thumbnail thumbnail, string link, string linkText, bool isClip, bool isStill, bool transient)
+        {
+            lock (m_lock)
+            {
+                MessageQueue.Add(new NotificationMessage(message, PriorityLevel.Medium) { FilePath = filePath, Thumbnail = thumbnail, Link = link, LinkText = linkText, IsClip = isClip, IsStill = isStill, Transient = transient });
             }
         }
 

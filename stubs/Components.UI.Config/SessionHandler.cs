@@ -16,7 +16,7 @@ namespace Components.UI.Config
     {
         private const string SessionExtension = ".Session";
 
-        private static readonly SessionHandler m_SessionHandlerSingleton = new SessionHandler();
+        public static readonly SessionHandler m_SessionHandlerSingleton = new SessionHandler();
 
         private readonly object m_lock = new object();
         private XElement m_session = new XElement("session");
@@ -65,6 +65,16 @@ namespace Components.UI.Config
         /// </summary>
         public void InitSessionHandler(string sessionsPath)
         {
+            InitSessionHandler(sessionsPath, SuppressSaving);
+        }
+
+        /// <summary>
+        /// As InitSessionHandler(sessionsPath); with suppressSaving no save writes the file until
+        /// its host clears SuppressSaving (022 keeps it so while it starts).
+        /// </summary>
+        public void InitSessionHandler(string sessionsPath, bool suppressSaving)
+        {
+            SuppressSaving = suppressSaving;
             string directory = Path.Combine(sessionsPath, ApplicationSessionName() ?? "");
             string name = Path.GetFileName(directory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
             string file = Path.Combine(directory, name + SessionExtension);
@@ -102,8 +112,9 @@ namespace Components.UI.Config
         /// Sets an attribute of a section, creating the section; with saveNow the file is written
         /// at once, otherwise at the next save.
         /// </summary>
-        public void SetAttribute(string name, string value, string section, bool saveNow)
+        public void SetAttribute(string name, string value, string section, bool saveToFile)
         {
+            bool saveNow = saveToFile;
             lock (m_lock)
             {
                 XElement element = m_session.Element(section);
@@ -171,8 +182,9 @@ namespace Components.UI.Config
         /// Sets an attribute of the session itself, outside any section; with saveNow the file is
         /// written at once, otherwise at the next save.
         /// </summary>
-        public void SetAttribute(string name, string value, bool saveNow)
+        public void SetAttribute(string name, string value, bool saveToDisk)
         {
+            bool saveNow = saveToDisk;
             lock (m_lock)
             {
                 m_session.SetAttributeValue(name, value);
@@ -220,11 +232,16 @@ namespace Components.UI.Config
             }
         }
 
+        /// <summary>
+        /// While true, SaveSession writes nothing (the values stay in the session).
+        /// </summary>
+        public bool SuppressSaving { get; set; }
+
         public void SaveSession()
         {
             lock (m_lock)
             {
-                if (!m_initialized)
+                if (!m_initialized || SuppressSaving)
                 {
                     return;
                 }
@@ -273,6 +290,29 @@ namespace Components.UI.Config
             int type;
             string value = (string)session.Attribute("session_type");
             return string.IsNullOrEmpty(value) || (int.TryParse(value, out type) && type <= SESSION_TYPE_NUMBER);
+        }
+
+        /// <summary>
+        /// Whether the loaded session can be kept, as SessionIsLoadable(file, session) of its own
+        /// file and content.
+        /// </summary>
+        public bool SessionIsLoadable()
+        {
+            lock (m_lock)
+            {
+                return SessionIsLoadable(m_sessionFile, m_session);
+            }
+        }
+
+        /// <summary>
+        /// Empties the loaded session (its file is rewritten at the next save).
+        /// </summary>
+        public void ClearSession()
+        {
+            lock (m_lock)
+            {
+                m_session = new XElement("session");
+            }
         }
 
         private static string ApplicationSessionName()

@@ -36,7 +36,20 @@ namespace Components.UI.Controls
             return EqualityComparer<TKey>.Default.Equals(pair.Key, default(TKey)) && EqualityComparer<TValue>.Default.Equals(pair.Value, default(TValue));
         }
 
-        public static bool IsKeyValuePairNotDefault<TKey, TValue>(KeyValuePair<TKey, TValue> pair) => !pair.IsKeyValuePairDefault();
+        public static bool IsKeyValuePairNotDefault<TKey, TValue>(this KeyValuePair<TKey, TValue> pair) => !pair.IsKeyValuePairDefault();
+
+        /// <summary>
+        /// Whether the pair holds no value (a pair that FirstOrDefault found no match for).
+        /// </summary>
+        public static bool IsNull<TKey, TValue>(this KeyValuePair<TKey, TValue> pair) => pair.Value == null;
+
+        /// <summary>
+        /// A dictionary keyed by sets of keys, where two sets with the same members are one key.
+        /// </summary>
+        public static Dictionary<HashSet<TKey>, TValue> CreateHashSetAsKeyDictionary<TKey, TValue>()
+        {
+            return new Dictionary<HashSet<TKey>, TValue>(HashSet<TKey>.CreateSetComparer());
+        }
 
         public static bool NotNullEmptyWhiteSpace(string value) => !string.IsNullOrWhiteSpace(value);
 

@@ -246,7 +246,7 @@ namespace Components.UI.Controls
         /// <summary>
         /// Every visual descendant of the type, depth first.
         /// </summary>
-        public static List<T> FindAllChildren<T>(DependencyObject parent) where T : class
+        public static List<T> FindAllChildren<T>(this DependencyObject parent) where T : class
         {
             var found = new List<T>();
             if (parent == null)
@@ -260,6 +260,59 @@ namespace Components.UI.Controls
                 found.AddRange(FindAllChildren<T>(child));
             }
             return found;
+        }
+
+        /// <summary>
+        /// Every visual descendant of the type of an element; none for an object that is no
+        /// element.
+        /// </summary>
+        public static List<T> FindAllChildren<T>(this object parent) where T : class
+        {
+            return FindAllChildren<T>(parent as DependencyObject);
+        }
+
+        /// <summary>
+        /// The first visual descendant of the type, depth first; null when there is none.
+        /// </summary>
+        public static T FindDeepVisualChild<T>(DependencyObject parent) where T : class
+        {
+            if (parent == null)
+                return null;
+            int count = VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                T found = child as T ?? FindDeepVisualChild<T>(child);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Runs the action on the element itself when it is a T, else on its nearest ancestor of
+        /// type T (as FindSpecificParentAndDoAction).
+        /// </summary>
+        public static void FindSpecificParentIncludingSelfAndDoAction<T>(this DependencyObject element, Action<T> action) where T : class
+        {
+            T found = element as T ?? FindAncestor<T>(element, false, null);
+            if (found != null)
+            {
+                action(found);
+            }
+        }
+
+        /// <summary>
+        /// Runs the action on the nearest ancestor of type T named <paramref name="name"/>, going
+        /// up through logical parents and templated parents (then visual parents).
+        /// </summary>
+        public static void FindSpecificParentOrTemplatedParentByNameAndDoAction<T>(this FrameworkElement element, string name, Action<T> action) where T : class
+        {
+            T parent = FindAncestor<T>(element, true, name);
+            if (parent != null)
+            {
+                action(parent);
+            }
         }
 
         /// <summary>

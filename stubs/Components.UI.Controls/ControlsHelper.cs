@@ -132,7 +132,7 @@ namespace Components.UI.Controls
         /// <summary>
         /// The number the digits of the text make ("2 rows" gives 2); 0 when it has none.
         /// </summary>
-        public static int ExtractNumbersAsInt(string text)
+        public static int ExtractNumbersAsInt(this string text)
         {
             var digits = new StringBuilder();
             foreach (char c in text ?? string.Empty)
@@ -142,6 +142,97 @@ namespace Components.UI.Controls
             }
             int value;
             return int.TryParse(digits.ToString(), out value) ? value : 0;
+        }
+
+        /// <summary>
+        /// The number that the digits at the end of the text make ("dsk12" gives 12); 0 when it
+        /// ends in none.
+        /// </summary>
+        public static int ExtractNumberAtEnd(string text)
+        {
+            int start = (text ?? string.Empty).Length;
+            while (start > 0 && char.IsDigit(text[start - 1]))
+                start--;
+            int value;
+            return int.TryParse((text ?? string.Empty).Substring(start), out value) ? value : 0;
+        }
+
+        /// <summary>
+        /// The text without the suffix when it ends with it; otherwise the text as it is.
+        /// </summary>
+        public static string RemoveStrFromEnd(string text, string suffix)
+        {
+            return text != null && !string.IsNullOrEmpty(suffix) && text.EndsWith(suffix, StringComparison.Ordinal) ? text.Substring(0, text.Length - suffix.Length) : text;
+        }
+
+        /// <summary>
+        /// The text without its white space, as RemoveWhitespaceFast.
+        /// </summary>
+        public static string RemoveWhitespace(this string source)
+        {
+            return RemoveWhitespaceFast(source);
+        }
+
+        /// <summary>
+        /// The text followed by each index from 1 to count ("ptz_input1", "ptz_input2"...).
+        /// </summary>
+        public static System.Collections.Generic.IEnumerable<string> RepeatStringWithIndexAppended(string text, int count)
+        {
+            for (int index = 1; index <= count; index++)
+                yield return text + index;
+        }
+
+        /// <summary>
+        /// string.Format with the text as the format.
+        /// </summary>
+        public static string FormatWith(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
+        /// <summary>
+        /// The bits as a number: bit i (of the first 32) adds 2 to the power i.
+        /// </summary>
+        public static int ToInt(this System.Collections.BitArray bits)
+        {
+            int value = 0;
+            for (int i = 0; i < bits.Length && i < 32; i++)
+            {
+                if (bits[i])
+                    value |= 1 << i;
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// How XElementsEqual compares children: in their order, or sorted by name first.
+        /// </summary>
+        public enum eCompareXML
+        {
+            AsIs,
+            SortByNodeName
+        }
+
+        /// <summary>
+        /// Whether two elements hold the same names, attributes (in any order) and values, leaving
+        /// out the attributes and child elements named in the two ignore lists and those that the
+        /// two filters refuse (null: none is left out); with SortByNodeName the children are
+        /// compared sorted by name.
+        /// </summary>
+        public static bool XElementsEqual(this XElement first, XElement second, System.Collections.Generic.IEnumerable<string> ignoredAttributes, System.Collections.Generic.IEnumerable<string> ignoredElements, Func<XAttribute, bool> attributeFilter, Func<XElement, bool> elementFilter, eCompareXML compare)
+        {
+            if (first == null || second == null)
+                return first == second;
+            var attributes = new System.Collections.Generic.HashSet<string>(ignoredAttributes ?? new string[0]);
+            var elements = new System.Collections.Generic.HashSet<string>(ignoredElements ?? new string[0]);
+            Func<XElement, XElement> normalize = null;
+            normalize = element => new XElement(element.Name,
+                System.Linq.Enumerable.OrderBy(System.Linq.Enumerable.Where(element.Attributes(), a => !a.IsNamespaceDeclaration && !attributes.Contains(a.Name.LocalName) && (attributeFilter == null || attributeFilter(a))), a => a.Name.ToString(), StringComparer.Ordinal),
+                compare == eCompareXML.SortByNodeName
+                    ? (object)System.Linq.Enumerable.Select(System.Linq.Enumerable.OrderBy(System.Linq.Enumerable.Where(element.Elements(), e => !elements.Contains(e.Name.LocalName) && (elementFilter == null || elementFilter(e))), e => e.Name.ToString(), StringComparer.Ordinal), normalize)
+                    : System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(element.Elements(), e => !elements.Contains(e.Name.LocalName) && (elementFilter == null || elementFilter(e))), normalize),
+                element.HasElements ? null : element.Value);
+            return XNode.DeepEquals(normalize(first), normalize(second));
         }
 
         public static bool IsZeroOrNaN(double value)

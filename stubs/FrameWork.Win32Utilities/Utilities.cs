@@ -1,4 +1,4 @@
-// Replacement for FrameWork.Win32Utilities' debug output (FrameworkDebugOutput), written from its callers; stand-in for its native hardware probe (HasZennoNiaHardware: no product hardware is here, so none is found) and for its native record-level tag (SetRecordLevel: nothing is written).
+// Replacement for FrameWork.Win32Utilities' debug output (FrameworkDebugOutput), written from its callers; stand-in for its native hardware probe (HasZennoNiaHardware: no product hardware is here, so none is found) and for its native record-level tag (SetRecordLevel: nothing is written). Drive numbers and key presses (GetDriveNumber, SendVirtualKey through user32) are replacements too.
 using System.Diagnostics;
 
 namespace FrameWork.Win32Utilities
@@ -43,5 +43,29 @@ namespace FrameWork.Win32Utilities
         {
             return false;
         }
+
+        /// <summary>
+        /// The number of a drive letter: A is 0, B 1... (either case); -1 for any other character.
+        /// </summary>
+        public static int GetDriveNumber(char driveLetter)
+        {
+            char letter = char.ToUpperInvariant(driveLetter);
+            return letter >= 'A' && letter <= 'Z' ? letter - 'A' : -1;
+        }
+
+        /// <summary>
+        /// Presses and releases a key (its Windows virtual-key code) for the window that has the
+        /// keyboard, through user32.
+        /// </summary>
+        public static void SendVirtualKey(int virtualKey)
+        {
+            keybd_event((byte)virtualKey, 0, 0, System.UIntPtr.Zero);
+            keybd_event((byte)virtualKey, 0, KEYEVENTF_KEYUP, System.UIntPtr.Zero);
+        }
+
+        private const uint KEYEVENTF_KEYUP = 0x0002;
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern void keybd_event(byte bVk, byte bScan, uint dwFlags, System.UIntPtr dwExtraInfo);
     }
 }

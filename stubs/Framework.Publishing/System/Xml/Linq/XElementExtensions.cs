@@ -4,16 +4,17 @@ using System.ComponentModel;
 namespace System.Xml.Linq
 {
   /// <summary>
-  /// Reads attributes and child elements of an XElement.
+  /// Reads attributes and child elements of an XElement. HasAttribute and HasElement are 032's
+  /// System.Extensions for every part that references 032; here they serve 065 alone (internal).
   /// </summary>
   public static class XElementExtensions
   {
-    public static bool HasAttribute(this XElement element, string attributeName)
+    internal static bool HasAttribute(this XElement element, string attributeName)
     {
       return element.Attribute(attributeName) != null;
     }
 
-    public static bool HasElement(this XElement element, string elementName)
+    internal static bool HasElement(this XElement element, string elementName)
     {
       return element.Element(elementName) != null;
     }
