@@ -804,7 +804,7 @@ namespace Modules.UI
 				{
 					Grab_Button.IsChecked = false;
 					Grab_Button.SetBinding(UIElement.IsHitTestVisibleProperty,
-						new Binding("IsOpen") { Source = Grab_Config_popup, Mode = BindingMode.OneWay, Converter = new InvertedBoolConverter() });
+						new Binding("IsOpen") { Source = Grab_Config_popup, Mode = BindingMode.OneWay, Converter = new Framework.UI.Converters.InvertedBoolConverter() });
 				});
 			})
 			.Defer(TimeSpan.FromMilliseconds(500));

@@ -35,6 +35,8 @@ namespace Modules.UI
         DefaultStillsDuration10SEC,
         DefaultStillsDuration30SEC,
         DefaultStillsDuration1MIN,
-        DefaultStillsDurationCUSTOM
+        DefaultStillsDurationCUSTOM,
+        // The name ZennoniaTopBar.xaml gives the "Tabs Follow > Preview" item.
+        TabsFollow = TabsFollowPreview
     }
 }

@@ -64,7 +64,7 @@ namespace Modules.UI
                 // help.
                 try
                 {
-                    Framework.UI.GlobalHelpModel.Init(e);
+                    Components.UI.VideoControls.GlobalHelp.GlobalHelpModel.Init(e);
                 }
                 catch(Exception ex)
                 {

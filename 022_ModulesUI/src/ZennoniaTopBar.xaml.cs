@@ -761,7 +761,7 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 			// dialog with no result leaves sharing on.
 			if (dialogResult.GetValueOrDefault() == flag && dialogResult.HasValue)
 			{
-				MenuController.SetOption(MenuOption.ShareMediaBuffersFolder, value: false);
+				MenuController.SetOption(MenuOption.ShareMediaBuffersFolder, false);
 				ShareUtilities.UnshareShareName("Frame Buffer");
 				ShareUtilities.UnshareShareName("Clips");
 				ShareUtilities.UnshareShareName("Stills");
@@ -817,7 +817,7 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 				switch (item.Option)
 				{
 				case MenuOption.TabsFollow:
-					MenuController.SetOption(MenuOption.TabsFollowVirtualInputs, value: false);
+					MenuController.SetOption(MenuOption.TabsFollowVirtualInputs, false);
 					break;
 				case MenuOption.LockMouseToPrimaryMonitor:
 					ClipToPrimary(turnOn: true);
@@ -1488,7 +1488,7 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 				{
 					Source = Grab_Config_popup,
 					Mode = BindingMode.OneWay,
-					Converter = new InvertedBoolConverter()
+					Converter = new Framework.UI.Converters.InvertedBoolConverter()
 				});
 			});
 		}).Defer(TimeSpan.FromMilliseconds(500.0));
@@ -1606,7 +1606,7 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		ShortcutEventArgs obj = new ShortcutEventArgs
 		{
 			ShortcutName = ((Keyboard.Modifiers == ModifierKeys.Control) ? "record_stop_index" : "record_start_and_chop"),
-			Value = RecordConfig.ReplayRecordRows.IndexOf(recordRow)
+			Value = Array.IndexOf(RecordConfig.ReplayRecordRows, recordRow)
 		};
 		Shortcuts.GetShortcuts().TriggerShortcut(obj.ShortcutName, obj, asPlugin: true);
 	}
@@ -2180,7 +2180,7 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		{
 			// The help window is shown or hidden to match the bound help state, which the toggle
 			// has already updated.
-			if (Framework.UI.GlobalHelpModel.Instance.IsHelpEnabled)
+			if (Components.UI.VideoControls.GlobalHelp.GlobalHelpModel.Instance.IsHelpEnabled)
 			{
 				helpWindow.WindowState = WindowState.Normal;
 				helpWindow.Owner = Window.GetWindow(this);

@@ -799,11 +799,17 @@ namespace Components.UI.Shortcuts
             return TriggerCommand(command);
         }
 
-        public bool TriggerShortcut(string shortcut, ShortcutEventArgs e, bool isLogged)
+        /// <summary>
+        /// With asPlugin the shortcut arrives as from an outside controller (sender "external"),
+        /// as the recorders' plug-in buttons send it.
+        /// </summary>
+        public bool TriggerShortcut(string shortcut, ShortcutEventArgs e, bool isLogged = true, bool asPlugin = false)
         {
             ShortcutCommand command = default(ShortcutCommand);
             command.Args = e;
             command.Args.ShortcutName = shortcut;
+            if (asPlugin)
+                command.Args.SenderName = "external";
             command.Shortcut = shortcut;
             command.SProcessing = ShortcutProcessing.NotSpecified;
             command.Args.IsLogged = isLogged;
@@ -1161,8 +1167,14 @@ namespace Components.UI.Shortcuts
             return SetState(shortcut, state_value, sender);
         }
 
-        public bool SetState(string shortcut, object state_value, string sender, bool ForceUpdate)
+        /// <summary>
+        /// forceUpdate, echo (the state is sent back even when it is unchanged) and triggerAnyway
+        /// make an equal state count as a change; without broadcast the web clients are not told;
+        /// silent leaves the change out of the state log.
+        /// </summary>
+        public bool SetState(string shortcut, object state_value, string sender = null, bool forceUpdate = false, bool echo = false, bool broadcast = true, bool triggerAnyway = false, bool silent = false)
         {
+            bool ForceUpdate = forceUpdate || echo || triggerAnyway;
             if (!m_IsInitialized)
             {
                 // Before initialization the state is only remembered and replayed by
@@ -1198,12 +1210,12 @@ namespace Components.UI.Shortcuts
                         Utilities.FrameworkDebugOutput(new StackTrace().ToString(), "SCUT");
                     }
 
-                    if (IsShortcutsFeedbackEnabled() && shp.Properties.SupportsLogging)
+                    if (!silent && IsShortcutsFeedbackEnabled() && shp.Properties.SupportsLogging)
                     {
                         Utilities.FrameworkDebugOutput(shortcut + ": " + (temp.Value ?? "null").ToString(), "STATE");
                     }
 
-                    if (temp != null && shp.Properties.HasWebAccess)
+                    if (broadcast && temp != null && shp.Properties.HasWebAccess)
                     {
                         UpdateStateWebPage?.Invoke(this, temp);
                     }

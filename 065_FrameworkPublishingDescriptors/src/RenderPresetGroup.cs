@@ -11,5 +11,10 @@ namespace Framework.Publishing.Descriptors
     public bool SupportsClips { get; set; }
 
     public bool SupportsStills { get; set; }
+
+    /// <summary>
+    /// The presets of the group.
+    /// </summary>
+    public System.Collections.ObjectModel.ObservableCollection<RenderPreset> Collection { get; } = new System.Collections.ObjectModel.ObservableCollection<RenderPreset>();
   }
 }

@@ -32,6 +32,12 @@ namespace Framework.Publishing
     private bool _RequiresClipsPreset;
     private bool _ClipsMediaTypeSelected;
     private Guid _SelectedClipsDependency;
+    private string _SiteName = string.Empty;
+
+    /// <summary>
+    /// The name of the site the account publishes to.
+    /// </summary>
+    public string SiteName { get { return Get(ref _SiteName); } set { Set(ref _SiteName, value, nameof(SiteName)); } }
 
     public Guid ID { get { return Get(ref _ID); } set { Set(ref _ID, value, nameof(ID)); } }
 
@@ -114,6 +120,9 @@ namespace Framework.Publishing
       if (!string.IsNullOrEmpty(PresetName))
       { element.Add(new XAttribute("presetname", PresetName)); }
 
+      if (!string.IsNullOrEmpty(SiteName))
+      { element.Add(new XAttribute("sitename", SiteName)); }
+
       if (!string.IsNullOrEmpty(UserName))
       { element.Add(new XAttribute("username", UserName)); }
 
@@ -127,6 +136,42 @@ namespace Framework.Publishing
       { element.Add(SelectedEncoding.Serialize()); }
 
       return element;
+    }
+
+    /// <summary>
+    /// Takes the values that Serialize wrote (an attribute that is missing leaves its value as it
+    /// is); the encoding group is looked up among PublishingServices.RenderPresets by name.
+    /// </summary>
+    public void Reload(XElement element)
+    {
+      if (element == null)
+      { return; }
+
+      Guid guid;
+      if (Guid.TryParse((string)element.Attribute("id"), out guid))
+      { ID = guid; }
+      if (Guid.TryParse((string)element.Attribute("siteid"), out guid))
+      { SiteID = guid; }
+      MediaType mediaType;
+      if (Enum.TryParse((string)element.Attribute("mediatype"), out mediaType))
+      { MediaType = mediaType; }
+      bool flag;
+      if (bool.TryParse((string)element.Attribute("default"), out flag))
+      { IsDefault = flag; }
+      if (bool.TryParse((string)element.Attribute("readonly"), out flag))
+      { IsReadOnly = flag; }
+      PresetName = (string)element.Attribute("presetname") ?? PresetName;
+      SiteName = (string)element.Attribute("sitename") ?? SiteName;
+      UserName = (string)element.Attribute("username") ?? UserName;
+      RemoteMediaLocation = (string)element.Attribute("remotemedialocation") ?? RemoteMediaLocation;
+
+      string group = (string)element.Attribute("encodinggroup");
+      if (group != null)
+      { SelectedEncodingGroup = System.Linq.Enumerable.FirstOrDefault(PublishingServices.RenderPresets, item => item.Name == group); }
+
+      XElement encoding = element.Element("format");
+      if (encoding != null)
+      { SelectedEncoding = RenderPreset.Create(encoding); }
     }
   }
 }

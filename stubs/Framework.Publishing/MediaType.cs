@@ -9,5 +9,7 @@ namespace Framework.Publishing
     Both,
     Clips,
     Stills,
+    // 022's name for Both.
+    ClipsAndStills = Both,
   }
 }

@@ -40,6 +40,93 @@ namespace Framework.Publishing
     public static event EventHandler ProcessingItemsFinished;
 
     /// <summary>
+    /// Raised when IsProcessingItems changes; the sender is its new value (a boxed bool).
+    /// </summary>
+    public static event EventHandler ProcessingItemsChanged;
+
+    /// <summary>
+    /// The render presets that accounts encode to, by group. The preset catalogue is a file of the
+    /// publishing engine, which is not here: a host adds the groups it knows.
+    /// </summary>
+    public static List<RenderPresetGroup> RenderPresets { get; } = new List<RenderPresetGroup>();
+
+    /// <summary>
+    /// The folder that the "Export Media File" account exports to; saved with the accounts.
+    /// </summary>
+    public static string DefaultExportLocation { get; set; } = string.Empty;
+
+    /// <summary>
+    /// The host runs on Windows 10 or later (its host sets it before Initialize).
+    /// </summary>
+    public static bool IsWindows10 { get; set; }
+
+    /// <summary>
+    /// Whether a queued item has an account that failed.
+    /// </summary>
+    public static bool HasAccountErrors
+    {
+      get { return QueueManager.GetQueueCollection().Any(item => item.HasAccountError); }
+    }
+
+    /// <summary>
+    /// Reads back what Save wrote: the default export location, the accounts and the queue. A
+    /// missing file leaves them as they are.
+    /// </summary>
+    public static void Initialize()
+    {
+      string file = Path.Combine(PublishingFolder(), "publishing.xml");
+      if (!File.Exists(file))
+      { return; }
+
+      XElement publishing;
+      lock (SaveLock)
+      { publishing = XElement.Load(file); }
+
+      DefaultExportLocation = (string)publishing.Attribute("defaultexportlocation") ?? DefaultExportLocation;
+      foreach (XElement element in publishing.Element("accounts")?.Elements("account") ?? Enumerable.Empty<XElement>())
+      {
+        Account account = new Account();
+        account.Reload(element);
+        AddAccount(account.SiteID, ref account, false);
+      }
+      foreach (XElement element in publishing.Element("queue")?.Elements() ?? Enumerable.Empty<XElement>())
+      {
+        QueueItem item;
+        if (QueueItem.TryLoad(element, out item))
+        { QueueManager.QueueItems.Add(item); }
+      }
+    }
+
+    /// <summary>
+    /// Adds a new account of the site (a new id when it has none; an account of the same id is
+    /// replaced) and saves the accounts.
+    /// </summary>
+    public static void AddAccount(Guid siteID, ref Account account)
+    {
+      AddAccount(siteID, ref account, true);
+    }
+
+    private static void AddAccount(Guid siteID, ref Account account, bool save)
+    {
+      account.SiteID = siteID;
+      if (account.ID == Guid.Empty)
+      { account.ID = Guid.NewGuid(); }
+
+      Account existing = AccountManager.Find(account.ID);
+      if (existing != null)
+      { AccountManager.Accounts.Remove(existing); }
+      AccountManager.Accounts.Add(account);
+      AccountManager.TriggerAccountsPropertyChanged();
+      if (save)
+      { Save(); }
+    }
+
+    private static string PublishingFolder()
+    {
+      return Path.GetFullPath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Zennonia", "Publishing"));
+    }
+
+    /// <summary>
     /// Id of the read-only "Export Media File" account, which exports to a local folder.
     /// </summary>
     public static readonly Guid DefaultExportID = new Guid("6C1A4E6B-2F4D-4B7E-9C55-0D3B8A7F1E21");
@@ -94,12 +181,16 @@ namespace Framework.Publishing
       set
       {
         bool finished;
+        bool changed;
         lock (SyncContext)
         {
           finished = _IsProcessingItems && !value;
+          changed = _IsProcessingItems != value;
           _IsProcessingItems = value;
         }
 
+        if (changed)
+        { ProcessingItemsChanged?.Invoke(value, EventArgs.Empty); }
         if (finished)
         { ProcessingItemsFinished?.Invoke(null, EventArgs.Empty); }
       }
@@ -121,11 +212,12 @@ namespace Framework.Publishing
     public static void Save()
     {
       XElement publishing = new XElement("publishing"
+        , new XAttribute("defaultexportlocation", DefaultExportLocation ?? string.Empty)
         , new XElement("accounts", AccountManager.Accounts.ToList().Where(account => account != null).Select(account => account.Serialize()))
         , new XElement("queue", QueueManager.GetQueueCollection().Select(item => item.Serialize()))
         );
 
-      string folder = Path.GetFullPath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Zennonia", "Publishing"));
+      string folder = PublishingFolder();
       lock (SaveLock)
       {
         Directory.CreateDirectory(folder);

@@ -14,6 +14,25 @@ namespace Framework.Publishing
 
     public SiteFormats Formats { get; } = new SiteFormats();
 
+    public string Name { get; set; } = string.Empty;
+
+    /// <summary>
+    /// The plug-in's program, relative to the program's folder.
+    /// </summary>
+    public string AppLocation { get; set; } = string.Empty;
+
+    /// <summary>
+    /// The plug-in exports to a folder (file copy).
+    /// </summary>
+    public bool IsExportPlugin => Metadata.ExportSupported;
+
+    public bool IsFTPPlugin => Metadata.FTPSupported;
+
+    /// <summary>
+    /// The plug-in signs in to a site (neither file copy, FTP nor e-mail).
+    /// </summary>
+    public bool IsRegularPlugin => !Metadata.ExportSupported && !Metadata.FTPSupported && !Metadata.SMTPSupported;
+
     /// <summary>
     /// Signs the account in with the site. There is no site to ask: the account is left not
     /// authorized, with an error.

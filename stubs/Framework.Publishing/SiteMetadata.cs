@@ -10,5 +10,14 @@ namespace Framework.Publishing
     /// The site signs in through a web page rather than a user name and password.
     /// </summary>
     public bool UseWebAuthentication { get; set; }
+
+    /// <summary>
+    /// The site's plug-in exports to a folder, sends by FTP, or sends by e-mail (SMTP).
+    /// </summary>
+    public bool ExportSupported { get; set; }
+
+    public bool FTPSupported { get; set; }
+
+    public bool SMTPSupported { get; set; }
   }
 }

@@ -13,6 +13,12 @@ namespace Framework.UI
         // A left click outside closes the dialog (061's recorder options).
         Left,
         // The framework's usual behaviour.
-        Default = Normal
+        Default = Normal,
+        // 022's names: no click-away (Off, NoClickaway), a click outside closes (Close), and
+        // clicks and touches outside pass through to what is under them.
+        Off = NoEffect,
+        NoClickaway = NoEffect,
+        Close = Normal,
+        TransparentTouchAndClick
     }
 }

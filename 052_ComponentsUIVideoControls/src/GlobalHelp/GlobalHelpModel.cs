@@ -13,6 +13,17 @@ namespace Components.UI.VideoControls.GlobalHelp
 
         public static GlobalHelpModel Instance { get; } = new GlobalHelpModel();
 
+        /// <summary>
+        /// The native window that the help windows belong to (022 gives its previews window once
+        /// it has one).
+        /// </summary>
+        public IntPtr OwnerHandle { get; private set; }
+
+        public static void Init(IntPtr ownerHandle)
+        {
+            Instance.OwnerHandle = ownerHandle;
+        }
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>

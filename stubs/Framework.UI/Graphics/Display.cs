@@ -64,6 +64,35 @@ namespace Framework.UI.Graphics
             get { return new List<DisplayMode> { CurrentDisplayMode }; }
         }
 
+        /// <summary>
+        /// The part of the display that windows may use (without the taskbar); the stand-in knows
+        /// the primary display's, from WPF's system parameters.
+        /// </summary>
+        public Rectangle WorkingArea
+        {
+            get
+            {
+                Rect area = SystemParameters.WorkArea;
+                return new Rectangle((int)area.Left, (int)area.Top, (int)area.Width, (int)area.Height);
+            }
+        }
+
+        /// <summary>
+        /// The display's device name; the display layer that names it is not here.
+        /// </summary>
+        public string Device
+        {
+            get { return string.Empty; }
+        }
+
+        /// <summary>
+        /// Sets the display's mode; the display layer is not here, so nothing changes (false).
+        /// </summary>
+        public bool SetResolutionAndFrequency(int width, int height, int frequency)
+        {
+            return false;
+        }
+
         public bool IsCaseDisplay()
         {
             return false;

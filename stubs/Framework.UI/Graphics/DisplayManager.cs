@@ -44,6 +44,49 @@ namespace Framework.UI.Graphics
         }
 
         /// <summary>
+        /// As Initialize, with the number of displays built into the case; the stand-in has
+        /// nothing to start.
+        /// </summary>
+        public static void Initialize(int numberOfCaseDisplays)
+        {
+        }
+
+        /// <summary>
+        /// Reads the displays again (all, or from the one at the index); the stand-in knows the
+        /// primary display only, which it reads each time it is asked.
+        /// </summary>
+        public static void UpdateDisplays()
+        {
+        }
+
+        public static void UpdateDisplays(int index)
+        {
+        }
+
+        public static int AttachedDisplayCount
+        {
+            get { return AttachedDisplays.Count; }
+        }
+
+        public static int ActiveDisplayCount
+        {
+            get { return ActiveDisplays.Count; }
+        }
+
+        /// <summary>
+        /// The device name of the display built into the case; none is known here.
+        /// </summary>
+        public static string GetCaseDisplayName()
+        {
+            return string.Empty;
+        }
+
+        public static Display GetDisplayFromPoint(System.Windows.Point point)
+        {
+            return GetDisplayFromPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
+        }
+
+        /// <summary>
         /// Whether the primary display reaches the product's smallest resolution. The product
         /// warns the user when it does not; the stand-in only answers.
         /// </summary>

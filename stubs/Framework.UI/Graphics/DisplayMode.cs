@@ -47,5 +47,39 @@ namespace Framework.UI.Graphics
         {
             get { return Bounds.Bottom; }
         }
+
+        /// <summary>
+        /// The width and height of the mode in their smallest whole ratio (1920x1080 is 16:9,
+        /// 1680x1050 is 8:5).
+        /// </summary>
+        public int AspectRatioX
+        {
+            get { return Width / Divisor(); }
+        }
+
+        public int AspectRatioY
+        {
+            get { return Height / Divisor(); }
+        }
+
+        /// <summary>
+        /// Width over height; 0 for a mode without height.
+        /// </summary>
+        public double AspectRatio
+        {
+            get { return Height == 0 ? 0 : (double)Width / Height; }
+        }
+
+        private int Divisor()
+        {
+            int a = System.Math.Abs(Width), b = System.Math.Abs(Height);
+            while (b != 0)
+            {
+                int r = a % b;
+                a = b;
+                b = r;
+            }
+            return a == 0 ? 1 : a;
+        }
     }
 }

@@ -7,6 +7,12 @@ namespace Framework.UI.UnifiedDisplayManager
     public static partial class DisplayManager
     {
         /// <summary>
+        /// Raised by the display layer when a display is added, removed or changes its settings;
+        /// the stand-in never raises it.
+        /// </summary>
+        public static event EventHandler DisplaySettingsChanged;
+
+        /// <summary>
         /// True on Windows 10 Creators Update (build 15063) or later, where per-monitor v2 DPI
         /// awareness exists.
         /// </summary>
