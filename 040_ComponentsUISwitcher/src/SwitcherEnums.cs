@@ -93,7 +93,11 @@ namespace Components.UI.Switcher
         InRossMode_WillBeIgnored,
     }
 
-    /// <summary>The switcher buses.</summary>
+    /// <summary>
+    /// The switcher buses. 022's output panel names the button rows in order: the program row
+    /// first, the preview row second; the program-clean output and the M/E and web-follow
+    /// pseudo buses have rows of their own.
+    /// </summary>
     public enum Rows
     {
         NONE,
@@ -101,6 +105,16 @@ namespace Components.UI.Switcher
         PROGRAM,
         FX,
         Output,
+        ProgramClean,
+        Row8,
+        Program = PROGRAM,
+        Prg = PROGRAM,
+        Row1 = PROGRAM,
+        First = PROGRAM,
+        Preview = PREVIEW,
+        Second = PREVIEW,
+        Clean = ProgramClean,
+        Row9 = ProgramClean,
     }
 
     /// <summary>

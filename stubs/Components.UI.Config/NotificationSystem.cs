@@ -20,24 +20,6 @@ namespace Components.UI.Config
     }
 
     /// <summary>
-    /// The picture shown beside a message: an icon, or the file the message names.
-    /// </summary>
-    public class Thumbnail
-    {
-        public Thumbnail()
-        {
-        }
-
-        public Thumbnail(string fileLocation)
-        {
-            FileLocation = fileLocation;
-        }
-
-        public string FileLocation { get; }
-        public System.Windows.Media.ImageSource IconImageSource { get; set; }
-    }
-
-    /// <summary>
     /// The messages shown to the operator, oldest first. A message given without a priority is
     /// Medium.
     /// </summary>
@@ -146,7 +128,7 @@ namespace Components.UI.Config
         /// <summary>
         /// Adds a message about a new media file (its path and thumbnail), a clip or a still.
         /// </summary>
-        public void AddMessage(string message, string filePath, Thumbnail thumbnail, bool isClip, bool isStill)
+        public void AddMessage(string message, string filePath, Framework.UI.Graphics.Thumbnail thumbnail, bool isClip, bool isStill)
         {
             lock (m_lock)
             {
@@ -157,7 +139,7 @@ namespace Components.UI.Config
         /// <summary>
         /// Adds a message with a thumbnail and a link (its address and the text shown for it).
         /// </summary>
-        public void AddMessage(string message, string filePath, Thumbnail thumbnail, string link, string linkText, bool isClip, bool isStill, bool transient)
+        public void AddMessage(string message, string filePath, Framework.UI.Graphics.Thumbnail thumbnail, string link, string linkText, bool isClip, bool isStill, bool transient)
         {
             lock (m_lock)
             {

@@ -24,6 +24,12 @@ namespace Components.UI.Controls
         /// </summary>
         public HierarchicalCombo Combo => this;
 
+        /// <summary>
+        /// Whether the gear is drawn in blue (something is chosen); the style that draws it is not
+        /// here, so the flag is kept.
+        /// </summary>
+        public bool ShowGearInBlue { get; set; }
+
         private void OnItemCheckChanged(object sender, RoutedEventArgs e)
         {
             ChecksChanged?.Invoke(this, EventArgs.Empty);

@@ -128,6 +128,69 @@ namespace Components.UI.Controls
         }
 
         /// <summary>
+        /// A separator in the category, or at the top level when the category is null.
+        /// </summary>
+        public void AddSeperator(MenuItem category)
+        {
+            if (category != null)
+                category.Items.Add(new Separator());
+            else
+                AddSeperator();
+        }
+
+        /// <summary>
+        /// An item in the category (at the top level when it is null) with no value.
+        /// </summary>
+        public MenuItem AddMenuItem(string title, MenuItem category)
+        {
+            return AddMenuItem(title, category, null, null);
+        }
+
+        /// <summary>
+        /// An item that is no choice (a toggle or a command), in the category or at the top level.
+        /// </summary>
+        public MenuItem AddNonSelectableMenuItem(string title, MenuItem category)
+        {
+            return AddMenuItem(title, category, false);
+        }
+
+        /// <summary>
+        /// Removes every item of the category.
+        /// </summary>
+        public void ClearCategory(MenuItem category)
+        {
+            category?.Items.Clear();
+        }
+
+        /// <summary>
+        /// The product's combo can put an item's category in its tag; the stand-in keeps the flag,
+        /// and its tags are the values as given.
+        /// </summary>
+        public bool AddCategoryToItemTag { get; set; }
+
+        /// <summary>
+        /// Whether the drop-down is open.
+        /// </summary>
+        public bool IsPopupOpen => IsDropDownOpen;
+
+        /// <summary>
+        /// Raised when the drop-down opens or closes.
+        /// </summary>
+        public event EventHandler IsPopupOpenedChanged;
+
+        protected override void OnDropDownOpened(EventArgs e)
+        {
+            base.OnDropDownOpened(e);
+            IsPopupOpenedChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected override void OnDropDownClosed(EventArgs e)
+        {
+            base.OnDropDownClosed(e);
+            IsPopupOpenedChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
         /// Adds the item under the category, or at the top level when the category is null; the
         /// value is kept in the item's Tag.
         /// </summary>
@@ -191,5 +254,28 @@ namespace Components.UI.Controls
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+
+        /// <summary>
+        /// Every menu item of the combo as it is shown, each category followed by its items (022
+        /// indexes its source choices so); separators are left out.
+        /// </summary>
+        public static implicit operator MenuItem[](HierarchicalComboItems items)
+        {
+            var all = new System.Collections.Generic.List<MenuItem>();
+            Flatten(items._items, all);
+            return all.ToArray();
+        }
+
+        private static void Flatten(ItemCollection items, System.Collections.Generic.List<MenuItem> all)
+        {
+            foreach (object item in items)
+            {
+                if (item is MenuItem menuItem)
+                {
+                    all.Add(menuItem);
+                    Flatten(menuItem.Items, all);
+                }
+            }
+        }
     }
 }
