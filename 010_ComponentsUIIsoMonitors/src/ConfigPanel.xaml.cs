@@ -1509,6 +1509,21 @@ namespace Components.UI.IsoMonitors
             }
         }
 
+        /// <summary>
+        /// The panel is a window of its own: the selected one is the active one.
+        /// </summary>
+        bool IInputConfigPanel.IsSelected => IsActive;
+
+        void IInputConfigPanel.SelectOnlyMeImplicit()
+        {
+            Activate();
+        }
+
+        /// <summary>
+        /// This panel configures a monitor's source, which carries no title graphic.
+        /// </summary>
+        object IInputConfigPanel.GraphicMaterialTitle => null;
+
         #endregion
 
         /// <summary>

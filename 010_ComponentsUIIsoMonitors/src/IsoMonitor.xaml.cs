@@ -16,7 +16,9 @@ namespace Components.UI.IsoMonitors
     /// ScopeType distinguishes an ordinary monitor pane from the two scope displays and the scope
     /// preview.
     /// </summary>
-    public enum ScopeType { NotScope, Waveform, Vectorscope, ScopePreview }
+    public enum ScopeType { NotScope, Waveform, Vectorscope, ScopePreview,
+        // 022's names: no scope, and the preview with both scopes.
+        None = NotScope, Both = ScopePreview }
 
     /// <summary>
     /// The numeric values are explicit, so None stays 0 and matches default(Output).

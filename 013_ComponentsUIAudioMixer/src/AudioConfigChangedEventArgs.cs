@@ -13,7 +13,10 @@ namespace Components.UI.AudioMixer
             AdvancedAudio,
             Delay,
             Levels,
-            All
+            All,
+            // 022's names: a fader or a mute change is a change of the levels.
+            Fader = Levels,
+            Mute = Levels
         }
 
         public enum StreamType

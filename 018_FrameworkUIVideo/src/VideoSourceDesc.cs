@@ -96,5 +96,15 @@ namespace Framework.UI.Video
 				NotifyPropertyChanged("Tally");
             }
         }	
+
+		/// <summary>
+		/// The kinds of source a preview window shows: a camera's shading (colour control) view,
+		/// or any other.
+		/// </summary>
+		public enum SourceType
+		{
+			NONE,
+			SHADE_MAIN
+		}
     }
 }

@@ -64,6 +64,7 @@ using System.IO.Ports;
 using System.Diagnostics.Eventing.Reader;
 using System.Net.Http;
 
+using CLR = FrameWork.Versions.CLR;
 namespace Modules.UI
 {
     /// <summary>

@@ -613,6 +613,15 @@ namespace Modules.UI
       const Int32 IDC_APPSTARTING = 32650;
 
 
+      /// <summary>
+      /// A left button up that a preview's native window took (the engine forwards it), not one
+      /// that WPF saw.
+      /// </summary>
+      private static bool NotCSharpMouseUp(int msg, IntPtr wParam, long lParam)
+      {
+        return msg == WM_WELLEDEX_LBUTTONUP;
+      }
+
       [DllImport("user32.dll")]
       static extern IntPtr SetCapture(IntPtr hWnd);
 

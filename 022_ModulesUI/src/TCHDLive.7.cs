@@ -91,7 +91,7 @@ namespace Modules.UI
 
                 _NSCursor = NativeMethods.LoadCursor(IntPtr.Zero, IDC_SIZENS);
                 _ArrowCursor = NativeMethods.LoadCursor(IntPtr.Zero, IDC_ARROW);
-                _BlueArrowCursor = this.LoadCursorFromResource("Modules.UI.Cursors.TCBlueSingle.cur");
+                _BlueArrowCursor = LoadCursorFromResource("Modules.UI.Cursors.TCBlueSingle.cur");
                 _ComboCursor = NativeMethods.LoadCursor(IntPtr.Zero, IDC_APPSTARTING);
 
 
@@ -420,7 +420,7 @@ namespace Modules.UI
                                         // other source, and a shade source whose slider is hidden
                                         // or not under the pointer, has its drag and mouse-down
                                         // flags cleared.
-                                        if (ocg.VideoSource.VideoSource.Type == VideoSourceDesc.SourceType.SHADE_MAIN)
+                                        if (ocg.VideoSource.Type == VideoSourceDesc.SourceType.SHADE_MAIN)
                                         {
 
                                             if (ocg.AudioLevelSliders.VolumeSLDR.Visibility == Visibility.Visible
@@ -454,7 +454,7 @@ namespace Modules.UI
                                                 _isDraggingAnyAudioSlider = false;
                                             }
                                         }
-                                        else if (ocg.VideoSource.VideoSource.Type != VideoSourceDesc.SourceType.SHADE_MAIN)
+                                        else if (ocg.VideoSource.Type != VideoSourceDesc.SourceType.SHADE_MAIN)
                                         {
                                             ocg.VideoSource.WindowSettings.IsDraggingAudioSlider = false;
                                             ocg.VideoSource.WindowSettings.IsMousingDown = false;

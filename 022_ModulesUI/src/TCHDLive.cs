@@ -151,6 +151,29 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         private Dictionary<int, SourceActive> PreviousActiveColumnSources;
         private XElement xeScheduler;
         private LaunchExeAgent launchExeAgent;
+
+        /// <summary>
+        /// The source of the preview that was last right-clicked (its context menu acts on it).
+        /// </summary>
+        internal Framework.UI.Video.Switcher.DisplaySettings.VideoSource PreviewRectClicked { get; set; }
+
+        /// <summary>
+        /// Makes the iso under the mouse the selected one: the panel of its source is selected.
+        /// </summary>
+        internal void SelectIso(IIso iso)
+        {
+            iso?.VideoSource?.WindowSettings?.InputConfigPanel?.SelectOnlyMeImplicit();
+        }
+
+        /// <summary>
+        /// A left button went up in a preview's native window, which WPF never sees: the mouse
+        /// capture and the audio slider drags that WPF started end here.
+        /// </summary>
+        internal void WELLEDEXLeftMouseUpIntert()
+        {
+            System.Windows.Input.Mouse.Capture(null);
+            _TcWndProc?.HandleTcMouseUp();
+        }
         /// <summary>
         /// No default is given, so the tab color reads as null until it is set.
         /// </summary>

@@ -54,6 +54,13 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Xml.Linq;
+using Framework.UI;
+using FrameWork.Versions.CLR;
+using Components.UI.Services.Interfaces.Services.SessionInformation;
+using Switcher = Components.UI.Switcher;
+using Entities = Components.UI.Switcher.Entities;
+using Source = Components.UI.Services.Entities.Source;
+using SourceUsage = Components.UI.Services.Interfaces.Constants.SourceUsage;
 
 namespace Modules.UI
 {

@@ -17,7 +17,11 @@ namespace Components.UI.Ext
         Video,
         HardwareInput,
         DdrInput,
-        NDIOnly
+        NDIOnly,
+        // An NDI source that this machine's hardware (an input or an output) sends (022), and
+        // 022's name of the NDI format.
+        HardwareOrOutput,
+        NDI = NDIType
     }
 
     /// <summary>

@@ -152,7 +152,9 @@ namespace Components.UI.Ext
         public enum ExtOutModelType
         {
             Video,
-            Audio
+            Audio,
+            // 022's name for Audio.
+            audio = Audio
         }
 
         private ExtOutModelType m_ModelType;

@@ -19,7 +19,13 @@ namespace Components.UI.Ext
         Follow = FollowSource,
         TestPattern,
         // A teleconferencing (VoIP) app's sound, an external input that the mixer treats as a caller.
-        VoIPapp
+        VoIPapp,
+        // A media player (DDR) as an input, and 022's names of no source, a hardware input and an
+        // external NDI source.
+        Ddr,
+        Off = None,
+        Hardware = ExtSource,
+        ExternalNDI = NDISource
     }
 
     /// <summary>
@@ -33,6 +39,9 @@ namespace Components.UI.Ext
         // The overlay panel's (palette's) source menu, a video list like any other.
         PALETTE = NotImportant,
         // The mixer's settings panel, when it opens or its source list drops down.
-        UI
+        UI,
+        // 022's requests (the host's own and its session's), video lists like any other.
+        IxteZo = NotImportant,
+        Internal = NotImportant
     }
 }

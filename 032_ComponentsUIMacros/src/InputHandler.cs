@@ -457,7 +457,9 @@ namespace Components.UI.Macros
             {
                 Triggered,
                 Saved,
-                Nada
+                Nada,
+                // A gesture that was deleted (022's surfaces rebuild their macro rows on it).
+                GestureDeleted
             }
         }
     }

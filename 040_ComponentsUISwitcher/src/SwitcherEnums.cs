@@ -72,6 +72,8 @@ namespace Components.UI.Switcher
         SwitcherMain,
         SwitcherVI,
         PreViz,
+        // 022's name of the main pane.
+        Main = SwitcherMain,
     }
 
     /// <summary>The simulated inputs (Switcher.AllSimulatedInputData keys); names are the layers' upper-cased prefixes.</summary>

@@ -11,6 +11,21 @@ namespace Components.UI.Switcher
         int VirtualInputIndex { get; }
 
         void SyncColorGroupsAtStartUp(int iColorIndex, int RowIndex, int VIIndex);
+
+        /// <summary>The pane's data: its simulated inputs, keyers and modes (022's delegates read it).</summary>
+        SwitcherPaneData TheSwitcherPaneData { get; }
+
+        /// <summary>The pane's configuration mode (mix, zoom, live set...).</summary>
+        Components.UI.Switcher.Interfaces.Constants.SwitcherConfigurationMode SwitcherPaneMode { get; }
+
+        /// <summary>The pane's layer name (main, v1...).</summary>
+        eLayerPrefix SwitcherName { get; }
+
+        /// <summary>Moves the T-bars of the layers to the values (0 to 1).</summary>
+        void SetTBar(params KeyValuePair<string, double>[] plist);
+
+        /// <summary>As SetTBar(plist), grabbing the T-bars of every delegated layer of the move.</summary>
+        void SetTBar(List<string> delegates, params KeyValuePair<string, double>[] plist);
     }
 
     /// <summary>The state of one switcher row (A-D): its shortcuts, selection and colour group.</summary>

@@ -220,7 +220,13 @@ namespace Components.UI.Switcher
             RedoLimit,
             UndoLimit,
             NoLimit,
-            UndoLimit1stTime
+            UndoLimit1stTime,
+            // 022's names, by the buttons they leave enabled: undo only (at the redo limit), both,
+            // redo only (at the undo limit), neither (nothing recorded yet).
+            Undo = RedoLimit,
+            UnDo = NoLimit,
+            HideRedo = UndoLimit,
+            Disable = UndoLimit1stTime
         }
 
         public UndoRedoChangedEventArgs(UndoRedoAction ura)

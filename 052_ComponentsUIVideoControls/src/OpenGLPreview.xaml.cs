@@ -21,8 +21,13 @@ using Modules2.Replay.WPF;
 
 namespace Components.UI.VideoControls
 {
-    public partial class OpenGLPreview : INotifyPropertyChanged
+    public partial class OpenGLPreview : INotifyPropertyChanged, IIso
     {
+        /// <summary>
+        /// The audio sliders drawn over the preview.
+        /// </summary>
+        public PreviewAudioSliders AudioLevelSliders { get; } = new PreviewAudioSliders();
+
         public event EventHandler OnCrosspointsAttached;
         public event EventHandler OnGearClicked;
         public event EventHandler OnCameraClicked; //required for live capture right click menu

@@ -51,6 +51,11 @@ namespace Framework.UI.Admin
         private const int BufferSize = 1 << 20;
 
         /// <summary>
+        /// What a whole copy counts as in CopyProgress: 1 (a fraction), or 100 for a Robocopy.
+        /// </summary>
+        protected double ProgressScale = 1.0;
+
+        /// <summary>
         /// Copies one file, replacing the destination; raises CopyProgress after each block and
         /// FileCopyCompleted at the end (not successful when the copy failed or was stopped, in
         /// which case the part written is deleted).
@@ -86,7 +91,7 @@ namespace Framework.UI.Admin
                         {
                             output.Write(buffer, 0, read);
                             done += read;
-                            CopyProgress?.Invoke(this, new CopyProgressEventArgs { percentage = total == 0 ? 1.0 : (double)done / total });
+                            CopyProgress?.Invoke(this, new CopyProgressEventArgs { percentage = ProgressScale * (total == 0 ? 1.0 : (double)done / total) });
                             if (pbCancel != 0)
                             {
                                 successful = false;
@@ -105,6 +110,18 @@ namespace Framework.UI.Admin
                 successful = false;
             }
             FileCopyCompleted?.Invoke(this, new FileCopyCompletedEventArgs { Successful = successful });
+        }
+    }
+
+    /// <summary>
+    /// The copy that 022's media import runs (the product's robocopy-style copier): a FileCopy
+    /// whose CopyProgress counts in percent (0 to 100).
+    /// </summary>
+    public class Robocopy : FileCopy
+    {
+        public Robocopy()
+        {
+            ProgressScale = 100.0;
         }
     }
 }

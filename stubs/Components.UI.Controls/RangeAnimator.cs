@@ -75,5 +75,7 @@ namespace Components.UI.Controls
     /// </summary>
     public class RangeAnimatorChangedEventArgs : EventArgs
     {
+        /// <summary>The slider's new value.</summary>
+        public double NewValue { get; set; }
     }
 }

@@ -513,6 +513,20 @@ namespace FrameWork.Data.Switcher {
             @Optional_In_HDMI_2 = 23,
             @Optional_In_DisplayPort_2_Preview_Monitor = 24,
             @Optional_In_DVI = 25,
+            // The audio of sources 022's audio sliders follow: upstream (switcher) and external
+            // inputs, the IP server, sound files and the sound bus, first-party and mixed SDI,
+            // the mobile remote output, the aux output and the media players (values of this
+            // build's own).
+            @UPSTREAM = 26,
+            @EXTERNAL = 27,
+            @IPServerSource = 28,
+            @Sound = 29,
+            @SoundBus = 30,
+            @SDI_FIRSTPARTY = 31,
+            @SDIMIXEDOUT = 32,
+            @MobileRemoteOutSource = 33,
+            @AuxOut = 34,
+            @DDR = 35,
           }
 
           public sealed partial class region_type : pb::GeneratedMessageLite<region_type, region_type.Builder> {

@@ -11,6 +11,8 @@ using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Data;
+using System.Linq;
+using Components.UI.FileBrowsers;
 using System.Diagnostics;
 using System.Reflection;
 using System.Windows;
@@ -449,7 +451,7 @@ namespace Modules.UI.Importing
                                 var contentItem = importItem;
 
                                 MediaContentReader thumbnailReader = new MediaContentReader(importItem.FileLocation);
-                                thumbnailReader.UpdateCurrentFrame(importItem.Frameposition);
+                                thumbnailReader.UpdateCurrentFrame((float)importItem.Frameposition);
                                 thumbnailReader.SetThumbnail(importItem.Frameposition);
                                 System.Windows.Application.Current.Dispatcher.BeginInvoke(contentUpdateAction, DispatcherPriority.ContextIdle, contentItem, thumbnailReader);
                             }
@@ -1080,7 +1082,7 @@ namespace Modules.UI.Importing
                             if (!item.IsProRes)
                             {
                                 MediaContentReader contentReader = new MediaContentReader(item.FileLocation);
-                                contentReader.UpdateCurrentFrame(item.Frameposition);
+                                contentReader.UpdateCurrentFrame((float)item.Frameposition);
                                 contentReader.SetThumbnail(item.Frameposition);
                                 currentDispatcher.Invoke(contentUpdateAction, item, contentReader);
                             }

@@ -17,5 +17,7 @@ namespace Components.UI.VideoControls.Interfaces
         V6,
         V7,
         V8,
+        // 022's name of the main layer.
+        A = main,
     }
 }

@@ -79,6 +79,7 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
 				if (value == _AudioRowNum) return;
 				_AudioRowNum = value;
 				NotifyPropertyChanged(nameof(AudioRowNum));
+				AudioRowNumChanged?.Invoke(this, System.EventArgs.Empty);
 			}
 		}
 
@@ -120,5 +121,25 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
 		}
 
 		#endregion //multiplexer properties
+
+		/// <summary>
+		/// Raised when the window's audio row changes (its audio slider follows another mixer row).
+		/// </summary>
+		public event System.EventHandler AudioRowNumChanged;
+
+		/// <summary>
+		/// What kind of source the window shows (a camera shading view, or any other); the
+		/// window's own state, not bound to the engine.
+		/// </summary>
+		public VideoSourceDesc.SourceType Type { get; set; }
+
+		/// <summary>
+		/// A plain click on the window: the panel that configures its source, when one is open,
+		/// becomes the one selected.
+		/// </summary>
+		public void HandleImplicitControls()
+		{
+			WindowSettings?.InputConfigPanel?.SelectOnlyMeImplicit();
+		}
 	}
 }

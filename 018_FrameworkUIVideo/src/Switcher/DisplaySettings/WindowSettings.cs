@@ -323,7 +323,14 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
 		{
 			None,
 			AudioMixer,
-			Analog
+			Analog,
+			// A slider of a mixer output or bus (022 sets the level of the preview's logical
+			// output).
+			DestinationOrBus,
+			// 022's names: the preview's own mixer input, and a mixer output.
+			VideoInput = AudioMixer,
+			INPUT = AudioMixer,
+			OUTPUT = DestinationOrBus
 		}
 
 		private AudioSliderType _SupportsAudioSlider;
@@ -337,6 +344,78 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
 				_SupportsAudioSlider = value;
 				NotifyPropertyChanged(nameof(SupportsAudioSlider));
 			}
+		}
+
+		private bool _IsDraggingAudioSlider;
+		private bool _IsMousingDown;
+		private double _AudioSliderDbVisual;
+
+		/// <summary>
+		/// The audio slider drawn over the preview is being dragged (the switcher window's mouse
+		/// handling tells it).
+		/// </summary>
+		public bool IsDraggingAudioSlider
+		{
+			get { return _IsDraggingAudioSlider; }
+			set
+			{
+				if (value == _IsDraggingAudioSlider) return;
+				_IsDraggingAudioSlider = value;
+				NotifyPropertyChanged(nameof(IsDraggingAudioSlider));
+			}
+		}
+
+		/// <summary>A mouse button went down on the window and is still down.</summary>
+		public bool IsMousingDown
+		{
+			get { return _IsMousingDown; }
+			set
+			{
+				if (value == _IsMousingDown) return;
+				_IsMousingDown = value;
+				NotifyPropertyChanged(nameof(IsMousingDown));
+			}
+		}
+
+		/// <summary>
+		/// Where the iso window shown in this preview lies (empty while none is shown).
+		/// </summary>
+		public System.Windows.Rect IsoWindowRect { get; set; } = System.Windows.Rect.Empty;
+
+		/// <summary>
+		/// The panel that configures the source this window shows, when one is open for it.
+		/// </summary>
+		public Components.UI.Services.Interfaces.Entities.IInputConfigPanel InputConfigPanel { get; set; }
+
+		/// <summary>
+		/// Raised when the slider is moved to another level (AudioSliderDbVisual is set).
+		/// </summary>
+		public event System.EventHandler AudioSliderDbChanged;
+
+		/// <summary>
+		/// The level (dB) the audio slider shows; setting it (moving the slider) raises
+		/// AudioSliderDbChanged, so the mixer takes the level.
+		/// </summary>
+		public double AudioSliderDbVisual
+		{
+			get { return _AudioSliderDbVisual; }
+			set
+			{
+				if (value == _AudioSliderDbVisual) return;
+				_AudioSliderDbVisual = value;
+				NotifyPropertyChanged(nameof(AudioSliderDbVisual));
+				AudioSliderDbChanged?.Invoke(this, System.EventArgs.Empty);
+			}
+		}
+
+		/// <summary>
+		/// Shows the mixer's level (dB) on the slider without handing it back to the mixer.
+		/// </summary>
+		public void UpdateAudioSliderDbVisual(double levelDb)
+		{
+			if (levelDb == _AudioSliderDbVisual) return;
+			_AudioSliderDbVisual = levelDb;
+			NotifyPropertyChanged(nameof(AudioSliderDbVisual));
 		}
 
 		/// <summary>How the colour picker's cursor is drawn (010 hides it while a colour is picked).</summary>

@@ -20,6 +20,16 @@ namespace Components.UI.Services.Interfaces.Constants
         /// combined.
         /// </summary>
         Video = 0x0010000,
-        Audio = 0x0020000
+        Audio = 0x0020000,
+
+        /// <summary>
+        /// What 022 lets a source be used for: a media player's output, a media player that takes
+        /// imported media, a multiviewer box, a key source, a button of the panel.
+        /// </summary>
+        Media = 0x0040000,
+        ingest = 0x0080000,
+        Muliviewer = 0x0100000,
+        Keyable = 0x0200000,
+        ButtonPanel = 0x0400000
     }
 }

@@ -9,6 +9,9 @@ namespace Components.UI.Services.Interfaces.Entities
         Column,
         Program,
         Preview,
-        Clean
+        Clean,
+        // No source found (022's output grab starts so), and 022's name of the clean feed.
+        Unknown,
+        ProgramClean = Clean
     }
 }

@@ -13,7 +13,13 @@ namespace Components.UI.Services.Interfaces.Entities
         ProcessingComplete, //queued, cleaning up
         Complete,
         Failed,
-        Canceled
+        Canceled,
+        // The names 022's media import gives these states.
+        Unknown = Waiting,
+        Working = Processing,
+        Completed = Complete,
+        Cancelling = Canceled,
+        Error = Failed
     }
 
     public interface IImportableItem

@@ -72,6 +72,8 @@ namespace Components.UI.Switcher.Interfaces.Constants
         MixEffect = Simulated,
         Modular,
         Compact,
+        // An outside switcher whose tally the product follows (022's tally columns).
+        TalliedProTarga,
     }
 
     /// <summary>What the effects row (FX/MIX) of a pane configures.</summary>
@@ -83,6 +85,14 @@ namespace Components.UI.Switcher.Interfaces.Constants
         Keyer,
         DualKeyer,
         LiveSet,
+        // A multiview of the inputs, and every input configured on its own (022's panes allow
+        // this mode).
+        Multiview,
+        PerInput,
+        // 022's names: the mix (background) effects, the live set's zoom and the multiview.
+        Mix = Background,
+        ZOOM = LiveSet,
+        MV = Multiview,
     }
 
     /// <summary>Direction of a t-bar as reported by the engine.</summary>
@@ -104,6 +114,12 @@ namespace Components.UI.Switcher.Interfaces.Constants
         ME,
         LiveSet,
         HLC100,
+        // No view, and the control surface's first and second expanded views (022's TCS panel);
+        // MixEffect is 022's name of ME.
+        None,
+        EX,
+        EX2,
+        MixEffect = ME,
     }
 
     /// <summary>
