@@ -24,7 +24,16 @@ namespace Components.UI.Switcher
         BkgdTBarSpd, Dsk1TBarSpd, Dsk2TBarSpd, Dsk3TBarSpd, Dsk4TBarSpd, FtbTBarSpd,
         Dsk1UpdateWithTransition, Dsk2UpdateWithTransition, Dsk3UpdateWithTransition, Dsk4UpdateWithTransition,
         // A DDR's field offset (027 reads which player is active from it).
-        FieldOffsetRound
+        FieldOffsetRound,
+        // The control-surface delegates' and the automation's (022) names of the fields above: the
+        // background and keyer t-bar positions, the background speed and the preview source.
+        BkgdTransitionPosition = BkgdTBarPos, KYBD_AToBManualMix_Value = BkgdTBarPos, BKGDTbarValueSign = BkgdTBarPos, BKGDMix_Selected = BkgdTBarPos,
+        DSK1TransitionPosition = Dsk1TBarPos, DSK2TransitionPosition = Dsk2TBarPos, DSK3TransitionPosition = Dsk3TBarPos, DSK4TransitionPosition = Dsk4TBarPos,
+        DSKTBarPos_1 = Dsk1TBarPos, DSKTBarPos_2 = Dsk2TBarPos, DSKTBarPos_3 = Dsk3TBarPos, DSKTBarPos_4 = Dsk4TBarPos,
+        KYBD_DSKMan1Pos_Value = Dsk1TBarPos, KYBD_DSKMan2Pos_Value = Dsk2TBarPos, KYBD_DSKMan3Pos_Value = Dsk3TBarPos, KYBD_DSKMan4Pos_Value = Dsk4TBarPos,
+        DSK1TbarValue = Dsk1TBarPos, DSK2TbarValue = Dsk2TBarPos, DSK3TbarValue = Dsk3TBarPos, DSK4TbarValue = Dsk4TBarPos,
+        TBarSpeedDbl = BkgdTBarSpd,
+        SIM_STR_INPUTSOURCE = SourceBSource, OutputName = SourceBSource,
     }
 
     /// <summary>

@@ -25,10 +25,10 @@ namespace Components.UI.Controls
         /// <summary>When each switcher button (by column id) was last pressed, to tell double presses.</summary>
         public static ConcurrentDictionary<string, Stopwatch> SwitcherButtonTime { get; } = new ConcurrentDictionary<string, Stopwatch>();
 
-        /// <summary>The enum's values in declaration order.</summary>
+        /// <summary>The enum's values in order, each once (a value with several names is listed once).</summary>
         public static List<T> EnumToList<T>() where T : struct, Enum
         {
-            return Enum.GetValues(typeof(T)).Cast<T>().ToList();
+            return Enum.GetValues(typeof(T)).Cast<T>().Distinct().ToList();
         }
 
         public static bool IsKeyValuePairDefault<TKey, TValue>(this KeyValuePair<TKey, TValue> pair)

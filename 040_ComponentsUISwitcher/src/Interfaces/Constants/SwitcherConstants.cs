@@ -57,6 +57,41 @@ namespace Components.UI.Switcher.Interfaces.Constants
         IroNode,
         MS_10000_Series,
         Menus,
+        // The names the switcher module (022) gives, by what its code does with the columns:
+        // hardware inputs (the input blocks and banks, the cameras with their PTZ presets and
+        // speeds, the key lists), network inputs (the NDI PTZ and air-panel cameras, the DVE and
+        // background lists), the M/Es (the virtual inputs: the M/E blocks and counts, the columns
+        // a switcher pane takes in, the compositions, the PiPs v1..v8), the previz (the
+        // programmable virtual input), frame buffers, DDRs (the media players and their colours;
+        // a PST is the raw DDR behind one), the previews, black, the audio and external inputs.
+        None = HardwareInput,
+        Inp = HardwareInput, MAIN_BLOCK = HardwareInput, HW = HardwareInput, source = HardwareInput, LiveInput = HardwareInput,
+        CAMERA = HardwareInput, PTZ = HardwareInput, PresetTC = HardwareInput, Playout = HardwareInput,
+        fullChainedLiveMix = HardwareInput, Program = HardwareInput, COL_TYPE_SWITCHERKEYER = HardwareInput,
+        ssrc = Network, PtzF1 = Network, AirPanelToCam = Network, HOST_CAMERA = Network, CMS = Network, PresetTZ = Network,
+        Preview = Network, NetInput = Network, COL_TYPE_SWITCHERDVE = Network, Background = Network, MEClean = Network, IsoInput = Network,
+        Me = VirtualInput, NxMe = VirtualInput, MES = VirtualInput, Mes = VirtualInput, MEEffect = VirtualInput, program_input = VirtualInput,
+        SWITCHERDIRECT = VirtualInput, COL_TYPE_SWITCHERLAYERS = VirtualInput, MixFrame = VirtualInput, Switcher = VirtualInput,
+        MiniPreviewOutput = VirtualInput, Media = VirtualInput, PIP = VirtualInput, MixEffects = VirtualInput, MixEffect = VirtualInput,
+        CG = VirtualInput, component = VirtualInput, Aux = VirtualInput, PlaceHolder = VirtualInput, Video = VirtualInput, MixedEffects = VirtualInput,
+        preview_input = ProgrammableVirtualInput, SuperSource = ProgrammableVirtualInput, MultichromakeyLayer = ProgrammableVirtualInput,
+        Programmable_Input = ProgrammableVirtualInput, Keyer = ProgrammableVirtualInput,
+        Bfr = FrameBuffer, BFR = FrameBuffer, BufferMediaPlayer = FrameBuffer, COL_TYPE_SWITCHERLIST = FrameBuffer, FB = FrameBuffer,
+        memory = FrameBuffer, Buffer = FrameBuffer, VideoBuffer = FrameBuffer, StillStore = FrameBuffer,
+        DSK = DDR, PreviewOutput = DDR, Recorder = DDR, frameBuffer = DDR, StandardInput = DDR, DdrColor = DDR, VTR = DDR, VideoStores = DDR,
+        OldVDR = PhysicalDdr, PST = RawDdr, PVW = Previews, Blk = Other, PGM = Other, AudioChannel = Audio,
+        Dsk = ExternalSource, ExternalInput = ExternalSource,
+        // Kinds of 022 that none of the engine's input types gives, so no column has them.
+        Logo_Transition = Menus + 1,
+        PixelInput,
+        Output,
+        OUTPUT = Output,
+        Effects,
+        GPI,
+        Internal,
+        Recall,
+        StoreAndRecall,
+        SwitcherOperation,
     }
 
     /// <summary>Which switcher input list a column's input number belongs to.</summary>
