@@ -1,6 +1,7 @@
 // Written from its callers: the contracts of the switcher view models and rows.
 using System;
 using System.Collections.Generic;
+using Components.UI.VideoControls.Interfaces;
 namespace Components.UI.Switcher
 {
     /// <summary>A pane's view model as its rows and row options see it.</summary>

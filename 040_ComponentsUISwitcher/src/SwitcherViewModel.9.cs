@@ -345,28 +345,6 @@ public partial class SwitcherViewModel
         }
     }
 
-    /// <summary>
-    /// Moves the T-bars of the layers (named "<switcher>_<layer>", as "v2_background") to the
-    /// values (0 to 1) that a surface or a delegate gives: their T-bars are grabbed, then each
-    /// layer's value shortcut is triggered.
-    /// </summary>
-    public void SetTBar(params KeyValuePair<string, double>[] plist)
-    {
-        SetTBar(plist.Select(layer => layer.Key).ToList(), plist);
-    }
-
-    /// <summary>
-    /// As SetTBar(plist), grabbing the T-bars of every delegated layer of the move.
-    /// </summary>
-    public void SetTBar(List<string> delegates, params KeyValuePair<string, double>[] plist)
-    {
-        GrabTbar(delegates.Select(prefix => prefix.Substring(prefix.IndexOf('_') + 1)).ToList());
-        foreach (KeyValuePair<string, double> layer in plist)
-        {
-            Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(layer.Key + "_value", layer.Value);
-        }
-    }
-
     public void ManualGrabTbar(bool grab = false)
     {
         // Fires only when the grab state really changes, so repeated calls with the same value
