@@ -21,7 +21,6 @@ namespace Modules2.Replay.WPF
 	using Components.UI.WindowedControls;
 	using Framework.Publishing;
 	using Framework.UI;
-	using Framework.UI.Animations;
 	using Framework.UI.Graphics;
 	using Framework.UI.Localization;
 	using Framework.UI.Video;

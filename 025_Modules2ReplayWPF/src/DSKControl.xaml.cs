@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Components.UI.VideoControls;
 using System.Windows.Data;
-using Framework.UI.Converters;
 using System.ComponentModel.Design;
 using System.Windows.Controls.Primitives;
 using System.ComponentModel;

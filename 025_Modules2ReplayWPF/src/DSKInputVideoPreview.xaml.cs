@@ -1,5 +1,4 @@
 using Framework.UI;
-using OutputVideoPane;
 using System.Media;
 using System.Windows;
 using System.Windows.Controls;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Threading;
 
 using Components.UI.Shortcuts;
-using FrameWork.Xml.CLR;
 
 namespace Modules2.Replay.WPF
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using FrameWork.Communication.CLR;
 using FrameWork.Data.CLR;
 
 namespace Modules2.Replay.WPF

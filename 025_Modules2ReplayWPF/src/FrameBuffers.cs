@@ -11,7 +11,6 @@ using Components.UI.Config;
 using Components.UI.FileBrowsers.FileBrowserHelper;
 using Components.UI.Shortcuts;
 using FrameWork.Versions.CLR;
-using FrameWork.Xml.CLR;
 using Framework.UI;
 
 namespace Modules2.Replay.WPF

@@ -3,14 +3,11 @@ using Framework.UI.Video;
 using Framework.UI.Video.AudioMixer;
 using Framework.UI.Video.AutoColor;
 using Components.UI.Ext;
-using Components.UI.PluginCommon;
 using Framework;
-using Framework.Common;
 
 
 using System.Windows;
 using System.Windows.Controls;
-using Framework.UI.Common;
 
 namespace Modules2.Replay.WPF
 {

@@ -1,4 +1,3 @@
-using Modules2.Replay.UI.Preview;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
-using Modules2.Replay.UI.Controls;
 
 namespace Modules2.Replay.WPF
 {

@@ -10,30 +10,23 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media.Animation;
-using Components.UI.Animations;
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.DDR;
-using Components.UI.DragDrop.Media;
 using Components.UI.Ext;
 using Components.UI.FileBrowsers;
 using Components.UI.Macros;
 using Components.UI.PTZ;
 using Components.UI.Publishing;
-using Components.UI.Services.MediaServices;
 using Components.UI.Shortcuts;
 using Components.UI.Styles;
 using Components.UI.VideoControls;
 using FrameWork.Data.CLR;
-using FrameWork.Display.CLR.x64;
 using Framework.UI;
 using Framework.UI.Admin;
 using Framework.UI.Graphics;
-using Framework.UI.Graphics.Platform;
 using Framework.UI.Localization;
-using Modules2.ListMedia.WPF;
 using Modules2.Replay.WPF;
-using Modules2.Replay.WPF.Properties;
 
 namespace Modules2.Replay.WPF
 {

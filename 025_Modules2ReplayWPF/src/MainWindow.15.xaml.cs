@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Xml.Linq;
-using Framework.UI.Converters;
 using Framework.UI.Video;
 using Framework.UI.Video.Switcher;
 using Framework.UI.Video.External;

@@ -14,12 +14,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 
 using Modules2.ListMedia;
-using Modules2.ListMedia.ViewModels;
-using Modules2.ListMedia.VisualElements;
-using Modules2.MediaDatabase;
-using Modules2.Replay.Server;
-using Modules2.Widgets;
-using Modules2.Widgets.Renderer;
 
 using Components.UI.Config;
 using Components.UI.Controls;

@@ -18,10 +18,8 @@ using System.Reflection.PortableExecutable;
 
 using Framework.UI;
 using Framework.UI.Admin;
-using Framework.UI.Controls;
 using Framework.UI.Localization;
 
-using Framework.Communication;
 
 using SW = System.Windows;
 using Window = System.Windows.Window;
@@ -29,7 +27,6 @@ using Shortcuts = Components.UI.Shortcuts.Shortcuts;
 using TextBox = System.Windows.Controls.TextBox;
 using MessageBox = System.Windows.MessageBox;
 using MessageBoxButton = System.Windows.MessageBoxButton;
-using MediaModule = Modules2.ListMedia.Media;
 using WpfKeyboard = System.Windows.Input.Keyboard;
 
 using Components.UI.Config;
@@ -41,7 +38,6 @@ using Components.UI.WindowedControls;
 using Components.UI.FileBrowsers;
 using Components.UI.Styles;
 using Components.UI.DDR;
-using Components.UI.Store;
 using Components.UI.Services;
 using Components.UI.Publishing;
 using Components.UI.Ext;
@@ -51,19 +47,13 @@ using FrameWork.Display;
 
 using FrameWork.Versions;
 
-using Utilities.SmallTimer;
 
 using Modules2.Replay.WPF.Utilities;
 using Modules2.Replay.WPF.UndoRedo;
 
-using Framework.Communication.Comm_;
-using Framework.Data.DotNetObjDataLink;
 using Framework.Publishing;
 using Framework.Publishing.Descriptors;
-using Framework.Data.SyncDB_;
 using Components.UI.Config.Config2;
-using Components.UI.Styles.Helpers;
-using AmpsAPIDotNET;
 
 namespace Modules2.Replay.WPF
 {

@@ -14,17 +14,12 @@ using Components.UI.Controls;
 using Components.UI.Styles;
 using Components.UI.FileBrowsers;
 
-using CV = Components.UI.VideoControls.CuePoint_Collection.CuePoint;
 
-using Framework.Utilities.Data;
 using Framework.UI.Localization;
 using System.ComponentModel;
 using System.Linq;
 using Framework.UI;
-using Components.UI.PreRoll;
 using Components.UI.WindowedControls;
-using Framework.FrameBuffers;
-using Framework.Containers;
 using Math = System.Math;
 
 namespace Modules2.Replay.WPF

@@ -4,7 +4,6 @@ using Components.UI.Controls;
 using Components.UI.Macros;
 using Components.UI.Shortcuts;
 using Components.UI.VideoControls;
-using Framework.Data;
 using Framework.UI;
 using Newtonsoft.Json;
 using System;

@@ -20,28 +20,18 @@ using FrameWork;
 using Framework.Versions;
 using Framework.UI.Localization;
 using FrameWork.Display.CLR;
-using FrameWork.Communication.CLR;
-using FrameWork.Win32Utilities.CLR;
 
 using Components.UI.Controls;
 using Components.UI.Config;
 using Components.UI.Ext;
 using Components.UI.Macros;
 using Components.UI.VideoControls;
-using Components.UI.CenteredPopups;
 using Components.UI.FileBrowsers;
 using Components.UI.Shortcuts;
-using Components.Repositories;
-using Components.Services;
 
-using Modules2.ListMedia.Models;
 using Modules2.Replay.WPF.Controls;
-using Modules2.Replay.WPF.Commands;
-using Modules2.Replay.WPF.PlayLists;
-using Modules2.Replay.WPF.Settings;
 using Modules2.Replay.WPF.ViewModels;
 using Modules2.Replay.WPF.Workspaces;
-using Modules2.Replay.WPF.Controls.TimecodeUserControl;
 
 namespace Modules2.Replay.WPF
 {

@@ -1,4 +1,3 @@
-using Framework.Data;
 using Framework.UI;
 using Framework.UI.Video;
 using Components.UI.Shortcuts;

@@ -11,43 +11,29 @@ using Framework.UI.Localization;
 
 using Framework.UI;
 using Framework.UI.Admin;
-using Framework.UI.Controllers.Audio;
-using Framework.UI.Presenters;
-using Framework.UI.TimeEditors;
 using Framework.Versions;
 
 using Components.UI;
 using Components.UI.Shortcuts;
 using Components.UI.Ext;
-using Components.UI.Calculators;
 using Components.UI.DDR;
 using Components.UI.Controls;
 using Components.UI.Macros;
 using Components.UI.FileBrowsers;
 using Components.UI.Services;
 using Components.UI.WindowedControls;
-using Components.UI.Audio;
 using Components.UI.Styles;
 using Components.UI.Config;
 using Components.UI.Publishing;
 using Framework.Publishing;
-using Framework.UI.Publishing;
-using Framework.UI.Slates;
-using Framework.UI.Ext;
 
 using Modules2.ListMedia;
 
 using Drawing = System.Drawing;
 using Forms = System.Windows.Forms;
 
-using Ndi = Processing.Ndi;
 
-using VideoPreview = Framework.UI.VideoPreview;
-using DSKInputVideoPreview = Components.UI.VideoControls.DSKVideoPreview;
-using OutputVideoPreview = Components.UI.VideoControls.OutputVideoPreview;
-using HUDSettingsWindow = Components.UI.VideoControls.HUDSettingsWindow;
 
-using Identity = Framework.Versions.Identity;
 
 namespace Modules2.Replay.WPF
 {

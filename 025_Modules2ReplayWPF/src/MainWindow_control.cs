@@ -22,21 +22,12 @@ using Components.UI.Shortcuts;
 using Components.UI.Macros;
 using Modules2.Replay.WPF;
 using Components.UI.Config;
-using FrameworkDisplay;
-using Components.UI.Config.Showfile;
-using Components.UI.Config.Showfile.Utilities;
-using Components.UI.Config.Showfile.Components;
 
-using Components.UI.Config.Control;
-using Components.UI.Config.Control.Video;
 using Framework.UI.Video;
-using Framework.Communications;
 using FrameWork.Versions.CLR;
 using FrameWork.Data.CLR;
 using Framework.UI.Admin;
 using System.Text.RegularExpressions;
-using DDR.Modules2.Replay.WPF;
-using ListMediaControl;
 using Framework.UI.Localization;
 
 namespace Modules2.Replay.WPF

@@ -19,7 +19,6 @@ using FrameWork.Win32Utilities;
 
 using System.Collections;
 
-using BlackmagicMacrosPlugin;
 
 using Components.UI.Config;
 using Components.UI.FileBrowsers;
@@ -39,16 +38,13 @@ using Framework.UI.Localization;
 
 using Google.ProtocolBuffers;
 
-using Processing.Ndi.Lib;
 
-using Utilities.ProtocolBuffers;
 
 using System.Collections.ObjectModel;
 using System.Data;
 
 using System.Windows.Media;
 
-using BlackmagicSoftware.Controllers;
 
 using Components.UI;
 using Components.UI.Controls;
@@ -59,15 +55,11 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 
 using Framework.UI;
-using Framework.UI.Parsing;
 using Framework.UI.Video;
 
 using Newtonsoft.Json;
 
-using FrameWork.Data.CLR.inputs;
 
-using System.ComponentModel.Composition;
-using System.ComponentModel.Composition.Hosting;
 using System.Windows.Threading;
 
 using Google.ProtocolBuffers.Descriptors;

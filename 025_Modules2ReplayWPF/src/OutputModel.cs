@@ -1,6 +1,5 @@
 using Components.UI.Config;
 using Components.UI.Shortcuts;
-using Framework.UI.Components;
 using Framework.UI.Video;
 using System;
 using System.ComponentModel;

@@ -5,7 +5,6 @@ using System.Xml.Linq;
 
 using FrameWork.Communication3.CLR;
 using Framework.UI;
-using Framework.UI.Services;
 
 namespace Modules2.Replay.WPF
 {

@@ -3,9 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
-using Components.UI.VideoControl;
 using System.ComponentModel.Design;
-using Components.UI.ExtendedDisplay;
 using Components.UI.Macros;
 
 namespace Modules2.Replay.WPF

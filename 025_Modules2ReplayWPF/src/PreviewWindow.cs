@@ -1,7 +1,6 @@
 using Components.UI.Config;
 using Components.UI.Styles;
 using Framework.UI;
-using Framework.UI.Converters;
 using Framework.UI.Graphics;
 using Framework.UI.Video;
 using Framework.UI.Video.AutoColor;

@@ -16,7 +16,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Components.UI.Controls;
 using Components.UI.Shortcuts;
-using static Components.UI.Controls.MouseCaptureHandler;
 using Window = System.Windows.Window;
 using System.Windows.Controls.Primitives;
 using System.Runtime.CompilerServices;

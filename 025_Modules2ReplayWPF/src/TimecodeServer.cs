@@ -8,7 +8,6 @@ using FrameWork.Communication3.CLR;
 using Framework.UI;
 
 using Components.UI.Config;
-using Framework.UI.Services;
 
 namespace Modules2.Replay.WPF
 {

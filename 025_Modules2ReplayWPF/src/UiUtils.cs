@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using Framework.UI;
-using Framework.UI.Converters;
 using Framework.UI.Graphics;
 
 namespace Modules2.Replay.WPF

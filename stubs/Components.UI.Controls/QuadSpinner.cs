@@ -33,6 +33,8 @@ namespace Components.UI.Controls
 
         private readonly Dictionary<DependencyProperty, double> m_defaults = new Dictionary<DependencyProperty, double>();
 
+        public event EventHandler StartedEditing;
+
         public event EventHandler FinishedEditing;
 
         public double XValue

@@ -8,11 +8,8 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Components.UI.Controls;
 using Components.UI.PTZ.Constants;
-using Components.UI.PTZ.ViewModels;
 using Components.UI.Shortcuts;
 using Components.UI.VideoControls.PresetDock;
-using FrameWork.Data.PTZ.config;
-using Modules2.Replay.PTZ;
 using Newtonsoft.Json.Linq;
 using Utilities;
 

@@ -5,7 +5,6 @@ using Components.UI.Shortcuts;
 using Framework.UI;
 using Framework.UI.Localization;
 using Framework.UI.Video;
-using Modules2.Replay.WPF.PTZ.config;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

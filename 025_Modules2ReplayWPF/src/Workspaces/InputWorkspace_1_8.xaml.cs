@@ -2,10 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Framework.Data;
-using Framework.Diagnostics.Logging;
-using Framework.UI.Annotations;
-using Framework.UI.Services;
 using Modules2.Replay.WPF;
 using Modules2.Replay.WPF.Workspaces;
 
