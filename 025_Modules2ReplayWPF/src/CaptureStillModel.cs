@@ -3,6 +3,7 @@ using Framework.UI;
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
+using Config2 = Components.UI.Config.Config2;
 
 namespace Modules2.Replay.WPF
 {

@@ -7,6 +7,8 @@ using System.Collections.Specialized;
 using Components.UI.Config;
 
 using Components.UI.FileBrowsers;
+using Config2 = Components.UI.Config.Config2;
+using FileBrowserHelper = Components.UI.FileBrowsers.FileBrowserHelper;
 
 namespace Modules2.Replay.WPF
 {

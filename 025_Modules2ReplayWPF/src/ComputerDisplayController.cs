@@ -1,4 +1,5 @@
 using System.Xml.Linq;
+using Components.UI.VideoControls;
 
 namespace Modules2.Replay.WPF
 {

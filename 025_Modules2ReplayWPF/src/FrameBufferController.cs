@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Threading;
 using System.Xml.Linq;
+using Components.UI.VideoControls;
 using FrameWork.Data.CLR;
 
 namespace Modules2.Replay.WPF

@@ -168,11 +168,11 @@ namespace Modules2.Replay.WPF
                 return pbs;
             }
         }
-        public CombineVideo.Configuration CombineVideoConfiguration
+        public Framework.UI.Video.CombineVideo.Configuration CombineVideoConfiguration
         {
             get
             {
-                CombineVideo.Configuration cvc = null;
+                Framework.UI.Video.CombineVideo.Configuration cvc = null;
                 return cvc;
             }
         }

@@ -3,6 +3,7 @@ using Framework.UI.Admin;
 using Components.UI.Ext;
 using Components.UI.FileBrowsers;
 using Components.UI.FileBrowsers.FileBrowserHelper;
+using static Components.UI.Config.DirectoryProperties;
 using Components.UI.Controls;
 using Components.UI.Styles;
 using Components.UI.VideoControls;
@@ -44,6 +45,7 @@ using ColorConverter = System.Windows.Media.ColorConverter;
 using Image = System.Windows.Controls.Image;
 using System.Linq.Expressions;
 using System.ComponentModel.Design;
+using Components.UI.RemoteCapture;
 
 
 namespace Modules2.Replay.WPF

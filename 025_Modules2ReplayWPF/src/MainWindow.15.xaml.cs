@@ -22,20 +22,12 @@ using Components.UI.Ext;
 using Components.UI.Macros;
 using Components.UI.Config;
 using Components.UI.Shortcuts;
+using Components.UI.RemoteCapture;
 
 namespace Modules2.Replay.WPF
 {
     public partial class MainWindow : Window, INotifyPropertyChanged, ControlsHelper.IHasSwitcherHwnd, IMacroVarsDatalink, IDisposable
     {
-        public static readonly DependencyProperty HasTagsExportProperty = DependencyProperty.Register("HasTagsExport", typeof(bool), typeof(MainWindow));
-        /// <summary>
-        /// Gets or sets whether rendering of Clip angle previews is enabled.
-        /// </summary>
-        public static readonly DependencyProperty RenderClipAnglePreviewsProperty = DependencyProperty.Register("RenderClipAnglePreviews",
-                                                                                                         typeof(bool),
-                                                                                                         typeof(MainWindow),
-                                                                                                         new UIPropertyMetadata(new PropertyChangedCallback(OnRenderClipAnglePreviewsChanged)));
-
         public bool HasTagsExport
         {
             get { return (bool)GetValue(HasTagsExportProperty); }

@@ -49,6 +49,9 @@ namespace Modules2.Replay.WPF
 		public static readonly DependencyProperty HasTagsExportProperty =
 			DependencyProperty.Register("HasTagsExport", typeof(bool), typeof(MainWindow), new PropertyMetadata(false));
 
+		/// <summary>
+		/// Gets or sets whether rendering of Clip angle previews is enabled.
+		/// </summary>
 		public static readonly DependencyProperty RenderClipAnglePreviewsProperty =
 			DependencyProperty.Register("RenderClipAnglePreviews", typeof(bool), typeof(MainWindow), new UIPropertyMetadata(true, OnRenderClipAnglePreviewsChanged));
 

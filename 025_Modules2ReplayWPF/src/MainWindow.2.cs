@@ -28,6 +28,7 @@ using Framework.UI;
 using Framework.UI.Admin;
 using Framework.UI.Graphics;
 using Modules2.Replay.WPF.Workspaces;
+using Components.UI.Ext;
 
 namespace Modules2.Replay.WPF
 {

@@ -55,6 +55,7 @@ namespace Modules2.Replay.WPF
     using Components.UI.Controls;
     using Components.UI.DDR;
     using Components.UI.Ext;
+    using Config2 = Components.UI.Config.Config2;
     using Components.UI.Ext.Controls;
     using Components.UI.FileBrowsers;
     using Components.UI.Macros;

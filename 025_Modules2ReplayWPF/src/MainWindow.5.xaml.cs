@@ -18,6 +18,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using Framework.UI.Video;
 using System.IO;
+using Components.UI.Ext;
 
 #endregion using ----------------------------------------------------------------
 

@@ -1,5 +1,6 @@
 using Components.UI.Controls;
 using Components.UI.Config;
+using static Components.UI.Controls.ControlsHelper;
 using Components.UI.DDR.Models;
 using Components.UI.FileBrowsers;
 using Components.UI.Macros;
@@ -49,6 +50,7 @@ using System.Xml.XPath;
 using System.Windows.Documents;
 using System.Security.Policy;
 using Path = System.Windows.Shapes.Path;
+using Components.UI.RemoteCapture;
 
 namespace Modules2.Replay.WPF
 {
@@ -270,7 +272,7 @@ namespace Modules2.Replay.WPF
         internal System.Windows.Shapes.Path Loop_icon_Off;
         internal MainTransitionControl MainFXControls;
         internal OverlayControl Program_DSK;
-        internal Components.UI.Controls.GridSplitter Tags_GrisSplitter;
+        internal System.Windows.Controls.GridSplitter Tags_GrisSplitter;
         internal System.Windows.Controls.Grid ClipList_Wrapper_Grid;
         internal System.Windows.Controls.Grid ClipList_Transport_Grid;
         internal System.Windows.Controls.Grid Transport_grid;
@@ -361,8 +363,8 @@ namespace Modules2.Replay.WPF
         internal System.Windows.Controls.CheckBox MusicTrack_EnabledCheck;
         internal System.Windows.Controls.Grid TextField_MusicButton_grid;
         internal System.Windows.Controls.StackPanel Duration_Stack;
-        internal Components.UI.Controls.TimeCodeTextBlock MusicDurTCD;
-        internal Components.UI.Controls.ActionComboBox SelectMusicComboBox;
+        internal Modules2.Replay.WPF.TimeCodeTextBlock MusicDurTCD;
+        internal Modules2.Replay.WPF.ActionComboBox SelectMusicComboBox;
         internal Components.UI.Styles.OnyxToggleButton MusicNote_toggle;
         internal System.Windows.Controls.Primitives.Popup MusicConfig_popup;
         internal System.Windows.Shapes.Rectangle outer_window2_Copy;
@@ -412,9 +414,9 @@ namespace Modules2.Replay.WPF
         internal Components.UI.Styles.OnyxToggleButton A_B_Button;
         internal System.Windows.Controls.StackPanel Speed_stack;
         internal System.Windows.Controls.StackPanel Dashboard_Button_Stack;
-        internal Components.UI.Controls.GridSplitter ClipsList_GridSplitter;
-        internal Components.UI.Controls.GridSplitter PlayList_GridSplitter;
-        internal Components.UI.Controls.GridSplitter Tags_GridSplitter;
+        internal System.Windows.Controls.GridSplitter ClipsList_GridSplitter;
+        internal System.Windows.Controls.GridSplitter PlayList_GridSplitter;
+        internal System.Windows.Controls.GridSplitter Tags_GridSplitter;
         internal System.Windows.Controls.Primitives.Popup TimecodeConfig_popup;
         internal System.Windows.Controls.Grid TimecodeConfig_grid;
         internal System.Windows.Controls.Border TimecodeConfigBottomHeaderBG;
@@ -455,7 +457,7 @@ namespace Modules2.Replay.WPF
         internal System.Windows.Controls.StackPanel LTCOffsetPanel;
         internal System.Windows.Controls.Grid LTCOffsetGrid;
         internal System.Windows.Controls.Border OuterBorder;
-        internal Components.UI.DDR.Views.DoubleClickPopup Output_Config_popup;
+        internal Modules2.Replay.WPF.DoubleClickPopup Output_Config_popup;
         internal System.Windows.Controls.Grid Output_Grid;
         internal System.Windows.Controls.Border Tab_Color_Stripe;
         internal System.Windows.Controls.Border Top_Header_BG2;
@@ -568,7 +570,7 @@ namespace Modules2.Replay.WPF
         internal System.Windows.Controls.Grid Filename_textbox2;
         internal System.Windows.Controls.TextBox Filename_textbox3;
         internal Components.UI.Styles.OnyxButton GrabConfig_Close;
-        internal Components.UI.DDR.Views.DoubleClickPopup Input1_Config_popup;
+        internal Modules2.Replay.WPF.DoubleClickPopup Input1_Config_popup;
         internal System.Windows.Controls.Grid Cam_1_Config_grid;
         internal System.Windows.Controls.Border Top_Header_BG2_;
         internal System.Windows.Controls.Border Bottom_Header_BG2_;
@@ -653,7 +655,7 @@ namespace Modules2.Replay.WPF
         internal Components.UI.VideoControls.Procamp2 TheProcampControl;
         internal System.Windows.Controls.Border Tab_Color_Border;
         internal System.Windows.Controls.Border WindowBorder;
-        internal Components.UI.DDR.Views.DoubleClickPopup NetInput_Config_popup;
+        internal Modules2.Replay.WPF.DoubleClickPopup NetInput_Config_popup;
 
         PreviewWindowModel[] m_DSKPreviewModels;
         /// <summary>

@@ -5,6 +5,7 @@ using System;
 using System.ComponentModel;
 using System.Xml.Linq;
 using static Components.UI.Shortcuts.Shortcuts;
+using Config2 = Components.UI.Config.Config2;
 
 namespace Modules2.Replay.WPF
 {

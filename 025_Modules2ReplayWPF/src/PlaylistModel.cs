@@ -9,6 +9,7 @@ using Components.UI.Config;
 using Components.UI.Config.Config2;
 using Components.UI.FileBrowsers;
 using Components.UI.Ext;
+using FileBrowserHelper = Components.UI.FileBrowsers.FileBrowserHelper;
 
 namespace Modules2.Replay.WPF
 {

@@ -12,6 +12,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml.Linq;
+using Components.UI.VideoControls;
 using static Framework.UI.NetUtilities;
 using Application = System.Windows.Application;
 

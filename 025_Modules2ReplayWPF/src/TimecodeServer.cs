@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
+using Components.UI.VideoControls;
 
 using FrameWork.Communication3.CLR;
 using Framework.UI;

@@ -11,7 +11,6 @@ using Components.UI.PTZ.Constants;
 using Components.UI.Shortcuts;
 using Components.UI.VideoControls.PresetDock;
 using Newtonsoft.Json.Linq;
-using Utilities;
 
 namespace Modules2.Replay.WPF.PTZ
 {

@@ -1,0 +1,168 @@
+using System;
+using System.Threading;
+using Components.UI.Config;
+using Config2 = Components.UI.Config.Config2;
+
+namespace Modules2.Replay.WPF
+{
+    /// <summary>
+    /// Watches the free space of the session's drives while the replay runs: the drive with the
+    /// least room counts. IsFull turns on when it has less than FullThresholdBytes left (the model
+    /// then stops recording); while recording (EstimateTimeRemaining) the rate at which the space
+    /// goes gives the recording time left.
+    /// </summary>
+    public class DiskSpaceMonitor : ObservableObject, IDisposable
+    {
+        /// <summary>
+        /// Less free space than this on a session drive counts as full (2 GB).
+        /// </summary>
+        public const ulong FullThresholdBytes = 2UL * 1024 * 1024 * 1024;
+
+        private static readonly TimeSpan CheckInterval = TimeSpan.FromSeconds(5);
+
+        private readonly object m_Lock = new object();
+        private Config2.Show m_Show;
+        private Timer m_Timer;
+        private bool m_IsFull;
+        private bool m_EstimateTimeRemaining;
+        private ulong m_FreeBytes = ulong.MaxValue;
+        private TimeSpan m_TimeRemaining = TimeSpan.Zero;
+        private ulong m_LastFreeBytes;
+        private DateTime m_LastCheck;
+
+        /// <summary>
+        /// Starts watching the show's drives, checking at once and then every few seconds.
+        /// </summary>
+        public void Start(Config2.Show show)
+        {
+            lock (m_Lock)
+            {
+                m_Show = show;
+                m_Timer?.Dispose();
+                m_Timer = show != null ? new Timer(state => Check(), null, TimeSpan.Zero, CheckInterval) : null;
+            }
+        }
+
+        public void Dispose()
+        {
+            lock (m_Lock)
+            {
+                m_Timer?.Dispose();
+                m_Timer = null;
+            }
+        }
+
+        public bool IsFull
+        {
+            get { return m_IsFull; }
+            private set
+            {
+                if (m_IsFull == value)
+                    return;
+                m_IsFull = value;
+                OnPropertyChanged("IsFull");
+            }
+        }
+
+        /// <summary>
+        /// On while recording: the time left is estimated from how fast the space goes.
+        /// </summary>
+        public bool EstimateTimeRemaining
+        {
+            get { return m_EstimateTimeRemaining; }
+            set
+            {
+                if (m_EstimateTimeRemaining == value)
+                    return;
+                m_EstimateTimeRemaining = value;
+                m_LastCheck = DateTime.MinValue;
+                if (!value)
+                    TimeRemaining = TimeSpan.Zero;
+                OnPropertyChanged("EstimateTimeRemaining");
+            }
+        }
+
+        /// <summary>
+        /// The free bytes on the session drive with the least room.
+        /// </summary>
+        public ulong FreeBytes
+        {
+            get { return m_FreeBytes; }
+            private set
+            {
+                if (m_FreeBytes == value)
+                    return;
+                m_FreeBytes = value;
+                OnPropertyChanged("FreeBytes");
+                OnPropertyChanged("SpaceLeft");
+            }
+        }
+
+        /// <summary>
+        /// The free space as text, in gigabytes.
+        /// </summary>
+        public string SpaceLeft
+        {
+            get { return m_FreeBytes == ulong.MaxValue ? string.Empty : string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.0} GB", m_FreeBytes / (1024.0 * 1024.0 * 1024.0)); }
+        }
+
+        public TimeSpan TimeRemaining
+        {
+            get { return m_TimeRemaining; }
+            private set
+            {
+                if (m_TimeRemaining == value)
+                    return;
+                m_TimeRemaining = value;
+                OnPropertyChanged("TimeRemaining");
+            }
+        }
+
+        /// <summary>
+        /// Reads the free space of every mounted session drive and updates the state.
+        /// </summary>
+        public void Check()
+        {
+            Config2.Show show = m_Show;
+            if (show == null)
+                return;
+
+            ulong least = ulong.MaxValue;
+            for (int drive = 0; drive < show.DriveCount; drive++)
+            {
+                string path = show.GetSessionPathOnDrive(drive);
+                if (string.IsNullOrEmpty(path))
+                    continue;
+                try
+                {
+                    least = Math.Min(least, DiskSpaceChecker.BytesOnDriveForPath(path));
+                }
+                catch (Exception)
+                {
+                    // A drive that cannot be read is left out of this check.
+                }
+            }
+            if (least == ulong.MaxValue)
+                return;
+
+            DateTime now = DateTime.UtcNow;
+            if (m_EstimateTimeRemaining)
+            {
+                if (m_LastCheck != DateTime.MinValue && m_LastFreeBytes > least)
+                {
+                    double bytesPerSecond = (m_LastFreeBytes - least) / (now - m_LastCheck).TotalSeconds;
+                    if (bytesPerSecond > 0)
+                    {
+                        double usable = least > FullThresholdBytes ? least - FullThresholdBytes : 0;
+                        TimeRemaining = TimeSpan.FromSeconds(usable / bytesPerSecond);
+                    }
+                }
+                m_LastCheck = now;
+                m_LastFreeBytes = least;
+            }
+
+            FreeBytes = least;
+            IsFull = least < FullThresholdBytes;
+        }
+    }
+}
