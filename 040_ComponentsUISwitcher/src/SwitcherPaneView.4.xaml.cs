@@ -6,35 +6,22 @@ using System.Windows.Automation.Peers;
 using System.Linq;
 using Framework.UI;
 using Framework.UI.Video;
-using Framework.UI.Msg;
 using Components.UI;
-using Components.UI.Bus;
 using Components.UI.FileBrowsers;
 using Components.UI.LiveSetControls;
 using Components.UI.Switcher.Entities;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Interfaces.Models;
-using Components.UI.Switcher.Interfaces.Providers;
 using Components.UI.Switcher.Interfaces.Views;
-using Components.UI.Switcher.Shortcuts;
-using Components.UI.Switcher.Extensions;
-using Components.UI.Switcher.Helpers;
-using Components.UI.Switcher.Security;
-using Components.UI.Switcher.ViewModels;
 using Components.UI.VideoControls;
 using Components.UI.Shortcuts;
-using Components.UI.ColorPicker;
 using Components.UI.Controls;
 using Components.UI.Config;
 using Components.UI.Services;
-using FrameWork.Win32Utilities.CLR;
 using Components.UI.Styles;
 using Components.UI.WindowedControls;
 using Components.UI.CG;
-using Processing.Ndi.Structs;
-using Processing.Ndi;
-using Framework.UI.Services;
 using Components.UI.WebBrowser;
 
 namespace Components.UI.Switcher
@@ -76,7 +63,7 @@ namespace Components.UI.Switcher
                     // Walking right to left, the first button whose left edge lies left of the
                     // pointer is the one under it; a forward walk would always stop at the first
                     // button.
-                    foreach (var SwitcherButton in ((IViewSwitcherRow)m_RowControls[0]).GetSwitcherButtons().Reverse())
+                    foreach (var SwitcherButton in ((IViewSwitcherRow)m_RowControls[0]).GetSwitcherButtons().AsEnumerable().Reverse())
                     {
                         Point ButtonLocationWithinWindow = ControlsHelper.GetPosition(this, SwitcherButton);
 

@@ -9,9 +9,6 @@ using Components.UI.Switcher.Interfaces.Views;
 using Components.UI.Switcher.Models;
 using Components.UI.VideoControls;
 using Framework.UI;
-using FrameWork.Data.Interop;
-using FrameWork.Data.Interop.Client.Stores;
-using FrameWork.Data.Interop.Models;
 using NeoSmart.AsyncLock;
 using System;
 using System.Linq;
@@ -20,9 +17,10 @@ using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
-using static Components.UI.Switcher.Models.BinViewModel;
 using static Components.UI.Switcher.Switcher;
 using static Components.UI.Switcher.SwitcherPaneData;
+using Components.UI.VideoControls.Interfaces;
+using AsyncAutoResetEvent = Nito.AsyncEx.AsyncAutoResetEvent;
 
 namespace Components.UI.Switcher
 {

@@ -31,5 +31,10 @@ namespace FrameWork.Versions.Base.CLR
         {
             return "";
         }
+
+        public static string GetApplicationPath(ProductCategory category)
+        {
+            return "";
+        }
     }
 }
