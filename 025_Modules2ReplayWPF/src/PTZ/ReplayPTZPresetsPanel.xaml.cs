@@ -11,6 +11,7 @@ using Components.UI.PTZ.Constants;
 using Components.UI.Shortcuts;
 using Components.UI.VideoControls.PresetDock;
 using Newtonsoft.Json.Linq;
+using static FrameWork.Data.PTZ.config;
 
 namespace Modules2.Replay.WPF.PTZ
 {

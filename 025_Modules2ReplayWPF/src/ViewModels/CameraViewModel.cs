@@ -46,7 +46,7 @@ namespace Modules2.Replay.WPF.ViewModels
         double _zoom_speed;
         double _focus_speed;
         double _preset_speed;
-        Modules2.Replay.WPF.PTZ.config.Types.camera_specs _specs;
+        FrameWork.Data.PTZ.config.Types.camera_specs _specs;
         bool _invert_pan;
         bool _invert_tilt;
         bool _invert_zoom;
@@ -60,7 +60,7 @@ namespace Modules2.Replay.WPF.ViewModels
         double _shutter;
         double _iso_gain;
         Config _parent;
-        Modules2.Replay.WPF.PTZ.config.Types.white_balance_enum _wb;
+        FrameWork.Data.PTZ.config.Types.white_balance_enum _wb;
         bool _animating;
 
         DateTime _last_auto_focus_time;
@@ -334,7 +334,7 @@ namespace Modules2.Replay.WPF.ViewModels
                 this.NotifyPropertyChanged("TallyPreview");
             }
         }
-        public Modules2.Replay.WPF.PTZ.config.Types.camera_specs Specs
+        public FrameWork.Data.PTZ.config.Types.camera_specs Specs
         {
             get
             {
@@ -787,7 +787,7 @@ namespace Modules2.Replay.WPF.ViewModels
         }
 
         [VmBinding("Wb")]
-        public Modules2.Replay.WPF.PTZ.config.Types.white_balance_enum WhiteBalance
+        public FrameWork.Data.PTZ.config.Types.white_balance_enum WhiteBalance
         {
             get
             {
@@ -982,7 +982,7 @@ namespace Modules2.Replay.WPF.ViewModels
                 // integer: preset in the bits above 8, speed as a percentage in the low 8 bits.
                 // The percentage is clamped to 0..100, so it never spills into the preset bits.
                 // For example, n = 3 at speed 0.5 gives (3 << 8) | 50 = 768 + 50 = 818.
-                SendCommand(Modules2.Replay.WPF.PTZ.config.Types.command_enum.command_play_hardware_preset, (n << 8) | Math.Max(0, Math.Min(100, (int)(speed * 100))));
+                SendCommand(FrameWork.Data.PTZ.config.Types.command_enum.command_play_hardware_preset, (n << 8) | Math.Max(0, Math.Min(100, (int)(speed * 100))));
             }
             selectedPresetIndex = n;
             UpdateDatalink();
@@ -998,7 +998,7 @@ namespace Modules2.Replay.WPF.ViewModels
             }
             else
             {
-                this.SendCommand(Modules2.Replay.WPF.PTZ.config.Types.command_enum.command_save_to_hardware_preset, n);
+                this.SendCommand(FrameWork.Data.PTZ.config.Types.command_enum.command_save_to_hardware_preset, n);
             }
             // Macros are told about every save, including ones whose slot has no dock page.
             Shortcuts.GetShortcuts().SendShortcutToMacro(ShortcutPrefix + Constants.Commands.SavePreset, n);
@@ -1051,7 +1051,7 @@ namespace Modules2.Replay.WPF.ViewModels
                 {
                     // For the binary protocol, -1 stands for auto mode. Manual mode carries the
                     // current Focus value.
-                    SendCommand(Modules2.Replay.WPF.PTZ.config.Types.command_enum.command_set_focus_mode, value ? -1 : Focus);
+                    SendCommand(FrameWork.Data.PTZ.config.Types.command_enum.command_set_focus_mode, value ? -1 : Focus);
                 }
             }
             else
@@ -1081,7 +1081,7 @@ namespace Modules2.Replay.WPF.ViewModels
             }
             else
             {
-                SendCommand(Modules2.Replay.WPF.PTZ.config.Types.command_enum.command_set_focus_value, value);
+                SendCommand(FrameWork.Data.PTZ.config.Types.command_enum.command_set_focus_value, value);
             }
         }
 
@@ -1124,10 +1124,10 @@ namespace Modules2.Replay.WPF.ViewModels
             {
                 // -1 selects auto iris. In manual mode, the iris value is sent a second time as
                 // its own command after the mode command.
-                SendCommand(Modules2.Replay.WPF.PTZ.config.Types.command_enum.command_set_iris_mode, value ? -1 : Iris);
+                SendCommand(FrameWork.Data.PTZ.config.Types.command_enum.command_set_iris_mode, value ? -1 : Iris);
                 if (!value)
                 {
-                    SendCommand(Modules2.Replay.WPF.PTZ.config.Types.command_enum.command_set_iris_value, Iris);
+                    SendCommand(FrameWork.Data.PTZ.config.Types.command_enum.command_set_iris_value, Iris);
                 }
             }
             if (!string.IsNullOrEmpty(ShortcutPrefix))
@@ -1168,7 +1168,7 @@ namespace Modules2.Replay.WPF.ViewModels
             }
             else
             {
-                SendCommand(Modules2.Replay.WPF.PTZ.config.Types.command_enum.command_set_iris_value, value);
+                SendCommand(FrameWork.Data.PTZ.config.Types.command_enum.command_set_iris_value, value);
             }
         }
         /// <summary>
@@ -1203,7 +1203,7 @@ namespace Modules2.Replay.WPF.ViewModels
         }
         public void SetWB(int value)
         {
-            WhiteBalance = (Modules2.Replay.WPF.PTZ.config.Types.white_balance_enum)value;
+            WhiteBalance = (FrameWork.Data.PTZ.config.Types.white_balance_enum)value;
             if (NDI)
             {
                 var custom = false;
@@ -1239,7 +1239,7 @@ namespace Modules2.Replay.WPF.ViewModels
             }
             else
             {
-                SendCommand(Modules2.Replay.WPF.PTZ.config.Types.command_enum.command_set_white_balance, value);
+                SendCommand(FrameWork.Data.PTZ.config.Types.command_enum.command_set_white_balance, value);
             }
         }
         public void AWBExecute()
@@ -1254,7 +1254,7 @@ namespace Modules2.Replay.WPF.ViewModels
             else
             {
                 // On the binary path, code 3 matches the one-push mode in SetWB's table.
-                SendCommand(Modules2.Replay.WPF.PTZ.config.Types.command_enum.command_set_white_balance, 3);
+                SendCommand(FrameWork.Data.PTZ.config.Types.command_enum.command_set_white_balance, 3);
             }
         }
         public void SetFlip(bool value)
@@ -1275,7 +1275,7 @@ namespace Modules2.Replay.WPF.ViewModels
             if (!IsLorvolin) return;
             if (!NDI)
             {
-                SendCommand(Modules2.Replay.WPF.PTZ.config.Types.command_enum.command_osd_visibility, visible ? 1 : 0);
+                SendCommand(FrameWork.Data.PTZ.config.Types.command_enum.command_osd_visibility, visible ? 1 : 0);
             }
             else
             {
@@ -1312,7 +1312,7 @@ namespace Modules2.Replay.WPF.ViewModels
             }
             else
             {
-                SendCommand(Modules2.Replay.WPF.PTZ.config.Types.command_enum.command_osd_move, (int)move);
+                SendCommand(FrameWork.Data.PTZ.config.Types.command_enum.command_osd_move, (int)move);
             }
         }
         public void OSDCursorSelect()
@@ -1326,12 +1326,12 @@ namespace Modules2.Replay.WPF.ViewModels
             }
             else
             {
-                SendCommand(Modules2.Replay.WPF.PTZ.config.Types.command_enum.command_osd_select);
+                SendCommand(FrameWork.Data.PTZ.config.Types.command_enum.command_osd_select);
             }
         }
         public void SetRBGain(double rgain, double bgain)
         {
-            if (WhiteBalance != Modules2.Replay.WPF.PTZ.config.Types.white_balance_enum.white_balance_manual)
+            if (WhiteBalance != FrameWork.Data.PTZ.config.Types.white_balance_enum.white_balance_manual)
                 return;
             if (NDI)
             {
@@ -1344,7 +1344,7 @@ namespace Modules2.Replay.WPF.ViewModels
             }
             else
             {
-                SendCommand(Modules2.Replay.WPF.PTZ.config.Types.command_enum.command_set_rbgain, ((int)(rgain * 100)) + (((int)(bgain * 100)) << 2));
+                SendCommand(FrameWork.Data.PTZ.config.Types.command_enum.command_set_rbgain, ((int)(rgain * 100)) + (((int)(bgain * 100)) << 2));
             }
         }
         public void MoveSpeed(double? pan = null, double? tilt = null, double? zoom = null, double? focus = null, double? focus_value = null, double? iris_value = null, bool log = true)
@@ -1673,7 +1673,7 @@ namespace Modules2.Replay.WPF.ViewModels
         void SendCommandNDI(string xml, bool force_virtual = false)
         {
         }
-        void SendCommand(Modules2.Replay.WPF.PTZ.config.Types.command_enum command, double? value = null)
+        void SendCommand(FrameWork.Data.PTZ.config.Types.command_enum command, double? value = null)
         {
             // PreventPTZCommands blocks the binary commands as well, so both transports stay
             // silent together.
@@ -1681,8 +1681,9 @@ namespace Modules2.Replay.WPF.ViewModels
             { 
                 return;
             }
-            var msg = Modules2.Replay.WPF.PTZ.config.Types.command_message.CreateBuilder();
+            var msg = FrameWork.Data.PTZ.config.Types.command_message.CreateBuilder();
             msg.SetCameraIndex(Index);
+            msg.SetCommand(command);
             if (value != null)
                 msg.SetValue(value.Value);
             FrameWork.Communication4.CLR.Messenger.Send(msg, "PTZ.command");
