@@ -1,0 +1,18 @@
+namespace Modules2.Replay.WPF.Workspaces
+{
+    /// <summary>
+    /// 8 input previews, the tall form.
+    /// </summary>
+    public partial class InputWorkspace_1_8_Tall : WorkspaceBase
+    {
+        public InputWorkspace_1_8_Tall(MainWindow parentWindow, string textName) : base(parentWindow, textName)
+        {
+            this.InitializeComponent();
+        }
+
+        public override double TallWorkspaceSwitchRatio
+        {
+            get { return 0.85; }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Modules2.Replay.WPF.Workspaces
+{
+    /// <summary>
+    /// 6 input previews and the two DSK previews.
+    /// </summary>
+    public partial class VgaWorkspace_1_6_DSKs : WorkspaceBase
+    {
+        public VgaWorkspace_1_6_DSKs(MainWindow parentWindow, string textName) : base(parentWindow, textName)
+        {
+            this.InitializeComponent();
+        }
+    }
+}
