@@ -357,14 +357,14 @@ namespace Modules2.Replay.WPF
 					if (m_showDrives.Count > 0)
 					{
 						this.m_show = Show.New(base.Properties["session_dir"] as string, base.Properties["session_name"] as string,
-												this.m_showDrives, (int)this.m_model.Constants.GetConstantValue("#DEDICATED_THUMB_VOLUME"), m_show == null);
+												this.m_showDrives, this.m_model.Constants.GetConstantIntValue("#DEDICATED_THUMB_VOLUME"), m_show == null);
 					}
 				}
 				else if(m_show.IsDebug)
 				{
 					if (m_showDrives.Count > 0)
 					{
-						this.m_show.ReconfigureShowDrives(this.m_showDrives, (int)this.m_model.Constants.GetConstantValue("#DEDICATED_THUMB_VOLUME"));
+						this.m_show.ReconfigureShowDrives(this.m_showDrives, this.m_model.Constants.GetConstantIntValue("#DEDICATED_THUMB_VOLUME"));
 					}
 				}
 

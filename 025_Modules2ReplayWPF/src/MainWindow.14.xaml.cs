@@ -703,7 +703,7 @@ namespace Modules2.Replay.WPF
                 }
                 if (m_UndoRedo != null)
                 {
-                    m_UndoRedo.AddToUndoCollectionMove<ClipsModel>(dg, cliplists, moveTabModel);
+                    m_UndoRedo.AddToUndoCollectionMove<ClipsModel>(dg, cliplists, moveTabModel, -1, false);
                 }
             }
         }

@@ -154,7 +154,7 @@ namespace Modules2.Replay.WPF
                                     if (suppressSoundBank && clip.IsNative)
                                     {
                                         List<int> all_columns_to_tag = new List<int>();
-                                        var selected_clips = DataGridUtils.GetSelectedClips(selectedDataGrid, clipOffset: m_clip_column_offset_media);
+                                        var selected_clips = DataGridUtils.GetSelectedClips(selectedDataGrid, m_clip_column_offset_media);
                                         // Every column from the media offset to the end of the
                                         // grid is tagged, not only the selected cells.
                                         int cols_to_be_tagged_count = selectedDataGrid.Columns.Count - m_clip_column_offset_media;
@@ -485,7 +485,7 @@ namespace Modules2.Replay.WPF
                 {
                     m_DSKPreviewWindows[num].Model = m_DSKPreviewModels[num];
 
-                    UpdatePreviewMonitors(allOutputs: true);
+                    UpdatePreviewMonitors(true, refreshAll: true);
                 }
             }
         }

@@ -90,7 +90,7 @@ namespace Modules2.Replay.WPF
 
         #region - Preview Monitors
 
-        public void UpdatePreviewMonitors(bool forceUpdate, bool refreshAll)
+        public void UpdatePreviewMonitors(bool forceUpdate, bool refreshAll = false)
         {
             m_PreviewHandler.UpdatePreviews(forceUpdate, refreshAll);
         }

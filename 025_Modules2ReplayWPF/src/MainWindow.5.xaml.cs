@@ -19,6 +19,7 @@ using System.Windows.Media;
 using Framework.UI.Video;
 using System.IO;
 using Components.UI.Ext;
+using Color = System.Windows.Media.Color;
 
 #endregion using ----------------------------------------------------------------
 
@@ -496,7 +497,7 @@ namespace Modules2.Replay.WPF
 
             List<Clip> to_select = new List<Clip>();
             to_select.Add(clip);
-            dg.SelectAndFocusCells(to_select, forColumn: col);
+            dg.SelectAndFocusCells(to_select, true, col);
 
             // For an inactive output, the selection is kept so that RestoreFocus can bring it back
             // when that output becomes active again.
@@ -525,7 +526,7 @@ namespace Modules2.Replay.WPF
             List<Clip> to_select = new List<Clip>();
             to_select.Add(clip);
 
-            dg.SelectAndFocusCells(to_select, forColumn: col);
+            dg.SelectAndFocusCells(to_select, true, col);
 
             DataGridCell dgc = DataGridUtils.GetCell(dg, clip, col, true);
             if (dgc != null)
@@ -901,7 +902,7 @@ namespace Modules2.Replay.WPF
             if (indexToSelect < dg.Items.Count)
             {
                 dg.CurrentItem = dg.Items[indexToSelect];
-                dg.SelectAndFocusCells(new List<object>() { dg.CurrentItem }, forceRefreshRows: true, forColumn: columnIndex);
+                dg.SelectAndFocusCells(new List<object>() { dg.CurrentItem }, true, columnIndex);
             }
         }
 

@@ -654,7 +654,7 @@ namespace Modules2.Replay.WPF
             playbackPreviewWindows[previewNum].PlaybackPreviewNum = m_main_model.ActiveOutput;
             playbackPreviewWindows[previewNum].Model = model;
 
-            m_PreviewHandler.AddPreview(playbackPreviewWindows[previewNum]);
+            m_PreviewHandler.AddPreview(playbackPreviewWindows[previewNum], false);
 
             SetPreviewWindowProcamp(playbackPreviewWindows[previewNum]);
         }
@@ -728,7 +728,7 @@ namespace Modules2.Replay.WPF
             playbackPreviewWindows[previewNum].PlaybackNum = m_main_model.ActiveOutput;
             playbackPreviewWindows[previewNum].Model = model;
 
-            m_PreviewHandler.AddPreview(playbackPreviewWindows[previewNum]);
+            m_PreviewHandler.AddPreview(playbackPreviewWindows[previewNum], !isVgaPreview);
 
             SetPreviewWindowProcamp(playbackPreviewWindows[previewNum]);
         }

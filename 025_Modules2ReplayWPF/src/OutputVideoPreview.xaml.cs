@@ -606,7 +606,7 @@ namespace Modules2.Replay.WPF
                     await Task.Delay(25);
                 }
 
-                return GetCurrentItem();
+                return (object)GetCurrentItem();
             });
 
             var returnTask = await Task.WhenAny(doTask, CustomDelay());

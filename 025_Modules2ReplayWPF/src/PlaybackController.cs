@@ -620,7 +620,7 @@ namespace Modules2.Replay.WPF
             ProjectActive = b_active;  // make sure we know this is active
             OutputThumbAngle = m_progress_out.m_item_thumb_angle;
             HUD.PlaybackCameraAngle = m_progress_out.m_item_camera_angle;
-            int offset = HUD.PlaybackSpeed;
+            int offset = (int)HUD.PlaybackSpeed;
 
             if (show_progress)
             {

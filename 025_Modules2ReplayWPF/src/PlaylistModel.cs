@@ -322,7 +322,7 @@ namespace Modules2.Replay.WPF
                 return false;
 
             // First load the camera state image masks from file.
-            uint camstate_mask = PlayListItem.GetCameraStateMask(0, show);
+            uint camstate_mask = (uint)PlayListItem.GetCameraStateMask(0, show);
 
             // Show and key are kept even if loading the state fails below, so a later load returns
             // false at once.

@@ -695,11 +695,11 @@ namespace Modules2.Replay.WPF
                 ClipsModel clips = output.Clips;
                 if (clips.Count > 0 && clips[clips.Count - 1] == m_incomplete_clip)
                 {
-                    m_incomplete_clip.UpdateIn(currentTimecode, noImplicitComplete: true);
+                    m_incomplete_clip.UpdateIn(currentTimecode, true);
                 }
                 else
                 {
-                    m_incomplete_clip.Complete(currentTimecode, noImplicitComplete: true);
+                    m_incomplete_clip.Complete(currentTimecode, true);
                     m_incomplete_clip = null;
                 }
             }
@@ -769,7 +769,7 @@ namespace Modules2.Replay.WPF
             }
             if (m_incomplete_clip != null)
             {
-                m_incomplete_clip.Complete(currentTimecode, noImplicitComplete: true);
+                m_incomplete_clip.Complete(currentTimecode, true);
                 m_incomplete_clip = null;
             }
             else
@@ -869,7 +869,7 @@ namespace Modules2.Replay.WPF
             {
                 if (m_Parent.Model.GetTrackInfo(track_no - 1, out var _, out var out_timecode))
                 {
-                    m_incomplete_clip.Complete(out_timecode, noImplicitComplete: true);
+                    m_incomplete_clip.Complete(out_timecode, true);
                 }
                 m_incomplete_clip = null;
             }
@@ -912,7 +912,7 @@ namespace Modules2.Replay.WPF
             if (System.Windows.Application.Current.MainWindow is MainWindow mainWindow)
             {
                 bool shouldExtendSelection = e.ShortcutName.EndsWith("shft");
-                mainWindow.MoveClipSelection(-1, moveByRow: true, extendSelection: false, shouldExtendSelection);
+                mainWindow.MoveClipSelection(-1, true, false, shouldExtendSelection);
             }
         }
 
@@ -920,7 +920,7 @@ namespace Modules2.Replay.WPF
         {
             if (System.Windows.Application.Current.MainWindow is MainWindow mainWindow)
             {
-                mainWindow.MoveClipSelection(-1, moveByRow: false, extendSelection: false, shouldExtendSelection: false);
+                mainWindow.MoveClipSelection(-1, false, false, shouldExtendSelection: false);
             }
         }
 
@@ -929,7 +929,7 @@ namespace Modules2.Replay.WPF
             if (System.Windows.Application.Current.MainWindow is MainWindow mainWindow)
             {
                 bool shouldExtendSelection = e.ShortcutName.EndsWith("shft");
-                mainWindow.MoveClipSelection(1, moveByRow: true, extendSelection: false, shouldExtendSelection);
+                mainWindow.MoveClipSelection(1, true, false, shouldExtendSelection);
             }
         }
 
@@ -937,7 +937,7 @@ namespace Modules2.Replay.WPF
         {
             if (System.Windows.Application.Current.MainWindow is MainWindow mainWindow)
             {
-                mainWindow.MoveClipSelection(1, moveByRow: false, extendSelection: false, shouldExtendSelection: false);
+                mainWindow.MoveClipSelection(1, false, false, shouldExtendSelection: false);
             }
         }
 
@@ -1154,7 +1154,7 @@ namespace Modules2.Replay.WPF
                 {
                     if (m_Parent.Model.Output(j).ActiveMode != OutputModel.Mode.eLive)
                     {
-                        m_Parent.Playa(j).Play(blocking: true);
+                        m_Parent.Playa(j).Play(true);
                     }
                 }
             }
@@ -1164,7 +1164,7 @@ namespace Modules2.Replay.WPF
                 {
                     activePlaya.SeekToPlaylistItem(0);
                 }
-                activePlaya.Play(blocking: true);
+                activePlaya.Play(true);
             }
         }
 
@@ -1428,7 +1428,7 @@ namespace Modules2.Replay.WPF
                     activePlaya.SetPlaySpeed(num6, denominator);
                     if (flag2 && m_Parent.Model.Output(j).ActiveMode != OutputModel.Mode.eLive)
                     {
-                        activePlaya.Play(blocking: false);
+                        activePlaya.Play(false);
                     }
                 }
                 return;
@@ -1440,7 +1440,7 @@ namespace Modules2.Replay.WPF
             }
             if (flag2)
             {
-                activePlaya.Play(blocking: false);
+                activePlaya.Play(false);
             }
         }
 
@@ -1678,7 +1678,7 @@ namespace Modules2.Replay.WPF
             double num2 = (m_LargeStepSize ? 1.0 : ms_SlowTickDelta);
             double num3 = (m_LargeStepSize ? 2.0 : ms_FastTickDelta);
             double num4 = num * (FastJog ? num3 : num2);
-            mainWindow.AdjustCurrentCellValue(num, num4, -1.0, isPlaySpeed: false);
+            mainWindow.AdjustCurrentCellValue(num, num4, -1.0, false);
         }
 
         private void OnEditTBarTriggered(object sender, ShortcutEventArgs e)
@@ -1698,7 +1698,7 @@ namespace Modules2.Replay.WPF
             }
             if (System.Windows.Application.Current.MainWindow is MainWindow mainWindow)
             {
-                mainWindow.AdjustCurrentCellValue(0.0, 0.0, (double)relativeIntensity / 100.0, isPlaySpeed: false);
+                mainWindow.AdjustCurrentCellValue(0.0, 0.0, (double)relativeIntensity / 100.0, false);
             }
         }
 
@@ -1719,7 +1719,7 @@ namespace Modules2.Replay.WPF
             }
             if (System.Windows.Application.Current.MainWindow is MainWindow mainWindow)
             {
-                mainWindow.AdjustCurrentCellValue(0.0, 0.0, (double)relativeIntensity / 100.0, isPlaySpeed: true);
+                mainWindow.AdjustCurrentCellValue(0.0, 0.0, (double)relativeIntensity / 100.0, true);
             }
         }
 
@@ -1803,7 +1803,7 @@ namespace Modules2.Replay.WPF
             mainWindow.SwitchClipAngle(streamTrackNumber, forceStreamRender);
             if (flag)
             {
-                activePlaya.Play(blocking: false);
+                activePlaya.Play(false);
             }
         }
 
@@ -1821,7 +1821,7 @@ namespace Modules2.Replay.WPF
         {
             if (System.Windows.Application.Current.MainWindow is MainWindow mainWindow)
             {
-                mainWindow.ShowSearchResults(show: true);
+                mainWindow.ShowSearchResults(true);
             }
         }
 
@@ -1978,7 +1978,7 @@ namespace Modules2.Replay.WPF
             }
             if ((num2 > list.Count - 1 || num2 < 0) && !mainWindow.IsSearchTabChecked[m_Parent.Model.ActiveOutput] && activeMode == OutputModel.Mode.eClips)
             {
-                mainWindow.ShowSearchResults(show: false);
+                mainWindow.ShowSearchResults(false);
                 return;
             }
             if (mainWindow.IsSearchTabChecked[m_Parent.Model.ActiveOutput] && activeMode == OutputModel.Mode.eClips)
@@ -2095,7 +2095,7 @@ namespace Modules2.Replay.WPF
                         }
                         if (flag2)
                         {
-                            activePlaya2.Play(blocking: false);
+                            activePlaya2.Play(false);
                         }
                         if (j == m_Parent.Model.ActiveOutput)
                         {
@@ -2120,7 +2120,7 @@ namespace Modules2.Replay.WPF
                     activePlaya2.RenderClip(clip, streamTrackNumber);
                     if (flag2)
                     {
-                        activePlaya2.Play(blocking: false);
+                        activePlaya2.Play(false);
                     }
                     if (j == m_Parent.Model.ActiveOutput)
                     {
@@ -2165,7 +2165,7 @@ namespace Modules2.Replay.WPF
                         }
                         if (flag2)
                         {
-                            activePlaya2.Play(blocking: false);
+                            activePlaya2.Play(false);
                         }
                         if (j == m_Parent.Model.ActiveOutput)
                         {
@@ -2198,7 +2198,7 @@ namespace Modules2.Replay.WPF
                     activePlaya2.RenderClip(clip3, streamTrackNumber2);
                     if (flag2)
                     {
-                        activePlaya2.Play(blocking: false);
+                        activePlaya2.Play(false);
                     }
                     if (j == m_Parent.Model.ActiveOutput)
                     {

@@ -29,7 +29,7 @@ namespace Modules2.Replay.WPF
 			return GetLogicalChild<T>(current, null);
 		}
 
-		public static T GetVisualParent<T>(DependencyObject current) where T : DependencyObject
+		public static T GetVisualParent<T>(this DependencyObject current) where T : DependencyObject
 		{
 			return GetVisualParent<T>(current, null, null);
 		}
@@ -39,7 +39,7 @@ namespace Modules2.Replay.WPF
 			return GetVisualParent<T>(current, root, null);
 		}
 
-		public static T GetVisualChild<T>(DependencyObject current) where T : DependencyObject
+		public static T GetVisualChild<T>(this DependencyObject current) where T : DependencyObject
 		{
 			return GetVisualChild<T>(current, null);
 		}

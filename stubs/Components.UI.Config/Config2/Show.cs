@@ -295,12 +295,14 @@ namespace Components.UI.Config.Config2
         }
 
         /// <summary>
-        /// Saves a state of the session as &lt;id&gt;.xml in its folder, where LoadState reads it.
+        /// Saves a state of the session as &lt;id&gt;.xml in its folder, where LoadState reads it;
+        /// true once written.
         /// </summary>
-        public void SaveState(string id, XElement state)
+        public bool SaveState(string id, XElement state)
         {
             Directory.CreateDirectory(m_folder);
             state.Save(Path.Combine(m_folder, id + ".xml"));
+            return true;
         }
 
         /// <summary>
