@@ -137,7 +137,7 @@ namespace Modules2.Replay.WPF
       /// Returns the cell for an item and column index, or null when the row or cell has no
       /// container. When rows are virtualized, a row may exist only after scrolling it into view.
       /// </summary>
-      public static DataGridCell GetCell(DataGrid dg, object item, int column, bool scroll_to_item = true)
+      public static DataGridCell GetCell(this DataGrid dg, object item, int column, bool scroll_to_item = true)
       {
          DataGridRow row = dg.ItemContainerGenerator.ContainerFromItem(item) as DataGridRow;
 

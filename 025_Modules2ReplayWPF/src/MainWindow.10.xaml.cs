@@ -598,8 +598,7 @@ namespace Modules2.Replay.WPF
                     UseShellExecute = false,
                     CreateNoWindow = true,
                     Arguments = drive_name.Replace("\\", ""),
-                    FileName = command_line_tool,
-                    WindowStyle = ProcessWindowStyle.Normal
+                    FileName = command_line_tool
                 };
                 Process outputProcess = Process.Start(startInfo);
                 if (outputProcess != null)

@@ -524,7 +524,7 @@ namespace Modules2.Replay.WPF
 		{
 			// This is done only from EVERYTHING tab
 			// Get current selection
-			List<SelectedClip> selectedClips = dg.GetSelectedClips();
+			List<SelectedClip> selectedClips = DataGridUtils.GetSelectedClips(dg, m_clip_column_offset_media);
 
 			Clip changedClip = dg.CurrentCell.Item as Clip;
 
@@ -621,7 +621,7 @@ namespace Modules2.Replay.WPF
 		{
 			// Assuming at this point only changedClip is from SearchTab
 			// Get current selection
-			List<SelectedClip> selectedClips = dg.GetSelectedClips();
+			List<SelectedClip> selectedClips = DataGridUtils.GetSelectedClips(dg, m_clip_column_offset_media);
 
 			Clip changedClip = dg.CurrentCell.Item as Clip;
 
@@ -759,7 +759,7 @@ namespace Modules2.Replay.WPF
 			{
 				return;
 			}
-			List<SelectedClip> selectedClips = dg.GetSelectedClips();
+			List<SelectedClip> selectedClips = DataGridUtils.GetSelectedClips(dg, m_clip_column_offset_media);
 			//Remove items from Filtered Collection
 			foreach (SelectedClip clip in selectedClips)
 			{
@@ -783,7 +783,7 @@ namespace Modules2.Replay.WPF
 			}
 			List<Clip> AllSelectedClips = selectedClips.Where(item => item.Clip != changedClip).Select(item => item.Clip).ToList();
 			AllSelectedClips.Insert(0, changedClip);
-			dg.SelectAndFocusCells(AllSelectedClips, true);
+			dg.SelectAndFocusCells(AllSelectedClips, true, changedColumn);
 			// A negative ID hands the numbering to ReSyncID on dstClips. Otherwise the clips are
 			// reordered by the entered ID.
 			if (changedClip.ID < 0)

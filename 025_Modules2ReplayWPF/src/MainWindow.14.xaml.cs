@@ -500,7 +500,7 @@ namespace Modules2.Replay.WPF
                 dgCell = dg.GetCell(item, columnIndex);
             }
 
-            var items = dg.GetSelectedPlaylistItems();
+            var items = DataGridUtils.GetSelectedPlaylistItems(dg);
             if (items.Count == 0)
             {
                 return;

@@ -213,12 +213,12 @@ namespace Modules2.Replay.WPF
             // moves the selection up one row.
             if (e.Key == Key.System && e.SystemKey == Key.Up)
             {
-                MoveSelectedClips(currentGrid, GetCurrentClipsModel(), -1);
+                MoveSelectedClips<ClipsModel, Clip>(currentGrid, GetCurrentClipsModel(), -1);
                 e.Handled = true;
             }
             else if (e.Key == Key.System && e.SystemKey == Key.Down)
             {
-                MoveSelectedClips(currentGrid, GetCurrentClipsModel(), 1);
+                MoveSelectedClips<ClipsModel, Clip>(currentGrid, GetCurrentClipsModel(), 1);
                 e.Handled = true;
             }
         }
@@ -233,12 +233,12 @@ namespace Modules2.Replay.WPF
             // model.
             if (e.Key == Key.System && e.SystemKey == Key.Up)
             {
-                MoveSelectedClips(currentGrid, GetCurrentPlaylistModel(), -1);
+                MoveSelectedClips<PlaylistModel, PlayListItem>(currentGrid, GetCurrentPlaylistModel(), -1);
                 e.Handled = true;
             }
             else if (e.Key == Key.System && e.SystemKey == Key.Down)
             {
-                MoveSelectedClips(currentGrid, GetCurrentPlaylistModel(), 1);
+                MoveSelectedClips<PlaylistModel, PlayListItem>(currentGrid, GetCurrentPlaylistModel(), 1);
                 e.Handled = true;
             }
         }

@@ -27,10 +27,15 @@ namespace Modules2.Replay.WPF
 	}
 
 	/// <summary>
-	/// The observable collection that the replay lists derive from.
+	/// The observable collection that the replay lists derive from; it also tells its own
+	/// properties' changes by name.
 	/// </summary>
 	[Serializable]
 	public class ObservableCollectionEx<T> : ObservableCollection<T>
 	{
+		protected void OnPropertyChanged(string propertyName)
+		{
+			OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
+		}
 	}
 }

@@ -920,7 +920,7 @@ namespace Modules2.Replay.WPF
         {
             if (System.Windows.Application.Current.MainWindow is MainWindow mainWindow)
             {
-                mainWindow.MoveClipSelection(-1, false, false, shouldExtendSelection: false);
+                mainWindow.MoveClipSelection(-1, false, false, false);
             }
         }
 
@@ -937,7 +937,7 @@ namespace Modules2.Replay.WPF
         {
             if (System.Windows.Application.Current.MainWindow is MainWindow mainWindow)
             {
-                mainWindow.MoveClipSelection(1, false, false, shouldExtendSelection: false);
+                mainWindow.MoveClipSelection(1, false, false, false);
             }
         }
 

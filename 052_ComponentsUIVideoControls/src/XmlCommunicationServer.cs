@@ -17,7 +17,7 @@ namespace Components.UI.VideoControls
         /// <summary>
         /// With initializeOnSend, creating the underlying server is deferred until the first Send.
         /// </summary>
-        public XmlCommunicationServer(IXmlMessageReceiver receiver, string serverName, bool initializeOnSend)
+        public XmlCommunicationServer(IXmlMessageReceiver receiver, string serverName, bool initializeOnSend = false)
         {
             _receiver = receiver;
             _name = serverName;

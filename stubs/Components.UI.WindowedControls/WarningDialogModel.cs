@@ -11,7 +11,7 @@ namespace Components.UI.WindowedControls
     /// </summary>
     public class WarningDialogModel : DialogModel
     {
-        public WarningDialogModel(string title, string message, string buttonText, Visibility buttonVisibility)
+        public WarningDialogModel(string title, string message, string buttonText, Visibility buttonVisibility = Visibility.Visible)
         {
             Title = title;
             Message = message;

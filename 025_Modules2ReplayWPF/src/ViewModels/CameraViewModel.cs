@@ -86,7 +86,7 @@ namespace Modules2.Replay.WPF.ViewModels
             MemPresetDockModels = new MemPresetDockModel[1];
             for (int i = 0; i < MemPresetDockModels.Length; i++)
             {
-                var model = new MemPresetDockModel();
+                var model = new MemPresetDockModel(ShortcutPrefix + i, string.Empty, 16);
                 model.MemPresetGearRequest += (sender, e) =>
                 {
                     if (!(e.MemPreset is MemPreset)) { return; }
