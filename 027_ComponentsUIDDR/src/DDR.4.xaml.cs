@@ -10,13 +10,13 @@ using System.Windows.Input;
 using Framework.UI;
 using FrameWork.Debug.CLR;
 
-using Utilities.ProtocolBuffers;
 
 using Components.UI.Config;
-using Components.UI.Config.DirectoryProperties;
+using static Components.UI.Config.DirectoryProperties;
 
 using Components.UI.Controls;
 using Components.UI.DDR.Models;
+using Components.UI.DDR.Interfaces;
 
 using Components.UI.Services;
 using Components.UI.FileBrowsers;
@@ -26,11 +26,9 @@ using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces;
 
 using Components.UI.Shortcuts;
-
 using Components.UI.Macros.Statements;
-using Components.UI.Macros.Interfaces;
 
-using Processing.FileReader.Main.CLR.Base.FileReader.Interfaces;
+
 
 namespace Components.UI.DDR
 {
@@ -43,8 +41,7 @@ namespace Components.UI.DDR
         /// transition type and index. It is marked Serializable so runtime serialization accepts
         /// it.
         /// </summary>
-        [Serializable]
-        public class PresetDataObject
+        public partial class PresetDataObject
         {
             public bool AutoPlayEnabled { get; set; }
 
@@ -332,7 +329,7 @@ namespace Components.UI.DDR
                             // The selected clip is the target. The playing clip is used only when
                             // the current preset has no selection.
                             var playingClip = Model.CurrentPreset?.SelectedClip ?? Model.PlayingClip;
-                            if (playingClip == null || playingClip.IsTitle || playingClip.Type == ShortcutType.COMPONENT)
+                            if (playingClip == null || playingClip.IsTitle || playingClip.Type == DirectoryProperties.ShortcutType.COMPONENT)
                                 return;
 
                             // check if the clip behaves like a playingClip , also it handles empty clips
@@ -386,7 +383,7 @@ namespace Components.UI.DDR
                         try
                         {
                             var playingClip = Model.CurrentPreset?.SelectedClip ?? Model.PlayingClip;
-                            if (playingClip == null || playingClip.IsTitle || playingClip.Type == ShortcutType.COMPONENT)
+                            if (playingClip == null || playingClip.IsTitle || playingClip.Type == DirectoryProperties.ShortcutType.COMPONENT)
                                 return;
                             // check if the clip behaves like a playingClip , also it handles empty clips
                             if (Model.PlayingClip != null
@@ -770,7 +767,7 @@ namespace Components.UI.DDR
 
                         // Non-negative indexes inside the list are applied here. Negative ones
                         // fail the range check and keep the choice made above.
-                        if (ShortcutEventArgs.GetValueAsInteger(data, ref clipIndex))
+                        if (ShortcutEventArgs.GetValueAsInteger(data, out clipIndex))
                             if (clipIndex >= 0 && clipIndex < Model.CurrentPreset.Clips.Count)
                                 Model.CurrentPreset.SelectedClipIndex = clipIndex;
                     },

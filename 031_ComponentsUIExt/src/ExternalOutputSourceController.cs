@@ -13,7 +13,6 @@ using Framework.UI.Localization;
 using Framework.UI.Video;
 using Framework.UI.Video.External;
 using Framework.UI.Video.Network.Output;
-using Framework.UI.Video.Recorder;
 using Framework.UI.Video.Switcher;
 using System;
 using System.Collections.Generic;
@@ -29,7 +28,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ProductType = FrameWork.Versions.Base.CLR.ProductType;
 using ExternalOutput = Framework.UI.Video.External;
-using Framework.UI.Video.ProtoBuff.UHD;
 using System.Xml.Linq;
 
 
@@ -129,7 +127,7 @@ namespace Components.UI.Ext
         private string m_SaveName = "";
         private IExtApp m_App;
         private bool m_EnableFollowSrc;
-        private InputPriority.Input m_switcherInputPriority = null;
+        private Framework.UI.Video.Switcher.InputPriority.Input m_switcherInputPriority = null;
         private bool m_includeDefaultAudioDevice;
         private bool m_includeZennoNiaSources;
         /// <summary>
@@ -195,7 +193,7 @@ namespace Components.UI.Ext
             get { return m_input_num; }
         }
 
-        public InputPriority.Input SwitcherInputPriority
+        public Framework.UI.Video.Switcher.InputPriority.Input SwitcherInputPriority
         {
             get { return m_switcherInputPriority; }
         }
@@ -1547,7 +1545,7 @@ namespace Components.UI.Ext
                 }
                 if (displayRefCount != 0)
                 {
-                    using (var block = new InputPriority.ChangeBlock(m_App.SwitcherInputPriority))
+                    using (var block = new RootViewModel.ChangeBlock(m_App.SwitcherInputPriority))
                     {
                         do
                         {

@@ -13,6 +13,12 @@ namespace Components.UI.Shortcuts
         Threaded,
         ThreadedAndInvoke,
         Sync = Immediate,
+        // Other names the parts give these: Auto and AllowProcessing leave it to the shortcut,
+        // ProcessWithMacro too (the trigger is logged for the macro recorder), Background queues it.
+        Auto = NotSpecified,
+        AllowProcessing = NotSpecified,
+        ProcessWithMacro = NotSpecified,
+        Background = Threaded,
         // The other names the callers give the same modes: on the UI thread, waited for;
         // queued for the one shortcut thread without waiting; and the shortcut's own setting
         // (passed through; a forwarded call that must not be delegated again is marked by its

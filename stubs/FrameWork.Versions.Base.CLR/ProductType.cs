@@ -182,6 +182,12 @@ namespace FrameWork.Versions.Base.CLR
         PTZTRACK_234,
         StreamerPro,
         Studio_Monitor,
+        // The DDR (027) asks for these products.
+        HLC,
+        Canvas,
+        Director,
+        // The recorder (061) asks for this product.
+        APM,
         // Products that 060's control panel names and no ProductConfig stands for.
         IxteZoLE,
         IxteZoVectar,
@@ -237,5 +243,12 @@ namespace FrameWork.Versions.Base.CLR
         psAirSpeed,
         // 028's: the product whose PTZ snapshots are taken from the keys.
         SvsPro,
+        // Products that 031's external input and output controllers single out.
+        IO3TR,
+        IO3TRRevB,
+        KALYPSO,
+        HERMES,
+        OXP,
+        OXPA,
     }
 }

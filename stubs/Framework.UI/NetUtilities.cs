@@ -13,6 +13,15 @@ namespace Framework.UI
     public static class NetUtilities
     {
         /// <summary>
+        /// The endpoint written as "address:port" (IPv6 in brackets); null when the text is not
+        /// one.
+        /// </summary>
+        public static IPEndPoint CreateIPEndPoint(string endPoint)
+        {
+            return IPEndPoint.TryParse(endPoint ?? string.Empty, out IPEndPoint result) ? result : null;
+        }
+
+        /// <summary>
         /// Whether the assembly holds the WPF resource of that relative path (as a pack URI
         /// "pack://application:,,,/&lt;assembly&gt;;component/&lt;path&gt;" finds it).
         /// </summary>
@@ -216,6 +225,19 @@ namespace Framework.UI
                 .Where(ni => ni.OperationalStatus == OperationalStatus.Up || ni.NetworkInterfaceType == NetworkInterfaceType.Loopback)
                 .SelectMany(ni => ni.GetIPProperties().UnicastAddresses)
                 .Where(unicast => unicast.Address.AddressFamily == AddressFamily.InterNetwork);
+        }
+    
+
+        /// <summary>
+        /// Whether the application has begun to shut down (its dispatcher is ending).
+        /// </summary>
+        public static bool ApplicationExited
+        {
+            get
+            {
+                Application application = Application.Current;
+                return application != null && application.Dispatcher.HasShutdownStarted;
+            }
         }
     }
 }
