@@ -122,9 +122,6 @@ namespace Modules2.Replay.WPF
         /// from the eight CamVisibility fields declared earlier.
         /// </summary>
         System.Collections.Generic.List<ToggleButton> m_camera_angle_toggle_buttons;
-        internal Components.UI.Ext.Controls.ExtSourcesMenu AudioSourceCombo;
-        internal Components.UI.Ext.Controls.ExtSourcesMenu ExtVideoSourceCombo;
-        internal Components.UI.Ext.Controls.ExtSourcesMenu ExtAudioSourceCombo;
 
         PreviewWindowModel[] m_DSKPreviewModels;
         /// <summary>
