@@ -8,6 +8,7 @@ using System.Windows.Data;
 using System.ComponentModel.Design;
 using System.Windows.Controls.Primitives;
 using System.ComponentModel;
+using Modules2.Replay.WPF.PTZ;
 
 namespace Modules2.Replay.WPF
 {

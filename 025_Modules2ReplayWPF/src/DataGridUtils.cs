@@ -56,7 +56,7 @@ namespace Modules2.Replay.WPF
       /// <param name="dg"></param>
       /// <param name="angleColumnOffset"></param>
       /// <returns></returns>
-      public static List<SelectedClip> GetSelectedClips(ReplayDataGrid dg, int angleColumnOffset)
+      public static List<SelectedClip> GetSelectedClips(this ReplayDataGrid dg, int angleColumnOffset)
       {
          var result = new List<SelectedClip>();
 

@@ -123,7 +123,7 @@ namespace Modules2.Replay.WPF
         {
             if (!item.IsNative)
                 return item.FilePath;
-            return show != null ? show.ToNativePath(item.RecordedDesc.m_input_no, item.RecordedDesc.m_track_no) : null;
+            return show != null ? show.ToNativePath(item.RecordedDesc.m_input_no + 1, item.RecordedDesc.m_track_no) : null;
         }
 
         /// <summary>

@@ -724,7 +724,7 @@ namespace Modules2.Replay.WPF
                     }
                 } while (!m_model.ExternalOutputDevices.Owner.ChangedAndSync(cb));
             }
-            Utilities.FrameworkDebugOutput("Configured Matrox SDIOutputs - Number of Video Outputs : " + numVidOutputs + " Number of Audio Outputs : " + numAudOutputs);
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Configured Matrox SDIOutputs - Number of Video Outputs : " + numVidOutputs + " Number of Audio Outputs : " + numAudOutputs);
 
         }
 
@@ -1811,7 +1811,7 @@ namespace Modules2.Replay.WPF
                 if (!shortcutLoaded)
                 {
                     //Shortcuts config file not found
-                    Utilities.FrameworkDebugOutput("Shortcuts config not found", "WPF");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Shortcuts config not found", "WPF");
                     MessageBox.Show("Shortcuts config not found");
                 }
                 // Activate Extensions

@@ -1327,7 +1327,7 @@ namespace Modules2.Replay.WPF
             }
 
             // Only 1 means YC. A missing attribute or any other value gives composite.
-            AuxAnalogConnection = 1 == ((int?)xml.Attribute("aux_analog_connection") ?? 0) ? OutputModel.ConnectionType.eYC : OutputModel.ConnectionType.eComposite;
+            AuxAnalogConnection = 1 == ((int?)xml.Attribute("aux_analog_connection") ?? 0) ? OutputModel.ConnectionType.eYC : OutputModel.ConnectionType.eComponent;
             HWOut_FailsafeEnabled = (bool?)xml.Attribute("failsafe_enabled") ?? false;
             // Shows saved without collection counts fall back to the older default count.
             int num_clip_collections = (int?)xml.Attribute("num_clip_collections") ?? Modules2.Replay.WPF.App.OldDefaultNumCollections;

@@ -50,7 +50,7 @@ public partial class MainWindow : Window, INotifyPropertyChanged, IHasSwitcherHw
         string productName = FrameWork.Versions.CLR.Access.Setting("/product/verbose_name");
         string version_id = FrameWork.Versions.CLR.Access.Setting("/product/version_id");
         string sessionName = Components.UI.Config.SessionHandler.GetSessionHandler().GetSessionTag();
-        Utilities.FrameworkDebugOutput(productName + " " + Framework.UI.Admin.BuildNumber.GetBuildNumber() + " " + sessionName, "VERS");
+        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(productName + " " + Framework.UI.Admin.BuildNumber.GetBuildNumber() + " " + sessionName, "VERS");
     }
 
     // Setup the configs that allow the data values looping timecode to be displayed in PTZ controller

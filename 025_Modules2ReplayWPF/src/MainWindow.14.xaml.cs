@@ -448,7 +448,7 @@ namespace Modules2.Replay.WPF
                         {
                             // With Shift held, every angle from 0 to Clip.ms_max_inputs - 1 is
                             // recorded. Without it, only the selected angles are recorded.
-                            columns.AddRange(Enumerable.Range(1, Clip.ms_max_inputs).Select(x => x - 1));
+                            columns.AddRange(Enumerable.Range(1, Modules2.Replay.WPF.Clip.ms_max_inputs).Select(x => x - 1));
                         }
                         else
                         {

@@ -95,7 +95,7 @@ namespace Modules2.Replay.WPF
                 // Clip columns run: ID, InTC, OutTC, Duration, then one Aliases column per input
                 // starting at m_clip_column_offset_media. Any index outside this range keeps the
                 // caller's propertyName.
-                if (columnIndex >= 0 && columnIndex < clip_props.Length + Clip.ms_max_inputs - 1)
+                if (columnIndex >= 0 && columnIndex < clip_props.Length + Modules2.Replay.WPF.Clip.ms_max_inputs - 1)
                 {
                     // Columns at or past the media offset map to Aliases[n]. For example, with an
                     // offset of 4, column 6 becomes "Aliases[2]".

@@ -58,6 +58,7 @@ using Framework.UI;
 using Framework.UI.Video;
 
 using Newtonsoft.Json;
+using static Components.UI.Ext.InputSourceComboFormat;
 
 
 using System.Windows.Threading;

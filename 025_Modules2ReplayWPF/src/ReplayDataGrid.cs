@@ -19,6 +19,7 @@ using Components.UI.Shortcuts;
 using Window = System.Windows.Window;
 using System.Windows.Controls.Primitives;
 using System.Runtime.CompilerServices;
+using Components.UI.Ext;
 
 namespace Modules2.Replay.WPF
 {

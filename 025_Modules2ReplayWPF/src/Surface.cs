@@ -9,6 +9,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using Components.UI.Ext;
 
 namespace Modules2.Replay.WPF
 {

@@ -49,7 +49,7 @@ namespace Modules2.Replay.WPF
 		/// reference. If the hit element is the reference itself, it is returned only when it is a
 		/// T.
 		/// </summary>
-		public static T GetVisualParentFromPoint<T>(UIElement reference, Point point) where T : Visual
+		public static T GetVisualParentFromPoint<T>(this UIElement reference, Point point) where T : Visual
 		{
 			DependencyObject dependencyObject = reference.InputHitTest(point) as DependencyObject;
 			if (dependencyObject == null)

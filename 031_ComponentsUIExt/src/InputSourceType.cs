@@ -20,6 +20,10 @@ namespace Components.UI.Ext
     public enum RefreshReqComingFrom
     {
         NotImportant,
-        AudioMixer
+        AudioMixer,
+        // Named by 025's replay (a refresh with no particular asker, and one for NDI recording).
+        Undefined,
+        Unspecified,
+        eRecordNDIRequest
     }
 }

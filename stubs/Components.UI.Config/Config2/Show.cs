@@ -90,7 +90,8 @@ namespace Components.UI.Config.Config2
             {
                 Name = (string)xml.Attribute("name") ?? sessionName,
                 GUID = (string)xml.Attribute("guid") ?? "",
-                m_dedicatedThumbnailDrive = (string)xml.Attribute("thumbnail_drive") ?? ""
+                m_dedicatedThumbnailDrive = (string)xml.Attribute("thumbnail_drive") ?? "",
+                IsDebug = (bool?)xml.Attribute("debug") ?? false
             };
             show.m_folder = Path.Combine(sessionPath, sessionName);
             foreach (XElement drive in xml.Elements("drive"))
@@ -114,6 +115,91 @@ namespace Components.UI.Config.Config2
         public static Show New(string sessionPath, string sessionName, List<ShowDrive> primaryDrives, List<ShowDrive> backupDrives, string dedicatedThumbnailDrive)
         {
             return Create(sessionPath, sessionName, primaryDrives, backupDrives, dedicatedThumbnailDrive, false);
+        }
+
+        /// <summary>
+        /// The same, with the thumbnail drive given by its place in the list (none when outside it).
+        /// </summary>
+        public static Show New(string sessionPath, string sessionName, List<ShowDrive> drives, int dedicatedThumbnailVolume, bool overwrite)
+        {
+            return New(sessionPath, sessionName, drives, ThumbnailDriveOf(drives, dedicatedThumbnailVolume), overwrite);
+        }
+
+        private static string ThumbnailDriveOf(List<ShowDrive> drives, int volume)
+        {
+            return drives != null && volume >= 0 && volume < drives.Count ? drives[volume].m_drive_name : "";
+        }
+
+        /// <summary>
+        /// A session marked for debugging ("debug" in show_data.xml) takes the drives of the
+        /// launcher configuration each time it loads.
+        /// </summary>
+        public bool IsDebug { get; private set; }
+
+        /// <summary>
+        /// Records the session on these drives from now on (all primary) and saves the session.
+        /// </summary>
+        public void ReconfigureShowDrives(List<ShowDrive> drives, int dedicatedThumbnailVolume)
+        {
+            string sessionsFolderName = Path.GetFileName(Path.GetDirectoryName(m_folder.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)) ?? "");
+            m_drives.Clear();
+            foreach (ShowDrive drive in drives ?? new List<ShowDrive>())
+            {
+                m_drives.Add(new Drive
+                {
+                    Name = drive.m_drive_name,
+                    CamA = drive.m_camA,
+                    CamB = drive.m_camB,
+                    Primary = true,
+                    SessionPath = Path.Combine(drive.m_drive_name ?? "", sessionsFolderName, Name)
+                });
+            }
+            m_dedicatedThumbnailDrive = ThumbnailDriveOf(drives, dedicatedThumbnailVolume);
+            SaveShowFile();
+            ValidateDrives();
+        }
+
+        /// <summary>
+        /// The cameras (from 1) that a drive records which is not there now.
+        /// </summary>
+        public List<int> GetRecordedInputsMissingDrives()
+        {
+            return m_drives.Where(d => !d.Mounted).SelectMany(d => new[] { d.CamA, d.CamB }).Where(cam => cam > 0).Distinct().OrderBy(cam => cam).ToList();
+        }
+
+        /// <summary>
+        /// Removes a saved state of the session.
+        /// </summary>
+        public void RemoveState(string id)
+        {
+            string file = Path.Combine(m_folder, id + ".xml");
+            if (File.Exists(file))
+                File.Delete(file);
+        }
+
+        /// <summary>
+        /// A media path as the session saves it: the full path, which ToNativePath finds again
+        /// (under another drive's root when the drive letters changed).
+        /// </summary>
+        public string ToSerializePath(string path)
+        {
+            return string.IsNullOrEmpty(path) ? path : Path.GetFullPath(path);
+        }
+
+        private void SaveShowFile()
+        {
+            Directory.CreateDirectory(m_folder);
+            new XElement("show",
+                new XAttribute("name", Name),
+                new XAttribute("guid", GUID),
+                new XAttribute("thumbnail_drive", m_dedicatedThumbnailDrive),
+                IsDebug ? new XAttribute("debug", true) : null,
+                m_drives.Select(d => new XElement("drive",
+                    new XAttribute("name", d.Name ?? ""),
+                    new XAttribute("cam_a", d.CamA),
+                    new XAttribute("cam_b", d.CamB),
+                    new XAttribute("primary", d.Primary),
+                    new XAttribute("path", d.SessionPath ?? "")))).Save(Path.Combine(m_folder, ShowFileName));
         }
 
         /// <summary>

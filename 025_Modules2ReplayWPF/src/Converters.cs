@@ -1,0 +1,39 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Data;
+
+namespace Modules2.Replay.WPF
+{
+    /// <summary>
+    /// The opposite of a bool (a button that stops taking clicks while its popup is open).
+    /// </summary>
+    public class NegationConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return !(value is bool b && b);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return !(value is bool b && b);
+        }
+    }
+
+    /// <summary>
+    /// True when any of the bound bools is true.
+    /// </summary>
+    public class MultibindingOrConverter : IMultiValueConverter
+    {
+        public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+        {
+            return values != null && values.Any(value => value is bool b && b);
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}
