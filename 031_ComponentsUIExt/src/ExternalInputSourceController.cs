@@ -30,7 +30,10 @@ namespace Components.UI.Ext
         public enum ExtInModelType
         {
             Video,
-            Audio
+            Audio,
+            // The names the replay (025) gives the same two kinds.
+            ModelVideoInput = Video,
+            ModelAudioInput = Audio
         }
 
         /// <summary>
@@ -129,6 +132,53 @@ namespace Components.UI.Ext
         public ExtInModelType ModelType => m_ModelType;
 
         public string SaveName => m_SaveName;
+
+        private double m_VideoDelay;
+        private double m_AudioDelay;
+
+        /// <summary>
+        /// The latency that the input's video is held back by (the input configuration sets it; the
+        /// host keeps it in the session).
+        /// </summary>
+        public double VideoDelay
+        {
+            get => m_VideoDelay;
+            set
+            {
+                if (m_VideoDelay == value)
+                    return;
+                m_VideoDelay = value;
+                NotifyPropertyChanged(nameof(VideoDelay));
+            }
+        }
+
+        /// <summary>
+        /// The latency that the input's audio is held back by.
+        /// </summary>
+        public double AudioDelay
+        {
+            get => m_AudioDelay;
+            set
+            {
+                if (m_AudioDelay == value)
+                    return;
+                m_AudioDelay = value;
+                NotifyPropertyChanged(nameof(AudioDelay));
+            }
+        }
+
+        /// <summary>
+        /// Sets the connection of a hardware input's audio ("Line") on the engine's HD inputs.
+        /// </summary>
+        public void ForceSetHardwareInputToLine(int input, string connectionType)
+        {
+            using (var msg = new FrameWork.Communication3.CLR.Xml(new XElement("input",
+                new XAttribute("index", input),
+                new XAttribute("audio_connection", connectionType ?? string.Empty)).ToString()))
+            {
+                msg.Send("hd_input:command");
+            }
+        }
 
         private string FullSaveName => string.Format("ExternalInputs{0}_{1}", m_SaveName, m_SwitcherIn);
 

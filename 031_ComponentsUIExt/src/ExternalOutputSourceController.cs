@@ -152,7 +152,10 @@ namespace Components.UI.Ext
         public enum ExtOutModelType
         {
             Video,
-            Audio
+            Audio,
+            // The names the replay (025) gives the same two kinds.
+            ModelVideoOut = Video,
+            ModelAudioOut = Audio
         }
 
         private ExtOutModelType m_ModelType;

@@ -1,12 +1,10 @@
-using Components.UI.Services.Interfaces.Entities;
-
 namespace Components.UI.Ext
 {
     /// <summary>
     /// Sets which formats an input's source menu lists from the kind of source the input has
-    /// selected: its hardware formats for an external source, audio or video formats for an NDI
-    /// source, the media file formats for a media source; a followed source takes the formats of
-    /// the kind it follows. The hosts (025, 051, 022) call it when a source is chosen.
+    /// selected: the external formats for an external source, the NDI formats for an NDI source,
+    /// the media formats for a media source; a followed source takes the formats of the kind it
+    /// follows. The hosts (025, 051, 022) call it when a source is chosen.
     /// </summary>
     public static class InputSourceComboFormat
     {
@@ -22,22 +20,22 @@ namespace Components.UI.Ext
 
             if (srcType == InputSourceType.FollowSource && externalSourceModel is FollowInputModel followInputModel)
             {
-                followInputModel.ComboFormatType = FormatFor(followInputModel.InputSourceType, followInputModel.Type);
+                followInputModel.ComboFormatType = FormatFor(followInputModel.InputSourceType);
                 return;
             }
-            externalSourceModel.ComboFormatType = FormatFor(srcType, externalSourceModel.Type);
+            externalSourceModel.ComboFormatType = FormatFor(srcType);
         }
 
-        private static ComboFormatType FormatFor(InputSourceType srcType, TypeEnum type)
+        private static ComboFormatType FormatFor(InputSourceType srcType)
         {
             switch (srcType)
             {
                 case InputSourceType.ExtSource:
-                    return ComboFormatType.HardwareInput;
+                    return ComboFormatType.ExtFormatType;
                 case InputSourceType.NDISource:
-                    return type == TypeEnum.Audio ? ComboFormatType.Audio : ComboFormatType.Video;
+                    return ComboFormatType.NDIType;
                 case InputSourceType.MediaSource:
-                    return ComboFormatType.MediaFile;
+                    return ComboFormatType.MediaType;
                 default:
                     return ComboFormatType.None;
             }

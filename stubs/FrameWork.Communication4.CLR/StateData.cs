@@ -98,22 +98,38 @@ namespace FrameWork.Communication4.CLR
                 {
                     return true;
                 }
-                entry.Bytes = bytes;
-                entry.Version++;
-                m_version = entry.Version;
-                m_syncedBytes = bytes;
-                foreach (WeakReference<ICallbackInterface> reference in entry.Callbacks.ToList())
-                {
-                    if (!reference.TryGetTarget(out ICallbackInterface callback))
-                    {
-                        entry.Callbacks.Remove(reference);
-                    }
-                    else if (callback != m_callback)
-                    {
-                        (callback as ManagedEvent)?.Signal();
-                    }
-                }
+                Publish(entry, bytes);
                 return true;
+            }
+        }
+
+        /// <summary>
+        /// Publishes the builder as the latest state, over what another holder may have published.
+        /// </summary>
+        public void Changed()
+        {
+            lock (SharedState.Lock)
+            {
+                Publish(SharedState.Get(m_name), m_data.WeakBuildPartial().ToByteArray());
+            }
+        }
+
+        private void Publish(SharedState.Entry entry, byte[] bytes)
+        {
+            entry.Bytes = bytes;
+            entry.Version++;
+            m_version = entry.Version;
+            m_syncedBytes = bytes;
+            foreach (WeakReference<ICallbackInterface> reference in entry.Callbacks.ToList())
+            {
+                if (!reference.TryGetTarget(out ICallbackInterface callback))
+                {
+                    entry.Callbacks.Remove(reference);
+                }
+                else if (callback != m_callback)
+                {
+                    (callback as ManagedEvent)?.Signal();
+                }
             }
         }
 

@@ -1245,6 +1245,7 @@ namespace FrameWork.Data.Launcher {
           public enum e_color_coding {
             e_c_ntsc = 0,
             e_c_pal = 1,
+            e_4_2_2_8_bit = 2,
           }
           
           [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]

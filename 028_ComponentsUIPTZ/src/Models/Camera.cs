@@ -25,7 +25,7 @@ namespace Components.UI.PTZ.Models
 	/// as the camera's "save_preset" and "select_preset" shortcuts (ptz_&lt;column&gt;_...), for the
 	/// camera controller that drives the device.
 	/// </summary>
-	public class Camera : ViewModel<camera.Builder>
+	public partial class Camera : ViewModel<camera.Builder>
 	{
 		/// <summary>The id of the NDI protocol: an NDI camera is known by its source name.</summary>
 		public static readonly string NDI_PROTOCOL_ID = "84D4B708-6C3B-4CF4-8D38-07A47B086BBC";

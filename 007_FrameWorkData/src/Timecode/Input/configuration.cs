@@ -311,6 +311,9 @@ namespace FrameWork.Data.Timecode.Input {
     public static partial class Types {
       public enum e_timecode_source {
         E_TIMECODE_SOURCE_AUTO = 0,
+        systemclock = 1,
+        embedded = 2,
+        external_video = 3,
       }
       
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]

@@ -21,6 +21,11 @@ namespace Framework.UI.Video.Switcher.Thumbnail
 			video_source_physical = 5,
 			video_source_simulated = 6,
 			video_source_simulated_clean = 9,
+			// The names the replay (025) gives the sources of its stills: program (A), preview (B)
+			// and an input row.
+			OUTPUT_A = video_source_main,
+			OUTPUT_B = video_source_preview,
+			INPUTS = video_source_physical,
 		};
 
 		#region Constructors
