@@ -10,7 +10,16 @@ namespace Components.UI.Ext
         NDISource,
         MediaSource,
         HtmlSource,
-        FollowSource
+        FollowSource,
+        // The names 051's windows give them; a test pattern is a source of its own.
+        NDI = NDISource,
+        MediaFile = MediaSource,
+        Media = MediaSource,
+        HTML = HtmlSource,
+        Follow = FollowSource,
+        TestPattern,
+        // A teleconferencing (VoIP) app's sound, an external input that the mixer treats as a caller.
+        VoIPapp
     }
 
     /// <summary>
@@ -21,6 +30,10 @@ namespace Components.UI.Ext
     {
         NotImportant,
         AudioMixer,
+        // The overlay panel's (palette's) source menu, a video list like any other.
+        PALETTE = NotImportant,
+        // The mixer's settings panel, when it opens or its source list drops down.
+        UI,
         // Named by 025's replay (a refresh with no particular asker, and one for NDI recording).
         Undefined,
         Unspecified,

@@ -18,6 +18,12 @@ namespace Framework.UI.Admin
         Zennonia_Sw,
         Wow_Le4,
         Svc,
+        // 051's remote-capture applications': the generic agreement, the one for the capture-card
+        // products, NDI 4.5's and the Viz one.
+        eTypeGeneric,
+        eTypeMatrox,
+        eTypeNDIVersion4_5,
+        eTypeViz,
         // The Virtual Set Editor's (046).
         VirtualSetEditor,
         // The HLC100's, which 002 shows.

@@ -16,6 +16,7 @@ using FrameWork.Communication3.CLR;
 using Components.UI.Ext;
 
 using Components.UI.Config;
+using Modules2.Replay.WPF;
 
 namespace NDIIsoCorder
 {
@@ -159,7 +160,7 @@ namespace NDIIsoCorder
         /// e.g. "cam.mov" becomes "cam (2).mov" when "cam.mov" and "cam (1).mov" exist. Only the
         /// directory is created; no file is.
         /// </summary>
-        static private string CreateAutoIncrementedFile(string baseFilename)
+        static internal string CreateAutoIncrementedFile(string baseFilename)
         {
             var result = baseFilename;
 

@@ -100,6 +100,12 @@ namespace Components.UI.Config
             NDIE_MASTER = Sessions + (1 << 24),
             Custom = NDIE_MASTER + (1 << 24),
             holoset_projects = Custom + (1 << 24),
+            // The media browser's categories under the names that 051's MediaBrowser gives them;
+            // web pages are among the other files.
+            videoFiles = VideoClip,
+            stillFiles = Still,
+            audioFiles = AudioClip,
+            websiteFiles = Other,
             // 046's folders: live-input previews, lens flares, frame templates, the default
             // folder, the session folder and effects.
             PreviewSource = holoset_projects + (1 << 24),

@@ -8,6 +8,7 @@ namespace Framework.UI.Localization
     {
         public static string ActivationCodeFieldCantBeEmpty => nameof(ActivationCodeFieldCantBeEmpty);
         public static string AddressFieldCantBeEmpty => nameof(AddressFieldCantBeEmpty);
+        public static string AppDesktopAudioAllCaps => nameof(AppDesktopAudioAllCaps);
         public static string BIMServerErrorCompanyName => nameof(BIMServerErrorCompanyName);
         public static string BIMServerErrorCompanySize => nameof(BIMServerErrorCompanySize);
         public static string BIMServerErrorCustomerEmail => nameof(BIMServerErrorCustomerEmail);
@@ -72,6 +73,7 @@ namespace Framework.UI.Localization
         public static string Preset6 => nameof(Preset6);
         public static string Preset7 => nameof(Preset7);
         public static string Preset8 => nameof(Preset8);
+        public static string NDIToolsBridgeIsAlreadyRunningMsg => nameof(NDIToolsBridgeIsAlreadyRunningMsg);
         public static string NoPlaylistHostsFound => nameof(NoPlaylistHostsFound);
         public static string NoPlaylistsAvailable => nameof(NoPlaylistsAvailable);
         public static string TranscodeError => nameof(TranscodeError);

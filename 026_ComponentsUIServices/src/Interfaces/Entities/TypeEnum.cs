@@ -19,6 +19,13 @@ namespace Components.UI.Services.Interfaces.Entities
         Internal,
         Black,
         Media,
-        HTML
+        HTML,
+        // Kinds of NDI source that 051's and 055's windows single out: NDI is 031's NdiSource;
+        // the source reached by its URL, whose snapshot is taken from it, is BlueFin to 051 and
+        // URLBURL to 055.
+        NDI = NdiSource,
+        Audio,
+        BlueFin,
+        URLBURL = BlueFin
     }
 }
