@@ -1,4 +1,4 @@
-using Framework.UI;
+﻿using Framework.UI;
 using Framework.UI.Admin;
 using Components.UI.Ext;
 using Components.UI.FileBrowsers;
@@ -267,7 +267,8 @@ namespace Modules2.Replay.WPF
             }
             if (browser.Audio)
             {
-                type |= ShortcutType.Audio;
+                // The browser's audio category (Audio names the audio folders in this build).
+                type |= ShortcutType.AudioClip;
             }
             // QuickLaunch is only masked out when at least one media type was set. An empty type
             // is passed on as none.

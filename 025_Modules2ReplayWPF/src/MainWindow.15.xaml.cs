@@ -186,7 +186,7 @@ namespace Modules2.Replay.WPF
                         // to ms_max_inputs - 1.
                         if (suppressSoundBank && isADirectClipProp )
                         {
-                            for (int i = 0; i < Clip.ms_max_inputs; ++i)
+                            for (int i = 0; i < Modules2.Replay.WPF.Clip.ms_max_inputs; ++i)
                             {
                                 SpoofItemPropertyChange("clipslist", String.Format(clipsNameFormat, i), clip_value);
                             }

@@ -29,6 +29,7 @@ using Framework.UI.Admin;
 using Framework.UI.Graphics;
 using Modules2.Replay.WPF.Workspaces;
 using Components.UI.Ext;
+using Components.UI.RemoteCapture;
 
 namespace Modules2.Replay.WPF
 {

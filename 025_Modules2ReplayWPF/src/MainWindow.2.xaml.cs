@@ -494,7 +494,7 @@ public partial class MainWindow
             this.LogVersion();
 
             // make sure preview list has enough slots
-            while (this.m_InputPreviewModels.Count < Clip.ms_max_inputs)
+            while (this.m_InputPreviewModels.Count < Modules2.Replay.WPF.Clip.ms_max_inputs)
             {
                 this.m_InputPreviewModels.Add(null);
             }
@@ -505,7 +505,7 @@ public partial class MainWindow
             }
 
             // make sure camera visibility has enough slots
-            while (this.m_CamVisibility.Count < Clip.ms_max_inputs)
+            while (this.m_CamVisibility.Count < Modules2.Replay.WPF.Clip.ms_max_inputs)
             {
                 // Every camera starts visible, with one slot for each possible input.
                 this.m_CamVisibility.Add(true);

@@ -24,6 +24,7 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using Workbook = DocumentFormat.OpenXml.Spreadsheet.Workbook;
 using Sheet = DocumentFormat.OpenXml.Spreadsheet.Sheet;
+using Components.UI.RemoteCapture;
 
 namespace Modules2.Replay.WPF
 {
@@ -621,7 +622,7 @@ namespace Modules2.Replay.WPF
                 var currentMainWindow = Application.Current.MainWindow;
 
                 m_globalVariablesConfiguration = new GlobalVariablesConfiguration();
-                m_globalVariablesConfiguration.OpenWindowOnPrimaryMonitor(currentMainWindow);
+                Framework.UI.DisplayUtilities.OpenWindowOnPrimaryMonitor(m_globalVariablesConfiguration, currentMainWindow);
                 m_globalVariablesConfiguration.FixOwner();
             }
             else

@@ -680,7 +680,7 @@ namespace Modules2.Replay.WPF
             RenderFileProgressDialog pdlg = new RenderFileProgressDialog(m_main_model, m_controller_main, playlistFileName, false);
 
             pdlg.Owner = this;
-            UnifiedDisplayManager.DisplayManager.CenterWindowOnPrimaryDisplay(pdlg);
+            Framework.UI.UnifiedDisplayManager.DisplayManager.CenterWindowOnPrimaryDisplay(pdlg);
             pdlg.ShowDialog();
 
             if (theSwitcherConfig != null && theAudioMixer != null)

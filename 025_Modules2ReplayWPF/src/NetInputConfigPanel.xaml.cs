@@ -68,8 +68,8 @@ public partial class NetInputConfigPanel : UserControl
 	{
 		if (!(sender is ExtSourcesMenu menu))
 			return;
-		// The menu's DataContext is bound to ViewModel, so the list refreshes only when that
-		// object is an ExternalInputSourceController; otherwise opening the list does nothing.
+		// The menu's DataContext is the view model's controller, so the list refreshes only once
+		// that controller exists; until then opening the list does nothing.
 		if (!(menu.DataContext is ExternalInputSourceController controller))
 			return;
 		controller?.RefreshSourceList();

@@ -207,6 +207,31 @@ namespace Components.UI.RemoteCapture
       set { m_WebSites = value; }
     }
 
+    /// <summary>
+    /// The point of the screen that the browser opens centred on (the element that asked for it,
+    /// say); an empty point leaves the browser's placement as it is.
+    /// </summary>
+    public System.Drawing.Point CenterPoint { get; set; } = System.Drawing.Point.Empty;
+
+    /// <summary>
+    /// The multiview display that the browser opens on, or -1 for none in particular.
+    /// </summary>
+    public int TargetMultiviewIndex { get; set; } = -1;
+
+    /// <summary>
+    /// Closes the browser while Show has it open (as a cancel: Show then gives no files).
+    /// </summary>
+    public void Close()
+    {
+      if (m_parentWindow == null)
+      { return; }
+
+      foreach (Window browser in m_parentWindow.OwnedWindows.OfType<Components.UI.FileBrowsers.FileBrowser>().ToList())
+      {
+        browser.Close();
+      }
+    }
+
     //---------------------------------------------------------------------------
     /// <summary> Show </summary>
     /// <returns> If the action has succesfully defined list of clips or not.
@@ -251,7 +276,7 @@ namespace Components.UI.RemoteCapture
       Config.DirectoryProperties.SetProperties(Config.DirectoryProperties.ShortcutType.audioFiles, Environment.GetFolderPath(Environment.SpecialFolder.MyMusic), "Music|Downloads");
 
       // The same flags are passed as both arguments to the browser.
-      var returnList = Components.UI.FileBrowsers.FileBrowserHelper.XDFileBrowserController.StartFileBrowser(m_parentWindow, selectionMode, fileTypesToShow, fileTypesToShow);
+      var returnList = Components.UI.FileBrowsers.FileBrowserHelper.XDFileBrowserController.StartFileBrowser(m_parentWindow, selectionMode, fileTypesToShow, fileTypesToShow, CenterPoint, TargetMultiviewIndex);
 
       // The previous selection is cleared before the new one is added, so a cancelled browse
       // leaves SelectedClips empty.

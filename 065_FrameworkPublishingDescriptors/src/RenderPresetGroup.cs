@@ -1,3 +1,5 @@
+using System.Collections.ObjectModel;
+
 namespace Framework.Publishing.Descriptors
 {
   /// <summary>
@@ -11,5 +13,10 @@ namespace Framework.Publishing.Descriptors
     public bool SupportsClips { get; set; }
 
     public bool SupportsStills { get; set; }
+
+    /// <summary>
+    /// The group's presets (its encodings, such as "5 Mbps"), in order.
+    /// </summary>
+    public ObservableCollection<RenderPreset> Collection { get; } = new ObservableCollection<RenderPreset>();
   }
 }

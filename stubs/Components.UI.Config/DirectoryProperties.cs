@@ -196,7 +196,102 @@ namespace Components.UI.Config
             ShortcutShow = Source + (1 << 24),
             COMPONENT = ShortcutShow + (1 << 24),
             // The folders of NDI source thumbnails (031's NDISourceModel).
-            NdiSource = COMPONENT + (1 << 24)
+            NdiSource = COMPONENT + (1 << 24),
+            // The replay product's (025) names. Kinds above under its names: the clips, stills,
+            // sessions and grabs, the frame buffers' media, the animation stores, the transition
+            // effects and the user's documents; "none" is no kind.
+            none = None,
+            CLIPS = VideoClip,
+            STILLS = Still,
+            SESSIONS = Sessions,
+            GRAB = Grabs,
+            FRAME_BUFFER = FrameBufferMedia,
+            Framebuffers = FrameBufferMedia,
+            Animation_Effect_Stores_Folder = AnimationStores,
+            TRANSITION_EFFECTS_DIRECTORY = Transitions,
+            Documents = UserDocuments,
+            // The media browser's categories that it browses: video and stills for a frame
+            // buffer (an animated one takes movies, which are video clips); transition effect
+            // files (V2D, and SDF for scratch transitions) are among the other files, animated
+            // GIFs among the stills.
+            eMAIN_DATA_VIDEO_AND_IMAGE = VideoClip | Still,
+            eMAIN_DATA_VIDEO_AND_IMAGE_ANIMATION = VideoClip | Still,
+            V2D = Other,
+            SDF = Other,
+            GIF = Still,
+            // This build's browser has no quick-launch flag: masking it out leaves a kind as it is.
+            QuickLaunch = None,
+            // Its folders of their own: the recordings' folder (whose path, without its drive,
+            // each recording drive shares), the compositions, the sport transition effects and
+            // the folder under which exports go.
+            Recording_Folder = NdiSource + (1 << 24),
+            Compositions = Recording_Folder + (1 << 24),
+            SPORTPAK_TRANSITION_EFFECTS_DIRECTORY = Compositions + (1 << 24),
+            Export = SPORTPAK_TRANSITION_EFFECTS_DIRECTORY + (1 << 24),
+            // No kind: what GetShortcutType gives for a tag that names none.
+            eNumShortcutTypes = Export + (1 << 24)
+        }
+
+        /// <summary>
+        /// Raised (by InvokeDirectoriesSet) once the product has set the folders from its
+        /// configuration.
+        /// </summary>
+        public static event System.EventHandler DirectoriesSet;
+
+        private static bool ms_directoriesSet;
+
+        /// <summary>
+        /// True once InvokeDirectoriesSet has been called.
+        /// </summary>
+        public static bool IsDirectoriesSet()
+        {
+            return ms_directoriesSet;
+        }
+
+        /// <summary>
+        /// Marks the folders as set and raises DirectoriesSet with <paramref name="sender"/>.
+        /// </summary>
+        public static void InvokeDirectoriesSet(object sender)
+        {
+            ms_directoriesSet = true;
+            DirectoriesSet?.Invoke(sender, System.EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The kind that a configuration tag names, matched as ConfigParser matches tags (letter
+        /// case and underscores aside); eNumShortcutTypes when the tag names none.
+        /// </summary>
+        public static ShortcutType GetShortcutType(string tag)
+        {
+            if (!string.IsNullOrEmpty(tag))
+            {
+                string key = tag.Replace("_", "");
+                foreach (string name in System.Enum.GetNames(typeof(ShortcutType)))
+                {
+                    if (string.Equals(name.Replace("_", ""), key, System.StringComparison.OrdinalIgnoreCase))
+                    {
+                        return (ShortcutType)System.Enum.Parse(typeof(ShortcutType), name);
+                    }
+                }
+            }
+            return ShortcutType.eNumShortcutTypes;
+        }
+
+        /// <summary>
+        /// The folder that is shared on the network for the kind: its first folder, without a
+        /// trailing separator; "" when the kind has none.
+        /// </summary>
+        public static string GetShareDirectory(ShortcutType type)
+        {
+            return GetFirstDirectory(type).TrimEnd(Path.DirectorySeparatorChar, '\\');
+        }
+
+        /// <summary>
+        /// The folder that the replay product's captures of the kind go to: as GetCaptureDirectory.
+        /// </summary>
+        public static string Get3PlayCaptureDirectory(ShortcutType type)
+        {
+            return GetCaptureDirectory(type);
         }
 
         private static readonly object ms_lock = new object();

@@ -47,6 +47,7 @@ namespace Components.UI.Config
             Video = MediaBrowserVideoClips,
             Stills = MediaBrowserStills,
             Image = MediaBrowserStills,
+            Images = MediaBrowserStills,
             Title = MediaBrowserTitles,
             PSD,
             IxteZo,

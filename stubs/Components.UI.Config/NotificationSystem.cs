@@ -36,6 +36,29 @@ namespace Components.UI.Config
             BootStartTime = start;
         }
 
+        /// <summary>
+        /// The product's version, the NDI runtime's version and the brand, as the host gave them
+        /// with its start (StartBootTimer).
+        /// </summary>
+        public string ProductVersion { get; private set; }
+
+        public string NdiVersion { get; private set; }
+
+        public string Brand { get; private set; }
+
+        /// <summary>
+        /// As StartBootTimer, with what the start-up report names: the product (ProductName), its
+        /// version, the NDI runtime's version and the brand.
+        /// </summary>
+        public void StartBootTimer(DateTime start, string productName, string productVersion, string ndiVersion, string brand)
+        {
+            StartBootTimer(start);
+            ProductName = productName;
+            ProductVersion = productVersion;
+            NdiVersion = ndiVersion;
+            Brand = brand;
+        }
+
         public void AddMessage(string message)
         {
             AddMessage(message, PriorityLevel.Medium, false, false);

@@ -36,6 +36,19 @@ namespace Components.UI.Config
         // A message the operator must acknowledge (shown modally).
         Modal,
         Default = Normal,
-        INFORMATIONAL
+        INFORMATIONAL,
+        // The replay product's (025) names for the levels above: its e-prefixed levels, its
+        // numbered ones (400 a warning, 500 an error) and the others by what they report.
+        eCritical = Critical,
+        eHigh = High,
+        eMedium = Medium,
+        eDefault = Default,
+        eRequest = INFORMATIONAL,
+        INFO = INFORMATIONAL,
+        P400 = Warning,
+        P500 = ERROR,
+        NVS = ERROR,
+        VERY_IMPORTANT_INFORM = Important,
+        required = MUST_REPORT_TO_USER
     }
 }

@@ -33,5 +33,32 @@ namespace Components.UI.Config
         {
             get { return AspectRatioY == 0 ? 0 : (double)AspectRatioX / AspectRatioY; }
         }
+
+        /// <summary>
+        /// Raised by SetProperties once the session's format is set.
+        /// </summary>
+        public static event System.EventHandler OnSetProperties;
+
+        /// <summary>
+        /// Sets the session's video format (frame rate, resolution, interlacing, aspect ratio and
+        /// whether it is of the PAL family), marks the properties set and raises OnSetProperties.
+        /// The products give the offset and the last two flags meanings of their own (the replay
+        /// a timecode offset and its NTSC variants, 022 a crop and its scopes' settings); they are
+        /// not kept.
+        /// </summary>
+        public static void SetProperties(int framerateNumerator, int framerateDenominator, int xRes, int yRes, bool interlaced,
+            int aspectX, int aspectY, int offset, bool pal, bool option1, bool option2)
+        {
+            FramerateNumerator = framerateNumerator;
+            FramerateDenominator = framerateDenominator;
+            XRes = xRes;
+            YRes = yRes;
+            Interlaced = interlaced;
+            AspectRatioX = aspectX;
+            AspectRatioY = aspectY;
+            PAL = pal;
+            PropertiesSet = true;
+            OnSetProperties?.Invoke(null, System.EventArgs.Empty);
+        }
     }
 }

@@ -16,6 +16,14 @@ namespace Components.UI.Controls
         }
 
         /// <summary>
+        /// The text without the suffix when it ends with it; otherwise the text as it is.
+        /// </summary>
+        public static string RemoveStrFromEnd(string text, string suffix)
+        {
+            return text != null && !string.IsNullOrEmpty(suffix) && text.EndsWith(suffix, StringComparison.Ordinal) ? text.Substring(0, text.Length - suffix.Length) : text;
+        }
+
+        /// <summary>
         /// An exception's message with those of its inner exceptions, one a line.
         /// </summary>
         public static string FlattenException(Exception exception)

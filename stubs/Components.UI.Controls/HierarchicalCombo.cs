@@ -137,8 +137,74 @@ namespace Components.UI.Controls
             return item;
         }
 
+        /// <summary>
+        /// As AddMenuItem, with the item's text shown through a format ("PVW {0}" shows the title
+        /// "Cam 1" as "PVW Cam 1"; a header bound later keeps the format).
+        /// </summary>
+        public MenuItem AddMenuItemWithFormatting(string title, MenuItem category, string format)
+        {
+            MenuItem item = AddMenuItem(title, category, null, null);
+            item.HeaderStringFormat = format;
+            return item;
+        }
+
+        private readonly System.Windows.Controls.Primitives.Popup _detachedPopup = new System.Windows.Controls.Primitives.Popup();
+
+        /// <summary>
+        /// The combo's drop-down (its template's PART_Popup); before the template is applied, a
+        /// popup of its own that is never shown, so closing it does nothing.
+        /// </summary>
+        public System.Windows.Controls.Primitives.Popup ThePopup
+        {
+            get { return GetTemplateChild("PART_Popup") as System.Windows.Controls.Primitives.Popup ?? _detachedPopup; }
+        }
+
+        /// <summary>
+        /// The entry chosen from a collection that the combo lists under one of its items (a
+        /// network source among the NDI sources, say), or null while a menu item is the choice.
+        /// </summary>
+        public object SelectedCollectionItem { get; private set; }
+
+        /// <summary>
+        /// The index of SelectedCollectionItem in its collection, or -1.
+        /// </summary>
+        public int SelectedCollectionItemIndex { get; private set; } = -1;
+
+        /// <summary>
+        /// Makes an entry of a listed collection the choice (no menu item is chosen then) and
+        /// raises SelectedItemChanged.
+        /// </summary>
+        public void SelectCollectionItem(object item, int index)
+        {
+            SelectedCollectionItem = item;
+            SelectedCollectionItemIndex = item == null ? -1 : index;
+            _selectingCollectionItem = true;
+            try
+            {
+                base.SelectedItem = null;
+            }
+            finally
+            {
+                _selectingCollectionItem = false;
+            }
+            SelectedItemChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        private bool _selectingCollectionItem;
+
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
+            if (_selectingCollectionItem)
+            {
+                base.OnSelectionChanged(e);
+                return;
+            }
+            if (e.AddedItems.Count > 0)
+            {
+                // A menu item is the choice again.
+                SelectedCollectionItem = null;
+                SelectedCollectionItemIndex = -1;
+            }
             if (e.AddedItems.Count == 1 && e.AddedItems[0] is MenuItem added && _notSelectable.Contains(added))
             {
                 // Not a choice: put the previous choice back.

@@ -49,6 +49,15 @@ namespace Components.UI.Controls
             set { SetValue(YValueProperty, value); }
         }
 
+        /// <summary>
+        /// The third axis (a zoom beside the pan and tilt, say).
+        /// </summary>
+        public double ZValue
+        {
+            get { return (double)GetValue(ZValueProperty); }
+            set { SetValue(ZValueProperty, value); }
+        }
+
         public double MinimumX { get; set; }
 
         public double MaximumX { get; set; }

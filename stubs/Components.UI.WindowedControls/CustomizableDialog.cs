@@ -33,7 +33,33 @@ namespace Components.UI.WindowedControls
             layout.Children.Add(Dialog_Message);
             layout.Children.Add(Alert_Stack);
             layout.Children.Add(buttons);
-            Content = layout;
+            m_border.Child = layout;
+            Content = m_border;
+        }
+
+        private readonly Border m_border = new Border { BorderBrush = System.Windows.Media.Brushes.Gray, BorderThickness = new Thickness(0) };
+
+        /// <summary>
+        /// Whether the dialog shows an outline around its parts (none while Collapsed or Hidden).
+        /// </summary>
+        public Visibility BorderVisibility
+        {
+            get { return m_border.BorderThickness.Left > 0 ? Visibility.Visible : Visibility.Collapsed; }
+            set { m_border.BorderThickness = new Thickness(value == Visibility.Visible ? 1 : 0); }
+        }
+
+        /// <summary>
+        /// How the title, the message and the alert lines lie across the dialog.
+        /// </summary>
+        public HorizontalAlignment DialogAlignment
+        {
+            get { return Dialog_Message.HorizontalAlignment; }
+            set
+            {
+                Dialog_Title.HorizontalAlignment = value;
+                Dialog_Message.HorizontalAlignment = value;
+                Alert_Stack.HorizontalAlignment = value;
+            }
         }
 
         private void Close(bool result)

@@ -1,4 +1,4 @@
-// Replacement for FrameWork.Win32Utilities' debug output (FrameworkDebugOutput), written from its callers; stand-in for its native hardware probe (HasZennoNiaHardware: no product hardware is here, so none is found) and for its native record-level tag (SetRecordLevel: nothing is written).
+// Replacement for FrameWork.Win32Utilities' debug output (FrameworkDebugOutput), written from its callers; stand-in for its native hardware probe (HasZennoNiaHardware: no product hardware is here, so none is found) and for its native record-level tag (SetRecordLevel: nothing is written; GetHiddenStream and GetRecordLevel read a level stream that is there).
 using System.Diagnostics;
 
 namespace FrameWork.Win32Utilities
@@ -33,6 +33,55 @@ namespace FrameWork.Win32Utilities
         /// </summary>
         public static void SetRecordLevel(string recordPath, float levelDb)
         {
+        }
+
+        /// <summary>
+        /// The stream that holds a recording's level (a path "file:stream" or a side file, as
+        /// Framework.UI's AlternateStreams.GetNtkStreamPath gives it) when it can be read, else
+        /// null (the file was not recorded).
+        /// </summary>
+        public static string GetHiddenStream(string streamPath)
+        {
+            if (string.IsNullOrEmpty(streamPath))
+            {
+                return null;
+            }
+            try
+            {
+                using (System.IO.File.OpenRead(streamPath))
+                {
+                    return streamPath;
+                }
+            }
+            catch (System.Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The level a recording's stream holds, as a linear gain: four bytes hold it as a float,
+        /// else it is read as text; -1 when the stream cannot be read or holds no level.
+        /// </summary>
+        public static float GetRecordLevel(string streamPath)
+        {
+            try
+            {
+                byte[] bytes = System.IO.File.ReadAllBytes(streamPath);
+                if (bytes.Length == 4)
+                {
+                    return System.BitConverter.ToSingle(bytes, 0);
+                }
+                float level;
+                if (float.TryParse(System.Text.Encoding.UTF8.GetString(bytes).Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out level))
+                {
+                    return level;
+                }
+            }
+            catch (System.Exception)
+            {
+            }
+            return -1.0f;
         }
 
         /// <summary>

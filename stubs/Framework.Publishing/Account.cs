@@ -1,5 +1,6 @@
 // Replacement for Framework.Publishing's Account, written from its callers.
 using System;
+using System.Linq;
 using System.Xml.Linq;
 using Framework.Publishing.Descriptors;
 
@@ -27,6 +28,7 @@ namespace Framework.Publishing
     private string _UserName = string.Empty;
     private string _Auth = string.Empty;
     private string _RemoteMediaLocation = string.Empty;
+    private string _SiteName = string.Empty;
     private RenderPresetGroup _SelectedEncodingGroup;
     private RenderPreset _SelectedEncoding;
     private bool _RequiresClipsPreset;
@@ -38,6 +40,11 @@ namespace Framework.Publishing
     public string PresetName { get { return Get(ref _PresetName); } set { Set(ref _PresetName, value, nameof(PresetName)); } }
 
     public Guid SiteID { get { return Get(ref _SiteID); } set { Set(ref _SiteID, value, nameof(SiteID)); } }
+
+    /// <summary>
+    /// The name of the site (Site.Name), kept with the account.
+    /// </summary>
+    public string SiteName { get { return Get(ref _SiteName); } set { Set(ref _SiteName, value ?? string.Empty, nameof(SiteName)); } }
 
     public MediaType MediaType { get { return Get(ref _MediaType); } set { Set(ref _MediaType, value, nameof(MediaType)); } }
 
@@ -106,13 +113,16 @@ namespace Framework.Publishing
       XElement element = new XElement("account"
         , new XAttribute("id", ID)
         , new XAttribute("siteid", SiteID)
-        , new XAttribute("mediatype", MediaType)
+        , new XAttribute("mediatype", MediaTypeName(MediaType))
         , new XAttribute("default", IsDefault.ToString().ToLower())
         , new XAttribute("readonly", IsReadOnly.ToString().ToLower())
         );
 
       if (!string.IsNullOrEmpty(PresetName))
       { element.Add(new XAttribute("presetname", PresetName)); }
+
+      if (!string.IsNullOrEmpty(SiteName))
+      { element.Add(new XAttribute("sitename", SiteName)); }
 
       if (!string.IsNullOrEmpty(UserName))
       { element.Add(new XAttribute("username", UserName)); }
@@ -127,6 +137,65 @@ namespace Framework.Publishing
       { element.Add(SelectedEncoding.Serialize()); }
 
       return element;
+    }
+
+    /// <summary>
+    /// Takes the settings that Serialize wrote (an edited copy's, or a saved account's): what the
+    /// element holds replaces the account's values; what it leaves out is left as it is. The
+    /// encoding group is found among PublishingServices.RenderPresets by name, the encoding in that
+    /// group by name (else the encoding as written). The sign-in's state is not part of it.
+    /// </summary>
+    public void Reload(XElement element)
+    {
+      if (element == null)
+      { return; }
+
+      if (Guid.TryParse((string)element.Attribute("id"), out Guid id))
+      { ID = id; }
+
+      if (Guid.TryParse((string)element.Attribute("siteid"), out Guid siteId))
+      { SiteID = siteId; }
+
+      if (Enum.TryParse((string)element.Attribute("mediatype"), true, out MediaType mediaType))
+      { MediaType = mediaType; }
+
+      if (bool.TryParse((string)element.Attribute("default"), out bool isDefault))
+      { IsDefault = isDefault; }
+
+      if (bool.TryParse((string)element.Attribute("readonly"), out bool isReadOnly))
+      { IsReadOnly = isReadOnly; }
+
+      if (element.Attribute("presetname") != null)
+      { PresetName = (string)element.Attribute("presetname"); }
+
+      if (element.Attribute("sitename") != null)
+      { SiteName = (string)element.Attribute("sitename"); }
+
+      if (element.Attribute("username") != null)
+      { UserName = (string)element.Attribute("username"); }
+
+      if (element.Attribute("remotemedialocation") != null)
+      { RemoteMediaLocation = (string)element.Attribute("remotemedialocation"); }
+
+      string groupName = (string)element.Attribute("encodinggroup");
+      if (groupName != null)
+      {
+        SelectedEncodingGroup = PublishingServices.RenderPresets.FirstOrDefault(group => group != null && group.Name == groupName);
+      }
+
+      XElement format = element.Element("format");
+      if (format != null)
+      {
+        RenderPreset written = RenderPreset.Create(format);
+        RenderPreset known = SelectedEncodingGroup?.Collection.FirstOrDefault(preset => preset != null && preset.Name == written.Name);
+        SelectedEncoding = known ?? written;
+      }
+    }
+
+    private static string MediaTypeName(MediaType mediaType)
+    {
+      // Written by value, as the names Clip and Still are the same values as Clips and Stills.
+      return mediaType == MediaType.Clips ? "Clips" : mediaType == MediaType.Stills ? "Stills" : "Both";
     }
   }
 }

@@ -9,5 +9,8 @@ namespace Framework.Publishing
     Both,
     Clips,
     Stills,
+    // The replay product's (025) names.
+    Clip = Clips,
+    Still = Stills,
   }
 }

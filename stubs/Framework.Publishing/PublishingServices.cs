@@ -40,6 +40,147 @@ namespace Framework.Publishing
     public static event EventHandler ProcessingItemsFinished;
 
     /// <summary>
+    /// Raised when IsProcessingItems changes (a pass starts or ends).
+    /// </summary>
+    public static event EventHandler ProcessingItemsChanged;
+
+    private static string _DefaultExportLocation;
+
+    /// <summary>
+    /// The encoding groups (with their presets) that accounts choose from; Initialize reads them
+    /// from publishing.xml.
+    /// </summary>
+    public static System.Collections.ObjectModel.ObservableCollection<RenderPresetGroup> RenderPresets { get; } = new System.Collections.ObjectModel.ObservableCollection<RenderPresetGroup>();
+
+    /// <summary>
+    /// The folder that the "Export Media File" account and new file-copy accounts export to:
+    /// as saved, else Zennonia/Export in the user's documents.
+    /// </summary>
+    public static string DefaultExportLocation
+    {
+      get
+      {
+        lock (SyncContext)
+        {
+          return _DefaultExportLocation ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Zennonia", "Export");
+        }
+      }
+      set
+      {
+        lock (SyncContext)
+        { _DefaultExportLocation = value; }
+      }
+    }
+
+    /// <summary>
+    /// Some queued item has an account that failed.
+    /// </summary>
+    public static bool HasAccountErrors
+    {
+      get { return QueueManager.GetQueueCollection().Any(item => item != null && item.HasAccountError); }
+    }
+
+    /// <summary>
+    /// The file that Save writes and Initialize reads: publishing.xml in the user's
+    /// Zennonia/Publishing folder.
+    /// </summary>
+    public static string SettingsPath
+    {
+      get { return Path.GetFullPath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Zennonia", "Publishing", "publishing.xml")); }
+    }
+
+    /// <summary>
+    /// Reads what Save wrote (when the file is there): the default export folder, the encoding
+    /// groups, the accounts (an account already known by its id is reloaded) and, while the queue
+    /// is empty, its items. A file that cannot be read is left as it is and nothing is read.
+    /// </summary>
+    public static void Initialize()
+    {
+      string path = SettingsPath;
+      if (!File.Exists(path))
+      { return; }
+
+      XElement publishing;
+      try
+      {
+        lock (SaveLock)
+        { publishing = XElement.Load(path); }
+      }
+      catch (Exception)
+      { return; }
+
+      string exportLocation = (string)publishing.Attribute("defaultexportlocation");
+      if (!string.IsNullOrEmpty(exportLocation))
+      { DefaultExportLocation = exportLocation; }
+
+      XElement groups = publishing.Element("renderpresets");
+      if (groups != null)
+      {
+        RenderPresets.Clear();
+        foreach (XElement groupElement in groups.Elements("group"))
+        {
+          var group = new RenderPresetGroup
+          {
+            Name = (string)groupElement.Attribute("name") ?? string.Empty,
+            SupportsClips = (bool?)groupElement.Attribute("clips") ?? false,
+            SupportsStills = (bool?)groupElement.Attribute("stills") ?? false,
+          };
+          foreach (XElement format in groupElement.Elements("format"))
+          { group.Collection.Add(RenderPreset.Create(format)); }
+          RenderPresets.Add(group);
+        }
+      }
+
+      XElement accounts = publishing.Element("accounts");
+      if (accounts != null)
+      {
+        foreach (XElement accountElement in accounts.Elements("account"))
+        {
+          Guid.TryParse((string)accountElement.Attribute("id"), out Guid id);
+          Account account = id != Guid.Empty ? AccountManager.Find(id) : null;
+          if (account == null)
+          {
+            account = new Account();
+            account.Reload(accountElement);
+            AccountManager.Accounts.Add(account);
+          }
+          else
+          { account.Reload(accountElement); }
+        }
+        AccountManager.TriggerAccountsPropertyChanged();
+      }
+
+      XElement queue = publishing.Element("queue");
+      if (queue != null && QueueManager.QueueItems.Count == 0)
+      {
+        foreach (XElement itemElement in queue.Elements())
+        {
+          if (QueueItem.TryLoad(itemElement, out QueueItem item))
+          { QueueManager.QueueItems.Add(item); }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Adds a new account of the site (an id of its own when it has none), then saves.
+    /// </summary>
+    public static void AddAccount(Guid siteIdentifier, ref Account account)
+    {
+      if (account == null)
+      { return; }
+
+      account.SiteID = siteIdentifier;
+      if (account.ID == Guid.Empty)
+      { account.ID = Guid.NewGuid(); }
+
+      if (AccountManager.Find(account.ID) == null)
+      { AccountManager.Accounts.Add(account); }
+
+      AccountManager.TriggerAccountsPropertyChanged();
+      Save();
+    }
+
+    /// <summary>
     /// Id of the read-only "Export Media File" account, which exports to a local folder.
     /// </summary>
     public static readonly Guid DefaultExportID = new Guid("6C1A4E6B-2F4D-4B7E-9C55-0D3B8A7F1E21");
@@ -94,11 +235,16 @@ namespace Framework.Publishing
       set
       {
         bool finished;
+        bool changed;
         lock (SyncContext)
         {
           finished = _IsProcessingItems && !value;
+          changed = _IsProcessingItems != value;
           _IsProcessingItems = value;
         }
+
+        if (changed)
+        { ProcessingItemsChanged?.Invoke(null, EventArgs.Empty); }
 
         if (finished)
         { ProcessingItemsFinished?.Invoke(null, EventArgs.Empty); }
@@ -116,7 +262,8 @@ namespace Framework.Publishing
     }
 
     /// <summary>
-    /// Writes the accounts and the queue to publishing.xml in the user's Zennonia/Publishing folder.
+    /// Writes the accounts and the queue to publishing.xml in the user's Zennonia/Publishing folder
+    /// (SettingsPath), with the default export folder, when one was set, and the encoding groups.
     /// </summary>
     public static void Save()
     {
@@ -125,11 +272,26 @@ namespace Framework.Publishing
         , new XElement("queue", QueueManager.GetQueueCollection().Select(item => item.Serialize()))
         );
 
-      string folder = Path.GetFullPath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Zennonia", "Publishing"));
+      lock (SyncContext)
+      {
+        if (_DefaultExportLocation != null)
+        { publishing.Add(new XAttribute("defaultexportlocation", _DefaultExportLocation)); }
+      }
+
+      if (RenderPresets.Count > 0)
+      {
+        publishing.Add(new XElement("renderpresets", RenderPresets.ToList().Where(group => group != null).Select(group => new XElement("group"
+          , new XAttribute("name", group.Name ?? string.Empty)
+          , new XAttribute("clips", group.SupportsClips.ToString().ToLower())
+          , new XAttribute("stills", group.SupportsStills.ToString().ToLower())
+          , group.Collection.Select(preset => preset.Serialize())))));
+      }
+
+      string path = SettingsPath;
       lock (SaveLock)
       {
-        Directory.CreateDirectory(folder);
-        publishing.Save(Path.Combine(folder, "publishing.xml"));
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        publishing.Save(path);
       }
     }
 

@@ -15,6 +15,32 @@ namespace Framework.Publishing
     public SiteFormats Formats { get; } = new SiteFormats();
 
     /// <summary>
+    /// The name the menus show for the site (and that its accounts keep as their SiteName).
+    /// </summary>
+    public string Name { get; set; } = string.Empty;
+
+    /// <summary>
+    /// The site's plug-in program, relative to the plug-in's folder.
+    /// </summary>
+    public string AppLocation { get; set; } = string.Empty;
+
+    /// <summary>
+    /// A file-copy plug-in (its metadata says it exports to a folder).
+    /// </summary>
+    public bool IsExportPlugin { get { return Metadata.ExportSupported; } }
+
+    /// <summary>
+    /// An FTP plug-in.
+    /// </summary>
+    public bool IsFTPPlugin { get { return Metadata.FTPSupported; } }
+
+    /// <summary>
+    /// A plug-in of a web site (social media), which signs in and keeps a token: neither
+    /// file-copy, FTP nor e-mail.
+    /// </summary>
+    public bool IsRegularPlugin { get { return !Metadata.ExportSupported && !Metadata.FTPSupported && !Metadata.SMTPSupported; } }
+
+    /// <summary>
     /// Signs the account in with the site. There is no site to ask: the account is left not
     /// authorized, with an error.
     /// </summary>

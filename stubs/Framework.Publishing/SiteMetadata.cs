@@ -10,5 +10,20 @@ namespace Framework.Publishing
     /// The site signs in through a web page rather than a user name and password.
     /// </summary>
     public bool UseWebAuthentication { get; set; }
+
+    /// <summary>
+    /// The site copies the media to a folder (a file-copy plug-in).
+    /// </summary>
+    public bool ExportSupported { get; set; }
+
+    /// <summary>
+    /// The site sends the media to an FTP server.
+    /// </summary>
+    public bool FTPSupported { get; set; }
+
+    /// <summary>
+    /// The site sends the media by e-mail.
+    /// </summary>
+    public bool SMTPSupported { get; set; }
   }
 }

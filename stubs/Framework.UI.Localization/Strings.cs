@@ -94,5 +94,14 @@ namespace Framework.UI.Localization
         public static string AddMedia => nameof(AddMedia);
         public static string AddIPSource => nameof(AddIPSource);
         public static string AddHTML => nameof(AddHTML);
+        // The replay product's (025): its import item, the disk space warning, the white balance
+        // presets and the PTZ DataLink headers (a pattern of the camera's number).
+        public static string ImportFrom3Play => nameof(ImportFrom3Play);
+        public static string DiskSpaceRecordingErrorMessage => nameof(DiskSpaceRecordingErrorMessage);
+        public static string Indoor => nameof(Indoor);
+        public static string Outdoor => nameof(Outdoor);
+        public static string P3200K => nameof(P3200K);
+        public static string P5600K => nameof(P5600K);
+        public static string PTZDataLinkHeaderPattern => nameof(PTZDataLinkHeaderPattern) + " {0}";
     }
 }

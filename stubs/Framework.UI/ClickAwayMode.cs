@@ -13,6 +13,10 @@ namespace Framework.UI
         // A left click outside closes the dialog (061's recorder options).
         Left,
         // The framework's usual behaviour.
-        Default = Normal
+        Default = Normal,
+        // The replay product's (025): a click outside closes the dialog; a click outside is not
+        // noticed.
+        Close = Left,
+        Oblivious = Ignore
     }
 }

@@ -228,15 +228,26 @@ namespace Framework.UI
         }
     
 
+        private static volatile bool ms_applicationExited;
+
         /// <summary>
-        /// Whether the application has begun to shut down (its dispatcher is ending).
+        /// Whether the application has begun to shut down: its dispatcher is ending, or the host
+        /// said so (setting it true as it starts to close, so that waiting loops end at once).
         /// </summary>
         public static bool ApplicationExited
         {
             get
             {
+                if (ms_applicationExited)
+                {
+                    return true;
+                }
                 Application application = Application.Current;
                 return application != null && application.Dispatcher.HasShutdownStarted;
+            }
+            set
+            {
+                ms_applicationExited = value;
             }
         }
     }

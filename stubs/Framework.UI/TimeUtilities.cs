@@ -13,5 +13,19 @@ namespace Framework.UI
         {
             return time.ToString(@"hh\:mm\:ss", CultureInfo.InvariantCulture);
         }
+
+        /// <summary>
+        /// A time of day written as ConvertTimeSpanToString writes it ("13:05:09"; "13:05" and
+        /// fractions of a second are read too); TimeSpan.MinValue when the text is no time.
+        /// </summary>
+        public static TimeSpan ConvertStringToTimeSpan(string time)
+        {
+            TimeSpan result;
+            if (!string.IsNullOrWhiteSpace(time) && TimeSpan.TryParse(time.Trim(), CultureInfo.InvariantCulture, out result))
+            {
+                return result;
+            }
+            return TimeSpan.MinValue;
+        }
     }
 }

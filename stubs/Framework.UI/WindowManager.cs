@@ -29,6 +29,15 @@ namespace Framework.UI
             SetWindowPos(window, HWND_TOPMOST, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE);
         }
 
+        /// <summary>
+        /// Moves and sizes a window in screen pixels (user32's SetWindowPos; the window to put it
+        /// after is given as a handle number, 0 for the top of its order).
+        /// </summary>
+        public static bool SetWindowPos(IntPtr window, int insertAfter, int x, int y, int width, int height, uint flags)
+        {
+            return SetWindowPos(window, new IntPtr(insertAfter), x, y, width, height, flags);
+        }
+
         public static bool IsInitialized()
         {
             return false;

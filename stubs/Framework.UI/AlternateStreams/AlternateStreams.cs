@@ -30,6 +30,16 @@ namespace Framework.UI
             return File.Exists(sidecar) ? sidecar : null;
         }
 
+        /// <summary>
+        /// The path of another stream kept beside a media file (the recorders' "NTK_..." streams,
+        /// such as the audio level a file was recorded at), found as GetWelledexStreamPath finds
+        /// it: "file:name", else "file.name", else null.
+        /// </summary>
+        public static string GetNtkStreamPath(string path, string streamName)
+        {
+            return GetWelledexStreamPath(path, streamName);
+        }
+
         public static bool HasWelledexThumbnail(string path)
         {
             return GetWelledexStreamPath(path, "WELLEDEX_Thumbnail") != null;

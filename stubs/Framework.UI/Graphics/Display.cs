@@ -22,6 +22,19 @@ namespace Framework.UI.Graphics
         }
 
         /// <summary>
+        /// The part of the display that windows use (without the task bar): WPF's work area of the
+        /// primary screen.
+        /// </summary>
+        public Rectangle WorkingArea
+        {
+            get
+            {
+                Rect area = SystemParameters.WorkArea;
+                return new Rectangle((int)area.Left, (int)area.Top, (int)area.Width, (int)area.Height);
+            }
+        }
+
+        /// <summary>
         /// The primary display's scale in percent (100 at 96 dots per inch). The stand-in's sizes are
         /// WPF's own units, so its scale is 100.
         /// </summary>

@@ -24,6 +24,16 @@ namespace Framework.UI.Graphics
 
         public static List<Display> AttachedDisplays { get; } = new List<Display> { PrimaryDisplay };
 
+        public static int AttachedDisplayCount
+        {
+            get { return AttachedDisplays.Count; }
+        }
+
+        public static int ActiveDisplayCount
+        {
+            get { return ActiveDisplays.Count; }
+        }
+
         /// <summary>The displays in use: the primary one only.</summary>
         public static List<Display> ActiveDisplays
         {

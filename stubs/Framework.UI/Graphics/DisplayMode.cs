@@ -47,5 +47,41 @@ namespace Framework.UI.Graphics
         {
             get { return Bounds.Bottom; }
         }
+
+        /// <summary>
+        /// Width over height (0 for a mode without height).
+        /// </summary>
+        public double AspectRatio
+        {
+            get { return Height == 0 ? 0.0 : (double)Width / Height; }
+        }
+
+        /// <summary>
+        /// The width's part of the reduced ratio (16 for 1920x1080, 8 for 1920x1200).
+        /// </summary>
+        public int AspectRatioX
+        {
+            get { return Width / Divisor(); }
+        }
+
+        /// <summary>
+        /// The height's part of the reduced ratio (9 for 1920x1080, 5 for 1920x1200).
+        /// </summary>
+        public int AspectRatioY
+        {
+            get { return Height / Divisor(); }
+        }
+
+        private int Divisor()
+        {
+            int a = System.Math.Abs(Width), b = System.Math.Abs(Height);
+            while (b != 0)
+            {
+                int t = a % b;
+                a = b;
+                b = t;
+            }
+            return a == 0 ? 1 : a;
+        }
     }
 }

@@ -24,6 +24,24 @@ namespace Framework.UI.UnifiedDisplayManager
         }
 
         /// <summary>
+        /// Raised when a display is added or removed or changes its mode or scaling (Windows'
+        /// display settings event).
+        /// </summary>
+        public static event EventHandler DisplaySettingsChanged
+        {
+            add { Microsoft.Win32.SystemEvents.DisplaySettingsChanged += value; }
+            remove { Microsoft.Win32.SystemEvents.DisplaySettingsChanged -= value; }
+        }
+
+        /// <summary>
+        /// The display that holds a point of the screen; the stand-in knows only the primary one.
+        /// </summary>
+        public static Display GetDisplayFromPoint(Point point)
+        {
+            return new Display();
+        }
+
+        /// <summary>
         /// The primary display.
         /// </summary>
         public static Display GetPrimaryDisplay
