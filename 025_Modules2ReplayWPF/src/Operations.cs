@@ -759,9 +759,8 @@ namespace Modules2.Replay.WPF
 				listIndexStr = ary[0];
 				itemIndexStr = ary[1];
 			}
-			else
+			else if (ary.Length == 1)
 			{
-				// If the text holds only separators, ary is empty and this line throws.
 				listIndexStr = ary[0].Substring(0, 1);
 				
 				if(ary[0].Length > 1)
@@ -790,7 +789,7 @@ namespace Modules2.Replay.WPF
 					listIndexStr = ary[0];
 					clipIndexStr = ary[1];
 				}
-				else
+				else if (ary != null && ary.Length == 1)
 				{
 					listIndexStr = ary[0].Substring(0, 1);
 					if (ary[0].Length > 1)
@@ -859,7 +858,7 @@ namespace Modules2.Replay.WPF
 					listIndexStr = ary[0];
 					clipIndexStr = ary[1];
 				}
-				else
+				else if (ary != null && ary.Length == 1)
 				{
 					listIndexStr = ary[0].Substring(0, 1);
 					if (ary[0].Length > 1)
@@ -971,7 +970,7 @@ namespace Modules2.Replay.WPF
 					listIndexStr = ary[0];
 					itemPosIndexStr = ary[1];
 				}
-				else
+				else if (ary != null && ary.Length == 1)
 				{
 					listIndexStr = ary[0].Substring(0, 1);
 

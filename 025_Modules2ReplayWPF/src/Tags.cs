@@ -245,12 +245,12 @@ namespace Modules2.Replay.WPF
         }
 
         /// <summary>
-        /// Only succeeds on an instance that already has a show. The passed show then replaces it,
-        /// and the set is rebuilt from the saved XML state with IDs renumbered from 0.
+        /// The passed show becomes the set's show, and the set is rebuilt from the saved XML state
+        /// with IDs renumbered from 0.
         /// </summary>
         public bool LoadFromDisk(Config2.Show show, string serialize_id)
         {
-            if (m_show == null) return false;
+            if (show == null) return false;
 
             m_show = show;
             m_serialize_id = serialize_id;
