@@ -15,14 +15,10 @@ using Components.UI.AudioMixer;
 using Components.UI.Config;
 using Components.UI.CG;
 using Components.UI.CG.GDI;
-using Components.UI.CG.Home;
 using Components.UI.Controls;
 using Components.UI.FileBrowsers;
 using Components.UI.Macros;
 using Components.UI.Services;
-using Components.UI.Services.cg;
-using Components.UI.Services.DataLink;
-using Components.UI.Services.Playlist;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
 using Components.UI.VideoControls;
@@ -1019,7 +1015,7 @@ namespace Components.UI.LiveStory
         {
             double v = 0.0;
             string str = SessionHandler.GetSessionHandler().GetAttribute(attribute, element);
-            if (!string.IsNullOrEmpty(str) && FixedConvert.ToDoubleTry(str, out v))
+            if (!string.IsNullOrEmpty(str) && FixedConvert.ToDoubleTry(str, ref v))
             {
                 val = v;
                 return true;

@@ -31,6 +31,10 @@ namespace Modules.UI
     {
         #region Methods
 
+#if DECOMPILED_XAML_CONNECT
+        // The decompiled InitializeComponent that the markup compiler generates from
+        // outputconfigpanel.xaml stays out of the build: this part's outputconfigpanel.xaml
+        // generates it.
         public void InitializeComponent()
         {
             if (_contentLoaded)
@@ -40,6 +44,7 @@ namespace Modules.UI
             System.Windows.Application.LoadComponent(this, resourceLocater);
             //Do not add any other code here!
         }
+#endif
 
         private void ExtOutputVideoSourcesCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -295,15 +300,15 @@ namespace Modules.UI
 
             foreach (var row in otherAIData)
             {
-                if (row.GazeCorrection == true && GalvavikAIPluginChecker.IsGazePluginValid)
+                if (row.GazeCorrection == true && VizAIPluginChecker.IsGazePluginValid)
                 {
                     aggregatedAIData.GazeCorrection = true;
                 }
-                else if (row.GreenScreenBlurred == true && GalvavikAIPluginChecker.IsGreenRoomPluginValid)
+                else if (row.GreenScreenBlurred == true && VizAIPluginChecker.IsGreenRoomPluginValid)
                 {
                     aggregatedAIData.GreenScreenBlurred = true;
                 }
-                else if (row.GreenScreenRemoved == true && GalvavikAIPluginChecker.IsGreenRoomPluginValid)
+                else if (row.GreenScreenRemoved == true && VizAIPluginChecker.IsGreenRoomPluginValid)
                 {
                     aggregatedAIData.GreenScreenRemoved = true;
                 }

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using FrameWork.Versions.Base.CLR;
-using FrameWork.Win32Utilities.CLR;
 using Framework.UI;
 using Framework.UI.Localization;
 using Framework.UI.Video;
@@ -18,37 +17,13 @@ using Components.UI.Services;
 using Framework.UI.Video.External;
 using Components.UI.Services.Interfaces;
 using Components.UI.Services.Interfaces.Entities;
-using Components.UI.Services.Interfaces.Sessions;
 using Components.UI.VideoControls;
-using Modules.UI.Controls;
-using Games.UI.Controls;
 using Framework.UI.Video.WebServer;
 using Components.UI.Services.Interfaces.Constants;
-using ExtVideoSetup = FrameWork.NetUtility.CLR.ExtVideoSetup;
-using FrameWork.CheckNVENC.CLR;
-using ExternalXmlData = Framework.UI.Video.External.ExternalXmlData;
-using Modules.UI.Controls.Interfaces;
-using Modules.UI.Controls.Base;
-using PresetComboBoxVirtualizationHelpers = Modules.UI.Controls.Interfaces.PresetComboBoxVirtualizationHelpers;
-using Modules.UI.Controls.Mediator;
-using OutputModel;
-using Components.UI.Ext.Media;
-using VideoConfigServices = Components.UI.Ext.Media.VideoConfigServices;
 using Components.UI.VideoControls.Interfaces;
 using System.Linq;
-using FrameWork.Logging.CLR.Contracts;
-using GraphicsCard = FrameWork.NetUtility.CLR.GraphicsCard;
-using Components.UI.Ext.EventParameters;
 using FrameWork.Data.CLR;
 using Components.UI.Controls;
-using Meinberg;
-using Modules.UI.ScreenDisplay.Views;
-using Modules.UI.Progress;
-using Modules.UI.ScreenDisplay.ViewModels;
-using static FrameWork.NetUtility.CLR.SupplementaryDefined;
-using PlanarEnums = Planar_CATS.RouterLib.PlanarEnums;
-using Planar_CATS.ConfigLib.ConfigService;
-using FrameWork.Data.CLR.AI;
 
 namespace Modules.UI
 {
@@ -64,8 +39,8 @@ namespace Modules.UI
                 ? 0
                 : int.Parse (Access.Setting ("/output_panel/connections/num_case_displays"));
 
-        public static int NumStandardOutputs = Constants.NumStandardOutputs;
-        public static int NumberOfHdmiOutputs = Constants.NumStandardHdmiOutputs;
+        public static int NumStandardOutputs = Components.UI.VideoControls.Interfaces.Constants.NumStandardOutputs;
+        public static int NumberOfHdmiOutputs = Components.UI.VideoControls.Interfaces.Constants.NumStandardHdmiOutputs;
         /// <summary>
         /// Only the exact text "true", in any letter case, adds the extra encoder. Any other value
         /// adds none.
@@ -104,7 +79,7 @@ namespace Modules.UI
         /// </summary>
         public static bool SDIOnly = !Access.Setting ("/hardware/supports_component_yc").Equals ("true") || HDMIOnly;
         public static readonly bool IsHLC = Access.ProductType () == ProductType.HLC;
-        public static int NumberOfNetworkOutputs = Constants.NumberOfNetworkOutputs;
+        public static int NumberOfNetworkOutputs = Components.UI.VideoControls.Interfaces.Constants.NumberOfNetworkOutputs;
         public static readonly bool EnabledAppDesktop = Access.Setting ("/features/desktop_app_as_workspace").Equals ("true");
         public static bool IsVMC1 = Access.ProductType () == ProductType.VMC1;
         public static bool IsTC410Plus = Access.ProductType () == ProductType.TC410Plus;

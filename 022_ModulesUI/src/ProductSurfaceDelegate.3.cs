@@ -4,10 +4,8 @@ using Components.UI.Services.Services;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces;
-using FrameWork.Win32Utilities.Common;
 using Microsoft.Win32;
 using Modules.UI.Shortcut_Delegates.NxGenCS;
-using Modules.UI.Shortcut_Delegates.Shortcut_Filters;
 using Modules.UI.Shortcut_Delegates.StripMacroUtil;
 using System;
 using System.Collections;
@@ -590,7 +588,7 @@ namespace Modules.UI
                     }
                     string columnName = value.ElementAt((int)e.Value);
                     Column columnByName = ColumnList.GetColumnList().GetColumnByName(columnName);
-                    if (columnByName != null && columnByName.Type != Constants.ColumnType.GPI)
+                    if (columnByName != null && columnByName.Type != Components.UI.Switcher.Interfaces.Constants.ColumnType.GPI)
                     {
                         ShortcutEventArgs evntArgs = new ShortcutEventArgs
                         {

@@ -7,28 +7,16 @@ using FrameWork.Communication3.CLR;
 using FrameWork.Win32Utilities;
 using Framework.UI;
 using Framework.UI.Video;
-using Framework.UI.Video.Control;
-using Framework.UI.Video.DDR;
-using Framework.UI.Video.Ext;
-using Framework.UI.Video.Filters;
-using Framework.UI.Video.UPS;
-using Framework.UI.Video.Warnings;
-using Framework.UI.Video.ZoomRecall;
 using Framework.Versions;
 using Components.UI.Ext;
 using Components.UI.LiveStory;
 using Components.UI.Macros;
-using Components.UI.Macros.Entities.Macros;
-using Components.UI.Macros.Window;
 using Components.UI.Controls;
-using Components.UI.Controls.Controls.Windows;
-using Components.UI.Window;
 using Components.UI.Styles;
-using Components.UI.Styles.ComponentsThemes;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
+using Switcher = Components.UI.Switcher;
 using Components.UI.Switcher.Entities;
-using Components.UI.Switcher.Entities.UI;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.IsoMonitors;
 using Components.UI.VideoControls;
@@ -38,7 +26,6 @@ using Components.UI.PTZ;
 using Components.UI.AudioMixer;
 using System.Collections.Generic;
 using Components.UI.RemoteStreaming;
-using Components.UI.Services.Interfaces.Entities.Colors;
 using System.Linq;
 using Components.UI.Switcher.Interfaces;
 using System.Collections.Concurrent;
@@ -51,31 +38,18 @@ using Framework.UI.Video.Network.Input;
 using Framework.UI.Video.Network.Output;
 using Components.UI.Services.Entities;
 using Components.UI.Services.Interfaces.Entities;
-using Components.UI.Services.Interfaces.Entities.HTML_CG;
-using Components.UI.Services.Interfaces.Entities.Ext;
 using Components.UI.Services.Interfaces.Services;
-using Components.UI.Services.Interfaces.Entities.LiveStory;
-using Components.UI.Services.Entities.LiveStory;
 using System.Xml.Serialization;
-using Components.UI.Switcher.Interfaces.Extentions;
-using Framework.Versions.Base;
 using System.Windows.Controls.Primitives;
-using Components.UI.Switcher.ViewModels.Previz;
 using Framework.Licensing;
 using System.Diagnostics.CodeAnalysis;
 using System.Data;
 using System.Windows.Controls.Ribbon;
 using Framework.UI.Localization;
-using Framework.UI.Localization.Entities;
 using Framework.UI.UnifiedDisplayManager;
-using Components.UI.AppConfig.DataAccess;
 using Modules.UI.Utilities.DriveDiagnostic.Controls;
 using System.Windows.Documents;
 using System.Windows.Interop;
-using Modules.UI.Utilities.AddWarnings;
-using Modules.UI.Utilities.AddWarnings.Entities;
-using Framework.UI.Video.Services.Entities;
-using Components.UI.Switcher.TemplateImporter.Entities;
 
 namespace Modules.UI 
 {
@@ -604,7 +578,7 @@ namespace Modules.UI
         {
             // Without VTR columns, no ghost buttons are wired, and that includes the out and
             // previz buttons.
-            if (!m_Columns.Where(col => col.Type == Constants.ColumnType.VTR).Any())
+            if (!m_Columns.Where(col => col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.VTR).Any())
             {
                 return;
             }

@@ -1,11 +1,8 @@
 using FrameWork.Communication3.CLR;
 using Components.UI;
-using FrameWork.Data.AudioMixer.ui_configuration;
+using static FrameWork.Data.AudioMixer.ui_configuration;
 using Components.UI.AudioMixer;
-using Components.UI.Alarms;
 using Components.UI.CG;
-using Components.UI.Clock;
-using Clock;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -27,19 +24,13 @@ using Components.UI.WebBrowser;
 using Components.UI.WindowedControls;
 using FrameWork.Versions.CLR;
 using System.Net;
-using FrameWork.Publishing3.CLR;
-using FrameWork.Data.Switcher.ui_definitions;
-using static FrameWork.Data.Switcher.ui_definitions.Types.column_type.Types.input_config_enum;
-using FrameWork.Data.Switcher.config_manager;
-using FrameWork.Data.Switcher.display_settings;
+using static FrameWork.Data.Switcher.display_settings;
 using Framework.UI;
 using Framework.UI.Admin;
 using Components.UI.Controls;
 using Framework.UI.Video;
 using Framework.UI.Video.Switcher.DisplaySettings;
 using Framework.UI.Graphics;
-using FrameWork.UI.Video.Switcher.LiveStory.Windows;
-using FrameWork.UI.Localization.CLR;
 using FrameWork.Win32Utilities;
 using WebSocketSharp;
 using System.Xml;
@@ -55,34 +46,21 @@ using Components.UI.Switcher;
 using Brush = System.Windows.Media.Brush;
 using Color = System.Windows.Media.Color;
 using Visibility = System.Windows.Visibility;
-using Components.UI.Switcher.MediaUtility;
 using Brushes = System.Windows.Media.Brushes;
 using Rectangle = System.Windows.Shapes.Rectangle;
-using InputConfig = module.ui.datalinks.views.ddr.datalinking.VirtualInputEqualizerDatalinking.InputConfig;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services;
 using Components.UI.IsoMonitors;
 using static FrameWork.Data.Switcher.display_settings.Types.video_source_type.Types;
 using static Framework.UI.Video.Switcher.DisplaySettings.WindowSettings;
-using DllEntryPoint = Framework.UI.Video.DllEntryPoint;
-using static healthmonitor._health_service_entities.endpoints;
 using Components.UI.Services.Interfaces.Services;
-using Data.Macros;
-using Markup = Components.UI.Macros.Markup;
-using Data.Macros.Responses;
-using static Components.UI.Config.Session;
 using System.Threading.Tasks.Sources;
 using Components.UI.FileBrowsers;
 using System.Runtime.Loader;
-using static Components.UI.StreamUpdate.WeCloudStreamTason;
 using Formatting = Newtonsoft.Json.Formatting;
 using System.Windows.Shapes;
 using Components.UI.PTZ;
-using static FrameWork.Data.Switcher.publishing._tver_feed.Types._player_context.Types.Status;
-using FrameWork.UI.Video.Switcher.LiveStory;
 using System.IO.Ports;
-using Components.UI.WindowedControls.RoundedWindow;
-using static Components.UI.Switcher.ColumnList;
 using System.Diagnostics.Eventing.Reader;
 using System.Net.Http;
 
@@ -91,7 +69,7 @@ namespace Modules.UI
     /// <summary>
     /// Interaction logic for TCHDLive.xaml
     /// </summary>
-    public partial class TCHDLive : Window, I_PreviewHandler, ITitleEditOwner, IMacroVarsDatalink, Components.UI.Services.Interfaces.Entities.IShortcutProvider, ITCHDLiveService, IExtApp, IHasSwitcherHwnd
+    public partial class TCHDLive : Window, I_PreviewHandler, ITitleEditOwner, IMacroVarsDatalink, Components.UI.Services.Interfaces.Entities.IShortcutProvider, ITCHDLiveService, IExtApp, ControlsHelper.IHasSwitcherHwnd
     {
         private void SetUpAudiomixer()
         {
@@ -503,12 +481,12 @@ namespace Modules.UI
         {
             if (OutputConfigPanel != null)
             {
-                Utilities.FrameworkDebugOutput(" OnHWOutRefreshRequested: sending", "AUXoutUI");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(" OnHWOutRefreshRequested: sending", "AUXoutUI");
                 OutputConfigPanel.UpdatePhysicalOutputs();
             }
             else
             {
-                Utilities.FrameworkDebugOutput(" OnHWOutRefreshRequested: null detected!", "AUXoutUI");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(" OnHWOutRefreshRequested: null detected!", "AUXoutUI");
             }
         }
 
@@ -568,7 +546,7 @@ namespace Modules.UI
                         var readableName = SurfaceLookupTable.GetHumanReadable(strValue);
                         var msg = $"Surface: {readableName} NON-SUPPORTED.";
                         sys.AddMessage(msg, PriorityLevel.CRITICAL, false, false);
-                        Utilities.FrameworkDebugOutput(msg, "SURFACE");
+                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(msg, "SURFACE");
                         break;
                     }
                 }

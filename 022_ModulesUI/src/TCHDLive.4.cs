@@ -22,18 +22,15 @@ using Components.UI.Ext;
 using Components.UI.IsoMonitors;
 using Components.UI.LiveStory;
 using Components.UI.Macros;
-using Components.UI.Publishing.Interfaces;
 using Components.UI.RemoteStreaming;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Interfaces.Services;
-using Components.UI.Services.Utilities;
 using Components.UI.StreamUpdate;
 using Components.UI.Styles;
 using Components.UI.Switcher;
 using Components.UI.VideoControls;
 using Components.UI.WebBrowser;
 using Components.UI.WindowedControls;
-using Components.UI.WindowedControls.Types;
 using Components.UI.Record;
 using Modules.UI.Shortcut_Delegates.NxGenCS;
 using Framework.Licensing;
@@ -46,20 +43,14 @@ using Framework.UI.Video.CombineVideo;
 using Framework.UI.Video.External;
 using Framework.UI.Video.Switcher;
 using Framework.UI.Video.Switcher.InputPriority;
-using Components.UI.Macros.Utilities;
 using FrameWork.Versions.Base.CLR;
 using Input = Framework.UI.Video.External.Input;
-using Components.UI.Macros.Externals;
 using FrameWork.Win32Utilities;
 using Microsoft.Win32;
 using System.Windows.Input;
-using Components.UI.Services.Interfaces.Services.Publishing.Entities;
 using Modules.UI.Shortcut_Delegates;
-using Components.UI.Config.Presets;
 using Components.UI.PTZ;
 using Services = Components.UI.Services;
-using ExtCore = Components.UI.Services.Core;
-using Components.UI.WindowedControls.Controls;
 using Components.UI.Shortcuts;
 using static Components.UI.Controls.ControlsHelper;
 using Components.UI.Controls.Utilities;
@@ -74,38 +65,9 @@ namespace Modules.UI
         ITCHDLiveService, IExtApp, IHasSwitcherHwnd
 
     {
-        public XDDelegateManager DelegateManager { get; set; }
-        public TcModel _TcModel;
-        private bool m_SwitcherLoaded = false;
-        private ProcessAutoPlay? processAutoPlay = null;
-        private ProcessSourceChanges process_Incoming_MainANDPreview_Changes = null!;
-        public readonly ConfigPanel InputConfigPanel;
-        private LowerTabPane m_LowerTabPane;
-        private ColumnList m_ColumnList;
 
         #region ExternalControllers
 
-        private List<ExternalInputSourceController> m_ExtInputVideoSourceControllerList = null;
-        private ExternalInputFormatController m_ExtInputVideoFormatController = null;
-
-        private List<ExternalInputSourceController> m_ExtInputAudioSourceControllerList = null;
-        private TimecodeController m_TimecodeController = null;
-        private ExternalInputSourceController m_ExternalAudioTimeCodeController = null;
-        protected List<ExternalOutputSourceController> m_ExtOutputAudioSourceControllerList = null;
-
-        public TimecodeController TimecodeController => m_TimecodeController;
-
-        int m_num_video_inputs = 0;
-        int m_num_audio_inputs = 0;
-        int m_timecode_index = 0;
-
-        private Dictionary<int, ExternalSourceModel> m_HW_ExternalInputModel = null;
-
-        XElement xeTally;
-         
-        public List<ExternalInputSourceController> ExtInputVideoSourceControllerList { get => m_ExtInputVideoSourceControllerList; }
-        public List<ExternalInputSourceController> ExtInputAudioSourceControllerList { get => m_ExtInputAudioSourceControllerList; }
-        bool _isHLC100 = false;
 
         #endregion External Stuff
 
@@ -115,7 +77,7 @@ namespace Modules.UI
             // duplicate every event.
             if (!m_SwitcherLoaded)
             {
-                Utilities.FrameworkDebugOutput("SETUP OnSwitcherLoaded Started", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP OnSwitcherLoaded Started", "STARTUP");
                 process_Incoming_MainANDPreview_Changes.InputChanged +=
                     new EventHandler<InputChangedArgs>(InputsChanged);
 
@@ -148,7 +110,7 @@ namespace Modules.UI
                     while (MePane == null || !Components.UI.Switcher.Switcher.ListOfTheSwitcherViewModels.All(vi_switpane => vi_switpane != null && vi_switpane.SwitcherViewModelFinishedSetup))
                     {
                         Thread.Sleep(25);
-                        Utilities.FrameworkDebugOutput("SETUP OnSwitcherLoaded Sleeping", "STARTUP");
+                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP OnSwitcherLoaded Sleeping", "STARTUP");
                     }
 
 
@@ -216,7 +178,7 @@ namespace Modules.UI
                         }
                     });
                 }
-                Utilities.FrameworkDebugOutput("SETUP OnSwitcherLoaded Completed", "STARTUP");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP OnSwitcherLoaded Completed", "STARTUP");
             }
         }
 
@@ -245,9 +207,6 @@ namespace Modules.UI
             m_LEDControl?.MouseMove(mousePos);
         }
 
-        LEDControl m_LEDControl = null;
-        static bool m_MacrosInitialized = false;
-        static MacrosExplorer? m_Editor = null;
 
         private void Switcher_SwitcherViewModelsCreated(object sender, EventArgs e)
         {
@@ -572,7 +531,7 @@ namespace Modules.UI
             catch (System.Exception exH)
             {
                 NotificationSystem.Instance.AddMessage("Exception Logged Setting up Tally.", PriorityLevel.Critical);
-                Utilities.FrameworkDebugOutput(exH.ToString());
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(exH.ToString());
             }
 
             // The refresh request goes through the first video controller only and is ignored when
@@ -619,7 +578,7 @@ namespace Modules.UI
                 else
                 {
                     NotificationSystem.Instance.AddMessage("SetupHWExtInputs4Tally() initialization failed.", PriorityLevel.Critical);
-                    Utilities.FrameworkDebugOutput("SetupHWExtInputs4Tally() initialization failed.");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SetupHWExtInputs4Tally() initialization failed.");
                 }
             }
 
@@ -696,14 +655,5 @@ namespace Modules.UI
         }
 
         #endregion External Input Handling
-        /// <summary>
-        /// These configurations are static and shared by every window instance, and are created
-        /// lazily on first use.
-        /// </summary>
-        protected static Configuration m_combineVideoConfiguration = null!;
-        protected static InputPriority m_switcherInputPriority = null!;
-
-        bool _hasBiDirectionalSDICard = false;
-
     }
 }

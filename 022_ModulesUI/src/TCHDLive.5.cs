@@ -11,10 +11,8 @@ using System.Linq;
 using System.Text;
 using System.Xml.Linq;
 using Framework.UI.Graphics;
-using Modules.UI.Commands;
 using Components.UI.Switcher;
 using Components.UI.Shortcuts;
-using Components.UI.Shortcuts.Services;
 using Components.UI.CG;
 using Components.UI.VideoControls;
 using Components.UI.Macros;
@@ -26,38 +24,29 @@ using Components.UI.Config;
 using Framework.Publishing;
 using Microsoft.Win32;
 using Framework.UI.Localization;
-using Framework.UI.Localization.MarkupExtensions;
 using Framework.UI.Video.WebServer;
 using Framework.UI.Video;
 using Components.UI.Record;
 using Components.UI.AudioMixer;
-using Processing.FileReader.Main.Action;
 using System.Windows.Media.Animation;
-using FrameWork.Win32Utilities.Common;
 using System.Windows.Automation;
 using Components.UI.DDR;
-using Components.UI.Record.Player;
 using Framework.Licensing;
-using takeFXMessagesTakeFXI;
-using Text = Components.UI.CG.Text;
 using TextBlock = System.Windows.Controls.TextBlock;
 using Timer = System.Timers.Timer;
 using MessageBox = System.Windows.Forms.MessageBox;
 using FrameWork.Versions.CLR;
 using Components.UI.StreamUpdate;
-using Modules.UI.StreamUpdate;
 using Components.UI.IsoMonitors;
-using Modules.UI.FX;
 using Components.UI.Controls;
 using Modules.UI.Utilities.DriveDiagnostic.Controls;
 using Modules.UI.Utilities.DriveDiagnostic;
 using Framework.UI;
 using System.Security.Cryptography;
-using Framework.UI.Video.Tc;
 using System.Threading;
 using System.Collections.ObjectModel;
 using Components.UI.Switcher.Interfaces;
-using Components.UI.Macros.Macros;
+using static Components.UI.Macros.Macros;
 using Modules.UI.Common;
 
 namespace Modules.UI
@@ -65,7 +54,7 @@ namespace Modules.UI
     /// <summary>
     /// Root user interface.
     /// </summary>
-    public partial class TCHDLive : Window, I_PreviewHandler, ITitleEditOwner, IMacroVarsDatalink, IShortcutProvider, ITCHDLiveService, IExtApp, Components.UI.Controls.ControlsHelper.IHasSwitcherHwnd
+    public partial class TCHDLive : Window, I_PreviewHandler, ITitleEditOwner, IMacroVarsDatalink, IShortcutProvider, ITCHDLiveService, Components.UI.Ext.IExtApp, Components.UI.Controls.ControlsHelper.IHasSwitcherHwnd
     {
         private void OnKeyboardHookKeyDown(object sender, KeyboardHookEventArgs e)
         {
@@ -340,6 +329,20 @@ namespace Modules.UI
         public void CloseTitleEditor()
         {
             CloseTitleEditWindow();
+        }
+
+        /// <summary>
+        /// Opens the title editor on a frame buffer's title (040's FrameBufferTitle, sent by a DSK's
+        /// gear): the frame buffer is the title host, its bin item the title file. A buffer's title
+        /// is not playing out of a player, and it takes its DataLink values.
+        /// </summary>
+        public void OpenTitleEditor(object itemToUpdate)
+        {
+            var frameBufferTitle = itemToUpdate as FrameBufferTitle;
+            if (frameBufferTitle == null || frameBufferTitle.BinItem == null)
+                return;
+
+            OpenTitleWindow(frameBufferTitle.Host, frameBufferTitle.BinItem, frameBufferTitle.BinItem.Filename, true, false, frameBufferTitle.SimplePresets);
         }
 
         public string UpdateVariables(string stringFragment, ref Dictionary<string, string> localVars)

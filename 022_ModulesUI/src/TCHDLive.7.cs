@@ -1,5 +1,4 @@
 using Components.UI.Config;
-using Components.UI.Macros.Interfaces;
 using Framework.UI;
 using System;
 using System.Collections.Concurrent;
@@ -22,10 +21,7 @@ using Modules.UI.Shortcut_Delegates.NxGenCS;
 using Components.UI.FileBrowsers;
 using Components.UI.Services.Interfaces.Entities;
 using Framework.UI.Graphics;
-using Framework.UI.AudioMixer;
-using Framework.UI.Monitors.Interfaces;
 using System.IO.Ports;
-using Modules.UI.Shortcut_Delegates.StateCS;
 using Components.UI.VideoControls;
 using Components.UI.DDR;
 using Components.UI.Styles;
@@ -33,42 +29,26 @@ using System.IO.Pipes;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Threading;
-using Framework.UI.Audio;
 using Components.UI.Services.Interfaces.Services;
 using System.Windows.Interop;
-using Framework.UI.Graphics.Interfaces;
 using Framework.UI.UnifiedDisplayManager;
 using Components.UI.Record;
 using Framework.Licensing;
 using Components.UI.Ext;
 using Components.UI.Switcher.Interfaces.Views;
 using Framework.UI.Video;
-using Framework.Lowerthird;
-using Framework.Internal.NetComms;
 using Components.UI.PTZ;
-using Framework.Infrastructure;
-using Framework.Communication;
 using Components.UI.RemoteStreaming;
-using Framework.Data;
 using Components.UI.CG;
-using Framework.Common.Interfaces;
 using Framework.UI.Video.External;
-using Framework.Clips;
-using Modules.UI.Shortcut_Delegates.NxGenCS.Flexes.Anim;
-using Modules.UI.Shortcut_Delegates.NxGenCS.Flexes.StreamUpdate;
-using Modules.UI.Shortcut_Delegates.NxGenCS.Shortcuts;
-using Components.UI.CG.Data;
-using Modules.UI.Shortcut_Delegates.NxGenCS.State;
 using Framework.UI.Localization;
 using System.Windows.Shapes;
 using System.Windows.Media.Animation;
 using Components.UI.WindowedControls;
-using Components.UI.AtemCamConfigViewports;
 using System.Threading;
 using System.Drawing.Printing;
 using System.Windows.Media.Effects;
 using Components.UI.Controls;
-using Framework.UI.Interfaces;
 using System.Windows.Input;
 using Components.UI.Switcher;
 using Components.UI.WebBrowser;
@@ -509,7 +489,7 @@ namespace Modules.UI
 
                         DebugOut.FrameworkDebugOutput("Exception on Line Number: " + line.ToString(), "WPF");
 
-                        Utilities.FrameworkDebugOutput(e.ToString(), "WPF");
+                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(e.ToString(), "WPF");
                         NotificationSystem.Instance.AddMessage("Wndproc Exception Logged.");
                     }
 
@@ -668,7 +648,7 @@ namespace Modules.UI
                 }
                 catch (Exception)
                 {
-                    Utilities.FrameworkDebugOutput("Exception attempting to return from WndProc", "WPF");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Exception attempting to return from WndProc", "WPF");
                 }
                 return IntPtr.Zero;
             }

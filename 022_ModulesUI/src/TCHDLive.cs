@@ -27,6 +27,7 @@ using Framework.Licensing;
 using Framework.UI;
 using Framework.UI.Video.WebServer;
 using Modules.UI.Utilities.DriveDiagnostic.Controls;
+using Modules2.Replay.WPF;
 
 namespace Modules.UI
 {
@@ -46,7 +47,6 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         private TopBar _TopBarControl;
         private Components.UI.StreamUpdate.Updater UpdaterInstance;
         
-        private Dictionary<OnyxLowerTabItem, string> megaTabTabs;
         private DispatcherTimer _auto_close_timer;
         private DateTime _auto_close_last_update;
         bool m_completelyLoaded;
@@ -89,7 +89,7 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
 
         public static double MEDIA_PANE_DEFAULT_HEIGHT = 410;
         
-        public TcModel _TcModel;
+        public TcModel _TcModel = new TcModel();
         private bool m_SwitcherLoaded;
         private bool m_Loaded;
         private bool m_XamlInitialized;
@@ -210,7 +210,6 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         /// depend on the configured input count.
         /// </summary>
         private const int m_num_no_follow_audio_inputs = 2;
-        private int m_timecode_index;
 
         /// <summary>
         /// Together, these two calls find the native window under the mouse cursor.
@@ -315,8 +314,6 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
 
         bool _isHLC100 = false;
 
-        int _mainIndex = 0, _previewIndex = 0;
-
         public TopBar TopBarControl { get { return _TopBarControl; } set { _TopBarControl = value; } }
         
        /// <summary>
@@ -335,6 +332,10 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         private static bool m_MacrosInitialized = false;
         private static MacrosExplorer m_Editor = null;
         private bool _process1stTally;
+        /// <summary>
+        /// These configurations are static and shared by every window instance, and are created
+        /// lazily on first use.
+        /// </summary>
         protected static Framework.UI.Video.CombineVideo.Configuration m_combineVideoConfiguration = null;
         protected static Framework.UI.Video.Switcher.InputPriority.InputPriority m_switcherInputPriority = null;
         protected static DriveSpeedResultsWindow DiagnosticWindow = null;
@@ -393,7 +394,7 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         public static bool IsSocialMediaPluginsAuthorized { get; set; }
 
         private LicenseMonitor m_licenseMonitor;
-        private List<VizAIPlugin> lstVizAIPlugins;
+        private List<GalvavikAIPlugin> lstVizAIPlugins;
         private DispatcherOperation _currInputChangedOp;
         private bool _hasBiDirectionalSDICard;
     }

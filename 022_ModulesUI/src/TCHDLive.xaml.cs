@@ -1,39 +1,25 @@
 using Components.UI.CG;
 using Components.UI.Config;
-using Components.UI.Config.Themes;
 using Components.UI.Controls;
-using Components.UI.Controls.Extensions;
-using Components.UI.Controls.Geometry;
-using Components.UI.Controls.Notifications;
 using Components.UI.Controls.Utilities;
-using Components.UI.Controls.ViewModel;
-using Components.UI.DDR.Converters;
 using Components.UI.Ext;
 using Components.UI.Ext.Controls;
-using Components.UI.Ext.SyncDirector;
-using Components.UI.Hotkeys.SwitcherHotkeyDefaults;
-using Components.UI.Hotkeys.SwitcherHotkeys;
 using Components.UI.IsoMonitors;
-using Components.UI.LiveStory.LiveClip;
 using Components.UI.Macros;
 using Components.UI.Publishing;
-using Components.UI.Record.Services;
 using Components.UI.RemoteStreaming;
 using Components.UI.Services;
 using Components.UI.Services.Entities;
 using Components.UI.Services.Interfaces;
 using Components.UI.Services.Interfaces.Entities;
-using Components.UI.Services.Interfaces.Managers;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Services.Services;
 using Components.UI.Shortcuts;
 using Components.UI.Styles;
-using Components.UI.Styles.SwitcherIntercom;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Entities;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Interfaces.Constants;
-using Components.UI.Switcher.Utility;
 using Components.UI.VideoControls;
 using Components.UI.WindowedControls;
 using Framework.Licensing;
@@ -41,18 +27,15 @@ using Framework.Publishing;
 using Framework.UI.Admin;
 using Framework.UI.Localization;
 using Framework.UI.Video;
-using Framework.UI.Video.Controls;
 using Framework.UI.Video.Launcher;
 using Framework.UI.Video.WebServer;
 using FrameWork.Data;
 using FrameWork.Win32Utilities;
-using FrameWork.Win32Utilities.Utilities;
+using static FrameWork.Win32Utilities.Utilities;
 using Microsoft.Win32;
 using Modules.UI.Common;
 using Modules.UI.Importing;
-using Modules.UI.OutputScreens;
 using Modules.UI.Shortcut_Delegates;
-using Modules.UI.Shortcut_Delegates.NDIPlayout;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -71,16 +54,6 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Xml.Linq;
-using TRANSFORMMATIONLib;
-using Windows.Foundation.Collections;
-using Modules.UI.ASPWeb.Shortcuts;
-using Modules.UI.ASPWeb.Utility;
-using Modules.UI.ASPWeb.Utility.DDR;
-using Modules.UI.ASPWeb.Utility.Input;
-using Modules.UI.ASPWeb.Utility.Match;
-using Modules.UI.ASPWeb.Utility.Source;
-using Modules.UI.Elements.Registry;
-using Modules.UI.Elements;
 
 namespace Modules.UI
 {
@@ -113,7 +86,7 @@ namespace Modules.UI
 
 				System.Windows.Application.Current.Properties["build_number"] = BuildNumber.GetBuildNumber();
 				string productVersion = Access.Setting("/product/version_id");
-				Utilities.FrameworkDebugOutput("Build : " + (!string.IsNullOrEmpty(productVersion) ? productVersion + "-" : "") + System.Windows.Application.Current.Properties["build_number"]?.ToString(), "TCXDINFO");
+				FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Build : " + (!string.IsNullOrEmpty(productVersion) ? productVersion + "-" : "") + System.Windows.Application.Current.Properties["build_number"]?.ToString(), "TCXDINFO");
 
 				// User Session and paths
 				var sessionsConfig = _launcherConfiguration.Directories.Where(dir => "sessions".Equals(dir.Tag, StringComparison.OrdinalIgnoreCase));
@@ -300,7 +273,7 @@ namespace Modules.UI
 			if (!Entities.Versioning.SwitcherUndo)
 				Undo_Redo_grid.Visibility = Visibility.Collapsed;
 
-			Utilities.FrameworkDebugOutput("SETUP Switcher Construct Start", "STARTUP");
+			FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Switcher Construct Start", "STARTUP");
 			// The switcher is constructed after the XAML exists, and the nxgencs input-change hook
 			// is attached only once the switcher has been built.
 			Components.UI.Switcher.Switcher.Construct();
@@ -313,7 +286,7 @@ namespace Modules.UI
 				};
 			}
 
-			Utilities.FrameworkDebugOutput("SETUP Switcher Construct Complete", "STARTUP");
+			FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Switcher Construct Complete", "STARTUP");
 
 			if (Entities.Versioning.SimpleUI)
 			{
@@ -391,10 +364,10 @@ namespace Modules.UI
 			{
                 Switcher.Switcher.AIMessageReceived += Switcher_AIMessageReceived;
 
-				lstVizAIPlugins = new List<VizAIPlugin>();
-				lstVizAIPlugins.Add(new VizAIPlugin() { PluginName = VizAIPluginName.VizAiCorePlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiCorePlugin", AIFeatureAffected = VizAIFeatureAffected.All });
-				lstVizAIPlugins.Add(new VizAIPlugin() { PluginName = VizAIPluginName.VizAiNvVFXPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiNvVFXPlugin", AIFeatureAffected = VizAIFeatureAffected.GreenRoom });
-				lstVizAIPlugins.Add(new VizAIPlugin() { PluginName = VizAIPluginName.VizAiPoseTrackerPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiPoseTrackerPlugin", AIFeatureAffected = VizAIFeatureAffected.GazeRedirect });
+				lstVizAIPlugins = new List<GalvavikAIPlugin>();
+				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiCorePlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiCorePlugin", AIFeatureAffected = VizAIFeatureAffected.All });
+				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiNvVFXPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiNvVFXPlugin", AIFeatureAffected = VizAIFeatureAffected.GreenRoom });
+				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiPoseTrackerPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiPoseTrackerPlugin", AIFeatureAffected = VizAIFeatureAffected.GazeRedirect });
 				OutputConfigPanel.VizAIPlugins = lstVizAIPlugins;
 
 				VizAIPluginChecker.VizAIPlugins = lstVizAIPlugins;
@@ -409,7 +382,7 @@ namespace Modules.UI
 						// A completed installer clears every plugin's missing, notification and
 						// error flags. The registry install requests are reset, and the new state
 						// must be saved.
-						foreach (VizAIPlugin plugin in lstVizAIPlugins)
+						foreach (GalvavikAIPlugin plugin in lstVizAIPlugins)
 						{
 							plugin.IsPluginMissing = false;
 							plugin.IsNotificationPosted = false;
@@ -432,7 +405,7 @@ namespace Modules.UI
 					foreach (var pair in plugingsWithProblems)
 					{
 						Components.UI.Config.NotificationSystem.Instance.AddMessage(pair.Value, Components.UI.Config.PriorityLevel.HighestPriority, false, true);
-						VizAIPlugin plugin = VizAIPluginChecker.GetPluginByName(pair.Key);
+						GalvavikAIPlugin plugin = VizAIPluginChecker.GetPluginByName(pair.Key);
 						// A plugin that fails validation posts a high-priority notification once
 						// here and is marked so the state is saved.
 						plugin.IsNotificationPosted = true;
@@ -456,7 +429,7 @@ namespace Modules.UI
 						SessionHandler.GetSessionHandler().SuppressSaving = false;
 						VizAIPluginChecker.SaveAIPluginsCurrentStates();
 						SessionHandler.GetSessionHandler().SuppressSaving = true;
-						foreach (VizAIPlugin plugin in lstVizAIPlugins)
+						foreach (GalvavikAIPlugin plugin in lstVizAIPlugins)
 						{
 							// After a save, the previous state matches the current one, so the
 							// next start compares against what was just written.
@@ -470,7 +443,7 @@ namespace Modules.UI
 
 			#endregion VizAI - Initialize
 
-			Utilities.FrameworkDebugOutput("SETUP TCHDLive Constructor Complete.", "STARTUP");
+			FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP TCHDLive Constructor Complete.", "STARTUP");
 
 			this.Loaded += TCHDLive_Loaded;
 		}
@@ -492,7 +465,7 @@ namespace Modules.UI
 
 				if (Enum.TryParse<VizAIPluginName>(pluginName, out vizAIPluginName))
 				{
-					VizAIPlugin plugin = VizAIPluginChecker.GetPluginByName(vizAIPluginName);
+					GalvavikAIPlugin plugin = VizAIPluginChecker.GetPluginByName(vizAIPluginName);
 					OutputConfigPanel.SwitcherAIMessageReceived(plugin, errors == "1" ? true : false);
 				}
 			}
@@ -540,7 +513,7 @@ namespace Modules.UI
 				{
 					// A stored name must parse to VizAIPluginName and also match a plugin in
 					// lstVizAIPlugins, or First() throws.
-					VizAIPlugin plugin = lstVizAIPlugins.Where(x => x.PluginName == pluginName).First();
+					GalvavikAIPlugin plugin = lstVizAIPlugins.Where(x => x.PluginName == pluginName).First();
 					plugin.IsPluginPreviousStateMissing = (isPluginMissing == "1" ? true : false);
 					plugin.IsNotificationPosted = (isNotificationPosted == "1" ? true : false);
 					plugin.SwitcherReportedError = (switcherReportedError == "1" ? true : false);
@@ -688,7 +661,5 @@ namespace Modules.UI
 		}
 
 		#endregion VizAI - Methods
-
-		bool _isHLC100 = false;
 	}
 }

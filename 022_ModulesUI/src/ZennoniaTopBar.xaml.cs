@@ -21,7 +21,6 @@ using System.Xml.Linq;
 using Components.UI.AudioMixer;
 using Components.UI.Config;
 using Components.UI.Controls;
-using Components.UI.Controls.Extensions;
 using Components.UI.Macros;
 using Components.UI.Publishing;
 using Components.UI.Publishing.Data;
@@ -40,7 +39,6 @@ using FrameWork.Versions.CLR;
 using Framework.Publishing;
 using Framework.Publishing.Descriptors;
 using Framework.UI;
-using Framework.UI.Converters;
 using Framework.UI.Graphics;
 using Framework.UI.Localization;
 using Framework.UI.UnifiedDisplayManager;
@@ -48,6 +46,7 @@ using Framework.UI.Video.Events;
 using Modules.UI.Importing.Controls;
 
 namespace Modules.UI;
+using Modules2.Replay.WPF;
 
 public partial class ZennoniaTopBar : TopBar, IComponentConnector
 {

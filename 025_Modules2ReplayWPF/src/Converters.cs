@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.Linq;
 using System.Windows.Data;
 
 namespace Modules2.Replay.WPF
@@ -18,22 +17,6 @@ namespace Modules2.Replay.WPF
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return !(value is bool b && b);
-        }
-    }
-
-    /// <summary>
-    /// True when any of the bound bools is true.
-    /// </summary>
-    public class MultibindingOrConverter : IMultiValueConverter
-    {
-        public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
-        {
-            return values != null && values.Any(value => value is bool b && b);
-        }
-
-        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
-        {
-            throw new NotSupportedException();
         }
     }
 }

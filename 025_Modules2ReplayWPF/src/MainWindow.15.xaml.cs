@@ -23,6 +23,7 @@ using Components.UI.Macros;
 using Components.UI.Config;
 using Components.UI.Shortcuts;
 using Components.UI.RemoteCapture;
+using Framework.UI.Converters;
 
 namespace Modules2.Replay.WPF
 {

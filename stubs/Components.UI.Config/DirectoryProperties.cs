@@ -197,16 +197,49 @@ namespace Components.UI.Config
             COMPONENT = ShortcutShow + (1 << 24),
             // The folders of NDI source thumbnails (031's NDISourceModel).
             NdiSource = COMPONENT + (1 << 24),
+            // 021's asset categories (MyMedia): video, image and audio files are the media
+            // browser's categories; animations the motions; the graphics, data, scroll, newsroom
+            // and preset kinds are kinds of their own (no folder or filter for them here).
+            VideoExtensions = VideoClip,
+            ImageExtensions = Still,
+            AudioExtensions = AudioClip,
+            GFXAnimationExtensions = Motions,
+            PaintCGAppAnimationExtensions = NdiSource + (1 << 24),
+            PaintCGAppVectorExtensions = PaintCGAppAnimationExtensions + (1 << 24),
+            PaintCGAppPSDExtensions = PaintCGAppVectorExtensions + (1 << 24),
+            PaintCGAppBitmapExtensions = PaintCGAppPSDExtensions + (1 << 24),
+            DatasetTemplateExtensions = PaintCGAppBitmapExtensions + (1 << 24),
+            DatasetExtensions = DatasetTemplateExtensions + (1 << 24),
+            ScrollExtensions = DatasetExtensions + (1 << 24),
+            NewsroomAssets = ScrollExtensions + (1 << 24),
+            PreSettings = NewsroomAssets + (1 << 24),
+            // The folder kinds 022 (the switcher module) names: media homes and imports, the
+            // engine's modules, data, cache and DataLink watch folders, frame buffers, live sets,
+            // shortcuts, sound effects and workspaces.
+            AudioImportHome = PreSettings + (1 << 24),
+            Cache = AudioImportHome + (1 << 24),
+            ClipHome = Cache + (1 << 24),
+            ClipImportHome = ClipHome + (1 << 24),
+            Data = ClipImportHome + (1 << 24),
+            DataLinkWatch = Data + (1 << 24),
+            EVSHome = DataLinkWatch + (1 << 24),
+            EVSImportHome = EVSHome + (1 << 24),
+            FrameBuffer = EVSImportHome + (1 << 24),
+            Livesets = FrameBuffer + (1 << 24),
+            Modules = Livesets + (1 << 24),
+            Shortcuts = Modules + (1 << 24),
+            SoundFx = Shortcuts + (1 << 24),
+            Workspaces = SoundFx + (1 << 24),
             // The replay product's (025) names. Kinds above under its names: the clips, stills,
-            // sessions and grabs, the frame buffers' media, the animation stores, the transition
+            // sessions and grabs, the frame buffers (022's kind), the animation stores, the transition
             // effects and the user's documents; "none" is no kind.
             none = None,
             CLIPS = VideoClip,
             STILLS = Still,
             SESSIONS = Sessions,
             GRAB = Grabs,
-            FRAME_BUFFER = FrameBufferMedia,
-            Framebuffers = FrameBufferMedia,
+            FRAME_BUFFER = FrameBuffer,
+            Framebuffers = FrameBuffer,
             Animation_Effect_Stores_Folder = AnimationStores,
             TRANSITION_EFFECTS_DIRECTORY = Transitions,
             Documents = UserDocuments,
@@ -224,7 +257,7 @@ namespace Components.UI.Config
             // Its folders of their own: the recordings' folder (whose path, without its drive,
             // each recording drive shares), the compositions, the sport transition effects and
             // the folder under which exports go.
-            Recording_Folder = NdiSource + (1 << 24),
+            Recording_Folder = Workspaces + (1 << 24),
             Compositions = Recording_Folder + (1 << 24),
             SPORTPAK_TRANSITION_EFFECTS_DIRECTORY = Compositions + (1 << 24),
             Export = SPORTPAK_TRANSITION_EFFECTS_DIRECTORY + (1 << 24),

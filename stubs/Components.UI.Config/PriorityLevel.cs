@@ -26,6 +26,9 @@ namespace Components.UI.Config
         LOW = Low,
         CRITICAL = Critical,
         VeryHigh,
+        // 021's names for it.
+        VERYHIGH = VeryHigh,
+        VHIGH = VeryHigh,
         Alert,
         StreamInformation,
         Priority,
@@ -37,6 +40,15 @@ namespace Components.UI.Config
         Modal,
         Default = Normal,
         INFORMATIONAL,
+        // 022's names for the same levels, and the kinds of its engine and module messages.
+        HighestPriority = Critical,
+        NORMAL_PRIORITY_LEVEL = Normal,
+        LOW_PRIORITY_LEVEL = Low,
+        Info = INFORMATIONAL,
+        RSC_IFNO = INFORMATIONAL,
+        Temporary,
+        DisconnectEvent,
+        MODULE,
         // The replay product's (025) names for the levels above: its e-prefixed levels, its
         // numbered ones (400 a warning, 500 an error) and the others by what they report.
         eCritical = Critical,

@@ -94,14 +94,56 @@ namespace Framework.UI.Localization
         public static string AddMedia => nameof(AddMedia);
         public static string AddIPSource => nameof(AddIPSource);
         public static string AddHTML => nameof(AddHTML);
-        // The replay product's (025): its import item, the disk space warning, the white balance
-        // presets and the PTZ DataLink headers (a pattern of the camera's number).
-        public static string ImportFrom3Play => nameof(ImportFrom3Play);
-        public static string DiskSpaceRecordingErrorMessage => nameof(DiskSpaceRecordingErrorMessage);
+        // 010's white balance labels.
         public static string Indoor => nameof(Indoor);
         public static string Outdoor => nameof(Outdoor);
         public static string P3200K => nameof(P3200K);
         public static string P5600K => nameof(P5600K);
+        public static string BlurBackground => nameof(BlurBackground);
+        public static string BottomHalf => nameof(BottomHalf);
+        public static string BottomLeft => nameof(BottomLeft);
+        public static string BottomRight => nameof(BottomRight);
+        public static string Clock => nameof(Clock);
+        public static string CustomImage => nameof(CustomImage);
+        public static string FlipHorizontal => nameof(FlipHorizontal);
+        public static string FlipVertical => nameof(FlipVertical);
+        public static string GazeCorrection => nameof(GazeCorrection);
+        public static string ImportMediaUndreadable => nameof(ImportMediaUndreadable);
+        public static string Inputs => nameof(Inputs);
+        public static string LeftHalf => nameof(LeftHalf);
+        public static string MissingVizAiCorePlugin => nameof(MissingVizAiCorePlugin);
+        public static string MissingVizAiNvVFXPlugin => nameof(MissingVizAiNvVFXPlugin);
+        public static string MissingVizAiPoseTrackerPlugin => nameof(MissingVizAiPoseTrackerPlugin);
+        public static string NinetyDegrees => nameof(NinetyDegrees);
+        public static string None => nameof(None);
+        public static string OneHundredandEightyDegrees => nameof(OneHundredandEightyDegrees);
+        public static string OutputConfigPanel_Follow1 => nameof(OutputConfigPanel_Follow1);
+        public static string OutputConfigPanel_Follow2 => nameof(OutputConfigPanel_Follow2);
+        public static string OutputConfigPanel_Follow3 => nameof(OutputConfigPanel_Follow3);
+        public static string OutputConfigPanel_Follow4 => nameof(OutputConfigPanel_Follow4);
+        public static string OutputConfigPanel_FrameBuffers => nameof(OutputConfigPanel_FrameBuffers);
+        public static string OutputConfigPanel_ME_Preview => nameof(OutputConfigPanel_ME_Preview);
+        public static string OutputConfigPanel_ME_Program => nameof(OutputConfigPanel_ME_Program);
+        public static string OutputConfigPanel_MediaPlayers => nameof(OutputConfigPanel_MediaPlayers);
+        public static string OutputConfigPanel_MixEffects => nameof(OutputConfigPanel_MixEffects);
+        public static string OutputConfigPanel_ProgramClean => nameof(OutputConfigPanel_ProgramClean);
+        public static string Overlap => nameof(Overlap);
+        public static string RemoveBackground => nameof(RemoveBackground);
+        public static string RightHalf => nameof(RightHalf);
+        public static string Section => nameof(Section);
+        public static string SwitcherErrorVizAiCorePlugin => nameof(SwitcherErrorVizAiCorePlugin);
+        public static string SwitcherErrorVizAiNvVFXPlugin => nameof(SwitcherErrorVizAiNvVFXPlugin);
+        public static string SwitcherErrorVizAiPoseTrackerPlugin => nameof(SwitcherErrorVizAiPoseTrackerPlugin);
+        public static string TopHalf => nameof(TopHalf);
+        public static string TopLeft => nameof(TopLeft);
+        public static string TopRight => nameof(TopRight);
+        public static string TwoHundredandSeventyDegrees => nameof(TwoHundredandSeventyDegrees);
+        public static string Vectorscope => nameof(Vectorscope);
+        public static string Waveform => nameof(Waveform);
+        // The replay product's (025): its import item, the disk space warning and the PTZ DataLink
+        // headers (a pattern of the camera's number).
+        public static string ImportFrom3Play => nameof(ImportFrom3Play);
+        public static string DiskSpaceRecordingErrorMessage => nameof(DiskSpaceRecordingErrorMessage);
         public static string PTZDataLinkHeaderPattern => nameof(PTZDataLinkHeaderPattern) + " {0}";
     }
 }

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using FrameWork.Win32Utilities;
 
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {
     /// <summary>
@@ -104,7 +105,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         /// </summary>
         public void InitConfig(IFlexCS iflexcs)
         {
-            Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:SurfaceControlsLoader InitConfig", "FlexCS");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:SurfaceControlsLoader InitConfig", "FlexCS");
 
             lock (ObjListCreastionLOCK)
             {
@@ -210,7 +211,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                     catch (Exception exc)
                     {
                         Trace.WriteLine(exc.Message);
-                        Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{exc.Message}", "FlexCS");
+                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{iflexcs.SurfaceID}:{exc.Message}", "FlexCS");
                     }
                 }
             }

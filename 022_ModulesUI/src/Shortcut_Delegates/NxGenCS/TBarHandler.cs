@@ -8,21 +8,19 @@ using System.Text;
 using System.Windows;
 using System.Windows.Media.Converters;
 using FrameWork.Win32Utilities;
-using IFrameWork.UI.Admin;
-using IFrameWork.UI;
 using Constants = Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher;
 using Components.UI.Config;
-using Modules.UI.Switcher;
 using Components.UI.VideoControls.Interfaces;
 using Components.UI.Controls;
 using Components.UI.Controls.Utilities;
 
 using Controls = Components.UI.Controls;
+using Shortcuts = Components.UI.Shortcuts;
 using Components.UI.Switcher.Interfaces.Models;
-using Components.UI.Controls.Samples.Movies;
 
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {
     //Used for Flex Panels        
@@ -127,7 +125,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             {
                 actionInit = new Action(() =>
                 {
-                    Utilities.FrameworkDebugOutput($"{_iflexcs.SurfaceID}:{"TbarHandler-Init"}", "FlexCS");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{_iflexcs.SurfaceID}:{"TbarHandler-Init"}", "FlexCS");
                     if (_dictSwitModelANDTbarState == null || _dictSwitModelANDTbarState.Count == 0)
                     {
                         _dictSwitModelANDTbarState = new Dictionary<Stripe, (ISwitcherViewModel, List<FlexTBarState>)>();
@@ -198,7 +196,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                     double flexTbarValue = analog.GetShortCutDoubleValue();
                     Trace.WriteLine($"Index:{analog.Index} Value:{flexTbarValue} FlexType:{_iflexcs.SurfaceType} FlexId:{_iflexcs.SurfaceID}", "Flex Tbar");
 
-                    Utilities.FrameworkDebugOutput($"Name:{analog.Name} Index:{analog.Index} Value:{flexTbarValue} FlexType:{_iflexcs.SurfaceType} FlexId:{_iflexcs.SurfaceID}", $"FlexCS:{_iflexcs.SurfaceID}");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"Name:{analog.Name} Index:{analog.Index} Value:{flexTbarValue} FlexType:{_iflexcs.SurfaceType} FlexId:{_iflexcs.SurfaceID}", $"FlexCS:{_iflexcs.SurfaceID}");
 
                     _initFlexTbar = flexTbarValue;
                     ProcessFlexTbarValueAsync(_initFlexTbar.Value);
@@ -223,7 +221,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             var activeSwitModels = _iflexcs.GetActiveSwitcherModel(((int)_stripeRow)) ?? new List<(Stripe, SwitcherViewModel)>();
             foreach (var (stripe, switModel) in activeSwitModels)
             {
-                Utilities.FrameworkDebugOutput($"TbarHandler:StripeModeChanged:{stripe}", $"FlexCS:{_iflexcs.SurfaceID}");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"TbarHandler:StripeModeChanged:{stripe}", $"FlexCS:{_iflexcs.SurfaceID}");
 
                 // Stripes without an entry in the table are skipped, so they get no fader
                 // handlers.
@@ -499,7 +497,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         {
             if (tbarState.TransDelegateID == TransitionDelegates.background)
             {
-                if (switModel.SwitcherPaneMode == Constants.SwitcherConfigurationMode.X)
+                if (switModel.SwitcherPaneMode == Components.UI.Switcher.Interfaces.Constants.SwitcherConfigurationMode.X)
                 {
                     // In X mode only the fader end decides: at 100 zero counts from Bottom, at 0
                     // from Top.
@@ -510,7 +508,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                         tbarState.FlexTbarZeroAt = temp;
                     }
                 }
-                else if (switModel.SwitcherPaneMode == Constants.SwitcherConfigurationMode.ME2)
+                else if (switModel.SwitcherPaneMode == Components.UI.Switcher.Interfaces.Constants.SwitcherConfigurationMode.ME2)
                 {
                     // In ME2 mode, and for the downstream keyers below, the fader end is compared
                     // with the on-screen value. Opposite ends (100 against 0, or 0 against 1)
