@@ -391,19 +391,19 @@ namespace LorraVel
 
             // Host
             
-            settings.HostModel.CopyTo(viewModel.JoinViewModel);
+            settings.HostModel.CopyTo(viewModel.HostViewModel);
 
-            viewModel.HostViewModel.CopyTo(settings.JoinModel);
-            viewModel.HostViewModel.ReactiveBindTwoWay(settings.JoinModel);
+            viewModel.HostViewModel.CopyTo(settings.HostModel);
+            viewModel.HostViewModel.ReactiveBindTwoWay(settings.HostModel);
 
             viewModel.HostViewModel.AfterCopy();
 
             // Local
             
-            settings.LocalModel.CopyTo(viewModel.JoinViewModel);
+            settings.LocalModel.CopyTo(viewModel.LocalViewModel);
 
-            viewModel.LocalViewModel.CopyTo(settings.JoinModel);
-            viewModel.LocalViewModel.ReactiveBindTwoWay(settings.JoinModel);
+            viewModel.LocalViewModel.CopyTo(settings.LocalModel);
+            viewModel.LocalViewModel.ReactiveBindTwoWay(settings.LocalModel);
 
             viewModel.LocalViewModel.AfterCopy();
         }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Hosting;
@@ -28,6 +30,13 @@ public static class NDIApplication
     public static IHost _Host { get; private set; }
 
     /// <summary>
+    /// True when the NDI Tools that run the bridge services are installed: their launcher is there
+    /// (see <see cref="NDILauncherService.LauncherPath"/>). The hosted apps' Bridge button asks for
+    /// them to be installed otherwise.
+    /// </summary>
+    public static bool CanRunExternalBridgeServices => File.Exists(NDILauncherService.LauncherPath);
+
+    /// <summary>
     /// Registers the launcher that opens this program's help page.
     /// </summary>
     public static IHostBuilder AddHelpLauncherService(string helpPage)
@@ -35,9 +44,19 @@ public static class NDIApplication
         return _HostBuilder.ConfigureServices((context, services) => services.TryAddSingleton(new NDILauncherService(helpPage)));
     }
 
+    /// <remarks>
+    /// A program hosted by another (a module that the DLL launcher starts) is not the entry
+    /// assembly: the assembly that calls Build, and the TORRALIX assemblies it references, are
+    /// scanned too.
+    /// </remarks>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static IHost Build()
     {
-        var types = new[] { Assembly.GetEntryAssembly(), typeof(NDIApplication).Assembly }
+        var caller = Assembly.GetCallingAssembly();
+        var types = new[] { Assembly.GetEntryAssembly(), caller, typeof(NDIApplication).Assembly }
+            .Concat(caller.GetReferencedAssemblies()
+                .Select(Assembly.Load)
+                .Where(assembly => assembly.GetReferencedAssemblies().Any(name => name.Name == typeof(NDIApplication).Assembly.GetName().Name)))
             .Where(assembly => assembly != null)
             .Distinct()
             .SelectMany(assembly => assembly.GetTypes())

@@ -23,12 +23,23 @@ public sealed class NDILauncherService
     public string HelpPage { get; }
 
     /// <summary>
+    /// Where the tools launcher is looked for: the folder above the program's own folder.
+    /// </summary>
+    public static string LauncherPath
+    {
+        get
+        {
+            var toolsFolder = Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+            return Path.Combine(toolsFolder ?? AppContext.BaseDirectory, _launcherFileName);
+        }
+    }
+
+    /// <summary>
     /// Throws when the launcher cannot be started (for example when it is not installed).
     /// </summary>
     public Task LaunchAsync(string[] arguments)
     {
-        var toolsFolder = Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
-        var startInfo = new ProcessStartInfo(Path.Combine(toolsFolder ?? AppContext.BaseDirectory, _launcherFileName))
+        var startInfo = new ProcessStartInfo(LauncherPath)
         {
             UseShellExecute = false
         };

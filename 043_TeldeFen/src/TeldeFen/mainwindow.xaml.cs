@@ -912,22 +912,22 @@ namespace TeldeFen
 		/// </summary>
 		private static void LoadBridgeSettings(BridgeWindow window, BridgeSettings settings)
 		{
-			BridgeWindowViewModel viewModel = window.ViewModel;
+			MainWindowViewModel viewModel = window.ViewModel;
 			settings.JoinModel.CopyTo(viewModel.JoinViewModel);
 			viewModel.JoinViewModel.CopyTo(settings.JoinModel);
 
 			viewModel.JoinViewModel.ReactiveBindTwoWay(settings.JoinModel);
 			viewModel.JoinViewModel.AfterCopy();
-			settings.HostModel.CopyTo(viewModel.JoinViewModel);
+			settings.HostModel.CopyTo(viewModel.HostViewModel);
 
-			viewModel.HostViewModel.CopyTo(settings.JoinModel);
+			viewModel.HostViewModel.CopyTo(settings.HostModel);
 
-			viewModel.HostViewModel.ReactiveBindTwoWay(settings.JoinModel);
+			viewModel.HostViewModel.ReactiveBindTwoWay(settings.HostModel);
 			viewModel.HostViewModel.AfterCopy();
 
-			settings.LocalModel.CopyTo(viewModel.JoinViewModel);
-			viewModel.LocalViewModel.CopyTo(settings.JoinModel);
-			viewModel.LocalViewModel.ReactiveBindTwoWay(settings.JoinModel);
+			settings.LocalModel.CopyTo(viewModel.LocalViewModel);
+			viewModel.LocalViewModel.CopyTo(settings.LocalModel);
+			viewModel.LocalViewModel.ReactiveBindTwoWay(settings.LocalModel);
 			viewModel.LocalViewModel.AfterCopy();
 		}
 

@@ -7,8 +7,9 @@ namespace Application.TORRALIX.Bridge.Common.Models;
 /// <summary>
 /// The saved settings of a bridge mode: its name and groups, and its HX encoder settings.
 /// </summary>
-public class BridgeModel : ReactiveObjectBase
+public class BridgeModel : ReactiveObjectBase, IBridgeData
 {
+    [Reactive] public bool UseAccessManagerGroups { get; set; }
     [Reactive] public string BridgeName { get; set; } = System.Environment.MachineName;
     [Reactive] public string GroupNames { get; set; } = "public";
     [Reactive] public string SendGroupNames { get; set; } = "public";

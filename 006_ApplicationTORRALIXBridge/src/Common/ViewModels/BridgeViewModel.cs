@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
+using Application.TORRALIX.Bridge.Common.Data;
 using Application.TORRALIX.Bridge.Common.Models;
 using Application.TORRALIX.Bridge.Common.Services;
 using Application.TORRALIX.Common;
@@ -17,7 +18,7 @@ namespace Application.TORRALIX.Bridge.Common.ViewModels;
 /// read-outs and the start command, which starts the mode's bridge process or, while it runs,
 /// stops it.
 /// </summary>
-public abstract class BridgeViewModel : BaseViewModel
+public abstract class BridgeViewModel : BaseViewModel, IBridgeData
 {
     // This build's own name for the bridge engine program, after the ProxyHX helper's: no file of
     // the repository names it.
@@ -33,8 +34,12 @@ public abstract class BridgeViewModel : BaseViewModel
 
         BridgeName = model.BridgeName;
         GroupNames = model.GroupNames;
+        SendGroupNames = model.SendGroupNames;
+        UseAccessManagerGroups = model.UseAccessManagerGroups;
         this.WhenAnyValue(x => x.BridgeName).BindTo(model, x => x.BridgeName).AddToDisposables(this);
         this.WhenAnyValue(x => x.GroupNames).BindTo(model, x => x.GroupNames).AddToDisposables(this);
+        this.WhenAnyValue(x => x.SendGroupNames).BindTo(model, x => x.SendGroupNames).AddToDisposables(this);
+        this.WhenAnyValue(x => x.UseAccessManagerGroups).BindTo(model, x => x.UseAccessManagerGroups).AddToDisposables(this);
 
         StartCommand = ReactiveCommand.Create(ToggleBridge).AddToDisposables(this);
         HXEncoderSettingsCommand = ReactiveCommand.Create(() => { }).AddToDisposables(this);
@@ -46,6 +51,8 @@ public abstract class BridgeViewModel : BaseViewModel
 
     [Reactive] public string BridgeName { get; set; }
     [Reactive] public string GroupNames { get; set; }
+    [Reactive] public string SendGroupNames { get; set; }
+    [Reactive] public bool UseAccessManagerGroups { get; set; }
     [Reactive] public string StatusMessage { get; private set; } = string.Empty;
     [Reactive] public string BandwidthMessage { get; private set; } = string.Empty;
     [Reactive] public bool GPULimitsReached { get; private set; }
@@ -61,6 +68,19 @@ public abstract class BridgeViewModel : BaseViewModel
     public ReactiveCommand<Unit, Unit> HXEncoderSettingsCommand { get; }
     public ReactiveCommand<Unit, Unit> StatisticsCommand { get; }
     public ReactiveCommand<Unit, Unit> LoggingCommand { get; }
+
+    /// <summary>
+    /// Called once a mode's saved settings have been copied in (the integrated bridge window of the
+    /// hosted apps): the start condition follows the copied values, so an error shown for the values
+    /// that were there before is cleared.
+    /// </summary>
+    public void AfterCopy()
+    {
+        if (!IsRunning)
+        {
+            StatusMessage = string.Empty;
+        }
+    }
 
     /// <summary>
     /// The mode's part of the bridge engine's command line.

@@ -13,7 +13,7 @@ namespace Application.TORRALIX.Bridge.Common.ViewModels;
 /// The join mode: connects to a remote host at its address and port. It can start once the
 /// address is an IPv4 address and the port a number from 1 to 65535.
 /// </summary>
-public sealed class ConnectionViewModel : BridgeViewModel
+public sealed class ConnectionViewModel : BridgeViewModel, IConnectionData
 {
     public ConnectionViewModel(BridgeSettings settings, ILogger<ConnectionViewModel> logger)
         : base(settings.JoinModel, logger)
@@ -40,6 +40,12 @@ public sealed class ConnectionViewModel : BridgeViewModel
     [Reactive] public uint BufferLength { get; set; }
     [Reactive] public string EncryptionKey { get; set; }
     [Reactive] public bool ShowEncryptionKey { get; set; }
+
+    ushort IConnectionData.Port
+    {
+        get => ushort.TryParse(PortString, out var port) ? port : (ushort)0;
+        set => PortString = value.ToString();
+    }
 
     protected override IEnumerable<string> ModeArguments()
     {

@@ -13,7 +13,7 @@ namespace Application.TORRALIX.Bridge.Common.ViewModels;
 /// The host mode: others join this bridge on its port. It can start once its port is a number
 /// from 1 to 65535.
 /// </summary>
-public sealed class HostViewModel : BridgeViewModel
+public sealed class HostViewModel : BridgeViewModel, IHostData
 {
     public HostViewModel(BridgeSettings settings, ILogger<HostViewModel> logger)
         : base(settings.HostModel, logger)
@@ -22,9 +22,11 @@ public sealed class HostViewModel : BridgeViewModel
         PortString = model.PortString;
         BufferLength = model.BufferLength;
         EncryptionKey = model.EncryptionKey;
+        VerifyIPSettings = model.VerifyIPSettings;
         this.WhenAnyValue(x => x.PortString).BindTo(model, x => x.PortString).AddToDisposables(this);
         this.WhenAnyValue(x => x.BufferLength).BindTo(model, x => x.BufferLength).AddToDisposables(this);
         this.WhenAnyValue(x => x.EncryptionKey).BindTo(model, x => x.EncryptionKey).AddToDisposables(this);
+        this.WhenAnyValue(x => x.VerifyIPSettings).BindTo(model, x => x.VerifyIPSettings).AddToDisposables(this);
         this.WhenAnyValue(x => x.PortString)
             .Select(x => ushort.TryParse(x, out var port) && port >= 1)
             .Subscribe(x => CanExecuteStartCommand = x)
@@ -37,6 +39,7 @@ public sealed class HostViewModel : BridgeViewModel
     [Reactive] public uint BufferLength { get; set; }
     [Reactive] public string EncryptionKey { get; set; }
     [Reactive] public bool ShowEncryptionKey { get; set; }
+    [Reactive] public bool VerifyIPSettings { get; set; }
 
     /// <summary>
     /// Shows the port forwarding help (the port alert's button).

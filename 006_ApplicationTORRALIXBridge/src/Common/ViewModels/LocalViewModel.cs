@@ -16,11 +16,7 @@ public sealed class LocalViewModel : BridgeViewModel
     public LocalViewModel(BridgeSettings settings, ILogger<LocalViewModel> logger)
         : base(settings.LocalModel, logger)
     {
-        SendGroupNames = settings.LocalModel.SendGroupNames;
-        this.WhenAnyValue(x => x.SendGroupNames).BindTo(settings.LocalModel, x => x.SendGroupNames).AddToDisposables(this);
     }
-
-    [Reactive] public string SendGroupNames { get; set; }
 
     protected override IEnumerable<string> ModeArguments()
     {

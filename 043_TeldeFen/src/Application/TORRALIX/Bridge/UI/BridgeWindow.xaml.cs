@@ -21,6 +21,9 @@ using ReactiveUI;
 
 namespace Application.TORRALIX.Bridge.UI
 {
+    // 033's Application.TORRALIX.DiscoveryService namespace would hide the bridge's service of that name.
+    using DiscoveryService = Application.TORRALIX.Bridge.Common.Services.DiscoveryService;
+
     /// <summary>
     ///     Interaction logic for BridgeWindow.xaml
     /// </summary>
@@ -40,11 +43,10 @@ namespace Application.TORRALIX.Bridge.UI
         public bool ShowBridgeTabs => (m_app.EnableIntegratedBridgeHost ? 1 : 0) + (m_app.EnableIntegratedBridgeJoin ? 1 : 0) + (m_app.EnableIntegratedBridgeLocal ? 1 : 0) > 1;
         public string BridgeTitle { get; private set; }
 
-        public BridgeWindow(global::TeldeFen.MainWindow mainWindow, ILogger<BridgeWindow> logger, LaunchArgumentsService launchArguments, BridgeSettings bridgeSettings, DiscoveryService discoveryService)
+        public BridgeWindow(TeldeFenWindow mainWindow, ILogger<BridgeWindow> logger, LaunchArgumentsService launchArguments, BridgeSettings bridgeSettings, DiscoveryService discoveryService)
         {
-            // The constructor parameter is typed as the shared main window, but the cast requires
-            // it to be a TeldeFenWindow at runtime.
-            m_app = ((TeldeFenWindow)mainWindow).theApp;
+            // Any app's main window (043's and 049's) hosts the bridge window.
+            m_app = mainWindow.theApp;
 
             // Several bridge modes share the window under a generic title; with exactly one mode
             // enabled, the title names that mode. With none enabled, the title reports the
@@ -99,10 +101,10 @@ namespace Application.TORRALIX.Bridge.UI
 
                 if (proceed && ViewModel.IsRunningAggregate == true)
                 {
-                    // Each host maps to true once it reaches a stopped, errored or exited state;
+                    // Each host maps to true once it reaches an exited or faulted state;
                     // the subscription below shuts down only when every entry is true, so the app
                     // waits for all processes rather than exiting mid-stop.
-                    var observableTuple = ProcessHost._ProcessHosts.Select(x => x.WhenAnyValue(y => y.ProcessState).Select(y => y is ProcessState.STOPPED or ProcessState.ERROR or ProcessState.EXITED));
+                    var observableTuple = ProcessHost._ProcessHosts.Select(x => x.WhenAnyValue(y => y.ProcessState).Select(y => y is ProcessState.Exited or ProcessState.Faulted));
                     discoveryService.Kill();
                     // Subscribed before the stops are issued so no state change is missed.
                     // CombineLatest emits only after every host has produced a value.
@@ -138,9 +140,8 @@ namespace Application.TORRALIX.Bridge.UI
             ViewModel.HostViewModel.HXEncoderSettingsCommand.Subscribe(_ =>
             {
                 HXEncoderSettingsDialog hXEncoderSettingsDialog = OpenDialogAndBind<HXEncoderSettingsDialog, HXEncoderSettingsViewModel>(bridgeSettings.HostModel);
-                // The GPU list is shown when the join settings' selected GPU differs from the
-                // preferred one; all three dialogs compare against the join model.
-                hXEncoderSettingsDialog.ShowGpuList = m_app.IntegratedBridgePreferredGpu != bridgeSettings.JoinModel.SelectedGPU;
+                // The GPU list is shown when the mode's selected GPU differs from the preferred one.
+                hXEncoderSettingsDialog.ShowGpuList = m_app.IntegratedBridgePreferredGpu != bridgeSettings.HostModel.SelectedGPU;
             }).AddToDisposables(this);
 
             ViewModel.JoinViewModel.HXEncoderSettingsCommand.Subscribe(_ =>
@@ -152,7 +153,7 @@ namespace Application.TORRALIX.Bridge.UI
             ViewModel.LocalViewModel.HXEncoderSettingsCommand.Subscribe(_ =>
             {
                 HXEncoderSettingsDialog hXEncoderSettingsDialog = OpenDialogAndBind<HXEncoderSettingsDialog, HXEncoderSettingsViewModel>(bridgeSettings.LocalModel);
-                hXEncoderSettingsDialog.ShowGpuList = m_app.IntegratedBridgePreferredGpu != bridgeSettings.JoinModel.SelectedGPU;
+                hXEncoderSettingsDialog.ShowGpuList = m_app.IntegratedBridgePreferredGpu != bridgeSettings.LocalModel.SelectedGPU;
             }).AddToDisposables(this);
 
             Loaded += MainWindow_Loaded;
