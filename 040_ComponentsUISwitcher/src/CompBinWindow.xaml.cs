@@ -12,6 +12,7 @@ using Components.UI.VideoControls;
 using Components.UI.WindowedControls;
 using Components.UI.Switcher.Interfaces;
 using System.Reflection;
+using Modules2.Replay.WPF;
 
 namespace Components.UI.Switcher
 {
@@ -174,7 +175,7 @@ namespace Components.UI.Switcher
 		{
 			// Mode decides the preset speed scale: LiveSet uses 5, 10 and 20 with a maximum of
 			// 59.59, every other mode uses 0.5, 1 and 2 with a maximum of 30.
-			this.IsLiveSetMode = (this._viewModel.TheSwitcherPaneData.SwitcherPaneMode == Constants.SwitcherConfigurationMode.LiveSet) ? true : false;
+			this.IsLiveSetMode = (this._viewModel.TheSwitcherPaneData.SwitcherPaneMode == Interfaces.Constants.SwitcherConfigurationMode.LiveSet) ? true : false;
 			if (this.IsLiveSetMode)
 			{
 				this.SpeedCombo.FastSpeed = 5.0;

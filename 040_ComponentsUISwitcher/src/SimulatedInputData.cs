@@ -2,7 +2,6 @@ using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Controls.Utilities;
 using Components.UI.Switcher.Interfaces.Constants;
-using Components.UI.Switcher.Interfaces.Media;
 using Components.UI.Switcher.SimulatedInputNS;
 using System;
 using System.Collections.Concurrent;
@@ -553,6 +552,7 @@ namespace Components.UI.Switcher
 				// for every name.
 				if (this.DataChangeToESIDC.TryGetValue(this.xmlChged.ToString(), out changedKey))
 				{
+					this.RecordPreviousValue(changedKey, e.OldValue);
 					string text = e.NewValue as string;
 					if (text != null)
 					{

@@ -3,24 +3,14 @@ using Components.UI.Controls;
 using Components.UI.Controls.Utilities;
 using Components.UI.Macros;
 using Components.UI.Services;
-using Components.UI.Services.Constants;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Services.Services;
 using Components.UI.Shortcuts;
 using Components.UI.Styles;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Interfaces.Constants;
-using Components.UI.Switcher.Interfaces.Controllers;
-using Components.UI.Switcher.Interfaces.ControlServices;
-using Components.UI.Switcher.Interfaces.ControlServices.Messengers;
 using Components.UI.Switcher.Interfaces.Models;
-using Components.UI.Switcher.Interfaces.Transitions;
 using Components.UI.Switcher.Interfaces.Views;
-using Components.UI.VideoControls.DVEControl.Controls;
-using Components.UI.VideoControls.DVEControl.Controls.Bins;
-using Components.UI.VideoControls.DVEControl.Controls.Coordinates;
-using Components.UI.VideoControls.DVEControl.Controls.Timeline;
-using Components.UI.VideoControls.DVEControl.FilesystemAccess;
 using Components.UI.VideoControls.PresetDock;
 using Framework.UI;
 using FrameWork.Versions.CLR;
@@ -37,6 +27,7 @@ using System.Linq;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Runtime.InteropServices;
+using Modules2.Replay.WPF;
 
 namespace Components.UI.Switcher
 {

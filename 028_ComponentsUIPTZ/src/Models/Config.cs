@@ -1,4 +1,3 @@
-using FrameWork.Communication.CLR;
 using FrameWork.Versions.CLR;
 
 using Framework.UI;
@@ -410,7 +409,7 @@ namespace Components.UI.PTZ.Models
 			{
 				IPresetSource source = new _Source()
 				{
-					SwitcherId = camera?.Column.Id,
+					SwitcherId = camera?.Column?.Id,
 					ShortcutPrefix = camera.ShortcutPrefix,
 				};
 
