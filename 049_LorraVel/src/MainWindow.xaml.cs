@@ -84,8 +84,7 @@ namespace LorraVel
         private readonly List<card_channel_info> m_CardInputChannelInfoList = [];
         private readonly List<card_channel_info> m_CardOutputChannelInfoList = [];
         private XElement m_shortcut_states_xml;
-        private enum FormatType { Video, OutputVideo };
-        FormatType SelectedOutputFormatType = FormatType.Video;
+        FormatType SelectedOutputFormatType = FormatType.None;
 
         private ShortcutStateConfiguration _shortcutStateConfiguration;
 

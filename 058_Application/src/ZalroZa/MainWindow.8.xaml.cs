@@ -12,7 +12,7 @@ namespace ZalroZa
     using Framework.UI.Video.Input;
     using Framework.UI.Video.Input.Host;
     using Framework.UI.Video.Navigation;
-    using ZalroZa.Properties;
+    using Application.ZalroZa.Properties;
     using ReactiveUI;
     using System;
     using System.Windows;

@@ -97,9 +97,9 @@ public partial class MainWindow : RemoteCaptureWindow
     /// </summary>
     private const string SELROTO_CONNECT_TETRA = "SELROTO_CONNECT_TETRA";
     /// <summary>
-    /// Starts as NOT_SET, so a format read before any selection is made still has a defined value.
+    /// Starts as None, so a format read before any selection is made still has a defined value.
     /// </summary>
-    private FormatType SelectedOutputFormatType = FormatType.NOT_SET;
+    private FormatType SelectedOutputFormatType = FormatType.None;
 
     private ShortcutStateConfiguration _shortcutStateConfiguration;
 

@@ -7,7 +7,7 @@ namespace Application.ZalroZa
     /// </summary>
     public enum ApplicationType
     {
-        Teams,
+        Microsoft_Teams,
         Zoom,
         LAMA_Connect,
         LAMA_Mix,
@@ -17,14 +17,14 @@ namespace Application.ZalroZa
         Firefox,            
         Brave,  
         Opera,
-        TORRALIX_Tools,
-        TORRALIX_Webcam,
-        TORRALIX_StudioMonitor,
-        TORRALIX_ScreenCapture,
-        TORRALIX_TestPatterns,
-        TORRALIX_AccessManager,
-        TORRALIX_Bridge,
-        TORRALIX_Remote,
-        TORRALIX_Router
+        NDI_Tools,
+        NDI_Webcam,
+        NDI_StudioMonitor,
+        NDI_ScreenCapture,
+        NDI_TestPatterns,
+        NDI_AccessManager,
+        NDI_Bridge,
+        NDI_Remote,
+        NDI_Router
     }
 }

@@ -105,7 +105,7 @@ namespace Application.ZalroZa
                 // item's ID is its index here, and that ID indexes both bound collections and
                 // _appDesktopItems.
                 List<ApplicationType> appDesktopList = new List<ApplicationType>() {
-                    ApplicationType.Teams,
+                    ApplicationType.Microsoft_Teams,
                     ApplicationType.Zoom,
                     ApplicationType.LAMA_Connect,
                     ApplicationType.LAMA_Mix,
