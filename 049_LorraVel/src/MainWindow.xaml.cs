@@ -332,7 +332,7 @@ namespace LorraVel
             // one notification is created and the popup stays closed.
             if (_bridgePopup is null || !_bridgePopup.IsVisible)
             {
-                IsBridgeInstanceAlreadyRunning = IsNDIToolBridgeRunning(includeNullProcess: false);
+                IsBridgeInstanceAlreadyRunning = IsNDIToolBridgeRunning(noFocus: false);
                 if (IsBridgeInstanceAlreadyRunning)
                 {
                     if (IsBridgeNotificationAlreadyCreated())
