@@ -358,14 +358,14 @@ namespace TalkShow2
                 //
                 ResourceDictionary dict1 = System.Windows.Application.Current.Resources.MergedDictionaries[0];
                 System.Windows.Application.Current.Resources.MergedDictionaries.Remove(dict1);
-                System.Windows.Application.Current.Resources.MergedDictionaries.Add(System.Windows.Application.LoadComponent(new Uri("/Components.UI.Styles;Component/{palette_name}/Brushes-Shared.xaml", UriKind.Relative)) as ResourceDictionary);
+                System.Windows.Application.Current.Resources.MergedDictionaries.Add(System.Windows.Application.LoadComponent(new Uri($"/Components.UI.Styles;Component/{PaletteName}/Brushes-Shared.xaml", UriKind.Relative)) as ResourceDictionary);
 
                 // if we've got a main window, then modify that
                 if (m_window != null)
                 {
                     ResourceDictionary dict2 = m_window.Resources.MergedDictionaries[0];
                     m_window.Resources.MergedDictionaries.Remove(dict2);
-                    m_window.Resources.MergedDictionaries.Add(System.Windows.Application.LoadComponent(new Uri("/Components.UI.Styles;Component/{palette_name}/Brushes-Shared.xaml", UriKind.Relative)) as ResourceDictionary);
+                    m_window.Resources.MergedDictionaries.Add(System.Windows.Application.LoadComponent(new Uri($"/Components.UI.Styles;Component/{PaletteName}/Brushes-Shared.xaml", UriKind.Relative)) as ResourceDictionary);
                     m_brushesLoaded = true;
                 }
             }
