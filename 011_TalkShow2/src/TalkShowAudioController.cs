@@ -1,6 +1,7 @@
 using Calls.Video.Standard;
 using Calls.Video.Standard.Audio;
 using Components.UI.VideoControls;
+using Modules2.Replay.WPF;
 using Components.UI.Controls;
 using Components.UI.WindowedControls;
 using System;
