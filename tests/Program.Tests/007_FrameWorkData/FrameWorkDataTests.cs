@@ -223,6 +223,13 @@ namespace Program.Tests.FrameWorkData
                 .Build(), (Func<byte[], IMessageLite>)(b => Mixer.ui_configuration.Types.input_stream.ParseFrom(b)) };
             yield return new object[] { "hardware assets", Assets.assets.CreateBuilder().AddAsset("ndi").AddAsset("").AddAsset("ndi")
                 .Build(), (Func<byte[], IMessageLite>)(b => Assets.assets.ParseFrom(b)) };
+            yield return new object[] { "caller tally", FrameWork.Data.WDM.Settings.configuration.CreateBuilder()
+                .SetTallyWatermarkEnabled(true).SetTallyWatermarkPath(@"Media\Stills\OnAir_32.png")
+                .Build(), (Func<byte[], IMessageLite>)(b => FrameWork.Data.WDM.Settings.configuration.ParseFrom(b)) };
+            yield return new object[] { "talk show return AGC", FrameWork.Data.TalkShow.Audio.Return.settings.CreateBuilder()
+                .AddAudioGainControl(FrameWork.Data.TalkShow.Audio.Return.settings.Types.agc_type.CreateBuilder().SetEnabled(true))
+                .AddAudioGainControl(FrameWork.Data.TalkShow.Audio.Return.settings.Types.agc_type.DefaultInstance)
+                .Build(), (Func<byte[], IMessageLite>)(b => FrameWork.Data.TalkShow.Audio.Return.settings.ParseFrom(b)) };
         }
 
         [Theory]
