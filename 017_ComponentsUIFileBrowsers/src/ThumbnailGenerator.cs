@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Framework.UI;
 
@@ -46,6 +48,59 @@ namespace Components.UI.FileBrowsers
             }
             _ = ms_thread.Value;
             ms_requests.Add(item);
+        }
+
+        /// <summary>
+        /// The file's thumbnail, width pixels wide, made on a pool thread from the same picture as
+        /// the browser's (027's DDR clips ask for it); null when the file has none.
+        /// </summary>
+        public static Task<ImageSource> GenerateThumbnail_DontUseMe_LegacyAsync(string path, int width)
+        {
+            return Task.Run(() =>
+            {
+                string source = ThumbnailSource(path);
+                if (source == null)
+                {
+                    return (ImageSource)null;
+                }
+                try
+                {
+                    var bitmap = new BitmapImage();
+                    bitmap.BeginInit();
+                    bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                    bitmap.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
+                    bitmap.DecodePixelWidth = width;
+                    bitmap.UriSource = new Uri(source, UriKind.Absolute);
+                    bitmap.EndInit();
+                    bitmap.Freeze();
+                    return bitmap;
+                }
+                catch (Exception)
+                {
+                    return null;
+                }
+            });
+        }
+
+        /// <summary>
+        /// A thumbnail xres pixels wide of the file, made at once on the calling thread (031's
+        /// media sources ask for it): from the picture ThumbnailSource gives, else null.
+        /// </summary>
+        public static BitmapSource GenerateThumbnail_DontUseMe_Legacy(string file, int xres)
+        {
+            string source = ThumbnailSource(file);
+            if (source == null)
+            {
+                return null;
+            }
+            var bitmap = new BitmapImage();
+            bitmap.BeginInit();
+            bitmap.CacheOption = BitmapCacheOption.OnLoad;
+            bitmap.DecodePixelWidth = xres;
+            bitmap.UriSource = new Uri(source, UriKind.Absolute);
+            bitmap.EndInit();
+            bitmap.Freeze();
+            return bitmap;
         }
 
         /// <summary>

@@ -94,6 +94,26 @@ namespace Components.UI.Controls
         }
 
         /// <summary>
+        /// The text without its white space (spaces, tabs, line breaks), wherever it is.
+        /// </summary>
+        public static string RemoveWhitespaceFast(this string source)
+        {
+            if (string.IsNullOrEmpty(source))
+            {
+                return source;
+            }
+            var result = new System.Text.StringBuilder(source.Length);
+            foreach (char c in source)
+            {
+                if (!char.IsWhiteSpace(c))
+                {
+                    result.Append(c);
+                }
+            }
+            return result.ToString();
+        }
+
+        /// <summary>
         /// Whether the element has an attribute of that name.
         /// </summary>
         public static bool IsXAttributeExist(this XElement element, string name)
@@ -127,6 +147,30 @@ namespace Components.UI.Controls
         public static bool IsZeroOrNaN(double value)
         {
             return value == 0 || double.IsNaN(value);
+        }
+    
+
+        /// <summary>
+        /// The attribute's value converted to T (invariant culture); false, with the default,
+        /// when the attribute is missing or does not convert.
+        /// </summary>
+        public static bool TryGetValueFromAttribute<T>(this XElement element, string name, out T value)
+        {
+            value = default(T);
+            XAttribute attribute = element == null ? null : element.Attribute(name);
+            if (attribute == null)
+            {
+                return false;
+            }
+            try
+            {
+                value = (T)Convert.ChangeType(attribute.Value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
     }
 }

@@ -21,12 +21,44 @@ namespace Processing.QuickTime.CLR
             return false;
         }
 
+        public bool HasPreviewStream()
+        {
+            return false;
+        }
+
+        public bool HasVideoIndexStream()
+        {
+            return false;
+        }
+
+        public bool CanPlayWhileRecording()
+        {
+            return false;
+        }
+
         /// <summary>
         /// Length recorded so far, in seconds; without the engine none is known.
         /// </summary>
         public double Duration()
         {
             return 0;
+        }
+
+        /// <summary>
+        /// Frames recorded so far; without the engine none is known.
+        /// </summary>
+        public long NumberOfFrames()
+        {
+            return 0;
+        }
+
+        /// <summary>
+        /// Writes the picture of the frame to the image file; without the engine nothing is written
+        /// and false is returned.
+        /// </summary>
+        public bool RenderIcon(string imagePath, int frame)
+        {
+            return false;
         }
 
         public void Dispose()

@@ -22,7 +22,6 @@ using static ZennoNia.NDIlib;
 using Framework.UI;
 using Framework.UI.Video;
 using Framework.UI.Video.External;
-using FrameWork.Communication.CLR;
 using Framework.UI.Video.Network.Output;
 using System.Windows.Markup;
 using Framework.UI.Localization;
@@ -299,7 +298,7 @@ namespace Components.UI.Ext.Controls
             }
             else
             {
-                if(Utilities.HasZennoNiaHardware())
+                if(FrameWork.Win32Utilities.Utilities.HasZennoNiaHardware())
                 {
                     ClockTypeStr = LocalizedString.GetStringResource("InternalVideoClock");
                 }
@@ -334,9 +333,7 @@ namespace Components.UI.Ext.Controls
                 for (int i = 0; i < NDIGenlockSources.Count; i++)
                 {
                     ExternalSourceModel sm = NDIGenlockSources.ElementAt(i);
-                    // Matched by Name, while UpdateNDIGenlockSetting stores a composed "Category
-                    // (Sub (Label))" string, so the value saved through UpdateNDIGenlockSources
-                    // may not match any Name here.
+                    // Matched by Name, which UpdateNDIGenlockSources saves.
                     if (!string.IsNullOrEmpty(ndiGenlockSourceName) && sm.Name == ndiGenlockSourceName)
                     {
                         SetComboSelectedItem(sm);
@@ -387,8 +384,9 @@ namespace Components.UI.Ext.Controls
         private void UpdateNDIGenlockSources()
         {
             UpdateNDIGenlockSetting();
-            // Persists the label composed by UpdateNDIGenlockSetting, not the source Name.
-            SerializeSelectedNdiSource(_SwitcherInputSettings.SyncSetting.NdiGenlockSourceName);
+            // The engine gets the label composed by UpdateNDIGenlockSetting; the session keeps the
+            // source's Name, by which LoadNDIGenlockSettings finds it again.
+            SerializeSelectedNdiSource(_NDIGenlockSource?.Name);
             UpdateNDIGenlockComboSources();
         }
 
@@ -419,7 +417,7 @@ namespace Components.UI.Ext.Controls
                     continue;
                 }
 
-                if (!Utilities.HasZennoNiaHardware())
+                if (!FrameWork.Win32Utilities.Utilities.HasZennoNiaHardware())
                 {
                     if(_UsingThirdPartyHardware)
                     {
