@@ -184,7 +184,7 @@ namespace Components.UI.RemoteCapture
 
 			PropertyMetadata streamControllerProperty = new UIPropertyMetadata(null);
 			StreamControllerProperty =
-				DependencyProperty.Register("StreamController", typeof(Controls.DynamicBindableObject),
+				DependencyProperty.Register("StreamController", typeof(Components.UI.Controls.DynamicBindableObject),
 				typeof(PreviewWindow), streamControllerProperty);
 		}
 
@@ -642,7 +642,7 @@ namespace Components.UI.RemoteCapture
 
 			UiUtils.BindPopupToToggleButton(ConfigurationButton, ConfigurationPopup);
 
-			if (ConfigurationPopup is Controls.DoubleClickPopup popup)
+			if (ConfigurationPopup is Components.UI.Controls.DoubleClickPopup popup)
 			{
 				popup.IgnoreMouseActivity = fromDoubleClick;
 			}
