@@ -295,9 +295,52 @@ namespace Components.UI.Ext
         public void ProcessLatencyChanges(bool isVideo)
         {
             if (isVideo)
-                m_NetworkInputControl.SetSwitcherInputLatency(m_SwitcherIn, 0f);
+                VideoDelay = 0f;
             else
-                m_NetworkInputControl.SetMixerInputLatency(m_SwitcherIn, 0f);
+                AudioDelay = 0f;
+        }
+
+        private float m_VideoDelay;
+        private float m_AudioDelay;
+
+        /// <summary>
+        /// The delay added to this input on the switcher; setting it sends it there. The hosts
+        /// keep it in the session ("VideoLatencySetting_n").
+        /// </summary>
+        public float VideoDelay
+        {
+            get => m_VideoDelay;
+            set
+            {
+                m_VideoDelay = value;
+                m_NetworkInputControl.SetSwitcherInputLatency(m_SwitcherIn, value);
+            }
+        }
+
+        /// <summary>
+        /// The delay added to this input on the mixer; setting it sends it there
+        /// ("AudioLatencySetting_n" in the session).
+        /// </summary>
+        public float AudioDelay
+        {
+            get => m_AudioDelay;
+            set
+            {
+                m_AudioDelay = value;
+                m_NetworkInputControl.SetMixerInputLatency(m_SwitcherIn, value);
+            }
+        }
+
+        /// <summary>
+        /// Takes a source (an overlay's web page) out of this input's list; the input showing it
+        /// goes to None.
+        /// </summary>
+        public void RemoveSource(ExternalSourceModel source)
+        {
+            bool current = CurrentExternalSource == source;
+            m_ExtInputVM.ExtInSourceList.Remove(source);
+            if (current)
+                ForceSetToBlack();
         }
 
         /// <summary>
@@ -338,6 +381,14 @@ namespace Components.UI.Ext
                     sources.Add(new XElement("html", new XAttribute("url", html.URL), new XAttribute("overlay", html.IsFlowicsOverlayForInd)));
             }
             SessionHandler.GetSessionHandler().SetXmlElement(sources, true);
+        }
+
+        /// <summary>
+        /// The web pages are saved with the media files (the hosts call both on exit).
+        /// </summary>
+        public void SerializeHtmlSources()
+        {
+            SerializeMediaSources();
         }
 
         private void AddSerializedMediaSources()

@@ -33,6 +33,8 @@ namespace Components.UI.Ext
         // The overlay panel's (palette's) source menu, a video list like any other.
         PALETTE = NotImportant,
         // The mixer's settings panel, when it opens or its source list drops down.
-        UI
+        UI,
+        // Another caller (043's main window when it loads).
+        Other = NotImportant
     }
 }

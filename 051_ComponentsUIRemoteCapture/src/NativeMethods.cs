@@ -22,7 +22,23 @@ namespace Components.UI.RemoteCapture
             ShowNormal = 1,
             ShowMinimized = 2,
             ShowMaximized = 3,
+            Minimize = 6,
             Restore = 9
+        }
+
+        /// <summary>
+        /// The mouse messages that the main windows pass on from a docked preview (user32's WM_
+        /// numbers).
+        /// </summary>
+        public enum WindowsMessage
+        {
+            WM_MOUSEMOVE = 0x0200,
+            WM_LBUTTONDOWN = 0x0201,
+            WM_LBUTTONUP = 0x0202,
+            WM_RBUTTONDOWN = 0x0204,
+            WM_RBUTTONUP = 0x0205,
+            WM_MBUTTONDOWN = 0x0207,
+            WM_MBUTTONUP = 0x0208
         }
 
         [StructLayout(LayoutKind.Sequential)]

@@ -22,5 +22,13 @@ namespace Components.UI.RemoteCapture
         {
             get { return m_PreviewArea; }
         }
+
+        /// <summary>
+        /// The program return's video and audio source controllers, handed on by the window when
+        /// the preview loads.
+        /// </summary>
+        public Components.UI.Ext.ExternalInputSourceController NetInputVideoSourceController { get; set; }
+
+        public Components.UI.Ext.ExternalInputSourceController NetInputAudioSourceController { get; set; }
     }
 }

@@ -196,7 +196,56 @@ namespace Components.UI.Config
             ShortcutShow = Source + (1 << 24),
             COMPONENT = ShortcutShow + (1 << 24),
             // The folders of NDI source thumbnails (031's NDISourceModel).
-            NdiSource = COMPONENT + (1 << 24)
+            NdiSource = COMPONENT + (1 << 24),
+            // The remote-capture apps (043, 049, 058, 011): the kind of a tag that names none
+            // (skipped), the sessions folder, and the user's video, picture and music folders that
+            // their media browsers show.
+            UnknownShortcut = None,
+            eShortcutVirtual = None,
+            ShortcutType_Launcher = None,
+            SessionShortcut = Sessions,
+            GLOBAL = Sessions,
+            eShortcutMetadata = Sessions,
+            ShortcutType_Session = Sessions,
+            UserVideos = NdiSource + (1 << 24),
+            SHARED = UserVideos,
+            eShortcutVideo = UserVideos,
+            UserPictures = UserVideos + (1 << 24),
+            USER = UserPictures,
+            eShortcutPictures = UserPictures,
+            UserMusic = UserPictures + (1 << 24),
+            LOCAL = UserMusic,
+            eShortcutMusic = UserMusic
+        }
+
+        /// <summary>
+        /// Raised by <see cref="InvokeDirectoriesSet"/> once a host has set the session's folders.
+        /// </summary>
+        public static event System.EventHandler DirectoriesSet;
+
+        /// <summary>
+        /// Tells the listeners of <see cref="DirectoriesSet"/> that the folders are set.
+        /// </summary>
+        public static void InvokeDirectoriesSet(object sender)
+        {
+            DirectoriesSet?.Invoke(sender, System.EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The kind that a configuration's directory tag names (as ConfigParser reads them: by
+        /// name, case and underscores aside); None for a tag that names no kind.
+        /// </summary>
+        public static ShortcutType GetShortcutType(string tag)
+        {
+            string wanted = (tag ?? "").Replace("_", "");
+            foreach (string name in System.Enum.GetNames(typeof(ShortcutType)))
+            {
+                if (wanted.Length > 0 && string.Equals(name.Replace("_", ""), wanted, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    return (ShortcutType)System.Enum.Parse(typeof(ShortcutType), name);
+                }
+            }
+            return ShortcutType.None;
         }
 
         private static readonly object ms_lock = new object();

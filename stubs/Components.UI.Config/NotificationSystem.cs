@@ -36,6 +36,16 @@ namespace Components.UI.Config
             BootStartTime = start;
         }
 
+        /// <summary>
+        /// The same, with the product the start is of (the boot screen names it; its version, NDI
+        /// version and brand are shown beside it on Windows).
+        /// </summary>
+        public void StartBootTimer(DateTime start, string product, string version = null, string ndiVersion = null, string brand = null)
+        {
+            BootStartTime = start;
+            ProductName = product;
+        }
+
         public void AddMessage(string message)
         {
             AddMessage(message, PriorityLevel.Medium, false, false);

@@ -36,6 +36,8 @@ namespace Components.UI.Config
         // A message the operator must acknowledge (shown modally).
         Modal,
         Default = Normal,
-        INFORMATIONAL
+        INFORMATIONAL,
+        // The integrated bridge's notice that another bridge already runs (043).
+        BridgeControl
     }
 }

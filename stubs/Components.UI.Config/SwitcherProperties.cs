@@ -16,6 +16,24 @@ namespace Components.UI.Config
         public static int FramerateNumerator { get; set; }
         public static int FramerateDenominator { get; set; }
 
+        /// <summary>
+        /// Sets the session's format at once (the hosts' form): frame rate, resolution, scan,
+        /// aspect ratio and whether it is PAL. The cropped-output mode (0, none, in every caller)
+        /// and the scopes' settings are the engine's and are not kept here.
+        /// </summary>
+        public static void SetProperties(int framerateNumerator, int framerateDenominator, int xRes, int yRes, bool interlaced, int aspectRatioX, int aspectRatioY, int croppedOutputs, bool pal, bool waveformPedestal, bool vectorscope75Saturation)
+        {
+            FramerateNumerator = framerateNumerator;
+            FramerateDenominator = framerateDenominator;
+            XRes = xRes;
+            YRes = yRes;
+            Interlaced = interlaced;
+            AspectRatioX = aspectRatioX;
+            AspectRatioY = aspectRatioY;
+            PAL = pal;
+            PropertiesSet = true;
+        }
+
         /// <summary>Frames per second, FramerateNumerator / FramerateDenominator; 0 while no denominator is set.</summary>
         public static double Framerate
         {

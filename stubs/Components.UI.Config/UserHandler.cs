@@ -38,6 +38,15 @@ namespace Components.UI.Config
         }
 
         /// <summary>
+        /// The hosts' form, with the session's name: the user's settings are the folder's, whatever
+        /// the session.
+        /// </summary>
+        public void InitUserHandler(string userPath, string sessionName)
+        {
+            InitUserHandler(userPath);
+        }
+
+        /// <summary>
         /// Loads the user's settings from %APPDATA%\ZennoNia when no folder has been named yet;
         /// otherwise keeps the settings already loaded.
         /// </summary>

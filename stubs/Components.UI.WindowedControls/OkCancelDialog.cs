@@ -11,7 +11,7 @@ namespace Components.UI.WindowedControls
     /// </summary>
     public class OkCancelDialog : DialogModel
     {
-        public OkCancelDialog(string message, string title, string okText = null, string cancelText = null)
+        public OkCancelDialog(string message, string title = "", string okText = null, string cancelText = null)
         {
             Message = message;
             Title = title;

@@ -194,6 +194,8 @@ namespace FrameWork.Versions.Base.CLR
         ProductType_XtMulti,
         ProductType_MVP_HD,
         ProductType_MVP3_HD,
+        // 043's product (its licence agreements are asked for under it).
+        TELDEFEN,
         // The DDR (027) asks for these products.
         HLC,
         Canvas,

@@ -94,5 +94,10 @@ namespace Framework.UI.Localization
         public static string AddMedia => nameof(AddMedia);
         public static string AddIPSource => nameof(AddIPSource);
         public static string AddHTML => nameof(AddHTML);
+        // The remote-capture apps' texts (043, 049, 058, 011).
+        public static string RemoveOverlay => nameof(RemoveOverlay);
+        public static string AddOverlay => nameof(AddOverlay);
+        public static string JoinNDIBridge => nameof(JoinNDIBridge);
+        public static string BridgeRequiresNdiTools => nameof(BridgeRequiresNdiTools);
     }
 }

@@ -52,5 +52,21 @@ namespace Framework.UI
 
         [DllImport("user32.dll")]
         public static extern IntPtr GetForegroundWindow();
+
+        /// <summary>A window's rectangle in screen pixels (user32's RECT).</summary>
+        [StructLayout(LayoutKind.Sequential)]
+        public struct RECT
+        {
+            public int LEFT;
+            public int TOP;
+            public int RIGHT;
+            public int BOTTOM;
+        }
+
+        [DllImport("user32.dll")]
+        public static extern bool GetWindowRect(IntPtr hWnd, ref RECT rect);
+
+        [DllImport("user32.dll")]
+        public static extern bool MoveWindow(IntPtr hWnd, int x, int y, int width, int height, bool repaint);
     }
 }

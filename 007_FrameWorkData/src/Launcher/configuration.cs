@@ -1245,6 +1245,15 @@ namespace FrameWork.Data.Launcher {
           public enum e_color_coding {
             e_c_ntsc = 0,
             e_c_pal = 1,
+            // The names the remote-capture apps (043, 049, 011) give the same two codings: 0 is
+            // the YCbCr (Rec. 601 / 709, limited range) coding, 1 the full-range RGB coding.
+            e_ColorCoding_YCbCr = e_c_ntsc,
+            clr_c601 = e_c_ntsc,
+            E_COLOR_YRYB = e_c_ntsc,
+            eColor_Rec709 = e_c_ntsc,
+            e_ColorCoding_sRGB = e_c_pal,
+            clr_c709 = e_c_pal,
+            eColor_sRGB = e_c_pal,
           }
           
           [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]

@@ -55,6 +55,8 @@ using ExternalInput = Framework.UI.Video.External.Input;
 
 namespace TeldeFen
 {
+	using NativeMethods = Components.UI.RemoteCapture.NativeMethods;
+
 	public partial class MainWindow : RemoteCaptureWindow
 	{
 		private HashSet<System.Windows.Controls.Image> m_ImagesLoaded = new();

@@ -525,7 +525,7 @@ namespace ZalroZa
                     m_ExtInputVideoSourceControllerList.Add(new ExternalInputSourceController(this,
                                                                                               i,
                                                                                               "Video",
-                                                                                              ExternalInputSourceController.ExtInModelType.eVideo,
+                                                                                              ExternalInputSourceController.ExtInModelType.Video,
                                                                                               true,
                                                                                               false,
                                                                                               false,
@@ -542,7 +542,7 @@ namespace ZalroZa
                     m_ExtInputAudioSourceControllerList.Add(new ExternalInputSourceController(this,
                                                                                               i,
                                                                                               "Audio",
-                                                                                              ExternalInputSourceController.ExtInModelType.eAudio,
+                                                                                              ExternalInputSourceController.ExtInModelType.Audio,
                                                                                               true,
                                                                                               false,
                                                                                               false,
@@ -560,7 +560,7 @@ namespace ZalroZa
                     m_ExtOutputVideoSourceControllerList.Add(new ExternalOutputSourceController(this,
                                                                                                 i,
                                                                                                 "Video",
-                                                                                                ExternalOutputSourceController.ExtOutModelType.eVideo,
+                                                                                                ExternalOutputSourceController.ExtOutModelType.Video,
                                                                                                 true,
                                                                                                 true,
                                                                                                 true,
@@ -575,7 +575,7 @@ namespace ZalroZa
                     m_ExtOutputAudioSourceControllerList.Add(new ExternalOutputSourceController(this,
                                                                                                 i,
                                                                                                 "Audio",
-                                                                                                ExternalOutputSourceController.ExtOutModelType.eAudio,
+                                                                                                ExternalOutputSourceController.ExtOutModelType.Audio,
                                                                                                 true,
                                                                                                 true,
                                                                                                 true,
@@ -592,7 +592,7 @@ namespace ZalroZa
             {
                 // The timecode audio source uses index m_no_switcher_inputs, which is one past the
                 // last switcher input.
-                m_ExternalInputAudioTimecodeController = new ExternalInputSourceController(this, m_no_switcher_inputs, "Audio", ExternalInputSourceController.ExtInModelType.eAudio, false, false, false, null, false, false);
+                m_ExternalInputAudioTimecodeController = new ExternalInputSourceController(this, m_no_switcher_inputs, "Audio", ExternalInputSourceController.ExtInModelType.Audio, false, false, false, null, false, false);
             }
         }
 

@@ -1,5 +1,6 @@
 #region
 
+using System;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
@@ -8,6 +9,7 @@ using System.Windows.Input;
 using Application.TORRALIX.Bridge.Common.Data;
 using Application.TORRALIX.Bridge.Common.Services;
 using Application.TORRALIX.Bridge.Common.ViewModels;
+using Application.TORRALIX.Bridge.UI.ViewModels;
 using Application.TORRALIX.Bridge.UI.Views;
 using Application.TORRALIX.Common;
 using Components.UI.Controls;
