@@ -413,6 +413,16 @@ namespace Components.UI.Ext
         }
 
         /// <summary>
+        /// The audio form (049 silences the audio inputs on a 12G connector's other links): with
+        /// silence set, selects None.
+        /// </summary>
+        public void ForceSetToSilence(bool silence)
+        {
+            if (silence)
+                ForceSetToBlack();
+        }
+
+        /// <summary>
         /// Takes a removed media file (by name) or web page (by address) from every video input:
         /// those that show it go to None.
         /// </summary>

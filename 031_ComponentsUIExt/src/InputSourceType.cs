@@ -19,7 +19,12 @@ namespace Components.UI.Ext
         Follow = FollowSource,
         TestPattern,
         // A teleconferencing (VoIP) app's sound, an external input that the mixer treats as a caller.
-        VoIPapp
+        VoIPapp,
+        // 049's names for the local SDI inputs (its Org2160p30p: the SDI source that a connector
+        // falls back to from 12G), and its 12G sources, which no hardware list here reports.
+        SDI = ExtSource,
+        Org2160p30p = ExtSource,
+        Org12G
     }
 
     /// <summary>
@@ -34,7 +39,8 @@ namespace Components.UI.Ext
         PALETTE = NotImportant,
         // The mixer's settings panel, when it opens or its source list drops down.
         UI,
-        // Another caller (043's main window when it loads).
-        Other = NotImportant
+        // Other callers (043's and 049's main windows when they load).
+        Other = NotImportant,
+        Main = NotImportant
     }
 }

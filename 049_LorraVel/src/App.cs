@@ -12,8 +12,6 @@ using FrameWork.Versions.Base.CLR;
 using Framework.UI.Video;
 using System.Collections.Generic;
 using System.Windows.Documents;
-using Framework.UI.Video.PubSub;
-using Framework.UI.Video.Realtimer;
 using System.Xml.Linq;
 using System.Linq;
 using Components.UI.Ext;
@@ -25,6 +23,8 @@ using Application.TORRALIX.Common;
 
 namespace LorraVel
 {
+    using Utilities = FrameWork.Win32Utilities.Utilities;
+
     /// <summary>
     /// Interaction logic for App.xaml
     /// </summary>

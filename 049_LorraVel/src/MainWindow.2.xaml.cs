@@ -7,7 +7,6 @@ using Framework.UI.Graphics;
 using Framework.UI.Video;
 using Framework.UI.Video.Network.Output;
 using Framework.UI.Video.WebServer;
-using Framework.UI.Video.WebServer.WebServerCommand;
 using OpenTelemetry;
 using System;
 using System.Collections.Concurrent;
@@ -22,9 +21,13 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
+using DpEventArgs = Components.UI.AudioMixer.DpEventArgs;
+using SingleFaderControl = Components.UI.AudioMixer.SingleFaderControl;
 
 namespace LorraVel
 {
+    using Application = System.Windows.Application;
+
     public partial class MainWindow : RemoteCaptureWindow
     {
         private void OnNetworkOutputIdPropertyChanged(object? sender, PropertyChangedEventArgs e)

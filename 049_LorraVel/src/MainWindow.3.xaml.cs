@@ -13,7 +13,6 @@ using System.Diagnostics;
 
 using Framework.UI.Localization;
 using Framework.UI.Graphics;
-using API = Framework.UI.WindowManager;
 using Components.UI.Config;
 using Components.UI.Ext;
 using Components.UI.RemoteCapture;
@@ -23,6 +22,8 @@ using Components.UI.Shortcuts;
 
 namespace LorraVel
 {
+    using API = Framework.UI.WindowManager;
+
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
@@ -935,11 +936,11 @@ namespace LorraVel
             // or null; in every other case it is shown.
             if ((System.Windows.Forms.Screen.FromRectangle(new System.Drawing.Rectangle((int)this.Left, (int)this.Top, (int)this.Width, (int)this.Height)).Primary) && ((hide ?? true) == true))
             {
-                Framework.UI.WindowManager.Taskbar.Hide();
+                global::API.Taskbar.Hide();
             }
             else
             {
-                Framework.UI.WindowManager.Taskbar.Show();
+                global::API.Taskbar.Show();
             }
         }
 

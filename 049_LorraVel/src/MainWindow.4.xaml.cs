@@ -24,6 +24,8 @@ using System.Windows.Interop;
 
 namespace LorraVel
 {
+    using Utilities = FrameWork.Win32Utilities.Utilities;
+
 	public partial class MainWindow : RemoteCaptureWindow
 	{
 		#region ToolTip and Panel event handling

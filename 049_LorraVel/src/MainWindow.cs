@@ -16,6 +16,8 @@ using Framework.UI.Video.External;
 
 namespace LorraVel
 {
+    using Application = System.Windows.Application;
+
 	/// <summary>
 	/// Interaction logic for MainWindow.xaml
 	/// </summary>
@@ -513,7 +515,7 @@ namespace LorraVel
 						// sleeps (about five seconds) for preview windows before clearing again.
 						// The sleeps run on the dispatcher thread, so the UI stalls while it
 						// waits.
-						while (!m_ScreenShotManager.PreviewWindows.Any() && active_count++ < 10)
+						while (!m_App.InputPreviewWindows.Any() && active_count++ < 10)
 						{
 							Thread.Sleep(500);
 						}

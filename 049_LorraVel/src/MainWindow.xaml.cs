@@ -1,11 +1,4 @@
-using Application.TORRALIX.Bridge;
-using Application.TORRALIX.Bridge.Client;
-using Application.TORRALIX.Bridge.Common;
 using Application.TORRALIX.Bridge.Common.Data;
-using Application.TORRALIX.Bridge.Common.Data.Cards;
-using Application.TORRALIX.Bridge.Common.Data.Cards.Deltacast;
-using Application.TORRALIX.Bridge.Common.Data.Cards.Matrox;
-using Application.TORRALIX.Bridge.Common.Enumerations;
 using Application.TORRALIX.Bridge.Common.Models;
 using Application.TORRALIX.Bridge.Common.Services;
 using Application.TORRALIX.Bridge.Common.ViewModels;
@@ -13,35 +6,18 @@ using Application.TORRALIX.Bridge.UI;
 using Application.TORRALIX.Bridge.UI.ViewModels;
 using Application.TORRALIX.Bridge.UI.Views;
 using Application.TORRALIX.Common;
-using Application.TORRALIX.Common.Data.Cards;
-using Application.TORRALIX.Common.Enumerations;
-using Application.TORRALIX.Common.Extensions;
-using Application.TORRALIX.Common.NDI;
-using Application.TORRALIX.Common.Services;
-using Components.NDI.Common.Data.VideoModes;
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Ext;
 using Components.UI.Ext.Controls;
-using Components.UI.Filters;
-using Components.UI.LtcSources;
 using Components.UI.RemoteCapture;
 using Components.UI.Shortcuts;
 using Components.UI.WindowedControls;
-using FrameWork.Communication.CLR;
-using FrameWork.Communication4;
 using FrameWork.Communication4.CLR;
 using FrameWork.Data;
-using FrameWork.Data.Enum;
-using FrameWork.Data.WebServer.dictionary;
-using FrameWork.Data.WebServer.stateData.clasp;
-using FrameWork.Data.WebServer.stateData.clr;
-using FrameWork.Win32Utilities.CLR.x64;
-using FrameWork.Win32Utilities.CLR.x64.Processes;
+using static FrameWork.Data.WebServer.dictionary;
 using Framework.UI;
 using Framework.UI.Graphics;
-using Framework.UI.Localization.Windows.Data;
-using Framework.UI.Lpro;
 using Framework.UI.Video;
 using Framework.UI.Video.WebServer;
 using Microsoft.Extensions.DependencyInjection;
@@ -61,15 +37,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Xml.Linq;
-using VideoDevice.UI.Controls;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using TextBox = System.Windows.Controls.TextBox;
 using VerticalAlignment = System.Windows.VerticalAlignment;
 using Window = System.Windows.Window;
-using MultiViewPorcampSlider = VideoDevice.UI.Controls.ProcampSlider;
 using App = LorraVel.App;
-using Page = Components.UI.Ext.Controls.Page;
-using SwitcherConstants = LorraVel.SwitcherConstants;
+using SingleFaderControl = Components.UI.AudioMixer.SingleFaderControl;
 
 
 namespace LorraVel
@@ -106,7 +79,7 @@ namespace LorraVel
         private bool _GenlockEnabled = false;
         private ulong _GenlockOffset = 0;
 
-        private readonly string _BuildMark = String.Empty;
+        private string _BuildMark = String.Empty;
         private readonly string _CardBrand = String.Empty;
 
         private string _WindowTitle = null;

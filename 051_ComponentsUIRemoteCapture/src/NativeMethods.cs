@@ -28,17 +28,29 @@ namespace Components.UI.RemoteCapture
 
         /// <summary>
         /// The mouse messages that the main windows pass on from a docked preview (user32's WM_
-        /// numbers).
+        /// numbers), as numbers (049) and as WindowsMessage (043); the mouse-activate answer.
         /// </summary>
+        public const int WM_MOUSEACTIVATE = 0x0021;
+        public const int WM_NCLBUTTONDOWN = 0x00A1;
+        public const int WM_MOUSEMOVE = 0x0200;
+        public const int WM_LBUTTONDOWN = 0x0201;
+        public const int WM_LBUTTONUP = 0x0202;
+        public const int WM_RBUTTONDOWN = 0x0204;
+        public const int WM_RBUTTONUP = 0x0205;
+        public const int WM_MBUTTONDOWN = 0x0207;
+        public const int WM_MBUTTONUP = 0x0208;
+        public const int HTCLIENT = 1;
+        public const int MA_NOACTIVATE = 3;
+
         public enum WindowsMessage
         {
-            WM_MOUSEMOVE = 0x0200,
-            WM_LBUTTONDOWN = 0x0201,
-            WM_LBUTTONUP = 0x0202,
-            WM_RBUTTONDOWN = 0x0204,
-            WM_RBUTTONUP = 0x0205,
-            WM_MBUTTONDOWN = 0x0207,
-            WM_MBUTTONUP = 0x0208
+            WM_MOUSEMOVE = NativeMethods.WM_MOUSEMOVE,
+            WM_LBUTTONDOWN = NativeMethods.WM_LBUTTONDOWN,
+            WM_LBUTTONUP = NativeMethods.WM_LBUTTONUP,
+            WM_RBUTTONDOWN = NativeMethods.WM_RBUTTONDOWN,
+            WM_RBUTTONUP = NativeMethods.WM_RBUTTONUP,
+            WM_MBUTTONDOWN = NativeMethods.WM_MBUTTONDOWN,
+            WM_MBUTTONUP = NativeMethods.WM_MBUTTONUP
         }
 
         [StructLayout(LayoutKind.Sequential)]

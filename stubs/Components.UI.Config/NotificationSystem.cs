@@ -27,6 +27,11 @@ namespace Components.UI.Config
         public string ProductName { get; set; }
 
         /// <summary>
+        /// The brand the notifications are shown under, as the host names it.
+        /// </summary>
+        public string Branding { get; set; }
+
+        /// <summary>
         /// When the host's start began (StartBootTimer), from which the start-up time is told.
         /// </summary>
         public DateTime? BootStartTime { get; private set; }

@@ -37,7 +37,10 @@ namespace Components.UI.Config
         Modal,
         Default = Normal,
         INFORMATIONAL,
-        // The integrated bridge's notice that another bridge already runs (043).
-        BridgeControl
+        // The integrated bridge's notice that another bridge already runs (043; 049 names it
+        // Normal6); 049's warning that the outputs' formats conflict (Normal4).
+        BridgeControl,
+        Normal6 = BridgeControl,
+        Normal4 = Warning
     }
 }

@@ -194,8 +194,11 @@ namespace FrameWork.Versions.Base.CLR
         ProductType_XtMulti,
         ProductType_MVP_HD,
         ProductType_MVP3_HD,
-        // 043's product (its licence agreements are asked for under it).
+        // 043's product and 049's two editions (their licence agreements are asked for under
+        // them).
         TELDEFEN,
+        ZENNONIA_LORRAVEL_PRO_NC2IO = NC2IO,
+        ZENNONIA_LORRAVEL_CLIENT_VIZCLIENTINST = LorraVel,
         // The DDR (027) asks for these products.
         HLC,
         Canvas,

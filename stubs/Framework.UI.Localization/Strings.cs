@@ -99,5 +99,7 @@ namespace Framework.UI.Localization
         public static string AddOverlay => nameof(AddOverlay);
         public static string JoinNDIBridge => nameof(JoinNDIBridge);
         public static string BridgeRequiresNdiTools => nameof(BridgeRequiresNdiTools);
+        public static string VisitZennoniaConnect1IOWebPage => nameof(VisitZennoniaConnect1IOWebPage);
+        public static string VisitZennoniaConnectWebserverPage => nameof(VisitZennoniaConnectWebserverPage);
     }
 }

@@ -74,10 +74,10 @@ namespace ZalroZa
             // The first attempt passes creation flag 0x01000000; if CreateProcess refuses it, the
             // second call below uses 0. The result of the second call is not checked.
             if (!Framework.UI.NativeProcess.CreateProcess(m_ProcessToLaunchOnExit, m_ExitProcessArgs,
-                IntPtr.Zero, IntPtr.Zero, false, 0x01000000, IntPtr.Zero, null, ref original_startup_info, out procInfo))
+                IntPtr.Zero, IntPtr.Zero, false, 0x01000000, IntPtr.Zero, null, ref original_startup_info, ref procInfo))
             {
                 Framework.UI.NativeProcess.CreateProcess(m_ProcessToLaunchOnExit, m_ExitProcessArgs,
-                IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero, null, ref original_startup_info, out procInfo);
+                IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero, null, ref original_startup_info, ref procInfo);
             }
         }
 
