@@ -416,6 +416,20 @@ namespace Components.UI.Ext
         /// The audio form (049 silences the audio inputs on a 12G connector's other links): with
         /// silence set, selects None.
         /// </summary>
+        /// <summary>
+        /// Reads again whether this input's local source is available (058 after an output's
+        /// format changes) and answers it; a source that is no local input answers false. With
+        /// notify set, listeners of the source are told of the state.
+        /// </summary>
+        public bool UpdateExtInputConnectedState(bool notify)
+        {
+            if (CurrentExternalSource is not ExternalInputModel model || model.ExtInput == null)
+                return false;
+            if (notify)
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CurrentExternalSource)));
+            return model.ExtInput.Available;
+        }
+
         public void ForceSetToSilence(bool silence)
         {
             if (silence)

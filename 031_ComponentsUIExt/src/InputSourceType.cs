@@ -24,7 +24,13 @@ namespace Components.UI.Ext
         // falls back to from 12G), and its 12G sources, which no hardware list here reports.
         SDI = ExtSource,
         Org2160p30p = ExtSource,
-        Org12G
+        Org12G,
+        // 058's names for the same kinds: a local input (ExtInput), the SDI source a connector
+        // falls back to (QuadLink), and the sources whose recording is locked on the 12G card.
+        ExtInput = ExtSource,
+        QuadLink = ExtSource,
+        Quadlink = Org12G,
+        NdiHx3 = Org12G
     }
 
     /// <summary>
@@ -41,6 +47,7 @@ namespace Components.UI.Ext
         UI,
         // Other callers (043's and 049's main windows when they load).
         Other = NotImportant,
-        Main = NotImportant
+        Main = NotImportant,
+        AppLoaded = NotImportant
     }
 }

@@ -39,6 +39,9 @@ namespace Components.UI.RemoteCapture
         public const int WM_RBUTTONUP = 0x0205;
         public const int WM_MBUTTONDOWN = 0x0207;
         public const int WM_MBUTTONUP = 0x0208;
+        public const int WM_LBUTTONDBLCLK = 0x0203;
+        public const int WM_MOUSEWHEEL = 0x020A;
+        public const int MK_CONTROL = 0x0008;
         public const int HTCLIENT = 1;
         public const int MA_NOACTIVATE = 3;
 

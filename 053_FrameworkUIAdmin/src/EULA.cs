@@ -24,8 +24,8 @@ namespace Framework.UI.Admin
 
             Title = LocalizedString.GetStringResource("LicenseAgreement");
             var text = new TextBlock { Text = m_ValueName, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 0, 0, 10) };
-            var acceptButton = new Button { Content = LocalizedString.GetStringResource("Accept"), IsDefault = true, MinWidth = 80, Margin = new Thickness(0, 0, 8, 0) };
-            var exitButton = new Button { Content = LocalizedString.GetStringResource("Exit"), IsCancel = true, MinWidth = 80 };
+            var acceptButton = AcceptButton = new Button { Content = LocalizedString.GetStringResource("Accept"), IsDefault = true, MinWidth = 80, Margin = new Thickness(0, 0, 8, 0) };
+            var exitButton = ExitButton = new Button { Content = LocalizedString.GetStringResource("Exit"), IsCancel = true, MinWidth = 80 };
             acceptButton.Click += (sender, e) =>
             {
                 EULAAccepted();
@@ -45,6 +45,14 @@ namespace Framework.UI.Admin
         /// <summary>
         /// The agreement alone, for no product in particular.
         /// </summary>
+        /// <summary>
+        /// The agreement's two buttons: a window that only shows a licence (058's NDI Tools link)
+        /// hides Accept and names Exit "Close".
+        /// </summary>
+        public Button AcceptButton { get; }
+
+        public Button ExitButton { get; }
+
         public EULA(EulaType eulaType)
             : this(eulaType, null)
         {

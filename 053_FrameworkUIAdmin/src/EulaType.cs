@@ -27,6 +27,13 @@ namespace Framework.UI.Admin
         // The Virtual Set Editor's (046).
         VirtualSetEditor,
         // The HLC100's, which 002 shows.
-        HLC
+        HLC,
+        // 058's (the 4K viewer): the software-only agreements (trial and full), the capture-card
+        // trial, the client software, and the NDI Tools licence it shows from its Bridge panel.
+        eViaTrialSoftware,
+        eViaSoftware,
+        eDeltacastTrial,
+        eVizClientSoftware,
+        EULA_NDI_tools
     }
 }

@@ -41,6 +41,9 @@ namespace Components.UI.Config
         // Normal6); 049's warning that the outputs' formats conflict (Normal4).
         BridgeControl,
         Normal6 = BridgeControl,
-        Normal4 = Warning
+        Normal4 = Warning,
+        // 058's names: its ordinary notices and the one that stays open until acknowledged.
+        NORMAL = Normal,
+        eLevelKeepAlwaysOpen = Modal
     }
 }

@@ -63,6 +63,23 @@ namespace Components.UI.Config
         /// Loads the session named by the application from the sessions folder; a session that has
         /// no file yet starts empty.
         /// </summary>
+        /// <summary>
+        /// How the session's file was found by InitSessionHandler (flags).
+        /// </summary>
+        [Flags]
+        public enum SessionFileInfoState
+        {
+            eNone = 0,
+            // No file was there: a default session was started.
+            eDefault = 1,
+            // The file could not be read.
+            eUnrecoverable = 2,
+            // The session was started afresh in place of the one found.
+            eReInitialized = 4
+        }
+
+        public static SessionFileInfoState SessionFileInfo { get; private set; }
+
         public void InitSessionHandler(string sessionsPath)
         {
             string directory = Path.Combine(sessionsPath, ApplicationSessionName() ?? "");
@@ -73,7 +90,18 @@ namespace Components.UI.Config
             {
                 m_sessionName = name;
                 m_sessionFile = file;
-                m_session = File.Exists(file) ? XElement.Load(file) : new XElement("session");
+                SessionFileInfo = SessionFileInfoState.eNone;
+                try
+                {
+                    m_session = File.Exists(file) ? XElement.Load(file) : new XElement("session");
+                    if (!File.Exists(file))
+                        SessionFileInfo = SessionFileInfoState.eDefault;
+                }
+                catch (System.Xml.XmlException)
+                {
+                    m_session = new XElement("session");
+                    SessionFileInfo = SessionFileInfoState.eDefault | SessionFileInfoState.eUnrecoverable;
+                }
                 m_initialized = true;
             }
             Initialized?.Invoke(this, EventArgs.Empty);

@@ -199,6 +199,15 @@ namespace FrameWork.Versions.Base.CLR
         TELDEFEN,
         ZENNONIA_LORRAVEL_PRO_NC2IO = NC2IO,
         ZENNONIA_LORRAVEL_CLIENT_VIZCLIENTINST = LorraVel,
+        // 058's products (the 4K viewer: software trials, and the Matrox LE5 and Deltacast card
+        // products with their trials).
+        eProductTypeZennoNiaTFormTrial,
+        eProductTypeZennoNiaTFormUHDTrial,
+        eProductTypeDeltacastTrial,
+        eProductTypeDeltacast12GTrial,
+        eProductTypeMatroxLE5Only,
+        eProductTypeDeltacastOnly,
+        eProductTypeDeltacast12GOnly,
         // The DDR (027) asks for these products.
         HLC,
         Canvas,

@@ -101,5 +101,7 @@ namespace Framework.UI.Localization
         public static string BridgeRequiresNdiTools => nameof(BridgeRequiresNdiTools);
         public static string VisitZennoniaConnect1IOWebPage => nameof(VisitZennoniaConnect1IOWebPage);
         public static string VisitZennoniaConnectWebserverPage => nameof(VisitZennoniaConnectWebserverPage);
+        public static string AppDesktopRequiresSecondMonitor => nameof(AppDesktopRequiresSecondMonitor);
+        public static string Close => nameof(Close);
     }
 }

@@ -97,6 +97,8 @@ namespace FrameWork.Data.Teleconferencing {
             // The names the app desktop's Zoom control uses for the same states.
             ACTIVE = in_call,
             Open = starting_call,
+            // 058's App Desktop names the meeting window's open state so.
+            cs_opened = in_call,
             INACTIVE = no_state,
             ERRORED = errored,
           }
@@ -110,6 +112,9 @@ namespace FrameWork.Data.Teleconferencing {
             start_call = 2,
             exit_call = 3,
             focus_window = 4,
+            // 058's App Desktop's names for bringing the meeting window up and closing it.
+            ca_focus = focus_window,
+            ca_close = exit_call,
             position_window = 5,
             no_action = 0,
             // The names the app desktop's Zoom control uses for the same actions.

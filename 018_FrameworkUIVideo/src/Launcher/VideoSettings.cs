@@ -10,6 +10,11 @@ namespace Framework.UI.Video.Launcher
     /// </summary>
     public class VideoSettings : ViewModel, IVideoSettings
     {
+        // The colour codings under the names 058 gives them (the YCbCr coding and the full-range
+        // RGB one, see FrameWork.Data's e_color_coding).
+        public const FrameWork.Data.Launcher.configuration.Types.video_settings_type.Types.e_color_coding eColorRec709 = FrameWork.Data.Launcher.configuration.Types.video_settings_type.Types.e_color_coding.eColor_Rec709;
+        public const FrameWork.Data.Launcher.configuration.Types.video_settings_type.Types.e_color_coding eColorSMPTE = FrameWork.Data.Launcher.configuration.Types.video_settings_type.Types.e_color_coding.eColor_sRGB;
+
         private int                                    _XRes;
         private int                                    _YRes;
         private FrameRate                              _FrameRate;

@@ -23,11 +23,14 @@ using Components.UI.VideoControls;
 using Components.UI.Shortcuts;
 using Microsoft.Win32;
 using Application.TORRALIX.Common;
+using VizLicCntlr = Framework.UI.Admin.GalvavikLicCntlr;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
 namespace ZalroZa
 {
+    using Utilities = FrameWork.Win32Utilities.Utilities;
+
     /// <summary>
     /// Interaction logic for App.xaml
     /// </summary>

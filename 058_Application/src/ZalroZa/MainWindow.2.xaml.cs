@@ -1,5 +1,3 @@
-using Framework.Versions.CLR;
-using Framework.Utilities;
 using Framework.UI;
 using Framework.UI.Graphics;
 using Components.UI.Config;
@@ -9,7 +7,6 @@ using Components.UI.Ext.Controls;
 using Components.UI.Shortcuts;
 using Components.UI.VideoControls;
 using Components.UI.WebBrowser;
-using Framework.UI.Extensions;
 using Framework.UI.Video;
 using Framework.UI.Video.Network;
 using Framework.UI.Localization;
@@ -19,9 +16,6 @@ using Framework.UI.Video.External;
 using Framework.UI.Video.WebServer;
 using FrameWork.Data.CLR;
 using FrameWork.Versions.CLR;
-using FrameWork.Win32Utilities.CLR;
-using FrameWork.Communication.CLR;
-using NDIRecord.NET_Core;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -38,13 +32,14 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows.Forms;
-using ReactiveUI.Validation.Extensions;
 using Application = System.Windows.Application;
 using System.Collections.Concurrent;
 using Components.UI.Controls;
-using Framework.UI.Video.Input;
 using Microsoft.Win32;
 using Framework.Licensing;
+
+using DpEventArgs = Components.UI.AudioMixer.DpEventArgs;
+using SingleFaderControl = Components.UI.AudioMixer.SingleFaderControl;
 
 namespace ZalroZa
 {
@@ -714,7 +709,7 @@ namespace ZalroZa
             // Any other output whose alpha partner points back at this output is set to None.
             // outNum is 0-based and the parsed channel is 1-based, hence the outNum + 1 in the
             // comparison.
-            foreach (var videoController in m_App.ExtOutputVideoSourceControllerList.Where(x =>  x.InputNum != outNum && x.CurrentExternalSource.Name!= "None" && x.CurrentExternalSource.Name.Contains(strToFind, StringComparison.OrdinalIgnoreCase)).ToList())
+            foreach (var videoController in m_App.ExtOutputVideoSourceControllerList.Where(x =>  x.InputNum != outNum && (x.CurrentExternalSource as ExternalSourceModel).Name!= "None" && (x.CurrentExternalSource as ExternalSourceModel).Name.Contains(strToFind, StringComparison.OrdinalIgnoreCase)).ToList())
             {
                 VideoOutput videoOutput = (VideoOutput)(videoController.CurrentExternalSource as ExternalInputModel).CurrentVideoInput;
                 string videoFormat = videoOutput.FormatNamesList[videoOutput.FormatNo];
@@ -787,7 +782,7 @@ namespace ZalroZa
 
             strToFind = "SDI In ch";
 
-            foreach (var videoController in m_App.ExtInputVideoSourceControllerList.Where(x => x.SwitcherIn != switcherIn && x.CurrentExternalSource.Name!= "None" && x.CurrentExternalSource.Name.Contains(strToFind, StringComparison.OrdinalIgnoreCase)).ToList())
+            foreach (var videoController in m_App.ExtInputVideoSourceControllerList.Where(x => x.SwitcherIn != switcherIn && (x.CurrentExternalSource as ExternalSourceModel).Name!= "None" && (x.CurrentExternalSource as ExternalSourceModel).Name.Contains(strToFind, StringComparison.OrdinalIgnoreCase)).ToList())
             {
                 Framework.UI.Video.External.Input videoInput = (Framework.UI.Video.External.Input)(videoController.CurrentExternalSource as ExternalInputModel).CurrentVideoInput;
                 string videoFormat = videoInput.FormatNamesList[videoInput.FormatNo];

@@ -16,8 +16,12 @@ using Framework.UI.Video;
 using Framework.UI.Video.WebServer;
 using Components.UI.Ext;
 
+using SingleFaderControl = Components.UI.AudioMixer.SingleFaderControl;
+
 namespace ZalroZa
 {
+    using Utilities = FrameWork.Win32Utilities.Utilities;
+
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
@@ -340,7 +344,7 @@ namespace ZalroZa
                 return;
             }
 
-            Framework.UI.Video.External.Source source = alphaSourceModel.CurrentVideoInput;
+            Framework.UI.Video.External.Input source = alphaSourceModel.CurrentVideoInput as Framework.UI.Video.External.Input;
             if (source == null)
             {
                 return;

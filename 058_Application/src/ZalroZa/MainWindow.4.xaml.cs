@@ -11,11 +11,9 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Linq;
 
-using FrameWork.Win32;
 using FrameWork.Win32Utilities;
 using Framework.UI;
 using Framework.UI.Graphics;
-using Framework.UI.Views;
 using Framework.UI.Video;
 using Framework.UI.Video.External;
 
@@ -26,6 +24,9 @@ using Components.UI.Config;
 using Components.UI.Ext;
 namespace ZalroZa
 {
+    using Utilities = FrameWork.Win32Utilities.Utilities;
+    using Application = System.Windows.Application;
+
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
@@ -667,6 +668,14 @@ namespace ZalroZa
             {
                 return FormatType.None;
             }
+        }
+
+        /// <summary>
+        /// Writes a line of the window's debug output.
+        /// </summary>
+        private static void DebugLog(string message)
+        {
+            Utilities.FrameworkDebugOutput(message, "UIWIND");
         }
     }
 }

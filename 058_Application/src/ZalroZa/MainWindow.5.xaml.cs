@@ -13,6 +13,8 @@ using System.Windows.Controls;
 
 namespace ZalroZa
 {
+    using Application = System.Windows.Application;
+
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>

@@ -317,7 +317,7 @@ namespace ZalroZa
             {
                 // Stop the HTML host first, using the same slot index as the compose input, and
                 // only then remove the source models.
-                Utilities.ShutdownHtmlHost(extIoVM.SwitcherIn + m_App.SwitcherInputSettings.PhysicalInputs.Count);
+                Components.UI.WebBrowser.Utilities.ShutdownHtmlHost(extIoVM.SwitcherIn + m_App.SwitcherInputSettings.PhysicalInputs.Count);
 
                 List<ExternalSourceModel> sourceModels = extIoVM.ExtInputVM.ExtInSourceList.Where(src => src.URL != null &&
                     src is HtmlSourceModel &&

@@ -7,10 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Components.UI.Interfaces;
 using Components.UI.Controls;
-using Components.UI.ViewModels;
-using FrameWork.Localization;
 using Framework.UI.Commands;
 using ReactiveUI;
 using Application = System.Windows.Application;
@@ -19,16 +16,9 @@ using Brush = System.Windows.Media.Brush;
 using Brushes = System.Windows.Media.Brushes;
 using Point = System.Windows.Point;
 using VerticalAlignment = System.Windows.VerticalAlignment;
-using Components.AV.EXT.Shortcuts;
 using Components.UI.Styles;
-using Components.Win32Utilities;
-using Framework.Configurations;
-using SharedFolder.LicensingLib;
-using Framework.MenuItem;
 using Framework.UI.Video;
 using System.Windows.Automation.Peers;
-using Framework.License;
-using Components.AV.EXT.Video;
 using System.Drawing.Text;
 using System.Runtime;
 using System.Runtime.CompilerServices;
@@ -37,13 +27,11 @@ using Components.UI.RemoteCapture.Controls;
 using Components.UI.Ext.Controls;
 using Components.UI.VideoControls;
 using Components.UI.WindowedControls;
-using Framework.Maestro;
 using Framework.UI.Localization;
 using System.Windows.Controls.Primitives;
-using Framework.Common.Ext;
 using System.CodeDom.Compiler;
-using Framework.Configurations.System;
-using Framework.Configurations.RemoteCaptures;
+
+using SingleFaderControl = Components.UI.AudioMixer.SingleFaderControl;
 
 namespace ZalroZa
 {

@@ -2,16 +2,8 @@ namespace ZalroZa
 {
     using Components.UI.Config;
     using Components.UI.Ext;
-    using Components.UI.Video;
-    using Components.UI.Video.Component;
-    using Components.UI.Video.DetectedSource;
-    using Components.UI.Video.Interface;
-    using Components.UI.Video.MultiView;
     using Framework.UI.Video;
     using Framework.UI.Video.External;
-    using Framework.UI.Video.Input;
-    using Framework.UI.Video.Input.Host;
-    using Framework.UI.Video.Navigation;
     using Application.ZalroZa.Properties;
     using ReactiveUI;
     using System;

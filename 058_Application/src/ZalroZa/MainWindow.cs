@@ -39,6 +39,9 @@ using WebBrowserUtil = Components.UI.WebBrowser;
 
 namespace ZalroZa
 {
+    using Utilities = FrameWork.Win32Utilities.Utilities;
+    using NativeMethods = Components.UI.RemoteCapture.NativeMethods;
+
   /// <summary>
   /// Interaction logic for MainWindow.xaml
   /// </summary>

@@ -9,15 +9,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using Framework.Communication;
-using Framework.Diagnostics.Logging;
-using FrameWork.Data.RemoteApplication.remote_application_control.Definitions;
-using FrameWork.Data.Teleconferencing.teleconferencing_application.Definitions;
-using FrameWork.Data.Teleconferencing.teleconferencing_application.Types;
+using static FrameWork.Data.Teleconferencing.teleconferencing_application.Types;
 using FrameWork.Versions.CLR;
 using FrameWork.Win32Utilities;
 
-using Framework.UI.Ext;
 
 using Components.UI.VideoControls.AppDesktop.Zoom;
 

@@ -1,4 +1,3 @@
-using Application.TORRALIX.Common.Logging;
 
 namespace Application.TORRALIX.Bridge.Common.Logging
 {
