@@ -1,9 +1,7 @@
 using Components.UI.Ext;
-using Framework.Win32Utilities;
 using Framework.UI.Video.AudioMixer;
 using System;
 using System.Windows;
-using Framework.Win32Utilities.CommandLine;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 using System.Windows.Media.Animation;

@@ -20,9 +20,9 @@ using Components.UI.Services.Interfaces.Entities;
 using FrameWork.Data.Launcher;
 using FrameWork.Data.Switcher;
 using FrameWork.Communication4.CLR;
-using Framework.UI.Converters;
 using Framework.UI.Video.Network.Output;
 using Framework.UI.Video;
+using Framework.UI.Converters;
 using Framework.UI.Graphics;
 using FrameWork.Versions.Base.CLR;
 using Framework.UI;
@@ -803,7 +803,7 @@ namespace TalkShow2
                 returnDual.Tag = "Dual";
                 workspaces.Add( returnDual );
 
-                var vectorSingleChannel = new VectorscopeWorkspace_SingleChannel( this );
+                var vectorSingleChannel = new VectorscopeWorkspace( this );
                 vectorSingleChannel.Tag = "Scopes";
                 workspaces.Add( vectorSingleChannel );
 

@@ -13,12 +13,8 @@ using System.Xml.Linq;
 using System.Collections.Specialized;
 using System.Collections.ObjectModel;
 using Components.UI.RemoteCapture;
-using Components.UI.RemoteCapture.Standard;
-using Components.UI.RemoteCapture.Standard.UIUtils;
-using Components.UI.RemoteCapture.Standard.Audio;
 
 using FrameWork.Communication3.CLR;
-using FrameWork4.CLR;
 using FrameWork.Communication4.CLR;
 using FrameWork.Win32Utilities;
 using Components.UI.Config;
@@ -28,6 +24,8 @@ using System.Globalization;
 
 namespace TalkShow2
 {
+    using Utilities = FrameWork.Win32Utilities.Utilities;
+
     /// <summary>
     /// Owns the per-caller processing view models and the mixer. It translates view model changes
     /// into mixer XML commands and session attributes.

@@ -2,7 +2,6 @@ using System;
 using Framework.UI.Video;
 using System.Windows;
 using FrameWork.Data.Switcher;
-using FrameWork.Data.Switcher.display_settings;
 using Components.UI.RemoteCapture.Workspaces;
 using Components.UI.RemoteCapture;
 using Components.UI.Ext;

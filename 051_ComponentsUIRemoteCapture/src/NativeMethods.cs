@@ -31,6 +31,7 @@ namespace Components.UI.RemoteCapture
         /// numbers), as numbers (049) and as WindowsMessage (043); the mouse-activate answer.
         /// </summary>
         public const int WM_MOUSEACTIVATE = 0x0021;
+        public const int WM_WINDOWPOSCHANGING = 0x0046;
         public const int WM_NCLBUTTONDOWN = 0x00A1;
         public const int WM_MOUSEMOVE = 0x0200;
         public const int WM_LBUTTONDOWN = 0x0201;

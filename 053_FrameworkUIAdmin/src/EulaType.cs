@@ -34,6 +34,9 @@ namespace Framework.UI.Admin
         eViaSoftware,
         eDeltacastTrial,
         eVizClientSoftware,
-        EULA_NDI_tools
+        EULA_NDI_tools,
+        // 011's: the NDI software agreement (on software-only machines) and the HX one.
+        EulaType_Ndi = Ndi_Sw,
+        EulaType_Hx
     }
 }

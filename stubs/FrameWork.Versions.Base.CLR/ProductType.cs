@@ -208,6 +208,15 @@ namespace FrameWork.Versions.Base.CLR
         eProductTypeMatroxLE5Only,
         eProductTypeDeltacastOnly,
         eProductTypeDeltacast12GOnly,
+        // 011's products (the talk-show app, its software-only and hardware editions and the
+        // generic one) and the products it tells apart: the 4000 model, the switcher and EVS.
+        ProductType_Talkshow2Pro,
+        ProductType_Talkshow2ProSOFT,
+        ProductType_Talkshow2ProHARD,
+        ProductType_Talkshow2ProGeneric,
+        eTalkShow4000,
+        eSwitcher,
+        EVS,
         // The DDR (027) asks for these products.
         HLC,
         Canvas,

@@ -17,15 +17,28 @@ namespace Framework.UI
 
         public static event EventHandler<IntPtr> ActiveWindowChanged;
 
-        private static readonly IntPtr HWND_TOPMOST = new IntPtr(-1);
+        public static readonly IntPtr HWND_TOPMOST = new IntPtr(-1);
+
+        // user32's values for the window calls below (011 places its companion programs' windows).
+        public const int GWL_STYLE = -16;
+        public const int WS_MINIMIZE = 0x20000000;
+        public const int SW_SHOWNORMAL = 1;
+        public const uint SWP_NOSIZE = 0x0001;
+        public const uint SWP_SHOWWINDOW = 0x0040;
 
         [DllImport("user32.dll")]
-        private static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, uint flags);
+        public static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, uint flags);
+
+        [DllImport("user32.dll")]
+        public static extern int GetWindowLong(IntPtr hWnd, int index);
+
+        [DllImport("user32.dll")]
+        public static extern bool ShowWindow(IntPtr hWnd, int command);
 
         /// <summary>Puts another program's window above all others that are not topmost (user32).</summary>
         public static void SetWindowTopmost(IntPtr window)
         {
-            const uint SWP_NOSIZE = 0x0001, SWP_NOMOVE = 0x0002;
+            const uint SWP_NOMOVE = 0x0002;
             SetWindowPos(window, HWND_TOPMOST, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE);
         }
 

@@ -26,6 +26,8 @@ namespace Components.UI.Services.Interfaces.Entities
         NDI = NdiSource,
         Audio,
         BlueFin,
-        URLBURL = BlueFin
+        URLBURL = BlueFin,
+        // 011's name for an NDI source of another machine (the finder's), as against Internal.
+        EXTERNAL = NdiSource
     }
 }
