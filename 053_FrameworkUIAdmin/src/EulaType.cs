@@ -36,7 +36,7 @@ namespace Framework.UI.Admin
         eVizClientSoftware,
         EULA_NDI_tools,
         // 011's: the NDI software agreement (on software-only machines) and the HX one.
-        EulaType_Ndi = Ndi_Sw,
+        EulaType_Ndi,
         EulaType_Hx
     }
 }

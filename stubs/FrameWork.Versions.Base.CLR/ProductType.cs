@@ -197,8 +197,8 @@ namespace FrameWork.Versions.Base.CLR
         // 043's product and 049's two editions (their licence agreements are asked for under
         // them).
         TELDEFEN,
-        ZENNONIA_LORRAVEL_PRO_NC2IO = NC2IO,
-        ZENNONIA_LORRAVEL_CLIENT_VIZCLIENTINST = LorraVel,
+        ZENNONIA_LORRAVEL_PRO_NC2IO,
+        ZENNONIA_LORRAVEL_CLIENT_VIZCLIENTINST,
         // 058's products (the 4K viewer: software trials, and the Matrox LE5 and Deltacast card
         // products with their trials).
         eProductTypeZennoNiaTFormTrial,
