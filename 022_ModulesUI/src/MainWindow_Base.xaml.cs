@@ -12,15 +12,12 @@ using System.Windows.Threading;
 
 using Microsoft.Win32;
 
-using Modules.UI.TitlePanel;
 using Modules.UI.Importing;
 using Modules.UI.OutputConfig;
 
-using FrameWork.Communication.CLR;
 using FrameWork.Versions.CLR;
 using FrameWork.Versions.Base.CLR;
 using FrameWork.Win32Utilities;
-using FrameWork.Win32Utilities.CLR;
 
 using Framework.UI;
 using Framework.UI.Admin;
@@ -30,22 +27,19 @@ using Framework.UI.Video;
 using Framework.UI.Video.External;
 using Framework.UI.Video.Macros;
 using Framework.UI.Video.Switcher;
-using Framework.UI.Video.__Status;
-using Framework.UI.Video.__Main;
 using Framework.Publishing;
 using Framework.Versions;
 
 using Components.UI.CG;
 using Components.UI.Config;
 using Components.UI.Controls;
-using Components.UI.Controls.ControlsHelper;
+using static Components.UI.Controls.ControlsHelper;
 using Components.UI.Ext;
 using Components.UI.IsoMonitors;
 using Components.UI.Macros;
 using Components.UI.Publishing;
 using Components.UI.Record;
 using Components.UI.RemoteStreaming;
-using Components.UI.Services.Interfaces.Core.Surfaces;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Services.Services;
@@ -53,7 +47,6 @@ using Components.UI.Shortcuts;
 using Components.UI.Styles;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces;
-using Components.UI.UpdateStream;
 using Components.UI.VideoControls;
 using Components.UI.WindowedControls;
 
@@ -62,18 +55,12 @@ using Components.UI.StreamUpdate;
 using Components.UI.FileBrowsers;
 
 
-using ZennoNiaTopBar.Messages.Incoming;
 
-using Components.UI.WindowedControls.Views;
-using Components.UI.WindowedControls.VideoFilterControls;
 
-using Modules.UI.Web;
 
-using Framework.UI.Video.Presets;
 using System.ComponentModel;
-using Framework.UI.BusinessLogic;
 using System.Collections.Immutable;
-using Components.UI.LiveStory.BusinessLogic;
+using Modules2.Replay.WPF;
 
 namespace Modules.UI
 {
@@ -91,7 +78,7 @@ namespace Modules.UI
 
             WindowsUtilities.CleanFileDialogPositioning();
 
-            Utilities.FrameworkDebugOutput("UI has processed config script.  Now rendering UI.", "UI");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("UI has processed config script.  Now rendering UI.", "UI");
 
             m_Columns = (Components.UI.Switcher.Switcher.TheColumnList);
 
@@ -221,7 +208,7 @@ namespace Modules.UI
             this.OutputConfigPanel.LCCTeeManager = new TeeManager("windowsdriver_tee:command", "windowsdriver_tee:response", lcc_tee_ops);
             TeeSoundConfig = new TeeSoundConfig();
 
-            process_Incoming_MainANDPreview_Changes = ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.INCOMING);
+            process_Incoming_MainANDPreview_Changes = ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.Incoming);
             m_SwitcherEventsServer = new SwitcherEventsServer(this, "UI|switcher:events");
 
             m_ServiceDelegate = new Fc3ServiceDelegate();
@@ -561,8 +548,8 @@ namespace Modules.UI
                 ColumnList.InputSettings.SyncSetting.NDIGenlockFrameLockedChanged += OnNDIGenlockFrameLockedChanged;
             }
 
-            ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.INCOMING).SetNetworkOutputConfig(_TcModel.NetworkOutputConfiguration);
-            ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.INCOMING).SetupHWOutputs(_TcModel.NetoutHwInputs);
+            ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.Incoming).SetNetworkOutputConfig(_TcModel.NetworkOutputConfiguration);
+            ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.Incoming).SetupHWOutputs(_TcModel.NetoutHwInputs);
 
             MacrosWebInterface.Initialize();
 
@@ -599,7 +586,7 @@ namespace Modules.UI
                 // The column counts as sound-locked only when the setting exists and parses as
                 // true. A missing or malformed value means unlocked.
                 bool isLocked = (config != null) && (Boolean.TryParse(config, out wasLocked)) && wasLocked;
-                ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.OUTGOING).RequestInputConfig(e.Column.ColumnIndex, e.Column.CommandName, rect, null, _PreviewBus.BusIndex, LocalizedString.GetStringResource(e.Column.CommandName), 0, isLocked);
+                ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.Outgoing).RequestInputConfig(e.Column.ColumnIndex, e.Column.CommandName, rect, null, _PreviewBus.BusIndex, LocalizedString.GetStringResource(e.Column.CommandName), 0, isLocked);
             };
             _CrosspointModel.RequestOutputConfig += (sender, e) => this.OutputConfigPanel.RequestCrosspointOutputConfig();
 
@@ -670,7 +657,7 @@ namespace Modules.UI
             }
             catch
             {
-                Utilities.FrameworkDebugOutput("Exception setting streaming update check.", "Streaming");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Exception setting streaming update check.", "Streaming");
             }
 
             _TcModel.UpdateSkypeTallyImage();

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
+using UserControl = System.Windows.Controls.UserControl;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -15,7 +16,6 @@ using Components.UI.Styles;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Interfaces.Views;
-using FrameWork.Versions.CLR.Interfaces;
 using Framework.UI.Localization;
 using Strings = Framework.UI.Localization.Strings;
 

@@ -15,15 +15,12 @@ using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Ext;
 using Components.UI.Ext.Controls;
-using Components.UI.Ext.Controls.Video;
-using Components.UI.Helpers;
 using Components.UI.Macros;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
 
-using Framework.UI.Video.Ext;
 using Framework.UI.Video.HardwareCodecs.Switcher;
 using Framework.UI.Video.Network.Output;
 using Framework.UI.Video.WebServer;
@@ -869,7 +866,7 @@ namespace Modules.UI
 
         #region SWITCHER RECORD
 
-        private static Record GetSwitcherRecord()
+        private static Framework.UI.Video.HardwareCodecs.Switcher.Record GetSwitcherRecord()
         {
             // The shared record is created lazily under a lock, so concurrent callers get the same
             // instance.
@@ -877,7 +874,7 @@ namespace Modules.UI
             {
                 if (_switcherRecord == null)
                 {
-                    _switcherRecord = new Record();
+                    _switcherRecord = new Framework.UI.Video.HardwareCodecs.Switcher.Record();
                 }
             }
 

@@ -20,19 +20,14 @@ namespace Modules.UI
 
   using FrameWork;
   using FrameWork.Communication4.CLR;
-  using FrameWork.Communications4;
-  using FrameWork.Runtime;
-  using FrameWork.UI;
   using FrameWork.Win32Utilities;
-  using FrameWork.Win32Utilities.CLR;
-  using FrameWork.Data.WebServer.dictionary;
+  using static FrameWork.Data.WebServer.dictionary;
   using Framework.Licensing;
   using Framework.Licensing.Data;
   using Framework.UI;
   using Framework.UI.Admin;
   using Framework.UI.Localization;
 
-  using Components.UI.InputsCrosspoint;
   using Components.UI.CG;
   using Components.UI.Config;
   using Components.UI.Controls;
@@ -578,7 +573,7 @@ namespace Modules.UI
       private BlockingCollection<WndProcMsg> _WindProcMsgs;
 
       private bool _IsExiting;
-      private Point _mouseDownLocation;
+      private System.Windows.Point _mouseDownLocation;
       private float _audioSliderAccumulatedDelta;
       private DateTime _lastSliderUpdate;
 
@@ -663,7 +658,7 @@ namespace Modules.UI
         }
         catch
         {
-          Utilities.FrameworkDebugOutput("Unable to load cursor: " + resourceName, FrameWork.Runtime.DebugManager.ModuleName_Enum.WPF.ToString());
+          FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Unable to load cursor: " + resourceName, FrameWork.Runtime.DebugManager.ModuleName_Enum.WPF.ToString());
         }
 
         return ptr;
@@ -704,7 +699,7 @@ namespace Modules.UI
       // A missing product config is treated as unlicensed, and the application exits.
       if (conf == null)
       {
-        Utilities.FrameworkDebugOutput("Failed to find the product config. Forcing live exit.", DebugManager.ModuleName_Enum.VIZ_LIC.ToString());
+        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Failed to find the product config. Forcing live exit.", DebugManager.ModuleName_Enum.VIZ_LIC.ToString());
         ForceLiveExit();
         return;
       }
@@ -713,7 +708,7 @@ namespace Modules.UI
       // even when runtime checks are skipped.
       LicensingCommunicationServer.Subscribe((Framework.Licensing.Data.LicenseObject obj) =>
       {
-        Utilities.FrameworkDebugOutput($" [TCHD] {obj}", "VIZ_LIC");
+        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($" [TCHD] {obj}", "VIZ_LIC");
       });
 
       // Runtime license checks are set up only when the product uses this licensing, does not

@@ -8,8 +8,8 @@ namespace Modules.UI {
     using System.Timers;
     using FrameWork.Communication3.CLR;
     using Components.UI.DDR;
+    using Components.UI.DDR.Interfaces;
     using Framework.UI;
-    using Framework.UI.Video.WebServer.Controls;
     using Framework.UI.Video.WebServer;
     using Framework.UI.Video;
     using Components.UI.Config;
@@ -20,6 +20,7 @@ namespace Modules.UI {
     using FrameWork.Win32Utilities;
     using Google.ProtocolBuffers;
     using Components.UI.Services.Interfaces.Services;
+    using TimeCode = FrameWork.Data.WebServer.TimeCode;
 
     //This class receives client registrations via a FrameWork.Communication3.CLR.Server object,
     //collects timecode and playlist updates from the DDRs, puts them in XML format, and sends them
@@ -331,7 +332,7 @@ namespace Modules.UI {
                                         entryToUpdate.Timecode = Convert.ToInt64(ddrTC);
                                     } catch {
                                         entryToUpdate.Timecode = 0;
-                                        Utilities.FrameworkDebugOutput(String.Format("TimeCodeServer Overflow: {0} clip index {1}\n    tc={2} FileDurationInSeconds={3}", update.DdrName, update.ClipIndex, kvp.Value, update.FileDurationInSeconds), "TCS");
+                                        FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(String.Format("TimeCodeServer Overflow: {0} clip index {1}\n    tc={2} FileDurationInSeconds={3}", update.DdrName, update.ClipIndex, kvp.Value, update.FileDurationInSeconds), "TCS");
                                     }
                                     entryToUpdate.FrameRate = update.ClipFrameRate;
 

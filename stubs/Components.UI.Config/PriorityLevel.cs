@@ -26,6 +26,9 @@ namespace Components.UI.Config
         LOW = Low,
         CRITICAL = Critical,
         VeryHigh,
+        // 021's names for it.
+        VERYHIGH = VeryHigh,
+        VHIGH = VeryHigh,
         Alert,
         StreamInformation,
         Priority,
@@ -37,6 +40,15 @@ namespace Components.UI.Config
         Modal,
         Default = Normal,
         INFORMATIONAL,
+        // 022's names for the same levels, and the kinds of its engine and module messages.
+        HighestPriority = Critical,
+        NORMAL_PRIORITY_LEVEL = Normal,
+        LOW_PRIORITY_LEVEL = Low,
+        Info = INFORMATIONAL,
+        RSC_IFNO = INFORMATIONAL,
+        Temporary,
+        DisconnectEvent,
+        MODULE,
         // The integrated bridge's notice that another bridge already runs (043; 049 names it
         // Normal6); 049's warning that the outputs' formats conflict (Normal4).
         BridgeControl,

@@ -1,15 +1,30 @@
-// Replacement for Components.UI.Config's recent paths list (RecentPaths), written from its callers.
+// Replacement for Components.UI.Config's list of recently used paths, written from its callers (022's case display images, 011's tally watermark).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 
 namespace Components.UI.Config
 {
     /// <summary>
-    /// The files (or folders) last chosen for one purpose, newest first, at most a given number; with
-    /// persist they are kept in the user's settings (section "RecentPaths", attribute = the list's
-    /// name, the paths joined by '|'). The selected path starts as the newest one kept, or an empty
-    /// path when there is none.
+    /// One entry of a recent-paths list: a path, the separator before the Browse entry, or the
+    /// Browse entry itself.
+    /// </summary>
+    public class RecentPath
+    {
+        public string FullPath { get; set; }
+
+        public bool IsSeparator { get; set; }
+
+        public bool IsBrowse { get; set; }
+    }
+
+    /// <summary>
+    /// The last paths chosen for one purpose, newest first, kept in the user's settings under the
+    /// list's name. LastPaths lists them, then (when browsing is offered) a separator and a Browse
+    /// entry. Choosing Browse asks for a file; the chosen file becomes the selected path and goes
+    /// to the top of the list. Choosing a path selects it and moves it to the top.
     /// </summary>
     public class RecentPaths
     {
@@ -19,67 +34,86 @@ namespace Components.UI.Config
             Folder
         }
 
-        private const string Section = "RecentPaths";
-
-        private readonly string m_name;
-        private readonly bool m_persist;
-        private readonly int m_maxCount;
-        private readonly List<RecentPath> m_paths;
-        private RecentPath m_selected;
-
-        public RecentPaths(string name, bool persist, PathType type, int maxCount)
-        {
-            m_name = name;
-            m_persist = persist;
-            Type = type;
-            m_maxCount = Math.Max(1, maxCount);
-            string saved = persist ? UserHandler.GetUserHandler().GetAttribute(name, Section) : "";
-            m_paths = saved.Split('|', StringSplitOptions.RemoveEmptyEntries).Take(m_maxCount).Select(p => new RecentPath(p)).ToList();
-            m_selected = m_paths.FirstOrDefault() ?? new RecentPath(string.Empty);
-        }
-
-        public PathType Type { get; }
+        private readonly string m_Name;
+        private readonly bool m_IncludeBrowse;
+        private readonly PathType m_Type;
+        private readonly int m_MaxCount;
+        private readonly List<string> m_Paths = new List<string>();
+        private RecentPath m_SelectedPath;
 
         public event EventHandler SelectedPathChanged;
 
-        /// <summary>
-        /// The paths kept, newest first.
-        /// </summary>
-        public IReadOnlyList<RecentPath> LastPaths => m_paths;
+        public event EventHandler LastPathsChanged;
 
-        /// <summary>
-        /// Choosing a path puts it first in the list (dropping the oldest past the limit), keeps the
-        /// list and tells the listeners.
-        /// </summary>
+        public RecentPaths(string name, bool includeBrowse, PathType type, int maxCount)
+        {
+            m_Name = name;
+            m_IncludeBrowse = includeBrowse;
+            m_Type = type;
+            m_MaxCount = maxCount;
+
+            XElement saved = UserHandler.GetUserHandler().GetXmlElement(m_Name);
+            if (saved != null)
+            {
+                m_Paths.AddRange(saved.Elements("path").Select(p => (string)p.Attribute("value")).Where(p => !string.IsNullOrEmpty(p)).Take(m_MaxCount));
+            }
+            m_SelectedPath = m_Paths.Count > 0 ? new RecentPath { FullPath = m_Paths[0] } : new RecentPath();
+        }
+
+        public IEnumerable<RecentPath> LastPaths
+        {
+            get
+            {
+                foreach (string path in m_Paths)
+                {
+                    yield return new RecentPath { FullPath = path };
+                }
+                if (m_IncludeBrowse)
+                {
+                    yield return new RecentPath { IsSeparator = true };
+                    yield return new RecentPath { IsBrowse = true };
+                }
+            }
+        }
+
         public RecentPath SelectedPath
         {
-            get => m_selected;
+            get { return m_SelectedPath; }
             set
             {
-                if (value == null || string.IsNullOrEmpty(value.FullPath))
+                if (value == null || value.IsSeparator)
                     return;
-                m_paths.RemoveAll(p => string.Equals(p.FullPath, value.FullPath, StringComparison.OrdinalIgnoreCase));
-                m_paths.Insert(0, value);
-                if (m_paths.Count > m_maxCount)
-                    m_paths.RemoveRange(m_maxCount, m_paths.Count - m_maxCount);
-                m_selected = value;
-                if (m_persist)
-                    UserHandler.GetUserHandler().SetAttribute(m_name, string.Join("|", m_paths.Select(p => p.FullPath)), Section, true);
+
+                string path = value.IsBrowse ? Browse() : value.FullPath;
+                if (string.IsNullOrEmpty(path))
+                    return;
+
+                m_SelectedPath = new RecentPath { FullPath = path };
+                AddToTop(path);
                 SelectedPathChanged?.Invoke(this, EventArgs.Empty);
             }
         }
-    }
 
-    /// <summary>
-    /// One path of a RecentPaths list.
-    /// </summary>
-    public class RecentPath
-    {
-        public RecentPath(string fullPath)
+        private string Browse()
         {
-            FullPath = fullPath ?? string.Empty;
+            if (m_Type == PathType.File)
+            {
+                var dialog = new Microsoft.Win32.OpenFileDialog();
+                return dialog.ShowDialog() == true ? dialog.FileName : null;
+            }
+            var folderDialog = new Microsoft.Win32.OpenFolderDialog();
+            return folderDialog.ShowDialog() == true ? folderDialog.FolderName : null;
         }
 
-        public string FullPath { get; }
+        private void AddToTop(string path)
+        {
+            m_Paths.RemoveAll(p => string.Equals(Path.GetFullPath(p), Path.GetFullPath(path), StringComparison.OrdinalIgnoreCase));
+            m_Paths.Insert(0, path);
+            if (m_Paths.Count > m_MaxCount)
+                m_Paths.RemoveRange(m_MaxCount, m_Paths.Count - m_MaxCount);
+
+            UserHandler.GetUserHandler().SetXmlElement(new XElement(m_Name, m_Paths.Select(p => new XElement("path", new XAttribute("value", p)))), true);
+            LastPathsChanged?.Invoke(this, EventArgs.Empty);
+        }
     }
 }

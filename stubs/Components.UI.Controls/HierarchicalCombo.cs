@@ -32,7 +32,7 @@ namespace Components.UI.Controls
         public System.Windows.Media.Brush OverlayLabelColor { get; set; }
 
         /// <summary>The number of top-level entries.</summary>
-        public int ItemsCount => Items.Count;
+        public int ItemsCount => base.Items.Count;
 
         /// <summary>The chosen menu item.</summary>
         public new MenuItem SelectedItem
@@ -46,7 +46,19 @@ namespace Components.UI.Controls
         /// </summary>
         public void Clear()
         {
-            Items.Clear();
+            base.Items.Clear();
+        }
+
+        /// <summary>
+        /// The combo's entries, as its callers read and tick them (040 counts them, 010 indexes
+        /// them as menu items).
+        /// </summary>
+        public new HierarchicalComboItems Items => new HierarchicalComboItems(base.Items);
+
+        /// <summary>An item whose title is also its value (010's protocol list: "NDI", "None").</summary>
+        public MenuItem AddMenuItem(string title)
+        {
+            return AddMenuItem(title, null, null, title);
         }
 
         public MenuItem AddMenuItem(string title, object value)
@@ -93,9 +105,9 @@ namespace Components.UI.Controls
         /// </summary>
         public int FindValue(object value)
         {
-            for (int i = 0; i < Items.Count; i++)
+            for (int i = 0; i < base.Items.Count; i++)
             {
-                if (Equals((Items[i] as FrameworkElement)?.Tag, value))
+                if (Equals((base.Items[i] as FrameworkElement)?.Tag, value))
                 {
                     return i;
                 }
@@ -106,13 +118,13 @@ namespace Components.UI.Controls
         public MenuItem AddCategory(string title)
         {
             var category = new MenuItem { Header = title };
-            Items.Add(category);
+            base.Items.Add(category);
             return category;
         }
 
         public void AddSeperator()
         {
-            Items.Add(new Separator());
+            base.Items.Add(new Separator());
         }
 
         /// <summary>
@@ -132,7 +144,7 @@ namespace Components.UI.Controls
             }
             else
             {
-                Items.Add(item);
+                base.Items.Add(item);
             }
             return item;
         }
@@ -148,5 +160,36 @@ namespace Components.UI.Controls
             base.OnSelectionChanged(e);
             SelectedItemChanged?.Invoke(this, EventArgs.Empty);
         }
+    }
+
+    /// <summary>
+    /// A HierarchicalCombo's entries: Count (or Length) entries, each read as a menu item (null
+    /// for a separator); enumerating gives the menu items.
+    /// </summary>
+    public class HierarchicalComboItems : System.Collections.Generic.IEnumerable<MenuItem>
+    {
+        private readonly ItemCollection _items;
+
+        public HierarchicalComboItems(ItemCollection items)
+        {
+            _items = items;
+        }
+
+        public int Count => _items.Count;
+
+        public int Length => _items.Count;
+
+        public MenuItem this[int index] => _items[index] as MenuItem;
+
+        public void Add(object item) => _items.Add(item);
+
+        public void Clear() => _items.Clear();
+
+        public System.Collections.Generic.IEnumerator<MenuItem> GetEnumerator()
+        {
+            return System.Linq.Enumerable.OfType<MenuItem>(_items).GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

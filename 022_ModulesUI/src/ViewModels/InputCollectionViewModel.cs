@@ -1,5 +1,4 @@
 using System.Collections;
-using Framework.Log;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Services.Interfaces.Services.InputService;
@@ -9,6 +8,7 @@ using Components.UI.VideoControls.ViewModels;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Modules.UI.ViewModels;
 

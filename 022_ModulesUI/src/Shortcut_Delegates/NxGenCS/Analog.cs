@@ -4,11 +4,10 @@ using Ext = Components.UI.Controls.ControlsHelper;
 using Components.UI.Switcher;
 using FrameWork.Win32Utilities;
 
-using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.StripeRow;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.StripeRow;
 
 
 using static Modules.UI.Shortcut_Delegates.NxGenCS.ShortcutGenerator;
-using static Modules.UI.Shortcut_Delegates.NxGenCS.SurfaceButtons;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {
@@ -83,7 +82,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             if (Name == "tbar")
             {
                 var status = Switcher.bLoadedAllSwitcherPresetSpecial; // whenever we switch users or reload presets let this class know 
-                Utilities.FrameworkDebugOutput($"tbar:{Value}", "FlexCSIncTBar");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"tbar:{Value}", "FlexCSIncTBar");
                 AnalogDoubleValue = invertIt * 100.0;
             }
             else

@@ -1,54 +1,18 @@
-using Components.UI.CG.Model;
-using Components.UI.Config.Abstract;
 using Components.UI.Controls;
-using Components.UI.Controls.Interfaces;
-using Components.UI.ext.Marshal;
-using Components.UI.Ext.ExtensionMethods;
-using Components.UI.LiveStory.Services;
-using Components.UI.LiveStory.Services.Responses;
-using Components.UI.LiveStory.ViewModels;
-using Components.UI.LiveStory.ViewModels.Story;
 using Components.UI.Macros;
-using Components.UI.Macros.Model;
-using Components.UI.Macros.Model.ActionModel;
-using Components.UI.Macros.Model.Enums;
-using Components.UI.PTZ.Enums;
-using Components.UI.PTZ.HotKeys;
-using Components.UI.PTZ.JogShuttle;
 using Components.UI.PTZ.Models;
-using Components.UI.PTZ.VM;
 using Components.UI.Publishing;
 using Components.UI.Record;
 using Components.UI.Services;
-using Components.UI.Shortcuts.ShortcutsWindow;
 using Components.UI.StreamUpdate;
-using Components.UI.StreamUpdate.Hasura;
-using Components.UI.StreamUpdate.Hasura.Mutation;
-using Components.UI.StreamUpdate.Hasura.Mutation.PTZ;
-using Components.UI.StreamUpdate.Hasura.Mutation.Switcher;
-using Components.UI.StreamUpdate.Hasura.Query.PTZ;
-using Components.UI.StreamUpdate.Hasura.Subscription.PTZ;
 using Components.UI.Styles;
 using Components.UI.Switcher;
-using Components.UI.Switcher.AudioPaneService;
-using Components.UI.Switcher.Constants;
-using Components.UI.Switcher.Effects;
-using Components.UI.Switcher.FileBrowsing;
 using Components.UI.Switcher.Interfaces.Constants;
-using Components.UI.Switcher.Socket;
-using Components.UI.VideoControls.InstantReplaySrcModule;
 using Components.UI.VideoControls.PresetDock;
-using Components.UI.WindowedControls.CGControl;
-using Framework.Communication.CLR.x64;
 using Framework.Licensing;
 using Framework.Publishing;
-using Framework.Publishing.Events;
-using Framework.UI.Localization.Controls;
 using FrameWork.Data.CLR;
-using FrameWork.Win32Utilities.CLR.x64;
-using Framework.Versions.Base.CLR.x64;
 using Microsoft.Win32;
-using Modules.UI.FileReader;
 using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro;
 using System;
 using System.Collections.Generic;
@@ -61,10 +25,6 @@ using System.Web;
 using System.Windows;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using Framework.UI.Localization.Interfaces.Constants;
-using Framework.UI.Localization.Interfaces;
-using Framework.UI.Localization.Localization;
-using Framework.Licensing.Interfaces.Constants;
 using Components.UI.Record.Interfaces;
 using System.Windows.Controls;
 using Components.UI.Services.Entities;
@@ -74,7 +34,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
     /// <summary>
 	/// Default button scheme
 	/// </summary>
-	public class ButtonsColorScheme : AbstractButtonsColorScheme
+	public partial class ButtonsColorScheme : AbstractButtonsColorScheme
     {
         public static Dictionary<string, bool> StartButtonValues { get; set; }
         static ButtonsColorScheme()

@@ -12,18 +12,14 @@ using System.Windows;
 using System.Xml.Linq;
 using Components.UI.AudioMixer;
 using Components.UI.Controls;
-using Components.UI.Controls.Settings;
-using Components.UI.Entities.Switcher;
 using Components.UI.Record;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Entities;
-using Components.UI.Switcher.Interfaces.Commands;
 using Components.UI.Switcher.Interfaces.Constants;
 using Framework.UI;
-using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.StripeRow;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.StripeRow;
 using Processing.Ndi;
-using FlipControl = Components.UI.Switcher.FlipControl;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS {
     /// <summary>
@@ -1368,7 +1364,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS {
             }
         }
 
-        public override List<(Stripe Item1, SwitcherViewModel)> GetActiveSwitcherModel(int? striperow = null)
+        public override List<(Stripe stripe, SwitcherViewModel switcherModel)> GetActiveSwitcherModel(int? striperow = null)
         {
             var holder = new List<(Stripe, SwitcherViewModel)>();
             // View model slots: 0 is main, 1 to 8 are ME1 to ME8, and Previz sits right after the

@@ -3,42 +3,20 @@
 // ReSharper disable StringLiteralTypo
 using System;
 using Components.UI.Controls.Utilities;
-using Components.UI.Playout_Controls.Entities.DataPackage;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO.Ports;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using AnalyticsRecorder;
-using sw.UI.Modules.AddCtrl.CGMaster;
 using Components.UI.CG;
-using Components.UI.CG.Constants;
-using Components.UI.CG.Entities;
-using Components.UI.CG.Filter;
 using Components.UI.Controls;
-using Components.UI.Controls.AddControls;
-using Components.UI.Controls.Entities;
-using Components.UI.Controls.UserCtrls;
-using Components.UI.Playout_Controls.DateTimeControls;
-using Components.UI.Playout_Controls.Entities;
-using Components.UI.Playout_Controls.Extensions;
-using Components.UI.Playout_Controls.KeyerControls;
-using Components.UI.Playout_Controls.ViewModels;
-using Components.UI.VideoControls.Commands;
-using Components.UI.VideoControls.Constants;
-using Components.UI.Wpf.Controls.Utilities;
-using FrameWork.Communication.CLR.x64;
 using FrameWork.Data;
-using FrameWork.UI;
-using FrameWork.UI.Admin;
-using NORTATEC.UI.Playout_Contols.Playout_UserControl;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using Components.UI.Config;
 using Components.UI.Ext;
 using Components.UI.IsoMonitors;
-using Components.UI.IsoMonitors.ViewModels;
 using Components.UI.Macros;
 using Components.UI.PTZ;
 using Components.UI.Record;
@@ -47,24 +25,16 @@ using Components.UI.Services;
 using Components.UI.Shortcuts;
 using Components.UI.StreamUpdate;
 using Components.UI.Styles;
-using Components.UI.Styles.Converters;
-using Components.UI.Styles.Helpers;
 using Components.UI.Switcher;
-using Components.UI.Switcher.Constants;
 using Components.UI.Switcher.Entities;
-using Components.UI.Switcher.Entities.Mapping;
 using Components.UI.Switcher.Interfaces;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.VideoControls;
 using Framework.UI.Video;
-using Processing.FileReader.Main.CLR.Base.x64;
-using Configuration = Framework.UI.Admin.Configuration;
 using System.Collections.Concurrent;
-using FrameWork.Versions.Base.CLR.x64;
 using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro;
-using static ShortcutGenerator;
-using static Components.UI.Controls.Utilities.Native;
-using LayerSelection = ShortcutGenerator.LayerSelection;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.ShortcutGenerator;
+using LayerSelection = Modules.UI.Shortcut_Delegates.NxGenCS.ShortcutGenerator.LayerSelection;
 #pragma warning disable 414
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {
@@ -100,7 +70,15 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             Dsk4 = 2048,
             Key3 = 4096,
             Key4 = 8192,
-            None = 131072
+            None = 131072,
+            // The joystick table of JoystickMode.3.cs names the layers A-D and adds the matte and
+            // the PTZ camera as rockers of their own.
+            A = LayerA,
+            B = LayerB,
+            C = LayerC,
+            D = LayerD,
+            Matte = 16384,
+            Ptz = 32768
         }
         
         [Flags]
@@ -111,7 +89,12 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             Rot = 4,
             Focus = 8,
             Reset = 16,
-            None = 32
+            None = 32,
+            // The names JoystickMode.3.cs gives the same modes: Effect moves and scales, Surface
+            // rotates, Crop crops.
+            Effect = PosScale,
+            Surface = Rot,
+            Crop = Crap
         }
         
         public enum XYZRetAxis

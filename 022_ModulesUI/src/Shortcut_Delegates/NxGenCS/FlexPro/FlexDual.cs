@@ -3,7 +3,6 @@ using Components.UI.AudioMixer;
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.Controls.Utilities;
-using Components.UI.Ext.UI;
 using Components.UI.IsoMonitors;
 using Components.UI.PTZ;
 using Components.UI.Record;
@@ -14,20 +13,17 @@ using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces.Constants;
 using FrameWork.Win32Utilities;
 using Processing.Ndi;
+using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System.Text;
-using System.Windows.NxDevCS;
 using System.Xml.Linq;
-using static Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.JoystickMode;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.JoystickMode;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.StripeRow;
-using System.Windows.NxDevCS.ActionToTake;
-using Components.UI.WindowedControls.Audio;
-using static Components.UI.AudioMixer.AudioMixerConfiguration;
 using Image = System.Windows.Controls.Image;
-using System.Windows.NxDevCS.NamedActionCodes;
-using NxGenCS;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 {
@@ -775,7 +771,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 					}
 				}
 
-				Utilities.FrameworkDebugOutput($"{SurfaceID}:{"Verified Config Indexes And Types"}", "FlexCS");
+				FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{SurfaceID}:{"Verified Config Indexes And Types"}", "FlexCS");
 			}
 		}
 
@@ -1210,7 +1206,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 		}
 
 
-		public override List<(Stripe stripe, SwitcherViewModel)> GetActiveSwitcherModel(int? striperow = null)
+		public override List<(Stripe stripe, SwitcherViewModel switcherModel)> GetActiveSwitcherModel(int? striperow = null)
 		{
 			var res = new List<(Stripe, SwitcherViewModel)>();
 
