@@ -378,6 +378,18 @@ namespace Components.UI.Ext
         }
 
         /// <summary>
+        /// Takes a source (an overlay's web page) out of this input's list; the input showing it
+        /// goes to None.
+        /// </summary>
+        public void RemoveSource(ExternalSourceModel source)
+        {
+            bool current = CurrentExternalSource == source;
+            m_ExtInputVM.ExtInSourceList.Remove(source);
+            if (current)
+                ForceSetToBlack();
+        }
+
+        /// <summary>
         /// The sources of that kind in this input's list, less those of the excluded type (the
         /// local inputs' NDI sources without the audio-only ones, in input order).
         /// </summary>
@@ -417,6 +429,14 @@ namespace Components.UI.Ext
             SessionHandler.GetSessionHandler().SetXmlElement(sources, true);
         }
 
+        /// <summary>
+        /// The web pages are saved with the media files (the hosts call both on exit).
+        /// </summary>
+        public void SerializeHtmlSources()
+        {
+            SerializeMediaSources();
+        }
+
         private void AddSerializedMediaSources()
         {
             XElement sources = SessionHandler.GetSessionHandler().GetXmlElement(FullSaveName + "_Sources");
@@ -436,6 +456,30 @@ namespace Components.UI.Ext
             var none = m_ExtInputVM.ExtInSourceList.OfType<NoneSourceModel>().FirstOrDefault();
             if (none != null)
                 CurrentExternalSource = none;
+        }
+
+        /// <summary>
+        /// Reads again whether this input's local source is available (058 after an output's
+        /// format changes) and answers it; a source that is no local input answers false. With
+        /// notify set, listeners of the source are told of the state.
+        /// </summary>
+        public bool UpdateExtInputConnectedState(bool notify)
+        {
+            if (CurrentExternalSource is not ExternalInputModel model || model.ExtInput == null)
+                return false;
+            if (notify)
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CurrentExternalSource)));
+            return model.ExtInput.Available;
+        }
+
+        /// <summary>
+        /// The audio form (049 silences the audio inputs on a 12G connector's other links): with
+        /// silence set, selects None.
+        /// </summary>
+        public void ForceSetToSilence(bool silence)
+        {
+            if (silence)
+                ForceSetToBlack();
         }
 
         /// <summary>

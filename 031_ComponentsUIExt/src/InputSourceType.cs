@@ -19,7 +19,18 @@ namespace Components.UI.Ext
         Follow = FollowSource,
         TestPattern,
         // A teleconferencing (VoIP) app's sound, an external input that the mixer treats as a caller.
-        VoIPapp
+        VoIPapp,
+        // 049's names for the local SDI inputs (its Org2160p30p: the SDI source that a connector
+        // falls back to from 12G), and its 12G sources, which no hardware list here reports.
+        SDI = ExtSource,
+        Org2160p30p = ExtSource,
+        Org12G,
+        // 058's names for the same kinds: a local input (ExtInput), the SDI source a connector
+        // falls back to (QuadLink), and the sources whose recording is locked on the 12G card.
+        ExtInput = ExtSource,
+        QuadLink = ExtSource,
+        Quadlink = Org12G,
+        NdiHx3 = Org12G
     }
 
     /// <summary>
@@ -37,6 +48,10 @@ namespace Components.UI.Ext
         // Named by 025's replay (a refresh with no particular asker, and one for NDI recording).
         Undefined,
         Unspecified,
-        eRecordNDIRequest
+        eRecordNDIRequest,
+        // Other callers (043's and 049's main windows when they load).
+        Other = NotImportant,
+        Main = NotImportant,
+        AppLoaded = NotImportant
     }
 }

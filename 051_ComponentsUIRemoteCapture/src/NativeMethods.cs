@@ -22,7 +22,39 @@ namespace Components.UI.RemoteCapture
             ShowNormal = 1,
             ShowMinimized = 2,
             ShowMaximized = 3,
+            Minimize = 6,
             Restore = 9
+        }
+
+        /// <summary>
+        /// The mouse messages that the main windows pass on from a docked preview (user32's WM_
+        /// numbers), as numbers (049) and as WindowsMessage (043); the mouse-activate answer.
+        /// </summary>
+        public const int WM_MOUSEACTIVATE = 0x0021;
+        public const int WM_WINDOWPOSCHANGING = 0x0046;
+        public const int WM_NCLBUTTONDOWN = 0x00A1;
+        public const int WM_MOUSEMOVE = 0x0200;
+        public const int WM_LBUTTONDOWN = 0x0201;
+        public const int WM_LBUTTONUP = 0x0202;
+        public const int WM_RBUTTONDOWN = 0x0204;
+        public const int WM_RBUTTONUP = 0x0205;
+        public const int WM_MBUTTONDOWN = 0x0207;
+        public const int WM_MBUTTONUP = 0x0208;
+        public const int WM_LBUTTONDBLCLK = 0x0203;
+        public const int WM_MOUSEWHEEL = 0x020A;
+        public const int MK_CONTROL = 0x0008;
+        public const int HTCLIENT = 1;
+        public const int MA_NOACTIVATE = 3;
+
+        public enum WindowsMessage
+        {
+            WM_MOUSEMOVE = NativeMethods.WM_MOUSEMOVE,
+            WM_LBUTTONDOWN = NativeMethods.WM_LBUTTONDOWN,
+            WM_LBUTTONUP = NativeMethods.WM_LBUTTONUP,
+            WM_RBUTTONDOWN = NativeMethods.WM_RBUTTONDOWN,
+            WM_RBUTTONUP = NativeMethods.WM_RBUTTONUP,
+            WM_MBUTTONDOWN = NativeMethods.WM_MBUTTONDOWN,
+            WM_MBUTTONUP = NativeMethods.WM_MBUTTONUP
         }
 
         [StructLayout(LayoutKind.Sequential)]

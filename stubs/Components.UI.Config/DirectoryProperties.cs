@@ -261,8 +261,27 @@ namespace Components.UI.Config
             Compositions = Recording_Folder + (1 << 24),
             SPORTPAK_TRANSITION_EFFECTS_DIRECTORY = Compositions + (1 << 24),
             Export = SPORTPAK_TRANSITION_EFFECTS_DIRECTORY + (1 << 24),
-            // No kind: what GetShortcutType gives for a tag that names none.
-            eNumShortcutTypes = Export + (1 << 24)
+            // The remote-capture apps (043, 049, 058, 011): the sessions folder, and the user's
+            // video, picture and music folders that their media browsers show.
+            SessionShortcut = Sessions,
+            GLOBAL = Sessions,
+            eShortcutMetadata = Sessions,
+            ShortcutType_Session = Sessions,
+            UserVideos = Export + (1 << 24),
+            SHARED = UserVideos,
+            eShortcutVideo = UserVideos,
+            UserPictures = UserVideos + (1 << 24),
+            USER = UserPictures,
+            eShortcutPictures = UserPictures,
+            UserMusic = UserPictures + (1 << 24),
+            LOCAL = UserMusic,
+            eShortcutMusic = UserMusic,
+            // No kind: what GetShortcutType gives for a tag that names none (the remote-capture
+            // apps skip it under their names for it).
+            eNumShortcutTypes = UserMusic + (1 << 24),
+            UnknownShortcut = eNumShortcutTypes,
+            eShortcutVirtual = eNumShortcutTypes,
+            ShortcutType_Launcher = eNumShortcutTypes
         }
 
         /// <summary>

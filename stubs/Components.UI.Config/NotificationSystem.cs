@@ -27,6 +27,11 @@ namespace Components.UI.Config
         public string ProductName { get; set; }
 
         /// <summary>
+        /// The brand the notifications are shown under, as the host names it.
+        /// </summary>
+        public string Branding { get; set; }
+
+        /// <summary>
         /// When the host's start began (StartBootTimer), from which the start-up time is told.
         /// </summary>
         public DateTime? BootStartTime { get; private set; }
@@ -50,7 +55,7 @@ namespace Components.UI.Config
         /// As StartBootTimer, with what the start-up report names: the product (ProductName), its
         /// version, the NDI runtime's version and the brand.
         /// </summary>
-        public void StartBootTimer(DateTime start, string productName, string productVersion, string ndiVersion, string brand)
+        public void StartBootTimer(DateTime start, string productName, string productVersion = null, string ndiVersion = null, string brand = null)
         {
             StartBootTimer(start);
             ProductName = productName;

@@ -61,6 +61,14 @@ namespace Components.UI.Config
         P500 = ERROR,
         NVS = ERROR,
         VERY_IMPORTANT_INFORM = Important,
-        required = MUST_REPORT_TO_USER
+        required = MUST_REPORT_TO_USER,
+        // The integrated bridge's notice that another bridge already runs (043; 049 names it
+        // Normal6); 049's warning that the outputs' formats conflict (Normal4).
+        BridgeControl,
+        Normal6 = BridgeControl,
+        Normal4 = Warning,
+        // 058's names: its ordinary notices and the one that stays open until acknowledged.
+        NORMAL = Normal,
+        eLevelKeepAlwaysOpen = Modal
     }
 }

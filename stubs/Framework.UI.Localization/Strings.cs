@@ -145,5 +145,14 @@ namespace Framework.UI.Localization
         public static string ImportFrom3Play => nameof(ImportFrom3Play);
         public static string DiskSpaceRecordingErrorMessage => nameof(DiskSpaceRecordingErrorMessage);
         public static string PTZDataLinkHeaderPattern => nameof(PTZDataLinkHeaderPattern) + " {0}";
+        // The remote-capture apps' texts (043, 049, 058, 011).
+        public static string RemoveOverlay => nameof(RemoveOverlay);
+        public static string AddOverlay => nameof(AddOverlay);
+        public static string JoinNDIBridge => nameof(JoinNDIBridge);
+        public static string BridgeRequiresNdiTools => nameof(BridgeRequiresNdiTools);
+        public static string VisitZennoniaConnect1IOWebPage => nameof(VisitZennoniaConnect1IOWebPage);
+        public static string VisitZennoniaConnectWebserverPage => nameof(VisitZennoniaConnectWebserverPage);
+        public static string AppDesktopRequiresSecondMonitor => nameof(AppDesktopRequiresSecondMonitor);
+        public static string Close => nameof(Close);
     }
 }

@@ -2,17 +2,9 @@ namespace ZalroZa
 {
     using Components.UI.Config;
     using Components.UI.Ext;
-    using Components.UI.Video;
-    using Components.UI.Video.Component;
-    using Components.UI.Video.DetectedSource;
-    using Components.UI.Video.Interface;
-    using Components.UI.Video.MultiView;
     using Framework.UI.Video;
     using Framework.UI.Video.External;
-    using Framework.UI.Video.Input;
-    using Framework.UI.Video.Input.Host;
-    using Framework.UI.Video.Navigation;
-    using ZalroZa.Properties;
+    using Application.ZalroZa.Properties;
     using ReactiveUI;
     using System;
     using System.Windows;
@@ -74,10 +66,10 @@ namespace ZalroZa
             // The first attempt passes creation flag 0x01000000; if CreateProcess refuses it, the
             // second call below uses 0. The result of the second call is not checked.
             if (!Framework.UI.NativeProcess.CreateProcess(m_ProcessToLaunchOnExit, m_ExitProcessArgs,
-                IntPtr.Zero, IntPtr.Zero, false, 0x01000000, IntPtr.Zero, null, ref original_startup_info, out procInfo))
+                IntPtr.Zero, IntPtr.Zero, false, 0x01000000, IntPtr.Zero, null, ref original_startup_info, ref procInfo))
             {
                 Framework.UI.NativeProcess.CreateProcess(m_ProcessToLaunchOnExit, m_ExitProcessArgs,
-                IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero, null, ref original_startup_info, out procInfo);
+                IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero, null, ref original_startup_info, ref procInfo);
             }
         }
 
