@@ -358,14 +358,14 @@ namespace TalkShow2
                 //
                 ResourceDictionary dict1 = System.Windows.Application.Current.Resources.MergedDictionaries[0];
                 System.Windows.Application.Current.Resources.MergedDictionaries.Remove(dict1);
-                System.Windows.Application.Current.Resources.MergedDictionaries.Add(System.Windows.Application.LoadComponent(new Uri("/Components.UI.Styles;Component/{palette_name}/Brushes-Shared.xaml", UriKind.Relative)) as ResourceDictionary);
+                System.Windows.Application.Current.Resources.MergedDictionaries.Add(System.Windows.Application.LoadComponent(new Uri($"/Components.UI.Styles;Component/{PaletteName}/Brushes-Shared.xaml", UriKind.Relative)) as ResourceDictionary);
 
                 // if we've got a main window, then modify that
                 if (m_window != null)
                 {
                     ResourceDictionary dict2 = m_window.Resources.MergedDictionaries[0];
                     m_window.Resources.MergedDictionaries.Remove(dict2);
-                    m_window.Resources.MergedDictionaries.Add(System.Windows.Application.LoadComponent(new Uri("/Components.UI.Styles;Component/{palette_name}/Brushes-Shared.xaml", UriKind.Relative)) as ResourceDictionary);
+                    m_window.Resources.MergedDictionaries.Add(System.Windows.Application.LoadComponent(new Uri($"/Components.UI.Styles;Component/{PaletteName}/Brushes-Shared.xaml", UriKind.Relative)) as ResourceDictionary);
                     m_brushesLoaded = true;
                 }
             }
@@ -562,35 +562,35 @@ namespace TalkShow2
             {
                 m_ExtInputVideoSourceControllerList.Add
                     (new Components.UI.Ext.ExternalInputSourceController
-                        (this, i,"Video", Components.UI.Ext.ExternalInputSourceController.ExtInModelType.ExtInModelType_Switcher, true, false, false, null, false, false));
+                        (this, i,"Video", Components.UI.Ext.ExternalInputSourceController.ExtInModelType.Video, true, false, false, null, false, false));
             }
 
             for (int i = 0; i < GetNumTotalIOChannels(); ++i)
             {
                 m_ExtInputAudioSourceControllerList.Add
                     (new Components.UI.Ext.ExternalInputSourceController
-                        (this, i, "Audio", Components.UI.Ext.ExternalInputSourceController.ExtInModelType.ExtInModelType_AudioVuMeters, true, false, false, null, false, false));
+                        (this, i, "Audio", Components.UI.Ext.ExternalInputSourceController.ExtInModelType.Audio, true, false, false, null, false, false));
             }
 
             for( int i = 0; i < GetNumTotalIOChannels(); ++i )
             {
                 m_ExtOutputVideoSourceControllerList.Add
                     (new Components.UI.Ext.ExternalOutputSourceController
-                        (this, i, "Video", Components.UI.Ext.ExternalOutputSourceController.ExtOutModelType.ExtOutModelType_NDIOut, true, true, true, ""));
+                        (this, i, "Video", Components.UI.Ext.ExternalOutputSourceController.ExtOutModelType.Video, true, true, true, ""));
             }
 
             for( int i = 0; i < GetNumTotalIOChannels(); ++i )
             {
                 m_ExtOutputAudioSourceControllerList.Add
                     (new Components.UI.Ext.ExternalOutputSourceController
-                        (this, i, "Audio", Components.UI.Ext.ExternalOutputSourceController.ExtOutModelType.ExtOutModelType_AudioProgram, false, false, false, ""));
+                        (this, i, "Audio", Components.UI.Ext.ExternalOutputSourceController.ExtOutModelType.Audio, false, false, false, ""));
             }
 
             // The talkback controller uses channel 8, matching the talkback VU index. It is
             // created once.
             if( m_TalkbackAudioSourceController == null )
             {
-                m_TalkbackAudioSourceController = new Components.UI.Ext.ExternalInputSourceController(this, 8, "Audio", Components.UI.Ext.ExternalInputSourceController.ExtInModelType.ExtInModelType_AudioVuMeters, false, true, false, null, false, false);
+                m_TalkbackAudioSourceController = new Components.UI.Ext.ExternalInputSourceController(this, 8, "Audio", Components.UI.Ext.ExternalInputSourceController.ExtInModelType.Audio, false, true, false, null, false, false);
             }
         }
 

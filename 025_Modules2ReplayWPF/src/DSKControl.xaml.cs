@@ -5,10 +5,10 @@ using System.Windows;
 using System.Windows.Controls;
 using Components.UI.VideoControls;
 using System.Windows.Data;
-using Framework.UI.Converters;
 using System.ComponentModel.Design;
 using System.Windows.Controls.Primitives;
 using System.ComponentModel;
+using Modules2.Replay.WPF.PTZ;
 
 namespace Modules2.Replay.WPF
 {

@@ -8,7 +8,6 @@ using System.Windows;
 using FrameWork.Communication3.CLR;
 using FrameWork.Data.Launcher;
 using FrameWork.Win32Utilities;
-using Framework.Publishing.WPF;
 using System.Windows.Threading;
 using FrameWork.Data.Switcher;
 using DocumentFormat.OpenXml.Drawing;
@@ -16,35 +15,16 @@ using Google.ProtocolBuffers;
 using System.Xml;
 using System.Drawing.Printing;
 using FrameWork.Display.CLR;
-using Account = FrameWork.Data.Web.Account;
-using Asset = FrameWork.Data.Web.Asset;
-using Target = Framework.Data.Playback.Target;
-using Argument = FrameWork.Data.Playback.Argument;
-using Filter = FrameWork.Data.Playback.Filter;
-using Layer = FrameWork.Data.Typography.Layer;
-using Validation = FrameWork.Data.Publishing.Validation;
-using Framework.UI.Localization.WPF;
-using Framework.UI.Video.Controls;
 using Components.UI.Ext;
-using Framework.UI.Video.Switcher.Logo;
 using System.ComponentModel.Design;
 using Framework.UI.Video.Playback;
-using Framework.UI.Video.Input;
-using Framework.UI.Video.GpuGraph;
 using Framework.UI.Video;
-using Framework.UI.ListMedia.CLR;
 using Components.UI.Shortcuts;
-using Framework.UI.Video.Controllers;
 using Framework.UI.Video.External;
-using Channel = FrameWork.Data.Switcher.Channel;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 using Rect = System.Windows.Rect;
-using GPUMemoryStatus = Framework.UI.Video.GpuGraph.GpuMemoryStatus;
-using Frameworks.CodecConfig;
-using Framework.UI.Admin.Licensing;
 using Framework.UI.Video.WebServer;
-using Framework.UI.Video.Clips;
 using Components.UI.Macros;
 
 
@@ -188,11 +168,11 @@ namespace Modules2.Replay.WPF
                 return pbs;
             }
         }
-        public CombineVideo.Configuration CombineVideoConfiguration
+        public Framework.UI.Video.CombineVideo.Configuration CombineVideoConfiguration
         {
             get
             {
-                CombineVideo.Configuration cvc = null;
+                Framework.UI.Video.CombineVideo.Configuration cvc = null;
                 return cvc;
             }
         }
@@ -744,7 +724,7 @@ namespace Modules2.Replay.WPF
                     }
                 } while (!m_model.ExternalOutputDevices.Owner.ChangedAndSync(cb));
             }
-            Utilities.FrameworkDebugOutput("Configured Matrox SDIOutputs - Number of Video Outputs : " + numVidOutputs + " Number of Audio Outputs : " + numAudOutputs);
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Configured Matrox SDIOutputs - Number of Video Outputs : " + numVidOutputs + " Number of Audio Outputs : " + numAudOutputs);
 
         }
 
@@ -1831,7 +1811,7 @@ namespace Modules2.Replay.WPF
                 if (!shortcutLoaded)
                 {
                     //Shortcuts config file not found
-                    Utilities.FrameworkDebugOutput("Shortcuts config not found", "WPF");
+                    FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("Shortcuts config not found", "WPF");
                     MessageBox.Show("Shortcuts config not found");
                 }
                 // Activate Extensions

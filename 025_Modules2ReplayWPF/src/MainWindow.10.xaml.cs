@@ -12,9 +12,6 @@ using Framework.UI;
 using Framework.UI.Localization;
 using Framework.UI.Video;
 using Microsoft.Win32;
-using Modules2.ListMedia3;
-using Modules2.Replay.WPF.Models;
-using Modules2.Replay.WPF.Models.DDR;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -601,8 +598,7 @@ namespace Modules2.Replay.WPF
                     UseShellExecute = false,
                     CreateNoWindow = true,
                     Arguments = drive_name.Replace("\\", ""),
-                    FileName = command_line_tool,
-                    WindowStyle = ProcessWindowStyle.Normal
+                    FileName = command_line_tool
                 };
                 Process outputProcess = Process.Start(startInfo);
                 if (outputProcess != null)

@@ -10,30 +10,23 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media.Animation;
-using Components.UI.Animations;
 using Components.UI.Config;
 using Components.UI.Controls;
 using Components.UI.DDR;
-using Components.UI.DragDrop.Media;
 using Components.UI.Ext;
 using Components.UI.FileBrowsers;
 using Components.UI.Macros;
 using Components.UI.PTZ;
 using Components.UI.Publishing;
-using Components.UI.Services.MediaServices;
 using Components.UI.Shortcuts;
 using Components.UI.Styles;
 using Components.UI.VideoControls;
 using FrameWork.Data.CLR;
-using FrameWork.Display.CLR.x64;
 using Framework.UI;
 using Framework.UI.Admin;
 using Framework.UI.Graphics;
-using Framework.UI.Graphics.Platform;
 using Framework.UI.Localization;
-using Modules2.ListMedia.WPF;
 using Modules2.Replay.WPF;
-using Modules2.Replay.WPF.Properties;
 
 namespace Modules2.Replay.WPF
 {
@@ -531,7 +524,7 @@ namespace Modules2.Replay.WPF
 		{
 			// This is done only from EVERYTHING tab
 			// Get current selection
-			List<SelectedClip> selectedClips = dg.GetSelectedClips();
+			List<SelectedClip> selectedClips = DataGridUtils.GetSelectedClips(dg, m_clip_column_offset_media);
 
 			Clip changedClip = dg.CurrentCell.Item as Clip;
 
@@ -628,7 +621,7 @@ namespace Modules2.Replay.WPF
 		{
 			// Assuming at this point only changedClip is from SearchTab
 			// Get current selection
-			List<SelectedClip> selectedClips = dg.GetSelectedClips();
+			List<SelectedClip> selectedClips = DataGridUtils.GetSelectedClips(dg, m_clip_column_offset_media);
 
 			Clip changedClip = dg.CurrentCell.Item as Clip;
 
@@ -766,7 +759,7 @@ namespace Modules2.Replay.WPF
 			{
 				return;
 			}
-			List<SelectedClip> selectedClips = dg.GetSelectedClips();
+			List<SelectedClip> selectedClips = DataGridUtils.GetSelectedClips(dg, m_clip_column_offset_media);
 			//Remove items from Filtered Collection
 			foreach (SelectedClip clip in selectedClips)
 			{
@@ -790,7 +783,7 @@ namespace Modules2.Replay.WPF
 			}
 			List<Clip> AllSelectedClips = selectedClips.Where(item => item.Clip != changedClip).Select(item => item.Clip).ToList();
 			AllSelectedClips.Insert(0, changedClip);
-			dg.SelectAndFocusCells(AllSelectedClips, true);
+			dg.SelectAndFocusCells(AllSelectedClips, true, changedColumn);
 			// A negative ID hands the numbering to ReSyncID on dstClips. Otherwise the clips are
 			// reordered by the entered ID.
 			if (changedClip.ID < 0)

@@ -1,41 +1,26 @@
-using Framework.UI;
+﻿using Framework.UI;
 using Framework.UI.Admin;
-using Productivity.ExtensibilityLib;
 using Components.UI.Ext;
 using Components.UI.FileBrowsers;
 using Components.UI.FileBrowsers.FileBrowserHelper;
-using Components.UI.services.AdminServices;
-using Components.UI.Config.DirectoryProperties;
-using Components.UI.Config.ConfigManagement;
-using Components.UI.Services.ServicesHandling;
+using static Components.UI.Config.DirectoryProperties;
 using Components.UI.Controls;
 using Components.UI.Styles;
 using Components.UI.VideoControls;
 using Components.UI.WindowedControls;
 using Components.UI.Config;
 using Components.UI.PTZ;
-using FrameWork.UI.Video;
 using Framework.UI.Video.AudioMixer;
-using FrameWork.UI.Video.MultiView;
 using Framework.UI.Video.AutoColor;
-using FrameWork.UI.Video.Input;
-using FrameWork.UI.Video.Switcher;
 using Modules2.ListMedia;
 using Modules2.Replay.WPF.UndoRedo;
 using Processing.Ndi;
-using Framework.Communication;
-using Utilities.ProtocolBuffers;
-using Framework.UI.Video.AudioPlayback;
-using Framework.UI.Video.AudioMixer.Controls;
-using Productivity.SharedPlayerViewLib;
 using FrameWork.Display;
 using FrameWork.Data;
 using FrameWork.Versions;
 using Components.UI.Macros;
-using Components.UI.PublishingLib;
 using Components.UI.Publishing;
 using Framework.Publishing;
-using Framework.UI.Video.Resizing;
 using FrameWork.Win32Utilities;
 using Framework.UI.Localization;
 using System;
@@ -54,15 +39,13 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Shortcuts = Components.UI.Shortcuts.Shortcuts;
-using Systems.Diagnostics;
 using Bitmap = System.Drawing.Bitmap;
 using Color = System.Windows.Media.Color;
 using ColorConverter = System.Windows.Media.ColorConverter;
 using Image = System.Windows.Controls.Image;
-using IndexedBitmap = Framework.UI.Video.Resizing.IndexedBitmap;
-using Timer = Components.UI.Publishing.Timer;
 using System.Linq.Expressions;
 using System.ComponentModel.Design;
+using Components.UI.RemoteCapture;
 
 
 namespace Modules2.Replay.WPF
@@ -284,7 +267,8 @@ namespace Modules2.Replay.WPF
             }
             if (browser.Audio)
             {
-                type |= ShortcutType.Audio;
+                // The browser's audio category (Audio names the audio folders in this build).
+                type |= ShortcutType.AudioClip;
             }
             // QuickLaunch is only masked out when at least one media type was set. An empty type
             // is passed on as none.
@@ -465,7 +449,7 @@ namespace Modules2.Replay.WPF
                         {
                             // With Shift held, every angle from 0 to Clip.ms_max_inputs - 1 is
                             // recorded. Without it, only the selected angles are recorded.
-                            columns.AddRange(Enumerable.Range(1, Clip.ms_max_inputs).Select(x => x - 1));
+                            columns.AddRange(Enumerable.Range(1, Modules2.Replay.WPF.Clip.ms_max_inputs).Select(x => x - 1));
                         }
                         else
                         {
@@ -517,7 +501,7 @@ namespace Modules2.Replay.WPF
                 dgCell = dg.GetCell(item, columnIndex);
             }
 
-            var items = dg.GetSelectedPlaylistItems();
+            var items = DataGridUtils.GetSelectedPlaylistItems(dg);
             if (items.Count == 0)
             {
                 return;
@@ -720,7 +704,7 @@ namespace Modules2.Replay.WPF
                 }
                 if (m_UndoRedo != null)
                 {
-                    m_UndoRedo.AddToUndoCollectionMove<ClipsModel>(dg, cliplists, moveTabModel);
+                    m_UndoRedo.AddToUndoCollectionMove<ClipsModel>(dg, cliplists, moveTabModel, -1, false);
                 }
             }
         }

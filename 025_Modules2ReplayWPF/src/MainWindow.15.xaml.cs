@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Xml.Linq;
-using Framework.UI.Converters;
 using Framework.UI.Video;
 using Framework.UI.Video.Switcher;
 using Framework.UI.Video.External;
@@ -23,20 +22,13 @@ using Components.UI.Ext;
 using Components.UI.Macros;
 using Components.UI.Config;
 using Components.UI.Shortcuts;
+using Components.UI.RemoteCapture;
+using Framework.UI.Converters;
 
 namespace Modules2.Replay.WPF
 {
     public partial class MainWindow : Window, INotifyPropertyChanged, ControlsHelper.IHasSwitcherHwnd, IMacroVarsDatalink, IDisposable
     {
-        public static readonly DependencyProperty HasTagsExportProperty = DependencyProperty.Register("HasTagsExport", typeof(bool), typeof(MainWindow));
-        /// <summary>
-        /// Gets or sets whether rendering of Clip angle previews is enabled.
-        /// </summary>
-        public static readonly DependencyProperty RenderClipAnglePreviewsProperty = DependencyProperty.Register("RenderClipAnglePreviews",
-                                                                                                         typeof(bool),
-                                                                                                         typeof(MainWindow),
-                                                                                                         new UIPropertyMetadata(new PropertyChangedCallback(OnRenderClipAnglePreviewsChanged)));
-
         public bool HasTagsExport
         {
             get { return (bool)GetValue(HasTagsExportProperty); }
@@ -104,7 +96,7 @@ namespace Modules2.Replay.WPF
                 // Clip columns run: ID, InTC, OutTC, Duration, then one Aliases column per input
                 // starting at m_clip_column_offset_media. Any index outside this range keeps the
                 // caller's propertyName.
-                if (columnIndex >= 0 && columnIndex < clip_props.Length + Clip.ms_max_inputs - 1)
+                if (columnIndex >= 0 && columnIndex < clip_props.Length + Modules2.Replay.WPF.Clip.ms_max_inputs - 1)
                 {
                     // Columns at or past the media offset map to Aliases[n]. For example, with an
                     // offset of 4, column 6 becomes "Aliases[2]".
@@ -163,7 +155,7 @@ namespace Modules2.Replay.WPF
                                     if (suppressSoundBank && clip.IsNative)
                                     {
                                         List<int> all_columns_to_tag = new List<int>();
-                                        var selected_clips = DataGridUtils.GetSelectedClips(selectedDataGrid, clipOffset: m_clip_column_offset_media);
+                                        var selected_clips = DataGridUtils.GetSelectedClips(selectedDataGrid, m_clip_column_offset_media);
                                         // Every column from the media offset to the end of the
                                         // grid is tagged, not only the selected cells.
                                         int cols_to_be_tagged_count = selectedDataGrid.Columns.Count - m_clip_column_offset_media;
@@ -195,7 +187,7 @@ namespace Modules2.Replay.WPF
                         // to ms_max_inputs - 1.
                         if (suppressSoundBank && isADirectClipProp )
                         {
-                            for (int i = 0; i < Clip.ms_max_inputs; ++i)
+                            for (int i = 0; i < Modules2.Replay.WPF.Clip.ms_max_inputs; ++i)
                             {
                                 SpoofItemPropertyChange("clipslist", String.Format(clipsNameFormat, i), clip_value);
                             }
@@ -494,7 +486,7 @@ namespace Modules2.Replay.WPF
                 {
                     m_DSKPreviewWindows[num].Model = m_DSKPreviewModels[num];
 
-                    UpdatePreviewMonitors(allOutputs: true);
+                    UpdatePreviewMonitors(true, refreshAll: true);
                 }
             }
         }

@@ -41,33 +41,22 @@ namespace Modules2.Replay.WPF
     using DocumentFormat.OpenXml.Spreadsheet;
     using DocumentFormat.OpenXml.Drawing;  // SolidFill, SchemeColor, Badge
     using Components.UI.Config.Config2;
-    using Framework.Data.DbObjects;
     using Framework.Publishing;
     using FrameWork.Versions;
     using Framework.UI;
     using Framework.UI.Admin;
-    using Framework.UI.AudioControls;
-    using Framework.UI.Converters;
-    using Framework.UI.Converters.SharedConverters;
-    using Framework.UI.CustomControlLibrary;
     using Framework.UI.Graphics;
     using Framework.UI.Localization;
-    using Framework.UI.MCR;
-    using Framework.UI.Publishing;
-    using Framework.UI.Services;
     using Framework.UI.Video;
     using Framework.UI.Video.WebServer;
     using Framework.UI.UnifiedDisplayManager;
-    using Interop.Shell32;
     using Components.UI.Config;
     using Components.UI.Config.Config2;
     using Components.UI.Controls;
-    using Components.UI.Controls.Privilege;
-    using Components.UI.Controls.Publishing;
     using Components.UI.DDR;
     using Components.UI.Ext;
+    using Config2 = Components.UI.Config.Config2;
     using Components.UI.Ext.Controls;
-    using Components.UI.MCR;
     using Components.UI.FileBrowsers;
     using Components.UI.Macros;
     using Components.UI.PTZ;
@@ -76,49 +65,32 @@ namespace Modules2.Replay.WPF
     using Components.UI.Shortcuts;
     using Components.UI.WindowedControls;
     using Modules2.Replay.WPF.Controls;
-    using Modules2.Replay.WPF.Controls.Rig;
-    using Modules2.Replay.WPF.Controls.SoundBite;
     using Modules2.Replay.WPF.UndoRedo;
-    using Modules2.Replay.WPF.WebServer;
     using Modules2.Replay.WPF.Workspaces;
-    using Utilities.Json;
 
     using OpenXmlPackaging = DocumentFormat.OpenXml.Packaging;
     using static Components.UI.Controls.PopupHelper;
-    using static Framework.Data.Access.ReadConnection;
-    using static Modules2.Replay.WPF.Controls.PanAndScanProperty;
-    using static Components.UI.Ext.PanAndScanTypes;
-    using Framework.Win32Utilities;
     using FrameWork.Display.CLR;
-    using FrameWork.Communication.CLR;
 
     using GenericFeedbackEvent = Components.UI.Shortcuts.FeedbackEventArgs;
     using Components.UI.VideoControls;
     using static FrameWork.Win32Utilities.Utilities;
     using Modules2.Replay.WPF.Utilities;
-    using Resources = Modules2.Replay.WPF.Properties.Resources;
     using System.Text.Json;
     using Components.UI.Macros;
     using System.Windows.Media.Media3D;
     using System.Runtime;
-    using static Components.UI.Ext.Controls.ControlUtilities;
-    using Markers=Components.UI.VideoControls.Markers;
     using Components.UI.Ext;
     using Framework.UI.UnifiedDisplayManager;
 
     using static FrameWork.Win32Utilities.Utilities;
-    using static Net.VideoCapture.StaticFunction.HWMethod;
     using System.Xml.Schema;
     using DocumentFormat.OpenXml.Office2013.Word;
     using DocumentFormat.OpenXml.Bibliography;
     using System.Net.NetworkInformation;
     using DocumentFormat.OpenXml.Office2013.Excel;
-    using System.Reactive.Concurrency;
     using static Components.UI.Controls.ControlsHelper;
-    using Framework.UI.Controls;
-    using Net;
 
-    using static Components.UI.Ext.ConfigTypes;
     using System.Windows.Media.Animation;
     using System.Runtime.Serialization.Formatters.Binary;
     using System.Xml.Serialization;
@@ -522,7 +494,7 @@ public partial class MainWindow
             this.LogVersion();
 
             // make sure preview list has enough slots
-            while (this.m_InputPreviewModels.Count < Clip.ms_max_inputs)
+            while (this.m_InputPreviewModels.Count < Modules2.Replay.WPF.Clip.ms_max_inputs)
             {
                 this.m_InputPreviewModels.Add(null);
             }
@@ -533,7 +505,7 @@ public partial class MainWindow
             }
 
             // make sure camera visibility has enough slots
-            while (this.m_CamVisibility.Count < Clip.ms_max_inputs)
+            while (this.m_CamVisibility.Count < Modules2.Replay.WPF.Clip.ms_max_inputs)
             {
                 // Every camera starts visible, with one slot for each possible input.
                 this.m_CamVisibility.Add(true);

@@ -19,7 +19,6 @@ using FrameWork.Win32Utilities;
 
 using System.Collections;
 
-using BlackmagicMacrosPlugin;
 
 using Components.UI.Config;
 using Components.UI.FileBrowsers;
@@ -39,16 +38,13 @@ using Framework.UI.Localization;
 
 using Google.ProtocolBuffers;
 
-using Processing.Ndi.Lib;
 
-using Utilities.ProtocolBuffers;
 
 using System.Collections.ObjectModel;
 using System.Data;
 
 using System.Windows.Media;
 
-using BlackmagicSoftware.Controllers;
 
 using Components.UI;
 using Components.UI.Controls;
@@ -59,15 +55,12 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 
 using Framework.UI;
-using Framework.UI.Parsing;
 using Framework.UI.Video;
 
 using Newtonsoft.Json;
+using static Components.UI.Ext.InputSourceComboFormat;
 
-using FrameWork.Data.CLR.inputs;
 
-using System.ComponentModel.Composition;
-using System.ComponentModel.Composition.Hosting;
 using System.Windows.Threading;
 
 using Google.ProtocolBuffers.Descriptors;
@@ -766,9 +759,8 @@ namespace Modules2.Replay.WPF
 				listIndexStr = ary[0];
 				itemIndexStr = ary[1];
 			}
-			else
+			else if (ary.Length == 1)
 			{
-				// If the text holds only separators, ary is empty and this line throws.
 				listIndexStr = ary[0].Substring(0, 1);
 				
 				if(ary[0].Length > 1)
@@ -797,7 +789,7 @@ namespace Modules2.Replay.WPF
 					listIndexStr = ary[0];
 					clipIndexStr = ary[1];
 				}
-				else
+				else if (ary != null && ary.Length == 1)
 				{
 					listIndexStr = ary[0].Substring(0, 1);
 					if (ary[0].Length > 1)
@@ -866,7 +858,7 @@ namespace Modules2.Replay.WPF
 					listIndexStr = ary[0];
 					clipIndexStr = ary[1];
 				}
-				else
+				else if (ary != null && ary.Length == 1)
 				{
 					listIndexStr = ary[0].Substring(0, 1);
 					if (ary[0].Length > 1)
@@ -978,7 +970,7 @@ namespace Modules2.Replay.WPF
 					listIndexStr = ary[0];
 					itemPosIndexStr = ary[1];
 				}
-				else
+				else if (ary != null && ary.Length == 1)
 				{
 					listIndexStr = ary[0].Substring(0, 1);
 

@@ -1,11 +1,11 @@
 using Components.UI.Config;
 using Components.UI.Shortcuts;
-using Framework.UI.Components;
 using Framework.UI.Video;
 using System;
 using System.ComponentModel;
 using System.Xml.Linq;
 using static Components.UI.Shortcuts.Shortcuts;
+using Config2 = Components.UI.Config.Config2;
 
 namespace Modules2.Replay.WPF
 {

@@ -9,6 +9,7 @@ using Components.UI.Config;
 using Components.UI.Config.Config2;
 using Components.UI.FileBrowsers;
 using Components.UI.Ext;
+using FileBrowserHelper = Components.UI.FileBrowsers.FileBrowserHelper;
 
 namespace Modules2.Replay.WPF
 {
@@ -321,7 +322,7 @@ namespace Modules2.Replay.WPF
                 return false;
 
             // First load the camera state image masks from file.
-            uint camstate_mask = PlayListItem.GetCameraStateMask(0, show);
+            uint camstate_mask = (uint)PlayListItem.GetCameraStateMask(0, show);
 
             // Show and key are kept even if loading the state fails below, so a later load returns
             // false at once.

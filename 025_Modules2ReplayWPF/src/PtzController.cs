@@ -12,6 +12,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml.Linq;
+using Components.UI.VideoControls;
 using static Framework.UI.NetUtilities;
 using Application = System.Windows.Application;
 
@@ -758,7 +759,7 @@ namespace Modules2.Replay.WPF
 
         public void ReceiveXml(XElement xml)
         {
-            if (xml.HasAttribute("device_name"))
+            if (System.Extensions.HasAttribute(xml, "device_name"))
             {
                 string deviceName = xml.Attribute("device_name").Value;
                 Components.UI.Config.NotificationSystem.Instance.AddMessage(deviceName + " connected.");

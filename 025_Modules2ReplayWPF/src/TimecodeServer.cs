@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
+using Components.UI.VideoControls;
 
 using FrameWork.Communication3.CLR;
 using Framework.UI;
 
 using Components.UI.Config;
-using Framework.UI.Services;
 
 namespace Modules2.Replay.WPF
 {

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using Framework.UI;
-using Framework.UI.Converters;
 using Framework.UI.Graphics;
 
 namespace Modules2.Replay.WPF
@@ -30,7 +29,7 @@ namespace Modules2.Replay.WPF
 			return GetLogicalChild<T>(current, null);
 		}
 
-		public static T GetVisualParent<T>(DependencyObject current) where T : DependencyObject
+		public static T GetVisualParent<T>(this DependencyObject current) where T : DependencyObject
 		{
 			return GetVisualParent<T>(current, null, null);
 		}
@@ -40,7 +39,7 @@ namespace Modules2.Replay.WPF
 			return GetVisualParent<T>(current, root, null);
 		}
 
-		public static T GetVisualChild<T>(DependencyObject current) where T : DependencyObject
+		public static T GetVisualChild<T>(this DependencyObject current) where T : DependencyObject
 		{
 			return GetVisualChild<T>(current, null);
 		}
@@ -50,7 +49,7 @@ namespace Modules2.Replay.WPF
 		/// reference. If the hit element is the reference itself, it is returned only when it is a
 		/// T.
 		/// </summary>
-		public static T GetVisualParentFromPoint<T>(UIElement reference, Point point) where T : Visual
+		public static T GetVisualParentFromPoint<T>(this UIElement reference, Point point) where T : Visual
 		{
 			DependencyObject dependencyObject = reference.InputHitTest(point) as DependencyObject;
 			if (dependencyObject == null)

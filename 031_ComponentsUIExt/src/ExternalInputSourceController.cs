@@ -32,7 +32,10 @@ namespace Components.UI.Ext
             Video,
             Audio,
             // 013's name for the mixer's (audio) input controllers.
-            Input = Audio
+            Input = Audio,
+            // The names the replay (025) gives the same two kinds.
+            ModelVideoInput = Video,
+            ModelAudioInput = Audio
         }
 
         /// <summary>
@@ -158,6 +161,53 @@ namespace Components.UI.Ext
         public bool HasActAsAlpha => CombineVideoInput != null;
 
         public string SaveName => m_SaveName;
+
+        private double m_VideoDelay;
+        private double m_AudioDelay;
+
+        /// <summary>
+        /// The latency that the input's video is held back by (the input configuration sets it; the
+        /// host keeps it in the session).
+        /// </summary>
+        public double VideoDelay
+        {
+            get => m_VideoDelay;
+            set
+            {
+                if (m_VideoDelay == value)
+                    return;
+                m_VideoDelay = value;
+                NotifyPropertyChanged(nameof(VideoDelay));
+            }
+        }
+
+        /// <summary>
+        /// The latency that the input's audio is held back by.
+        /// </summary>
+        public double AudioDelay
+        {
+            get => m_AudioDelay;
+            set
+            {
+                if (m_AudioDelay == value)
+                    return;
+                m_AudioDelay = value;
+                NotifyPropertyChanged(nameof(AudioDelay));
+            }
+        }
+
+        /// <summary>
+        /// Sets the connection of a hardware input's audio ("Line") on the engine's HD inputs.
+        /// </summary>
+        public void ForceSetHardwareInputToLine(int input, string connectionType)
+        {
+            using (var msg = new FrameWork.Communication3.CLR.Xml(new XElement("input",
+                new XAttribute("index", input),
+                new XAttribute("audio_connection", connectionType ?? string.Empty)).ToString()))
+            {
+                msg.Send("hd_input:command");
+            }
+        }
 
         private string FullSaveName => string.Format("ExternalInputs{0}_{1}", m_SaveName, m_SwitcherIn);
 
@@ -328,6 +378,18 @@ namespace Components.UI.Ext
         }
 
         /// <summary>
+        /// Takes a source (an overlay's web page) out of this input's list; the input showing it
+        /// goes to None.
+        /// </summary>
+        public void RemoveSource(ExternalSourceModel source)
+        {
+            bool current = CurrentExternalSource == source;
+            m_ExtInputVM.ExtInSourceList.Remove(source);
+            if (current)
+                ForceSetToBlack();
+        }
+
+        /// <summary>
         /// The sources of that kind in this input's list, less those of the excluded type (the
         /// local inputs' NDI sources without the audio-only ones, in input order).
         /// </summary>
@@ -367,6 +429,14 @@ namespace Components.UI.Ext
             SessionHandler.GetSessionHandler().SetXmlElement(sources, true);
         }
 
+        /// <summary>
+        /// The web pages are saved with the media files (the hosts call both on exit).
+        /// </summary>
+        public void SerializeHtmlSources()
+        {
+            SerializeMediaSources();
+        }
+
         private void AddSerializedMediaSources()
         {
             XElement sources = SessionHandler.GetSessionHandler().GetXmlElement(FullSaveName + "_Sources");
@@ -386,6 +456,30 @@ namespace Components.UI.Ext
             var none = m_ExtInputVM.ExtInSourceList.OfType<NoneSourceModel>().FirstOrDefault();
             if (none != null)
                 CurrentExternalSource = none;
+        }
+
+        /// <summary>
+        /// Reads again whether this input's local source is available (058 after an output's
+        /// format changes) and answers it; a source that is no local input answers false. With
+        /// notify set, listeners of the source are told of the state.
+        /// </summary>
+        public bool UpdateExtInputConnectedState(bool notify)
+        {
+            if (CurrentExternalSource is not ExternalInputModel model || model.ExtInput == null)
+                return false;
+            if (notify)
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CurrentExternalSource)));
+            return model.ExtInput.Available;
+        }
+
+        /// <summary>
+        /// The audio form (049 silences the audio inputs on a 12G connector's other links): with
+        /// silence set, selects None.
+        /// </summary>
+        public void ForceSetToSilence(bool silence)
+        {
+            if (silence)
+                ForceSetToBlack();
         }
 
         /// <summary>

@@ -153,6 +153,9 @@ namespace Components.UI.Ext
         {
             Video,
             Audio,
+            // The names the replay (025) gives the same two kinds.
+            ModelVideoOut = Video,
+            ModelAudioOut = Audio,
             // 022's name for Audio.
             audio = Audio
         }

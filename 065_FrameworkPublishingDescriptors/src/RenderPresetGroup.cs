@@ -1,3 +1,5 @@
+using System.Collections.ObjectModel;
+
 namespace Framework.Publishing.Descriptors
 {
   /// <summary>
@@ -13,8 +15,8 @@ namespace Framework.Publishing.Descriptors
     public bool SupportsStills { get; set; }
 
     /// <summary>
-    /// The presets of the group.
+    /// The group's presets (its encodings, such as "5 Mbps"), in order.
     /// </summary>
-    public System.Collections.ObjectModel.ObservableCollection<RenderPreset> Collection { get; } = new System.Collections.ObjectModel.ObservableCollection<RenderPreset>();
+    public ObservableCollection<RenderPreset> Collection { get; } = new ObservableCollection<RenderPreset>();
   }
 }

@@ -42,6 +42,11 @@ namespace Components.UI.Config
         public string ProductName { get; set; }
 
         /// <summary>
+        /// The brand the notifications are shown under, as the host names it.
+        /// </summary>
+        public string Branding { get; set; }
+
+        /// <summary>
         /// When the host's start began (StartBootTimer), from which the start-up time is told.
         /// </summary>
         public DateTime? BootStartTime { get; private set; }
@@ -52,21 +57,27 @@ namespace Components.UI.Config
         }
 
         /// <summary>
-        /// As StartBootTimer(start), with the product, its version, the NDI runtime's version and
-        /// the brand that the start-up message names.
+        /// The product's version, the NDI runtime's version and the brand, as the host gave them
+        /// with its start (StartBootTimer).
         /// </summary>
-        public void StartBootTimer(DateTime start, string productName, string productVersion, string ndiVersion, string brand)
+        public string ProductVersion { get; private set; }
+
+        public string NdiVersion { get; private set; }
+
+        public string Brand { get; private set; }
+
+        /// <summary>
+        /// As StartBootTimer, with what the start-up report names: the product (ProductName), its
+        /// version, the NDI runtime's version and the brand.
+        /// </summary>
+        public void StartBootTimer(DateTime start, string productName, string productVersion = null, string ndiVersion = null, string brand = null)
         {
+            StartBootTimer(start);
             ProductName = productName;
             ProductVersion = productVersion;
             NdiVersion = ndiVersion;
             Brand = brand;
-            StartBootTimer(start);
         }
-
-        public string ProductVersion { get; private set; }
-        public string NdiVersion { get; private set; }
-        public string Brand { get; private set; }
 
         /// <summary>
         /// Which media players and graphics buffers the host's switcher has (022 sets it once its

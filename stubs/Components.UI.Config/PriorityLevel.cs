@@ -48,6 +48,27 @@ namespace Components.UI.Config
         RSC_IFNO = INFORMATIONAL,
         Temporary,
         DisconnectEvent,
-        MODULE
+        MODULE,
+        // The replay product's (025) names for the levels above: its e-prefixed levels, its
+        // numbered ones (400 a warning, 500 an error) and the others by what they report.
+        eCritical = Critical,
+        eHigh = High,
+        eMedium = Medium,
+        eDefault = Default,
+        eRequest = INFORMATIONAL,
+        INFO = INFORMATIONAL,
+        P400 = Warning,
+        P500 = ERROR,
+        NVS = ERROR,
+        VERY_IMPORTANT_INFORM = Important,
+        required = MUST_REPORT_TO_USER,
+        // The integrated bridge's notice that another bridge already runs (043; 049 names it
+        // Normal6); 049's warning that the outputs' formats conflict (Normal4).
+        BridgeControl,
+        Normal6 = BridgeControl,
+        Normal4 = Warning,
+        // 058's names: its ordinary notices and the one that stays open until acknowledged.
+        NORMAL = Normal,
+        eLevelKeepAlwaysOpen = Modal
     }
 }

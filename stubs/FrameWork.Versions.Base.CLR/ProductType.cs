@@ -194,6 +194,29 @@ namespace FrameWork.Versions.Base.CLR
         ProductType_XtMulti,
         ProductType_MVP_HD,
         ProductType_MVP3_HD,
+        // 043's product and 049's two editions (their licence agreements are asked for under
+        // them).
+        TELDEFEN,
+        ZENNONIA_LORRAVEL_PRO_NC2IO,
+        ZENNONIA_LORRAVEL_CLIENT_VIZCLIENTINST,
+        // 058's products (the 4K viewer: software trials, and the Matrox LE5 and Deltacast card
+        // products with their trials).
+        eProductTypeZennoNiaTFormTrial,
+        eProductTypeZennoNiaTFormUHDTrial,
+        eProductTypeDeltacastTrial,
+        eProductTypeDeltacast12GTrial,
+        eProductTypeMatroxLE5Only,
+        eProductTypeDeltacastOnly,
+        eProductTypeDeltacast12GOnly,
+        // 011's products (the talk-show app, its software-only and hardware editions and the
+        // generic one) and the products it tells apart: the 4000 model, the switcher and EVS.
+        ProductType_Talkshow2Pro,
+        ProductType_Talkshow2ProSOFT,
+        ProductType_Talkshow2ProHARD,
+        ProductType_Talkshow2ProGeneric,
+        eTalkShow4000,
+        eSwitcher,
+        EVS,
         // The DDR (027) asks for these products.
         HLC,
         Canvas,

@@ -1,5 +1,6 @@
 // Replacement for Framework.Publishing's Account, written from its callers.
 using System;
+using System.Linq;
 using System.Xml.Linq;
 using Framework.Publishing.Descriptors;
 
@@ -27,23 +28,22 @@ namespace Framework.Publishing
     private string _UserName = string.Empty;
     private string _Auth = string.Empty;
     private string _RemoteMediaLocation = string.Empty;
+    private string _SiteName = string.Empty;
     private RenderPresetGroup _SelectedEncodingGroup;
     private RenderPreset _SelectedEncoding;
     private bool _RequiresClipsPreset;
     private bool _ClipsMediaTypeSelected;
     private Guid _SelectedClipsDependency;
-    private string _SiteName = string.Empty;
-
-    /// <summary>
-    /// The name of the site the account publishes to.
-    /// </summary>
-    public string SiteName { get { return Get(ref _SiteName); } set { Set(ref _SiteName, value, nameof(SiteName)); } }
-
     public Guid ID { get { return Get(ref _ID); } set { Set(ref _ID, value, nameof(ID)); } }
 
     public string PresetName { get { return Get(ref _PresetName); } set { Set(ref _PresetName, value, nameof(PresetName)); } }
 
     public Guid SiteID { get { return Get(ref _SiteID); } set { Set(ref _SiteID, value, nameof(SiteID)); } }
+
+    /// <summary>
+    /// The name of the site (Site.Name), kept with the account.
+    /// </summary>
+    public string SiteName { get { return Get(ref _SiteName); } set { Set(ref _SiteName, value ?? string.Empty, nameof(SiteName)); } }
 
     public MediaType MediaType { get { return Get(ref _MediaType); } set { Set(ref _MediaType, value, nameof(MediaType)); } }
 
@@ -112,7 +112,7 @@ namespace Framework.Publishing
       XElement element = new XElement("account"
         , new XAttribute("id", ID)
         , new XAttribute("siteid", SiteID)
-        , new XAttribute("mediatype", MediaType)
+        , new XAttribute("mediatype", MediaTypeName(MediaType))
         , new XAttribute("default", IsDefault.ToString().ToLower())
         , new XAttribute("readonly", IsReadOnly.ToString().ToLower())
         );
@@ -139,39 +139,62 @@ namespace Framework.Publishing
     }
 
     /// <summary>
-    /// Takes the values that Serialize wrote (an attribute that is missing leaves its value as it
-    /// is); the encoding group is looked up among PublishingServices.RenderPresets by name.
+    /// Takes the settings that Serialize wrote (an edited copy's, or a saved account's): what the
+    /// element holds replaces the account's values; what it leaves out is left as it is. The
+    /// encoding group is found among PublishingServices.RenderPresets by name, the encoding in that
+    /// group by name (else the encoding as written). The sign-in's state is not part of it.
     /// </summary>
     public void Reload(XElement element)
     {
       if (element == null)
       { return; }
 
-      Guid guid;
-      if (Guid.TryParse((string)element.Attribute("id"), out guid))
-      { ID = guid; }
-      if (Guid.TryParse((string)element.Attribute("siteid"), out guid))
-      { SiteID = guid; }
-      MediaType mediaType;
-      if (Enum.TryParse((string)element.Attribute("mediatype"), out mediaType))
+      if (Guid.TryParse((string)element.Attribute("id"), out Guid id))
+      { ID = id; }
+
+      if (Guid.TryParse((string)element.Attribute("siteid"), out Guid siteId))
+      { SiteID = siteId; }
+
+      if (Enum.TryParse((string)element.Attribute("mediatype"), true, out MediaType mediaType))
       { MediaType = mediaType; }
-      bool flag;
-      if (bool.TryParse((string)element.Attribute("default"), out flag))
-      { IsDefault = flag; }
-      if (bool.TryParse((string)element.Attribute("readonly"), out flag))
-      { IsReadOnly = flag; }
-      PresetName = (string)element.Attribute("presetname") ?? PresetName;
-      SiteName = (string)element.Attribute("sitename") ?? SiteName;
-      UserName = (string)element.Attribute("username") ?? UserName;
-      RemoteMediaLocation = (string)element.Attribute("remotemedialocation") ?? RemoteMediaLocation;
 
-      string group = (string)element.Attribute("encodinggroup");
-      if (group != null)
-      { SelectedEncodingGroup = System.Linq.Enumerable.FirstOrDefault(PublishingServices.RenderPresets, item => item.Name == group); }
+      if (bool.TryParse((string)element.Attribute("default"), out bool isDefault))
+      { IsDefault = isDefault; }
 
-      XElement encoding = element.Element("format");
-      if (encoding != null)
-      { SelectedEncoding = RenderPreset.Create(encoding); }
+      if (bool.TryParse((string)element.Attribute("readonly"), out bool isReadOnly))
+      { IsReadOnly = isReadOnly; }
+
+      if (element.Attribute("presetname") != null)
+      { PresetName = (string)element.Attribute("presetname"); }
+
+      if (element.Attribute("sitename") != null)
+      { SiteName = (string)element.Attribute("sitename"); }
+
+      if (element.Attribute("username") != null)
+      { UserName = (string)element.Attribute("username"); }
+
+      if (element.Attribute("remotemedialocation") != null)
+      { RemoteMediaLocation = (string)element.Attribute("remotemedialocation"); }
+
+      string groupName = (string)element.Attribute("encodinggroup");
+      if (groupName != null)
+      {
+        SelectedEncodingGroup = PublishingServices.RenderPresets.FirstOrDefault(group => group != null && group.Name == groupName);
+      }
+
+      XElement format = element.Element("format");
+      if (format != null)
+      {
+        RenderPreset written = RenderPreset.Create(format);
+        RenderPreset known = SelectedEncodingGroup?.Collection.FirstOrDefault(preset => preset != null && preset.Name == written.Name);
+        SelectedEncoding = known ?? written;
+      }
+    }
+
+    private static string MediaTypeName(MediaType mediaType)
+    {
+      // Written by value, as the names Clip and Still are the same values as Clips and Stills.
+      return mediaType == MediaType.Clips ? "Clips" : mediaType == MediaType.Stills ? "Stills" : "Both";
     }
   }
 }

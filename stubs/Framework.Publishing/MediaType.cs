@@ -9,6 +9,9 @@ namespace Framework.Publishing
     Both,
     Clips,
     Stills,
+    // The replay product's (025) names.
+    Clip = Clips,
+    Still = Stills,
     // 022's name for Both.
     ClipsAndStills = Both,
   }

@@ -1,24 +1,22 @@
-// Stand-in for Framework.Publishing's site plug-in runner: the sites' plug-in programs (which keep the sign-in tokens) are not here.
+// Stand-in for Framework.Publishing's Plugin: the publishing sites' plug-in programs are not here.
 namespace Framework.Publishing
 {
+  /// <summary>
+  /// Talks to a site's plug-in program (Site.AppLocation), which keeps the sign-in token of each
+  /// account. No plug-in program is here (SiteManager finds no site), so there is no token to
+  /// delete.
+  /// </summary>
+  public class Plugin
+  {
     /// <summary>
-    /// Runs a site's plug-in program (in <c>appDir</c>). No plug-in is here, so there is no token
-    /// to delete and nothing is run.
+    /// Asks the plug-in at <paramref name="appPath"/> to forget the token kept under
+    /// <paramref name="tokenName"/> (an account's id, or its user name), and, for a site that
+    /// signs in through a web page, the browser's sign-in too when <paramref name="fromBrowser"/>.
+    /// With no plug-in here, nothing is deleted: false.
     /// </summary>
-    public class Plugin
+    public bool DeleteToken(string appPath, string tokenName, bool fromBrowser = false)
     {
-        /// <summary>
-        /// Deletes the token of an account (by its id) that signed in through the browser or not.
-        /// </summary>
-        public void DeleteToken(string appDir, string accountID, bool fromBrowser)
-        {
-        }
-
-        /// <summary>
-        /// Deletes the token kept for a user name.
-        /// </summary>
-        public void DeleteToken(string appDir, string userName)
-        {
-        }
+      return false;
     }
+  }
 }

@@ -40,20 +40,38 @@ namespace Framework.Publishing
     public static event EventHandler ProcessingItemsFinished;
 
     /// <summary>
-    /// Raised when IsProcessingItems changes; the sender is its new value (a boxed bool).
+    /// Raised when IsProcessingItems changes (a pass starts or ends); the sender is its new value
+    /// (a boxed bool).
     /// </summary>
     public static event EventHandler ProcessingItemsChanged;
 
-    /// <summary>
-    /// The render presets that accounts encode to, by group. The preset catalogue is a file of the
-    /// publishing engine, which is not here: a host adds the groups it knows.
-    /// </summary>
-    public static List<RenderPresetGroup> RenderPresets { get; } = new List<RenderPresetGroup>();
+    private static string _DefaultExportLocation;
 
     /// <summary>
-    /// The folder that the "Export Media File" account exports to; saved with the accounts.
+    /// The encoding groups (with their presets) that accounts choose from; Initialize reads them
+    /// from publishing.xml.
     /// </summary>
-    public static string DefaultExportLocation { get; set; } = string.Empty;
+    public static System.Collections.ObjectModel.ObservableCollection<RenderPresetGroup> RenderPresets { get; } = new System.Collections.ObjectModel.ObservableCollection<RenderPresetGroup>();
+
+    /// <summary>
+    /// The folder that the "Export Media File" account and new file-copy accounts export to:
+    /// as saved, else Zennonia/Export in the user's documents.
+    /// </summary>
+    public static string DefaultExportLocation
+    {
+      get
+      {
+        lock (SyncContext)
+        {
+          return _DefaultExportLocation ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Zennonia", "Export");
+        }
+      }
+      set
+      {
+        lock (SyncContext)
+        { _DefaultExportLocation = value; }
+      }
+    }
 
     /// <summary>
     /// The host runs on Windows 10 or later (its host sets it before Initialize).
@@ -61,69 +79,111 @@ namespace Framework.Publishing
     public static bool IsWindows10 { get; set; }
 
     /// <summary>
-    /// Whether a queued item has an account that failed.
+    /// Some queued item has an account that failed.
     /// </summary>
     public static bool HasAccountErrors
     {
-      get { return QueueManager.GetQueueCollection().Any(item => item.HasAccountError); }
+      get { return QueueManager.GetQueueCollection().Any(item => item != null && item.HasAccountError); }
     }
 
     /// <summary>
-    /// Reads back what Save wrote: the default export location, the accounts and the queue. A
-    /// missing file leaves them as they are.
+    /// The file that Save writes and Initialize reads: publishing.xml in the user's
+    /// Zennonia/Publishing folder.
+    /// </summary>
+    public static string SettingsPath
+    {
+      get { return Path.GetFullPath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Zennonia", "Publishing", "publishing.xml")); }
+    }
+
+    /// <summary>
+    /// Reads what Save wrote (when the file is there): the default export folder, the encoding
+    /// groups, the accounts (an account already known by its id is reloaded) and, while the queue
+    /// is empty, its items. A file that cannot be read is left as it is and nothing is read.
     /// </summary>
     public static void Initialize()
     {
-      string file = Path.Combine(PublishingFolder(), "publishing.xml");
-      if (!File.Exists(file))
+      string path = SettingsPath;
+      if (!File.Exists(path))
       { return; }
 
       XElement publishing;
-      lock (SaveLock)
-      { publishing = XElement.Load(file); }
-
-      DefaultExportLocation = (string)publishing.Attribute("defaultexportlocation") ?? DefaultExportLocation;
-      foreach (XElement element in publishing.Element("accounts")?.Elements("account") ?? Enumerable.Empty<XElement>())
+      try
       {
-        Account account = new Account();
-        account.Reload(element);
-        AddAccount(account.SiteID, ref account, false);
+        lock (SaveLock)
+        { publishing = XElement.Load(path); }
       }
-      foreach (XElement element in publishing.Element("queue")?.Elements() ?? Enumerable.Empty<XElement>())
+      catch (Exception)
+      { return; }
+
+      string exportLocation = (string)publishing.Attribute("defaultexportlocation");
+      if (!string.IsNullOrEmpty(exportLocation))
+      { DefaultExportLocation = exportLocation; }
+
+      XElement groups = publishing.Element("renderpresets");
+      if (groups != null)
       {
-        QueueItem item;
-        if (QueueItem.TryLoad(element, out item))
-        { QueueManager.QueueItems.Add(item); }
+        RenderPresets.Clear();
+        foreach (XElement groupElement in groups.Elements("group"))
+        {
+          var group = new RenderPresetGroup
+          {
+            Name = (string)groupElement.Attribute("name") ?? string.Empty,
+            SupportsClips = (bool?)groupElement.Attribute("clips") ?? false,
+            SupportsStills = (bool?)groupElement.Attribute("stills") ?? false,
+          };
+          foreach (XElement format in groupElement.Elements("format"))
+          { group.Collection.Add(RenderPreset.Create(format)); }
+          RenderPresets.Add(group);
+        }
+      }
+
+      XElement accounts = publishing.Element("accounts");
+      if (accounts != null)
+      {
+        foreach (XElement accountElement in accounts.Elements("account"))
+        {
+          Guid.TryParse((string)accountElement.Attribute("id"), out Guid id);
+          Account account = id != Guid.Empty ? AccountManager.Find(id) : null;
+          if (account == null)
+          {
+            account = new Account();
+            account.Reload(accountElement);
+            AccountManager.Accounts.Add(account);
+          }
+          else
+          { account.Reload(accountElement); }
+        }
+        AccountManager.TriggerAccountsPropertyChanged();
+      }
+
+      XElement queue = publishing.Element("queue");
+      if (queue != null && QueueManager.QueueItems.Count == 0)
+      {
+        foreach (XElement itemElement in queue.Elements())
+        {
+          if (QueueItem.TryLoad(itemElement, out QueueItem item))
+          { QueueManager.QueueItems.Add(item); }
+        }
       }
     }
 
     /// <summary>
-    /// Adds a new account of the site (a new id when it has none; an account of the same id is
-    /// replaced) and saves the accounts.
+    /// Adds a new account of the site (an id of its own when it has none), then saves.
     /// </summary>
-    public static void AddAccount(Guid siteID, ref Account account)
+    public static void AddAccount(Guid siteIdentifier, ref Account account)
     {
-      AddAccount(siteID, ref account, true);
-    }
+      if (account == null)
+      { return; }
 
-    private static void AddAccount(Guid siteID, ref Account account, bool save)
-    {
-      account.SiteID = siteID;
+      account.SiteID = siteIdentifier;
       if (account.ID == Guid.Empty)
       { account.ID = Guid.NewGuid(); }
 
-      Account existing = AccountManager.Find(account.ID);
-      if (existing != null)
-      { AccountManager.Accounts.Remove(existing); }
-      AccountManager.Accounts.Add(account);
-      AccountManager.TriggerAccountsPropertyChanged();
-      if (save)
-      { Save(); }
-    }
+      if (AccountManager.Find(account.ID) == null)
+      { AccountManager.Accounts.Add(account); }
 
-    private static string PublishingFolder()
-    {
-      return Path.GetFullPath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Zennonia", "Publishing"));
+      AccountManager.TriggerAccountsPropertyChanged();
+      Save();
     }
 
     /// <summary>
@@ -207,21 +267,36 @@ namespace Framework.Publishing
     }
 
     /// <summary>
-    /// Writes the accounts and the queue to publishing.xml in the user's Zennonia/Publishing folder.
+    /// Writes the accounts and the queue to publishing.xml in the user's Zennonia/Publishing folder
+    /// (SettingsPath), with the default export folder, when one was set, and the encoding groups.
     /// </summary>
     public static void Save()
     {
       XElement publishing = new XElement("publishing"
-        , new XAttribute("defaultexportlocation", DefaultExportLocation ?? string.Empty)
         , new XElement("accounts", AccountManager.Accounts.ToList().Where(account => account != null).Select(account => account.Serialize()))
         , new XElement("queue", QueueManager.GetQueueCollection().Select(item => item.Serialize()))
         );
 
-      string folder = PublishingFolder();
+      lock (SyncContext)
+      {
+        if (_DefaultExportLocation != null)
+        { publishing.Add(new XAttribute("defaultexportlocation", _DefaultExportLocation)); }
+      }
+
+      if (RenderPresets.Count > 0)
+      {
+        publishing.Add(new XElement("renderpresets", RenderPresets.ToList().Where(group => group != null).Select(group => new XElement("group"
+          , new XAttribute("name", group.Name ?? string.Empty)
+          , new XAttribute("clips", group.SupportsClips.ToString().ToLower())
+          , new XAttribute("stills", group.SupportsStills.ToString().ToLower())
+          , group.Collection.Select(preset => preset.Serialize())))));
+      }
+
+      string path = SettingsPath;
       lock (SaveLock)
       {
-        Directory.CreateDirectory(folder);
-        publishing.Save(Path.Combine(folder, "publishing.xml"));
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        publishing.Save(path);
       }
     }
 

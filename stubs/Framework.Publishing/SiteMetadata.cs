@@ -12,12 +12,18 @@ namespace Framework.Publishing
     public bool UseWebAuthentication { get; set; }
 
     /// <summary>
-    /// The site's plug-in exports to a folder, sends by FTP, or sends by e-mail (SMTP).
+    /// The site copies the media to a folder (a file-copy plug-in).
     /// </summary>
     public bool ExportSupported { get; set; }
 
+    /// <summary>
+    /// The site sends the media to an FTP server.
+    /// </summary>
     public bool FTPSupported { get; set; }
 
+    /// <summary>
+    /// The site sends the media by e-mail.
+    /// </summary>
     public bool SMTPSupported { get; set; }
   }
 }

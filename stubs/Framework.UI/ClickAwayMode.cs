@@ -14,11 +14,14 @@ namespace Framework.UI
         Left,
         // The framework's usual behaviour.
         Default = Normal,
-        // 022's names: no click-away (Off, NoClickaway), a click outside closes (Close), and
-        // clicks and touches outside pass through to what is under them.
+        // The replay product's (025): a click outside closes the dialog; a click outside is not
+        // noticed.
+        Close = Left,
+        Oblivious = Ignore,
+        // 022's names: no click-away (Off, NoClickaway), and clicks and touches outside pass
+        // through to what is under them.
         Off = NoEffect,
         NoClickaway = NoEffect,
-        Close = Normal,
         TransparentTouchAndClick
     }
 }

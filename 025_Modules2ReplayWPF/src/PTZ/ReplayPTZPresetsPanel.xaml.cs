@@ -8,13 +8,10 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Components.UI.Controls;
 using Components.UI.PTZ.Constants;
-using Components.UI.PTZ.ViewModels;
 using Components.UI.Shortcuts;
 using Components.UI.VideoControls.PresetDock;
-using FrameWork.Data.PTZ.config;
-using Modules2.Replay.PTZ;
 using Newtonsoft.Json.Linq;
-using Utilities;
+using static FrameWork.Data.PTZ.config;
 
 namespace Modules2.Replay.WPF.PTZ
 {

@@ -49,25 +49,27 @@ namespace Framework.UI.Graphics
         }
 
         /// <summary>
-        /// The width and height of the mode in their smallest whole ratio (1920x1080 is 16:9,
-        /// 1680x1050 is 8:5).
+        /// Width over height (0 for a mode without height).
+        /// </summary>
+        public double AspectRatio
+        {
+            get { return Height == 0 ? 0.0 : (double)Width / Height; }
+        }
+
+        /// <summary>
+        /// The width's part of the reduced ratio (16 for 1920x1080, 8 for 1920x1200).
         /// </summary>
         public int AspectRatioX
         {
             get { return Width / Divisor(); }
         }
 
+        /// <summary>
+        /// The height's part of the reduced ratio (9 for 1920x1080, 5 for 1920x1200).
+        /// </summary>
         public int AspectRatioY
         {
             get { return Height / Divisor(); }
-        }
-
-        /// <summary>
-        /// Width over height; 0 for a mode without height.
-        /// </summary>
-        public double AspectRatio
-        {
-            get { return Height == 0 ? 0 : (double)Width / Height; }
         }
 
         private int Divisor()
@@ -75,9 +77,9 @@ namespace Framework.UI.Graphics
             int a = System.Math.Abs(Width), b = System.Math.Abs(Height);
             while (b != 0)
             {
-                int r = a % b;
+                int t = a % b;
                 a = b;
-                b = r;
+                b = t;
             }
             return a == 0 ? 1 : a;
         }

@@ -7,12 +7,6 @@ namespace Framework.UI.UnifiedDisplayManager
     public static partial class DisplayManager
     {
         /// <summary>
-        /// Raised by the display layer when a display is added, removed or changes its settings;
-        /// the stand-in never raises it.
-        /// </summary>
-        public static event EventHandler DisplaySettingsChanged;
-
-        /// <summary>
         /// True on Windows 10 Creators Update (build 15063) or later, where per-monitor v2 DPI
         /// awareness exists.
         /// </summary>
@@ -25,6 +19,24 @@ namespace Framework.UI.UnifiedDisplayManager
         /// The display that shows a window; the stand-in knows only the primary one.
         /// </summary>
         public static Display GetDisplayFromHwnd(IntPtr hwnd)
+        {
+            return new Display();
+        }
+
+        /// <summary>
+        /// Raised when a display is added or removed or changes its mode or scaling (Windows'
+        /// display settings event).
+        /// </summary>
+        public static event EventHandler DisplaySettingsChanged
+        {
+            add { Microsoft.Win32.SystemEvents.DisplaySettingsChanged += value; }
+            remove { Microsoft.Win32.SystemEvents.DisplaySettingsChanged -= value; }
+        }
+
+        /// <summary>
+        /// The display that holds a point of the screen; the stand-in knows only the primary one.
+        /// </summary>
+        public static Display GetDisplayFromPoint(Point point)
         {
             return new Display();
         }
