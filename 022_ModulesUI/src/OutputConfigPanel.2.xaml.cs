@@ -432,7 +432,7 @@ namespace Modules.UI
                     OutputList.Instance.GrowToIndex(i); // grows the list if needed as we add network output
                     // Only the first four follow sources have localized names. Later ones are
                     // "Follow 5" and so on, counting from 1.
-                    var s = new Source(null, i < names.Length ? names[i] : "Follow " + (i + 1))
+                    var s = new Source((Bus)null, i < names.Length ? names[i] : "Follow " + (i + 1))
                     {
                         OutputIndex = i
                     };

@@ -444,6 +444,15 @@ namespace Modules.UI
         }
 
         /// <summary>
+        /// True when the format carries 2160 lines or more (the digits of its signal type, as
+        /// ConfigureOutput reads them).
+        /// </summary>
+        private static bool IsThisSignalUHDSizeVideo(ConnectionFormat? signal)
+        {
+            return signal.HasValue && int.TryParse(Regex.Replace(signal.Value.m_signal_type ?? "", @"[^\d]", ""), out var lines) && lines >= 2160;
+        }
+
+        /// <summary>
         /// This releases the row's previous programmable input and then claims one: either an
         /// existing column with the same base and keyer set, so it is shared, or a free column
         /// (num_inuse 0), which is then reprogrammed. If neither is found, the plain source string

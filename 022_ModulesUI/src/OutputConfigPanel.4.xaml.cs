@@ -946,13 +946,13 @@ namespace Modules.UI
             ServiceResolver.AddServiceNotifier<IRecordService>(
                     ss =>
                     {
-                        // There is one item per recorder slot, up to MAX_RECORDERS. The list is
+                        // There is one item per output recorder of the record service. The list is
                         // filled once the record service becomes available.
-                        var recorders = new RecordItem[RecordService.MAX_RECORDERS];
+                        var recorders = new RecordItem[ss.GetOutputRecorders().Length];
 
                         for (var i = 0; i < recorders.Length; i++)
                         {
-                            recorders[i] = new RecordItem(i, ss.RecorderList[i]);
+                            recorders[i] = new RecordItem(i, ss.GetOutputRecorder(i));
                         }
 
                         ((ItemsControl)sender).ItemsSource = recorders;
@@ -969,7 +969,7 @@ namespace Modules.UI
 
                     for (var i = 0; i < recorders.Length; i++)
                     {
-                        recorders[i] = new GrabImageItem(i, ss.GrabList);
+                        recorders[i] = new GrabImageItem(i, ss.GetOutputGrabSources());
                     }
 
                     ((ItemsControl)sender).ItemsSource = recorders;

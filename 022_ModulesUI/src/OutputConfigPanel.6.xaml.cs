@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using FrameWork.Versions.Base.CLR;
+using FrameWork.CheckNVENC.CLR;
 using Framework.UI;
 using Framework.UI.Localization;
 using Framework.UI.Video;

@@ -281,7 +281,7 @@ namespace Modules.UI
             // the value stays the long vertical dimension.
             sessionHeight = SwitcherProperties.AspectRatioDouble < 1.0d ? SwitcherProperties.XRes : SwitcherProperties.YRes;
 
-            List<OutputConfigRow> lstConfigRows = enumOutputs.Select(i => new OutputConfigRow(rowIndex++, m_sourceList, _followSourceIndecies, _formats, _signalTypes, AudioOutputMgr, sessionHeight)).ToList();
+            List<OutputConfigRow> lstConfigRows = enumOutputs.Select(i => new OutputConfigRow(rowIndex++, m_sourceList, _followSourceIndecies, _formats, _signalTypes, AudioOutputMgr, null, false, null, i, i, null)).ToList();
             OutputConfigRow row;
 
             for (int i = 0; i < NumberOfStreamings; i++)
@@ -290,7 +290,7 @@ namespace Modules.UI
                 // Rows below, so row indices count real rows only.
                 lstConfigRows.Add(OutputConfigRow.Empty);
 
-                row = new OutputConfigRow(rowIndex++, m_sourceList, _followSourceIndecies, _formats, _signalTypes, AudioOutputMgr)
+                row = new OutputConfigRow(rowIndex++, m_sourceList, _followSourceIndecies, _formats, _signalTypes, AudioOutputMgr, null, false, null, null, null, null)
                 {
                     HasVideo = true,
                     HasAudio = true,
@@ -305,11 +305,10 @@ namespace Modules.UI
                     // Update the paging dictionary with the new state.
                     if (b.PropertyName == "State")
                     {
-                        // The handler captures the loop variable i, which is a fresh copy per
-                        // iteration in C#, so each row saves with its own streaming index.
+                        // Each streaming row saves with its own StreamingIndex (SaveState).
                         XElement xml = new XElement("output_config", new XElement("rows",
                                                         from x in Rows where x.StreamingIndex != null
-                                                        select x.SaveOutputState(i)));
+                                                        select x.SaveState()));
 
                         PageDict.UpdatePage("output_config", xml.ToString());
 
@@ -322,7 +321,7 @@ namespace Modules.UI
             if (NumberOfCaseDisplays > 0)
             {
                 lstConfigRows.Add(OutputConfigRow.Empty);
-                lstConfigRows.AddRange(Enumerable.Range(0, NumberOfCaseDisplays).Select(i => new OutputConfigRow(rowIndex++, m_sourceList, _followSourceIndecies, _formats, _signalTypes, AudioOutputMgr) { IsMonitorControl = true, RowTitle = LocalizedString.GetStringResource("CASEMON") + " " + (i + 1), HasEnable = false, HasMute = false, HasSpeaker = false, HasXpoint = false }));
+                lstConfigRows.AddRange(Enumerable.Range(0, NumberOfCaseDisplays).Select(i => new OutputConfigRow(rowIndex++, m_sourceList, _followSourceIndecies, _formats, _signalTypes, AudioOutputMgr, null, false, null, null, null, null) { CaseDisplayIndex = i, RowTitle = LocalizedString.GetStringResource("CASEMON") + " " + (i + 1) }));
             }
 
             if (EnableLCCReturnOptions)
@@ -524,6 +523,16 @@ namespace Modules.UI
                     plugin.IsPluginPreviousStateMissing = plugin.IsPluginMissing;
                 }
             }
+        }
+
+        /// <summary>
+        /// The levels by id for the "vu_levels" page: one "level" element per entry with its peak
+        /// and rms in dB; an empty page when there are none.
+        /// </summary>
+        private static string PackVuDictionary(Dictionary<string, (double Peak, double Rms)> levels)
+        {
+            return new XElement("vu_levels", (levels ?? new Dictionary<string, (double Peak, double Rms)>()).ToArray().Select(x =>
+                new XElement("level", new XAttribute("id", x.Key), new XAttribute("peak", x.Value.Peak), new XAttribute("rms", x.Value.Rms)))).ToString();
         }
 
         #region Event Handlers

@@ -316,7 +316,7 @@ namespace Modules.UI
                                         Output TrSx = _myNetOutHwInputs.ElementAt(col.ColumnIndex);
                                         if (TrSx != null)
                                         {
-                                            Framework.UI.Video.Network.Input.Tally MyTally = TrSx.Tally;
+                                            Framework.UI.Video.Network.Tally MyTally = TrSx.Tally;
                                             if (MyTally != null)
                                             {
                                                 if (MyTally.IsOnProgram)
@@ -563,7 +563,7 @@ namespace Modules.UI
         }
         private void SwitModel_TBarManuallyGrabbed(object sender, ManualTbarGrabbedEventArgs e)
         {
-            if (e.Grab)
+            if (e.Grabbed)
             {
                 if (sender is SwitcherViewModel switModel)
                 {

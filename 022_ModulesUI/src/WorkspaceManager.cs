@@ -1454,6 +1454,16 @@ namespace Modules.UI
 			e.Handled = true;
 		}
 
+		/// <summary>
+		/// Warns that the app desktop workspace is being left; true when the user keeps it, which
+		/// cancels the switch.
+		/// </summary>
+		private bool Prompt_AppDesktopChange()
+		{
+			return MessageBox.Show(Framework.UI.Localization.LocalizedString.GetStringResource("AppDesktopWorkspaceSwitchWarning"), string.Empty,
+				MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes;
+		}
+
 		private void OnSlotChecked(object sender, RoutedEventArgs e)
 		{
 			MenuItem mItem = sender as MenuItem;

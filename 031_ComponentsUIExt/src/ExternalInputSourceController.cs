@@ -49,6 +49,11 @@ namespace Components.UI.Ext
 
         private const string NoneName = "None";
 
+        private static Framework.UI.Video.Launcher.DefinedConstant s_Constants;
+
+        /// <summary>The launcher configuration's defined constants (such as "#EXT_AUD_OUT_MIX_1"), read when first asked.</summary>
+        public static Framework.UI.Video.Launcher.DefinedConstant Constants => s_Constants ??= new Framework.UI.Video.Launcher.DefinedConstant();
+
         private static DependencyProperty s_CurrentExternalSourceProperty;
 
         private readonly IExtApp m_App;

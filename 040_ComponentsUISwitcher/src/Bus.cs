@@ -29,6 +29,12 @@ namespace Components.UI.Switcher
             get;
             set;
         }
+        /// <summary>The output a bus of the Output row feeds; null for other buses.</summary>
+        public int? OutputNumber
+        {
+            get;
+            set;
+        }
         #endregion
 
         #region Method

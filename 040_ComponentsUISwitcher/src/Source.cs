@@ -7,6 +7,12 @@ namespace Components.UI.Switcher
     /// </summary>
     public class Source : DependencyObject
 	{
+		/// <summary>
+		/// The name of the external output entry that carries nothing (031's NoneSourceModel),
+		/// which a disabled output is set to.
+		/// </summary>
+		public const string CLEAN_SOURCE_NAME = "None";
+
 		public Source (Bus bus, string display_name, bool clean)
 		{
 			m_Bus = bus;

@@ -63,6 +63,9 @@ namespace Components.UI.Switcher
 
         string SelectedNamedInput { get; }
 
+        /// <summary>The selected named input, "black" when none is.</summary>
+        string AvailableNamedInput { get; }
+
         event EventHandler<Components.UI.Services.Interfaces.Entities.SourceChangeArgs> SourceChanged;
     }
 

@@ -24,8 +24,8 @@ namespace Components.UI.Controls
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        /// <summary>The value stored under the name; null when none is.</summary>
-        public object GetPropertyValue(string propertyName)
+        /// <summary>The value stored under the name (the calling property's when none is given); null when none is.</summary>
+        public object GetPropertyValue([CallerMemberName] string propertyName = null)
         {
             lock (m_values)
             {

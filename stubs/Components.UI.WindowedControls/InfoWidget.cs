@@ -4,10 +4,16 @@ using System.Windows.Controls;
 namespace Components.UI.WindowedControls
 {
     /// <summary>
-    /// A plain control in place of the information marker; its callers only place it and show or
-    /// hide it.
+    /// A plain control in place of the information marker; its callers place it, show or hide it
+    /// and set its text.
     /// </summary>
     public class InfoWidget : Control
     {
+        /// <summary>The information the marker gives, shown as its tool tip.</summary>
+        public string Text
+        {
+            get { return ToolTip as string; }
+            set { ToolTip = value; }
+        }
     }
 }

@@ -13,6 +13,11 @@ namespace Processing.FileReader.Main.CLR
             SourceLocation = sourceLocation;
         }
 
+        /// <summary>The form 022's importers create by reflection (ImportConfiguration, TranscoderService); the stand-in reads nothing either way.</summary>
+        public MediaInfoReader(string sourceLocation, bool readInfoOnly) : this(sourceLocation)
+        {
+        }
+
         public string SourceLocation { get; }
 
         public override void Process()

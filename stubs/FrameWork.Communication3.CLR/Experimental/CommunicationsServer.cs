@@ -15,7 +15,20 @@ namespace FrameWork.Communication3.CLR.Experimental
 
         public CommunicationsServer(string name)
         {
+            AppName = name;
             m_server = new Server(name, this);
+        }
+
+        /// <summary>The name this listener receives under, which a peer replies to.</summary>
+        public string AppName { get; }
+
+        /// <summary>Sends the data to the named mailbox; true when it was delivered.</summary>
+        public bool Send(string data, string destination)
+        {
+            using (var xml = new Xml(data))
+            {
+                return xml.Send(destination);
+            }
         }
 
         public override void ProcessXml(Xml p_msg)

@@ -18,6 +18,12 @@ namespace Framework.UI.Localization
             return Strings.TryGetValue(key, out string text) ? text : key;
         }
 
+        /// <summary>Whether the string tables hold the key.</summary>
+        public static bool DoesStringResourceExist(string key)
+        {
+            return key != null && Strings.ContainsKey(key);
+        }
+
         /// <summary>
         /// Text written as "{Key}" is the string resource of Key; any other text (or null) comes
         /// back as it is.

@@ -18,6 +18,20 @@ namespace Processing.FileReader.Main.CLR.Base
 
         public double Framerate { get; protected set; }
 
+        public bool IsAudio { get; protected set; }
+
+        public bool IsProRes { get; protected set; }
+
+        public bool HasAlpha { get; protected set; }
+
+        public bool IsMov { get; protected set; }
+
+        public bool IsSHQ { get; protected set; }
+
+        public double Width { get; protected set; }
+
+        public double Height { get; protected set; }
+
         public bool HasError { get; protected set; }
 
         public bool MediaInfoAlreadyProcessed { get; protected set; }

@@ -37,14 +37,14 @@ namespace FrameWork.Data.WebServer.TimeCode {
     }
     
     public const int EntriesFieldNumber = 1;
-    private pbc::PopsicleList<global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type> entries_ = new pbc::PopsicleList<global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type>();
-    public scg::IList<global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type> EntriesList {
+    private pbc::PopsicleList<global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry> entries_ = new pbc::PopsicleList<global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry>();
+    public scg::IList<global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry> EntriesList {
       get { return entries_; }
     }
     public int EntriesCount {
       get { return entries_.Count; }
     }
-    public global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type GetEntries(int index) {
+    public global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry GetEntries(int index) {
       return entries_[index];
     }
     
@@ -69,7 +69,7 @@ namespace FrameWork.Data.WebServer.TimeCode {
         if (size != -1) return size;
         
         size = 0;
-        foreach (global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type element in EntriesList) {
+        foreach (global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry element in EntriesList) {
           size += pb::CodedOutputStream.ComputeMessageSize(1, element);
         }
         memoizedSerializedSize = size;
@@ -79,7 +79,7 @@ namespace FrameWork.Data.WebServer.TimeCode {
     
     public override int GetHashCode() {
       int hash = GetType().GetHashCode();
-      foreach(global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type i in entries_)
+      foreach(global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry i in entries_)
         hash ^= i.GetHashCode();
       return hash;
     }
@@ -248,7 +248,7 @@ namespace FrameWork.Data.WebServer.TimeCode {
               break;
             }
             case 10: {
-              input.ReadMessageArray(tag, field_name, result.entries_, global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type.DefaultInstance, extensionRegistry);
+              input.ReadMessageArray(tag, field_name, result.entries_, global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry.DefaultInstance, extensionRegistry);
               break;
             }
           }
@@ -258,40 +258,40 @@ namespace FrameWork.Data.WebServer.TimeCode {
       }
       
       
-      public pbc::IPopsicleList<global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type> EntriesList {
+      public pbc::IPopsicleList<global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry> EntriesList {
         get { return PrepareBuilder().entries_; }
       }
       public int EntriesCount {
         get { return result.EntriesCount; }
       }
-      public global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type GetEntries(int index) {
+      public global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry GetEntries(int index) {
         return result.GetEntries(index);
       }
-      public Builder SetEntries(int index, global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type value) {
+      public Builder SetEntries(int index, global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry value) {
         pb::ThrowHelper.ThrowIfNull(value, "value");
         PrepareBuilder();
         result.entries_[index] = value;
         return this;
       }
-      public Builder SetEntries(int index, global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type.Builder builderForValue) {
+      public Builder SetEntries(int index, global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry.Builder builderForValue) {
         pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
         PrepareBuilder();
         result.entries_[index] = builderForValue.Build();
         return this;
       }
-      public Builder AddEntries(global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type value) {
+      public Builder AddEntries(global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry value) {
         pb::ThrowHelper.ThrowIfNull(value, "value");
         PrepareBuilder();
         result.entries_.Add(value);
         return this;
       }
-      public Builder AddEntries(global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type.Builder builderForValue) {
+      public Builder AddEntries(global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry.Builder builderForValue) {
         pb::ThrowHelper.ThrowIfNull(builderForValue, "builderForValue");
         PrepareBuilder();
         result.entries_.Add(builderForValue.Build());
         return this;
       }
-      public Builder AddRangeEntries(scg::IEnumerable<global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type> values) {
+      public Builder AddRangeEntries(scg::IEnumerable<global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry> values) {
         PrepareBuilder();
         result.entries_.Add(values);
         return this;
@@ -310,30 +310,30 @@ namespace FrameWork.Data.WebServer.TimeCode {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     public static partial class Types {
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-      public sealed partial class entry_type : pb::GeneratedMessageLite<entry_type, entry_type.Builder> {
-        private entry_type() { }
-        private static readonly entry_type defaultInstance = new entry_type().MakeReadOnly();
+      public sealed partial class entry : pb::GeneratedMessageLite<entry, entry.Builder> {
+        private entry() { }
+        private static readonly entry defaultInstance = new entry().MakeReadOnly();
         private static readonly string[] _entryTypeFieldNames = new string[] { "framerate", "timecode", "timerid" };
         private static readonly uint[] _entryTypeFieldTags = new uint[] { 25, 16, 8 };
-        public static entry_type DefaultInstance {
+        public static entry DefaultInstance {
           get { return defaultInstance; }
         }
         
-        public override entry_type DefaultInstanceForType {
+        public override entry DefaultInstanceForType {
           get { return DefaultInstance; }
         }
         
-        protected override entry_type ThisMessage {
+        protected override entry ThisMessage {
           get { return this; }
         }
         
-        public const int TimeridFieldNumber = 1;
-        private bool hasTimerid;
+        public const int TimerIdFieldNumber = 1;
+        private bool hasTimerId;
         private int timerid_ = -1;
-        public bool HasTimerid {
-          get { return hasTimerid; }
+        public bool HasTimerId {
+          get { return hasTimerId; }
         }
-        public int Timerid {
+        public int TimerId {
           get { return timerid_; }
         }
         
@@ -347,13 +347,13 @@ namespace FrameWork.Data.WebServer.TimeCode {
           get { return timecode_; }
         }
         
-        public const int FramerateFieldNumber = 3;
-        private bool hasFramerate;
+        public const int FrameRateFieldNumber = 3;
+        private bool hasFrameRate;
         private double framerate_ = 0D;
-        public bool HasFramerate {
-          get { return hasFramerate; }
+        public bool HasFrameRate {
+          get { return hasFrameRate; }
         }
-        public double Framerate {
+        public double FrameRate {
           get { return framerate_; }
         }
         
@@ -366,14 +366,14 @@ namespace FrameWork.Data.WebServer.TimeCode {
         public override void WriteTo(pb::ICodedOutputStream output) {
           int size = SerializedSize;
           string[] field_names = _entryTypeFieldNames;
-          if (hasTimerid) {
-            output.WriteInt32(1, field_names[2], Timerid);
+          if (hasTimerId) {
+            output.WriteInt32(1, field_names[2], TimerId);
           }
           if (hasTimecode) {
             output.WriteInt64(2, field_names[1], Timecode);
           }
-          if (hasFramerate) {
-            output.WriteDouble(3, field_names[0], Framerate);
+          if (hasFrameRate) {
+            output.WriteDouble(3, field_names[0], FrameRate);
           }
         }
         
@@ -384,14 +384,14 @@ namespace FrameWork.Data.WebServer.TimeCode {
             if (size != -1) return size;
             
             size = 0;
-            if (hasTimerid) {
-              size += pb::CodedOutputStream.ComputeInt32Size(1, Timerid);
+            if (hasTimerId) {
+              size += pb::CodedOutputStream.ComputeInt32Size(1, TimerId);
             }
             if (hasTimecode) {
               size += pb::CodedOutputStream.ComputeInt64Size(2, Timecode);
             }
-            if (hasFramerate) {
-              size += pb::CodedOutputStream.ComputeDoubleSize(3, Framerate);
+            if (hasFrameRate) {
+              size += pb::CodedOutputStream.ComputeDoubleSize(3, FrameRate);
             }
             memoizedSerializedSize = size;
             return size;
@@ -400,70 +400,70 @@ namespace FrameWork.Data.WebServer.TimeCode {
         
         public override int GetHashCode() {
           int hash = GetType().GetHashCode();
-          if (hasTimerid) hash ^= timerid_.GetHashCode();
+          if (hasTimerId) hash ^= timerid_.GetHashCode();
           if (hasTimecode) hash ^= timecode_.GetHashCode();
-          if (hasFramerate) hash ^= framerate_.GetHashCode();
+          if (hasFrameRate) hash ^= framerate_.GetHashCode();
           return hash;
         }
         
         public override bool Equals(object obj) {
-          entry_type other = obj as entry_type;
+          entry other = obj as entry;
           if (other == null) return false;
-          if (hasTimerid != other.hasTimerid || (hasTimerid && !timerid_.Equals(other.timerid_))) return false;
+          if (hasTimerId != other.hasTimerId || (hasTimerId && !timerid_.Equals(other.timerid_))) return false;
           if (hasTimecode != other.hasTimecode || (hasTimecode && !timecode_.Equals(other.timecode_))) return false;
-          if (hasFramerate != other.hasFramerate || (hasFramerate && !framerate_.Equals(other.framerate_))) return false;
+          if (hasFrameRate != other.hasFrameRate || (hasFrameRate && !framerate_.Equals(other.framerate_))) return false;
           return true;
         }
         
         public override void PrintTo(global::System.IO.TextWriter writer) {
-          PrintField("timerid", hasTimerid, timerid_, writer);
+          PrintField("timerid", hasTimerId, timerid_, writer);
           PrintField("timecode", hasTimecode, timecode_, writer);
-          PrintField("framerate", hasFramerate, framerate_, writer);
+          PrintField("framerate", hasFrameRate, framerate_, writer);
         }
         
-        public static entry_type ParseFrom(pb::ByteString data) {
+        public static entry ParseFrom(pb::ByteString data) {
           return CreateBuilder().MergeFrom(data).BuildParsed();
         }
-        public static entry_type ParseFrom(pb::ByteString data, pb::ExtensionRegistry extensionRegistry) {
+        public static entry ParseFrom(pb::ByteString data, pb::ExtensionRegistry extensionRegistry) {
           return CreateBuilder().MergeFrom(data, extensionRegistry).BuildParsed();
         }
-        public static entry_type ParseFrom(byte[] data) {
+        public static entry ParseFrom(byte[] data) {
           return CreateBuilder().MergeFrom(data).BuildParsed();
         }
-        public static entry_type ParseFrom(byte[] data, pb::ExtensionRegistry extensionRegistry) {
+        public static entry ParseFrom(byte[] data, pb::ExtensionRegistry extensionRegistry) {
           return CreateBuilder().MergeFrom(data, extensionRegistry).BuildParsed();
         }
-        public static entry_type ParseFrom(global::System.IO.Stream input) {
+        public static entry ParseFrom(global::System.IO.Stream input) {
           return CreateBuilder().MergeFrom(input).BuildParsed();
         }
-        public static entry_type ParseFrom(global::System.IO.Stream input, pb::ExtensionRegistry extensionRegistry) {
+        public static entry ParseFrom(global::System.IO.Stream input, pb::ExtensionRegistry extensionRegistry) {
           return CreateBuilder().MergeFrom(input, extensionRegistry).BuildParsed();
         }
-        public static entry_type ParseDelimitedFrom(global::System.IO.Stream input) {
+        public static entry ParseDelimitedFrom(global::System.IO.Stream input) {
           return CreateBuilder().MergeDelimitedFrom(input).BuildParsed();
         }
-        public static entry_type ParseDelimitedFrom(global::System.IO.Stream input, pb::ExtensionRegistry extensionRegistry) {
+        public static entry ParseDelimitedFrom(global::System.IO.Stream input, pb::ExtensionRegistry extensionRegistry) {
           return CreateBuilder().MergeDelimitedFrom(input, extensionRegistry).BuildParsed();
         }
-        public static entry_type ParseFrom(pb::ICodedInputStream input) {
+        public static entry ParseFrom(pb::ICodedInputStream input) {
           return CreateBuilder().MergeFrom(input).BuildParsed();
         }
-        public static entry_type ParseFrom(pb::ICodedInputStream input, pb::ExtensionRegistry extensionRegistry) {
+        public static entry ParseFrom(pb::ICodedInputStream input, pb::ExtensionRegistry extensionRegistry) {
           return CreateBuilder().MergeFrom(input, extensionRegistry).BuildParsed();
         }
-        private entry_type MakeReadOnly() {
+        private entry MakeReadOnly() {
           return this;
         }
         
         public static Builder CreateBuilder() { return new Builder(); }
         public override Builder ToBuilder() { return CreateBuilder(this); }
         public override Builder CreateBuilderForType() { return new Builder(); }
-        public static Builder CreateBuilder(entry_type prototype) {
+        public static Builder CreateBuilder(entry prototype) {
           return new Builder(prototype);
         }
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public sealed partial class Builder : pb::GeneratedBuilderLite<entry_type, Builder> {
+        public sealed partial class Builder : pb::GeneratedBuilderLite<entry, Builder> {
           protected override Builder ThisBuilder {
             get { return this; }
           }
@@ -471,18 +471,18 @@ namespace FrameWork.Data.WebServer.TimeCode {
             result = DefaultInstance;
             resultIsReadOnly = true;
           }
-          internal Builder(entry_type cloneFrom) {
+          internal Builder(entry cloneFrom) {
             result = cloneFrom;
             resultIsReadOnly = true;
           }
           
           private bool resultIsReadOnly;
-          private entry_type result;
+          private entry result;
           
-          private entry_type PrepareBuilder() {
+          private entry PrepareBuilder() {
             if (resultIsReadOnly) {
-              entry_type original = result;
-              result = new entry_type();
+              entry original = result;
+              result = new entry();
               resultIsReadOnly = false;
               MergeFrom(original);
             }
@@ -493,7 +493,7 @@ namespace FrameWork.Data.WebServer.TimeCode {
             get { return result.IsInitialized; }
           }
           
-          protected override entry_type MessageBeingBuilt {
+          protected override entry MessageBeingBuilt {
             get { return PrepareBuilder(); }
           }
           
@@ -511,11 +511,11 @@ namespace FrameWork.Data.WebServer.TimeCode {
             }
           }
           
-          public override entry_type DefaultInstanceForType {
-            get { return global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type.DefaultInstance; }
+          public override entry DefaultInstanceForType {
+            get { return global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry.DefaultInstance; }
           }
           
-          public override entry_type BuildPartial() {
+          public override entry BuildPartial() {
             if (resultIsReadOnly) {
               return result;
             }
@@ -524,25 +524,25 @@ namespace FrameWork.Data.WebServer.TimeCode {
           }
           
           public override Builder MergeFrom(pb::IMessageLite other) {
-            if (other is entry_type) {
-              return MergeFrom((entry_type) other);
+            if (other is entry) {
+              return MergeFrom((entry) other);
             } else {
               base.MergeFrom(other);
               return this;
             }
           }
           
-          public override Builder MergeFrom(entry_type other) {
-            if (other == global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry_type.DefaultInstance) return this;
+          public override Builder MergeFrom(entry other) {
+            if (other == global::FrameWork.Data.WebServer.TimeCode.configuration.Types.entry.DefaultInstance) return this;
             PrepareBuilder();
-            if (other.HasTimerid) {
-              Timerid = other.Timerid;
+            if (other.HasTimerId) {
+              TimerId = other.TimerId;
             }
             if (other.HasTimecode) {
               Timecode = other.Timecode;
             }
-            if (other.HasFramerate) {
-              Framerate = other.Framerate;
+            if (other.HasFrameRate) {
+              FrameRate = other.FrameRate;
             }
             return this;
           }
@@ -577,7 +577,7 @@ namespace FrameWork.Data.WebServer.TimeCode {
                   break;
                 }
                 case 8: {
-                  result.hasTimerid = input.ReadInt32(ref result.timerid_);
+                  result.hasTimerId = input.ReadInt32(ref result.timerid_);
                   break;
                 }
                 case 16: {
@@ -585,7 +585,7 @@ namespace FrameWork.Data.WebServer.TimeCode {
                   break;
                 }
                 case 25: {
-                  result.hasFramerate = input.ReadDouble(ref result.framerate_);
+                  result.hasFrameRate = input.ReadDouble(ref result.framerate_);
                   break;
                 }
               }
@@ -595,22 +595,22 @@ namespace FrameWork.Data.WebServer.TimeCode {
           }
           
           
-          public bool HasTimerid {
-            get { return result.hasTimerid; }
+          public bool HasTimerId {
+            get { return result.hasTimerId; }
           }
-          public int Timerid {
-            get { return result.Timerid; }
-            set { SetTimerid(value); }
+          public int TimerId {
+            get { return result.TimerId; }
+            set { SetTimerId(value); }
           }
-          public Builder SetTimerid(int value) {
+          public Builder SetTimerId(int value) {
             PrepareBuilder();
-            result.hasTimerid = true;
+            result.hasTimerId = true;
             result.timerid_ = value;
             return this;
           }
-          public Builder ClearTimerid() {
+          public Builder ClearTimerId() {
             PrepareBuilder();
-            result.hasTimerid = false;
+            result.hasTimerId = false;
             result.timerid_ = -1;
             return this;
           }
@@ -635,27 +635,27 @@ namespace FrameWork.Data.WebServer.TimeCode {
             return this;
           }
           
-          public bool HasFramerate {
-            get { return result.hasFramerate; }
+          public bool HasFrameRate {
+            get { return result.hasFrameRate; }
           }
-          public double Framerate {
-            get { return result.Framerate; }
-            set { SetFramerate(value); }
+          public double FrameRate {
+            get { return result.FrameRate; }
+            set { SetFrameRate(value); }
           }
-          public Builder SetFramerate(double value) {
+          public Builder SetFrameRate(double value) {
             PrepareBuilder();
-            result.hasFramerate = true;
+            result.hasFrameRate = true;
             result.framerate_ = value;
             return this;
           }
-          public Builder ClearFramerate() {
+          public Builder ClearFrameRate() {
             PrepareBuilder();
-            result.hasFramerate = false;
+            result.hasFrameRate = false;
             result.framerate_ = 0D;
             return this;
           }
         }
-        static entry_type() {
+        static entry() {
           object.ReferenceEquals(global::FrameWork.Data.WebServer.TimeCode.WebServerTimeCodeConfiguration.Descriptor, null);
         }
       }

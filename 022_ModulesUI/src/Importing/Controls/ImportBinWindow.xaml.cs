@@ -476,6 +476,24 @@ namespace Modules.UI.Importing.Controls
             }
         }
 
+        private void OnAddButtonClicked(object sender, RoutedEventArgs e)
+        {
+            // The chosen files come back through OnFileBrowserChanged.
+            var controller = new XDFileBrowserController();
+            controller.FileBrowserFinished += OnFileBrowserChanged;
+            controller.OpenFileBrowser(this, SelectionMode.Multiple, Components.UI.Config.DirectoryProperties.ShortcutType.VideoClip | Components.UI.Config.DirectoryProperties.ShortcutType.Still | Components.UI.Config.DirectoryProperties.ShortcutType.AudioClip, Components.UI.Config.DirectoryProperties.ShortcutType.VideoClip);
+        }
+
+        private void OnKeyDown(object sender, KeyEventArgs e)
+        {
+            // Delete does what the Remove button does.
+            if (e.Key == Key.Delete)
+            {
+                ImportConfiguration.DeleteSelections();
+                e.Handled = true;
+            }
+        }
+
         private void OnTrimButtonClicked(object sender, RoutedEventArgs e)
         {
         }
