@@ -245,6 +245,10 @@ namespace Modules.UI
 
 			TranscoderService.Initialize();
 
+			// The launch_exe, launch_and_log_exe and clear_zennonia_temp_files shortcuts; the
+			// agent stays reachable through the handlers it attaches.
+			new LaunchExeAgent();
+
 			Switcher.Switcher.SwitcherViewModelsCreated += Switcher_SwitcherViewModelsCreated;
 
 			var prodType = Access.ProductType();

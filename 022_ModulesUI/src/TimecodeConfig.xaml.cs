@@ -152,10 +152,9 @@ namespace Modules.UI
 		public void SaveTimecode()
 		{// Saves down the session values
 			SessionHandler sh = SessionHandler.GetSessionHandler() ;
-			// TotalSeconds is a double, so a fractional time is saved with a decimal point;
-			// long.TryParse in LoadTimecode then fails and reads it back as 0.
-			sh.SetAttribute( "start_time", StartTime_field.Time.TotalSeconds.ToString(), SESSION ) ;
-			sh.SetAttribute( "end_time", EndTime_field.Time.TotalSeconds.ToString(), SESSION ) ;
+			// Whole seconds, as LoadTimecode reads them back (long.TryParse).
+			sh.SetAttribute( "start_time", ((long)StartTime_field.Time.TotalSeconds).ToString(), SESSION ) ;
+			sh.SetAttribute( "end_time", ((long)EndTime_field.Time.TotalSeconds).ToString(), SESSION ) ;
 			sh.SetAttribute( "start_time_enabled", StartTimecodeEnabled.IsChecked.Value.ToString(), SESSION ) ;
 			sh.SetAttribute( "end_time_enabled", EndTimecodeEnabled.IsChecked.Value.ToString(), SESSION ) ;
 			sh.SetAttribute( "subtract_enabled", Subtract12Checkbox.IsChecked.Value.ToString(), SESSION ) ;
