@@ -17,7 +17,10 @@ namespace Components.UI.Record
         ISO,
         MP3,
         MP4,
-        GPU
+        GPU,
+        // The switcher's and CASP recorders (022's FlexDual watches them for IsRecording).
+        SWIT,
+        CASP
     }
 
     /// <summary>

@@ -57,7 +57,11 @@ namespace Components.UI.Config
             Animation,
             Media,
             MotionBlend,
-            Url
+            Url,
+            // The FlexDual media browser's names for kinds above (022).
+            GStill = MediaBrowserStills,
+            GVideo = MediaBrowserVideoClips,
+            GAudio = MediaBrowserAudioClips
         }
 
         private static readonly ExtensionHandler ms_instance = new ExtensionHandler();

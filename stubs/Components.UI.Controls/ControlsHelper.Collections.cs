@@ -64,16 +64,32 @@ namespace Components.UI.Controls
             return dictionary != null && dictionary.TryRemove(key, out _);
         }
 
-        /// <summary>Adds the values to the end of the key's list, creating it.</summary>
-        public static void AddOrUpdateList<TKey, TValue>(this IDictionary<TKey, List<TValue>> dictionary, TKey key, IEnumerable<TValue> values)
+        /// <summary>
+        /// Adds the values to the end of the key's list, creating it; with
+        /// <paramref name="addOnlyIfAbsent"/> a value the list holds already is not added again.
+        /// </summary>
+        public static void AddOrUpdateList<TKey, TValue>(this IDictionary<TKey, List<TValue>> dictionary, TKey key, IEnumerable<TValue> values, bool addOnlyIfAbsent = false)
         {
             if (!dictionary.TryGetValue(key, out List<TValue> list) || list == null)
             {
                 list = new List<TValue>();
                 dictionary[key] = list;
             }
-            if (values != null)
-                list.AddRange(values);
+            foreach (TValue value in values ?? Enumerable.Empty<TValue>())
+            {
+                if (!addOnlyIfAbsent || !list.Contains(value))
+                    list.Add(value);
+            }
+        }
+
+        /// <summary>
+        /// The list cut, in order, into lists of <paramref name="size"/> items, the last one
+        /// shorter when the items run out (72 items by 24 give three lists).
+        /// </summary>
+        public static IEnumerable<List<T>> BuildChunks<T>(this List<T> source, int size)
+        {
+            for (int i = 0; i < source.Count; i += size)
+                yield return source.GetRange(i, Math.Min(size, source.Count - i));
         }
 
         /// <summary>

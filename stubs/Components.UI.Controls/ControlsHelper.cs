@@ -174,6 +174,86 @@ namespace Components.UI.Controls
         }
 
         /// <summary>
+        /// The text with every run of white space replaced by <paramref name="replacement"/>.
+        /// </summary>
+        public static string TrimAllWhitespace(string text, string replacement)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(text ?? string.Empty, @"\s+", replacement ?? string.Empty);
+        }
+
+        /// <summary>
+        /// The text without the characters that a Windows file name may not hold (control
+        /// characters and \ / : * ? " &lt; &gt; |).
+        /// </summary>
+        public static string RemoveInvalidFilenameCharacters(string text)
+        {
+            var kept = new StringBuilder();
+            foreach (char c in text ?? string.Empty)
+            {
+                if (c >= 32 && "\\/:*?\"<>|".IndexOf(c) < 0)
+                    kept.Append(c);
+            }
+            return kept.ToString();
+        }
+
+        /// <summary>
+        /// The text with only the first <paramref name="c"/> kept ("1.2.3" gives "1.23").
+        /// </summary>
+        public static string RemoveDuplicateChar(string text, char c)
+        {
+            int first = (text ?? string.Empty).IndexOf(c);
+            return first < 0 ? text : text.Substring(0, first + 1) + text.Substring(first + 1).Replace(c.ToString(), string.Empty);
+        }
+
+        /// <summary>
+        /// The text centred in <paramref name="width"/> characters, the odd space on the right; a
+        /// longer text stays as it is.
+        /// </summary>
+        public static string PadCenter(this string text, int width)
+        {
+            text = text ?? string.Empty;
+            return text.Length >= width ? text : text.PadLeft(text.Length + (width - text.Length) / 2).PadRight(width);
+        }
+
+        /// <summary>
+        /// The text cut, or padded with spaces on the right, to exactly <paramref name="length"/>
+        /// characters (none when the length is below 1).
+        /// </summary>
+        public static string FixedLengthWithPadding(this string text, int length)
+        {
+            text = text ?? string.Empty;
+            length = Math.Max(0, length);
+            return text.Length > length ? text.Substring(0, length) : text.PadRight(length);
+        }
+
+        /// <summary>
+        /// The enum value that the text names exactly; throws when it names none.
+        /// </summary>
+        public static T ToEnum<T>(string value) where T : struct, Enum
+        {
+            return Enum.Parse<T>(value);
+        }
+
+        /// <summary>
+        /// The enum value that the text gives, or <paramref name="defaultValue"/> when it gives none.
+        /// </summary>
+        public static T ParseWithDefault<T>(string value, T defaultValue) where T : struct, Enum
+        {
+            return Enum.TryParse(value, out T result) ? result : defaultValue;
+        }
+
+        public enum SizeUnits { Byte, KB, MB, GB, TB }
+
+        /// <summary>
+        /// The byte count in the unit (1 KB is 1024 bytes), in the format given: 4096 in KB with
+        /// "0" gives "4".
+        /// </summary>
+        public static string ToSize(this int value, SizeUnits unit, string format)
+        {
+            return (value / Math.Pow(1024, (int)unit)).ToString(format, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// The text followed by each index from 1 to count ("ptz_input1", "ptz_input2"...).
         /// </summary>
         public static System.Collections.Generic.IEnumerable<string> RepeatStringWithIndexAppended(string text, int count)

@@ -167,7 +167,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS {
             JoystickModifier = 0x40000,
             Plus             = 0x80000,
             LockRadTglBtns   = 0x100000,
-            Trans            = 0x200000
+            Trans            = 0x200000,
+            FastShuttle      = 0x400000
         }
 
         public enum HWType

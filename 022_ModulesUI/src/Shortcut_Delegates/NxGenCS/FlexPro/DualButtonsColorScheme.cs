@@ -9,6 +9,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Components.UI.Ext.Controls;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.ShortcutGenerator;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 using Components.UI.AudioMixer;
 using System.IO.Ports;
 using System.Windows;
@@ -100,7 +101,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
         public override void SetupDefaultColours()
         {
-            Win32Utilities.Utilities.FrameworkDebugOutput($"{TheIFlexCS.SurfaceID}:{"SetupDefaultColours called"}", "FlexCS");
+            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{TheIFlexCS.SurfaceID}:{"SetupDefaultColours called"}", "FlexCS");
 
             // Colour assignment only applies to the dual surface. The lock button hookup and the
             // completion event below still run for any surface type.
@@ -164,12 +165,12 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                             {
                                 if (flexdual.StripeRowBot.TheUtilDelegateMode == StripeRow.UtilDelMode.macro)
                                 {
-                                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, e.ItemChanged, isCSSelected: false);
+                                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, e.ItemChanged, forceUPdate: false);
                                     e.ItemChanged.TreatAsButton = false;
                                 }
                                 else if (flexdual.StripeRowTop.TheUtilDelegateMode == StripeRow.UtilDelMode.macro)
                                 {
-                                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, e.ItemChanged, isCSSelected: false);
+                                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, e.ItemChanged, forceUPdate: false);
                                     e.ItemChanged.TreatAsButton = false;
                                 }
 
@@ -430,7 +431,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 // colours to alternate between.
                 Blinker.StartTicker();
 
-                Win32Utilities.Utilities.FrameworkDebugOutput($"{TheIFlexCS.SurfaceID}:{"SetupDefaultColours completed"}", "FlexCS");
+                FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput($"{TheIFlexCS.SurfaceID}:{"SetupDefaultColours completed"}", "FlexCS");
             }
 
             //At the end hook up the LockBtns buttons
@@ -1061,7 +1062,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             {
                 lock (ProcessOutgoingMsgs.objLock)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnFollowPre, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnFollowPre, forceUPdate: false);
                     ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
                 }
             }
@@ -1074,7 +1075,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnSelCol = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("select_cam", StripeRow.StripeRowType.None);
                 if (btnSelCol != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnSelCol, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnSelCol, forceUPdate: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1087,7 +1088,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnTalkBack = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("talk_back", StripeRow.StripeRowType.None);
                 if (btnTalkBack != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnTalkBack, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnTalkBack, forceUPdate: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1100,7 +1101,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnTake = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("take", stripeRowType);
                 if (btnTake != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnTake, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnTake, forceUPdate: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1110,7 +1111,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
         {
             lock (ProcessOutgoingMsgs.objLock)
             {
-                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnDskTake, isCSSelected: false);
+                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnDskTake, forceUPdate: false);
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
         }
@@ -1122,7 +1123,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnAuto = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("auto", stripeRowType);
                 if (btnAuto != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnAuto, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnAuto, forceUPdate: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1132,7 +1133,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
         {
             lock (ProcessOutgoingMsgs.objLock)
             {
-                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnDskAuto, isCSSelected: false);
+                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnDskAuto, forceUPdate: false);
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
         }
@@ -1144,7 +1145,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             {
                 lock (ProcessOutgoingMsgs.objLock)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnFtb, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnFtb, forceUPdate: false);
                 }
             }
 
@@ -1169,7 +1170,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btn = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS(BtnName, StripeRow.StripeRowType.None);
                 if (btn != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1182,7 +1183,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update Trans Delegates
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.Group, "transdelegates"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1362,7 +1363,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     // lamp shows its off colour.
                     if (deselectAll)
                         btn.IsToggled = false;
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1374,7 +1375,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             {
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "joystick_mode"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1386,7 +1387,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             {
                 var btnFocus = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("focus", StripeRow.StripeRowType.None);
                 if (btnFocus != null)
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnFocus, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnFocus, forceUPdate: false);
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
         }
@@ -1397,7 +1398,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             {
                 var btnReset = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("reset", StripeRow.StripeRowType.None);
                 if (btnReset != null)
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnReset, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnReset, forceUPdate: false);
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
         }
@@ -1475,7 +1476,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                         foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "joystick_layer_delegates"))
                         {
                             ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb,
-                                btn, isCSSelected: false);
+                                btn, forceUPdate: false);
                         }
                         ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
                     }
@@ -1501,7 +1502,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
 
                         ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn,
-                            isCSSelected: false);
+                            forceUPdate: false);
                     }
                     ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
                 }
@@ -1540,7 +1541,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                             btn.ColourOff = Media_DESELECTED;
                         }
                         ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn,
-                            isCSSelected: false);
+                            forceUPdate: false);
                     }
                     ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
                 }
@@ -1554,7 +1555,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update DSK key take delegates
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.Group, "dskkey_take_delegates"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1568,7 +1569,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update DSK key auto delegates
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.Group, "dskkey_auto_delegates"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1582,7 +1583,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update TransFade
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "transfade"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1601,7 +1602,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update UtiRow
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "utirow"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1615,7 +1616,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update UtiDel
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "utility_delegates"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1629,7 +1630,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update MapUtiDel
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "mappable_utility_delegates"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1643,7 +1644,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update Joy Stick Layer Delegates
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "joystick_layer_delegates"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1656,7 +1657,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             {
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "bank_delegates", stripeRowType))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1668,7 +1669,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             {
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "ddr_delegate"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1756,7 +1757,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                         if (IsDdrFollowPreview.HasValue)
                             btnSelCol.IsToggled = IsDdrFollowPreview.Value;
 
-                        ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnSelCol, isCSSelected: false);
+                        ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnSelCol, forceUPdate: false);
                     }
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1770,7 +1771,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnAlt = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("alt", StripeRow.StripeRowType.None);
                 if (btnAlt != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnAlt, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnAlt, forceUPdate: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1783,7 +1784,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnShift = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("shift", StripeRow.StripeRowType.None);
                 if (btnShift != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnShift, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnShift, forceUPdate: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1796,7 +1797,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnReplay = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("replay", StripeRow.StripeRowType.None);
                 if (btnReplay != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnReplay, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnReplay, forceUPdate: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1809,7 +1810,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnGrab = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("grab", StripeRow.StripeRowType.None);
                 if (btnGrab != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnGrab, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnGrab, forceUPdate: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1822,7 +1823,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnRec = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("rec", StripeRow.StripeRowType.None);
                 if (btnRec != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnRec, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnRec, forceUPdate: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -2357,7 +2358,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
                     foreach (var btnDsk in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "utirow", stripe.StripeRowNum))
                     {
-                        ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnDsk, isCSSelected: false);
+                        ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnDsk, forceUPdate: false);
                     }
 
                     ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -2422,7 +2423,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnRec = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("shuttle", StripeRow.StripeRowType.None);
                 if (btnRec != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnRec, isCSSelected: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnRec, forceUPdate: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -2455,7 +2456,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
         {
             // This reads the mode of the first active switcher model and needs at least one to
             // exist. The mode text, uppercased, is part of the macro name prefix.
-            var stripe = stripeRow.GetActiveSwitcherModel().First().Mode;
+            var stripe = stripeRow.GetActiveSwitcherModel().First().Item1;
             List<ButtonCS> toPulse = new List<ButtonCS>();
 
             foreach (var macro in flexdual.GetSurfaceMacroNames.Select((x, i) => new { MacroName = x, Index = i }))
@@ -2488,7 +2489,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 utilRowBtn.ColourOn = "0xc0c0c0";
                 utilRowBtn.ColourOff = toPulse.Any(btn => btn == utilRowBtn) ? Ovaltine_Classic_Malt_DESELECTED : White_DESELECTED;
                 utilRowBtn.TreatAsButton = true;
-                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, utilRowBtn, isCSSelected: false);
+                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, utilRowBtn, forceUPdate: false);
             }
 
             ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -2529,7 +2530,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
         private void ActualLightUpBtnsWithMappableUtilDelegateMacroNames(FlexDual flexdual, StripeRow stripeRow)
         {
-            var stripe = stripeRow.GetActiveSwitcherModel().First().Mode;
+            var stripe = stripeRow.GetActiveSwitcherModel().First().Item1;
             List<ButtonCS> toPulse = new List<ButtonCS>();
 
             foreach (var macro in flexdual.GetSurfaceMacroNames.Select((x, i) => new { MacroName = x, Index = i }))
@@ -2558,7 +2559,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 utilRowBtn.ColourOn = "0xc0c0c0";
                 utilRowBtn.ColourOff = toPulse.Any(btn => btn == utilRowBtn) ? Ovaltine_Classic_Malt_DESELECTED : White_DESELECTED;
                 utilRowBtn.TreatAsButton = true;
-                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, utilRowBtn, isCSSelected: false);
+                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, utilRowBtn, forceUPdate: false);
             }
 
             ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);

@@ -11,6 +11,7 @@ using Components.UI.Switcher.Entities;
 using Components.UI.Switcher.Interfaces;
 using Framework.UI;
 using Framework.UI.Localization;
+using LocalisationHandler = Components.UI.Controls.ControlsHelper;
 using Modules.UI.Shortcut_Delegates.NxGenCS;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 using System;
@@ -626,7 +627,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                             if (variableFlex != null)
                             {
                                 // The T-bar is ignored until all switcher presets have loaded.
-                                if (Switcher.Switcher.bLoadedAllSwitcherPresetSpecial)
+                                if (Switcher.bLoadedAllSwitcherPresetSpecial)
                                 {
                                     StripeRow _stripeRow = (config_Entry.striperow == 1) ? variableFlex.StripeRowBot : variableFlex.StripeRowTop;
                                     double _curValue = analogHw.GetShortCutDoubleValue();
@@ -676,11 +677,11 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
                                     var PTZ_HW = variableFlex.SurfaceCntrlLoader.GetBtnCS("ptz", StripeRow.StripeRowType.None);
 
-                                    AnalogCS joy_right_left = variableFlex.SurfaceCntrlLoader.GetAnalogHW("joystick_right_left", StripeRow.StripeRowType.None);
+                                    Analog joy_right_left = variableFlex.SurfaceCntrlLoader.GetAnalog("joystick_right_left", StripeRow.StripeRowType.None);
 
-                                    AnalogCS joy_up_down = variableFlex.SurfaceCntrlLoader.GetAnalogHW("joystick_top_bottom", StripeRow.StripeRowType.None);
+                                    Analog joy_up_down = variableFlex.SurfaceCntrlLoader.GetAnalog("joystick_top_bottom", StripeRow.StripeRowType.None);
 
-                                    AnalogCS joy_in_out = variableFlex.SurfaceCntrlLoader.GetAnalogHW("rocker_position_z", StripeRow.StripeRowType.None);
+                                    Analog joy_in_out = variableFlex.SurfaceCntrlLoader.GetAnalog("rocker_position_z", StripeRow.StripeRowType.None);
 
                                     // A held PTZ button overrides the key and layer buttons and
                                     // replaces the whole flag set with Bkgd.
@@ -845,7 +846,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                                     // Every incoming delegate flag has to be supported by the
                                     // camera's delegates (Item4). Otherwise the joystick mode is
                                     // left unchanged.
-                                    if ((TheIflexCS.TheJoystickMode.DeconstructFlagsV(_incJrd).All(jrd => tuple.Item4.HasFlag(jrd))))
+                                    if ((_incJrd.DeconstructFlagsV().All(jrd => tuple.Item4.HasFlag(jrd))))
                                     {
                                         // Pressing the delegate that is already active (Item1)
                                         // falls back to Bkgd when the camera supports Bkgd, so a
@@ -1218,7 +1219,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                             }
                         }
                     }
-                    else if (shortcut_Map.shortcut == StripeRow.UtilDelMode.utility_delegates.ToString())
+                    else if (shortcut_Map.shortcut == "utility_delegates")
                     {
                         ButtonCS _btn = ihw as ButtonCS;
 
@@ -1343,7 +1344,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                         }
                     }
 
-                    else if (shortcut_Map.shortcut == StripeRow.UtilDelMode.mappable_utility_delegates.ToString())
+                    else if (shortcut_Map.shortcut == "mappable_utility_delegates")
                     {
                         ButtonCS btn = ihw as ButtonCS;
 
@@ -1506,7 +1507,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                                         {
                                             // Treat this differently on account of the new design
                                             TheShortcuts.TriggerShortcut(rockerShortcut.ShortcutName, rockerShortcut);
-                                            TheIflexCS.TheJoystickMode.ProcessJoystickMode(currentJdM.Item1, currentJdM.Item4);
+                                            TheIflexCS.TheJoystickMode.SetJoystickModeDelegates(currentJdM.Item1, true);
                                         }
                                     }
 

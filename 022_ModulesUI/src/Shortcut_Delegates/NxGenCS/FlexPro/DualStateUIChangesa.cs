@@ -158,7 +158,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 							{
 								if (bank == _stripeRow.BankMode)
 								{
-									if (_stripeRow.TheMappableUtil.OnOffDel == MappableUtil.OnOff.ChromaKey)
+									if (_stripeRow.TheMappableUtil.OnOffDel == MappableUtil.OnOff.ChromeKey)
 									{
 										var shtcut = $"{col.Id}_toggle_livematte";
 										Shortcuts.GetShortcuts().AttachToStateChange(shtcut, OnOnOFFChromaKeyStateChanged);
@@ -786,7 +786,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 									var isToggled2 = (bool)value;
 									if (isToggled2 != !isToggled.Value)
 									{
-										TheShortCut.SetState(choosenDelegate + "_select_saved_nonfade_transition", !isToggled.Value, force: true);
+										TheShortCut.SetState(choosenDelegate + "_select_saved_nonfade_transition", !isToggled.Value, forceUpdate: true);
 									}
 								}
 
@@ -893,7 +893,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 									var isToggled2 = (bool)value;
 									if (isToggled2 != !isToggled.Value)
 									{
-										TheShortCut.SetState(choosenDelegate + "_select_fade", !isToggled.Value, force: true);
+										TheShortCut.SetState(choosenDelegate + "_select_fade", !isToggled.Value, forceUpdate: true);
 									}
 								}
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using Components.UI.Controls;
 using static Components.UI.Controls.ControlsHelper;
 
 #nullable enable

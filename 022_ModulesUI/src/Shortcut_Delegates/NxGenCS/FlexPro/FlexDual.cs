@@ -15,6 +15,9 @@ using FrameWork.Win32Utilities;
 using Processing.Ndi;
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
@@ -32,6 +35,11 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 		#region Fields and Properties
 
 		public static bool IsReadyToSendFullResponses = false;
+
+		/// <summary>
+		/// The name that this kind of surface puts first in its macro names ("FlexDual ME1 Btn 3").
+		/// </summary>
+		public static string GetSurFaceName() => "FlexDual";
 
 		public event EventHandler<DdrMediaModeArgs> DDRMediaModeChanged;
 
@@ -907,7 +915,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 			// Blinking is turned off and the blinker stopped before all buttons are cleared, so a
 			// tick cannot light a button again after it has been cleared.
 			BtnColourScheme.ClearOutShouldBlinkOnALLButtons();
-			this.Blinker.StopTickingFoo();
+			Blinker.StopTickingFoo();
 
 			BtnColourScheme.ClearOutALLButtons();
 			this.ClearOutFocusAndIris();
@@ -957,7 +965,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 				SetJoyRockSource(previewColumn);
 			}
 
-			BtnColourScheme.UpdateMaMeJoyDel(refresh: true);
+			BtnColourScheme.UpdateMaMeJoyDel(deselectAll: true);
 
 			(this.BtnColourScheme).UpdateButtonStatesFromLayer(ShortcutGenerator.LayerSelection.None);
 
@@ -1077,7 +1085,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
 						if (IsJoyStickBtnPressed && ModifierMappings[Modifiers.JoystickBtn] == btn.Index)
 						{
-							mode |= (mode == SurfaceModes.None) ? SurfaceModes.JoystickBtn : SurfaceModes.JoystickBtn;
+							mode |= (mode == SurfaceModes.None) ? SurfaceModes.JoystickModifier : SurfaceModes.JoystickModifier;
 						}
 
 						SurfaceMode = mode;
@@ -1489,7 +1497,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 			}
 
 			// The buttons do a full refresh only when the stripe mode is None.
-			BtnColourScheme.UpdateMaMeJoyDel(refresh: StripeMode == Stripe.None);
+			BtnColourScheme.UpdateMaMeJoyDel(deselectAll: StripeMode == Stripe.None);
 
 			(this.BtnColourScheme).UpdateButtonStatesFromLayer(ShortcutGenerator.LayerSelection.None);
 		}
@@ -2513,7 +2521,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 		{
 			// First() needs at least one flag set in TheDDrDelegate, and that delegate must have a
 			// column entry. Without a matching DDR in the list, no button changes.
-			DdrData? ddrData = NxGenCS.TheTCHDLive?.LowerTabsPane?.DdrList.Find(ddrToFind => ddrToFind.SwitIndex == AbstractFlex.DDRColumnByDelegates[TheDDrDelegate.DeconstructFlags().First()].ColumnIndex);
+			DdrData? ddrData = NxGenCS.TheTCHDLive?.LowerTabsPane?.DdrList.Find(ddrToFind => ddrToFind.SwitIndex == DDRColumnByDelegates[TheDDrDelegate.DeconstructFlags().First()].ColumnIndex);
 
 			if (SurfaceCntrlLoader.ListOfButtons.Count != 0
 				&& ddrData != null)
@@ -2649,24 +2657,24 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
 			if (TheDDrDelegate.HasFlag(DDRDelegates.ddr1))
 			{
-				ddrColumn = AbstractFlex.DDRColumnByDelegates[DDRDelegates.ddr1];
+				ddrColumn = DDRColumnByDelegates[DDRDelegates.ddr1];
 
 			}
 			else if (TheDDrDelegate.HasFlag(DDRDelegates.ddr2))
 			{
-				ddrColumn = AbstractFlex.DDRColumnByDelegates[DDRDelegates.ddr2];
+				ddrColumn = DDRColumnByDelegates[DDRDelegates.ddr2];
 			}
 			else if (TheDDrDelegate.HasFlag(DDRDelegates.ddr3))
 			{
-				ddrColumn = AbstractFlex.DDRColumnByDelegates[DDRDelegates.ddr3];
+				ddrColumn = DDRColumnByDelegates[DDRDelegates.ddr3];
 			}
 			else if (TheDDrDelegate.HasFlag(DDRDelegates.ddr4))
 			{
-				ddrColumn = AbstractFlex.DDRColumnByDelegates[DDRDelegates.ddr4];
+				ddrColumn = DDRColumnByDelegates[DDRDelegates.ddr4];
 			}
 			else if (TheDDrDelegate.HasFlag(DDRDelegates.sound))
 			{
-				ddrColumn = AbstractFlex.DDRColumnByDelegates[DDRDelegates.sound];
+				ddrColumn = DDRColumnByDelegates[DDRDelegates.sound];
 			}
 
 			DdrData? ddrData = NxGenCS.TheTCHDLive.LowerTabsPane.DdrList.Find(ddrToFind => ddrToFind.SwitIndex == ddrColumn.ColumnIndex);

@@ -514,7 +514,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                         Zip(listUtilityBtnID.BuildChunks(16).ToList(), (k, v) => new { k, v }).ToDictionary(x => x.k, x => x.v);
                     // Restores the saved delegate bank per surface and stripe row number. A
                     // missing or unreadable value falls back to Bank1.
-                    if (Enum.TryParse(Config.SessionHandler.GetSessionHandler().GetAttribute($"flexdual_{iflexcs.SurfaceID}_stripeRow{flex.StripeRowBot.StripeRowNum}_dlgt_mappables"), out MappableUtil.DlgtBanks bank))
+                    if (Enum.TryParse(Components.UI.Config.SessionHandler.GetSessionHandler().GetAttribute($"flexdual_{iflexcs.SurfaceID}_stripeRow{flex.StripeRowBot.StripeRowNum}_dlgt_mappables"), out MappableUtil.DlgtBanks bank))
                         flex.StripeRowBot.TheMappableUtil.DelegateBank = bank;
                     else
                         flex.StripeRowBot.TheMappableUtil.DelegateBank = MappableUtil.DlgtBanks.Bank1;
@@ -528,7 +528,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                             flex.StripeRowBot.TheMappableUtil.MapUtiDel_ButtonPressedChanged(btns.First(btn => btn.IsToggled), true);
                     }
                     // Same restore for the top stripe row, keyed by its own stripe row number.
-                    if (Enum.TryParse(Config.SessionHandler.GetSessionHandler().GetAttribute($"flexdual_{iflexcs.SurfaceID}_stripeRow{flex.StripeRowTop.StripeRowNum}_dlgt_mappables"), out MappableUtil.DlgtBanks bank2))
+                    if (Enum.TryParse(Components.UI.Config.SessionHandler.GetSessionHandler().GetAttribute($"flexdual_{iflexcs.SurfaceID}_stripeRow{flex.StripeRowTop.StripeRowNum}_dlgt_mappables"), out MappableUtil.DlgtBanks bank2))
                         flex.StripeRowTop.TheMappableUtil.DelegateBank = bank2;
                     else
                         flex.StripeRowTop.TheMappableUtil.DelegateBank = MappableUtil.DlgtBanks.Bank1;

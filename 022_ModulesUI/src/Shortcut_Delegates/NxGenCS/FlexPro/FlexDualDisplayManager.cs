@@ -5,6 +5,7 @@ using Components.UI.Record.Models;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Entities;
 using Components.UI.VideoControls.PresetDock;
+using Preset = Components.UI.VideoControls.PresetDock.Preset;
 using Framework.UI;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 using System;
@@ -138,7 +139,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     UpdateUtilityRowAndSwitcherRows();
 
                 }
-                else if (StripeType == StripeRow.StripeRowType.Default && ((FlexDual)_iflexcs).InitedSurface)
+                else if (StripeType == StripeRow.StripeRowType.None && ((FlexDual)_iflexcs).InitedSurface)
                 {
                     UpdateUtilityRowAndSwitcherRows();
                 }
@@ -669,7 +670,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     }
                     #endregion
                     #region Single Push UtilDelModes
-                    else if (stripRow.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.Delegates)
+                    else if (stripRow.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.DisplayMappableUtilDelegate)
                     {
                         // Starts with 24 empty labels; each mapped delegate writes its display
                         // name at its key, so the keys must be 0 to 23.
@@ -938,7 +939,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 // Load the macro names as you come here
                 ControlsHelper.ForEach(Enumerable.Range(0, TotalWordBlocks), (i) => { macroPrgNames.Add(string.Empty); });
 
-                if (_iflexcs is FlexDual thisFlexPro && StripeType != StripeRow.StripeRowType.Default && curUtdel == StripeRow.UtilDelMode.macro)
+                if (_iflexcs is FlexDual thisFlexPro && StripeType != StripeRow.StripeRowType.None && curUtdel == StripeRow.UtilDelMode.macro)
                 {
                     var chosenStripe = StripeType == StripeRow.StripeRowType.Bottom ? thisFlexPro.StripeRowBot.GetActiveSwitcherModel().First() : thisFlexPro.StripeRowTop.GetActiveSwitcherModel().First();
                     var listofIndices = new List<int>();
@@ -1000,7 +1001,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 // Load the macro names as you come here
                 ControlsHelper.ForEach(Enumerable.Range(0, TotalWordBlocks), (i) => { macroPrgNames.Add(string.Empty); });
 
-                if (_iflexcs is FlexDual thisFlexPro && StripeType != StripeRow.StripeRowType.Default)
+                if (_iflexcs is FlexDual thisFlexPro && StripeType != StripeRow.StripeRowType.None)
                 {
                     foreach (var surfacemacronameandindex in thisFlexPro.GetSurfaceMacroNames.Select((x, i) => (MacroName: x, Index: i)))
                     {

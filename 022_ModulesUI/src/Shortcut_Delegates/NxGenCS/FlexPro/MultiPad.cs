@@ -8,6 +8,9 @@ using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro.FlexDual;
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -3020,7 +3023,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 {
                     // The backlight value is also stored in the session;
                     // PostMultiPurposeBtnHandler reads it back to light the matching button.
-                    _ = ProcessOutgoingMsgs.ProcessOutgoingMessage(_flexcs, ProcessOutgoingMsgs.MsgType.backlight, 0, 1d);
+                    ProcessOutgoingMsgs.ProcessOutgoingMessage(_flexcs, ProcessOutgoingMsgs.MsgType.backlight, 0, 1d);
                     SessionHandler.GetSessionHandler().SetAttribute($"flexdual_{_flexcs.SurfaceID}_lcdbacklighting", "1.0");
                 }
                 else
@@ -3028,7 +3031,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     var med = CurrentNode.MenuButtonNodes.ElementAt(1);
                     if (med != null && med.TheMenuBtn == e.ItemChanged && med.ButtonFixedMode == MultiPadMode.MED)
                     {
-                        _ = ProcessOutgoingMsgs.ProcessOutgoingMessage(_flexcs, ProcessOutgoingMsgs.MsgType.backlight, 0, 0.5);
+                        ProcessOutgoingMsgs.ProcessOutgoingMessage(_flexcs, ProcessOutgoingMsgs.MsgType.backlight, 0, 0.5);
                         SessionHandler.GetSessionHandler().SetAttribute($"flexdual_{_flexcs.SurfaceID}_lcdbacklighting", "0.50");
                     }
                     else
@@ -3036,7 +3039,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                         var high = CurrentNode.MenuButtonNodes.ElementAt(2);
                         if (high != null && high.TheMenuBtn == e.ItemChanged && high.ButtonFixedMode == MultiPadMode.HIGH)
                         {
-                            _ = ProcessOutgoingMsgs.ProcessOutgoingMessage(_flexcs, ProcessOutgoingMsgs.MsgType.backlight, 0, 0.0);
+                            ProcessOutgoingMsgs.ProcessOutgoingMessage(_flexcs, ProcessOutgoingMsgs.MsgType.backlight, 0, 0.0);
                             SessionHandler.GetSessionHandler().SetAttribute($"flexdual_{_flexcs.SurfaceID}_lcdbacklighting", "0.0");
                         }
                     }
@@ -3156,7 +3159,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     {
                         // A missing or unreadable stored backlight is replaced by 0.5, and button
                         // 2 lights.
-                        _ = ProcessOutgoingMsgs.ProcessOutgoingMessage(_flexcs, ProcessOutgoingMsgs.MsgType.backlight, 0, 0.5);
+                        ProcessOutgoingMsgs.ProcessOutgoingMessage(_flexcs, ProcessOutgoingMsgs.MsgType.backlight, 0, 0.5);
                         SessionHandler.GetSessionHandler().SetAttribute($"flexdual_{_flexcs.SurfaceID}_lcdbacklighting", "0.50");
                         //Btn2 Toggled Default
                         MultiPurposeBtn1.IsToggled = MultiPurposeBtn1.TreatAsToggleButton = false;

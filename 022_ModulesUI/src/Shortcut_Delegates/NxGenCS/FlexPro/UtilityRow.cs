@@ -1042,9 +1042,10 @@ public class UtilityRow
 	/// <summary>
 	/// Selects which stripe the composition delegate targets and toggles the follow-preview mode.
 	/// The button layout depends on the ME count: 2, 4 or 8. Buttons 7 to 23 load a comp bin on the
-	/// picked stripe.
+	/// picked stripe. Without an index (a preview change has already moved the stripe) it relights
+	/// the current stripe: 6 is past the stripe and follow-preview buttons and before the comp bins.
 	/// </summary>
-	public void SetMaMePreVizComp(int index)
+	public void SetMaMePreVizComp(int index = 6)
 	{
 		List<int> pressed = new List<int>();
 		if (_flexdual.MECount == 2)
