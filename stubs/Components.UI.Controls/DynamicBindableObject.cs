@@ -1,4 +1,5 @@
 // Replacement for Components.UI.Controls' DynamicBindableObject, written from its callers.
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -24,14 +25,26 @@ namespace Components.UI.Controls
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        /// <summary>The value stored under the name (the calling property's when none is given); null when none is.</summary>
+        /// <summary>
+        /// The value stored under the name (the calling property's when none is given). When none
+        /// is stored, the default of the property of that name: a value-typed property that was
+        /// never set reads as 0 or false (its callers cast the result), any other as null.
+        /// </summary>
         public object GetPropertyValue([CallerMemberName] string propertyName = null)
         {
             lock (m_values)
             {
-                m_values.TryGetValue(propertyName, out object value);
-                return value;
+                if (m_values.TryGetValue(propertyName, out object value))
+                {
+                    return value;
+                }
             }
+            var members = propertyName == null ? Array.Empty<System.Reflection.MemberInfo>() : GetType().GetMember(propertyName, System.Reflection.MemberTypes.Property,
+                System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var property = members.Length > 0 ? (System.Reflection.PropertyInfo)members[0] : null;
+            return property != null && property.PropertyType.IsValueType && Nullable.GetUnderlyingType(property.PropertyType) == null
+                ? Activator.CreateInstance(property.PropertyType)
+                : null;
         }
 
         /// <summary>The value stored under the name; the type's default when none is.</summary>
