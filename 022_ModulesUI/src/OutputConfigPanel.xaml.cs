@@ -281,7 +281,7 @@ namespace Modules.UI
             // the value stays the long vertical dimension.
             sessionHeight = SwitcherProperties.AspectRatioDouble < 1.0d ? SwitcherProperties.XRes : SwitcherProperties.YRes;
 
-            List<OutputConfigRow> lstConfigRows = enumOutputs.Select(i => new OutputConfigRow(rowIndex++, m_sourceList, _followSourceIndecies, _formats, _signalTypes, AudioOutputMgr, null, false, null, i, i, null)).ToList();
+            List<OutputConfigRow> lstConfigRows = enumOutputs.Select(i => new OutputConfigRow(rowIndex++, m_sourceList, _followSourceIndecies, _formats, _signalTypes, AudioOutputMgr, NetoutOutputClones?.ElementAtOrDefault(i), false, null, i, i, null)).ToList();
             OutputConfigRow row;
 
             for (int i = 0; i < NumberOfStreamings; i++)

@@ -173,6 +173,8 @@ namespace Modules.UI
             m_LowerTabPane.AudioMixer = AudioMixer;
             AudioMixer.TeeManager = m_TeeConfig.MainTeeMgr;
 
+            // The engine's network output clones, which the panel's network rows label.
+            OutputConfigPanel.NetoutOutputClones = NetoutOutputClones;
             OutputConfigPanel.AudioOutputMgr = AudioMixer;
             // The existing note says the panel keeps this reference to remember the dB offset on
             // the routing changer.
