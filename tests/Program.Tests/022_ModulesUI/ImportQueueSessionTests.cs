@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Xml.Linq;
 using Components.UI.Config;
 using Modules.UI.Importing.ViewModels;
@@ -13,27 +12,14 @@ namespace Program.Tests.ModulesUI
     /// each back with ImportItem.Create. (ImportConfiguration itself starts with WPF's dispatcher,
     /// so the items are taken through that path here.)
     /// </summary>
-    public class ImportQueueSessionTests : IDisposable
+    public class ImportQueueSessionTests
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "p022_" + Guid.NewGuid().ToString("N"));
-
-        public ImportQueueSessionTests()
-        {
-            Directory.CreateDirectory(_dir);
-            SessionHandler.GetSessionHandler().InitSessionHandler(_dir);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_dir, true);
-        }
-
         [Fact]
         public void AQueuedClipComesBackFromTheSessionWithItsTrim()
         {
             var item = new ImportItem(Guid.Empty)
             {
-                FileLocation = Path.Combine(_dir, "clip.mov"),
+                FileLocation = "clip.mov",
                 Title = "Opening",
                 FrameWidth = 1920,
                 FrameHeight = 1080,
