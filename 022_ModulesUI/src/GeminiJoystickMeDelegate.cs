@@ -182,7 +182,7 @@ namespace Modules.UI
                 if (canPreCounter && this.SelectedPrefixes.Contains("follow"))
                 {
                     
-                    stateObject = Shortcuts.ms_shortcuts.GetState("main_b_row_named_input");
+                    stateObject = ms_shortcuts.GetState("main_b_row_named_input");
                     string mainPrevValue = stateObject as string;
                     if (mainPrevValue != null)
                     {
@@ -200,13 +200,13 @@ namespace Modules.UI
                             if (delSelectedInPrevIndex != -1)
                             {
                                 long delegateToSelect = (long) Math.Pow(2, delSelectedInPrevIndex);
-                                Shortcuts.ms_shortcuts.TriggerShortcut(GetDeleFlaggedSelectShortcut(), delegateToSelect);
+                                ms_shortcuts.TriggerShortcut(GetDeleFlaggedSelectShortcut(), delegateToSelect);
                             }
                         }
                         else
                         {
                             // A preview input outside v1 to v8 clears the flagged selection.
-                            Shortcuts.ms_shortcuts.SetState(GetDeleFlaggedSelectShortcut(), 0);
+                            ms_shortcuts.SetState(GetDeleFlaggedSelectShortcut(), 0);
 
 
                         }

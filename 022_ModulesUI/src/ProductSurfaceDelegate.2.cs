@@ -632,7 +632,7 @@ namespace Modules.UI
                     NameChanged.Invoke(sender, args);
                 });
             });
-            _cS.ModifierKeyChanged += abt;
+            _cS.ModifierKeyChanged += ChooseEventHandler;
             // The global bank is set to 1 before GeminiDisplay runs, so the first display pass
             // uses bank 1.
             m_shortKuts.SetState("switcher_surface_bank", 1);

@@ -382,7 +382,7 @@ namespace Modules.UI
                 // The switcher is told about the Gemini after a short delay and on a thread-pool
                 // continuation rather than the caller's thread. Any exception from GeminiConnect
                 // stays inside the discarded task.
-                _ = Task.Delay(999).ContinueWith(_ => Switcher.GeminiConnect(Switcher.GeminiEventArgs.Geminis.Gemini));
+                _ = Task.Delay(999).ContinueWith(_ => Switcher.GeminiConnect(GeminiEventArgs.Geminis.Connected));
             }
         }
 
@@ -464,7 +464,7 @@ namespace Modules.UI
             if (!_connectedSurfaces.Contains(_gemini) && surfaceName.Contains(_gemini))
             {
                 GeminiConnected = false;
-                Switcher.GeminiConnect(Switcher.GeminiEventArgs.Geminis.None);
+                Switcher.GeminiConnect(GeminiEventArgs.Geminis.None);
             }
         }
         private void OnSurfaceConnected(object sender, ShortcutEventArgs e)

@@ -50,7 +50,35 @@ namespace Modules.UI
                 ProcessIrisModeChange(_gjmd, true);
             }
         }
-        private GeminiJoystickModeDelegate _gjmd = new GeminiJoystickModeDelegate();
+        private GeminiJoystickModeDelegate _gjmd;
+
+        /// <summary>
+        /// The PTZ delegate "ptzs" (no index, no mode delegate) or "ptz1"/"ptz2", tied to the mode
+        /// delegate of the Gemini joystick of the same number. Focus steps are sent from a
+        /// background thread every MillisecondsBetweenUpdates until the module exits.
+        /// </summary>
+        public PtzDelegate(string prefix, int? index, GeminiJoystickModeDelegate modeDelegate)
+            : base(prefix + index, prefix + index + PTZsShortcutSelect)
+        {
+            Prefix = prefix;
+            _pTzIndex = index;
+            _gjmd = modeDelegate;
+            _CachedPtzAxisValues = new Dictionary<string, double>();
+            if (_gjmd != null)
+            {
+                _gjmd.SelectionChanged += gjmd_SelectionChanged;
+                _cS.ModifierKeyChanged += _cS_ModifierKeyChanged;
+            }
+            SessionHandler.GetSessionHandler().SaveForExit += OnTCHDExit;
+
+            _ThrottleResetEvent = new AutoResetEvent(false);
+            _ThrottleTimer = new System.Timers.Timer(MillisecondsBetweenUpdates);
+            _ThrottleTimer.Elapsed += ProcessTimer;
+            _ThrottleTimer.Start();
+            new Thread(UpdateDeltasThreadProc) { Name = "UI.PtzDelegateThread", IsBackground = true }.Start();
+
+            Init();
+        }
         private void gjmd_SelectionChanged(object sender, DelegateSelectionChangedArgs e)
         {
             var deleg = sender as Delegate;

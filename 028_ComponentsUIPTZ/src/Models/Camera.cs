@@ -64,6 +64,12 @@ namespace Components.UI.PTZ.Models
 			get { return !_preventPTZCommands && Protocol != null; }
 		}
 
+		/// <summary>An NDI camera: the NDI protocol or an NDI connection (as GlobalId tells them).</summary>
+		public bool NDI
+		{
+			get { return _protocolId == NDI_PROTOCOL_ID || (_connection != null && _connection.Type == connection_type_enum.connection_ndi); }
+		}
+
 		private string _protocolId = string.Empty;
 		private Connection _connection;
 		private bool _enabled;

@@ -44,6 +44,12 @@ namespace Components.UI.Switcher.Entities
 
         public static int MaxLivesetSources => Number("max_liveset_sources", 4);
 
+        /// <summary>Whether each strip of a Gemini panel keeps its own bank (else one bank for all).</summary>
+        public static bool GeminiIndividualStripSupport => Feature("gemini_individual_strip", false);
+
+        /// <summary>The video players are the switcher's DDR columns.</summary>
+        public static int NumOfVideoDDRs => Switcher.TheColumnList.Count(column => column.Type == ColumnType.DDR);
+
         /// <summary>The frame buffers are the switcher's frame-buffer columns.</summary>
         public static int TotalFrmBfrs => Switcher.TheColumnList.Count(column => column.Type == ColumnType.FrameBuffer);
 

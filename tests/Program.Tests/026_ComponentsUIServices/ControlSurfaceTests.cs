@@ -24,7 +24,7 @@ namespace Program.Tests.ComponentsUIServices
         {
             var surface = (ControlSurface)RuntimeHelpers.GetUninitializedObject(typeof(ControlSurface));
             var events = new List<(string, bool)>();
-            surface.ModifierKeyChanged += (sender, e) => events.Add((e.ModifierKey, e.IsOn));
+            surface.ModifierKeyChanged += (sender, e) => events.Add((e.ModifierKey, e.NewValue));
 
             Report(surface, "shift", "TRUE");
             Assert.True(surface.Shift);

@@ -69,8 +69,8 @@ namespace Modules.UI.Shortcut_Delegates.Gemini
 
         private void Switcher_GeminiChanged(object sender, GeminiEventArgs e)
         {
-            // Only Gemini_1 counts as connected; any other reported switcher clears the flag.
-            this._geminiConnected = e.GeminiConnected == GeminiEventArgs.Geminis.Gemini_1;
+            // Connected sets the flag; None clears it.
+            this._geminiConnected = e.GeminiConnected == GeminiEventArgs.Geminis.Connected;
         }
 
         private void PrepareTheTables()

@@ -10,11 +10,11 @@ namespace Components.UI.Services.Interfaces.Services
         public ModifierKeyChangedEventArgs(string modifierKey, bool isOn)
         {
             ModifierKey = modifierKey;
-            IsOn = isOn;
+            NewValue = isOn;
         }
 
         public string ModifierKey { get; private set; }
 
-        public bool IsOn { get; private set; }
+        public bool NewValue { get; private set; }
     }
 }
