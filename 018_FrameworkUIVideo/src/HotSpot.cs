@@ -21,7 +21,46 @@ namespace Framework.UI.Video
 		/// <summary>Raised when IsEnabled changes.</summary>
 		public event EventHandler EnabledChanged;
 
+		// The macros run when the spot is seen (on) and when it is lost (off), as 022's switcher
+		// events server reports it.
+		private readonly Events.HotspotsEventTrigger m_OnEventTrigger = new Events.HotspotsEventTrigger();
+		private readonly Events.HotspotsEventTrigger m_OffEventTrigger = new Events.HotspotsEventTrigger();
+
 		public HotSpot(RootViewModel owner, ViewModel parent) : base(owner, parent) { }
+
+		/// <summary>The macro of the on event: its id, or "[none]" (which clears it).</summary>
+		public string SelectedOnEvent
+		{
+			get { return m_OnEventTrigger.ID == Guid.Empty ? "[none]" : m_OnEventTrigger.ID.ToString(); }
+			set
+			{
+				m_OnEventTrigger.ID = string.IsNullOrEmpty(value) || string.Compare(value, "[none]", true) == 0 ? Guid.Empty : new Guid(value);
+				NotifyPropertyChanged(nameof(SelectedOnEvent));
+			}
+		}
+
+		/// <summary>The macro of the off event: its id, or "[none]" (which clears it).</summary>
+		public string SelectedOffEvent
+		{
+			get { return m_OffEventTrigger.ID == Guid.Empty ? "[none]" : m_OffEventTrigger.ID.ToString(); }
+			set
+			{
+				m_OffEventTrigger.ID = string.IsNullOrEmpty(value) || string.Compare(value, "[none]", true) == 0 ? Guid.Empty : new Guid(value);
+				NotifyPropertyChanged(nameof(SelectedOffEvent));
+			}
+		}
+
+		/// <summary>Runs the on event's macro; false when none ran.</summary>
+		public bool TriggerOnEvent()
+		{
+			return m_OnEventTrigger.Execute();
+		}
+
+		/// <summary>Runs the off event's macro; false when none ran.</summary>
+		public bool TriggerOffEvent()
+		{
+			return m_OffEventTrigger.Execute();
+		}
 
 		#region multiplexer properties
 

@@ -285,11 +285,11 @@ namespace Modules.UI
                     foreach (TransitionDelegate transdelegate in _TransitionDelegatesOnMes)
                     {
                         if (!SelectedOptions.Select(opt => opt.Prefix).Contains(transdelegate.Prefix))
-                            transdelegate.ProcessTbarChangedWithoutMe(newTbarValue, send_tbar: false);
+                            transdelegate.ProcessTbarChangedWithoutMe(newTbarValue, false);
                     }
 
                     if (!SelectedOptions.Select(opt => opt.Prefix).Contains(TransitionDelegateOnMain.Prefix))
-                        TransitionDelegateOnMain.ProcessTbarChangedWithoutMe(newTbarValue, send_tbar: false);
+                        TransitionDelegateOnMain.ProcessTbarChangedWithoutMe(newTbarValue, false);
                 }
             }
 
@@ -321,8 +321,7 @@ namespace Modules.UI
                                     var dskEvent = e.Clone();
                                     dskEvent.ShortcutName = dskShortcut;
                                     dskEvent.CreatedByDelegate = true;
-                                    ms_shortcuts.TriggerShortcut(dskShortcut, dskEvent, ShortcutProcessing.Special,
-                                        broadcast: false);
+                                    ms_shortcuts.TriggerShortcut(dskShortcut, dskEvent, ShortcutProcessing.Special);
                                 }
                             }
                         }
@@ -331,8 +330,7 @@ namespace Modules.UI
                             var newEvent = e.Clone();
                             newEvent.ShortcutName = newShortcut;
                             newEvent.CreatedByDelegate = true;
-                            ms_shortcuts.TriggerShortcut(newShortcut, newEvent, ShortcutProcessing.Special,
-                                broadcast: false);
+                            ms_shortcuts.TriggerShortcut(newShortcut, newEvent, ShortcutProcessing.Special);
                         }
                     }
                 }
@@ -346,8 +344,7 @@ namespace Modules.UI
                         var newEvent = e.Clone();
                         newEvent.ShortcutName = newShortcut;
                         newEvent.CreatedByDelegate = true;
-                        ms_shortcuts.TriggerShortcut(newShortcut, newEvent, ShortcutProcessing.Special,
-                            broadcast: false);
+                        ms_shortcuts.TriggerShortcut(newShortcut, newEvent, ShortcutProcessing.Special);
                     }
                 }
             }

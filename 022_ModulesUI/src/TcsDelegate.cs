@@ -244,7 +244,7 @@ namespace Modules.UI
 			{
 				if (e.Value is string text2)
 				{
-					DelegateOption[] selectedOptions = base.SelectedOptions;
+					DelegateOption[] selectedOptions = base.SelectedOptions.ToArray();
 					foreach (DelegateOption delegateOption in selectedOptions)
 					{
 						string text3 = delegateOption.Prefix;
@@ -350,7 +350,7 @@ namespace Modules.UI
 			{
 				return;
 			}
-			DelegateOption[] selectedOptions = base.SelectedOptions;
+			DelegateOption[] selectedOptions = base.SelectedOptions.ToArray();
 			foreach (DelegateOption delegateOption in selectedOptions)
 			{
 				// Audio has no A/B rows, so it is skipped here.
@@ -400,7 +400,7 @@ namespace Modules.UI
 
 		private void PerformDelegateAction(ShortcutEventArgs e, string prefix)
 		{
-			DelegateOption[] selectedOptions = base.SelectedOptions;
+			DelegateOption[] selectedOptions = base.SelectedOptions.ToArray();
 			foreach (DelegateOption delegateOption in selectedOptions)
 			{
 				// Only the first "tcs" is replaced, so "tcs_take" becomes "v1_take" for option v1
@@ -458,7 +458,7 @@ namespace Modules.UI
 					num += (int)Math.Pow(2.0, num2);
 				}
 			}
-			DelegateOption[] selectedOptions = base.SelectedOptions;
+			DelegateOption[] selectedOptions = base.SelectedOptions.ToArray();
 			foreach (DelegateOption delegateOption in selectedOptions)
 			{
 				if (key.Equals(delegateOption.Prefix))
@@ -503,7 +503,7 @@ namespace Modules.UI
 			{
 				if (VUMeterToCntrlSurf != null)
 				{
-					VUMeterToCntrlSurf.StartVUTicking("master", "tcs_a_vu_meter", "tcs_b_vu_meter", 16, onlyDesignatedMeter: true);
+					VUMeterToCntrlSurf.StartVUTicking("master", "tcs_a_vu_meter", "tcs_b_vu_meter", 16, true);
 				}
 				if (Components.UI.Switcher.Switcher.bLoadedAllSwitcherPreset)
 				{

@@ -927,6 +927,24 @@ namespace Components.UI.Switcher
         public List<bool> ListOfDelegates { get; private set; }
 
         public bool BkgdDelegated => IsDelegatedInPane(0);
+
+        /// <summary>
+        /// Whether the background is in gardadex mode (022's virtual input delegate takes it out
+        /// of it before a T-bar move); nothing in this build puts it there.
+        /// </summary>
+        public bool IsInGardadexMode { get; private set; }
+
+        /// <summary>Puts the delegates in gardadex mode (true) or in regular mode (false).</summary>
+        public void PrepareDelegatesInRegularModeAndGardadexMode(bool gardadexMode)
+        {
+            IsInGardadexMode = gardadexMode;
+        }
+
+        /// <summary>Leaves gardadex mode for the take off.</summary>
+        public void SetGardadexModeForTakingOFF()
+        {
+            IsInGardadexMode = false;
+        }
         public bool Dsk1Delegated => IsDelegatedInPane(1);
         public bool Dsk2Delegated => IsDelegatedInPane(2);
         public bool Dsk3Delegated => IsDelegatedInPane(3);

@@ -22,6 +22,9 @@ namespace Components.UI.Switcher
         /// <summary>The pane's layer name (main, v1...).</summary>
         eLayerPrefix SwitcherName { get; }
 
+        /// <summary>The prefix of the pane's shortcuts (022's T-bar handler names them with it).</summary>
+        string ShortcutPrefix { get; }
+
         /// <summary>Moves the T-bars of the layers to the values (0 to 1).</summary>
         void SetTBar(params KeyValuePair<string, double>[] plist);
 

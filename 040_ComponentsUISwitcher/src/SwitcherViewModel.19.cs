@@ -133,7 +133,7 @@ namespace Components.UI.Switcher
             shortCuts.SetState(sb.ToString(), true, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss:fff"), true);
         }
 
-        public enum GetDSKStateFrom { Switcher, UpateWebPage, XML_NODES }
+        public enum GetDSKStateFrom { Switcher, UpateWebPage, XML_NODES, Savedstate }
 
         public enum LoadSwitcherXml
         {

@@ -156,7 +156,7 @@ namespace Components.UI.Controls
         /// The number that the digits at the end of the text make ("dsk12" gives 12); 0 when it
         /// ends in none.
         /// </summary>
-        public static int ExtractNumberAtEnd(string text)
+        public static int ExtractNumberAtEnd(this string text)
         {
             int start = (text ?? string.Empty).Length;
             while (start > 0 && char.IsDigit(text[start - 1]))
@@ -216,6 +216,20 @@ namespace Components.UI.Controls
         }
 
         /// <summary>
+        /// The text in pieces of <paramref name="chunkSize"/> characters, in order; the last
+        /// piece is shorter unless <paramref name="padLast"/> pads it with spaces.
+        /// </summary>
+        public static System.Collections.Generic.IEnumerable<string> SplitIntoChunks(this string text, int chunkSize, bool padLast)
+        {
+            text = text ?? string.Empty;
+            for (int start = 0; chunkSize > 0 && start < text.Length; start += chunkSize)
+            {
+                string chunk = text.Substring(start, Math.Min(chunkSize, text.Length - start));
+                yield return padLast ? chunk.PadRight(chunkSize) : chunk;
+            }
+        }
+
+        /// <summary>
         /// The text cut, or padded with spaces on the right, to exactly <paramref name="length"/>
         /// characters (none when the length is below 1).
         /// </summary>
@@ -243,6 +257,12 @@ namespace Components.UI.Controls
         }
 
         public enum SizeUnits { Byte, KB, MB, GB, TB }
+
+        /// <summary>A time never set: the default DateTime.</summary>
+        public static bool IsEmpty(this DateTime value)
+        {
+            return value == default(DateTime);
+        }
 
         /// <summary>
         /// The byte count in the unit (1 KB is 1024 bytes), in the format given: 4096 in KB with

@@ -7,11 +7,14 @@ namespace Components.UI.Controls
     public static class DictionaryExtensions
     {
         /// <summary>
-        /// Adds the key, or replaces its value when it is already there.
+        /// Adds the key, or replaces its value when it is already there; true when the key was new
+        /// or its value changed.
         /// </summary>
-        public static void AddOrUpdate<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue value)
+        public static bool AddOrUpdate<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue value)
         {
+            bool changed = !dictionary.TryGetValue(key, out TValue old) || !EqualityComparer<TValue>.Default.Equals(old, value);
             dictionary[key] = value;
+            return changed;
         }
 
         /// <summary>

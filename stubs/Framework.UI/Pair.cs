@@ -11,6 +11,11 @@ namespace Framework.UI
         public TFirst First { get; set; }
         public TSecond Second { get; set; }
 
+        /// <summary>Both values unset, for an initializer that sets them.</summary>
+        public Pair()
+        {
+        }
+
         public Pair(TFirst first, TSecond second)
         {
             First = first;

@@ -121,5 +121,17 @@ namespace ZennoNia
         public static void send_destroy(IntPtr p_instance)
         {
         }
+
+        /// <summary>No receiver sends metadata back: waits the timeout and gives no frame.</summary>
+        public static frame_type_e send_capture(IntPtr p_instance, ref metadata_frame_t p_metadata, uint timeout_in_ms)
+        {
+            System.Threading.Thread.Sleep((int)timeout_in_ms);
+            return frame_type_e.frame_type_none;
+        }
+
+        /// <summary>Sends nothing: the frame is dropped.</summary>
+        public static void send_send_metadata(IntPtr p_instance, ref metadata_frame_t p_metadata)
+        {
+        }
     }
 }

@@ -20,6 +20,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             Int,
             String,
             Boolean,
+            // A shortcut triggered with no value.
+            Void,
         }
 
         /// <summary>

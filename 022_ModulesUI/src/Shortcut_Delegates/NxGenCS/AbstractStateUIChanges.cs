@@ -7,6 +7,7 @@ using Components.UI.VideoControls;
 using Framework.UI;
 using FrameWork.Win32Utilities;
 
+using Components.UI.Controls;
 using Ext = Components.UI.Controls.ControlsHelper;
 using Switcher = Components.UI.Switcher.Switcher;
 

@@ -342,7 +342,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                     SetStripeButtonStates();
                     // First() throws when no switcher model is active. Default mode therefore
                     // assumes at least one active stripe.
-                    var svm = TheIFlexCS.GetActiveSwitcherModel().First();
+                    (Stripe s, SwitcherViewModel svm) svm = TheIFlexCS.GetActiveSwitcherModel().First();
                     if(nxGenCSM.LayerModePerStripe[svm.s] == NxGenCS.Layers.c)
                     {
                         UpdatePrvRowForStripe();
@@ -1047,7 +1047,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 {
                     if (TheIFlexCS is NxGenCS nxGenCSM)
                     {
-                        var svm = TheIFlexCS.GetActiveSwitcherModel().First();
+                        (Stripe s, SwitcherViewModel svm) svm = TheIFlexCS.GetActiveSwitcherModel().First();
                         // The layer buttons depend on the stripe's source count. With 2 sources
                         // only btn16 shows layer ab. With 3 sources btn15 shows ab and btn16 shows
                         // c. With 4 sources btn15 shows ab and btn16 shows cd.
@@ -1200,7 +1200,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                         // First() needs an active switcher model whenever a numbered stripe or
                         // BLACK flag is set. A layer value other than ab, c or cd leaves both
                         // colours empty.
-                        var svm = TheIFlexCS.GetActiveSwitcherModel().First();
+                        (Stripe s, SwitcherViewModel svm) svm = TheIFlexCS.GetActiveSwitcherModel().First();
                         if (TheIFlexCS is NxGenCS nxGenCSM)
                         {
                             if (nxGenCSM.LayerModePerStripe[svm.s] == NxGenCS.Layers.ab)
@@ -1269,7 +1269,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                        TheIFlexCS.StripeMode.HasFlag(Stripe.BLACK)
                        )
                     {
-                        var svm = TheIFlexCS.GetActiveSwitcherModel().First();
+                        (Stripe s, SwitcherViewModel svm) svm = TheIFlexCS.GetActiveSwitcherModel().First();
                         if (TheIFlexCS is NxGenCS nxGenCSM)
                         {
                             if (nxGenCSM.LayerModePerStripe[svm.s] == NxGenCS.Layers.ab)

@@ -2,6 +2,7 @@ using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces.Constants;
 using System.Collections.Generic;
 using static Modules.UI.Shortcut_Delegates.NxGenCS.AbstractButtonMappings;
+using static Modules.UI.Shortcut_Delegates.NxGenCS.NxGenCS;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {

@@ -9,6 +9,7 @@ using Components.UI.Controls.Utilities;
 using FrameWork.Win32Utilities;
 using Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro;
 using ZennoNia;
+using ZennoNia.NDI;
 
 namespace Modules.UI.Shortcut_Delegates.NxGenCS
 {

@@ -65,6 +65,16 @@ public class ProcessOutgoingMsgs : IDisposable
         closefile
 
     }
+
+    /// <summary>
+    /// The surface's LED indexes of the camera toggles: LED 0 auto focus, LED 1 auto iris (as
+    /// StateUIChanges writes them).
+    /// </summary>
+    public enum SurfaceLComponentIDMap
+    {
+        AF = 0,
+        AI = 1
+    }
     #endregion
 
     #region Fields
@@ -779,7 +789,7 @@ public class ProcessOutgoingMsgs : IDisposable
     }
 
     //Build Processout Going Message for misc output (lcd, vu and led) - where T : int
-    internal static void BuildProcessOutgoingMessage<T>(IProcessMessages iflexcs, MsgType type, int index, T value)
+    internal static void BuildProcessOutgoingMessage<T>(IProcessMessages iflexcs, MsgType type, int index, T value = default)
     {
         if (type == MsgType.lcd)
         {
@@ -1094,7 +1104,7 @@ public class ProcessOutgoingMsgs : IDisposable
                 // queued costs nothing on the link.
                 if (metaSurfaceMsg is not null && metaSurfaceMsg.HasElements)
                 {
-                    _ndiSurCon.SendMetaData((IFlexCS)iflexcs, metaSurfaceMsg!, isBatchComplete: false, DebugOut: DebugOut);
+                    _ndiSurCon.SendMetaData((IFlexCS)iflexcs, metaSurfaceMsg!, IgnoreIsConnected: false, DebugOut: DebugOut);
                     iflexcs.ClearExpandingEtherSurfaceXML();
                 }
             }

@@ -218,7 +218,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         /// Unknown ids yield (None, PosScale, PosScale, None). Callers treat Item4 == None as "no
         /// setting".
         /// </summary>
-        internal (JoystickRockerDelegates, Mode, Mode, JoystickRockerDelegates) GetJoystickDelegateAndMode(string id)
+        internal (JoystickRockerDelegates Del, Mode, Mode, JoystickRockerDelegates BackGroundDelegateValue) GetJoystickDelegateAndMode(string id)
         {
             var data = _currentJoystickSetting.TryGetValue(id, out var retVal)
                 ? retVal

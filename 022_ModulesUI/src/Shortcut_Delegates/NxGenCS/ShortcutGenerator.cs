@@ -23,6 +23,7 @@ using Modules.UI.Shortcut_Delegates.NxGenCS;
 using Framework.UI;
 using Framework.UI.Localization;
 using System.Diagnostics;
+using Components.UI.Record;
 using Components.UI.Record.Models;
 using Modules.UI.OutputConfig;
 using Components.UI.Controls.Utilities;
@@ -1445,7 +1446,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         private void SetSelectSrcMain(JoystickMode.JoystickRockerDelegates jrd = JoystickMode.JoystickRockerDelegates.Dsk1)
         {
             _nxGenCS.IsSelectCamSetToMain = true;
-            _nxGenCS.TheStateUIChanges.OnFollowPreviewCHanged();
+            _nxGenCS.TheStateUIChanges.OnFollowPreviewCHanged(false);
             _nxGenCS.TheJoystickMode.SetJoystickModeDelegates(jrd, true);
             _nxGenCS.TheJoyRockerShortcutGenerator.SetSource("main", false);
             _nxGenCS.TheStateUIChanges.SetSelectCamBtnBlink(true);

@@ -8,7 +8,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS {
             // One lock covers every surface, so events from different hardware are dispatched one
             // at a time, in order.
             lock(_lockObject){
-                NxGenCS.IParent eqSurf = ihw.Owner;
+                IFlexCS eqSurf = ihw.Owner;
                 int index = ihw.Index;
                 NxGenCS.HWType hWType = ihw.HWMode;
                 NxGenCS.SurfaceModes surfaceModes = iShortCutProc.SurfaceMode;

@@ -1166,7 +1166,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 
             var SwitchersToProcess = new List<(eAllSwitcherSources eASS, eSwitcherSources src, int columnindex)>();
 
-            foreach (var switcherViewModel in TheFlex.GetActiveSwitcherModel())
+            foreach ((Stripe stripe, SwitcherViewModel SwitModel) switcherViewModel in TheFlex.GetActiveSwitcherModel())
             {
                 foreach (var HashPerMe in Components.UI.Switcher.ProcessSourceChanges.LayerAndKeySourcesPerMEs[switcherViewModel.stripe])
                 {

@@ -508,7 +508,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 }
 
                 var stValue = dTBarValueSign.Value;
-                if (IsNOTNullOrEmptyOrEmptySpace(stValue))
+                if (stValue.IsNOTNullOrEmptyOrEmptySpace())
                 {
                     double value = Convert.ToDouble(stValue.Split(',')[0]);
 
@@ -666,7 +666,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             // The delegate is looked up again when it is empty or belongs to another switcher's
             // prefix. _switcherViewModel is dereferenced here even when it is null and the
             // delegate is empty.
-            if (string.IsNullOrEmpty(this.TransDelegate) || _switcherViewModel is not null && FastNotEquals(_switcherViewModel.ShortcutPrefix, TransDelegate.Split("|")[0].Split("_")[0]))
+            if (string.IsNullOrEmpty(this.TransDelegate) || _switcherViewModel is not null && _switcherViewModel.ShortcutPrefix.FastNotEquals(TransDelegate.Split("|")[0].Split("_")[0]))
             {
                 StringBuilder sb = new StringBuilder(_switcherViewModel.ShortcutPrefix).Append("_delegate");
                 if (_shortCuts.GetState(sb.ToString()) is string transDelegate)
@@ -697,7 +697,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             one_fifteenth = 1d / 15d;
             // The deferred action clears the active source and recomputes the LEDs off the current
             // dispatcher. It is shared by fader moves and by UI grab release.
-            _deferTbarState = new(_ => { TBarActiveSource = TbarActiveSource.None; FlexTbarChanged(false); }, priority: DispatcherPriority.Normal, processInCurrentDispatcher: false);
+            _deferTbarState = new(_ => { TBarActiveSource = TbarActiveSource.None; FlexTbarChanged(false); }, priority: DispatcherPriority.Normal, false);
 
             _shortCuts = Shortcuts.GetShortcuts();
 
@@ -882,7 +882,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                                 if (_shortCuts.GetState(_switcherViewModel.ShortcutPrefix + _iflexcs.BackgroundValue) is double data)
                                 {
                                     tbar_value = data;
-                                    double direction = _switcherViewModel.TheSwitcherPaneData.IncSimInpData.TBarDirections[_switcherViewModel.eDSK_BGKD];
+                                    double direction = (double)_switcherViewModel.TheSwitcherPaneData.IncSimInpData.TBarDirections[_switcherViewModel.eDSK_BGKD].Value;
                                     UIActiveTBarValue = tbar_value;
                                     ActiveDsk = Dsks.none;
                                 }
@@ -892,7 +892,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                                 if (_shortCuts.GetState(_switcherViewModel.ShortcutPrefix + _iflexcs.Dsk1Value) is double data)
                                 {
                                     tbar_value = data;
-                                    double direction = _switcherViewModel.TheSwitcherPaneData.IncSimInpData.TBarDirections[_switcherViewModel.eDSK_DSK1];
+                                    double direction = (double)_switcherViewModel.TheSwitcherPaneData.IncSimInpData.TBarDirections[_switcherViewModel.eDSK_DSK1].Value;
                                     UIActiveTBarValue = tbar_value;
                                     ActiveDsk = Dsks.dsk1;
                                 }
@@ -902,7 +902,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                                 if (_shortCuts.GetState(_switcherViewModel.ShortcutPrefix + _iflexcs.Dsk2Value) is double data)
                                 {
                                     tbar_value = data;
-                                    double direction = _switcherViewModel.TheSwitcherPaneData.IncSimInpData.TBarDirections[_switcherViewModel.eDSK_DSK2];
+                                    double direction = (double)_switcherViewModel.TheSwitcherPaneData.IncSimInpData.TBarDirections[_switcherViewModel.eDSK_DSK2].Value;
                                     UIActiveTBarValue = tbar_value;
                                     ActiveDsk = Dsks.dsk2;
                                 }
@@ -912,7 +912,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                                 if (_shortCuts.GetState(_switcherViewModel.ShortcutPrefix + _iflexcs.Dsk3Value) is double data)
                                 {
                                     tbar_value = data;
-                                    double direction = _switcherViewModel.TheSwitcherPaneData.IncSimInpData.TBarDirections[_switcherViewModel.eDSK_DSK3];
+                                    double direction = (double)_switcherViewModel.TheSwitcherPaneData.IncSimInpData.TBarDirections[_switcherViewModel.eDSK_DSK3].Value;
                                     UIActiveTBarValue = tbar_value;
                                     ActiveDsk = Dsks.dsk3;
                                 }
@@ -922,7 +922,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                                 if (_shortCuts.GetState(_switcherViewModel.ShortcutPrefix + _iflexcs.Dsk4Value) is double data)
                                 {
                                     tbar_value = data;
-                                    double direction = _switcherViewModel.TheSwitcherPaneData.IncSimInpData.TBarDirections[_switcherViewModel.eDSK_DSK4];
+                                    double direction = (double)_switcherViewModel.TheSwitcherPaneData.IncSimInpData.TBarDirections[_switcherViewModel.eDSK_DSK4].Value;
                                     UIActiveTBarValue = tbar_value;
                                     ActiveDsk = Dsks.dsk4;
                                 }

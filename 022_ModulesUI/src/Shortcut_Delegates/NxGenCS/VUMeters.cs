@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using Components.UI.Ext;
 using System.Collections.Concurrent;
 using Components.UI.AudioMixer;
+using Components.UI.Controls;
 using static Components.UI.Controls.ControlsHelper;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Controls.Utilities;
@@ -292,7 +293,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                                 // Mixer VU values are already in dB, so they are clamped and
                                 // converted directly, with no gain scaling. A name that is missing
                                 // from VuLookup leaves the meter unchanged.
-                                if (AudioMixer.VuLookup.TryGetValue(audio_input_src.Key.RemoveWhitespaceFast(), out var vuValues))
+                                if (AudioMixer.VuLookup.TryGetValue(audio_input_src.Key.RemoveWhitespaceFast(), out (double Left, double Right) vuValues))
                                 {
                                     //convert from dB                       adjust to writable ratio
                                     double leftVU = FlexDBtoRatio(Clamp(vuValues.Left, -60, 20));

@@ -124,6 +124,13 @@ namespace Components.UI.Switcher.Interfaces.Constants
         // this mode).
         Multiview,
         PerInput,
+        // Modes 022's control surfaces test for: the transition menu, the internal keyer fill,
+        // the M/E preview and the X and ME2 fader modes.
+        TransMenu,
+        InternalDskFill,
+        M_E_Preview,
+        X,
+        ME2,
         // 022's names: the mix (background) effects, the live set's zoom and the multiview.
         Mix = Background,
         ZOOM = LiveSet,

@@ -103,10 +103,10 @@ namespace Components.UI.Switcher.Interfaces.Models
     {
         public ManualTbarGrabbedEventArgs(bool grabbed)
         {
-            Grabbed = grabbed;
+            Grab = grabbed;
         }
 
-        public bool Grabbed { get; private set; }
+        public bool Grab { get; private set; }
     }
 
     public class TransitionChangeEventArgs : EventArgs

@@ -382,7 +382,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
                     // The colours are refreshed for every mode, including a value that matches no
                     // branch, in which case the mode and toggles are left as they were.
-                    _lcdDisplayManager.UpdateUtilityRowButtons(forceUpdateStripeBtnColour: true);
+                    _lcdDisplayManager.UpdateUtilityRowButtons(true);
                     _flexdual.BtnColourScheme.UpdateUtilityDelegate(StripeRowNum);
                     _flexdual.BtnColourScheme.UpdateMappableUtilityDelegate(StripeRowNum);
                     // Macro and stripe skip the per-stripe state update, and mappable mode skips
