@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Linq;
 using Framework.UI.Video;
 
 namespace Components.UI.AudioMixer
@@ -63,6 +64,12 @@ namespace Components.UI.AudioMixer
                 NotifyPropertyChanged();
             }
         }
+
+        /// <summary>
+        /// The input that carries the master level ("master"), which takes the master fader when
+        /// the preset has no outputs (022's preview sliders), or null.
+        /// </summary>
+        public InputStream MasterContainer => Inputs?.FirstOrDefault(input => string.Equals(input.Id, "master", System.StringComparison.OrdinalIgnoreCase));
 
         public ObservableCollection<InputStream> ScrollableInputs
         {

@@ -16,7 +16,7 @@ namespace Modules.UI
 		///</summary>
 		private void LoadAIConfiguration()
 		{
-			if (IsGalvavikAIEnabled)
+			if (IsVizAIEnabled)
 			{
 				var sessionHandler = Components.UI.Config.SessionHandler.GetSessionHandler();
 				// Starts at INITIAL_AI_XML_LOAD_SIZE so a typical payload builds without regrowing
@@ -112,7 +112,7 @@ namespace Modules.UI
                 // check passed.
                 if (WorkspaceManager.ShowAppDesktop && m_winVersionCheckForAppDesk)
                 {
-                    Components.UI.VideoControls.AppDesktop.WindowManager.Init();
+                    Framework.UI.WindowManager.Init();
                 }
             }), System.Windows.Threading.DispatcherPriority.ContextIdle);            
         }

@@ -163,7 +163,7 @@ namespace Modules.UI
                 {
                     // Unconnected surfaces are sent config, and surfaces whose mapping is not set
                     // are sent the key mapping.
-                    NDItoSurfaceConnection.Instance.FlexCSList.Keys.ForEach(iflexCS =>
+                    Components.UI.Controls.Utilities.LazySingleton<NDItoSurfaceConnection>.Instance.FlexCSList.Keys.ForEach(iflexCS =>
                     {
                         if (!iflexCS.IsConnected)
                         {

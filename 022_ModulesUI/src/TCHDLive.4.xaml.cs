@@ -188,13 +188,13 @@ namespace Modules.UI
                         switch (prevControl.VideoSource.WindowSettings.SupportsAudioSlider)
                         {
                             case Framework.UI.Video.Switcher.DisplaySettings.WindowSettings.AudioSliderType.VideoInput:
-                                m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs[prevControl.VideoSource.AudioRowNum].FaderLevelDb = prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
+                                m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs[prevControl.VideoSource.AudioRowNum].FaderLevelDb = (float)prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
                                 break;
                             case Framework.UI.Video.Switcher.DisplaySettings.WindowSettings.AudioSliderType.DestinationOrBus:
                                 // When the preset has no outputs but does have inputs, the master
                                 // container takes the level. The row's logical output is not
                                 // looked up in that case.
-                                if (m_AudioMixer.AudioMixerConfig.ActivePreset.Outputs.Length == 0 && m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs.Length > 0)
+                                if (m_AudioMixer.AudioMixerConfig.ActivePreset.Outputs.Count == 0 && m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs.Count > 0)
                                 {
                                     var foundInput = m_AudioMixer.AudioMixerConfig.ActivePreset.MasterContainer;
                                     if (foundInput != null)
@@ -210,7 +210,7 @@ namespace Modules.UI
 
                                     if (foundOutput != null)
                                     {
-                                        foundOutput.FaderLevelDb = prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
+                                        foundOutput.FaderLevelDb = (float)prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
                                     }
                                     else
                                     {
@@ -218,7 +218,7 @@ namespace Modules.UI
 
                                         if (foundInput != null)
                                         {
-                                            foundInput.FaderLevelDb = prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
+                                            foundInput.FaderLevelDb = (float)prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
                                         }
                                     }
                                 }

@@ -5,6 +5,7 @@ using Framework.UI.Admin;
 using Framework.UI.Graphics;
 using Framework.UI.Video;
 using Framework.UI.Video.WebServer;
+using static Framework.UI.NativeProcess;
 using Modules.UI.Shortcut_Delegates.NxGenCS;
 using System;
 using System.Collections;
@@ -85,7 +86,7 @@ public partial class TCHDLive :
 
         if (wrongFreqDisplays.Any())
         {
-            IntPtr handle = _TcModel.DisplaySettings.SwitcherWindows.HwndPreviews;
+            IntPtr handle = (IntPtr)_TcModel.DisplaySettings.SwitcherWindows.HwndPreviews;
             OkCancelDialogLong vm = new(String.Empty, "Display Frequency Validation",
                 $"One or more display frequencies do not match the session's target frequency of {targetFreq}Hz. This means that video playback will likely not look smooth.",
                 $"Would you like to change your monitor refresh rate to {targetFreq}Hz?", true, "Yes", "No");

@@ -26,6 +26,8 @@ namespace Modules.UI
   using Framework.Licensing.Data;
   using Framework.UI;
   using Framework.UI.Admin;
+  using FrameWork.Runtime;
+  using VizLicCntlr = Framework.UI.Admin.GalvavikLicCntlr;
   using Framework.UI.Localization;
 
   using Components.UI.CG;

@@ -173,8 +173,8 @@ namespace Modules.UI
                 prevSDIExternalInputModel = currOutputRow.ExtOutVideoTeeController?.LastSelectedSource as ExternalInputModel;
             }
 
-            Input currSDIInput = currSDIExternalInputModel?.ExtInput;
-            Input prevSDIInput = prevSDIExternalInputModel?.ExtInput;
+            Framework.UI.Video.External.Input currSDIInput = currSDIExternalInputModel?.ExtInput;
+            Framework.UI.Video.External.Input prevSDIInput = prevSDIExternalInputModel?.ExtInput;
 
             // Only AJA and Blackmagic Design inputs are treated as bi-directional; the match
             // ignores case. A null input gives false.
@@ -626,7 +626,7 @@ namespace Modules.UI
 
         private void ProcessSwitcherAIMessage()
         {
-            if (EnableGalvavikAIInput && this.InputConfigPanel.SwitcherIoIndex > -1 && this.InputConfigPanel.Column.Type == ColumnType.SwitcherOperation)
+            if (EnableVizAIInput && this.InputConfigPanel.SwitcherIoIndex > -1 && this.InputConfigPanel.Column.Type == ColumnType.SwitcherOperation)
             {
                 this.OutputConfigPanel.CreateAndSendAIMessage(this.InputConfigPanel.SwitcherIoIndex);
             }

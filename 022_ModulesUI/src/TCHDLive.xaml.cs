@@ -367,7 +367,7 @@ namespace Modules.UI
 
 			#region VizAI - Initialize
 
-			if (OutputConfigPanel.EnableVizAI)
+			if (OutputConfigPanel.EnableGalvavikAI)
 			{
                 Switcher.Switcher.AIMessageReceived += Switcher_AIMessageReceived;
 
@@ -375,7 +375,7 @@ namespace Modules.UI
 				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiCorePlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiCorePlugin", AIFeatureAffected = VizAIFeatureAffected.All });
 				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiNvVFXPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiNvVFXPlugin", AIFeatureAffected = VizAIFeatureAffected.GreenRoom });
 				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiPoseTrackerPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiPoseTrackerPlugin", AIFeatureAffected = VizAIFeatureAffected.GazeRedirect });
-				OutputConfigPanel.VizAIPlugins = lstVizAIPlugins;
+				OutputConfigPanel.GalvavikAIPlugins = lstVizAIPlugins;
 
 				VizAIPluginChecker.VizAIPlugins = lstVizAIPlugins;
 				if (VizAIPluginChecker.WasVizAIPluginEverInstalled() == true)

@@ -157,8 +157,39 @@ namespace Components.UI.Ext
             }
         }
 
-        /// <summary>This input can act as another's alpha: the combined-video configuration lists it.</summary>
-        public bool HasActAsAlpha => CombineVideoInput != null;
+        private bool? m_HasActAsAlpha;
+
+        /// <summary>This input can act as another's alpha: the combined-video configuration lists it, unless the host turns it off (022, on products without alpha inputs).</summary>
+        public bool HasActAsAlpha
+        {
+            get => m_HasActAsAlpha ?? CombineVideoInput != null;
+            set => m_HasActAsAlpha = value;
+        }
+
+        /// <summary>The host offers this input's act-as-alpha choice (022's switcher window).</summary>
+        public bool ActAsAlphaBool { get; set; }
+
+        /// <summary>The source that was selected before the current one (022 compares the two on a change).</summary>
+        public object LastSelectedSource { get; set; }
+
+        /// <summary>
+        /// This input carries the alpha of the input before it (an odd input keys its even
+        /// neighbour), or no longer does: the combined-video configuration is told.
+        /// </summary>
+        public void SetActAsAlpha(bool actAsAlpha)
+        {
+            var input = CombineVideoInput;
+            if (input == null || !HasActAsAlpha)
+                return;
+
+            using (var changeblock = new RootViewModel.ChangeBlock(m_App.CombineVideoConfiguration))
+            {
+                do
+                {
+                    input.ActAsAlphaFor = actAsAlpha ? m_SwitcherIn - 1 : -1;
+                } while (!m_App.CombineVideoConfiguration.Owner.ChangedAndSync(changeblock));
+            }
+        }
 
         public string SaveName => m_SaveName;
 
@@ -239,6 +270,7 @@ namespace Components.UI.Ext
                 if (ReferenceEquals(m_CurrentExternalSource, value))
                     return;
                 object oldValue = m_CurrentExternalSource;
+                LastSelectedSource = oldValue;
                 m_CurrentExternalSource = value;
                 NotifyPropertyChanged(nameof(CurrentExternalSource));
                 OnCurrentExternalSourceChanged(oldValue, value);

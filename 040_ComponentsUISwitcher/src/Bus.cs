@@ -29,6 +29,8 @@ namespace Components.UI.Switcher
             get;
             set;
         }
+        /// <summary>The bus's place in the switcher's bus list (preview first), or -1.</summary>
+        public int BusIndex => BusList.GetBusList().IndexOf(this);
         #endregion
 
         #region Method

@@ -14,7 +14,21 @@ namespace Components.UI.VideoControls
             ListID = listID;
         }
 
+        /// <summary>The list of a switcher network input column (022's OnConfigProcessed): its names, column and 1-based index among the network inputs.</summary>
+        public NetInput(string responseName, string commandName, int columnIndex, int listID) : this(listID)
+        {
+            ResponseName = responseName;
+            CommandName = commandName;
+            ColumnIndex = columnIndex;
+        }
+
         public int ListID { get; }
+
+        public string ResponseName { get; }
+
+        public string CommandName { get; }
+
+        public int ColumnIndex { get; } = -1;
 
         public ObservableCollection<NetItem> Items { get; } = new ObservableCollection<NetItem>();
 

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 
 namespace Components.UI.VideoControls
 {
@@ -8,7 +10,34 @@ namespace Components.UI.VideoControls
     /// </summary>
     public class NetServer
     {
-        public static readonly NetServer g_instance = new NetServer();
+        public static NetServer g_instance = new NetServer();
+
+        public NetServer()
+        {
+        }
+
+        /// <summary>The switcher window's server (022's OnConfigProcessed): it becomes g_instance when asked to.</summary>
+        public NetServer(bool makeInstance)
+        {
+            if (makeInstance)
+            {
+                g_instance = this;
+            }
+        }
+
+        /// <summary>The network input columns the switcher has (AddNetInput, one a Netinput column).</summary>
+        public List<NetInput> NetInputs { get; } = new List<NetInput>();
+
+        public void AddNetInput(NetInput netInput)
+        {
+            NetInputs.Add(netInput);
+        }
+
+        /// <summary>The source list of the network input on the switcher column, or null.</summary>
+        public NetInput GetNetInputFromInput(int columnIndex)
+        {
+            return NetInputs.FirstOrDefault(netInput => netInput.ColumnIndex == columnIndex);
+        }
 
         public ObservableCollection<NetItem> IpCameras { get; } = new ObservableCollection<NetItem>();
 

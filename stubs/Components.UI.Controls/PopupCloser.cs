@@ -9,18 +9,22 @@ namespace Components.UI.Controls
     public static class PopupCloser
     {
         /// <summary>
-        /// Closes every open popup that closes when clicked away from (StaysOpen false).
+        /// Closes every open popup that closes when clicked away from (StaysOpen false); true when
+        /// one was closed (022's Escape key).
         /// </summary>
-        public static void CloseAllClickAwayPopups()
+        public static bool CloseAllClickAwayPopups()
         {
+            bool closed = false;
             foreach (PresentationSource source in PresentationSource.CurrentSources.OfType<PresentationSource>().ToList())
             {
                 Popup popup = FindPopup(source.RootVisual);
                 if (popup != null && popup.IsOpen && !popup.StaysOpen)
                 {
                     popup.IsOpen = false;
+                    closed = true;
                 }
             }
+            return closed;
         }
 
         /// <summary>

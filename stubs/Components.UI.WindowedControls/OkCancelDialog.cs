@@ -34,4 +34,40 @@ namespace Components.UI.WindowedControls
             return Title + "\n\n" + Message;
         }
     }
+
+    /// <summary>
+    /// A longer question: a title, an explanation and the question asked about it, with the
+    /// captions of its OK and Cancel buttons (022's display frequency check).
+    /// </summary>
+    public class OkCancelDialogLong : DialogModel
+    {
+        public OkCancelDialogLong(string message, string title, string explanation, string question, bool isQuestion, string okText, string cancelText)
+        {
+            Message = message;
+            Title = title;
+            Explanation = explanation;
+            Question = question;
+            IsQuestion = isQuestion;
+            OkText = okText;
+            CancelText = cancelText;
+        }
+
+        public string Message { get; }
+        public string Title { get; }
+        public string Explanation { get; }
+        public string Question { get; }
+        public bool IsQuestion { get; }
+        public string OkText { get; }
+        public string CancelText { get; }
+
+        /// <summary>
+        /// The view's OK button: accepts through the model's own Ok().
+        /// </summary>
+        public ICommand OkCommand => new DelegateCommand(Ok);
+
+        public override string ToString()
+        {
+            return Title + "\n\n" + Explanation + "\n\n" + Question;
+        }
+    }
 }

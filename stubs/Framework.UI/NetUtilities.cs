@@ -129,6 +129,22 @@ namespace Framework.UI
         }
 
         /// <summary>
+        /// Runs the action with the three values on the application's UI thread: at once when
+        /// called from it (or when there is no application; then there is no operation, null),
+        /// else queued, and the queued operation is handed back for the caller to wait on.
+        /// </summary>
+        public static DispatcherOperation BeginInvokeIfNecessaryWithResult<T1, T2, T3>(Action<T1, T2, T3> action, T1 value1, T2 value2, T3 value3)
+        {
+            Dispatcher dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher == null || dispatcher.CheckAccess())
+            {
+                action(value1, value2, value3);
+                return null;
+            }
+            return dispatcher.BeginInvoke(action, value1, value2, value3);
+        }
+
+        /// <summary>
         /// Queues the action on the application's UI thread at the given priority without waiting;
         /// runs it at once when there is no application.
         /// </summary>

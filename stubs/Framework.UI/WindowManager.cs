@@ -51,6 +51,11 @@ namespace Framework.UI
             return SetWindowPos(window, new IntPtr(insertAfter), x, y, width, height, flags);
         }
 
+        /// <summary>Starts the overlay and the hook (022's switcher window, once its container window shows); there is no overlay here, so it stays uninitialized.</summary>
+        public static void Init()
+        {
+        }
+
         public static bool IsInitialized()
         {
             return false;

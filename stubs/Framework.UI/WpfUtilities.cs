@@ -9,6 +9,14 @@ namespace Framework.UI
     public static class WpfUtilities
     {
         /// <summary>
+        /// Makes a language's culture known to the interface (022's switcher window adds "ug");
+        /// .NET knows the named cultures itself, so there is nothing to register here.
+        /// </summary>
+        public static void AddCulture(string cultureName)
+        {
+        }
+
+        /// <summary>
         /// The parent (or owner) of a native window; IntPtr.Zero for a top-level window.
         /// </summary>
         public static IntPtr GetParent(IntPtr hwnd)

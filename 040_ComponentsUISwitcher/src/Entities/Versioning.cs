@@ -24,6 +24,9 @@ namespace Components.UI.Switcher.Entities
 
         public static int MENumDSKs => InputConfiguration.MENumDSKs;
 
+        /// <summary>The simple switcher tabs (Standard, Simple, Show) stand in for the M/E pane tabs.</summary>
+        public static bool SimpleUI => Feature("simple_ui", false);
+
         public static bool ShowPrevizTab => Feature("show_previz_tab", false);
 
         public static bool SwitcherUndo => Feature("switcher_undo", true);

@@ -12,6 +12,12 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
 
 		public SwitcherWindows( RootViewModel owner, ViewModel parent ) : base( owner, parent ){ }
 
+		/// <summary>The engine has given the previews' window handle (022's switcher window starts the help on it).</summary>
+		public event System.EventHandler<System.IntPtr> HwndPreviewsUpdated;
+
+		/// <summary>The engine has given the container's window handle.</summary>
+		public event System.EventHandler<System.IntPtr> HwndContainerUpdated;
+
 		#region multiplexer properties
 
 		[VmBinding]
@@ -23,6 +29,7 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
 				if (value == _HwndPreviews) return;
 				_HwndPreviews = value;
 				NotifyPropertyChanged(nameof(HwndPreviews));
+				HwndPreviewsUpdated?.Invoke(this, (System.IntPtr)value);
 			}
 		}
 
@@ -35,6 +42,7 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
 				if (value == _HwndContainer) return;
 				_HwndContainer = value;
 				NotifyPropertyChanged(nameof(HwndContainer));
+				HwndContainerUpdated?.Invoke(this, (System.IntPtr)value);
 			}
 		}
 

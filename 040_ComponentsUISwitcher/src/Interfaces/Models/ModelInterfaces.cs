@@ -13,6 +13,7 @@ namespace Components.UI.Switcher.Interfaces.Models
         event EventHandler<PositioningChangedEventArgs> Changed;
 
         bool IsPositioningEnabled { get; set; }
+        bool IsPositioningStarted { get; set; }
         PointF Position { get; set; }
         Rotation Rotation { get; set; }
         Scale Scale { get; set; }
