@@ -12,6 +12,7 @@ using Components.UI.Switcher;
 using Components.UI.WindowedControls;
 using Framework.UI;
 using Framework.UI.Graphics;
+using Framework.UI.Localization;
 using Framework.UI.Video.Events;
 using FrameWork.Versions.CLR;
 using FrameWork.Win32Utilities;
@@ -111,8 +112,7 @@ namespace Modules.UI
 						inputSource = ColumnList.GetColumnList().GetColumnByName(inputSourceStr);
 					}
 
-					OutputConfigPanel.ConfigVideoOutput(1, inputSource != null ? inputSource.SwitcherModuleId : inputSourceStr,
-						isProgram: isProgram);
+					OutputConfigPanel.ConfigVideoOutput(1, inputSource != null ? inputSource.SwitcherModuleId : inputSourceStr);
 
 					// Echoes the value back so the shortcut's reported state follows the last
 					// requested source.
@@ -323,7 +323,7 @@ namespace Modules.UI
 				}
 			}
 
-			Cursor.Clip = bounds;
+			System.Windows.Forms.Cursor.Clip = bounds;
 			Application.Current.Properties["cursor_clip_left"] = bounds.Left;
 			Application.Current.Properties["cursor_clip_right"] = bounds.Right;
 			Application.Current.Properties["cursor_clip_top"] = bounds.Top;

@@ -58,6 +58,20 @@ namespace Modules.UI
             SetInitSelection(lv);
             IsLoading = false;
         }
+        /// <summary>An item of the list with its place in it.</summary>
+        private sealed class h<TValue, TIndex>
+        {
+            public h(TValue value, TIndex index)
+            {
+                Value = value;
+                Index = index;
+            }
+
+            public TValue Value { get; }
+
+            public TIndex Index { get; }
+        }
+
         /// <summary>
         /// Marks the item at CurrentItemIndex as selected, or the first item when the index is -1.
         /// Items whose containers are not yet generated are skipped. The Cast&lt;string&gt; call

@@ -379,6 +379,15 @@ namespace Modules.UI
 		public TcConfigEventArgs( int x )
 		{ whatEvent = x ; }
 
+		/// <summary>
+		/// The closing code (TCC_CLOSE) and the mask that drops the on/off bit before comparing.
+		/// </summary>
+		public enum TcConfigOps
+		{
+			ClosePanel = TimecodeConfig.TCC_CLOSE,
+			ClosingMask = 0xFE,
+		}
+
 	}// class TcConfigEventArgs
 	#endregion Event Classes
 }// Modules.UI

@@ -11,6 +11,15 @@ namespace Framework.UI
         }
 
         /// <summary>
+        /// Shows the model owned by the window (or, without one, by the native window that had the
+        /// focus before, which gets it back when the dialog closes).
+        /// </summary>
+        public static DialogModel OpenDialog(this DialogModel model, Window owner, ClickAwayMode clickAwayMode, System.IntPtr hwndPrevious = default(System.IntPtr))
+        {
+            return DialogModel.OpenDialog(model, owner, clickAwayMode, null, false, hwndPrevious);
+        }
+
+        /// <summary>
         /// Shows the model through DialogModel.OpenDialog; the stand-in's window is always modal,
         /// whatever isModal says.
         /// </summary>

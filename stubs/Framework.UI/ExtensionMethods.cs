@@ -7,6 +7,15 @@ namespace Framework.UI
     public static class ExtensionMethods
     {
         /// <summary>
+        /// The two texts are the same, compared by the invariant culture (022 matches display
+        /// device names).
+        /// </summary>
+        public static bool InvariantEquals(this string value, string other)
+        {
+            return string.Equals(value, other, StringComparison.InvariantCulture);
+        }
+
+        /// <summary>
         /// The file name's extension with its dot (".mov"); "" when it has none or is null.
         /// </summary>
         public static string GetFileExtension(this string path)

@@ -184,6 +184,33 @@ namespace Components.UI.PTZ.Models
                 } while (!model.ChangedAndSync(block));
         }
 
+        /// <summary>The ways the cursor of the camera's own on-screen menu moves.</summary>
+        public enum OSDCursorMoveEnum
+        {
+            Up,
+            Down,
+            Left,
+            Right,
+        }
+
+        /// <summary>Shows or hides the camera's own on-screen menu (022's surface OSD menu).</summary>
+        public void SetOSDVisibility(bool visible)
+        {
+            SendCommand(command_enum.command_osd_visibility, visible ? 1 : 0);
+        }
+
+        /// <summary>Moves the cursor of the camera's on-screen menu one step.</summary>
+        public void MoveOSDCursor(OSDCursorMoveEnum direction)
+        {
+            SendCommand(command_enum.command_osd_move, (int)direction);
+        }
+
+        /// <summary>Selects the on-screen menu entry under the cursor.</summary>
+        public void OSDCursorSelect()
+        {
+            SendCommand(command_enum.command_osd_select);
+        }
+
         private void SendCommand(command_enum command, double? value = null)
         {
             var msg = command_message.CreateBuilder();

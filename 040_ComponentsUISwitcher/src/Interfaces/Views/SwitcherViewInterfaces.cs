@@ -31,6 +31,9 @@ namespace Components.UI.Switcher.Interfaces.Views
         IInputSource[] ActiveInputSources { get; }
 
         IInputSource[] InputSources { get; }
+
+        /// <summary>The pane that holds this virtual input (022's M/E pane sets itself).</summary>
+        IVirtualInputsContainer VirtualInputsContainer { get; set; }
     }
 
     public interface ISwitcherPaneShortCuts
