@@ -245,6 +245,10 @@ namespace Modules.UI
 
 			TranscoderService.Initialize();
 
+			// The launch_exe, launch_and_log_exe and clear_zennonia_temp_files shortcuts; the
+			// agent stays reachable through the handlers it attaches.
+			new LaunchExeAgent();
+
 			Switcher.Switcher.SwitcherViewModelsCreated += Switcher_SwitcherViewModelsCreated;
 
 			var prodType = Access.ProductType();
@@ -367,7 +371,7 @@ namespace Modules.UI
 
 			#region VizAI - Initialize
 
-			if (OutputConfigPanel.EnableVizAI)
+			if (OutputConfigPanel.EnableGalvavikAI)
 			{
                 Switcher.Switcher.AIMessageReceived += Switcher_AIMessageReceived;
 
@@ -375,7 +379,7 @@ namespace Modules.UI
 				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiCorePlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiCorePlugin", AIFeatureAffected = VizAIFeatureAffected.All });
 				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiNvVFXPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiNvVFXPlugin", AIFeatureAffected = VizAIFeatureAffected.GreenRoom });
 				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiPoseTrackerPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiPoseTrackerPlugin", AIFeatureAffected = VizAIFeatureAffected.GazeRedirect });
-				OutputConfigPanel.VizAIPlugins = lstVizAIPlugins;
+				OutputConfigPanel.GalvavikAIPlugins = lstVizAIPlugins;
 
 				VizAIPluginChecker.VizAIPlugins = lstVizAIPlugins;
 				if (VizAIPluginChecker.WasVizAIPluginEverInstalled() == true)
