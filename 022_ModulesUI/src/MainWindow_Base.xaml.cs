@@ -47,6 +47,7 @@ using Components.UI.Shortcuts;
 using Components.UI.Styles;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces;
+using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.VideoControls;
 using Components.UI.WindowedControls;
 
@@ -66,6 +67,57 @@ namespace Modules.UI
 {
     public partial class TCHDLive : Window, I_PreviewHandler, ITitleEditOwner, IMacroVarsDatalink, IShortcutProvider, ITCHDLiveService, Components.UI.Ext.IExtApp, IHasSwitcherHwnd, IDisposable
     {
+        /// <summary>
+        /// The preview bus, whose place in the bus list goes with an input configuration request
+        /// from the crosspoint tabs.
+        /// </summary>
+        private readonly Bus _PreviewBus = BusList.GetBus(Rows.PREVIEW);
+
+        /// <summary>
+        /// Waits, 20 ms at a time, until the window has loaded, then runs the last start-up step
+        /// with the time the engine's configuration was asked for.
+        /// </summary>
+        private void FinishLoading()
+        {
+            if (!IsLoaded)
+            {
+                _WaitForLoadedDeferredAction.Defer(TimeSpan.FromMilliseconds(20));
+                return;
+            }
+
+            AfterCompletelyLoaded(_StartupTime);
+        }
+
+        /// <summary>
+        /// The NDI genlock locked or lost its lock: the time display shows it.
+        /// </summary>
+        private void OnNDIGenlockFrameLockedChanged(object sender, EventArgs e)
+        {
+            NetUtilities.BeginInvokeIfNecessary(() =>
+            {
+                if (TopBarControl.FindResource("TheTimeClient") is TimeClient theClock)
+                {
+                    theClock.IsGenlockFrameLocked = ColumnList.InputSettings.SyncSetting.NdiGenlockLocked;
+                }
+            });
+        }
+
+        /// <summary>
+        /// The recorder started or stopped. The top bar's record button follows the recorder
+        /// through its own binding; the window's further reaction is not in this build.
+        /// </summary>
+        private void OnIsRecordingChanged(object sender, EventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Runs once at start-up, off the interface thread. What it hands the flex view is not in
+        /// this build.
+        /// </summary>
+        private void SetFlexViewUrl()
+        {
+        }
+
         /// <summary>
         /// Runs once the configuration script has been processed. It builds the UI that depends on
         /// configuration: network inputs, the lower tab pane, workspaces, crosspoint outputs,
@@ -172,6 +224,8 @@ namespace Modules.UI
                 // after the template has been instantiated on LowerTabContentControl.
                 LowerTabContentControl.ApplyTemplate();
                 m_LowerTabPane = (LowerTabPane)lowerTabPaneTemplate.FindName("LowerTabPane", LowerTabContentControl);
+                m_LowerTabPane.HideMediaPane += HideMediaPaneHandler;
+                m_LowerTabPane.ShowMediaPane += ShowMediaPaneHandler;
                 m_LowerTabPane.RequestPtzConfig += (sender, e) =>
                 {
                     OutputPanel.SelectedIndex = 1;
@@ -650,7 +704,7 @@ namespace Modules.UI
                 this._streamUpdateTimer.Tick += (s, earg) =>
                 {
                     Task<StreamUpdateConfig>.Factory.StartNew((Func<StreamUpdateConfig>)(() =>
-                        StreamUpdateHelper.SetUpdateParams())).ContinueWith((Action<Task<StreamUpdateConfig>>)(t => this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (Delegate)(() =>
+                        StreamUpdateHelper.SetUpdateParams())).ContinueWith((Action<Task<StreamUpdateConfig>>)(t => this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() =>
                             this.TopBarControl.LiveUpdateConfig = t.Result))));
                 };
                 this._streamUpdateTimer.Start();
@@ -661,6 +715,8 @@ namespace Modules.UI
             }
 
             _TcModel.UpdateSkypeTallyImage();
+
+            TopBarControl.MenuController.TcMenuOptionChanged += OnTcMenuOptionChanged;
 
             if (Access.Setting("/features/enable_mext_skype_sources").Equals("true"))
             {

@@ -222,6 +222,15 @@ namespace Modules.UI
         public Components.UI.Services.Interfaces.Entities.IConfiguresAudioOutputs AudioMixer { get; set; }
 
         /// <summary>
+        /// The crosspoint outputs' set-up was asked for (the M/E pane's crosspoint tabs): the
+        /// outputs are set up in this window, so it opens.
+        /// </summary>
+        public void RequestCrosspointOutputConfig()
+        {
+            OpenCenteredOnPrimaryDisplay();
+        }
+
+        /// <summary>
         /// Shows the window attached to the main switcher window and centered on the primary display.
         /// </summary>
         public void OpenCenteredOnPrimaryDisplay()

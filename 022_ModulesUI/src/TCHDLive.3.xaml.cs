@@ -607,6 +607,31 @@ namespace Modules.UI
             OpenConfigPanel(sender as FrameworkElement, column, e.EatFirstMouseUp, null);
         }
 
+        /// <summary>
+        /// Opens the input configuration panel on a column: the panel takes the column and its
+        /// external source controller, restores the column's monitor mode, lets the mouse-up of
+        /// the opening click pass when asked to, and shows itself over the switcher window.
+        /// </summary>
+        private void OpenConfigPanel(FrameworkElement target, Column column, bool eatFirstMouseUp = false, object data = null)
+        {
+            if (column == null)
+                return;
+
+            InputConfigPanel.Column = column;
+            if (column.SwitcherInputNumber >= 0 && column.SwitcherInputNumber < m_ExtInputVideoSourceControllerList.Count)
+            {
+                InputConfigPanel.ExternalInputSourceController = m_ExtInputVideoSourceControllerList[column.SwitcherInputNumber.Value];
+            }
+            InputConfigPanel.LoadInputMonitorModeState();
+
+            if (eatFirstMouseUp)
+                InputConfigPanel.EatAMouseUp();
+
+            InputConfigPanel.OpenCenteredOnPrimaryDisplay();
+            InputConfigPanel.Activate();
+            OnConfigPopupOpened(InputConfigPanel, EventArgs.Empty);
+        }
+
         private void OpenInputConfig(Column col, FrameworkElement target)
         {
             this.OpenConfigPanel(target, col, false, null);

@@ -633,6 +633,34 @@ namespace Modules.UI
         }
 
         /// <summary>
+        /// The title buttons of the compact keyer rows open their titles in this window's title
+        /// editor.
+        /// </summary>
+        private void SetupTitleEditOnButtons()
+        {
+            foreach (var compactDsk in Framework.UI.WpfUtilities.FindVisualChildren<Components.UI.Switcher.CompactDSK>(this))
+            {
+                compactDsk.TitleEditOwner = this;
+            }
+        }
+
+        /// <summary>
+        /// Hooks the output rows' color board buttons; no control of this build carries such a
+        /// button, so there is nothing to hook.
+        /// </summary>
+        private void SetupColorBoardOnButtons()
+        {
+        }
+
+        /// <summary>
+        /// Hooks the output rows' video preset buttons; no control of this build carries such a
+        /// button, so there is nothing to hook.
+        /// </summary>
+        private void SetupVideoPresetOnButtons()
+        {
+        }
+
+        /// <summary>
         /// Final startup step. The order matters: workspaces and button hooks come first, then the
         /// session is saved with saving re-enabled, then the update thread starts, and the UI block
         /// detector is created last.

@@ -379,6 +379,7 @@ public partial class TCHDLive :
             LazySingleton<NDItoSurfaceConnection>.Instance.SendOutSignalWeClosingDown();
             LazySingleton<NDItoSurfaceConnection>.Instance.Dispose();
         }
+        _KeyboardHook?.Dispose();
         // The log is closed last so the steps above can still write to it.
         Log.Close();
         

@@ -272,6 +272,23 @@ namespace Modules.UI
 			// Everything above must avoid them, and everything below may use them.
 			InitializeComponent();
 
+			// Keys reach the window through its own key events, or, where the product takes them
+			// from the system-wide keyboard hook, through the hook (the window's key-up then only
+			// keeps Alt from opening the system menu).
+			if ("true".Equals(Access.Setting("/keyboard/use_keyboard_hook"), StringComparison.OrdinalIgnoreCase))
+			{
+				_KeyboardHook = new KeyboardHook();
+				_KeyboardHook.KeyDown += OnKeyboardHookKeyDown;
+				_KeyboardHook.KeyUp += OnKeyboardHookKeyUp;
+				KeyUp -= OnIxteZoKeyUp;
+				KeyUp += OnIxteZoKeyUpForKeyboardHook;
+			}
+			else
+			{
+				PreviewKeyDown += OnPreviewKeyDown;
+			}
+			InputConfigPanel.KeyboardPressed += InputConfigPanel_KeyboardPressed;
+
 			if (Entities.Versioning.SwitcherUndo) {
 				Switcher.Switcher.BtnExpanderUndo = Undo;
 				Switcher.Switcher.BtnExpanderRedo = Redo;

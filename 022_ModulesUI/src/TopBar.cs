@@ -58,6 +58,8 @@ namespace Modules.UI
 
         virtual public ProcessAutoPlay ProcAutoPlay { get { return null; } set { } }
 
+        virtual public Components.UI.StreamUpdate.StreamUpdateConfig LiveUpdateConfig { get { return null; } set { } }
+
         virtual public SwitcherEventsServer SwitEventServer { get { return null; } set { } }
 
         virtual public IAudioMixer Audiomixer { get { return null; } set { } }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Xml.Linq;
 
 namespace Components.UI.Ext
 {
@@ -29,6 +30,26 @@ namespace Components.UI.Ext
         public HwInput this[int index]
         {
             get { lock (m_Lock) return m_Inputs[index]; }
+        }
+
+        /// <summary>
+        /// Takes the engine's mappable hardware inputs (022's mappable_hardware_config): each child
+        /// is an input, at its index (else the next place), named by its name when it has one.
+        /// </summary>
+        public void InitializeWithConfig(XElement config)
+        {
+            int next = Count;
+            foreach (XElement input in config.Elements())
+            {
+                int index = (int?)input.Attribute("index") ?? next;
+                GrowToIndex(index);
+                string name = (string)input.Attribute("name");
+                if (name != null)
+                {
+                    lock (m_Lock) m_Inputs[index].DisplayName = name;
+                }
+                next = index + 1;
+            }
         }
 
         /// <summary>

@@ -1208,6 +1208,17 @@ namespace Components.UI.Switcher
             ProcessSourceChange(strDef, eAllSwitcherSources.Main);
         }
 
+        /// <summary>
+        /// A column's input configuration was asked for from outside the switcher panes (022's
+        /// crosspoint tabs): the switcher raises its request for the column, and the window
+        /// opens its configuration panel. The place, bus, title, page and sound lock go with the
+        /// engine's request form; the panel takes them from the column itself.
+        /// </summary>
+        public void RequestInputConfig(int columnIndex, string commandName, System.Windows.Rect target, System.Windows.FrameworkElement control, int busIndex, string title, int page, bool soundsLocked)
+        {
+            Switcher.RequestInputConfig(Switcher.TheColumnList?.GetColumn(columnIndex), control);
+        }
+
         #region TALLYS
 
         public void SetNetworkOutputConfig(Configuration outputConfig)

@@ -9,6 +9,9 @@ namespace Components.UI.Config
     public static class SwitcherProperties
     {
         public static bool PropertiesSet { get; set; }
+
+        /// <summary>How many hardware inputs the recorder has (022 sets it from the engine's network output configuration).</summary>
+        public static int NumberOfHardwareInputs { get; set; }
         public static int XRes { get; set; }
         public static int YRes { get; set; }
         public static int AspectRatioX { get; set; }

@@ -30,6 +30,14 @@ namespace Components.UI.Macros.Input
 
         public List<KeyMapping> ReservedKeys { get; } = new List<KeyMapping>();
 
+        /// <summary>The engine's input configuration, which the keyboard's input keys follow (022's TCHDCommand hands it in).</summary>
+        public static XElement InputConfiguration { get; private set; }
+
+        public static void SetInputConfiguration(XElement inputConfiguration)
+        {
+            InputConfiguration = inputConfiguration;
+        }
+
         /// <summary>
         /// Reads the keyboard configuration. Without a file name the configuration is empty; a
         /// named file that no configuration folder holds, or that cannot be read, fails, so that a
