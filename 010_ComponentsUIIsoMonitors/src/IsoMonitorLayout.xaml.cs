@@ -94,6 +94,9 @@ namespace Components.UI.IsoMonitors
             set { SetValue(SwitcherIoNameProperty, value); }
         }
 
+        /// <summary>The view models of the layout's monitor rows (022's case display reads them).</summary>
+        public System.Collections.Generic.List<IsoMonitorViewModel> IsoMonitorVMList { get; } = new System.Collections.Generic.List<IsoMonitorViewModel>();
+
         public NetInput NetList
         {
             get { return (NetInput)GetValue(NetListProperty); }

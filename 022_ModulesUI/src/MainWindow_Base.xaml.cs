@@ -143,7 +143,7 @@ namespace Modules.UI
             int JSNetInputIndex = 1;
             foreach (var column in m_Columns)
             {
-                if (column.Type == ColumnType.Netinput)
+                if (column.Type == ColumnType.NetInput)
                 {
                     AddedNetInputs.Add(new(column.ResponseName, column.CommandName, column.ColumnIndex, JSNetInputIndex));
                     // This relies on NetServer.g_instance having been set by the constructor call

@@ -222,6 +222,12 @@ namespace Modules.UI
         public Components.UI.Services.Interfaces.Entities.IConfiguresAudioOutputs AudioMixer { get; set; }
 
         /// <summary>
+        /// The output windows that are interlocked with the case display's monitor (022's case
+        /// display gives each its main row).
+        /// </summary>
+        public List<OutputWindowInterlock> Interlocks { get; } = new List<OutputWindowInterlock>();
+
+        /// <summary>
         /// The crosspoint outputs' set-up was asked for (the M/E pane's crosspoint tabs): the
         /// outputs are set up in this window, so it opens.
         /// </summary>

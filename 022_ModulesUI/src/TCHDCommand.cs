@@ -146,11 +146,11 @@ namespace Modules.UI
                 FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Mappable Hardware Config", "STARTUP");
                 foreach (XElement hw_el in el.Elements("mappable_hardware_config"))
                 {
-                    HwInputList.Instance.InitializeWithConfig(hw_el);
+                    Components.UI.Ext.HwInputList.Instance.InitializeWithConfig(hw_el);
                 }
                 // Set after all mappable_hardware_config elements are loaded, so the count covers
                 // every one of them.
-                AppModel.SetNumHWInputs(HwInputList.Instance.Count);
+                AppModel.SetNumHWInputs(Components.UI.Ext.HwInputList.Instance.Count);
 
                 FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("SETUP Network Output Config", "STARTUP");
                 foreach (XElement x in el.Elements("network_output_config"))

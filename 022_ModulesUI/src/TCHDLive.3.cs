@@ -43,6 +43,7 @@ using System.Timers;
 using Microsoft.Win32;
 using Components.UI.Macros;
 using Components.UI.Switcher;
+using Components.UI.Switcher.Interfaces.Constants;
 using Brush = System.Windows.Media.Brush;
 using Color = System.Windows.Media.Color;
 using Visibility = System.Windows.Visibility;

@@ -795,7 +795,7 @@ namespace Modules.UI
             {
                 if (parent.GetType() == typeof(ItemsControl))
                 {
-                    container = multiviewWorkspaces.Where(ws => ws.MultiviewManager == (parent as ItemsControl)).FirstOrDefault();
+                    container = multiviewWorkspaces.Where(ws => ws.Container == (parent as ItemsControl)).FirstOrDefault();
                     if (container != null)
                     {
                         break;

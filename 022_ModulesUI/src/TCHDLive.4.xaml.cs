@@ -199,7 +199,7 @@ namespace Modules.UI
                                     var foundInput = m_AudioMixer.AudioMixerConfig.ActivePreset.MasterContainer;
                                     if (foundInput != null)
                                     {
-                                        foundInput.FaderLevelDb = prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
+                                        foundInput.FaderLevelDb = (float)prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
                                     }
                                 }
                                 else

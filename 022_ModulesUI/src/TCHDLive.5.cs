@@ -571,7 +571,7 @@ namespace Modules.UI
                             {
                                 if (!isBlack && m_Columns.GetColumn(_previewIndex) != null)
                                 {
-                                    if (m_Columns.GetColumn(_previewIndex).Type == Constants.ColumnType.VirtualInput || TopBarControl.MenuController.GetOption(MenuOption.TabsFollowPreview))
+                                    if (m_Columns.GetColumn(_previewIndex).Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.VirtualInput || TopBarControl.MenuController.GetOption(MenuOption.TabsFollowPreview))
                                         OpenTabForInputNumber(_previewIndex);
                                 }
                             }

@@ -57,6 +57,15 @@ namespace Framework.UI.Admin
         }
 
         /// <summary>
+        /// Keeps the Escape key from other programs while the product runs (true) and lets it go
+        /// (false), through a keyboard hook of the appliance's native tools, which are not here,
+        /// so no key is held back.
+        /// </summary>
+        public static void LockOutEscOnly(bool lockOut)
+        {
+        }
+
+        /// <summary>
         /// The program of the user's default web browser, from the http handler that Windows
         /// records for the user; fallback when there is none.
         /// </summary>

@@ -41,13 +41,13 @@ namespace Components.UI.WindowedControls
     /// </summary>
     public class OkCancelDialogLong : DialogModel
     {
-        public OkCancelDialogLong(string message, string title, string explanation, string question, bool isQuestion, string okText, string cancelText)
+        public OkCancelDialogLong(string message, string title, string explanation, string question, bool showDontBotherMe, string okText, string cancelText)
         {
             Message = message;
             Title = title;
             Explanation = explanation;
             Question = question;
-            IsQuestion = isQuestion;
+            ShowDontBotherMe = showDontBotherMe;
             OkText = okText;
             CancelText = cancelText;
         }
@@ -56,7 +56,10 @@ namespace Components.UI.WindowedControls
         public string Title { get; }
         public string Explanation { get; }
         public string Question { get; }
-        public bool IsQuestion { get; }
+        public bool ShowDontBotherMe { get; }
+
+        /// <summary>The user asked not to be asked again (the view's check box, when shown).</summary>
+        public bool DontBotherMe { get; set; }
         public string OkText { get; }
         public string CancelText { get; }
 

@@ -67,6 +67,23 @@ namespace Framework.UI
         }
 
         /// <summary>
+        /// Runs the action on the application's UI thread at the given priority and waits for it;
+        /// runs it at once when already there or when there is no application.
+        /// </summary>
+        public static void InvokeIfNecessary(Action action, DispatcherPriority priority)
+        {
+            Dispatcher dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher == null || dispatcher.CheckAccess())
+            {
+                action();
+            }
+            else
+            {
+                dispatcher.Invoke(action, priority);
+            }
+        }
+
+        /// <summary>
         /// Runs the action with its argument on the application's UI thread and waits for it.
         /// </summary>
         public static void InvokeIfNecessary<T>(Action<T> action, T argument)
