@@ -934,6 +934,25 @@ namespace Modules.UI
         public abstract OnyxLowerTabItem BuffersTabControl { get; }
         public abstract FrameBufferBin BuffersControl { get; }
 
+        /// <summary>
+        /// The views beside the audio mixer, whose tabs (viewPane) end with the PTZ
+        /// configuration; a pane that shows such views sets it (none of this build's panes does).
+        /// </summary>
+        public LowerTabViewPanel viewPanel { get; protected set; }
+
         #endregion
+    }
+
+    /// <summary>
+    /// A lower pane's views, as tabs.
+    /// </summary>
+    public class LowerTabViewPanel : UserControl
+    {
+        public LowerTabViewPanel()
+        {
+            Content = viewPane;
+        }
+
+        public TabControl viewPane { get; } = new TabControl();
     }
 }

@@ -632,6 +632,15 @@ namespace Modules.UI
             OnConfigPopupOpened(InputConfigPanel, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// Binds an iso monitor's program state (its name, "INPROGRAM") to the output rows' key
+        /// ("iso0_prgfollow"). No output row or monitor of this build carries that state, so there
+        /// is nothing to bind.
+        /// </summary>
+        private void SetBindings(string stateName, OutputConfigRow[] rows, string key)
+        {
+        }
+
         private void OpenInputConfig(Column col, FrameworkElement target)
         {
             this.OpenConfigPanel(target, col, false, null);
