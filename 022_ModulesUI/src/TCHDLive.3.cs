@@ -207,11 +207,11 @@ namespace Modules.UI
                 m_LEDControl.AudioMixer = AudioMixer;
             }
 
-            Switcher.TheColumnList.CountOfType(ColumnType.SDI_INPUT);
+            Switcher.TheColumnList.CountOfType(ColumnType.SDI);
 
             // The SDI audio manager is sized once from the column count at setup and does not
             // follow later column changes.
-            int numberOfSDIInputs = m_Columns.CountOfType(ColumnType.SDI_INPUT);
+            int numberOfSDIInputs = m_Columns.CountOfType(ColumnType.SDI);
             SDIAudioManager sdiManager = new SDIAudioManager(numberOfSDIInputs);
             sdiManager.AudioMixer = AudioMixer;
 

@@ -637,7 +637,7 @@ namespace Modules.UI
         /// ("iso0_prgfollow"). No output row or monitor of this build carries that state, so there
         /// is nothing to bind.
         /// </summary>
-        private void SetBindings(string stateName, OutputConfigRow[] rows, string key)
+        private void SetBindings(string stateName, Modules.UI.OutputConfig.OutputConfigRow[] rows, string key)
         {
         }
 

@@ -704,6 +704,15 @@ namespace Modules.UI
         ProcessSwitcherAIMessage();
       }
     }
+    /// <summary>
+    /// The licence start-up needs the window's native handle, which exists from here on.
+    /// </summary>
+    protected override void OnSourceInitialized(EventArgs e)
+    {
+      base.OnSourceInitialized(e);
+      InitLicensing();
+    }
+
     private void InitLicensing()
     {
       ProductConfig conf = ProductConfigRetriever.GetProductConfig(FrameWork.Versions.CLR.Access.ProductType());
