@@ -43,6 +43,7 @@ using System.Timers;
 using Microsoft.Win32;
 using Components.UI.Macros;
 using Components.UI.Switcher;
+using Components.UI.Switcher.Interfaces.Constants;
 using Brush = System.Windows.Media.Brush;
 using Color = System.Windows.Media.Color;
 using Visibility = System.Windows.Visibility;
@@ -206,11 +207,11 @@ namespace Modules.UI
                 m_LEDControl.AudioMixer = AudioMixer;
             }
 
-            Switcher.TheColumnList.CountOfType(ColumnType.SDI_INPUT);
+            Switcher.TheColumnList.CountOfType(ColumnType.SDI);
 
             // The SDI audio manager is sized once from the column count at setup and does not
             // follow later column changes.
-            int numberOfSDIInputs = m_Columns.CountOfType(ColumnType.SDI_INPUT);
+            int numberOfSDIInputs = m_Columns.CountOfType(ColumnType.SDI);
             SDIAudioManager sdiManager = new SDIAudioManager(numberOfSDIInputs);
             sdiManager.AudioMixer = AudioMixer;
 

@@ -199,7 +199,7 @@ namespace Modules.UI
                                     var foundInput = m_AudioMixer.AudioMixerConfig.ActivePreset.MasterContainer;
                                     if (foundInput != null)
                                     {
-                                        foundInput.FaderLevelDb = prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
+                                        foundInput.FaderLevelDb = (float)prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
                                     }
                                 }
                                 else
@@ -630,6 +630,34 @@ namespace Modules.UI
 
             FocusIxteZoWindow();
             AppDesktopLauncher.InvokeTCHDLiveUpdated();
+        }
+
+        /// <summary>
+        /// The title buttons of the compact keyer rows open their titles in this window's title
+        /// editor.
+        /// </summary>
+        private void SetupTitleEditOnButtons()
+        {
+            foreach (var compactDsk in Framework.UI.WpfUtilities.FindVisualChildren<Components.UI.Switcher.CompactDSK>(this))
+            {
+                compactDsk.TitleEditOwner = this;
+            }
+        }
+
+        /// <summary>
+        /// Hooks the output rows' color board buttons; no control of this build carries such a
+        /// button, so there is nothing to hook.
+        /// </summary>
+        private void SetupColorBoardOnButtons()
+        {
+        }
+
+        /// <summary>
+        /// Hooks the output rows' video preset buttons; no control of this build carries such a
+        /// button, so there is nothing to hook.
+        /// </summary>
+        private void SetupVideoPresetOnButtons()
+        {
         }
 
         /// <summary>
