@@ -607,6 +607,40 @@ namespace Modules.UI
             OpenConfigPanel(sender as FrameworkElement, column, e.EatFirstMouseUp, null);
         }
 
+        /// <summary>
+        /// Opens the input configuration panel on a column: the panel takes the column and its
+        /// external source controller, restores the column's monitor mode, lets the mouse-up of
+        /// the opening click pass when asked to, and shows itself over the switcher window.
+        /// </summary>
+        private void OpenConfigPanel(FrameworkElement target, Column column, bool eatFirstMouseUp = false, object data = null)
+        {
+            if (column == null)
+                return;
+
+            InputConfigPanel.Column = column;
+            if (column.SwitcherInputNumber >= 0 && column.SwitcherInputNumber < m_ExtInputVideoSourceControllerList.Count)
+            {
+                InputConfigPanel.ExternalInputSourceController = m_ExtInputVideoSourceControllerList[column.SwitcherInputNumber.Value];
+            }
+            InputConfigPanel.LoadInputMonitorModeState();
+
+            if (eatFirstMouseUp)
+                InputConfigPanel.EatAMouseUp();
+
+            InputConfigPanel.OpenCenteredOnPrimaryDisplay();
+            InputConfigPanel.Activate();
+            OnConfigPopupOpened(InputConfigPanel, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Binds an iso monitor's program state (its name, "INPROGRAM") to the output rows' key
+        /// ("iso0_prgfollow"). No output row or monitor of this build carries that state, so there
+        /// is nothing to bind.
+        /// </summary>
+        private void SetBindings(string stateName, Modules.UI.OutputConfig.OutputConfigRow[] rows, string key)
+        {
+        }
+
         private void OpenInputConfig(Column col, FrameworkElement target)
         {
             this.OpenConfigPanel(target, col, false, null);
@@ -770,7 +804,7 @@ namespace Modules.UI
             {
                 if (parent.GetType() == typeof(ItemsControl))
                 {
-                    container = multiviewWorkspaces.Where(ws => ws.MultiviewManager == (parent as ItemsControl)).FirstOrDefault();
+                    container = multiviewWorkspaces.Where(ws => ws.Container == (parent as ItemsControl)).FirstOrDefault();
                     if (container != null)
                     {
                         break;

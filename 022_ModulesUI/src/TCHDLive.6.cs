@@ -26,6 +26,8 @@ namespace Modules.UI
   using Framework.Licensing.Data;
   using Framework.UI;
   using Framework.UI.Admin;
+  using FrameWork.Runtime;
+  using VizLicCntlr = Framework.UI.Admin.GalvavikLicCntlr;
   using Framework.UI.Localization;
 
   using Components.UI.CG;
@@ -702,6 +704,15 @@ namespace Modules.UI
         ProcessSwitcherAIMessage();
       }
     }
+    /// <summary>
+    /// The licence start-up needs the window's native handle, which exists from here on.
+    /// </summary>
+    protected override void OnSourceInitialized(EventArgs e)
+    {
+      base.OnSourceInitialized(e);
+      InitLicensing();
+    }
+
     private void InitLicensing()
     {
       ProductConfig conf = ProductConfigRetriever.GetProductConfig(FrameWork.Versions.CLR.Access.ProductType());

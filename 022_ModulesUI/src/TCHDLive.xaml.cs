@@ -279,6 +279,23 @@ namespace Modules.UI
 			// Everything above must avoid them, and everything below may use them.
 			InitializeComponent();
 
+			// Keys reach the window through its own key events, or, where the product takes them
+			// from the system-wide keyboard hook, through the hook (the window's key-up then only
+			// keeps Alt from opening the system menu).
+			if ("true".Equals(Access.Setting("/keyboard/use_keyboard_hook"), StringComparison.OrdinalIgnoreCase))
+			{
+				_KeyboardHook = new KeyboardHook();
+				_KeyboardHook.KeyDown += OnKeyboardHookKeyDown;
+				_KeyboardHook.KeyUp += OnKeyboardHookKeyUp;
+				KeyUp -= OnIxteZoKeyUp;
+				KeyUp += OnIxteZoKeyUpForKeyboardHook;
+			}
+			else
+			{
+				PreviewKeyDown += OnPreviewKeyDown;
+			}
+			InputConfigPanel.KeyboardPressed += InputConfigPanel_KeyboardPressed;
+
 			if (Entities.Versioning.SwitcherUndo) {
 				Switcher.Switcher.BtnExpanderUndo = Undo;
 				Switcher.Switcher.BtnExpanderRedo = Redo;
@@ -374,7 +391,7 @@ namespace Modules.UI
 
 			#region VizAI - Initialize
 
-			if (OutputConfigPanel.EnableVizAI)
+			if (OutputConfigPanel.EnableGalvavikAI)
 			{
                 Switcher.Switcher.AIMessageReceived += Switcher_AIMessageReceived;
 
@@ -382,7 +399,7 @@ namespace Modules.UI
 				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiCorePlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiCorePlugin", AIFeatureAffected = VizAIFeatureAffected.All });
 				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiNvVFXPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiNvVFXPlugin", AIFeatureAffected = VizAIFeatureAffected.GreenRoom });
 				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiPoseTrackerPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiPoseTrackerPlugin", AIFeatureAffected = VizAIFeatureAffected.GazeRedirect });
-				OutputConfigPanel.VizAIPlugins = lstVizAIPlugins;
+				OutputConfigPanel.GalvavikAIPlugins = lstVizAIPlugins;
 
 				VizAIPluginChecker.VizAIPlugins = lstVizAIPlugins;
 				if (VizAIPluginChecker.WasVizAIPluginEverInstalled() == true)

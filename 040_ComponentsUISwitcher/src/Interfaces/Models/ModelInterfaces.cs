@@ -13,6 +13,7 @@ namespace Components.UI.Switcher.Interfaces.Models
         event EventHandler<PositioningChangedEventArgs> Changed;
 
         bool IsPositioningEnabled { get; set; }
+        bool IsPositioningStarted { get; set; }
         PointF Position { get; set; }
         Rotation Rotation { get; set; }
         Scale Scale { get; set; }
@@ -103,10 +104,10 @@ namespace Components.UI.Switcher.Interfaces.Models
     {
         public ManualTbarGrabbedEventArgs(bool grabbed)
         {
-            Grabbed = grabbed;
+            Grab = grabbed;
         }
 
-        public bool Grabbed { get; private set; }
+        public bool Grab { get; private set; }
     }
 
     public class TransitionChangeEventArgs : EventArgs
