@@ -563,7 +563,7 @@ namespace Modules.UI
         }
         private void SwitModel_TBarManuallyGrabbed(object sender, ManualTbarGrabbedEventArgs e)
         {
-            if (e.Grabbed)
+            if (e.Grab)
             {
                 if (sender is SwitcherViewModel switModel)
                 {
