@@ -108,9 +108,6 @@ namespace Components.UI.Switcher.Interfaces.Models
         }
 
         public bool Grab { get; private set; }
-
-        /// <summary>As Grab (022's auto-play reads it under this name).</summary>
-        public bool Grabbed => Grab;
     }
 
     public class TransitionChangeEventArgs : EventArgs
