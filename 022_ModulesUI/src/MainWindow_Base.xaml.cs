@@ -224,6 +224,7 @@ namespace Modules.UI
                 // after the template has been instantiated on LowerTabContentControl.
                 LowerTabContentControl.ApplyTemplate();
                 m_LowerTabPane = (LowerTabPane)lowerTabPaneTemplate.FindName("LowerTabPane", LowerTabContentControl);
+                m_LowerTabPane.RequestBufferConfig += OnRequestBufferConfig;
                 m_LowerTabPane.HideMediaPane += HideMediaPaneHandler;
                 m_LowerTabPane.ShowMediaPane += ShowMediaPaneHandler;
                 m_LowerTabPane.RequestPtzConfig += (sender, e) =>

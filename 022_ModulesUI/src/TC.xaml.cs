@@ -530,6 +530,12 @@ namespace Modules.UI
             shortcuts.AttachToShortcut("show_ui", OnHideUiShortcutTriggered);
             shortcuts.AttachToShortcut("show_ui_toggle", OnHideUiShortcutTriggered);
 
+            shortcuts.AttachToShortcut("surface_connected", OnSurfaceConnected);
+            shortcuts.AttachToShortcut("surface_disconnected", OnSurfaceDisconnected);
+            shortcuts.AttachToShortcut("display_version", OnDisplayVersion);
+            shortcuts.AttachToShortcut(MePreviewManager.ME_PREVIEW_SHORTCUT, OnMEIndexChanged);
+            shortcuts.AttachToShortcut("skype_tally_onair_toggle", OnToggleTallyWatermark);
+
             // The diagnostics window is created once and reused. Showing it again does not create
             // a new one.
             if (DiagnosticWindow == null)

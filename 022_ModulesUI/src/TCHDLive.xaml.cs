@@ -289,6 +289,13 @@ namespace Modules.UI
 			}
 			InputConfigPanel.KeyboardPressed += InputConfigPanel_KeyboardPressed;
 
+			// Closing asks the top bar (or the exit dialog); the application's exit and the
+			// session's save for exit close what the window opened.
+			Closing += OnClosing;
+			if (System.Windows.Application.Current != null)
+				System.Windows.Application.Current.Exit += OnApplicationExit;
+			SessionHandler.GetSessionHandler().SaveForExit += OnSaveForExit;
+
 			if (Entities.Versioning.SwitcherUndo) {
 				Switcher.Switcher.BtnExpanderUndo = Undo;
 				Switcher.Switcher.BtnExpanderRedo = Redo;
