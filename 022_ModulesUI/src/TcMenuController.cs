@@ -30,6 +30,13 @@ namespace Modules.UI
     {
         public event System.EventHandler<TcMenuOptionChangedArgs> TcMenuOptionChanged;
 
+        /// <summary>The same event under the name the top bars' markup gives it.</summary>
+        public event System.EventHandler<TcMenuOptionChangedArgs> OptionChanged
+        {
+            add { TcMenuOptionChanged += value; }
+            remove { TcMenuOptionChanged -= value; }
+        }
+
 
         /// <summary>
         /// Registers an item once; a second call with the same item does nothing. Loads the saved
