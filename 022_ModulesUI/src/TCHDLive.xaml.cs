@@ -279,10 +279,10 @@ namespace Modules.UI
 			// Everything above must avoid them, and everything below may use them.
 			InitializeComponent();
 
-			// Keys reach the window through its own key events, or, where the product takes them
-			// from the system-wide keyboard hook, through the hook (the window's key-up then only
-			// keeps Alt from opening the system menu).
-			if ("true".Equals(Access.Setting("/keyboard/use_keyboard_hook"), StringComparison.OrdinalIgnoreCase))
+			// Keys reach the window through its own key events, or, where the product locks out Esc
+			// with the keyboard hook (the setting TApp reads for it), through the hook (the window's
+			// key-up then only keeps Alt from opening the system menu).
+			if ("true".Equals(Access.Setting("/keyboard/lock_out_esc_with_keyboard_hook"), StringComparison.OrdinalIgnoreCase))
 			{
 				_KeyboardHook = new KeyboardHook();
 				_KeyboardHook.KeyDown += OnKeyboardHookKeyDown;
@@ -295,6 +295,13 @@ namespace Modules.UI
 				PreviewKeyDown += OnPreviewKeyDown;
 			}
 			InputConfigPanel.KeyboardPressed += InputConfigPanel_KeyboardPressed;
+
+			// Closing asks the top bar (or the exit dialog); the application's exit and the
+			// session's save for exit close what the window opened.
+			Closing += OnClosing;
+			if (System.Windows.Application.Current != null)
+				System.Windows.Application.Current.Exit += OnApplicationExit;
+			SessionHandler.GetSessionHandler().SaveForExit += OnSaveForExit;
 
 			if (Entities.Versioning.SwitcherUndo) {
 				Switcher.Switcher.BtnExpanderUndo = Undo;
