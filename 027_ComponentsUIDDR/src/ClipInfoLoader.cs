@@ -513,7 +513,7 @@ namespace Components.UI.DDR
 								{
 									bool signaled = are.WaitOne(50);
 
-									if (state.FileName == path && state.MediaType != FrameWork.Data.Playback.configuration.Types.player_type.Types.state_type.Types.e_media_type.e_media_type_unknown)
+									if (state.FileName == path && state.MediaType != FrameWork.Data.Playback.configuration.Types.player_type.Types.state_type.Types.e_media_type.media_type_unknown)
 										break;
 
 									if (signaled) // info event is signaled asynchronously
@@ -540,7 +540,7 @@ namespace Components.UI.DDR
 										new XAttribute("path", state.FileName),
 										new XAttribute("duration", state.Duration / 10_000_000.0),
 										new XAttribute("start_tc", 0),
-										new XAttribute("type", state.MediaType.ToString().RemoveStrFromBeginning("e_media_type_")),
+										new XAttribute("type", state.MediaType.ToString().RemoveStrFromBeginning("media_type_")),
 										new XAttribute("frame_rate", state.FrameRate.N / (float)state.FrameRate.D)));
 						}
 

@@ -1100,7 +1100,7 @@ namespace FrameWork.Data.Playback {
             
             public const int MediaTypeFieldNumber = 8;
             private bool hasMediaType;
-            private global::FrameWork.Data.Playback.configuration.Types.player_type.Types.state_type.Types.e_media_type mediaType_ = global::FrameWork.Data.Playback.configuration.Types.player_type.Types.state_type.Types.e_media_type.e_media_type_unknown;
+            private global::FrameWork.Data.Playback.configuration.Types.player_type.Types.state_type.Types.e_media_type mediaType_ = global::FrameWork.Data.Playback.configuration.Types.player_type.Types.state_type.Types.e_media_type.media_type_unknown;
             public bool HasMediaType {
               get { return hasMediaType; }
             }
@@ -1611,7 +1611,7 @@ namespace FrameWork.Data.Playback {
               public Builder ClearMediaType() {
                 PrepareBuilder();
                 result.hasMediaType = false;
-                result.mediaType_ = global::FrameWork.Data.Playback.configuration.Types.player_type.Types.state_type.Types.e_media_type.e_media_type_unknown;
+                result.mediaType_ = global::FrameWork.Data.Playback.configuration.Types.player_type.Types.state_type.Types.e_media_type.media_type_unknown;
                 return this;
               }
             }
@@ -1623,11 +1623,11 @@ namespace FrameWork.Data.Playback {
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public static partial class Types {
               public enum e_media_type {
-                e_media_type_unknown = 0,
-                e_media_type_video = 1,
-                e_media_type_audio = 2,
-                e_media_type_still = 3,
-                e_media_type_title = 4,
+                media_type_unknown = 0,
+                media_type_video = 1,
+                media_type_audio = 2,
+                media_type_still = 3,
+                media_type_title = 4,
               }
               
             }
