@@ -2126,7 +2126,7 @@ namespace FrameWork.Data.PTZ {
       public sealed partial class camera : pb::GeneratedMessageLite<camera, camera.Builder> {
         private camera() { }
         private static readonly camera defaultInstance = new camera().MakeReadOnly();
-        private static readonly string[] _cameraFieldNames = new string[] { "auto_focus", "auto_iris", "b_gain", "connected", "connection", "enabled", "flip", "focus", "focus_speed", "input_index", "invert_pan", "invert_tilt", "invert_zoom", "iris", "iso_gain", "moving", "pan", "pan_speed", "preset_speed", "protocol_id", "r_gain", "shutter", "tally_preview", "tally_program", "tilt", "tilt_speed", "use_speed", "white_balance", "zoom", "zoom_speed" };
+        private static readonly string[] _cameraFieldNames = new string[] { "auto_focus", "auto_iris", "b_gain", "connected", "connection", "enabled", "flip", "focus", "focus_speed", "input_index", "invert_pan", "invert_tilt", "invert_zoom", "iris", "iso_gain", "moving", "pan", "pan_speed", "preset_speed", "protocol_id", "r_gain", "shutter", "tally_preview", "tally_program", "tilt", "tilt_speed", "use_speed", "wb", "zoom", "zoom_speed" };
         private static readonly uint[] _cameraFieldTags = new uint[] { 192, 208, 137, 32, 18, 24, 48, 201, 113, 72, 144, 152, 160, 217, 233, 40, 169, 89, 121, 10, 129, 225, 64, 56, 177, 97, 80, 240, 185, 105 };
         public static camera DefaultInstance {
           get { return defaultInstance; }
@@ -2430,14 +2430,14 @@ namespace FrameWork.Data.PTZ {
           get { return isoGain_; }
         }
 
-        public const int WhiteBalanceFieldNumber = 30;
-        private bool hasWhiteBalance;
-        private global::FrameWork.Data.PTZ.config.Types.white_balance_enum whiteBalance_ = global::FrameWork.Data.PTZ.config.Types.white_balance_enum.auto;
-        public bool HasWhiteBalance {
-          get { return hasWhiteBalance; }
+        public const int WbFieldNumber = 30;
+        private bool hasWb;
+        private global::FrameWork.Data.PTZ.config.Types.white_balance_enum wb_ = global::FrameWork.Data.PTZ.config.Types.white_balance_enum.auto;
+        public bool HasWb {
+          get { return hasWb; }
         }
-        public global::FrameWork.Data.PTZ.config.Types.white_balance_enum WhiteBalance {
-          get { return whiteBalance_; }
+        public global::FrameWork.Data.PTZ.config.Types.white_balance_enum Wb {
+          get { return wb_; }
         }
 
         public override bool IsInitialized {
@@ -2536,8 +2536,8 @@ namespace FrameWork.Data.PTZ {
           if (hasIsoGain) {
             output.WriteDouble(29, field_names[14], IsoGain);
           }
-          if (hasWhiteBalance) {
-            output.WriteEnum(30, field_names[27], (int) WhiteBalance, WhiteBalance);
+          if (hasWb) {
+            output.WriteEnum(30, field_names[27], (int) Wb, Wb);
           }
         }
 
@@ -2635,8 +2635,8 @@ namespace FrameWork.Data.PTZ {
             if (hasIsoGain) {
               size += pb::CodedOutputStream.ComputeDoubleSize(29, IsoGain);
             }
-            if (hasWhiteBalance) {
-              size += pb::CodedOutputStream.ComputeEnumSize(30, (int) WhiteBalance);
+            if (hasWb) {
+              size += pb::CodedOutputStream.ComputeEnumSize(30, (int) Wb);
             }
             memoizedSerializedSize = size;
             return size;
@@ -2674,7 +2674,7 @@ namespace FrameWork.Data.PTZ {
           if (hasIris) hash ^= iris_.GetHashCode();
           if (hasShutter) hash ^= shutter_.GetHashCode();
           if (hasIsoGain) hash ^= isoGain_.GetHashCode();
-          if (hasWhiteBalance) hash ^= whiteBalance_.GetHashCode();
+          if (hasWb) hash ^= wb_.GetHashCode();
           return hash;
         }
 
@@ -2710,7 +2710,7 @@ namespace FrameWork.Data.PTZ {
           if (hasIris != other.hasIris || (hasIris && !iris_.Equals(other.iris_))) return false;
           if (hasShutter != other.hasShutter || (hasShutter && !shutter_.Equals(other.shutter_))) return false;
           if (hasIsoGain != other.hasIsoGain || (hasIsoGain && !isoGain_.Equals(other.isoGain_))) return false;
-          if (hasWhiteBalance != other.hasWhiteBalance || (hasWhiteBalance && !whiteBalance_.Equals(other.whiteBalance_))) return false;
+          if (hasWb != other.hasWb || (hasWb && !wb_.Equals(other.wb_))) return false;
           return true;
         }
 
@@ -2744,7 +2744,7 @@ namespace FrameWork.Data.PTZ {
           PrintField("iris", hasIris, iris_, writer);
           PrintField("shutter", hasShutter, shutter_, writer);
           PrintField("iso_gain", hasIsoGain, isoGain_, writer);
-          PrintField("white_balance", hasWhiteBalance, whiteBalance_, writer);
+          PrintField("wb", hasWb, wb_, writer);
         }
 
         public static camera ParseFrom(pb::ByteString data) {
@@ -2948,8 +2948,8 @@ namespace FrameWork.Data.PTZ {
             if (other.HasIsoGain) {
               IsoGain = other.IsoGain;
             }
-            if (other.HasWhiteBalance) {
-              WhiteBalance = other.WhiteBalance;
+            if (other.HasWb) {
+              Wb = other.Wb;
             }
             return this;
           }
@@ -3106,8 +3106,8 @@ namespace FrameWork.Data.PTZ {
                 }
                 case 240: {
                   object unknown;
-                  if(input.ReadEnum(ref result.whiteBalance_, out unknown)) {
-                    result.hasWhiteBalance = true;
+                  if(input.ReadEnum(ref result.wb_, out unknown)) {
+                    result.hasWb = true;
                   }
                   break;
                 }
@@ -3719,23 +3719,23 @@ namespace FrameWork.Data.PTZ {
             return this;
           }
 
-          public bool HasWhiteBalance {
-            get { return result.hasWhiteBalance; }
+          public bool HasWb {
+            get { return result.hasWb; }
           }
-          public global::FrameWork.Data.PTZ.config.Types.white_balance_enum WhiteBalance {
-            get { return result.WhiteBalance; }
-            set { SetWhiteBalance(value); }
+          public global::FrameWork.Data.PTZ.config.Types.white_balance_enum Wb {
+            get { return result.Wb; }
+            set { SetWb(value); }
           }
-          public Builder SetWhiteBalance(global::FrameWork.Data.PTZ.config.Types.white_balance_enum value) {
+          public Builder SetWb(global::FrameWork.Data.PTZ.config.Types.white_balance_enum value) {
             PrepareBuilder();
-            result.hasWhiteBalance = true;
-            result.whiteBalance_ = value;
+            result.hasWb = true;
+            result.wb_ = value;
             return this;
           }
-          public Builder ClearWhiteBalance() {
+          public Builder ClearWb() {
             PrepareBuilder();
-            result.hasWhiteBalance = false;
-            result.whiteBalance_ = global::FrameWork.Data.PTZ.config.Types.white_balance_enum.auto;
+            result.hasWb = false;
+            result.wb_ = global::FrameWork.Data.PTZ.config.Types.white_balance_enum.auto;
             return this;
           }
 

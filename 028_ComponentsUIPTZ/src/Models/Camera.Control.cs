@@ -54,7 +54,7 @@ namespace Components.UI.PTZ.Models
             set { if (Set(ref _autoIris, value, "AutoIris")) SetShortcutState(Commands.SetAutoIris, value); }
         }
 
-        [VmBinding]
+        [VmBinding("Wb")]
         public white_balance_enum WhiteBalance
         {
             get { return _whiteBalance; }

@@ -24,7 +24,7 @@ namespace Program.Tests.FrameWorkData
                     .SetType(connection_type_enum.connection_ip)
                     .SetIp(connection_ip_setting.CreateBuilder().SetAddress("10.0.0.7").SetPort(52381))
                     .SetSerial(connection_serial_setting.CreateBuilder().SetPort("COM3").SetChainIndex(2).SetSpeed(9600)))
-                .SetEnabled(true).SetInputIndex(3).SetPanSpeed(0.5).SetWhiteBalance(white_balance_enum.outdoor)
+                .SetEnabled(true).SetInputIndex(3).SetPanSpeed(0.5).SetWb(white_balance_enum.outdoor)
                 .Build();
             var message = config.CreateBuilder().AddProtocols(proto).AddCameras(cam).AddCameras(camera.DefaultInstance).Build();
 
@@ -38,7 +38,7 @@ namespace Program.Tests.FrameWorkData
             Assert.Equal("10.0.0.7", first.Connection.Ip.Address);
             Assert.Equal("COM3", first.Connection.Serial.Port);
             Assert.Equal(3, first.InputIndex);
-            Assert.Equal(white_balance_enum.outdoor, first.WhiteBalance);
+            Assert.Equal(white_balance_enum.outdoor, first.Wb);
             Assert.Equal(new[] { 9600, 38400 }, parsed.GetProtocols(0).SupportedBaudRatesList);
             // A camera with nothing set keeps the defaults and says so.
             Assert.False(parsed.GetCameras(1).HasEnabled);
