@@ -52,6 +52,7 @@ using static FrameWork.Data.Launcher.configuration.Types;
 using FrameWork.Win32Utilities;
 using Processing.Ndi;
 using FrameWork.Versions.CLR;
+using VizEngineNotificationServer = Components.UI.Ext.GalvavikEngineNotificationServer;
 
 namespace Modules.UI
 {

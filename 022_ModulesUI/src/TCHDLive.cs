@@ -28,6 +28,7 @@ using Framework.UI;
 using Framework.UI.Video.WebServer;
 using Modules.UI.Utilities.DriveDiagnostic.Controls;
 using Modules2.Replay.WPF;
+using VizEngineNotificationServer = Components.UI.Ext.GalvavikEngineNotificationServer;
 
 namespace Modules.UI
 {

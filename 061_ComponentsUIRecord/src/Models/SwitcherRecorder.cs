@@ -19,14 +19,8 @@ namespace Components.UI.Record.Models
     {
         public SwitcherRecorder(IRecordService recordService, DataLinkDataProvider dtp, IRecordRow row, bool iso)
         {
-            RecordService = recordService;
             Row = row as RecordRow;
-            IsISO = iso;
         }
-
-        public IRecordService RecordService { get; private set; }
-
-        public bool IsISO { get; private set; }
 
         public RecordRow Row { get; private set; }
 
@@ -115,10 +109,7 @@ namespace Components.UI.Record.Models
         public TeeRecorder(IRecordService recordService, DataLinkDataProvider dtp, IConfiguresAudioOutputs audioMixer, IRecordRow row)
             : base(recordService, dtp, row, false)
         {
-            AudioMixer = audioMixer;
         }
-
-        public IConfiguresAudioOutputs AudioMixer { get; private set; }
     }
 
     /// <summary>
