@@ -64,8 +64,16 @@ namespace Components.UI.DDR
         /// </summary>
         private void OpenTransitionFilebrowser(Onyx_TransitionPreset preset)
         {
-            var clip = FindItemFromVisual(preset);
-            if (clip == null || Model == null)
+            OpenTransitionFilebrowser(this, FindItemFromVisual(preset), Model);
+        }
+
+        /// <summary>
+        /// Opens the file browser on transitions for the clip of a bound transition (DDR and
+        /// DDR_HLC): the chosen file replaces the transition and the playlist is updated.
+        /// </summary>
+        internal static void OpenTransitionFilebrowser(FrameworkElement owner, ClipModel clip, DDRModel model)
+        {
+            if (clip == null || model == null)
                 return;
 
             var controller = new XDFileBrowserController();
@@ -78,9 +86,9 @@ namespace Components.UI.DDR
                 clip.InfoLoaded = false;
                 clip.Path = asset.Filename;
                 ClipInfoLoader.Instance.Add(clip);
-                Model.UpdatePlaylist(clip.Preset);
+                model.UpdatePlaylist(clip.Preset);
             };
-            controller.OpenFileBrowser(Window.GetWindow(this) ?? (FrameworkElement)this, SelectionMode.Single, DirectoryProperties.ShortcutType.Transitions, DirectoryProperties.ShortcutType.Transitions);
+            controller.OpenFileBrowser(Window.GetWindow(owner) ?? owner, SelectionMode.Single, DirectoryProperties.ShortcutType.Transitions, DirectoryProperties.ShortcutType.Transitions);
         }
 
         /// <summary>

@@ -1,7 +1,5 @@
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Components.UI.Config;
 using Components.UI.FileBrowsers.FileBrowserHelper;
 using Components.UI.VideoControls;
 
@@ -27,23 +25,7 @@ namespace Components.UI.DDR
         /// </summary>
         private void OpenTransitionFilebrowser(Onyx_TransitionPreset preset)
         {
-            var clip = FindItemFromVisual(preset);
-            if (clip == null || Model == null)
-                return;
-
-            var controller = new XDFileBrowserController();
-            controller.FileBrowserFinished += (s, args) =>
-            {
-                var asset = args.ListOfAssets == null ? null : args.ListOfAssets.FirstOrDefault();
-                if (asset == null)
-                    return;
-
-                clip.InfoLoaded = false;
-                clip.Path = asset.Filename;
-                ClipInfoLoader.Instance.Add(clip);
-                Model.UpdatePlaylist(clip.Preset);
-            };
-            controller.OpenFileBrowser(Window.GetWindow(this) ?? (FrameworkElement)this, SelectionMode.Single, DirectoryProperties.ShortcutType.Transitions, DirectoryProperties.ShortcutType.Transitions);
+            DDR.OpenTransitionFilebrowser(this, FindItemFromVisual(preset), Model);
         }
     }
 }
