@@ -248,9 +248,8 @@ namespace Modules.UI
 			// service registered) before the import window can be opened.
 			ImportConfiguration.Initialize();
 
-			// The launch_exe, launch_and_log_exe and clear_zennonia_temp_files shortcuts; the
-			// agent stays reachable through the handlers it attaches.
-			new LaunchExeAgent();
+			// The launch_exe, launch_and_log_exe and clear_zennonia_temp_files shortcuts.
+			launchExeAgent = new LaunchExeAgent();
 
 			Switcher.Switcher.SwitcherViewModelsCreated += Switcher_SwitcherViewModelsCreated;
 
