@@ -10,9 +10,6 @@ namespace Components.UI.StreamUpdate
         public int AvailableVersion { get; set; }
         public string DownloadUrl { get; set; }
         public bool UserSelectedInstall { get; set; }
-
-        /// <summary>A newer plug-in than the installed one is available.</summary>
-        public bool IsUpdateAvailable => AvailableVersion > InstalledVersion;
     }
 
     public static class StreamUpdateHelper

@@ -27,8 +27,6 @@ namespace Components.UI.RemoteCapture.Controls
         /// </summary>
         public static string NdiFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "NDI");
 
-        public bool IsNdiToolsInstalled => m_isNdiToolsInstalled == true;
-
         /// <summary>
         /// Looks for the tools again; the event is raised when the answer differs from the last one.
         /// </summary>
