@@ -1281,16 +1281,16 @@ public partial class Export_Media_Dialog_3Play : Window {
 	private ObservableCollection<RenderTask> tasks;
 	private ListViewDragDropManager<RenderTask> dragMgr;
 	private object locknewrender = new object();
-	/// <summary>
-	/// Called for each finished task, possibly from worker threads, so the lock serialises the
-	/// start of the next export. Completed tasks are removed on the UI thread. The OK dialog
-	/// appears only when the list has emptied and nothing is still exporting.
-	/// </summary>
 	private void Close_Click(object sender, RoutedEventArgs e)
 	{
 		Close();
 	}
 
+	/// <summary>
+	/// Called for each finished task, possibly from worker threads, so the lock serialises the
+	/// start of the next export. Completed tasks are removed on the UI thread. The OK dialog
+	/// appears only when the list has emptied and nothing is still exporting.
+	/// </summary>
 	private void RenderComplete(object sender, EventArgs e)
 	{
 		lock(locknewrender) { // render complete has the possibility of being on multiple threads.

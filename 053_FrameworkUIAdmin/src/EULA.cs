@@ -43,9 +43,6 @@ namespace Framework.UI.Admin
         }
 
         /// <summary>
-        /// The agreement alone, for no product in particular.
-        /// </summary>
-        /// <summary>
         /// The agreement's two buttons: a window that only shows a licence (058's NDI Tools link)
         /// hides Accept and names Exit "Close".
         /// </summary>
@@ -53,6 +50,9 @@ namespace Framework.UI.Admin
 
         public Button ExitButton { get; }
 
+        /// <summary>
+        /// The agreement alone, for no product in particular.
+        /// </summary>
         public EULA(EulaType eulaType)
             : this(eulaType, null)
         {
