@@ -20,8 +20,5 @@ namespace Components.UI.Switcher.Entities
         public string RowLabel { get; private set; }
 
         public int Index { get; private set; }
-
-        /// <summary>The row's shortcut that selects its source by column name.</summary>
-        public string NamedInputShortcut => Row?.ViewModelSwitcherRow?.RowNamedInput;
     }
 }
