@@ -32,9 +32,6 @@ namespace Components.UI.VideoControls
 
         public ObservableCollection<NetItem> Items { get; } = new ObservableCollection<NetItem>();
 
-        /// <summary>
-        /// How many sources of the list carry the name (0 when none, so the name is free).
-        /// </summary>
         /// <summary>The source the input is connected to, or null.</summary>
         public DisplayNetItem Current { get; set; }
 
@@ -61,6 +58,9 @@ namespace Components.UI.VideoControls
                 Current = new DisplayNetItem(Current.Item) { Connected = Current.Connected };
         }
 
+        /// <summary>
+        /// How many sources of the list carry the name (0 when none, so the name is free).
+        /// </summary>
         public int FindOnLiveList(string name)
         {
             return Items.Count(item => item.Name == name);
