@@ -236,50 +236,24 @@ namespace Components.UI.Controls
 
         /// <summary>
         /// The entry chosen from a collection that the combo lists under one of its items (a
-        /// network source among the NDI sources, say), or null while a menu item is the choice.
+        /// network source among the NDI sources, say). The stand-in lists no collections, so none
+        /// is ever chosen: null.
         /// </summary>
-        public object SelectedCollectionItem { get; private set; }
-
-        /// <summary>
-        /// The index of SelectedCollectionItem in its collection, or -1.
-        /// </summary>
-        public int SelectedCollectionItemIndex { get; private set; } = -1;
-
-        /// <summary>
-        /// Makes an entry of a listed collection the choice (no menu item is chosen then) and
-        /// raises SelectedItemChanged.
-        /// </summary>
-        public void SelectCollectionItem(object item, int index)
+        public object SelectedCollectionItem
         {
-            SelectedCollectionItem = item;
-            SelectedCollectionItemIndex = item == null ? -1 : index;
-            _selectingCollectionItem = true;
-            try
-            {
-                base.SelectedItem = null;
-            }
-            finally
-            {
-                _selectingCollectionItem = false;
-            }
-            SelectedItemChanged?.Invoke(this, EventArgs.Empty);
+            get { return null; }
         }
 
-        private bool _selectingCollectionItem;
+        /// <summary>
+        /// The index of SelectedCollectionItem in its collection; -1, as none is chosen.
+        /// </summary>
+        public int SelectedCollectionItemIndex
+        {
+            get { return -1; }
+        }
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
-            if (_selectingCollectionItem)
-            {
-                base.OnSelectionChanged(e);
-                return;
-            }
-            if (e.AddedItems.Count > 0)
-            {
-                // A menu item is the choice again.
-                SelectedCollectionItem = null;
-                SelectedCollectionItemIndex = -1;
-            }
             if (e.AddedItems.Count == 1 && e.AddedItems[0] is MenuItem added && _notSelectable.Contains(added))
             {
                 // Not a choice: put the previous choice back.

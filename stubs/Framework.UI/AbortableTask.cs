@@ -49,13 +49,11 @@ namespace Framework.UI
 
     /// <summary>
     /// Work on a background thread that is handed a state when started. Abort gives the work up:
-    /// .NET cannot stop a thread from outside, so IsAborted tells the waiting side to take no more
-    /// notice of it.
+    /// .NET cannot stop a thread from outside, so the work runs to its end.
     /// </summary>
     public class AbortableTask<T>
     {
         private readonly Action<T> m_work;
-        private Thread m_thread;
 
         public AbortableTask(Action<T> work)
         {
@@ -64,20 +62,11 @@ namespace Framework.UI
 
         public void StartVoid(T state)
         {
-            m_thread = new Thread(() => m_work(state)) { IsBackground = true };
-            m_thread.Start();
+            new Thread(() => m_work(state)) { IsBackground = true }.Start();
         }
-
-        public bool IsAlive
-        {
-            get { return m_thread != null && m_thread.IsAlive; }
-        }
-
-        public bool IsAborted { get; private set; }
 
         public void Abort()
         {
-            IsAborted = true;
         }
     }
 }

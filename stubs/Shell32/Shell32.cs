@@ -53,10 +53,6 @@ namespace Shell32
 
         public string Path { get; }
 
-        public bool IsLink =>
-            string.Equals(System.IO.Path.GetExtension(Path), ".url", StringComparison.OrdinalIgnoreCase) ||
-            string.Equals(System.IO.Path.GetExtension(Path), ".lnk", StringComparison.OrdinalIgnoreCase);
-
         /// <summary>
         /// The link the item holds. An internet shortcut (.url, an INI file) gives the URL= value of
         /// its [InternetShortcut] section; any other item is not a link this replacement reads, and

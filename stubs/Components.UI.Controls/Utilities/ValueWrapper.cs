@@ -6,7 +6,6 @@ namespace Components.UI.Controls.Utilities
     /// <summary>A value of any type kept in a dictionary of changes.</summary>
     public interface IValueWrapper
     {
-        object UntypedValue { get; }
     }
 
     public class ValueWrapper<T> : IValueWrapper
@@ -17,8 +16,6 @@ namespace Components.UI.Controls.Utilities
         }
 
         public T Value { get; set; }
-
-        public object UntypedValue => Value;
     }
 
     public static class ValueWrapperExtensions

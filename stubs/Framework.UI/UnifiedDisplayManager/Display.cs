@@ -98,9 +98,6 @@ namespace Framework.UI.UnifiedDisplayManager
             get { return 0; }
         }
 
-        /// <summary>
-        /// Puts the window in the middle of this display.
-        /// </summary>
         /// <summary>Centres the window on this display once it has its size (010's input configuration window).</summary>
         public void CenterWindowOnDisplayDesired(Window window)
         {
@@ -110,6 +107,9 @@ namespace Framework.UI.UnifiedDisplayManager
                 window.Loaded += (s, e) => CenterWindowOnDisplay(window);
         }
 
+        /// <summary>
+        /// Puts the window in the middle of this display.
+        /// </summary>
         public void CenterWindowOnDisplay(Window window)
         {
             Rect bounds = GetCurrentBoundsIgnoreDiscrepancy;
