@@ -59,10 +59,7 @@ namespace Framework.UI.Graphics
             get { return true; }
         }
 
-        public bool IsAttached
-        {
-            get { return true; }
-        }
+        public bool IsAttached { get; internal set; } = true;
 
         public int IndexOnDevice
         {

@@ -40,11 +40,8 @@ namespace Framework.UI.Graphics
             get { return AttachedDisplays; }
         }
 
-        /// <summary>The second display; none is known here.</summary>
-        public static Display SecondaryDisplay
-        {
-            get { return null; }
-        }
+        /// <summary>The second display; none is known here, so it is not attached.</summary>
+        public static Display SecondaryDisplay { get; } = new Display { IsAttached = false };
 
         /// <summary>
         /// Starts the product's display layer; the stand-in has nothing to start.
