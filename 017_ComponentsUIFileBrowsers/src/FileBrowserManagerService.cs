@@ -1,6 +1,5 @@
 // Written from its callers (040's CompactDSK): the service through which a host shares its preset-grid file browser; it passes on the browser's results.
 using System;
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Components.UI.Config;
@@ -23,7 +22,6 @@ namespace Components.UI.FileBrowsers
     public class FileBrowserPresetGrid
     {
         private readonly XDFileBrowserController m_controller;
-        private readonly List<KeyValuePair<string, object>> m_history = new List<KeyValuePair<string, object>>();
 
         public FileBrowserPresetGrid(XDFileBrowserController controller)
         {
@@ -38,12 +36,6 @@ namespace Components.UI.FileBrowsers
 
         public object FileModifierSubject { get; private set; }
 
-        /// <summary>The browses asked for, oldest first (action and item).</summary>
-        public IReadOnlyList<KeyValuePair<string, object>> History
-        {
-            get { return m_history; }
-        }
-
         public void SetFileModifierAction(string action, object subject)
         {
             FileModifierAction = action;
@@ -51,13 +43,12 @@ namespace Components.UI.FileBrowsers
         }
 
         /// <summary>
-        /// Records the browse set by SetFileModifierAction and opens the preset grid's browser on
-        /// the transition effects over the main window; the choice comes back as
-        /// FileBrowserChanged. Without a window (or a controller) only the record is made.
+        /// Opens the preset grid's browser, for the browse set by SetFileModifierAction, on the
+        /// transition effects over the main window; the choice comes back as FileBrowserChanged.
+        /// Without a window (or a controller) nothing opens.
         /// </summary>
         public void AddToHistory()
         {
-            m_history.Add(new KeyValuePair<string, object>(FileModifierAction, FileModifierSubject));
             FrameworkElement owner = Application.Current?.MainWindow;
             if (owner == null || m_controller == null)
                 return;
