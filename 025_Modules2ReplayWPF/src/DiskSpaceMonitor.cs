@@ -94,16 +94,7 @@ namespace Modules2.Replay.WPF
                     return;
                 m_FreeBytes = value;
                 OnPropertyChanged("FreeBytes");
-                OnPropertyChanged("SpaceLeft");
             }
-        }
-
-        /// <summary>
-        /// The free space as text, in gigabytes.
-        /// </summary>
-        public string SpaceLeft
-        {
-            get { return m_FreeBytes == ulong.MaxValue ? string.Empty : string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.0} GB", m_FreeBytes / (1024.0 * 1024.0 * 1024.0)); }
         }
 
         public TimeSpan TimeRemaining
