@@ -854,9 +854,9 @@ namespace Framework.UI.Admin
                 // as core.
                 return new List<TELDEVELProductCode>()
                     {
-                        TELDEVELProductCode.VL_TELDEVEL_ID_LIVE_PROD_PREMIUM,
-                        TELDEVELProductCode.VL_TELDEVEL_ID_VIZ_VECTAR_CORE,
-                        TELDEVELProductCode.VL_TELDEVEL_ID_VIZ_VECTAR_PLUS
+                        TELDEVELProductCode.VECTAR_CORE_3D_ELEMENTS,
+                        TELDEVELProductCode.VECTAR_PLUS_CORE_BASIC_ELEMENTS,
+                        TELDEVELProductCode.VECTAR_PLUS_CORE_DVE_ELEMENT
                     };
             }
         }

@@ -37,7 +37,7 @@ namespace Framework.UI.Admin
         /// Each call builds a new list. Changes a caller makes to the returned list are not seen by
         /// later callers. All three codes count as core, so none of them is optional here.
         /// </summary>
-        public override List<TELDEVELProductCode> CoreProductCodes { get { return new List<TELDEVELProductCode>() { TELDEVELProductCode.VL_TELDEVEL_ID_VIZ_VECTAR_PLUS, TELDEVELProductCode.VL_TELDEVEL_ID_NOT_SET, TELDEVELProductCode.VL_TELDEVEL_ID_NOT_SET }; } }
+        public override List<TELDEVELProductCode> CoreProductCodes { get { return new List<TELDEVELProductCode>() { TELDEVELProductCode.SELROTO_VECTAR, TELDEVELProductCode.SELROTO_ZENNONIA_NDI_CODEC, TELDEVELProductCode.SELROTO_CONNECT_7 }; } }
         public override bool UsesTimecodePanel { get { return true; } }
         public override bool UsesExportMedia { get { return true; } }
         public override bool UsesImportMedia { get { return true; } }
@@ -375,8 +375,8 @@ namespace Framework.UI.Admin
         /// The core code and the additional code are two different values. Each getter returns a
         /// new list on every call.
         /// </summary>
-        public override List<TELDEVELProductCode> CoreProductCodes { get { return new List<TELDEVELProductCode>() { TELDEVELProductCode.VL_TELDEVEL_ID_3_LORRAVEL_TETRA }; } }
-        public override List<TELDEVELProductCode> AdditionalProductCodes { get { return new List<TELDEVELProductCode>() { TELDEVELProductCode.VL_TELDEVEL_ID_NOT_SET }; } }
+        public override List<TELDEVELProductCode> CoreProductCodes { get { return new List<TELDEVELProductCode>() { TELDEVELProductCode.SELROTO_TETRA_VIA_MULTIVIEW }; } }
+        public override List<TELDEVELProductCode> AdditionalProductCodes { get { return new List<TELDEVELProductCode>() { TELDEVELProductCode.SELROTO_TETRA_MULTIVIEW }; } }
         /// <summary>
         /// Legacy registration and local-only licensing go with the Selroto licensing turned on
         /// just above.

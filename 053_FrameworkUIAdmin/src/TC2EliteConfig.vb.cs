@@ -78,7 +78,7 @@ namespace Framework.UI.Admin
 			{
 				return new List<TELDEVELProductCode>
 				{
-					TELDEVELProductCode.VL_TELDEVEL_ID_3_IXTEZO_MINI_CODE
+					TELDEVELProductCode.TcMiniS
 				};
 			}
 		}
@@ -93,7 +93,7 @@ namespace Framework.UI.Admin
 			{
 				return new List<TELDEVELProductCode>
 				{
-					TELDEVELProductCode.VL_TELDEVEL_ID_3_IXTEZO_2_ELITE
+					TELDEVELProductCode.TC2EliteBundle
 				};
 			}
 		}

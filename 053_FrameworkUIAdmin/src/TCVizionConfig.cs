@@ -61,7 +61,7 @@ namespace Framework.UI.Admin
          {
             return new List<TELDEVELProductCode>()
             {
-                TELDEVELProductCode.VL_TELDEVEL_ID_3_IXTEZO_3
+                TELDEVELProductCode.eTELDEVELProducts_IxteZo_I
             };
          }
       }
@@ -75,7 +75,7 @@ namespace Framework.UI.Admin
          {
             return new List<TELDEVELProductCode>()
             {
-                 TELDEVELProductCode.VL_TELDEVEL_ID_NOT_SET
+                 TELDEVELProductCode.eTELDEVELProducts_IxteZoVizion_NDIRecorders
             };
          }
       }

@@ -129,7 +129,7 @@ namespace Framework.UI.Admin
         // The core licence code is the Mini S code, and the one-N-one code is added on top.
         return new List<TELDEVELProductCode>
         {
-          TELDEVELProductCode.VL_TELDEVEL_ID_3_IXTEZO_MINI_CODE
+          TELDEVELProductCode.TC_MiniS
         };
       }
     }
@@ -144,7 +144,7 @@ namespace Framework.UI.Admin
       {
         return new List<TELDEVELProductCode>
         {
-          TELDEVELProductCode.VL_TELDEVEL_ID_NOT_SET
+          TELDEVELProductCode.ONE_N_ONE
         };
       }
     }

@@ -94,7 +94,7 @@ namespace Framework.UI.Admin
 				// does not alter later results.
 				return new List<TELDEVELProductCode>
 				{
-					TELDEVELProductCode.VL_TELDEVEL_ID_3_IXTEZO_MINI_CODE
+					TELDEVELProductCode.TcMiniS
 				};
 			}
 		}
@@ -105,7 +105,7 @@ namespace Framework.UI.Admin
 			{
 				return new List<TELDEVELProductCode>
 				{
-					TELDEVELProductCode.VL_TELDEVEL_ID_NOT_SET
+					TELDEVELProductCode.TcMiniSSub
 				};
 			}
 		}

@@ -31,7 +31,7 @@ namespace Framework.UI.Admin
         public override bool SelrotoLicensing => true;
         public override bool SelrotoLicensingNoRegistration => true;
         public override bool SelrotoLicensingNoRuntimeChecks => true;
-        public override List<TELDEVELProductCode> CoreProductCodes => new List<TELDEVELProductCode>(){ TELDEVELProductCode.VL_TELDEVEL_ID_3P2_VIZ_NOW};
+        public override List<TELDEVELProductCode> CoreProductCodes => new List<TELDEVELProductCode>(){ TELDEVELProductCode.PRODUCT_3PUPLAY_3P2_SW};
 
         public override bool UsesTimecodePanel => true;
 
