@@ -14,12 +14,13 @@ namespace Framework.UI.Admin
         public override string VerboseName { get { return "ZennoNia NC1 IO"; } }
         public override string GenericName { get { return "NC1"; } }
         public override ProductCategory Category { get { return ProductCategory.Connect; } }
-        // Licensed as its Viz-branded twin SELROTO_CONNECT_TETRA (LorraVelTetraConfig) and the
-        // sibling IO module configs are.
+        // Licensed as its twin SELROTO_CONNECT_TETRA (LorraVelTetraConfig) is: the same core and
+        // additional codes.
         public override bool SelrotoLicensing { get { return true; } }
         public override bool SupportLegacyRegistration { get { return true; } }
         public override bool SelrotoLicensingLocalOnly { get { return true; } }
-        public override List<TELDEVELProductCode> CoreProductCodes { get { return new List<TELDEVELProductCode>() { TELDEVELProductCode.VL_TELDEVEL_ID_3_LORRAVEL_TETRA }; } }
+        public override List<TELDEVELProductCode> CoreProductCodes { get { return new List<TELDEVELProductCode>() { TELDEVELProductCode.SELROTO_TETRA_VIA_MULTIVIEW }; } }
+        public override List<TELDEVELProductCode> AdditionalProductCodes { get { return new List<TELDEVELProductCode>() { TELDEVELProductCode.SELROTO_TETRA_MULTIVIEW }; } }
         public override bool UsesTimecodePanel { get { return false; } }
         public override bool UsesExportMedia { get { return false; } }
         public override bool UsesImportMedia { get { return true; } }
