@@ -39,6 +39,7 @@ namespace Framework.Licensing
             m_coreProducts = coreProducts;
             m_additionalProducts = additionalProducts;
             m_useTestEnvironment = useTestEnvironment;
+            TELDEVEL.CodeMeter.UseTestEnvironment = useTestEnvironment;
             m_name = name;
             m_timer.Elapsed += Timer_Elapsed;
             m_timer.Start();

@@ -8,6 +8,12 @@ public sealed class CodeMeter
 {
 	internal static readonly Api _cmApi = new();
 
+	/// <summary>
+	/// The environment that this process's LicenseMonitor checks, as its product config says;
+	/// production until a monitor is made.
+	/// </summary>
+	internal static bool UseTestEnvironment { get; set; }
+
 	public static Container ImportContainerTemplate(byte[] data)
 	{
 		var accessFlags = new CmAccess { Ctrl = CmAccess.Option.RemoteAccess };
@@ -71,6 +77,11 @@ public sealed class CodeMeter
 
 		throw new Exception("CodeMeter can't get box status");
 	}
+
+	/// <summary>
+	/// Searches the environment that this process's LicenseMonitor checks (production where none is made).
+	/// </summary>
+	internal static IEnumerable<Container> GetContainers(TELDEVELProductCode licenseType) => GetContainers(licenseType, UseTestEnvironment);
 
 	public static IEnumerable<Container> GetContainers(TELDEVELProductCode licenseType, bool useTestEnvironment, bool localOnly = false, List<TELDEVELContainerType>? containerTypesArg = null)
 	{

@@ -239,7 +239,7 @@ public sealed class Container : IDisposable
     {
         // The _productCodes indexer below throws KeyNotFoundException unless a container with this
         // serial has already populated it in this process.
-        foreach (var testEnvironment in new[] { false, true }) CodeMeter.GetContainers(productCode, testEnvironment);
+        CodeMeter.GetContainers(productCode);
 
         HCMSysEntry localHandle = new HCMSysEntry();
         // The handle is rebuilt from the raw bytes that another process's LeaseObject exposed as
