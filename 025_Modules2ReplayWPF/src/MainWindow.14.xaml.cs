@@ -920,6 +920,8 @@ namespace Modules2.Replay.WPF
             {
                 this.InputConfigViewModel.TimecodeInput = m_TimecodeInputConfigList[inputNum];
             }
+            // The PTZ tab drives the camera on this input (none when the input has no camera).
+            this.PTZPresetsGrid.Camera = this.PTZPresetsGrid.Model.Cameras.FirstOrDefault(camera => camera.InputIndex == inputNum);
             popup.DataContext = this.InputConfigViewModel;
         }
 

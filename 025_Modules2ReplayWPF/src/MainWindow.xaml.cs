@@ -235,7 +235,6 @@ namespace Modules2.Replay.WPF
         internal System.Windows.Shapes.Path play_triangle;
         internal Components.UI.Styles.OnyxToggleButton Loop_toggle;
         internal System.Windows.Shapes.Path Loop_icon_Off;
-        internal MainTransitionControl MainFXControls;
         internal OverlayControl Program_DSK;
         internal Components.UI.Controls.GridSplitter Tags_GrisSplitter;
         internal System.Windows.Controls.Grid Transport_grid;
@@ -539,7 +538,6 @@ namespace Modules2.Replay.WPF
         internal System.Windows.Controls.Grid PTZHeaderGrid;
         internal System.Windows.Controls.StackPanel PTZExpanderContentStackPanel;
         internal System.Windows.Shapes.Rectangle PTZAdvancedExpanderDivider;
-        internal Modules2.Replay.WPF.PTZ.ReplayPTZPresetsPanel PTZPresetsGrid;
         internal System.Windows.Controls.Border PTZTabColorBorder;
         internal Components.UI.Styles.OnyxTabItem ColorBalanceTab;
         internal System.Windows.Controls.Grid ColorBalanceTabContentGrid;
