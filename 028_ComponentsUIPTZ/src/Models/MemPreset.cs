@@ -267,7 +267,7 @@ namespace Components.UI.PTZ.Models
 			else
 			{
 				TeeManager.SingletonInstance.TakeSnapshot(
-					Thumbnail.VideoSourceType.video_source_physical,
+					(col.Type == ColumnType.VideoSource ? Thumbnail.VideoSourceType.Bkg : Thumbnail.VideoSourceType.Key),
 					col.SwitcherInputNumber.Value,
 					newfile, width: 480, optimizeforframe: true, usemiddle: true, callback: (_path, warning, error, data) =>
 					{

@@ -26,6 +26,11 @@ namespace Framework.UI.Video.Switcher.Thumbnail
 			OUTPUT_A = video_source_main,
 			OUTPUT_B = video_source_preview,
 			INPUTS = video_source_physical,
+			// The names the PTZ presets (028) give a camera column's snapshot: a video source
+			// column's input (Bkg) and a source or colour column's (Key), both the switcher input's
+			// own picture.
+			Bkg = video_source_physical,
+			Key = video_source_physical,
 		};
 
 		#region Constructors
