@@ -404,8 +404,9 @@ namespace Components.UI.DDR
                         // offset.
                         var calc_newInTime = clip.ToFrames(Model.CurrentPreset.CurrentTime) + 1;
                         if (calc_newInTime < clip.InOffsetDuration) {
+                            var oldOutOffset = clip.OutOffsetDuration;
                             clip.OutOffsetDuration = calc_newInTime;
-                            clip.InOffsetDuration = clip.OutOffsetDuration;
+                            clip.InOffsetDuration = oldOutOffset;
                         }
                     }
                 }
@@ -772,6 +773,7 @@ namespace Components.UI.DDR
                 if(Model.CurrentPreset == null)
                     return;
                 bool wasPlayingOnEntry = false;
+                var playingClipOnEntry = Model.CurrentPreset.PlayingClip;
 
                 if(Model.CurrentPreset != null && (Model.IsPlaying || Model.IsRendering))
                 {
@@ -881,7 +883,7 @@ namespace Components.UI.DDR
                     if (wasPlayingOnEntry)
                     {
                         // Playback stopped on entry is resumed from the clip that was playing.
-                        Model.CurrentPreset.PlayingClip = Model.CurrentPreset.PlayingClip;
+                        Model.CurrentPreset.PlayingClip = playingClipOnEntry;
                         Model.Play(false);
                     }
                     if (e.GetValue("index") != null)

@@ -116,6 +116,18 @@ namespace Components.UI.DDR
 
         public void TitleGearMouseUp(object sender, MouseButtonEventArgs e)
         {
+            // The title bar's gear, a toggle, turns the toolbar settings on or off.
+            var titleGear = sender as ToggleButton;
+            if (titleGear != null)
+            {
+                var shortcut = Shortcuts.Shortcuts.GetShortcuts();
+
+                if (titleGear.IsChecked == true)
+                    shortcut.TriggerShortcut("toolbar_settings_on");
+                else
+                    shortcut.TriggerShortcut("toolbar_settings_off");
+            }
+
             e.Handled = true;
             var item = FindItemFromVisual(sender);
             if (item == null)

@@ -2460,10 +2460,13 @@ namespace Components.UI.DDR.Models
                         if (newplatingClip != prevPlayingClip || fileCurrTime <= _model.PlayingPreset.CurrentTime)
                             _skipEndMacroTriggerClipId = null;
 
+                        // The first position reported after a frame step asked for while playing
+                        // is passed over.
+                        if (_model.IgnoreNextPosition) _model.IgnoreNextPosition = false;
                         // The value is snapped to two decimals only when that equals ClipIn. This
                         // lets "at in point" comparisons elsewhere match exactly, despite float
                         // noise from the unit conversion.
-                        if (newplatingClip != null && Math.Round(fileCurrTime, 2) == newplatingClip.ClipIn) _model.PlayingPreset.CurrentTime = Math.Round(fileCurrTime, 2);
+                        else if (newplatingClip != null && Math.Round(fileCurrTime, 2) == newplatingClip.ClipIn) _model.PlayingPreset.CurrentTime = Math.Round(fileCurrTime, 2);
                         else _model.PlayingPreset.CurrentTime = fileCurrTime;
                         // There are three macro cases. First, playback stopped within 0.5 s of out
                         // fires the end event. Second, playback started within 0.1 s of in fires
