@@ -178,13 +178,18 @@ namespace XD300_Launcher
             return "";
         }
 
+        public bool Restore(string backupPath)
+        {
+            return Restore(backupPath, '\0');
+        }
+
         /// <summary>
         /// Extracts the archive into a unique temporary folder, then moves each top-level folder
         /// and file into the matching session folder on a background task while a modal popup is
-        /// shown. Returns false only when the archive is missing or has an entry outside the
-        /// temporary folder.
+        /// shown; with a drive letter, the session folders are those on that drive. Returns false
+        /// only when the archive is missing or has an entry outside the temporary folder.
         /// </summary>
-        public bool Restore(string backupPath)
+        public bool Restore(string backupPath, char newDriveLetter)
         {
             if (!File.Exists(backupPath))
             {
@@ -283,8 +288,9 @@ namespace XD300_Launcher
                         // Dependancy: Even of the session is empty the folder is created.
                         // Since we are copying stuff over that exists, we are going to throw warnings when there are orphan files left over
                         // everything else can't by copyied since it's being called.
-                        foreach (string path in DirectoryProperties.GetSessionSearchPaths(m_SessionName))
+                        foreach (string sessionPath in DirectoryProperties.GetSessionSearchPaths(m_SessionName))
                         {
+                            string path = newDriveLetter == '\0' ? sessionPath : newDriveLetter + sessionPath.Substring(1);
                             if (!Directory.Exists(path))
                             {
                                 Directory.CreateDirectory(path);
@@ -663,6 +669,15 @@ namespace XD300_Launcher
 
         public string Backup(string backupsPath)
         {
+            return Backup(backupsPath, null);
+        }
+
+        /// <summary>
+        /// Zips the session's folders (or, when a source folder is given, that folder alone), each
+        /// under its parent folder's name, into a new archive in backupsPath.
+        /// </summary>
+        public string Backup(string backupsPath, string source)
+        {
             // The first candidate name has minute resolution in 12-hour form.
             string outputFile = backupsPath + m_SessionName + " - " + DateTime.Now.ToString("yyMMdd_hhmm") + ".Zip";
 
@@ -687,7 +702,7 @@ namespace XD300_Launcher
             // Search through all paths
             long totalSize = 0;
 
-            foreach (string path in DirectoryProperties.GetSessionSearchPaths(m_SessionName))
+            foreach (string path in source == null ? DirectoryProperties.GetSessionSearchPaths(m_SessionName) : new[] { source })
             {
                 if (Directory.Exists(path))
                 {

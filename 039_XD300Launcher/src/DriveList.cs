@@ -93,15 +93,16 @@ namespace Framework.UI.Admin
             // or not a disk event ever fires.
             Components.UI.Config.Config2.DiskManager.Inst.DiskEnumEvent += UpdateEvent;
         }
+        private readonly bool m_includeSystemDrive;
         /// <summary>
-        /// With <paramref name="once"/> the list is read once and does not follow later disk
-        /// changes (046 reads it once, to find a projects folder).
+        /// With <paramref name="includeSystemDrive"/> the C: drive is listed too (its callers, 060
+        /// and 046, pass over C: themselves where they look for a media drive).
         /// </summary>
-        public DriveList(bool once)
+        public DriveList(bool includeSystemDrive)
         {
+            m_includeSystemDrive = includeSystemDrive;
             RefreshList();
-            if (!once)
-                Components.UI.Config.Config2.DiskManager.Inst.DiskEnumEvent += UpdateEvent;
+            Components.UI.Config.Config2.DiskManager.Inst.DiskEnumEvent += UpdateEvent;
         }
         public void RefreshList()
         {
@@ -122,9 +123,10 @@ namespace Framework.UI.Admin
                                 DirectoryInfo di = new DirectoryInfo(d.Name);
                                 if (di != null && (di.Attributes & FileAttributes.ReadOnly) != FileAttributes.ReadOnly)
                                 {
-                                    // Any drive whose name contains "C:\" is left out, so the
-                                    // system drive is assumed to be C:.
-                                    if (d.Name.Contains("C:\\") == false)
+                                    // Unless the system drive is asked for, any drive whose name
+                                    // contains "C:\" is left out, so the system drive is assumed
+                                    // to be C:.
+                                    if (m_includeSystemDrive || d.Name.Contains("C:\\") == false)
                                     {
                                         try
                                         {

@@ -214,7 +214,7 @@ namespace PrisaDex.XDControlPanel
 
 			BackupAgent backup = new BackupAgent(sessionName);
 			backup.Finished += RestoreFinished;
-			if (backup.Restore(fileName))
+			if (backup.Restore(fileName, newDriveLetter))
 			{
 				ConfigParser parser = new ConfigParser(m_ProductConfig.Name, sessionName, newSessionPath);
 				parser.Parse(m_Launcher, false);
@@ -245,7 +245,7 @@ namespace PrisaDex.XDControlPanel
 				if (Directory.Exists(path))
 				{
 					string source = Path.Combine(m_SessionsPath, m_SessionName) + '\\';
-					string ret = backupAgent.Backup(path);
+					string ret = backupAgent.Backup(path, source);
 					if (!string.IsNullOrEmpty(ret) && !string.IsNullOrEmpty(Path.GetDirectoryName(ret)))
 					{
 						SystemUtilities.OpenExplorerWindow(Path.GetDirectoryName(ret));

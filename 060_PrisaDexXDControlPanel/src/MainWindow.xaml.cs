@@ -134,7 +134,7 @@ namespace PrisaDex.XDControlPanel
             // below.
             Config2.DiskManager.InitDiskManager(true, 32);
 
-            LocalDrives = new Framework.UI.Admin.DriveList();
+            LocalDrives = new Framework.UI.Admin.DriveList(true);
             char driveLetter = 'C';
             
             // This takes the first listed drive that is not C: and uses it for both media and
