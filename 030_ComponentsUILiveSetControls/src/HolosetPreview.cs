@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media.Imaging;
+using Components.UI.Config;
 
 namespace Components.UI.LiveSetControls
 {
@@ -10,7 +11,7 @@ namespace Components.UI.LiveSetControls
     /// Keeps the output states it is given (so thumbnail and preview bitmaps get their sizes) and
     /// the size of each picture handed to it as pixels, under a handle of its own; it reads no
     /// image file (such a load gives IntPtr.Zero, the engine's failure), draws nothing into the
-    /// bitmaps and compiles no live set.
+    /// bitmaps and compiles no live set (Compile reports the failure).
     /// </summary>
     public class HolosetPreview
     {
@@ -93,8 +94,13 @@ namespace Components.UI.LiveSetControls
         {
         }
 
+        /// <summary>
+        /// No live set is compiled: the failure goes to the operator's notifications and no file
+        /// is written.
+        /// </summary>
         public void Compile(string fileName, double pan, double tilt, double zoom)
         {
+            NotificationSystem.Instance.AddMessage("The live set " + fileName + " could not be compiled: no holoset compiler.", PriorityLevel.Critical_Message, false, false);
         }
     }
 }
