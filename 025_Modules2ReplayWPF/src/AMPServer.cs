@@ -8,9 +8,6 @@ namespace Modules2.Replay.WPF
     {
         public AMPServer(MainController controller)
         {
-            Controller = controller;
         }
-
-        public MainController Controller { get; private set; }
     }
 }

@@ -8,10 +8,9 @@ namespace Modules2.Replay.WPF
     /// <summary>
     /// Watches the free space of the session's drives while the replay runs: the drive with the
     /// least room counts. IsFull turns on when it has less than FullThresholdBytes left (the model
-    /// then stops recording); while recording (EstimateTimeRemaining) the rate at which the space
-    /// goes gives the recording time left.
+    /// then stops recording).
     /// </summary>
-    public class DiskSpaceMonitor : ObservableObject, IDisposable
+    public class DiskSpaceMonitor : ObservableObject
     {
         /// <summary>
         /// Less free space than this on a session drive counts as full (2 GB).
@@ -25,10 +24,6 @@ namespace Modules2.Replay.WPF
         private Timer m_Timer;
         private bool m_IsFull;
         private bool m_EstimateTimeRemaining;
-        private ulong m_FreeBytes = ulong.MaxValue;
-        private TimeSpan m_TimeRemaining = TimeSpan.Zero;
-        private ulong m_LastFreeBytes;
-        private DateTime m_LastCheck;
 
         /// <summary>
         /// Starts watching the show's drives, checking at once and then every few seconds.
@@ -40,15 +35,6 @@ namespace Modules2.Replay.WPF
                 m_Show = show;
                 m_Timer?.Dispose();
                 m_Timer = show != null ? new Timer(state => Check(), null, TimeSpan.Zero, CheckInterval) : null;
-            }
-        }
-
-        public void Dispose()
-        {
-            lock (m_Lock)
-            {
-                m_Timer?.Dispose();
-                m_Timer = null;
             }
         }
 
@@ -65,7 +51,7 @@ namespace Modules2.Replay.WPF
         }
 
         /// <summary>
-        /// On while recording: the time left is estimated from how fast the space goes.
+        /// On while recording (the model sets it when recording starts and stops).
         /// </summary>
         public bool EstimateTimeRemaining
         {
@@ -75,37 +61,7 @@ namespace Modules2.Replay.WPF
                 if (m_EstimateTimeRemaining == value)
                     return;
                 m_EstimateTimeRemaining = value;
-                m_LastCheck = DateTime.MinValue;
-                if (!value)
-                    TimeRemaining = TimeSpan.Zero;
                 OnPropertyChanged("EstimateTimeRemaining");
-            }
-        }
-
-        /// <summary>
-        /// The free bytes on the session drive with the least room.
-        /// </summary>
-        public ulong FreeBytes
-        {
-            get { return m_FreeBytes; }
-            private set
-            {
-                if (m_FreeBytes == value)
-                    return;
-                m_FreeBytes = value;
-                OnPropertyChanged("FreeBytes");
-            }
-        }
-
-        public TimeSpan TimeRemaining
-        {
-            get { return m_TimeRemaining; }
-            private set
-            {
-                if (m_TimeRemaining == value)
-                    return;
-                m_TimeRemaining = value;
-                OnPropertyChanged("TimeRemaining");
             }
         }
 
@@ -136,23 +92,6 @@ namespace Modules2.Replay.WPF
             if (least == ulong.MaxValue)
                 return;
 
-            DateTime now = DateTime.UtcNow;
-            if (m_EstimateTimeRemaining)
-            {
-                if (m_LastCheck != DateTime.MinValue && m_LastFreeBytes > least)
-                {
-                    double bytesPerSecond = (m_LastFreeBytes - least) / (now - m_LastCheck).TotalSeconds;
-                    if (bytesPerSecond > 0)
-                    {
-                        double usable = least > FullThresholdBytes ? least - FullThresholdBytes : 0;
-                        TimeRemaining = TimeSpan.FromSeconds(usable / bytesPerSecond);
-                    }
-                }
-                m_LastCheck = now;
-                m_LastFreeBytes = least;
-            }
-
-            FreeBytes = least;
             IsFull = least < FullThresholdBytes;
         }
     }

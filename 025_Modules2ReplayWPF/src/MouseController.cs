@@ -26,11 +26,6 @@ namespace Modules2.Replay.WPF
             m_Proc = HookCallback;
         }
 
-        public bool IsHooked
-        {
-            get { return m_Hook != IntPtr.Zero; }
-        }
-
         public void Hook()
         {
             if (m_Hook != IntPtr.Zero)

@@ -3,15 +3,12 @@ namespace Modules2.Replay.WPF.Switcher40
 {
     /// <summary>
     /// The view model of the switcher control surface's replay panel, made once the replay is
-    /// configured; with no surface it only keeps the controller.
+    /// configured; with no surface it does nothing.
     /// </summary>
     public class ViewModel
     {
         public ViewModel(MainController controller)
         {
-            Controller = controller;
         }
-
-        public MainController Controller { get; private set; }
     }
 }

@@ -1,3 +1,4 @@
+// Stand-in for the engine's router list (its shared state, not here): no router is ever listed.
 using System.Collections.ObjectModel;
 
 namespace Components.UI.VideoControls
@@ -9,10 +10,7 @@ namespace Components.UI.VideoControls
     {
         public RouterListVM(string stateName)
         {
-            StateName = stateName;
         }
-
-        public string StateName { get; }
 
         public ObservableCollection<RouterDescVM> Routers { get; } = new ObservableCollection<RouterDescVM>();
     }
