@@ -399,6 +399,15 @@ namespace Modules.UI
             CloseTitleEditWindow();
         }
 
+        /// <summary>
+        /// The open-title-editor command's parameter is the title to edit (a buffer's
+        /// FrameBufferTitle).
+        /// </summary>
+        private void TitleEditOpenExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            OpenTitleEditor(e.Parameter);
+        }
+
         private void OpenTitleWindow(ITitleHost theHost, object _itemToUpdate, string titleFile, bool _useDataLink, bool _isPlaying, ObservableCollection<FBBinDataItem> _simplePresets)
         {
             if (theHost == null)
