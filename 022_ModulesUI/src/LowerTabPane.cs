@@ -74,6 +74,8 @@ namespace Modules.UI
                 shortcuts.AttachToShortcut(@"show_livestory_tab", ShowTabShortcut);
             }
 
+            viewPanel = FindName("AudioViewPanel") as LowerTabViewPanel;
+
             DdrList = new List<DdrData>();
             // AllTabItems builds a new list on each read, so this loop walks a snapshot of the
             // left and right tabs.
@@ -935,8 +937,9 @@ namespace Modules.UI
         public abstract FrameBufferBin BuffersControl { get; }
 
         /// <summary>
-        /// The views beside the audio mixer, whose tabs (viewPane) end with the PTZ
-        /// configuration; a pane that shows such views sets it (none of this build's panes does).
+        /// The audio tab's views, as tabs (viewPane): the audio mixer's surface. A PTZ
+        /// configuration request with the audio tab open selects the last of them.
+        /// InitLowerTabPane takes the pane's own panel, named "AudioViewPanel".
         /// </summary>
         public LowerTabViewPanel viewPanel { get; protected set; }
 
@@ -944,8 +947,9 @@ namespace Modules.UI
     }
 
     /// <summary>
-    /// A lower pane's views, as tabs.
+    /// A lower pane's views, as tabs; the XAML content of the panel is its tabs.
     /// </summary>
+    [System.Windows.Markup.ContentProperty(nameof(Views))]
     public class LowerTabViewPanel : UserControl
     {
         public LowerTabViewPanel()
@@ -954,5 +958,7 @@ namespace Modules.UI
         }
 
         public TabControl viewPane { get; } = new TabControl();
+
+        public ItemCollection Views => viewPane.Items;
     }
 }
