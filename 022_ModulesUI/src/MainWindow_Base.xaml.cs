@@ -103,11 +103,15 @@ namespace Modules.UI
         }
 
         /// <summary>
-        /// The recorder started or stopped. The top bar's record button follows the recorder
-        /// through its own binding; the window's further reaction is not in this build.
+        /// The recorder started or stopped: the window's Recording property takes the recorder's
+        /// state.
         /// </summary>
         private void OnIsRecordingChanged(object sender, EventArgs e)
         {
+            if (sender is RecordConfiguration recordConfig)
+            {
+                SetValue(RecordingProperty, recordConfig.IsRecording);
+            }
         }
 
         /// <summary>
@@ -169,6 +173,7 @@ namespace Modules.UI
             PublishingServices.Initialize();
 
             ImportConfiguration.Initialize();
+            StreamingConfiguration.Initialize();
 
             // m_LowerTabPane stays null if no template resource is found. Later code, such as the
             // crosspoint RequestConfig handler and the ghost tab setup, dereferences it without a

@@ -364,6 +364,8 @@ namespace Modules.UI
                 m_htmlHostResponseServer = new HtmlHostResponseServer("UI|htmlhost:response", true);
 
             m_ExtIONotificationServer = new ExtIONotificationServer();
+            // Other programs' notifications ("ui:notification_messages") join the window's list.
+            m_NotificationSystemServer = new NotificationSystemServer();
         }
 
         public void OpenTabWithName(string tabname)

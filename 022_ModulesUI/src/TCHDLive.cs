@@ -104,6 +104,7 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         private AudioEffectsResponseServer m_AudioEffectsResponseServer;
         private VizEngineNotificationServer m_VizEngineNotificationServer;
         private ExtIONotificationServer m_ExtIONotificationServer;
+        private NotificationSystemServer m_NotificationSystemServer;
         private ProcessAutoPlay processAutoPlay;
         private ProcessSourceChanges process_Incoming_MainANDPreview_Changes;
         private SwitcherEventsServer m_SwitcherEventsServer;

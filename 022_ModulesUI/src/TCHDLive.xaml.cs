@@ -231,6 +231,8 @@ namespace Modules.UI
 				new ConnectionsService(sources.ToArray(), categories.ToArray(), null, null));
 
 			ServiceResolver.Register(this as ITCHDLiveService);
+			// The file browser that keyers' transition presets browse with (040's CompactDSK).
+			ServiceResolver.Register(new Components.UI.FileBrowsers.FileBrowserManagerService(new Components.UI.FileBrowsers.FileBrowserHelper.XDFileBrowserController()));
 
 			OutputConfigPanel = new OutputConfigPanel();
 
