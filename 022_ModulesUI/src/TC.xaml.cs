@@ -536,6 +536,23 @@ namespace Modules.UI
             shortcuts.AttachToShortcut(MePreviewManager.ME_PREVIEW_SHORTCUT, OnMEIndexChanged);
             shortcuts.AttachToShortcut("skype_tally_onair_toggle", OnToggleTallyWatermark);
 
+            // The hardware version notice and a macro's HTTP request, as shortcuts of their own.
+            shortcuts.AddDynamicShortcut("display_hardware_version");
+            shortcuts.AddDynamicShortcut("http_request");
+            shortcuts.AttachToShortcut("display_hardware_version", OnDisplayHardwareVersion);
+            shortcuts.AttachToShortcut("http_request", ProcessHttpRequestShortcut);
+
+            // A macro's external message: "ext" and "gpi" go to their servers, "netN" to the
+            // network input numbered N, "netpvw" to the network inputs on preview.
+            shortcuts.AttachToShortcut("ext", ProcessExtShortcut);
+            shortcuts.AttachToShortcut("gpi", ProcessExtShortcut);
+            foreach (string netShortcut in m_ColumnList.Where(col => col.IsIPSource && col.SwitcherInputNumber.HasValue)
+                         .Select(col => "net" + (col.SwitcherInputNumber.Value + 1)).Append("netpvw"))
+            {
+                shortcuts.AddDynamicShortcut(netShortcut);
+                shortcuts.AttachToShortcut(netShortcut, ProcessExtShortcut);
+            }
+
             // The diagnostics window is created once and reused. Showing it again does not create
             // a new one.
             if (DiagnosticWindow == null)

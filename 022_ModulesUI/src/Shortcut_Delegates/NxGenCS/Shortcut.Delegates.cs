@@ -467,6 +467,36 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 			return false;
         }
 		
+		/// <summary>
+		/// Reapplies a camera's joystick delegates, as GetJoystickDelegateAndMode gave them, to the
+		/// followed input or "Main": the active delegates that lie in the available set
+		/// (backgroundDelegateValue) stay active, or the first available one when none does; the
+		/// mode is kept. Returns false when nothing is available or no input is followed.
+		/// </summary>
+		public bool ProcessJoystickMode(JoystickRockerDelegates delegates, JoystickRockerDelegates backgroundDelegateValue)
+		{
+			if (backgroundDelegateValue == JoystickRockerDelegates.None)
+			{
+				return false;
+			}
+			_iflexcs.TheStateUIChanges.GetFollowPreviewSelectedInput(out var documenRetPath, out _);
+			if (string.IsNullOrEmpty(documenRetPath) && !_iflexcs.IsSelectCamSetToMain)
+			{
+				return false;
+			}
+			string id = _iflexcs.IsSelectCamSetToMain ? "Main" : documenRetPath;
+			var setting = GetJoystickDelegateAndMode(id);
+			setting.Item4 = backgroundDelegateValue;
+			setting.Item1 = delegates & backgroundDelegateValue;
+			if (setting.Item1 == 0)
+			{
+				setting.Item1 = backgroundDelegateValue.GetIndividualFlags().First();
+			}
+			_currentJoystickSetting[id] = setting;
+			OnJoystickDelegateOrModeChanged();
+			return true;
+		}
+
 		void OnJoystickDelegateOrModeChanged()
         {
             // Raised with a null sender. Handlers must re-read state through

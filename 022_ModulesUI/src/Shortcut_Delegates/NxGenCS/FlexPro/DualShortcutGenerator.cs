@@ -1507,7 +1507,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                                         {
                                             // Treat this differently on account of the new design
                                             TheShortcuts.TriggerShortcut(rockerShortcut.ShortcutName, rockerShortcut);
-                                            TheIflexCS.TheJoystickMode.SetJoystickModeDelegates(currentJdM.Item1, true);
+                                            TheIflexCS.TheJoystickMode.ProcessJoystickMode(currentJdM.Item1, currentJdM.Item4);
                                         }
                                     }
 
