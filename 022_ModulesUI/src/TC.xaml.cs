@@ -536,12 +536,6 @@ namespace Modules.UI
             shortcuts.AttachToShortcut(MePreviewManager.ME_PREVIEW_SHORTCUT, OnMEIndexChanged);
             shortcuts.AttachToShortcut("skype_tally_onair_toggle", OnToggleTallyWatermark);
 
-            // The hardware version notice and a macro's HTTP request, as shortcuts of their own.
-            shortcuts.AddDynamicShortcut("display_hardware_version");
-            shortcuts.AddDynamicShortcut("http_request");
-            shortcuts.AttachToShortcut("display_hardware_version", OnDisplayHardwareVersion);
-            shortcuts.AttachToShortcut("http_request", ProcessHttpRequestShortcut);
-
             // A macro's external message: "ext" and "gpi" go to their servers, "netN" to the
             // network input numbered N, "netpvw" to the network inputs on preview.
             shortcuts.AttachToShortcut("ext", ProcessExtShortcut);
