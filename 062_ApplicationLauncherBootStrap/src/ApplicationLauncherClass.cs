@@ -1,7 +1,9 @@
 using ApplicationDllLauncherLibrary;
+using FrameWork.Communication3.CLR;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
 
@@ -10,9 +12,16 @@ namespace ApplicationLauncherLibrary
     /// <summary>
     /// Starts the product from its launcher configuration (qkt44h.xml): every &lt;module
     /// filename=...&gt; runs on its own thread through the DLL launcher, with its &lt;parameters&gt;.
+    /// While the modules run, the launcher serves the command input "Application.Launcher": an
+    /// &lt;exit/&gt; there is handed on to the command input of each module (&lt;input
+    /// type="command" name=...&gt; in its parameters), which ends the modules.
     /// </summary>
-    public class ApplicationLauncherClass
+    public class ApplicationLauncherClass : CommunicationsServerInterface
     {
+        private const string CommandInput = "Application.Launcher";
+
+        private string[] m_moduleInputs = new string[0];
+
         /// <summary>
         /// The command line starts with the configuration path, quoted or not. What follows it
         /// (such as /product=Name) is not read here. Module file names are found beside the
@@ -27,6 +36,12 @@ namespace ApplicationLauncherLibrary
 
             XElement config = XElement.Load(configPath);
             List<Thread> modules = new List<Thread>();
+
+            m_moduleInputs = config.Descendants("module").Elements("parameters").Elements("input")
+                .Where(input => (string)input.Attribute("type") == "command")
+                .Select(input => (string)input.Attribute("name"))
+                .ToArray();
+            Server server = new Server(CommandInput, this);
 
             foreach (XElement module in config.Descendants("module"))
             {
@@ -51,6 +66,26 @@ namespace ApplicationLauncherLibrary
             }
 
             modules.ForEach(thread => thread.Join());
+            server.Dispose();
+        }
+
+        /// <summary>
+        /// An &lt;exit/&gt; is sent on to every module's command input; other messages are not
+        /// served.
+        /// </summary>
+        public override void ProcessXml(Xml p_msg)
+        {
+            if (XElement.Parse(p_msg.GetDataString()).Name != "exit")
+            {
+                return;
+            }
+            foreach (string input in m_moduleInputs)
+            {
+                using (Xml exit = new Xml("<exit/>"))
+                {
+                    exit.Send(input);
+                }
+            }
         }
     }
 }
