@@ -4,7 +4,8 @@ namespace ApplicationDllLauncherLibrary;
 
 /// <summary>
 /// Hosts one module: the command line is the module assembly's path (quoted when it holds spaces)
-/// followed by the module's parameter string, the &lt;parameters&gt; XML of its launcher entry.
+/// followed by the module's parameter string, the &lt;parameters&gt; XML of its launcher entry. The
+/// whole command line of the program, its own path first (as Main passes it in Debug), is taken too.
 /// </summary>
 public class ApplicationDllLauncherClass
 {
@@ -14,6 +15,28 @@ public class ApplicationDllLauncherClass
     /// FileNotFoundException, an assembly without zennonia_launch MissingMethodException.
     /// </summary>
     public void Launch(string commandLine)
+    {
+        (string path, string param) = SplitFirst(commandLine);
+
+        if (string.Equals(System.IO.Path.GetFileNameWithoutExtension(path), System.IO.Path.GetFileNameWithoutExtension(Environment.ProcessPath), StringComparison.OrdinalIgnoreCase))
+        {
+            (path, param) = SplitFirst(param);
+        }
+
+        Assembly module = Assembly.LoadFrom(path);
+
+        MethodInfo launch = module.GetExportedTypes()
+            .Select(type => type.GetMethod("zennonia_launch", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(string) }, null))
+            .FirstOrDefault(method => method != null)
+            ?? throw new MissingMethodException($"{path} has no public static zennonia_launch(string).");
+
+        launch.Invoke(null, new object[] { param });
+    }
+
+    /// <summary>
+    /// The first token of the command line (quoted or ending at the first space) and the rest.
+    /// </summary>
+    private static (string, string) SplitFirst(string commandLine)
     {
         string path;
         string param;
@@ -31,13 +54,6 @@ public class ApplicationDllLauncherClass
             param = firstSpace < 0 ? string.Empty : commandLine[(firstSpace + 1)..];
         }
 
-        Assembly module = Assembly.LoadFrom(path);
-
-        MethodInfo launch = module.GetExportedTypes()
-            .Select(type => type.GetMethod("zennonia_launch", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(string) }, null))
-            .FirstOrDefault(method => method != null)
-            ?? throw new MissingMethodException($"{path} has no public static zennonia_launch(string).");
-
-        launch.Invoke(null, new object[] { param });
+        return (path, param);
     }
 }
