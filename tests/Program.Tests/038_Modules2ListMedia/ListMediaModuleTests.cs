@@ -1,4 +1,4 @@
-using ApplicationDllLauncherLibrary;
+using ApplicationLauncherLibrary;
 using Components.UI.Config.Config2;
 using FrameWork.Communication3.CLR;
 using System;
@@ -11,9 +11,10 @@ using Xunit;
 
 namespace Program.Tests.Modules2ListMedia
 {
-    // The module as the product runs it: 063's DLL launcher loads Modules2.ListMedia.dll and calls its
-    // zennonia_launch with the <parameters> of its launcher entry; messages reach it through its
-    // command server, and the catalogue goes to "HttpServer:command".
+    // The module as the product runs it: 062's launcher runs the launcher configuration, whose
+    // entry names Modules2.ListMedia.dll; 063's DLL launcher loads it and calls its zennonia_launch
+    // with the <parameters> of the entry; messages reach it through its command server, the
+    // catalogue goes to "HttpServer:command", and an <exit/> sent to "Application.Launcher" ends it.
     public sealed class ListMediaModuleTests : IDisposable
     {
         private readonly string m_root = Directory.CreateTempSubdirectory("p038-").FullName;
@@ -30,7 +31,7 @@ namespace Program.Tests.Modules2ListMedia
 
         private LaunchedModule Launch()
         {
-            var module = new LaunchedModule();
+            var module = new LaunchedModule(m_root);
             m_modules.Add(module);
             return module;
         }
@@ -57,7 +58,7 @@ namespace Program.Tests.Modules2ListMedia
         }
 
         [Fact]
-        public void DllLauncherStartsTheModuleWhichRunsUntilItsExitMessage()
+        public void LauncherStartsTheModuleWhichRunsUntilTheLauncherIsToldToExit()
         {
             LaunchedModule module = Launch();
 
@@ -149,21 +150,22 @@ namespace Program.Tests.Modules2ListMedia
             }
         }
 
-        /// <summary>Modules2.ListMedia started by the DLL launcher on its own thread, under a command server name of its own.</summary>
+        /// <summary>The launcher started on its own thread with Modules2.ListMedia, under a command server name of its own.</summary>
         private sealed class LaunchedModule
         {
             private readonly string m_name = "ListMedia." + Guid.NewGuid().ToString("N");
             private readonly Thread m_thread;
 
-            public LaunchedModule()
+            public LaunchedModule(string folder)
             {
-                string module = typeof(Modules2.ListMedia.Main).Assembly.Location;
-                string commandLine = $"\"{module}\" <parameters><input type=\"command\" name=\"{m_name}\" /></parameters>";
+                string module = Path.GetFileName(typeof(Modules2.ListMedia.Main).Assembly.Location);
+                string configPath = Path.Combine(folder, "qkt44h.xml");
+                File.WriteAllText(configPath, $"<product><module filename=\"{module}\"><parameters><input type=\"command\" name=\"{m_name}\" /></parameters></module></product>");
                 m_thread = new Thread(() =>
                 {
                     try
                     {
-                        new ApplicationDllLauncherClass().Launch(commandLine);
+                        new ApplicationLauncherClass().Launch($"\"{configPath}\"");
                     }
                     catch (Exception e)
                     {
@@ -180,20 +182,27 @@ namespace Program.Tests.Modules2ListMedia
             /// <summary>Hands the message to the module's server once it is there.</summary>
             public void Send(string message)
             {
+                Send(message, m_name);
+            }
+
+            private void Send(string message, string destination)
+            {
                 DateTime deadline = DateTime.UtcNow.AddSeconds(20);
-                while (!new Xml(message).Send(m_name))
+                while (!new Xml(message).Send(destination))
                 {
                     Assert.True(m_thread.IsAlive && DateTime.UtcNow < deadline, "the module's server did not start: " + Error);
                     Thread.Sleep(20);
                 }
             }
 
-            /// <summary>Sends exit; true when zennonia_launch returned.</summary>
+            /// <summary>Sends exit to the launcher once the module runs; true when the launch returned.</summary>
             public bool Stop()
             {
                 if (m_thread.IsAlive)
                 {
-                    Send("<exit />");
+                    // An empty config reaches the module only once its server is there.
+                    Send("<config />");
+                    Send("<exit />", "Application.Launcher");
                 }
                 return m_thread.Join(TimeSpan.FromSeconds(20));
             }
