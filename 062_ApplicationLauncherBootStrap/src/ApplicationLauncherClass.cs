@@ -11,7 +11,9 @@ namespace ApplicationLauncherLibrary
 {
     /// <summary>
     /// Starts the product from its launcher configuration (qkt44h.xml): every &lt;module
-    /// filename=...&gt; runs on its own thread through the DLL launcher, with its &lt;parameters&gt;.
+    /// filename=...&gt; runs on its own thread through the DLL launcher, with its &lt;parameters&gt;,
+    /// and what the configuration's &lt;message&gt; holds (the session's &lt;config&gt;) is handed to
+    /// each module's command input once the module serves it.
     /// While the modules run, the launcher serves the command input "Application.Launcher": an
     /// &lt;exit/&gt; there is handed on to the command input of each module (&lt;input
     /// type="command" name=...&gt; in its parameters), which ends the modules.
@@ -36,11 +38,9 @@ namespace ApplicationLauncherLibrary
 
             XElement config = XElement.Load(configPath);
             List<Thread> modules = new List<Thread>();
+            List<(Thread module, string input)> waiting = new List<(Thread, string)>();
 
-            m_moduleInputs = config.Descendants("module").Elements("parameters").Elements("input")
-                .Where(input => (string)input.Attribute("type") == "command")
-                .Select(input => (string)input.Attribute("name"))
-                .ToArray();
+            m_moduleInputs = config.Descendants("module").SelectMany(ModuleInputs).ToArray();
             Server server = new Server(CommandInput, this);
 
             foreach (XElement module in config.Descendants("module"))
@@ -63,10 +63,47 @@ namespace ApplicationLauncherLibrary
                 thread.Name = fileName;
                 thread.Start();
                 modules.Add(thread);
+                waiting.AddRange(ModuleInputs(module).Select(input => (thread, input)));
+            }
+
+            XElement[] messages = config.Elements("message").Elements().ToArray();
+            while (messages.Length > 0 && waiting.Count > 0)
+            {
+                waiting.RemoveAll(w => !w.module.IsAlive || Deliver(messages, w.input));
+                Thread.Sleep(20);
             }
 
             modules.ForEach(thread => thread.Join());
             server.Dispose();
+        }
+
+        /// <summary>
+        /// The command inputs that a module's parameters name (&lt;input type="command" name=...&gt;).
+        /// </summary>
+        private static IEnumerable<string> ModuleInputs(XElement module)
+        {
+            return module.Elements("parameters").Elements("input")
+                .Where(input => (string)input.Attribute("type") == "command")
+                .Select(input => (string)input.Attribute("name"));
+        }
+
+        /// <summary>
+        /// Sends the messages to the input in order; false, with nothing sent, while no server
+        /// takes the first.
+        /// </summary>
+        private static bool Deliver(XElement[] messages, string input)
+        {
+            foreach (XElement message in messages)
+            {
+                using (Xml xml = new Xml(message.ToString(SaveOptions.DisableFormatting)))
+                {
+                    if (!xml.Send(input) && message == messages[0])
+                    {
+                        return false;
+                    }
+                }
+            }
+            return true;
         }
 
         /// <summary>

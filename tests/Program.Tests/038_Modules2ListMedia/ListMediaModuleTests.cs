@@ -13,7 +13,8 @@ namespace Program.Tests.Modules2ListMedia
 {
     // The module as the product runs it: 062's launcher runs the launcher configuration, whose
     // entry names Modules2.ListMedia.dll; 063's DLL launcher loads it and calls its zennonia_launch
-    // with the <parameters> of the entry; messages reach it through its command server, the
+    // with the <parameters> of the entry; the configuration's <message> and other messages reach it
+    // through its command server, the
     // catalogue goes to "HttpServer:command", and an <exit/> sent to "Application.Launcher" ends it.
     public sealed class ListMediaModuleTests : IDisposable
     {
@@ -29,9 +30,9 @@ namespace Program.Tests.Modules2ListMedia
             Directory.Delete(m_root, true);
         }
 
-        private LaunchedModule Launch()
+        private LaunchedModule Launch(XElement message = null)
         {
-            var module = new LaunchedModule(m_root);
+            var module = new LaunchedModule(m_root, message);
             m_modules.Add(module);
             return module;
         }
@@ -78,12 +79,13 @@ namespace Program.Tests.Modules2ListMedia
             string still = MakeFile(Path.Combine("stills", "logo.png"));
             string audio = MakeFile(Path.Combine("audio", "anthem.wav"));
             var http = new CatalogueReceiver();
-            LaunchedModule module = Launch();
 
-            // No drive holds this sessions folder: the media catalogue is sent all the same.
-            module.Send(Config(("clips", ConfigPath("clips")), ("stills", ConfigPath("stills")), ("audio", ConfigPath("audio")),
-                ("sessions", ConfigPath("3PLAY\\none"))).ToString());
+            // The launcher hands its configuration's <message> to the module. No drive holds this
+            // sessions folder: the media catalogue is sent all the same.
+            Launch(new XElement("message", Config(("clips", ConfigPath("clips")), ("stills", ConfigPath("stills")), ("audio", ConfigPath("audio")),
+                ("sessions", ConfigPath("3PLAY\\none")))));
 
+            Assert.True(SpinWait.SpinUntil(() => http.Received.Count > 0, TimeSpan.FromSeconds(20)));
             XElement catalogue = Assert.Single(http.Received);
             Assert.Equal("directories", catalogue.Name.LocalName);
             Assert.Equal(
@@ -150,17 +152,17 @@ namespace Program.Tests.Modules2ListMedia
             }
         }
 
-        /// <summary>The launcher started on its own thread with Modules2.ListMedia, under a command server name of its own.</summary>
+        /// <summary>The launcher started on its own thread with Modules2.ListMedia, under a command server name of its own, and the configuration's message if one is given.</summary>
         private sealed class LaunchedModule
         {
             private readonly string m_name = "ListMedia." + Guid.NewGuid().ToString("N");
             private readonly Thread m_thread;
 
-            public LaunchedModule(string folder)
+            public LaunchedModule(string folder, XElement message)
             {
                 string module = Path.GetFileName(typeof(Modules2.ListMedia.Main).Assembly.Location);
                 string configPath = Path.Combine(folder, "qkt44h.xml");
-                File.WriteAllText(configPath, $"<product><module filename=\"{module}\"><parameters><input type=\"command\" name=\"{m_name}\" /></parameters></module></product>");
+                File.WriteAllText(configPath, $"<product>{message}<module filename=\"{module}\"><parameters><input type=\"command\" name=\"{m_name}\" /></parameters></module></product>");
                 m_thread = new Thread(() =>
                 {
                     try
