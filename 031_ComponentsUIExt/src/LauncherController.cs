@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Linq;
 using Components.UI.Config;
 
 namespace Components.UI.Ext
@@ -8,7 +9,7 @@ namespace Components.UI.Ext
     /// before it starts a module, so a host starts configured; TriggerConfigured tells the host's
     /// parts (its windows, the media controller) that the host has set itself up for that session,
     /// and Closing that the module is closing. The configuration files and offsets are those that
-    /// the launcher names for the module (empty when it names none).
+    /// the launcher names for the module in its &lt;parameters&gt; (empty when it names none).
     /// </summary>
     public class LauncherController
     {
@@ -26,6 +27,57 @@ namespace Components.UI.Ext
         public DirectoryProperties.ShortcutType FileBowserConfigDirectoryType { get; set; } = DirectoryProperties.ShortcutType.Config;
         public string NetInputOffsetStr { get; set; }
         public string NetInMediaOffsetStr { get; set; }
+
+        /// <summary>
+        /// Reads the module's &lt;parameters&gt;: &lt;shortcuts_config filename dir&gt; (its &lt;ui_output
+        /// name&gt; is where the shortcut bus sends its commands), &lt;extensions filename dir&gt;,
+        /// &lt;filebrowser filename dir&gt; and &lt;settings net_input_offset net_in_media_offset&gt;. The
+        /// shortcut bus serves the module's command input. A directory that is not given stays
+        /// Config; parameters that are not XML name no files.
+        /// </summary>
+        public void ReadParameters(string parameters, string commandInput)
+        {
+            ShortcutServerName = commandInput;
+
+            XElement root;
+            try
+            {
+                root = XElement.Parse(parameters);
+            }
+            catch (Exception)
+            {
+                return;
+            }
+
+            foreach (XElement element in root.Elements())
+            {
+                string dir = (string)element.Attribute("dir");
+                switch (element.Name.LocalName)
+                {
+                    case "shortcuts_config":
+                        ShortcutFileName = (string)element.Attribute("filename");
+                        if (dir != null)
+                            ShortcutDirectoryType = DirectoryProperties.GetShortcutType(dir);
+                        foreach (XElement output in element.Elements("ui_output"))
+                            ShortcutOutputCommand = (string)output.Attribute("name");
+                        break;
+                    case "extensions":
+                        ExtensionsConfigFile = (string)element.Attribute("filename");
+                        if (dir != null)
+                            ExtensionsConfigDirectoryType = DirectoryProperties.GetShortcutType(dir);
+                        break;
+                    case "filebrowser":
+                        FileBrowserConfigFile = (string)element.Attribute("filename");
+                        if (dir != null)
+                            FileBowserConfigDirectoryType = DirectoryProperties.GetShortcutType(dir);
+                        break;
+                    case "settings":
+                        NetInputOffsetStr = (string)element.Attribute("net_input_offset") ?? NetInputOffsetStr;
+                        NetInMediaOffsetStr = (string)element.Attribute("net_in_media_offset") ?? NetInMediaOffsetStr;
+                        break;
+                }
+            }
+        }
 
         public void TriggerConfigured()
         {

@@ -609,10 +609,13 @@ namespace Components.UI.RemoteCapture
 
         /// <summary>
         /// Loads the shortcut, extension and file-browser configuration files that the launcher
-        /// names, then reads the network input offsets. Controllers must already be set.
+        /// names in the startup parameters, then reads the network input offsets. The shortcut bus
+        /// serves the command input. Controllers must already be set.
         /// </summary>
         protected void InitConfigFiles()
         {
+            Controllers.Launcher.ReadParameters(m_StartupParams, svr_name_input_command);
+
             // Initialise Shortcuts and extensions here
             if (!string.IsNullOrEmpty(Controllers.Launcher.ShortcutFileName) &&
                 !string.IsNullOrEmpty(Controllers.Launcher.ShortcutServerName))
