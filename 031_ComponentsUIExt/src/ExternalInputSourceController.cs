@@ -109,6 +109,16 @@ namespace Components.UI.Ext
             m_IPSourceNotifier = IPSourceService.Singleton.GetNotifierForExternalInputViewModel(m_SaveName) as IPSourceNotifier;
             FollowedSourceSelections.CollectionChanged += OnFollowedSourceSelectionsChanged;
 
+            // The delay that the hosts keep in the session on exit, per input.
+            double delay;
+            if (double.TryParse(SessionHandler.GetSessionHandler().GetAttribute("Delay", (type == ExtInModelType.Video ? "VideoLatencySetting_" : "AudioLatencySetting_") + input_no), out delay))
+            {
+                if (type == ExtInModelType.Video)
+                    m_VideoDelay = delay;
+                else
+                    m_AudioDelay = delay;
+            }
+
             RestoreSelectedSource();
         }
 
@@ -403,15 +413,15 @@ namespace Components.UI.Ext
         }
 
         /// <summary>
-        /// A new source starts with no added delay: the input's latency on the switcher (video) or
-        /// the mixer (audio) is set back to 0.
+        /// A new source takes the input's kept delay: its latency on the switcher (VideoDelay) or
+        /// the mixer (AudioDelay).
         /// </summary>
         public void ProcessLatencyChanges(bool isVideo)
         {
             if (isVideo)
-                m_NetworkInputControl.SetSwitcherInputLatency(m_SwitcherIn, 0f);
+                m_NetworkInputControl.SetSwitcherInputLatency(m_SwitcherIn, (float)VideoDelay);
             else
-                m_NetworkInputControl.SetMixerInputLatency(m_SwitcherIn, 0f);
+                m_NetworkInputControl.SetMixerInputLatency(m_SwitcherIn, (float)AudioDelay);
         }
 
         /// <summary>
