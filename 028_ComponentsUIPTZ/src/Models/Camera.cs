@@ -32,12 +32,12 @@ namespace Components.UI.PTZ.Models
 
 		/// <summary>
 		/// The ids of the PTZ protocol generations that 010's PTZ set-up labels (PTZ1, PTZ2, PTZ3,
-		/// PTZUHD); ids of this build's own, as the protocol list comes from the engine.
+		/// PTZUHD) in the engine's protocol list; 025's camera view model knows them by the same ids.
 		/// </summary>
-		public static readonly string PTZ1_PROTOCOL_ID = "5C1E2B7A-0F1D-4E55-9C61-2A1B8E3F0001";
-		public static readonly string PTZ2_PROTOCOL_ID = "5C1E2B7A-0F1D-4E55-9C61-2A1B8E3F0002";
-		public static readonly string PTZ3_PROTOCOL_ID = "5C1E2B7A-0F1D-4E55-9C61-2A1B8E3F0003";
-		public static readonly string PTZUHD_PROTOCOL_ID = "5C1E2B7A-0F1D-4E55-9C61-2A1B8E3F0004";
+		public static readonly string PTZ1_PROTOCOL_ID = "00E48927-1C33-4C5E-9339-0F7231743CA0";
+		public static readonly string PTZ2_PROTOCOL_ID = "00E48927-1C33-4C5E-9339-0F7231743CA1";
+		public static readonly string PTZ3_PROTOCOL_ID = "00E48927-1C33-4C5E-9339-0F7231743CA3";
+		public static readonly string PTZUHD_PROTOCOL_ID = "00E48927-1C33-4C5E-9339-0F7231743CA2";
 
 		private bool _preventPTZCommands;
 
