@@ -803,7 +803,7 @@ namespace TalkShow2
                 returnDual.Tag = "Dual";
                 workspaces.Add( returnDual );
 
-                var vectorSingleChannel = new VectorscopeWorkspace( this );
+                var vectorSingleChannel = new VectorscopeWorkspace_SingleChannel( this );
                 vectorSingleChannel.Tag = "Scopes";
                 workspaces.Add( vectorSingleChannel );
 
