@@ -127,7 +127,7 @@ namespace Modules2.Replay.WPF
 			return result;
 		}
 
-		public static void CloseParentPopup<T>(T element) where T : DependencyObject
+		public static void CloseParentPopup<T>(this T element) where T : DependencyObject
 		{
 			if (element == null)
 			{
@@ -156,7 +156,7 @@ namespace Modules2.Replay.WPF
 		/// losing focus does not reopen it. Existing bindings to the same source are kept, which
 		/// makes repeat calls harmless.
 		/// </summary>
-		public static void BindPopupToToggleButton(ToggleButton button, Popup popup)
+		public static void BindPopupToToggleButton(this ToggleButton button, Popup popup)
 		{
 			if (button == null || popup == null)
 			{
