@@ -9,7 +9,7 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Threading;
 
-namespace PrisaDex.SurfaceConfiguration
+namespace Components.UI.Controls
 {
     /// <summary>
     /// A text box that takes the mouse capture while editing, so a click outside the box ends the

@@ -2,7 +2,7 @@ using System;
 using System.Linq.Expressions;
 using System.Windows.Input;
 
-namespace PrisaDex.SurfaceConfiguration
+namespace Components.UI.Controls
 {
     /// <summary>
     /// This carries the focus direction for FinishedEditing; the parameterless form defaults to

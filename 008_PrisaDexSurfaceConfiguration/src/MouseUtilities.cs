@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Media;
 
-namespace PrisaDex.SurfaceConfiguration
+namespace Components.UI.Controls
 {
     /// <summary>
     /// Reads the cursor position from the system rather than from WPF's mouse state, which is not

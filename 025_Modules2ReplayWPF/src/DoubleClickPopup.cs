@@ -4,7 +4,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
 
-namespace Modules2.Replay.WPF
+namespace Components.UI.Controls
 {
 	/// <summary>
 	/// A popup that can ignore left-button-up events until the mouse moves while it is open, so the

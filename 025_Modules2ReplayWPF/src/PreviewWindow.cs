@@ -250,7 +250,7 @@ namespace Modules2.Replay.WPF
             // OnConfigPopupClosed.
             UiUtils.BindPopupToToggleButton(ConfigurationButton, ConfigurationPopup);
 
-            var popupWithParent = ConfigurationPopup as DoubleClickPopup;
+            var popupWithParent = ConfigurationPopup as Components.UI.Controls.DoubleClickPopup;
             if (popupWithParent != null)
             {
                 // When the popup is opened by a double-click, mouse activity is ignored so the
