@@ -1,15 +1,33 @@
-// Stand-in for Components.UI.Controls' TextSlider: the product's shared WPF controls are not here.
+// Components.UI.Controls' TextSlider, the product's own control, written from its callers.
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 
 namespace Components.UI.Controls
 {
     /// <summary>
-    /// A number that the user sets; ValueChanged is raised whenever it changes.
+    /// A number that the user sets by its slider (PART_Slider) or by typing it (PART_TextBox, taken
+    /// on Enter or when the box loses the focus; Escape puts the shown value back). ValueChanged is
+    /// raised whenever the value changes, DeltaChanged whenever the user moves it, and
+    /// FinishedEditing when the user lets go of the slider or enters a text.
     /// </summary>
     public class TextSlider : Control
     {
+        static TextSlider()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(TextSlider), new FrameworkPropertyMetadata(typeof(TextSlider)));
+        }
+
+        private Slider m_Slider;
+        private TextBox m_TextBox;
+        private bool m_Showing;
+        private string m_ShownText;
+        private bool m_Dragging;
+        private double m_EditStartValue;
+
         /// <summary>The value that the slider treats as its default (its reset value).</summary>
         public double DefVal { get; set; }
 
@@ -105,14 +123,137 @@ namespace Components.UI.Controls
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var slider = (TextSlider)d;
+            slider.ShowValue();
+            slider.SetCurrentValue(ChangedValueProperty, slider.Value);
             slider.ValueChanged?.Invoke(slider, new TextSliderValueChangedEventArgs());
+        }
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            m_Slider = GetTemplateChild("PART_Slider") as Slider;
+            m_TextBox = GetTemplateChild("PART_TextBox") as TextBox;
+            if (m_Slider != null)
+            {
+                m_Slider.ValueChanged += OnSliderValueChanged;
+                m_Slider.AddHandler(Thumb.DragStartedEvent, new DragStartedEventHandler(OnSliderDragStarted), true);
+                m_Slider.AddHandler(Thumb.DragCompletedEvent, new DragCompletedEventHandler(OnSliderDragCompleted), true);
+            }
+            if (m_TextBox != null)
+            {
+                m_TextBox.PreviewKeyDown += OnTextBoxKeyDown;
+                m_TextBox.LostKeyboardFocus += (s, e) => TakeText();
+                m_TextBox.GotKeyboardFocus += (s, e) =>
+                {
+                    if (SelectOnFocus)
+                        m_TextBox.SelectAll();
+                };
+            }
+            ShowValue();
+        }
+
+        /// <summary>
+        /// Puts the value into the slider and the text box without taking it as the user's edit.
+        /// </summary>
+        private void ShowValue()
+        {
+            m_Showing = true;
+            if (m_Slider != null)
+            {
+                m_Slider.SmallChange = Increment;
+                m_Slider.Value = Value;
+            }
+            m_ShownText = Value.ToString("F" + Math.Max(0, DecimalPlaces), CultureInfo.CurrentCulture);
+            if (m_TextBox != null)
+                m_TextBox.Text = m_ShownText;
+            m_Showing = false;
+        }
+
+        private void OnSliderValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            if (m_Showing)
+                return;
+            // A drag is one edit from its start to its end; a click on the track or a key is an
+            // edit of its own.
+            if (!m_Dragging)
+                m_EditStartValue = Value;
+            SetByUser(e.NewValue);
+            if (!m_Dragging)
+                FinishEdit();
+        }
+
+        private void OnSliderDragStarted(object sender, DragStartedEventArgs e)
+        {
+            m_Dragging = true;
+            m_EditStartValue = Value;
+        }
+
+        private void OnSliderDragCompleted(object sender, DragCompletedEventArgs e)
+        {
+            m_Dragging = false;
+            FinishEdit();
+        }
+
+        private void OnTextBoxKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter || e.Key == Key.Return)
+            {
+                TakeText();
+                e.Handled = true;
+            }
+            else if (e.Key == Key.Escape)
+            {
+                ShowValue();
+                e.Handled = true;
+            }
+        }
+
+        /// <summary>
+        /// Takes the typed number, kept within Minimum and Maximum; text that is no number puts the
+        /// shown value back, and the shown text as it was is no edit.
+        /// </summary>
+        private void TakeText()
+        {
+            if (m_TextBox == null || m_Showing || m_TextBox.Text == m_ShownText)
+                return;
+            if (!double.TryParse(m_TextBox.Text, NumberStyles.Float, CultureInfo.CurrentCulture, out double typed)
+                && !double.TryParse(m_TextBox.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out typed))
+            {
+                ShowValue();
+                return;
+            }
+            if (Maximum >= Minimum)
+                typed = Math.Max(Minimum, Math.Min(Maximum, typed));
+            m_EditStartValue = Value;
+            SetByUser(typed);
+            ShowValue();
+            FinishEdit();
+        }
+
+        private void SetByUser(double value)
+        {
+            double old = Value;
+            SetCurrentValue(ValueProperty, value);
+            if (Value != old)
+            {
+                SetCurrentValue(IncrementValueProperty, Value - old);
+                DeltaChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        private void FinishEdit()
+        {
+            FinishedEditing?.Invoke(this, new TextSliderFinishedEditingEventArgs { ValueChanged = Value != m_EditStartValue });
         }
 
         // As 010's positioning panel binds it: the value (ChangedValue), the step the user last
         // moved by (IncrementValue), the rule that corrects a typed value (Validation) and whether
-        // focusing selects the text.
+        // focusing selects the text. ChangedValue follows Value both ways; Validation corrects
+        // what is set on it.
         public static readonly DependencyProperty ChangedValueProperty = DependencyProperty.Register(
-            "ChangedValue", typeof(double), typeof(TextSlider), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            "ChangedValue", typeof(double), typeof(TextSlider), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                (d, e) => d.SetCurrentValue(ValueProperty, e.NewValue),
+                (d, value) => ((TextSlider)d).Validation != null ? ((TextSlider)d).Validation((double)value) : value));
 
         public static readonly DependencyProperty IncrementValueProperty = DependencyProperty.Register(
             "IncrementValue", typeof(double), typeof(TextSlider), new PropertyMetadata(0.0));
@@ -120,7 +261,7 @@ namespace Components.UI.Controls
         public double ChangedValue
         {
             get { return (double)GetValue(ChangedValueProperty); }
-            set { SetValue(ChangedValueProperty, Validation != null ? Validation(value) : value); }
+            set { SetValue(ChangedValueProperty, value); }
         }
 
         public double IncrementValue

@@ -1,4 +1,4 @@
-// Stand-in for Components.UI.Controls' TextSlider event data: the product's shared WPF controls are not here.
+// Components.UI.Controls' TextSlider event data, the product's own, written from its callers.
 using System;
 
 namespace Components.UI.Controls

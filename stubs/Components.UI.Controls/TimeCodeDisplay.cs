@@ -1,16 +1,29 @@
-// Stand-in for Components.UI.Controls' TimeCodeDisplay: the product's shared WPF controls are not here.
+// Components.UI.Controls' TimeCodeDisplay, the product's own control, written from its callers.
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Components.UI.Controls
 {
     /// <summary>
-    /// A time code field.
+    /// A time code field: PART_Text shows OutputString (or the override text for the time, or the
+    /// speed text set last). Dragging the mouse up or down over it moves the time a frame per pixel,
+    /// within Minimum and Maximum, while the display holds the mouse capture; TimeChanged is raised
+    /// whenever the time changes.
     /// </summary>
     public class TimeCodeDisplay : Control
     {
+        static TimeCodeDisplay()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(TimeCodeDisplay), new FrameworkPropertyMetadata(typeof(TimeCodeDisplay)));
+        }
+
+        private TextBlock m_Text;
+        private string m_SpeedText;
+        private Point? m_DragFrom;
+
         public static readonly DependencyProperty SecondsProperty = DependencyProperty.Register(
             "Seconds", typeof(double), typeof(TimeCodeDisplay), new FrameworkPropertyMetadata(0.0,
                 FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSecondsChanged));
@@ -76,16 +89,70 @@ namespace Components.UI.Controls
         public Dictionary<double, string> TimeCodeOverrides { get; set; } = new Dictionary<double, string>();
 
         /// <summary>
-        /// Shows the given text; the stand-in shows nothing.
+        /// Shows the given text in place of the time until the time changes.
         /// </summary>
         public void SetSpeed(string speed)
         {
+            m_SpeedText = speed;
+            ShowTime();
         }
 
         private static void OnSecondsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var display = (TimeCodeDisplay)d;
+            display.m_SpeedText = null;
             display.TimeChanged?.Invoke(display, new TimeDisplayChangedEventArgs());
+        }
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            m_Text = GetTemplateChild("PART_Text") as TextBlock;
+            ShowTime();
+        }
+
+        private void ShowTime()
+        {
+            if (m_Text == null)
+                return;
+            if (!string.IsNullOrEmpty(m_SpeedText))
+                m_Text.Text = m_SpeedText;
+            else if (TimeCodeOverrides != null && TimeCodeOverrides.TryGetValue(Seconds, out string text))
+                m_Text.Text = text;
+            else
+                m_Text.Text = OutputString;
+        }
+
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonDown(e);
+            if (CaptureMouse())
+            {
+                m_DragFrom = e.GetPosition(this);
+                e.Handled = true;
+            }
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            if (m_DragFrom == null || !IsMouseCaptured)
+                return;
+            Point at = e.GetPosition(this);
+            int frames = (int)Math.Round(m_DragFrom.Value.Y - at.Y);
+            if (frames == 0)
+                return;
+            m_DragFrom = at;
+            double seconds = Seconds + frames / Math.Max(1.0, FrameRate);
+            SetCurrentValue(SecondsProperty, Math.Max(Minimum, Math.Min(Maximum, seconds)));
+        }
+
+        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonUp(e);
+            m_DragFrom = null;
+            if (IsMouseCaptured)
+                ReleaseMouseCapture();
         }
 
         public static readonly DependencyProperty TimecodeProperty =
@@ -110,8 +177,8 @@ namespace Components.UI.Controls
         }
 
         /// <summary>
-        /// Whether the time is shown counting down (the user's choice; the stand-in shows it the
-        /// same way).
+        /// Whether the time is shown counting down (the user's choice, which the owner keeps; the
+        /// display shows the time it is given either way).
         /// </summary>
         public bool IsCountdown { get; set; } = true;
 
@@ -152,7 +219,7 @@ namespace Components.UI.Controls
             _slaves.Clear();
         }
 
-        /// <summary>The range the time runs over (the stand-in has no offsets: Minimum and Maximum).</summary>
+        /// <summary>The range the time runs over: Minimum and Maximum.</summary>
         public double CalculatedMinimum => Minimum;
 
         public double CalculatedMaximum => Maximum;
@@ -172,6 +239,8 @@ namespace Components.UI.Controls
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(e);
+            if (e.Property == SecondsProperty || e.Property == FrameRateProperty || e.Property == DisplayMultiplierProperty)
+                ShowTime();
             if (e.Property == SecondsProperty || e.Property == MinimumProperty || e.Property == MaximumProperty || e.Property == FrameRateProperty)
             {
                 foreach (TimeCodeDisplay slave in _slaves.ToArray())

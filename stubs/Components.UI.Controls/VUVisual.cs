@@ -1,14 +1,19 @@
-// Stand-in for Components.UI.Controls' VUVisual: the product's shared WPF controls are not here.
+// Components.UI.Controls' VUVisual, the product's own control, written from its callers.
 using System.Collections.Generic;
 using System.Windows;
+using System.Windows.Media;
 
 namespace Components.UI.Controls
 {
     /// <summary>
-    /// The drawing of a VU meter's bars; the stand-in keeps the levels set on it and draws nothing.
+    /// The cover over a VU meter's bars: bar i (VuWidth wide, side by side from the left) is covered
+    /// from the top by the part SetVu gave it, so the uncovered part below shows the level.
+    /// RenderRectangle draws again what changed.
     /// </summary>
     public class VUVisual : FrameworkElement
     {
+        private static readonly Brush s_Cover = CreateCover();
+
         private readonly Dictionary<int, double> m_levels = new Dictionary<int, double>();
         private bool m_dirty;
 
@@ -18,7 +23,7 @@ namespace Components.UI.Controls
         public int NumChannels { get; set; } = 1;
 
         /// <summary>
-        /// The width of one bar, in pixels.
+        /// The width of one bar, in pixels (0: the width split evenly between the bars).
         /// </summary>
         public double VuWidth { get; set; }
 
@@ -44,6 +49,25 @@ namespace Components.UI.Controls
             m_dirty = false;
             InvalidateVisual();
             return 1;
+        }
+
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            double barWidth = VuWidth > 0 ? VuWidth : ActualWidth / System.Math.Max(1, NumChannels);
+            foreach (KeyValuePair<int, double> level in m_levels)
+            {
+                if (level.Key < 0 || level.Key >= NumChannels)
+                    continue;
+                double covered = System.Math.Max(0.0, System.Math.Min(1.0, level.Value)) * ActualHeight;
+                drawingContext.DrawRectangle(s_Cover, null, new Rect(level.Key * barWidth, 0, barWidth, covered));
+            }
+        }
+
+        private static Brush CreateCover()
+        {
+            var brush = new SolidColorBrush(Color.FromArgb(0xC0, 0, 0, 0));
+            brush.Freeze();
+            return brush;
         }
     }
 }
