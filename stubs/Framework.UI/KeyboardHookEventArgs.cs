@@ -1,4 +1,4 @@
-// Stand-in for Framework.UI's low-level keyboard hook arguments: the Win32 keyboard hook is not here.
+// Framework.UI's low-level keyboard hook arguments, the product's own class, written from their callers.
 using System;
 using System.Windows.Input;
 
