@@ -1,4 +1,4 @@
-// Stand-in for Framework.UI's WindowManager: the product's desktop overlay and window hook are not here.
+// Framework.UI's WindowManager, the product's own class, written from its callers: its foreground-window hook and window calls are user32's; the product's full-screen desktop overlay is not here.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -6,14 +6,26 @@ using System.Runtime.InteropServices;
 namespace Framework.UI
 {
     /// <summary>
-    /// The product's full-screen overlay, with holes cut where windows of other programs show
-    /// through, and its foreground-window hook. The stand-in has no overlay: it keeps the holes,
-    /// is never initialized and never raises ActiveWindowChanged; the foreground window comes from
-    /// user32 (Windows only).
+    /// The foreground-window hook and the holes of the product's full-screen overlay. Init starts
+    /// the hook (user32's foreground event, on the calling thread, which must pump messages, as a
+    /// WPF window's thread does): from then on ActiveWindowChanged gives each new foreground window.
+    /// The holes are kept; no overlay is drawn here, so they cut nothing.
     /// </summary>
     public static class WindowManager
     {
+        private const uint EVENT_SYSTEM_FOREGROUND = 0x0003;
+        private const uint WINEVENT_OUTOFCONTEXT = 0x0000;
+
+        private delegate void WinEventDelegate(IntPtr hWinEventHook, uint eventType, IntPtr hwnd, int idObject, int idChild, uint dwEventThread, uint dwmsEventTime);
+
+        [DllImport("user32.dll")]
+        private static extern IntPtr SetWinEventHook(uint eventMin, uint eventMax, IntPtr hmodWinEventProc, WinEventDelegate lpfnWinEventProc, uint idProcess, uint idThread, uint dwFlags);
+
         private static readonly List<WindowRegion> s_holes = new List<WindowRegion>();
+
+        // The delegate is kept in a field so the collector leaves it while Windows calls it.
+        private static WinEventDelegate s_foregroundProc;
+        private static IntPtr s_foregroundHook;
 
         public static event EventHandler<IntPtr> ActiveWindowChanged;
 
@@ -51,14 +63,19 @@ namespace Framework.UI
             return SetWindowPos(window, new IntPtr(insertAfter), x, y, width, height, flags);
         }
 
-        /// <summary>Starts the overlay and the hook (022's switcher window, once its container window shows); there is no overlay here, so it stays uninitialized.</summary>
+        /// <summary>Starts the foreground-window hook (022's switcher window calls it once its container window shows); a second call changes nothing.</summary>
         public static void Init()
         {
+            if (s_foregroundHook != IntPtr.Zero)
+                return;
+            s_foregroundProc = (hook, eventType, hwnd, idObject, idChild, thread, time) => ActiveWindowChanged?.Invoke(null, hwnd);
+            s_foregroundHook = SetWinEventHook(EVENT_SYSTEM_FOREGROUND, EVENT_SYSTEM_FOREGROUND, IntPtr.Zero, s_foregroundProc, 0, 0, WINEVENT_OUTOFCONTEXT);
         }
 
+        /// <summary>Whether Init has started the hook.</summary>
         public static bool IsInitialized()
         {
-            return false;
+            return s_foregroundHook != IntPtr.Zero;
         }
 
         public static void AddHole(WindowRegion region)

@@ -1,4 +1,4 @@
-// Stand-in for Framework.UI's overlay region: the product's window manager is not here.
+// Framework.UI's overlay region (a hole that WindowManager keeps), the product's own class, written from its callers.
 namespace Framework.UI
 {
     /// <summary>

@@ -1,65 +1,62 @@
-// Stand-in for Framework.UI.Graphics' display: the product's display layer is not here.
+// Framework.UI.Graphics' display, the product's own class, written from its callers; the screen comes from user32.
 using System.Collections.Generic;
 using System.Drawing;
-using System.Windows;
 
 namespace Framework.UI.Graphics
 {
     /// <summary>
-    /// One display; the stand-in knows only the primary screen's size.
+    /// One screen of the system in its current mode, or (without a screen) a display that is not
+    /// attached, with no area.
     /// </summary>
     public class Display
     {
+        private readonly ScreenInfo m_Screen;
+
+        internal Display(ScreenInfo screen)
+        {
+            m_Screen = screen ?? new ScreenInfo();
+            IsAttached = screen != null;
+        }
+
         public DisplayMode CurrentDisplayMode
         {
-            get
-            {
-                return new DisplayMode
-                {
-                    Bounds = new Rectangle(0, 0, (int)SystemParameters.PrimaryScreenWidth, (int)SystemParameters.PrimaryScreenHeight)
-                };
-            }
+            get { return new DisplayMode { Bounds = m_Screen.Bounds, DisplayName = m_Screen.DeviceName }; }
         }
 
         /// <summary>
-        /// The part of the display that windows use (without the task bar): WPF's work area of the
-        /// primary screen.
+        /// The part of the display that windows use (without the task bar).
         /// </summary>
         public Rectangle WorkingArea
         {
-            get
-            {
-                Rect area = SystemParameters.WorkArea;
-                return new Rectangle((int)area.Left, (int)area.Top, (int)area.Width, (int)area.Height);
-            }
+            get { return m_Screen.WorkingArea; }
         }
 
         /// <summary>
-        /// The primary display's scale in percent (100 at 96 dots per inch). The stand-in's sizes are
-        /// WPF's own units, so its scale is 100.
+        /// The primary display's scale in percent (100 at 96 dots per inch).
         /// </summary>
         public static int PrimaryDpi
         {
-            get { return 100; }
+            get { return (int)System.Math.Round(Screens.SystemScale * 100); }
         }
 
-        /// <summary>The name of the display adapter; empty, as the stand-in does not query the graphics driver.</summary>
+        /// <summary>The name of the display adapter; empty, as the graphics driver is not asked.</summary>
         public string AdapterName
         {
             get { return string.Empty; }
         }
 
+        /// <summary>The screen's device name (\\.\DISPLAY1...); empty for a display that is not attached.</summary>
         public string DisplayName
         {
-            get { return string.Empty; }
+            get { return m_Screen.DeviceName; }
         }
 
         public bool IsPrimaryDisplay
         {
-            get { return true; }
+            get { return m_Screen.Primary; }
         }
 
-        public bool IsAttached { get; internal set; } = true;
+        public bool IsAttached { get; }
 
         public int IndexOnDevice
         {
@@ -75,11 +72,11 @@ namespace Framework.UI.Graphics
         }
 
         /// <summary>
-        /// The display's device name; the display layer that names it is not here.
+        /// The display's device name.
         /// </summary>
         public string Device
         {
-            get { return string.Empty; }
+            get { return m_Screen.DeviceName; }
         }
 
         /// <summary>
@@ -95,9 +92,10 @@ namespace Framework.UI.Graphics
             return false;
         }
 
+        /// <summary>Screen pixels per WPF unit: the mode's sizes divided by it are WPF units.</summary>
         public float GetDPIDivisor()
         {
-            return 1.0f;
+            return (float)Screens.SystemScale;
         }
     }
 }

@@ -1,28 +1,51 @@
-// Stand-in for Framework.UI.Graphics' display manager: the product's display layer is not here.
+// Framework.UI.Graphics' display manager, the product's own class, written from its callers: the displays are the system's screens (user32).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Framework.UI.Graphics
 {
     public static class DisplayManager
     {
+        private static List<Display> s_Attached = new List<Display>();
+
+        static DisplayManager()
+        {
+            UpdateDisplays();
+            Microsoft.Win32.SystemEvents.DisplaySettingsChanged += (sender, e) =>
+            {
+                UpdateDisplays();
+                DisplaySettingChanged?.Invoke(null, EventArgs.Empty);
+            };
+        }
+
         /// <summary>
-        /// Raised by the product's display layer when a display is added, removed or changes mode;
-        /// the stand-in never raises it.
+        /// Raised when a display is added or removed or changes mode (Windows' display settings
+        /// event), once the displays are read again.
         /// </summary>
         public static event EventHandler DisplaySettingChanged;
 
         /// <summary>
-        /// The primary display; the stand-in knows it only through WPF's system parameters.
+        /// The primary display (not attached while the system shows no screen).
         /// </summary>
-        public static Display PrimaryDisplay { get; } = new Display();
+        public static Display PrimaryDisplay
+        {
+            get { return s_Attached.FirstOrDefault(display => display.IsPrimaryDisplay) ?? s_Attached.FirstOrDefault() ?? new Display(null); }
+        }
 
         /// <summary>
-        /// The multiview outputs; none are known here.
+        /// The multiview outputs: the attached displays besides the primary one.
         /// </summary>
-        public static List<Display> MultiviewDisplays { get; } = new List<Display>();
+        public static List<Display> MultiviewDisplays
+        {
+            get { return s_Attached.Where(display => !display.IsPrimaryDisplay).ToList(); }
+        }
 
-        public static List<Display> AttachedDisplays { get; } = new List<Display> { PrimaryDisplay };
+        /// <summary>The system's screens, the primary one first.</summary>
+        public static List<Display> AttachedDisplays
+        {
+            get { return s_Attached; }
+        }
 
         public static int AttachedDisplayCount
         {
@@ -34,40 +57,45 @@ namespace Framework.UI.Graphics
             get { return ActiveDisplays.Count; }
         }
 
-        /// <summary>The displays in use: the primary one only.</summary>
+        /// <summary>The displays in use: every attached one.</summary>
         public static List<Display> ActiveDisplays
         {
             get { return AttachedDisplays; }
         }
 
-        /// <summary>The second display; none is known here, so it is not attached.</summary>
-        public static Display SecondaryDisplay { get; } = new Display { IsAttached = false };
+        /// <summary>The second display, or, when only one is attached, a display that is not attached.</summary>
+        public static Display SecondaryDisplay
+        {
+            get { return MultiviewDisplays.FirstOrDefault() ?? new Display(null); }
+        }
 
         /// <summary>
-        /// Starts the product's display layer; the stand-in has nothing to start.
+        /// Reads the system's screens.
         /// </summary>
         public static void Initialize(bool option = false, int value = 0)
         {
+            UpdateDisplays();
         }
 
         /// <summary>
-        /// As Initialize, with the number of displays built into the case; the stand-in has
-        /// nothing to start.
+        /// As Initialize; no display is built into a case here.
         /// </summary>
         public static void Initialize(int numberOfCaseDisplays)
         {
+            UpdateDisplays();
         }
 
         /// <summary>
-        /// Reads the displays again (all, or from the one at the index); the stand-in knows the
-        /// primary display only, which it reads each time it is asked.
+        /// Reads the system's screens again (all of them, whatever the index).
         /// </summary>
         public static void UpdateDisplays()
         {
+            s_Attached = Screens.All().Select(screen => new Display(screen)).ToList();
         }
 
         public static void UpdateDisplays(int index)
         {
+            UpdateDisplays();
         }
 
         /// <summary>
@@ -85,7 +113,7 @@ namespace Framework.UI.Graphics
 
         /// <summary>
         /// Whether the primary display reaches the product's smallest resolution. The product
-        /// warns the user when it does not; the stand-in only answers.
+        /// warns the user when it does not; this only answers.
         /// </summary>
         public static bool CheckResolutionAndShowWarning(System.Windows.Window owner, int minimumX, int minimumY, int warningX, int warningY, string product = null)
         {
@@ -93,14 +121,15 @@ namespace Framework.UI.Graphics
             return bounds.Width >= minimumX && bounds.Height >= minimumY;
         }
 
+        /// <summary>The attached display that holds the point (screen pixels), else the primary one.</summary>
         public static Display GetDisplayFromPoint(System.Drawing.Point point)
         {
-            return PrimaryDisplay;
+            return AttachedDisplays.FirstOrDefault(display => display.CurrentDisplayMode.Bounds.Contains(point)) ?? PrimaryDisplay;
         }
 
         /// <summary>
-        /// Makes the next attached display the primary one; the stand-in knows the primary display
-        /// only, so there is none to swap with.
+        /// Makes the next attached display the primary one; the system's display settings are not
+        /// changed from here, so nothing changes.
         /// </summary>
         public static void SwapPrimary()
         {

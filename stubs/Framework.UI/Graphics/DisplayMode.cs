@@ -1,4 +1,4 @@
-// Stand-in for Framework.UI.Graphics' display mode: the product's display layer is not here.
+// Framework.UI.Graphics' display mode, the product's own class, written from its callers.
 using System.Drawing;
 
 namespace Framework.UI.Graphics
@@ -10,7 +10,7 @@ namespace Framework.UI.Graphics
     {
         public Rectangle Bounds { get; set; }
 
-        /// <summary>The name of the display in this mode; empty, as no display names are known.</summary>
+        /// <summary>The device name of the display in this mode.</summary>
         public string DisplayName { get; set; } = string.Empty;
 
         /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for Framework.UI's display scaling steps (DPI): the Windows display layer is not here.
+// Framework.UI's display scaling steps (DPI), the product's own class, written from its callers.
 namespace Framework.UI.UnifiedDisplayManager
 {
     /// <summary>

@@ -1,16 +1,33 @@
-// Stand-in for Framework.UI's unified display: the Windows display layer is not here.
+// Framework.UI's unified display, the product's own class, written from its callers; the screen comes from user32.
 using System.Windows;
 
 namespace Framework.UI.UnifiedDisplayManager
 {
     /// <summary>
-    /// One display; the stand-in knows only the primary screen's size.
+    /// One screen of the system. Its multiview index is its place among the active displays: 0 for
+    /// the primary one, then 1, 2... Two displays are equal when they are the same screen.
     /// </summary>
     public class Display
     {
+        private readonly ScreenInfo m_Screen;
+
+        internal Display(ScreenInfo screen, int multiviewIndex)
+        {
+            m_Screen = screen ?? new ScreenInfo();
+            MultiviewIndex = multiviewIndex;
+        }
+
+        /// <summary>
+        /// The display's area in WPF units at the system's scaling.
+        /// </summary>
         public Rect GetCurrentBoundsIgnoreDiscrepancy
         {
-            get { return new Rect(0, 0, SystemParameters.PrimaryScreenWidth, SystemParameters.PrimaryScreenHeight); }
+            get
+            {
+                double scale = Screens.SystemScale;
+                System.Drawing.Rectangle bounds = ScreenRect;
+                return new Rect(bounds.Left / scale, bounds.Top / scale, bounds.Width / scale, bounds.Height / scale);
+            }
         }
 
         /// <summary>
@@ -18,15 +35,11 @@ namespace Framework.UI.UnifiedDisplayManager
         /// </summary>
         public System.Drawing.Rectangle ScreenRect
         {
-            get
-            {
-                Rect bounds = GetCurrentBoundsIgnoreDiscrepancy;
-                return new System.Drawing.Rectangle((int)bounds.Left, (int)bounds.Top, (int)bounds.Width, (int)bounds.Height);
-            }
+            get { return m_Screen.Bounds; }
         }
 
         /// <summary>
-        /// The multiview output that shows this display; 0, as the stand-in has no multiviews.
+        /// The display's area in WPF units (DPIDiscrepancyCheck finds no discrepancy to correct).
         /// </summary>
         public Rect GetCurrentBounds
         {
@@ -42,29 +55,28 @@ namespace Framework.UI.UnifiedDisplayManager
         }
 
         /// <summary>
-        /// The scaling in percent (100 for none).
+        /// The scaling in percent (100 for none): the system's.
         /// </summary>
         public DPI CurrentDPI
         {
-            get { return DPI.DPI_100; }
+            get { return DPI.DPIFromUINT((uint)System.Math.Round(Screens.SystemScale * 100)) ?? DPI.DPI_100; }
         }
 
-        /// <summary>The scaling the display had when the program started; none here.</summary>
+        /// <summary>The scaling the display had when the program started: the system's, which does not change while it runs.</summary>
         public DPI OriginalDPI
         {
-            get { return DPI.DPI_100; }
+            get { return CurrentDPI; }
         }
 
-        /// <summary>Sets the display's scaling; the stand-in cannot, so false.</summary>
+        /// <summary>Sets the display's scaling; the system's scaling is not changed from here, so false.</summary>
         public bool SetDPI(DPI dpi)
         {
             return false;
         }
 
-        /// <summary>The stand-in's one display is the primary one.</summary>
         public bool IsPrimary
         {
-            get { return true; }
+            get { return m_Screen.Primary; }
         }
 
         public bool Is4KOrLarger
@@ -72,9 +84,10 @@ namespace Framework.UI.UnifiedDisplayManager
             get { return ScreenRect.Width >= 3840 && ScreenRect.Height >= 2160; }
         }
 
+        /// <summary>The screen's device name (\\.\DISPLAY1...).</summary>
         public string FriendlyName
         {
-            get { return string.Empty; }
+            get { return m_Screen.DeviceName; }
         }
 
         public bool Active
@@ -93,10 +106,7 @@ namespace Framework.UI.UnifiedDisplayManager
             popup.VerticalOffset = bounds.Top + (bounds.Height - height) / 2;
         }
 
-        public int MultiviewIndex
-        {
-            get { return 0; }
-        }
+        public int MultiviewIndex { get; }
 
         /// <summary>Centres the window on this display once it has its size (010's input configuration window).</summary>
         public void CenterWindowOnDisplayDesired(Window window)
@@ -118,6 +128,16 @@ namespace Framework.UI.UnifiedDisplayManager
             window.WindowStartupLocation = WindowStartupLocation.Manual;
             window.Left = bounds.Left + (bounds.Width - width) / 2;
             window.Top = bounds.Top + (bounds.Height - height) / 2;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Display other && other.m_Screen.DeviceName == m_Screen.DeviceName;
+        }
+
+        public override int GetHashCode()
+        {
+            return m_Screen.DeviceName.GetHashCode();
         }
     }
 }

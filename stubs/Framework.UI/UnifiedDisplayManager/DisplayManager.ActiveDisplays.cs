@@ -1,5 +1,6 @@
-// Stand-in for Framework.UI's unified display manager: the Windows display layer is not here.
+// Framework.UI's unified display manager, the product's own class, written from its callers: the displays are the system's screens (user32).
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 
 namespace Framework.UI.UnifiedDisplayManager
@@ -7,16 +8,16 @@ namespace Framework.UI.UnifiedDisplayManager
     public static partial class DisplayManager
     {
         /// <summary>
-        /// The displays in use; the stand-in knows only the primary one.
+        /// The displays in use: the system's screens, the primary one first.
         /// </summary>
         public static List<Display> GetActiveDisplays
         {
-            get { return new List<Display> { new Display() }; }
+            get { return Screens.All().Select((screen, index) => new Display(screen, index)).ToList(); }
         }
 
         public static List<Display> GetAllDisplays
         {
-            get { return new List<Display> { new Display() }; }
+            get { return GetActiveDisplays; }
         }
 
         /// <summary>
@@ -42,7 +43,8 @@ namespace Framework.UI.UnifiedDisplayManager
         }
 
         /// <summary>
-        /// The factor between WPF's and the screen's scaling; none here.
+        /// The factor between WPF's and the screen's scaling: WPF follows the system's scaling,
+        /// which the displays report, so 1.
         /// </summary>
         public static float DPIDiscrepancyCheck()
         {
@@ -51,7 +53,14 @@ namespace Framework.UI.UnifiedDisplayManager
 
         public static Display GetDisplayFromWindow(Window window)
         {
-            return new Display();
+            return GetDisplayFromHwnd(new System.Windows.Interop.WindowInteropHelper(window).Handle);
+        }
+
+        /// <summary>The active display that is that screen (its multiview index with it).</summary>
+        private static Display FromScreen(ScreenInfo screen)
+        {
+            Display display = new Display(screen, 0);
+            return GetActiveDisplays.FirstOrDefault(active => active.Equals(display)) ?? display;
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for Framework.UI's unified display manager: the Windows display layer is not here.
+// Framework.UI's unified display manager, the product's own class, written from its callers: the displays are the system's screens (user32).
 using System;
 using System.Windows;
 
@@ -16,11 +16,11 @@ namespace Framework.UI.UnifiedDisplayManager
         }
 
         /// <summary>
-        /// The display that shows a window; the stand-in knows only the primary one.
+        /// The display that shows most of a window.
         /// </summary>
         public static Display GetDisplayFromHwnd(IntPtr hwnd)
         {
-            return new Display();
+            return FromScreen(Screens.FromWindow(hwnd));
         }
 
         /// <summary>
@@ -34,11 +34,11 @@ namespace Framework.UI.UnifiedDisplayManager
         }
 
         /// <summary>
-        /// The display that holds a point of the screen; the stand-in knows only the primary one.
+        /// The display that holds a point of the screen (in screen pixels), or the nearest one.
         /// </summary>
         public static Display GetDisplayFromPoint(Point point)
         {
-            return new Display();
+            return FromScreen(Screens.FromPoint((int)point.X, (int)point.Y));
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace Framework.UI.UnifiedDisplayManager
         /// </summary>
         public static Display GetPrimaryDisplay
         {
-            get { return new Display(); }
+            get { return FromScreen(Screens.Primary()); }
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace Framework.UI.UnifiedDisplayManager
         /// </summary>
         public static void CenterWindowOnPrimaryDisplay(Window window)
         {
-            Rect bounds = new Display().GetCurrentBoundsIgnoreDiscrepancy;
+            Rect bounds = GetPrimaryDisplay.GetCurrentBoundsIgnoreDiscrepancy;
             window.Left = bounds.Left + (bounds.Width - window.ActualWidth) / 2;
             window.Top = bounds.Top + (bounds.Height - window.ActualHeight) / 2;
         }

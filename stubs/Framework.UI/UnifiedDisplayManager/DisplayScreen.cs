@@ -1,4 +1,4 @@
-// Stand-in for the screen of Framework.UI's unified display: the Windows display layer is not here.
+// The screen of Framework.UI's unified display (its area in pixels), the product's own class, written from its callers.
 using System.Drawing;
 
 namespace Framework.UI.UnifiedDisplayManager
