@@ -62,8 +62,7 @@ namespace Components.UI.CG
 
         private static void FillModeChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            // Cast through object: this build's DialogModel stand-in is no DependencyObject.
-            ImageDialogModel dm = (object)sender as ImageDialogModel;
+            ImageDialogModel dm = sender as ImageDialogModel;
             if (dm == null)
                 return;
 

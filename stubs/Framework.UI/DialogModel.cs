@@ -1,19 +1,18 @@
-// Stand-in for Framework.UI's DialogModel: the product's dialog framework is not here.
+// Framework.UI's DialogModel, the product's own class, written from its callers; its window is a plain modal one, as the product's dialog framework is not here.
 using System;
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
 namespace Framework.UI
 {
     /// <summary>
-    /// Data of one dialog. OpenDialog shows the model in a plain modal window, through the
-    /// DataTemplate defined for its type, with Cancel: only the model's own Ok() accepts it.
+    /// Data of one dialog, a dependency object on which models register their own properties.
+    /// OpenDialog shows the model in a plain modal window, through the DataTemplate defined for its
+    /// type, with Cancel: only the model's own Ok() accepts it.
     /// </summary>
-    public class DialogModel : ICloneable
+    public class DialogModel : DependencyObject, ICloneable
     {
         private Action _close;
-        private Dictionary<object, object> _values;
 
         public bool? DialogResult { get; set; }
 
@@ -22,29 +21,13 @@ namespace Framework.UI
         /// </summary>
         public TemplatedDialog TemplatedDialog { get; set; }
 
+        /// <summary>
+        /// A copy of the model's fields. A model that keeps values in dependency properties of its
+        /// own makes its copy itself (each of them overrides Clone).
+        /// </summary>
         public virtual object Clone()
         {
-            var copy = (DialogModel)MemberwiseClone();
-            copy._values = _values == null ? null : new Dictionary<object, object>(_values);
-            return copy;
-        }
-
-        /// <summary>
-        /// The value of a dependency property that a model registers for itself, or the default of
-        /// its metadata while it has none.
-        /// </summary>
-        protected object GetValue(DependencyProperty property)
-        {
-            if (_values != null && _values.TryGetValue(property, out object value))
-            {
-                return value;
-            }
-            return property.DefaultMetadata.DefaultValue;
-        }
-
-        protected void SetValue(DependencyProperty property, object value)
-        {
-            (_values ??= new Dictionary<object, object>())[property] = value;
+            return MemberwiseClone();
         }
 
         /// <summary>
