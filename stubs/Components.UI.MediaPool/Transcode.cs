@@ -5,7 +5,7 @@ namespace Components.UI.MediaPool
 {
     /// <summary>
     /// The standalone program's transcoder: without its engine no transcode runs, so none is ever
-    /// in progress or finished.
+    /// in progress.
     /// </summary>
     public class MediaCenter
     {
@@ -24,8 +24,14 @@ namespace Components.UI.MediaPool
         public string OutputFile;
     }
 
+    /// <summary>
+    /// One transcode job of the standalone program. Without its engine a started job ends at once,
+    /// failed (no output file is written), so a poll after the start finds it finished.
+    /// </summary>
     public class Transcode
     {
+        private bool m_Ended;
+
         public Transcode(TranscodeFields fields)
         {
             Fields = fields;
@@ -35,12 +41,13 @@ namespace Components.UI.MediaPool
 
         public Task ProcessInitialTranscode()
         {
+            m_Ended = true;
             return Task.CompletedTask;
         }
 
         public bool PollFinished()
         {
-            return false;
+            return m_Ended;
         }
     }
 }
