@@ -22,14 +22,7 @@ namespace Components.UI.Config
 
         public string Link { get; set; }
 
-        public bool IsRead { get; set; }
-
-        public bool ShouldHide { get; set; }
-
-        public bool Failure { get; set; }
         public bool System { get; set; }
-        public bool Transient { get; set; }
-        public string LinkText { get; set; }
         public Framework.UI.Graphics.Thumbnail Thumbnail { get; set; }
         public bool IsClip { get; set; }
         public bool IsStill { get; set; }

@@ -5,18 +5,14 @@ using System.Collections.Generic;
 namespace Components.UI.Config
 {
     /// <summary>
-    /// The media players and graphics buffers that the host's switcher has.
+    /// Which media players and graphics buffers the host's switcher has; no message is told apart
+    /// by them here, so they are not kept.
     /// </summary>
     public class NotificationSystemConfig
     {
         public NotificationSystemConfig(bool hasDdr1, bool hasDdr2, bool hasDdr3, bool hasDdr4, bool hasGfx1, bool hasGfx2, bool hasGfx3, bool hasGfx4)
         {
-            HasDdrs = new[] { hasDdr1, hasDdr2, hasDdr3, hasDdr4 };
-            HasGfxs = new[] { hasGfx1, hasGfx2, hasGfx3, hasGfx4 };
         }
-
-        public bool[] HasDdrs { get; }
-        public bool[] HasGfxs { get; }
     }
 
     /// <summary>
@@ -47,36 +43,20 @@ namespace Components.UI.Config
         public string Branding { get; set; }
 
         /// <summary>
-        /// When the host's start began (StartBootTimer), from which the start-up time is told.
+        /// When the host's start began; no start-up report is made from it here.
         /// </summary>
-        public DateTime? BootStartTime { get; private set; }
-
         public void StartBootTimer(DateTime start)
         {
-            BootStartTime = start;
         }
 
         /// <summary>
-        /// The product's version, the NDI runtime's version and the brand, as the host gave them
-        /// with its start (StartBootTimer).
-        /// </summary>
-        public string ProductVersion { get; private set; }
-
-        public string NdiVersion { get; private set; }
-
-        public string Brand { get; private set; }
-
-        /// <summary>
-        /// As StartBootTimer, with what the start-up report names: the product (ProductName), its
-        /// version, the NDI runtime's version and the brand.
+        /// As StartBootTimer, with what the start-up report names: the product (kept as
+        /// ProductName), its version, the NDI runtime's version and the brand.
         /// </summary>
         public void StartBootTimer(DateTime start, string productName, string productVersion = null, string ndiVersion = null, string brand = null)
         {
             StartBootTimer(start);
             ProductName = productName;
-            ProductVersion = productVersion;
-            NdiVersion = ndiVersion;
-            Brand = brand;
         }
 
         /// <summary>
@@ -125,14 +105,13 @@ namespace Components.UI.Config
         }
 
         /// <summary>
-        /// Adds a message, marked as a failure and as a system message as the caller says; a
-        /// transient message is one that goes once it has been read.
+        /// Adds a message, marked as a system message as the caller says.
         /// </summary>
         public void AddMessage(string message, PriorityLevel priority, bool failure, bool system = false, bool transient = false)
         {
             lock (m_lock)
             {
-                MessageQueue.Add(new NotificationMessage(message, priority) { Failure = failure, System = system, Transient = transient });
+                MessageQueue.Add(new NotificationMessage(message, priority) { System = system });
             }
         }
 
@@ -148,13 +127,13 @@ namespace Components.UI.Config
         }
 
         /// <summary>
-        /// Adds a message with a thumbnail and a link (its address and the text shown for it).
+        /// Adds a message with a thumbnail and a link.
         /// </summary>
         public void AddMessage(string message, string filePath, Framework.UI.Graphics.Thumbnail thumbnail, string link, string linkText, bool isClip, bool isStill, bool transient)
         {
             lock (m_lock)
             {
-                MessageQueue.Add(new NotificationMessage(message, PriorityLevel.Medium) { FilePath = filePath, Thumbnail = thumbnail, Link = link, LinkText = linkText, IsClip = isClip, IsStill = isStill, Transient = transient });
+                MessageQueue.Add(new NotificationMessage(message, PriorityLevel.Medium) { FilePath = filePath, Thumbnail = thumbnail, Link = link, IsClip = isClip, IsStill = isStill });
             }
         }
 
@@ -178,28 +157,18 @@ namespace Components.UI.Config
         }
 
         /// <summary>
-        /// Marks every message as read.
+        /// Marks every message as read; the messages keep no read state, so nothing changes.
         /// </summary>
         public void MarkAllRead()
         {
-            lock (m_lock)
-            {
-                foreach (NotificationMessage message in MessageQueue)
-                {
-                    message.IsRead = true;
-                }
-            }
         }
 
         /// <summary>
-        /// Marks the message as one the user chose to hide.
+        /// Marks the message as one the user chose to hide; the messages keep no such mark, so
+        /// nothing changes (the caller removes the message itself).
         /// </summary>
         public static void SetShouldHideFlag(NotificationMessage message)
         {
-            if (message != null)
-            {
-                message.ShouldHide = true;
-            }
         }
     }
 }

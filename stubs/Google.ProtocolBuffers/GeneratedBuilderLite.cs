@@ -98,7 +98,7 @@ namespace Google.ProtocolBuffers
             return MergeDelimitedFrom(input, ExtensionRegistry.Empty);
         }
 
-        /// <summary>Reads the size varint that WriteDelimitedTo writes, then that many bytes of message.</summary>
+        /// <summary>Reads a size varint, then that many bytes of message.</summary>
         public TBuilder MergeDelimitedFrom(Stream input, ExtensionRegistry extensionRegistry)
         {
             int size = 0;

@@ -61,16 +61,6 @@ namespace Google.ProtocolBuffers
             output.Write(bytes, 0, bytes.Length);
         }
 
-        /// <summary>The size as a varint, then the bytes: what ParseDelimitedFrom reads back.</summary>
-        public void WriteDelimitedTo(Stream output)
-        {
-            byte[] bytes = ToByteArray();
-            gp::CodedOutputStream prefix = new gp::CodedOutputStream(output, true);
-            prefix.WriteLength(bytes.Length);
-            prefix.Flush();
-            output.Write(bytes, 0, bytes.Length);
-        }
-
         public override string ToString()
         {
             StringWriter writer = new StringWriter(CultureInfo.InvariantCulture);
