@@ -1155,7 +1155,7 @@ namespace PrisaDex.HlcAdmin
             bool[] broadcastFormatsToCheck = new bool[] { false, true };
             foreach (bool isNtsc in broadcastFormatsToCheck)
             {
-                 format.BroadcastFormat = isNtsc ? BroadcastFormatType.NTSC : BroadcastFormatType.PAL;
+                 format.BroadcastFormat = isNtsc ? BroadcastFormatType.NTSC : BroadcastFormatType.PAL_Square_Pixel;
                 
                 foreach (XDFormat preset in format.FormatPresets)
                 {

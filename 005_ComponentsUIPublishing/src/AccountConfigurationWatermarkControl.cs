@@ -187,7 +187,7 @@ public partial class AccountConfigurationWatermarkControl
             // used when the items are built.
             if (itm.Content as string == "Browse ...")
             {
-                var rootmediadir = DirectoryProperties.ShortcutType.Graphics;
+                var rootmediadir = DirectoryProperties.ShortcutType.GraphicsDirectory;
                 var filesSelected = FileBrowserHelper.XDFileBrowserController.StartFileBrowser(this,
                                                                                                SelectionMode.Single,
                                                                                                rootmediadir, rootmediadir);

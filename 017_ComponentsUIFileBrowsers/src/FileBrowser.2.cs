@@ -40,10 +40,10 @@ namespace Components.UI.FileBrowsers
 		private void AddSessionRecordings()
 		{
 			CatTVINameFilesPerExpander CTNFPE = null;
-			if (!GetPreviousCTFPEifExist(DirectoryProperties.ShortcutType.VideoClip, "Recent", out CTNFPE, true))
+			if (!GetPreviousCTFPEifExist(DirectoryProperties.ShortcutType.Clip, "Recent", out CTNFPE, true))
 			{
 				CTNFPE = new CatTVINameFilesPerExpander();
-				CTNFPE.TheCat = DirectoryProperties.ShortcutType.VideoClip;
+				CTNFPE.TheCat = DirectoryProperties.ShortcutType.Clip;
 				CTNFPE.InitDir = "Recent";
 				CTNFPE.ProcessedAlready = true;
 				CTNFPE.SideBarItemPath = "Recent";
@@ -56,7 +56,7 @@ namespace Components.UI.FileBrowsers
 					System.Windows.Threading.DispatcherPriority.Send
 					);
 			}
-			if (CurrentCategory == DirectoryProperties.ShortcutType.VideoClip && ControlsHelper.FastEquals(UserHandlerFolder, "Recent"))
+			if (CurrentCategory == DirectoryProperties.ShortcutType.Clip && ControlsHelper.FastEquals(UserHandlerFolder, "Recent"))
 			{
 				try
 				{
@@ -204,9 +204,9 @@ namespace Components.UI.FileBrowsers
 			
 			CatTVINameFilesPerExpander CTNFPE = null;
 			// Changes are ignored until a "Recent" entry for clips has been created.
-			if (GetPreviousCTFPEifExist(DirectoryProperties.ShortcutType.VideoClip, "Recent", out CTNFPE, true))
+			if (GetPreviousCTFPEifExist(DirectoryProperties.ShortcutType.Clip, "Recent", out CTNFPE, true))
 			{
-				if (CurrentCategory == DirectoryProperties.ShortcutType.VideoClip && ControlsHelper.FastEquals(UserHandlerFolder, "Recent"))
+				if (CurrentCategory == DirectoryProperties.ShortcutType.Clip && ControlsHelper.FastEquals(UserHandlerFolder, "Recent"))
 				{
 					try
 					{
@@ -327,7 +327,7 @@ namespace Components.UI.FileBrowsers
 								? ControlsHelper.FastEquals(UserHandlerFolder, SourceFolders.FirstOrDefault().TrimIfEndsWith("\\"))
 								: ControlsHelper.FastEquals(UserHandlerFolder, TreeViewItemName))) ||
 								((!string.IsNullOrEmpty(TreeViewItemName)
-										? ((TheCat == DirectoryProperties.ShortcutType.Still && ControlsHelper.FastEquals(UserHandlerFolder, "Recent")) || (TheCat == DirectoryProperties.ShortcutType.VideoClip && ControlsHelper.FastEquals(UserHandlerFolder, "Recent")))
+										? ((TheCat == DirectoryProperties.ShortcutType.Still && ControlsHelper.FastEquals(UserHandlerFolder, "Recent")) || (TheCat == DirectoryProperties.ShortcutType.Clip && ControlsHelper.FastEquals(UserHandlerFolder, "Recent")))
 												? ControlsHelper.FastEquals(TreeViewItemName, SessionName)
 												: false
 										: false)
@@ -355,7 +355,7 @@ namespace Components.UI.FileBrowsers
 				}
 				// A session entry always starts in the capture root of its category, whichever
 				// source folder is being walked.
-				CTNFPE.InitDir = TheCat == DirectoryProperties.ShortcutType.VideoClip ? CaptureClips : CaptureStills;
+				CTNFPE.InitDir = TheCat == DirectoryProperties.ShortcutType.Clip ? CaptureClips : CaptureStills;
 			}
 			else
 			{
@@ -470,7 +470,7 @@ namespace Components.UI.FileBrowsers
 						// Session folders such as SessionName\Clips\X are left out of the general
 						// walk when only one source folder is in use. They are neither scanned nor
 						// descended into here.
-						bool doWeProcessAndRecording = !IsMultiRecGrab && TheCat == DirectoryProperties.ShortcutType.VideoClip
+						bool doWeProcessAndRecording = !IsMultiRecGrab && TheCat == DirectoryProperties.ShortcutType.Clip
 									&& AllowedSessionSubFolderNames.Any(capinpstrm => dir2ndLevel.EndsWith(SessionName + @"\Clips\" + capinpstrm));
 						bool doWeProcessAndGrabbing = !IsMultiRecGrab && TheCat == DirectoryProperties.ShortcutType.Still
 									&& AllowedSessionSubFolderNames.Any(capinpstrm => dir2ndLevel.EndsWith(SessionName + @"\Stills\" + capinpstrm));

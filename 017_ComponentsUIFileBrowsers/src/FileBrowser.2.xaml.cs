@@ -104,27 +104,27 @@ namespace Components.UI.FileBrowsers
 
                     // Removal only touches the CSSShortcuts category; locations held under other
                     // categories are left in the map.
-                    if (!DictCategoryMappedToDirectory[ShortcutType.MediaBrowserRecents].Remove(ml.Path))
+                    if (!DictCategoryMappedToDirectory[ShortcutType.CSSShortcuts].Remove(ml.Path))
                     {
                         string fp;
                         // Paths may be stored with or without a trailing backslash, so removal
                         // retries with the other form. For example, "C:\Media\" also tries
                         // "C:\Media", and "C:\Media" also tries "C:\Media\".
-                        if (!DictCategoryMappedToDirectory[ShortcutType.MediaBrowserRecents].Remove((ml.Path.EndsWith("\\")) ? ml.Path.TrimEnd('\\') : ml.Path + "\\"))
+                        if (!DictCategoryMappedToDirectory[ShortcutType.CSSShortcuts].Remove((ml.Path.EndsWith("\\")) ? ml.Path.TrimEnd('\\') : ml.Path + "\\"))
                         {
                             // If neither form matched, the entry is taken to be the parent folder
                             // of the location's path, again in both trailing-slash forms.
                             fp = Path.GetDirectoryName(ml.Path);
-                            if (!DictCategoryMappedToDirectory[ShortcutType.MediaBrowserRecents].Remove(fp))
+                            if (!DictCategoryMappedToDirectory[ShortcutType.CSSShortcuts].Remove(fp))
                             {
-                                DictCategoryMappedToDirectory[ShortcutType.MediaBrowserRecents].Remove(fp + "\\");
+                                DictCategoryMappedToDirectory[ShortcutType.CSSShortcuts].Remove(fp + "\\");
                             }
                         }
                     }
 
                     Pair<ShortcutType, string> paer = _directoriesVisited.FirstOrDefault(delegate (Pair<ShortcutType, string> paer)
                     {
-                        return paer.First.Equals(ShortcutType.MediaBrowserRecents) && paer.Second.Equals(ml.Path);
+                        return paer.First.Equals(ShortcutType.CSSShortcuts) && paer.Second.Equals(ml.Path);
                     });
 
                     if (paer != null)
@@ -135,7 +135,7 @@ namespace Components.UI.FileBrowsers
                         {
                             paer = _directoriesVisited.FirstOrDefault(delegate (Pair<ShortcutType, string> paer)
                             {
-                                return paer.First.Equals(ShortcutType.MediaBrowserRecents) && paer.Second.Equals((ml.Path.EndsWith("\\")) ? ml.Path.TrimEnd('\\') : (ml.Path + "\\"));
+                                return paer.First.Equals(ShortcutType.CSSShortcuts) && paer.Second.Equals((ml.Path.EndsWith("\\")) ? ml.Path.TrimEnd('\\') : (ml.Path + "\\"));
                             });
 
                             if (paer != null)
@@ -164,7 +164,7 @@ namespace Components.UI.FileBrowsers
 
                     if (LookUpMotherListBySideBarItemPath != null && LookUpMotherListBySideBarItemPath.Contains(ml.Path))
                     {
-                        CatTVINameFilesPerExpander c = LookUpMotherListBySideBarItemPath[ml.Path].FirstOrDefault(ccc => ccc.TheCat == ShortcutType.MediaBrowserRecents);
+                        CatTVINameFilesPerExpander c = LookUpMotherListBySideBarItemPath[ml.Path].FirstOrDefault(ccc => ccc.TheCat == ShortcutType.CSSShortcuts);
                         if (c != null) TheMotherList.TryRemove(c);
 
                         SyncMotherListItemAndCategory();

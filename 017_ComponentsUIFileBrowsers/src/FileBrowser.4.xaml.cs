@@ -188,20 +188,20 @@ namespace Components.UI.FileBrowsers
                                         // Paths can be stored with or without a trailing
                                         // backslash, so when removing one form fails, the other
                                         // form is tried, e.g. "C:\Media" and then "C:\Media\".
-                                        if (!DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Remove(SourceKey))
+                                        if (!DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.USERCREATED].Remove(SourceKey))
                                         {
-                                           DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Remove(SourceKey.EndsWith(@"\") ? SourceKey.TrimEnd('\\') : SourceKey + @"\");
+                                           DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.USERCREATED].Remove(SourceKey.EndsWith(@"\") ? SourceKey.TrimEnd('\\') : SourceKey + @"\");
                                         }
 
                                         Pair<DirectoryProperties.ShortcutType, String> tobedel =
-                                                   _directoriesVisited.FirstOrDefault(paer => paer.First.Equals(DirectoryProperties.ShortcutType.MediaBrowserRecents) && paer.Second.Equals(SourceKey));
+                                                   _directoriesVisited.FirstOrDefault(paer => paer.First.Equals(DirectoryProperties.ShortcutType.USERCREATED) && paer.Second.Equals(SourceKey));
 
                                         // The visited list is searched the same way, first by the
                                         // exact path and then by the other backslash form.
                                         if (tobedel != null && !_directoriesVisited.Remove(tobedel))
                                         {
 
-                                           tobedel = _directoriesVisited.FirstOrDefault(paer => paer.First.Equals(DirectoryProperties.ShortcutType.MediaBrowserRecents) &&
+                                           tobedel = _directoriesVisited.FirstOrDefault(paer => paer.First.Equals(DirectoryProperties.ShortcutType.USERCREATED) &&
                                                                                      paer.Second.Equals((SourceKey.EndsWith(@"\") ? SourceKey.TrimEnd('\\') : SourceKey + @"\")));
 
                                            if (tobedel != null)
@@ -372,11 +372,11 @@ namespace Components.UI.FileBrowsers
          // used.
          if (_parentFrameWorkName.Equals("Titles"))
          {
-            var category = CategoryCollection.FirstOrDefault(x => x.Type == DirectoryProperties.ShortcutType.TitleSchedule);
+            var category = CategoryCollection.FirstOrDefault(x => x.Type == DirectoryProperties.ShortcutType.TITLES);
 
             if (category != null && (category.Locations.Count > 0))
             {
-               var location = category.Locations.FirstOrDefault(x => string.Equals(x.Title, this._dictCategoryHeaders[DirectoryProperties.ShortcutType.TitleSchedule], StringComparison.OrdinalIgnoreCase));
+               var location = category.Locations.FirstOrDefault(x => string.Equals(x.Title, this._dictCategoryHeaders[DirectoryProperties.ShortcutType.TITLES], StringComparison.OrdinalIgnoreCase));
 
                if (location != null)
                {

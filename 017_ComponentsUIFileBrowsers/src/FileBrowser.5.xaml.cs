@@ -341,7 +341,7 @@ namespace Components.UI.FileBrowsers
                             // For the special folders the capture folder is the opposite of the
                             // category: a StillStore category loads CaptureClips, anything else
                             // loads CaptureStills. Ordinary folders load result.InitDir.
-                            string currentFolder = bOriginalStill | bOriginalSessionStill ? CurrentCategory == DirectoryProperties.ShortcutType.VideoClip ? CaptureClips : CaptureStills : result.InitDir;
+                            string currentFolder = bOriginalStill | bOriginalSessionStill ? CurrentCategory == DirectoryProperties.ShortcutType.StillStore ? CaptureClips : CaptureStills : result.InitDir;
                             ExpandFolder = currentFolder;
                             ProcessNewMedia(result.TheCat, currentFolder);
                         }

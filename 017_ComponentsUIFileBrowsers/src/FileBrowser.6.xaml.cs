@@ -435,7 +435,7 @@ namespace Components.UI.FileBrowsers;
                         // under any category except Volumes is selected instead of being added a
                         // second time.
                         if (DictCategoryMappedToDirectory
-                            .Where(dict => dict.Key != DirectoryProperties.ShortcutType.MediaBrowserRecents)
+                            .Where(dict => dict.Key != DirectoryProperties.ShortcutType.Volumes)
                             .Any(kv => kv.Value.Any(dir => string.Equals(dir, folderBrowserDialog.SelectedPath + "\\", StringComparison.OrdinalIgnoreCase))))
                         {
                             var existingCategory = CategoryCollection.FirstOrDefault(x => x.Locations.Any(y => string.Equals(y.Path, strDirectory)));
@@ -463,10 +463,10 @@ namespace Components.UI.FileBrowsers;
                         // If a Volumes entry already holds this folder as an expander key, its
                         // sidebar location is selected rather than re-added. The method returns
                         // even when no matching location is found.
-                        if (LookUpMotherListByCategory != null && LookUpMotherListByCategory.Contains(DirectoryProperties.ShortcutType.MediaBrowserRecents) &&
-                            LookUpMotherListByCategory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Any(ccc => ccc.TheFilesPerExpander.ContainsKey(folderBrowserDialog.SelectedPath)))
+                        if (LookUpMotherListByCategory != null && LookUpMotherListByCategory.Contains(DirectoryProperties.ShortcutType.Volumes) &&
+                            LookUpMotherListByCategory[DirectoryProperties.ShortcutType.Volumes].Any(ccc => ccc.TheFilesPerExpander.ContainsKey(folderBrowserDialog.SelectedPath)))
                         {
-                            var existingEntry = LookUpMotherListByCategory[DirectoryProperties.ShortcutType.MediaBrowserRecents]
+                            var existingEntry = LookUpMotherListByCategory[DirectoryProperties.ShortcutType.Volumes]
                                 .FirstOrDefault(ccc => ccc.TheFilesPerExpander.ContainsKey(folderBrowserDialog.SelectedPath));
 
                             if (existingEntry != null && !string.IsNullOrEmpty(existingEntry.SideBarItemPath) && existingEntry.TheFilesPerExpander != null)
@@ -476,7 +476,7 @@ namespace Components.UI.FileBrowsers;
                                 {
                                     foreach (var category in CategoryCollection)
                                     {
-                                        if (category.Locations.Count > 0 && category.Type == DirectoryProperties.ShortcutType.MediaBrowserRecents)
+                                        if (category.Locations.Count > 0 && category.Type == DirectoryProperties.ShortcutType.Volumes)
                                         {
                                             var location = category.Locations.FirstOrDefault(x => x.Path == key);
                                             if (location != null)
@@ -497,7 +497,7 @@ namespace Components.UI.FileBrowsers;
                         // without the trailing backslash, while the selected path is passed on as
                         // returned by the dialog.
                         m_isInitialSelection = true;
-                        CurrentCategory = DirectoryProperties.ShortcutType.MediaBrowserRecents;
+                        CurrentCategory = DirectoryProperties.ShortcutType.Volumes;
                         FolderName = ControlsHelper.TrimIfEndsWith(folderBrowserDialog.SelectedPath, "\\");
                         ClearControls(true);
                         ProcessNewMedia(CurrentCategory, folderBrowserDialog.SelectedPath);
@@ -602,24 +602,24 @@ namespace Components.UI.FileBrowsers;
                     // are ignored, and new entries are appended at the end.
                     if (camefrom == eCameFrom.CameFromConstructor || (camefrom == eCameFrom.CameFromAddMediaDlg && System.IO.Path.GetPathRoot(dir).Equals(dir)))
                     {
-                        if (!DictCategoryMappedToDirectory.ContainsKey(DirectoryProperties.ShortcutType.MediaBrowserRecents))
+                        if (!DictCategoryMappedToDirectory.ContainsKey(DirectoryProperties.ShortcutType.Volumes))
                         {
-                            DictCategoryMappedToDirectory.Add(DirectoryProperties.ShortcutType.MediaBrowserRecents, new List<string> { dir });
+                            DictCategoryMappedToDirectory.Add(DirectoryProperties.ShortcutType.Volumes, new List<string> { dir });
                         }
-                        else if (!DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Contains(dir))
+                        else if (!DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.Volumes].Contains(dir))
                         {
-                            DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Insert(DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Count, dir);
+                            DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.Volumes].Insert(DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.Volumes].Count, dir);
                         }
                     }
                     else if (camefrom == eCameFrom.CameFromAddMediaDlg)
                     {
-                        if (!DictCategoryMappedToDirectory.ContainsKey(DirectoryProperties.ShortcutType.MediaBrowserRecents))
+                        if (!DictCategoryMappedToDirectory.ContainsKey(DirectoryProperties.ShortcutType.Volumes))
                         {
-                            DictCategoryMappedToDirectory.Add(DirectoryProperties.ShortcutType.MediaBrowserRecents, new List<string> { dir + "\\" });
+                            DictCategoryMappedToDirectory.Add(DirectoryProperties.ShortcutType.Volumes, new List<string> { dir + "\\" });
                         }
-                        else if (!DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Contains(dir + "\\"))
+                        else if (!DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.Volumes].Contains(dir + "\\"))
                         {
-                            DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Insert(DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.MediaBrowserRecents].Count, dir + "\\");
+                            DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.Volumes].Insert(DictCategoryMappedToDirectory[DirectoryProperties.ShortcutType.Volumes].Count, dir + "\\");
                         }
                     }
                 }

@@ -331,26 +331,26 @@ namespace Components.UI.FileBrowsers
 		private void FileBrowser_FileBrowserNewReceived(object sender, RecentFilesChangedEventArgs e)
 		{
 			bool FB_First = ControlsHelper.FastEquals(UserHandlerFolder, SessionName);
-			bool bMyTest = ControlsHelper.FastEquals(FolderName, "Recent") && CurrentCategory == DirectoryProperties.ShortcutType.VideoClip;
-			bool bMyTestV = ControlsHelper.FastEquals(FolderName, "Recent") && CurrentCategory == DirectoryProperties.ShortcutType.Still;
+			bool bMyTest = ControlsHelper.FastEquals(FolderName, "Recent") && CurrentCategory == DirectoryProperties.ShortcutType.Clips;
+			bool bMyTestV = ControlsHelper.FastEquals(FolderName, "Recent") && CurrentCategory == DirectoryProperties.ShortcutType.Stills;
 			CatTVINameFilesPerExpander catTVINamesPerExpander = null;
 			String recentsPath = String.Empty;
 			try
 			{
-				if ((FB_First && CurrentCategory == DirectoryProperties.ShortcutType.VideoClip) || bMyTest)
+				if ((FB_First && CurrentCategory == DirectoryProperties.ShortcutType.Clips) || bMyTest)
 				{
 					recentsPath = CaptureClips;
 					if (SyncMotherListItemAndCategory() && LookUpMotherListBySideBarItemPath != null && LookUpMotherListBySideBarItemPath.Contains(SessionName))
 					{
-						catTVINamesPerExpander = LookUpMotherListBySideBarItemPath[SessionName].FirstOrDefault(CCC => CCC?.TheCat == DirectoryProperties.ShortcutType.VideoClip);
+						catTVINamesPerExpander = LookUpMotherListBySideBarItemPath[SessionName].FirstOrDefault(CCC => CCC?.TheCat == DirectoryProperties.ShortcutType.Clips);
 					}
 				}
-				else if ((FB_First && (CurrentCategory == DirectoryProperties.ShortcutType.Still)) || bMyTestV)
+				else if ((FB_First && (CurrentCategory == DirectoryProperties.ShortcutType.Stills)) || bMyTestV)
 				{
 					recentsPath = CaptureStills;
 					if (SyncMotherListItemAndCategory() && LookUpMotherListBySideBarItemPath != null && LookUpMotherListBySideBarItemPath.Contains(SessionName))
 					{
-						catTVINamesPerExpander = LookUpMotherListBySideBarItemPath[SessionName].FirstOrDefault(CCC => CCC?.TheCat == DirectoryProperties.ShortcutType.Still);
+						catTVINamesPerExpander = LookUpMotherListBySideBarItemPath[SessionName].FirstOrDefault(CCC => CCC?.TheCat == DirectoryProperties.ShortcutType.Stills);
 					}
 				}
 

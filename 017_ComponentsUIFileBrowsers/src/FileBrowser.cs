@@ -142,11 +142,11 @@ namespace Components.UI.FileBrowsers
 
         private Dictionary<ShortcutType, string> _dictCategoryHeaders = new Dictionary<ShortcutType, string>()
         {
-            { ShortcutType.VideoClip, LocalizedString.GetStringResource("Clips") },
-            { ShortcutType.Still, LocalizedString.GetStringResource("Stills") },
-            { ShortcutType.TitleSchedule, LocalizedString.GetStringResource("Titles") },
-            { ShortcutType.MediaBrowserRecents, LocalizedString.GetStringResource("MyMediaLocations") },
-            { ShortcutType.AudioClip, LocalizedString.GetStringResource("Audio") },
+            { ShortcutType.Videos, LocalizedString.GetStringResource("Clips") },
+            { ShortcutType.Stills, LocalizedString.GetStringResource("Stills") },
+            { ShortcutType.Titles, LocalizedString.GetStringResource("Titles") },
+            { ShortcutType.MyMediaLocations, LocalizedString.GetStringResource("MyMediaLocations") },
+            { ShortcutType.Audio, LocalizedString.GetStringResource("Audio") },
             { ShortcutType.Transitions, LocalizedString.GetStringResource("Transitions") },
             { ShortcutType.LiveSets, LocalizedString.GetStringResource("LiveSets") },
             { ShortcutType.OverlayEffects, LocalizedString.GetStringResource("OverlayEffects") },
@@ -155,7 +155,7 @@ namespace Components.UI.FileBrowsers
             { ShortcutType.Borders, LocalizedString.GetStringResource("Borders") },
             { ShortcutType.LensFlares, LocalizedString.GetStringResource("LensFlares") },
             { ShortcutType.AnimatedTitleEffects, LocalizedString.GetStringResource("AnimatedTitleEffects") },
-            { ShortcutType.RecentLocations, LocalizedString.GetStringResource("RecentFolders") }
+            { ShortcutType.RecentFolders, LocalizedString.GetStringResource("RecentFolders") }
         };
 
         public ConcurrentHashSet<CatTVINameFilesPerExpander> TheMotherList = new ConcurrentHashSet<CatTVINameFilesPerExpander>();
@@ -553,7 +553,7 @@ namespace Components.UI.FileBrowsers
             try
             {
 
-                if (theCat == ShortcutType.MediaBrowserRecents)
+                if (theCat == ShortcutType.MyMediaLocations)
                 {
                     var keyValue = new KeyValuePair<ShortcutType, Pair<string, List<string>>>(theCat, new Pair<string, List<string>>(string.Empty, new List<string>() { dir.TrimIfEndsWith("\\") }));
 
@@ -565,7 +565,7 @@ namespace Components.UI.FileBrowsers
                     }
 
                 }
-                else if (theCat == ShortcutType.RecentLocations)
+                else if (theCat == ShortcutType.RecentFolders)
                 {
 
                     var keyValue = new KeyValuePair<ShortcutType, Pair<string, List<string>>>(theCat, new Pair<string, List<string>>(string.Empty, new List<string>() { dir.TrimIfEndsWith("\\") }));
@@ -582,13 +582,13 @@ namespace Components.UI.FileBrowsers
                 {
                     if (TheMotherList.Count > 1 && TheMotherList.ToList().TrueForAll(CTFPE => CTFPE.ProcessedAlready))
                     {
-                        bool isRecordingsFolders = theCat == ShortcutType.VideoClip || theCat == ShortcutType.Still;
-                        bool isStillsFolders = theCat == ShortcutType.Still;
+                        bool isRecordingsFolders = theCat == ShortcutType.Videos || theCat == ShortcutType.Stills;
+                        bool isStillsFolders = theCat == ShortcutType.Stills;
 
                         bool isCurrentSessionName = FastEquals(UserHandlerFolder, SessionName);
                         bool isCurrentSessionRecordingsFolders = isRecordingsFolders && isCurrentSessionName;
                         bool isRecentRecentFolders = isStillsFolders && FastEquals(UserHandlerFolder, "Recent");
-                        bool isRecentRecordingsFolders = theCat == ShortcutType.VideoClip && FastEquals(UserHandlerFolder, "Recent");
+                        bool isRecentRecordingsFolders = theCat == ShortcutType.Videos && FastEquals(UserHandlerFolder, "Recent");
 
                         if ((isCurrentSessionRecordingsFolders || isRecentRecordingsFolders)
                             && !string.IsNullOrEmpty(CaptureClips) && AllRecordDirectories != null && CaptureClips.StartsWith(dir))
@@ -630,7 +630,7 @@ namespace Components.UI.FileBrowsers
                     }
                     else
                     {
-                        if (theCat == ShortcutType.VideoClip && !string.IsNullOrEmpty(CaptureClips) && AllRecordDirectories != null && CaptureClips.StartsWith(dir))
+                        if (theCat == ShortcutType.Videos && !string.IsNullOrEmpty(CaptureClips) && AllRecordDirectories != null && CaptureClips.StartsWith(dir))
                         {
                             AddSessionRecordings();
 
@@ -642,7 +642,7 @@ namespace Components.UI.FileBrowsers
                             }
 
                         }
-                        else if (theCat == ShortcutType.Still && !string.IsNullOrEmpty(CaptureStills) && AllGrabDirectories != null && CaptureStills.StartsWith(dir))
+                        else if (theCat == ShortcutType.Stills && !string.IsNullOrEmpty(CaptureStills) && AllGrabDirectories != null && CaptureStills.StartsWith(dir))
                         {
                             AddSessionGrabs();
 

@@ -209,11 +209,11 @@ namespace Modules.UI
                 m_LEDControl.AudioMixer = AudioMixer;
             }
 
-            Switcher.TheColumnList.CountOfType(ColumnType.SDI);
+            Switcher.TheColumnList.CountOfType(ColumnType.SDI_INPUT);
 
             // The SDI audio manager is sized once from the column count at setup and does not
             // follow later column changes.
-            int numberOfSDIInputs = m_Columns.CountOfType(ColumnType.SDI);
+            int numberOfSDIInputs = m_Columns.CountOfType(ColumnType.SDI_INPUT);
             SDIAudioManager sdiManager = new SDIAudioManager(numberOfSDIInputs);
             sdiManager.AudioMixer = AudioMixer;
 

@@ -267,8 +267,7 @@ namespace Modules2.Replay.WPF
             }
             if (browser.Audio)
             {
-                // The browser's audio category (Audio names the audio folders in this build).
-                type |= ShortcutType.AudioClip;
+                type |= ShortcutType.Audio;
             }
             // QuickLaunch is only masked out when at least one media type was set. An empty type
             // is passed on as none.

@@ -192,7 +192,7 @@ namespace Components.UI.LiveSetControls
         /// </summary>
         public void Browse()
         {
-            var shortcutType = DirectoryProperties.ShortcutType.LiveSets;
+            var shortcutType = DirectoryProperties.ShortcutType.LiveSet;
             SelectionMode selectationMode = SelectionMode.Single;
             System.Drawing.Point point = new System.Drawing.Point();
             var window = System.Windows.Application.Current.MainWindow;

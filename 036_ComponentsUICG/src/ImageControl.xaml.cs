@@ -237,7 +237,7 @@ namespace Components.UI.CG
             });
 
             controller.OpenFileBrowser(sourceElement, System.Windows.Controls.SelectionMode.Single,
-                DirectoryProperties.ShortcutType.Still, DirectoryProperties.ShortcutType.None, new System.Drawing.Point(0, 0), -1);
+                DirectoryProperties.ShortcutType.MEDIA, DirectoryProperties.ShortcutType.UNDEFINED, new System.Drawing.Point(0, 0), -1);
         }
 
         public void SetFillMode(Image.fill_mode mode)

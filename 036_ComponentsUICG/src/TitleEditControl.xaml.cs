@@ -1030,9 +1030,9 @@ namespace Components.UI.CG
             // When animated titles are enabled in settings, the full CG file filter is offered;
             // otherwise the limited one is used.
             if (_supportsAnimatedTitles)
-                closeFileWindow.OpenFileBrowser(callingWindow, System.Windows.Controls.SelectionMode.Single, DirectoryProperties.ShortcutType.TitleSchedule | DirectoryProperties.ShortcutType.xdCGProj, DirectoryProperties.ShortcutType.TitleSchedule | DirectoryProperties.ShortcutType.xdCGProj);
+                closeFileWindow.OpenFileBrowser(callingWindow, System.Windows.Controls.SelectionMode.Single, DirectoryProperties.ShortcutType.CGFiles, DirectoryProperties.ShortcutType.CGFiles);
             else
-                closeFileWindow.OpenFileBrowser(callingWindow, System.Windows.Controls.SelectionMode.Single, DirectoryProperties.ShortcutType.TitleSchedule, DirectoryProperties.ShortcutType.TitleSchedule);
+                closeFileWindow.OpenFileBrowser(callingWindow, System.Windows.Controls.SelectionMode.Single, DirectoryProperties.ShortcutType.CGFiles_LIMITED, DirectoryProperties.ShortcutType.CGFiles_LIMITED);
         }
 
         private void OnClearButtonClicked(object sender, RoutedEventArgs e)

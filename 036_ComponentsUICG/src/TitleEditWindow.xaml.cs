@@ -2995,11 +2995,11 @@ namespace Components.UI.CG
             };
             if (_supportsAnimatedTitles)
             {
-                fileBrowser.OpenFileBrowser(mainWindow, System.Windows.Controls.SelectionMode.Single, Components.UI.Config.DirectoryProperties.ShortcutType.TitleSchedule | Components.UI.Config.DirectoryProperties.ShortcutType.xdCGProj, Components.UI.Config.DirectoryProperties.ShortcutType.TitleSchedule | Components.UI.Config.DirectoryProperties.ShortcutType.xdCGProj);
+                fileBrowser.OpenFileBrowser(mainWindow, System.Windows.Controls.SelectionMode.Single, Components.UI.Config.DirectoryProperties.ShortcutType.Titles, Components.UI.Config.DirectoryProperties.ShortcutType.Titles);
             }
             else
             {
-                fileBrowser.OpenFileBrowser(mainWindow, System.Windows.Controls.SelectionMode.Single, Components.UI.Config.DirectoryProperties.ShortcutType.TitleSchedule, Components.UI.Config.DirectoryProperties.ShortcutType.TitleSchedule);
+                fileBrowser.OpenFileBrowser(mainWindow, System.Windows.Controls.SelectionMode.Single, Components.UI.Config.DirectoryProperties.ShortcutType.LnkXML, Components.UI.Config.DirectoryProperties.ShortcutType.LnkXML);
             }
         }
 

@@ -32,11 +32,11 @@ namespace Components.UI.Shortcuts
 
                 if (e.ShortcutName == MESSAGE_SHORTCUT)
                 {
-                    NotificationSystem.Instance.AddMessage(message, PriorityLevel.Low, false, false);
+                    NotificationSystem.Instance.AddMessage(message, PriorityLevel.LOW, false, false);
                 }
                 else
                 {
-                    NotificationSystem.Instance.AddMessage(message, PriorityLevel.High, false, false);
+                    NotificationSystem.Instance.AddMessage(message, PriorityLevel.HIGH, false, false);
                 }
             }
         }

@@ -161,7 +161,7 @@ namespace Components.UI.Shortcuts {
 
 				if (!SurfaceConnected.Any(csSTF => csSTF.Key.Contains(surface_conn))) {
 					SurfaceConnected.TryAdd(surface_conn, DateTimeOffset.Now.ToUnixTimeMilliseconds());
-					m_ns.AddMessage($"Surface: {surface_conn} connected.", PriorityLevel.Medium);
+					m_ns.AddMessage($"Surface: {surface_conn} connected.", PriorityLevel.DEFCON_3);
 					if (connected_surface_name.ToLower().Contains("tw") || connected_surface_name.ToLower().Contains("replay")) {
 						Shortcuts.GetShortcuts().SetState("timewarp_connected", true);
 					}
@@ -172,7 +172,7 @@ namespace Components.UI.Shortcuts {
 					var surface = SurfaceConnected.FirstOrDefault(csSTF => csSTF.Key.Contains(surface_conn));
 					if (DateTimeOffset.Now.ToUnixTimeMilliseconds() - surface.Value > DEFAULT_OKAY_WITHIN_MILLIE) {
 						SurfaceConnected.TryUpdate(surface_conn, DateTimeOffset.Now.ToUnixTimeMilliseconds(), surface.Value);
-						m_ns.AddMessage($"Surface: {surface_conn} connected.", PriorityLevel.Medium);
+						m_ns.AddMessage($"Surface: {surface_conn} connected.", PriorityLevel.DEFCON_3);
 						if (connected_surface_name.ToLower().Contains("tw") || connected_surface_name.ToLower().Contains("replay")) {
 							Shortcuts.GetShortcuts().SetState("timewarp_connected", true);
 						}
@@ -204,7 +204,7 @@ namespace Components.UI.Shortcuts {
 
 					m_ns.AddMessage(
 						$"Lost connection with surface: {SurfaceLookupTable.GetHumanReadable(disconnected_surface_name)}, please reconnect to continue use.",
-						PriorityLevel.High
+						PriorityLevel.DEFCON_2
 					);
 					if (disconnected_surface_name.ToLower().Contains("tw") || disconnected_surface_name.ToLower().Contains("replay")) {
 						Shortcuts.GetShortcuts().SetState("timewarp_connected", false);
@@ -224,7 +224,7 @@ namespace Components.UI.Shortcuts {
 						SurfaceDisConnected.Add((surface_conn, DateTimeOffset.Now.ToUnixTimeMilliseconds()));
 						m_ns.AddMessage(
 						$"Lost connection with surface: {SurfaceLookupTable.GetHumanReadable(disconnected_surface_name)}, please reconnect to continue use.",
-						PriorityLevel.High
+						PriorityLevel.DEFCON_2
 						);
 						if (disconnected_surface_name.ToLower().Contains("tw") || disconnected_surface_name.ToLower().Contains("replay")) {
 							Shortcuts.GetShortcuts().SetState("timewarp_connected", false);
@@ -723,7 +723,7 @@ namespace Components.UI.Shortcuts {
 					}
 				}
 			} catch (Exception ex) {
-				NotificationSystem.Instance.AddMessage($"ShortcutServer Exception in SendNetworkMessage: {ex.Message}", PriorityLevel.Critical);
+				NotificationSystem.Instance.AddMessage($"ShortcutServer Exception in SendNetworkMessage: {ex.Message}", PriorityLevel.DEFCON_0);
 
 			}
 		}

@@ -20,6 +20,8 @@ namespace Components.UI.VideoControls
         // Standard-definition formats of each system (041's streaming presets): they carry their
         // system's flag, so IsPAL and IsNTSC answer for them.
         SD480I2997 = NTSC | 32,
-        SD576I25 = PAL | 64
+        SD576I25 = PAL | 64,
+        // The square-pixel PAL whose presets 002 looks through: the new-session format's PAL.
+        PAL_Square_Pixel = PAL
     }
 }

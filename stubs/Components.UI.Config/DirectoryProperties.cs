@@ -92,8 +92,10 @@ namespace Components.UI.Config
             Stream = Visual + (1 << 24),
             IFR_CONFIG_FILE_DIR = Stream + (1 << 24),
             Config = IFR_CONFIG_FILE_DIR + (1 << 24),
-            Audio = Config + (1 << 24),
-            Alpha = Audio + (1 << 24),
+            // The audio folders are the media browser's audio category (025 adds Audio to the
+            // browser's category flags, 017 heads that category with it).
+            Audio = AudioClip,
+            Alpha = Config + (2 << 24),
             // The sessions folder (the configuration's tag "sessions"); 029 names it SessionFiles.
             Sessions = Alpha + (1 << 24),
             SessionFiles = Sessions,
@@ -106,6 +108,28 @@ namespace Components.UI.Config
             stillFiles = Still,
             audioFiles = AudioClip,
             websiteFiles = Other,
+            // 017's FileBrowser's names for the categories: its clips, titles and recent folders;
+            // the user's own media locations, which it adds as Volumes, removes as CSSShortcuts and
+            // renames as USERCREATED, and which its controller keeps as MediaBrowserRecents; and
+            // StillStore, for which it loads the clips' capture folder.
+            Videos = VideoClip,
+            TITLES = TitleSchedule,
+            RecentFolders = RecentLocations,
+            MyMediaLocations = MediaBrowserRecents,
+            Volumes = MediaBrowserRecents,
+            CSSShortcuts = MediaBrowserRecents,
+            USERCREATED = MediaBrowserRecents,
+            StillStore = VideoClip,
+            // 036's: no category (UNDEFINED) of the pictures that come with a PNG; titles browsed
+            // as CG files (with the CG projects) or, where animated titles are off, as titles
+            // alone (CGFiles_LIMITED, LnkXML).
+            UNDEFINED = None,
+            CGFiles = TitleSchedule | xdCGProj,
+            CGFiles_LIMITED = TitleSchedule,
+            LnkXML = TitleSchedule,
+            // 005's folder of watermark graphics; 030's live sets.
+            GraphicsDirectory = Graphics,
+            LiveSet = LiveSets,
             // 046's folders: live-input previews, lens flares, frame templates, the default
             // folder, the session folder and effects.
             PreviewSource = holoset_projects + (1 << 24),

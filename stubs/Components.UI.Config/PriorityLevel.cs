@@ -69,6 +69,10 @@ namespace Components.UI.Config
         Normal4 = Warning,
         // 058's names: its ordinary notices and the one that stays open until acknowledged.
         NORMAL = Normal,
-        eLevelKeepAlwaysOpen = Modal
+        eLevelKeepAlwaysOpen = Modal,
+        // 042's numbered levels (0 the most severe): a failed send, a lost surface, a connected one.
+        DEFCON_0 = Critical,
+        DEFCON_2 = High,
+        DEFCON_3 = Medium
     }
 }

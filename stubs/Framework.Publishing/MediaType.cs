@@ -14,5 +14,8 @@ namespace Framework.Publishing
     Still = Stills,
     // 022's name for Both.
     ClipsAndStills = Both,
+    // 005's names for Both and Stills.
+    PhotosAndClips = Both,
+    Photos = Stills,
   }
 }

@@ -116,9 +116,9 @@ namespace Components.UI.Publishing.Controls
             if (this.Account.SelectedEncodingGroup == null)
                 return;
             this.Account.CanSetMediaType = this.Account.SelectedEncodingGroup.SupportsStills && this.Account.SelectedEncodingGroup.SupportsClips;
-            if (this.Account.MediaType != MediaType.Both)
+            if (this.Account.MediaType != MediaType.PhotosAndClips)
                 return;
-            this.Account.MediaType = this.Account.CanSetMediaType ? MediaType.Both : (this.Account.SelectedEncodingGroup.SupportsClips ? MediaType.Clips : MediaType.Stills);
+            this.Account.MediaType = this.Account.CanSetMediaType ? MediaType.PhotosAndClips : (this.Account.SelectedEncodingGroup.SupportsClips ? MediaType.Clips : MediaType.Photos);
         }
 
 #if DECOMPILED_XAML_CONNECT

@@ -65,7 +65,7 @@ namespace Components.UI.Switcher.Interfaces.Constants
         // programmable virtual input), frame buffers, DDRs (the media players and their colours;
         // a PST is the raw DDR behind one), the previews, black, the audio and external inputs.
         None = HardwareInput,
-        Inp = HardwareInput, MAIN_BLOCK = HardwareInput, HW = HardwareInput, source = HardwareInput, LiveInput = HardwareInput,
+        Inp = HardwareInput, MAIN_BLOCK = HardwareInput, HW = HardwareInput, source = HardwareInput, LiveInput = HardwareInput, SDI_INPUT = HardwareInput,
         CAMERA = HardwareInput, PTZ = HardwareInput, PresetTC = HardwareInput, Playout = HardwareInput,
         fullChainedLiveMix = HardwareInput, Program = HardwareInput, COL_TYPE_SWITCHERKEYER = HardwareInput,
         ssrc = Network, PtzF1 = Network, AirPanelToCam = Network, HOST_CAMERA = Network, CMS = Network, PresetTZ = Network,
