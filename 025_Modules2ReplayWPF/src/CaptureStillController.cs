@@ -3,6 +3,7 @@ using Components.UI.Shortcuts;
 using Framework.UI;
 using Framework.UI.Video;
 using Framework.UI.Video.Switcher.Thumbnail;
+using Thumbnail = Framework.UI.Video.Switcher.Thumbnail.Thumbnail;
 using System;
 using System.Collections.Generic;
 using System.IO;

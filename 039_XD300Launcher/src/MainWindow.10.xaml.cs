@@ -24,7 +24,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Threading;
-using GenlockSettings = PrisaDex.NC1IPConfiguration.GenlockSettings;
 
 namespace XD300_Launcher
 {
@@ -93,7 +92,7 @@ namespace XD300_Launcher
         /// This default instance is shared by every MainWindow that never sets its own value.
         /// </summary>
         public static readonly DependencyProperty GenlockSettingsProperty = DependencyProperty.Register("GenlockSettings", typeof(GenlockSettings), typeof(MainWindow),
-            new PropertyMetadata(new GenlockSettings(true)));
+            new PropertyMetadata(new GenlockSettings()));
 
         public static readonly DependencyProperty HasAddonsProperty = DependencyProperty.Register("HasAddons", typeof(bool), typeof(MainWindow),
             new PropertyMetadata(false));

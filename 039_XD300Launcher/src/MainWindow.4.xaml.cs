@@ -29,7 +29,6 @@ using System.Windows.Interop;
 using Components.UI.Config.Config2;
 using System.Runtime.Versioning;
 using Components.UI.Config;
-using GenlockSettings = PrisaDex.NC1IPConfiguration.GenlockSettings;
 using PrisaDex.XDControlPanel;
 
 namespace XD300_Launcher
@@ -75,7 +74,7 @@ namespace XD300_Launcher
 			    // and any genlock_type already in the settings is left as it is.
 			    if (m_ProductConfig.UsingMatroxSdiCard)
 			    {
-			        genlockType = GenlockSettings.GenlockType == "Blackburst" ? "blackburst" : "internal";
+			        genlockType = GenlockSettings.Genlock ? "blackburst" : "internal";
 			    }
 			}
 

@@ -28,7 +28,6 @@ using Microsoft.Win32;
 using PrisaDex.XDControlPanel;
 using Components.UI.VideoControls;
 using Components.UI.WindowedControls;
-using GenlockSettings = PrisaDex.NC1IPConfiguration.GenlockSettings;
 
 namespace XD300_Launcher
 {

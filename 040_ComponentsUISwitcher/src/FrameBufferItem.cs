@@ -2447,7 +2447,7 @@ namespace Components.UI.Switcher
                     if (_compilerProcess.ExitCode == 0)
                     {
                         string msg = string.Format("{0} import as effect complete.", Path.GetFileName(srcfile));
-                        NotificationSystem.Instance.AddMessage(msg, PriorityLevel.Low, destFile, null);
+                        NotificationSystem.Instance.AddMessage(msg, destFile, new Thumbnail(destFile, true), false, false);
                         // When the compile succeeds, the generated effect replaces the buffer's
                         // content.
                         PresetAssign(0, destFile, true);

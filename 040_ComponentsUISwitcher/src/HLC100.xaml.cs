@@ -6,6 +6,7 @@ using Components.UI.CG;
 using Components.UI.VideoControls.PresetDock;
 using Components.UI.VideoControls.Interfaces;
 using Framework.UI.Video.Switcher.Thumbnail;
+using Thumbnail = Framework.UI.Video.Switcher.Thumbnail.Thumbnail;
 using Components.UI.Services.Views;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Shortcuts;

@@ -45,6 +45,7 @@ using Framework.UI;
 using Framework.UI.Localization;
 using Framework.UI.Video;
 using Framework.UI.Video.Switcher.Thumbnail;
+using Thumbnail = Framework.UI.Video.Switcher.Thumbnail.Thumbnail;
 using FrameWork.Versions.Base.CLR;
 using Processing.Text.CLR;
 using static Framework.UI.NetUtilities;

@@ -9,6 +9,7 @@ using Components.UI.VideoControls.PresetDock;
 using static Components.UI.Controls.ControlsHelper;
 using static Framework.UI.NetUtilities;
 using Framework.UI.Video.Switcher.Thumbnail;
+using Thumbnail = Framework.UI.Video.Switcher.Thumbnail.Thumbnail;
 using Components.UI.VideoControls.Interfaces;
 using System.IO;
 using System.Xml.Linq;

@@ -1175,6 +1175,8 @@ namespace Components.UI.RemoteCapture
         /// </summary>
         private void RegisterForLicensing()
         {
+            var dict = Framework.UI.Admin.ProductConfigRetriever.ReadXml();
+
             var prodConfig = Framework.UI.Admin.ProductConfigRetriever.GetProductConfig(((Components.UI.RemoteCapture.RemoteCaptureApp)(System.Windows.Application.Current)).ProductType);
 
             // Without a product config the window closes and no licensing is set up.

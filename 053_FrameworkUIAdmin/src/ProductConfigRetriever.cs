@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Windows.Resources;
+using System.Xml.Linq;
 using Framework.Licensing;
 using Framework.UI.Admin;
 using Microsoft.Win32;
@@ -264,6 +266,29 @@ namespace Framework.UI.Admin
       };
 
       return productConfigs;
+    }
+
+    /// <summary>
+    /// The launcher scripts that this assembly holds, by product name: for each product, the XML
+    /// that its LauncherScriptPath names. A product whose script is not held here is left out.
+    /// </summary>
+    public static Dictionary<string, XElement> ReadXml()
+    {
+      var scripts = new Dictionary<string, XElement>();
+      foreach (ProductConfig productConfig in GenerateProductConfigs())
+      {
+        try
+        {
+          StreamResourceInfo info = System.Windows.Application.GetResourceStream(
+            new Uri("pack://application:,,,/Framework.UI.Admin;component/" + productConfig.LauncherScriptPath));
+          using (Stream stream = info.Stream)
+            scripts[productConfig.Name] = XElement.Load(stream);
+        }
+        catch (IOException)
+        {
+        }
+      }
+      return scripts;
     }
 
     /// <summary>

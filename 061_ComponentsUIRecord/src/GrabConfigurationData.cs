@@ -1039,7 +1039,7 @@ namespace Components.UI.Record
         {
             if (FrameWork.Versions.CLR.Access.Setting("/features/file_notifications") == "true")
             {
-                Components.UI.Config.NotificationSystem.Instance.AddMessage(path, PriorityLevel.Low, path, null);
+                Components.UI.Config.NotificationSystem.Instance.AddMessage(path, path, new Framework.UI.Thumbnail(path, true), false, true, false, false);
             }
         }
 

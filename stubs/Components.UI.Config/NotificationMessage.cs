@@ -30,7 +30,7 @@ namespace Components.UI.Config
         public bool System { get; set; }
         public bool Transient { get; set; }
         public string LinkText { get; set; }
-        public Framework.UI.Graphics.Thumbnail Thumbnail { get; set; }
+        public Framework.UI.Thumbnail Thumbnail { get; set; }
         public bool IsClip { get; set; }
         public bool IsStill { get; set; }
     }

@@ -139,7 +139,7 @@ namespace Components.UI.Config
         /// <summary>
         /// Adds a message about a new media file (its path and thumbnail), a clip or a still.
         /// </summary>
-        public void AddMessage(string message, string filePath, Framework.UI.Graphics.Thumbnail thumbnail, bool isClip, bool isStill)
+        public void AddMessage(string message, string filePath, Framework.UI.Thumbnail thumbnail, bool isClip, bool isStill, bool isModal = false, bool displayInNLE = false)
         {
             lock (m_lock)
             {
@@ -150,7 +150,7 @@ namespace Components.UI.Config
         /// <summary>
         /// Adds a message with a thumbnail and a link (its address and the text shown for it).
         /// </summary>
-        public void AddMessage(string message, string filePath, Framework.UI.Graphics.Thumbnail thumbnail, string link, string linkText, bool isClip, bool isStill, bool transient)
+        public void AddMessage(string message, string filePath, Framework.UI.Thumbnail thumbnail, string link, string linkText, bool isClip, bool isStill, bool transient)
         {
             lock (m_lock)
             {

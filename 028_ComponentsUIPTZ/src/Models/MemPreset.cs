@@ -6,6 +6,7 @@ using System.Xml.Linq;
 using Framework.UI;
 using Framework.UI.Video;
 using Framework.UI.Video.Switcher.Thumbnail;
+using Thumbnail = Framework.UI.Video.Switcher.Thumbnail.Thumbnail;
 
 using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces.Constants;

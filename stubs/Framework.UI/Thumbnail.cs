@@ -1,5 +1,5 @@
-// Replacement for Framework.UI.Graphics' Thumbnail (the picture of a notification), written from its callers.
-namespace Framework.UI.Graphics
+// Replacement for Framework.UI's Thumbnail (the picture of a notification), written from its callers.
+namespace Framework.UI
 {
     /// <summary>
     /// The picture shown beside a notification: an icon, or the file the message names.
@@ -10,7 +10,11 @@ namespace Framework.UI.Graphics
         {
         }
 
-        public Thumbnail(string fileLocation)
+        /// <summary>
+        /// The picture of the file; cacheThumbnail asks that the picture made from it be kept, and
+        /// this replacement makes none.
+        /// </summary>
+        public Thumbnail(string fileLocation, bool cacheThumbnail = false)
         {
             FileLocation = fileLocation;
         }
