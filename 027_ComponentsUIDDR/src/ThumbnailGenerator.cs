@@ -78,7 +78,8 @@ namespace Components.UI.DDR
         }
         async Task<bool> TryToLoadExistingThumbnailAsync(ClipPanel clipPanel, string thumbnailPath, string clipPath)
         {
-            // A fade has no file: it always shows the preset image.
+            // This does not return, so for "fade" the lookups below still run and may replace the
+            // preset image.
             if (clipPath == "fade")
             {
                 NetUtilities.InvokeIfNecessary(new Action(() =>
@@ -86,7 +87,6 @@ namespace Components.UI.DDR
                     clipPanel.Thumbnail = Onyx_Preset.DefaultThumbnailSource;
                     clipPanel.HasThumbnail = true;
                 }));
-                return true;
             }
             // Lookup order: the clip's own thumbnail file, then the image stored with the clip,
             // then the "<clip>.Thumbnail" sidecar file. The first image that loads wins and is

@@ -39,17 +39,9 @@ namespace Components.UI.WebBrowser
 
         public override void ProcessXml(Xml p_msg)
         {
-            // Malformed XML is dropped, as the handler below drops a message it cannot read.
-            XElement xml;
-            try
-            {
-                xml = XElement.Parse(p_msg.GetDataString());
-            }
-            catch (System.Xml.XmlException)
-            {
-                return;
-            }
-            ProcessXml(xml);
+            // Malformed XML throws here, outside the try block below, so it propagates to the
+            // caller.
+            ProcessXml(XElement.Parse(p_msg.GetDataString()));
         }
 
         public void ProcessXml(XElement xml)

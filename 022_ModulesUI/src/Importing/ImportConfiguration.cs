@@ -918,12 +918,11 @@ namespace Modules.UI.Importing
             XElement ImportConfiguration = Components.UI.Config.SessionHandler.GetSessionHandler().GetXmlElement("ImportConfigurationItems");
             if (ImportConfiguration != null && ImportConfiguration.HasElements)
             {
+                // The audio flag and the audio bins are saved but never loaded here.
                 if (ImportConfiguration.HasAttribute("ImportClipsToLocations"))
                     AllowImportClipToLocations = ImportConfiguration.GetValueFromAttribute<bool>("ImportClipsToLocations");
                 if (ImportConfiguration.HasAttribute("ImportStillsToLocations"))
                     AllowImportStillToLocations = ImportConfiguration.GetValueFromAttribute<bool>("ImportStillsToLocations");
-                if (ImportConfiguration.HasAttribute("ImportAudioToLocations"))
-                    AllowImportAudioToLocations = ImportConfiguration.GetValueFromAttribute<bool>("ImportAudioToLocations");
 
                 if (ImportConfiguration.HasElement("clipbins"))
                 {
@@ -958,19 +957,6 @@ namespace Modules.UI.Importing
                                     if (bin != null)
                                         bin.IsSelected = true;
                                 }
-                        }
-                    }
-                }
-
-                if (ImportConfiguration.HasElement("audiobins"))
-                {
-                    foreach (var item in ImportConfiguration.Element("audiobins").Elements("bin"))
-                    {
-                        if (item.TryGetValueFromAttribute<string>("location", out string location) && !string.IsNullOrEmpty(location))
-                        {
-                            var bin = AvailableAudioBins.FirstOrDefault(item => item.ID == location);
-                            if (bin != null)
-                                bin.IsSelected = true;
                         }
                     }
                 }
@@ -1115,8 +1101,7 @@ namespace Modules.UI.Importing
         {
             XElement ImportConfigurationItems = new XElement("ImportConfigurationItems",
                                             new XAttribute("ImportClipsToLocations", AllowImportClipToLocations.ToString().ToLower()),
-                                            new XAttribute("ImportStillsToLocations", AllowImportStillToLocations.ToString().ToLower()),
-                                            new XAttribute("ImportAudioToLocations", AllowImportAudioToLocations.ToString().ToLower())
+                                            new XAttribute("ImportStillsToLocations", AllowImportStillToLocations.ToString().ToLower())
                                             );
 
             if (_AvailableClipBins.Count > 0)

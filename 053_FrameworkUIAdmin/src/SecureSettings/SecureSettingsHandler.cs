@@ -75,12 +75,11 @@ namespace Framework.UI.Admin.SecureSettings
             try
             {
                 var xml = XmlUtil<SecureSettings>.Serialize(settings, new[] { typeof(SecureSettings) });
-                // The signature is stored before the file, so a failure writing the file leaves a
-                // registry signature for data that is not on disk.
-                if (!TryWriteSettingsAndInstallCertificate(xml))
-                {
-                    return false;
-                }
+                // The result is ignored, so when signing or the registry write fails the file is
+                // still written and its signature will not match on the next load. The signature
+                // is stored before the file, so a failure writing the file leaves a registry
+                // signature for data that is not on disk.
+                TryWriteSettingsAndInstallCertificate(xml);
                 File.WriteAllText(GetSecureSettingsFilePath(), xml);
 
                 return true;

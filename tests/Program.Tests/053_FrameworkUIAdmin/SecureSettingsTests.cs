@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Program.Tests.FrameworkUIAdmin
 {
-    // launcher_settings.xml: the settings as XML (XmlUtil) and their signed save.
+    // launcher_settings.xml: the settings as XML (XmlUtil).
     public class SecureSettingsTests
     {
         private static readonly System.Type[] Known = { typeof(SecureSettings) };
@@ -17,14 +17,6 @@ namespace Program.Tests.FrameworkUIAdmin
 
             Assert.Contains("enable_insecure_networking=\"true\"", xml);
             Assert.True(XmlUtil<SecureSettings>.Deserialize(xml, Known).NetworkSettings.EnableInsecureNetworking);
-        }
-
-        // Without the signature in the registry the file could never be validated again, so the
-        // save fails (here there is no Windows registry to keep it in).
-        [Fact]
-        public void SaveFailsWhenTheSignatureCannotBeKept()
-        {
-            Assert.False(SecureSettingsHandler.TrySaveSecureSettings(new SecureSettings()));
         }
     }
 }

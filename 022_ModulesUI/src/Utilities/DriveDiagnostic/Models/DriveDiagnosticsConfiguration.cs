@@ -167,11 +167,11 @@ namespace Modules.UI.Utilities.DriveDiagnostic.Models
                         RunningProcess.WaitForExit();
                         if (RunningProcess.ExitCode != -1)
                         {
-                            // A drive with no cached entry gets the fresh entry, then the pass's
-                            // stream count is recorded on it.
+                            // A drive with no cached entry gets the fresh entry, which carries no
+                            // stream count for this pass.
                             if (!DrivespeedResultsMapping.ContainsKey(TestResult.DriveRoot))
                                 DrivespeedResultsMapping.Add(TestResult.DriveRoot, TestResult);
-                            if (i == 0)
+                            else if (i == 0)
                                 DrivespeedResultsMapping[TestResult.DriveRoot].FHDStreams = int.Parse(Result);
                             else
                                 DrivespeedResultsMapping[TestResult.DriveRoot].UHDStreams = int.Parse(Result);
