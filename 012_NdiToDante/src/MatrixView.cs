@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Xaml;
 using System.Xml.Linq;
@@ -445,15 +444,8 @@ namespace NdiToDante
             }
             catch
             {
-                ShowSaveError();
+                MessageBox.Show("Error saving to disk.");
             }
-        }
-
-        // Kept apart so that Serialize itself needs no WPF type (the tests run it on Linux).
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void ShowSaveError()
-        {
-            MessageBox.Show("Error saving to disk.");
         }
         protected void NotifyPropertyChanged(string prop)
         {

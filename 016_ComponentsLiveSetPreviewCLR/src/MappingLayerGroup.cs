@@ -1403,12 +1403,69 @@ namespace Components.LiveSet.Preview.CLR
 				}
 
 				// then the key proxy image if required
-				LoadProxy();
+
+				if (m_imagename != string.Empty)
+				{
+					string buffer = string.Empty;
+
+					// A rooted proxy name is used as given. A relative one is resolved under the
+					// "Proxy" folder of the image base, for example base "D:\Show" and name
+					// "key.png" give "D:\Show\Proxy\key.png".
+					if (System.IO.Path.IsPathRooted(m_imagename))
+					{
+						buffer = m_imagename;
+					}
+					else
+					{
+						string last = m_imagename;
+
+						buffer = m_imagebase + "\\" + "Proxy" + "\\" + last;
+					}
+
+					// The proxy is reloaded only when the resolved path or the keyable flag has
+					// changed since the last load, so calling LoadImages again for the same angle
+					// and settings keeps the current proxy.
+					if (m_loadedproxy != buffer || m_lastkeyable != m_keyable)
+					{
+						m_loadedproxy = buffer;
+						m_lastkeyable = m_keyable;
+
+						// Both native proxy objects are disposed, deleted and nulled before the
+						// new read. This keeps a failed read from leaving a pointer to freed
+						// memory behind.
+						if (m_colorbmp != null)
+						{
+							m_colorbmp->Dispose();
+							delete(m_colorbmp, 24);
+						}
+
+						m_colorbmp = null;
+
+						if (m_colorrsc != null)
+						{
+							m_colorrsc->Dispose();
+							delete(m_colorrsc, 24);
+						}
+
+						m_colorrsc = null;
+
+						// The proxy is read with a 3840 x 2160 size and the current video input.
+						// If that read returns null, a resource for the same input is read
+						// instead, with the keyable flag, so at most one of m_colorbmp and
+						// m_colorrsc ends up set.
+						m_colorbmp = SafeRead(m_loadedproxy, m_input, 3840, 2160, false);
+
+						if (m_colorbmp == null)
+						{
+							m_colorrsc = ReadResource(m_input, m_keyable);
+						}
+					}
+				}
 			}
 		}
 
 		/// <summary>
-		/// Reads the key proxy image named by ProxyName, when there is one, for LoadImages and
+		/// Reads the key proxy image named by ProxyName, when there is one, as LoadImages does, for
 		/// ReloadProxy.
 		/// </summary>
 		unsafe void LoadProxy()

@@ -28,14 +28,7 @@ namespace Components.UI.Switcher
         /// </summary>
         static VerdiCrosspointConfig()
         {
-            // A system without a drive root (no Windows system folder) has no such folder.
-            string root = Path.GetPathRoot(Environment.SystemDirectory);
-            if (string.IsNullOrEmpty(root))
-            {
-                return;
-            }
-
-            string baseDirectory = Path.Combine(root, "channeltemplates");
+            string baseDirectory = Path.Combine(Path.GetPathRoot(Environment.SystemDirectory), "channeltemplates");
 
             if(!Directory.Exists(baseDirectory))
             {
@@ -49,15 +42,6 @@ namespace Components.UI.Switcher
                 return;
             }
 
-            Load(configPath);
-        }
-
-        /// <summary>
-        /// Reads the lists from an avconfig.xml: each videoconfig's vchannels children and each
-        /// audioconfig's audio_channels children (the static constructor reads the system one).
-        /// </summary>
-        internal static void Load(string configPath)
-        {
             try
             {
                 XElement doc = XElement.Load(configPath);

@@ -160,7 +160,7 @@ namespace NDIIsoCorder
         /// e.g. "cam.mov" becomes "cam (2).mov" when "cam.mov" and "cam (1).mov" exist. Only the
         /// directory is created; no file is.
         /// </summary>
-        static internal string CreateAutoIncrementedFile(string baseFilename)
+        static private string CreateAutoIncrementedFile(string baseFilename)
         {
             var result = baseFilename;
 

@@ -571,7 +571,7 @@ namespace Components.UI.Record
         System.Collections.Generic.List<PreviewGrabQualityRefCount>
             _previewGrabQualitiesUseCount     = new System.Collections.Generic.List<PreviewGrabQualityRefCount>(capacity: 100);
 
-        private static object SyncObject = new object();
+        private object SyncObject = new object();
 
         /// <summary>
         /// Returns the first free name in rootpath. For example, "Cam" gives "Cam.png", then "Cam
@@ -579,7 +579,7 @@ namespace Components.UI.Record
         /// only serializes the search: the file is not created here, so two grabs can still get the
         /// same name if they race past the search before either file is written.
         /// </summary>
-        internal static string FindNextFilename(string rootpath, string filename, string extension = ".png")
+        private string FindNextFilename(string rootpath, string filename, string extension = ".png")
         {
             if (filename != null)
             {

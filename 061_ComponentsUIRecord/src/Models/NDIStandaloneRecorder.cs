@@ -725,7 +725,7 @@ namespace Components.UI.Record.Models
         }
 
         // Escape a value placed between quotes on the recorder's command line
-        internal static string EscapeArgument(string value)
+        private static string EscapeArgument(string value)
         {
             if (string.IsNullOrEmpty(value))
                 return value;

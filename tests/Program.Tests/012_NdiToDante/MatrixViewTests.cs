@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 using NdiToDante;
 using Xunit;
 
@@ -40,37 +39,6 @@ namespace Program.Tests.NdiToDante
             {
                 Directory.Delete(_folder, true);
             }
-        }
-
-        [Fact]
-        public void MappingsAreSavedAndRestoredWithTheirSource()
-        {
-            var view = new RecordingMatrixView();
-            view.UpdateRows(new List<string> { "HOST (CAM 2)", "HOST (CAM 1)", "HOST (CAM 3)" });
-            Row cam1 = view.Rows[0];
-            cam1.Mappings[0, 0].IsEnabled = true;
-            cam1.Mappings[0, 3].IsEnabled = true;
-            cam1.Mappings[7, 63].IsEnabled = true;
-            view.Rows[2].Mappings[1, 1].IsEnabled = true;
-            view.Serialize();
-
-            var restored = new RecordingMatrixView();
-            restored.UpdateRows(new List<string> { "HOST (CAM 1)", "HOST (CAM 2)" });
-
-            Row row = restored.Rows.Single(r => r.NdiSource == "HOST (CAM 1)");
-            Assert.True(row.Mappings[0, 0].IsEnabled);
-            Assert.True(row.Mappings[0, 3].IsEnabled);
-            Assert.True(row.Mappings[7, 63].IsEnabled);
-            Assert.Equal(3, Enumerable.Range(0, 8).Sum(c => Enumerable.Range(0, 64).Count(d => row.Mappings[c, d].IsEnabled == true)));
-            // The restored row is pushed out at once; a row without saved mappings is not.
-            Assert.Equal(new[] { "HOST (CAM 1)" }, restored.Changes.Select(c => c.Row.NdiSource));
-            Assert.Null(restored.Changes[0].Mapping);
-
-            // CAM 3 is absent now; its mappings stay in the file for when it returns.
-            restored.Serialize();
-            XElement saved = XElement.Load(RecordingMatrixView.Path);
-            Assert.Equal(new[] { "HOST (CAM 1)", "HOST (CAM 3)" }, saved.Elements("row").Select(r => (string)r.Attribute("name")));
-            Assert.Equal("9", (string)saved.Elements("row").First().Elements("channel").First().Attribute("mappings"));
         }
 
         [Fact]

@@ -13,7 +13,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Xml;
 using System.Runtime.InteropServices;
-using System.Runtime.CompilerServices;
 using JaldeZo;
 using ZennoNia;
 using NDI;
@@ -457,19 +456,9 @@ namespace NDI_Telestrator.Replay
         List<string> _filtershortcutNames = new List<string>();
 
         public ShortcutClient(IPAddress? ip_addr, int forOutput, FeedbackModel? feedbackModel)
-            : this(ip_addr, forOutput, feedbackModel, true)
-        {
-        }
-
-        /// <summary>
-        /// With followApplication false (the tests, where no WPF application runs) the client
-        /// neither reads Application.Current nor ends its feedback thread on the application's exit.
-        /// </summary>
-        internal ShortcutClient(IPAddress? ip_addr, int forOutput, FeedbackModel? feedbackModel, bool followApplication)
         {
             // Get Application instance
-            if (followApplication)
-                GetApplication();
+            _app = Application.Current as App;
 
             // Hold the ip address of the server
             _ip_address = ip_addr;
@@ -497,13 +486,7 @@ namespace NDI_Telestrator.Replay
 
             AddFilterShortcutNames();
 
-            CreateFeedbackThread(followApplication);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private void GetApplication()
-        {
-            _app = Application.Current as App;
+            CreateFeedbackThread();
         }
 
         public IPAddress? IpAddress
@@ -573,25 +556,14 @@ namespace NDI_Telestrator.Replay
             }
         }
 
-        private void CreateFeedbackThread(bool followApplication)
+        private void CreateFeedbackThread()
         {
             for (int k = 0; k < (int)FeedbackEventTypes.NumberOfFeedbackEvents; k++)
             {
                 _feedbackEvents[k] = new AutoResetEvent(false);
             }
 
-            if (followApplication)
-                FollowApplicationExit();
 
-            // A background thread, so it does not keep the process alive if the exit signal is
-            // never seen.
-            Thread thread = new Thread(new ParameterizedThreadStart(ProcessFeedback)) { IsBackground = true };
-            thread.Start();
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private void FollowApplicationExit()
-        {
             // Sets the exit flag before signalling, so the woken thread sees it and leaves its
             // loop.
             Application.Current.Exit += delegate (object _, ExitEventArgs e)
@@ -599,6 +571,11 @@ namespace NDI_Telestrator.Replay
                 _exit = true; 
                 _feedbackEvents[(int)FeedbackEventTypes.ThreadExit]?.Set();
             };
+
+            // A background thread, so it does not keep the process alive if the exit signal is
+            // never seen.
+            Thread thread = new Thread(new ParameterizedThreadStart(ProcessFeedback)) { IsBackground = true };
+            thread.Start();
         }
 
         private void RegisterNTKStates()
