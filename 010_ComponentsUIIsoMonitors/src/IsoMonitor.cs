@@ -1,4 +1,4 @@
-// An iso monitor's entry in the switcher window's property menu holder (022 finds the layout under the mouse through it), written from its callers.
+// An iso monitor's entry in the switcher window's property menu holder (022 finds the layout under the mouse through it).
 using System.Windows.Controls;
 
 namespace Components.UI.IsoMonitors

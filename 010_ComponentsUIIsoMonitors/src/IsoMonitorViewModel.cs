@@ -1,4 +1,4 @@
-// Written from its callers (022's case display): one monitor row of an iso monitor layout.
+// One monitor row of an iso monitor layout (022's case display).
 namespace Components.UI.IsoMonitors
 {
     /// <summary>

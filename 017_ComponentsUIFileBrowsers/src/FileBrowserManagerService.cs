@@ -1,4 +1,4 @@
-// Written from its callers (040's CompactDSK): the service through which a host shares its preset-grid file browser; it passes on the browser's results.
+// The service through which a host (040's CompactDSK) shares its preset-grid file browser; it passes on the browser's results.
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -104,15 +104,14 @@ namespace Modules.UI
 
         /// <summary>
         /// The recorder started or stopped. The top bar's record button follows the recorder
-        /// through its own binding; the window's further reaction is not in this build.
+        /// through its own binding; the window does nothing more.
         /// </summary>
         private void OnIsRecordingChanged(object sender, EventArgs e)
         {
         }
 
         /// <summary>
-        /// Runs once at start-up, off the interface thread. What it hands the flex view is not in
-        /// this build.
+        /// Runs once at start-up, off the interface thread; it hands the flex view nothing.
         /// </summary>
         private void SetFlexViewUrl()
         {

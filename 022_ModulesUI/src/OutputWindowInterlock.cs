@@ -1,4 +1,4 @@
-// Written from its callers (the case display's monitor in TCXDLive): an output window interlocked with the case display.
+// An output window interlocked with the case display (the case display's monitor in TCXDLive).
 using Components.UI.IsoMonitors;
 
 namespace Modules.UI

@@ -634,8 +634,8 @@ namespace Modules.UI
 
         /// <summary>
         /// Binds an iso monitor's program state (its name, "INPROGRAM") to the output rows' key
-        /// ("iso0_prgfollow"). No output row or monitor of this build carries that state, so there
-        /// is nothing to bind.
+        /// ("iso0_prgfollow"). No output row or monitor carries that state, so there is nothing to
+        /// bind.
         /// </summary>
         private void SetBindings(string stateName, Modules.UI.OutputConfig.OutputConfigRow[] rows, string key)
         {

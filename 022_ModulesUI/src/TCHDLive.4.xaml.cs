@@ -646,16 +646,16 @@ namespace Modules.UI
         }
 
         /// <summary>
-        /// Hooks the output rows' color board buttons; no control of this build carries such a
-        /// button, so there is nothing to hook.
+        /// Hooks the output rows' color board buttons; no output row carries such a button, so
+        /// there is nothing to hook.
         /// </summary>
         private void SetupColorBoardOnButtons()
         {
         }
 
         /// <summary>
-        /// Hooks the output rows' video preset buttons; no control of this build carries such a
-        /// button, so there is nothing to hook.
+        /// Hooks the output rows' video preset buttons; no output row carries such a button, so
+        /// there is nothing to hook.
         /// </summary>
         private void SetupVideoPresetOnButtons()
         {

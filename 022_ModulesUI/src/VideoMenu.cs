@@ -1,4 +1,4 @@
-// Written from its callers (SurfaceMenu's input configuration menu, the switcher window's video source controllers): the surface's video input menu, in the form of the audio menu.
+// The surface's video input menu, in the form of the audio menu (SurfaceMenu's input configuration menu, the switcher window's video source controllers).
 using System;
 using System.Collections.Generic;
 using System.Linq;

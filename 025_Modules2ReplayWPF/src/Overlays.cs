@@ -105,7 +105,7 @@ namespace Modules2.Replay.WPF
                 }
                 catch (ArgumentException)
                 {
-                    // A source kind this build does not know keeps the current source.
+                    // A source kind that CvtDSKSource does not know keeps the current source.
                 }
                 catch (FormatException)
                 {

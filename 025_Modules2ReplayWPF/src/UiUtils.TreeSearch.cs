@@ -5,8 +5,7 @@ using System.Windows.Media;
 namespace Modules2.Replay.WPF
 {
 	/// <summary>
-	/// The tree searches of UiUtils that every overload ends in. 050 (Application.MidiConfiguration)
-	/// compiles this file too, as the half of its UiUtils that it lacks.
+	/// The tree searches of UiUtils that every overload ends in.
 	/// </summary>
 	public static partial class UiUtils
 	{

@@ -1,4 +1,4 @@
-// Written from its callers (SwitcherViewModel's PreViz send and take): a pane reloads its view model's session preset.
+// A pane reloads its view model's session preset (SwitcherViewModel's PreViz send and take).
 namespace Components.UI.Switcher
 {
     public partial class BaseSwitcherPaneView

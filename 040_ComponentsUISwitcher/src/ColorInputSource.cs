@@ -1,4 +1,4 @@
-// Written from its callers: a colour group of switcher rows; the rows attached to it follow one source.
+// A colour group of switcher rows; the rows attached to it follow one source.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Written from its callers: a pane's compositions (comp bins): which rows and keyers take part, and the running composition.
+// A pane's compositions (comp bins): which rows and keyers take part, and the running composition.
 using System;
 using System.Collections.Generic;
 using System.IO;

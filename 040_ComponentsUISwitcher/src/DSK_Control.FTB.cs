@@ -1,4 +1,4 @@
-// Written from its callers: the keyer control also serves as a pane's fade-to-black control (SwitcherPaneView.FTB).
+// The keyer control also serves as a pane's fade-to-black control (SwitcherPaneView.FTB).
 using Components.UI.Switcher.Interfaces.Views;
 
 namespace Components.UI.Switcher

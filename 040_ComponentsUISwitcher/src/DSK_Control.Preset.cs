@@ -1,4 +1,4 @@
-// Written from DSK_Control.xaml: its preset bin's browse, and the Auto button's click that the view names.
+// DSK_Control's preset bin browse, and the Auto button's click that its view names.
 using System.Windows;
 using Components.UI.Switcher.Models;
 

@@ -1,4 +1,4 @@
-// Written from its callers: the model of a pane's effects row, which switches the background between mixing (a keyer) and a live set.
+// The model of a pane's effects row, which switches the background between mixing (a keyer) and a live set.
 using System;
 using System.ComponentModel;
 using System.Xml.Linq;

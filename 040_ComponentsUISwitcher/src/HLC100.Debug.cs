@@ -1,4 +1,4 @@
-// Written from its callers: the pane's debug trace of which switcher it now shows.
+// The pane's debug trace of which switcher it now shows.
 namespace Components.UI.Switcher
 {
     public sealed partial class HLC100

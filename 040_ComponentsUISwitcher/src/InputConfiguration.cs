@@ -1,4 +1,4 @@
-// Written from its callers: the switcher's input definition that the engine sends in its <config> message (022's TCHDCommand hands on each <input_config>, <switcher_column_config> and <switcher_cross_point_button_layout_config>).
+// The switcher's input definition that the engine sends in its <config> message (022's TCHDCommand hands on each <input_config>, <switcher_column_config> and <switcher_cross_point_button_layout_config>).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,7 +7,7 @@ using System.Xml.Linq;
 namespace Components.UI.Switcher
 {
     /// <summary>
-    /// Reads the input definition. Its layout (plainest form, this build's own):
+    /// Reads the input definition. Its layout:
     /// <code>
     /// &lt;input_config main_dsks="2" me_dsks="2"&gt;
     ///   &lt;physical_input internal_name="input1" type="hardware_input" long_name="Input 1" short_name="IN1"

@@ -1,4 +1,4 @@
-// Written from its callers (the view's preset bin and the add button): browsing for a preset's effect.
+// Browsing for a preset's effect (the view's preset bin and the add button).
 using Components.UI.Switcher.Models;
 
 namespace Components.UI.Switcher

@@ -1,4 +1,4 @@
-// Written from its callers: a rocker combo's browse on a preset chooses that preset's effect, as the other keyers' bins do.
+// A rocker combo's browse on a preset chooses that preset's effect, as the other keyers' bins do.
 using Components.UI.Switcher.Models;
 
 namespace Components.UI.Switcher

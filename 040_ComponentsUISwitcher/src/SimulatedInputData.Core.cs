@@ -1,4 +1,4 @@
-// Written from its callers: the core piece of SimulatedInputData (fields, construction, the accessors of the simulated-input XML model, loading and the Ross-mode keyer state).
+// The core piece of SimulatedInputData (fields, construction, the accessors of the simulated-input XML model, loading and the Ross-mode keyer state).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -930,7 +930,7 @@ namespace Components.UI.Switcher
 
         /// <summary>
         /// Whether the background is in gardadex mode (022's virtual input delegate takes it out
-        /// of it before a T-bar move); nothing in this build puts it there.
+        /// of it before a T-bar move); nothing puts it there.
         /// </summary>
         public bool IsInGardadexMode { get; private set; }
 

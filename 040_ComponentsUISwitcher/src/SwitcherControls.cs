@@ -1,4 +1,4 @@
-// Written from their callers: small view helpers of the switcher panes (the frame-buffer radio button, column name converters, the column list for bindings, the clipboard item of a frame buffer).
+// Small view helpers of the switcher panes (the frame-buffer radio button, column name converters, the column list for bindings, the clipboard item of a frame buffer).
 using System;
 using System.Globalization;
 using System.Windows.Controls;

@@ -1,4 +1,4 @@
-// Written from its callers: the switcher's keyer, source, pane and stripe enums (Components.UI.Switcher).
+// The switcher's keyer, source, pane and stripe enums (Components.UI.Switcher).
 using System;
 
 namespace Components.UI.Switcher

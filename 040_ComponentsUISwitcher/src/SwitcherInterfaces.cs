@@ -1,4 +1,4 @@
-// Written from its callers: the contracts of the switcher view models and rows.
+// The contracts of the switcher view models and rows.
 using System;
 using System.Collections.Generic;
 using Components.UI.VideoControls.Interfaces;

@@ -1,4 +1,4 @@
-// Written from its callers: the state of one switcher pane (its layer, simulated inputs, keyers, rows and presets).
+// The state of one switcher pane (its layer, simulated inputs, keyers, rows and presets).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-// Written from its callers.
 using System;
 using System.Xml.Linq;
 

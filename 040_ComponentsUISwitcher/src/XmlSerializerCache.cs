@@ -1,4 +1,4 @@
-// Written from its callers (SimulatedInputData): XML serialization of the simulated-input model with one serializer per type.
+// XML serialization of the simulated-input model with one serializer per type (SimulatedInputData).
 using System;
 using System.Collections.Concurrent;
 using System.IO;

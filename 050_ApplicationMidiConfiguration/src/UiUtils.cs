@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 
-// One class with 025's UiUtils: the searches that these overloads call are in
-// 025_Modules2ReplayWPF/src/UiUtils.TreeSearch.cs, which this project compiles too.
 namespace Modules2.Replay.WPF
 {
     public static partial class UiUtils

@@ -1,4 +1,4 @@
-// The audio slider that the engine draws over a preview (022 hit-tests and drags it), written from its callers.
+// The audio slider that the engine draws over a preview (022 hit-tests and drags it).
 using System.Windows;
 
 namespace Components.UI.VideoControls

@@ -1,4 +1,4 @@
-// Stand-in for the engine's tee (snapshot) manager and tee settings: the native video engine that grabs stills from its tees is not here. The tee routing (mappings sent as tee_update messages, the configuration's tee elements) is a replacement, written from its callers (022).
+// Stand-in for the engine's tee (snapshot) manager and tee settings: the native video engine that grabs stills from its tees is not here. The tee routing (mappings sent as tee_update messages, the configuration's tee elements) is a replacement (for 022).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -44,16 +44,16 @@ namespace PrisaDex.XDControlPanel
         public const string VSE_INSTALLED_VERSIONS_REGISTRY_PATH_NT = @"Software\ZennoNia\Virtual Set Editor\";
         public const string VSE_INSTALLED_VERSIONS_REGISTRY_PATH_VIZ = @"Software\Selroto\Virtual Set Editor\";
 
-        /// <summary>The admin screen's registry value naming a session to open at start (this build's own name).</summary>
+        /// <summary>The admin screen's registry value naming a session to open at start.</summary>
         public const string AUTO_LAUNCH_VALUE_NAME = "auto_launch_session";
 
         /// <summary>{0} the session, {1} the seconds left.</summary>
         public const string AUTO_OPEN_WARNING_STRING = "Opening {0} in {1} seconds";
 
-        /// <summary>The version key's count of SDI I/O cards (this build's own name).</summary>
+        /// <summary>The version key's count of SDI I/O cards.</summary>
         public const string MATROX_CARD_COUNT = "matrox_card_count";
 
-        /// <summary>The user setting for genlocking the SDI cards to blackburst (this build's own name).</summary>
+        /// <summary>The user setting for genlocking the SDI cards to blackburst.</summary>
         public const string MATROX_GENLOCK_BLACKBURST = "matrox_genlock_blackburst";
 
         public const string NDI_OUTPUT_QUALITY = "NDIOutputQuality";

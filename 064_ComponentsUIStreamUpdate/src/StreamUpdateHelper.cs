@@ -1,4 +1,4 @@
-// Written from its callers (022's daily stream update check): the streaming plug-in's installed and available versions, as the Updater keeps them.
+// The streaming plug-in's installed and available versions, as the Updater keeps them (022's daily stream update check).
 namespace Components.UI.StreamUpdate
 {
     /// <summary>

@@ -1,4 +1,4 @@
-// Written from its callers (040's ColumnList and Column, 011, 025): the auto colour settings of every switcher input, bound to the engine state "AutoColor.configuration".
+// The auto colour settings of every switcher input (040's ColumnList and Column, 011, 025), bound to the engine state "AutoColor.configuration".
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;

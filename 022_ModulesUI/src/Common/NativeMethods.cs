@@ -1,4 +1,4 @@
-// The Win32 calls of 022's windows (Modules.UI.Common.NativeMethods), written from their callers.
+// The Win32 calls of 022's windows (Modules.UI.Common.NativeMethods).
 using System;
 using System.Runtime.InteropServices;
 using System.Text;

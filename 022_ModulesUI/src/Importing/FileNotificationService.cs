@@ -1,4 +1,4 @@
-// The file notification service that 022's media import registers (IFileNotificationService), written from its callers.
+// The file notification service that 022's media import registers (IFileNotificationService).
 using System;
 using System.Collections.Generic;
 using System.IO;

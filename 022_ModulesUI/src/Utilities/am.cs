@@ -1,4 +1,4 @@
-// Written from its callers: an id with its display name (StripeRow lists the stages of the utility row with it).
+// An id with its display name (StripeRow lists the stages of the utility row with it).
 namespace Modules.UI.Utilities
 {
     public class am<TId, TName>

@@ -1,4 +1,4 @@
-// Written from its callers (Config, MemPreset, Connection; 025's CameraViewModel has the same members under another base).
+// A PTZ camera, as Config, MemPreset and Connection use it (025's CameraViewModel has the same members under another base).
 using System;
 using System.Globalization;
 using System.IO;

@@ -1,4 +1,4 @@
-// Written from its callers (040's LiveSet_DSK_Toggle_Control.xaml declares it as a resource): a length times the factor given as parameter.
+// A length times the factor given as parameter (040's LiveSet_DSK_Toggle_Control.xaml declares it as a resource).
 using System;
 using System.Globalization;
 using System.Windows.Data;

@@ -1,4 +1,4 @@
-// Written from its callers (the panes' IVirtualInput.InputSources): one row of a pane as a source of its virtual input.
+// One row of a pane as a source of its virtual input (the panes' IVirtualInput.InputSources).
 using Components.UI.Switcher.Interfaces.Models;
 
 namespace Components.UI.Switcher.Entities

@@ -1,4 +1,4 @@
-// Written from its callers: the switcher's feature switches. The keyer counts come from the engine's input definition (InputConfiguration); the rest are product settings read from settings.xml under /features (names of this build's own), with the defaults below.
+// The switcher's feature switches. The keyer counts come from the engine's input definition (InputConfiguration); the rest are product settings read from settings.xml under /features, with the defaults below.
 using System.Linq;
 using Components.UI.Switcher.Interfaces.Constants;
 using FrameWork.Versions.CLR;

@@ -1,4 +1,4 @@
-// Written from its callers: the model of one keyer (background, DSK or fade to black) of a switcher pane, with its transition presets.
+// The model of one keyer (background, DSK or fade to black) of a switcher pane, with its transition presets.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,4 +1,4 @@
-// Written from its callers (the keyers' preset bins: DSK_Control, LiveSet_DSK_Toggle_Control, RockerDsk, as CompactDSK does it): browsing for a preset's effect.
+// Browsing for a preset's effect (the keyers' preset bins: DSK_Control, LiveSet_DSK_Toggle_Control, RockerDsk, as CompactDSK does it).
 using System;
 using System.Windows;
 using Components.UI.Config;

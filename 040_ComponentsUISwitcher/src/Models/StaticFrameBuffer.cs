@@ -1,4 +1,4 @@
-// Written from its callers (CompactDSK's title picture-in-picture and its snapshot presets).
+// The frame buffer of CompactDSK's title picture-in-picture and its snapshot presets.
 using System;
 using System.Collections.ObjectModel;
 using System.IO;

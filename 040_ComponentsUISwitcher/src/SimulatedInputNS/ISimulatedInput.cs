@@ -1,4 +1,4 @@
-// Written from its callers: the contracts of the simulated-input XML builders (SimulatedInputNS).
+// The contracts of the simulated-input XML builders (SimulatedInputNS).
 using System.Collections.Generic;
 using System.Xml.Linq;
 

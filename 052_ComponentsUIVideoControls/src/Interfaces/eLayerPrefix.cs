@@ -1,4 +1,4 @@
-// Written from its callers (040's switcher panes and view models): the layer (M/E) prefixes; their names are the engine's layer names.
+// The layer (M/E) prefixes (040's switcher panes and view models); their names are the engine's layer names.
 namespace Components.UI.VideoControls.Interfaces
 {
     public enum eLayerPrefix

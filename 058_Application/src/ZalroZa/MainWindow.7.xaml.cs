@@ -630,7 +630,7 @@ namespace ZalroZa
             return textBox;
         }
 
-        // The named elements that InitializeComponent builds, declared here as a .xaml would declare them.
+        // The window's named elements, which InitializeComponent builds.
         internal MainWindow ZalroZaWindow;
         internal Grid LayoutRoot;
         internal Grid VgaContainer;

@@ -11,7 +11,7 @@ namespace Application.TORRALIX.Bridge.Common.Services;
 /// </summary>
 public sealed class DiscoveryService : ISingletonService
 {
-    // This build's own name for the discovery server program: no file of the repository names it.
+    // The discovery server program, whose processes Kill ends by name.
     public const string DiscoveryServerProcessName = "Application.Network.DiscoveryServer.x64";
 
     private readonly ILogger<DiscoveryService> m_logger;

@@ -8,7 +8,7 @@ namespace Application.TORRALIX.Bridge.Common.Services;
 /// </summary>
 public sealed class TORRALIXLauncherService : ProcessHost
 {
-    // This build's own name for the launcher program: no file of the repository names it.
+    // The launcher program that this service starts.
     private const string LauncherExecutable = "Application.TORRALIX.Launcher.exe";
 
     public TORRALIXLauncherService(ILogger<TORRALIXLauncherService> logger, string[] arguments)

@@ -20,8 +20,7 @@ namespace Application.TORRALIX.Bridge.Common.ViewModels;
 /// </summary>
 public abstract class BridgeViewModel : BaseViewModel, IBridgeData
 {
-    // This build's own name for the bridge engine program, after the ProxyHX helper's: no file of
-    // the repository names it.
+    // The bridge engine program that a mode starts (named as the ProxyHX helper is).
     public const string BridgeExecutable = "Application.Network.Bridge.x64.exe";
 
     private readonly ILogger m_logger;

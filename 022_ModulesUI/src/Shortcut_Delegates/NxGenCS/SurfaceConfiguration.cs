@@ -1,4 +1,4 @@
-// Written from its callers: the surfaces the engine's <surface_config> names (TCHDCommand), read by the surface factories.
+// The surfaces the engine's <surface_config> names (TCHDCommand), read by the surface factories.
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,4 +1,4 @@
-// Written from its callers (040's RowOptionsModel): marks a dependency property whose value belongs to the view's saved state.
+// Marks a dependency property whose value belongs to the view's saved state (040's RowOptionsModel).
 using System;
 
 namespace Components.UI.Services.Interfaces.Entities

@@ -1,4 +1,4 @@
-// Written from its callers: the switcher's column, layer and t-bar kinds (the part's Interfaces.Constants namespace).
+// The switcher's column, layer and t-bar kinds (the part's Interfaces.Constants namespace).
 namespace Components.UI.Switcher.Interfaces.Constants
 {
     /// <summary>

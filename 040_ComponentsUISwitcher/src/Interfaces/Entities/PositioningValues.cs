@@ -1,4 +1,4 @@
-// Written from its callers (PositioningHandler, the row options and the session's <position> element): the values of a placement.
+// The values of a placement (PositioningHandler, the row options and the session's <position> element).
 using System;
 using System.Globalization;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Written from its callers: the contracts and event arguments of the keyer models (Interfaces.Models).
+// The contracts and event arguments of the keyer models (Interfaces.Models).
 using System;
 using System.Drawing;
 using Components.UI.Services.Interfaces.Entities;

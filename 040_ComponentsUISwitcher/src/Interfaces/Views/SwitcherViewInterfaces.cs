@@ -1,4 +1,4 @@
-// Written from its callers: the contracts of the switcher panes (Interfaces.Views).
+// The contracts of the switcher panes (Interfaces.Views).
 using Components.UI.Styles;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Interfaces.Models;

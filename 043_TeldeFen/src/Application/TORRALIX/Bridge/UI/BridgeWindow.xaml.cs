@@ -23,7 +23,6 @@ using ReactiveUI;
 
 namespace Application.TORRALIX.Bridge.UI
 {
-    // 033's Application.TORRALIX.DiscoveryService namespace would hide the bridge's service of that name.
     using DiscoveryService = Application.TORRALIX.Bridge.Common.Services.DiscoveryService;
 
     /// <summary>

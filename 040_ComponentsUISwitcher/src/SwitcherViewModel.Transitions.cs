@@ -1,4 +1,4 @@
-// Written from its callers: the members of SwitcherViewModel that its other pieces and its hosts call and no piece holds (AUTO states, t-bar lighting, directions, the ISwitcherPane contract).
+// SwitcherViewModel's AUTO states, t-bar lighting and directions, and the ISwitcherPane contract, which its other pieces and its hosts call.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
