@@ -281,8 +281,9 @@ namespace Framework.UI.Admin
         {
           StreamResourceInfo info = System.Windows.Application.GetResourceStream(
             new Uri("pack://application:,,,/Framework.UI.Admin;component/" + productConfig.LauncherScriptPath));
-          using (Stream stream = info.Stream)
-            scripts[productConfig.Name] = XElement.Load(stream);
+          if (info != null)
+            using (Stream stream = info.Stream)
+              scripts[productConfig.Name] = XElement.Load(stream);
         }
         catch (IOException)
         {
