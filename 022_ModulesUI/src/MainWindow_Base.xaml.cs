@@ -115,8 +115,7 @@ namespace Modules.UI
         }
 
         /// <summary>
-        /// Runs once at start-up, off the interface thread. What it hands the flex view is not in
-        /// this build.
+        /// Runs once at start-up, off the interface thread; it hands the flex view nothing.
         /// </summary>
         private void SetFlexViewUrl()
         {

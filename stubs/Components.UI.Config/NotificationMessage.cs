@@ -23,7 +23,7 @@ namespace Components.UI.Config
         public string Link { get; set; }
 
         public bool System { get; set; }
-        public Framework.UI.Graphics.Thumbnail Thumbnail { get; set; }
+        public Framework.UI.Thumbnail Thumbnail { get; set; }
         public bool IsClip { get; set; }
         public bool IsStill { get; set; }
     }
