@@ -163,11 +163,11 @@ namespace Components.UI.Controls
         {
             m_IsEntered = false;
 
-            // Only plain digits count as valid, so empty text, signs, spaces or any other
-            // character revert to the saved text. Values of any length pass.
-            bool nonDigitsDetected = ((Text.Where(c =>  !char.IsDigit(c) ).Any()) || (Text.Length == 0));
+            // Empty text reverts to the saved text; any other text is kept (the box edits names,
+            // addresses and numbers, and each caller checks its own value).
+            bool emptyText = (Text.Length == 0);
 
-            if ((cancel == true) || (nonDigitsDetected))
+            if ((cancel == true) || (emptyText))
             {
                 Text = m_EscapeString;
             }
