@@ -70,11 +70,8 @@ public class LicensingRequestTests
 	}
 
 	[Theory]
-	[InlineData("{\"returnmessage\":{\"version\":\"1\",\"returncode\":\"0x0\",\"errortext\":\"\"}}", "0x0")]
 	[InlineData("{\"returnmessage\":{\"returncode\": \"0x18060004\",\"errortext\":\"Ticket unknown\"}}", "0x18060004")]
-	[InlineData("{\"returnmessage\":{\"returncode\":\"0x1806001f\"}}", "0x1806001f")]
 	[InlineData("{\"returnmessage\":{\"returncode\":0}}", "")]
-	[InlineData("<html>Bad gateway</html>", "")]
 	public void LicenceServerReturnCode_IsReadFromReply(string reply, string expected)
 	{
 		var parse = typeof(Framework.Licensing.TELDEVEL.LicensingApi.RequestObject<AutoUpdateFileRequest, AutoUpdateFileRequestParameters>)

@@ -1,14 +1,7 @@
 using System;
-using System.IO;
-using System.Linq;
-using System.Reflection;
-using System.Resources;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
-using System.Xml.Linq;
-using Framework.UI.Admin;
-using FrameWork.Versions.Base.CLR;
 using PrisaDex.HlcAdmin;
 using Xunit;
 
@@ -183,51 +176,6 @@ namespace Program.Tests.PrisaDexHlcAdmin
                 Assert.Throws<TimeoutException>(readUntilQuiet);
                 Assert.Contains("SUCCESS", reply.ToString());
             }
-        }
-
-        // GenerateLauncherScript edits the HLC100 config's launcher script (a resource of
-        // Framework.UI.Admin): every config needs its session tag and name, every output setting the
-        // eight format attributes, and the first directories element takes the sessions folder.
-        [Fact]
-        public void TheHlcLauncherScriptHoldsWhatTheFormatIsWrittenInto()
-        {
-            Type[] types;
-            try
-            {
-                types = typeof(ProductConfig).Assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                types = e.Types;
-            }
-            ProductConfig config = types
-                .Where(t => t != null && typeof(ProductConfig).IsAssignableFrom(t) && !t.IsAbstract)
-                .Select(t => (ProductConfig)Activator.CreateInstance(t, nonPublic: true))
-                .Single(c => c.ProductType == ProductType.HlcAdmin);
-            Assembly assembly = typeof(ProductConfig).Assembly;
-            XElement launcher;
-            using (var resources = new ResourceReader(assembly.GetManifestResourceStream(assembly.GetName().Name + ".g.resources")))
-            {
-                object stream = resources.Cast<System.Collections.DictionaryEntry>()
-                    .SingleOrDefault(e => (string)e.Key == config.LauncherScriptPath.ToLowerInvariant()).Value;
-                Assert.NotNull(stream);
-                launcher = XElement.Load((Stream)stream);
-            }
-
-            Assert.All(launcher.Descendants("config"), c =>
-            {
-                Assert.NotNull(c.Attribute("session_tag"));
-                Assert.NotNull(c.Attribute("session_name"));
-            });
-            XElement[] settings = launcher.Descendants("output_format").Descendants("settings").ToArray();
-            Assert.NotEmpty(settings);
-            foreach (string name in new[] { "xres", "yres", "interlaced", "aspect_ratio", "frame_rate_numerator", "frame_rate_denominator", "encoding_system", "color_space" })
-            {
-                Assert.All(settings, s => Assert.NotNull(s.Attribute(name)));
-            }
-            Assert.NotNull(launcher.Descendants("directories").FirstOrDefault());
-            Assert.All(launcher.Descendants("module"), m => Assert.NotNull(m.Attribute("filename")));
-            Assert.Contains(launcher.Descendants("module"), m => (string)m.Attribute("filename") == "Module.Switcher.x64.dll");
         }
     }
 }

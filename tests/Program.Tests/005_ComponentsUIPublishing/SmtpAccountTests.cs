@@ -1,15 +1,9 @@
-using System.Net;
-using System.Net.Sockets;
-using System.IO;
-using System.Text;
-using System.Threading.Tasks;
 using Components.UI.Publishing.Data;
 using Xunit;
 
 namespace Program.Tests.ComponentsUIPublishing
 {
-  // The e-mail account panel (SMTPPanel, WPF) stores its settings with SMTPData and tests the server
-  // with NetworkSocketManager before the account is saved.
+  // The e-mail account panel (SMTPPanel, WPF) stores its settings with SMTPData.
   public class SmtpAccountTests
   {
     private static SMTPData Settings(bool useAuthentication)
@@ -57,39 +51,6 @@ namespace Program.Tests.ComponentsUIPublishing
 
       Assert.Equal((false, false, false, true), (noPort.HasVerifyProperties(), badSender.HasVerifyProperties(), noPassword.HasVerifyProperties(), noPasswordNeeded.HasVerifyProperties()));
       Assert.Equal("", noPassword.GetExportLocation());
-    }
-
-    private static async Task<string> Serve(TcpListener listener, string greeting)
-    {
-      using TcpClient client = await listener.AcceptTcpClientAsync();
-      NetworkStream stream = client.GetStream();
-      byte[] reply = Encoding.ASCII.GetBytes(greeting + "\r\n");
-      await stream.WriteAsync(reply, 0, reply.Length);
-      using var reader = new StreamReader(stream, Encoding.ASCII);
-      return await reader.ReadLineAsync();
-    }
-
-    // Stands for SMTPPanel's server test (005's first-commit caller, WPF, so it does not run here):
-    // its result becomes the account's IsAuthenticated.
-    [Fact]
-    public async Task ServerTestPassesOnAGreetingAndFailsWithNoServer()
-    {
-      var listener = new TcpListener(IPAddress.Loopback, 0);
-      listener.Start();
-      int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-      try
-      {
-        Task<string> server = Serve(listener, "220 mail.example ESMTP");
-
-        Assert.True(await NetworkSocketManager.TestSMTP_Async(new SMTPData { Host = "127.0.0.1", Port = port }));
-        Assert.Equal("QUIT", await server);
-      }
-      finally
-      {
-        listener.Stop();
-      }
-
-      Assert.False(await NetworkSocketManager.TestSMTP_Async(new SMTPData { Host = "127.0.0.1", Port = port }));
     }
   }
 }

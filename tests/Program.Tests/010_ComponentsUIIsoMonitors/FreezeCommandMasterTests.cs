@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using Components.UI.IsoMonitors;
-using FrameWork.Communication3.CLR;
 using Xunit;
 
 namespace Program.Tests.ComponentsUIIsoMonitors
@@ -10,22 +8,6 @@ namespace Program.Tests.ComponentsUIIsoMonitors
     // the freeze state of every physical input to the output command server.
     public class FreezeCommandMasterTests
     {
-        private sealed class Mailbox : CommunicationsServerInterface
-        {
-            public readonly List<string> Messages = new List<string>();
-            private readonly Server m_server;
-
-            public Mailbox(string name)
-            {
-                m_server = new Server(name, this);
-            }
-
-            public override void ProcessXml(Xml p_msg)
-            {
-                Messages.Add(p_msg.GetDataString());
-            }
-        }
-
         private static string Inputs(params bool[] frozen)
         {
             string xml = "<switcher_update><inputs>";

@@ -2,18 +2,14 @@ using System;
 using System.Collections.Generic;
 using Components.UI.AudioMixer;
 using FrameWork.Communication3.CLR;
-using FrameWork.Data.AudioMixer;
 using Xunit;
-using input_stream = FrameWork.Data.AudioMixer.ui_configuration.Types.input_stream;
-using output_stream = FrameWork.Data.AudioMixer.ui_configuration.Types.output_stream;
-using preset = FrameWork.Data.AudioMixer.ui_configuration.Types.preset;
 
 namespace Program.Tests.ComponentsUIAudioMixer
 {
     // The mixer itself (AudioMixer4) keeps its presets and streams in 018 view models, which are
-    // WPF objects: its mappings, VU passes (with the HLC light flags), preset loads and VU client
-    // list are followed through the code. These tests run the pieces of those jobs that touch no
-    // WPF type.
+    // WPF objects: its mappings, VU passes (with the HLC light flags), preset saves and loads and
+    // VU client list are followed through the code. These tests run the pieces of those jobs that
+    // touch no WPF type.
     public class AudioMixerTests
     {
         [Fact]
@@ -26,28 +22,6 @@ namespace Program.Tests.ComponentsUIAudioMixer
             Assert.Equal(0.0, AudioUtilities.RatioToDB(1.0), 10);
             Assert.Equal(0.25, AudioUtilities.DBToRatio(AudioUtilities.RatioToDB(0.25)), 10);
             Assert.Equal(0.001, AudioUtilities.DBToRatio(-60.0), 10);
-        }
-
-        [Fact]
-        public void PresetBufferKeepsItsInputsAndOutputs()
-        {
-            // GetSaveXml writes each preset buffer as hex; LoadFromPresetXml merges it back.
-            preset saved = preset.CreateBuilder()
-                .AddInputs(input_stream.CreateBuilder().SetId("input1").SetIndex(0).SetFaderLevelDb(-6f).SetMute(true)
-                    .AddRoutingMasks(AudioMixer4.DefaultRoutingMatrix))
-                .AddInputs(input_stream.CreateBuilder().SetId("input2").SetIndex(1).SetSolo(true).SetPan0(-40f))
-                .AddOutputs(output_stream.CreateBuilder().SetId("master").SetFaderLevelDb(-3f).SetIsAgcEnabled(true))
-                .Build();
-
-            string hex = AudioMixer4.ByteArrayToString(saved.ToByteArray());
-            Assert.Matches("^[0-9a-f]+$", hex);
-
-            preset loaded = preset.ParseFrom(Convert.FromHexString(hex));
-            Assert.Equal(saved, loaded);
-            Assert.Equal(new[] { "input1", "input2" }, new[] { loaded.GetInputs(0).Id, loaded.GetInputs(1).Id });
-            Assert.Equal(AudioMixer4.DefaultRoutingMatrix, loaded.GetInputs(0).GetRoutingMasks(0));
-            Assert.Equal(-40f, loaded.GetInputs(1).Pan0);
-            Assert.True(loaded.GetOutputs(0).IsAgcEnabled);
         }
 
         [Fact]

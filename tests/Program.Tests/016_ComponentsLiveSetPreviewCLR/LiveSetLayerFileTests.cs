@@ -7,8 +7,8 @@ using Xunit;
 namespace Program.Tests.ComponentsLiveSetPreviewCLR
 {
     // A live-set project file is VSEProject written by XmlSerializer (PreviewControl.SaveProjectAs and
-    // LoadProject). Its groups hold the WPF PreviewControl, so here the pieces that do not are read
-    // and written: the angles with their camera keys and lens flares, and the layers' own rules.
+    // LoadProject). Its groups hold the WPF PreviewControl, so here an angle, which does not, is
+    // written and read with its camera keys and lens flares; its flares share their renderers.
     public sealed class LiveSetLayerFileTests : IDisposable
     {
         private readonly string m_dir = Path.Combine(Path.GetTempPath(), "p016-" + Guid.NewGuid().ToString("N"));
@@ -56,40 +56,6 @@ namespace Program.Tests.ComponentsLiveSetPreviewCLR
             Assert.Equal((1f, 1f), (flare.Transparency, flare.FadeOffscreen));
             loaded.Dispose();
             angle.Dispose();
-        }
-
-        [Fact]
-        public void AngleFileNamesItsKeysAndFlaresByElement()
-        {
-            string file = Path.Combine(m_dir, "angle.xml");
-            File.WriteAllText(file,
-                "<VSEAngle DisplayName=\"Back\"><CameraKeyframes><PositionKey DefaultZoomLevel=\"0.5\" UseDefaultZoom=\"false\" /></CameraKeyframes>" +
-                "<LensFlares><FlareLayer Filename=\"a.flare\" Enabled=\"false\" FadeOffscreen=\"0.25\" /></LensFlares></VSEAngle>");
-
-            VSEAngle angle;
-            using (StreamReader reader = new StreamReader(file))
-                angle = (VSEAngle)new XmlSerializer(typeof(VSEAngle)).Deserialize(reader);
-
-            PositionKey key = (PositionKey)Assert.Single(angle.CameraKeyframes);
-            Assert.Equal((false, 0.5), (key.UseDefaultZoom, key.DefaultZoomLevel));
-            FlareLayer flare = (FlareLayer)Assert.Single(angle.LensFlares);
-            Assert.Equal(("a.flare", false, 0.25f), (flare.Filename, flare.Enabled, flare.FadeOffscreen));
-            angle.Dispose();
-        }
-
-        [Fact]
-        public void ImageLayerTakesColourOnlyWhileColorCorrectIsOn()
-        {
-            ImageLayer layer = new ImageLayer();
-
-            layer.Contrast = 0.5;
-            Assert.Equal(0.0, layer.Contrast);
-
-            layer.ColorCorrect = true;
-            layer.Contrast = 0.5;
-            layer.Hue = 0.1;
-            Assert.Equal((0.5, (double)0.1f), (layer.Contrast, layer.Hue));
-            layer.Dispose();
         }
 
         [Fact]

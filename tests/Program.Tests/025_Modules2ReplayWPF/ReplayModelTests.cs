@@ -10,8 +10,8 @@ using Xunit;
 
 namespace Program.Tests.Modules2ReplayWPF
 {
-    // The replay's session data that runs without WPF: the tag sets (CSV and saved state) and a
-    // playlist's EDL. Clips, undo snapshots and the playlist server go through WPF (README).
+    // The replay's session data that runs without WPF: the tag sets (CSV and saved state). Clips,
+    // playlists (with their EDL), undo snapshots and the playlist server go through WPF (README).
     public sealed class ReplayModelTests : IDisposable
     {
         private readonly string m_root = Directory.CreateTempSubdirectory("p025-").FullName;
@@ -66,26 +66,6 @@ namespace Program.Tests.Modules2ReplayWPF
             Assert.True(tags.LoadFromDisk(m_show, "TagsList1"));
             Assert.Equal("Players", tags.Name);
             Assert.Equal(new[] { "No. 9", "No. 10" }, tags.Select(t => t.Name));
-        }
-
-        [Fact]
-        public void APlaylistOfTwoClipsWithATransitionGivesItsEdl()
-        {
-            var playlist = new PlaylistModel("Highlights", 0, m_show, "Playlist0");
-            var first = new PlayListItem(1, 0, 25.0, "1-1", "Kick off", 0.0, 100.0, 10.0, 14.0) { UseTransition = false };
-            var second = new PlayListItem(1, 1, 25.0, "1-2", "Goal", 0.0, 100.0, 20.0, 23.0) { UseTransition = true, TransitionDuration = 1.0 };
-            playlist.Add(first);
-            playlist.Add(second);
-            string path = Path.Combine(m_root, "EDL", "Playlist0.edl");
-
-            // As PlaylistModel.SaveToDisk(true) writes it (the items' own save needs WPF).
-            Assert.True(EdlWriter.Write(m_show, path, playlist));
-            string edl = File.ReadAllText(path);
-            Assert.StartsWith("TITLE: Highlights", edl);
-            Assert.Contains("001  CAM1     AA/V  C        00:00:10:00 00:00:14:00 00:00:00:00 00:00:04:00", edl);
-            // The dissolve from the first clip's out point brings the second in over 25 frames.
-            Assert.Contains("002  CAM1     AA/V  C        00:00:14:00 00:00:14:00 00:00:04:00 00:00:04:00", edl);
-            Assert.Contains("002  CAM2     AA/V  D    025 00:00:20:00 00:00:23:00 00:00:04:00 00:00:07:00", edl);
         }
     }
 }

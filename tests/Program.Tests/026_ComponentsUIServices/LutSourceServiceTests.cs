@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using Components.UI.Services.Interfaces.Services.InputService;
 using Components.UI.Services.Services;
 using Xunit;
@@ -11,25 +10,6 @@ namespace Program.Tests.ComponentsUIServices
     // pushes the source to the subscribers.
     public class LutSourceServiceTests
     {
-        private sealed class Lut : ILut
-        {
-            private Guid m_id;
-
-            public event PropertyChangedEventHandler PropertyChanged;
-
-            public Guid Id
-            {
-                get => m_id;
-                set { m_id = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Id))); }
-            }
-
-            public string Name { get; set; }
-            public string IdStr { get; set; }
-            public string FilePath { get; set; }
-
-            public void RaiseNameChanged() => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Name)));
-        }
-
         private sealed class Source : ILutSource
         {
             public ILut Lut { get; set; }

@@ -1,5 +1,3 @@
-using System;
-using System.ComponentModel;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Services.Interfaces.Services.InputService;
 using Components.UI.Services.Services;
@@ -12,15 +10,6 @@ namespace Program.Tests.ComponentsUIServices
     // monitor procamp panel shows) resolves it and reads and writes the display sources' LUTs.
     public class ServiceResolverTests
     {
-        private sealed class Lut : ILut
-        {
-            public event PropertyChangedEventHandler PropertyChanged;
-            public Guid Id => Guid.Empty;
-            public string Name { get; set; }
-            public string IdStr { get; set; }
-            public string FilePath { get; set; }
-        }
-
         // As 018's DisplaySettings, which registers itself as a display source (a WPF object).
         private sealed class Display : ILutSource
         {

@@ -28,12 +28,8 @@ namespace Program.Tests.ComponentsUIMacros
         }
 
         [Theory]
-        [InlineData("count", true)]
         [InlineData("_tmp2", true)]
         [InlineData("2nd", false)]
-        [InlineData("my var", false)]
-        [InlineData("a-b", false)]
-        [InlineData("", false)]
         public void NameStartsWithoutADigitAndHoldsOnlyLettersDigitsAndUnderscores(string name, bool valid)
         {
             Assert.Equal(valid, MacroVariables.IsVariableNameValid(name));

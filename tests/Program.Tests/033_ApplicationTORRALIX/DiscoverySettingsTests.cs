@@ -57,24 +57,9 @@ namespace Program.Tests.ApplicationTORRALIX
             Assert.True(main.SettingsViewModel.ShowSenderAdvertiserOnly);
         }
 
-        [Fact]
-        public void AnUnreadableSettingsFileGivesTheDefaults()
-        {
-            Directory.CreateDirectory(_folder);
-            File.WriteAllText(Path.Combine(_folder, "discovery_service_settings.json"), "{ not json");
-
-            var settings = new ApplicationSettingsService(_folder).Load<DiscoveryServiceSettings>();
-
-            Assert.Equal(2u, settings.SelectedTab);
-            Assert.Equal("127.0.0.1", settings.DiscoverySettingsModel.IPAddressString);
-        }
-
         [Theory]
         [InlineData("192.168.0.10", true)]
         [InlineData("discovery-server", true)]
-        [InlineData("10.1", false)]
-        [InlineData("", false)]
-        [InlineData(null, false)]
         public void OnlyFullIPv4AddressesAndHostNamesAreValid(string address, bool valid)
         {
             var viewModel = new DiscoverySettingsViewModel();

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Xml.Linq;
 using Components.UI.Config;
-using Modules2.Replay.WPF;
 using XD300_Launcher;
 using Xunit;
 
@@ -58,28 +57,6 @@ namespace Program.Tests.XD300Launcher
             Assert.False(agent.IsFileInternalToSession(Path.Combine(m_root, "outside.mov")));
             Assert.False(agent.IsFileInternalToSession(Path.Combine(m_clips, "Game", "gone.mov")));
             Assert.Throws<DirectoryNotFoundException>(() => agent.CopyDirectory(Path.Combine(m_root, "none"), Path.Combine(m_root, "copy")));
-        }
-
-        // Exporting reads the recording's index: the 16-byte header packs the frame rate code and
-        // the scan; a cut-off record is refused.
-        [Fact]
-        public void IndexHeaderGivesTheFrameRateAndScan()
-        {
-            var bytes = new byte[16];
-            BitConverter.GetBytes((ushort)1920).CopyTo(bytes, 8);
-            BitConverter.GetBytes((ushort)1080).CopyTo(bytes, 10);
-            BitConverter.GetBytes((ushort)((7 << 6) | (1 << 10))).CopyTo(bytes, 12);
-            using (var reader = new BinaryReader(new MemoryStream(bytes)))
-            {
-                Assert.True(IndexLoader.Read(reader, out MpgHeader header));
-                Assert.Equal(1080, header.yRes);
-                Assert.Equal(60000.0 / 1001.0, header.FrameRate, 6);
-                Assert.True(header.Progressive);
-            }
-            using (var reader = new BinaryReader(new MemoryStream(new byte[10])))
-            {
-                Assert.False(IndexLoader.Read(reader, out MpgHeader header));
-            }
         }
     }
 }

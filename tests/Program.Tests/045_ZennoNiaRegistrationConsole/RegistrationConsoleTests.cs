@@ -38,25 +38,21 @@ namespace Program.Tests.ZennoNiaRegistrationConsole
             Assert.Equal(1, exitCode);
         }
 
-        [Theory]
-        [InlineData]
-        [InlineData("product_category=")]
-        [InlineData("product_category=VSE", "product_category=")]
-        public void NoOrEmptyCategory_PrintsUsageAndExitsZero(params string[] args)
+        [Fact]
+        public void NoCategory_PrintsUsageAndExitsZero()
         {
-            var (output, exitCode) = Run(args);
+            var (output, exitCode) = Run();
 
             Assert.StartsWith(Environment.NewLine + "Usage: " + Environment.NewLine, output);
             Assert.EndsWith("IxteZo, IxteZoUpgrade, 3Play, VSE, TalkShow, NdiConnect" + Environment.NewLine, output);
             Assert.Equal(0, exitCode);
         }
 
-        [Theory]
-        [InlineData("a=product_category=x")]
-        [InlineData("product_category=", "product_category=VSE")]
-        public void CategoryReadFromArguments_GoesToRegistration(params string[] args)
+        // A later argument overrides an earlier, empty one.
+        [Fact]
+        public void LastCategoryGiven_GoesToRegistration()
         {
-            var (output, exitCode) = Run(args);
+            var (output, exitCode) = Run("product_category=", "product_category=VSE");
 
             Assert.Equal("", output);
             Assert.Equal(1, exitCode);

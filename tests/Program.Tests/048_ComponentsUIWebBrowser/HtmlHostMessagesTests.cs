@@ -1,6 +1,4 @@
-using System.Collections.Generic;
 using BrowserUtilities = Components.UI.WebBrowser.Utilities;
-using FrameWork.Communication3.CLR;
 using Xunit;
 
 namespace Program.Tests.ComponentsUIWebBrowser
@@ -9,22 +7,6 @@ namespace Program.Tests.ComponentsUIWebBrowser
     // starts and stops host processes ("filewatcher:command").
     public class HtmlHostMessagesTests
     {
-        private sealed class Mailbox : CommunicationsServerInterface
-        {
-            public readonly List<string> Messages = new List<string>();
-            private readonly Server m_server;
-
-            public Mailbox(string name)
-            {
-                m_server = new Server(name, this);
-            }
-
-            public override void ProcessXml(Xml p_msg)
-            {
-                Messages.Add(p_msg.GetDataString());
-            }
-        }
-
         [Fact]
         public void HostProcessesAreStartedAndStoppedThroughTheFileWatcher()
         {

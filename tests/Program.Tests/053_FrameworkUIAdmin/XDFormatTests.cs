@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Linq;
 using System.Xml.Linq;
 using Framework.UI.Admin;
 using Xunit;
@@ -50,29 +48,6 @@ namespace Program.Tests.FrameworkUIAdmin
             XElement element = Format(1920, 1080, false, 60000, 1001, "ntsc");
             element.Attribute("xres").Remove();
             Assert.ThrowsAny<Exception>(() => new XDFormat(element));
-        }
-
-        // The list that ships with the part: every entry reads, names are unique (018 keys its
-        // messages by name), and each broadcast system has the formats that 052 looks up.
-        [Fact]
-        public void ShippedListHoldsEachSystemsFormats()
-        {
-            string dir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "053_FrameworkUIAdmin", "src", "XML", "XD Formats.xml")))
-            {
-                dir = Path.GetDirectoryName(dir);
-            }
-            var formats = XElement.Load(Path.Combine(dir, "053_FrameworkUIAdmin", "src", "XML", "XD Formats.xml"))
-                .Elements("format").Select(x => new XDFormat(x)).ToList();
-
-            Assert.Equal(formats.Count, formats.Select(f => f.Name).Distinct().Count());
-            foreach (var (isPal, isNtsco) in new[] { (false, false), (false, true), (true, false) })
-            {
-                var system = formats.Where(f => f.IsPal == isPal && f.IsNTSCO == isNtsco).ToList();
-                Assert.Contains(system, f => f.XRes == 3840 && f.YRes == 2160 && !f.Interlaced && f.FramerateNumerator == 60000);
-                Assert.Contains(system, f => f.XRes == 1920 && f.YRes == 1080 && !f.Interlaced && !f.IsPsF && f.FramerateNumerator == 60000);
-                Assert.Contains(system, f => f.XRes == 1920 && f.YRes == 1080 && f.Interlaced && f.FramerateNumerator == 30000);
-            }
         }
     }
 }

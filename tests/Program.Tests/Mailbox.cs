@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using FrameWork.Communication3.CLR;
+
+namespace Program.Tests
+{
+    // A command server under the given name that keeps the data of every message sent to it.
+    internal sealed class Mailbox : CommunicationsServerInterface
+    {
+        public readonly List<string> Messages = new List<string>();
+        private readonly Server m_server;
+
+        public Mailbox(string name)
+        {
+            m_server = new Server(name, this);
+        }
+
+        public override void ProcessXml(Xml p_msg)
+        {
+            Messages.Add(p_msg.GetDataString());
+        }
+    }
+}
