@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Resources;
+using System.Reflection;
 using System.Xml.Linq;
 using Framework.UI.Admin;
 using Xunit;
@@ -118,6 +120,34 @@ namespace Program.Tests.FrameworkUIAdmin
 
             Assert.Equal(new[] { Path.Combine(m_driveA, "sessions", "Game") }, config.GetDiskSpanningPaths(m_sessions, "Game"));
             Assert.False(config.AreAllSpannedDisksMounted(m_sessions, "Game"));
+        }
+
+        // The replay launcher's start of a session: its product's entry of the shipped launcher
+        // script (a resource of Framework.UI.Admin, which it loads by pack URI) is saved as
+        // qkt44h.xml, and the product config writes the session's record paths into it.
+        [Fact]
+        public void TheShippedScriptBecomesTheSessionsLauncherConfiguration()
+        {
+            var config = new ThreePlay440Config();
+            Assembly assembly = typeof(ProductConfig).Assembly;
+            XElement shipped;
+            using (var resources = new ResourceReader(assembly.GetManifestResourceStream(assembly.GetName().Name + ".g.resources")))
+            {
+                shipped = XElement.Load((Stream)resources.Cast<System.Collections.DictionaryEntry>()
+                    .Single(e => (string)e.Key == config.LauncherScriptPath.ToLowerInvariant()).Value);
+            }
+            string qkt44h = Path.Combine(m_root, "qkt44h.xml");
+            new XElement("product", shipped.Elements("product").Single(p => (string)p.Attribute("name") == config.Name).Elements()).Save(qkt44h);
+            config.SetDriveRecordings(m_driveA, 1, 2);
+            config.SetDriveRecordings(m_driveB, 3, 4);
+
+            Assert.True(config.CreateNewSession(m_sessions, "Game"));
+            Assert.True(config.CustomizeLauncherScript(qkt44h, m_sessions, "Game"));
+
+            XElement launcher = XElement.Load(qkt44h);
+            Assert.Contains("Modules2.Replay.WPF.dll", launcher.Elements("module").Select(m => (string)m.Attribute("filename")));
+            Assert.Equal(new[] { Recording(m_driveA, 1), Recording(m_driveA, 2), Recording(m_driveB, 3), Recording(m_driveB, 4) },
+                launcher.Descendants("record_configs").Elements("settings").Select(s => (string)s.Attribute("path")));
         }
 
         [Fact]
