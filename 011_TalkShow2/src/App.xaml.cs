@@ -562,35 +562,35 @@ namespace TalkShow2
             {
                 m_ExtInputVideoSourceControllerList.Add
                     (new Components.UI.Ext.ExternalInputSourceController
-                        (this, i,"Video", Components.UI.Ext.ExternalInputSourceController.ExtInModelType.Video, true, false, false, null, false, false));
+                        (this, i,"Video", Components.UI.Ext.ExternalInputSourceController.ExtInModelType.ExtInModelType_Switcher, true, false, false, null, false, false));
             }
 
             for (int i = 0; i < GetNumTotalIOChannels(); ++i)
             {
                 m_ExtInputAudioSourceControllerList.Add
                     (new Components.UI.Ext.ExternalInputSourceController
-                        (this, i, "Audio", Components.UI.Ext.ExternalInputSourceController.ExtInModelType.Audio, true, false, false, null, false, false));
+                        (this, i, "Audio", Components.UI.Ext.ExternalInputSourceController.ExtInModelType.ExtInModelType_AudioVuMeters, true, false, false, null, false, false));
             }
 
             for( int i = 0; i < GetNumTotalIOChannels(); ++i )
             {
                 m_ExtOutputVideoSourceControllerList.Add
                     (new Components.UI.Ext.ExternalOutputSourceController
-                        (this, i, "Video", Components.UI.Ext.ExternalOutputSourceController.ExtOutModelType.Video, true, true, true, ""));
+                        (this, i, "Video", Components.UI.Ext.ExternalOutputSourceController.ExtOutModelType.ExtOutModelType_NDIOut, true, true, true, ""));
             }
 
             for( int i = 0; i < GetNumTotalIOChannels(); ++i )
             {
                 m_ExtOutputAudioSourceControllerList.Add
                     (new Components.UI.Ext.ExternalOutputSourceController
-                        (this, i, "Audio", Components.UI.Ext.ExternalOutputSourceController.ExtOutModelType.Audio, false, false, false, ""));
+                        (this, i, "Audio", Components.UI.Ext.ExternalOutputSourceController.ExtOutModelType.ExtOutModelType_AudioProgram, false, false, false, ""));
             }
 
             // The talkback controller uses channel 8, matching the talkback VU index. It is
             // created once.
             if( m_TalkbackAudioSourceController == null )
             {
-                m_TalkbackAudioSourceController = new Components.UI.Ext.ExternalInputSourceController(this, 8, "Audio", Components.UI.Ext.ExternalInputSourceController.ExtInModelType.Audio, false, true, false, null, false, false);
+                m_TalkbackAudioSourceController = new Components.UI.Ext.ExternalInputSourceController(this, 8, "Audio", Components.UI.Ext.ExternalInputSourceController.ExtInModelType.ExtInModelType_AudioVuMeters, false, true, false, null, false, false);
             }
         }
 

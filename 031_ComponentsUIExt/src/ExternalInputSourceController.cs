@@ -35,7 +35,10 @@ namespace Components.UI.Ext
             Input = Audio,
             // The names the replay (025) gives the same two kinds.
             ModelVideoInput = Video,
-            ModelAudioInput = Audio
+            ModelAudioInput = Audio,
+            // The names the talk show (011) gives them: a switcher input and a VU-metered audio input.
+            ExtInModelType_Switcher = Video,
+            ExtInModelType_AudioVuMeters = Audio
         }
 
         /// <summary>

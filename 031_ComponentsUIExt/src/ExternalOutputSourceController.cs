@@ -157,7 +157,10 @@ namespace Components.UI.Ext
             ModelVideoOut = Video,
             ModelAudioOut = Audio,
             // 022's name for Audio.
-            audio = Audio
+            audio = Audio,
+            // The names the talk show (011) gives them: an NDI output and the program audio.
+            ExtOutModelType_NDIOut = Video,
+            ExtOutModelType_AudioProgram = Audio
         }
 
         private ExtOutModelType m_ModelType;
