@@ -17,32 +17,19 @@ namespace Components.UI.Publishing
     {
         private static bool ms_templatesAdded;
 
-        protected ConfigurationDialogModel(Site site, Account account)
+        protected ConfigurationDialogModel(Account account)
         {
-            Site = site;
             Account = account;
             OkCommand = new AccountCommand(this);
             AddTemplates();
         }
-
-        /// <summary>
-        /// The site of the account; null for the default export account, which has none.
-        /// </summary>
-        public Site Site { get; }
 
         public Account Account { get; }
 
         /// <summary>
         /// Accepts the dialog (Ok), enabled while the account is complete.
         /// </summary>
-        public ICommand OkCommand { get; private set; }
-
-        public override object Clone()
-        {
-            var copy = (ConfigurationDialogModel)base.Clone();
-            copy.OkCommand = new AccountCommand(copy);
-            return copy;
-        }
+        public ICommand OkCommand { get; }
 
         /// <summary>
         /// Adds the dialogs' templates to the application's resources, once, so that the dialog
@@ -96,7 +83,7 @@ namespace Components.UI.Publishing
     /// </summary>
     public class SMTPConfigurationDialogModel : ConfigurationDialogModel
     {
-        public SMTPConfigurationDialogModel(Site site, Account account) : base(site, account)
+        public SMTPConfigurationDialogModel(Site site, Account account) : base(account)
         {
         }
     }
@@ -106,7 +93,7 @@ namespace Components.UI.Publishing
     /// </summary>
     public class FtpConfigurationDialogModel : ConfigurationDialogModel
     {
-        public FtpConfigurationDialogModel(Site site, Account account) : base(site, account)
+        public FtpConfigurationDialogModel(Site site, Account account) : base(account)
         {
         }
     }
@@ -117,7 +104,7 @@ namespace Components.UI.Publishing
     /// </summary>
     public class FilecopyConfigurationDialogModel : ConfigurationDialogModel
     {
-        public FilecopyConfigurationDialogModel(Site site, Account account) : base(site, account)
+        public FilecopyConfigurationDialogModel(Site site, Account account) : base(account)
         {
         }
     }
@@ -128,15 +115,8 @@ namespace Components.UI.Publishing
     /// </summary>
     public class PresetConfigurationDialogModel : ConfigurationDialogModel
     {
-        public PresetConfigurationDialogModel(Site site, Account account, bool isNewPreset = false) : base(site, account)
+        public PresetConfigurationDialogModel(Site site, Account account, bool isNewPreset = false) : base(account)
         {
-            IsNewPreset = isNewPreset;
         }
-
-        /// <summary>
-        /// The dialog configures an account that is being made (from the menu of new presets or as
-        /// a new copy), not one already saved.
-        /// </summary>
-        public bool IsNewPreset { get; }
     }
 }
