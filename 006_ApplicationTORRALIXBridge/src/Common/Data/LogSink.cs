@@ -9,7 +9,7 @@ namespace Application.TORRALIX.Bridge.Common.Data;
 /// to their logging and register <see cref="_Instance"/> as a service): each entry is published as
 /// one line "level category: message" to the subscribers of <see cref="Entries"/>.
 /// </summary>
-public sealed class LogSink : IDisposable
+public sealed class LogSink
 {
     private readonly Subject<string> m_entries = new();
 
@@ -20,11 +20,6 @@ public sealed class LogSink : IDisposable
     public void Write(LogLevel level, string category, string message)
     {
         m_entries.OnNext($"{level} {category}: {message}");
-    }
-
-    public void Dispose()
-    {
-        m_entries.Dispose();
     }
 }
 
