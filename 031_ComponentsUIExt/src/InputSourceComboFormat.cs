@@ -4,7 +4,7 @@ namespace Components.UI.Ext
     /// Sets which formats an input's source menu lists from the kind of source the input has
     /// selected: the external formats for an external source, the NDI formats for an NDI source,
     /// the media formats for a media source; a followed source takes the formats of the kind it
-    /// follows. The hosts (025, 051, 022) call it when a source is chosen.
+    /// follows. The replay (025) calls it when a source is chosen.
     /// </summary>
     public static class InputSourceComboFormat
     {

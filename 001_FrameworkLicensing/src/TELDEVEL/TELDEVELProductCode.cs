@@ -71,8 +71,8 @@ namespace Framework.Licensing.TELDEVEL
         [ContainerType(6001709, "2003")]
         VL_TELDEVEL_ID_3_IXTEZO_MINI_CODE = 0x0004BAF8,
         /// <summary>
-        /// The codes that the product configs name. Their values are this build's own (0x7E0000xx);
-        /// each takes the container pairings of its product family above.
+        /// The codes that the product configs name. Their values (0x7E0000xx) lie apart from the
+        /// codes above; each takes the container pairings of its product family above.
         /// </summary>
         [String("Vectar")]
         [ContainerType(6000203, "2002")]

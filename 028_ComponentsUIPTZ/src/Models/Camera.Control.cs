@@ -62,8 +62,7 @@ namespace Components.UI.PTZ.Models
         }
 
         /// <summary>
-        /// Auto focus on or off; off takes the current focus value. The flag only guards against
-        /// a repeated "off" (it is kept for the callers' form).
+        /// Auto focus on or off; off takes the current focus value. check_time changes nothing.
         /// </summary>
         public void SetAutoFocus(bool value, bool check_time = true)
         {

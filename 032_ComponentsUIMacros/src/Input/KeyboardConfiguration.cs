@@ -30,7 +30,7 @@ namespace Components.UI.Macros.Input
 
         public List<KeyMapping> ReservedKeys { get; } = new List<KeyMapping>();
 
-        /// <summary>The engine's input configuration, which the keyboard's input keys follow (022's TCHDCommand hands it in).</summary>
+        /// <summary>The engine's input configuration, as 022's TCHDCommand hands it in.</summary>
         public static XElement InputConfiguration { get; private set; }
 
         public static void SetInputConfiguration(XElement inputConfiguration)
