@@ -9,26 +9,16 @@ namespace Components.UI.VideoControls
     /// </summary>
     public class NetInput
     {
-        public NetInput(int listID)
+        /// <summary>The list of a switcher network input column (022's OnConfigProcessed): its column and 1-based index among the network inputs.</summary>
+        public NetInput(string responseName, string commandName, int columnIndex, int listID)
         {
-            ListID = listID;
-        }
-
-        /// <summary>The list of a switcher network input column (022's OnConfigProcessed): its names, column and 1-based index among the network inputs.</summary>
-        public NetInput(string responseName, string commandName, int columnIndex, int listID) : this(listID)
-        {
-            ResponseName = responseName;
-            CommandName = commandName;
             ColumnIndex = columnIndex;
+            ListID = listID;
         }
 
         public int ListID { get; }
 
-        public string ResponseName { get; }
-
-        public string CommandName { get; }
-
-        public int ColumnIndex { get; } = -1;
+        public int ColumnIndex { get; }
 
         public ObservableCollection<NetItem> Items { get; } = new ObservableCollection<NetItem>();
 
