@@ -1,35 +1,26 @@
-// The streaming plug-in's installed and available versions, as the Updater keeps them (022's daily stream update check).
+// The daily stream update check (022's top bar takes its result).
 namespace Components.UI.StreamUpdate
 {
     /// <summary>
-    /// The streaming plug-in's versions and where its update is fetched from.
+    /// The result of a stream update check, handed to the top bar; the versions it read stay in the
+    /// Updater.
     /// </summary>
     public class StreamUpdateConfig
     {
-        public int InstalledVersion { get; set; }
-        public int AvailableVersion { get; set; }
-        public string DownloadUrl { get; set; }
-        public bool UserSelectedInstall { get; set; }
     }
 
     public static class StreamUpdateHelper
     {
         /// <summary>
-        /// Reads the plug-in's versions again (the registry, then the version file when one is
-        /// named) and hands them back.
+        /// Reads the plug-in's versions again into the Updater (the registry, then the version file
+        /// when one is named).
         /// </summary>
         public static StreamUpdateConfig SetUpdateParams()
         {
             Updater updater = Updater.Instance;
             updater.GetCurrentValues();
             updater.GetVersionInfo();
-            return new StreamUpdateConfig
-            {
-                InstalledVersion = updater.InstalledVersion,
-                AvailableVersion = updater.AvailableVersion,
-                DownloadUrl = updater.DownloadUrl,
-                UserSelectedInstall = updater.UserSelectedInstall
-            };
+            return new StreamUpdateConfig();
         }
     }
 }
