@@ -26,6 +26,8 @@ using System.Windows.Controls;
 
 namespace ZalroZa
 {
+    using Utilities = Components.UI.WebBrowser.Utilities;
+
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
@@ -317,7 +319,7 @@ namespace ZalroZa
             {
                 // Stop the HTML host first, using the same slot index as the compose input, and
                 // only then remove the source models.
-                Components.UI.WebBrowser.Utilities.ShutdownHtmlHost(extIoVM.SwitcherIn + m_App.SwitcherInputSettings.PhysicalInputs.Count);
+                Utilities.ShutdownHtmlHost(extIoVM.SwitcherIn + m_App.SwitcherInputSettings.PhysicalInputs.Count);
 
                 List<ExternalSourceModel> sourceModels = extIoVM.ExtInputVM.ExtInSourceList.Where(src => src.URL != null &&
                     src is HtmlSourceModel &&
