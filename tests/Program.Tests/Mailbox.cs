@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Xml.Linq;
 using FrameWork.Communication3.CLR;
 
 namespace Program.Tests
@@ -13,6 +14,9 @@ namespace Program.Tests
         {
             m_server = new Server(name, this);
         }
+
+        // The messages read as XML.
+        public List<XElement> Received => Messages.ConvertAll(XElement.Parse);
 
         public override void ProcessXml(Xml p_msg)
         {

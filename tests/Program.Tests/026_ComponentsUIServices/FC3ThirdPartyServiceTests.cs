@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using Components.UI.Services.Services;
@@ -13,16 +12,6 @@ namespace Program.Tests.ComponentsUIServices
     {
         private const string Command = "UI|FC3ThirdParty|command";
 
-        private sealed class Client : CommunicationsServerInterface
-        {
-            public readonly List<XElement> Received = new List<XElement>();
-
-            public override void ProcessXml(Xml p_msg)
-            {
-                Received.Add(XElement.Parse(p_msg.GetDataString()));
-            }
-        }
-
         private static void SendCommand(string xml)
         {
             Assert.True(new Xml(xml).Send(Command));
@@ -32,8 +21,7 @@ namespace Program.Tests.ComponentsUIServices
         public void ClientGetsTheEventsItAddedOrChangedToUntilRemoved()
         {
             var service = new FC3ThirdPartyService();
-            var client = new Client();
-            new Server("fc3_tests_client", client);
+            var client = new Mailbox("fc3_tests_client");
 
             SendCommand("<add_client name='fc3_tests_client' events='Record_Start|capture_finish'/>");
             service.NotifyRecordStarted(2, @"C:\rec\v.mov", @"C:\rec\a.wav");
@@ -65,8 +53,7 @@ namespace Program.Tests.ComponentsUIServices
             SendCommand("<add_client name='fc3_tests_late' events='capture_finish'/>");
             service.NotifyCaptureFinished("first.png");
 
-            var client = new Client();
-            new Server("fc3_tests_late", client);
+            var client = new Mailbox("fc3_tests_late");
             service.NotifyCaptureFinished("second.png");
 
             Assert.Empty(client.Received);

@@ -78,7 +78,7 @@ namespace Program.Tests.Modules2ListMedia
             MakeFile(Path.Combine("clips", "notes.txt"));
             string still = MakeFile(Path.Combine("stills", "logo.png"));
             string audio = MakeFile(Path.Combine("audio", "anthem.wav"));
-            var http = new CatalogueReceiver();
+            var http = new Mailbox("HttpServer:command");
 
             // The launcher hands its configuration's <message> to the module. No drive holds this
             // sessions folder: the media catalogue is sent all the same.
@@ -110,7 +110,7 @@ namespace Program.Tests.Modules2ListMedia
                     new XAttribute("frame_rate", 25), new XAttribute("track", 3),
                     new XElement("setting", new XAttribute("alias", "Left")), new XElement("setting", new XAttribute("alias", "Right"))))
                 .Save(Path.Combine(sessions, "Game", "ClipList0.xml"));
-            var http = new CatalogueReceiver();
+            var http = new Mailbox("HttpServer:command");
             LaunchedModule module = Launch();
 
             module.Send(Config(("sessions", ConfigPath("3PLAY\\sessions"))).ToString());
@@ -134,22 +134,6 @@ namespace Program.Tests.Modules2ListMedia
             Assert.Equal(
                 new[] { ("2-1", Path.Combine(recordings, "Zennonia_ReplayX_Stream1_Track3.mov"), "Left"), ("2-2", Path.Combine(recordings, "Zennonia_ReplayX_Stream2_Track3.mov"), "Right") },
                 multi.Elements("clip").Select(c => ((string)c.Attribute("id"), (string)c.Attribute("path"), (string)c.Attribute("comment"))));
-        }
-
-        /// <summary>Receives what the module sends to "HttpServer:command".</summary>
-        private sealed class CatalogueReceiver : CommunicationsServerInterface
-        {
-            public readonly List<XElement> Received = new List<XElement>();
-
-            public CatalogueReceiver()
-            {
-                new Server("HttpServer:command", this);
-            }
-
-            public override void ProcessXml(Xml p_msg)
-            {
-                Received.Add(XElement.Parse(p_msg.GetDataString()));
-            }
         }
 
         /// <summary>The launcher started on its own thread with Modules2.ListMedia, under a command server name of its own, and the configuration's message if one is given.</summary>
