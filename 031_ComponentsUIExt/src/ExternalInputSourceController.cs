@@ -38,7 +38,12 @@ namespace Components.UI.Ext
             ModelAudioInput = Audio,
             // The names the talk show (011) gives them: a switcher input and a VU-metered audio input.
             ExtInModelType_Switcher = Video,
-            ExtInModelType_AudioVuMeters = Audio
+            ExtInModelType_AudioVuMeters = Audio,
+            // The names TeldeFen (043) and ZalroZa (058) give them.
+            e_Video = Video,
+            e_Audio = Audio,
+            eVideo = Video,
+            eAudio = Audio
         }
 
         /// <summary>

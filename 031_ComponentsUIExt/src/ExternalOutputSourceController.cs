@@ -160,7 +160,12 @@ namespace Components.UI.Ext
             audio = Audio,
             // The names the talk show (011) gives them: an NDI output and the program audio.
             ExtOutModelType_NDIOut = Video,
-            ExtOutModelType_AudioProgram = Audio
+            ExtOutModelType_AudioProgram = Audio,
+            // The names TeldeFen (043) and ZalroZa (058) give them.
+            e_Video = Video,
+            e_Audio = Audio,
+            eVideo = Video,
+            eAudio = Audio
         }
 
         private ExtOutModelType m_ModelType;

@@ -407,11 +407,11 @@ namespace TeldeFen
             {
                 if (i == m_no_inputs && HasPgmReturn)
                 {
-                    m_ExtInputVideoSourceControllerList.Add(new ExternalInputSourceController(this, m_no_inputs, "Video", ExternalInputSourceController.ExtInModelType.Video, true, false, true, null, false, false));
+                    m_ExtInputVideoSourceControllerList.Add(new ExternalInputSourceController(this, m_no_inputs, "Video", ExternalInputSourceController.ExtInModelType.e_Video, true, false, true, null, false, false));
                 }
                 else
                 {
-                    m_ExtInputVideoSourceControllerList.Add(new ExternalInputSourceController(this, i, "Video", ExternalInputSourceController.ExtInModelType.Video, true, false, false, null, false, SupportsHtmlSources));
+                    m_ExtInputVideoSourceControllerList.Add(new ExternalInputSourceController(this, i, "Video", ExternalInputSourceController.ExtInModelType.e_Video, true, false, false, null, false, SupportsHtmlSources));
                 }
             }
 
@@ -419,11 +419,11 @@ namespace TeldeFen
             {
                 if (i == m_no_inputs && HasPgmReturn)
                 {
-                    m_ExtInputAudioSourceControllerList.Add(new ExternalInputSourceController(this, i, "Audio", ExternalInputSourceController.ExtInModelType.Audio, true, false, true, null, false, false));
+                    m_ExtInputAudioSourceControllerList.Add(new ExternalInputSourceController(this, i, "Audio", ExternalInputSourceController.ExtInModelType.e_Audio, true, false, true, null, false, false));
                 }
                 else
                 {
-                    m_ExtInputAudioSourceControllerList.Add(new ExternalInputSourceController(this, i, "Audio", ExternalInputSourceController.ExtInModelType.Audio, true, false, false, null, false, false));
+                    m_ExtInputAudioSourceControllerList.Add(new ExternalInputSourceController(this, i, "Audio", ExternalInputSourceController.ExtInModelType.e_Audio, true, false, false, null, false, false));
                 }
             }
 
@@ -431,12 +431,12 @@ namespace TeldeFen
             // slot.
             for (int i = 0; i < m_no_inputs; i++)
             {
-                m_ExtOutputVideoSourceControllerList.Add(new ExternalOutputSourceController(this, i, "Video", ExternalOutputSourceController.ExtOutModelType.Video, true, true, true, ""));
+                m_ExtOutputVideoSourceControllerList.Add(new ExternalOutputSourceController(this, i, "Video", ExternalOutputSourceController.ExtOutModelType.e_Video, true, true, true, ""));
             }
 
             for (int i = 0; i < m_no_inputs; i++)
             {
-                m_ExtOutputAudioSourceControllerList.Add(new ExternalOutputSourceController(this, i, "Audio", ExternalOutputSourceController.ExtOutModelType.Audio, true, true, true, ""));
+                m_ExtOutputAudioSourceControllerList.Add(new ExternalOutputSourceController(this, i, "Audio", ExternalOutputSourceController.ExtOutModelType.e_Audio, true, true, true, ""));
             }
 
             m_ExternalOutputPhoneController = new ExternalOutputPhoneController(null);
@@ -445,7 +445,7 @@ namespace TeldeFen
             // switcher slot, so it does not share an index with any input.
             if (m_ExternalInputAudioTimecodeController == null)
             {
-                m_ExternalInputAudioTimecodeController = new ExternalInputSourceController(this, m_no_switcher_inputs, "Audio", ExternalInputSourceController.ExtInModelType.Audio, false, false, false, null, false, false);
+                m_ExternalInputAudioTimecodeController = new ExternalInputSourceController(this, m_no_switcher_inputs, "Audio", ExternalInputSourceController.ExtInModelType.e_Audio, false, false, false, null, false, false);
             }
         }
 

@@ -528,7 +528,7 @@ namespace ZalroZa
                     m_ExtInputVideoSourceControllerList.Add(new ExternalInputSourceController(this,
                                                                                               i,
                                                                                               "Video",
-                                                                                              ExternalInputSourceController.ExtInModelType.Video,
+                                                                                              ExternalInputSourceController.ExtInModelType.eVideo,
                                                                                               true,
                                                                                               false,
                                                                                               false,
@@ -545,7 +545,7 @@ namespace ZalroZa
                     m_ExtInputAudioSourceControllerList.Add(new ExternalInputSourceController(this,
                                                                                               i,
                                                                                               "Audio",
-                                                                                              ExternalInputSourceController.ExtInModelType.Audio,
+                                                                                              ExternalInputSourceController.ExtInModelType.eAudio,
                                                                                               true,
                                                                                               false,
                                                                                               false,
@@ -563,7 +563,7 @@ namespace ZalroZa
                     m_ExtOutputVideoSourceControllerList.Add(new ExternalOutputSourceController(this,
                                                                                                 i,
                                                                                                 "Video",
-                                                                                                ExternalOutputSourceController.ExtOutModelType.Video,
+                                                                                                ExternalOutputSourceController.ExtOutModelType.eVideo,
                                                                                                 true,
                                                                                                 true,
                                                                                                 true,
@@ -578,7 +578,7 @@ namespace ZalroZa
                     m_ExtOutputAudioSourceControllerList.Add(new ExternalOutputSourceController(this,
                                                                                                 i,
                                                                                                 "Audio",
-                                                                                                ExternalOutputSourceController.ExtOutModelType.Audio,
+                                                                                                ExternalOutputSourceController.ExtOutModelType.eAudio,
                                                                                                 true,
                                                                                                 true,
                                                                                                 true,
@@ -595,7 +595,7 @@ namespace ZalroZa
             {
                 // The timecode audio source uses index m_no_switcher_inputs, which is one past the
                 // last switcher input.
-                m_ExternalInputAudioTimecodeController = new ExternalInputSourceController(this, m_no_switcher_inputs, "Audio", ExternalInputSourceController.ExtInModelType.Audio, false, false, false, null, false, false);
+                m_ExternalInputAudioTimecodeController = new ExternalInputSourceController(this, m_no_switcher_inputs, "Audio", ExternalInputSourceController.ExtInModelType.eAudio, false, false, false, null, false, false);
             }
         }
 
