@@ -244,17 +244,7 @@ namespace Components.UI.Config.Config2
                 });
             }
 
-            Directory.CreateDirectory(folder);
-            new XElement("show",
-                new XAttribute("name", show.Name),
-                new XAttribute("guid", show.GUID),
-                new XAttribute("thumbnail_drive", show.m_dedicatedThumbnailDrive),
-                show.m_drives.Select(d => new XElement("drive",
-                    new XAttribute("name", d.Name),
-                    new XAttribute("cam_a", d.CamA),
-                    new XAttribute("cam_b", d.CamB),
-                    new XAttribute("primary", d.Primary),
-                    new XAttribute("path", d.SessionPath)))).Save(file);
+            show.SaveShowFile();
 
             // The session's folder is made on every recording drive that is there now.
             show.ValidateDrives();
