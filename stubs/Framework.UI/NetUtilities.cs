@@ -55,15 +55,7 @@ namespace Framework.UI
         /// </summary>
         public static void InvokeIfNecessary(Action action)
         {
-            Dispatcher dispatcher = Application.Current?.Dispatcher;
-            if (dispatcher == null || dispatcher.CheckAccess())
-            {
-                action();
-            }
-            else
-            {
-                dispatcher.Invoke(action);
-            }
+            InvokeIfNecessary(action, DispatcherPriority.Send);
         }
 
         /// <summary>

@@ -61,7 +61,7 @@ namespace Framework.UI.Graphics
         /// </summary>
         public int AspectRatioX
         {
-            get { return Width / Divisor(); }
+            get { return MathUtilities.Simplify(System.Tuple.Create(Width, Height)).Item1; }
         }
 
         /// <summary>
@@ -69,19 +69,7 @@ namespace Framework.UI.Graphics
         /// </summary>
         public int AspectRatioY
         {
-            get { return Height / Divisor(); }
-        }
-
-        private int Divisor()
-        {
-            int a = System.Math.Abs(Width), b = System.Math.Abs(Height);
-            while (b != 0)
-            {
-                int t = a % b;
-                a = b;
-                b = t;
-            }
-            return a == 0 ? 1 : a;
+            get { return MathUtilities.Simplify(System.Tuple.Create(Width, Height)).Item2; }
         }
     }
 }
