@@ -12,11 +12,10 @@ namespace Framework.Publishing
     /// Asks the plug-in at <paramref name="appPath"/> to forget the token kept under
     /// <paramref name="tokenName"/> (an account's id, or its user name), and, for a site that
     /// signs in through a web page, the browser's sign-in too when <paramref name="fromBrowser"/>.
-    /// With no plug-in here, nothing is deleted: false.
+    /// With no plug-in here, nothing is deleted.
     /// </summary>
-    public bool DeleteToken(string appPath, string tokenName, bool fromBrowser = false)
+    public void DeleteToken(string appPath, string tokenName, bool fromBrowser = false)
     {
-      return false;
     }
   }
 }
