@@ -276,7 +276,7 @@ namespace Components.UI.Config
             V2D = Other,
             SDF = Other,
             GIF = Still,
-            // This build's browser has no quick-launch flag: masking it out leaves a kind as it is.
+            // The browser has no quick-launch flag: masking it out leaves a kind as it is.
             QuickLaunch = None,
             // Its folders of their own: the recordings' folder (whose path, without its drive,
             // each recording drive shares), the compositions, the sport transition effects and

@@ -61,7 +61,7 @@ namespace Components.UI.Config
 
         /// <summary>
         /// Which media players and graphics buffers the host's switcher has (022 sets it once its
-        /// columns are known), so messages about absent ones can be told apart.
+        /// columns are known).
         /// </summary>
         public NotificationSystemConfig NotificationSystemConfig { get; set; }
 

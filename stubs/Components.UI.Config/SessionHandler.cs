@@ -60,10 +60,6 @@ namespace Components.UI.Config
         }
 
         /// <summary>
-        /// Loads the session named by the application from the sessions folder; a session that has
-        /// no file yet starts empty.
-        /// </summary>
-        /// <summary>
         /// How the session's file was found by InitSessionHandler (flags).
         /// </summary>
         [Flags]
@@ -80,6 +76,10 @@ namespace Components.UI.Config
 
         public static SessionFileInfoState SessionFileInfo { get; private set; }
 
+        /// <summary>
+        /// Loads the session named by the application from the sessions folder; a session that has
+        /// no file yet starts empty.
+        /// </summary>
         public void InitSessionHandler(string sessionsPath)
         {
             InitSessionHandler(sessionsPath, SuppressSaving);
