@@ -37,11 +37,6 @@ namespace Modules2.Replay.WPF
             get { return m_Base; }
         }
 
-        public int Number
-        {
-            get { return m_Number; }
-        }
-
         /// <summary>
         /// The numbered name without extension. Setting a name that ends in "_number" takes that
         /// number; any other name starts at the first free number.

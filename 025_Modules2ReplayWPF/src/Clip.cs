@@ -553,7 +553,7 @@ namespace Modules2.Replay.WPF
                         RealTimecode = (string)x.Attribute("time"),
                     };
 
-                    if (System.Extensions.HasAttribute(x, "angle"))
+                    if (x.HasAttribute("angle"))
                         keyframe.Angle = (int?)x.Attribute("angle");
 
                     KeyframeCollection.AddKeyframe(aClip, keyframe);
@@ -631,7 +631,7 @@ namespace Modules2.Replay.WPF
                         RealTimecode = (string)x.Attribute("time"),
                     };
 
-                    if (System.Extensions.HasAttribute(x, "angle"))
+                    if (x.HasAttribute("angle"))
                         keyframe.Angle = (int?)x.Attribute("angle");
 
                     KeyframeCollection.AddKeyframe(aClip, keyframe);

@@ -1,4 +1,4 @@
-﻿using Framework.UI;
+using Framework.UI;
 using Framework.UI.Admin;
 using Components.UI.Ext;
 using Components.UI.FileBrowsers;

@@ -89,8 +89,8 @@ namespace Modules2.Replay.WPF
         MenuItem m_DisplayColorSettingMenu;
         ComboBox m_VgaResolutionCombo;
         VGAScreen m_CaseScreen;
-        // Decompiled fields of elements that MainWindow.xaml leaves out, since no code uses them
-        // (the XAML generates the fields of the elements the code names).
+        // Fields of elements that MainWindow.xaml does not hold, since no code uses them (the XAML
+        // generates the fields of the elements the code names).
 #if DECOMPILED_XAML_CONNECT
         internal System.Windows.Media.Animation.BeginStoryboard Close_Btn_Load_BeginStoryboard;
         internal System.Windows.Media.Animation.BeginStoryboard EjectEnter_BeginStoryboard;

@@ -37,16 +37,7 @@ namespace Modules2.Replay.WPF
                     return;
                 m_Path = value ?? string.Empty;
                 OnPropertyChanged("Path");
-                OnPropertyChanged("Name");
             }
-        }
-
-        /// <summary>
-        /// The file name without folder and extension, as the music menus show it.
-        /// </summary>
-        public string Name
-        {
-            get { return System.IO.Path.GetFileNameWithoutExtension(m_Path); }
         }
 
         /// <summary>

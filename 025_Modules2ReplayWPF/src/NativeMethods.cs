@@ -58,10 +58,7 @@ namespace Modules2.Replay.WPF
         [Flags]
         public enum TWF
         {
-            MOVE = 0x0001,
             TOUCHDOWN = 0x0002,
-            UP = 0x0004,
-            INRANGE = 0x0008,
             PRIMARY = 0x0010,
         }
 

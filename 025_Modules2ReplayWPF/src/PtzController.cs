@@ -759,7 +759,7 @@ namespace Modules2.Replay.WPF
 
         public void ReceiveXml(XElement xml)
         {
-            if (System.Extensions.HasAttribute(xml, "device_name"))
+            if (xml.HasAttribute("device_name"))
             {
                 string deviceName = xml.Attribute("device_name").Value;
                 Components.UI.Config.NotificationSystem.Instance.AddMessage(deviceName + " connected.");

@@ -34,8 +34,7 @@ namespace Modules2.Replay.WPF
     }
 
     /// <summary>
-    /// Raised by MainController once the preview output was pushed to program: the outputs swapped
-    /// and whether it was an auto transition.
+    /// Raised by MainController once the preview output was pushed to program: the outputs swapped.
     /// </summary>
     public class PushToProgramDoneEventArgs : EventArgs
     {
@@ -43,14 +42,11 @@ namespace Modules2.Replay.WPF
         {
             FromOutputIndex = fromOutputIndex;
             ToOutputIndex = toOutputIndex;
-            Auto = auto;
         }
 
         public int FromOutputIndex { get; private set; }
 
         public int ToOutputIndex { get; private set; }
-
-        public bool Auto { get; private set; }
     }
 
     /// <summary>

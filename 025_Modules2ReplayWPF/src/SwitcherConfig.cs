@@ -23,7 +23,6 @@ namespace Modules2.Replay.WPF
         /// </summary>
         public const int MaxPlaybackAngles = 8;
 
-        private readonly MainController m_Controller;
         private readonly MainModel m_Model;
         private PreviewWindowHandler m_PreviewHandler;
         private string m_PrimaryFXPath = string.Empty;
@@ -31,7 +30,6 @@ namespace Modules2.Replay.WPF
 
         public SwitcherConfig(MainController controller, MainModel model)
         {
-            m_Controller = controller;
             m_Model = model;
             ThumbsPreviewFeature = FrameWork.Versions.CLR.Access.Setting("/features/thumbs_preview").Equals("true", StringComparison.OrdinalIgnoreCase);
         }
