@@ -622,7 +622,7 @@ namespace Modules2.Replay.WPF
                 var currentMainWindow = Application.Current.MainWindow;
 
                 m_globalVariablesConfiguration = new GlobalVariablesConfiguration();
-                Framework.UI.DisplayUtilities.OpenWindowOnPrimaryMonitor(m_globalVariablesConfiguration, currentMainWindow);
+                m_globalVariablesConfiguration.OpenWindowOnPrimaryMonitor(currentMainWindow);
                 m_globalVariablesConfiguration.FixOwner();
             }
             else

@@ -936,11 +936,11 @@ namespace LorraVel
             // or null; in every other case it is shown.
             if ((System.Windows.Forms.Screen.FromRectangle(new System.Drawing.Rectangle((int)this.Left, (int)this.Top, (int)this.Width, (int)this.Height)).Primary) && ((hide ?? true) == true))
             {
-                global::API.Taskbar.Hide();
+                Framework.UI.WindowManager.Taskbar.Hide();
             }
             else
             {
-                global::API.Taskbar.Show();
+                Framework.UI.WindowManager.Taskbar.Show();
             }
         }
 

@@ -29,6 +29,16 @@ namespace Framework.UI
 
         public static event EventHandler<IntPtr> ActiveWindowChanged;
 
+        /// <summary>
+        /// The Windows taskbar, hidden and shown as API.Taskbar does.
+        /// </summary>
+        public static class Taskbar
+        {
+            public static void Hide() => global::API.Taskbar.Hide();
+
+            public static void Show() => global::API.Taskbar.Show();
+        }
+
         public static readonly IntPtr HWND_TOPMOST = new IntPtr(-1);
 
         // user32's values for the window calls below (011 places its companion programs' windows).
