@@ -28,28 +28,6 @@ namespace Framework.UI.Video
 
 		public HotSpot(RootViewModel owner, ViewModel parent) : base(owner, parent) { }
 
-		/// <summary>The macro of the on event: its id, or "[none]" (which clears it).</summary>
-		public string SelectedOnEvent
-		{
-			get { return m_OnEventTrigger.ID == Guid.Empty ? "[none]" : m_OnEventTrigger.ID.ToString(); }
-			set
-			{
-				m_OnEventTrigger.ID = string.IsNullOrEmpty(value) || string.Compare(value, "[none]", true) == 0 ? Guid.Empty : new Guid(value);
-				NotifyPropertyChanged(nameof(SelectedOnEvent));
-			}
-		}
-
-		/// <summary>The macro of the off event: its id, or "[none]" (which clears it).</summary>
-		public string SelectedOffEvent
-		{
-			get { return m_OffEventTrigger.ID == Guid.Empty ? "[none]" : m_OffEventTrigger.ID.ToString(); }
-			set
-			{
-				m_OffEventTrigger.ID = string.IsNullOrEmpty(value) || string.Compare(value, "[none]", true) == 0 ? Guid.Empty : new Guid(value);
-				NotifyPropertyChanged(nameof(SelectedOffEvent));
-			}
-		}
-
 		/// <summary>Runs the on event's macro; false when none ran.</summary>
 		public bool TriggerOnEvent()
 		{
