@@ -189,7 +189,7 @@ namespace Modules.UI
                         switch (prevControl.VideoSource.WindowSettings.SupportsAudioSlider)
                         {
                             case Framework.UI.Video.Switcher.DisplaySettings.WindowSettings.AudioSliderType.VideoInput:
-                                m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs[prevControl.VideoSource.AudioRowNum].FaderLevelDb = (float)prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
+                                m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs[prevControl.VideoSource.AudioRowNum].FaderLevelDb = prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
                                 break;
                             case Framework.UI.Video.Switcher.DisplaySettings.WindowSettings.AudioSliderType.DestinationOrBus:
                                 // When the preset has no outputs but does have inputs, the master
@@ -200,7 +200,7 @@ namespace Modules.UI
                                     var foundInput = m_AudioMixer.AudioMixerConfig.ActivePreset.MasterContainer;
                                     if (foundInput != null)
                                     {
-                                        foundInput.FaderLevelDb = (float)prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
+                                        foundInput.FaderLevelDb = prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
                                     }
                                 }
                                 else
@@ -211,7 +211,7 @@ namespace Modules.UI
 
                                     if (foundOutput != null)
                                     {
-                                        foundOutput.FaderLevelDb = (float)prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
+                                        foundOutput.FaderLevelDb = prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
                                     }
                                     else
                                     {
@@ -219,7 +219,7 @@ namespace Modules.UI
 
                                         if (foundInput != null)
                                         {
-                                            foundInput.FaderLevelDb = (float)prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
+                                            foundInput.FaderLevelDb = prevControl.VideoSource.WindowSettings.AudioSliderDbVisual;
                                         }
                                     }
                                 }

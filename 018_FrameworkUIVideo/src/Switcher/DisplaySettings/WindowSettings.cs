@@ -348,7 +348,7 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
 
 		private bool _IsDraggingAudioSlider;
 		private bool _IsMousingDown;
-		private double _AudioSliderDbVisual;
+		private float _AudioSliderDbVisual;
 
 		/// <summary>
 		/// The audio slider drawn over the preview is being dragged (the switcher window's mouse
@@ -396,7 +396,7 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
 		/// The level (dB) the audio slider shows; setting it (moving the slider) raises
 		/// AudioSliderDbChanged, so the mixer takes the level.
 		/// </summary>
-		public double AudioSliderDbVisual
+		public float AudioSliderDbVisual
 		{
 			get { return _AudioSliderDbVisual; }
 			set
@@ -411,7 +411,7 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
 		/// <summary>
 		/// Shows the mixer's level (dB) on the slider without handing it back to the mixer.
 		/// </summary>
-		public void UpdateAudioSliderDbVisual(double levelDb)
+		public void UpdateAudioSliderDbVisual(float levelDb)
 		{
 			if (levelDb == _AudioSliderDbVisual) return;
 			_AudioSliderDbVisual = levelDb;
