@@ -246,9 +246,6 @@ namespace Modules.UI
 			};
 
 			TranscoderService.Initialize();
-			// The import queue kept in the session is read back (and the file notification
-			// service registered) before the import window can be opened.
-			ImportConfiguration.Initialize();
 
 			// The launch_exe, launch_and_log_exe and clear_zennonia_temp_files shortcuts.
 			launchExeAgent = new LaunchExeAgent();
