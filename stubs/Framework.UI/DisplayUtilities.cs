@@ -9,7 +9,7 @@ namespace Framework.UI
         /// Shows the window, owned by <paramref name="owner"/> when one is given, centred on the
         /// primary screen.
         /// </summary>
-        public static void OpenWindowOnPrimaryMonitor(this Window window, Window owner)
+        public static void OpenWindowOnPrimaryMonitor(Window window, Window owner)
         {
             if (window == null)
             {

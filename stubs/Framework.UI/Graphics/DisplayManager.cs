@@ -20,6 +20,14 @@ namespace Framework.UI.Graphics
         }
 
         /// <summary>
+        /// Shows the window on the primary display, as DisplayUtilities.OpenWindowOnPrimaryMonitor does.
+        /// </summary>
+        public static void OpenWindowOnPrimaryMonitor(this System.Windows.Window window, System.Windows.Window owner)
+        {
+            DisplayUtilities.OpenWindowOnPrimaryMonitor(window, owner);
+        }
+
+        /// <summary>
         /// Raised when a display is added or removed or changes mode (Windows' display settings
         /// event), once the displays are read again.
         /// </summary>
