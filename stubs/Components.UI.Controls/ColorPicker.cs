@@ -9,9 +9,9 @@ namespace Components.UI.Controls
 {
     /// <summary>
     /// The red, green and blue channels (0 to 1) of a colour, one slider each (PART_Red, PART_Green,
-    /// PART_Blue). The channels follow ColorData's Red, Green and Blue; a channel the user moves raises
-    /// its ChannelChanged event with the new value, and a double click on a channel asks for its
-    /// default (RequestRedDefault...).
+    /// PART_Blue). The channels are bound both ways to ColorData's Red, Green and Blue; a channel the
+    /// user moves raises its ChannelChanged event with the new value, and a double click on a channel
+    /// asks for its default (RequestRedDefault...).
     /// </summary>
     public class ColorPicker : Control, INotifyPropertyChanged
     {
@@ -87,7 +87,7 @@ namespace Components.UI.Controls
                 if (e.NewValue == null)
                     BindingOperations.ClearBinding(picker, channel.Item1);
                 else
-                    picker.SetBinding(channel.Item1, new Binding(channel.Item2) { Source = e.NewValue, Mode = BindingMode.OneWay });
+                    picker.SetBinding(channel.Item1, new Binding(channel.Item2) { Source = e.NewValue, Mode = BindingMode.TwoWay });
             }
         }
 

@@ -19,6 +19,8 @@ namespace Components.UI.Controls
 
         public event EventHandler ChecksChanged;
 
+        protected override bool ChoosesOnClick => false;
+
         /// <summary>
         /// The combo behind the gear, where the menu items are added.
         /// </summary>

@@ -34,11 +34,47 @@ namespace Components.UI.Controls
         /// <summary>The number of top-level entries.</summary>
         public int ItemsCount => base.Items.Count;
 
-        /// <summary>The chosen menu item.</summary>
+        public HierarchicalCombo()
+        {
+            AddHandler(MenuItem.ClickEvent, new RoutedEventHandler(OnItemClick));
+        }
+
+        // A chosen item inside a category, which the combo's own selection (its top level) can't hold.
+        private MenuItem m_NestedSelection;
+        private bool m_SettingSelection;
+
+        /// <summary>The chosen menu item, at the top level or inside a category.</summary>
         public new MenuItem SelectedItem
         {
-            get { return base.SelectedItem as MenuItem; }
-            set { base.SelectedItem = value; }
+            get { return m_NestedSelection ?? base.SelectedItem as MenuItem; }
+            set
+            {
+                if (value == SelectedItem)
+                    return;
+                bool nested = value != null && !base.Items.Contains(value);
+                m_NestedSelection = nested ? value : null;
+                m_SettingSelection = true;
+                base.SelectedItem = nested ? null : value;
+                m_SettingSelection = false;
+                SelectedItemChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Whether a click on an item makes it the choice (a gear combo's items are toggles).
+        /// </summary>
+        protected virtual bool ChoosesOnClick => true;
+
+        /// <summary>
+        /// A click on a selectable item with no items of its own makes it the choice and closes the
+        /// drop-down.
+        /// </summary>
+        private void OnItemClick(object sender, RoutedEventArgs e)
+        {
+            if (!ChoosesOnClick || !(e.OriginalSource is MenuItem item) || item.HasItems || _notSelectable.Contains(item))
+                return;
+            SelectedItem = item;
+            IsDropDownOpen = false;
         }
 
         /// <summary>
@@ -46,6 +82,7 @@ namespace Components.UI.Controls
         /// </summary>
         public void Clear()
         {
+            m_NestedSelection = null;
             base.Items.Clear();
         }
 
@@ -257,10 +294,15 @@ namespace Components.UI.Controls
             if (e.AddedItems.Count == 1 && e.AddedItems[0] is MenuItem added && _notSelectable.Contains(added))
             {
                 // Not a choice: put the previous choice back.
+                m_SettingSelection = true;
                 base.SelectedItem = e.RemovedItems.Count == 1 ? e.RemovedItems[0] : null;
+                m_SettingSelection = false;
                 return;
             }
             base.OnSelectionChanged(e);
+            if (m_SettingSelection)
+                return;
+            m_NestedSelection = null;
             SelectedItemChanged?.Invoke(this, EventArgs.Empty);
         }
     }

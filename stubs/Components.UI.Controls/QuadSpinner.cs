@@ -11,7 +11,8 @@ namespace Components.UI.Controls
     /// An X/Y pair of numbers that the user sets by dragging the thumb (PART_Thumb) over the pad
     /// (PART_Pad): X runs from MinimumX (left) to MaximumX (right), Y from -1 (bottom) to 1 (top).
     /// StartedEditing is raised when a drag starts, ValueChanged on each move, FinishedEditing when
-    /// the drag ends.
+    /// the drag ends. A double click puts back the axes' defaults (ChangeDefault) and raises
+    /// ValueChanged and FinishedEditing.
     /// </summary>
     public class QuadSpinner : Control
     {
@@ -44,6 +45,17 @@ namespace Components.UI.Controls
         }
 
         private readonly Dictionary<DependencyProperty, double> m_defaults = new Dictionary<DependencyProperty, double>();
+
+        protected override void OnMouseDoubleClick(System.Windows.Input.MouseButtonEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            if (m_defaults.Count == 0)
+                return;
+            foreach (KeyValuePair<DependencyProperty, double> axis in m_defaults)
+                SetCurrentValue(axis.Key, axis.Value);
+            ValueChanged?.Invoke(this, new QuadChangedEventArgs());
+            FinishedEditing?.Invoke(this, EventArgs.Empty);
+        }
 
         public event EventHandler FinishedEditing;
 

@@ -12,7 +12,10 @@ namespace Components.UI.Controls
     /// A number that the user sets by its slider (PART_Slider) or by typing it (PART_TextBox, taken
     /// on Enter or when the box loses the focus; Escape puts the shown value back). ValueChanged is
     /// raised whenever the value changes, DeltaChanged whenever the user moves it, and
-    /// FinishedEditing when the user lets go of the slider or enters a text.
+    /// FinishedEditing when the user lets go of the slider or enters a text. Minimum and Maximum
+    /// default to the whole range of double, so a value is kept within a range only when its caller
+    /// sets one; without one the slider bar is hidden and the number is typed. A double click puts
+    /// the default back (ChangeDefault, DefVal) as an edit of the user's.
     /// </summary>
     public class TextSlider : Control
     {
@@ -29,7 +32,11 @@ namespace Components.UI.Controls
         private double m_EditStartValue;
 
         /// <summary>The value that the slider treats as its default (its reset value).</summary>
-        public double DefVal { get; set; }
+        public double DefVal
+        {
+            get { return DefaultValue; }
+            set { DefaultValue = value; }
+        }
 
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
             "Value", typeof(double), typeof(TextSlider), new PropertyMetadata(0.0, OnValueChanged));
@@ -37,10 +44,10 @@ namespace Components.UI.Controls
         public event EventHandler<TextSliderValueChangedEventArgs> ValueChanged;
 
         public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register(
-            "Minimum", typeof(double), typeof(TextSlider), new PropertyMetadata(0.0));
+            "Minimum", typeof(double), typeof(TextSlider), new PropertyMetadata(double.MinValue));
 
         public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register(
-            "Maximum", typeof(double), typeof(TextSlider), new PropertyMetadata(1.0));
+            "Maximum", typeof(double), typeof(TextSlider), new PropertyMetadata(double.MaxValue));
 
         public static readonly DependencyProperty TitleProperty = DependencyProperty.Register(
             "Title", typeof(string), typeof(TextSlider), new PropertyMetadata(null));
@@ -111,13 +118,24 @@ namespace Components.UI.Controls
         }
 
         /// <summary>
-        /// The value that a reset of the slider returns to.
+        /// The value that a reset of the slider returns to; NaN (no reset) until one is set.
         /// </summary>
-        public double DefaultValue { get; private set; }
+        public double DefaultValue { get; private set; } = double.NaN;
 
         public void ChangeDefault(double defaultValue)
         {
             DefaultValue = defaultValue;
+        }
+
+        protected override void OnMouseDoubleClick(MouseButtonEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            if (double.IsNaN(DefaultValue))
+                return;
+            m_EditStartValue = Value;
+            SetByUser(DefaultValue);
+            ShowValue();
+            FinishEdit();
         }
 
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -7,7 +7,9 @@ namespace Components.UI.Controls
 {
     /// <summary>
     /// The cover over a VU meter's bars: bar i (VuWidth wide, side by side from the left) is covered
-    /// from the top by the part SetVu gave it, so the uncovered part below shows the level.
+    /// from the top by the part SetVu gave it, so the uncovered part below shows the level. A cover
+    /// wider than tall is a horizontal meter: its bars (VuWidth high, stacked from the top) are
+    /// covered from the right, so the uncovered part on the left shows the level.
     /// RenderRectangle draws again what changed.
     /// </summary>
     public class VUVisual : FrameworkElement
@@ -53,13 +55,17 @@ namespace Components.UI.Controls
 
         protected override void OnRender(DrawingContext drawingContext)
         {
-            double barWidth = VuWidth > 0 ? VuWidth : ActualWidth / System.Math.Max(1, NumChannels);
+            bool horizontal = ActualWidth > ActualHeight;
+            double length = horizontal ? ActualWidth : ActualHeight;
+            double barWidth = VuWidth > 0 ? VuWidth : (horizontal ? ActualHeight : ActualWidth) / System.Math.Max(1, NumChannels);
             foreach (KeyValuePair<int, double> level in m_levels)
             {
                 if (level.Key < 0 || level.Key >= NumChannels)
                     continue;
-                double covered = System.Math.Max(0.0, System.Math.Min(1.0, level.Value)) * ActualHeight;
-                drawingContext.DrawRectangle(s_Cover, null, new Rect(level.Key * barWidth, 0, barWidth, covered));
+                double covered = System.Math.Max(0.0, System.Math.Min(1.0, level.Value)) * length;
+                drawingContext.DrawRectangle(s_Cover, null, horizontal
+                    ? new Rect(length - covered, level.Key * barWidth, covered, barWidth)
+                    : new Rect(level.Key * barWidth, 0, barWidth, covered));
             }
         }
 
