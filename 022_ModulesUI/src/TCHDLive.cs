@@ -63,7 +63,7 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         public const int MAX_SLOTS_PER_WORKSPACE = 4;
         public const int MIN_SLOTS_PER_WORSPACE = 2;
 
-        private PageDictionary _varsPageDict;
+        private PageDictionary _varsPageDict = new PageDictionary();
   
         /// <summary>
         /// The number of lower tabs
@@ -120,15 +120,15 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         /// <summary>
         /// Preview rectangles that are rendered with OpenGL.
         /// </summary>
-        private List<OpenGLPreview> m_PreviewRECTS;
+        private List<OpenGLPreview> m_PreviewRECTS = new List<OpenGLPreview>();
         
         private DateTime m_LastWin32MouseDown;
         private bool m_WindowedMode;
         private ColumnList m_Columns;
         private WorkspaceManager interfaceWorkspace;
-        private List<WorkspaceManager> multiviewWorkspaces;
+        private List<WorkspaceManager> multiviewWorkspaces = new List<WorkspaceManager>();
         private WorkspaceManager caseDisplayWorkspace;
-        private List<WorkspaceManager> Workspaces;
+        private List<WorkspaceManager> Workspaces = new List<WorkspaceManager>();
         /// <summary>
         /// The input indexes currently on the output and on preview.
         /// </summary>
@@ -151,7 +151,7 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         /// new source states.
         /// </summary>
         private Dictionary<int, SourceActive> PreviousActiveColumnSources;
-        private XElement xeScheduler;
+        private XElement xeScheduler = new XElement("scheduler_trigger", new XAttribute("name", "source_visibility"));
         private LaunchExeAgent launchExeAgent;
 
         /// <summary>
@@ -206,8 +206,8 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
 
         private IxteZoTeeConfiguration m_TeeConfig;
 
-        private PageDictionary _pgDict;
-        private Framework.UI.Video.Launcher.Configuration _launcherConfiguration;
+        private PageDictionary _pgDict = new PageDictionary();
+        private Framework.UI.Video.Launcher.Configuration _launcherConfiguration = new Framework.UI.Video.Launcher.Configuration("Launcher.configuration");
         private XElement tallyXElement;
         private ColumnList m_ColumnList;
         private DispatcherTimer _UpdateStateTimer;
@@ -368,8 +368,8 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         private ShortcutStateConfiguration _shortcutStateConfiguration;
         private DeferredAction _WaitForLoadedDeferredAction;
         private bool IgnoreAutoJoystickPopupClosing;
-        private DebounceDispatcher JoystickDelPopupThrottle;
-        private DebounceDispatcher DebounceSetForegroundWindowEvil;
+        private DebounceDispatcher JoystickDelPopupThrottle = new DebounceDispatcher();
+        private DebounceDispatcher DebounceSetForegroundWindowEvil = new DebounceDispatcher();
 
         /// <summary>
         /// The setting is read again on every access, so this value can change while the window is
