@@ -46,33 +46,25 @@ namespace Modules.UI
         #region Layout elements
 
         internal OutputConfigPanel TheOutputConfigPanel;
-        internal Grid MainGrid;
         internal Rectangle Panel_Bkg;
         internal Border Top_Header_BG;
         internal Border Bottom_Header_BG;
         internal Border TabBackground;
         internal Grid TheTabControlOuterGrid;
-        internal TabControl TheTabControl;
-        internal OnyxTabItem InputTab;
         internal Grid InputTabContentsGrid;
         internal Border InputTabStripeBorder;
         internal InfoWidget InputTabInfo;
         internal Grid InputTabContentGrid;
         internal Grid InputsHeaderGrid;
         internal ScrollViewer InputItemsScrollViewer;
-        internal ItemsControl InputsListItemsControl;
-        internal OnyxTabItem OutputTab;
         internal Grid OutputTabContentsGrid;
         internal Border OutputTabStripeBorder;
-        internal InfoWidget OutputConfigInfo;
         internal Grid OutputContent_grid1;
         internal Grid OutputsHeaderGrid;
-        internal TextBlock Audio_Textblock;
         internal ScrollViewer OutputItemsScrollViewer;
         internal Grid Output_Failsafe_Grid;
         internal Rectangle BG_rect_Copy1;
         internal Grid GroupBox_Header_Grid2;
-        internal CheckBox EnableFailsafe_Checkbox;
         internal OnyxTabItem ConnectorsTab;
         internal Grid SDIConnectorsTabContentsGrid;
         internal Border ConnectorsTabStripeBorder;
@@ -113,17 +105,13 @@ namespace Modules.UI
         internal Grid CardBHorizontalPositionSliderGrid;
         internal TextSlider CardBHorizontalPositionSlider;
         internal OnyxButton CardBPositionSlidersResetButton;
-        internal OnyxTabItem RecordTab;
         internal Grid RecordTabContentsGrid;
         internal Border RecordTabStripeBorder;
         internal ScrollViewer RecordTabContentScrollViewer;
-        internal OnyxTabItem GrabTab;
         internal Grid GrabTabContentsGrid;
         internal Border GrabTabStripeBorder;
         internal ScrollViewer GrabTabContentScrollViewer;
-        internal OnyxTabItem GenlockSyncTabItem;
         internal Grid SyncTabContentsGrid;
-        internal SynchronizationControl TheSynchronizationControl;
         internal OnyxTabItem AITab;
         internal Grid AITabContentsGrid;
         internal InfoWidget AITabInfo;
@@ -152,6 +140,23 @@ namespace Modules.UI
         internal ComboBox AIRow4FeatureComboBox;
         internal Grid MissingLibraryWarningGrid;
         internal OnyxButton OutputConfig_Close_Button;
+
+#if DECOMPILED_XAML_CONNECT
+        // The elements that the code reads are named in outputconfigpanel.xaml, which generates
+        // their fields.
+        internal Grid MainGrid;
+        internal TabControl TheTabControl;
+        internal OnyxTabItem InputTab;
+        internal ItemsControl InputsListItemsControl;
+        internal OnyxTabItem OutputTab;
+        internal InfoWidget OutputConfigInfo;
+        internal TextBlock Audio_Textblock;
+        internal CheckBox EnableFailsafe_Checkbox;
+        internal OnyxTabItem RecordTab;
+        internal OnyxTabItem GrabTab;
+        internal OnyxTabItem GenlockSyncTabItem;
+        internal SynchronizationControl TheSynchronizationControl;
+#endif
 
         #endregion Layout elements
 
