@@ -1,4 +1,4 @@
-// Framework.UI.Graphics' display, the product's own class, written from its callers; the screen comes from user32.
+// Framework.UI.Graphics' display, the product's own class, written from its callers; the screen and its mode come from user32.
 using System.Collections.Generic;
 using System.Drawing;
 
@@ -20,7 +20,7 @@ namespace Framework.UI.Graphics
 
         public DisplayMode CurrentDisplayMode
         {
-            get { return new DisplayMode { Bounds = m_Screen.Bounds, DisplayName = m_Screen.DeviceName }; }
+            get { return new DisplayMode { Bounds = m_Screen.Bounds, DisplayName = m_Screen.DeviceName, Frequency = DisplaySettings.Frequency(m_Screen.DeviceName) }; }
         }
 
         /// <summary>
@@ -80,11 +80,12 @@ namespace Framework.UI.Graphics
         }
 
         /// <summary>
-        /// Sets the display's mode; the display layer is not here, so nothing changes (false).
+        /// Sets the display's size and refresh rate through Windows' display settings; false when
+        /// Windows refuses them (or the display is not attached).
         /// </summary>
         public bool SetResolutionAndFrequency(int width, int height, int frequency)
         {
-            return false;
+            return DisplaySettings.SetMode(m_Screen.DeviceName, width, height, frequency);
         }
 
         public bool IsCaseDisplay()

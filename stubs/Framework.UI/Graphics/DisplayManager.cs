@@ -120,13 +120,31 @@ namespace Framework.UI.Graphics
         }
 
         /// <summary>
-        /// Whether the primary display reaches the product's smallest resolution. The product
-        /// warns the user when it does not; this only answers.
+        /// Whether the primary display reaches the product's smallest resolution, in WPF units at
+        /// its scaling. When it does not, or when it shows the warning resolution or more
+        /// without scaling (so the product looks very small), a warning is shown over the owner.
         /// </summary>
         public static bool CheckResolutionAndShowWarning(System.Windows.Window owner, int minimumX, int minimumY, int warningX, int warningY, string product = null)
         {
             System.Drawing.Rectangle bounds = PrimaryDisplay.CurrentDisplayMode.Bounds;
-            return bounds.Width >= minimumX && bounds.Height >= minimumY;
+            double scale = Screens.SystemScale;
+            int width = (int)Math.Round(bounds.Width / scale);
+            int height = (int)Math.Round(bounds.Height / scale);
+            bool fits = width >= minimumX && height >= minimumY;
+            string name = string.IsNullOrEmpty(product) ? "This program" : product;
+            string warning = null;
+            if (!fits)
+                warning = $"The primary display shows {width}x{height} at its scaling. {name} needs at least {minimumX}x{minimumY}: raise the resolution or lower the scaling.";
+            else if (bounds.Width >= warningX && bounds.Height >= warningY && scale <= 1.0)
+                warning = $"The primary display shows {bounds.Width}x{bounds.Height} without scaling, so {name} will look very small: raise the display scaling.";
+            if (warning != null)
+            {
+                if (owner != null)
+                    System.Windows.MessageBox.Show(owner, warning, "Display Resolution", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+                else
+                    System.Windows.MessageBox.Show(warning, "Display Resolution", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+            }
+            return fits;
         }
 
         /// <summary>The attached display that holds the point (screen pixels), else the primary one.</summary>
@@ -136,11 +154,14 @@ namespace Framework.UI.Graphics
         }
 
         /// <summary>
-        /// Makes the next attached display the primary one; the system's display settings are not
-        /// changed from here, so nothing changes.
+        /// Makes the next attached display (the secondary one) the primary one, through Windows'
+        /// display settings; with one display nothing changes.
         /// </summary>
         public static void SwapPrimary()
         {
+            Display next = SecondaryDisplay;
+            if (next.IsAttached)
+                DisplaySettings.SetPrimary(next.Device, AttachedDisplays.Select(display => display.Device).ToList());
         }
     }
 }

@@ -1,4 +1,4 @@
-// Framework.UI's unified display, the product's own class, written from its callers; the screen comes from user32.
+// Framework.UI's unified display, the product's own class, written from its callers; the screen and its scaling come from user32.
 using System.Windows;
 
 namespace Framework.UI.UnifiedDisplayManager
@@ -10,6 +10,9 @@ namespace Framework.UI.UnifiedDisplayManager
     public class Display
     {
         private readonly ScreenInfo m_Screen;
+
+        // The scaling of each display (by device name) before SetDPI first changed it.
+        private static readonly System.Collections.Generic.Dictionary<string, DPI> s_OriginalDPIs = new System.Collections.Generic.Dictionary<string, DPI>();
 
         internal Display(ScreenInfo screen, int multiviewIndex)
         {
@@ -55,23 +58,29 @@ namespace Framework.UI.UnifiedDisplayManager
         }
 
         /// <summary>
-        /// The scaling in percent (100 for none): the system's.
+        /// The display's scaling in percent (100 for none), as Windows' display settings give it;
+        /// the system's where Windows does not tell it per display.
         /// </summary>
         public DPI CurrentDPI
         {
-            get { return DPI.DPIFromUINT((uint)System.Math.Round(Screens.SystemScale * 100)) ?? DPI.DPI_100; }
+            get { return DPI.DPIFromUINT(DisplaySettings.Scale(m_Screen.DeviceName) ?? (uint)System.Math.Round(Screens.SystemScale * 100)) ?? DPI.DPI_100; }
         }
 
-        /// <summary>The scaling the display had when the program started: the system's, which does not change while it runs.</summary>
+        /// <summary>The scaling the display had before SetDPI first changed it (its current one until then).</summary>
         public DPI OriginalDPI
         {
-            get { return CurrentDPI; }
+            get { lock (s_OriginalDPIs) { return s_OriginalDPIs.TryGetValue(m_Screen.DeviceName, out DPI dpi) ? dpi : CurrentDPI; } }
         }
 
-        /// <summary>Sets the display's scaling; the system's scaling is not changed from here, so false.</summary>
+        /// <summary>Sets the display's scaling through Windows' display settings; false when Windows does not offer that step for it.</summary>
         public bool SetDPI(DPI dpi)
         {
-            return false;
+            lock (s_OriginalDPIs)
+            {
+                if (!s_OriginalDPIs.ContainsKey(m_Screen.DeviceName))
+                    s_OriginalDPIs[m_Screen.DeviceName] = CurrentDPI;
+            }
+            return DisplaySettings.SetScale(m_Screen.DeviceName, dpi.Value);
         }
 
         public bool IsPrimary
