@@ -1,6 +1,7 @@
 // Replacement for Components.UI.Config's notification list (NotificationSystem), written from its callers.
 using System;
-using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Runtime.CompilerServices;
 
 namespace Components.UI.Config
 {
@@ -30,7 +31,33 @@ namespace Components.UI.Config
             get { return ms_instance; }
         }
 
-        public List<NotificationMessage> MessageQueue { get; } = new List<NotificationMessage>();
+        // Whether WPF is in the process (not so where only the configuration layer runs).
+        private static readonly bool ms_wpf = Type.GetType("System.Windows.Application, PresentationFramework", false) != null;
+
+        /// <summary>
+        /// The messages, which the views bind: in a WPF application every change is made on the
+        /// application's thread (queued there from another thread), where the bindings read it.
+        /// </summary>
+        public ObservableCollection<NotificationMessage> MessageQueue { get; } = new ObservableCollection<NotificationMessage>();
+
+        /// <summary>Makes a change to the messages under the lock, on the application's thread where there is one.</summary>
+        private void Change(Action change)
+        {
+            Action locked = () => { lock (m_lock) { change(); } };
+            if (!ms_wpf || !QueuedOnApplicationThread(locked))
+                locked();
+        }
+
+        /// <summary>Queues the change on the WPF application's thread when there is one and it is not this one.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool QueuedOnApplicationThread(Action change)
+        {
+            System.Windows.Threading.Dispatcher dispatcher = System.Windows.Application.Current?.Dispatcher;
+            if (dispatcher == null || dispatcher.CheckAccess())
+                return false;
+            dispatcher.BeginInvoke(change);
+            return true;
+        }
 
         /// <summary>
         /// The product that the notifications are about, as the host names it.
@@ -87,10 +114,7 @@ namespace Components.UI.Config
 
         public void AddMessage(string message, PriorityLevel priority, bool isModal, bool displayInNLE)
         {
-            lock (m_lock)
-            {
-                MessageQueue.Add(new NotificationMessage(message, priority));
-            }
+            Change(() => MessageQueue.Add(new NotificationMessage(message, priority)));
         }
 
         /// <summary>
@@ -98,10 +122,7 @@ namespace Components.UI.Config
         /// </summary>
         public void AddMessage(string message, PriorityLevel priority, string filePath, string link, bool isModal = false, bool displayInNLE = false)
         {
-            lock (m_lock)
-            {
-                MessageQueue.Add(new NotificationMessage(message, priority) { FilePath = filePath, Link = link });
-            }
+            Change(() => MessageQueue.Add(new NotificationMessage(message, priority) { FilePath = filePath, Link = link }));
         }
 
         /// <summary>
@@ -109,10 +130,7 @@ namespace Components.UI.Config
         /// </summary>
         public void AddMessage(string message, PriorityLevel priority, bool failure, bool system = false, bool transient = false)
         {
-            lock (m_lock)
-            {
-                MessageQueue.Add(new NotificationMessage(message, priority) { System = system });
-            }
+            Change(() => MessageQueue.Add(new NotificationMessage(message, priority) { System = system }));
         }
 
         /// <summary>
@@ -120,10 +138,7 @@ namespace Components.UI.Config
         /// </summary>
         public void AddMessage(string message, string filePath, Framework.UI.Thumbnail thumbnail, bool isClip, bool isStill, bool isModal = false, bool displayInNLE = false)
         {
-            lock (m_lock)
-            {
-                MessageQueue.Add(new NotificationMessage(message, PriorityLevel.Medium) { FilePath = filePath, Thumbnail = thumbnail, IsClip = isClip, IsStill = isStill });
-            }
+            Change(() => MessageQueue.Add(new NotificationMessage(message, PriorityLevel.Medium) { FilePath = filePath, Thumbnail = thumbnail, IsClip = isClip, IsStill = isStill }));
         }
 
         /// <summary>
@@ -131,29 +146,23 @@ namespace Components.UI.Config
         /// </summary>
         public void AddMessage(string message, string filePath, Framework.UI.Thumbnail thumbnail, string link, string linkText, bool isClip, bool isStill, bool transient)
         {
-            lock (m_lock)
-            {
-                MessageQueue.Add(new NotificationMessage(message, PriorityLevel.Medium) { FilePath = filePath, Thumbnail = thumbnail, Link = link, IsClip = isClip, IsStill = isStill });
-            }
+            Change(() => MessageQueue.Add(new NotificationMessage(message, PriorityLevel.Medium) { FilePath = filePath, Thumbnail = thumbnail, Link = link, IsClip = isClip, IsStill = isStill }));
         }
 
         public void RemoveMessage(int index)
         {
-            lock (m_lock)
+            Change(() =>
             {
                 if (index >= 0 && index < MessageQueue.Count)
                 {
                     MessageQueue.RemoveAt(index);
                 }
-            }
+            });
         }
 
         public void ClearMessageQueue()
         {
-            lock (m_lock)
-            {
-                MessageQueue.Clear();
-            }
+            Change(() => MessageQueue.Clear());
         }
 
         /// <summary>
