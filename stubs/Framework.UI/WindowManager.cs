@@ -1,4 +1,4 @@
-// Framework.UI's WindowManager, the product's own class, written from its callers: its foreground-window hook and window calls are user32's; the product's full-screen desktop overlay is not here.
+// Framework.UI's WindowManager, the product's own class, written from its callers: its foreground-window hook, window calls and the holes in the main window are user32's.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -6,10 +6,11 @@ using System.Runtime.InteropServices;
 namespace Framework.UI
 {
     /// <summary>
-    /// The foreground-window hook and the holes of the product's full-screen overlay. Init starts
-    /// the hook (user32's foreground event, on the calling thread, which must pump messages, as a
-    /// WPF window's thread does): from then on ActiveWindowChanged gives each new foreground window.
-    /// The holes are kept; no overlay is drawn here, so they cut nothing.
+    /// The foreground-window hook and the holes in the main window. Init starts the hook (user32's
+    /// foreground event, on the calling thread, which must pump messages, as a WPF window's thread
+    /// does): from then on ActiveWindowChanged gives each new foreground window. The holes
+    /// (rectangles in pixels from the main window's corner) are cut out of the application's main
+    /// window's region, so what lies below it shows through them.
     /// </summary>
     public static class WindowManager
     {
@@ -93,6 +94,7 @@ namespace Framework.UI
             lock (s_holes)
             {
                 s_holes.Add(region);
+                ApplyHoles();
             }
         }
 
@@ -101,7 +103,49 @@ namespace Framework.UI
             lock (s_holes)
             {
                 s_holes.Remove(region);
+                ApplyHoles();
             }
+        }
+
+        private const int RGN_DIFF = 4;
+
+        [DllImport("user32.dll")]
+        private static extern int SetWindowRgn(IntPtr hWnd, IntPtr hRgn, bool redraw);
+
+        [DllImport("gdi32.dll")]
+        private static extern IntPtr CreateRectRgn(int left, int top, int right, int bottom);
+
+        [DllImport("gdi32.dll")]
+        private static extern int CombineRgn(IntPtr destination, IntPtr source1, IntPtr source2, int mode);
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr handle);
+
+        /// <summary>
+        /// Sets the main window's region: the whole window less the holes, or no region (the whole
+        /// window) when there are none. Called on the main window's thread.
+        /// </summary>
+        private static void ApplyHoles()
+        {
+            System.Windows.Window main = System.Windows.Application.Current?.MainWindow;
+            IntPtr window = main == null ? IntPtr.Zero : new System.Windows.Interop.WindowInteropHelper(main).Handle;
+            if (window == IntPtr.Zero)
+                return;
+            IntPtr region = IntPtr.Zero;
+            if (s_holes.Count > 0)
+            {
+                var bounds = new RECT();
+                GetWindowRect(window, ref bounds);
+                region = CreateRectRgn(0, 0, bounds.RIGHT - bounds.LEFT, bounds.BOTTOM - bounds.TOP);
+                foreach (WindowRegion hole in s_holes)
+                {
+                    IntPtr cut = CreateRectRgn(hole.Left, hole.Top, hole.Right, hole.Bottom);
+                    CombineRgn(region, region, cut, RGN_DIFF);
+                    DeleteObject(cut);
+                }
+            }
+            // The window owns the region from here on.
+            SetWindowRgn(window, region, true);
         }
 
         [DllImport("user32.dll")]

@@ -1,8 +1,8 @@
-// Framework.UI's overlay region (a hole that WindowManager keeps), the product's own class, written from its callers.
+// Framework.UI's window region (a hole that WindowManager cuts in the main window), the product's own class, written from its callers.
 namespace Framework.UI
 {
     /// <summary>
-    /// A rectangle of the screen, in pixels.
+    /// A rectangle in pixels, from the main window's top left corner.
     /// </summary>
     public class WindowRegion
     {
