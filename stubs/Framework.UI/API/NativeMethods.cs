@@ -8,13 +8,8 @@ namespace API
     /// </summary>
     public static class NativeMethods
     {
-        /// <summary>
-        /// Append is opened as OpenOrCreate: the stream starts at offset 0, not at the end.
-        /// </summary>
         public static FileStream CreateFileStream(string path, FileAccess access, FileMode mode, FileShare share)
         {
-            if (mode == FileMode.Append)
-                mode = FileMode.OpenOrCreate;
             return new FileStream(path, mode, access, share);
         }
     }
