@@ -947,18 +947,10 @@ namespace Modules.UI
     }
 
     /// <summary>
-    /// A lower pane's views, as tabs; the XAML content of the panel is its tabs.
+    /// A lower pane's views, as tabs: the panel is its own view pane.
     /// </summary>
-    [System.Windows.Markup.ContentProperty(nameof(Views))]
-    public class LowerTabViewPanel : UserControl
+    public class LowerTabViewPanel : TabControl
     {
-        public LowerTabViewPanel()
-        {
-            Content = viewPane;
-        }
-
-        public TabControl viewPane { get; } = new TabControl();
-
-        public ItemCollection Views => viewPane.Items;
+        public TabControl viewPane => this;
     }
 }
