@@ -398,6 +398,15 @@ namespace Components.UI.RemoteCapture {
             return warningDialog.DialogResult;
         }
 
+        /// <summary>
+        /// The window's warning texts go in its own resources, where the warnings read them; the
+        /// derived windows' XAML adds its resources beside them.
+        /// </summary>
+        public TeldeFenWindow() {
+            Resources["txt_AeroWarningMessage"] = "Desktop composition (Aero) is off, so the video previews may not show. Turn it on in the Windows display settings.";
+            Resources["txt_GrabWarningMessage"] = "No grab folder is set for {0}.";
+        }
+
         protected void ShowAeroWarningDialog() {
             String text = this.Resources["txt_AeroWarningMessage"] as String;
             WarningDialogModel warningDialog = WarningDialogModel.OpenDialog(new WarningDialogModel("Warning", text, "OK", Visibility.Visible) as Framework.UI.DialogModel, m_App.Window, Framework.UI.ClickAwayMode.Default, null, false, IntPtr.Zero, true, false, false) as WarningDialogModel;
