@@ -20,7 +20,6 @@ using Components.UI.Macros;
 using Components.UI.Services;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
-using Components.UI.WindowedControls;
 using Framework.UI;
 using Framework.UI.Localization;
 using FrameWork.Versions.CLR;

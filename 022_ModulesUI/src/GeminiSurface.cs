@@ -1,5 +1,4 @@
 using Components.UI.Controls;
-using Framework.UI;
 using Components.UI.Styles;
 using Components.UI.Switcher.Entities;
 using System.Collections.Generic;

@@ -184,7 +184,7 @@ namespace Modules.UI
 		private const string _virtualinputs_c = "virtualinputs_c";
 		private const string _virtualinputs_b = "virtualinputs_b";
 		private const string _virtualinputs_d = "virtualinputs_d";
-		private Dictionary<string, KeyValuePair<string, Framework.UI.Pair<string, string>>> _mapping_AC_BD;
+		private Dictionary<string, KeyValuePair<string, Components.UI.Controls.Pair<string, string>>> _mapping_AC_BD;
 		private const string _ptzs_delegate_flags = "ptzs_delegate_flags";
 		private const string _panx_speed_value = "_panx_speed_value";
 		private const string _pany_speed_value = "_pany_speed_value";
@@ -270,10 +270,10 @@ namespace Modules.UI
 
 			Components.UI.Shortcuts.Delegate.ms_shortcuts.AttachToShortcut("surface_disconnected", OnSurfaceDisconnected);
 
-			_mapping_AC_BD = new Dictionary<string, KeyValuePair<string, Framework.UI.Pair<string, string>>>()
+			_mapping_AC_BD = new Dictionary<string, KeyValuePair<string, Components.UI.Controls.Pair<string, string>>>()
 			{
-				{"virtualinputs_mode_a_c_", new KeyValuePair<string, Framework.UI.Pair<string, string>>("mode_a_c_", new Framework.UI.Pair<string, string>("a_", "c_"))},
-				{"virtualinputs_mode_b_d_", new KeyValuePair<string, Framework.UI.Pair<string, string>>("mode_b_d_", new Framework.UI.Pair<string, string>("b_", "d_"))}
+				{"virtualinputs_mode_a_c_", new KeyValuePair<string, Components.UI.Controls.Pair<string, string>>("mode_a_c_", new Components.UI.Controls.Pair<string, string>("a_", "c_"))},
+				{"virtualinputs_mode_b_d_", new KeyValuePair<string, Components.UI.Controls.Pair<string, string>>("mode_b_d_", new Components.UI.Controls.Pair<string, string>("b_", "d_"))}
 			};
 
 			_ThrottleTimer.Elapsed += new System.Timers.ElapsedEventHandler(ProcessTimer);
@@ -863,7 +863,7 @@ namespace Modules.UI
 					{
 						string Prefix = delegateOption.Prefix;
 						string shortcutName = e.ShortcutName.ReplaceFirst(m_delegatePrefix, Prefix);
-						KeyValuePair<string, Framework.UI.Pair<string, string>> mapping;
+						KeyValuePair<string, Components.UI.Controls.Pair<string, string>> mapping;
 						// For the A/C and B/D mode prefixes, the row toggle state 1 picks the
 						// first row, 2 picks the second, and any other int removes the mode text
 						// altogether.

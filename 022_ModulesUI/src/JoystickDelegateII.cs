@@ -2,7 +2,6 @@ namespace Modules.UI
 {
     using Components.UI.Config;
     using Components.UI.Controls;
-    using Framework.UI;
     using Components.UI.Shortcuts;
     using FrameWork.Versions.CLR;
     using System;

@@ -1,5 +1,4 @@
 using Components.UI.Controls;
-using Framework.UI;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces;
 using static Framework.UI.Video.InputTallyMacros;

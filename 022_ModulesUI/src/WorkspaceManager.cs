@@ -89,7 +89,7 @@ namespace Modules.UI
 			}
 		}
 
-		private Dictionary<GridSplitter, Framework.UI.Pair<double, double>> m_splitterDefaults = new Dictionary<GridSplitter, Framework.UI.Pair<double, double>>();
+		private Dictionary<GridSplitter, Components.UI.Controls.Pair<double, double>> m_splitterDefaults = new Dictionary<GridSplitter, Components.UI.Controls.Pair<double, double>>();
 		private List<MenuItem> m_slots = new List<MenuItem>();
 
 		public ItemsControl Container
@@ -335,7 +335,7 @@ namespace Modules.UI
 						// sizes as the defaults.
 						if (!isSameTemplate)
 						{
-							m_splitterDefaults[splitter] = new Framework.UI.Pair<double, double>(parentGrid.ColumnDefinitions[col].Width.Value, parentGrid.ColumnDefinitions[col + 1].Width.Value);
+							m_splitterDefaults[splitter] = new Components.UI.Controls.Pair<double, double>(parentGrid.ColumnDefinitions[col].Width.Value, parentGrid.ColumnDefinitions[col + 1].Width.Value);
 						}
 
 						if (firstSize >= 0 && secondSize >= 0)
@@ -357,7 +357,7 @@ namespace Modules.UI
 					{
 						if (!isSameTemplate)
 						{
-							m_splitterDefaults[splitter] = new Framework.UI.Pair<double, double>(parentGrid.RowDefinitions[row].Height.Value, parentGrid.RowDefinitions[row + 1].Height.Value);
+							m_splitterDefaults[splitter] = new Components.UI.Controls.Pair<double, double>(parentGrid.RowDefinitions[row].Height.Value, parentGrid.RowDefinitions[row + 1].Height.Value);
 						}
 
 						if (firstSize >= 0 && secondSize >= 0)

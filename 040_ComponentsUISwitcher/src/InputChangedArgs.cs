@@ -2,7 +2,6 @@ using Components.UI.Controls;
 using Components.UI.Services.Interfaces.Services;
 using System;
 using System.Collections.Generic;
-using Framework.UI;
 
 namespace Components.UI.Switcher
 {

@@ -4,6 +4,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Xml.Linq;
+using Components.UI.Controls;
 using Components.UI.LiveSetControls;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.Switcher.Models;

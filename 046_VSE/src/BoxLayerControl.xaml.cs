@@ -18,7 +18,6 @@ using Components.UI.Config;
 using Components.UI.FileBrowsers;
 using Components.UI.LiveSetControls;
 using Components.UI.IsoMonitors;
-using Components.UI.WindowedControls;
 using FileBrowserHelper = Components.UI.FileBrowsers.FileBrowserHelper;
 
 namespace VSE

@@ -20,7 +20,6 @@ using Framework.UI;
 using static Framework.UI.Localization.LocalizedString;
 using VSE.Models;
 using Components.UI.IsoMonitors;
-using Components.UI.WindowedControls;
 
 namespace VSE
 {

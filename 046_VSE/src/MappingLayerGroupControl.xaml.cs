@@ -622,7 +622,7 @@ namespace VSE
 						Mouse.OverrideCursor = null;
 					};
 
-					Components.UI.WindowedControls.Win32OpenFileDialogUtil.ShowOpenFileDialog("Select Image", null, filter, false, action, null, Application.Current.MainWindow);
+					Components.UI.Config.Win32OpenFileDialogUtil.ShowOpenFileDialog("Select Image", null, filter, false, action, null, Application.Current.MainWindow);
 				}
 				else
 				{

@@ -16,7 +16,6 @@ using System.Windows.Input;
 using Components.UI.Config;
 using Components.UI.FileBrowsers.FileBrowserHelper;
 using Framework.UI.Localization;
-using Components.UI.WindowedControls;
 
 namespace VSE
 {

@@ -703,7 +703,7 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
                 // Hit testing is switched off around the dialog call and switched back on right
                 // after it. This only locks input for as long as ShowOpenFileDialog blocks.
                 winOwner.IsHitTestVisible = false;
-                Components.UI.WindowedControls.Win32OpenFileDialogUtil.ShowOpenFileDialog(strTitleBar,
+                Components.UI.Config.Win32OpenFileDialogUtil.ShowOpenFileDialog(strTitleBar,
                                                Environment.SpecialFolder.MyComputer.ToString(),
                                                "Media Files|" + sbExt.ToString(),
                                                isMultiSelect,
@@ -737,7 +737,7 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
         {
             // Returns early while the native open-file dialog is already open, so a second dialog
             // of any kind cannot be started on top of it.
-            if (Components.UI.WindowedControls.Win32OpenFileDialogUtil.IsGetOpenFileNameAlreadyOpened)
+            if (Components.UI.Config.Win32OpenFileDialogUtil.IsGetOpenFileNameAlreadyOpened)
             {
                 return;
             }

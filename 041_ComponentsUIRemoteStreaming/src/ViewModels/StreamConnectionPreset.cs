@@ -16,7 +16,6 @@ using FrameWork.Win32Utilities;
 using Microsoft.Win32;
 
 using Components.UI.Controls;
-using Components.UI.WindowedControls;
 using Components.UI.OAuthBrowser;
 using Components.UI.RemoteStreaming.Plugins;
 using FrameWork.Versions.Base.CLR;

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Components.UI.Config;
 using Components.UI.Controls;
-using Components.UI.WindowedControls;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Services.Interfaces.Services.InputService;
 using Components.UI.Services.Interfaces.Services.SessionInformation;

@@ -1,7 +1,7 @@
-// Replacement for Framework.UI's pair of values (Pair), written from its callers.
+// Replacement for Components.UI.Controls' pair of values (Pair), written from its callers.
 using System.Collections.Generic;
 
-namespace Framework.UI
+namespace Components.UI.Controls
 {
     /// <summary>
     /// Two values; two pairs are equal when both values are.

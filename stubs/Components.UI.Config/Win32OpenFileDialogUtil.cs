@@ -1,11 +1,11 @@
-// Replacement for Components.UI.WindowedControls' file chooser (Win32OpenFileDialogUtil), written from its callers.
+// Replacement for Components.UI.Config's file chooser (Win32OpenFileDialogUtil), written from its callers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Microsoft.Win32;
 
-namespace Components.UI.WindowedControls
+namespace Components.UI.Config
 {
     public static class Win32OpenFileDialogUtil
     {
