@@ -136,7 +136,7 @@ namespace PrisaDex.HlcAdmin
 
             // Only BuildNumber is read from this parse, and it is used for the about text. It uses
             // slot 0's name whatever session is selected.
-            ConfigParser parser = new ConfigParser(_hlcProductConfig.Name, SessionSlots[0].SessionName, null);
+            ConfigParser parser = new ConfigParser(_hlcProductConfig.Name, SessionSlots[0].SessionName);
             parser.Parse(RetrieveLauncherXML(), false);
 
             // the about text properties
@@ -820,7 +820,7 @@ namespace PrisaDex.HlcAdmin
 
                     // fill out the default element before starting so
                     // references are overwritten where needed.
-                    ConfigParser existingSettings = new ConfigParser(_hlcProductConfig.Name, sessionName, null);
+                    ConfigParser existingSettings = new ConfigParser(_hlcProductConfig.Name, sessionName);
                     existingSettings.Parse(RetrieveLauncherXML(), false);
 
                     BackupAgent ba = new BackupAgent(desiredName);

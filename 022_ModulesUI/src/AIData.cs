@@ -162,12 +162,12 @@ namespace Modules.UI
 
             // A feature is written only when its plugin check passes, so a selected feature can
             // silently drop out.
-            if (GazeCorrection && VizAIPluginChecker.IsGazePluginValid)
+            if (GazeCorrection && GalvavikAIPluginChecker.IsGazePluginValid)
             {
                 featureBuilder.Append("gaze_redirect");
             }
 
-            if (GreenScreenBlurred && VizAIPluginChecker.IsGreenRoomPluginValid)
+            if (GreenScreenBlurred && GalvavikAIPluginChecker.IsGreenRoomPluginValid)
             {
                 if (featureBuilder.Length > 0)
                 {
@@ -177,7 +177,7 @@ namespace Modules.UI
                 featureBuilder.Append("greenscreen_blur");
             }
 
-            if (GreenScreenRemoved && VizAIPluginChecker.IsGreenRoomPluginValid)
+            if (GreenScreenRemoved && GalvavikAIPluginChecker.IsGreenRoomPluginValid)
             {
                 if (featureBuilder.Length > 0)
                 {

@@ -5,7 +5,7 @@ namespace Modules.UI
     /// </summary>
     public class GalvavikAIPlugin
     {
-        public VizAIPluginName PluginName { get; set; }
+        public GalvavikAIPluginName PluginName { get; set; }
 
         public string PluginPath { get; set; }
 
@@ -19,6 +19,6 @@ namespace Modules.UI
 
         public bool IsShowingNotification { get; set; }
 
-        public VizAIFeatureAffected AIFeatureAffected { get; set; }
+        public GalvavikAIFeatureAffected AIFeatureAffected { get; set; }
     }
 }

@@ -300,15 +300,15 @@ namespace Modules.UI
 
             foreach (var row in otherAIData)
             {
-                if (row.GazeCorrection == true && VizAIPluginChecker.IsGazePluginValid)
+                if (row.GazeCorrection == true && GalvavikAIPluginChecker.IsGazePluginValid)
                 {
                     aggregatedAIData.GazeCorrection = true;
                 }
-                else if (row.GreenScreenBlurred == true && VizAIPluginChecker.IsGreenRoomPluginValid)
+                else if (row.GreenScreenBlurred == true && GalvavikAIPluginChecker.IsGreenRoomPluginValid)
                 {
                     aggregatedAIData.GreenScreenBlurred = true;
                 }
-                else if (row.GreenScreenRemoved == true && VizAIPluginChecker.IsGreenRoomPluginValid)
+                else if (row.GreenScreenRemoved == true && GalvavikAIPluginChecker.IsGreenRoomPluginValid)
                 {
                     aggregatedAIData.GreenScreenRemoved = true;
                 }

@@ -164,6 +164,8 @@ namespace Modules.UI
 
         public List<GalvavikAIPlugin> GalvavikAIPlugins { get; set; }
         public Boolean IsGalvavikAIEnabled { get; set; }
+        public List<GalvavikAIPlugin> VizAIPlugins { get => GalvavikAIPlugins; set => GalvavikAIPlugins = value; }
+        public Boolean EnableVizAI => EnableGalvavikAI;
         public Boolean AIIgnoreUIEvents { get; set; }
         public Boolean AICheckForMissingPlugins { get; set; }
         public Boolean PassedLCCVersionCheck { get; set; }

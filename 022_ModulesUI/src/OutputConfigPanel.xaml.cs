@@ -468,7 +468,7 @@ namespace Modules.UI
             // the flag is only set after this test.
             if (AICheckForMissingPlugins && EnableGalvavikAI && CheckGalvavikAIPluginsWhenSetupIsOpened && ((_lastDateTimePluginsWereChecked + _tsCheckPlugins) < DateTime.Now))
             {
-                if (VizAIPluginChecker.WasVizAIPluginEverInstalled())
+                if (GalvavikAIPluginChecker.WasGalvavikAIPluginEverInstalled())
                 {
                     Task.Run(() =>
                     {
@@ -493,16 +493,16 @@ namespace Modules.UI
         {
             lock (_lockGalvavikAIPlugins)
             {
-                VizAIPluginChecker.ProcessSwitcherAIMessage(plugin, errorDetected);
+                GalvavikAIPluginChecker.ProcessSwitcherAIMessage(plugin, errorDetected);
                 // Validity flags are bound to the UI, so they are set on the dispatcher thread;
                 // Invoke blocks while the lock is still held.
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    IsAIGazeCorrectionValid = VizAIPluginChecker.IsGazePluginValid;
-                    IsAIGreenRoomValid = VizAIPluginChecker.IsGreenRoomPluginValid;
+                    IsAIGazeCorrectionValid = GalvavikAIPluginChecker.IsGazePluginValid;
+                    IsAIGreenRoomValid = GalvavikAIPluginChecker.IsGreenRoomPluginValid;
                     // The library warning shows when the core plugin is invalid, or when both the
                     // gaze and green-room plugins are invalid.
-                    ShowAILibraryWarning = !VizAIPluginChecker.IsCorePluginValid || (!VizAIPluginChecker.IsGazePluginValid && !VizAIPluginChecker.IsGreenRoomPluginValid);
+                    ShowAILibraryWarning = !GalvavikAIPluginChecker.IsCorePluginValid || (!GalvavikAIPluginChecker.IsGazePluginValid && !GalvavikAIPluginChecker.IsGreenRoomPluginValid);
                     return;
                 }));
             }
@@ -510,11 +510,11 @@ namespace Modules.UI
 
         private void RunStatusCheckOnGalvavikAIPlugins()
         {
-            (Dictionary<VizAIPluginName, string> results, bool changed) = VizAIPluginChecker.ValidateAllPlugins();
-            foreach (KeyValuePair<VizAIPluginName, string> pluginMsg in results)
+            (Dictionary<GalvavikAIPluginName, string> results, bool changed) = GalvavikAIPluginChecker.ValidateAllPlugins();
+            foreach (KeyValuePair<GalvavikAIPluginName, string> pluginMsg in results)
             {
                 NotificationSystem.Instance.AddMessage(pluginMsg.Value, PriorityLevel.High, false, transient: true);
-                GalvavikAIPlugin plugin = VizAIPluginChecker.GetPluginByName(pluginMsg.Key);
+                GalvavikAIPlugin plugin = GalvavikAIPluginChecker.GetPluginByName(pluginMsg.Key);
                 plugin.IsNotificationPosted = true;
                 plugin.IsShowingNotification = true;
                 // Any posted message counts as a change, so the current states are saved
@@ -523,15 +523,15 @@ namespace Modules.UI
             }
             this.Dispatcher.Invoke(new Action(() =>
             {
-                IsAIGazeCorrectionValid = VizAIPluginChecker.IsGazePluginValid;
-                IsAIGreenRoomValid = VizAIPluginChecker.IsGreenRoomPluginValid;
-                ShowAILibraryWarning = !VizAIPluginChecker.IsCorePluginValid || (!VizAIPluginChecker.IsGazePluginValid && !VizAIPluginChecker.IsGreenRoomPluginValid);
+                IsAIGazeCorrectionValid = GalvavikAIPluginChecker.IsGazePluginValid;
+                IsAIGreenRoomValid = GalvavikAIPluginChecker.IsGreenRoomPluginValid;
+                ShowAILibraryWarning = !GalvavikAIPluginChecker.IsCorePluginValid || (!GalvavikAIPluginChecker.IsGazePluginValid && !GalvavikAIPluginChecker.IsGreenRoomPluginValid);
                 return;
             }));
 
             if (changed)
             {
-                VizAIPluginChecker.SaveAIPluginsCurrentStates();
+                GalvavikAIPluginChecker.SaveAIPluginsCurrentStates();
                 foreach (GalvavikAIPlugin plugin in GalvavikAIPlugins)
                 {
                     // The current missing state becomes the baseline for the next comparison.

@@ -16,7 +16,7 @@ namespace Modules.UI
 		///</summary>
 		private void LoadAIConfiguration()
 		{
-			if (IsVizAIEnabled)
+			if (IsGalvavikAIEnabled)
 			{
 				var sessionHandler = Components.UI.Config.SessionHandler.GetSessionHandler();
 				// Starts at INITIAL_AI_XML_LOAD_SIZE so a typical payload builds without regrowing

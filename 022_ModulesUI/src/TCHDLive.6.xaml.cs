@@ -626,7 +626,7 @@ namespace Modules.UI
 
         private void ProcessSwitcherAIMessage()
         {
-            if (EnableVizAIInput && this.InputConfigPanel.SwitcherIoIndex > -1 && this.InputConfigPanel.Column.Type == ColumnType.SwitcherOperation)
+            if (EnableGalvavikAIInput && this.InputConfigPanel.SwitcherIoIndex > -1 && this.InputConfigPanel.Column.Type == ColumnType.SwitcherOperation)
             {
                 this.OutputConfigPanel.CreateAndSendAIMessage(this.InputConfigPanel.SwitcherIoIndex);
             }

@@ -380,6 +380,8 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         public bool EnableVizAIInput => FrameWork.Versions.CLR.Access.Setting("/features/enable_viz_ai_input").Equals("true", StringComparison.OrdinalIgnoreCase);
         public bool EnableVizAIDDR => FrameWork.Versions.CLR.Access.Setting("/features/enable_viz_ai_ddr").Equals("true", StringComparison.OrdinalIgnoreCase);
         public bool EnableVizAIME => FrameWork.Versions.CLR.Access.Setting("/features/enable_viz_ai_me").Equals("true", StringComparison.OrdinalIgnoreCase);
+        public bool IsGalvavikAIEnabled => IsVizAIEnabled;
+        public bool EnableGalvavikAIInput => EnableVizAIInput;
         /// <summary>
         /// Read on every access like the AI switches above, with the same case-insensitive "true"
         /// rule.
@@ -419,7 +421,7 @@ public const string ANIM_SHARE_NAME = "Animation Stores";
         public static bool IsSocialMediaPluginsAuthorized { get; set; }
 
         private LicenseMonitor m_licenseMonitor;
-        private List<GalvavikAIPlugin> lstVizAIPlugins;
+        private List<VizAIPlugin> lstVizAIPlugins;
         private DispatcherOperation _currInputChangedOp;
         private bool _hasBiDirectionalSDICard;
     }

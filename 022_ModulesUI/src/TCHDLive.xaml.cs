@@ -396,15 +396,15 @@ namespace Modules.UI
 
 			#region VizAI - Initialize
 
-			if (OutputConfigPanel.EnableGalvavikAI)
+			if (OutputConfigPanel.EnableVizAI)
 			{
                 Switcher.Switcher.AIMessageReceived += Switcher_AIMessageReceived;
 
-				lstVizAIPlugins = new List<GalvavikAIPlugin>();
-				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiCorePlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiCorePlugin", AIFeatureAffected = VizAIFeatureAffected.All });
-				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiNvVFXPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiNvVFXPlugin", AIFeatureAffected = VizAIFeatureAffected.GreenRoom });
-				lstVizAIPlugins.Add(new GalvavikAIPlugin() { PluginName = VizAIPluginName.VizAiPoseTrackerPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiPoseTrackerPlugin", AIFeatureAffected = VizAIFeatureAffected.GazeRedirect });
-				OutputConfigPanel.GalvavikAIPlugins = lstVizAIPlugins;
+				lstVizAIPlugins = new List<VizAIPlugin>();
+				lstVizAIPlugins.Add(new VizAIPlugin() { PluginName = VizAIPluginName.VizAiCorePlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiCorePlugin", AIFeatureAffected = VizAIFeatureAffected.All });
+				lstVizAIPlugins.Add(new VizAIPlugin() { PluginName = VizAIPluginName.VizAiNvVFXPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiNvVFXPlugin", AIFeatureAffected = VizAIFeatureAffected.GreenRoom });
+				lstVizAIPlugins.Add(new VizAIPlugin() { PluginName = VizAIPluginName.VizAiPoseTrackerPlugin, PluginPath = "C:\\Program Files\\selroto\\VizAI\\Plugins\\VizAiPoseTrackerPlugin", AIFeatureAffected = VizAIFeatureAffected.GazeRedirect });
+				OutputConfigPanel.VizAIPlugins = lstVizAIPlugins;
 
 				VizAIPluginChecker.VizAIPlugins = lstVizAIPlugins;
 				if (VizAIPluginChecker.WasVizAIPluginEverInstalled() == true)
@@ -418,7 +418,7 @@ namespace Modules.UI
 						// A completed installer clears every plugin's missing, notification and
 						// error flags. The registry install requests are reset, and the new state
 						// must be saved.
-						foreach (GalvavikAIPlugin plugin in lstVizAIPlugins)
+						foreach (VizAIPlugin plugin in lstVizAIPlugins)
 						{
 							plugin.IsPluginMissing = false;
 							plugin.IsNotificationPosted = false;
@@ -441,7 +441,7 @@ namespace Modules.UI
 					foreach (var pair in plugingsWithProblems)
 					{
 						Components.UI.Config.NotificationSystem.Instance.AddMessage(pair.Value, Components.UI.Config.PriorityLevel.HighestPriority, false, true);
-						GalvavikAIPlugin plugin = VizAIPluginChecker.GetPluginByName(pair.Key);
+						VizAIPlugin plugin = VizAIPluginChecker.GetPluginByName(pair.Key);
 						// A plugin that fails validation posts a high-priority notification once
 						// here and is marked so the state is saved.
 						plugin.IsNotificationPosted = true;
@@ -465,7 +465,7 @@ namespace Modules.UI
 						SessionHandler.GetSessionHandler().SuppressSaving = false;
 						VizAIPluginChecker.SaveAIPluginsCurrentStates();
 						SessionHandler.GetSessionHandler().SuppressSaving = true;
-						foreach (GalvavikAIPlugin plugin in lstVizAIPlugins)
+						foreach (VizAIPlugin plugin in lstVizAIPlugins)
 						{
 							// After a save, the previous state matches the current one, so the
 							// next start compares against what was just written.
@@ -501,7 +501,7 @@ namespace Modules.UI
 
 				if (Enum.TryParse<VizAIPluginName>(pluginName, out vizAIPluginName))
 				{
-					GalvavikAIPlugin plugin = VizAIPluginChecker.GetPluginByName(vizAIPluginName);
+					VizAIPlugin plugin = VizAIPluginChecker.GetPluginByName(vizAIPluginName);
 					OutputConfigPanel.SwitcherAIMessageReceived(plugin, errors == "1" ? true : false);
 				}
 			}
@@ -549,7 +549,7 @@ namespace Modules.UI
 				{
 					// A stored name must parse to VizAIPluginName and also match a plugin in
 					// lstVizAIPlugins, or First() throws.
-					GalvavikAIPlugin plugin = lstVizAIPlugins.Where(x => x.PluginName == pluginName).First();
+					VizAIPlugin plugin = lstVizAIPlugins.Where(x => x.PluginName == pluginName).First();
 					plugin.IsPluginPreviousStateMissing = (isPluginMissing == "1" ? true : false);
 					plugin.IsNotificationPosted = (isNotificationPosted == "1" ? true : false);
 					plugin.SwitcherReportedError = (switcherReportedError == "1" ? true : false);

@@ -15,7 +15,7 @@ namespace Modules.UI
 		public static bool IsCorePluginValid { get; set; } = true;
 		public static bool IsGazePluginValid { get; set; } = true;
 		public static bool IsGreenRoomPluginValid { get; set; } = true;
-		public static List<GalvavikAIPlugin> VizAIPlugins { get; set; } = null;
+		public static List<VizAIPlugin> VizAIPlugins { get; set; } = null;
 
 		public static string GetPluginNotificationMessage( VizAIPluginName pluginName, bool switcherError )
 		{
@@ -52,6 +52,8 @@ namespace Modules.UI
 			// Names that are not handled get an empty string, so the caller shows a blank message.
 			return string.Empty;
 		}
+
+		public static bool WasGalvavikAIPluginEverInstalled() => WasVizAIPluginEverInstalled();
 
 		public static bool WasVizAIPluginEverInstalled()
 		{
@@ -197,7 +199,7 @@ namespace Modules.UI
 			bool anyAiPluginReportedError = false;
 			bool aPluginStateWasRestored = false;
 
-			GalvavikAIPlugin pluginToPost = null;
+			VizAIPlugin pluginToPost = null;
 
 			foreach ( var plugin in VizAIPlugins )
 			{
@@ -318,7 +320,7 @@ namespace Modules.UI
 			return Tuple.Create( pluginsToShow, aPluginStateWasRestored );
 		}
 
-		public static GalvavikAIPlugin GetPluginByName( VizAIPluginName pluginName )
+		public static VizAIPlugin GetPluginByName( VizAIPluginName pluginName )
 		{
 			return VizAIPlugins.Where( x => x.PluginName == pluginName ).FirstOrDefault();
 		}
@@ -327,9 +329,9 @@ namespace Modules.UI
 		/// Applies one error report from the switcher. Feature validity always includes core
 		/// validity, so a core failure also disables gaze and green room.
 		/// </summary>
-		public static void ProcessSwitcherAIMessage( GalvavikAIPlugin plugin, bool errorDetected )
+		public static void ProcessSwitcherAIMessage( VizAIPlugin plugin, bool errorDetected )
 		{
-			GalvavikAIPlugin pluginToPost = null;
+			VizAIPlugin pluginToPost = null;
 
 			bool detectedAnAIPluginError = errorDetected;
 
@@ -344,8 +346,8 @@ namespace Modules.UI
 
 				IsCorePluginValid = ( !detectedAnAIPluginError && !plugin.IsPluginMissing );
 
-				GalvavikAIPlugin pluginPoseTracker = GetPluginByName( VizAIPluginName.VizAiPoseTrackerPlugin );
-				GalvavikAIPlugin pluginZennoNiaVfx = GetPluginByName( VizAIPluginName.VizAiNvVFXPlugin );
+				VizAIPlugin pluginPoseTracker = GetPluginByName( VizAIPluginName.VizAiPoseTrackerPlugin );
+				VizAIPlugin pluginZennoNiaVfx = GetPluginByName( VizAIPluginName.VizAiNvVFXPlugin );
 
 				if ( pluginPoseTracker != null )
 				{

@@ -881,7 +881,7 @@ namespace XD300_Launcher
 				// was written.
 				if( CreateLauncherScript() )
 				{
-					ConfigParser parser = new ConfigParser( m_ProductConfig.Name, m_SessionName, null );
+					ConfigParser parser = new ConfigParser( m_ProductConfig.Name, m_SessionName );
 					parser.Parse( m_Launcher, false );
                    
                     TheSessionNameTextBlock.Text = m_SessionName;

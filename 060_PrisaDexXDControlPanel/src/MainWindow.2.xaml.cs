@@ -480,7 +480,7 @@ namespace PrisaDex.XDControlPanel
                 {
                     return false;
                 }
-                ConfigParser parser = new ConfigParser(m_ProductConfig.Name, sourceName, null);
+                ConfigParser parser = new ConfigParser(m_ProductConfig.Name, sourceName);
                 parser.Parse(m_Launcher, false);
 
                 var oldSessionDirecory = m_SessionsPath + sourceName + "\\";
@@ -627,7 +627,7 @@ namespace PrisaDex.XDControlPanel
                 {
                     return false;
                 }
-                ConfigParser parser = new ConfigParser(m_ProductConfig.Name, sessionName, null);
+                ConfigParser parser = new ConfigParser(m_ProductConfig.Name, sessionName);
                 // Populate all global variables with server side directory and file mapping
                 parser.Parse(m_Launcher, false);
                 BackupAgent backup = new BackupAgent(desiredName);

@@ -12,7 +12,7 @@ namespace Components.UI.Config
     /// </summary>
     public class ConfigParser
     {
-        public ConfigParser(string productName, string sessionName, string sessionsPath)
+        public ConfigParser(string productName, string sessionName, string sessionsPath = null)
         {
         }
 

@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Windows.Threading;
 
 namespace Components.UI.Controls
 {
@@ -19,6 +21,11 @@ namespace Components.UI.Controls
 
         /// <summary>Lock object for the fields of subclasses that keep their own values.</summary>
         protected readonly object SyncContext = new object();
+
+        private readonly Thread m_creatorThread = Thread.CurrentThread;
+
+        /// <summary>The dispatcher of the thread that made the object (as a WPF DispatcherObject's).</summary>
+        public Dispatcher Dispatcher => Dispatcher.FromThread(m_creatorThread);
 
         /// <summary>Subclass setters notify even when the value stays the same.</summary>
         public bool ForceNotifications { get; set; }

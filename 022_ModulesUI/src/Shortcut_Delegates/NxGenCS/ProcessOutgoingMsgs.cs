@@ -581,7 +581,7 @@ public class ProcessOutgoingMsgs : IDisposable
     #region Delegated Methods - self - called from "MessageQueue"
     //Build Processout Going Message for Hardware
     //Delegated Methods dedicated to populating objects held in "this.ExpandingEthSurfaceXML" - this XML data can subsequently be serialized. 
-    internal static bool BuildProcessOutgoingMessage<T>(IProcessMessages iflexcs, MsgType type, IHardware<T> ihw, bool forceUPdate = false)
+    internal static bool BuildProcessOutgoingMessage<T>(IProcessMessages iflexcs, MsgType type, IHardware<T> ihw, bool isCSSelected = false)
         where T : struct
     {
         int keyIndex = ihw.Index;
@@ -641,9 +641,9 @@ public class ProcessOutgoingMsgs : IDisposable
                             {
                                 if (iflexcs.RGBState[keyIndex].FastEquals(rgbValue))
                                 {
-                                    // forceUPdate resends an unchanged colour, for example to
+                                    // isCSSelected forces an update: an unchanged colour is resent, for example to
                                     // repaint a surface whose state is unknown.
-                                    if(forceUPdate == false)
+                                    if(isCSSelected == false)
                                         return true; //No need to update. Lets send a message
                                 }
                                 else

@@ -165,12 +165,12 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                             {
                                 if (flexdual.StripeRowBot.TheUtilDelegateMode == StripeRow.UtilDelMode.macro)
                                 {
-                                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, e.ItemChanged, forceUPdate: false);
+                                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, e.ItemChanged, isCSSelected: false);
                                     e.ItemChanged.TreatAsButton = false;
                                 }
                                 else if (flexdual.StripeRowTop.TheUtilDelegateMode == StripeRow.UtilDelMode.macro)
                                 {
-                                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, e.ItemChanged, forceUPdate: false);
+                                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, e.ItemChanged, isCSSelected: false);
                                     e.ItemChanged.TreatAsButton = false;
                                 }
 
@@ -1062,7 +1062,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             {
                 lock (ProcessOutgoingMsgs.objLock)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnFollowPre, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnFollowPre, isCSSelected: false);
                     ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
                 }
             }
@@ -1075,7 +1075,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnSelCol = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("select_cam", StripeRow.StripeRowType.None);
                 if (btnSelCol != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnSelCol, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnSelCol, isCSSelected: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1088,7 +1088,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnTalkBack = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("talk_back", StripeRow.StripeRowType.None);
                 if (btnTalkBack != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnTalkBack, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnTalkBack, isCSSelected: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1101,7 +1101,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnTake = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("take", stripeRowType);
                 if (btnTake != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnTake, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnTake, isCSSelected: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1111,7 +1111,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
         {
             lock (ProcessOutgoingMsgs.objLock)
             {
-                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnDskTake, forceUPdate: false);
+                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnDskTake, isCSSelected: false);
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
         }
@@ -1123,7 +1123,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnAuto = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("auto", stripeRowType);
                 if (btnAuto != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnAuto, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnAuto, isCSSelected: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1133,7 +1133,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
         {
             lock (ProcessOutgoingMsgs.objLock)
             {
-                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnDskAuto, forceUPdate: false);
+                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnDskAuto, isCSSelected: false);
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
         }
@@ -1145,7 +1145,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             {
                 lock (ProcessOutgoingMsgs.objLock)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnFtb, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnFtb, isCSSelected: false);
                 }
             }
 
@@ -1170,7 +1170,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btn = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS(BtnName, StripeRow.StripeRowType.None);
                 if (btn != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1183,7 +1183,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update Trans Delegates
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.Group, "transdelegates"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1363,7 +1363,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     // lamp shows its off colour.
                     if (deselectAll)
                         btn.IsToggled = false;
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1375,7 +1375,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             {
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "joystick_mode"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1387,7 +1387,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             {
                 var btnFocus = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("focus", StripeRow.StripeRowType.None);
                 if (btnFocus != null)
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnFocus, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnFocus, isCSSelected: false);
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
         }
@@ -1398,7 +1398,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             {
                 var btnReset = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("reset", StripeRow.StripeRowType.None);
                 if (btnReset != null)
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnReset, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnReset, isCSSelected: false);
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
         }
@@ -1476,7 +1476,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                         foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "joystick_layer_delegates"))
                         {
                             ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb,
-                                btn, forceUPdate: false);
+                                btn, isCSSelected: false);
                         }
                         ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
                     }
@@ -1502,7 +1502,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
 
                         ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn,
-                            forceUPdate: false);
+                            isCSSelected: false);
                     }
                     ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
                 }
@@ -1541,7 +1541,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                             btn.ColourOff = Media_DESELECTED;
                         }
                         ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn,
-                            forceUPdate: false);
+                            isCSSelected: false);
                     }
                     ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
                 }
@@ -1555,7 +1555,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update DSK key take delegates
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.Group, "dskkey_take_delegates"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1569,7 +1569,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update DSK key auto delegates
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.Group, "dskkey_auto_delegates"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1583,7 +1583,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update TransFade
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "transfade"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1602,7 +1602,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update UtiRow
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "utirow"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1616,7 +1616,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update UtiDel
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "utility_delegates"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1630,7 +1630,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update MapUtiDel
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "mappable_utility_delegates"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1644,7 +1644,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 //Update Joy Stick Layer Delegates
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "joystick_layer_delegates"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1657,7 +1657,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             {
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "bank_delegates", stripeRowType))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1669,7 +1669,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             {
                 foreach (var btn in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "ddr_delegate"))
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btn, isCSSelected: false);
                 }
 
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1757,7 +1757,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                         if (IsDdrFollowPreview.HasValue)
                             btnSelCol.IsToggled = IsDdrFollowPreview.Value;
 
-                        ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnSelCol, forceUPdate: false);
+                        ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnSelCol, isCSSelected: false);
                     }
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -1771,7 +1771,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnAlt = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("alt", StripeRow.StripeRowType.None);
                 if (btnAlt != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnAlt, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnAlt, isCSSelected: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1784,7 +1784,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnShift = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("shift", StripeRow.StripeRowType.None);
                 if (btnShift != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnShift, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnShift, isCSSelected: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1797,7 +1797,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnReplay = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("replay", StripeRow.StripeRowType.None);
                 if (btnReplay != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnReplay, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnReplay, isCSSelected: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1810,7 +1810,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnGrab = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("grab", StripeRow.StripeRowType.None);
                 if (btnGrab != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnGrab, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnGrab, isCSSelected: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -1823,7 +1823,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnRec = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("rec", StripeRow.StripeRowType.None);
                 if (btnRec != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnRec, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnRec, isCSSelected: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -2358,7 +2358,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
                     foreach (var btnDsk in TheIFlexCS.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "utirow", stripe.StripeRowNum))
                     {
-                        ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnDsk, forceUPdate: false);
+                        ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnDsk, isCSSelected: false);
                     }
 
                     ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -2423,7 +2423,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 var btnRec = TheIFlexCS.SurfaceCntrlLoader.GetBtnCS("shuttle", StripeRow.StripeRowType.None);
                 if (btnRec != null)
                 {
-                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnRec, forceUPdate: false);
+                    ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, btnRec, isCSSelected: false);
                 }
                 ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
             }
@@ -2489,7 +2489,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 utilRowBtn.ColourOn = "0xc0c0c0";
                 utilRowBtn.ColourOff = toPulse.Any(btn => btn == utilRowBtn) ? Ovaltine_Classic_Malt_DESELECTED : White_DESELECTED;
                 utilRowBtn.TreatAsButton = true;
-                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, utilRowBtn, forceUPdate: false);
+                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, utilRowBtn, isCSSelected: false);
             }
 
             ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);
@@ -2559,7 +2559,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 utilRowBtn.ColourOn = "0xc0c0c0";
                 utilRowBtn.ColourOff = toPulse.Any(btn => btn == utilRowBtn) ? Ovaltine_Classic_Malt_DESELECTED : White_DESELECTED;
                 utilRowBtn.TreatAsButton = true;
-                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, utilRowBtn, forceUPdate: false);
+                ProcessOutgoingMsgs.BuildProcessOutgoingMessage(TheIFlexCS, ProcessOutgoingMsgs.MsgType.rgb, utilRowBtn, isCSSelected: false);
             }
 
             ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheIFlexCS);

@@ -148,7 +148,7 @@ namespace Modules.UI.Utilities.DriveDiagnostic.Models
                         // thread and abandons the remaining pass.
                         if (RunningProcess.ExitCode != 0)
                         {
-                            System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                            base.Dispatcher.Invoke(() =>
                             {
                                 OnCompleteEvent?.Invoke(this);
                                 IsCurrentlyTesting = Properties.IsCurrentlyTesting = false;
@@ -182,7 +182,7 @@ namespace Modules.UI.Utilities.DriveDiagnostic.Models
 
                 // Completion and the flag reset are marshalled to the UI thread since bound
                 // properties change.
-                System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                base.Dispatcher.Invoke(() =>
                 {
                     OnCompleteEvent?.Invoke(this);
                     IsCurrentlyTesting = Properties.IsCurrentlyTesting = false;
