@@ -28,7 +28,10 @@ namespace Framework.UI.Video
 		public enum InputTallyMacrosTrigger
 		{
 			TriggerOnEvent,
-			TriggerOffEvent
+			TriggerOffEvent,
+			// The names 022's switcher events server uses.
+			InputTallyOn = TriggerOnEvent,
+			InputTallyOff = TriggerOffEvent
 		}
 
 		public enum InputTallyMacrosTriggers
@@ -42,7 +45,16 @@ namespace Framework.UI.Video
 			ME_Row = ME_Row_A,
 			ME_Any_Row,
 			DSK,
-			KEY
+			KEY,
+			// The names 022's switcher events server uses for the same tallies.
+			InputTallyMvOnOff = PGM_Row,
+			InputInPreMv = Program_Tally,
+			InputTallyMv2OnOff = PREV_Row,
+			InputTallyPvw = Preview_Tally,
+			InputTallyPstOnOff = ME_Row_A,
+			InputTallyKeyOnOff = ME_Any_Row,
+			InputTallyDskOnPrev = DSK,
+			InputTallyKeyOnPrev = KEY
 		}
 
 		private InputTallyEventTrigger m_OnEventTrigger;

@@ -86,8 +86,8 @@ namespace Modules.UI
             {
                 var ddrIndex = ddrTransColumns.IndexOf(col);
                 // Source index picks the side currently active on this DDR: 2k for the first side,
-                // 2k+1 for SourceB.
-                var ddrSideIdx = ddrIndex * 2 + (col.DdrActiveSource == Column.ActiveSource.SourceB ? 1 : 0);
+                // 2k+1 for Source2.
+                var ddrSideIdx = ddrIndex * 2 + (col.DdrActiveSource == Column.ActiveSource.Source2 ? 1 : 0);
 
                 for (int n = 0; n < numberOfVideoSwitchDestinations; n++)
                 {
@@ -117,7 +117,7 @@ namespace Modules.UI
                 col.DdrActiveSourceChanged += (object sender, EventArgs args) =>
                 {
                     ddrIndex = ddrTransColumns.IndexOf(col);
-                    ddrSideIdx = ddrIndex * 2 + (col.DdrActiveSource == Column.ActiveSource.SourceB ? 1 : 0);
+                    ddrSideIdx = ddrIndex * 2 + (col.DdrActiveSource == Column.ActiveSource.Source2 ? 1 : 0);
 
                     for (int n = 0; n < numberOfVideoSwitchDestinations; n++)
                     {

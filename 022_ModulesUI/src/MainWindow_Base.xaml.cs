@@ -146,7 +146,7 @@ namespace Modules.UI
             int JSNetInputIndex = 1;
             foreach (var column in m_Columns)
             {
-                if (column.Type == ColumnType.NetInput)
+                if (column.Type == ColumnType.Netinput)
                 {
                     AddedNetInputs.Add(new(column.ResponseName, column.CommandName, column.ColumnIndex, JSNetInputIndex));
                     // This relies on NetServer.g_instance having been set by the constructor call
@@ -267,7 +267,7 @@ namespace Modules.UI
             this.OutputConfigPanel.LCCTeeManager = new TeeManager("windowsdriver_tee:command", "windowsdriver_tee:response", lcc_tee_ops);
             TeeSoundConfig = new TeeSoundConfig();
 
-            process_Incoming_MainANDPreview_Changes = ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.Incoming);
+            process_Incoming_MainANDPreview_Changes = ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.INCOMING);
             m_SwitcherEventsServer = new SwitcherEventsServer(this, "UI|switcher:events");
 
             m_ServiceDelegate = new Fc3ServiceDelegate();
@@ -607,8 +607,8 @@ namespace Modules.UI
                 ColumnList.InputSettings.SyncSetting.NDIGenlockFrameLockedChanged += OnNDIGenlockFrameLockedChanged;
             }
 
-            ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.Incoming).SetNetworkOutputConfig(_TcModel.NetworkOutputConfiguration);
-            ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.Incoming).SetupHWOutputs(_TcModel.NetoutHwInputs);
+            ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.INCOMING).SetNetworkOutputConfig(_TcModel.NetworkOutputConfiguration);
+            ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.INCOMING).SetupHWOutputs(_TcModel.NetoutHwInputs);
 
             MacrosWebInterface.Initialize();
 
@@ -645,7 +645,7 @@ namespace Modules.UI
                 // The column counts as sound-locked only when the setting exists and parses as
                 // true. A missing or malformed value means unlocked.
                 bool isLocked = (config != null) && (Boolean.TryParse(config, out wasLocked)) && wasLocked;
-                ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.Outgoing).RequestInputConfig(e.Column.ColumnIndex, e.Column.CommandName, rect, null, _PreviewBus.BusIndex, LocalizedString.GetStringResource(e.Column.CommandName), 0, isLocked);
+                ProcessSourceChanges.Instance(ProcessSourceChanges.xml_direction.OUTGOING).RequestInputConfig(e.Column.ColumnIndex, e.Column.CommandName, rect, null, _PreviewBus.BusIndex, LocalizedString.GetStringResource(e.Column.CommandName), 0, isLocked);
             };
             _CrosspointModel.RequestOutputConfig += (sender, e) => this.OutputConfigPanel.RequestCrosspointOutputConfig();
 

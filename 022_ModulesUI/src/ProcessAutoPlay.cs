@@ -131,9 +131,9 @@ namespace Modules.UI
                 bool MuteON = true;
                 bool CameON = false;
                 // Incoming changes run one pass only: sources that went off output are marked
-                // muted. The Outgoing direction also keeps DDR players from being switched on or off
+                // muted. The ToXML direction also keeps DDR players from being switched on or off
                 // here.
-                ProcessSourceChanges(sourceChanged, MuteON, CameON, null, Components.UI.Switcher.ProcessSourceChanges.xml_direction.Outgoing);
+                ProcessSourceChanges(sourceChanged, MuteON, CameON, null, Components.UI.Switcher.ProcessSourceChanges.xml_direction.ToXML);
             }
         }
 
@@ -182,10 +182,10 @@ namespace Modules.UI
         /// Updates m_FollowDict for every changed column whose on/off value equals CameON, and
         /// pushes the whole map to the audio mixer only if an entry was written. MuteON is the
         /// follow state stored for those columns. DDRs are only switched on or off when the
-        /// direction is Incoming and the switcher is fully loaded and not in black.
+        /// direction is FromXML and the switcher is fully loaded and not in black.
         /// </summary>
         private void ProcessSourceChanges(Dictionary<int, bool> SourcesOnOutputChanged, bool MuteON, bool CameON, Dictionary<int, SourceActive> ActiveColumnSources = null,
-                                          Components.UI.Switcher.ProcessSourceChanges.xml_direction direction = Components.UI.Switcher.ProcessSourceChanges.xml_direction.Incoming)
+                                          Components.UI.Switcher.ProcessSourceChanges.xml_direction direction = Components.UI.Switcher.ProcessSourceChanges.xml_direction.FromXML)
         {
             bool Changed = false;
             bool bNonDDRsAssumingFull = false;
@@ -205,7 +205,7 @@ namespace Modules.UI
                         // what guards against that.
                         KeyValuePair<int, IDDRSwitchedOnOffMain> ddr = m_DDRList.FirstOrDefault(x => x.Key == colindex.Key);
 
-                        if (!ddr.IsNull() && Switcher.CompletelyLoaded && !Switcher.IsBlackState && direction == Components.UI.Switcher.ProcessSourceChanges.xml_direction.Incoming)
+                        if (!ddr.IsNull() && Switcher.CompletelyLoaded && !Switcher.IsBlackState && direction == Components.UI.Switcher.ProcessSourceChanges.xml_direction.FromXML)
                         {
                             if (CameON)
                             {

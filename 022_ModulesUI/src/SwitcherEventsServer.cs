@@ -37,7 +37,7 @@ namespace Modules.UI
 
             // There is one list per trigger type. A trigger type missing from this dictionary
             // would make the indexer in TriggerTheEvent throw.
-            PreventDupONTriggers = new Dictionary<InputTallyMacrosTriggers, List<int>> { { InputTallyMacrosTriggers.PGM_Row, new List<int>() }, { InputTallyMacrosTriggers.Program_Tally, new List<int>() }, { InputTallyMacrosTriggers.PREV_Row, new List<int>() }, { InputTallyMacrosTriggers.Preview_Tally, new List<int>() }, { InputTallyMacrosTriggers.ME_Row_A, new List<int>() }, { InputTallyMacrosTriggers.ME_Any_Row, new List<int>() }, { InputTallyMacrosTriggers.DSK, new List<int>() }, { InputTallyMacrosTriggers.KEY, new List<int>() } };
+            PreventDupONTriggers = new Dictionary<InputTallyMacrosTriggers, List<int>> { { InputTallyMacrosTriggers.InputTallyMvOnOff, new List<int>() }, { InputTallyMacrosTriggers.InputInPreMv, new List<int>() }, { InputTallyMacrosTriggers.InputTallyMv2OnOff, new List<int>() }, { InputTallyMacrosTriggers.InputTallyPvw, new List<int>() }, { InputTallyMacrosTriggers.InputTallyPstOnOff, new List<int>() }, { InputTallyMacrosTriggers.InputTallyKeyOnOff, new List<int>() }, { InputTallyMacrosTriggers.InputTallyDskOnPrev, new List<int>() }, { InputTallyMacrosTriggers.InputTallyKeyOnPrev, new List<int>() } };
 
             // Changes to these sources are never turned into tallies.
             IgnPrevChanges = new List<eAllSwitcherSources> { eAllSwitcherSources.kfp1psA, eAllSwitcherSources.kfp2psA, eAllSwitcherSources.kfp3psA, eAllSwitcherSources.kfp4psA, eAllSwitcherSources.kfp1psB, eAllSwitcherSources.kfp2psB, eAllSwitcherSources.kfp3psB, eAllSwitcherSources.kfp4psB, eAllSwitcherSources.key1Cut, eAllSwitcherSources.key2Cut, eAllSwitcherSources.key3Cut, eAllSwitcherSources.key4Cut, eAllSwitcherSources.key1DDR, eAllSwitcherSources.key2DDR, eAllSwitcherSources.key3DDR, eAllSwitcherSources.key4DDR };
@@ -99,7 +99,7 @@ namespace Modules.UI
                 {
                     // The ON pass receives the OFF set as OnOrOff, so each check can see what the
                     // same source held before the change.
-                    ProcessSrcChange(kv, InputTallyMacrosTrigger.TriggerOnEvent, PreventDupONTriggers, diffOFFAllStates, diffONColSrcs, diffOFFColSrcs);
+                    ProcessSrcChange(kv, InputTallyMacrosTrigger.InputTallyOn, PreventDupONTriggers, diffOFFAllStates, diffONColSrcs, diffOFFColSrcs);
                 }
             });
 
@@ -109,7 +109,7 @@ namespace Modules.UI
                 {
                     // The OFF pass receives the ON set, so each check sees what the source holds
                     // now. This pass runs after the ON pass and shares its duplicate lists.
-                    ProcessSrcChange(kv, InputTallyMacrosTrigger.TriggerOffEvent, PreventDupONTriggers, diffONAllStates, diffONColSrcs, diffOFFColSrcs);
+                    ProcessSrcChange(kv, InputTallyMacrosTrigger.InputTallyOff, PreventDupONTriggers, diffONAllStates, diffONColSrcs, diffOFFColSrcs);
                 }
             });
 
@@ -144,8 +144,8 @@ namespace Modules.UI
 
 
 
-                bool tallyOn_Tally = trgType == InputTallyMacrosTrigger.TriggerOnEvent;
-                bool tallyOff_Tally = trgType == InputTallyMacrosTrigger.TriggerOffEvent;
+                bool tallyOn_Tally = trgType == InputTallyMacrosTrigger.InputTallyOn;
+                bool tallyOff_Tally = trgType == InputTallyMacrosTrigger.InputTallyOff;
 
 
                 if (eASS == eAllSwitcherSources.inputMV1 || eASS == eAllSwitcherSources.inputMV2)
@@ -164,7 +164,7 @@ namespace Modules.UI
                     if (fire_MV_On || fire_MV_Off)
                     {
 
-                        TriggerTheEvent(trgType, colActive, InputTallyMacrosTriggers.PGM_Row, preventDupTriggers);
+                        TriggerTheEvent(trgType, colActive, InputTallyMacrosTriggers.InputTallyMvOnOff, preventDupTriggers);
 
                     }
 
@@ -185,7 +185,7 @@ namespace Modules.UI
                     if ((tallyOn_Tally && tallyOnCHOK && onVal.HasFlag(SourceActive.Output) && tallyOffCHOK && !offVal.HasFlag(SourceActive.Output)) || (tallyOff_Tally && tallyOffCHOK != false && (offVal).HasFlag(SourceActive.Output) && tallyOnCHOK && !onVal.HasFlag(SourceActive.Output)))
                     {
 
-                        TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.Program_Tally, preventDupTriggers);
+                        TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.InputInPreMv, preventDupTriggers);
 
                     }
 
@@ -214,7 +214,7 @@ namespace Modules.UI
                     if (fire_OffSpdOn || fire_OffSpdOff)
                     {
 
-                        TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.PREV_Row, preventDupTriggers);
+                        TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.InputTallyMv2OnOff, preventDupTriggers);
 
                     }
                 }
@@ -233,7 +233,7 @@ namespace Modules.UI
 
                     if (firePreview)
                     {
-                        TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.Preview_Tally, preventDupTriggers);
+                        TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.InputTallyPvw, preventDupTriggers);
                     }
 
                 }
@@ -244,7 +244,7 @@ namespace Modules.UI
                     // key on the same column, this is a state change only and is skipped.
                     if (!OnOrOff.Any(kv => kv.Key == eASS && kv.Value.First == currState.Value.First))
                     {
-                        TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.ME_Row_A, preventDupTriggers);
+                        TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.InputTallyPstOnOff, preventDupTriggers);
                     }
 
                 }
@@ -254,7 +254,7 @@ namespace Modules.UI
                    || eASS == eAllSwitcherSources.me1Key3 || eASS == eAllSwitcherSources.me2Key3 || eASS == eAllSwitcherSources.me3Key3 || eASS == eAllSwitcherSources.me4Key3 || eASS == eAllSwitcherSources.me5Key3 || eASS == eAllSwitcherSources.me6Key3 || eASS == eAllSwitcherSources.me7Key3 || eASS == eAllSwitcherSources.me8Key3
                    || eASS == eAllSwitcherSources.me1Key4 || eASS == eAllSwitcherSources.me2Key4 || eASS == eAllSwitcherSources.me3Key4 || eASS == eAllSwitcherSources.me4Key4 || eASS == eAllSwitcherSources.me5Key4 || eASS == eAllSwitcherSources.me6Key4 || eASS == eAllSwitcherSources.me7Key4 || eASS == eAllSwitcherSources.me8Key4)
                 {
-                    TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.ME_Any_Row, preventDupTriggers);
+                    TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.InputTallyKeyOnOff, preventDupTriggers);
                 }
 
                 //dsk preset
@@ -264,7 +264,7 @@ namespace Modules.UI
                     {
                         if (currState.Value.Second == SourceActive.Output)
                         {
-                            TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.DSK, preventDupTriggers);
+                            TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.InputTallyDskOnPrev, preventDupTriggers);
 
                         }
 
@@ -278,7 +278,7 @@ namespace Modules.UI
                         if (((currState.Value.First != pair.First && currState.Value.Second == SourceActive.Output) || (currState.Value.First == pair.First && currState.Value.Second == SourceActive.Output && (pair.Second == SourceActive.None || pair.Second == SourceActive.Preview))))
                         {
 
-                            TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.DSK, preventDupTriggers);
+                            TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.InputTallyDskOnPrev, preventDupTriggers);
                         }
                     }
                 }
@@ -297,7 +297,7 @@ namespace Modules.UI
                         // key it never fires.
                         if ((currState.Value.Second.HasFlag(SourceActive.Output) || (currState.Value.Second.HasFlag(SourceActive.ClipAKey))) && trgOnOffOK && (currState.Value.First != pOn_Off.First || pOn_Off.Second == SourceActive.ClipBKey || pOn_Off.Second == SourceActive.None))
                         {
-                            TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.KEY, preventDupTriggers);
+                            TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.InputTallyKeyOnPrev, preventDupTriggers);
 
                         }
 
@@ -307,7 +307,7 @@ namespace Modules.UI
                     {
 
 
-                        TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.KEY, preventDupTriggers);
+                        TriggerTheEvent(eASS, trgType, colActive, InputTallyMacrosTriggers.InputTallyKeyOnPrev, preventDupTriggers);
 
                     }
 
@@ -337,7 +337,7 @@ namespace Modules.UI
             // Columns without a switcher input number never fire.
             if (colActive.SwitcherInputNumber != null && !preventDupTriggers[eITMT].Contains(colActive.ColumnIndex))
             {
-                if (trgType == InputTallyMacrosTrigger.TriggerOnEvent)
+                if (trgType == InputTallyMacrosTrigger.InputTallyOn)
                 {
                     fireEvent = colActive.Input.InputTallyMacrosS[eITMT].TriggerOnEvent();
                 }

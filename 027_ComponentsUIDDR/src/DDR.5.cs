@@ -670,7 +670,7 @@ namespace Components.UI.DDR
         /// </summary>
         private void OnGeminiConnectionChanged(object s, Components.UI.Switcher.GeminiEventArgs e)
         {
-            if (e.GeminiConnected == GeminiEventArgs.Geminis.Connected && SurfacePlayaFlag == SurfaceDisplay.None)
+            if (e.GeminiConnected == GeminiEventArgs.Geminis.GEMINI_1 && SurfacePlayaFlag == SurfaceDisplay.None)
                 SetGeminiFlags();
         }
 

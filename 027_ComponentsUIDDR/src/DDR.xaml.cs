@@ -140,7 +140,7 @@ namespace Components.UI.DDR
 			// yet.
 			Switcher.Switcher.GeminiChanged += (s, e) =>
 			{
-				if (e.GeminiConnected == GeminiEventArgs.Geminis.Connected && SurfacePlayaFlag == SurfaceDisplay.None)
+				if (e.GeminiConnected == GeminiEventArgs.Geminis.Gemini && SurfacePlayaFlag == SurfaceDisplay.None)
 				{
 					SetGeminiFlags();
 				}
@@ -431,13 +431,13 @@ namespace Components.UI.DDR
 				// and DDR as the column's active source.
 				double fieldOffsetVal = Convert.ToDouble(fieldOffsetValueWrapper.Value.Split(',')[0]);
 				// Reset to Idle if disabled for, must be AFTER DDR updates
-				if (column.DdrActiveSource != Column.ActiveSource.None && fieldOffsetVal < 0.5)
+				if (column.DdrActiveSource != Column.ActiveSource.IDLE && fieldOffsetVal < 0.5)
 				{
-					column.DdrActiveSource = Column.ActiveSource.None;
+					column.DdrActiveSource = Column.ActiveSource.IDLE;
 				}
-				else if (column.DdrActiveSource != Column.ActiveSource.SourceA && fieldOffsetVal >= 0.5)
+				else if (column.DdrActiveSource != Column.ActiveSource.DDR && fieldOffsetVal >= 0.5)
 				{
-					column.DdrActiveSource = Column.ActiveSource.SourceA;
+					column.DdrActiveSource = Column.ActiveSource.DDR;
 				}
 			}
 		}

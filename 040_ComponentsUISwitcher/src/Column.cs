@@ -1028,6 +1028,13 @@ namespace Components.UI.Switcher
             SourceA = 0,
             SourceB = 1,
             None = 2,
+            // The names 022's tee configuration and switcher events server and 027's DDR use.
+            A = SourceA,
+            B = SourceB,
+            Source2 = SourceB,
+            DDR = SourceA,
+            Player_B = SourceB,
+            IDLE = None,
         }
     }
 }

@@ -14,7 +14,11 @@ namespace Components.UI.Switcher
 		public enum Geminis
 		{
 			None,
-			Connected
+			Connected,
+			// The names 022's and 027's Gemini handlers use for Connected.
+			Gemini = Connected,
+			Gemini_1 = Connected,
+			GEMINI_1 = Connected
 		} 
 		public readonly Geminis GeminiConnected;
 		public GeminiEventArgs(Geminis g)

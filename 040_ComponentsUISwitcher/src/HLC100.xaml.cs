@@ -2541,7 +2541,7 @@ namespace Components.UI.Switcher
 
       private void CreateMemPresetThumbnail(MemPreset memPreset, string CompletePath)
       {
-         TeeManager.SingletonInstance.TakeSnapshot(IsMain ? Thumbnail.VideoSourceType.video_source_output : Thumbnail.VideoSourceType.video_source_simulated, IsMain ? -1 : m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber, CompletePath, null, 90, true, true, (_, __, ___, ____) =>
+         TeeManager.SingletonInstance.TakeSnapshot(IsMain ? Thumbnail.VideoSourceType.Switcher : Thumbnail.VideoSourceType.Ui, IsMain ? -1 : m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber, CompletePath, null, 90, true, true, (_, __, ___, ____) =>
          {
             NetUtilities.InvokeIfNecessary(() => memPreset.RefreshThumbnail());
          }, null);

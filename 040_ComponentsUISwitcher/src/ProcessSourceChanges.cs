@@ -107,7 +107,16 @@ namespace Components.UI.Switcher
             }
         }
 
-        public enum xml_direction { Incoming, Outgoing, };
+        public enum xml_direction
+        {
+            Incoming,
+            Outgoing,
+            // The names 022's main window and auto-play use.
+            INCOMING = Incoming,
+            OUTGOING = Outgoing,
+            FromXML = Incoming,
+            ToXML = Outgoing,
+        };
         private xml_direction XML_DIRECTION;
 
         /// <summary>

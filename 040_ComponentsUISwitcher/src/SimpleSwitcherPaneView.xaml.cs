@@ -1724,7 +1724,7 @@ namespace Components.UI.Switcher
             // The main pane captures program output and passes -1 for the input number. Other
             // panes capture the PreViz output for their own simulated input number. The thumbnail
             // is refreshed on the UI thread when the snapshot callback fires.
-            TeeManager.SingletonInstance.TakeSnapshot(IsMain ? Thumbnail.VideoSourceType.video_source_output : Thumbnail.VideoSourceType.video_source_simulated, IsMain ? -1 : m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber,
+            TeeManager.SingletonInstance.TakeSnapshot(IsMain ? Thumbnail.VideoSourceType.Pgm : Thumbnail.VideoSourceType.PrevizMain, IsMain ? -1 : m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber,
                                                       CompletePath, null, 90, true, true, (a, b, c, d) =>
                                                       {
                                                           InvokeIfNecessary(() => { memPreset.RefreshThumbnail(); });

@@ -651,8 +651,8 @@ namespace Components.UI.Switcher
             if (service != null)
             {
                 // get input and output recorder
-                InputRecordRow = service.GetRecorderByColumnId(Column.Id, GetRecorderTypeEnum.OnlyInput);
-                OutputRecordRow = service.GetRecorderByColumnId(Column.Id, GetRecorderTypeEnum.OnlyOutput);
+                InputRecordRow = service.GetRecorderByColumnId(Column.Id, GetRecorderTypeEnum.Input);
+                OutputRecordRow = service.GetRecorderByColumnId(Column.Id, GetRecorderTypeEnum.Output);
             }
         }
 

@@ -97,7 +97,7 @@ namespace Components.UI.Switcher
         {
             // The main switcher snapshots Program output with input -1; other switchers snapshot
             // their EMEM source at their simulated input number.
-            TeeManager.SingletonInstance.TakeSnapshot(IsMain ? Thumbnail.VideoSourceType.video_source_output : Thumbnail.VideoSourceType.video_source_simulated_clean,
+            TeeManager.SingletonInstance.TakeSnapshot(IsMain ? Thumbnail.VideoSourceType.Program : Thumbnail.VideoSourceType.EMEM,
                 IsMain ? -1 : (int)TheSwitcherPaneData.iSimulatedInputNumber, memPreset.SavedThumbFilename,
                  size: null, compressionLvL: 90, forceImageSource: true, deleteExistingFile: true, completion: (thumb, d, e, f) =>
                  {
@@ -565,12 +565,12 @@ namespace Components.UI.Switcher
                 cdi.IsSaving = true;
 
                 if (IsMain)
-                    TeeManager.SingletonInstance.TakeSnapshot(Thumbnail.VideoSourceType.video_source_output, -1, cdi.SavedThumbFilename, size: null, compressionLvL: 480, forceImageSource: true, deleteExistingFile: true, completion: (thumb, d, e, f) =>
+                    TeeManager.SingletonInstance.TakeSnapshot(Thumbnail.VideoSourceType.Program, -1, cdi.SavedThumbFilename, size: null, compressionLvL: 480, forceImageSource: true, deleteExistingFile: true, completion: (thumb, d, e, f) =>
                     {
                         cdi.IsSaving = false;
                     });
                 else
-                    TeeManager.SingletonInstance.TakeSnapshot(TheSwitcherPaneData.CompWithKeys == false ? Thumbnail.VideoSourceType.video_source_simulated_clean : Thumbnail.VideoSourceType.video_source_output, (int)TheSwitcherPaneData.iSimulatedInputNumber, cdi.SavedThumbFilename, size: null, compressionLvL: 480, forceImageSource: true, deleteExistingFile: true, completion: (thumb, d, e, f) =>
+                    TeeManager.SingletonInstance.TakeSnapshot(TheSwitcherPaneData.CompWithKeys == false ? Thumbnail.VideoSourceType.EMEM : Thumbnail.VideoSourceType.Program, (int)TheSwitcherPaneData.iSimulatedInputNumber, cdi.SavedThumbFilename, size: null, compressionLvL: 480, forceImageSource: true, deleteExistingFile: true, completion: (thumb, d, e, f) =>
                     {
                         cdi.IsSaving = false;
                     });

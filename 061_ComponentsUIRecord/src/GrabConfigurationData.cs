@@ -107,14 +107,14 @@ namespace Components.UI.Record
             // the column counts moves settings onto other sources.
             GrabSources = Enumerable
                 .Range(0, Components.UI.VideoControls.Interfaces.Constants.NumberOfNetworkOutputs)
-                .Select(i => new GrabSourceItem(GrabSourceTypeEnum.Output) { IsSelected = i == 0, OutputIndex = i })
-                .Concat(meCols.Select((col, i) => new GrabSourceItem(GrabSourceTypeEnum.Column) { Column = col }))
-                .Concat(fbCols.Select((col, i) => new GrabSourceItem(GrabSourceTypeEnum.Column) { Column = col }))
-                .Concat(ddrCols.Select((col, i) => new GrabSourceItem(GrabSourceTypeEnum.Column) { Column = col }))
-                .Concat(fb2Cols.Select((col, i) => new GrabSourceItem(GrabSourceTypeEnum.Column) { Column = col }))
+                .Select(i => new GrabSourceItem(GrabSourceTypeEnum.OutputSource) { IsSelected = i == 0, OutputIndex = i })
+                .Concat(meCols.Select((col, i) => new GrabSourceItem(GrabSourceTypeEnum.InputSource) { Column = col }))
+                .Concat(fbCols.Select((col, i) => new GrabSourceItem(GrabSourceTypeEnum.InputSource) { Column = col }))
+                .Concat(ddrCols.Select((col, i) => new GrabSourceItem(GrabSourceTypeEnum.InputSource) { Column = col }))
+                .Concat(fb2Cols.Select((col, i) => new GrabSourceItem(GrabSourceTypeEnum.InputSource) { Column = col }))
                 .Concat(new[] {
-                        new GrabSourceItem(GrabSourceTypeEnum.Program),
-                        new GrabSourceItem(GrabSourceTypeEnum.Preview),
+                        new GrabSourceItem(GrabSourceTypeEnum.ProgramSource),
+                        new GrabSourceItem(GrabSourceTypeEnum.PreviewSource),
                 }).ToArray();
 
             // Any edit to one of these source properties saves all the settings at once. Serialize
@@ -267,17 +267,17 @@ namespace Components.UI.Record
 
         public object GetOutputGrabSource(int index)
         {
-            return this.GrabSources.FirstOrDefault(x => x.Type == GrabSourceTypeEnum.Output && x.OutputIndex == index);
+            return this.GrabSources.FirstOrDefault(x => x.Type == GrabSourceTypeEnum.OutputSource && x.OutputIndex == index);
         }
 
         public object GetInputGrabSource(object column)
         {
-            return this.GrabSources.FirstOrDefault(x => x.Type == GrabSourceTypeEnum.Column && x.Column == column);
+            return this.GrabSources.FirstOrDefault(x => x.Type == GrabSourceTypeEnum.InputSource && x.Column == column);
         }
 
         public System.Collections.IList GetOutputGrabSources()
         {
-            return this.GrabSources.Where(x => x.Type == GrabSourceTypeEnum.Output).ToArray();
+            return this.GrabSources.Where(x => x.Type == GrabSourceTypeEnum.OutputSource).ToArray();
         }
 
         /// <summary>
@@ -703,7 +703,7 @@ namespace Components.UI.Record
                         //out
                         if (int.TryParse(x.RemoveStrFromBeginning("output"), out index) && index > 0)
                         {
-                            return new GrabSourceItem(GrabSourceTypeEnum.Output) { IsSelected = true, OutputIndex = index - 1 };
+                            return new GrabSourceItem(GrabSourceTypeEnum.OutputSource) { IsSelected = true, OutputIndex = index - 1 };
                         }
                     }
                     else if (x.StartsWith("input"))
@@ -738,11 +738,11 @@ namespace Components.UI.Record
 
                     else if (x.StartsWith("program"))
                     {
-                        return new GrabSourceItem(GrabSourceTypeEnum.Program) { IsSelected = true };
+                        return new GrabSourceItem(GrabSourceTypeEnum.ProgramSource) { IsSelected = true };
                     }
                     else if (x.StartsWith("preview"))
                     {
-                        return new GrabSourceItem(GrabSourceTypeEnum.Preview) { IsSelected = true };
+                        return new GrabSourceItem(GrabSourceTypeEnum.PreviewSource) { IsSelected = true };
                     }
                     else if (x.StartsWith("mix"))
                     {
@@ -832,14 +832,14 @@ namespace Components.UI.Record
                 // index is the column's position among columns of its type ordered by ColumnIndex.
                 if (FrameWork.Versions.CLR.Access.ProductType() == ProductType.APM)
                 {
-                    if (source.Type == GrabSourceTypeEnum.Output)
+                    if (source.Type == GrabSourceTypeEnum.OutputSource)
                     {
-                        source = new GrabSourceItem(GrabSourceTypeEnum.Program);
+                        source = new GrabSourceItem(GrabSourceTypeEnum.ProgramSource);
                     }
 
                     TeeSourceType type = TeeSourceType.Program;
                     int index = 0;
-                    if (source.Type == GrabSourceTypeEnum.Column)
+                    if (source.Type == GrabSourceTypeEnum.InputSource)
                     {
                         if (source.Column.Type == ColumnType.DDR)
                         {
@@ -882,7 +882,7 @@ namespace Components.UI.Record
 
                     // An output is first resolved to the video source it is currently showing. If
                     // no record service or output panel is available, that source is skipped.
-                    if (source.Type == GrabSourceTypeEnum.Output)
+                    if (source.Type == GrabSourceTypeEnum.OutputSource)
                     {
                         // Determine what video source a given output is showing and set that as the grab target rather than the output
                         var recordService = ServiceResolver.ResolveService<IRecordService>();
@@ -896,31 +896,31 @@ namespace Components.UI.Record
                             out videoSourceType,
                             out column);
                         source = new GrabSourceItem(videoSourceType);
-                        if (videoSourceType == GrabSourceTypeEnum.Column)
+                        if (videoSourceType == GrabSourceTypeEnum.InputSource)
                         {
                             source.Column = column as Column;
                         }
                     }
                     switch (source.Type)
                     {
-                        case GrabSourceTypeEnum.Column:
+                        case GrabSourceTypeEnum.InputSource:
 
                             videoType = source.Column.Type == ColumnType.ME || source.Column.Type == ColumnType.FrameBuffer
-                                                           ? Framework.UI.Video.Switcher.Thumbnail.Thumbnail.VideoSourceType.video_source_simulated
-                                                           : Framework.UI.Video.Switcher.Thumbnail.Thumbnail.VideoSourceType.video_source_physical;
+                                                           ? Framework.UI.Video.Switcher.Thumbnail.Thumbnail.VideoSourceType.FrameBufferInput
+                                                           : Framework.UI.Video.Switcher.Thumbnail.Thumbnail.VideoSourceType.MixEffectInput;
                             videoSourceIndex = source.Column.SwitcherInputNumber.Value;
                             path = FindNextFilename(dir, source.Column.CustomLongName, ".png");
                             name = source.Column.CustomLongName;
                             break;
 
-                        case GrabSourceTypeEnum.Program:
-                            videoType = Framework.UI.Video.Switcher.Thumbnail.Thumbnail.VideoSourceType.video_source_main;
+                        case GrabSourceTypeEnum.ProgramSource:
+                            videoType = Framework.UI.Video.Switcher.Thumbnail.Thumbnail.VideoSourceType.Program;
                             path = FindNextFilename(dir, String.Format("{0} ({1})", filename, "Program"), ".png");
                             name = "Program";
                             break;
 
-                        case GrabSourceTypeEnum.Preview:
-                            videoType = Framework.UI.Video.Switcher.Thumbnail.Thumbnail.VideoSourceType.video_source_preview;
+                        case GrabSourceTypeEnum.PreviewSource:
+                            videoType = Framework.UI.Video.Switcher.Thumbnail.Thumbnail.VideoSourceType.Preview;
                             path = FindNextFilename(dir, String.Format("{0} ({1})", filename, "Preview"), ".png");
                             name = "Preview";
                             {
@@ -932,8 +932,8 @@ namespace Components.UI.Record
                             }
                             break;
 
-                        case GrabSourceTypeEnum.Clean:
-                            videoType = Framework.UI.Video.Switcher.Thumbnail.Thumbnail.VideoSourceType.video_source_clean;
+                        case GrabSourceTypeEnum.CleanSource:
+                            videoType = Framework.UI.Video.Switcher.Thumbnail.Thumbnail.VideoSourceType.Clean;
                             path = FindNextFilename(dir, String.Format("{0} ({1})", filename, "Clean"), ".png");
                             name = "Clean";
                             break;
@@ -964,7 +964,7 @@ namespace Components.UI.Record
                                     {
                                         this.AddNotificationMessage(_path);
                                     }
-                                    if (source.Type == GrabSourceTypeEnum.Preview || source.Type == GrabSourceTypeEnum.Column)
+                                    if (source.Type == GrabSourceTypeEnum.PreviewSource || source.Type == GrabSourceTypeEnum.InputSource)
                                     {
                                         if (videoSourceIndex != -1)
                                         {
@@ -977,7 +977,7 @@ namespace Components.UI.Record
                     // For preview and input grabs, the quality ref count is raised first and the
                     // snapshot waits 500 ms. The completion callback lowers the count again, so
                     // every raise here has a matching lower only if the snapshot calls back.
-                    if (source.Type == GrabSourceTypeEnum.Preview || source.Type == GrabSourceTypeEnum.Column)
+                    if (source.Type == GrabSourceTypeEnum.PreviewSource || source.Type == GrabSourceTypeEnum.InputSource)
                     {
                         if (videoSourceIndex != -1)
                         {

@@ -392,10 +392,10 @@ namespace Components.UI.Record
         /// <param name="type">Specifies which type of recorder we looking for - network input, output or both</param>
         /// <param name="must_be_enabled">Indicates that row must be checked and ColumId in it is replayable for being retrived</param>
         /// <returns></returns>
-        public Services.Interfaces.Services.IRecordRow GetRecorderByColumnId(string colId, Services.Interfaces.Services.GetRecorderTypeEnum type = Services.Interfaces.Services.GetRecorderTypeEnum.InputThenOutput,
+        public Services.Interfaces.Services.IRecordRow GetRecorderByColumnId(string colId, Services.Interfaces.Services.GetRecorderTypeEnum type = Services.Interfaces.Services.GetRecorderTypeEnum.Both,
                                                                              bool must_be_enabled = false)
         {
-            if (type != Services.Interfaces.Services.GetRecorderTypeEnum.OnlyOutput)
+            if (type != Services.Interfaces.Services.GetRecorderTypeEnum.Output)
             {
                 var row = NDIInputRecordRows.FirstOrDefault(x =>
                 {
@@ -412,7 +412,7 @@ namespace Components.UI.Record
                     return row;
             }
 
-            if (type != Services.Interfaces.Services.GetRecorderTypeEnum.OnlyInput)
+            if (type != Services.Interfaces.Services.GetRecorderTypeEnum.Input)
             {
                 var row = NDIOutputRecordRows.FirstOrDefault(x =>
                 {
@@ -1280,7 +1280,7 @@ namespace Components.UI.Record
             {
                 // A row chosen by name must be checked and able to replay. Input rows are searched
                 // before output rows.
-                row = GetRecorderByColumnId(row_name, Services.Interfaces.Services.GetRecorderTypeEnum.InputThenOutput, true) as RecordRow;
+                row = GetRecorderByColumnId(row_name, Services.Interfaces.Services.GetRecorderTypeEnum.Both, true) as RecordRow;
             }
             else if (row_index != null && row_index >= 0 && row_index < rows.Length)
             {

@@ -739,7 +739,7 @@ namespace Components.UI.DDR.Models
             var usercol = col[DDRIndex];
             if (usercol == null) return;
 
-            if (usercol.DdrActiveSource == Switcher.Column.ActiveSource.SourceB) return;
+            if (usercol.DdrActiveSource == Switcher.Column.ActiveSource.Player_B) return;
 
             var itemPath = PlayingPreset.PlayingClip.Path;
             var sessionDir = Path.Combine(SessionHandler.GetSessionHandler().GetDirectory(), string.Format("presets\\{0}\\thumbnails", Name));
@@ -748,7 +748,7 @@ namespace Components.UI.DDR.Models
 
             if (usercol.SwitcherInputNumber != null)
             {
-                TeeManager.SingletonInstance.TakeSnapshot(VideoSourceType.video_source_physical, (int)usercol.SwitcherInputNumber, destFile, width: 200, continuous: true, callback: (path, warning, error, data) =>
+                TeeManager.SingletonInstance.TakeSnapshot(VideoSourceType.VideoInput3G, (int)usercol.SwitcherInputNumber, destFile, width: 200, continuous: true, callback: (path, warning, error, data) =>
                 {
                     if (!string.IsNullOrEmpty(error)) return;
 

@@ -31,6 +31,20 @@ namespace Framework.UI.Video.Switcher.Thumbnail
 			// own picture.
 			Bkg = video_source_physical,
 			Key = video_source_physical,
+			// The names the switcher (040), the grab set-up (061) and the DDR (027) use: the main
+			// program, its preview and clean feeds, a virtual input with and without its keys, and a
+			// physical input.
+			Program = video_source_main,
+			Pgm = video_source_main,
+			Switcher = video_source_main,
+			Preview = video_source_preview,
+			Clean = video_source_clean,
+			Ui = video_source_simulated,
+			PrevizMain = video_source_simulated,
+			FrameBufferInput = video_source_simulated,
+			EMEM = video_source_simulated_clean,
+			MixEffectInput = video_source_physical,
+			VideoInput3G = video_source_physical,
 		};
 
 		#region Constructors

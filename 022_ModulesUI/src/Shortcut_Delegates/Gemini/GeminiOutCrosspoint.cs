@@ -70,7 +70,7 @@ namespace Modules.UI.Shortcut_Delegates.Gemini
         private void Switcher_GeminiChanged(object sender, GeminiEventArgs e)
         {
             // Connected sets the flag; None clears it.
-            this._geminiConnected = e.GeminiConnected == GeminiEventArgs.Geminis.Connected;
+            this._geminiConnected = e.GeminiConnected == GeminiEventArgs.Geminis.Gemini_1;
         }
 
         private void PrepareTheTables()

@@ -829,7 +829,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             if (rot != null)
             {
                 // Any value other than the rotary's configured left or right direction becomes None.
-                Rotary.Direction direction = dir == rot.LeftDirection ? Rotary.Direction.Left : dir == rot.RightDirection ? Rotary.Direction.Right : Rotary.Direction.None;
+                Rotary.Direction direction = dir == rot.LeftDirection ? Rotary.Direction.LEFT : dir == rot.RightDirection ? Rotary.Direction.RIGHT : Rotary.Direction.NA;
                 rot.UpdateRotary(direction);
                 SurfaceCntrlLoader.OnAnyRotaryChanged(null, new EventArgs<Rotary>(rot));
             }
@@ -1118,7 +1118,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                     // still are.
                     foreach (RecordRow recordRow in TheRecordConfig.NDIInputRecordRows)
                     {
-                        var tempReco= recordService.GetRecorderByColumnId(recordRow.Source.Name, GetRecorderTypeEnum.InputThenOutput);
+                        var tempReco= recordService.GetRecorderByColumnId(recordRow.Source.Name, GetRecorderTypeEnum.Both);
                         if (tempReco != null && tempReco.IsChecked && tempReco.InstantReplay)
                         {
                             lstOfEnabledReplaySource.Add(recordRow.Source.Name);
@@ -1151,7 +1151,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                     // An input row is counted when its recorder exists and is checked.
                     foreach (RecordRow recordRow in TheRecordConfig.NDIInputRecordRows)
                     {
-                        var tempReco = recordService.GetRecorderByColumnId(recordRow.Source.Name, GetRecorderTypeEnum.InputThenOutput);
+                        var tempReco = recordService.GetRecorderByColumnId(recordRow.Source.Name, GetRecorderTypeEnum.Both);
                         if (tempReco != null && tempReco.IsChecked)
                         {
                             lstOfEnabledRecordSource.Add(recordRow.Source.Name);
@@ -1194,7 +1194,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 {
                     foreach (RecordRow recordRow in TheRecordConfig.NDIInputRecordRows)
                     {
-                        var tempReco = recordService.GetRecorderByColumnId(recordRow.Source.Name, GetRecorderTypeEnum.InputThenOutput);
+                        var tempReco = recordService.GetRecorderByColumnId(recordRow.Source.Name, GetRecorderTypeEnum.Both);
                         if (tempReco != null)
                         {
                             lstOfRecordSourceRows.Add(recordRow);

@@ -25,7 +25,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             {
                 // Shift and multipurpose1 stay usable. Only multipurpose1 is marked as the key
                 // that leaves this lock mode.
-                if (lockSrf == ISurfaceControlsLoader.LockSurface.LockBtns)
+                if (lockSrf == ISurfaceControlsLoader.LockSurface.LockSurfExceptNav)
                 {
                     if (item.Name.FastEquals("shift") || item.Name.FastEquals("multipurpose1"))
                     {

@@ -19,7 +19,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         /// <summary>
         /// LockBtns and LockAll match the two lock modes a surface can be in.
         /// </summary>
-        public enum LockSurface { LockBtns, LockAll }
+        public enum LockSurface { LockBtns, LockAll, LockSurfExceptNav = LockBtns }
 
         /// <summary>
         /// The lists and lookups are filled from the config once this has run and AreControlsLoaded

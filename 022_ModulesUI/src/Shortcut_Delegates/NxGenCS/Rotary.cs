@@ -63,6 +63,10 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             None = 0,
             Left = 1,
             Right = 2,
+            // The names the surface's rotary handler uses.
+            NA = None,
+            LEFT = Left,
+            RIGHT = Right,
         }
 
         #endregion Properties & Fields

@@ -12,6 +12,12 @@ namespace Components.UI.Services.Interfaces.Entities
         Clean,
         // No source found (022's output grab starts so), and 022's name of the clean feed.
         Unknown,
-        ProgramClean = Clean
+        ProgramClean = Clean,
+        // The names 061's grab set-up uses.
+        OutputSource = Output,
+        InputSource = Column,
+        ProgramSource = Program,
+        PreviewSource = Preview,
+        CleanSource = Clean
     }
 }

@@ -24,7 +24,11 @@ namespace Components.UI.Services.Interfaces.Services
     {
         OnlyInput,
         OnlyOutput,
-        InputThenOutput
+        InputThenOutput,
+        // The names 022's surfaces, 040's pane and 061's record set-up use.
+        Input = OnlyInput,
+        Output = OnlyOutput,
+        Both = InputThenOutput
     }
 
     /// <summary>

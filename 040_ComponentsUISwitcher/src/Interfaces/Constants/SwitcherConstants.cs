@@ -69,7 +69,7 @@ namespace Components.UI.Switcher.Interfaces.Constants
         CAMERA = HardwareInput, PTZ = HardwareInput, PresetTC = HardwareInput, Playout = HardwareInput,
         fullChainedLiveMix = HardwareInput, Program = HardwareInput, COL_TYPE_SWITCHERKEYER = HardwareInput,
         ssrc = Network, PtzF1 = Network, AirPanelToCam = Network, HOST_CAMERA = Network, CMS = Network, PresetTZ = Network,
-        Preview = Network, NetInput = Network, COL_TYPE_SWITCHERDVE = Network, Background = Network, MEClean = Network, IsoInput = Network,
+        Preview = Network, NetInput = Network, Netinput = Network, COL_TYPE_SWITCHERDVE = Network, Background = Network, MEClean = Network, IsoInput = Network,
         Me = VirtualInput, NxMe = VirtualInput, MES = VirtualInput, Mes = VirtualInput, MEEffect = VirtualInput, program_input = VirtualInput,
         SWITCHERDIRECT = VirtualInput, COL_TYPE_SWITCHERLAYERS = VirtualInput, MixFrame = VirtualInput, Switcher = VirtualInput,
         MiniPreviewOutput = VirtualInput, Media = VirtualInput, PIP = VirtualInput, MixEffects = VirtualInput, MixEffect = VirtualInput,

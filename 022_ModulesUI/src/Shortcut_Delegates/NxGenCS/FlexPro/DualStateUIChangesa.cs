@@ -158,7 +158,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 							{
 								if (bank == _stripeRow.BankMode)
 								{
-									if (_stripeRow.TheMappableUtil.OnOffDel == MappableUtil.OnOff.ChromeKey)
+									if (_stripeRow.TheMappableUtil.OnOffDel == MappableUtil.OnOff.ChromaKey)
 									{
 										var shtcut = $"{col.Id}_toggle_livematte";
 										Shortcuts.GetShortcuts().AttachToStateChange(shtcut, OnOnOFFChromaKeyStateChanged);

@@ -139,7 +139,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     UpdateUtilityRowAndSwitcherRows();
 
                 }
-                else if (StripeType == StripeRow.StripeRowType.None && ((FlexDual)_iflexcs).InitedSurface)
+                else if (StripeType == StripeRow.StripeRowType.Default && ((FlexDual)_iflexcs).InitedSurface)
                 {
                     UpdateUtilityRowAndSwitcherRows();
                 }
@@ -939,7 +939,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 // Load the macro names as you come here
                 ControlsHelper.ForEach(Enumerable.Range(0, TotalWordBlocks), (i) => { macroPrgNames.Add(string.Empty); });
 
-                if (_iflexcs is FlexDual thisFlexPro && StripeType != StripeRow.StripeRowType.None && curUtdel == StripeRow.UtilDelMode.macro)
+                if (_iflexcs is FlexDual thisFlexPro && StripeType != StripeRow.StripeRowType.Default && curUtdel == StripeRow.UtilDelMode.macro)
                 {
                     var chosenStripe = StripeType == StripeRow.StripeRowType.Bottom ? thisFlexPro.StripeRowBot.GetActiveSwitcherModel().First() : thisFlexPro.StripeRowTop.GetActiveSwitcherModel().First();
                     var listofIndices = new List<int>();
@@ -1001,7 +1001,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 // Load the macro names as you come here
                 ControlsHelper.ForEach(Enumerable.Range(0, TotalWordBlocks), (i) => { macroPrgNames.Add(string.Empty); });
 
-                if (_iflexcs is FlexDual thisFlexPro && StripeType != StripeRow.StripeRowType.None)
+                if (_iflexcs is FlexDual thisFlexPro && StripeType != StripeRow.StripeRowType.Default)
                 {
                     foreach (var surfacemacronameandindex in thisFlexPro.GetSurfaceMacroNames.Select((x, i) => (MacroName: x, Index: i)))
                     {

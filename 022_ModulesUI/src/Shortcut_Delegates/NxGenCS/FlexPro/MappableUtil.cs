@@ -23,7 +23,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
         {
             ChromeKey,
             ProcAmp,
-            Crap
+            Crap,
+            // The name the FlexDual state changes use.
+            ChromaKey = ChromeKey
         }
 
         public enum OutAll

@@ -31,6 +31,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             None = 0,
             Bottom = 1,
             Top = 2,
+            // The name the FlexDual display manager uses for None.
+            Default = None,
         }
 
         [Flags]
