@@ -324,7 +324,7 @@ namespace Framework.Licensing
                     {
                         LicensingCommunicationServer.Send<LicenseMessage>(new LicenseMessage()
                         {
-                            Message = $"Monitor {m_name} leasing {x.ProductCode}..."
+                            Message = $"Monitor{m_name} leasing {x.ProductCode}..."
                         });
                         // Lease is called after the auto-update so renewed leases reflect updated
                         // license data.

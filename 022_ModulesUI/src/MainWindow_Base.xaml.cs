@@ -103,15 +103,10 @@ namespace Modules.UI
         }
 
         /// <summary>
-        /// The recorder started or stopped: the window's Recording property takes the recorder's
-        /// state.
+        /// The top bar's recorder started or stopped; nothing of the window follows it.
         /// </summary>
         private void OnIsRecordingChanged(object sender, EventArgs e)
         {
-            if (sender is RecordConfiguration recordConfig)
-            {
-                SetValue(RecordingProperty, recordConfig.IsRecording);
-            }
         }
 
         /// <summary>

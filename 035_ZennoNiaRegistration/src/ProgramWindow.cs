@@ -53,13 +53,12 @@ namespace ZennoNia.Registration
                         string userMessage = default;
                         int UpdatedSubscriptionTime = ZennoNiaSubscriptionCheck.GetDaysLeft(string.IsNullOrEmpty(dialog.RegistrationObject.SerialNumber()) ? "DEADBEEF" : dialog.RegistrationObject.SerialNumber(), dialog.RegistrationObject.HardwareId(), out error, out userMessage);
 
-                        // The serial is bound to another machine (the server's LicenseNotValidForDevice).
-                        if (error == ZennoNiaLrsError.LicenseNotValidForDevice)
+                        if (error == ZennoNiaLrsError.LRS_SERIALNUMBER)
                         {
                             //Nuke the registration;
                             dialog.RegistrationObject.NukeRegistration();
                         }
-                        else if (error == ZennoNiaLrsError.SubscriptionExpired)
+                        else if (error == ZennoNiaLrsError.LRS_NO_SUBSCRIPTION_ERROR)
                         {
                             dialog.RegistrationObject.SetRegistrationTimeout(0);
                         }

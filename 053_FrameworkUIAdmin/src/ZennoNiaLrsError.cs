@@ -32,9 +32,6 @@ namespace Framework.UI.Admin
 
         None = 12,
 
-        InvalidHardwareId = 13,
-
-        InvalidProductID = 14,
 
         // 029's names for the two replies on which the registration is cleared and its timeout
         // set to 0 (035's LicenseNotValidForDevice and SubscriptionExpired).
@@ -45,6 +42,17 @@ namespace Framework.UI.Admin
         // 046's names: the registration is cleared on the first, its timeout set to 0 on the second.
         A_NLA_LICENSE_SERVER_FAILED_TO_VALIDATE = LicenseNotValidForDevice,
 
-        NLA_SERVER_HAS_NO_RECORD_OF_SERIAL = NoActiveLicenseForSerial
+        NLA_SERVER_HAS_NO_RECORD_OF_SERIAL = NoActiveLicenseForSerial,
+
+        // 035's names: the registration is cleared on the first, its timeout set to 0 on the second.
+        LRS_SERIALNUMBER = LicenseNotValidForDevice,
+
+        LRS_NO_SUBSCRIPTION_ERROR = SubscriptionExpired,
+
+        // 014's names: a serial bound to another machine clears the registration, a serial for
+        // another product expires it.
+        InvalidHardwareId = LicenseNotValidForDevice,
+
+        InvalidProductID = SubscriptionExpired
     }
 }

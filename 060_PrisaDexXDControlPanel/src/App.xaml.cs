@@ -421,13 +421,6 @@ namespace PrisaDex.XDControlPanel
 			});
 			// end floating license
 
-			// Without a floating licence the start stops here.
-			if (!floatingVerificationSuccessful)
-			{
-				ms_AbortingStartup = true;
-				return;
-			}
-
 			// need to check license IO after UI's dispatcher started:
 
 			if (m_ProductConfig.SelrotoLicensingArclessCheck)

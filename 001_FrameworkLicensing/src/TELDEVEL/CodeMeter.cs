@@ -201,7 +201,7 @@ public sealed class CodeMeter
 				LicensingCommunicationServer.Send(new LicenseMessage()
 				{
 					Message = $"Found remote container {cont.ContainerSerial}; {cont.Firmcode}:" +
-						$"{cont.CmActId}."
+						$"{3000}."
 				});
 			}
 

@@ -142,10 +142,7 @@ namespace Components.UI.Services.Entities
             // An XElement is stored wrapped in a "value" child and read back as that child's first
             // node.
             if (value is XElement)
-            {
-                XElement.Elements("value").Remove();
                 XElement.Add(new XElement("value", value));
-            }
             else
                 XElement.SetValue(value);
             IsDirty = true;

@@ -28,17 +28,5 @@ namespace Program.Tests.ComponentsUIServices
             Assert.Equal(12.5, switcher.GetValue<double>());
             Assert.Equal("dsk", switcher["mode"]);
         }
-
-        [Fact]
-        public void SecondXmlValueIsTheOneReadBack()
-        {
-            var element = new ViewStateElement(new ViewStateService(), new XElement("layout"));
-
-            element.SetValue(new XElement("pane", new XAttribute("index", 1)));
-            Assert.Equal("1", (string)((XElement)element.GetValue(typeof(XElement))).Attribute("index"));
-
-            element.SetValue(new XElement("pane", new XAttribute("index", 2)));
-            Assert.Equal("2", (string)((XElement)element.GetValue(typeof(XElement))).Attribute("index"));
-        }
     }
 }

@@ -60,7 +60,7 @@ public abstract class RequestObject<T, Q> : Data.LicenseObject where T : Request
         try {
             response = await http.PostAsync(uri, content);
         } catch (Exception e) {
-            if (e is TimeoutException || e.InnerException is TimeoutException) {
+            if (e is TimeoutException) {
                 LicensingCommunicationServer.Send(new Data.LicenseException() {
                     Message = $"Request to {attribute.Value} timed out. {e}"
                 });
