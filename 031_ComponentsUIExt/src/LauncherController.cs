@@ -6,9 +6,9 @@ namespace Components.UI.Ext
 {
     /// <summary>
     /// The launcher side of a host's <see cref="Controllers"/>. The launcher configures the session
-    /// before it starts a module, so a host starts configured; TriggerConfigured tells the host's
-    /// parts (its windows, the media controller) that the host has set itself up for that session,
-    /// and Closing that the module is closing. The configuration files and offsets are those that
+    /// before it starts a module, so a host starts configured; TriggerConfigured marks it
+    /// configured and, when it was not, tells the host's parts (its windows, the media controller)
+    /// through Configured; Closing marks the module closing. The configuration files and offsets are those that
     /// the launcher names for the module in its &lt;parameters&gt; (empty when it names none).
     /// </summary>
     public class LauncherController
@@ -79,8 +79,16 @@ namespace Components.UI.Ext
             }
         }
 
+        /// <summary>
+        /// Marks the host configured; Configured is raised only when it was not configured before
+        /// (a host that starts configured, or has been told once, is not told again).
+        /// </summary>
         public void TriggerConfigured()
         {
+            if (IsConfigured)
+            {
+                return;
+            }
             IsConfigured = true;
             Configured?.Invoke(this, EventArgs.Empty);
         }
