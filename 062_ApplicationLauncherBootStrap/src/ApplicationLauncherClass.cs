@@ -1,5 +1,7 @@
 using ApplicationDllLauncherLibrary;
 using FrameWork.Communication3.CLR;
+using FrameWork.Communication4.CLR;
+using FrameWork.Data.Launcher;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,7 +15,8 @@ namespace ApplicationLauncherLibrary
     /// Starts the product from its launcher configuration (qkt44h.xml): every &lt;module
     /// filename=...&gt; runs on its own thread through the DLL launcher, with its &lt;parameters&gt;,
     /// and what the configuration's &lt;message&gt; holds (the session's &lt;config&gt;) is handed to
-    /// each module's command input once the module serves it.
+    /// each module's command input once the module serves it. Before it starts the modules, it
+    /// publishes that session as the state "Launcher.configuration", from which the modules read it.
     /// While the modules run, the launcher serves the command input "Application.Launcher": an
     /// &lt;exit/&gt; there is handed on to the command input of each module (&lt;input
     /// type="command" name=...&gt; in its parameters), which ends the modules.
@@ -40,6 +43,7 @@ namespace ApplicationLauncherLibrary
             List<Thread> modules = new List<Thread>();
             List<(Thread module, string input)> waiting = new List<(Thread, string)>();
 
+            PublishSession(config);
             m_moduleInputs = config.Descendants("module").SelectMany(ModuleInputs).ToArray();
             Server server = new Server(CommandInput, this);
 
@@ -75,6 +79,85 @@ namespace ApplicationLauncherLibrary
 
             modules.ForEach(thread => thread.Join());
             server.Dispose();
+        }
+
+        /// <summary>
+        /// Publishes the session of the configuration's &lt;message&gt;&lt;config&gt; as the state
+        /// "Launcher.configuration": its session name and tag, the output format
+        /// (&lt;output_format&gt;&lt;settings&gt;, read as 018's VideoFormats reads a format), the audio
+        /// format, its &lt;directories&gt; as one pair a tag (with %AppDir% the launcher's folder)
+        /// and the configuration's &lt;constants&gt;. A configuration without a session publishes
+        /// nothing.
+        /// </summary>
+        private static void PublishSession(XElement config)
+        {
+            XElement session = config.Elements("message").Elements("config").FirstOrDefault();
+            if (session == null)
+            {
+                return;
+            }
+
+            using StateData<configuration.Builder> published = new StateData<configuration.Builder>("Launcher.configuration", configuration.CreateBuilder());
+            configuration.Builder state = published.GetData().Clear();
+            if (session.Attribute("session_name") != null)
+            {
+                state.SetSessionName((string)session.Attribute("session_name"));
+            }
+            if (session.Attribute("session_tag") != null)
+            {
+                state.SetSessionTag((string)session.Attribute("session_tag"));
+            }
+
+            XElement video = session.Elements("output_format").Elements("settings").FirstOrDefault();
+            if (video != null)
+            {
+                int aspectX = 16, aspectY = 9;
+                string[] aspect = ((string)video.Attribute("aspect_ratio") ?? string.Empty).Split(':');
+                if (aspect.Length == 2)
+                {
+                    int.TryParse(aspect[0], out aspectX);
+                    int.TryParse(aspect[1], out aspectY);
+                }
+                string colorSpace = (string)video.Attribute("color_space") ?? string.Empty;
+                state.SetVideoSettings(configuration.Types.video_settings_type.CreateBuilder()
+                    .SetXres((int?)video.Attribute("xres") ?? 0)
+                    .SetYres((int?)video.Attribute("yres") ?? 0)
+                    .SetFielded((bool?)video.Attribute("interlaced") ?? false)
+                    .SetAspectRatio((float)aspectX / aspectY)
+                    .SetFrameRate(configuration.Types.video_settings_type.Types.frame_rate_type.CreateBuilder()
+                        .SetN((int?)video.Attribute("frame_rate_numerator") ?? 0)
+                        .SetD((int?)video.Attribute("frame_rate_denominator") ?? 0))
+                    .SetColorSpace(colorSpace.Contains("601") ? configuration.Types.video_settings_type.Types.e_color_space.e_cs_601
+                        : colorSpace.Contains("709") ? configuration.Types.video_settings_type.Types.e_color_space.e_cs_709
+                        : colorSpace.Contains("HLG") ? configuration.Types.video_settings_type.Types.e_color_space.e_cs_hlg
+                        : configuration.Types.video_settings_type.Types.e_color_space.e_cs_unknown)
+                    .SetColorCoding((string)video.Attribute("encoding_system") == "pal"
+                        ? configuration.Types.video_settings_type.Types.e_color_coding.e_c_pal
+                        : configuration.Types.video_settings_type.Types.e_color_coding.e_c_ntsc));
+            }
+
+            XElement audio = session.Elements("audio_format").Elements("settings").FirstOrDefault();
+            if (audio != null)
+            {
+                state.SetAudioSettings(configuration.Types.audio_settings_type.CreateBuilder()
+                    .SetSampleRate((int?)audio.Attribute("sample_rate") ?? 0)
+                    .SetNoChannels((int?)audio.Attribute("no_channels") ?? 0));
+            }
+
+            foreach (IGrouping<string, XElement> tag in session.Elements("directories").Elements("dir").GroupBy(dir => (string)dir.Attribute("tag") ?? string.Empty))
+            {
+                state.AddDirectoryPair(configuration.Types.directory_pair_type.CreateBuilder().SetTag(tag.Key)
+                    .AddRangePaths(tag.Select(dir => ((string)dir.Attribute("path") ?? string.Empty).Replace("%AppDir%", AppDomain.CurrentDomain.BaseDirectory))));
+            }
+
+            foreach (XElement define in config.Elements("constants").Elements("define"))
+            {
+                state.AddDefinedConstant(configuration.Types.defined_constant_type.CreateBuilder()
+                    .SetName((string)define.Attribute("key") ?? string.Empty)
+                    .SetValue((string)define.Attribute("value") ?? string.Empty));
+            }
+
+            published.Changed();
         }
 
         /// <summary>
