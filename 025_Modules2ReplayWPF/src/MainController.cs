@@ -1519,6 +1519,12 @@ namespace Modules2.Replay.WPF
                             }
                         }
                     }
+                    else if (element.Name == "input_config")
+                    {
+                        // The recorded inputs become 040's input definition, as in the switcher
+                        // module; the column list behind the input settings' PTZ cameras waits for it.
+                        Components.UI.Switcher.InputConfiguration.SetupInputConfig(element, doc.Element("audiomixer_config"));
+                    }
                     else if (element.Name == "playback_configs")
                     {
                         String transition_path = (String)element.Attribute("transition");
