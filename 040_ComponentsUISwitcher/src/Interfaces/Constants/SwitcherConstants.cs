@@ -44,17 +44,18 @@ namespace Components.UI.Switcher.Interfaces.Constants
         GfxStore,
         ME_FrameBuffer,
         // The names the ISO monitors (010) give: cameras and inputs are the hardware inputs, Ddr
-        // the DDRs, External the external sources, 3G and IP inputs the network inputs. User DDRs,
-        // IRO camera nodes, MS 10000 series inputs and menu sources are kinds that none of the
-        // engine's input types gives, so they have no columns.
+        // the DDRs, External the external sources, 3G and IP inputs the network inputs, and an IRO
+        // node the hardware input whose camera the PTZ set-up configures. User DDRs, MS 10000
+        // series inputs and menu sources are kinds that none of the engine's input types gives, so
+        // they have no columns.
         Camera = HardwareInput,
+        IroNode = HardwareInput,
         Input = HardwareInput,
         Ddr = DDR,
         External = ExternalSource,
         Type_3G = Network,
         IpInput = Network,
         User_DDR = ME_FrameBuffer + 1,
-        IroNode,
         MS_10000_Series,
         Menus,
         // The names the switcher module (022) gives, by what its code does with the columns:
