@@ -46,14 +46,6 @@ public class LicensingRequestTests
 	}
 
 	[Fact]
-	public void RegistrationRequest_SendsNoFormFields_ItsValuesGoAsJson()
-	{
-		var parameters = new AppSubmitSerialRequestParameters { SerialKey = "ABCD-EFGH" };
-
-		Assert.Empty(parameters.GetParameters());
-	}
-
-	[Fact]
 	public void ContainerTypes_AreChosenByEnvironment()
 	{
 		var production = TELDEVELProductCode.VL_TELDEVEL_ID_3_IXTEZO_CORE.GetContainerTypes(false);

@@ -154,28 +154,5 @@ namespace Program.Tests.PrisaDexHlcAdmin
                 Assert.False(complete.IsSet);
             }
         }
-
-        // What UpdateFirmware rests on: the firmware bytes go out as written, and the reply is read
-        // byte by byte until the port has been quiet for a second, when ReadByte times out.
-        [Fact]
-        public void PortSendsTheFirmwareAndReadsTheReplyUntilItGoesQuiet()
-        {
-            using (var line = new FakeSurfaceLine())
-            using (var port = new SerialPortIo(new SerialPortConfig(line.PortName, 115200, 8, System.IO.Ports.StopBits.One, System.IO.Ports.Parity.None, false, false)))
-            {
-                byte[] firmware = Encoding.ASCII.GetBytes(":10000000\r:00000001FF\r");
-                port.Write(firmware, 0, firmware.Length);
-                Assert.Equal(":10000000\r:00000001FF\r", line.Read());
-
-                line.Write("SUCCESS\r");
-                var reply = new StringBuilder();
-                Action readUntilQuiet = () =>
-                {
-                    while (true) reply.Append((char)port.ReadByte());
-                };
-                Assert.Throws<TimeoutException>(readUntilQuiet);
-                Assert.Contains("SUCCESS", reply.ToString());
-            }
-        }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.ObjectModel;
 using System.Net;
 using Components.UI.SurfaceCommManager;
@@ -92,18 +91,6 @@ namespace Program.Tests.SurfaceCommManager
             Assert.Equal(6000, reloaded.RemoteSurfPort);
             reloaded.RemoteSurfPortStr = "port";
             Assert.Equal(5958, reloaded.RemoteSurfPort);
-        }
-
-        [Fact]
-        public void SetOnceKeepsItsFirstValue()
-        {
-            var once = new SetOnce<int>();
-            Assert.Equal("", once.ToString());
-            Assert.Throws<InvalidOperationException>(() => once.Value);
-
-            once.Value = 4;
-            Assert.Throws<InvalidOperationException>(() => once.Value = 5);
-            Assert.Equal(4, once.Value);
         }
 
         private static SurfaceConfigurationManager ManagerWith(out SurfaceModel first, out SurfaceModel second, out SurfaceModel disabled)

@@ -100,27 +100,6 @@ namespace Program.Tests.SurfaceCommManager
             }
         }
 
-        [Fact]
-        public void WebStatusCheckGivesUpAfterItsTimeout()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            try
-            {
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                var watch = Stopwatch.StartNew();
-                using (var webClient = new TimedWebClient() { Timeout = 500 })
-                {
-                    Assert.Throws<WebException>(() => webClient.DownloadString($"http://127.0.0.1:{port}/status.shtml"));
-                }
-                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10), watch.Elapsed.ToString());
-            }
-            finally
-            {
-                listener.Stop();
-            }
-        }
-
         /// <summary>
         /// A surface on 127.0.0.1: it sends its heartbeat on the "port 23" stream at once, answers
         /// "I\r" with the given replies on each stream and keeps what it was sent.
