@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -7,27 +8,19 @@ using Application.TORRALIX.Bridge.Common.Services;
 namespace Program.Tests.ApplicationTORRALIXBridge;
 
 /// <summary>
-/// A temporary folder of helper programs (shell scripts under the product's program names) that
-/// ProcessHost runs while the test lasts.
+/// Helper programs (shell scripts under the product's program names) written into the program's
+/// own folder, where ProcessHost runs them, and removed when the test ends.
 /// </summary>
 public sealed class FakeHelperProgram : IDisposable
 {
-    private readonly string m_previousFolder = ProcessHost.ExecutableFolder;
-
-    public FakeHelperProgram()
-    {
-        Folder = Path.Combine(Path.GetTempPath(), "bridge-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Folder);
-        ProcessHost.ExecutableFolder = Folder;
-    }
-
-    public string Folder { get; }
+    private readonly List<string> m_written = [];
 
     public void Write(string executable, string script)
     {
-        var path = Path.Combine(Folder, executable);
+        var path = Path.Combine(ProcessHost.ExecutableFolder, executable);
         File.WriteAllText(path, "#!/bin/sh\n" + script + "\n");
         File.SetUnixFileMode(path, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        m_written.Add(path);
     }
 
     public static void WaitFor(Func<bool> condition)
@@ -41,7 +34,6 @@ public sealed class FakeHelperProgram : IDisposable
 
     public void Dispose()
     {
-        ProcessHost.ExecutableFolder = m_previousFolder;
-        Directory.Delete(Folder, true);
+        m_written.ForEach(File.Delete);
     }
 }

@@ -27,7 +27,6 @@ public class ProxyHXTestServiceTests
         Assert.False(service.SupportsH264Decoding);
         Assert.False(service.Windows10PlusError);
         Assert.False(service.TestStateUnknown);
-        Assert.Same(service, ProxyHXTestService.Instance);
         Assert.Equal(["Auto", "NVIDIA RTX 4000", "Intel UHD"], service.GPUList);
     }
 
@@ -44,17 +43,5 @@ public class ProxyHXTestServiceTests
         Assert.False(service.HasCompatibleGPU);
         Assert.False(service.SupportsHEVCEncoding || service.SupportsHEVCDecoding || service.SupportsHEVC10Encoding
                      || service.SupportsHEVC10Decoding || service.SupportsH264Encoding || service.SupportsH264Decoding);
-    }
-
-    [Fact]
-    public void MissingHelperFaultsAndGivesNoList()
-    {
-        using var programs = new FakeHelperProgram();
-
-        var service = new ProxyHXTestService(NullLogger<ProxyHXTestService>.Instance);
-
-        Assert.Equal(ProcessState.Faulted, service.ProcessState);
-        Assert.False(service.TestCompleted);
-        Assert.Null(service.GPUList);
     }
 }

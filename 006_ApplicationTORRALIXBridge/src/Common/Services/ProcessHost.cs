@@ -40,7 +40,7 @@ public class ProcessHost : ReactiveObjectBase
     /// <summary>
     /// The folder that holds the product's helper programs: the program's own folder.
     /// </summary>
-    public static string ExecutableFolder { get; set; } = AppContext.BaseDirectory;
+    public static string ExecutableFolder { get; } = AppContext.BaseDirectory;
 
     public static IReadOnlyList<ProcessHost> _ProcessHosts
     {
