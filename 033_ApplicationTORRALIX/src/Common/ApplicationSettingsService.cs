@@ -19,13 +19,8 @@ public sealed class ApplicationSettingsService
     /// Settings go to TORRALIX under the user's application data folder.
     /// </summary>
     public ApplicationSettingsService()
-        : this(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TORRALIX"))
     {
-    }
-
-    public ApplicationSettingsService(string folder)
-    {
-        Folder = folder;
+        Folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TORRALIX");
     }
 
     public string Folder { get; }

@@ -11,17 +11,23 @@ namespace Program.Tests.ApplicationTORRALIX
 {
     // The discovery tool's settings: MainWindowViewModel binds the settings view model to the saved
     // model, and SettingsService saves discovery_service_settings.json on every change. The services'
-    // timers are WPF's, so only the paths that reach no service run here.
+    // timers are WPF's, so only the paths that reach no service run here. The user's application
+    // data folder (XDG_CONFIG_HOME on Linux) is a temporary folder while a test runs.
     public class DiscoverySettingsTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "discovery-settings-" + Guid.NewGuid().ToString("N"));
+        private readonly string _configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+
+        public DiscoverySettingsTests()
+        {
+            Directory.CreateDirectory(_folder);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _folder);
+        }
 
         public void Dispose()
         {
-            if (Directory.Exists(_folder))
-            {
-                Directory.Delete(_folder, true);
-            }
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _configHome);
+            Directory.Delete(_folder, true);
         }
 
         [Fact]
@@ -30,7 +36,7 @@ namespace Program.Tests.ApplicationTORRALIX
             // App's start builds the host with NDIApplication.Build, which needs WPF's types; an empty
             // host stands for it (no Access Manager settings).
             typeof(NDIApplication).GetProperty(nameof(NDIApplication._Host)).SetValue(null, new HostBuilder().Build());
-            var store = new ApplicationSettingsService(_folder);
+            var store = new ApplicationSettingsService();
             var settings = store.Load<DiscoveryServiceSettings>();
             // No valid address, so the window's start contacts no service (their timers are WPF's).
             settings.DiscoverySettingsModel.IPAddressString = "";
@@ -47,7 +53,8 @@ namespace Program.Tests.ApplicationTORRALIX
             main.SettingsViewModel.IPAddressString = "discovery.example";
             main.SelectedTab = 1;
 
-            var reloaded = new ApplicationSettingsService(_folder).Load<DiscoveryServiceSettings>();
+            var reloaded = new ApplicationSettingsService().Load<DiscoveryServiceSettings>();
+            Assert.True(File.Exists(Path.Combine(_folder, "TORRALIX", "discovery_service_settings.json")));
             Assert.Equal(1u, reloaded.SelectedTab);
             Assert.True(reloaded.DiscoverySettingsModel.UseLocalHost);
             Assert.Equal("discovery.example", reloaded.DiscoverySettingsModel.IPAddressString);

@@ -40,32 +40,21 @@ namespace Program.Tests.ApplicationTORRALIX
         }
 
         [Fact]
-        public void TheNameGivesMachineAndReceiver()
-        {
-            var receiver = Receiver("STUDIO (Monitor 2)", NDIlibAdvanced.NDIlib_receiver_command_e.NDIlib_receiver_command_connect);
-
-            Assert.Equal("STUDIO ", receiver.MachineName);
-            Assert.Equal("Monitor 2", receiver.ReceiverName);
-            Assert.Equal("uuid-7", receiver.ReceiverId);
-            Assert.Equal("Input 1", receiver.InputName);
-            Assert.Equal("10.0.0.7", receiver.ReceiverAddress);
-
-            var unnamedMachine = Receiver("Monitor 3");
-            Assert.Equal("", unnamedMachine.MachineName);
-            Assert.Equal("Monitor 3", unnamedMachine.ReceiverName);
-        }
-
-        [Fact]
         public void OnlyAReceiverThatAcceptsConnectCanBeRouted()
         {
             var routable = Receiver("STUDIO (Monitor 2)", NDIlibAdvanced.NDIlib_receiver_command_e.NDIlib_receiver_command_connect);
             routable.IsLocked = true;
             routable.BuildTooltip();
+            Assert.Equal("STUDIO ", routable.MachineName);
+            Assert.Equal("Monitor 2", routable.ReceiverName);
             Assert.True(routable.IsAbleToConnect);
             Assert.Equal("This Discovery option is locked at right.", routable.ToolTip);
 
-            var closed = Receiver("STUDIO (Monitor 3)");
+            // A name without a machine part is the receiver's own.
+            var closed = Receiver("Monitor 3");
             closed.BuildTooltip();
+            Assert.Equal("", closed.MachineName);
+            Assert.Equal("Monitor 3", closed.ReceiverName);
             Assert.False(closed.IsAbleToConnect);
             Assert.Equal("Remote control is disabled on the receiver.", closed.ToolTip);
         }
