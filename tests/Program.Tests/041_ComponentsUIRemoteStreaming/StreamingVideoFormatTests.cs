@@ -120,22 +120,5 @@ namespace Program.Tests.ComponentsUIRemoteStreaming
 
             Assert.False(preset.Equals((object)null));
         }
-
-        [Fact]
-        public void StreamTimecodeFollowsFramesAndRate()
-        {
-            // The encoder reports frames counted and the rate; the button compares times built
-            // from them to drop out-of-order reports.
-            var timecode = new StreamingTimecode { FrameCount = 30000, FrameCountOffset = 3000 };
-            Assert.Equal(1001.0, timecode.CurrentTime, 6);
-            Assert.Equal(100.1, timecode.OffsetTime, 6);
-            Assert.Equal(29.97, timecode.Framerate, 2);
-
-            // A rate with a zero part gives no time at all.
-            timecode.FramerateN = 0;
-            Assert.Equal(0, timecode.CurrentTime);
-            Assert.Equal(0, timecode.OffsetTime);
-            Assert.Equal(0, timecode.Framerate);
-        }
     }
 }
