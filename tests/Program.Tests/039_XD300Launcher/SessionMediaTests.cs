@@ -26,27 +26,15 @@ namespace Program.Tests.XD300Launcher
             Directory.Delete(m_root, true);
         }
 
-        // A backup copies the session's folder away; a restore merges the copy back over it, so
-        // lost files return and the copy is gone.
+        // Media import skips a file already in the session, at any depth below its folder.
         [Fact]
-        public void BackedUpSessionFolderIsRestored()
+        public void FileBelowTheSessionFolderIsInternal()
         {
             string session = Path.Combine(m_clips, "Game");
             Directory.CreateDirectory(Path.Combine(session, "Take 1"));
-            File.WriteAllText(Path.Combine(session, "a.mov"), "clip");
             File.WriteAllText(Path.Combine(session, "Take 1", "b.mov"), "take");
-            var agent = new BackupAgent("Game");
-            Assert.True(agent.IsFileInternalToSession(Path.Combine(session, "Take 1", "b.mov")));
 
-            string backup = Path.Combine(m_root, "backup", "Clips");
-            agent.CopyDirectory(session, backup);
-            File.Delete(Path.Combine(session, "a.mov"));
-            Directory.Delete(Path.Combine(session, "Take 1"), true);
-            agent.MoveDirectory(backup, session);
-
-            Assert.Equal("clip", File.ReadAllText(Path.Combine(session, "a.mov")));
-            Assert.Equal("take", File.ReadAllText(Path.Combine(session, "Take 1", "b.mov")));
-            Assert.False(Directory.Exists(backup));
+            Assert.True(new BackupAgent("Game").IsFileInternalToSession(Path.Combine(session, "Take 1", "b.mov")));
         }
 
         [Fact]

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Security.Cryptography;
-using System.Text;
 using System.Text.Json;
 using Components.UI.VideoControls.AppDesktop.Zoom;
 using Xunit;
@@ -34,10 +32,10 @@ namespace Program.Tests.ComponentsUIVideoControls
 
             ZoomTokenStore.Save(new ServiceResponse { Jwt = "token-1", UserInfo = new UserInfo { Email = "director@example.com" } });
 
-            string expected = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes("director@example.com_token-1"))).ToLowerInvariant();
+            // SHA-256 of "director@example.com_token-1", in lower-case hex.
             using (JsonDocument stored = JsonDocument.Parse(File.ReadAllText(file)))
             {
-                Assert.Equal(expected, stored.RootElement.GetProperty("code").GetString());
+                Assert.Equal("c794630969d653890a6a9a8167a60cbdf367179b79190bd90d4f2296353c116a", stored.RootElement.GetProperty("code").GetString());
             }
 
             ZoomTokenStore.Logout();
