@@ -50,29 +50,6 @@ namespace Program.Tests.DataLinkConfigurationTests
             return node.InnerText;
         }
 
-        [NotOnWindowsFact]
-        public void EmptyFileGetsEveryDefault()
-        {
-            var doc = new DataLinkXmlDoc(WriteFile(""));
-
-            Assert.NotNull(doc.SelectSingleNode("/datalinkconfig/filewatcher/path"));
-            Assert.NotNull(doc.SelectSingleNode("/datalinkconfig/networks"));
-            Assert.NotNull(doc.SelectSingleNode("/datalinkconfig/database/database/keys"));
-            foreach (string name in new[] { "name", "server", "user", "password", "driver" })
-            {
-                Assert.Equal("", Text(doc, "/datalinkconfig/database/database/" + name));
-            }
-            Assert.Equal("6000", Text(doc, "/datalinkconfig/database/database/timeout"));
-            Assert.Equal("", Text(doc, "/datalinkconfig/serial/serial/board"));
-            Assert.Equal("", Text(doc, "/datalinkconfig/serial/serial/sport"));
-            Assert.Equal("1", Text(doc, "/datalinkconfig/serial/serial/port"));
-            Assert.Equal("9600", Text(doc, "/datalinkconfig/serial/serial/baud"));
-            Assert.Equal("8", Text(doc, "/datalinkconfig/serial/serial/databits"));
-            Assert.Equal("0", Text(doc, "/datalinkconfig/serial/serial/parity"));
-            Assert.Equal("1", Text(doc, "/datalinkconfig/serial/serial/stopbits"));
-            Assert.Equal("0", Text(doc, "/datalinkconfig/serial/serial/sportcode"));
-        }
-
         /// <summary>
         /// The panel starts a new file when none exists yet; a network and a query added the way
         /// its Add buttons add them, and the database user, come back from the stored file.

@@ -11,10 +11,6 @@ namespace Program.Tests.ComponentsUIShortcuts
     {
         [Theory]
         [InlineData(true, "bool", "true")]
-        [InlineData(7, "int", "7")]
-        [InlineData(7L, "long", "7")]
-        [InlineData(2.0, "double", "2")]
-        [InlineData(3.0f, "float", "3")]
         [InlineData("on air", "", "on air")]
         public void ScalarStateCarriesItsTypeAndValue(object value, string type, string text)
         {

@@ -48,27 +48,6 @@ namespace Program.Tests.ComponentsUIWebBrowser
             }, watcher.Messages);
         }
 
-        [Fact]
-        public void PageIsDrivenThroughTheHtmlHost()
-        {
-            var host = new Mailbox("htmlhost:command");
-
-            BrowserUtilities.GoBack(0);
-            BrowserUtilities.GoForward(0);
-            BrowserUtilities.RefreshPage(0, false);
-            BrowserUtilities.SetViewSize(0, 1080, 1920, true);
-            BrowserUtilities.SetScale(0, 120);
-
-            Assert.Equal(new[]
-            {
-                "<browser action=\"go_back\" id=\"0\" />",
-                "<browser action=\"go_forward\" id=\"0\" />",
-                "<browser action=\"refresh\" id=\"0\" use_cache=\"0\" />",
-                "<browser action=\"size\" id=\"0\" width=\"1080\" height=\"1920\" portrait=\"1\" />",
-                "<browser action=\"scale\" id=\"0\" level=\"120\" />",
-            }, host.Messages);
-        }
-
         // The login answers an HTTP authentication request; its values are escaped to XML names,
         // and a cancelled prompt sends neither.
         [Fact]

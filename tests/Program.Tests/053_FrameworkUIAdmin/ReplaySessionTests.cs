@@ -49,39 +49,9 @@ namespace Program.Tests.FrameworkUIAdmin
             Directory.Delete(m_root, true);
         }
 
-        private XElement[] Settings()
-        {
-            return XElement.Load(m_launcher).Descendants("settings").ToArray();
-        }
-
         private string Recording(string drive, int camera)
         {
             return Path.Combine(drive, "sessions", "Game", $"Zennonia_ReplayX_Stream{camera}_Track%d.mov");
-        }
-
-        [Fact]
-        public void LauncherGetsTheRecordPathOfEachCamera()
-        {
-            var config = new ThreePlay3P2();
-            config.SetDriveRecordings(m_driveA, 1, 2);
-            config.SetDriveRecordings(m_driveB, 3, 4);
-
-            Assert.True(config.CreateNewSession(m_sessions, "Game"));
-            Assert.True(config.CustomizeLauncherScript(m_launcher, m_sessions, "Game"));
-
-            XElement[] settings = Settings();
-            Assert.Equal(Recording(m_driveA, 1), (string)settings[0].Attribute("path"));
-            Assert.Equal(Recording(m_driveA, 2), (string)settings[1].Attribute("path"));
-            Assert.Equal(Recording(m_driveB, 3), (string)settings[2].Attribute("path"));
-            Assert.Equal(Recording(m_driveB, 4), (string)settings[3].Attribute("path"));
-            Assert.Equal(new[] { "1", "2", "3", "4" }, settings.Select(s => (string)s.Attribute("camera_num")));
-            Assert.True(File.Exists(Path.Combine(m_sessions, "Game", "show_data.xml")));
-            Assert.True(Directory.Exists(Path.Combine(m_driveB, "sessions", "Game")));
-            Assert.False(config.IsSessionNameUnique(m_sessions, "Game"));
-
-            // The session now exists: a config that knows no drives finds the same paths in it.
-            Assert.True(new ThreePlay3P2().CustomizeLauncherScript(m_launcher, m_sessions, "Game"));
-            Assert.Equal(Recording(m_driveB, 4), (string)Settings()[3].Attribute("path"));
         }
 
         // A backup drive records the same cameras again: each second recording takes a settings
@@ -137,7 +107,8 @@ namespace Program.Tests.FrameworkUIAdmin
                     .Single(e => (string)e.Key == config.LauncherScriptPath.ToLowerInvariant()).Value);
             }
             string qkt44h = Path.Combine(m_root, "qkt44h.xml");
-            new XElement("product", shipped.Elements("product").Single(p => (string)p.Attribute("name") == config.Name).Elements()).Save(qkt44h);
+            XElement script = new XElement("product", shipped.Elements("product").Single(p => (string)p.Attribute("name") == config.Name).Elements());
+            script.Save(qkt44h);
             config.SetDriveRecordings(m_driveA, 1, 2);
             config.SetDriveRecordings(m_driveB, 3, 4);
 
@@ -148,6 +119,11 @@ namespace Program.Tests.FrameworkUIAdmin
             Assert.Contains("Modules2.Replay.WPF.dll", launcher.Elements("module").Select(m => (string)m.Attribute("filename")));
             Assert.Equal(new[] { Recording(m_driveA, 1), Recording(m_driveA, 2), Recording(m_driveB, 3), Recording(m_driveB, 4) },
                 launcher.Descendants("record_configs").Elements("settings").Select(s => (string)s.Attribute("path")));
+
+            // The session now exists: a config that knows no drives finds the same paths in it.
+            script.Save(qkt44h);
+            Assert.True(new ThreePlay440Config().CustomizeLauncherScript(qkt44h, m_sessions, "Game"));
+            Assert.Equal(Recording(m_driveB, 4), (string)XElement.Load(qkt44h).Descendants("record_configs").Elements("settings").Last().Attribute("path"));
         }
 
         [Fact]

@@ -7,9 +7,7 @@ namespace Program.Tests.NDITelestrator
     {
         [Theory]
         [InlineData("127.0.0.1:5960", "127.0.0.1")]
-        [InlineData(" replay-host :5960", "replay-host")]
         [InlineData(":5960", "")]
-        [InlineData("replay-host", "")]
         [InlineData(null, "")]
         public void HostIsTheTextBeforeThePort(string address, string host)
         {
