@@ -192,7 +192,7 @@ namespace Components.UI.Switcher
         None = 0,
         // A row's several names are placed (which one holds the number, which names it) so that
         // ToString, whose lookup picks one of a value's names by position, gives the layer name
-        // (v1, previz, main); 040's tests check it. The same holds for eAllSwitcherSources' rows.
+        // (v1, previz, main). The same holds for eAllSwitcherSources' rows.
         Stripe1 = 1L << 0, v2 = 1L << 1, Me3 = 1L << 2, StripeMe4 = 1L << 3, M5 = 1L << 4, V6Stripe = 1L << 5, StripeMe7 = 1L << 6, Sp8 = 1L << 7,
         LED_Wall = 1L << 8,
         MAIN = 1L << 9,
