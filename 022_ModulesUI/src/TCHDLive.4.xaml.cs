@@ -789,7 +789,11 @@ namespace Modules.UI
                 }
             }
 
-            // m_AudioMixer is used here without a null check, unlike the preview code above.
+            // m_AudioMixer is used here without a null check, unlike the preview code above:
+            // TCHDCommand queued the config's mixer on this thread before the window loaded.
+            // SetUpAudiomixer hands it to the lower pane, the output panel, the top bar and its
+            // record panel, autoplay and the LEDs.
+            SetUpAudiomixer();
             this.m_AudioMixer.StartWatchingInputChanges();
             this.m_AudioMixer.PropertyChanged += delegate (object sender, PropertyChangedEventArgs args)
             {
