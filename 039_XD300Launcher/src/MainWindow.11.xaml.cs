@@ -1,5 +1,8 @@
+using System;
 using System.Diagnostics;
+using System.IO;
 using System.Windows;
+using Components.UI.Config;
 using Components.UI.VideoControls;
 using Components.UI.WindowedControls;
 using Framework.UI;
@@ -20,8 +23,9 @@ namespace XD300_Launcher
         /// <summary>
         /// Takes the configuration of the product that the start registered (the one
         /// ProductConfigRetriever looked up last) and the new session's video format, in which
-        /// every format is offered (the product configuration names none to leave out); false,
-        /// and the window is not built, when there is no configuration.
+        /// every format is offered (the product configuration names none to leave out), and reads
+        /// the media extensions file; false, and the window is not built, when there is no
+        /// configuration.
         /// </summary>
         private bool ConfigureAdminScreen()
         {
@@ -30,6 +34,11 @@ namespace XD300_Launcher
             {
                 return false;
             }
+            // The kinds of media files that the media import asks for (ExtensionHandler), from the
+            // extensions file in the Configuration folder beside the launcher (%AppDir%Configuration\).
+            string extensions = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Configuration", "media_extensions.xml");
+            if (File.Exists(extensions))
+                ExtensionHandler.GetExtensionHandler().ParseExtensionsXML(extensions);
             VideoFormat = new NewSessionVideoFormat(FormatFlags.None);
             return true;
         }

@@ -39,12 +39,12 @@ namespace Components.UI.Config
             Macros,
             Library,
             Backgrounds,
-            Audio,
             Animations,
             Alpha,
             Actions,
-            // The launchers' names for kinds above (039).
+            // The launchers' names for kinds above (039; 052's audio folders too).
             Video = MediaBrowserVideoClips,
+            Audio = MediaBrowserAudioClips,
             Stills = MediaBrowserStills,
             Image = MediaBrowserStills,
             Images = MediaBrowserStills,
