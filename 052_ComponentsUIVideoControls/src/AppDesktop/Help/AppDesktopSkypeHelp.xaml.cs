@@ -11,8 +11,11 @@ namespace Components.UI.VideoControls.AppDesktop.Help;
 /// Registers this control as the help panel for the "skypetx" application tag.
 /// </summary>
 [HelpTarget("skypetx")]
-public class AppDesktopSkypeHelp : HelpControl, IComponentConnector
+public partial class AppDesktopSkypeHelp : HelpControl, IComponentConnector
 {
+#if DECOMPILED_XAML_CONNECT
+	// The decompiled generated code (these fields, InitializeComponent and Connect below) stays out
+	// of the build: this part's AppDesktopSkypeHelp.xaml generates the same.
 	/// <summary>
 	/// Fields below are filled by Connect when the XAML loads; they stay null until
 	/// InitializeComponent has run.
@@ -118,6 +121,7 @@ public class AppDesktopSkypeHelp : HelpControl, IComponentConnector
 	internal Button GoBackButton;
 
 	private bool _contentLoaded;
+#endif
 
 	/// <summary>
 	/// Each HelpControl base hook (commands, Loaded and visibility handlers) is wired before
@@ -128,6 +132,7 @@ public class AppDesktopSkypeHelp : HelpControl, IComponentConnector
 		InitializeComponent();
 	}
 
+#if DECOMPILED_XAML_CONNECT
 	/// <summary>
 	/// The _contentLoaded guard makes repeated calls load the XAML only once per instance.
 	/// </summary>
@@ -309,4 +314,5 @@ public class AppDesktopSkypeHelp : HelpControl, IComponentConnector
 			break;
 		}
 	}
+#endif
 }
