@@ -389,10 +389,11 @@ namespace Components.UI.DDR
 				_ddrIndex = value;
 				int num_presets = Preset_Dock.NumPresets;
 				// The model arrives asynchronously through the callback, so Model may still be
-				// null after this setter returns.
+				// null after this setter returns. AttachModel takes it on the UI thread and hands it
+				// this control's name, content types, index and shortcut prefix.
 				Models.AllDDRsModel.GetModelAsync(value, num_presets, false, model =>
 				{
-					Model = model;
+					AttachModel(value, model);
 				});
 			}
 		}
