@@ -451,7 +451,7 @@ namespace Modules.UI
 
                                 // For a DdrColor column, an event from the side that is not active
                                 // is ignored.
-                                if (col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.DdrColor && ((col.DdrSourceA != null && col.DdrSourceA == input_num && col.DdrActiveSource != Column.ActiveSource.SourceA) || (col.DdrSourceB != null && col.DdrSourceB == input_num && col.DdrActiveSource != Column.ActiveSource.SourceB)))
+                                if (col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.DdrColor && ((col.DdrSourceA != null && col.DdrSourceA == input_num && col.DdrActiveSource != Column.ActiveSource.A) || (col.DdrSourceB != null && col.DdrSourceB == input_num && col.DdrActiveSource != Column.ActiveSource.B)))
                                 {
                                     //Ignore the graphic change since the active ddr source does not match the graphic that has just fired
                                     return;

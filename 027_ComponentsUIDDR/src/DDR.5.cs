@@ -665,7 +665,7 @@ namespace Components.UI.DDR
         }
 
         /// <summary>
-        /// Only connect events are handled, and only while no display is active, so a reconnect
+        /// Only GEMINI_1 events are handled, and only while no display is active, so a reconnect
         /// does not reset flags that are already in use.
         /// </summary>
         private void OnGeminiConnectionChanged(object s, Components.UI.Switcher.GeminiEventArgs e)

@@ -74,10 +74,6 @@ namespace Components.UI.DDR
 				return;
 			}
 
-			// A toggle marks its own mouse-up handled once it has toggled, so the title bar's gear
-			// hands handled ones on too and the handler reads its new state.
-			TitleGear.AddHandler(MouseUpEvent, new MouseButtonEventHandler(TitleGearMouseUp), true);
-
 			SurfacePlayaFlag = SurfaceDisplay.None;
 
 			// The list box is detached and a loading indicator is shown until the playlist is

@@ -49,7 +49,7 @@ namespace Components.UI.Config
             Image = MediaBrowserStills,
             Images = MediaBrowserStills,
             Title = MediaBrowserTitles,
-            PSD,
+            PSD = Actions + 1,
             IxteZo,
             Effects,
             Mask,

@@ -1,4 +1,4 @@
-// The system's display modes and scaling as Framework.UI's displays read and set them, through user32 (Windows only).
+// Framework.UI's display settings (modes, primary display, scaling), the product's own class, written from its callers: user32 (Windows only).
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -24,9 +24,6 @@ namespace Framework.UI
         private const int DISPLAYCONFIG_DEVICE_INFO_GET_SOURCE_NAME = 1;
         private const int DISPLAYCONFIG_DEVICE_INFO_GET_DPI_SCALE = -3;
         private const int DISPLAYCONFIG_DEVICE_INFO_SET_DPI_SCALE = -4;
-
-        /// <summary>The scaling steps Windows offers, in percent; a display's steps are counted from its recommended one.</summary>
-        private static readonly uint[] ScaleSteps = { 100, 125, 150, 175, 200, 225, 250, 300, 350, 400, 450, 500 };
 
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         private struct DEVMODE
@@ -206,14 +203,14 @@ namespace Framework.UI
             if (scale == null)
                 return null;
             int index = Math.Clamp(scale.Value.curScaleRel, scale.Value.minScaleRel, scale.Value.maxScaleRel) - scale.Value.minScaleRel;
-            return index < ScaleSteps.Length ? ScaleSteps[index] : null;
+            return index < UnifiedDisplayManager.DPI.Steps.Length ? UnifiedDisplayManager.DPI.Steps[index].Value : null;
         }
 
         /// <summary>Sets the display's scaling (a step Windows offers for it); true when Windows took it.</summary>
         public static bool SetScale(string device, uint percent)
         {
             DISPLAYCONFIG_GET_DPI_SCALE? scale = GetScale(device);
-            int index = Array.IndexOf(ScaleSteps, percent);
+            int index = Array.FindIndex(UnifiedDisplayManager.DPI.Steps, step => step.Value == percent);
             if (scale == null || index < 0)
                 return false;
             // The steps are counted from the recommended one, which is as many steps above 100% as

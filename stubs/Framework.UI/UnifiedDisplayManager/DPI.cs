@@ -13,7 +13,8 @@ namespace Framework.UI.UnifiedDisplayManager
         public static readonly DPI DPI_175 = new DPI(175);
         public static readonly DPI DPI_200 = new DPI(200);
 
-        private static readonly DPI[] Steps = { DPI_100, DPI_125, DPI_150, DPI_175, DPI_200, new DPI(225), new DPI(250), new DPI(300), new DPI(350), new DPI(400), new DPI(450), new DPI(500) };
+        /// <summary>The scaling steps Windows offers; a display's steps are counted from its recommended one.</summary>
+        internal static readonly DPI[] Steps = { DPI_100, DPI_125, DPI_150, DPI_175, DPI_200, new DPI(225), new DPI(250), new DPI(300), new DPI(350), new DPI(400), new DPI(450), new DPI(500) };
 
         private DPI(uint value)
         {

@@ -69,7 +69,7 @@ namespace Modules.UI.Shortcut_Delegates.Gemini
 
         private void Switcher_GeminiChanged(object sender, GeminiEventArgs e)
         {
-            // Connected sets the flag; None clears it.
+            // Only Gemini_1 counts as connected; any other reported switcher clears the flag.
             this._geminiConnected = e.GeminiConnected == GeminiEventArgs.Geminis.Gemini_1;
         }
 

@@ -828,7 +828,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             Rotary rot = SurfaceCntrlLoader.ListOfRotaries.Find(Rot => Rot.Index == index);
             if (rot != null)
             {
-                // Any value other than the rotary's configured left or right direction becomes None.
+                // Any value other than the rotary's configured left or right direction becomes NA.
                 Rotary.Direction direction = dir == rot.LeftDirection ? Rotary.Direction.LEFT : dir == rot.RightDirection ? Rotary.Direction.RIGHT : Rotary.Direction.NA;
                 rot.UpdateRotary(direction);
                 SurfaceCntrlLoader.OnAnyRotaryChanged(null, new EventArgs<Rotary>(rot));

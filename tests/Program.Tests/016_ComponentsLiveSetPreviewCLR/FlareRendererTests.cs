@@ -4,7 +4,7 @@ using Xunit;
 namespace Program.Tests.ComponentsLiveSetPreviewCLR
 {
     // An angle's lens flares share their renderers, which count the layers that use them.
-    public sealed class LiveSetLayerFileTests
+    public sealed class FlareRendererTests
     {
         [Fact]
         public void FlareRendererCountsTheLayersThatShareIt()
