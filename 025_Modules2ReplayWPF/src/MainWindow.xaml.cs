@@ -392,10 +392,7 @@ namespace Modules2.Replay.WPF
         internal System.Windows.Controls.Grid OutputA_AudioVolumeGrid;
         internal Components.UI.Controls.TextSlider OutputA_AudioVolumeSlider;
         internal System.Windows.Controls.Grid OutputA_SupplementalAudioDeviceGrid;
-        internal Components.UI.Controls.UserChangedComboBox OutputA_SupplementalAudioDeviceComboBox;
         internal System.Windows.Controls.Grid OutputA_SupplementalAudioFormatGrid;
-        internal Components.UI.Controls.UserChangedComboBox OutputA_SupplementalAudioComboBox1;
-        internal Components.UI.Controls.UserChangedComboBox OutputA_SupplementalAudioComboBox2;
         internal System.Windows.Controls.Grid bottom_grid;
         internal System.Windows.Controls.Grid ExtraDisplay_grid;
         internal System.Windows.Controls.CheckBox Connection5Display_CheckBox;
@@ -412,10 +409,7 @@ namespace Modules2.Replay.WPF
         internal System.Windows.Controls.Grid OutputB_AudioVolumeGrid;
         internal Components.UI.Controls.TextSlider OutputB_AudioVolumeSlider;
         internal System.Windows.Controls.Grid OutputB_SupplementalAudioDeviceGrid;
-        internal Components.UI.Controls.UserChangedComboBox OutputB_SupplementalAudioDeviceComboBox;
         internal System.Windows.Controls.Grid OutputB_SupplementalAudioFormatGrid;
-        internal Components.UI.Controls.UserChangedComboBox OutputB_SupplementalAudioComboBox1;
-        internal Components.UI.Controls.UserChangedComboBox OutputB_SupplementalAudioComboBox2;
         internal System.Windows.Controls.Grid bottom_grid2;
         internal System.Windows.Controls.Grid ExtraDisplay_grid2;
         internal System.Windows.Controls.CheckBox Connection6Display_CheckBox;
@@ -423,7 +417,6 @@ namespace Modules2.Replay.WPF
         internal Components.UI.Styles.OnyxTabItem AudioRoutingTabItem;
         internal System.Windows.Controls.Grid AudioRoutingContentGrid;
         internal System.Windows.Controls.Grid AudioRoutingHeadphoneGrid;
-        internal System.Windows.Controls.ComboBox AudioRoutingSourceComboBox;
         internal System.Windows.Controls.Grid AudioRoutingHeadphoneVolumeGrid;
         internal System.Windows.Controls.Grid AudioRoutingGrid;
         internal System.Windows.Controls.Grid RoutingLayout_grid;
