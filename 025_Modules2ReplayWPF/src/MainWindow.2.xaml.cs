@@ -865,6 +865,31 @@ public partial class MainWindow
                 }
             }
 
+            // The two computer displays that the display check boxes switch (their Tag is the
+            // index); each sends to display|<index>:command and listens on display|<index>:response.
+            for (int i = 0; i < this.m_displayController.Length; i++)
+            {
+                this.m_displayController[i] = new ComputerDisplayController(i, string.Empty, string.Empty);
+            }
+
+            // Each resolution drop-down holds the display whose modes it lists. A Tag of "0" or "1"
+            // is that computer display's slot among the resolution displays; it is replaced by the
+            // attached display, or by null when the slot is empty. The lock keeps the modes'
+            // selection from setting the monitors.
+            int?[] resolution_displays = this.m_DisplayHelper.GetResolutionDisplaysIndecies();
+            this.m_lockMonitorResolutionChanged = true;
+            foreach (System.Windows.Controls.ComboBox resolution_combo in new System.Windows.Controls.ComboBox[] { this.Resolution_1_combo, this.Resolution_1_combo1, this.Resolution_hdmi_combo, this.Resolution_hdmi_combo1, this.VgaResolutionCombo })
+            {
+                if (resolution_combo.Tag is string slot)
+                {
+                    resolution_combo.Tag = this.m_DisplayHelper.GetAttachedDisplay(resolution_displays[System.Convert.ToInt32(slot)] ?? -1);
+                }
+
+                this.SetDisplayResolution(resolution_combo.Tag as Framework.UI.Graphics.Display, resolution_combo);
+            }
+
+            this.m_lockMonitorResolutionChanged = false;
+
             this.m_EnableClipsAndPlaylistWorkspace = FrameWork.Versions.CLR.Access.Setting("/features/enable_clips_and_playlist_workspace").Equals("true");
 
             this.m_EnableTagsWorkspace = FrameWork.Versions.CLR.Access.Setting("/features/enable_tags_workspace").Equals("true");

@@ -62,6 +62,21 @@ namespace Framework.UI
             public int dmPanningHeight;
         }
 
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private struct DISPLAY_DEVICE
+        {
+            public int cb;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+            public string DeviceName;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
+            public string DeviceString;
+            public int StateFlags;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
+            public string DeviceID;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
+            public string DeviceKey;
+        }
+
         [StructLayout(LayoutKind.Sequential)]
         private struct LUID
         {
@@ -121,6 +136,9 @@ namespace Framework.UI
         private static extern bool EnumDisplaySettings(string deviceName, int modeNum, ref DEVMODE devMode);
 
         [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        private static extern bool EnumDisplayDevices(string device, uint devNum, ref DISPLAY_DEVICE displayDevice, uint flags);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
         private static extern int ChangeDisplaySettingsEx(string deviceName, ref DEVMODE devMode, IntPtr hwnd, uint flags, IntPtr lParam);
 
         [DllImport("user32.dll", CharSet = CharSet.Unicode)]
@@ -155,6 +173,35 @@ namespace Framework.UI
         public static int Frequency(string device)
         {
             return CurrentMode(device)?.dmDisplayFrequency ?? 0;
+        }
+
+        /// <summary>The sizes and refresh rates that Windows offers for the display, in its order.</summary>
+        public static List<(int Width, int Height, int Frequency)> Modes(string device)
+        {
+            var modes = new List<(int Width, int Height, int Frequency)>();
+            var mode = new DEVMODE { dmSize = (short)Marshal.SizeOf<DEVMODE>() };
+            for (int i = 0; !string.IsNullOrEmpty(device) && EnumDisplaySettings(device, i, ref mode); i++)
+                modes.Add((mode.dmPelsWidth, mode.dmPelsHeight, mode.dmDisplayFrequency));
+            return modes;
+        }
+
+        /// <summary>The name of the graphics adapter that shows the display (empty when Windows does not list it).</summary>
+        public static string AdapterName(string device)
+        {
+            var adapter = new DISPLAY_DEVICE { cb = Marshal.SizeOf<DISPLAY_DEVICE>() };
+            for (uint i = 0; !string.IsNullOrEmpty(device) && EnumDisplayDevices(null, i, ref adapter, 0); i++)
+            {
+                if (adapter.DeviceName == device)
+                    return adapter.DeviceString ?? string.Empty;
+            }
+            return string.Empty;
+        }
+
+        /// <summary>The display's source number on its adapter, or -1 when it is not shown.</summary>
+        public static int SourceIndex(string device)
+        {
+            DISPLAYCONFIG_DEVICE_INFO_HEADER? source = Source(device);
+            return source == null ? -1 : (int)source.Value.id;
         }
 
         /// <summary>Sets the display's size and refresh rate and keeps them; true when Windows took them.</summary>

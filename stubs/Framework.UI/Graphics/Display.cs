@@ -1,6 +1,7 @@
 // Framework.UI.Graphics' display, the product's own class, written from its callers; the screen and its mode come from user32.
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 
 namespace Framework.UI.Graphics
 {
@@ -39,10 +40,10 @@ namespace Framework.UI.Graphics
             get { return (int)System.Math.Round(Screens.SystemScale * 100); }
         }
 
-        /// <summary>The name of the display adapter; empty, as the graphics driver is not asked.</summary>
+        /// <summary>The name of the graphics adapter that shows the display; empty for a display that is not attached.</summary>
         public string AdapterName
         {
-            get { return string.Empty; }
+            get { return DisplaySettings.AdapterName(m_Screen.DeviceName); }
         }
 
         /// <summary>The screen's device name (\\.\DISPLAY1...); empty for a display that is not attached.</summary>
@@ -58,17 +59,23 @@ namespace Framework.UI.Graphics
 
         public bool IsAttached { get; }
 
+        /// <summary>The display's output number on its graphics adapter; -1 for a display that is not attached.</summary>
         public int IndexOnDevice
         {
-            get { return 0; }
+            get { return DisplaySettings.SourceIndex(m_Screen.DeviceName); }
         }
 
         /// <summary>
-        /// Only the current mode is known.
+        /// The modes that Windows offers for the display, at its place; the current mode alone when
+        /// Windows lists none (a display that is not attached).
         /// </summary>
         public List<DisplayMode> SupportedDisplayModes
         {
-            get { return new List<DisplayMode> { CurrentDisplayMode }; }
+            get
+            {
+                List<DisplayMode> modes = DisplaySettings.Modes(m_Screen.DeviceName).Select(mode => new DisplayMode { Bounds = new Rectangle(m_Screen.Bounds.Location, new Size(mode.Width, mode.Height)), DisplayName = m_Screen.DeviceName, Frequency = mode.Frequency }).ToList();
+                return modes.Count > 0 ? modes : new List<DisplayMode> { CurrentDisplayMode };
+            }
         }
 
         /// <summary>
