@@ -630,6 +630,7 @@ namespace Modules.UI
                     stackPanelForMeTabs.Margin = new Thickness(0);
                 }
             }
+            AttachMeGhostButtons();
 
             _CrosspointModel.RequestConfig += (sender, e) =>
             {

@@ -1,6 +1,7 @@
 // Replacement for Components.UI.Controls' element tree helpers (ControlsHelper), written from its callers.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Collections.Generic;
 using System.Windows.Media;
@@ -244,17 +245,20 @@ namespace Components.UI.Controls
         }
 
         /// <summary>
-        /// Every visual descendant of the type, depth first.
+        /// Every descendant of the type, depth first: an element's visual children, or its
+        /// logical children while it has no visual ones (before its template is applied).
         /// </summary>
         public static List<T> FindAllChildren<T>(this DependencyObject parent) where T : class
         {
             var found = new List<T>();
             if (parent == null)
                 return found;
-            int count = VisualTreeHelper.GetChildrenCount(parent);
-            for (int i = 0; i < count; i++)
+            int count = parent is Visual ? VisualTreeHelper.GetChildrenCount(parent) : 0;
+            IEnumerable<DependencyObject> children = count > 0
+                ? Enumerable.Range(0, count).Select(i => VisualTreeHelper.GetChild(parent, i))
+                : LogicalTreeHelper.GetChildren(parent).OfType<DependencyObject>();
+            foreach (DependencyObject child in children.ToList())
             {
-                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
                 if (child is T match)
                     found.Add(match);
                 found.AddRange(FindAllChildren<T>(child));
