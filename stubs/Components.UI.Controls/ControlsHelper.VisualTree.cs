@@ -245,25 +245,31 @@ namespace Components.UI.Controls
         }
 
         /// <summary>
-        /// Every descendant of the type, depth first: an element's visual children, or its
-        /// logical children while it has no visual ones (before its template is applied).
+        /// Every descendant of the type, depth first, each once: an element's visual children,
+        /// then its logical children that are not among them (a tab's content, an element
+        /// before its template is applied).
         /// </summary>
         public static List<T> FindAllChildren<T>(this DependencyObject parent) where T : class
         {
             var found = new List<T>();
-            if (parent == null)
-                return found;
+            if (parent != null)
+                CollectChildren(parent, found, new HashSet<DependencyObject> { parent });
+            return found;
+        }
+
+        private static void CollectChildren<T>(DependencyObject parent, List<T> found, HashSet<DependencyObject> visited) where T : class
+        {
             int count = parent is Visual ? VisualTreeHelper.GetChildrenCount(parent) : 0;
-            IEnumerable<DependencyObject> children = count > 0
-                ? Enumerable.Range(0, count).Select(i => VisualTreeHelper.GetChild(parent, i))
-                : LogicalTreeHelper.GetChildren(parent).OfType<DependencyObject>();
-            foreach (DependencyObject child in children.ToList())
+            var children = Enumerable.Range(0, count).Select(i => VisualTreeHelper.GetChild(parent, i))
+                .Concat(LogicalTreeHelper.GetChildren(parent).OfType<DependencyObject>()).ToList();
+            foreach (DependencyObject child in children)
             {
+                if (!visited.Add(child))
+                    continue;
                 if (child is T match)
                     found.Add(match);
-                found.AddRange(FindAllChildren<T>(child));
+                CollectChildren(child, found, visited);
             }
-            return found;
         }
 
         /// <summary>
