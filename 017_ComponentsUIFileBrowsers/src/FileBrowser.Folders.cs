@@ -98,6 +98,12 @@ namespace Components.UI.FileBrowsers
             if (files.Count > 0 || ControlsHelper.FastEquals(dir, dirTOPLevel))
             {
                 CTNFPE.AddFilePath(dir);
+                // A folder of the session's own entry feeds the Recent entry of its category: each
+                // file added to its list is handed on by the Recordings or Grabs handler.
+                if (ControlsHelper.FastEquals(CTNFPE.SideBarItemPath, SessionName))
+                {
+                    CTNFPE.SubscribeToTheWBUSListPerExpander(dir, TheCat == DirectoryProperties.ShortcutType.Clip ? RecordingsCollectionChanged : GrabsCollectionChanged);
+                }
             }
 
             if (files.Count > 0 && CTNFPE.TheFilesPerExpander.TryGetValue(dir, out HashSet<string> paths) && CTNFPE.TheWBUSListPerExpander.TryGetValue(dir, out ThreadSafeObservableCollection<FileIconSource> icons))
