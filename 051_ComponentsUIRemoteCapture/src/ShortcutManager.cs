@@ -337,10 +337,8 @@ namespace Components.UI.RemoteCapture
                 return channel;
             } // end if
 
-            // Takes the format length minus the two "{0}" placeholder characters beyond one, so
-            // "input{0}" yields 6 characters, e.g. "input1" from "input1_play". Only single-digit
-            // channels map correctly; "input10_play" is read as "input1".
-            string prefix = name.Substring(0, _InputPrefixFormat.Length-2);
+            // The prefix is the name up to its first "_", e.g. "input10" from "input10_play".
+            string prefix = name.Split('_')[0];
             for (int i = 0; i < _InputChannelPrefixes.Count; ++i)
             {
                 if (prefix == _InputChannelPrefixes[i])
