@@ -20,6 +20,11 @@ namespace Components.UI.Controls
         public event EventHandler RequestDefault;
 
         /// <summary>
+        /// The value moved; the arguments carry the new value.
+        /// </summary>
+        public new event EventHandler<RangeAnimatorChangedEventArgs> ValueChanged;
+
+        /// <summary>
         /// How far the value moves for a pixel of mouse travel; the plain slider keeps it only.
         /// </summary>
         public double MouseSensitivity { get; set; } = 1.0;
@@ -40,6 +45,7 @@ namespace Components.UI.Controls
         protected override void OnValueChanged(double oldValue, double newValue)
         {
             base.OnValueChanged(oldValue, newValue);
+            ValueChanged?.Invoke(this, new RangeAnimatorChangedEventArgs { NewValue = newValue });
             DeltaChanged?.Invoke(this, EventArgs.Empty);
         }
 
