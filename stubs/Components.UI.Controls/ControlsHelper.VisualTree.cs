@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Collections.Generic;
 using System.Windows.Media;
 
 namespace Components.UI.Controls
