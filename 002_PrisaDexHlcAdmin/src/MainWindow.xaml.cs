@@ -236,7 +236,7 @@ namespace PrisaDex.HlcAdmin
             int.Parse(txtXresComposite);
             int.Parse(txtYresComposite);
 
-            bool isPal = encodingSystem.ToLower() == "pal";
+            bool isPal = encodingSystem.StartsWith("pal");
 
             // build the the launcher script
             XElement launcher = RetrieveLauncherXML();
@@ -393,11 +393,11 @@ namespace PrisaDex.HlcAdmin
                     // Switcher outputs are kept at the standard-definition height that matches the
                     // encoding system: 480 lines become 576 for PAL, and 576 become 480 for any
                     // other system. Other heights are left alone.
-                    if (outputElement.Attribute("yres") != null && outputElement.Attribute("yres").Value == "480" && encodingSystem == "pal")
+                    if (outputElement.Attribute("yres") != null && outputElement.Attribute("yres").Value == "480" && isPal)
                     {
                         outputElement.Attribute("yres").Value = "576";
                     }
-                    if (outputElement.Attribute("yres") != null && outputElement.Attribute("yres").Value == "576" && encodingSystem != "pal")
+                    if (outputElement.Attribute("yres") != null && outputElement.Attribute("yres").Value == "576" && !isPal)
                     {
                         outputElement.Attribute("yres").Value = "480";
                     }
@@ -789,6 +789,7 @@ namespace PrisaDex.HlcAdmin
                 Application.Current.Properties["Session"] = SessionSlots[session].SessionName;
                 SessionHandler.GetSessionHandler().InitSessionHandler(SESSIONS_PATH);
             }
+            InitSession(SessionSlots[SelectedSession].SessionName);
         }
 
         // return false if there is an error on the rename or if duplicate session already exists
@@ -879,10 +880,8 @@ namespace PrisaDex.HlcAdmin
                             }
                         }
 
-                        // The old .Session file is removed before the move and written again under
-                        // the new name. The rewrite happens even if the move failed, and a failed
-                        // move still returns true.
-                        File.Delete(fromSessionFile);
+                        // The old .Session file is removed after the move and written again under
+                        // the new name. A failed move returns false.
                         try
                         {
                             IoPathUtilities.MoveDirectory(fromDirPath, toDirPath);
@@ -895,7 +894,9 @@ namespace PrisaDex.HlcAdmin
                                 Directory.Delete(toDirPath, true);
                             }
                             catch { }
+                            return false;
                         }
+                        File.Delete(toDirPath + sessionName + ".Session");
 
                         if (originalSessionFileRoot != null)
                         {
@@ -964,7 +965,8 @@ namespace PrisaDex.HlcAdmin
                 e2.Handled = true;
 
                 // After deleting the session folder, the slot goes back to its default "Session N"
-                // name, and any folder already using that name is deleted too. InitSession then
+                // name unless another slot uses it, and any folder already using that name is
+                // deleted too. InitSession then
                 // starts the session from nothing.
                 string sessionPath = SESSIONS_PATH + SessionSlots[SelectedSession].SessionName;
 
@@ -973,12 +975,16 @@ namespace PrisaDex.HlcAdmin
                     try
                     {
                         Directory.Delete(sessionPath, true);
-                        SessionSlots[SelectedSession].SessionName = string.Format("Session {0}", SelectedSession + 1);
-
-                        sessionPath = SESSIONS_PATH + SessionSlots[SelectedSession].SessionName;
-                        if (Directory.Exists(sessionPath))
+                        string defaultName = string.Format("Session {0}", SelectedSession + 1);
+                        if (!SessionSlots.Any(s => s.Index != SelectedSession && string.Equals(s.SessionName, defaultName, StringComparison.OrdinalIgnoreCase)))
                         {
-                            Directory.Delete(sessionPath, true);
+                            SessionSlots[SelectedSession].SessionName = defaultName;
+
+                            sessionPath = SESSIONS_PATH + SessionSlots[SelectedSession].SessionName;
+                            if (Directory.Exists(sessionPath))
+                            {
+                                Directory.Delete(sessionPath, true);
+                            }
                         }
 
                         InitSession(SessionSlots[SelectedSession].SessionName);

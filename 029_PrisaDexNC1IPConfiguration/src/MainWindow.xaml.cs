@@ -857,7 +857,7 @@ namespace PrisaDex.NC1IPConfiguration
 
             int.Parse(xres);
             int.Parse(yres);
-            var isPal = encoding_system.ToLower() == "pal";
+            var isPal = encoding_system.StartsWith("pal");
 
             XElement Launcher = RetrieveLauncherXML();
             IEnumerable<XElement> configElementList = Launcher.Descendants("config");
@@ -1008,11 +1008,11 @@ namespace PrisaDex.NC1IPConfiguration
                 {
                     //Switcher Scripts are configured to output in NTSC mode in a default install.
                     //Take care of this situation if PAL card
-                    if ((element.Attribute("yres") != null) && (element.Attribute("yres").Value == "480") && (encoding_system == "pal"))
+                    if ((element.Attribute("yres") != null) && (element.Attribute("yres").Value == "480") && isPal)
                     {
                         element.Attribute("yres").Value = "576";
                     }
-                    if ((element.Attribute("yres") != null) && (element.Attribute("yres").Value == "576") && (encoding_system != "pal"))
+                    if ((element.Attribute("yres") != null) && (element.Attribute("yres").Value == "576") && !isPal)
                     {
                         element.Attribute("yres").Value = "480";
                     }

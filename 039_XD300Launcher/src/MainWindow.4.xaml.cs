@@ -90,7 +90,7 @@ namespace XD300_Launcher
 
 			int intXRes = int.Parse(xRes);
 			int intYRes = int.Parse(yRes);
-			bool isPal = broadcastFormat.ToLower() == "pal";
+			bool isPal = broadcastFormat.StartsWith("pal");
 
 			m_FormatProperties = new FormatProperties(aspectX, aspectY, intXRes, intYRes, isPal);
 			XElement rootXml = RetrieveLauncherXML();
@@ -218,12 +218,12 @@ namespace XD300_Launcher
 
 						// The switcher outputs follow the broadcast system: PAL uses 576 lines and
 						// every other system uses 480.
-						if (output.Attribute("yres") != null && output.Attribute("yres").Value == "480" && broadcastFormat == "pal")
+						if (output.Attribute("yres") != null && output.Attribute("yres").Value == "480" && isPal)
 						{
 							output.Attribute("yres").Value = "576";
 						}
 
-						if (output.Attribute("yres") != null && output.Attribute("yres").Value == "576" && broadcastFormat != "pal")
+						if (output.Attribute("yres") != null && output.Attribute("yres").Value == "576" && !isPal)
 						{
 							output.Attribute("yres").Value = "480";
 						}

@@ -202,7 +202,7 @@ namespace PrisaDex.XDControlPanel
 
             int x_res = int.Parse(width);
             int y_res = int.Parse(height);
-            bool is_pal = pal.ToLower() == "pal";
+            bool is_pal = pal.StartsWith("pal");
 
             m_FormatProperties = new FormatProperties(fuser_ratio_x, fuser_ratio_y, x_res, y_res, is_pal);
 
@@ -414,12 +414,12 @@ namespace PrisaDex.XDControlPanel
                     // SD output heights follow the broadcast system: 480 becomes 576 for PAL, and
                     // 576 becomes 480 otherwise. The second test requires non-PAL, so a value
                     // changed by the first test is never changed back.
-                    if (outputNode.Attribute("yres") != null && outputNode.Attribute("yres").Value == "480" && pal == "pal")
+                    if (outputNode.Attribute("yres") != null && outputNode.Attribute("yres").Value == "480" && is_pal)
                     {
                         outputNode.Attribute("yres").Value = "576";
                     }
 
-                    if (outputNode.Attribute("yres") != null && outputNode.Attribute("yres").Value == "576" && pal != "pal")
+                    if (outputNode.Attribute("yres") != null && outputNode.Attribute("yres").Value == "576" && !is_pal)
                     {
                         outputNode.Attribute("yres").Value = "480";
                     }
