@@ -316,6 +316,7 @@ namespace Application.MiniLEDUpdater
 
 			// A short pause before the version request.
 			System.Threading.Thread.Sleep(50);
+			_serialPort.DiscardInBuffer();
 
 			// This is reset so the new ReadVers thread does not exit straight away.
 			Interlocked.Exchange(ref _exit_readthread, 0);

@@ -1257,6 +1257,7 @@ namespace Modules.UI
 
                 
                 Thread.Sleep(DISPLAY_READY_TIMEOUT);
+                _serialPort.DiscardInBuffer();
 
 
                 Interlocked.Exchange(ref _exit_readthread, 0);
