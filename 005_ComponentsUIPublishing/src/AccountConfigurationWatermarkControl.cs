@@ -19,7 +19,7 @@ public partial class AccountConfigurationWatermarkControl
     /// </summary>
     public static readonly DependencyProperty LocationProperty =
         DependencyProperty.Register(nameof(Location), typeof(string), typeof(AccountConfigurationWatermarkControl),
-                                    new PropertyMetadata("None"));
+                                    new PropertyMetadata(string.Empty));
 
     /// <summary>
     /// Holds the recent paths. Only the first entry is ever shown, and the setter keeps at most one
@@ -203,9 +203,9 @@ public partial class AccountConfigurationWatermarkControl
             }
             else
             {
-                // This matches only while the localized None text is literally "None"; any other
-                // None text falls through and is set as a path.
-                if (itm.Content as string == "None")
+                // This matches the localized None text used when the items are built; any other
+                // text is set as a path.
+                if (itm.Content as string == Framework.UI.Localization.LocalizedString.GetStringResource("None"))
                     Location = string.Empty;
                 else
                     Location = itm.Content as string;
