@@ -139,10 +139,11 @@ namespace Components.UI.Publishing.Controls
                 {
                     UseWebAuthentication = Site.Metadata.UseWebAuthentication;
                     
-                    // This overrides the enable state computed just above: once a site is found,
-                    // the button is enabled only for web authentication with a preset name and no
-                    // completed authentication.
-                    Auth_btn.IsEnabled = UseWebAuthentication && !string.IsNullOrEmpty( PresetName_tb.Text ) && !Account.IsAuthenticated;
+                    // For web authentication this overrides the enable state computed just above:
+                    // the button is enabled only with a preset name and no completed
+                    // authentication.
+                    if ( UseWebAuthentication )
+                        Auth_btn.IsEnabled = !string.IsNullOrEmpty( PresetName_tb.Text ) && !Account.IsAuthenticated;
 
                     // The legal links are shown only for the site with this identifier;
                     // ShowYouTubeLegal is never reset to false here.
