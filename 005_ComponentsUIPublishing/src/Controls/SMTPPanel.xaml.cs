@@ -390,7 +390,33 @@ namespace Components.UI.Publishing.Controls
             // Any DataContext that is not an Account leaves the panel with no account.
             if (e.NewValue != null && e.NewValue is Account)
             {
-                this.Account = e.NewValue as Account;
+                var newAccount = e.NewValue as Account;
+                if (!string.IsNullOrEmpty(newAccount.RemoteMediaLocation))
+                {
+                    var smtp = SMTPData.FromExportLocation(newAccount.RemoteMediaLocation);
+                    Host_tb.Text = smtp.Host;
+                    Port_tb.Text = smtp.Port.ToString();
+                    Sender_tb.Text = smtp.Sender;
+                    Recipient_tb.Text = smtp.Recipient;
+                    UseAuthentication_cb.IsChecked = smtp.UseAuthentication;
+                    EnableSSL_cb.IsChecked = smtp.EnableSSL;
+                    Username_tb.Text = smtp.Username;
+                    Password_tb.Text = smtp.Password;
+                }
+                else
+                {
+                    // An account without a saved location shows the same defaults as a new panel.
+                    Host_tb.Text = LocalizedString.GetStringResource( "SmtpPeriodSomewherePeriodCom" );
+                    Port_tb.Text = LocalizedString.GetStringResource( "Num25" );
+                    Sender_tb.Text = "noreply@sender.example";
+                    Recipient_tb.Text = "recipient@somewhere.com";
+                    UseAuthentication_cb.IsChecked = false;
+                    EnableSSL_cb.IsChecked = false;
+                    Username_tb.Text = string.Empty;
+                    Password_tb.Text = string.Empty;
+                }
+
+                this.Account = newAccount;
                 this.Account.PropertyChanged += OnAccountPropertyChanged;
 
                 // Here the button depends on the account's credentials only; host, port and
