@@ -62,7 +62,8 @@ namespace Components.UI.Publishing.Controls
                     this.Account.IsAuthenticated = !string.IsNullOrEmpty(this.Account.PresetName) & result;
                 this.Account.PropertyChanged += new PropertyChangedEventHandler(this.OnAccountPropertyChanged);
             }
-            this.SetPublishFieldVisibility();
+            if (this.Account != null)
+                this.SetPublishFieldVisibility();
             this.DataContextChanged += new DependencyPropertyChangedEventHandler(this.OnDataContextChanged);
             this.DirectoryPicker_btn.Click += new RoutedEventHandler(this.OnDirectoryPickerButtonClicked);
         }
