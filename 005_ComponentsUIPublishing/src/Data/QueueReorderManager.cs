@@ -110,17 +110,24 @@ namespace Components.UI.Publishing.Data
 
         private static void AddCollectionAboveItem(QueueItem item, List<QueueItem> collection)
         {
-            int newIndex = Framework.Publishing.QueueManager.QueueItems.IndexOf(item) - 1;
+            int newIndex = Framework.Publishing.QueueManager.QueueItems.IndexOf(item);
             if (newIndex < 0)
             {
                 newIndex = 0;
             }
 
+            QueueItem anchor = item;
             collection.Reverse();
             foreach (QueueItem moveItem in collection)
             {
                 int currentIndex = Framework.Publishing.QueueManager.QueueItems.IndexOf(moveItem);
+                newIndex = Framework.Publishing.QueueManager.QueueItems.IndexOf(anchor);
+                if (currentIndex < newIndex)
+                {
+                    newIndex--;
+                }
                 Framework.Publishing.QueueManager.QueueItems.Move(currentIndex, newIndex);
+                anchor = moveItem;
             }
 
             Framework.Publishing.PublishingServices.Save();
@@ -134,6 +141,11 @@ namespace Components.UI.Publishing.Data
             foreach (QueueItem moveItem in collection)
             {
                 int currentIndex = Framework.Publishing.QueueManager.QueueItems.IndexOf(moveItem);
+                newIndex = Framework.Publishing.QueueManager.QueueItems.IndexOf(item);
+                if (currentIndex > newIndex)
+                {
+                    newIndex++;
+                }
                 Framework.Publishing.QueueManager.QueueItems.Move(currentIndex, newIndex);
             }
 
