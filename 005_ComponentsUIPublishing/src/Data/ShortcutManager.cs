@@ -188,7 +188,7 @@ namespace Components.UI.Publishing.Data
                                         }
                                     }
                                 }
-                                else
+                                else if (item.Accounts.Where(x => x.IsReadOnly && x.PresetName == "Export Media File").FirstOrDefault() == null)
                                 {
                                     item.Accounts.Add(new AccountInfo
                                     {
