@@ -126,10 +126,33 @@ public partial class MediaClippingPanel
         SetMediaInfo();
 
         // The class handler sees mouse-downs in every window, including handled ones, so a click
-        // outside this panel closes it. It is registered on every load and is never removed.
-        EventManager.RegisterClassHandler(typeof(Window), MouseDownEvent,
-                                          new MouseButtonEventHandler(OnWindowLostFocus),
-                                          true);
+        // outside this panel closes it. It is registered once for all panels, and each panel
+        // listens only while it is loaded.
+        if (!WindowClassHandlerRegistered)
+        {
+            WindowClassHandlerRegistered = true;
+            EventManager.RegisterClassHandler(typeof(Window), MouseDownEvent,
+                                              new MouseButtonEventHandler((s, args) => AnyWindowMouseDown?.Invoke(s, args)),
+                                              true);
+        }
+
+        SubscribeWindowMouseDown(this, e);
+        Loaded += SubscribeWindowMouseDown;
+        Unloaded += UnsubscribeWindowMouseDown;
+    }
+
+    private static bool WindowClassHandlerRegistered;
+    private static event MouseButtonEventHandler AnyWindowMouseDown;
+
+    private void SubscribeWindowMouseDown(object sender, RoutedEventArgs e)
+    {
+        AnyWindowMouseDown -= OnWindowLostFocus;
+        AnyWindowMouseDown += OnWindowLostFocus;
+    }
+
+    private void UnsubscribeWindowMouseDown(object sender, RoutedEventArgs e)
+    {
+        AnyWindowMouseDown -= OnWindowLostFocus;
     }
 
     private void OnPreviewKeyDown(object sender, KeyEventArgs e)
@@ -144,7 +167,7 @@ public partial class MediaClippingPanel
     private void OnSetInpointButtonClicked(object sender, RoutedEventArgs e)
     {
         // In and out points cannot be changed while the clip is a still frame.
-        if (MediaInfo.ClipAsStill == false)
+        if (MediaInfo != null && MediaInfo.ClipAsStill == false)
         {
             MediaInfo.Inpoint = Scrubber_sb.Value;
             Scrubber_sb.InPoint = Scrubber_sb.Value;
@@ -156,7 +179,7 @@ public partial class MediaClippingPanel
 
     private void OnSetOutpointButtonClicked(object sender, RoutedEventArgs e)
     {
-        if (MediaInfo.ClipAsStill == false)
+        if (MediaInfo != null && MediaInfo.ClipAsStill == false)
         {
             MediaInfo.Outpoint = Scrubber_sb.Value;
             Scrubber_sb.OutPoint = Scrubber_sb.Value;
@@ -309,7 +332,7 @@ public partial class MediaClippingPanel
 
             Task.Run(() =>
             {
-                while (currentPosition != cachedPosition &&
+                while (currentPosition != GetCachedPosition() &&
                        ContentReader != null)
                 {
                     cachedPosition = GetCachedPosition();
