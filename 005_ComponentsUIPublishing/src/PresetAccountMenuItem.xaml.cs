@@ -52,7 +52,22 @@ namespace Components.UI.Publishing
             }
 
             AccountManager.Accounts.CollectionChanged += OnAccountCollectionChanged;
+            Unloaded += OnUnloaded;
 
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            AccountManager.Accounts.CollectionChanged -= OnAccountCollectionChanged;
+            Unloaded -= OnUnloaded;
+            Loaded += OnReloaded;
+        }
+
+        private void OnReloaded(object sender, RoutedEventArgs e)
+        {
+            Loaded -= OnReloaded;
+            AccountManager.Accounts.CollectionChanged += OnAccountCollectionChanged;
+            Unloaded += OnUnloaded;
         }
 
         private void OnAccountCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
