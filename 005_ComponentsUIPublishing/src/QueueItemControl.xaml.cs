@@ -121,12 +121,9 @@ namespace Components.UI.Publishing
                 TimeCodeDisplay_tcd.IsVisibleChanged += OnTimecodeDisplayVisibilityChanged;
 
 
-                // This lambda is never unsubscribed. The static event keeps the control reachable
-                // after it unloads.
-                AccountManager.AccountsPropertyChanged += (EventHandler)((obj, args) =>
-                {
-                    UpdateAccountItems();
-                });
+                // Detached in OnUnloaded and attached again in OnLoaded, so the static event does
+                // not keep an unloaded row reachable.
+                AccountManager.AccountsPropertyChanged += OnAccountsPropertyChanged;
                 PreviewDragEnter += OnDragEnter;
                 PreviewDragLeave += OnDragLeave;
                 PreviewDragOver += OnDragOver;
@@ -366,6 +363,10 @@ namespace Components.UI.Publishing
         /// </summary>
 		void OnLoaded(object sender, RoutedEventArgs e)
         {
+            AccountManager.Accounts.CollectionChanged -= OnAccountCollectionChanged;
+            AccountManager.Accounts.CollectionChanged += OnAccountCollectionChanged;
+            AccountManager.AccountsPropertyChanged -= OnAccountsPropertyChanged;
+            AccountManager.AccountsPropertyChanged += OnAccountsPropertyChanged;
             if (DataContext != null)
             {
                 QueueItem queueitem = DataContext as QueueItem;
@@ -394,6 +395,11 @@ namespace Components.UI.Publishing
         }
 
         void OnDataInitialized(object sender, EventArgs e)
+        {
+            UpdateAccountItems();
+        }
+
+        private void OnAccountsPropertyChanged(object sender, EventArgs e)
         {
             UpdateAccountItems();
         }
@@ -677,10 +683,12 @@ namespace Components.UI.Publishing
             {
                 if (change.AddedLength > 0)
                 {
-                    int insertionIndex = change.Offset;
-
-                    if (!IsValidChar(tb.Text[insertionIndex]))
+                    for (int insertionIndex = change.Offset + change.AddedLength - 1; insertionIndex >= change.Offset; --insertionIndex)
                     {
+                        if (insertionIndex >= tb.Text.Length || IsValidChar(tb.Text[insertionIndex]))
+                        {
+                            continue;
+                        }
                         tb.Text = tb.Text.Remove(insertionIndex, 1);
                         // The caret moves back by one for each removed character, and is clamped
                         // at 0.
@@ -867,11 +875,11 @@ namespace Components.UI.Publishing
 
 			// True when the item exports as a still: either it is not a clip, or it is a clip
 			// marked to export as a still.
-			bool clipAsStill = (queueItem.MediaInfo.IsClip != true || queueItem.MediaInfo.ClipAsStill == true);
 			if (queueItem!= null && queueItem.IsInitialized != true)
 			{
 				return;
 			}
+			bool clipAsStill = (queueItem.MediaInfo.IsClip != true || queueItem.MediaInfo.ClipAsStill == true);
 		    ObservableCollection<AccountInfo> accountItems = queueItem.Accounts;
 			// This pass only adds accounts that are new to the row, unselected, and limited to
 			// sites that support the item's format. Existing entries keep their state.
@@ -1004,11 +1012,13 @@ namespace Components.UI.Publishing
         }
 
         /// <summary>
-        /// Only the window is notified. Event subscriptions from the constructor and OnLoaded stay
-        /// attached.
+        /// The window is notified and the static account events are detached. They are attached
+        /// again in OnLoaded; other subscriptions stay attached.
         /// </summary>
         void OnUnloaded(object sender, RoutedEventArgs e)
         {
+            AccountManager.Accounts.CollectionChanged -= OnAccountCollectionChanged;
+            AccountManager.AccountsPropertyChanged -= OnAccountsPropertyChanged;
             QueueItem queueItem = DataContext as QueueItem;
             if (_publishWindow != null && queueItem != null)
             {
