@@ -31,6 +31,18 @@ public class ProxyHXTestServiceTests
     }
 
     [Fact]
+    public void GpuLineWithoutANameIsSkipped()
+    {
+        using var programs = new FakeHelperProgram();
+        programs.Write(ProxyHX, "echo 'GPU #0 is'\necho 'GPU #1 is Intel UHD.'\nexit 0");
+
+        var service = new ProxyHXTestService(NullLogger<ProxyHXTestService>.Instance);
+        FakeHelperProgram.WaitFor(() => service.TestCompleted);
+
+        Assert.Equal(["Auto", "Intel UHD"], service.GPUList);
+    }
+
+    [Fact]
     public void NoGpuClearsEveryCodec()
     {
         using var programs = new FakeHelperProgram();

@@ -218,7 +218,7 @@ public class ProxyHXTestService : ProcessHost, ISingletonService
                         && x.Contains("GPU") 
                         && x.Contains("#") 
                         && x.Contains("is"))
-            .Select(x => x.Split(["is"], 2, StringSplitOptions.RemoveEmptyEntries)[1]?.Trim().TrimEnd('.'))
+            .Select(x => x.Split(["is"], 2, StringSplitOptions.None)[1]?.Trim().TrimEnd('.'))
             .Where(x => !string.IsNullOrEmpty(x) && gpuList?.Contains(x) == false)
             .Subscribe(gpuList.Add)
             .AddToDisposables(this);
