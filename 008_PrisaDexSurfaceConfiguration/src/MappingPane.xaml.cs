@@ -243,7 +243,7 @@ namespace PrisaDex.SurfaceConfiguration
 
             // A TCMINIS running as the "TCMINIS_SUB_SW" app uses the TC2ELITE mappings. Only
             // ProductId changes, and the config folders chosen above stay the same.
-            if (ProductId.Equals(ProductType.TCMINIS.ToString(),StringComparison.OrdinalIgnoreCase) &&
+            if (string.Equals(ProductId, ProductType.TCMINIS.ToString(),StringComparison.OrdinalIgnoreCase) &&
                 theApp != null && !string.IsNullOrEmpty(theApp.ProductName) && string.Equals( theApp.ProductName, "TCMINIS_SUB_SW", StringComparison.OrdinalIgnoreCase) )
 			{
                 ProductId = ProductType.TC2ELITE.ToString().ToUpper();
@@ -274,8 +274,8 @@ namespace PrisaDex.SurfaceConfiguration
 		//Utility method for getting necessary values if they don't come back from the WPF version "CLR DLL" due to support for old products
 		void CheckRegistry(ref string HeadFolder, ref string product, bool useDefProduct = false)
 		{
-            // OpenSubKey returns null when this key is absent. ProductId then stays unset, and the
-            // later ProductId calls fail.
+            // OpenSubKey returns null when this key is absent. ProductId then stays unset, and no
+            // product is matched.
             const string RegVersionPath = @"Software\ZennoNia\Version\"; // must be an exact string
 
             RegistryKey version_key = Registry.LocalMachine.OpenSubKey(RegVersionPath);
@@ -482,9 +482,9 @@ namespace PrisaDex.SurfaceConfiguration
 						{
                             ++idx;
                             // Here the match is by position alone, so there must be at least as
-                            // many rows as non-blank user sources. ElementAt throws when the user
-                            // file has more.
-                            Mapping m = Mappings.ElementAt<Mapping>(idx);
+                            // many rows as non-blank user sources. Extra user sources beyond the
+                            // row count are left unmatched.
+                            Mapping m = Mappings.ElementAtOrDefault<Mapping>(idx);
 							if(m != null)
 							{
 								m.UserIndex = idx;
@@ -778,9 +778,13 @@ namespace PrisaDex.SurfaceConfiguration
                     userSurface = SelectedSurfaceXml.ToString();
                 }
 
-			    // This takes effect only when the user file already holds this surface. Otherwise
-			    // the edits are dropped, and the save below rewrites an unchanged user document.
-			    UserSelectedSurfaceXml = XElement.Parse(userSurface);
+			    // The surface replaces the user file's copy, or is appended to the user product
+			    // when the user file does not hold this surface yet.
+			    XElement savedSurface = XElement.Parse(userSurface);
+			    if(UserSelectedSurfaceXml == null && _userCurrentProductXml != null)
+				    _userCurrentProductXml.Add(savedSurface);
+			    else
+				    UserSelectedSurfaceXml = savedSurface;
 
 			    try
 			    {
