@@ -94,6 +94,10 @@ namespace Application.UI.NDIRouting
 
 					if ((index > -1) && (index < _State.GetData().ReceiverCount) && (_State.GetData().ReceiverList[index].RxId.Name == receiverVM.FullName))
 					{
+						while ((index > 0) && (_State.GetData().ReceiverList[index - 1].RxId.Name == receiverVM.FullName))
+						{
+							--index;
+						}
 						while (_State.GetData().ReceiverList[index].RxId.Name == receiverVM.FullName)
 						{
 							if (receiverVM.ForVideo)
