@@ -318,6 +318,10 @@ namespace Application.UI.NDIRouting
 
                     string fullName = Framework.UI.Utf8.Utf8ToString(desc.source.p_ndi_name);
                     // Dictionary.Add throws if the same full name is reported twice.
+                    if (_sources.ContainsKey(fullName))
+                    {
+                        continue;
+                    }
                     _sources.Add(fullName, desc);
                     SourceNames.Add(fullName);
 
@@ -367,7 +371,7 @@ namespace Application.UI.NDIRouting
             }
 
             int addIndex = 0;
-            for (; addIndex < _ViewModel.Count; ++addIndex)
+            for (; addIndex < _ViewModel.Count && addIndex < hosts.Count; ++addIndex)
             {
                 if (_ViewModel[addIndex].HostName != hosts[addIndex].HostName)
                 {
@@ -382,6 +386,11 @@ namespace Application.UI.NDIRouting
             while (addIndex < hosts.Count)
             {
                 _ViewModel.Add(hosts[addIndex++]);
+            }
+
+            while (_ViewModel.Count > hosts.Count)
+            {
+                _ViewModel.RemoveAt(_ViewModel.Count - 1);
             }
         }
 
