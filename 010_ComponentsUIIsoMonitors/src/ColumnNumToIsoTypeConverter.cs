@@ -32,7 +32,7 @@ namespace Components.UI.IsoMonitors
 			}
 			else if((value is string)&&(value != null))
 			{
-				Int32.TryParse((param as string), out colIndex);
+				Int32.TryParse((value as string), out colIndex);
 			}
 			if (Switcher.ColumnList.GetColumnList().GetColumn(colIndex) == null)
 			{
