@@ -211,7 +211,7 @@ namespace Components.UI.IsoMonitors
 
         /// <summary>
         /// Returns false when there is no source or the update was deferred, and true once it was
-        /// drawn; the defer timer stops only on true.
+        /// drawn; the defer timer stops on true or once there is no source.
         /// </summary>
         private bool ProcessTimeChanged(bool deferIfThrottled = true)
         {
@@ -235,7 +235,7 @@ namespace Components.UI.IsoMonitors
                     {
                         // Passing false has no effect on the throttle check, so a tick that lands
                         // inside the window defers again and the timer keeps running.
-                        if (ProcessTimeChanged(false) == true)
+                        if (TimeCodeOverlord == null || ProcessTimeChanged(false) == true)
                         {
                             _DeferProcessTimer.Stop();
                             _DeferProcessTimer = null;
