@@ -674,7 +674,7 @@ namespace Components.UI.IsoMonitors
         {
             // Output numbers at or past the table size are dropped before the static table is
             // touched.
-            if (outputNum >= m_outputSources.Length)
+            if (outputNum < 0 || outputNum >= m_outputSources.Length)
                 return;
 
 
@@ -1737,7 +1737,7 @@ namespace Components.UI.IsoMonitors
             if (IsoMonitorData.IsoMode == IsoMode.PreviewMonitor)
             {
                 Source src = null;
-                if (IsoMonitorData.IsoSource == IsoSource.Output)
+                if (IsoMonitorData.IsoSource == IsoSource.Output && IsoMonitorData.IsoSourceIndex >= 0 && IsoMonitorData.IsoSourceIndex < m_outputSources.Length)
                 {
                     // The cached routed source for the shown output decides which bus the monitor
                     // follows and, for scopes, what the scope measures.
@@ -1855,7 +1855,7 @@ namespace Components.UI.IsoMonitors
                     {
                         if (OpenGLPreview != null)
                         {
-                            if (IsoMonitorData.ScopeType == ScopeType.ScopePreview)
+                            if (IsoMonitorData.ScopeType == ScopeType.ScopePreview && ColumnList.GetColumnList().GetColumn(m_storedPreviewIndex) != null)
                             {
                                 Column tmpCol = ColumnList.GetColumnList().GetColumn(m_storedPreviewIndex);
                                 // A preview scope shows the stored preview column's own input,
@@ -2941,7 +2941,7 @@ namespace Components.UI.IsoMonitors
                 else if (ScopesVisual.ScopesType == Types.scopes_visual_type.Types.scopes_source_enum.Input)
                 {
                     int id = ScopesVisual.ScopesRowNumber;
-                    Column col = ColumnList.GetColumnList().GetColumn(id);
+                    Column col = ColumnList.GetColumnList().GetColumnBySwitcherInputNumber(id, SwitcherType.Main);
                     if (col != null)
                         return col.Id;
                     return "preview";
