@@ -96,7 +96,7 @@ namespace Components.UI.IsoMonitors
 				whitelist = protocolsWhitelist.ToLower().Split('|').ToList();
 			}
 
-			var children = Model.Protocols.Where(p => !string.IsNullOrEmpty(p.Id) && p.ParentId == protocol.Id && (whitelist == null || whitelist.Contains(p.Name.ToLower()))).ToArray();
+			var children = Model.Protocols.Where(p => !string.IsNullOrEmpty(p.Id) && p.ParentId == protocol.Id && (whitelist == null || whitelist.Contains(p.Name?.ToLower()))).ToArray();
 
 			// A parent whose children are all filtered out has no children here and is added as a
 			// plain item rather than an empty category.
