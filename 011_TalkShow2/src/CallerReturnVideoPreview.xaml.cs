@@ -74,7 +74,8 @@ namespace TalkShow2
 
             // The video and audio rows are written together inside a change block and repeated
             // until ChangedAndSync accepts them, so the row numbers stay consistent.
-            using (Framework.UI.Video.RootViewModel.ChangeBlock vmChangeBlock = new Framework.UI.Video.RootViewModel.ChangeBlock(VideoSource.Owner))
+            Framework.UI.Video.RootViewModel owner = (VideoSource.Owner != null) ? VideoSource.Owner : theApp.SwitcherDisplaySettings;
+            using (Framework.UI.Video.RootViewModel.ChangeBlock vmChangeBlock = new Framework.UI.Video.RootViewModel.ChangeBlock(owner))
             {
                 do
                 {
@@ -85,7 +86,7 @@ namespace TalkShow2
                     VideoSource.AudioRowNum = nPreviewNumber;
 
                     UpdatePreviewRects();
-                } while (!VideoSource.Owner.ChangedAndSync(vmChangeBlock));
+                } while (!owner.ChangedAndSync(vmChangeBlock));
             }
         }
 
