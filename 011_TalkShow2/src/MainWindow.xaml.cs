@@ -919,11 +919,9 @@ namespace TalkShow2
             // side at 100% give Left 0 and Width 3840.
             Left = horizontalOrder[ 0 ].CurrentDisplayMode.Left / sizeDivider;
             Top = verticalOrder[ 0 ].CurrentDisplayMode.Top / sizeDivider;
-            // Left and Top were already divided above, but they are subtracted here from raw
-            // display coordinates before dividing again. This only matches when the divider is 1
-            // or the origin is 0.
-            Width = (horRightOrder.Last( ).CurrentDisplayMode.Left + horRightOrder.Last( ).CurrentDisplayMode.Width - Left) / sizeDivider;
-            Height = (verBottomOrder.Last( ).CurrentDisplayMode.Top + verBottomOrder.Last( ).CurrentDisplayMode.Height - Top) / sizeDivider;
+            // The extent is computed from raw display coordinates and then divided once.
+            Width = (horRightOrder.Last( ).CurrentDisplayMode.Left + horRightOrder.Last( ).CurrentDisplayMode.Width - horizontalOrder[ 0 ].CurrentDisplayMode.Left) / sizeDivider;
+            Height = (verBottomOrder.Last( ).CurrentDisplayMode.Top + verBottomOrder.Last( ).CurrentDisplayMode.Height - verticalOrder[ 0 ].CurrentDisplayMode.Top) / sizeDivider;
 
             IntPtr parent;
             WindowManager.RECT parentRect = default, rect = default;

@@ -687,8 +687,8 @@ namespace TeldeFen
 			Left = displaysOrderedByLeft[0].CurrentDisplayMode.Left / SCALING_FACTOR;
 			Top = displaysOrderedByTop[0].CurrentDisplayMode.Top / SCALING_FACTOR;
 
-			Width = (displaysOrderedByMaxLeft.Last().CurrentDisplayMode.Left + displaysOrderedByMaxLeft.Last().CurrentDisplayMode.Width - Left) / SCALING_FACTOR;
-			Height = (displaysOrderedByMaxTop.Last().CurrentDisplayMode.Top + displaysOrderedByMaxTop.Last().CurrentDisplayMode.Height - Top) / SCALING_FACTOR;
+			Width = (displaysOrderedByMaxLeft.Last().CurrentDisplayMode.Left + displaysOrderedByMaxLeft.Last().CurrentDisplayMode.Width - displaysOrderedByLeft[0].CurrentDisplayMode.Left) / SCALING_FACTOR;
+			Height = (displaysOrderedByMaxTop.Last().CurrentDisplayMode.Top + displaysOrderedByMaxTop.Last().CurrentDisplayMode.Height - displaysOrderedByTop[0].CurrentDisplayMode.Top) / SCALING_FACTOR;
 
 			// With more than one display, a host parent window that is smaller than the new size
 			// is grown to match.
