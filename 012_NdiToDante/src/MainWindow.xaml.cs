@@ -141,9 +141,9 @@ namespace NdiToDante
         private void OnFindSourcesTick(object sender, EventArgs args)
         {
 
-            // Runs on a thread pool thread, so the list refresh and row update happen off the UI
-            // thread.
-            var task = Task.Run(() =>
+            // Runs on the UI thread, so the list refresh and row update happen on the thread that
+            // owns the bound collections.
+            Dispatcher.Invoke(() =>
             {
                 UpdateFindList(null);
                 // First scan fires after 5 seconds; every scan after that waits 20 seconds.
