@@ -46,8 +46,8 @@ namespace Components.UI.AudioMixer
         private const double NOT_SHOWING_WEB_RTC_CONTROLS_WIDTH = 180.0;
 
         /// <summary>
-        /// Drives the fader repaint loop started in the constructor; it runs for the panel's whole
-        /// lifetime.
+        /// Drives the fader repaint loop started in the constructor; it runs while the panel is
+        /// loaded.
         /// </summary>
         private DispatcherTimer _RenderTimer;
 
@@ -105,6 +105,7 @@ namespace Components.UI.AudioMixer
             _RenderTimer.Interval = TimeSpan.FromMilliseconds(33);
             _RenderTimer.Tick += this.OnTick;
             _RenderTimer.Start();
+            this.Unloaded += (s, a) => _RenderTimer.Stop();
             // The output routing section starts collapsed in XAML and is shown only when this
             // setting is exactly "true" (case-sensitive).
             if (FrameWork.Versions.CLR.Access.Setting("/features/audio_inputs_out_to_ext").Equals("true"))
@@ -231,6 +232,11 @@ namespace Components.UI.AudioMixer
                 // Unhooking the old stream matters because the handler rewrites the follow menu
                 // checks from whatever stream is current.
                 oldStream.FollowSources.CollectionChanged -= (sender as AudioConfigPanel).OnFollowSourcesChanged;
+                oldStream.DisplayNameGreyedChanged -= panel.OnDisplayNameGreyChanged;
+                if (oldStream.ConfigExternalInputSourceController != null)
+                {
+                    oldStream.ConfigExternalInputSourceController.SelectedSourceChanged -= panel.ConfigExtInpSrcCtrlr_SelectedSourceChanged;
+                }
             }
             if (newStream != null)
             {
@@ -268,6 +274,7 @@ namespace Components.UI.AudioMixer
         /// </summary>
         protected void OnLoaded(object sender, RoutedEventArgs args)
         {
+            this._RenderTimer.Start();
             InputSourceController?.RefreshSourceList(RefreshReqComingFrom.UI);
             this.UpdateFollowUiFromDataContext();
 
@@ -650,7 +657,7 @@ namespace Components.UI.AudioMixer
         /// </summary>
         private void OnGainLeftDeltaChanged(object sender, EventArgs e)
         {
-            if (InputSourceController.CurrentExternalSource is ExternalSourceModel)
+            if (InputSourceController?.CurrentExternalSource is ExternalSourceModel)
             {
                 var currentExternalAudioInput = (InputSourceController.CurrentExternalSource as ExternalSourceModel).CurrentAudioInput;
                 if (currentExternalAudioInput is AudioInput)
@@ -663,7 +670,7 @@ namespace Components.UI.AudioMixer
 
         private void OnGainRightDeltaChanged(object sender, EventArgs e)
         {
-            if (InputSourceController.CurrentExternalSource is ExternalSourceModel)
+            if (InputSourceController?.CurrentExternalSource is ExternalSourceModel)
             {
                 var currentExternalAudioInput = (InputSourceController.CurrentExternalSource as ExternalSourceModel).CurrentAudioInput;
                 if (currentExternalAudioInput is AudioInput)
@@ -992,7 +999,7 @@ namespace Components.UI.AudioMixer
 
         private void OnGainLeftFinishedEditing(object sender, EventArgs e)
         {
-            if (InputSourceController.CurrentExternalSource is ExternalSourceModel)
+            if (InputSourceController?.CurrentExternalSource is ExternalSourceModel)
             {
                 var currentExternalAudioInput = (InputSourceController.CurrentExternalSource as ExternalSourceModel).CurrentAudioInput;
                 if (currentExternalAudioInput is AudioInput)
@@ -1005,7 +1012,7 @@ namespace Components.UI.AudioMixer
 
         private void OnGainRightFinishedEditing(object sender, EventArgs e)
         {
-            if (InputSourceController.CurrentExternalSource is ExternalSourceModel)
+            if (InputSourceController?.CurrentExternalSource is ExternalSourceModel)
             {
                 var currentExternalAudioInput = (InputSourceController.CurrentExternalSource as ExternalSourceModel).CurrentAudioInput;
                 if (currentExternalAudioInput is AudioInput)
