@@ -300,9 +300,8 @@ namespace Components.UI.AudioMixer
             var value = e.Value as bool?;
             if (value != null)
             {
-                // The backing field is written directly, so no property change is raised and the
-                // triggers' IsEnabled is not updated here.
-                isEnabled = (bool)value;
+                // The property setter raises the change and updates the triggers' IsEnabled.
+                IsEnabled = (bool)value;
                 Shortcuts.Shortcuts.GetShortcuts().SetState(ShortcutsPrefix + "_macro_data_is_enabled", IsEnabled);
             }
         }
@@ -312,8 +311,8 @@ namespace Components.UI.AudioMixer
             var value = e.Value as bool?;
             if (value != null)
             {
-                // The backing field is written directly, so bound UI gets no change notification.
-                isEnabledGlobally = (bool)value;
+                // The property setter raises the change, so bound UI is notified.
+                IsEnabledGlobally = (bool)value;
                 Shortcuts.Shortcuts.GetShortcuts().SetState(ShortcutsPrefix + "_macro_data_is_enabled_globally", IsEnabledGlobally);
             }
         }
@@ -323,9 +322,9 @@ namespace Components.UI.AudioMixer
             var value = e.Value as float?;
             if (value != null)
             {
-                // Writing the field skips ThresholdChanged, so a remote threshold change does not
-                // re-arm listeners.
-                macroThreshold = (float)value;
+                // The property setter raises ThresholdChanged, so a remote threshold change re-arms
+                // listeners.
+                MacroThreshold = (float)value;
                 Shortcuts.Shortcuts.GetShortcuts().SetState(ShortcutsPrefix + "_macro_data_threshold", MacroThreshold);
             }
         }
@@ -335,9 +334,9 @@ namespace Components.UI.AudioMixer
             var value = e.Value as int?;
             if (value != null)
             {
-                // The field is written directly, so MINIMUM_TRIGGER_DELAY is not applied and no
-                // notification is raised.
-                delayMs = (int)value;
+                // The property setter raises the notifications; MINIMUM_TRIGGER_DELAY is not
+                // applied here.
+                DelayMs = (int)value;
                 Shortcuts.Shortcuts.GetShortcuts().SetState(ShortcutsPrefix + "_macro_data_delay", DelayMs);
             }
         }
