@@ -840,6 +840,10 @@ namespace Components.UI.AudioMixer
         }
         public void ClearSlaves()
         {
+            foreach (var slave in m_SlaveList)
+            {
+                slave.IsSlave = false;
+            }
             m_SlaveList.Clear();
         }
 

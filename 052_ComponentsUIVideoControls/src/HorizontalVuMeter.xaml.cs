@@ -155,11 +155,14 @@ namespace Components.UI.VideoControls
         }
 
         /// <summary>
-        /// IsSlave is left set on the removed followers, so they keep ignoring their own bound
-        /// values until that flag is reset elsewhere.
+        /// IsSlave is reset on the removed followers, so they show their own bound values again.
         /// </summary>
         public void ClearSlaves()
         {
+            foreach (IVUControl slave in this.m_SlaveList)
+            {
+                slave.IsSlave = false;
+            }
             this.m_SlaveList.Clear();
         }
 

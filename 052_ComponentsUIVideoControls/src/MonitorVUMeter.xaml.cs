@@ -215,8 +215,10 @@ namespace Components.UI.VideoControls
         {
             if (m_SlaveList != null)
             {
-                // Clearing leaves each follower's IsSlave flag set, unlike RemoveSlave, so those
-                // meters keep ignoring their own values.
+                foreach (var slave in m_SlaveList)
+                {
+                    slave.IsSlave = false;
+                }
                 m_SlaveList.Clear();
             }
         }
