@@ -58,8 +58,8 @@ namespace Components.UI.AudioMixer
             bool featureEnabled = (Access.Setting("/features/audio_outputs_out_to_ext").Equals("true"));
             bool isFeatureTargetAll = (Access.Setting("/features/audio_outputs_out_to_ext_all_outputs").Equals("true"));
 
-            // A null new stream throws here once the feature is enabled.
-            bool showOutputRouting = featureEnabled && (isFeatureTargetAll || panel.AudioStream.Id == "master" || panel.AudioStream.Id == "aux1");
+            // A null new stream matches no stream id, so only the all outputs setting can show routing.
+            bool showOutputRouting = featureEnabled && (isFeatureTargetAll || panel.AudioStream?.Id == "master" || panel.AudioStream?.Id == "aux1");
 
             panel.ExtOutputContainer.Visibility = showOutputRouting ? Visibility.Visible : Visibility.Collapsed;
 
