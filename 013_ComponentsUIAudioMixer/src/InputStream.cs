@@ -1530,8 +1530,7 @@ namespace Components.UI.AudioMixer
                 }
                 // Ensure silence status updates.
                 float oldValue = _FaderLevelDb;
-                // A relative rocker step can raise the level above 20 dB, so it is capped here.
-                // There is no floor in this path, so a large negative step can drop below -60.
+                // A relative rocker step can leave the -60..20 dB range, so it is clamped here.
                 _FaderLevelDb += vvalue;
                 
                 // This is a volume adjustment from a rocker, clip it at 20 db, and turn mixer red.
@@ -1539,6 +1538,8 @@ namespace Components.UI.AudioMixer
                 // sometimes be greater than 20 db.
                 if (_FaderLevelDb > 20)
                     _FaderLevelDb = 20;
+                else if (_FaderLevelDb < -60)
+                    _FaderLevelDb = -60;
 
                 // A step that ends at the same level, such as pushing up while already at 20, is
                 // ignored.

@@ -556,8 +556,7 @@ namespace Components.UI.AudioMixer
         }
 
         /// <summary>
-        /// Adds a relative dB step to the fader. Only the +20 ceiling is enforced, so negative
-        /// steps can take the level below -60.
+        /// Adds a relative dB step to the fader, keeping the level within -60..+20.
         /// </summary>
         private void OnAdjustVolume(object sender, ShortcutEventArgs e)
         {
@@ -579,6 +578,10 @@ namespace Components.UI.AudioMixer
                 if (_FaderLevelDb > 20)
                 {
                     _FaderLevelDb = 20;
+                }
+                else if (_FaderLevelDb < -60)
+                {
+                    _FaderLevelDb = -60;
                 }
                 if (_FaderLevelDb == prev)
                 {
