@@ -719,6 +719,10 @@ namespace Components.UI.AudioMixer
 
         public void ClearSlaves()
         {
+            foreach (IVUControl slave in this.m_SlaveList)
+            {
+                slave.IsSlave = false;
+            }
             this.m_SlaveList.Clear();
         }
 
