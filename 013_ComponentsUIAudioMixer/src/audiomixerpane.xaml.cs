@@ -145,6 +145,9 @@ namespace Components.UI.AudioMixer
         {
             if (!_IsLoaded)
             {
+                if (!(DataContext is AudioMixer4))
+                    return;
+
                 _IsLoaded = true;
 
                 // Meters redraw about 30 times a second on the UI thread.
@@ -152,9 +155,6 @@ namespace Components.UI.AudioMixer
                 _RenderTimer.Interval = TimeSpan.FromMilliseconds(33);
                 _RenderTimer.Tick += OnTick;
                 _RenderTimer.Start();
-
-                if (!(DataContext is AudioMixer4))
-                    return;
 
                 CollectionViewSource.GetDefaultView(InputsPanel.Items).Filter = FilterInputsForWidth;
 
@@ -242,8 +242,9 @@ namespace Components.UI.AudioMixer
 
                                 ProcessInputContentPresenter(index);
                                 senderPresenter.Loaded -= coPresenter_Loaded;
+                                _PendingLoadedHandlers.Remove(senderPresenter);
                             };
-                            coPresenter.Loaded += coPresenter_Loaded;
+                            AttachPendingLoaded(coPresenter, coPresenter_Loaded);
                         }
                     }
                 }
@@ -276,8 +277,9 @@ namespace Components.UI.AudioMixer
 
                                 ProcessStaticInputContentPresenter(index);
                                 senderPresenter.Loaded -= coPresenter_Loaded;
+                                _PendingLoadedHandlers.Remove(senderPresenter);
                             };
-                            coPresenter.Loaded += coPresenter_Loaded;
+                            AttachPendingLoaded(coPresenter, coPresenter_Loaded);
                         }
                     }
                 }
@@ -304,8 +306,9 @@ namespace Components.UI.AudioMixer
 
                                 ProcessOutputContentPresenter(index);
                                 senderPresenter.Loaded -= coPresenter_Loaded;
+                                _PendingLoadedHandlers.Remove(senderPresenter);
                             };
-                            coPresenter.Loaded += coPresenter_Loaded;
+                            AttachPendingLoaded(coPresenter, coPresenter_Loaded);
                         }
                     }
                 }
@@ -540,6 +543,16 @@ namespace Components.UI.AudioMixer
             Application.Current?.MainWindow?.Activate();
         }
 
+        private void AttachPendingLoaded(ContentPresenter presenter, RoutedEventHandler handler)
+        {
+            RoutedEventHandler previous;
+            if (_PendingLoadedHandlers.TryGetValue(presenter, out previous))
+                presenter.Loaded -= previous;
+            _PendingLoadedHandlers[presenter] = handler;
+            presenter.Loaded += handler;
+        }
+
+        private Dictionary<ContentPresenter, RoutedEventHandler> _PendingLoadedHandlers = new Dictionary<ContentPresenter, RoutedEventHandler>();
         private bool _IsLoaded;
         private DispatcherTimer _RenderTimer;
     }
