@@ -168,10 +168,19 @@ namespace Video_Effect_Editor
                     CompilerProcess.BeginOutputReadLine();
                     CompilerProcess.BeginErrorReadLine();
                     CompilerProcess.WaitForExit();
+                    CompilerProcess.Close();
                 }
                 catch(Exception ex)
                 {
                     ExceptionLogger.LogException(ex);
+                    this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
+                    {
+                        Status = CompileStatus.Error;
+                        if (OnCompileComplete != null)
+                        {
+                            OnCompileComplete(this, EventArgs.Empty);
+                        }
+                    }));
                 }
             }));
             ts.IsBackground = true;
@@ -229,10 +238,9 @@ namespace Video_Effect_Editor
             if (Status == CompileStatus.Compiling && CompilerProcess !=null)
             {
                 IsCanceling = true;
-                // Kill ends the compiler, and Exited then reports the cancel; Close frees the
-                // process handle.
+                // Kill ends the compiler, and Exited then reports the cancel; the compile thread
+                // frees the process handle once the process has exited.
                 CompilerProcess.Kill();
-                CompilerProcess.Close();
             }
             else if (Status == CompileStatus.Compiling)
             {
