@@ -197,8 +197,8 @@ namespace Video_Effect_Editor
         {
             var hWnd = new WindowInteropHelper(this).Handle;
 
-            // SWP_NOMOVE is not set, so x and y of 0 also move the window to the screen origin.
-            SetWindowPos(hWnd, HWND_BOTTOM, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOACTIVATE);
+            // SWP_NOMOVE is set, so x and y of 0 are ignored and only the Z order changes.
+            SetWindowPos(hWnd, HWND_BOTTOM, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_NOACTIVATE);
         }
 
         public void PushToTop()
@@ -207,7 +207,7 @@ namespace Video_Effect_Editor
 
             // HWND_TOPMOST keeps the splash above all windows that are not topmost, without
             // activating it.
-            SetWindowPos(hWnd, HWND_TOPMOST, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOACTIVATE);
+            SetWindowPos(hWnd, HWND_TOPMOST, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_NOACTIVATE);
         }
         public IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref Boolean handled)
         {
