@@ -44,7 +44,7 @@ class Program
 
 
 		//get the drive sizes
-		DriveSpace Sizes = GetDriveSpaceInfo(Directory.GetDirectoryRoot(TestFileLocation));
+		DriveSpace Sizes = GetDriveSpaceInfo(string.IsNullOrEmpty(TestFileLocation) ? RootDrive : Directory.GetDirectoryRoot(TestFileLocation));
 
 
 		//print out the results for NONMP to process...
