@@ -79,6 +79,10 @@ public sealed class DiskSpeedReader
 					}
 					else
 					{
+						//an empty file has nothing to read, so stop the test and report 0
+						if (fileStream.Length == 0)
+							return;
+
 						//just restart filling the disk over and over until we time out
 						fileStream.Seek(0, SeekOrigin.Begin);
 					}

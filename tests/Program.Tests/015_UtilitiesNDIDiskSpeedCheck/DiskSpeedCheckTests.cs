@@ -42,6 +42,23 @@ namespace Program.Tests.DiskSpeedCheck
             Directory.Delete(folder);
         }
 
+        // The reader on an existing empty file (as a writer that wrote nothing leaves it) ends and reports 0.
+        [Fact]
+        public void ReaderOnAnEmptyFileEndsAndReportsZero()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                var reader = new global::Utilities.NDI.DiskSpeedCheck.Tests.DiskSpeedReader(file, 32 * 1024 * 1024, 1.0f);
+                Assert.True(System.Threading.Tasks.Task.Run(() => reader.Execute()).Wait(TimeSpan.FromSeconds(20)));
+                Assert.Equal(0.0f, reader.CalculatedSpeed);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         [Fact]
         public void CommandLineAcceptsEveryArgumentForm()
         {
