@@ -1391,7 +1391,7 @@ namespace Components.LiveSet.Preview.CLR
 						((ShadowMappingLayer)Layers[i]).ShadowColorG = m_shadowG;
 						((ShadowMappingLayer)Layers[i]).ShadowColorB = m_shadowB;
 
-						((ShadowMappingLayer)Layers[i]).Alpha = m_shadowopacity;
+						((ShadowMappingLayer)Layers[i]).Alpha = m_alpha * m_shadowopacity;
 
 						PreviewControl pc = m_pc;
 						if (pc != null)
