@@ -223,7 +223,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
 			// Preview resources are freed before conversion starts, so the preview has to rebuild
 			// them afterward.
+			Monitor.Enter(devicelock);
 			Module1.FreePreviewResources(m_device, true);
+			Monitor.Exit(devicelock);
 			
 			using(PSDconverter psdRead = new PSDconverter(infile, outdir))
 			{
