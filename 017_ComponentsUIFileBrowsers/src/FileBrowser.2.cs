@@ -462,10 +462,12 @@ namespace Components.UI.FileBrowsers
 				if (Success && dirSUBLevel != null)
 					foreach (var dir2ndLevel in dirSUBLevel.Select(di => di.FullName)) // 2nd level dir
 					{
-						// An ignorable entry stops the loop, so its remaining siblings are skipped
-						// as well.
-						if (AreWeClosingDownShop() || IsIgnorable(dir2ndLevel))
+						// An ignorable entry is skipped, and its remaining siblings are still
+						// walked.
+						if (AreWeClosingDownShop())
 							break;
+						if (IsIgnorable(dir2ndLevel))
+							continue;
 
 						// Session folders such as SessionName\Clips\X are left out of the general
 						// walk when only one source folder is in use. They are neither scanned nor
@@ -541,8 +543,10 @@ namespace Components.UI.FileBrowsers
 								if (Success && dir3rdLevel != null)
 									foreach (var dir3rdLevel1 in dir3rdLevel.Select(dir => dir.FullName)) // 3rd Level Dirs
 									{
-										if (AreWeClosingDownShop() || IsIgnorable(dir3rdLevel1))
+										if (AreWeClosingDownShop())
 											break;
+										if (IsIgnorable(dir3rdLevel1))
+											continue;
 
 										// A counter is added only when ProcessFilesAsync has just
 										// created the entry. An entry that was reused already
@@ -578,8 +582,10 @@ namespace Components.UI.FileBrowsers
 										if (Success && dir4thLevel != null)
 											foreach (var dir in dir4thLevel.Select(dir => dir.FullName)) // 4th Level Dirs
 											{
-												if (AreWeClosingDownShop() || IsIgnorable(dir))
+												if (AreWeClosingDownShop())
 													break;
+												if (IsIgnorable(dir))
+													continue;
 
 												var was4thLevelNull = CTNFPE == null;
 												CTNFPE = await ProcessFilesAsync(TheCat, TheTreeViewItemName, Categories, YeahProcessFiles, CTNFPE, dirTOPLevel, dir, token);
