@@ -206,7 +206,7 @@ namespace Components.UI.FileBrowsers
             // The worker gets a copy of the category map, so later changes on the UI thread, such
             // as removing a location, do not change the collection it is walking.
             var reqInfo = new Dictionary<string, object> {
-                { "dictCategoryMappedToDirectoryKey", new Dictionary<ShortcutType, List<string>>(DictCategoryMappedToDirectory) },
+                { "dictCategoryMappedToDirectoryKey", DictCategoryMappedToDirectory.ToDictionary(kv => kv.Key, kv => new List<string>(kv.Value)) },
                 { "eCameFrom", eCameFrom.CameFromNada }
             };
             _backgroundWorkerThread.RunWorkerAsync(reqInfo);
@@ -447,6 +447,9 @@ namespace Components.UI.FileBrowsers
                     Task.WaitAll([_processWBsTask, _processFoldersAndFilesTask], 3333);
 
                 }
+                catch (AggregateException)
+                {
+                }
                 catch (TaskCanceledException)
                 {
                 }
@@ -461,10 +464,12 @@ namespace Components.UI.FileBrowsers
                     _tviExpCanTokenSrc.Cancel(false);
                     _cancellationWBToken.Cancel(false);
 
-                    // This wait is given the token that was just cancelled, so it throws
-                    // OperationCanceledException at once instead of waiting for the tasks. The
-                    // exception is caught below.
-                    Task.WaitAll([_processWBsTask, _processFoldersAndFilesTask], _cancellationWBToken.Token);
+                    // This wait lasts until the tasks have finished. A cancelled or faulted task
+                    // surfaces as an exception that is caught below.
+                    Task.WaitAll([_processWBsTask, _processFoldersAndFilesTask]);
+                }
+                catch (AggregateException)
+                {
                 }
                 catch (TaskCanceledException)
                 {
@@ -668,8 +673,8 @@ namespace Components.UI.FileBrowsers
                 {
                     CatTVINameFilesPerExpander userState = e.UserState as CatTVINameFilesPerExpander;
 
-                    // The user state is added before the null check below, so a null state still
-                    // becomes an entry in the list.
+                    // A missing user state is not added to the list.
+                    if (userState is null) return;
                     TheMotherList.Add(userState);
                     _ = SyncMotherListItemAndCategory();
 
