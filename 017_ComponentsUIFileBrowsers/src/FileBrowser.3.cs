@@ -45,6 +45,7 @@ namespace Components.UI.FileBrowsers
                     ListBoxItemImagePath.Equals(((Image)e.MouseDevice.DirectlyOver).Tag)) ||
                      ((e.MouseDevice.DirectlyOver is Border &&
                      ((Border)e.MouseDevice.DirectlyOver).Name.Equals("Bd") &&
+                     ((Border)e.MouseDevice.DirectlyOver).TemplatedParent is ListBoxItem &&
                      ListBoxItemImagePath.Equals(((FileIconSource)((ListBoxItem)((Border)e.MouseDevice.DirectlyOver).TemplatedParent).Content).Filename)) ||
                      (e.MouseDevice.DirectlyOver is TextBlock &&
                      ListBoxItemImagePath.Equals(((TextBlock)e.MouseDevice.DirectlyOver).Tag))))
@@ -119,7 +120,7 @@ namespace Components.UI.FileBrowsers
                 {
                     ListBoxItemImagePath = ((Image)e.MouseDevice.DirectlyOver).Tag as string;
                 }
-                else if (e.MouseDevice.DirectlyOver is Border && ((Border)e.MouseDevice.DirectlyOver).Name.Equals("Bd"))
+                else if (e.MouseDevice.DirectlyOver is Border && ((Border)e.MouseDevice.DirectlyOver).Name.Equals("Bd") && ((Border)e.MouseDevice.DirectlyOver).TemplatedParent is ListBoxItem)
                 {
                     ListBoxItemImagePath = ((FileIconSource)((ListBoxItem)((Border)e.MouseDevice.DirectlyOver).TemplatedParent).Content).Filename ;
                 }
