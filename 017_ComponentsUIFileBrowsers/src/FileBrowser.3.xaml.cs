@@ -515,7 +515,14 @@ namespace Components.UI.FileBrowsers
                                 // Directory.Move runs before the header and the MotherList change,
                                 // so if the move throws, the header and the MotherList stay as
                                 // they were.
-                                Directory.Move(srcDirPath, destDirPath);
+                                try
+                                {
+                                    Directory.Move(srcDirPath, destDirPath);
+                                }
+                                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                                {
+                                    return;
+                                }
 
                                 //Rename Header in Expander
                                 exp.Header = ((TextBoxPopup)((Popup)zender).Child).txtbx.Text;
