@@ -415,7 +415,11 @@ namespace Components.UI.FileBrowsers
                     }
                     else if (_tviExpCanTokenSrc.IsCancellationRequested)
                     {
-                        _tviExpCanTokenSrc.TryReset();
+                        if (!_tviExpCanTokenSrc.TryReset())
+                        {
+                            _tviExpCanTokenSrc.Dispose();
+                            _tviExpCanTokenSrc = new CancellationTokenSource();
+                        }
                     }
 
                     ClearControls(true, Ignore1stExpander: false);
