@@ -175,6 +175,8 @@ namespace Components.UI.FileBrowsers
                                     }
                                     catch ( Exception ) { }
                                 }
+                                if ( File.Exists ( deletedFile ) )
+                                    return;
                             }
                             else
                             {
