@@ -562,9 +562,9 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
             // restoring hit testing, is marshalled back through BeginInvokeIfNecessary.
             Task.Run(() =>
             {
-                // Standard output is only read after the process has exited. A plugin that writes
-                // more than the pipe buffer holds can therefore block on the write while this
-                // thread blocks on the exit.
+                // Standard output is read to the end before waiting for the exit, so a plugin
+                // that writes more than the pipe buffer holds is not left blocked on the write.
+                string pluginOutput = clear.StandardOutput.ReadToEnd();
                 clear.WaitForExit();
                 NetUtilities.BeginInvokeIfNecessary(() =>
                 {
@@ -575,7 +575,7 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
                         // whose root is "clips". Any parse failure is swallowed, so the finished
                         // event still fires with an empty list and the hit-test lock below is
                         // always released.
-                        var xdoc_clips = XElement.Parse(clear.StandardOutput.ReadToEnd());
+                        var xdoc_clips = XElement.Parse(pluginOutput);
                         if (xdoc_clips.Name == "clips" && xdoc_clips.HasElements)
                         {
                             // Only clip elements with a filename attribute become assets. Name and
@@ -774,9 +774,6 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
                 return;
             }
 
-            // Set before the setup work, so a failure anywhere below still clears it in the
-            // finally block.
-            _isFileBrowserOpen = true;
             usercontrol = new FrameworkElement();
             var primaryWin = Window.GetWindow(framework);
             var PopupParent = GetPopup(framework);
@@ -893,6 +890,8 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
 
             string strTitle = (usercontrol != null || ControlsHelper.IsNOTNullOrEmptyOrEmptySpace(usercontrol.Name)) ? usercontrol.Name : string.Empty;
             bool oldStaysOpen = false;
+            // Set just before the try block, so the finally block below always clears it.
+            _isFileBrowserOpen = true;
             try
             {
                 Utilities.FrameworkDebugOutput("MEDIA.BROWSER:Starting.4");
@@ -910,7 +909,7 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
 
                     // For a popup host, StaysOpen is forced on so the popup does not close when
                     // focus moves to the browser. The previous value is kept in oldStaysOpen and
-                    // put back after a successful selection. The popup's native handle goes to the
+                    // put back after the dialog closes. The popup's native handle goes to the
                     // browser, and Topmost keeps the browser above the popup.
                     if (PopupParent != null)
                     {
@@ -1234,23 +1233,23 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
                             ));
                         }
 
-                        // The popup's StaysOpen is restored half a second later on a pool thread,
-                        // presumably to let focus settle back on the popup first. This only
-                        // happens on an OK result; on cancel the popup keeps StaysOpen set to
-                        // true.
-                        if (PopupParent != null)
-                        {
-                            Task.Run(() => {
-                                Thread.Sleep(500);
-                                NetUtilities.InvokeIfNecessary(() => {
-                                    if (PopupParent !=null)
-                                    {
-                                        PopupParent.Focus();
-                                        PopupParent.StaysOpen = oldStaysOpen;
-                                    }
-                                });
+                    }
+
+                    // The popup's StaysOpen is restored half a second later on a pool thread,
+                    // presumably to let focus settle back on the popup first. This happens
+                    // whether the dialog was confirmed or cancelled.
+                    if (PopupParent != null)
+                    {
+                        Task.Run(() => {
+                            Thread.Sleep(500);
+                            NetUtilities.InvokeIfNecessary(() => {
+                                if (PopupParent !=null)
+                                {
+                                    PopupParent.Focus();
+                                    PopupParent.StaysOpen = oldStaysOpen;
+                                }
                             });
-                        }
+                        });
                     }
 
                     // Saves category, folder, size, location, scroll offset and recent media
@@ -1973,6 +1972,7 @@ namespace Components.UI.FileBrowsers.FileBrowserHelper
                 // The inner ShowDialog blocks inside Loaded, so the host's own modal loop only
                 // gets going after the file dialog returns.
                 result = fileDialog.ShowDialog();
+                form.Close();
             };
             form.ShowDialog();
             form.Close();
