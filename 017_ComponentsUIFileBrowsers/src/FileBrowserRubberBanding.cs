@@ -355,13 +355,21 @@ namespace Components.UI.FileBrowsers
 
                     if (frmEle is ListBox)
                     {
-                        ((ListBox)frmEle).SelectedItems.Clear();
+                        ListBox lb = (ListBox)frmEle;
+
+                        if (lb.SelectionMode == SelectionMode.Extended || lb.SelectionMode == SelectionMode.Multiple)
+                        {
+                            lb.SelectedItems.Clear();
+                        }
                     }
                     else
                     {
                         ControlsHelper.FindAllCntrlsOfTypeTAndDoAction<ListBox>(frmEle, (lb) =>
                         {
-                            lb.SelectedItems.Clear();
+                            if (lb.SelectionMode == SelectionMode.Extended || lb.SelectionMode == SelectionMode.Multiple)
+                            {
+                                lb.SelectedItems.Clear();
+                            }
                         });
                     }
 
