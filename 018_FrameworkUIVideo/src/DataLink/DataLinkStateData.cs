@@ -202,6 +202,7 @@ namespace Framework.UI.Video.DataLink
 
                 do
                 {
+                    keys = new Dictionary<string, string>(keysd);
                     FrameWork.Data.DataLink.settings.Builder mData = m_dataLinkData.GetData();
                     for (int i = 0; i < mData.DatabaseCount; i++)
                     {
@@ -292,11 +293,14 @@ namespace Framework.UI.Video.DataLink
         /// </summary>
         private string GetValue(string dlkey)
         {
-            foreach (KeyValuePair<string, string> key in m_DataLinkCache)
+            lock (m_DataLinkCache)
             {
-                if (string.Compare(key.Key, dlkey, true) == 0)
+                foreach (KeyValuePair<string, string> key in m_DataLinkCache)
                 {
-                    return key.Value;
+                    if (string.Compare(key.Key, dlkey, true) == 0)
+                    {
+                        return key.Value;
+                    }
                 }
             }
             return string.Empty;
@@ -360,7 +364,7 @@ namespace Framework.UI.Video.DataLink
                 {
                     if (!m_DataLinkCache.ContainsKey(keyPair.Key))
                     {
-                        m_DataLinkCache[keyPair.Key] = keyPair.Value;
+                        lock (m_DataLinkCache) { m_DataLinkCache[keyPair.Key] = keyPair.Value; }
                         if (Handler != null)
                         {
                             Handler(this, new DataLinkChangeEventArgs(keyPair.Key, null, keyPair.Value));
@@ -373,7 +377,7 @@ namespace Framework.UI.Video.DataLink
                     else if (string.Equals(m_DataLinkCache[keyPair.Key], keyPair.Value) == false)
                     {
                         string oldValue = m_DataLinkCache[keyPair.Key];
-                        m_DataLinkCache[keyPair.Key] = keyPair.Value;
+                        lock (m_DataLinkCache) { m_DataLinkCache[keyPair.Key] = keyPair.Value; }
                         // Always true here, because the else-if has already found the values
                         // different.
                         if (oldValue != keyPair.Value && Handler != null)
