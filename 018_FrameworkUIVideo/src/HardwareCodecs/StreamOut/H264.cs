@@ -215,14 +215,15 @@ namespace Framework.UI.Video.HardwareCodecs.StreamOut
       {
         if (value == _StreamLut) return;
         _StreamLut = value;
+        _LutWrapper = null;
         NotifyPropertyChanged("Lut");
         NotifyPropertyChanged("StreamLut");
       }
     }
 
     /// <summary>
-    /// Wrapper is created once on first read and then kept; it is built from whatever StreamLut
-    /// holds at that moment and is not rebuilt when StreamLut is later replaced.
+    /// Wrapper is created on first read and then kept; it is built from whatever StreamLut
+    /// holds at that moment and is rebuilt on the next read after StreamLut is replaced.
     /// </summary>
     private LutWrapper _LutWrapper;
     public ILut Lut
