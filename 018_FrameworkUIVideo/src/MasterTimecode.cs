@@ -403,10 +403,10 @@ namespace Framework.UI.Video
             // nothing.
             XElement doc = XElement.Parse(msg.GetDataString());
 
-            // −1 ticks means no timecode. The rate stays 0 unless switcher properties are set.
+            // −1 ticks means no timecode. The rate keeps its current value unless switcher properties are set.
             long timecode_ticks = -1;
             bool use_system_time = false;
-            double frame_rate = 0;
+            double frame_rate = m_Framerate;
             if (SwitcherProperties.PropertiesSet) {
                 frame_rate = (double)SwitcherProperties.FramerateNumerator / SwitcherProperties.FramerateDenominator;
             }
