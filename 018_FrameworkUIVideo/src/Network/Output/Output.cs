@@ -3,8 +3,8 @@ using static FrameWork.Data.Switcher.input_priority.Types.input_type.Types;
 namespace Framework.UI.Video.Network.Output
 {
     /// <summary>
-    /// View model for one network output; Id values are kept unique across outputs through the
-    /// shared CachedIds table, keyed by this output's index in its parent Configuration.
+    /// View model for one network output; Id values are kept unique among the outputs of its parent
+    /// Configuration and also recorded in the shared CachedIds table, keyed by this output's index.
     /// </summary>
     public class Output : ViewModel
     {
@@ -36,6 +36,16 @@ namespace Framework.UI.Video.Network.Output
         /// outputs at the same index overwrite each other's entries.
         /// </summary>
         protected static System.Collections.Generic.Dictionary<int, string> CachedIds = new System.Collections.Generic.Dictionary<int, string>();
+
+        private static bool IsIdTaken(Configuration config, Output self, string id)
+        {
+            foreach (var output in config.Outputs)
+            {
+                var other = output as Output;
+                if (other != null && other != self && other._Id == id) return true;
+            }
+            return false;
+        }
 
         #endregion
 
@@ -91,7 +101,7 @@ namespace Framework.UI.Video.Network.Output
 
                     // Null and empty ids are stored as they are and never get a suffix, so several
                     // outputs may share them.
-                    if (!string.IsNullOrEmpty(generatedid) && CachedIds.ContainsValue(generatedid))
+                    if (!string.IsNullOrEmpty(generatedid) && IsIdTaken(config, this, generatedid))
                     {
                         var suffix = 1;
                         // Suffixes count up until a free name is found, e.g. "Cam" taken and "Cam
@@ -100,7 +110,7 @@ namespace Framework.UI.Video.Network.Output
                         {
                             generatedid = value + " - " + suffix;
                             suffix++;
-                        } while (generatedid != null && CachedIds.ContainsValue(generatedid));
+                        } while (generatedid != null && IsIdTaken(config, this, generatedid));
                     }
 
                     // IndexOf is looked up again here, so the entry lands at the index the output
