@@ -366,6 +366,7 @@ namespace Framework.UI.Video
                 if (value == _InputLut)
                     return;
                 _InputLut = value;
+                _LutWrapper = null;
                 // Both names are raised because the binding name is "Lut" while the property is
                 // InputLut.
                 NotifyPropertyChanged("Lut");
@@ -374,8 +375,8 @@ namespace Framework.UI.Video
         }
 
         /// <summary>
-        /// The wrapper is created once, from InputLut as it is at the first read. Later reads
-        /// return that same wrapper.
+        /// The wrapper is created from InputLut as it is at the first read after InputLut is set.
+        /// Later reads return that same wrapper until InputLut changes.
         /// </summary>
         public InputService.ILut Lut
         {
@@ -537,7 +538,7 @@ namespace Framework.UI.Video
 
                 // Pushes the current flags into the new collection's items before they are wired
                 // up.
-                foreach (var spot in HotSpots)
+                foreach (var spot in HotSpots ?? Enumerable.Empty<HotSpot>())
                 {
                     spot.AreHotspotsEnabledByInput = HotspotsEnabled;
                     spot.AreHotspotsEnabledGlobally = HotspotsEnabledGlobally;

@@ -98,14 +98,15 @@ namespace Components.UI.Switcher
                     return;
 
                 SourceA.InputLut = value;
+                _LutWrapper = null;
                 NotifyPropertyChanged("Lut");
                 NotifyPropertyChanged("InputLut");
             }
         }
 
         /// <summary>
-        /// The wrapper is built once from the LUT current at first access and is not rebuilt when
-        /// InputLut or SourceA changes.
+        /// The wrapper is built from the LUT current at first access and is rebuilt on the next
+        /// access after InputLut or SourceA changes.
         /// </summary>
         public ILut Lut
         {
@@ -154,6 +155,7 @@ namespace Components.UI.Switcher
                 }
 
                 _SourceA = value;
+                _LutWrapper = null;
 
                 { // Register new sources
                     // Hotspot and tracking properties all read from SourceA, so all are
