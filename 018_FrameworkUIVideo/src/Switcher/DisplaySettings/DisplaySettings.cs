@@ -54,6 +54,7 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
 			{
 				if (value == _DisplayLut) return;
 				_DisplayLut = value;
+				_LutWrapper = null;
 				// Lut is raised together with DisplayLut so that bindings to the ILut view refresh
 				// as well.
 				NotifyPropertyChanged(nameof(Lut));
@@ -65,9 +66,8 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
 		{
 			get 
 			{
-                // The wrapper is created once and then reused. It is not rebuilt when DisplayLut
-                // is replaced later, so it keeps the DisplayLut that was present on first access,
-                // which may be null.
+                // The wrapper is created once and then reused. It is rebuilt on the next access
+                // after DisplayLut is replaced, so it always wraps the current DisplayLut.
                 if (_LutWrapper != null)
                     return _LutWrapper;
 
