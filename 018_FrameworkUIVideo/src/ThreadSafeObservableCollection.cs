@@ -57,10 +57,10 @@ namespace Framework.UI.Video
 		public bool IsSynchronized => true;
 
 		/// <inheritdoc />
-		bool IList.IsReadOnly => ((IList)_internalCollection).IsReadOnly;
+		bool IList.IsReadOnly => false;
 
 		/// <inheritdoc />
-		bool IList.IsFixedSize => ((IList)_internalCollection).IsFixedSize;
+		bool IList.IsFixedSize => false;
 
 		/// <inheritdoc />
 		bool ICollection.IsSynchronized => ((ICollection)_internalCollection).IsSynchronized;
@@ -634,7 +634,8 @@ namespace Framework.UI.Video
 		{
 			// Example: with Count 3, index 2 is removed and its item returned. On an empty list
 			// Index is -1, the list is returned unchanged and no event is raised.
-			return DoReadWriteNotify(() => new { Index = _internalCollection.Count - 1, Item = _internalCollection.LastOrDefault() }, indexAndItem => indexAndItem.Index >= 0 ? _internalCollection.RemoveAt(indexAndItem.Index) : _internalCollection, indexAndItem => new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, indexAndItem.Item)).Item;
+			var removed = DoReadWriteNotify(() => new { Index = _internalCollection.Count - 1, Item = _internalCollection.LastOrDefault() }, indexAndItem => indexAndItem.Index >= 0 ? _internalCollection.RemoveAt(indexAndItem.Index) : _internalCollection, indexAndItem => new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, indexAndItem.Item));
+			return removed == null ? default : removed.Item;
 		}
 
 		/// <summary>
