@@ -146,6 +146,12 @@ namespace Framework.UI.Video
             // Any time a new time update happens, update timecode display
 
             m_master.TimecodeChanged += OnTimecodeChanged;
+            Loaded += (s, e) =>
+            {
+                m_master.TimecodeChanged -= OnTimecodeChanged;
+                m_master.TimecodeChanged += OnTimecodeChanged;
+            };
+            Unloaded += (s, e) => m_master.TimecodeChanged -= OnTimecodeChanged;
         }
 
         private void OnTimecodeChanged(object sender, EventArgs e)
