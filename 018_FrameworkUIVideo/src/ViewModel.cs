@@ -229,11 +229,6 @@ namespace Framework.UI.Video
                 // _HasOwnShortcutsPrefix stays false and the parent's later changes still reach
                 // this model.
                 _ShortcutsPrefix = _parent.ShortcutsPrefix;
-                if (_ShortcutsPrefix != null)
-                {
-                    NotifyPropertyChanged("ShortcutsPrefix");
-                    ProcessShortcutsPrefixChanged(_ShortcutsPrefix, null);
-                }
                 _parent.ShortcutsPrefixChanged += (sender, args) =>
                 {
 
@@ -368,6 +363,12 @@ namespace Framework.UI.Video
                 }
             }
 
+            if (_parent != null && _ShortcutsPrefix != null)
+            {
+                NotifyPropertyChanged("ShortcutsPrefix");
+                ProcessShortcutsPrefixChanged(_ShortcutsPrefix, null);
+            }
+
             // Set only after the data fill, so AddData calls made during Init do not push data a
             // second time.
             _isInitialized = true;
@@ -443,8 +444,8 @@ namespace Framework.UI.Video
                     {
                         Shortcuts.GetShortcuts().RemoveFromShortcut(postPre + suffix.Value, OnSuffixShortcutTriggered);
                         Shortcuts.GetShortcuts().RemoveFromShortcut(postPre + suffix.Value + "_delta", OnSuffixShortcutTriggered);
-                        // The map is keyed by suffix only. Two bound properties with the same
-                        // suffix make Add below throw a duplicate-key exception.
+                        // The map is keyed by suffix only. A suffix already mapped is registered
+                        // once, for the first bound property that carries it.
                         _suffixToPropertyDict.Remove(suffix.Value);
                     }
                 }
@@ -456,6 +457,8 @@ namespace Framework.UI.Video
                     if (_ClassInfo[GetType()].PropertyAttributes.ContainsKey(b.ViewModelProperty.Name))
                         foreach (ShortcutsSuffix suffix in _ClassInfo[GetType()].PropertyAttributes[b.ViewModelProperty.Name].OfType<ShortcutsSuffix>().ToList())
                         {
+                            if (_suffixToPropertyDict.ContainsKey(suffix.Value))
+                                continue;
                             //Register shortcuts here.
                             Shortcuts.GetShortcuts().AddShortcut(pre + suffix.Value, b.ViewModelProperty.PropertyType, b.ViewModelProperty.PropertyType);
                             // The "_delta" variant carries an amount to add to the current value
@@ -1181,7 +1184,7 @@ namespace Framework.UI.Video
                                         }
                                         else
                                         {
-                                            originalList.Remove(originalList[originalList.Count - 1]);
+                                            originalList.RemoveAt(originalList.Count - 1);
                                         }
                                     }
                                     for (int i = 0; i < originalList.Count; i++)
@@ -1595,17 +1598,15 @@ namespace Framework.UI.Video
 
         private void BaseProcessProperty(string propertyName, object newValue)
         {
-            // ViewModelClass is never sent to peers or written back from here; it is held per
-            // model.
-            if (String.Equals(propertyName, "ViewModelClass", StringComparison.OrdinalIgnoreCase))
+            // ViewModelClass is never sent to peers; it is held per model.
+            if (!String.Equals(propertyName, "ViewModelClass", StringComparison.OrdinalIgnoreCase))
             {
-                return;
-            }
-            // Peers are updated before this model writes its data, and they are updated even while
-            // write-back here is turned off.
-            foreach (ViewModel _slave in _slaves)
-            {
-                _slave.BaseProcessProperty(propertyName, newValue);
+                // Peers are updated before this model writes its data, and they are updated even while
+                // write-back here is turned off.
+                foreach (ViewModel _slave in _slaves)
+                {
+                    _slave.BaseProcessProperty(propertyName, newValue);
+                }
             }
 
             var port = _owner._ProtoDataLock;
