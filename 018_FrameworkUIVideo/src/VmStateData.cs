@@ -70,6 +70,8 @@ namespace Framework.UI.Video
 		{
 			if (mevent == null) { return false; }
 			bool ret = false;
+			lock (_EventBatches)
+			{
 			foreach (var batch in _EventBatches)
 			{
 				ret = batch.AddWaitEvent(mevent, stateData);
@@ -81,16 +83,20 @@ namespace Framework.UI.Video
 				ret = newBatch.AddWaitEvent(mevent, stateData);
 				_EventBatches.Add(newBatch);
 			}
+			}
 			return ret;
 		}
 
 		public bool RemoveWaitEvent(ManagedEvent mevent)
 		{
 			bool ret = false;
+			lock (_EventBatches)
+			{
 			foreach (var batch in _EventBatches)
 			{
 				// Every batch is asked, so the result is true if any batch held the event.
 				ret |= batch.RemoveWaitEvent(mevent);
+			}
 			}
 			return ret;
 		}
@@ -126,7 +132,7 @@ namespace Framework.UI.Video
 					if (Events.Contains(mevent)) { return true; }
 
 					Events.Add(mevent);
-					StateDataObjects.Add(stateData);
+					StateDataObjects.Add(new WeakReference(stateData));
 					// Signalling the cancel event wakes the wait thread so it rebuilds its wait
 					// list with the new event.
 					NativeUtilities.SetEvent(CancelEvent);
@@ -170,10 +176,10 @@ namespace Framework.UI.Video
 					int index = ManagedEvent.WaitForMultipleEvents(WaitObj.Select(e => e.GetEventHandle()).ToList(), CancelEvent, UInt32.MaxValue);
 					if (index < WaitList.Count())
 					{
-						var ChangedVm = WaitList[index];
+						var ChangedVm = ((WeakReference)WaitList[index]).Target;
 						// The state object is called by reflection on a method named
 						// TriggerDataChanged, so any watched type must expose that public method.
-						var methodInfo = ChangedVm.GetType().GetMethod("TriggerDataChanged");
+						var methodInfo = ChangedVm == null ? null : ChangedVm.GetType().GetMethod("TriggerDataChanged");
 						if (methodInfo != null) { methodInfo.Invoke(ChangedVm, new object[] { }); }
 					}
 				}
