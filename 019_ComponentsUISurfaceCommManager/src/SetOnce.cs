@@ -3,8 +3,8 @@ using System;
 namespace Components.UI.SurfaceCommManager
 {
 	/// <summary>
-	/// Holds a value that may be assigned once; a second assignment throws unless the value's
-	/// runtime type is Nullable, in which case it is silently ignored.
+	/// Holds a value that may be assigned once; a second assignment throws unless T is
+	/// Nullable, in which case it is silently ignored.
 	/// </summary>
 	public sealed class SetOnce<T>
 	{
@@ -43,7 +43,7 @@ namespace Components.UI.SurfaceCommManager
 			{
 				if (HasValue)
 				{
-                    if (!(value.GetType().IsGenericType && (value.GetType().GetGenericTypeDefinition() == typeof(Nullable<>))))
+                    if (!(typeof(T).IsGenericType && (typeof(T).GetGenericTypeDefinition() == typeof(Nullable<>))))
                     {
                         throw new InvalidOperationException("Value already set");
                     }
@@ -76,10 +76,8 @@ namespace Components.UI.SurfaceCommManager
 				return default(T);
 			}
 
-            // This tests the SetOnce wrapper's own type, not T, so the condition is true for every
-            // instance and the conversion always returns default(T).
-            bool isNull = value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(Nullable<>);
-            if (!isNull || value.HasValue == false)
+            // An unset instance converts to default(T); an assigned one yields its stored value.
+            if (value.HasValue == false)
 			{
 				return default(T);
 			}
