@@ -420,14 +420,15 @@ namespace Components.UI.SurfaceCommManager
                 string[] subkeyNames = surfaceKey.GetSubKeyNames();
 
                 int minHwId =-1;
+                int parsedId;
                 ObservableCollection<SurfaceModel> unmatchedSurfaces = new ObservableCollection<SurfaceModel>(SurfaceList);
                 for (int i = 0; i < subkeyNames.Length; ++i)
                 {
-                    // minHwId ends as the parsed value of the last subkey name in enumeration
-                    // order, or 0 when that last name does not parse, not the highest ID; new IDs
+                    // minHwId ends as the highest ID among the numeric subkey names; new IDs
                     // continue from it.
-                    if (int.TryParse(subkeyNames[i], out minHwId) && minHwId >= 0 && minHwId <= 9999)
+                    if (int.TryParse(subkeyNames[i], out parsedId) && parsedId >= 0 && parsedId <= 9999)
                     {
+                       minHwId = Math.Max(minHwId, parsedId);
                        RegistryKey surfaceinfo = Registry.LocalMachine.OpenSubKey(RegistryPath + "\\" + subkeyNames[i], true);
                        if (surfaceinfo != null)
                        {
@@ -679,7 +680,10 @@ namespace Components.UI.SurfaceCommManager
         {
             if (surfaceKey != null)
             {
-                surfaceKey.SetValue("cs_switcher_ip", RemoteSurfAddr, RegistryValueKind.DWord);
+                if (RemoteSurfAddr.HasValue)
+                {
+                    surfaceKey.SetValue("cs_switcher_ip", RemoteSurfAddr.Value, RegistryValueKind.DWord);
+                }
                 surfaceKey.SetValue("cs_switcher_port", RemoteSurfPort, RegistryValueKind.DWord);
             }
         }
