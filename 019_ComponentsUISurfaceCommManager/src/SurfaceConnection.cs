@@ -158,7 +158,7 @@ namespace Components.UI.SurfaceCommManager
                         ProcessHeartbeat();
                     }
                     var hbIndex = _HeartBeat.IndexOf("CH");
-                    if (hbIndex >= 0 && _HeartBeat.Length > (hbIndex + 2))
+                    if (hbIndex >= 0 && _HeartBeat.Length > (hbIndex + 3))
                     {
                         // Takes the two characters after "CH", for example "CH07" gives channel 7;
                         // a parse failure keeps the previous channel.
