@@ -561,8 +561,9 @@ namespace PrisaDex.NC1ConnectorConfigurator
                     jsonConfig.WriteTo(writer);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show("Could not write the connector configuration file: " + ex.Message, Title, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -600,8 +601,9 @@ namespace PrisaDex.NC1ConnectorConfigurator
                 {
                     jsonConfig.WriteTo(writer);
                 }
-            }catch
+            }catch (Exception ex)
             {
+                MessageBox.Show("Could not write the connector configuration file: " + ex.Message, Title, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

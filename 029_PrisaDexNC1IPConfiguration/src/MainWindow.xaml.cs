@@ -719,8 +719,9 @@ namespace PrisaDex.NC1IPConfiguration
                     xml.WriteTo(writer);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show("Could not write the I/O configuration file: " + ex.Message, Title, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         
