@@ -69,22 +69,30 @@ namespace Components.UI.LiveStory
                 || flag == ShortcutType.PaintCGAppAnimationExtensions || flag == ShortcutType.PaintCGAppVectorExtensions || flag == ShortcutType.DatasetExtensions
                 || flag == ShortcutType.DatasetTemplateExtensions || flag == ShortcutType.NewsroomAssets || flag == ShortcutType.PaintCGAppPSDExtensions)
             {
-                // Throws if the category was not filled during setup, such as a listed type absent
-                // from the asset flags.
-                List<string> extensions = CategoryExtensions[flag];
+                // Returns an empty list if the category was not filled during setup, such as a
+                // listed type absent from the asset flags.
+                if (!CategoryExtensions.TryGetValue(flag, out List<string> extensions))
+                    return MediaFilesInfo;
 
                 //add file Info for sub directories
                 try
                 {
-                    // Any failure stops the remaining configured folders, but files already
-                    // gathered are kept.
+                    // A failure in one configured folder is traced and the remaining folders are
+                    // still searched; files already gathered are kept.
                     foreach (string dir in CategoryDirLocations[flag])
                     {
-                        // Results are enumerated lazily, so directory errors surface here inside
-                        // AddRange and fall to the catch below.
-                        IEnumerable<FileInfo> MediaDirFilesInfo = GetListOfFiles(dir, extensions, SearchOption.AllDirectories, true);
+                        try
+                        {
+                            // Results are enumerated lazily, so directory errors surface here inside
+                            // AddRange and fall to the catch below.
+                            IEnumerable<FileInfo> MediaDirFilesInfo = GetListOfFiles(dir, extensions, SearchOption.AllDirectories, true);
 
-                        MediaFilesInfo.AddRange(MediaDirFilesInfo);
+                            MediaFilesInfo.AddRange(MediaDirFilesInfo);
+                        }
+                        catch (Exception ex)
+                        {
+                            System.Diagnostics.Trace.WriteLine(ex.Message);
+                        }
                     }
 
                 }
@@ -101,10 +109,11 @@ namespace Components.UI.LiveStory
                 // MediaLocation(count - 1); a missing, non-numeric or zero count skips them.
                 if (int.TryParse(UserHandler.GetUserHandler().GetAttribute("MediaLocationCount", workspaceName), out int loc) && loc > 0)
                 {
-                    try
+                    // Empty entries are skipped; a failure in one location is traced and the rest
+                    // are still searched.
+                    foreach (var location in Enumerable.Range(0, loc))
                     {
-                        // Empty entries are skipped; a failure in one location abandons the rest.
-                        foreach (var location in Enumerable.Range(0, loc))
+                        try
                         {
                             string path = UserHandler.GetUserHandler().GetAttribute($"MediaLocation{location}", workspaceName);
 
@@ -114,11 +123,10 @@ namespace Components.UI.LiveStory
                                 MediaFilesInfo.AddRange(MediaDirFilesInfo);
                             }
                         }
-
-                    }
-                    catch (Exception ex)
-                    {
-                        System.Diagnostics.Trace.WriteLine(ex.Message);
+                        catch (Exception ex)
+                        {
+                            System.Diagnostics.Trace.WriteLine(ex.Message);
+                        }
                     }
                 }
             }
