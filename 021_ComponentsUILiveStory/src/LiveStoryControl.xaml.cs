@@ -826,6 +826,7 @@ namespace Components.UI.LiveStory
                 
                
                 // Play timer
+                timed.StopAndReset();
                 if (auto)
                     scuts.TriggerShortcutNoLog(dskPrefix + "_auto_directional", directional);
                 else
