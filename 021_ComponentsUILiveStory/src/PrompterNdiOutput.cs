@@ -193,17 +193,18 @@ namespace Components.UI.LiveStory
 
             if (_pNdiInstance == IntPtr.Zero) { return; }
 
-            // Asks the previous render thread to stop. If it has not finished within 250 ms, the
-            // token is cancelled.
+            // Asks the previous render thread to stop. If it has not finished within 250 ms, this
+            // keeps waiting until it has.
             if (_renderThread != null)
             {
                 _exitThread = true;
                 if (!_renderThread.Join(250))
                 {
-                    cts.Cancel();
+                    _renderThread.Join();
                 }
             }
 
+            _mainEvent.Reset();
             _exitThread = false;
             // Each load gets its own STA thread, because the WPF visuals it creates need an STA
             // apartment.
@@ -515,7 +516,7 @@ namespace Components.UI.LiveStory
         private bool disposedValue;
 
         /// <summary>
-        /// Signals the render thread to exit and wakes it, then destroys the native instance. After
+        /// Signals the render thread to exit, wakes it and waits for it to end, then destroys the native instance. After
         /// that every property becomes a no-op or returns its default.
         /// </summary>
         protected virtual void Dispose(bool disposing)
@@ -526,6 +527,7 @@ namespace Components.UI.LiveStory
                 {
                     _exitThread = true;
                     _staEvent.Set();
+                    _renderThread?.Join();
 
                     if (_pNdiInstance != IntPtr.Zero)
                     {
