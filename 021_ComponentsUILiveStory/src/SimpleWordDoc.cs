@@ -123,6 +123,8 @@ namespace Components.UI.LiveStory
             Error = false;
             _styleNames.Clear();
             _comments.Clear();
+            ToolTipText.Clear();
+            StateErrors.Clear();
             _runList = new List<StateRun>();
 
             // The FlowDocument belongs to the Dispatcher thread, so it is replaced through Invoke
