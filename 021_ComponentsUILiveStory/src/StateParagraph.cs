@@ -91,8 +91,9 @@ namespace Components.UI.LiveStory
 
         private void SyncStyle()
         {
-            // Hidden flags take priority and return early. The command colour and margin below
-            // then keep whatever they held before.
+            // Hidden flags take priority and return early. The margin below then keeps whatever
+            // it held before.
+            ClearValue(TextElement.ForegroundProperty);
             if (_paraType.HasFlag(StateType.ShowDescription) || _paraType.HasFlag(StateType.ShowSegment))
             {
                 Style = (Style)Resources["ParaHiddenStyle"];
