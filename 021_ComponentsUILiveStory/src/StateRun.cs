@@ -160,6 +160,7 @@ namespace Components.UI.LiveStory
 
         private void SyncStyle()
         {
+            ClearValue(TextElement.ForegroundProperty);
             // Hidden flags win over every other flag and return early, so a hidden command never
             // gets command colouring.
             if (_runTypes.HasFlag(StateType.ShowDescription) || _runTypes.HasFlag(StateType.ShowSegment))
