@@ -271,7 +271,7 @@ namespace Modules.UI
                                 // becomes ":: outM 4ch" after the machine name and parentheses are
                                 // stripped. Replace is case sensitive, even though the match above
                                 // is not.
-                                newShortSourceList.Add(sourceView.Name.Replace(MachineName, "").Replace("(", "").Replace(")", "").Trim());
+                                newShortSourceList.Add((sourceView.Name ?? "").Replace(MachineName, "").Replace("(", "").Replace(")", "").Trim());
                             }
                         }
                     }
@@ -513,7 +513,7 @@ namespace Modules.UI
                 {
                     // The option's display text is sent as the machine name, so those labels must
                     // match what SetNewMachineName compares against.
-                    MachineChanged(this, new MachineChangedEventArgs(Options[optionIndex].DisplayName));
+                    MachineChanged(this, new MachineChangedEventArgs(optionIndex >= 0 && optionIndex < Options.Count() ? Options[optionIndex].DisplayName : null));
                 }
                                 
                 return true;
