@@ -169,7 +169,7 @@ namespace Modules.UI
                     continue;
                 }
 
-                var current = ms_shortcuts.GetState(shortcutName);
+                var current = ms_shortcuts.GetState(gemphiLocalShortcutName ?? shortcutName);
 
                 // must be same type
                 if (!first.Equals(current))
