@@ -289,8 +289,7 @@ namespace Modules.UI
         }
 
         /// <summary>
-        /// Only the wait handles are released here. The timer and update thread are not stopped in
-        /// this method.
+        /// The timer and update thread are stopped here before the wait handles are released.
         /// </summary>
         void Dispose(bool disposing)
         {
@@ -298,6 +297,17 @@ namespace Modules.UI
             {
                 if (disposing)
                 {
+                    m_IsExiting = true;
+                    SessionHandler.GetSessionHandler().SaveForExit -= OnTCHDExit;
+                    _ThrottleTimer.Stop();
+                    _ThrottleTimer.Elapsed -= ProcessTimer;
+                    _ThrottleTimer.Dispose();
+                    _ThrottleResetEvent.Set();
+                    _ShutdownEvent.Set();
+                    if (m_updateThread != null && m_updateThread != Thread.CurrentThread)
+                    {
+                        m_updateThread.Join();
+                    }
                     _ThrottleResetEvent.Dispose();
                     _DeltaResetEvent.Dispose();
                     _ShutdownEvent.Dispose();
@@ -429,7 +439,7 @@ namespace Modules.UI
                                     double encodedValue = 0;
                                     double orgValue = Convert.ToDouble(e.Value);
 
-                                    // Raw 127 and 128 both count as centre here. 255 maps to 128
+                                    // Raw 127 and 128 both count as centre here. 255 maps to 1
                                     // and everything else to (v - 128) / 128, so 0 gives -1 and
                                     // 192 gives 0.5.
                                     if (orgValue >= 127 && orgValue <= 128)
@@ -438,7 +448,7 @@ namespace Modules.UI
                                     }
                                     else if (orgValue == 255)
                                     {
-                                        encodedValue = 128;
+                                        encodedValue = 1;
                                     }
                                     else
                                     {
