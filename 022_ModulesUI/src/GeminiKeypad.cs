@@ -365,6 +365,8 @@ namespace Modules.UI
                 if (recordState is int && (int)recordState > 0)
                     stateInt += (int)Math.Pow(2, RecordIndex);
             }           
+
+            Shortcuts.GetShortcuts().SetState(_Name + "_digit", stateInt);
         }
 
         #endregion
