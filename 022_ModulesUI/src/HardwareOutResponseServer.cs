@@ -72,7 +72,8 @@ namespace Modules.UI
                             // handlers are read again when it runs.
                             m_par.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, (Action)(() =>
                             {
-                                this.RefreshRequested(this, EventArgs.Empty);
+                                EventHandler handler = this.RefreshRequested;
+                                if (handler != null) handler(this, EventArgs.Empty);
                             }));
                         }
                     }
