@@ -280,9 +280,13 @@ namespace Modules.UI.Importing.Controls
                     item.IsChecked = false;
                 }
 
-                // This resets the clip flag whichever group's Clear All was used.
-                ImportConfiguration.AllowImportClipToLocations = false;
-                this.AddToConfiguration.ShowGearInBlue = false;
+                // Each import flag follows its own group's remaining selection.
+                ImportConfiguration.AllowImportClipToLocations = ImportConfiguration.AvailableClipBins.Any(x => x.IsSelected);
+                ImportConfiguration.AllowImportStillToLocations = ImportConfiguration.AvailableStillBins.Any(x => x.IsSelected);
+                ImportConfiguration.AllowImportAudioToLocations = ImportConfiguration.AvailableAudioBins.Any(x => x.IsSelected);
+                this.AddToConfiguration.ShowGearInBlue = ImportConfiguration.AvailableAudioBins.Any(x => x.IsSelected) ||
+                                                         ImportConfiguration.AvailableClipBins.Any(x => x.IsSelected) ||
+                                                         ImportConfiguration.AvailableStillBins.Any(x => x.IsSelected);
             }
         }
 
