@@ -1225,7 +1225,7 @@ namespace Modules.UI.Importing
             {
                 // The next item is the first one in queue order that is not Completed, Failed or
                 // Working. This leaves Cancelling items eligible again.
-                processItem = _ImportItemCollection.Where(item => item.State != Components.UI.Services.Interfaces.Entities.ImportProcessingState.Completed && item.State != Components.UI.Services.Interfaces.Entities.ImportProcessingState.Failed && item.State != Components.UI.Services.Interfaces.Entities.ImportProcessingState.Working).FirstOrDefault();
+                processItem = g_Dispatcher.Invoke(() => _ImportItemCollection.Where(item => item.State != Components.UI.Services.Interfaces.Entities.ImportProcessingState.Completed && item.State != Components.UI.Services.Interfaces.Entities.ImportProcessingState.Failed && item.State != Components.UI.Services.Interfaces.Entities.ImportProcessingState.Working).FirstOrDefault());
                 if (processItem != null && _IsImporting)
                 {
 
@@ -1297,7 +1297,11 @@ namespace Modules.UI.Importing
                                 }
                             }
                         }
-                        catch { }
+                        catch
+                        {
+                            item.IsProcessing = false;
+                            item.State = Components.UI.Services.Interfaces.Entities.ImportProcessingState.Failed;
+                        }
                     }
                     else if (item.ClipAsStill)
                     {
@@ -1391,7 +1395,8 @@ namespace Modules.UI.Importing
             do
             {
                 int PreviousCount = FilteredItems.Count;
-                foreach (ImportItem item in _ImportItemCollection)
+                List<ImportItem> CurrentItems = g_Dispatcher.Invoke(() => new List<ImportItem>(_ImportItemCollection));
+                foreach (ImportItem item in CurrentItems)
                 {
                     if (item.State != Components.UI.Services.Interfaces.Entities.ImportProcessingState.Completed && item.State != Components.UI.Services.Interfaces.Entities.ImportProcessingState.Failed && item.State != Components.UI.Services.Interfaces.Entities.ImportProcessingState.Working && !FilteredItems.Contains(item))
                     {
@@ -1482,7 +1487,11 @@ namespace Modules.UI.Importing
                                                }
                                            }
                                        }
-                                       catch { }
+                                       catch
+                                       {
+                                           item.IsProcessing = false;
+                                           item.State = Components.UI.Services.Interfaces.Entities.ImportProcessingState.Failed;
+                                       }
                                        if (item.State == Components.UI.Services.Interfaces.Entities.ImportProcessingState.Completed)
                                        {
                                            if (item.IsClip && AllowImportClipToLocations && !item.IsAudio)
