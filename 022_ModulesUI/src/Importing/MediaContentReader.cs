@@ -80,9 +80,16 @@ namespace Modules.UI.Importing
 						var handler_ = Delegate.CreateDelegate(typeof(EventHandler), this, mi);
 						FileReader = Activator.CreateInstance(Reader, new object[] { fileLocation, handler_ }) as BaseReader;
 					}
-					// If the reader type is not found, nothing will set this event and the wait
-					// never returns.
-					_InitializedResetEvent.WaitOne();
+					// Only a created reader sets this event, so the wait happens only when one exists.
+					if (FileReader != null)
+					{
+						_InitializedResetEvent.WaitOne();
+					}
+					else
+					{
+						HasError = true;
+						ErrorMessage = "Error reading file";
+					}
 				}
 				else
 				{
@@ -140,6 +147,7 @@ namespace Modules.UI.Importing
 			{
 				if (disposing)
 				{
+					ReleaseResources();
 					if (_InitializedResetEvent != null)
 					{
 						_InitializedResetEvent.Dispose();
