@@ -357,6 +357,13 @@ namespace Modules.UI
 			{
                 if (disposing)
                 {
+                    m_IsExiting = true;
+                    SessionHandler.GetSessionHandler().SaveForExit -= OnTCHDExit;
+                    _ThrottleTimer.Stop();
+                    _ThrottleTimer.Elapsed -= ProcessTimer;
+                    _ThrottleTimer.Dispose();
+                    _ThrottleResetEvent.Set();
+                    _DeltaResetEvent.Set();
                     _ThrottleResetEvent.Dispose();
                     _DeltaResetEvent.Dispose();
                 }
@@ -981,13 +988,13 @@ namespace Modules.UI
 								double valtoSend = 0;
 								double axisValue = System.Convert.ToDouble(e.Value);
 
-								// In this path 127 and 128 both count as centre, and 255 sends 128
-								// rather than 1; other values scale as (v - 128) / 128, so 0 gives
+								// In this path 127 and 128 both count as centre, and 255 sends 1;
+								// other values scale as (v - 128) / 128, so 0 gives
 								// -1 and 200 gives 0.5625.
 								if (axisValue >= 127 && axisValue <= 128)
 									valtoSend = 0;
 								else if (axisValue == 255)
-									valtoSend = 128;
+									valtoSend = 1;
 								else
 									valtoSend = (axisValue - 128) / 128;
 								ShortcutEventArgs args = new ShortcutEventArgs();
