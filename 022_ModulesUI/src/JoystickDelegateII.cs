@@ -382,6 +382,19 @@ namespace Modules.UI
                 // and unmanaged resources.
                 if(disposing)
                 {
+                    // Stop the timer and the update thread before releasing the handles they wait on.
+                    SessionHandler.GetSessionHandler().SaveForExit -= OnTCHDExit;
+                    _ThrottleTimer.Elapsed -= ProcessTimer;
+                    _ThrottleTimer.Stop();
+                    _ThrottleTimer.Dispose();
+                    m_IsExiting = true;
+                    _ShutdownEvent.Set();
+                    _ThrottleResetEvent.Set();
+                    if(m_updateThread != null && m_updateThread != Thread.CurrentThread)
+                    {
+                        m_updateThread.Join();
+                    }
+
                     // Dispose managed resources.
                     _ThrottleResetEvent.Dispose();
                     _DeltaResetEvent.Dispose();
