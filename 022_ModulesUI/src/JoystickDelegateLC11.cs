@@ -8,7 +8,7 @@ namespace Modules.UI
 {
     /// <summary>
     /// Joystick delegate for a two-joystick surface; each joystick owns a block of 14 entries in
-    /// Joysticklc11_Shortcuts, followed by four extra names used by virtual zoom and vector reset.
+    /// Joysticklc11_Shortcuts, followed by five extra names used by virtual zoom and vector reset.
     /// </summary>
     public class JoystickDelegateLC11 : JoystickDelegateII
     {
@@ -199,7 +199,8 @@ namespace Modules.UI
                                            "joysticklc11_0_virtual_zoom",
                                            "joysticklc11_1_panx",
                                            "joysticklc11_0_reset_vectors",
-                                           "joysticklc11_1_pany"
+                                           "joysticklc11_1_pany",
+                                           "joysticklc11_1_reset_vectors"
                                          };
         static readonly string[] SelectedOptionPrefix = { "main_dsk1", "main_dsk2" };
         static readonly string JoystickLC11ShortcutSelect = "joysticklc11_delegate";
