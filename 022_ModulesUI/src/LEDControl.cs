@@ -1490,7 +1490,7 @@ namespace Modules.UI
         }
         /// <summary>
         /// Draws a swell of Color1 that spreads both ways from start over len LEDs, mirroring each
-        /// step to start - (i - start). Mirrored indexes wrap around POS_MAX. max sets how strong
+        /// step to start - (i - start). Mirrored indexes wrap around the 36-LED ring. max sets how strong
         /// the peak is. With max 1.0 the centre LED is pure Color1 and the tween rises by 1/len per
         /// step outward. With a smaller max, the tween is offset by (1 - max), so the whole swell
         /// stays closer to the background.
@@ -1502,9 +1502,9 @@ namespace Modules.UI
             for (int i = start; i <  start + len; i++)
             {
                 int P1 = start + (start - i);
-                if (P1 < 0) P1 = POS_MAX + P1;
-                int idx = P1 % POS_MAX;
-                int idx2 = i % POS_MAX;
+                if (P1 < 0) P1 = POS_MAX + 1 + P1;
+                int idx = P1 % (POS_MAX + 1);
+                int idx2 = i % (POS_MAX + 1);
                 int[] rgb_src_arr = { (Dest[idx2] & 0x00ff0000) >> 16, (Dest[idx2] & 0x0000ff00) >> 8, Dest[idx2] & 0x000000ff };
                 int[] rgb_src_arr2 = { (Dest[idx] & 0x00ff0000) >> 16, (Dest[idx] & 0x0000ff00) >> 8, Dest[idx] & 0x000000ff };
                 double tween = ((i - start) % (len)) * delta;
@@ -1680,7 +1680,7 @@ namespace Modules.UI
                     // Scrolls the ring. start_offset1 rotates where index 0 sits physically, and
                     // position advances once per tick. For example, with offset 17, position 0 and
                     // i 0, the first LED shows side1[17].
-                    int idx = (start_offset1 + position + i) % POS_MAX;
+                    int idx = (start_offset1 + position + i) % (POS_MAX + 1);
                     msg_out += string.Format("{0:X06}", side1[idx]);
                 }
                 //send to display
@@ -1700,9 +1700,9 @@ namespace Modules.UI
                 msg_out = string.Format("90{0:X02}{1:X02}", (36 + 18), LOGO_POS1);
                 for (int i = 0; i <= POS_MAX; i++)
                 {
-                    int idx = (start_offset2 + position + i) % POS_MAX;
+                    int idx = (start_offset2 + position + i) % (POS_MAX + 1);
                     if (reverse_side2)
-                        idx = (POS_MAX + start_offset2 - position + i) % POS_MAX;
+                        idx = (POS_MAX + start_offset2 - position + i) % (POS_MAX + 1);
 
                     msg_out += string.Format("{0:X06}", side2[idx]);
                 }
