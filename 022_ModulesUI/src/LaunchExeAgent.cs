@@ -85,7 +85,7 @@ namespace Modules.UI
                 Process process = new Process();
 
                 process.StartInfo.WorkingDirectory = Path.GetDirectoryName(fullpath);
-                process.StartInfo.FileName = Path.GetFileName(fullpath);
+                process.StartInfo.FileName = fullpath;
                 // Environment variables are expanded in the arguments as well as in the path.
                 process.StartInfo.Arguments = Environment.ExpandEnvironmentVariables(fullCommandLine);
                 process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
