@@ -257,7 +257,7 @@ namespace Modules.UI
 
 		public override void AddValueChangedToBoostNonNative(object sender, EventHandler handler)
 		{
-			DependencyPropertyDescriptor.FromProperty(BoostNonNativeClipsDbProperty, typeof(ZennoniaTopBar))
+			DependencyPropertyDescriptor.FromProperty(BoostNonNativeClipsDbProperty, typeof(LorvolinTopBar))
 				.AddValueChanged(sender, handler);
 		}
 
@@ -538,7 +538,14 @@ namespace Modules.UI
 			psi.WindowStyle = ProcessWindowStyle.Normal;
 
 			// Process-Start a built in program
-			Process process = Process.Start(psi);
+			Process process = null;
+			try
+			{
+				process = Process.Start(psi);
+			}
+			catch (Win32Exception)
+			{
+			}
 			if ((process != null) && !process.HasExited)
 			{
 				// Blocks the UI thread until the utility finishes; the wait cursor shows

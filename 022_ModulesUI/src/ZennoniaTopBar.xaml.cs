@@ -727,7 +727,14 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 				processStartInfo.FileName = text3;
 				processStartInfo.WindowStyle = ProcessWindowStyle.Normal;
 				// The UI thread is blocked until the tool exits. The wait cursor shows this.
-				Process process = Process.Start(processStartInfo);
+				Process process = null;
+				try
+				{
+					process = Process.Start(processStartInfo);
+				}
+				catch (Win32Exception)
+				{
+				}
 				if (process != null && !process.HasExited)
 				{
 					process.WaitForExit();

@@ -600,13 +600,20 @@ namespace Modules2.Replay.WPF
                     Arguments = drive_name.Replace("\\", ""),
                     FileName = command_line_tool
                 };
-                Process outputProcess = Process.Start(startInfo);
+                Process outputProcess = null;
+                try
+                {
+                    outputProcess = Process.Start(startInfo);
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                }
                 if (outputProcess != null)
                     if (!outputProcess.HasExited)
                         outputProcess.WaitForExit();
                 // An exit code of 0 is reported as success. Any other code is reported as a failed
                 // eject.
-                if (outputProcess.ExitCode == 0)
+                if ((outputProcess?.ExitCode ?? -1) == 0)
                     NotificationSystem.Instance.AddMessage(@"Your external device can now be safely removed from the system.", Components.UI.Config.PriorityLevel.INFO);
                 else
                     NotificationSystem.Instance.AddMessage(@"Your external device could not be ejected.  Please check that it is not in use.", Components.UI.Config.PriorityLevel.ERROR);

@@ -228,7 +228,14 @@ namespace XD300_Launcher
             // This overrides the Hidden style set above. With UseShellExecute false and
             // CreateNoWindow true, no console window is shown either way.
             psi.WindowStyle = ProcessWindowStyle.Normal;
-            Process proc = Process.Start(psi);
+            Process proc = null;
+            try
+            {
+                proc = Process.Start(psi);
+            }
+            catch (Win32Exception)
+            {
+            }
             if (proc != null)
             {
                 if (!proc.HasExited)
@@ -242,8 +249,7 @@ namespace XD300_Launcher
 
         void OnEjectClick(object sender, RoutedEventArgs e)
         {
-            // The wait cursor covers the whole blocking eject. If Eject throws, the cursor is not
-            // reset.
+            // The wait cursor covers the whole blocking eject.
             Mouse.OverrideCursor = Cursors.Wait;
 
             Button clicked = sender as Button;

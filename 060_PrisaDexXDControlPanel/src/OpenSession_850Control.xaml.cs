@@ -283,7 +283,14 @@ namespace PrisaDex.XDControlPanel
 
             // Standard output is redirected but never read, so a tool that writes more than the
             // pipe buffer holds could block this wait.
-            Process proc = Process.Start(procStartInfo);
+            Process proc = null;
+            try
+            {
+                proc = Process.Start(procStartInfo);
+            }
+            catch (Win32Exception)
+            {
+            }
             if (proc != null)
             {
                 if (!proc.HasExited)
@@ -298,8 +305,7 @@ namespace PrisaDex.XDControlPanel
         // This will send a clicked event from the wizard to the main display which will then call back to the wizard to update it
         void OnEjectClick(object sender, RoutedEventArgs e)
         {
-            // The wait cursor covers the synchronous eject; if Eject throws, the reset below is
-            // skipped and the cursor stays busy.
+            // The wait cursor covers the synchronous eject.
             Mouse.OverrideCursor = Cursors.Wait;
 
             Button control = sender as Button;
