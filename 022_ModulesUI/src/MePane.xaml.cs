@@ -161,13 +161,13 @@ namespace Modules.UI
             if (ColumnList.GetColumnList().CountOfType(ColumnType.Source) > 0)
             {
                 SetupMESwitcherPaneView(RowAForeground, RowBForeground, RowCForeground, RowDForeground);
-            }
-            // This dereferences V1SwitcherPaneView without a check, so it relies on
-            // SetupMESwitcherPaneView having run, which needs at least one source column.
-            V1SwitcherPaneView.Height = Double.NaN;
-            V1SwitcherPaneView.Margin = new Thickness(0, 0, 0, 36);
+                // V1SwitcherPaneView exists only after SetupMESwitcherPaneView has run, which
+                // needs at least one source column.
+                V1SwitcherPaneView.Height = Double.NaN;
+                V1SwitcherPaneView.Margin = new Thickness(0, 0, 0, 36);
 
-            TheGrid.Children.Add(V1SwitcherPaneView);
+                TheGrid.Children.Add(V1SwitcherPaneView);
+            }
 
             var myVITabTuples = new List<(string, OnyxLowerTabItem)>
             {
@@ -695,7 +695,7 @@ namespace Modules.UI
 
             if (ParentTabControl.SelectedIndex >= 0)
             {
-                V1SwitcherPaneView.Visibility = Visibility.Visible;
+                if (V1SwitcherPaneView != null) V1SwitcherPaneView.Visibility = Visibility.Visible;
                 M_E_Color_Rect.Visibility = Visibility.Visible;
                 CrosspointTabControl.SelectedIndex = -1;
                 C_P_Color_Rect.Visibility = Visibility.Collapsed;
@@ -718,7 +718,7 @@ namespace Modules.UI
             {
                 ParentTabControl.SelectedIndex = -1;
                 C_P_Color_Rect.Visibility = Visibility.Visible;
-                V1SwitcherPaneView.Visibility = Visibility.Collapsed;
+                if (V1SwitcherPaneView != null) V1SwitcherPaneView.Visibility = Visibility.Collapsed;
                 M_E_Color_Rect.Visibility = Visibility.Collapsed;
             }
         }
