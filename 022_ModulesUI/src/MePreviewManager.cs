@@ -36,9 +36,9 @@ namespace Modules.UI
 
             // get index from config
             int wrn = 0; // web showing at reset
-            // The stored web index is parsed but never applied. WebIndex stays 0 until it is set
-            // or the shortcut fires.
+            // The stored web index is applied before the shortcut hookup, as for the ME index.
             int.TryParse(_session.GetAttribute(WEB_PREVIEW_SHORTCUT), out wrn);
+            this.ProcessWebIndex(wrn);
 
             // set up external shortcut control
             _shortcuts.AttachToShortcut(WEB_PREVIEW_SHORTCUT, this.OnWebShortcutTriggered);
