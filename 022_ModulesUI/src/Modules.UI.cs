@@ -426,7 +426,7 @@ namespace Modules.UI {
                         }
                         // Paging past the last option wraps back to the first page. With no
                         // options the offset always ends at 0.
-                        if (_DisplayOffset >= Options.Count()) {
+                        if (_DisplayOffset >= Options.Count() || _DisplayOffset < 0) {
                             _DisplayOffset = 0;
                         }
                     }
