@@ -61,6 +61,8 @@ namespace Modules.UI
 
         public override void ExitMenu()
         {
+            _IsActive = false;
+
             var config = Components.UI.PTZ.Models.Config.Singleton;
             if (this.SelectedCameraIndex >= 0 && this.SelectedCameraIndex < config.Cameras.Count)
             {
