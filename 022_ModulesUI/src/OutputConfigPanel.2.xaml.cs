@@ -306,6 +306,10 @@ namespace Modules.UI
 
             // Get the source for this output
             var source = GetVideoSource(outputRow, true, out int? unusedFollowOutput);
+            if (source == null)
+            {
+                return;
+            }
 
             // Translate the source into a type of source & included data
             if (source.Bus != null)
@@ -344,7 +348,7 @@ namespace Modules.UI
 
         public int? GetOutputIndexByColumn(object column)
         {
-            var outputRow = Rows.FirstOrDefault(x => x.OutputIndex.HasValue && column == GetVideoSource(x).Column);
+            var outputRow = Rows.FirstOrDefault(x => x.OutputIndex.HasValue && column == GetVideoSource(x)?.Column);
             return outputRow?.OutputIndex;
         }
 
@@ -356,7 +360,7 @@ namespace Modules.UI
             }
 
             var outputRow =
-                Rows.FirstOrDefault(x => x.OutputIndex.HasValue && GetVideoSource(x).Column.Id == colId);
+                Rows.FirstOrDefault(x => x.OutputIndex.HasValue && GetVideoSource(x)?.Column is { } column && column.Id == colId);
 
             return outputRow?.OutputIndex;
         }
