@@ -357,6 +357,8 @@ namespace Modules.UI
                 // that opened it closes it with EndConfigBatch, so a nested ConfigureOutput inside
                 // an outer batch leaves flushing to the outer caller.
                 var mutex = BeginConfigBatch();
+                try
+                {
                 // If outputIndex isn't the first output of a UHD group then clear the configuration of this group
                 foreach (var drow in rows.Where(r => r.OutputIndex >= 8 || (((r.OutputIndex - 4) % 4) == 0)))
                 {
@@ -384,9 +386,9 @@ namespace Modules.UI
                     {
                         lock (_batchConfigLock)
                         {
-                            // Add, not the indexer, so this throws if the same output number is
-                            // already in the batch for this round.
-                            _batchConfigOutputRows.Add(drow.OutputIndex.Value, new XElement("output", new XAttribute("output_number", drow.OutputIndex.Value), new XAttribute("source", "disabled")));
+                            // The indexer replaces any entry already in the batch for this
+                            // output number in this round.
+                            _batchConfigOutputRows[drow.OutputIndex.Value] = new XElement("output", new XAttribute("output_number", drow.OutputIndex.Value), new XAttribute("source", "disabled"));
                         }
                     }
                     else
@@ -396,9 +398,12 @@ namespace Modules.UI
                         ConfigureOutput(drow);
                     }
                 }
-
-                if (!mutex)
-                    EndConfigBatch();
+                }
+                finally
+                {
+                    if (!mutex)
+                        EndConfigBatch();
+                }
 
                 // Output-bus sources follow their row's disabled state, so a disabled output can
                 // no longer be picked as the source of another output.
