@@ -385,8 +385,8 @@ namespace Modules.UI
                 var sUseBlackburst = FrameWork.Versions.CLR.Access.Setting("/output_hw/mv_use_blackburst");
 
                 // This is a case-sensitive comparison, so only the exact string "true" selects
-                // blackburst. It also throws if the setting comes back null.
-                return sUseBlackburst.Equals("true");
+                // blackburst. A missing (null) setting yields false.
+                return String.Equals(sUseBlackburst, "true");
             }
         }
         /// <summary>
@@ -656,7 +656,7 @@ namespace Modules.UI
                 var sShowGenlockSettings = FrameWork.Versions.CLR.Access.Setting("/features/show_sync_settings");
 
                 // Unlike IsMatroxReferenceInUse, this feature flag is compared case-insensitively.
-                return sShowGenlockSettings.Equals("true", StringComparison.OrdinalIgnoreCase);
+                return String.Equals(sShowGenlockSettings, "true", StringComparison.OrdinalIgnoreCase);
             }
         }
 
@@ -685,7 +685,7 @@ namespace Modules.UI
                 if (ConnectorIOCardAInfo == string.Empty)
                     return false;
 
-                return (sEnableConnectorsTab.Equals("true", StringComparison.OrdinalIgnoreCase));
+                return (String.Equals(sEnableConnectorsTab, "true", StringComparison.OrdinalIgnoreCase));
             }
         }
 
