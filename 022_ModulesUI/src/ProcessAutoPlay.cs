@@ -195,17 +195,16 @@ namespace Modules.UI
             {
                 if (colindex.Value == CameON)
                 {
-                    // GetColumnByColumnIndex is dereferenced directly here, so every key in the
-                    // change set has to map to a known column.
-                    if (m_ColumnList.GetColumnByColumnIndex(colindex.Key).IsUserDdr)
+                    // A key with no known column, such as -1, is handled as a non-DDR here.
+                    if (m_ColumnList.GetColumnByColumnIndex(colindex.Key)?.IsUserDdr == true)
                     {
                         #region DDRs Switch ON/OFF and Fill m_FollowDict as well
                         // FirstOrDefault on a dictionary returns a default KeyValuePair when
-                        // nothing matches, with a null Value. The IsNull check that follows is
+                        // nothing matches, with a null Value. The Value check that follows is
                         // what guards against that.
                         KeyValuePair<int, IDDRSwitchedOnOffMain> ddr = m_DDRList.FirstOrDefault(x => x.Key == colindex.Key);
 
-                        if (!ddr.IsNull() && Switcher.CompletelyLoaded && !Switcher.IsBlackState && direction == Components.UI.Switcher.ProcessSourceChanges.xml_direction.FromXML)
+                        if (ddr.Value != null && Switcher.CompletelyLoaded && !Switcher.IsBlackState && direction == Components.UI.Switcher.ProcessSourceChanges.xml_direction.FromXML)
                         {
                             if (CameON)
                             {
@@ -351,9 +350,9 @@ namespace Modules.UI
             }
             );
 
-            if (m_FollowDict.Count() != 0 && bChanged)
+            if (m_AudioMixer != null && m_FollowDict.Count() != 0 && bChanged)
             {
-                // Unlike ProcessSourceChanges, m_AudioMixer is not null-checked here.
+                // As in ProcessSourceChanges, m_AudioMixer is null-checked here.
                 NetUtilities.InvokeIfNecessary(() => m_AudioMixer.SetVisibleSources(m_FollowDict.ToDictionary(kv => kv.Key, kv => kv.Value)));
             }
         }
@@ -585,6 +584,8 @@ namespace Modules.UI
             // returns it to zero.
             Enumerable.Range(0, _AutoCompleteCount).ForEach(justdo => { DeSubscribeToAutoComplete(switModel); });
             Enumerable.Range(0, _TakeCompleteCount).ForEach(justdo => { DeSubscribeToTakeComplete(switModel); });
+            _deferAuto.Clear();
+            _deferTake.Clear();
         }
 
         private void AutoFinished(object sender, SimulatedInputDataChangedEventArgs e)
