@@ -493,7 +493,7 @@ namespace Modules.UI
                 foreach (string stateSurface in this._lookupDictionary.Keys.Select(k => k.Surface).Distinct())
                 {
                     bool is_450 = stateSurface.StartsWith("cs450");
-                    bool is_850 = false;
+                    bool is_850 = stateSurface.StartsWith("cs850");
                     if (is_450 || is_850)
                     {
                         foreach (int bank in this._lookupDictionary.Keys.Select(k => k.Bank).Distinct())
