@@ -517,6 +517,13 @@ namespace Modules.UI
                             {
                                 foreach (var rowType in _source_middle)
                                 {
+                                    // Rows left early still leave text in the builders, so each row starts from empty builders.
+                                    _sbDskDelegateSelectShortCUt.Clear();
+                                    _sbLayerFlagShortCut.Clear();
+                                    _sbShortCut.Clear();
+                                    _sbState.Clear();
+                                    _sbGeminiBankShortcut.Clear();
+                                    _sbStripDelegateState.Clear();
                                     bool isDeviceBoardRow = rowType.EndsWith(_row);
                                     bool enabled = false;
                                     if (isDeviceBoardRow)
@@ -729,7 +736,7 @@ namespace Modules.UI
 
                 // The position is read as a column index; positions with no column send nothing.
                 Column aux = ColumnList.GetColumnList().GetColumnByColumnIndex(position);
-                string itemToPopulateForList = "main";
+                string itemToPopulateForList = String.Equals(args.ShortcutName.Split('(')[0], $"{_surface}_toprow") ? "virtualinputs_dskrow" : "main";
                 string surface = (String.Equals(args.ShortcutName.Split('(')[0], $"{_surface}_toprow") ? $"{_surface}_bank1_toprow" : String.Empty)
                     == $"{_surface}_bank1_toprow" ? (_surface == "swit45") ? "swit45" : "minics" : _surface;
                 if (aux != null)
