@@ -449,13 +449,13 @@ namespace Modules.UI
             // the raw name, so each is removed with its own form.
             _connectedSurfaces.Remove(surfaceName);
 
-            if (gemini26.SurfaceName.Equals(surfaceName))
+            if (gemini26.SurfaceName.Equals(oldSurface))
                 gemini26.Connected = false;
-            else if (gemini23.SurfaceName.Equals(surfaceName))
+            else if (gemini23.SurfaceName.Equals(oldSurface))
                 gemini23.Connected = false;
-            else if (gemini.SurfaceName.Equals(surfaceName))
+            else if (gemini.SurfaceName.Equals(oldSurface))
                 gemini.Connected = false;
-            else if (geminijr.SurfaceName.Equals(surfaceName))
+            else if (geminijr.SurfaceName.Equals(oldSurface))
                 geminijr.Connected = false;
 
             _connectedSurfacesByName.Remove(oldSurface);
@@ -493,9 +493,9 @@ namespace Modules.UI
                         {
                             // Worked example for "rsc connected:1:60": latency parses as 1 and the
                             // multiplier as 60, so the watchdog window is 1 * (60 + 1) * 1000 =
-                            // 61000 ms. The cast binds to latency alone, so a fractional latency
-                            // such as 1.5 is cut to 1 before multiplying.
-                            rsc_ping_intervale = (int)latency * (latency_multiplier + 1) * 1000;
+                            // 61000 ms. The cast applies to the whole product, so a fractional
+                            // latency such as 1.5 keeps its fraction when multiplying.
+                            rsc_ping_intervale = (int)(latency * (latency_multiplier + 1) * 1000);
                             debounceRSCTimer.Debounce(rsc_ping_intervale, _ =>
                             {
                                 NotificationSystem.Instance.AddMessage($"RSC Lost Connection... {_surfaceProduct} will likely need a reboot to reestablish connection.", PriorityLevel.RSC_IFNO, false, false);
@@ -503,7 +503,8 @@ namespace Modules.UI
                         }
                         else
                         {
-                            Debugger.Break();
+                            if (Debugger.IsAttached)
+                                Debugger.Break();
                         }
                     }
                 }
