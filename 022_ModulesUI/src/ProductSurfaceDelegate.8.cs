@@ -380,9 +380,8 @@ namespace Modules.UI
         private void OnSelectInputChanged(object sender, ShortcutEventArgs e)
         {
             string[] shortcutParts = e.ShortcutName.Split('_');
-            // Null is tolerated only if the callers below never dereference it;
-            // indexOfOptionChoosen.Value is read later, so a shortcut fired without a value throws
-            // on the Gemini path.
+            // Null is tolerated: both paths below check HasValue before reading
+            // indexOfOptionChoosen.Value, so a shortcut fired without a value does nothing.
             int? indexOfOptionChoosen = (int?)e.Value;
 
             // A shortcut name containing "2" reads the first selected input and any other reads
@@ -416,7 +415,7 @@ namespace Modules.UI
                         // The index must fall inside the ordered list. An index of -1, meaning
                         // cleared, or one past the end, skips that list and moves on to the next
                         // bank.
-                        if (indexOfOptionChoosen.Value >= 0 && indexOfOptionChoosen.Value < orderedGestures.Count)
+                        if (indexOfOptionChoosen.HasValue && indexOfOptionChoosen.Value >= 0 && indexOfOptionChoosen.Value < orderedGestures.Count)
                         {
                             if (string.IsNullOrEmpty(sessionConfigKey_Selected_Input))
                             {
@@ -512,7 +511,7 @@ namespace Modules.UI
                     {
                         orderedLookupDictionary[column] = OrderedSourcesLookup;
 
-                        if (indexOfOptionChoosen.Value < orderedLookupDictionary[column].Count)
+                        if (indexOfOptionChoosen.Value >= 0 && indexOfOptionChoosen.Value < orderedLookupDictionary[column].Count)
                         {
                             string gesture = orderedLookupDictionary[column][indexOfOptionChoosen.Value];
                             if (!string.IsNullOrEmpty(gesture))
@@ -661,7 +660,7 @@ namespace Modules.UI
                         orderedLookupDictionary[column] = OrderedSourcesLookup;
 
 
-                        if (indexOfOptionChoosen.Value < orderedLookupDictionary[column].Count)
+                        if (indexOfOptionChoosen.Value >= 0 && indexOfOptionChoosen.Value < orderedLookupDictionary[column].Count)
                         {
                             string sourceTriggerValue = orderedLookupDictionary[column][indexOfOptionChoosen.Value];
                             if (!string.IsNullOrEmpty(sourceTriggerValue))
@@ -750,7 +749,7 @@ namespace Modules.UI
                     {
                         orderedLookupDictionary[column] = OrderedSourcesLookup;
 
-                        if (indexOfOptionChoosen.Value < orderedLookupDictionary[column].Count)
+                        if (indexOfOptionChoosen.Value >= 0 && indexOfOptionChoosen.Value < orderedLookupDictionary[column].Count)
                         {
                             string sourceTriggerValue = orderedLookupDictionary[column][indexOfOptionChoosen.Value];
                             if (!string.IsNullOrEmpty(sourceTriggerValue))
