@@ -188,9 +188,8 @@ namespace Modules.UI
             {
                 return;
             }
-            // The cast yields null when the setting is absent, and calling Equals on it would then
-            // throw.
-            if (((string)Access.Setting(@"/features/macros_automation")).Equals("true"))
+            // The cast yields null when the setting is absent, so Equals is called on the literal.
+            if ("true".Equals((string)Access.Setting(@"/features/macros_automation")))
             {
                 LoadSettings(SessionHandler.GetSessionHandler().GetXmlElement("scheduler_settings"));
 
@@ -515,6 +514,14 @@ namespace Modules.UI
                     {
                         Column column = (Column)sender;
                         int index = column.ColumnIndex;
+
+                        foreach (HardwareItem item in HardwareItems)
+                        {
+                            if (item.Name == column.Id)
+                            {
+                                item.Alias = column.CustomLongName;
+                            }
+                        }
 
                         hardwarename.Add(new XElement("hardware", new XAttribute("index", index.ToString()), new XAttribute("name", column.CustomLongName)));
                     }

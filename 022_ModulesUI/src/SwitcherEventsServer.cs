@@ -486,7 +486,7 @@ namespace Modules.UI
 
                                     // The message is sent only when the setting equals exactly
                                     // "true".
-                                    if (FrameWork.Versions.CLR.Access.Setting("/features/macros_automation").Equals("true"))
+                                    if ("true".Equals(FrameWork.Versions.CLR.Access.Setting("/features/macros_automation")))
                                     {
                                         using (Xml xmlHSFocus = new Xml(xnHSFocus.ToString()))
                                         {

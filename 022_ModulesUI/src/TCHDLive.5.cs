@@ -549,7 +549,7 @@ namespace Modules.UI
                             {
                                 bool activeOnMain = (kv.Value & SourceActive.Main) == SourceActive.Main;
                                 xeScheduler.SetAttributeValue("value", changedColumn.Id + (activeOnMain ? "|becomes visible" : "|becomes hidden"));
-                                if (Access.Setting("/features/macros_automation").Equals("true"))
+                                if ("true".Equals(Access.Setting("/features/macros_automation")))
                                     Switcher.SendTriggersToScheduler(xeScheduler.ToString());
                             }
                         });

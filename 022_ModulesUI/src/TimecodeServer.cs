@@ -405,7 +405,7 @@ namespace Modules.UI {
 
             // Triggers go to the scheduler only when the macros automation feature setting is
             // exactly "true".
-            if (FrameWork.Versions.CLR.Access.Setting("/features/macros_automation").Equals("true")) {
+            if ("true".Equals(FrameWork.Versions.CLR.Access.Setting("/features/macros_automation"))) {
                 SendTriggersToScheduler(root_node.ToString());
             }
             Thread.Sleep(100);          //don't want a steady flow of messages; we'll grab all the new messages in one batch

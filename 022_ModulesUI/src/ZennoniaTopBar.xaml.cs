@@ -293,7 +293,7 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		{
 			mi_ComfigureGlobalVariables.Visibility = Visibility.Collapsed;
 		}
-		if (!Access.Setting("/features/macros_automation").Equals("true"))
+		if (!"true".Equals(Access.Setting("/features/macros_automation")))
 		{
 			mi_SchduleMacros.Visibility = Visibility.Collapsed;
 		}

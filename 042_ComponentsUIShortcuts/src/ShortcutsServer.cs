@@ -814,7 +814,7 @@ namespace Components.UI.Shortcuts {
 							}
 						}
 
-						if (FrameWork.Versions.CLR.Access.Setting("/features/macros_automation").Equals("true")) {
+						if ("true".Equals(FrameWork.Versions.CLR.Access.Setting("/features/macros_automation"))) {
 							XElement shortcutStates = XElement.Parse(message);
 							XElement macros_triggers = new XElement("trigger_batch");
 
