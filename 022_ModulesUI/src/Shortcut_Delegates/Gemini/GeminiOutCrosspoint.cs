@@ -188,6 +188,10 @@ namespace Modules.UI.Shortcut_Delegates.Gemini
 
             int? geminiIndex = Switcher.GeminiBank;
             
+            if (geminiIndex < 1 || geminiIndex > 3)
+            {
+                return;
+            }
             int index = -1;
             var value = (string)args.Value;
             if (geminiIndex != null)
