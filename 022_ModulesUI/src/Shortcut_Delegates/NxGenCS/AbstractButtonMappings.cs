@@ -108,9 +108,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             // lock state it applies is added on top of whatever the controls already hold.
             iflexcs.SurfaceCntrlLoader.SurfControlsLoaded += (s, e) =>
             {
-                // The three button lists start out as empty lists, not null. So this branch runs
-                // only after a caller has assigned null through one of the list properties.
-                if (_listOfDskBtnsPerBank == null || _listOfPrvBtnsPerBank == null || _listOfPrgBtnsPerBank == null  )
+                // The three button lists start out as empty lists, not null. This branch runs while
+                // any of them is still empty or has been set to null through a list property.
+                if ((_listOfDskBtnsPerBank?.Count ?? 0) == 0 || (_listOfPrvBtnsPerBank?.Count ?? 0) == 0 || (_listOfPrgBtnsPerBank?.Count ?? 0) == 0  )
                 {
                     SetupButtonsPerBanks(iflexcs);
 
