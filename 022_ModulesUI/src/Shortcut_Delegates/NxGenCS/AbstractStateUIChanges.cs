@@ -101,6 +101,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 }
                 // The speed is read through InvokeIfNecessary, and the later matches win when two
                 // defaults are equal.
+                if (dskModel != null)
                 NetUtilities.InvokeIfNecessary(() =>
                 {
                     if (dskModel.Transition.Speed == fast)
@@ -119,7 +120,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             if (Switcher.IsBlackState)
                 return;
             // its fake event nothing to see here
-            if (AllSwitcherSources != null && e == null || e.ActiveColumnSources == null || e.SourcesOnOutputChanged == null)
+            if (AllSwitcherSources == null || e == null || e.ActiveColumnSources == null || e.SourcesOnOutputChanged == null)
                 return;
 
             // process only if single modifier or no modifier
