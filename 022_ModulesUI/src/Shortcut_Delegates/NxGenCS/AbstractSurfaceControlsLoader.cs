@@ -100,8 +100,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         }
 
         /// <summary>
-        /// Loads only while the button list is null or empty. A later call after a good load does
-        /// nothing, and a failed load can be retried.
+        /// Loads while the button list is null or empty, or no load has finished. A later call
+        /// after a good load does nothing, and a failed load can be retried.
         /// </summary>
         public void InitConfig(IFlexCS iflexcs)
         {
@@ -109,7 +109,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 
             lock (ObjListCreastionLOCK)
             {
-                if (_listOfButtons == null || _listOfButtons.Count() == 0)
+                if (_listOfButtons == null || _listOfButtons.Count() == 0 || !_areControlsLoaded)
                 {
                     try
                     {
@@ -154,13 +154,13 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 
                             // Rotaries
 
+                            int volIndex = 0;
                             foreach (var x in _surfaceConfig.@switch.Where(configEntry => configEntry.GetHWType == HWType.Rotary)
                             .Select((x, i) => new { Rot = x, Index = i }))
                             {
-                                // The index comes from counting all rotaries, not just volume
-                                // ones. The pairing lines up only when volume rotaries come first
-                                // and match the mute toggles one to one. Otherwise ElementAt
-                                // throws and the load fails.
+                                // The pairing index counts volume rotaries only, so each volume
+                                // knob pairs with the mute toggle at the same position. ElementAt
+                                // throws and the load fails when volume knobs outnumber toggles.
                                 _listOfRotaries.Add(new Rotary((x.Rot.striperow, x.Rot.index, x.Rot.name, x.Rot.group, x.Rot.delta,
                                                                 (double)x.Rot.min, (double)x.Rot.max))
                                 { Owner = iflexcs });
@@ -168,7 +168,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                                 // Binds each volume knob to its mute toggle.
                                 if (_listOfRotaries.Last().Group.FastEquals("volume"))
                                 {
-                                    _listOfRotaries.Last().RotTglBtn = vtgbtns.ElementAt(x.Index);
+                                    _listOfRotaries.Last().RotTglBtn = vtgbtns.ElementAt(volIndex++);
                                 }
                             }
 
