@@ -36,8 +36,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         /// The timer and token are static, so every instance shares them and disposing one disposes
         /// them for all.
         /// </summary>
-        static readonly PeriodicTimer _timer = new(TimeSpan.FromSeconds(HeartbeatInterval));
-        static readonly CancellationTokenSource _cts = new();
+        static PeriodicTimer _timer = new(TimeSpan.FromSeconds(HeartbeatInterval));
+        static CancellationTokenSource _cts = new();
 
         ~BackgroundHeartbeat()
         {
@@ -66,6 +66,12 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 
         public void StartHeartBeat()
         {
+            if (isDisposed)
+            {
+                _timer = new(TimeSpan.FromSeconds(HeartbeatInterval));
+                _cts = new();
+                isDisposed = false;
+            }
             IsTicking = true;
             _timerTask = DoHeartBeatAckAsync();
             Trace.WriteLineIf(NxGenCS.PrintHeartTick, $"{"HeartBeat"}:{"Ticking"}", "FlexDual");
@@ -158,7 +164,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 
         /// <summary>
         /// async void: exceptions from awaiting the timer task are not observed by the caller, and
-        /// disposing afterwards stops the shared timer, so restarting later is not possible.
+        /// disposing afterwards stops the shared timer until StartHeartBeat creates a new one.
         /// </summary>
         public async void StopAsync()
         {
