@@ -762,8 +762,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         public ButtonCS((IFlexCS Owner, int? StripeRow, int Index, string Name, string Group, string GroupScope, HWType HWMode, (string DoublePunchEnabled, bool IgnBtnColour, bool IsLongPressEnabled, bool ShouldPulse) JSON) btnInfo)
         {
             IFlexCs = btnInfo.Owner;
-            // The row number is cast straight to the enum, so a null row throws here.
-            StripeRow = StripeRow = (StripeRowType)Enum.ToObject(typeof(StripeRowType), btnInfo.StripeRow);
+            // The row number is cast straight to the enum, and a null row becomes None.
+            StripeRow = StripeRow = btnInfo.StripeRow.HasValue ? (StripeRowType)Enum.ToObject(typeof(StripeRowType), btnInfo.StripeRow.Value) : StripeRowType.None;
             Index = btnInfo.Index;
             Name = btnInfo.Name;
             Group = btnInfo.Group;
