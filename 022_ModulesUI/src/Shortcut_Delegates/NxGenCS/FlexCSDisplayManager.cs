@@ -172,10 +172,11 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 
                     foreach (var i in Enumerable.Range(0, TotalColumnBlocks))
                     {
-                        // Always writes 8 columns to the first strip, so ElementAt throws if the
-                        // switcher has fewer than 8 comps. The second strip is only filled for
-                        // entries that exist beyond the first 8.
-                        Lcd1stDisplay.SetWordBlockByColumn(i, ListOfComps.ElementAt(i), true, true);
+                        // Writes up to 8 columns to the first strip, one for each comp that
+                        // exists. The second strip is only filled for entries that exist beyond
+                        // the first 8.
+                        if (i < ListOfComps.Count)
+                            Lcd1stDisplay.SetWordBlockByColumn(i, ListOfComps.ElementAt(i), true, true);
 
                         if ((i + TotalColumnBlocks) < ListOfComps.Count)
                         {
@@ -217,9 +218,10 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 
                     foreach (var i in Enumerable.Range(0, TotalColumnBlocks))
                     {
-                        // The same rule applies here as for comps: fewer than 8 memories makes
-                        // ElementAt throw, and only memories 9-16 go to the second strip.
-                        Lcd1stDisplay.SetWordBlockByColumn(i, ListOfMems.ElementAt(i), true, true);
+                        // The same rule applies here as for comps: only existing memories are
+                        // written, and only memories 9-16 go to the second strip.
+                        if (i < ListOfMems.Count)
+                            Lcd1stDisplay.SetWordBlockByColumn(i, ListOfMems.ElementAt(i), true, true);
 
                         if ((i + TotalColumnBlocks) < ListOfMems.Count)
                         {
