@@ -22,6 +22,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
         {
             BtnBrightness = bbe;
             Shortcuts.GetShortcuts().AttachToShortcut("flex_lower_led_brightness", HandleFlexBrightness);
+            Shortcuts.GetShortcuts().AttachToShortcut("flex_middle_led_brightness", HandleFlexBrightness);
             Shortcuts.GetShortcuts().AttachToShortcut("flex_raise_led_brightness", HandleFlexBrightness);
             Shortcuts.GetShortcuts().AttachToShortcut("flex_use_new_brightness", HandleFlexBrightness);
         }
@@ -39,7 +40,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 if (value is double)
                 {
                     double num = (double)value;
-                    if (num < 1.0 && num <= 2.0)
+                    if (num >= 0.0 && num < 1.0)
                     {
                         ColourLowerDefault = num;
                         return;
