@@ -2505,8 +2505,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 // The bank comparisons decide whether this stripe row is lit. Each row is checked
                 // on its own, so the top and bottom rows can both be lit.
                 if (flexdual.StripeRowBot.TheUtilDelegateMode == StripeRow.UtilDelMode.mappable_util_delegates &&
-                    flexdual.StripeRowBot.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.MacroBank1 ||
-                    (flexdual.StripeRowBot.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.MacroBank2 ||
+                    (flexdual.StripeRowBot.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.MacroBank1 ||
+                    flexdual.StripeRowBot.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.MacroBank2 ||
                     flexdual.StripeRowBot.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.MacroBank3 ||
                     flexdual.StripeRowBot.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.MacroBank4 ||
                     flexdual.StripeRowBot.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.MacroBank5 ||
@@ -2516,8 +2516,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     ActualLightUpBtnsWithMappableUtilDelegateMacroNames(flexdual, flexdual.StripeRowBot);
 
                 if (flexdual.StripeRowTop.TheUtilDelegateMode == StripeRow.UtilDelMode.mappable_util_delegates &&
-                    flexdual.StripeRowTop.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.MacroBank1 ||
-                    (flexdual.StripeRowTop.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.MacroBank2 ||
+                    (flexdual.StripeRowTop.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.MacroBank1 ||
+                    flexdual.StripeRowTop.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.MacroBank2 ||
                     flexdual.StripeRowTop.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.MacroBank3 ||
                     flexdual.StripeRowTop.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.MacroBank4 ||
                     flexdual.StripeRowTop.TheMappableUtil.MapUtilDelSelected == MappableUtil.MapUtilDelOptions.MacroBank5 ||
