@@ -1194,7 +1194,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 			//  So, here we have pulsed on (for keyers?) and off for all strpes... we need to also check that
 			//  ONLY the mainstripe is blinking in 'Select Source mode' on the side utility rows as the side utility
 			//  rows are common across all stripes...
-			if (listOfFlexCSData.Count != 0)
+			if (listOfFlexCSData.Any(d => d.RowType == IButtonMappings.FlexCSRowType.prgrow) && listOfFlexCSData.Any(d => d.RowType == IButtonMappings.FlexCSRowType.prvrow))
 			{
 				// ShouldPulseBanks assumes both a program and a preview entry are present; First
 				// throws if either is missing.
