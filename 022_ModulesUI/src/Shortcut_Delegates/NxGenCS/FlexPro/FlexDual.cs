@@ -1812,7 +1812,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
 					var dskRowPrevColumns = ColumnList.GetColumnList().GetColumnByType(ColumnType.DSK).Take(2);
 
-					lengthOfList = flexOutputs + (mixOutputs - 4) + dskRowPrevColumns.Count();
+					lengthOfList = flexOutputs + mixInputs.Count() + dskRowPrevColumns.Count();
 
 					foreach (var col in ColumnList.GetColumnList().GetColumnByType(ColumnType.Input).Take(24 - lengthOfList))
 					{
@@ -1851,7 +1851,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
 						dskRowPrevColumns = ColumnList.GetColumnList().GetColumnByType(ColumnType.DSK).Skip(2).Take(2);
 
-						lengthOfList = flexOutputs + (mixOutputs - 4) + dskRowPrevColumns.Count();
+						lengthOfList = flexOutputs + mixInputs2.Count() + dskRowPrevColumns.Count();
 
 						// Bank2 continues after the inputs used so far. In the example above it
 						// shows inputs 15 to 28, next to MIX 5 to 8 and DSK columns 3 and 4.
