@@ -411,7 +411,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     SendToDisplay = SetFullDisplay(listOfInternalKeys, 1);
 
                 }
-                else if (curUtdel == StripeRow.UtilDelMode.mappable_util_delegates)
+                else if (curUtdel == StripeRow.UtilDelMode.mappable_util_delegates && stripRow is not null)
                 {
                     if (stripRow.TheMappableUtil.MapUtilDelSelected is MappableUtil.MapUtilDelOptions.MacroBank1 or 
                                                                         MappableUtil.MapUtilDelOptions.MacroBank2 or 
@@ -720,9 +720,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                                     }
                             }
 
-                            // This call uses the default start line 3, while the other utility
-                            // lists use line 1.
-                            SendToDisplay = SetFullDisplay(ListOfDDRMedia);
+                            // This call uses line 1, like the other utility lists.
+                            SendToDisplay = SetFullDisplay(ListOfDDRMedia, 1);
                         });
 
 
@@ -811,9 +810,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                                 _dictOnOff = new Dictionary<Bank, List<string>>();
 
                                 // Each bank holds three fixed labels followed by up to 21 keyer,
-                                // DVE, layer and list names, 24 entries in all. Bank 1 is only
-                                // filled when there are at least 21 names.
-                                if (ListOfKeysAndDVEs.Take(21).Count() == 21)
+                                // DVE, layer and list names, 24 entries in all. Bank 1 is
+                                // filled when there is at least one name.
+                                if (ListOfKeysAndDVEs.Take(21).Count() != 0)
                                 {
                                     _dictOnOff.Add(Bank.Bank1, new List<string>() { "CRMA KEY", "PROC AMP", "CROP"});
                                     _dictOnOff.AddOrUpdateList(Bank.Bank1, ListOfKeysAndDVEs.Take(21).ToList());

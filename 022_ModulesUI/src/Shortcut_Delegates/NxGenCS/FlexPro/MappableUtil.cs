@@ -1905,13 +1905,13 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     selectedCols.AddRange(ColumnList.GetColumnList().Where(col => col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.Input || col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.Background || col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.MEEffect || col.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.BufferMediaPlayer));
                     #region On off colors depending on bank mode ...
                     // The table is built once, from the columns in place at the first ONOFF use.
-                    // Each bank takes 3 Black placeholders for the feature selectors, then 21
-                    // columns, so its length is 24. Bank1 is added only with a full 21; later
-                    // banks take any remainder.
+                    // Each bank takes 3 Black placeholders for the feature selectors, then up to
+                    // 21 columns, so its length is at most 24. A bank is added when it has at
+                    // least one column.
                     if (_dictOnOff == null)
                     {
                         _dictOnOff = new Dictionary<Bank, List<Column>>();
-                        if (selectedCols.Take(21).Count() == 21)
+                        if (selectedCols.Take(21).Count() != 0)
                         {
                             _dictOnOff.Add(Bank.Bank1, new List<Column> { ColumnList.GetColumnList().GetColumnByName("Black"), ColumnList.GetColumnList().GetColumnByName("Black"), ColumnList.GetColumnList().GetColumnByName("Black") });
                             _dictOnOff.AddOrUpdateList(Bank.Bank1, selectedCols.Take(21).ToList());
