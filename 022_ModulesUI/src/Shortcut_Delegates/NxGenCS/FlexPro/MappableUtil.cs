@@ -1474,14 +1474,14 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     }
                     else if (_stripeRow.TheMappableUtil.MapUtilDelSelected == MapUtilDelOptions.ME5_ME8_PREVIZ_Comp && _flexdual.HasPreviz)
                     {
-                        if (this.Ma_Me1_Me4 == Stripe.StripePreviz)
+                        if (this.Me5_Me8_Previz == Stripe.StripePreviz)
                         {
                             var utilRowBtn1 = _flexdual.SurfaceCntrlLoader.GetBtnCS("utilrow_btn1", _stripeRow.StripeRowNum);
                             if (utilRowBtn1 != null)
                                 utilRowBtn1.IsToggled = true;
                         }
 
-                        if (this.Ma_Me1_Me4_Follow_Preview)
+                        if (this.Me5_Me8_Previz_Follow_Preview)
                         {
                             var utilRowBtn2 = _flexdual.SurfaceCntrlLoader.GetBtnCS("utilrow_btn2", _stripeRow.StripeRowNum);
                             if (utilRowBtn2 != null)
