@@ -78,12 +78,13 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     if (clickedBtnCS != null && clickedBtnCS.IsBtnPressed && BtnAction != null)
                     {
                         BtnAction.Invoke(iFlexCS, clickedBtnCS);
-                        // The reset works from the pad's CurrentNode, not this node, and mode is
-                        // read from that node before CurrentNode is replaced.
+                        // The reset works from the pad's CurrentNode, or this node when none is set,
+                        // and mode is read from that node before CurrentNode is replaced.
                         if (AutoResetToParentAfterActionPerformed)
                         {
-                            _multiPad.CurrentMode = _multiPad.CurrentNode.ParentFixedMode;
-                            _multiPad.CurrentNode = _multiPad.CurrentNode.ParentFixedNode;
+                            MenuButtonNode resetNode = _multiPad.CurrentNode ?? this;
+                            _multiPad.CurrentMode = resetNode.ParentFixedMode;
+                            _multiPad.CurrentNode = resetNode.ParentFixedNode;
                         }
                     }
                 }
