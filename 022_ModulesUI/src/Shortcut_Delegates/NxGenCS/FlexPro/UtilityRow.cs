@@ -182,13 +182,13 @@ public class UtilityRow
 			{
 				// Columns of this type are split into groups of five, and the group must exist.
 				// For example, with 12 such columns there are 3 chunks and the last holds only 2.
-				// A press on button 3 or 4 in that last group would then fail in ElementAt.
+				// A press on button 3 or 4 in that last group then finds no column.
 				if (bufferGroup >= ColumnList.GetColumnList().GetColumnByType((ColumnType)16).Chunk(5).Count())
 				{
 					return;
 				}
 				column = ColumnList.GetColumnList().GetColumnByType((ColumnType)16).Chunk(5).ElementAt(bufferGroup)
-					.ElementAt(btnIndex);
+					.ElementAtOrDefault(btnIndex);
 				if (column != null)
 				{
 					if (bufferGroup == 0)
@@ -269,7 +269,7 @@ public class UtilityRow
 					return;
 				}
 				column = ColumnList.GetColumnList().GetColumnByType((ColumnType)16).Chunk(5).ElementAt(bufferGroup)
-					.ElementAt(btnIndex);
+					.ElementAtOrDefault(btnIndex);
 				if (column != null)
 				{
 					if (bufferGroup == 0)
@@ -544,45 +544,44 @@ public class UtilityRow
 					pressed.Add(1);
 					_stripeRow.LcdDispMan.UpdateUtilityRowButtons();
 				}
-				else if (btnIndex == 1 || (btnIndex > outputCount && _mappableUtil.OutAllSetTo == MappableUtil.OutAll.Out2))
+				else if ((btnIndex == 1 && btnIndex < outputCount) || (btnIndex > outputCount && _mappableUtil.OutAllSetTo == MappableUtil.OutAll.Out2))
 				{
 					_mappableUtil.OutAllSetTo = MappableUtil.OutAll.Out2;
 					pressed.Add(2);
 					_stripeRow.LcdDispMan.UpdateUtilityRowButtons();
 				}
-				else if (btnIndex == 2 || (btnIndex > outputCount && _mappableUtil.OutAllSetTo == MappableUtil.OutAll.Out3))
+				else if ((btnIndex == 2 && btnIndex < outputCount) || (btnIndex > outputCount && _mappableUtil.OutAllSetTo == MappableUtil.OutAll.Out3))
 				{
 					_mappableUtil.OutAllSetTo = MappableUtil.OutAll.Out3;
 					pressed.Add(3);
 					_stripeRow.LcdDispMan.UpdateUtilityRowButtons();
 				}
-				else if (btnIndex == 3 || (btnIndex > outputCount && _mappableUtil.OutAllSetTo == MappableUtil.OutAll.Out4))
+				else if ((btnIndex == 3 && btnIndex < outputCount) || (btnIndex > outputCount && _mappableUtil.OutAllSetTo == MappableUtil.OutAll.Out4))
 				{
 					_mappableUtil.OutAllSetTo = MappableUtil.OutAll.Out4;
 					pressed.Add(4);
 					_stripeRow.LcdDispMan.UpdateUtilityRowButtons();
 				}
-				else if (btnIndex == 4 || (btnIndex > outputCount && _mappableUtil.OutAllSetTo == MappableUtil.OutAll.Out5))
+				else if ((btnIndex == 4 && btnIndex < outputCount) || (btnIndex > outputCount && _mappableUtil.OutAllSetTo == MappableUtil.OutAll.Out5))
 				{
 					_mappableUtil.OutAllSetTo = MappableUtil.OutAll.Out5;
 					pressed.Add(5);
 					_stripeRow.LcdDispMan.UpdateUtilityRowButtons();
 				}
-				else if (btnIndex == 5 || (btnIndex > outputCount && _mappableUtil.OutAllSetTo == MappableUtil.OutAll.Out6))
+				else if ((btnIndex == 5 && btnIndex < outputCount) || (btnIndex > outputCount && _mappableUtil.OutAllSetTo == MappableUtil.OutAll.Out6))
 				{
 					_mappableUtil.OutAllSetTo = MappableUtil.OutAll.Out6;
 					pressed.Add(6);
 					_stripeRow.LcdDispMan.UpdateUtilityRowButtons();
 				}
-				else if (btnIndex == 6 || (btnIndex > outputCount && _mappableUtil.OutAllSetTo == MappableUtil.OutAll.Out7))
+				else if ((btnIndex == 6 && btnIndex < outputCount) || (btnIndex > outputCount && _mappableUtil.OutAllSetTo == MappableUtil.OutAll.Out7))
 				{
 					_mappableUtil.OutAllSetTo = MappableUtil.OutAll.Out7;
-					// Out7 lights button outputCount instead of 7. The two only agree when there
-					// are 7 outputs.
-					pressed.Add(outputCount);
+					// Out7 lights button 7.
+					pressed.Add(7);
 					_stripeRow.LcdDispMan.UpdateUtilityRowButtons();
 				}
-				else if (btnIndex == 7 || (btnIndex > outputCount && _mappableUtil.OutAllSetTo == MappableUtil.OutAll.Out8))
+				else if ((btnIndex == 7 && btnIndex < outputCount) || (btnIndex > outputCount && _mappableUtil.OutAllSetTo == MappableUtil.OutAll.Out8))
 				{
 					_mappableUtil.OutAllSetTo = MappableUtil.OutAll.Out8;
 					pressed.Add(8);
@@ -660,9 +659,8 @@ public class UtilityRow
 				else if ((btnIndex == 6 && btnIndex < outputCount) || (btnIndex > outputCount && _mappableUtil.MixAllSetTo == MappableUtil.MixAll.Mix7))
 				{
 					_mappableUtil.MixAllSetTo = MappableUtil.MixAll.Mix7;
-					// Mix7 lights button outputCount, which matches 7 only when there are 7
-					// outputs.
-					pressed.Add(outputCount);
+					// Mix7 lights button 7.
+					pressed.Add(7);
 					_stripeRow.LcdDispMan.UpdateUtilityRowButtons();
 				}
 				else if ((btnIndex == 7 && btnIndex < outputCount) || (btnIndex > outputCount && _mappableUtil.MixAllSetTo == MappableUtil.MixAll.Mix8))
