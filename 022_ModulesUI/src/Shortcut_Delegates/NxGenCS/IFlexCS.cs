@@ -70,7 +70,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         /// </summary>
         static bool ThrottleXmlSent { get; set; }
 
-	    static Dictionary<string, string> FlexCSesConfigPath { get; }
+	    static Dictionary<string, string> FlexCSesConfigPath { get; } = new Dictionary<string, string>();
 
         string Config { get; }
         bool IsAltPressed { get;  }
