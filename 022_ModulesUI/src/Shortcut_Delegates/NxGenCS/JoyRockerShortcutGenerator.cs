@@ -196,7 +196,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         {
                 // Reloads the current source without the equality check of SetSource, so a mode
                 // change applies even when the source is unchanged.
-                SetSourceForReals(_iflexcs.IsSelectCamSetToMain ? "Main" : _selectedColummn.Id);
+                SetSourceForReals(_iflexcs.IsSelectCamSetToMain ? "Main" : _selectedColummn?.Id ?? "Main");
         }
 
         private void SetUpperLowerLimits()
@@ -403,8 +403,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 foreach (var ddrDelegate in _iflexcs.TheDDrDelegate.DeconstructFlagsV())
                 {
                     var ddrDelegateValue = ddrDelegate.ToString().ToUpper();
-                    // First() throws if the delegate has no joystick data.
-                    var list = _iflexcs.TheJoystickMode.GetJoystickDataForId(ddrDelegateValue).First();
+                    // A delegate with no joystick data yields null and is skipped.
+                    var list = _iflexcs.TheJoystickMode.GetJoystickDataForId(ddrDelegateValue).FirstOrDefault();
                     if (list != null && list != null)
                     {
                         _selectedColummn = _columnList.GetColumnById(ddrDelegateValue);

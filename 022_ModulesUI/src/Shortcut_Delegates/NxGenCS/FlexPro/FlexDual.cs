@@ -1568,8 +1568,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 			{
 				var (curDel, prevMode, curMode, jrd) = TheJoystickMode.GetJoystickDelegateAndMode(TheJoyRockerShortcutGenerator.SelectedSource);
 
-				// First() needs at least one entry for the selected source, or it throws.
-				var triggers = TheJoystickMode.GetJoystickDataForId(TheJoyRockerShortcutGenerator.SelectedSource).First();
+				// A source with no joystick data yields null, and the mode buttons are cleared.
+				var triggers = TheJoystickMode.GetJoystickDataForId(TheJoyRockerShortcutGenerator.SelectedSource).FirstOrDefault();
 
 				var foundDel = curDel;
 
