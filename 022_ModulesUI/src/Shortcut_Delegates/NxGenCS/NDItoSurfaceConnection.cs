@@ -78,7 +78,11 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 // Disposing the queue ends the consuming loop in SendThreadProc with an exception,
                 // which its catch absorbs.
                 _xmlFlexQueue.Dispose();
-                sendInstanceLock.Dispose();
+                // The receive loop ends within about a second of isDisposing being set and releases
+                // its read lock first, so the lock is disposed only after that thread has finished.
+                // A thread still busy after two seconds keeps the lock undisposed.
+                if (_receiveThread.Join(2000))
+                    sendInstanceLock.Dispose();
                 // Only NxGenCS and FlexDual surfaces are disposed here; other IFlexCS types are
                 // left as they are.
                 foreach (var p in FlexCSList)
@@ -173,7 +177,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 foreach (var item in _xmlFlexQueue.GetConsumingEnumerable())
                 {
                     var dataPacket = new NDIlib.metadata_frame_t();
-                    dataPacket.length = item.xl.ToString().Length;
+                    dataPacket.length = System.Text.Encoding.UTF8.GetByteCount(item.xl.ToString());
                     dataPacket.p_data = UTF.StringToUtf8(item.xl.ToString());
                     NDIlib.send_send_metadata(_sendInstancePtr, ref dataPacket);
                     // Each outgoing buffer is freed right after send_send_metadata returns.
