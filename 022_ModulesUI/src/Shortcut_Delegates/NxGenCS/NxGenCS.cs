@@ -1294,8 +1294,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS {
 
         public void SetMediaPlayerDelegates(int iMediaPlayerDelegate)
         {
-            // The index is turned into 2^index before parsing, e.g. 1 gives 2.
-            var newBankMode = Math.Pow(2, iMediaPlayerDelegate);
+            // The index is offset by one past none before parsing, e.g. 1 gives 2 (stop).
+            var newBankMode = iMediaPlayerDelegate + 1;
             _mediaPlayerDelegates = (MediaPlayerDelegates)Enum.Parse(typeof(MediaPlayerDelegates), newBankMode.ToString());
             Trace.WriteLine(_mediaPlayerDelegates, "Media Player Delegates");
         }
