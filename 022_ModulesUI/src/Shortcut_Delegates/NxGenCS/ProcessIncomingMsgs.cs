@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Windows;
 using System.Xml.Linq;
 using Components.UI.Controls;
@@ -279,8 +280,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                                 if (mesg.Element(duration) != null)
                                 {
                                     // Duration is optional and stays zero when absent or not
-                                    // parseable.
-                                    Double.TryParse(mesg.Element(duration).Value, out dur);
+                                    // parseable; it is read with the invariant culture's number
+                                    // format.
+                                    Double.TryParse(mesg.Element(duration).Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dur);
                                 }
                                 iflexcs.ButtonCSChanged(ind, prssd, dur);
                             }
@@ -363,8 +365,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                             if (mesg.Attribute(type).Value == analog)
                             {
                                 int ind = (int)mesg.Element(index);
-                                // Analog data is parsed with the current culture's number format.
-                                var dat = Convert.ToDouble(mesg.Element(data).Value);
+                                // Analog data is parsed with the invariant culture's number format.
+                                var dat = Convert.ToDouble(mesg.Element(data).Value, CultureInfo.InvariantCulture);
                                 iflexcs.AnalogChanged(ind, dat);
                             }
 
