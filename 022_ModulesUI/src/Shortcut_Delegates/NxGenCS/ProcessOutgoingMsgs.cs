@@ -629,7 +629,10 @@ public class ProcessOutgoingMsgs : IDisposable
                         }
 
                         if (string.IsNullOrEmpty(rgbValue))
+                        {
                             Debugger.Break();
+                            return false;
+                        }
 
                         if (iflexcs.RGBState != null)
                         {
@@ -688,7 +691,10 @@ public class ProcessOutgoingMsgs : IDisposable
         await throttler.WaitAsync();
         try
         {
-            iflexcs.ExpandingEthSurfaceXML.Add(xeMsg);
+            lock (_lock_ExpandingEthSurfaceXML)
+            {
+                iflexcs.ExpandingEthSurfaceXML.Add(xeMsg);
+            }
         }
         finally
         {
