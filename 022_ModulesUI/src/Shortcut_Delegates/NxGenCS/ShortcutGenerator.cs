@@ -355,7 +355,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                                     // flags reach the debounced main-keyer selection.
                                     _incJrd &= ~JoystickMode.JoystickRockerDelegates.Bkgd;
 
-                                    if (_incJrd == JoystickMode.JoystickRockerDelegates.None)
+                                    if (_incJrd == JoystickMode.JoystickRockerDelegates.None && System.Diagnostics.Debugger.IsAttached)
                                     {
                                         System.Diagnostics.Debugger.Break();
                                     }
@@ -608,8 +608,10 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                     }
                     else if (ControlsHelper.FastEquals(shortcut, "select_input"))
                     {
-                        // Throws if the button index is past the mapped sources of the bank in
-                        // use.
+                        // A button index past the mapped sources of the bank in use selects
+                        // nothing.
+                        if (config_Entry.InternalIndex >= _defaultSwitcherButtonMappings[defaultBank].Count)
+                            return;
                         string inputBtnName = _defaultSwitcherButtonMappings[defaultBank].ElementAt(config_Entry.InternalIndex);
                         Column col = ColumnList.GetColumnList().GetColumnById(inputBtnName);
                         if (col is object)

@@ -449,8 +449,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 }
                 else if (shortcut == "select_input")
                 {
-                    // ElementAt throws when the button index passes the bank's mapping count,
-                    // because this lookup has no bounds check.
+                    // A button index past the bank's mapping count selects nothing.
+                    if (config_Entry.InternalIndex >= _defaultSwitcherButtonMappings[bankMode].Count)
+                        return;
                     string selectId = _defaultSwitcherButtonMappings[bankMode].ElementAt(config_Entry.InternalIndex);
 
                     Column col = ColumnList.GetColumnList().GetColumnById(selectId);
