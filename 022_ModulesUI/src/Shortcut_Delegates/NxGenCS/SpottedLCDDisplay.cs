@@ -179,11 +179,10 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                     splitBlocks.Add(" ");
                 }
                 if (splitBlocks.Count() != _lcdBlockStrings.Count) {
-                    // With more words than lines, the text falls back to two width-sized chunks.
-                    // That count only matches a two-line display, so on other displays nothing is
-                    // written.
-                    splitBlocks = word.FixedLengthWithPadding(2 * totalBlockSpaceAvailable).SplitIntoChunks(totalBlockSpaceAvailable,false).ToList();
-                    if (splitBlocks.Count != 2) {
+                    // With more words than lines, the text falls back to one width-sized chunk
+                    // per line.
+                    splitBlocks = word.FixedLengthWithPadding(TotalLcdLines * totalBlockSpaceAvailable).SplitIntoChunks(totalBlockSpaceAvailable,false).ToList();
+                    if (splitBlocks.Count != _lcdBlockStrings.Count) {
                         AbstractFlex.DebuggerBreak();
                     }
                 }
