@@ -272,23 +272,26 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 
                 // The delegate state is read after the DSK key display is refreshed.
                 // UpdateTransitionDelegates then sees the current stripe's keys.
-                _nxGenCS.ShowCurrentStripeDskKeyDelegate();
-
-                var state = TheShortCut.GetState(transdelegates.ToString());
-                if (state is string delegates)
+                lock (ProcessOutgoingMsgs.objLock)
                 {
-                    this.UpdateTransitionDelegates(delegates);
-                    this.UpdateTBarValue(delegates);
-                    TheFlex.TbarLeds.TransDelegate = delegates;
-                }
+                    _nxGenCS.ShowCurrentStripeDskKeyDelegate();
 
-                state = TheShortCut.GetState(ftb.ToString());
-                if (state is bool ftbing)
-                {
-                    UpdateFTB(ftb.ToString(), ftbing);
+                    var state = TheShortCut.GetState(transdelegates.ToString());
+                    if (state is string delegates)
+                    {
+                        this.UpdateTransitionDelegates(delegates);
+                        this.UpdateTBarValue(delegates);
+                        TheFlex.TbarLeds.TransDelegate = delegates;
+                    }
+
+                    state = TheShortCut.GetState(ftb.ToString());
+                    if (state is bool ftbing)
+                    {
+                        UpdateFTB(ftb.ToString(), ftbing);
+                    }
+                    // A single flush sends everything queued by the updates above.
+                    ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheFlex);
                 }
-                // A single flush sends everything queued by the updates above.
-                ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheFlex);
                 IsInitStateUIChanges = true;
             }
         }
@@ -737,13 +740,16 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         {
             if (TheFlex.SurfaceMode == SurfaceModes.Default)
             {
-                UpdateCSByStripe();
-                _nxGenCS.ShowCurrentStripeDskKeyDelegate();
-                UpdateTransitionDelegates();
+                lock (ProcessOutgoingMsgs.objLock)
+                {
+                    UpdateCSByStripe();
+                    _nxGenCS.ShowCurrentStripeDskKeyDelegate();
+                    UpdateTransitionDelegates();
 
-                SetDDRMediaButtons();
+                    SetDDRMediaButtons();
 
-                ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheFlex);
+                    ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheFlex);
+                }
 
                 if (_selectedInput)
                 {

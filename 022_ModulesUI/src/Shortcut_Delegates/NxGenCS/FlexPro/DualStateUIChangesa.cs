@@ -499,34 +499,37 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 				var dsk_flag_state = new StringBuilder(GetMeString);
 				dsk_flag_state.Append("_nxgencs_dskkey_delegate_flags");
 
-				// Repaint source rows, utility rows and transition blink state for the new stripe
-				// before applying the delegate state read below.
-				_stripeRow.TheStateUIChanges.UpdateCSByStripe();
-				TheFlex.BtnColourScheme.UpdateUtilityDelegate(_stripeRow.StripeRowNum);
-				TheFlex.BtnColourScheme.UpdateMappableUtilityDelegate(_stripeRow.StripeRowNum);
-
-				TheFlex.BtnColourScheme.SetTransitionDelegateBlinkState();
-
-				// The stripe's delegate state is a pipe-separated list, for example
-				// "main_background|main_dsk1". It sets which transition buttons are lit and what
-				// the T-bar LEDs show.
-				var progValue = TheShortCut.GetState(stateName.ToString()) as string;
-
-				if (progValue != null)
+				lock (ProcessOutgoingMsgs.objLock)
 				{
-					UpdateTransitionDelegates(progValue);
-					UpdateTBarValue(progValue);
+					// Repaint source rows, utility rows and transition blink state for the new stripe
+					// before applying the delegate state read below.
+					_stripeRow.TheStateUIChanges.UpdateCSByStripe();
+					TheFlex.BtnColourScheme.UpdateUtilityDelegate(_stripeRow.StripeRowNum);
+					TheFlex.BtnColourScheme.UpdateMappableUtilityDelegate(_stripeRow.StripeRowNum);
 
-					if (_stripeRow.TbarLeds != null)
+					TheFlex.BtnColourScheme.SetTransitionDelegateBlinkState();
+
+					// The stripe's delegate state is a pipe-separated list, for example
+					// "main_background|main_dsk1". It sets which transition buttons are lit and what
+					// the T-bar LEDs show.
+					var progValue = TheShortCut.GetState(stateName.ToString()) as string;
+
+					if (progValue != null)
 					{
-						_stripeRow.TbarLeds.TransDelegate = progValue;
+						UpdateTransitionDelegates(progValue);
+						UpdateTBarValue(progValue);
+
+						if (_stripeRow.TbarLeds != null)
+						{
+							_stripeRow.TbarLeds.TransDelegate = progValue;
+						}
 					}
+
+					CheckStripeFTB(_stripeRow.StripeMode);
+
+					// Flush all queued surface messages from the rebind in one batch.
+					ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheFlex);
 				}
-
-				CheckStripeFTB(_stripeRow.StripeMode);
-
-				// Flush all queued surface messages from the rebind in one batch.
-				ProcessOutgoingMsgs.FinishProcessOutgoingMessage(TheFlex);
 
 				IsInitStateUIChanges = true;
 			}
