@@ -41,6 +41,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
         private double? _savedInitTBar = null;
 
         private static SemaphoreSlim throttler = new SemaphoreSlim(1, 1);
+        private static SemaphoreSlim tbarListGate = new SemaphoreSlim(1, 1);
 
         private bool isDisposed = false;
         private bool _inited = false;
@@ -297,7 +298,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             }
 
             // In this branch the pulling flag always ends false, and the checks run for the first
-            // active stripe of this row; First throws if that row has no active switcher model.
+            // active stripe of this row; they are skipped if that row has no active switcher model.
             if (Switcher.bLoadedAllSwitcherPresetSpecial == true)
             {
                 //1 Pulling state should be set when macro is manually called
@@ -307,7 +308,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 }
                 _isFlexTBarPulling = false;
 
-                if (_dictSwitModelANDTbarState.TryGetValue(_iflexcs.GetActiveSwitcherModel(((int)_stripeRow)).First().Item1, out var switModelInfo))
+                var activeSwitModels = _iflexcs.GetActiveSwitcherModel(((int)_stripeRow));
+                if (activeSwitModels != null && activeSwitModels.Any() && _dictSwitModelANDTbarState.TryGetValue(activeSwitModels.First().Item1, out var switModelInfo))
                 {
                     PerformChecks(switModelInfo);
                 }
@@ -320,6 +322,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             {//1.1 Set FaçadeFlexTBar To For All Active
                 if (Switcher.bLoadedAllSwitcherPreset == true)
                 {
+                    await tbarListGate.WaitAsync();
+                    try
+                    {
                     // The list is static and shared by every handler, and each active switcher
                     // model sends only what was queued for it, so it is emptied before each
                     // model's delegates are added.
@@ -403,6 +408,11 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                         //This is the macro call that is tripping macros for each TBar
                         //Causes other UI interaction while Macro TBar when sent to shortcut individually
                         tbarShortCutValList.ForEach(kvy => Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(kvy.scktName, kvy.tbarValue));
+                    }
+                    }
+                    finally
+                    {
+                        tbarListGate.Release();
                     }
                 }
             }
