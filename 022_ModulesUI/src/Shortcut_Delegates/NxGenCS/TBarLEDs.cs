@@ -524,7 +524,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             if (dataChanged.TryGetWrappedValue(eSimInpDataChanged.DSK1TbarValue, out ValueWrapper<double> dTBarValue))
             {
                 // Each keyer value applies only when the current delegate names that same keyer.
-                if (FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk1))
+                if (!string.IsNullOrEmpty(TransDelegate) && FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk1))
                 {
                     DskTbarValueChanged(dTBarValue);
                 }
@@ -532,7 +532,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 
             if (dataChanged.TryGetWrappedValue(eSimInpDataChanged.DSK2TbarValue, out dTBarValue))
             {
-                if (FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk2))
+                if (!string.IsNullOrEmpty(TransDelegate) && FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk2))
                 {
                     DskTbarValueChanged(dTBarValue);
                 }
@@ -540,7 +540,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 
             if (dataChanged.TryGetWrappedValue(eSimInpDataChanged.DSK3TbarValue, out dTBarValue))
             {
-                if (FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk3))
+                if (!string.IsNullOrEmpty(TransDelegate) && FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk3))
                 {
                     DskTbarValueChanged(dTBarValue);
                 }
@@ -548,7 +548,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 
             if (dataChanged.TryGetWrappedValue(eSimInpDataChanged.DSK4TbarValue, out dTBarValue))
             {
-                if (FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk4))
+                if (!string.IsNullOrEmpty(TransDelegate) && FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk4))
                 {
                     DskTbarValueChanged(dTBarValue);
                 }
@@ -591,19 +591,19 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 }
 
             }
-            else if (FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk1) && dataChanged.TryGetWrappedValue(eSimInpDataChanged.DSK1TransitionPosition, out ValueWrapper<double> dTBarSpdValue) && prevData.TryGetWrappedValue(eSimInpDataChanged.DSK1TransitionPosition, out ValueWrapper<double> dTBarSpdPrvValue))
+            else if (!string.IsNullOrEmpty(TransDelegate) && FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk1) && dataChanged.TryGetWrappedValue(eSimInpDataChanged.DSK1TransitionPosition, out ValueWrapper<double> dTBarSpdValue) && prevData.TryGetWrappedValue(eSimInpDataChanged.DSK1TransitionPosition, out ValueWrapper<double> dTBarSpdPrvValue))
             {
                 DskAuto(dTBarSpdValue, dTBarSpdPrvValue);
             }
-            else if (FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk2) && dataChanged.TryGetWrappedValue(eSimInpDataChanged.DSK2TransitionPosition, out dTBarSpdValue) && prevData.TryGetWrappedValue(eSimInpDataChanged.DSK2TransitionPosition, out dTBarSpdPrvValue))
+            else if (!string.IsNullOrEmpty(TransDelegate) && FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk2) && dataChanged.TryGetWrappedValue(eSimInpDataChanged.DSK2TransitionPosition, out dTBarSpdValue) && prevData.TryGetWrappedValue(eSimInpDataChanged.DSK2TransitionPosition, out dTBarSpdPrvValue))
             {
                 DskAuto(dTBarSpdValue, dTBarSpdPrvValue);
             }
-            else if (FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk3) && dataChanged.TryGetWrappedValue(eSimInpDataChanged.DSK3TransitionPosition, out dTBarSpdValue) && prevData.TryGetWrappedValue(eSimInpDataChanged.DSK3TransitionPosition, out dTBarSpdPrvValue))
+            else if (!string.IsNullOrEmpty(TransDelegate) && FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk3) && dataChanged.TryGetWrappedValue(eSimInpDataChanged.DSK3TransitionPosition, out dTBarSpdValue) && prevData.TryGetWrappedValue(eSimInpDataChanged.DSK3TransitionPosition, out dTBarSpdPrvValue))
             {
                 DskAuto(dTBarSpdValue, dTBarSpdPrvValue);
             }
-            else if (FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk4) && dataChanged.TryGetWrappedValue(eSimInpDataChanged.DSK4TransitionPosition, out dTBarSpdValue) && prevData.TryGetWrappedValue(eSimInpDataChanged.DSK4TransitionPosition, out dTBarSpdPrvValue))
+            else if (!string.IsNullOrEmpty(TransDelegate) && FastEquals(TransDelegate.Split("|")[0].Split("_")[1], dsk4) && dataChanged.TryGetWrappedValue(eSimInpDataChanged.DSK4TransitionPosition, out dTBarSpdValue) && prevData.TryGetWrappedValue(eSimInpDataChanged.DSK4TransitionPosition, out dTBarSpdPrvValue))
             {
                 DskAuto(dTBarSpdValue, dTBarSpdPrvValue);
             }
@@ -746,7 +746,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             // Nothing is drawn until the first fader reading has arrived. Before that,
             // FlexTBarValue may still be its double.MaxValue sentinel, and bucketing it would give
             // an index far past the end of the tables.
-            if (this._initFlexTbar.HasValue)
+            if (this._initFlexTbar.HasValue && this.UIActiveTBarValue != double.MaxValue)
             {
                 int range_slot;
                 if (this.IsFlexTBarInUiTBarInRange(out range_slot))
