@@ -129,10 +129,9 @@ namespace Modules.UI.Shortcut_Delegates.StripMacroUtil
             // the call does nothing.
             if (currentMaMeMac != null && currentMaMeMac.CurrentActiveDskKeyRow == dskkeyrow)
             {
-                // The loop iterates over a copy because the set is modified inside it.
-                foreach (string macroName in currentMaMeMac.ListOfMacrosByDskKeyRow[currentMaMeMac.CurrentActiveDskKeyRow].ToList()) // We want a copy for foreach proper work
+                // The button is added or removed according to whether it holds a macro itself.
                 {
-                    string buttonMacroName = Components.UI.Macros.Macros.InputHandler.GetMacroNameForSurfaceButton(macroName);
+                    string buttonMacroName = Components.UI.Macros.Macros.InputHandler.GetMacroNameForSurfaceButton(newMacro);
                     if (buttonMacroName != null && !string.IsNullOrEmpty(buttonMacroName))
                         currentMaMeMac.ListOfMacrosByDskKeyRow[currentMaMeMac.CurrentActiveDskKeyRow].Add(newMacro);
                     else
