@@ -1368,8 +1368,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS {
         public override List<(Stripe stripe, SwitcherViewModel switcherModel)> GetActiveSwitcherModel(int? striperow = null)
         {
             var holder = new List<(Stripe, SwitcherViewModel)>();
-            // View model slots: 0 is main, 1 to 8 are ME1 to ME8, and Previz sits right after the
-            // last ME, at index MECount.
+            // View model slots: 0 is main and 1 to 8 are ME1 to ME8; Previz has its own view model.
             if (StripeMode.HasFlag(Stripe.DSK1))
                 holder.Add((Stripe.DSK1, Switcher.ListOfTheSwitcherViewModels.ElementAt(0)));
             if (StripeMode.HasFlag(Stripe.DSK1ME1))
@@ -1395,7 +1394,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS {
             }
             if (HasPreviz)
                 if (StripeMode.HasFlag(Stripe.Previz))
-                    holder.Add((Stripe.Previz, Switcher.ListOfTheSwitcherViewModels.ElementAt(ColumnList.GetColumnList().GetColumnByType(ColumnType.MES).Count)));
+                    holder.Add((Stripe.Previz, Switcher.PREVIZSwitcherVIewModel));
             return holder;
         }
 

@@ -154,13 +154,11 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             }
 
             /// <summary>
-            /// The finalizer clears the displays before calling Dispose(false), so it touches the
-            /// display managers during finalization.
+            /// The finalizer only calls Dispose(false); the displays are cleared by Dispose(true),
+            /// so the display managers are not touched during finalization.
             /// </summary>
             ~StripeRow()
             {
-                // Clear out all Multi-Purpose Display.
-                this.ClearOutLcds();
                 Dispose(false);
             }
 
@@ -182,12 +180,13 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     return;
                 }
 
-                // Both handlers exist only after Init has run; _tbarLeds is created in Init, so
-                // disposing before Init throws NullReferenceException.
+                // _tbarLeds is created in Init, so it is skipped when disposing before Init.
                 if (disposing)
                 {
+                    // Clear out all Multi-Purpose Display.
+                    this.ClearOutLcds();
                     this._tbarHandler.Dispose();
-                    this._tbarLeds.Dispose();
+                    this._tbarLeds?.Dispose();
                 }
 
                 isDisposed = true;
@@ -1081,10 +1080,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     }
                     else if (_flexdual.HasPreviz && StripeModeFlag.HasFlag(Stripe.previz))
                     {
-                        var mesCount = ColumnList.GetColumnList().GetColumnByType(ColumnType.Mes).Count;
-                        // Previz sits right after the stages: with 4 stages its view model is at
-                        // index 4.
-                        forGroup.Add((Stripe.previz, Switcher.ListOfTheSwitcherViewModels.ElementAt(mesCount)));
+                        // Previz is not in the list of stage view models; it has its own.
+                        forGroup.Add((Stripe.previz, Switcher.PREVIZSwitcherVIewModel));
                     }
                     else // me 5 - 8 
                     {
@@ -1157,8 +1154,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     }
                     else if (_flexdual.HasPreviz && xtripe == Stripe.previz)
                     {
-                        var mesCount = ColumnList.GetColumnList().GetColumnByType(ColumnType.Mes).Count;
-                        return new ValueTuple<Stripe, SwitcherViewModel>(Stripe.previz, Switcher.ListOfTheSwitcherViewModels.ElementAt(mesCount));
+                        return new ValueTuple<Stripe, SwitcherViewModel>(Stripe.previz, Switcher.PREVIZSwitcherVIewModel);
                     }
 
                     // An unknown stage, or previz on a surface without it, breaks into the
