@@ -1082,7 +1082,7 @@ namespace Modules.UI
                 {
                     // The A/C-B/D flags: 1 is the first row of the pair (A or B), 2 the second (C
                     // or D), 3 both. The stored state must be a boxed int or null.
-                    int? acbdFlags = (int?)ms_shortcuts.GetState("virtualinputs_select_rowtoggle_acbd_delegate_flags");
+                    int? acbdFlags = (int?)ms_shortcuts.GetState(Prefix + "_select_rowtoggle_acbd_delegate_flags");
                     if (acbdFlags.HasValue)
                     {
                         foreach (DelegateOption selectedOption in SelectedOptions)
@@ -1100,7 +1100,7 @@ namespace Modules.UI
                 }
                 else if (e.ShortcutName.EndsWith("_bd_switch_color_group") && e.Value != null)
                 {
-                    int? acbdFlags = (int?)ms_shortcuts.GetState("virtualinputs_select_rowtoggle_acbd_delegate_flags");
+                    int? acbdFlags = (int?)ms_shortcuts.GetState(Prefix + "_select_rowtoggle_acbd_delegate_flags");
                     if (acbdFlags.HasValue)
                     {
                         foreach (DelegateOption selectedOption in SelectedOptions)
@@ -1940,11 +1940,11 @@ namespace Modules.UI
         }
 
         /// <summary>
-        /// Only bool values on the main panel apply. A null value throws at GetType.
+        /// Only bool values on the main panel apply. Any other value, including null, is ignored.
         /// </summary>
         private void HandleFollowPreviewChanged(object sender, ShortcutEventArgs e)
         {
-            if (((object)e.Value).GetType() != typeof(bool))
+            if (!(e.Value is bool))
             {
                 return;
             }

@@ -347,7 +347,7 @@ namespace Modules.UI
 
 		private void HandleFollowPreviewChanged(object sender, ShortcutEventArgs e)
 		{
-			if (e.Value.GetType() != typeof(bool))
+			if (!(e.Value is bool))
 				return;
 
 			// Only the "virtualinputs" delegate reacts to follow-preview changes.
