@@ -60,8 +60,8 @@ namespace Modules.UI
         {
             HasBeenLoaded = false;
             IsoMonitors = new List<IsoMonitorLayout>();
-            // Both arrays are sized from the column count at construction and are not resized when
-            // columns change, so indexes past that count are ignored by the setters.
+            // Both arrays are sized from the column count at construction and grow when columns are
+            // added; indexes past their current size are ignored by the setters.
             m_deckOverlords = new IHasDeck[Columns.Count()];
             m_timecodeOverlords = new TimeCodeDisplay[Columns.Count()];
             ColumnList.GetColumnList().CollectionChanged += OnColumnsChanged;
@@ -272,8 +272,13 @@ namespace Modules.UI
 
         protected void OnColumnsChanged(object Sender, NotifyCollectionChangedEventArgs e)
         {
-            // Column changes are raised only as a property change; the overlord arrays keep their
-            // size.
+            // Column changes are raised as a property change, and the overlord arrays grow to cover
+            // added columns.
+            int count = Columns.Count();
+            if (m_deckOverlords.Length < count)
+                Array.Resize(ref m_deckOverlords, count);
+            if (m_timecodeOverlords.Length < count)
+                Array.Resize(ref m_timecodeOverlords, count);
             NotifyPropertyChanged("Columns");
         }
 
