@@ -203,8 +203,8 @@ namespace Modules.UI
                     // not change.
                     if (trgOnOffOK && currState.Value.First == pOn_Off.First && tallyOnCHOK && tallyOffCHOK)
                     {
-                        if (tallyOn_Tally) offSpeedOnOffAir = onVal.HasFlag(SourceActive.Preview) && offVal.HasFlag(SourceActive.None);
-                        else if (tallyOff_Tally) offSpeedOnOffAir = onVal.HasFlag(SourceActive.None) && offVal.HasFlag(SourceActive.Preview);
+                        if (tallyOn_Tally) offSpeedOnOffAir = onVal.HasFlag(SourceActive.Preview) && offVal == SourceActive.None;
+                        else if (tallyOff_Tally) offSpeedOnOffAir = onVal == SourceActive.None && offVal.HasFlag(SourceActive.Preview);
                     }
 
                     var fire_OffSpdOn = tallyOn_Tally && ((trgOnOffOK && !(currState.Value.First == pOn_Off.First)) || offSpeedOnOffAir);
@@ -458,7 +458,7 @@ namespace Modules.UI
                                 }
 
 
-                                if (col.Input.HotSpots != null)
+                                if (col.Input != null && col.Input.HotSpots != null)
                                 {
                                     bool fTic = Type.Contains("_visible");
 
