@@ -247,8 +247,13 @@ namespace Modules.UI
             var processed = new List<int>();
 
             // re-indexing sources if they are 10G bitmask(the tally index will reflect the actual source index on the switcher)
-            foreach (var kv in bitsFiltered)
+            foreach (var kv in activesources)
             {
+                if (!bitsFiltered.Contains(kv))
+                {
+                    processed.Add(-1);
+                    continue;
+                }
                 var tallyIndex = kv.Key;
                 if(IpSourceNotifier != null)
                 {
@@ -288,7 +293,7 @@ namespace Modules.UI
                 // A position needs grouping only when it was re-indexed or shares its index with
                 // another position. A source that stays at its own index with no duplicate is
                 // handled directly later.
-                if (hw.Value != hw.Index || matchingIndex.Count > 1)
+                if ((hw.Value != hw.Index || matchingIndex.Count > 1) && hw.Value != -1)
                 {
                     var hash = new HashSet<int>();
 
