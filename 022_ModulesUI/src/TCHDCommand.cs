@@ -714,9 +714,9 @@ namespace Modules.UI
 
                     if (!string.IsNullOrEmpty(productSurfaceConfigFilename))
                     {
-                        // DelegateManager is dereferenced without a check, so this step relies on
-                        // the shortcuts step having created it.
-                        if (m_par.DelegateManager.ProductSurfaceDelegate is {} vsDelegate)
+                        // This step is skipped when the shortcuts step has not created the
+                        // DelegateManager.
+                        if (m_par.DelegateManager?.ProductSurfaceDelegate is {} vsDelegate)
                         {
                             var dirs = DirectoryProperties.GetDirectories(productSurfaceConfigType);
                             foreach (var tmp in dirs)
