@@ -264,8 +264,11 @@ namespace Modules.UI
                     {
                         foreach (var prev in m_PreviewRECTS)
                         {
-                            // Unlike the input handler, this dereferences VideoSource without a
-                            // null check, so every preview here must have a source.
+                            // As in the input handler, previews without a source are skipped.
+                            if (prev.VideoSource == null)
+                            {
+                                continue;
+                            }
                             if (prev.VideoSource.AudioType == audio_source_enum.SoundBus ||
                                 prev.VideoSource.AudioType == audio_source_enum.SDI_FIRSTPARTY ||
                                 prev.VideoSource.AudioType == audio_source_enum.SDIMIXEDOUT ||
