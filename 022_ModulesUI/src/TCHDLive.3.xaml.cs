@@ -369,6 +369,7 @@ namespace Modules.UI
                     pi.WorkingDirectory = Environment.CurrentDirectory;
 
                     Process p = new Process();
+                    p.EnableRaisingEvents = true;
                     p.Exited += new EventHandler(OnMacroApplicationExited);
                     p.StartInfo = pi;
                     p.Start();
@@ -542,10 +543,13 @@ namespace Modules.UI
                 Column ddrColumn = ColumnList.GetColumnList().GetColumn(iso.SwitcherIoIndex);
                 // DDR and store sources are numbered from 1 by their position among columns of the
                 // same type, ordered by ColumnIndex. The second such column gives "ddr2".
-                var ddrColumns = ColumnList.GetColumnList(ddrColumn.Type).OrderBy(x => x.ColumnIndex).ToList();
-                if (ddrColumn != null && ddrColumns.Contains(ddrColumn))
+                if (ddrColumn != null)
                 {
-                    sargs.SetValue("sources", "ddr" + (ddrColumns.IndexOf(ddrColumn) + 1));
+                    var ddrColumns = ColumnList.GetColumnList(ddrColumn.Type).OrderBy(x => x.ColumnIndex).ToList();
+                    if (ddrColumns.Contains(ddrColumn))
+                    {
+                        sargs.SetValue("sources", "ddr" + (ddrColumns.IndexOf(ddrColumn) + 1));
+                    }
                 }
             }
             else if (iso.IsoMonitorData.IsoType == IsoType.FrameBuffer)
