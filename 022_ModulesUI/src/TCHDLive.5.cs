@@ -146,10 +146,10 @@ namespace Modules.UI
                 e.Handled = true;
             }
 
-            // This assignment replaces every Handled value set above: a key counts as handled only
-            // when a macro key combo consumes it, so Escape and Tab handling also depends on
-            // ProcessKeyCombo.
-            e.Handled = Components.UI.Macros.Macros.InputHandler.ProcessKeyCombo(e) > 0;
+            // A key consumed by a macro key combo is also marked handled; Handled values set above
+            // are kept.
+            if (Components.UI.Macros.Macros.InputHandler.ProcessKeyCombo(e) > 0)
+                e.Handled = true;
         }
 
         private void OnKeyboardHookKeyUp(object sender, KeyboardHookEventArgs e)
@@ -243,9 +243,9 @@ namespace Modules.UI
                 e.Handled = true;
             }
 
-            // As in the hook handler, this overwrites the earlier Handled values, leaving only the
-            // macro result.
-            e.Handled = Components.UI.Macros.Macros.InputHandler.ProcessKeyCombo(e) > 0;
+            // As in the hook handler, a macro result adds to the earlier Handled values.
+            if (Components.UI.Macros.Macros.InputHandler.ProcessKeyCombo(e) > 0)
+                e.Handled = true;
         }
 
         private void OnIxteZoKeyUp(object sender, KeyEventArgs e)
