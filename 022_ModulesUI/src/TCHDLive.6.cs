@@ -374,7 +374,7 @@ namespace Modules.UI
       for (int i = 1; i < 13; i++)
       {
         string key = string.Format("WebKey {0:00}", i);
-        if (!currentKeys.Contains(key))
+        if (!currentKeys.Contains(key) && !defaultVars.ContainsKey(key))
         {
           defaultVars.Add(key, string.Empty);
         }
