@@ -98,7 +98,7 @@ namespace Modules.UI
 
 
             //update enable state
-            if (switcher_index < NetoutHwInputs.Count())
+            if (switcher_index >= 0 && switcher_index < NetoutHwInputs.Count())
                 NetoutHwInputs[switcher_index].IsEnabled = isFollowVideoInput;
 
             // Hardware network outputs are enabled above before this guard, so an index with no
