@@ -24,6 +24,8 @@ namespace Modules.UI
     public partial class TCHDLive : Window, Components.UI.VideoControls.I_PreviewHandler, ITitleEditOwner,
         IMacroVarsDatalink, IShortcutProvider, ITCHDLiveService, IExtApp, ControlsHelper.IHasSwitcherHwnd, IDisposable
     {
+        private int _tcsPopupGen;
+
         private void OnConfigureLEDDisplays(object sender, RoutedEventArgs e)
         {
             if (m_LEDControl != null)
@@ -171,14 +173,15 @@ namespace Modules.UI
 
         protected void ShowTCSPopup(object arg)
         {
+            int gen = _tcsPopupGen;
             if (TheSelectorBarPopup != null && TheSelectorBarPopup.IsOpen)
             {
                 // The close is delayed and dispatched back to the UI thread, because the
-                // continuation runs on a pool thread. If it runs after IsOpen = true below, it
-                // closes the newly opened popup too.
+                // continuation runs on a pool thread. A close queued before a later open is
+                // skipped.
                 Task.Delay(333).ContinueWith(t => 
                     InvokeIfNecessary(() => 
-                    TheSelectorBarPopup.IsOpen = false));
+                    { if (gen == _tcsPopupGen) TheSelectorBarPopup.IsOpen = false; }));
             }
 
             if (TheSelectorBarPopup == null)
@@ -189,7 +192,7 @@ namespace Modules.UI
             {
                 Task.Delay(333).ContinueWith(t => 
                     InvokeIfNecessary(() => 
-                    TheSelectorBarPopup.IsOpen = false));
+                    { if (gen == _tcsPopupGen) TheSelectorBarPopup.IsOpen = false; }));
             }
 
             // The stripe shortcut passes the string "true" to open; any other value, including a
@@ -217,13 +220,14 @@ namespace Modules.UI
                     TheSelectorBar.SelectorBarListView.DataContext = _tcsMAMEBarViewModel;
 
                 TheSelectorBarPopup.Placement = PlacementMode.MousePoint;
+                _tcsPopupGen++;
                 TheSelectorBarPopup.IsOpen = true;
             }
             else
             {
                 Task.Delay(333).ContinueWith(t => 
                     InvokeIfNecessary(() => 
-                    TheSelectorBarPopup.IsOpen = false));
+                    { if (gen == _tcsPopupGen) TheSelectorBarPopup.IsOpen = false; }));
             }
         }
 
