@@ -65,9 +65,10 @@ namespace Modules.UI
                     }
                 }
             }
-            // These lines run even when OutputConfigPanel is null, so that case throws here.
+            // The workspace is told of the monitor even when OutputConfigPanel is null.
             caseDisplayWorkspace.OnIsoMonitorInitialized(sender, e);
-            OutputConfigPanel.CaseDisplayIso = sender as IsoMonitorLayout;
+            if (OutputConfigPanel != null)
+                OutputConfigPanel.CaseDisplayIso = sender as IsoMonitorLayout;
         }
 
         /// <summary>
