@@ -34,7 +34,7 @@ namespace Modules.UI
         {
             m_ShortCuts = Shortcuts.GetShortcuts();
             _itemHandler = new ObservableCollection<string>();
-            if(TcsAudioDelegate.TCSptions.Count!=0)
+            if(TcsAudioDelegate.TCSptions != null && TcsAudioDelegate.TCSptions.Count!=0)
             {
                 foreach(string s in TcsAudioDelegate.TCSptions)
                 {
