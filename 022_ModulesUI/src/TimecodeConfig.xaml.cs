@@ -133,10 +133,10 @@ namespace Modules.UI
 				// Get the auto record/stream settings
 				cfg = false ;
 				// The auto record/stream values are only read from the session when the
-				// auto_record_and_stream feature is not "true"; otherwise the flags stay false
+				// auto_record_and_stream feature is "true"; otherwise the flags stay false
 				// from the reset above. SaveTimecode uses the same condition, so reads and writes
 				// always match.
-				if (!Versions.CLR.Access.Setting("/features/auto_record_and_stream").Equals("true"))
+				if (Versions.CLR.Access.Setting("/features/auto_record_and_stream").Equals("true"))
 				{
 					bool.TryParse(sh.GetAttribute("rec_start_enabled", SESSION), out m_recStart);
 					AutoRecordStart.IsChecked = m_recStart;
@@ -158,7 +158,7 @@ namespace Modules.UI
 			sh.SetAttribute( "start_time_enabled", StartTimecodeEnabled.IsChecked.Value.ToString(), SESSION ) ;
 			sh.SetAttribute( "end_time_enabled", EndTimecodeEnabled.IsChecked.Value.ToString(), SESSION ) ;
 			sh.SetAttribute( "subtract_enabled", Subtract12Checkbox.IsChecked.Value.ToString(), SESSION ) ;
-            if (!Versions.CLR.Access.Setting("/features/auto_record_and_stream").Equals("true"))
+            if (Versions.CLR.Access.Setting("/features/auto_record_and_stream").Equals("true"))
             {
                 sh.SetAttribute("rec_start_enabled", AutoRecordStart.IsChecked.Value.ToString(), SESSION);
                 sh.SetAttribute("rec_end_enabled", AutoRecordEnd.IsChecked.Value.ToString(), SESSION);
