@@ -50,6 +50,7 @@ namespace Modules.UI {
 
         private object locktimecodeUpdatesList = new object();
         private object lockplaylistUpdatesList = new object();
+        private object lockClientsList = new object();
 
         private bool m_Exiting;
         private List<DdrTcClient> m_DdrTcClients = new List<DdrTcClient>();
@@ -132,9 +133,6 @@ namespace Modules.UI {
                 foreach (XElement lastPlaylist in lastPlaylistUpdates.Values) {
                     playlistUpdates.Enqueue(lastPlaylist);
                 }
-                // Clearing is safe because the queued playlists are stored again when they come
-                // back through UpdatePlaylistXml, which is what keeps the page dictionary filled.
-                lastPlaylistUpdates.Clear(); // this will get updated when the message gets processed back around!
             }
         }
 
@@ -147,6 +145,7 @@ namespace Modules.UI {
                 bool bClientFound = false;
                 XAttribute nameAttribute = xml.Attribute("name");
 
+                lock (lockClientsList)
                 if (nameAttribute != null) {
                     foreach (DdrTcClient client in m_DdrTcClients) {
                         if (client.Name == nameAttribute.Value) {
@@ -165,6 +164,7 @@ namespace Modules.UI {
 
             if (xml.Name == "remove_tc_client") {
                 XAttribute nameAttribute = xml.Attribute("name");
+                lock (lockClientsList)
                 if (nameAttribute != null) {
                     // Matches are copied to an array first because removing from a list while
                     // enumerating it throws.
@@ -180,6 +180,10 @@ namespace Modules.UI {
                 bool bClientFound = false;
                 XAttribute nameAttribute = xml.Attribute("name");
 
+                // Taken in the same order as the worker, which sends playlists while holding the
+                // playlist lock.
+                lock (lockplaylistUpdatesList)
+                lock (lockClientsList)
                 if (nameAttribute != null) {
                     foreach (DdrTcClient client in m_DdrPlaylistClients) {
                         if (client.Name == nameAttribute.Value) {
@@ -199,6 +203,7 @@ namespace Modules.UI {
 
             if (xml.Name == "remove_playlist_client") {
                 XAttribute nameAttribute = xml.Attribute("name");
+                lock (lockClientsList)
                 if (nameAttribute != null) {
                     DdrTcClient[] removeItems = m_DdrPlaylistClients.Where(client => nameAttribute.Value == client.Name).ToList().ToArray();
                     foreach (DdrTcClient client in removeItems) {
@@ -431,6 +436,7 @@ namespace Modules.UI {
 
         private void SendToClients(String cmd, MessageType messageType) {
             Xml xml = new Xml(cmd);
+            lock (lockClientsList)
             using (xml) {
                 String dataString = xml.GetDataString();
                 List<DdrTcClient> removeList = new List<DdrTcClient>();
