@@ -577,10 +577,9 @@ namespace Modules.UI
                         SwitcherViewModel.TheSwitcherPaneData.OutSimInpData.SetRossModeForTakingOFF();
 
                         List<string> DidNotMakeTheCut = new List<string>();
-                        // This skips the first entry on the assumption that the background comes
-                        // first in the selection. An appended background comes last, so it would
-                        // not be skipped.
-                        foreach (var delOpt in selectedOptions.Skip(1)) // Skip the background.
+                        // The background is skipped wherever it sits in the selection, including
+                        // when it was appended last.
+                        foreach (var delOpt in selectedOptions.Where(opt => !opt.Prefix.Contains("background"))) // Skip the background.
                         {
                             if (SwitcherViewModel.TheSwitcherPaneData.OutSimInpData.ShouldDskInRossModeAndInTransitionWithBackgroundBeRemoved(delOpt.Prefix))
                             {
