@@ -57,10 +57,10 @@ namespace Modules.UI
         {
             DependencyObject parent = obj.Parent;
 
-            do
+            while (parent.GetType().BaseType != typeof(Window))
             {
                 parent = LogicalTreeHelper.GetParent(parent);
-            } while (parent.GetType().BaseType != typeof(Window));
+            }
 
             return parent as Window;
         }
