@@ -144,6 +144,7 @@ namespace Modules.UI.Utilities.DriveDiagnostic.Models
                         // Standard output is read to the end before the exit code is checked, as
                         // the code expects output to be complete only once the process has exited.
                         var Output = RunningProcess.StandardOutput.ReadToEnd();
+                        RunningProcess.WaitForExit();
                         // Any nonzero exit, including a cancel, reports completion on the UI
                         // thread and abandons the remaining pass.
                         if (RunningProcess.ExitCode != 0)
@@ -244,7 +245,7 @@ namespace Modules.UI.Utilities.DriveDiagnostic.Models
 
                 int fhdStreamResult = DriveResults.FHDStreams;
                 DiagnosticProperties.FHD60Results.RecordingTimeInfoText = $"{FHD60Hours} hours and {FHD60Minutes} minutes available to record";
-                DiagnosticProperties.FHD60Results.RecordingTimeRatio = statePercent * (float)(UHD60Length.TotalSeconds / FHD30Length.TotalSeconds * 0.5);
+                DiagnosticProperties.FHD60Results.RecordingTimeRatio = statePercent * (float)(FHD60Length.TotalSeconds / FHD30Length.TotalSeconds * 0.5);
 
                 // Measured streams as a percentage of configured recorders: 6 of 8 gives 75.
                 DiagnosticProperties.FHD60Results.StreamNumberRatio = (fhdStreamResult > 0) ? (float)fhdStreamResult / (float)streamRatio * 100 : 0.0f; //%
