@@ -225,7 +225,7 @@ namespace Modules.UI
 
                 // A T-bar move from "flex" drives main and every ME at once. Any other sender
                 // moves only the side that is not currently selected.
-                if (e.SenderName.Equals("flex", StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(e.SenderName, "flex", StringComparison.OrdinalIgnoreCase))
                 {
                     TransitionDelegateOnMain.ProcessTbarChangedWithoutMe(value, true);
                     foreach (TransitionDelegate td in _TransitionDelegatesOnMes)

@@ -1029,8 +1029,8 @@ namespace Modules.UI
                             // Values from the "external" or "flex" senders are passed with the
                             // flag set.
                             transDel.ProcessSurfaceTBarValue((double)e.Value,
-                                                             e.SenderName.Equals("external", StringComparison.OrdinalIgnoreCase) ||
-                                                             e.SenderName.Equals("flex", StringComparison.OrdinalIgnoreCase));
+                                                             string.Equals(e.SenderName, "external", StringComparison.OrdinalIgnoreCase) ||
+                                                             string.Equals(e.SenderName, "flex", StringComparison.OrdinalIgnoreCase));
                             // The first selected M/E's T-bar state becomes the reference that
                             // unselected M/Es are synced to below.
                             if (tbarStates == null)

@@ -697,8 +697,8 @@ namespace Modules.UI
 						// flex sender.
 						transDel.ProcessSurfaceTBarValue(
 							(double)e.Value,
-							e.SenderName.Equals("external", StringComparison.OrdinalIgnoreCase) ||
-							e.SenderName.Equals("flex", StringComparison.OrdinalIgnoreCase)
+							string.Equals(e.SenderName, "external", StringComparison.OrdinalIgnoreCase) ||
+							string.Equals(e.SenderName, "flex", StringComparison.OrdinalIgnoreCase)
 							);
 						// The first selected delegate's T-bar state is copied onto the delegates
 						// that are not selected. If nothing matched, tbs stays null for that sync.
@@ -814,7 +814,7 @@ namespace Modules.UI
 				List<string> filteredOption = SelectedOptions.Select(delOpt => delOpt.Prefix).ToList();
 				filteredOption.Sort();
 				// use first option
-				string firstOption = filteredOption.First();
+				string firstOption = filteredOption.FirstOrDefault();
 				string shortcutName = string.Empty;
 				ShortcutEventArgs mea = e.Clone();
 				mea.ShortcutName = shortcutName;
@@ -823,7 +823,7 @@ namespace Modules.UI
 				// The bin index is routed using the first selected option's current delegate
 				// state. That value is '|'-separated, and only its first part is used.
 				object shortcutActual = ms_shortcuts.GetState($"{firstOption}{_VirtualInputsShortcutSelectSuffix}");
-				if (shortcutActual != null && e.Value is int)
+				if (firstOption != null && shortcutActual != null && e.Value is int)
 				{
 					string actualShortcut = ((string)shortcutActual).Split('|').FirstOrDefault();
 					int newIndex = (int)e.Value;
@@ -859,6 +859,7 @@ namespace Modules.UI
 								shortcutName = $"{actualShortcut}_select_index";
 							}
 						}
+						mea.ShortcutName = shortcutName;
 						ms_shortcuts.TriggerShortcut(shortcutName, mea, ShortcutProcessing.AfterRevisit, e.IsLogged);
 					}
 				}
@@ -1014,14 +1015,14 @@ namespace Modules.UI
 
 						}
 					}
-					else if (acbdBusDelegateFlag is long && delegateRowBusACToggleFlag is int)
+					else if (acbdBusDelegateFlag is long && delegateRowBusACToggleFlag is long)
 					{
 						int countPerMaMe;
 						if (m_DictSourceCountPerMaMe.TryGetValue(delegateOption.Prefix, out countPerMaMe))
 						{
-							if (m_DictSourceCountRowToggleABCD[countPerMaMe].First.Contains((int)delegateRowBusACToggleFlag))
+							if (m_DictSourceCountRowToggleABCD[countPerMaMe].First.Contains((long)delegateRowBusACToggleFlag))
 							{
-								flags_ac &= (int)delegateRowBusACToggleFlag;
+								flags_ac &= (long)delegateRowBusACToggleFlag;
 							}
 							else
 							{
