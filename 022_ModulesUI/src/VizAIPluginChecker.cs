@@ -201,6 +201,10 @@ namespace Modules.UI
 
 			VizAIPlugin pluginToPost = null;
 
+			IsCorePluginValid = true;
+			IsGazePluginValid = true;
+			IsGreenRoomPluginValid = true;
+
 			foreach ( var plugin in VizAIPlugins )
 			{
 				// Missing means the plugin folder is gone; it is checked again on every pass, so a
