@@ -1043,7 +1043,8 @@ namespace Modules.UI
 			{
 				try
 				{
-					foreach (string key in ((ResourceDictionary)XamlReader.Load(new FileStream(uri.LocalPath, FileMode.Open))).Keys)
+					using (FileStream userTemplateStream = new FileStream(uri.LocalPath, FileMode.Open))
+					foreach (string key in ((ResourceDictionary)XamlReader.Load(userTemplateStream)).Keys)
 					{
 						// A user template is listed when it has no workspace type, or when this
 						// manager's name starts with the lowercased type. Keys already present are
@@ -1348,13 +1349,13 @@ namespace Modules.UI
 			}
 
 			// A saved index beyond the current slot count falls back to slot a.
-			if(res >= InterfaceSlots.Count)
+			if(res >= m_slots.Count)
 			{
 				res = 0;
 			}
 			m_slots[res].IsChecked = true;
 
-			if(resAppDesktop && ShowAppDesktop && m_winVersionCheckForAppDesk)
+			if(resAppDesktop && ShowAppDesktop && m_winVersionCheckForAppDesk && m_AppDesktopMenuItem != null)
 			{
 				m_AppDesktopMenuItem.IsChecked = true;
 			}
@@ -1385,7 +1386,7 @@ namespace Modules.UI
 					}
 				}
 
-				if (shortcutWorkspaceLetter.Equals("appdesktop") && ShowAppDesktop && m_winVersionCheckForAppDesk)
+				if (shortcutWorkspaceLetter.Equals("appdesktop") && ShowAppDesktop && m_winVersionCheckForAppDesk && m_AppDesktopMenuItem != null)
 				{
 					m_IsSpoofingShortcuts = false;
 					m_AppDesktopMenuItem.IsChecked = true;
@@ -1423,7 +1424,7 @@ namespace Modules.UI
 						}
 					}
 
-					if (shortcutWorkspaceLetter.Equals("appdesktop") && ShowAppDesktop && m_winVersionCheckForAppDesk)
+					if (shortcutWorkspaceLetter.Equals("appdesktop") && ShowAppDesktop && m_winVersionCheckForAppDesk && m_AppDesktopMenuItem != null)
 					{
 						m_IsSpoofingShortcuts = false;
 						m_AppDesktopMenuItem.IsChecked = true;
