@@ -86,6 +86,21 @@ namespace Components.UI.Publishing.Controls
         }
 
         /// <summary>
+        /// Shows the settings of a saved location in the boxes.
+        /// </summary>
+        private void ShowSmtpData(SMTPData smtp)
+        {
+            Host_tb.Text = smtp.Host;
+            Port_tb.Text = smtp.Port.ToString();
+            Sender_tb.Text = smtp.Sender;
+            Recipient_tb.Text = smtp.Recipient;
+            UseAuthentication_cb.IsChecked = smtp.UseAuthentication;
+            EnableSSL_cb.IsChecked = smtp.EnableSSL;
+            Username_tb.Text = smtp.Username;
+            Password_tb.Text = smtp.Password;
+        }
+
+        /// <summary>
         /// OnLoaded
         /// </summary>
         /// <param name="sender"></param>
@@ -105,15 +120,7 @@ namespace Components.UI.Publishing.Controls
                 // port and addresses stay in the boxes.
                 if(!string.IsNullOrEmpty(Account.RemoteMediaLocation))
                 {
-                    var smtp = SMTPData.FromExportLocation(Account.RemoteMediaLocation);
-                    Host_tb.Text = smtp.Host;
-                    Port_tb.Text = smtp.Port.ToString();
-                    Sender_tb.Text = smtp.Sender;
-                    Recipient_tb.Text = smtp.Recipient;
-                    UseAuthentication_cb.IsChecked = smtp.UseAuthentication;
-                    EnableSSL_cb.IsChecked = smtp.EnableSSL;
-                    Username_tb.Text = smtp.Username;
-                    Password_tb.Text = smtp.Password;
+                    ShowSmtpData(SMTPData.FromExportLocation(Account.RemoteMediaLocation));
 
                     // Settings loaded from storage count as untested until the button is pressed
                     // again.
@@ -393,15 +400,7 @@ namespace Components.UI.Publishing.Controls
                 var newAccount = e.NewValue as Account;
                 if (!string.IsNullOrEmpty(newAccount.RemoteMediaLocation))
                 {
-                    var smtp = SMTPData.FromExportLocation(newAccount.RemoteMediaLocation);
-                    Host_tb.Text = smtp.Host;
-                    Port_tb.Text = smtp.Port.ToString();
-                    Sender_tb.Text = smtp.Sender;
-                    Recipient_tb.Text = smtp.Recipient;
-                    UseAuthentication_cb.IsChecked = smtp.UseAuthentication;
-                    EnableSSL_cb.IsChecked = smtp.EnableSSL;
-                    Username_tb.Text = smtp.Username;
-                    Password_tb.Text = smtp.Password;
+                    ShowSmtpData(SMTPData.FromExportLocation(newAccount.RemoteMediaLocation));
                 }
                 else
                 {
