@@ -609,8 +609,8 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		SessionHandler sessionHandler = SessionHandler.GetSessionHandler();
 		sessionHandler.SetAttribute("TallyAutomationEnabled", MenuController.GetOption(MenuOption.TallyAutomation).ToString().ToLower(), saveToDisk: false);
 		sessionHandler.SetAttribute("AudioLevelsAutomationEnabled", MenuController.GetOption(MenuOption.AudioLevelsAutomation).ToString().ToLower(), saveToDisk: false);
-		// The duration is saved with the current culture. It is read back with FixedConvert.
-		sessionHandler.SetAttribute("DefaultStillDuration", DefaultStillDuration.ToString(), saveToDisk: false);
+		// The duration is saved with the invariant culture. It is read back with FixedConvert.
+		sessionHandler.SetAttribute("DefaultStillDuration", DefaultStillDuration.ToString(CultureInfo.InvariantCulture), saveToDisk: false);
 		// The config panel is unhooked before the timecode is saved, so saving does not raise
 		// close events.
 		theTcConfigPanel.TcConfigUpdate -= TcC_MiscEvents;
@@ -629,11 +629,11 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 			List<int> list = new List<int>();
 			DriveInfo[] drives = DriveInfo.GetDrives();
 			string text = DirectoryProperties.GetDrive(DirectoryProperties.ShortcutType.Projects).ToLower();
-			list.Add(FrameWork.Win32Utilities.Utilities.GetDriveNumber(text[0]));
 			if (string.IsNullOrEmpty(text))
 			{
 				return;
 			}
+			list.Add(FrameWork.Win32Utilities.Utilities.GetDriveNumber(text[0]));
 			menuItem.Items.Clear();
 			// The system drive and the drive the application runs from are never offered for
 			// ejection. If the environment variable is missing, C is assumed.
@@ -1863,7 +1863,7 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 					{
 						// The user's answer in the browser prompt decides whether the token is
 						// deleted through the browser or locally.
-						if (DialogModel.OpenDialog(new BrowserPrompt(), Application.Current.MainWindow).DialogResult.Value)
+						if (DialogModel.OpenDialog(new BrowserPrompt(), Application.Current.MainWindow).DialogResult == true)
 						{
 							plugin.DeleteToken(appDir, preset.ID.ToString(), fromBrowser: true);
 						}

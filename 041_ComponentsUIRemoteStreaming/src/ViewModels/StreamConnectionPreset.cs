@@ -822,7 +822,7 @@ namespace Components.UI.RemoteStreaming.ViewModels
             {
                 if (Plugin.BrowserPompt)
                 {
-                    preserveCookies = DialogModel.OpenDialog(new BrowserPrompt(), Application.Current.MainWindow).DialogResult.Value;
+                    preserveCookies = DialogModel.OpenDialog(new BrowserPrompt(), Application.Current.MainWindow).DialogResult == true;
                 }
 
                 Plugin.DeleteAuthentication(this, preserveCookies);
