@@ -115,8 +115,8 @@ namespace Components.UI.Holoset
                 Cast<MenuItem>().OrderBy(x => ((x as MenuItem).Tag as RecentFile).LastUse).ToArray();
             // When the list is full, the least recently used entry is dropped before the new one
             // goes in, so the count never goes above RecentFilesCount; a count of zero or less
-            // still drops one entry each time.
-            if (filteredItems.Length >= RecentFilesCount)
+            // still drops one entry each time one is listed.
+            if (filteredItems.Length > 0 && filteredItems.Length >= RecentFilesCount)
             {
                 var item = filteredItems.First();
                 menuItem.Items.Remove(item);
