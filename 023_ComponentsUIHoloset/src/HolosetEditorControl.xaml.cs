@@ -696,10 +696,16 @@ namespace Components.UI.Holoset
 							// The cached file names are not updated, so the same request is
 							// retried on a later settings change.
 							if (!File.Exists(_backgroundImageFileName))
+							{
+								RestoreBackgroundControls();
 								continue;
+							}
 							nint cubeMapState = this.HolosetPreview.LoadCubeMapImage(_backgroundImageFileName, File.Exists(_backgroundAlphaImageFileName) ? _backgroundAlphaImageFileName : null, _maskInverted);
 							if (object.Equals(cubeMapState, IntPtr.Zero))
+							{
+								RestoreBackgroundControls();
 								continue;
+							}
 							_cubeMapState = cubeMapState;
 							this._cubeMapResolution = this.HolosetPreview.CubeMapSize(_cubeMapState);
 							NetUtilities.InvokeIfNecessary(delegate()
@@ -762,6 +768,18 @@ namespace Components.UI.Holoset
 					}
 				}
 			}
+		}
+
+		private void RestoreBackgroundControls()
+		{
+			NetUtilities.InvokeIfNecessary(delegate()
+				{
+					Background_Controls_grid.IsEnabled = true;
+					loadingIndicator.Visibility = Visibility.Collapsed;
+					if (Application.Current != null && Application.Current.MainWindow != null)
+						Application.Current.MainWindow.Cursor = null;
+				}
+			);
 		}
 
 		void CameraPresetCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -855,7 +873,15 @@ namespace Components.UI.Holoset
 
 			Task.Run(() =>
 			{
-				HolosetPreview.Compile(filename, thpan, thtilt, thzoom);
+				try
+				{
+					HolosetPreview.Compile(filename, thpan, thtilt, thzoom);
+				}
+				catch (Exception)
+				{
+					// no installer is built from an export that did not complete
+					makeInstaller = false;
+				}
 				exportinprogress = false;
 				NetUtilities.InvokeIfNecessary(() =>
 				{
@@ -969,8 +995,11 @@ namespace Components.UI.Holoset
 				PngBitmapEncoder encoder = new PngBitmapEncoder();
 				var thumbnailState = HolosetPreview.GetOutputState("thumbnail");
 				var bitmap = new WriteableBitmap(thumbnailState.Width, thumbnailState.Height, 96, 96, PixelFormats.Bgra32, null);
-				HolosetPreview.Update(holosetCombo.LiveSetsList.SelectedItem.Scale,
-					holosetCombo.LiveSetsList.SelectedItem.Offset, thumbnailState, bitmap, false);
+				lock (_holosetPreview)
+				{
+					HolosetPreview.Update(holosetCombo.LiveSetsList.SelectedItem.Scale,
+						holosetCombo.LiveSetsList.SelectedItem.Offset, thumbnailState, bitmap, false);
+				}
 				encoder.Frames.Add(BitmapFrame.Create(bitmap));
 				encoder.Save(thumbnailFile);
 			}
@@ -1127,6 +1156,7 @@ namespace Components.UI.Holoset
 					}
 					backgroundImageBrowser.SetItem(imageFilename);
 					MaskInvertCheckbox.IsChecked = background.Attribute("mask_inverted") != null ? (bool)background.Attribute("mask_inverted") : false;
+					Mask_combo.SelectedFile = null;
 
 					// try to load the mask image
 					if (background.Attribute("mask") != null)
@@ -1642,7 +1672,7 @@ namespace Components.UI.Holoset
 				recentFilesSection.Add(fileXml);
 				MenuItem submenu = new MenuItem();
 				submenu.Header = System.IO.Path.GetFileNameWithoutExtension(path);
-				submenu.Tag = new RecentFile(path);
+				submenu.Tag = path;
 				submenu.Click += RecentProjectClick;
 				this.recentFilesMenuItem.Items.Add(submenu);
 			}
