@@ -299,7 +299,7 @@ namespace Video_Effect_Editor
 
             InitializeComponent(); //this must come before any control items are manipulated.
 
-            TitleBar.MouseDown += (p, o) => DragMove();
+            TitleBar.MouseDown += (p, o) => { if (o.ChangedButton == MouseButton.Left && o.LeftButton == MouseButtonState.Pressed) DragMove(); };
 
             //Load Installer Template
             {

@@ -252,7 +252,7 @@ namespace Components.UI.Holoset
             this.InitializeComponent();
             // The title bar is also a drag handle. DragMove must be called while the left button
             // is down, otherwise it throws.
-            TitleBar.MouseDown += (d, e) => { this.DragMove(); };
+            TitleBar.MouseDown += (d, e) => { if (e.ChangedButton == MouseButton.Left && e.LeftButton == MouseButtonState.Pressed) this.DragMove(); };
 
             // load instalation script template
             try

@@ -266,7 +266,7 @@ namespace VSE
         public Installer()
         {
             InitializeComponent();
-            TitleBar.MouseDown += (object sender, MouseButtonEventArgs e) => DragMove();
+            TitleBar.MouseDown += (object sender, MouseButtonEventArgs e) => { if (e.ChangedButton == MouseButton.Left && e.LeftButton == MouseButtonState.Pressed) DragMove(); };
 
             // Load InstallerTemplate.iss from Resource
             try
