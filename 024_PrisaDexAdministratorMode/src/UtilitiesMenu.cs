@@ -72,7 +72,9 @@ namespace PrisaDex.AdministratorMode
                 }
                 else
                 {
-                    Items.Add(CreateNormalListBoxItem(name));
+                    var item = CreateNormalListBoxItem(name);
+                    HideItems(item, (Option)i);
+                    Items.Add(item);
                 }
             }
             // The base call runs after the items are added, so it sees the finished list.
@@ -96,9 +98,8 @@ namespace PrisaDex.AdministratorMode
                     item.Visibility = Visibility.Hidden;                    
                 }
             }
-            // This dereferences the configuration directly, so a null product configuration throws
-            // here, unlike the guarded check in Populate.
-            if (ProductConfigRetriever.GetProductConfig(ProductIDManager.GetProductType()).SelrotoLicensing)
+            // A product without a configuration is treated as not using SelrotoLicensing.
+            if (ProductConfigRetriever.GetProductConfig(ProductIDManager.GetProductType())?.SelrotoLicensing == true)
             {
                 switch (option)
                 {
