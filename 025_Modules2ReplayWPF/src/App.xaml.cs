@@ -743,7 +743,7 @@ namespace Modules2.Replay.WPF
 			Task.Run(() =>
 			{
 				string share_name = "Animation Stores";
-				UnshareShareName(share_name);
+				UnshareShareNameAndWait(share_name);
 				SharePath(DirectoryProperties.GetFirstDirectory(DirectoryProperties.ShortcutType.Animation_Effect_Stores_Folder), share_name);
 			});
 		}
@@ -849,25 +849,28 @@ namespace Modules2.Replay.WPF
 		/// <param name="shareName"></param>
 		public static void UnshareShareName(string shareName)
 		{
-			Task.Run(() =>
+			Task.Run(() => UnshareShareNameAndWait(shareName));
+		}
+
+		private static void UnshareShareNameAndWait(string shareName)
+		{
+			if (shareName != null && shareName.Contains('"'))
 			{
-				if (shareName != null && shareName.Contains('"'))
-				{
-					return;
-				}
+				return;
+			}
 
-				Process p = new Process();
-				p.StartInfo.UseShellExecute = false;
-				p.StartInfo.CreateNoWindow = true;
-				p.StartInfo.FileName = "net.exe";
-				p.StartInfo.Arguments = $"share \"{shareName}\" /d /y";
-				p.Start();
+			Process p = new Process();
+			p.StartInfo.UseShellExecute = false;
+			p.StartInfo.CreateNoWindow = true;
+			p.StartInfo.FileName = "net.exe";
+			p.StartInfo.Arguments = $"share \"{shareName}\" /d /y";
+			p.Start();
+			p.WaitForExit();
 
-				lock (App.ms_lockshares)
-				{
-					App.ms_shares.Remove(shareName);
-				}
-			});
+			lock (App.ms_lockshares)
+			{
+				App.ms_shares.Remove(shareName);
+			}
 		}
 
 		public static void CreateLink(string sourcePath, string destPath)
