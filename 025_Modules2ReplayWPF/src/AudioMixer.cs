@@ -492,7 +492,7 @@ namespace Modules2.Replay.WPF
             if (!m_MainController.UsingNdiRecorder)
                 return;
 
-            String xml = String.Format("<record_level input_no=\"{0}\" input_gain=\"{1}\" />", inputNum, dB);
+            String xml = String.Format(System.Globalization.CultureInfo.InvariantCulture, "<record_level input_no=\"{0}\" input_gain=\"{1}\" />", inputNum, dB);
 
             m_MainController.SendXmlString(m_MainController.ProxyServerName, xml);
         }
