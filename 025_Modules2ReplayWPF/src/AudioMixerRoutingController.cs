@@ -23,11 +23,11 @@ namespace Modules2.Replay.WPF
 			m_Mixer = mixer;
 			m_Num = num;
 			m_MainController = mainController;
-			m_Mixer.RoutingMasks.CollectionChanged += OnRoutingMaskCollectionChanged;
+			System.Collections.Specialized.CollectionChangedEventManager.AddHandler(m_Mixer.RoutingMasks, OnRoutingMaskCollectionChanged);
 		}
 
 		/// <summary>
-		/// Removes the handler the constructor added to the mixer's routing collection.
+		/// Removes any direct handler from the mixer's routing collection; the constructor's handler is held weakly.
 		/// </summary>
 		~AudioMixerRoutingController()
 		{

@@ -19,17 +19,17 @@ namespace Modules2.Replay.WPF
 			m_IsOutputVolume = isOutput;
 			m_Num = num;
 			if(m_IsOutputVolume) {
-				m_Mixer.OutputVolumes.CollectionChanged += OnOutputVolumeCollectionChanged;
-				m_Mixer.IsOutputEnabledStates.CollectionChanged += OnOutputVolumeCollectionChanged;
+				System.Collections.Specialized.CollectionChangedEventManager.AddHandler(m_Mixer.OutputVolumes, OnOutputVolumeCollectionChanged);
+				System.Collections.Specialized.CollectionChangedEventManager.AddHandler(m_Mixer.IsOutputEnabledStates, OnOutputVolumeCollectionChanged);
 			} else {
-				m_Mixer.InputVolumes.CollectionChanged += OnInputVolumeCollectionChanged;
-				m_Mixer.IsInputEnabledStates.CollectionChanged += OnInputVolumeCollectionChanged;
+				System.Collections.Specialized.CollectionChangedEventManager.AddHandler(m_Mixer.InputVolumes, OnInputVolumeCollectionChanged);
+				System.Collections.Specialized.CollectionChangedEventManager.AddHandler(m_Mixer.IsInputEnabledStates, OnInputVolumeCollectionChanged);
 			}
 		}
 
 		/// <summary>
-		/// Handlers are removed here because the mixer collections hold a reference to this
-		/// controller.
+		/// Removes any direct handlers from the mixer collections; the constructor's handlers are
+		/// held weakly.
 		/// </summary>
 		~AudioMixerVolumeController()
 		{
