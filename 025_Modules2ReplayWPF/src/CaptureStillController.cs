@@ -54,7 +54,7 @@ namespace Modules2.Replay.WPF
 			UpdateNames();
 			// The name list always has at least the AUX slot once built; this returns when
 			// UpdateNames built no list.
-			if(m_Names!.Length < 1)
+			if(m_Names == null || m_Names.Length < 1)
 				return;
 
 			// Increment the number
@@ -89,10 +89,9 @@ namespace Modules2.Replay.WPF
 					addStill = true;
 				}
 				else if(i > m_NumInputs) {
-					// Output indices follow the inputs; with an even input count, index
-					// m_NumInputs+1 is odd and maps to B. Which output gets which index depends on
-					// that parity.
-					if(i % 2 == 0) {
+					// Output indices follow the inputs; index m_NumInputs+1 is output A and the
+					// next index is output B.
+					if(i - m_NumInputs - 1 == 0) {
 						// Do Output A
 						type = Thumbnail.VideoSourceType.OUTPUT_A;
 					}
@@ -205,17 +204,18 @@ namespace Modules2.Replay.WPF
 
 			Task.Run(() => {
 				var currentPair = new KeyValuePair<string, KeyValuePair<EventWaitHandle, List<Action<string, string, string, object>>>>();
+				int nextIndex = 0;
 				while(true) {
 					lock(m_thumbnail_capturing) {
 						if(m_thumbnail_capturing.Count < 1) {
 							m_thumbnail_thread = false;
 							break;
 						}
-						currentPair = m_thumbnail_capturing.ElementAt(0);
+						currentPair = m_thumbnail_capturing.ElementAt(nextIndex % m_thumbnail_capturing.Count);
 					}
 
 					// Each pending capture is polled for 100 ms. A capture that has not signalled
-					// is removed and re-added, so the next pass can start on another entry. There
+					// is removed and re-added, and the next pass moves on to another entry. There
 					// is no timeout, so a capture that never signals stays queued.
 					bool eventReceived = currentPair.Value.Key.WaitOne(100);
 
@@ -223,6 +223,7 @@ namespace Modules2.Replay.WPF
 						m_thumbnail_capturing.Remove(currentPair.Key);
 						if(!eventReceived) {
 							m_thumbnail_capturing.Add(currentPair.Key, currentPair.Value);
+							nextIndex = (nextIndex + 1) % m_thumbnail_capturing.Count;
 							continue;
 						}
 					}
