@@ -1114,7 +1114,7 @@ namespace Modules2.Replay.WPF
 
         public void RestoreKeyframeState()
         {
-            GetKeyframes().ToList().ForEach(x =>
+            m_keyframes?.ForEach(x =>
             {
                 x.Parent = this;
                 AddKeyframe(x);
