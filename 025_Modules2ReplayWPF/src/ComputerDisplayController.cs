@@ -13,12 +13,12 @@ namespace Modules2.Replay.WPF
             else
                 m_display_name = string.Format("display|{0}:command", display_index);
             // When my_name is empty, the server is registered under a response name built from the
-            // index; otherwise display_name is passed as given.
+            // index; otherwise my_name is passed as given.
             if (string.IsNullOrEmpty(my_name))
-                display_name = string.Format("display|{0}:response", display_index);
+                my_name = string.Format("display|{0}:response", display_index);
 
-            // This may be null or empty when display_name was empty and my_name was not.
-            m_XmlServer = new XmlCommunicationServer(this, display_name, false);
+            // my_name is never null or empty at this point.
+            m_XmlServer = new XmlCommunicationServer(this, my_name, false);
         }
 
         public void EnableDisplay(bool enabled)
