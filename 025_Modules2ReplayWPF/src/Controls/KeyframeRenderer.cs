@@ -28,8 +28,7 @@ namespace Modules2.Replay.WPF.Controls
             base.Stretch = Stretch.None;
             Loaded += KeyframeRenderer_Loaded;
             HorizontalAlignment = HorizontalAlignment.Left;
-            // Pending changes are drained on every frame.
-            CompositionTarget.Rendering += CompositionTarget_Rendering;
+            Unloaded += KeyframeRenderer_Unloaded;
         }
 
         public KeyframeRenderer(int width, int height)
@@ -40,11 +39,19 @@ namespace Modules2.Replay.WPF.Controls
             base.Stretch = Stretch.None;
             Loaded += KeyframeRenderer_Loaded;
             HorizontalAlignment = HorizontalAlignment.Left;
-            CompositionTarget.Rendering += CompositionTarget_Rendering;
+            Unloaded += KeyframeRenderer_Unloaded;
+        }
+
+        private void KeyframeRenderer_Unloaded(object sender, RoutedEventArgs e)
+        {
+            CompositionTarget.Rendering -= CompositionTarget_Rendering;
         }
 
         private void KeyframeRenderer_Loaded(object sender, RoutedEventArgs e)
         {
+            // Pending changes are drained on every frame while the control is loaded.
+            CompositionTarget.Rendering -= CompositionTarget_Rendering;
+            CompositionTarget.Rendering += CompositionTarget_Rendering;
             try
             {
                 // A bitmap cannot be created with a zero or negative size, so the control waits
@@ -158,17 +165,17 @@ namespace Modules2.Replay.WPF.Controls
         {
             lock (lockObj)
             {
-                // A change outside the bitmap stops processing for this frame, and the remaining
-                // flushed changes are not written.
+                // A change outside the bitmap is skipped, and the remaining flushed changes are
+                // still written.
                 foreach (KfViewDelta changesToMake in changes.Flush())
                 {
                     if (changesToMake.SrcRect.X >= Width || changesToMake.SrcRect.X < 0)
                     {
-                        return;
+                        continue;
                     }
                     if (changesToMake.SrcRect.Height > Height)
                     {
-                        return;
+                        continue;
                     }
                     try
                     {
