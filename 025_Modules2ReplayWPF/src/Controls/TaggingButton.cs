@@ -121,7 +121,7 @@ namespace Modules2.Replay.WPF.Controls
                                 "FontWeightToggled",
                                 typeof(System.Windows.FontWeight),
                                 typeof(TaggingButton),
-                                new PropertyMetadata(null)
+                                new PropertyMetadata(FontWeights.Normal)
                                 );
 
         /// <summary>
