@@ -703,6 +703,11 @@ public partial class TaggingButtonPropertyPanel : System.Windows.Controls.UserCo
             {
                 var tagData = selectedTagData[i];
 
+                if (tagData.TagItemFromCollection == null || tagData.TagItemFromCollection.ID < 0)
+                {
+                    continue;
+                }
+
                 m_MainWindow.TagsDataGrid.SelectedCells.Add(new DataGridCellInfo(m_MainWindow.TagsDataGrid.Items[tagData.TagItemFromCollection.ID / Tags.NO_TAGS_COL],
                     m_MainWindow.TagsDataGrid.Columns[tagData.TagItemFromCollection.ID % Tags.NO_TAGS_COL]));
             }
