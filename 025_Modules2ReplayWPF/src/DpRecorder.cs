@@ -104,8 +104,8 @@ namespace Modules2.Replay.WPF
                 ShortcutEventArgs e_args = new ShortcutEventArgs();
                 e_args.ShortcutName = this.m_serializationName;
                 e_args.SetValue("property_name", e.Property.Name);
-                // NewValue.ToString() throws when the new value is null.
-                e_args.SetValue("property_value",e.NewValue.ToString());
+                // A null new value is recorded as a null string.
+                e_args.SetValue("property_value", e.NewValue == null ? null : e.NewValue.ToString());
                 Shortcuts.GetShortcuts().SendShortcutToMacro(this.m_serializationName, e_args);
             }
             base.OnPropertyChanged(e);
