@@ -139,7 +139,7 @@ namespace Components.UI.Config
                 // in the session before.
                 if (prop_value != null)
                 {
-                    Components.UI.Config.SessionHandler.GetSessionHandler().SetAttribute(property.Name.ToLower(), prop_value.ToString(), this.m_serializationName, false);
+                    Components.UI.Config.SessionHandler.GetSessionHandler().SetAttribute(property.Name.ToLower(), Convert.ToString(prop_value, m_USCulture), this.m_serializationName, false);
                 }
             }
         }
