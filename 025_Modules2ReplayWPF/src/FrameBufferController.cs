@@ -25,8 +25,8 @@ namespace Modules2.Replay.WPF
             if ( xml.Name != "filewatcher" )
                 return;
 
-            // Reached when either attribute is present. If "input" is missing, reading its value
-            // below throws.
+            // Reached when either attribute is present. If "input" is missing, no update is made
+            // below.
             if ( xml.Attribute( "input" ) != null || xml.Attribute( "filename" ) != null )
             {
                 int input = -1;
@@ -41,7 +41,7 @@ namespace Modules2.Replay.WPF
 
                 // The input is used as a zero-based index into the buffer list. FrameBuffers
                 // ignores any index outside that range.
-                if ( int.TryParse( xml.Attribute( "input" ).Value, out input ) )
+                if ( int.TryParse( (string) xml.Attribute( "input" ), out input ) )
                 {
                     // The buffer models raise property changes, so the update is marshalled to the
                     // UI thread.
