@@ -136,10 +136,10 @@ namespace Modules2.Replay.WPF
             for (int i = 0; i < m_AudioOuts.Count; ++i)
             {
                 int channel = m_AudioOuts[i].Channel;
-                // For the timecode output, the chosen input's index is used as the channel to
-                // match, so the routing follows the input's position in the list.
+                // For the timecode output, the chosen input's channel is used as the channel to
+                // match.
                 if (i == LTCOutputIndex && LTCInputIndex > -1)
-                    channel = LTCInputIndex;
+                    channel = m_AudioIns[LTCInputIndex].Channel;
                 if (channel > -1)
                 {
                     XElement assign = new XElement("assign");
