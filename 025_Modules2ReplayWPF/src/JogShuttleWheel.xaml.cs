@@ -206,9 +206,8 @@ namespace Modules2.Replay.WPF
                 // let the call handler stream the jog commands
                 if (nudge != 0)
                 {
-                    // Raised without a null check, so a handler must be attached before the user
-                    // drags in jog mode.
-                    JogEvent(this, new JogEventArgs(nudge));
+                    // Raised only when a handler is attached.
+                    JogEvent?.Invoke(this, new JogEventArgs(nudge));
                 }
             }
             else if (WheelState == WheelStates.Shuttling)
@@ -226,10 +225,10 @@ namespace Modules2.Replay.WPF
                 // direction and the magnitude indexes the speed list, so 5 speeds give positions
                 // -4..4.
                 m_ShuttleNotchPos = Math.Max(-m_ShuttleSpeeds.Count + 1, Math.Min(newSpeedPos, m_ShuttleSpeeds.Count - 1));
-                if (oldSpeedPos != m_ShuttleNotchPos)
+                if (oldSpeedPos != m_ShuttleNotchPos && m_ShuttleSpeeds.Count > 0)
                 {
-                    // With an empty speed list the clamp yields 1 and the index is out of range,
-                    // so ShuttleSpeeds must be set before shuttling.
+                    // With an empty speed list the clamp yields 1, so no speed is reported until
+                    // ShuttleSpeeds is set.
                     ShuttleEvent(this, new ShuttleEventArgs(Math.Sign(m_ShuttleNotchPos) * m_ShuttleSpeeds[Math.Abs(m_ShuttleNotchPos)]));
                 }
             }
