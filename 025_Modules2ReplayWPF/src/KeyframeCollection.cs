@@ -62,23 +62,30 @@ namespace Modules2.Replay.WPF
                     //
                     // Update the other caches as well
                     //
-                    ConcurrentDictionary<IKeyframeCollection, List<PtzKeyframe>> caches =
-                    new ConcurrentDictionary<IKeyframeCollection, List<PtzKeyframe>>(
-                        Instance.m_keyframeCache.Where(x => x.Key.KeyframeCollectionID == obj.KeyframeCollectionID).
-                        GroupBy(x => x.Key.KeyframeCollectionID).
-                        ToDictionary(group => group.Last().Key,
-                            group => group.Last().Value));
+                    KeyValuePair<IKeyframeCollection, List<PtzKeyframe>> ckv =
+                        Instance.m_keyframeCache.Where(x => x.Key.KeyframeCollectionID == obj.KeyframeCollectionID).LastOrDefault();
 
-                    Instance.m_keyframeCache = caches;
+                    if (ckv.Key != null)
+                    {
+                        List<PtzKeyframe> oldCache;
+                        Instance.m_keyframeCache.TryRemove(ckv.Key, out oldCache);
+                        Instance.m_keyframeCache[obj] = ckv.Value;
+                    }
 
                     // Update the subscribers
 
-                    List<Tuple<Action<ReadOnlyCollection<PtzKeyframe>, Object>, IKeyframeCollection, Object>> subscribers =
-                        Instance.m_subscribers.
-                            GroupBy(x => x.Item2.KeyframeCollectionID).
-                            Select(g => g.Last()).ToList();
-
-                    Instance.m_subscribers = subscribers;
+                    lock (Instance.m_subscribers)
+                    {
+                        List<Tuple<Action<ReadOnlyCollection<PtzKeyframe>, Object>, IKeyframeCollection, Object>> subscribers = Instance.m_subscribers;
+                        for (Int32 i = 0; i < subscribers.Count; i++)
+                        {
+                            Tuple<Action<ReadOnlyCollection<PtzKeyframe>, Object>, IKeyframeCollection, Object> s = subscribers[i];
+                            if (s.Item2.KeyframeCollectionID == obj.KeyframeCollectionID)
+                            {
+                                subscribers[i] = new Tuple<Action<ReadOnlyCollection<PtzKeyframe>, Object>, IKeyframeCollection, Object>(s.Item1, obj, s.Item3);
+                            }
+                        }
+                    }
                     //
                     // -- Done updating
                     //
