@@ -671,6 +671,8 @@ namespace Modules2.Replay.WPF
                 // succeeds.
                 do
                 {
+                    numVidOutputs = 0;
+                    numAudOutputs = 0;
                     foreach (var output in m_model.ExternalOutputDevices.VideoOutputs)
                     {
                         if (output != null)
