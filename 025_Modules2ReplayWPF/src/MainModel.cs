@@ -589,9 +589,8 @@ namespace Modules2.Replay.WPF
 
             int loaded_track_count = 0;
             double track_duration = 0;
-            m_serialize_track_list_xml = xml.Element("track_list");
-            // This throws if the state has no track_list element. Element returns null here and
-            // Elements is then called on it.
+            m_serialize_track_list_xml = xml.Element("track_list") ?? new XElement("track_list");
+            // A state with no track_list element is read as an empty track list.
             foreach (XElement xml_track in m_serialize_track_list_xml.Elements("track"))
             {
                 double start_timecode = (double?)xml_track.Attribute("start_timecode") ?? 0;
