@@ -255,15 +255,15 @@ namespace Modules2.Replay.WPF
             // presets as a key does: 2.0, then 1.0, then 0.5, then back to 2.0.
             if (FXDuration == SlowFXSpeed)
             {
-                FXDuration = MediumFXSpeed;
+                MainData.AutoTransParams.LengthMultiplier = MediumFXSpeed;
             }
             else if (FXDuration == MediumFXSpeed)
             {
-                FXDuration = FastFXSpeed;
+                MainData.AutoTransParams.LengthMultiplier = FastFXSpeed;
             }
             else
             {
-                FXDuration = SlowFXSpeed;
+                MainData.AutoTransParams.LengthMultiplier = SlowFXSpeed;
             }
         }
 
