@@ -77,9 +77,8 @@ public partial class MainWindow : Window, INotifyPropertyChanged, IHasSwitcherHw
             }
         }
 
-        // This loop runs even when TimecodeConfiguration is null, which would throw, so the
-        // configuration must exist before this method is called.
-        for (int i = 0; i < m_main_model.TimecodeConfiguration.Inputs.Count; i++)
+        // This loop adds nothing when TimecodeConfiguration is null.
+        for (int i = 0; m_main_model.TimecodeConfiguration != null && i < m_main_model.TimecodeConfiguration.Inputs.Count; i++)
         {
             // The list is created lazily and appended to, so a second call adds a duplicate config
             // for every input.
