@@ -824,7 +824,8 @@ namespace Modules2.Replay.WPF
                 if (aClip != null)
                 {
                     var dg_row = model.IndexOf(aClip);
-                    selected_indices.Add(dg_row);
+                    if (!selected_indices.Contains(dg_row))
+                        selected_indices.Add(dg_row);
                 }
             }
 
