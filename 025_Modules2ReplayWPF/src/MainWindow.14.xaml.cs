@@ -206,10 +206,10 @@ namespace Modules2.Replay.WPF
                 return null;
             }
             List<ListViewItem> listview_items = new List<ListViewItem>();
-            // The row stride here is uniformGrid.Rows. For example, with Rows = 4 and rowNumber =
+            // The row stride here is uniformGrid.Columns. For example, with Columns = 4 and rowNumber =
             // 2, the indices run from 8 to 11.
-            var offset = rowNumber * uniformGrid.Rows;
-            var endIndex = offset + uniformGrid.Rows;
+            var offset = rowNumber * uniformGrid.Columns;
+            var endIndex = offset + uniformGrid.Columns;
             for (int i = offset; i < endIndex; i++)
             {
                 if (i < uniformGrid.Children.Count)
@@ -882,13 +882,12 @@ namespace Modules2.Replay.WPF
 
         /// <summary>
         /// Binds the input configuration popup to the given input's settings and controllers. It
-        /// does nothing without a switcher config or when the popup is already bound.
+        /// does nothing without a switcher config or when the popup is already bound to that input.
         /// </summary>
         void SetupInputConfigPopupDataContext(System.Windows.Controls.Primitives.Popup popup, int inputNum)
         {
-            // The early return compares the view model instance only, so opening another input on
-            // a popup that is already bound keeps the previous input's data.
-            if (m_controller_main.GetSwitcherConfig() == null || popup.DataContext == InputConfigViewModel)
+            // The early return applies only when the popup is already bound to the same input.
+            if (m_controller_main.GetSwitcherConfig() == null || (popup.DataContext == InputConfigViewModel && this.InputConfigViewModel.InputNum == inputNum))
             {
                 return;
             }
