@@ -221,11 +221,11 @@ namespace Modules2.Replay.WPF
                 }
                 else if (string.Compare(lastFormat, "xlsx", true) == 0)
                 {
-                    saveFileDialog.FilterIndex = 2; // xlsx filter
+                    saveFileDialog.FilterIndex = EnableTagging2023 ? 3 : 2; // xlsx filter
                 }
                 else if (EnableTagging2023 && string.Compare(lastFormat, "zip", true) == 0)
                 {
-                    saveFileDialog.FilterIndex = 3; // zip filter
+                    saveFileDialog.FilterIndex = 2; // zip filter
                 }
                 else
                 {
@@ -507,8 +507,8 @@ namespace Modules2.Replay.WPF
 
             try
             {
-                // Each tag sheet is appended to one CSV in collection order. Write failures are
-                // discarded silently.
+                // Each tag sheet is appended to one CSV in collection order. Write failures
+                // produce a notification.
                 using (var writer = new CsvFileWriter(fileName))
                 {
                     foreach (var tags in m_main_model.TagsCollection)
@@ -519,6 +519,7 @@ namespace Modules2.Replay.WPF
             }
             catch
             {
+                NotificationSystem.Instance.AddMessage("Failed to export tags to CSV file");
             }
         }
 
@@ -582,6 +583,7 @@ namespace Modules2.Replay.WPF
             }
             catch
             {
+                NotificationSystem.Instance.AddMessage("Failed to export tags and styles to zip file");
             }
         }
         #endregion
