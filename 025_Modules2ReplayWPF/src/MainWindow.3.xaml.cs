@@ -909,11 +909,14 @@ namespace Modules2.Replay.WPF
             {
                 if (changedTags == m_current_tag)
                 {
-                    // When the grid is not created yet and the table is already at or below the
-                    // minimum row count, no rows can be trimmed, so the grid-based path below is
-                    // skipped.
-                    if (TagsDataGrid == null && table.Rows.Count <= Tags.NO_TAGS_ROW)
+                    // When the grid is not created yet, rows are trimmed on the table alone and
+                    // the grid-based path below is skipped.
+                    if (TagsDataGrid == null)
                     {
+                        for (int index = 0; index < rowDelta && table.Rows.Count > Tags.NO_TAGS_ROW; index++)
+                        {
+                            table.Rows.RemoveAt(table.Rows.Count - 1);
+                        }
                         return;
                     }
 
