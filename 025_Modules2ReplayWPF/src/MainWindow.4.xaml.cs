@@ -284,7 +284,7 @@ namespace Modules2.Replay.WPF
                     }
                     return;
                 }
-                else if (speedOnly && column != 6)
+                else if (speedOnly && column != 5)
                 {
                     return;
                 }
@@ -341,8 +341,10 @@ namespace Modules2.Replay.WPF
 
                 if (dataGrid.CurrentCell.IsValid)
                     angle = dataGrid.CurrentCell.Column.DisplayIndex + offset;
-                else
+                else if (dataGrid.SelectedCells.Count > 0)
                     angle = dataGrid.SelectedCells[dataGrid.SelectedCells.Count - 1].Column.DisplayIndex + offset;
+                else
+                    return;
 
                 if (angle < m_clip_column_offset_media || angle >= dataGrid.Columns.Count)
                     return;
@@ -632,7 +634,7 @@ namespace Modules2.Replay.WPF
                 {
                     MpgHeader hdr = default(MpgHeader);
                     List<MpgItem> items = new List<MpgItem>();
-                    if (!IndexLoader.Load<MpgHeader, MpgItem>(fullname + ":Mpeg_LiveIndex24", ref hdr, items, 1, false) && items.Count == 0)
+                    if (!IndexLoader.Load<MpgHeader, MpgItem>(fullname + ":Mpeg_LiveIndex24", ref hdr, items, 1, false) || items.Count == 0)
                         return clip.StartTC;
 
                     m_RecordedStartTimecodes[fullname] = items[0].TimeCode / 1.0E7;
