@@ -353,13 +353,19 @@ namespace Modules2.Replay.WPF
 
                 if (dg.CurrentCell.IsValid)
                 {
-                    // Unlike GoToTimeCode, this does not check that the column is a media column,
-                    // so LiveCamera can become negative here.
-                    outputModel.LiveCamera = dg.CurrentCell.Column.DisplayIndex - m_clip_column_offset_media;
+                    // As in GoToTimeCode, only cells in media columns choose a camera.
+                    if (dg.CurrentCell.Column.DisplayIndex >= m_clip_column_offset_media)
+                    {
+                        outputModel.LiveCamera = dg.CurrentCell.Column.DisplayIndex - m_clip_column_offset_media;
+                    }
                 }
                 else if (dg.SelectedCells.Count > 0)
                 {
-                    outputModel.LiveCamera = dg.SelectedCells[dg.SelectedCells.Count - 1].Column.DisplayIndex - m_clip_column_offset_media;
+                    int col = dg.SelectedCells[dg.SelectedCells.Count - 1].Column.DisplayIndex - m_clip_column_offset_media;
+                    if (col >= 0)
+                    {
+                        outputModel.LiveCamera = col;
+                    }
                 }
             }
 
