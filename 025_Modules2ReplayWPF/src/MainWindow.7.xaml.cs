@@ -187,10 +187,11 @@ namespace Modules2.Replay.WPF
 
         private void OnSerializeTick(object sender, EventArgs e)
         {
-            // Each tick subscribes the handler again on every clips model, so a model that stays
-            // in the list collects one more subscription every ten seconds.
+            // Each tick removes and then adds the handler on every clips model, so a model that
+            // stays in the list keeps a single subscription.
             foreach (ClipsModel clips in m_main_model.Clips)
             {
+                clips.ClipslistUpdated -= OnSerializeClipsTick;
                 clips.ClipslistUpdated += OnSerializeClipsTick;
             }
 
@@ -299,7 +300,7 @@ namespace Modules2.Replay.WPF
         {
             ClosePopups();
             // The exit confirmation is shown only when RequestExit allows it. While recording,
-            // RequestExit shows the stop-recording message and returns false, yet the close is not
+            // RequestExit shows the stop-recording message and returns false, and the close is
             // cancelled here.
             if (RequestExit())
             {
@@ -311,6 +312,11 @@ namespace Modules2.Replay.WPF
                 {
                     return;
                 }
+            }
+            else
+            {
+                e.Cancel = true;
+                return;
             }
 
             // If the model cannot exit yet, a blocking wait dialog stays open. A one-second timer
