@@ -694,7 +694,7 @@ namespace Modules2.Replay.WPF
                 return;
             }
 
-            // In this handler, display index 6 goes to the speed handler and 2 goes to the audio
+            // In this handler, display index 5 goes to the speed handler and 2 goes to the audio
             // handler. The editing element is passed as the sender so its DataContext gives the
             // item.
             switch (e.Column.DisplayIndex)
@@ -702,7 +702,7 @@ namespace Modules2.Replay.WPF
                 case 2:
                     OnAudioVolumeSetByUser_Playlist(e.EditingElement, e);
                     break;
-                case 6:
+                case 5:
                     OnSpeedSetByUser_Playlist(e.EditingElement, e);
                     break;
             }
