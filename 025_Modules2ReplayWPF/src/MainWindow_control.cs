@@ -338,9 +338,9 @@ namespace Modules2.Replay.WPF
                 // suffix, e.g. "Copy(4)" yields "4"; the lookahead keeps the parenthesis out of
                 // the match.
                 string pattern = @"(?!Copy\()\d+(?=\)$)";
-                // Scans every tag list whose name is a prefix of the source name followed by a "
-                // Copy" or " Copy(n)" suffix, keeping the highest n so the new name is one past
-                // it.
+                // Scans every tag list whose name is the source name, or the name the source is a
+                // numbered copy of, followed by a " Copy" or " Copy(n)" suffix, keeping the highest
+                // n so the new name is one past it.
                 for (int i = 0; i < m_main_model.TagsCollection.Count; i++)
                 {
                     int versionIndex = m_main_model.TagsCollection[i].Name.LastIndexOf(' ');
@@ -349,9 +349,9 @@ namespace Modules2.Replay.WPF
                     if ((versionIndex > 0) && (versionIndex != (m_main_model.TagsCollection[i].Name.Length - 1)))
                     {
                         string tagsPrefixName = m_main_model.TagsCollection[i].Name.Substring(0, versionIndex);
-                        // Prefix test is StartsWith, not equality, so any list whose prefix begins
-                        // the source name is considered, not only exact copies of it.
-                        if (sourceTags.Name.StartsWith(tagsPrefixName))
+                        // Only copies of the source name itself, or of the list the source is a
+                        // numbered copy of, are considered.
+                        if (sourceTags.Name.Equals(tagsPrefixName) || sourceTags.Name.StartsWith(tagsPrefixName + " Copy("))
                         {
                             string tagsNameSuffix = m_main_model.TagsCollection[i].Name.Substring(versionIndex + 1);
                             if (tagsNameSuffix.Equals("Copy"))
