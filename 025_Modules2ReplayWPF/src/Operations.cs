@@ -104,7 +104,10 @@ namespace Modules2.Replay.WPF
 				m_Model.Output(i).HUD.UpdatedEvent += OnHudModelPropertyChanged;
 			}
 
-			InitializePublishing();
+			if (m_Window != null)
+			{
+				InitializePublishing();
+			}
 		}
 
 		private void OnMainWindowClosed(object sender, EventArgs e)
@@ -348,6 +351,8 @@ namespace Modules2.Replay.WPF
 				int cameraAngle;
 				if (FindClipWithID(id, out clipsIndex, out clipIndex, out cameraAngle))
 				{
+					// The parsed camera is 1-based, while angles are 0-based.
+					cameraAngle = Math.Max(0, cameraAngle - 1);
 					Clip clip = theModel.Clips[clipsIndex][clipIndex];
 					PlaybackController playa = theController.Playa(outputIndex);
 
@@ -1514,6 +1519,8 @@ namespace Modules2.Replay.WPF
 				{
 					m_Window.Dispatcher.BeginInvoke(new Action(() =>
 					{
+						try
+						{
 
 						// The grid is pointed at an empty view while the styles of the bound
 						// tables are changed, and rebound afterwards.
@@ -1571,6 +1578,11 @@ namespace Modules2.Replay.WPF
 									m_Window.TagsDataGrid.Columns[colIndex].Width = MainWindow.TagsDataGridColumnWidthInfo[tableToRender][colIndex];
 								}
 							}
+						}
+						}
+						catch
+						{
+							NotificationSystem.Instance.AddMessage("Failed to import (.json) file");
 						}
 					}));
 				}
@@ -2933,7 +2945,7 @@ namespace Modules2.Replay.WPF
 						if (site.Metadata.UseWebAuthentication) 
 						{
 							var dialogModel = new BrowserPrompt();
-							var dialogResult = DialogModel.OpenDialog(dialogModel, Application.Current.MainWindow, ClickAwayMode.Close).DialogResult.Value;
+							var dialogResult = DialogModel.OpenDialog(dialogModel, Application.Current.MainWindow, ClickAwayMode.Close).DialogResult.GetValueOrDefault();
 							if (dialogResult)
 							{
 								plugin.DeleteToken(path, preset.ID.ToString(), true);
@@ -3869,7 +3881,7 @@ namespace Modules2.Replay.WPF
 				}
 				else
 				{
-					for (int inputIndex = 0; inputIndex < aliasesAry.Length; inputIndex++)
+					for (int inputIndex = 0; inputIndex < aliasesAry.Length && inputIndex < newClip.Aliases.Count; inputIndex++)
 					{
 						newClip.Aliases[inputIndex] = aliasesAry[inputIndex];
 					}
@@ -3902,12 +3914,17 @@ namespace Modules2.Replay.WPF
 
 			int index = -1;
 
-			int numTabsMax = isPlaylistItem ? m_Model.Playlists.Count : m_Model.Clips.Count;
+			int numTabsMax = (isPlaylistItem || (e.GetValue("type") as string) == "playlist") ? m_Model.Playlists.Count : m_Model.Clips.Count;
 
 			int? tabIndex = e.GetValue("tab_index") as int?;
 			if (tabIndex != null && tabIndex >= 0 && tabIndex < numTabsMax)
 			{
 				index = tabIndex.Value;
+			}
+
+			if (index < 0)
+			{
+				return;
 			}
 
 			string itemID = e.GetValue("item_id") as string;
