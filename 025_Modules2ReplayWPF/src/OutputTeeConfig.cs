@@ -324,14 +324,11 @@ namespace Modules2.Replay.WPF
                 }
                 if (foundN >= 0)
                 {
-                    // The rebuilt endpoint goes to the end of the list, so that output's index
-                    // changes. From here on "out" uses the new index, which must agree with how
-                    // the splitter numbers outputs.
-                    m_AudioOuts.Remove(m_AudioOuts[foundN]);
-                    m_AudioOuts.Add(new Endpoint(found));
-                    // The endpoint just added is the last one in the list, but the loop stops at
-                    // the first matching name. With several matching outputs, this can reassign a
-                    // different output from the one that was rewritten.
+                    // The rebuilt endpoint replaces the old one at the same index, so the list
+                    // order still agrees with how the splitter numbers outputs.
+                    m_AudioOuts[foundN] = new Endpoint(found);
+                    // The loop stops at the first matching name, which is the output that was
+                    // just rewritten.
                     for (int i = 0; i < m_AudioOuts.Count; i++)
                     {
                         int outChan = m_AudioOuts[i].Channel;
