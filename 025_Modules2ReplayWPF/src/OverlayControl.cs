@@ -204,7 +204,9 @@ namespace Modules2.Replay.WPF
 
 		private void HandleDSKSourceChanged ( object sender, EventArgs e )
 		{
+			++ m_indirectSourceChangeCount;
 			UpdateDskSourcesSelectedIndex();
+			-- m_indirectSourceChangeCount;
 		}
 
 		private void OnPreviewToProgramDone( object sender, EventArgs e )
@@ -233,9 +235,14 @@ namespace Modules2.Replay.WPF
 					-- m_indirectSourceChangeCount;
 				}
 				
+				++ m_indirectSourceChangeCount;
 				UpdateDskSourcesSelectedIndex();
+				-- m_indirectSourceChangeCount;
 				UpdateBindings();
-				UpdateOutputSourceBindings( m_OutputMenu );
+				if ( m_OutputMenu != null )
+				{
+					UpdateOutputSourceBindings( m_OutputMenu );
+				}
 			} ) );
 		}
 
