@@ -378,8 +378,8 @@ namespace Modules2.Replay.WPF
                         // clip is from a track, otherwise from the stored end timecode.
                         double max_tc = GetEndTimecode();
 
-                        // The out point is clamped to [in, end]. Duration is not recomputed in
-                        // this branch.
+                        // The out point is clamped to [in, end], and duration follows from the
+                        // clamped out point.
                         if (m_out_timecode > max_tc)
                         {
                             m_out_timecode = max_tc;
@@ -392,6 +392,13 @@ namespace Modules2.Replay.WPF
                         }
 
                         NotifyPropertyChanged("OutTimecode");
+
+                        double new_duration = m_out_timecode - m_in_timecode;
+                        if (new_duration != m_duration)
+                        {
+                            m_duration = new_duration;
+                            NotifyPropertyChanged("Duration");
+                        }
                     }
                 }
                 else if (name == "Duration")
