@@ -16,8 +16,8 @@ namespace Modules2.Replay.WPF
         private MainModel   m_main_model;
         private readonly int m_num_dsk_sources = 2;
         /// <summary>
-        /// Indexed by output number; ProcessFC3Tally reads an entry for every output, so each
-        /// output needs a DSK here before tally runs.
+        /// Indexed by output number; ProcessFC3Tally reads an entry for every output, and an
+        /// output with no DSK here lights no DSK column.
         /// </summary>
         private DSKModel[] m_dsk_models = new DSKModel[2];
         private XElement xeFC3Tally;
@@ -103,7 +103,7 @@ namespace Modules2.Replay.WPF
                     var attType = (outputCount == 0) ? "on_prev" : "on_pgm";
                     // A FrameBuffer source lights the last column and any other type lights the
                     // one before it. With 10 columns that is column 9 or column 8.
-                    int dsk_index = m_dsk_models[outputCount].Source.Type == DSKSource.TypeEnum.FrameBuffer ? numInputs - 1 : numInputs - 2;
+                    int dsk_index = m_dsk_models[outputCount] == null ? -1 : (m_dsk_models[outputCount].Source.Type == DSKSource.TypeEnum.FrameBuffer ? numInputs - 1 : numInputs - 2);
                     if (m_main_model.Output(outputCount).LiveCamera == cnt && m_main_model.Output(outputCount).ActiveMode == OutputModel.Mode.eLive)
                         xeFC3Tally.Elements().Attributes(attType).ElementAt(cnt).SetValue("true");
                     else
