@@ -343,6 +343,53 @@ namespace Modules2.Replay.WPF
           m_item_moved_cb(item.ID, e.OldStartingIndex, e.NewStartingIndex);
         }
       }
+      else if (NotifyCollectionChangedAction.Replace == e.Action)
+      {
+        for (int i = 0; i < e.OldItems.Count; i++)
+        {
+          this[e.OldStartingIndex + i].Detach();
+        }
+        RemoveRange(e.OldStartingIndex, e.OldItems.Count);
+        if (m_item_removed_cb != null)
+        {
+          m_item_removed_cb(e.OldStartingIndex, e.OldItems.Count);
+        }
+
+        List<ItemPlayer> l = new List<ItemPlayer>();
+        for (int i = 0; i < e.NewItems.Count; i++)
+        {
+          l.Add(new PlayListItemPlayer((PlayListItem)e.NewItems[i]));
+        }
+        InsertRange(e.NewStartingIndex, l);
+        if (m_items_added_cb != null)
+        {
+          m_items_added_cb(l);
+        }
+      }
+      else if (NotifyCollectionChangedAction.Reset == e.Action)
+      {
+        int old_count = Count;
+        for (int i = 0; i < old_count; i++)
+        {
+          this[i].Detach();
+        }
+        Clear();
+        if (m_item_removed_cb != null && old_count > 0)
+        {
+          m_item_removed_cb(0, old_count);
+        }
+
+        List<ItemPlayer> l = new List<ItemPlayer>();
+        for (int i = 0; i < m_pl.Count; i++)
+        {
+          l.Add(new PlayListItemPlayer((PlayListItem)m_pl[i]));
+        }
+        AddRange(l);
+        if (m_items_added_cb != null && l.Count > 0)
+        {
+          m_items_added_cb(l);
+        }
+      }
     } // pl_CollectionChanged() ...
   }
 }
