@@ -845,7 +845,7 @@ namespace Modules2.Replay.WPF
                 }
 
                 // When all axes are zero, the first such message sends one final update and later
-                // ones send nothing. In this path the button state is not saved.
+                // ones send nothing. In this path only the button state is saved.
                 if (XDelta == 0 && YDelta == 0 && ZDelta == 0)
                 {
                     if (!m_ControllerStopped)
@@ -862,6 +862,12 @@ namespace Modules2.Replay.WPF
                         }
                         m_ControllerStopped = true;
                     }
+                    m_ControllerState["y"] = y;
+                    m_ControllerState["x"] = x;
+                    m_ControllerState["b"] = b;
+                    m_ControllerState["a"] = a;
+                    m_ControllerState["rs"] = rs;
+                    m_ControllerState["ls"] = ls;
                     return;
                 }
 
