@@ -230,7 +230,7 @@ namespace Modules2.Replay.WPF
                 foreach (DataGridCellInfo info in SelectedCells)
                 {
                     Clip current = info.Item as Clip;
-                    if (current != null && info.Column.Visibility == Visibility.Visible)
+                    if (current != null && current.Completed && info.Column.Visibility == Visibility.Visible)
                     {
                         canCopy = clip != null;
                         clip = current;
@@ -261,9 +261,9 @@ namespace Modules2.Replay.WPF
 
             // Clipboard access can throw when another process holds it. Such failures are ignored
             // so a copy never crashes the grid.
-            Clipboard.Clear();
             try
             {
+                Clipboard.Clear();
                 Clipboard.SetDataObject(dataObject, false);
             }
             catch
