@@ -50,7 +50,7 @@ namespace Modules2.Replay.WPF
         /// </summary>
         private static readonly TimeSpan ms_RepeatingShortcutDelay = TimeSpan.FromMilliseconds((double)(System.Windows.SystemParameters.KeyboardDelay + 1) * 250.0);
 
-        private static readonly TimeSpan ms_RepeatingShortcutSpeed = TimeSpan.FromMilliseconds(1000.0 / System.Windows.SystemParameters.KeyboardSpeed);
+        private static readonly TimeSpan ms_RepeatingShortcutSpeed = TimeSpan.FromMilliseconds(1000.0 / Math.Max(1, System.Windows.SystemParameters.KeyboardSpeed));
 
         private static readonly bool ms_WrapTabNavigation = false;
 
@@ -2237,7 +2237,7 @@ namespace Modules2.Replay.WPF
                     m_Parent.Ops.FindClipOnOutput(outputModel2.Clips, i, out var clip, out var streamTrackNumber);
                     if (clip == null)
                     {
-                        break;
+                        continue;
                     }
 
                     if (!next)
