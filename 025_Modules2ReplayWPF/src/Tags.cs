@@ -232,7 +232,7 @@ namespace Modules2.Replay.WPF
                         }
                     }
                 }
-                catch (Exception) { }
+                catch (Exception) { Modified = true; }
             }
         }
 
