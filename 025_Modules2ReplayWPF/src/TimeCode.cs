@@ -24,7 +24,7 @@ namespace Modules2.Replay.WPF
 		private bool m_IsDragging;
 		private Point m_MouseDownPoint;
 		private bool m_MouseDownTriggered;
-		private TextBlock m_TextBlock;
+		private TextBox m_TextBlock;
 
 		// Constant strings.
 		private const string TextBlockTemplateName = "PART_Text";
@@ -143,10 +143,10 @@ namespace Modules2.Replay.WPF
 			// bound to Text.
 			if (m_TextBlock != null)
 			{
-				BindingOperations.ClearBinding(m_TextBlock, TextBlock.TextProperty);
+				BindingOperations.ClearBinding(m_TextBlock, TextBox.TextProperty);
 			}
 
-			m_TextBlock = GetTemplateChild(TextBlockTemplateName) as TextBlock;
+			m_TextBlock = GetTemplateChild(TextBlockTemplateName) as TextBox;
 
 			if (m_TextBlock != null)
 			{
@@ -157,7 +157,7 @@ namespace Modules2.Replay.WPF
 				textBinding.Source = this;
 				textBinding.Mode = BindingMode.TwoWay;
 
-				m_TextBlock.SetBinding(TextBlock.TextProperty, textBinding);
+				m_TextBlock.SetBinding(TextBox.TextProperty, textBinding);
 			}
 		}
 
