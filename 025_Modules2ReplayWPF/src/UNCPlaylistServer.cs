@@ -409,10 +409,11 @@ namespace Modules2.Replay.WPF
                                     string strshare = string.Empty;
                                     // Recording shares take priority over general shares. The
                                     // first share whose local path is a case-insensitive prefix
-                                    // wins, so overlapping shares depend on dictionary order.
+                                    // ending at a folder boundary wins, so overlapping shares
+                                    // depend on dictionary order.
                                     foreach(KeyValuePair<string, string> kvp in recorderDriveShares)
                                     {
-                                        if (p.StartsWith(kvp.Value, StringComparison.OrdinalIgnoreCase))
+                                        if (IsUnderShareRoot(p, kvp.Value))
                                         {
                                             path = kvp.Value;
                                             strshare = string.Format("\\\\{0}\\{1}\\", thisHost, kvp.Key);
@@ -423,7 +424,7 @@ namespace Modules2.Replay.WPF
                                     {
                                         foreach (KeyValuePair<string, string> kvp in recorderShares)
                                         {
-                                            if (p.StartsWith(kvp.Value, StringComparison.OrdinalIgnoreCase))
+                                            if (IsUnderShareRoot(p, kvp.Value))
                                             {
                                                 path = kvp.Value;
                                                 strshare = string.Format("\\\\{0}\\{1}\\", thisHost, kvp.Key);
@@ -434,12 +435,12 @@ namespace Modules2.Replay.WPF
 
                                     if (!string.IsNullOrEmpty(path))
                                     {
-                                        // The share string always ends in a backslash, so one more
-                                        // character is skipped, on the assumption that the local
-                                        // root has no trailing separator. For example, p
+                                        // The share string always ends in a backslash, so the
+                                        // separator after the local root is skipped unless the
+                                        // root already ends in one. For example, p
                                         // "D:\rec\a.mov" under share "rec"="D:\rec" on host H
                                         // gives "\\H\rec\a.mov".
-                                        string fileannotation = p.Substring(path.Length + (strshare.EndsWith("\\") ? 1 : 0));
+                                        string fileannotation = p.Substring(path.Length + ((path.EndsWith("\\") || path.EndsWith("/")) ? 0 : 1));
                                         UNCPath = strshare + fileannotation;                                        
                                     }
                                 }
@@ -511,6 +512,15 @@ namespace Modules2.Replay.WPF
             }
         }
         
+        private static bool IsUnderShareRoot(string p, string root)
+        {
+            if (!p.StartsWith(root, StringComparison.OrdinalIgnoreCase))
+                return false;
+            if (p.Length == root.Length || root.EndsWith("\\") || root.EndsWith("/"))
+                return true;
+            return p[root.Length] == '\\' || p[root.Length] == '/';
+        }
+
         void AddToPlaylistUpdateQueue(string playlist_xml)
         {
             if (string.IsNullOrEmpty(playlist_xml))
