@@ -16,10 +16,10 @@ namespace Modules2.Replay.WPF.UndoRedo
 
 		public void Undo()
 		{
-			// Both directions replay entries in the order they were added.
-			foreach (UndoRedoProperties<T> item in _batchUndoRedo)
+			// Undo replays entries in reverse order; redo replays them in the order they were added.
+			for (int i = _batchUndoRedo.Count - 1; i >= 0; i--)
 			{
-				item.Undo();
+				_batchUndoRedo[i].Undo();
 			}
 		}
 
