@@ -39,7 +39,10 @@ namespace Modules2.Replay.WPF.UndoRedo
 
 		public T Pop()
 		{
-			_ = Count;
+			if (Count == 0)
+			{
+				return default(T);
+			}
 			// Takes the item at top, clears that slot, and steps top back with wrap-around.
 			T result = _items[top];
 			_items[top--] = default(T);
