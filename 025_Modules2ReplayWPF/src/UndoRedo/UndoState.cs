@@ -24,14 +24,15 @@ namespace Modules2.Replay.WPF.UndoRedo
 				// JSON.
 				listToClone.ForEach(delegate(T x)
 				{
-					if (x is ClipsModel clipsModel)
+					object model = x is SerializedClipItemHolder serializedClipItemHolder ? serializedClipItemHolder.ModelObject : x;
+					if (model is ClipsModel clipsModel)
 					{
 						clipsModel.ForEach(delegate(Clip y)
 						{
 							y.SaveKeyframeState();
 						});
 					}
-					else if (x is PlaylistModel playlistModel)
+					else if (model is PlaylistModel playlistModel)
 					{
 						playlistModel.ForEach(delegate(PlayListItem y)
 						{
