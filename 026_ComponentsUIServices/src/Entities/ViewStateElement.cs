@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Services;
@@ -100,10 +101,10 @@ namespace Components.UI.Services.Entities
                 var attr = XElement.Attribute(attribute);
                 return attr != null ? attr.Value : null;
             }
-            // Unlike SetAttribute, this setter takes no lock and does not mark the state dirty.
+            // Like SetAttribute, this setter takes the lock and marks the state dirty.
             set
             {
-                XElement.SetAttributeValue(attribute, value);
+                SetAttribute(attribute, value);
             }
         }
 
@@ -142,7 +143,10 @@ namespace Components.UI.Services.Entities
             // An XElement is stored wrapped in a "value" child and read back as that child's first
             // node.
             if (value is XElement)
+            {
+                XElement.Elements("value").Remove();
                 XElement.Add(new XElement("value", value));
+            }
             else
                 XElement.SetValue(value);
             IsDirty = true;
@@ -197,7 +201,7 @@ namespace Components.UI.Services.Entities
 
             try
             {
-                return System.Convert.ChangeType(value, valueType);
+                return System.Convert.ChangeType(value, valueType, CultureInfo.InvariantCulture);
             }
             catch
             {

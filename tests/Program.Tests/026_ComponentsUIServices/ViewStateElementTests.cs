@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml.Linq;
 using Components.UI.Services.Entities;
 using Components.UI.Services.Services;
@@ -27,6 +28,32 @@ namespace Program.Tests.ComponentsUIServices
             Assert.True(service.IsDirty);
             Assert.Equal(12.5, switcher.GetValue<double>());
             Assert.Equal("dsk", switcher["mode"]);
+        }
+
+        [Fact]
+        public void NumberIsReadBackUnderACommaDecimalCulture()
+        {
+            var root = new ViewStateElement(new ViewStateService(), new XElement("views"));
+            CultureInfo saved = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                root.SetValue(12.5);
+                Assert.Equal(12.5, root.GetValue<double>());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = saved;
+            }
+        }
+
+        [Fact]
+        public void SecondXmlValueReplacesTheFirst()
+        {
+            var root = new ViewStateElement(new ViewStateService(), new XElement("views"));
+            root.SetValue(new XElement("layout", "old"));
+            root.SetValue(new XElement("layout", "new"));
+            Assert.Equal("new", root.GetValue<XElement>().Value);
         }
     }
 }
