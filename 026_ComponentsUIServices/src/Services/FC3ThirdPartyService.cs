@@ -83,13 +83,15 @@ namespace Components.UI.Services.Services
                 {
                     try
                     {
+                        bool sent;
                         lock (target)
                         {
-                            // A client whose send fails is unregistered, so it must add itself
-                            // again to get further events.
-                            if (!xxml.Send(target.Name))
-                                RemoveClient(target.Name);
+                            sent = xxml.Send(target.Name);
                         }
+                        // A client whose send fails is unregistered, so it must add itself
+                        // again to get further events.
+                        if (!sent)
+                            RemoveClient(target.Name);
                     }
                     catch { }
                 }
