@@ -787,7 +787,10 @@ namespace Components.UI.DDR
                 {
                     var c = ((DDRApp)Application.Current).MainModel.ClipCache.Get();
                     if(c == null)
+                    {
+                        Model.IsPasteInProgress = false;
                         return;
+                    }
                     // IsTimelineUpdating stays true for the whole paste and is cleared near the
                     // end.
                     DistributedPostProcessingService.GetDistributedPostProcessingService().IsTimelineUpdating = true;
@@ -801,6 +804,12 @@ namespace Components.UI.DDR
                     {
                         // A value that does not name a DuplicateType falls back to AfterCurrent.
                         DuplicateType type = true != Enum.TryParse((String)e.GetValue("value"), true, out type) ? DuplicateType.AfterCurrent : type;
+                        if (Model.CurrentPreset.SelectedClip == null)
+                        {
+                            DistributedPostProcessingService.GetDistributedPostProcessingService().IsTimelineUpdating = false;
+                            Model.IsPasteInProgress = false;
+                            return;
+                        }
                         string selectedFilePath = TrimMemory.GetPathForEventID(Model.CurrentPreset.SelectedClip.AudioItem.EventId);
                         var availableEntriesForCopyFilesToDisk = TrimMemory.GetAvailableEntriesForCopyFilesToDisk();
                         var filePathExists = availableEntriesForCopyFilesToDisk.ContainsKey(selectedFilePath);
@@ -1094,6 +1103,8 @@ namespace Components.UI.DDR
                     }
                     else
                     {
+                        if (transcodeItem == null)
+                            return;
                         if (transcodeItem.PollFinished() && transcodeRunning != 2)
                         {
                             // When the transcode finishes, the playlist is rebuilt from the output
@@ -1145,7 +1156,7 @@ namespace Components.UI.DDR
                 }
             }));
             Shortcuts.Shortcuts.GetShortcuts().AttachToShortcut("set_default_still_duration", OnSetDefaultDurationHandler);
-            Model.AttachToShortcut(prefix + "_multi_select_toggle ", OnMultiSelectToggleHandler);
+            Model.AttachToShortcut(prefix + "_multi_select_toggle", OnMultiSelectToggleHandler);
         }
 
         #region Select Angle
