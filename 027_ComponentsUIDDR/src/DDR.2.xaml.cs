@@ -61,6 +61,8 @@ namespace Components.UI.DDR
 
             var popup = new Popup();
             var uiElement = GetRootPanelFromItem(item);
+            if (uiElement == null)
+                return;
 
             dialog.KeyDown += (sender2, e2) =>
             {
@@ -422,13 +424,14 @@ namespace Components.UI.DDR
                     var projectedTransitionDuration = 0d;
                     if (ddr.Model.AutoPlayInActivated)
                     {
-                        var presetTime = ddr.Model.PlayingPreset.ProjectTime;
-                        var projectDuration = ddr.Model.PlayingPreset.ProjectDuration;
+                        var autoPlayPreset = ddr.Model.PlayingPreset ?? ddr.Model.CurrentPreset;
+                        var presetTime = autoPlayPreset.ProjectTime;
+                        var projectDuration = autoPlayPreset.ProjectDuration;
                         var isAutoPlayInActivated = ddr.Model.AutoPlayInActivated;
                         var showOnTransitionSpeed = ddr.Model.ShowONTransitionSpeed;
                         var transitionSpeed = ddr.Model.TransitionSpeed;
-                        var playSpeed = ddr.Model.PlayingPreset.Speed;
-                        var showOnReplySpeed = ddr.Model.PlayingPreset.ShowOnReplaySpeed;
+                        var playSpeed = autoPlayPreset.Speed;
+                        var showOnReplySpeed = autoPlayPreset.ShowOnReplaySpeed;
 
                         // Lead time before the project end at which auto play fires, floored at
                         // 0.1 seconds. Example: ShowONTransitionSpeed 1.0, Speed 200 and
