@@ -684,7 +684,14 @@ namespace Components.UI.DDR
             }
             else
             {
-                DefaultStillDuration = (double) e.Value;
+                if ((e.Value is double) || (e.Value is int))
+                {
+                    DefaultStillDuration = Convert.ToDouble(e.Value);
+                }
+                else if (e.Value is string)
+                {
+                    DefaultStillDuration = Framework.UI.FixedConvert.ToDouble((string) e.Value);
+                }
             }
         }
 
