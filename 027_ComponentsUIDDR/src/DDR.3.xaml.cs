@@ -336,7 +336,7 @@ namespace Components.UI.DDR
             SelectedItems = MyListBox.SelectedItems.Cast<ClipModel>();
             ScrollToSelectedItem();
             SendSelectionToMacro();
-            Model.SyncSelection(this, SelectedItems);
+            Model?.SyncSelection(this, SelectedItems);
         }
 
         private void SendSelectionToMacro()
