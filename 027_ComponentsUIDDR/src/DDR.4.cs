@@ -328,8 +328,9 @@ namespace Components.UI.DDR
             var position = Model != null && Model.PlayingPreset != null && Model.PlayingPreset.PlayingClip != null ? Model.PlayingPreset.PlayingClip.ClipIn : 0;
             UpdateTimeElipseUI(position);
             ScrubBar.Value = position;
-            // This assumes PlayingPreset is not null, even though the line above checks it.
-            ScrollToIndex(Model.PlayingPreset.Clips.IndexOf(Model.PlayingPreset.PlayingClip));
+            // Scrolling is skipped when no preset is playing.
+            if (Model != null && Model.PlayingPreset != null)
+                ScrollToIndex(Model.PlayingPreset.Clips.IndexOf(Model.PlayingPreset.PlayingClip));
             NotifyPropertyChanged("Thumbnail");
         }
 
@@ -475,6 +476,7 @@ namespace Components.UI.DDR
                         {
                             // For drops from another DDR, the playing clip is matched by alias
                             // because the dropped copies have had their Ids cleared.
+                            if (Model.PlayingPreset != null)
                             foreach(ClipModel x in Model.PlayingPreset.Clips)
                             {
                                 if (x.Alias == currentPlayingClipAlias && Model.PlayingPreset != null)

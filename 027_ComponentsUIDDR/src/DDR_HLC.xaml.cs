@@ -1570,7 +1570,9 @@ namespace Components.UI.DDR
 				Model.PlayingPreset.PlayingClip.ClipIn : 0;
 			UpdateTimeElipseUI(time);
 
-			this.ScrollToIndex(Model.PlayingPreset.Clips.IndexOf(Model.PlayingPreset.PlayingClip));
+			// Scrolling is skipped when no preset is playing.
+			if (Model != null && Model.PlayingPreset != null)
+				this.ScrollToIndex(Model.PlayingPreset.Clips.IndexOf(Model.PlayingPreset.PlayingClip));
 			NotifyPropertyChanged("Thumbnail");
 		}
 
