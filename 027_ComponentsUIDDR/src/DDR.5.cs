@@ -406,7 +406,7 @@ namespace Components.UI.DDR
                         string glsSurfaceLcdInfo = shortcut.GetState("lcd_media_gemini") as string;
                         _shortcutGemini1.Value = glsSurfaceLcdInfo;
 
-                        Utilities.FrameworkDebugOutput(String.Format("{0}:{1}:{2}:{3}", Model == null ? "DDR(ModelNotReady)" : Model.Name, nameof(_shortcutGemini1), _shortcutGemini1.Value.ToString(), String.Empty), "DDR.Surface.Lcd");
+                        Utilities.FrameworkDebugOutput(String.Format("{0}:{1}:{2}:{3}", Model == null ? "DDR(ModelNotReady)" : Model.Name, nameof(_shortcutGemini1), _shortcutGemini1.Value, String.Empty), "DDR.Surface.Lcd");
 
                         StartGeminiFlexDisplayTimer();
                     }
@@ -433,7 +433,7 @@ namespace Components.UI.DDR
                         string glsSurfaceLcdInfo = shortcut.GetState("lcd_media2_gemini") as string;
                         _shortcutGemini2.Value = glsSurfaceLcdInfo;
 
-                        Utilities.FrameworkDebugOutput(String.Format("{0}:{1}:{2}:{3}", Model == null ? "DDR(ModelNotReady)" : Model.Name, nameof(_shortcutGemini2), _shortcutGemini2.Value.ToString(), String.Empty), "DDR.Surface.Lcd");
+                        Utilities.FrameworkDebugOutput(String.Format("{0}:{1}:{2}:{3}", Model == null ? "DDR(ModelNotReady)" : Model.Name, nameof(_shortcutGemini2), _shortcutGemini2.Value, String.Empty), "DDR.Surface.Lcd");
 
                         StartGeminiFlexDisplayTimer();
                     }
@@ -451,9 +451,11 @@ namespace Components.UI.DDR
                     // Model.Name format = DDR1
                     if (ControlsHelper.FastEquals(Model.Name, newDelSelSurfDDR, true))
                     {
-                        // Acting only on a real change stops the same FlexDual selection from
-                        // resetting the info block again and re-sending it.
-                        if (ControlsHelper.FastNotEquals(_flexDualSelectedDDR, newDelSelSurfDDR))
+                        // Acting only on a real change, or while this panel's FlexDual bit is off,
+                        // stops the same FlexDual selection from resetting the info block again and
+                        // re-sending it.
+                        if (ControlsHelper.FastNotEquals(_flexDualSelectedDDR, newDelSelSurfDDR)
+                            || (SurfacePlayaFlag & SurfaceDisplay.FlexDualMediaDisplay) != SurfaceDisplay.FlexDualMediaDisplay)
                         {
                             _flexDualSelectedDDR = newDelSelSurfDDR;
                             Utilities.FrameworkDebugOutput(String.Format("{0}:{1}:{2}:{3}", Model == null ? "DDR(ModelNotReady)" : Model.Name, nameof(_flexDualSelectedDDR), _flexDualSelectedDDR, String.Empty), "DDR.Surface.Lcd");
