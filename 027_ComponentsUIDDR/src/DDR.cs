@@ -298,7 +298,7 @@ namespace Components.UI.DDR
                         Shortcuts.Shortcuts.GetShortcuts().SetState("media_delegate_flags", value, string.Empty, true);
                     }
                 }
-                // The media2 value is read here but written back under the media_delegate_flags
+                // The media2 value is read here and written back under the media2_delegate_flags
                 // key.
                 flags_value = Shortcuts.Shortcuts.GetShortcuts().GetState("media2_delegate_flags");
                 if (flags_value is int)
@@ -307,7 +307,7 @@ namespace Components.UI.DDR
                     FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(
                         string.Format("{0}:{1}:{2}:{3}", "DDR.static.ctor", "media2_delegate_flags", value.ToString(), string.Empty),
                         "DDR.Surface.Lcd");
-                    Shortcuts.Shortcuts.GetShortcuts().SetState("media_delegate_flags", value, string.Empty, true);
+                    Shortcuts.Shortcuts.GetShortcuts().SetState("media2_delegate_flags", value, string.Empty, true);
                 }
                 else
                 {
@@ -318,7 +318,7 @@ namespace Components.UI.DDR
                         FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(
                             string.Format("{0}:{1}:{2}:{3}", "DDR.static.ctor", "media2_delegate_flags", value.ToString(), string.Empty),
                             "DDR.Surface.Lcd");
-                        Shortcuts.Shortcuts.GetShortcuts().SetState("media_delegate_flags", value, string.Empty, true);
+                        Shortcuts.Shortcuts.GetShortcuts().SetState("media2_delegate_flags", value, string.Empty, true);
                     }
                 }
             };
