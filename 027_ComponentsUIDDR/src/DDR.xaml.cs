@@ -188,7 +188,7 @@ namespace Components.UI.DDR
 			_lcdTimer.Interval = TimeSpan.FromMilliseconds(_interval);
 			_lcdTimer.Tick += (timerSender, timerArgs) =>
 				{
-					if (GeminiConnected || FlexDualConnected)
+					if ((GeminiConnected || FlexDualConnected) && Model != null)
 					{
 						// Rebuilt on every tick while a Gemini or FlexDual surface is connected;
 						// the builders are cleared together at the end of the tick, so nothing may
@@ -648,7 +648,7 @@ namespace Components.UI.DDR
 				autoPlayClip = _autoPlayClip;
 				_autoPlayClip = null;
 
-				if (Model.AutoPlayInActivated)
+				if (Model != null && Model.AutoPlayInActivated)
 				{
 					// Stamping the time here is what the 200 ms window in the overload above
 					// compares against.
@@ -717,8 +717,8 @@ namespace Components.UI.DDR
 					(Model.PlayingClip.Speed / 100.0);
 
 				//this is for the project play time
-				if (!Model.PlayingPreset.SingleClipEnabled || Model.PlayingPreset.CurrentTime >= Model.PlayingPreset.PlayingClip.SafeClipOut - estimated_transition
-					|| Model.PlayingPreset.SingleClipEnabled || Model.PlayingPreset.ProjectTime >= Model.PlayingPreset.ProjectDuration - estimated_transition)
+				if ((!Model.PlayingPreset.SingleClipEnabled || Model.PlayingPreset.CurrentTime >= Model.PlayingPreset.PlayingClip.SafeClipOut - estimated_transition)
+					&& (Model.PlayingPreset.SingleClipEnabled || Model.PlayingPreset.ProjectTime >= Model.PlayingPreset.ProjectDuration - estimated_transition))
 				{
 					if (aiManuallyOff && !Model.PlayingPreset.SingleClipEnabled)
 					{
