@@ -230,9 +230,9 @@ namespace Components.UI.DDR.Models
                 foreach (var elm in pres.Descendants("clip"))
                 {
                     // A clip is dropped only when both clipin and clipout exceed 60000000000; a
-                    // clip with just one of them out of range is kept. A missing attribute makes
-                    // the cast throw, which aborts loading of this DDR.
-                    if ((double)elm.Attribute("clipin") > 60000000000 && (double)elm.Attribute("clipout") > 60000000000)
+                    // clip with just one of them out of range is kept. A missing attribute counts
+                    // as in range, so the clip is kept.
+                    if ((double?)elm.Attribute("clipin") > 60000000000 && (double?)elm.Attribute("clipout") > 60000000000)
                     {
                         take_clips.Add(elm);
                     }
