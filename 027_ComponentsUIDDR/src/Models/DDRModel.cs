@@ -893,6 +893,7 @@ namespace Components.UI.DDR.Models
                 bool movePlayhead = !creplay && PlayingPreset == preset && preset.Clips.Count < 1;
 
                 var clip = AddFile(preset, filename, e.HasValue("index") ? Convert.ToInt32(e.GetValue("index")) : (int?)null, true, recording, false, !selectOnAdd);
+                if (clip == null) preset.Loading = false;
 
                 if (clip != null)
                 {
@@ -1250,6 +1251,7 @@ namespace Components.UI.DDR.Models
                     }
                     else
                     {
+                        lastVal = initialVal;
                         tillCount = 0;
                     }
 
@@ -2292,13 +2294,14 @@ namespace Components.UI.DDR.Models
                     var prevPlayingClip = _lastPlayingClip;
 
                     AutoResetEvent[] eventsToSet;
-                    // Head-change waiters are taken and cleared under the lock. They are signalled
-                    // only when the playhead's file id differs from the previous message's, so
-                    // each waiter fires at most once per registration.
+                    // Head-change waiters are taken under the lock and cleared only when they are
+                    // signalled. They are signalled only when the playhead's file id differs from
+                    // the previous message's, so each waiter fires at most once per registration.
                     lock (_model.m_headEventLock)
                     {
                         eventsToSet = _model.m_headEvents.ToArray();
-                        _model.m_headEvents.Clear();
+                        if (xml.Attribute("file_id") != null && _lastPlayheadId != (int)xml.Attribute("file_id"))
+                            _model.m_headEvents.Clear();
                     }
 
                     if (xml.Attribute("file_id") != null)
