@@ -28,6 +28,8 @@ namespace Components.UI.DDR.QuickTimeStubs
         private static ConcurrentDictionary<string, (DebounceDispatcher debounce, Processing.QuickTime.CLR.RecordingFileInfo inst)> _keepRecFileInfoAlive;
         private readonly string _path;
         private const int _timerDelayDespose = 135;
+        private static readonly ConcurrentDictionary<string, int> _keepAliveRefs = new ConcurrentDictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+        private bool _counted;
         public bool UseKeepAlive { get; set; }
 
         /// <summary>
@@ -67,7 +69,7 @@ namespace Components.UI.DDR.QuickTimeStubs
         public RecordingFileInfo(string path, bool useKeepAlive = false)
         {
             _path = path;
-            UseKeepAlive = true;
+            UseKeepAlive = useKeepAlive;
             if (useKeepAlive && _keepRecFileInfoAlive.TryGetValue(path, out var _valRec))
             {
                 instance = _valRec.inst; // reuse the same instance
@@ -80,6 +82,11 @@ namespace Components.UI.DDR.QuickTimeStubs
             // losing thread is then not stored in the map.
             if(useKeepAlive && !_keepRecFileInfoAlive.ContainsKey(path))
                 _keepRecFileInfoAlive.TryAdd(path, (new DebounceDispatcher(), (Processing.QuickTime.CLR.RecordingFileInfo)instance));// store the instance for future use, so we wont have to reload it from the HDD
+            if (useKeepAlive)
+            {
+                _keepAliveRefs.AddOrUpdate(path, 1, (k, c) => c + 1);
+                _counted = true;
+            }
         }
 
         public bool HasPreviewStream() => (instance as Processing.QuickTime.CLR.RecordingFileInfo)?.HasPreviewStream() ?? false;
@@ -93,6 +100,15 @@ namespace Components.UI.DDR.QuickTimeStubs
 
         public void Dispose()
         {
+            if (_counted)
+            {
+                _counted = false;
+                if (_keepAliveRefs.AddOrUpdate(_path, 0, (k, c) => c - 1) > 0)
+                {
+                    instance = null; // still used by other wrappers of the same path
+                    return;
+                }
+            }
             if (UseKeepAlive && _keepRecFileInfoAlive.TryGetValue(_path, out var _val))
             {
                 // Disposal is debounced for each path. Another Dispose of the same path within 135
@@ -101,6 +117,8 @@ namespace Components.UI.DDR.QuickTimeStubs
                 {
                     // The entry is removed only once. A later callback sees the key missing and
                     // only writes a trace line.
+                    if (_keepAliveRefs.TryGetValue(_path, out var users) && users > 0)
+                        return;
                     if (_keepRecFileInfoAlive.TryRemove(_path, out _))
                     {
                         instance?.Dispose();
