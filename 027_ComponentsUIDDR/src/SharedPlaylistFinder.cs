@@ -17,6 +17,7 @@ using FrameWork.Communication3.CLR;
 using FrameWork.Win32Utilities;
 using Framework.UI.Localization;
 using System.Xml;
+using System.Globalization;
 
 namespace Components.UI.DDR
 {
@@ -142,7 +143,7 @@ namespace Components.UI.DDR
             Task.Run(() =>
             {
                 Thread.Sleep(1000);
-                while (!m_hasRegistered)
+                while (!m_hasRegistered && !_Disposed)
                 {
                     RefreshData();
                     Thread.Sleep(5000);
@@ -437,17 +438,17 @@ namespace Components.UI.DDR
             attr = xmlNode.Attributes["id"];
             this.Id = attr != null ? attr.Value : string.Empty;
             attr = xmlNode.Attributes["frame_rate"];
-            this.FrameRate = attr != null ? double.Parse(attr.Value) : 1;
+            this.FrameRate = attr != null ? double.Parse(attr.Value, CultureInfo.InvariantCulture) : 1;
             attr = xmlNode.Attributes["start_time"];
-            this.StartTime = attr != null ? double.Parse(attr.Value) : 0;
+            this.StartTime = attr != null ? double.Parse(attr.Value, CultureInfo.InvariantCulture) : 0;
             attr = xmlNode.Attributes["end_time"];
-            this.EndTime = attr != null ? double.Parse(attr.Value) : 0;
+            this.EndTime = attr != null ? double.Parse(attr.Value, CultureInfo.InvariantCulture) : 0;
             attr = xmlNode.Attributes["in_time"];
-            this.InTime = attr != null ? double.Parse(attr.Value) : -1;
+            this.InTime = attr != null ? double.Parse(attr.Value, CultureInfo.InvariantCulture) : -1;
             attr = xmlNode.Attributes["out_time"];
-            this.OutTime = attr != null ? double.Parse(attr.Value) : -1;
+            this.OutTime = attr != null ? double.Parse(attr.Value, CultureInfo.InvariantCulture) : -1;
             attr = xmlNode.Attributes["speed"];
-            this.Speed = attr != null ? double.Parse(attr.Value) : -1;
+            this.Speed = attr != null ? double.Parse(attr.Value, CultureInfo.InvariantCulture) : -1;
 
             XmlNodeList xmlNodesKeyframes = xmlNode.SelectNodes("keyframe");
             if (xmlNodesKeyframes != null)
@@ -456,13 +457,13 @@ namespace Components.UI.DDR
                 {
                     PtzValue newKey = new PtzValue();
                     attr = kf.Attributes["pan"];
-                    newKey.Pan = attr != null ? double.Parse(attr.Value) : 0;
+                    newKey.Pan = attr != null ? double.Parse(attr.Value, CultureInfo.InvariantCulture) : 0;
                     attr = kf.Attributes["tilt"];
-                    newKey.Tilt = attr != null ? double.Parse(attr.Value) : 0;
+                    newKey.Tilt = attr != null ? double.Parse(attr.Value, CultureInfo.InvariantCulture) : 0;
                     attr = kf.Attributes["zoom"];
-                    newKey.Zoom = attr != null ? double.Parse(attr.Value) : 0;
+                    newKey.Zoom = attr != null ? double.Parse(attr.Value, CultureInfo.InvariantCulture) : 0;
                     attr = kf.Attributes["timecode"];
-                    newKey.Timecode = attr != null ? double.Parse(attr.Value) : 0;
+                    newKey.Timecode = attr != null ? double.Parse(attr.Value, CultureInfo.InvariantCulture) : 0;
                     attr = kf.Attributes["time"];
                     newKey.RealTimecode = attr != null ? attr.Value : string.Empty;
                     this.Keyframes.Add(newKey);
@@ -628,7 +629,10 @@ namespace Components.UI.DDR
                 }
 
                 //Add or update new client.
+                SharedPlaylistClient? old_client;
+                ms_instance.m_playlistClients.TryGetValue(machine_name + suffix, out old_client);
                 ms_instance.m_playlistClients[machine_name + suffix] = new SharedPlaylistClient(machine_name + suffix, IPAddress.Parse(machine_ip));
+                old_client?.Dispose();
             }
         }
 

@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Xml;
 using Components.UI.DDR;
 using Xunit;
 
@@ -56,6 +58,31 @@ namespace Program.Tests.ComponentsUIDDR
             finally
             {
                 host.Stop();
+            }
+        }
+
+        [Fact]
+        public void ClipTimesAreReadWithADotInAnyCulture()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml("<clip name=\"Goal\" frame_rate=\"59.94\" in_time=\"2.5\" out_time=\"7.5\">" +
+                        "<keyframe pan=\"0.25\"/></clip>");
+
+            // A machine set to a culture with a decimal comma reads the host's dot decimals.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var clip = new SharedPlaylistClip(doc.DocumentElement);
+
+                Assert.Equal(59.94, clip.FrameRate);
+                Assert.Equal(2.5, clip.InTime);
+                Assert.Equal(7.5, clip.OutTime);
+                Assert.Equal(0.25, clip.Keyframes[0].Pan);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 
