@@ -165,9 +165,10 @@ namespace Components.UI.DDR
         {
             while (!exit)
             {
-                // Blocks until any event is set. Because the events are auto-reset, signals that
-                // arrive while a pass is running collapse into one wake-up.
-                WaitHandle.WaitAny(ThumbnailEvents);
+                // Blocks until any event is set or a second passes, so time-based passes still run.
+                // Because the events are auto-reset, signals that arrive while a pass is running
+                // collapse into one wake-up.
+                WaitHandle.WaitAny(ThumbnailEvents, 1000);
                 ThumbnailRequest[] clips;
                 DeferedThumbnail[] defered = null;
                 lock (_deferedThumbnails) defered = _deferedThumbnails.ToArray();
@@ -192,8 +193,7 @@ namespace Components.UI.DDR
                         {
                             var span = DateTime.Now - item.Time;
                             // A thumbnail file that hasn't appeared is retried for up to 8 seconds
-                            // of passes, then dropped without being applied. Retries only happen
-                            // when some event wakes the thread.
+                            // of passes, then dropped without being applied.
                             if (span.TotalSeconds <= 8)
                             {
                                 index++;
