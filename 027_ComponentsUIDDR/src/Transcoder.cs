@@ -182,7 +182,10 @@ namespace Components.UI.DDR
 
                                     if (transcoded == NOT_SUPPORTED_STRING)
                                     {
-                                        m_sessionTranscodes[path] = NOT_SUPPORTED_STRING;
+                                        lock (m_lock)
+                                        {
+                                            m_sessionTranscodes[path] = NOT_SUPPORTED_STRING;
+                                        }
                                         not_supported = true;
                                         transcoded = null;
                                     }
@@ -201,7 +204,10 @@ namespace Components.UI.DDR
 
                                     if (!string.IsNullOrEmpty(transcoded) && File.Exists(transcoded))
                                     {
-                                        m_sessionTranscodes[path] = transcoded;
+                                        lock (m_lock)
+                                        {
+                                            m_sessionTranscodes[path] = transcoded;
+                                        }
                                     }
                                     else
                                     {
@@ -510,18 +516,6 @@ namespace Components.UI.DDR
                 catch { }
             }
 
-            string dpath;
-            int i = 0;
-            do
-            {
-                // The destination name gets " (n) " inserted before the extension until no file of
-                // that name exists, e.g. "clip.mov", then "clip (1) .mov", then "clip (2) .mov";
-                // the trailing space before ".mov" is part of the name.
-                dpath = Path.Combine(dir, Path.GetFileNameWithoutExtension(path.Value) + (i == 0 ? string.Empty : " (" + i + ") ") + ".mov");
-                i++;
-            }
-            while(File.Exists(dpath));
-
             List<ClipModel> list = null;
             bool error = false;
             bool onlyPreview = false;
@@ -572,12 +566,25 @@ namespace Components.UI.DDR
 
                 // The source may have been cancelled or removed while this task waited, in which
                 // case no converter is created.
+                string dpath;
+                int i = 0;
                 lock (m_lock)
                 {
                     if (!m_items.ContainsKey(path.Key))
                     {
                         return;
                     }
+
+                    do
+                    {
+                        // The destination name gets " (n) " inserted before the extension until no file of
+                        // that name exists and no running conversion writes to it, e.g. "clip.mov", then
+                        // "clip (1) .mov", then "clip (2) .mov";
+                        // the trailing space before ".mov" is part of the name.
+                        dpath = Path.Combine(dir, Path.GetFileNameWithoutExtension(path.Value) + (i == 0 ? string.Empty : " (" + i + ") ") + ".mov");
+                        i++;
+                    }
+                    while(File.Exists(dpath) || m_processes.Any(p => p.Destination == dpath.ToLower()));
                 }
 
                 EventWaitHandle we = new EventWaitHandle(false, EventResetMode.AutoReset);
@@ -640,7 +647,13 @@ namespace Components.UI.DDR
                     }
                     else
                     {
-                        foreach (var item in list)
+                        List<ClipModel> snapshot;
+                        lock (m_lock)
+                        {
+                            snapshot = list.ToList();
+                        }
+
+                        foreach (var item in snapshot)
                         {
                             item.TranscodeProgress = (int)progress;
                         }
