@@ -269,7 +269,7 @@ namespace Components.UI.DDR
                 var firstVisibleIndex = Math.Max(0, _firstVisibleItemIndex - (int)(vcs * visibleLines * cols));
                 var lastVisibleIndex = _firstVisibleItemIndex + CountOfVisibleItems(_firstVisibleItemIndex, visibleLines, cols) - 1 + (int)(vcs * visibleLines * cols);
 
-                var startPos = _generator.GeneratorPositionFromIndex(_firstVisibleItemIndex);
+                var startPos = _generator.GeneratorPositionFromIndex(firstVisibleIndex);
                 // A generator offset that is not 0 means the item has no container yet. The new
                 // container then goes after the child at Index, so one is added.
                 var childIndex = (startPos.Offset == 0) ? startPos.Index : startPos.Index + 1;
@@ -278,9 +278,8 @@ namespace Components.UI.DDR
 
                 var shiftRows = false;
                 var requiredReorder = false;
-                // The generator is started at the first visible item, but the loop counts from
-                // firstVisibleIndex, which can be lower. That changes only which bound rectangle
-                // each child receives.
+                // The generator is started at firstVisibleIndex, the same item the loop counts
+                // from, so each child receives the bound rectangle of its own item.
                 using (_generator.StartAt(startPos, GeneratorDirection.Forward, true))
                 {
                     for (var itemIndex = firstVisibleIndex; itemIndex <= lastVisibleIndex; ++itemIndex, ++childIndex)
@@ -326,7 +325,7 @@ namespace Components.UI.DDR
                 }
 
                 if (ClearUp)
-                    CleanUpItems(_firstVisibleItemIndex, lastVisibleIndex);
+                    CleanUpItems(firstVisibleIndex, lastVisibleIndex);
 
                 if(requiredReorder)
                     ArrangeChildren();
@@ -413,11 +412,14 @@ namespace Components.UI.DDR
         {
             base.OnItemsChanged(sender, args);
 
-            if (args.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Remove && args.ItemUICount > 0)
+            if ((args.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Remove
+                || args.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Replace
+                || args.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Move) && args.ItemUICount > 0)
             {
                 // Same index adjustment as in Arrange. Only containers that were already realized
                 // have children to remove.
-                var childIndex = (args.Position.Offset == 0) ? args.Position.Index : args.Position.Index + 1;
+                var pos = args.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Move ? args.OldPosition : args.Position;
+                var childIndex = (pos.Offset == 0) ? pos.Index : pos.Index + 1;
                 RemoveInternalChildRange(childIndex, args.ItemUICount);
                 ArrangeChildren();
             }
@@ -452,9 +454,9 @@ namespace Components.UI.DDR
         /// </summary>
         protected virtual int GetColumnsCount() => Math.Max(1, (int)((_viewport.Width - Margin.Left - Margin.Right - TilesPadding) / (ItemWidth + TilesPadding)));
 
-        protected virtual int GetAboveIndex(int index) => _itemsControl.Items.CurrentPosition - GetColumnsCount() - 1;
+        protected virtual int GetAboveIndex(int index) => _itemsControl.Items.CurrentPosition - GetColumnsCount();
 
-        protected virtual int GetBelowIndex(int index) => _itemsControl.Items.CurrentPosition + GetColumnsCount() + 1;
+        protected virtual int GetBelowIndex(int index) => _itemsControl.Items.CurrentPosition + GetColumnsCount();
 
         protected virtual int GetNextPageIndex(int index)
         {
