@@ -794,6 +794,7 @@ namespace PrisaDex.NC1IPConfiguration
                     {
                         System.Threading.Thread.Sleep(100);
                     }
+                    p.WaitForExit();
                 }
 
                 if (p != null)
