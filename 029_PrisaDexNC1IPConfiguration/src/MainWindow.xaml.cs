@@ -1531,9 +1531,13 @@ namespace PrisaDex.NC1IPConfiguration
                 {
                     // _UpdateRunning stops a second launch while a configurator process is still
                     // being polled.
-                    if (_UpdateRunning || string.IsNullOrEmpty(_ProcessToLaunchOnIOConfig))
-                        
+                    if (_UpdateRunning)
                     {
+                        return;
+                    }
+                    if (string.IsNullOrEmpty(_ProcessToLaunchOnIOConfig))
+                    {
+                        NetUtilities.InvokeIfNecessary(() => Show());
                         return;
                     }
 
@@ -1732,7 +1736,7 @@ namespace PrisaDex.NC1IPConfiguration
             else
             {
                 // The window is hidden before the modal change dialog and the configurator run. It
-                // comes back only through Show after a declined reboot.
+                // comes back through Show after a declined reboot or when there is no configurator.
                 Hide();
                 // Only the 8-channel layout shows the change dialog. On the 4-channel layout the
                 // config is applied directly.
