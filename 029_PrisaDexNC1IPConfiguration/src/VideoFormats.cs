@@ -98,9 +98,9 @@ namespace PrisaDex.NC1IPConfiguration
         public bool IsPsf { get; private set; }
         /// <summary>
         /// XRes is parsed on every read. For example, "1280" gives HD and an AudioLatency of 1,
-        /// while "720" is the smallest HD width. A missing or non-numeric xres throws.
+        /// while "720" gives standard definition. A missing or non-numeric xres throws.
         /// </summary>
-        public bool IsHD => int.Parse(this.XRes) >= 720;
+        public bool IsHD => int.Parse(this.XRes) > 720;
         public int AudioLatency => (this.IsHD == true) ? 1 : 0;
 
         public event PropertyChangedEventHandler PropertyChanged;
