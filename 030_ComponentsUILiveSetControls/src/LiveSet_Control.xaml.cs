@@ -211,7 +211,7 @@ namespace Components.UI.LiveSetControls
                     var message = "Unhandled Filebrowser Exception: " + ee.Error;
                     NotificationSystem.Instance.AddMessage(message, PriorityLevel.Critical_Message, false, false);
                 }
-                if (ee.ListOfAssets.Count() == 1)
+                if (ee.ListOfAssets.Count() == 1 && Model != null)
                 {
                     var path = ee.ListOfAssets.FirstOrDefault().Filename;
                     Model.ShortcutsService.TriggerCommand(Model, "set_liveset", path, true);
