@@ -163,7 +163,7 @@ namespace Components.UI.LiveSetControls
                     var minScale = MinimumZoom;
                     var maxScale = MaximumZoom;
                     var origin = StartOffset ?? new Point();
-                    var destination = EndOffset ?? new Point();
+                    var destination = EndOffset ?? origin;
 
                     if( !reverse )
                         return new OffsetPoint(origin.X + ( destination.X - origin.X ) * pos, origin.Y + ( destination.Y - origin.Y ) * pos);
