@@ -68,6 +68,10 @@ namespace Components.UI.Ext
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
+                    if (_Disposed)
+                    {
+                        return;
+                    }
                     // The list must be refreshed before the saved name is looked up, or a source
                     // that was just added could not be matched.
                     PopulateExtInputSourcesIfNecessary();
@@ -409,11 +413,15 @@ namespace Components.UI.Ext
             {
                 if (disposing)
                 {
-                    // The collections are disposed and set to null; CombineInputs came from the
-                    // configuration passed to the constructor, not from this object.
+                    if (m_ExtInputSettings != null)
+                    {
+                        m_ExtInputSettings.DataChanged -= OnExtInputSettingsDataChanged;
+                    }
+
+                    // The collections are set to null and the owned one disposed; CombineInputs came
+                    // from the configuration passed to the constructor, not from this object.
                     if (CombineInputs != null)
                     {
-                        CombineInputs.Dispose();
                         CombineInputs = null;
                     }
 
