@@ -32,6 +32,38 @@ namespace Components.UI.Ext
             }
         }
 
+        /// <summary>
+        /// Forwards source events to the owner through a weak reference, so the source lists do
+        /// not keep the flat list alive; once the owner is gone it detaches itself.
+        /// </summary>
+        private sealed class WeakListener
+        {
+            readonly WeakReference m_Owner;
+            readonly bool m_Sub;
+
+            public WeakListener(CompositeCollectionEx<CollectionType, ItemType> owner, bool sub)
+            {
+                m_Owner = new WeakReference(owner);
+                m_Sub = sub;
+            }
+
+            public void OnChanged(object sender, NotifyCollectionChangedEventArgs e)
+            {
+                CompositeCollectionEx<CollectionType, ItemType> owner = m_Owner.Target as CompositeCollectionEx<CollectionType, ItemType>;
+                if (owner == null)
+                {
+                    INotifyCollectionChanged source = sender as INotifyCollectionChanged;
+                    if (source != null) source.CollectionChanged -= OnChanged;
+                    return;
+                }
+                if (m_Sub) owner.OnSubCollectionChanged(sender, e);
+                else owner.OnCollectionChanged(sender, e);
+            }
+        }
+
+        WeakListener m_CollectionsListener;
+        WeakListener m_SubListener;
+
         List<CollectionEntry> m_CollectionEntries = new List<CollectionEntry>();
 
         ObservableCollection<CollectionType> m_Collections;
@@ -49,10 +81,12 @@ namespace Components.UI.Ext
         public CompositeCollectionEx(ObservableCollection<CollectionType> collections)
         {
             m_Collections=collections;
+            m_CollectionsListener = new WeakListener(this, false);
+            m_SubListener = new WeakListener(this, true);
 
             // The handler is attached before the initial copy, and the copy runs with the flag
             // set, so nothing is mirrored twice.
-            m_Collections.CollectionChanged += OnCollectionChanged;
+            m_Collections.CollectionChanged += m_CollectionsListener.OnChanged;
             m_IgnoreSourceChanges = true;
             for (int i = 0; i < m_Collections.Count; i++)
             {
@@ -65,10 +99,10 @@ namespace Components.UI.Ext
         {
             foreach (CollectionEntry collectionEntry in m_CollectionEntries)
             {
-                collectionEntry.Collection.CollectionChanged -= OnSubCollectionChanged;
+                collectionEntry.Collection.CollectionChanged -= m_SubListener.OnChanged;
             }
 
-            m_Collections.CollectionChanged -= OnCollectionChanged;
+            m_Collections.CollectionChanged -= m_CollectionsListener.OnChanged;
         }
 
         /// <summary>
@@ -145,7 +179,7 @@ namespace Components.UI.Ext
             CollectionEntry entry = new CollectionEntry(collection);
             m_CollectionEntries.Insert(index, entry);
 
-            collection.CollectionChanged += OnSubCollectionChanged;
+            collection.CollectionChanged += m_SubListener.OnChanged;
 
             int offset = GetItemsOffset(index);
             for (int i = 0; i < collection.Count; i++)
@@ -164,7 +198,7 @@ namespace Components.UI.Ext
                 RemoveAt(offset);
             }
 
-            m_CollectionEntries[index].Collection.CollectionChanged -= OnSubCollectionChanged;
+            m_CollectionEntries[index].Collection.CollectionChanged -= m_SubListener.OnChanged;
 
             m_CollectionEntries.RemoveAt(index);
         }
@@ -285,7 +319,7 @@ namespace Components.UI.Ext
                 case NotifyCollectionChangedAction.Reset:
                     foreach (CollectionEntry collectionEntry in m_CollectionEntries)
                     {
-                        collectionEntry.Collection.CollectionChanged -= OnSubCollectionChanged;
+                        collectionEntry.Collection.CollectionChanged -= m_SubListener.OnChanged;
                     }
                     m_CollectionEntries.Clear();
                     Clear();
