@@ -1061,12 +1061,12 @@ namespace Components.UI.Ext.Controls
 
                     List<MenuItem> hiddenItems = SrcSearchHelper(localSearchString, visibleItems);
 
-                    // Hidden-by-this-search plus already-collapsed children equal to the visible
+                    // Hidden-by-this-search plus already-collapsed children equal to the total child
                     // count means nothing under this item matches, so the whole item is hidden and
-                    // its submenu is closed. For example, with 3 visible children where 2 are
+                    // its submenu is closed. For example, with 3 children where 2 are
                     // returned as hidden and 1 was already collapsed, 2 + 1 == 3 and the parent is
                     // hidden.
-                    if (hiddenItems.Count + item.Items.OfType<MenuItem>().Where(x => x.Visibility != Visibility.Visible).Count() == visibleItems.Count)
+                    if (hiddenItems.Count + item.Items.OfType<MenuItem>().Where(x => x.Visibility != Visibility.Visible).Count() == item.Items.OfType<MenuItem>().Count())
                     {
                         mlistOfItems.Add(item);
                         item.IsSubmenuOpen = false;
