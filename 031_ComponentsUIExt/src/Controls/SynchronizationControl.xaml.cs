@@ -146,7 +146,7 @@ namespace Components.UI.Ext.Controls
             LocalizedString.GetStringResource("GenlockToExternalNDISource")};
 
         /// <summary>
-        /// Opened under HKLM with ReadWriteSubTree; when that open throws, the catch in
+        /// Opened under HKLM with ReadSubTree; when that open throws, the catch in
         /// HasThirdPartyHardware reports no third-party hardware.
         /// </summary>
         private const string VERSION_REGISTRY_PATH = "Software\\ZennoNia\\Version\\";
@@ -797,7 +797,7 @@ namespace Components.UI.Ext.Controls
 
             try
             {
-                using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(VERSION_REGISTRY_PATH, RegistryKeyPermissionCheck.ReadWriteSubTree))
+                using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(VERSION_REGISTRY_PATH, RegistryKeyPermissionCheck.ReadSubTree))
                 {
                     if (regKey != null)
                     {
