@@ -62,13 +62,13 @@ public class ExternalInputModel : ExternalSourceModel
         DisplayCategory = LocalizedString.GetStringResource("Local");
 
         CheckManufacturer();
-        CheckRegionCapture(displayName!);
+        CheckRegionCapture(string.IsNullOrEmpty(displayName) ? ExtInput?.Name ?? "" : displayName);
 
         SetDisplayNames(displayName!);
     }
 
     /// <summary>
-    /// Throws if ExtInput is null, and the ExtInput setter calls this even when the new value is
+    /// Throws if ExtInput is null; the ExtInput setter calls this only when the new value is not
     /// null. Names are rebuilt from the input, replacing any name passed to a constructor.
     /// </summary>
     public void UpdateNames()
@@ -176,7 +176,9 @@ public class ExternalInputModel : ExternalSourceModel
 
             m_ExtInput = value;
 
-            UpdateNames();
+            CheckManufacturer();
+            if (m_ExtInput is not null)
+                UpdateNames();
 
             NotifyPropertyChanged("ExtInput");
         }
