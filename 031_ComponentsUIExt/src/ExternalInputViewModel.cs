@@ -117,7 +117,7 @@ namespace Components.UI.Ext
         }
 
         /// <summary>
-        /// The finder handle is released here, not in Dispose.
+        /// The finder handle is released here when Dispose was not called.
         /// </summary>
         ~ExternalInputViewModel()
         {
@@ -460,8 +460,8 @@ namespace Components.UI.Ext
         {
             bool updatedVideo = UpdateVideoSources();
             bool updatedAudio = UpdateAudioSources();
-            // Listeners are told only when both the audio and the video update report a change.
-            if (updatedAudio && updatedVideo && ExtInputSourceUpdated != null)
+            // Listeners are told when either the audio or the video update reports a change.
+            if ((updatedAudio || updatedVideo) && ExtInputSourceUpdated != null)
             {
                 ExtInputSourceUpdated(this, EventArgs.Empty);
             }
@@ -585,8 +585,8 @@ namespace Components.UI.Ext
                 // Find out which models to remove
                 for (int r = 0; r < notRegistered.Count; r++)
                 {
-                    // Last r Audio input models in list i.e. the most recently added ones
-                    removeInputModels.Add(currSourceList.Last());
+                    // Audio input models whose input is no longer available
+                    removeInputModels.Add(notRegistered[r]);
                 }
 
                 ExtInSourceList.RemoveRange(removeInputModels);
@@ -641,8 +641,8 @@ namespace Components.UI.Ext
                 // Find out which models to remove
                 for (int r = 0; r < notRegistered.Count; r++)
                 {
-                    // Last r video input models in list i.e. the most recently added ones
-                    removeInputModels.Add(currSourceList.Last());
+                    // Video input models whose input is no longer available
+                    removeInputModels.Add(notRegistered[r]);
                 }
 
                 ExtInSourceList.RemoveRange(removeInputModels);
@@ -657,7 +657,7 @@ namespace Components.UI.Ext
 
         #region Disposable
         /// <summary>
-        /// Releases the page dictionary once; the NDI finder handle is left to the finalizer.
+        /// Releases the page dictionary and the NDI finder handle once.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -669,6 +669,14 @@ namespace Components.UI.Ext
                     {
                         m_PageDictionary.Dispose();
                         m_PageDictionary = null;
+                    }
+                    lock (m_RemoteSourcesChangedLock)
+                    {
+                        if (_NdiFind != IntPtr.Zero)
+                        {
+                            find_destroy(_NdiFind);
+                            _NdiFind = IntPtr.Zero;
+                        }
                     }
                 }
                 _Disposed = true;
