@@ -412,6 +412,8 @@ namespace Components.UI.Ext
                     // thread and the handler touches shared settings objects.
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
+                        if (_Disposed)
+                            return;
                         // The destination is assigned before routing is sent so the routing
                         // commands address an output already tagged with the destination name.
                         SetExtOutputFC3Destination();
@@ -655,6 +657,8 @@ namespace Components.UI.Ext
             {
                 if (disposing)
                 {
+                    if (_ExtOutputSettings != null)
+                        _ExtOutputSettings.DataChanged -= OnExtOutputSettingsDataChanged;
                     if (_XmlServer != null)
                     {
                         _XmlServer.Dispose();
