@@ -342,7 +342,7 @@ namespace Components.UI.Ext
 
         private void HandleAudioDestShortcut(object sender, ShortcutEventArgs e)
         {
-            if (e == null)
+            if (e == null || _Disposed)
                 return;
 
             string name = String.Empty;
@@ -378,7 +378,7 @@ namespace Components.UI.Ext
 
         private void HandleVideoDestShortcut(object sender, ShortcutEventArgs e)
         {
-            if (e == null)
+            if (e == null || _Disposed)
                 return;
 
             string name = String.Empty;
@@ -408,6 +408,8 @@ namespace Components.UI.Ext
                         Application.Current.Dispatcher.BeginInvoke(
                             new Action(() =>
                             {
+                                if (_Disposed)
+                                    return;
                                 PopulateExtOutputSourcesIfNecessary();
                                 PopulateInitialOfflineOutputSources();
                             }));
@@ -624,9 +626,12 @@ namespace Components.UI.Ext
             if (m_input_num >= 0 && CurrentExternalSource != null)
             {
                 // Pads the shared list so the index can be written below. IndexOf returns -1 when
-                // no entry matches, and then the loop adds nothing. The assignment that follows
-                // relies on the entry already existing, which GetSerializedObject and the
-                // constructor order make true in normal use.
+                // no entry matches, and then the new object is appended and its index used.
+                if (indxOfObjectToSerialize < 0)
+                {
+                    m_ActiveOutputSources.Add(objectToSerialize);
+                    indxOfObjectToSerialize = m_ActiveOutputSources.Count - 1;
+                }
                 while (m_ActiveOutputSources.Count <= indxOfObjectToSerialize)
                 {
                     m_ActiveOutputSources.Add(new SerializedObject());
@@ -1745,6 +1750,11 @@ namespace Components.UI.Ext
             {
                 if (disposing)
                 {
+                    if (m_ExtOutputSettings != null)
+                    {
+                        m_ExtOutputSettings.DataChanged -= m_ExtOutputSettings_DataChanged;
+                    }
+                    FollowOutSourceSelections.CollectionChanged -= OnFollowOutSourceSelectionsCollectionChanged;
                     if (ExternalOutSources != null)
                     {
                         ExternalOutSources.Dispose();
