@@ -197,7 +197,12 @@ namespace Components.UI.Ext
                     return;
                 }
 
+                // The CollectionChanged subscription moves to the new collection.
+                if (m_FollowOutSourceSelections != null)
+                    m_FollowOutSourceSelections.CollectionChanged -= OnFollowOutSourceSelectionsCollectionChanged;
                 m_FollowOutSourceSelections = value;
+                if (m_FollowOutSourceSelections != null)
+                    m_FollowOutSourceSelections.CollectionChanged += OnFollowOutSourceSelectionsCollectionChanged;
             }
         }
 

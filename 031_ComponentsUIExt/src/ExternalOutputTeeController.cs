@@ -186,13 +186,16 @@ namespace Components.UI.Ext
             }
             set
             {
-                // Replacing the collection does not move the CollectionChanged subscription made
-                // in the constructor, so changes in a new collection are not seen by
-                // OnFollowOutSourceSelectionsCollectionChanged.
+                // Replacing the collection moves the CollectionChanged subscription to the new
+                // collection, so OnFollowOutSourceSelectionsCollectionChanged keeps seeing changes.
                 if (value == m_FollowOutSourceSelections)
                     return;
 
+                if (m_FollowOutSourceSelections != null)
+                    m_FollowOutSourceSelections.CollectionChanged -= OnFollowOutSourceSelectionsCollectionChanged;
                 m_FollowOutSourceSelections = value;
+                if (m_FollowOutSourceSelections != null)
+                    m_FollowOutSourceSelections.CollectionChanged += OnFollowOutSourceSelectionsCollectionChanged;
             }
         }
 
@@ -404,6 +407,8 @@ namespace Components.UI.Ext
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
+                        if (_Disposed)
+                            return;
                         PopulateExtOutputSourcesIfNecessary();
                     }));
                 }
@@ -644,6 +649,10 @@ namespace Components.UI.Ext
                     {
                         if (m_includeZennoNiaSources || ((External.Input)(m_ExtOutputSettings.AudioOutputs[ios])).Manufacturer != "ZennoNia")
                         {
+                            if (m_FilteredExternalOutSources.Any(f => f.Name == ((External.Input)(m_ExtOutputSettings.AudioOutputs[ios])).Name))
+                            {
+                                continue;
+                            }
                             if (!((External.Input)(m_ExtOutputSettings.AudioOutputs[ios])).Name.StartsWith("_FIXED") && !((External.Input)(m_ExtOutputSettings.AudioOutputs[ios])).Name.Contains("Skype TX Caller") && !((External.Input)(m_ExtOutputSettings.AudioOutputs[ios])).Name.Contains("Skype TX (Caller") && !IsPhoneControllerOutput(m_ExtOutputSettings.AudioOutputs[ios]))
                             {
                                 ExternalOutSources.Add(new ExternalInputModel(m_input_num, ((External.Input)(m_ExtOutputSettings.AudioOutputs[ios])).Name, false, (External.Input)(m_ExtOutputSettings.AudioOutputs[ios])));
@@ -1331,8 +1340,8 @@ namespace Components.UI.Ext
         }
 
         /// <summary>
-        /// Only the collections are disposed; the settings DataChanged subscription and the tee
-        /// routes stay in place.
+        /// The collections are disposed and the settings DataChanged subscription is removed; the
+        /// tee routes stay in place.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -1341,6 +1350,9 @@ namespace Components.UI.Ext
                 // Free managed resources
                 if (disposing)
                 {
+                    if (m_ExtOutputSettings != null)
+                        m_ExtOutputSettings.DataChanged -= m_ExtOutputSettings_DataChanged;
+
                     if (this.ExternalOutSources != null)
                     {
                         this.ExternalOutSources.Dispose();
