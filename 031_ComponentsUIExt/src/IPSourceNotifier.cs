@@ -234,7 +234,7 @@ namespace Components.UI.Ext
         {
             BeforeSourceChanging?.Invoke(this, new SourceChangedEventArgs(input.SwitcherIn, null));
 
-            if (!InputRedundancy || !_service.LoadCompleted)
+            if (!InputRedundancy || !_service.LoadCompleted || input.SwitcherIn < 0)
             {
                 return;
             }
