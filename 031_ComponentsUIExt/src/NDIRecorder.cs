@@ -634,7 +634,7 @@ namespace Components.UI.Ext
                 }
 
                 // Restart recording after process exits.
-                _restartRecordingOnProcessEnd = true;
+                _restartRecordingOnProcessEnd = _process != null;
             }
         }
 
