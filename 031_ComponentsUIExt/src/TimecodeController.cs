@@ -108,12 +108,12 @@ namespace Components.UI.Ext
 
             //route timecode module to discover server
             int lineID = -1; //-1 is invalid port routing (input is not a port)
-            // Timecode is enabled here only for a numeric, non-negative line ID; the enabled flag
-            // is always true at this point.
+            // Timecode is sent here only for a numeric, non-negative line ID; the enabled flag
+            // follows the EnableLTC setting.
             if (int.TryParse(ds_lineID, out lineID) == true && lineID >= 0)
             {
                 XElement toggle_timecode = new XElement("timecode",
-                new XAttribute("enabled", this.m_b_have_ds_input_ids),
+                new XAttribute("enabled", this._EnableLTC),
                 new XAttribute("offset_100ns", this._TimeCodeOffset.Ticks));
 
                 this.m_XmlServer.Send(TimeCodeServer, true, toggle_timecode.ToString());
