@@ -271,7 +271,7 @@
                             if (child.Name == controller.Name)
                             {
                                 controller.Identifier = child.Identifier;
-                                controller.Gestures = child.Gestures;
+                                controller.Gestures.Clear();
                                 // The gestures are copied into a separate list first because the
                                 // loop below removes each one from the global list and re-parents
                                 // it while it is being moved.
@@ -629,12 +629,16 @@
                             {
                                 MacroController cloned = controller.Clone(true);
                                 cloned.IsReadOnly = false;
-                                // Session types are exported as plain folders, and a keyboard
+                                // Session types are exported as plain folders or macros, and a keyboard
                                 // default gesture is cleared, so the imported copy carries no key
                                 // binding from the source.
-                                if (cloned.Type == ElementType.SessionFolder || cloned.Type == ElementType.SessionMacro)
+                                if (cloned.Type == ElementType.SessionFolder)
                                 {
                                     cloned.Type = ElementType.Folder;
+                                }
+                                else if (cloned.Type == ElementType.SessionMacro)
+                                {
+                                    cloned.Type = ElementType.Macro;
                                 }
 
                                 // The gesture is changed only on the clone, so the live macro
