@@ -570,7 +570,7 @@ namespace Components.UI.Macros
 				return;
 			}
 
-			if (SelectedFolder == null || SelectedFolder.Type == ElementType.Folder)
+			if (SelectedFolder == null)
 			{
 				return;
 			}
@@ -643,7 +643,7 @@ namespace Components.UI.Macros
 
 		public static void DeleteSelectedFolder(Window owner)
 		{
-			if (SelectedFolder == null || SelectedFolder == null || SelectedFolder.Type == ElementType.Folder)
+			if (SelectedFolder == null)
 				return;
 
 			var prompt = "Delete Folder";
