@@ -611,13 +611,15 @@ namespace Components.UI.Macros
 		private static void LoadAddOnMacros()
 		{
 			List<string> addonPaths = DirectoryProperties.GetDirectories(DirectoryProperties.ShortcutType.Addon);
+			List<MacroController> previousAddOns = ConfigurationManager.GetPreviousAddons();
+			List<MacroController> currentAddOns = new List<MacroController>();
+			bool anyDirectory = false;
 			foreach (string directory in addonPaths)
 			{
 				string addOnMacrosPath = Path.Combine(directory, "Macros\\Addons");
 				if (Directory.Exists(addOnMacrosPath))
 				{
-					List<MacroController> previousAddOns = ConfigurationManager.GetPreviousAddons();
-					List<MacroController> currentAddOns = new List<MacroController>();
+					anyDirectory = true;
 
 					string[] xmlFiles = Directory.GetFiles(addOnMacrosPath, "*.xdm", SearchOption.TopDirectoryOnly);
 					if (xmlFiles.Length > 0)
@@ -661,7 +663,7 @@ namespace Components.UI.Macros
 														parent.Children.Add(child);
 														child.IsAddOn = true;
 
-														if (child.IsFavorite)
+														if (child.IsFavorite && !ConfigurationManager.Favorites.Contains(child))
 														{
 															ConfigurationManager.Favorites.Add(child);
 														}
@@ -701,7 +703,7 @@ namespace Components.UI.Macros
 														child.IsAddOn = true;
 														ConfigurationManager.AddGestures(ref child);
 
-														if (child.IsFavorite)
+														if (child.IsFavorite && !ConfigurationManager.Favorites.Contains(child))
 														{
 															ConfigurationManager.Favorites.Add(child);
 														}
@@ -720,14 +722,18 @@ namespace Components.UI.Macros
 						}
 					}
 
-					// Add-ons recorded before this directory was scanned, and not found in any of
-					// its files, are deleted.
-					foreach (MacroController item in previousAddOns)
+				}
+			}
+
+			// Once at least one add-on directory exists, add-ons recorded before the scan and not
+			// found in any scanned file are deleted.
+			if (anyDirectory)
+			{
+				foreach (MacroController item in previousAddOns)
+				{
+					if (currentAddOns.Where(addon => addon.Identifier == item.Identifier).FirstOrDefault() == null)
 					{
-						if (currentAddOns.Where(addon => addon.Identifier == item.Identifier).FirstOrDefault() == null)
-						{
-							ConfigurationManager.ForceDelete(item);
-						}
+						ConfigurationManager.ForceDelete(item);
 					}
 				}
 			}
@@ -1067,7 +1073,9 @@ namespace Components.UI.Macros
 			controller.IsParented = true;
 			controller.IsParentDisabled = false;
 
-			foreach (MacroController ic in controller.Children)
+			List<MacroController> children = new List<MacroController>(controller.Children);
+			controller.Children.Clear();
+			foreach (MacroController ic in children)
 			{
 				LoadConfigurationItemRecursive(ic, controller.Children);
 			}
@@ -1089,7 +1097,7 @@ namespace Components.UI.Macros
 					bool foundItem = false;
 					// Hidden or aliasless mappings get a hidden read-only controller whose
 					// gestures are still tracked.
-					if (string.IsNullOrEmpty(item.Alias) || item.IsHidden)
+					if ((string.IsNullOrEmpty(item.Alias) || item.IsHidden) && !ConfigurationManager.HiddenControllers.Any(hidden => hidden.Identifier == item.Identifier))
 					{
 						MacroController controller = new MacroController(item.Identifier, forceID: false) { Name = item.Alias, Type = ElementType.Macro, IsReadOnly = true };
 						controller.IsLooped = false;
