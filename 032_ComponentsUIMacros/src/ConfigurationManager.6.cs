@@ -53,7 +53,7 @@ namespace Components.UI.Macros
                 // shift items. The snapshot index would point at the wrong element.
                 int currentIndex = Controllers.IndexOf(item);
                 int newIndex = sorted.IndexOf(item); 
-                if (oldIndex != newIndex)
+                if (currentIndex != newIndex)
                 {
                     // The flag is set before RemoveAt so the collection's remove handlers treat
                     // this as a move, not a deletion. It is never reset here.
