@@ -756,17 +756,20 @@ namespace Components.UI.Macros
 
 						if (ScrollRequest != null)
 						{
-							// Single throws unless exactly one top-level controller contains the
-							// item, so this step expects a parented item.
-							var cont = Controllers.Single(x => x.Children.Contains(item));
-							var indx = cont.Children.IndexOf(item);
+							// A top-level item has no containing controller, so this step only
+							// runs for a parented item.
+							var cont = Controllers.SingleOrDefault(x => x.Children.Contains(item));
+							if (cont != null)
+							{
+								var indx = cont.Children.IndexOf(item);
 
-							SelectFolder(cont, true);
-							Select(item, false);
+								SelectFolder(cont, true);
+								Select(item, false);
 
-							// The scroll position passed is the child's index within its folder,
-							// not the flat index.
-							ScrollRequest((double)indx, EventArgs.Empty);
+								// The scroll position passed is the child's index within its folder,
+								// not the flat index.
+								ScrollRequest((double)indx, EventArgs.Empty);
+							}
 						}
 					}
 				}
