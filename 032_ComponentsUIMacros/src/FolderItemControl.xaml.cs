@@ -29,6 +29,7 @@ namespace Components.UI.Macros {
 		public FolderItemControl() {
 			if (!DesignerProperties.GetIsInDesignMode(this)) {
 				Loaded += OnLoaded;
+				Unloaded += OnUnloaded;
 				DataContextChanged += OnDataContextChanged;
 			}
 			
@@ -69,6 +70,18 @@ namespace Components.UI.Macros {
 
 				ConfigurationManager.ControllersPlayingChanged += OnConfigurationMangerIsPlayingChanged;
 			}
+		}
+
+		private void OnUnloaded(object sender, RoutedEventArgs e) {
+			ConfigurationManager.ControllersPlayingChanged -= OnConfigurationMangerIsPlayingChanged;
+			Loaded -= OnReloaded;
+			Loaded += OnReloaded;
+		}
+
+		private void OnReloaded(object sender, RoutedEventArgs e) {
+			Loaded -= OnReloaded;
+			ConfigurationManager.ControllersPlayingChanged -= OnConfigurationMangerIsPlayingChanged;
+			ConfigurationManager.ControllersPlayingChanged += OnConfigurationMangerIsPlayingChanged;
 		}
 
 		/// <summary>
