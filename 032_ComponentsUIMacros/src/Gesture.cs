@@ -478,8 +478,8 @@ namespace Components.UI.Macros
             }
           }
 
-          // This comparer returns -1 only in the forward direction and 0 otherwise, so it relies
-          // on the sort to order CTRL, ALT, SHIFT, WIN; reversed pairs are reported as equal.
+          // This comparer orders the modifiers as CTRL, ALT, SHIFT, WIN; reversed pairs compare
+          // as greater and identical modifiers as equal.
           modifiers.Sort(delegate(String left, String right)
           {
             if (left == "CTRL" && right == "ALT")
@@ -506,7 +506,7 @@ namespace Components.UI.Macros
             {
               return -1;
             }
-            return 0;
+            return Array.IndexOf(new[] { "CTRL", "ALT", "SHIFT", "WIN" }, left).CompareTo(Array.IndexOf(new[] { "CTRL", "ALT", "SHIFT", "WIN" }, right));
           });
 
           // The sorted modifiers overwrite the leading slots. This assumes the modifiers already
@@ -710,10 +710,9 @@ namespace Components.UI.Macros
         if (parsedValues.Length > 1 && !String.IsNullOrEmpty(mainTriggerValue))
         {
           Int32 i = 0;
-          // The array has room for one fewer entry than there are tokens. The loop repeats the
-          // four checks until the array is full, so it never ends if no modifier token is present,
-          // and a repeated modifier can overrun the array.
-          String[] modifiers = new String[parsedValues.Length - 1];
+          // The array has one entry per distinct modifier present. Each of the four checks fills
+          // at most one slot, so the loop fills the array in a single pass.
+          String[] modifiers = new String[new[] { "CTRL", "ALT", "SHIFT", "WIN" }.Count(m => parsedValues.Contains<String>(m))];
           while (i < modifiers.Length)
           {
             if (parsedValues.Contains<String>("CTRL"))
@@ -733,7 +732,7 @@ namespace Components.UI.Macros
               modifiers[i++] = "WIN";
             }
           }
-          _UserFriendlyValue = String.Join(" + ", modifiers) + String.Format(" + {0}", mainTriggerValue);
+          _UserFriendlyValue = String.Join(" + ", modifiers.Concat(new[] { mainTriggerValue }).ToArray());
         }
         else
         {
