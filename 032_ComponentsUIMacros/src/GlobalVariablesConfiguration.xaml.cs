@@ -65,8 +65,9 @@ namespace Components.UI.Macros
                             // The name is read before committing so a rename can drop the old key.
                             // Spaces and braces are stripped, so "{foo}" and "foo" are the same
                             // variable.
-                            string originalName = view.Row.ItemArray[0].ToString().Trim([' ', '{', '}']).Trim();
-                            string originalValue = view.Row.ItemArray[1].ToString();
+                            bool hasCurrent = view.Row.HasVersion(DataRowVersion.Current);
+                            string originalName = (hasCurrent ? view.Row[0, DataRowVersion.Current] : "").ToString().Trim([' ', '{', '}']).Trim();
+                            string originalValue = (hasCurrent ? view.Row[1, DataRowVersion.Current] : "").ToString();
                             originalValue = String.IsNullOrWhiteSpace(originalValue) ? originalValue : originalValue.Trim();
 
 
