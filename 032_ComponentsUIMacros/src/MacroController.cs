@@ -314,7 +314,7 @@ namespace Components.UI.Macros {
                 return value;
             }
             set {
-                var prevValue = false;
+                var prevValue = IsHidden;
                 lock (SyncObject) {
                     _IsHidden = value;
                 }
@@ -999,12 +999,14 @@ namespace Components.UI.Macros {
         }
 
         /// <summary>
-        /// Stopping play only clears the flag; the playback task notices this at its next check and
-        /// exits on its own.
+        /// Stopping play clears the playing and paused flags; the playback task notices this at its
+        /// next check and exits on its own.
         /// </summary>
         public void Stop() {
             if (IsPlaying)
                 UpdatePlayState(false);
+
+            IsPaused = false;
 
             if (IsRecording) {
                 UpdateRecordingState(false);
@@ -1162,6 +1164,8 @@ namespace Components.UI.Macros {
             if (!String.IsNullOrEmpty(filterString)) {
                 if (!Name.Contains(filterString))
                     Hide();
+                else
+                    Show();
             } else
                 Show();
 
@@ -1574,17 +1578,17 @@ namespace Components.UI.Macros {
                                                     Owner = result
                                                 };
 
-                                                // If the saved index is larger than the slot count,
+                                                // If the saved index is not below the slot count,
                                                 // the gesture is appended as an extra slot.
-                                                // Otherwise the gesture fills the next slot in
-                                                // reading order, not the slot named by its index.
+                                                // Otherwise the gesture fills the slot named by
+                                                // its index.
                                                 if (int.TryParse(gesture.Attribute("index").Value, out int index)) {
                                                     
-                                                    if (result.Gestures.Count < index) {
+                                                    if (result.Gestures.Count <= index) {
                                                         result.Gestures.Add(newGesture);
                                                         newGesture.ConflictedChanged += result.OnGestureConflictedChanged;
                                                     } else {
-                                                        result.Gestures[current++].SetGesture(newGesture.Type, newGesture.Value);
+                                                        result.Gestures[index].SetGesture(newGesture.Type, newGesture.Value);
                                                     }
                                                 }
                                             }
