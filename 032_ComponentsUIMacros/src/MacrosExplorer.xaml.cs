@@ -376,7 +376,7 @@ namespace Components.UI.Macros
 			{
 				// ProcessKeyCombo returns a count, and any positive value counts as the key being
 				// consumed.
-				e.Handled = Macros.InputHandler.ProcessKeyCombo(e) > 0;
+				e.Handled = Macros.InputHandler.ProcessKeyCombo(e) > 0 || e.Handled;
 			}
 		}
 
