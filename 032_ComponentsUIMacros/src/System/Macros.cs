@@ -202,6 +202,8 @@ namespace System
 
             if (collection != null && items != null)
             {
+                if (startIndex < 0 || startIndex > collection.Count)
+                    startIndex = collection.Count;
                 // Walking the snapshot backwards and inserting each item at the same index keeps
                 // the original order. For example, inserting [a, b] at 1 into [x, y] gives [x, a,
                 // b, y].
@@ -209,7 +211,8 @@ namespace System
                 {
                     var obj = tempcollection[i];
 
-                    // An index outside 0..Count falls back to appending each item at the end.
+                    // An index outside 0..Count was moved to Count above, so the items are appended
+                    // in order.
                     if (startIndex >= 0 && startIndex <= collection.Count)
                         collection.Insert(startIndex, obj);
                     else
