@@ -274,8 +274,8 @@ namespace Components.UI.Macros
     /// <param name="e">The <see cref="System.Windows.Controls.SelectionChangedEventArgs"/> instance containing the event data.</param>
     private void OnPlayspeedSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-      // When gestures are hidden, a speed selection is not passed on at all.
-      if (!HideGestures)
+      // When the transport deck is hidden, a speed selection is not passed on at all.
+      if (!HideTransportDeck)
       {
 
         // Detached so that a selection changed during SetPlayspeed does not call back into this
