@@ -46,6 +46,11 @@ namespace Application.TORRALIX.DiscoveryService.UI
                     // to the dispatcher.
                     _ = Current.Dispatcher.BeginInvoke(() =>
                     {
+                        if (_MainWindow == null)
+                        {
+                            return;
+                        }
+
                         // A minimized window is restored first, because Show and Activate alone
                         // leave it minimized.
                         _MainWindow.WindowState = WindowState.Normal;
