@@ -182,8 +182,8 @@ public class SourceCombo : Menu
         }
 
         _alreadyBuilding = true;
-        // Hidden items are restored only when no search is active; a live search keeps its
-        // filtered state.
+        // Hidden items are restored only when no search is active; a live search is applied
+        // again to the rebuilt items.
         if (string.IsNullOrEmpty(SearchText))
         {
             UpdateVisibilityForSources(visible: true);
@@ -207,13 +207,9 @@ public class SourceCombo : Menu
         _rootMenu.Items.Add(_noneMenuItem);
         _noneMenuItem.Style = _menuStyle;
         _noneMenuItem.Header = "None";
-        // A fresh handler is added on each rebuild while the same item is kept, so one click runs
-        // this once for every build so far.
-        _noneMenuItem.Click += delegate
-        {
-            SelectedItem = string.Empty;
-            this.SelectedItemChangedEvent?.Invoke(this, SelectedItem);
-        };
+        // The handler is removed before it is added, so the kept item holds it only once.
+        _noneMenuItem.Click -= NoneMenuItem_Click;
+        _noneMenuItem.Click += NoneMenuItem_Click;
         foreach (SourceViewModel curSource in sources)
         {
             // Sources with no machine name cannot be grouped, so they never appear.
@@ -270,6 +266,17 @@ public class SourceCombo : Menu
             }
         }
         _alreadyBuilding = false;
+        if (!string.IsNullOrEmpty(SearchText))
+        {
+            _currentSrcSearchStr = string.Empty;
+            InitSourceSearch(SearchText);
+        }
+    }
+
+    private void NoneMenuItem_Click(object sender, RoutedEventArgs e)
+    {
+        SelectedItem = string.Empty;
+        this.SelectedItemChangedEvent?.Invoke(this, SelectedItem);
     }
 
     /// <summary>
@@ -432,8 +439,7 @@ public class SourceCombo : Menu
 
                 List<MenuItem> list4 = SrcSearchHelper(localSearchString, list3);
                 // submenu has no further matches
-                if (list4.Count + itemsToSearch2.Items.OfType<MenuItem>()
-                        .Count((MenuItem x) => x.Visibility != Visibility.Visible) == list3.Count)
+                if (list4.Count == list3.Count)
                 {
                     list.Add(itemsToSearch2);
                     itemsToSearch2.IsSubmenuOpen = false;
