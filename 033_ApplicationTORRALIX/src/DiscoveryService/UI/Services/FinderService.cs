@@ -97,8 +97,7 @@ public sealed class FinderService : ReactiveObjectBase, ISingletonService
 
             _ndiSenderListener = NDIlibAdvanced.SenderListenerCreate(ref sendListenerCreate, _ndiSenderListenerConfigPointer);
             
-            // The connection state is read once here. Nothing in this class refreshes IsConnected
-            // while polling.
+            // The connection state is read here first and refreshed on each poll tick.
             IsConnected = NDIlibAdvanced.SenderListenerIsConnected(_ndiSenderListener);
 
             // Each tick polls every second on the UI dispatcher, so the collections bound to the
@@ -147,6 +146,9 @@ public sealed class FinderService : ReactiveObjectBase, ISingletonService
         Marshal.FreeCoTaskMem(_ndiConfigPointer);
         Marshal.FreeCoTaskMem(_ndiSenderListenerConfigPointer);
         Marshal.FreeCoTaskMem(_addressPointer);
+        _ndiConfigPointer = 0;
+        _ndiSenderListenerConfigPointer = 0;
+        _addressPointer = 0;
     }
 
     /// <summary>
@@ -156,6 +158,9 @@ public sealed class FinderService : ReactiveObjectBase, ISingletonService
     {
         // Guards against a tick that arrives after Disconnect.
         if (_timer == null) return;
+        
+        if (_ndiSenderListener != 0)
+            IsConnected = NDIlibAdvanced.SenderListenerIsConnected(_ndiSenderListener);
         
         // Update all the sources
         UpdateSources();
