@@ -100,16 +100,23 @@ public partial class App : Application
         string source = "DLink";
         string log    = "Application";
 
-        // Checking and creating an event source needs elevated rights on first use. If this
-        // throws, the exception escapes from the unhandled-exception handler itself.
-        if (!EventLog.SourceExists(source))
+        // Checking and creating an event source needs elevated rights on first use. If that is
+        // not possible, the error is written to trace output instead.
+        try
         {
-            EventLog.CreateEventSource(source, log);
-        }
+            if (!EventLog.SourceExists(source))
+            {
+                EventLog.CreateEventSource(source, log);
+            }
 
-        EventLog.WriteEntry(source, error);
-        // Each error produces two entries: one with default type and id, and one Warning with
-        // event id 234.
-        EventLog.WriteEntry(source, error, EventLogEntryType.Warning, 234);
+            EventLog.WriteEntry(source, error);
+            // Each error produces two entries: one with default type and id, and one Warning with
+            // event id 234.
+            EventLog.WriteEntry(source, error, EventLogEntryType.Warning, 234);
+        }
+        catch (Exception)
+        {
+            Trace.TraceError(error);
+        }
     }
 }
