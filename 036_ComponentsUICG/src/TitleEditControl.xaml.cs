@@ -839,7 +839,7 @@ namespace Components.UI.CG
                     else if (key == Key.Right)
                     {
                         double delta = (Canvas.GetLeft(childTextControl) - selectedLeft);
-                        if (delta <= selectedLeft)
+                        if (delta <= 0)
                             continue;
                         double deltaVert = Canvas.GetTop(childTextControl) - selectedTop;
                         if (Math.Abs(deltaVert) < delta) // weighted to picking right
@@ -988,12 +988,12 @@ namespace Components.UI.CG
             layer.IsVisible = !layer.IsVisible;
 
             // The layer's flag is already toggled at this point even when there is no playlist
-            // item to update. The preview group and the command both receive the inverse of
-            // IsVisible.
+            // item to update. The preview group receives IsVisible and the command receives its
+            // inverse.
             if ((FBBinDataItem)this.CurrentPlaylistItem == null)
                 return;
 
-            m_preview.UpdateGroup(layer.Name, !layer.IsVisible);
+            m_preview.UpdateGroup(layer.Name, layer.IsVisible);
             this.UpdatePreview();
 
             TitleHost.GetItemIndex(this);
@@ -1074,7 +1074,7 @@ namespace Components.UI.CG
                         this.m_preview.ApplyXml(item.ExtraData.ToString());
                         loadingState = false;
                     }
-                    if (item.IsAnimated)
+                    if (item.IsAnimated && item.LayerStates.Count > 0)
                     {
                         foreach (CgLayer layer in item.LayerStates.Last().Layers)
                         {
@@ -1225,7 +1225,7 @@ namespace Components.UI.CG
 
                 // The ExtraData state is applied only when the playlist item is exactly an
                 // FBBinDataItem.
-                if (this.CurrentPlaylistItem.GetType() == typeof(FBBinDataItem))
+                if (this.CurrentPlaylistItem != null && this.CurrentPlaylistItem.GetType() == typeof(FBBinDataItem))
                 {
                     FBBinDataItem item = this.CurrentPlaylistItem as FBBinDataItem;
                     if (item != null && item.ExtraData != null)
@@ -1666,7 +1666,7 @@ namespace Components.UI.CG
             if (Closed != null)
             {
                 RoutedEventArgs event_args = new RoutedEventArgs();
-                RaiseEvent(event_args);
+                Closed(this, event_args);
             }
         }
 

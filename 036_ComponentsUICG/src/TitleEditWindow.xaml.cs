@@ -1468,9 +1468,7 @@ namespace Components.UI.CG
             if (this.Filename.Length > 0)
             {
                 this.IsAnimated = false;
-                // Calls GetType without a null check, so a Filename with no CurrentPlaylistItem
-                // throws here.
-                if (this.CurrentPlaylistItem.GetType() == typeof(FBBinDataItem))
+                if (this.CurrentPlaylistItem != null && this.CurrentPlaylistItem.GetType() == typeof(FBBinDataItem))
                 {
                     //Load the saved extra data
                     this.PresetsPopupButton.Visibility = this.IsSimpleEdit ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
@@ -1984,9 +1982,8 @@ namespace Components.UI.CG
                 return;
             }
 
-            // UpdateGroup and the shortcut both get the negated IsVisible. Any change here has to
-            // keep the preview and the host in agreement.
-            this.m_preview.UpdateGroup(layer.Name, !layer.IsVisible);  // Slight bug. We should be read back the layer visibility from the preview for the update.
+            // UpdateGroup gets IsVisible and the shortcut gets its inverse.
+            this.m_preview.UpdateGroup(layer.Name, layer.IsVisible);
             this.UpdatePreview();
 
             //Update index
