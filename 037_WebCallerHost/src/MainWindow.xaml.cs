@@ -361,20 +361,19 @@ namespace WebCallerHost
                 WindowStartupLocation = WindowStartupLocation.CenterOwner
             };
 
-            tmp.NavigationCompleted += Tmp_NavigationCompleted;
+            tmp.CoreWebView2InitializationCompleted += Tmp_CoreWebView2InitializationCompleted;
             wnd.Show();
-            // Navigating to about:blank forces the new WebView2 to initialise; its first
-            // NavigationCompleted then signals that CoreWebView2 is ready to adopt the pop-up.
-            tmp.Source = new Uri("about:blank");
+            // EnsureCoreWebView2Async initialises the new WebView2 without navigating it; its
+            // initialisation completion then signals that CoreWebView2 is ready to adopt the pop-up.
+            tmp.EnsureCoreWebView2Async();
         }
 
-        private void Tmp_NavigationCompleted(object sender, CoreWebView2NavigationCompletedEventArgs e)
+        private void Tmp_CoreWebView2InitializationCompleted(object sender, CoreWebView2InitializationCompletedEventArgs e)
         {
             WebView2 s = (WebView2)sender;
             childBrowser = s;
-            // Unsubscribed at once so later navigations in the pop-up do not reassign the request
-            // or complete the deferral twice.
-            s.NavigationCompleted -= Tmp_NavigationCompleted;
+            // Unsubscribed at once so the request is adopted and the deferral completed only once.
+            s.CoreWebView2InitializationCompleted -= Tmp_CoreWebView2InitializationCompleted;
             args.NewWindow = s.CoreWebView2;
             deferral.Complete();
             DebugOut("New Window Redirected");
