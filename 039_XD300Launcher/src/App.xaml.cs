@@ -166,7 +166,10 @@ namespace XD300_Launcher
 
       // The desktop lock is released in App_Exit; both ends must stay paired or Windows stays
       // locked after the launcher quits.
-      WindowsLock.LockOutWindows(true);
+      if (!ms_AbortingStartup)
+      {
+        WindowsLock.LockOutWindows(true);
+      }
     }
 
     /// <summary>
@@ -279,6 +282,10 @@ namespace XD300_Launcher
       {
         app.Run();
       }
+      else
+      {
+        m_AppSplash.Close(TimeSpan.FromMilliseconds(0));
+      }
     }
 
     /// <summary>
@@ -354,6 +361,7 @@ namespace XD300_Launcher
       }
       catch (Exception ex)
       {
+        Shutdown(1);
         Dispatcher.Invoke(() =>
         {
           throw ex;
@@ -723,6 +731,7 @@ namespace XD300_Launcher
 		private void App_Exit(object sender, ExitEventArgs e)
 		{
 			FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("XD Launcher exiting");
+			SetExplorerPriority(ProcessPriorityClass.Normal);
 			WindowsLock.LockOutWindows(false);
 		}
 

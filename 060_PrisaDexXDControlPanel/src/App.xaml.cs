@@ -400,6 +400,7 @@ namespace PrisaDex.XDControlPanel
 			{
 				// Rethrowing on the dispatcher routes the startup failure to the
 				// unhandled-exception handlers instead of losing it in the async void method.
+				Shutdown(1);
 				Dispatcher.Invoke(() => { throw ex; });
 			}		
 		}
@@ -784,6 +785,7 @@ namespace PrisaDex.XDControlPanel
 		public void App_Exit(object sender, System.Windows.ExitEventArgs e)
 		{
 			Utilities.FrameworkDebugOutput("XD Launcher exiting");
+			SystemUtilities.SetExplorerPriority(ProcessPriorityClass.Normal);
 			// The shell is unlocked only when this process locked it successfully.
 			if (ms_HasAdministratorPermissions)
 			{
