@@ -156,7 +156,7 @@ namespace XD300_Launcher
 
             // The folder with the image's base name next to the image is copied to a folder named
             // after the chosen output name, so the sequence follows any renumbering.
-            if (copiedImageSequencePath != null)
+            if (copiedImageSequencePath != null && Directory.Exists(copiedImageSequencePath))
             {
                 // Find Image Sequence.  If found, copy it 
                 // Copy the Image Sequence.
