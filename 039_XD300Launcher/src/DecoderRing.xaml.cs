@@ -60,6 +60,7 @@ namespace XD300_Launcher
         private TranslateTransform3D[] m_TranslateTransform3d;
 
         private bool m_FinishAnimating = false;
+        private bool m_AnimThreadStarted = false;
 
         /// <summary>
         /// The animation thread sleeps until this time, which makes each tick about 8 ms apart.
@@ -525,8 +526,13 @@ namespace XD300_Launcher
             }
             m_TargetJewel = 0;
             m_TargetAngle = 0;
-            // Every call to this method starts another animation thread, and each one runs until
-            // the application exits.
+            // Only the first call starts the animation thread, which runs until the application
+            // exits.
+            if (m_AnimThreadStarted)
+            {
+                return;
+            }
+            m_AnimThreadStarted = true;
             Thread animThread = new Thread(delegate ()
             {
                 while (!m_IsClosing)
