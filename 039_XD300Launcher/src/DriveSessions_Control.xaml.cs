@@ -445,11 +445,16 @@ namespace XD300_Launcher
         {
             if (DriveList.Children.Count < 1)
                 return false;
-            // Goes to the first drive, steps back one (wrapping to the last), then calls itself
-            // again, so with any drive present this call has no base case.
+            // Goes to the first drive, steps back one (wrapping to the last), then selects the
+            // last item of that drive.
             this.SelectFirst();
             this.PreviousDrive();
-            return this.SelectLast();
+            if (currentdrive != null)
+            {
+                currentdrive.TheOpenSessionBox.SelectedIndex = currentdrive.TheOpenSessionBox.Items.Count - 1;
+                CenterView();
+            }
+            return true;
         }
         #endregion
 

@@ -442,7 +442,12 @@ namespace PrisaDex.XDControlPanel
 
             SelectFirst();
             PreviousDrive();
-            return SelectLast();
+            if (currentdrive != null)
+            {
+                currentdrive.SelectLast();
+                CenterView();
+            }
+            return true;
         }
 
         /// <summary>
