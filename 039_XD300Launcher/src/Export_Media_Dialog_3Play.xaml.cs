@@ -698,11 +698,10 @@ public partial class Export_Media_Dialog_3Play : Window {
 		long ticks = (long)(timeCode * TimeSpan.TicksPerSecond);
 		U item = (U)Activator.CreateInstance(typeof(U), new object[] { ticks });
 		int i = index.Items.BinarySearch(item);
-		// A negative result is the complement of the insertion point. It is moved one further
-		// along, and the nearer-neighbour check below can step back.
+		// A negative result is the complement of the insertion point, and the nearer-neighbour
+		// check below can step back.
 		if(i < 0) {
 			i = ~i;
-			if(i < index.Items.Count) i++;
 		}
 
 		if(i == index.Items.Count) {
@@ -1251,6 +1250,8 @@ public partial class Export_Media_Dialog_3Play : Window {
 			RenderTask task = new RenderTask(rt.SrcFileName, rt.Destination, rt.DstFileName,
 				presetsdir, SessionFormat, PalSession, rt.SelectedTarget ?? string.Empty,
 				rt.SelectedPreset != null ? rt.SelectedPreset.ToString() : string.Empty, rt.SelectedClip, rt.CameraAngle);
+			task.StartTimecode = rt.StartTimecode;
+			task.FrameRate = rt.FrameRate;
 			task.InPoint = rt.InPoint;
 			task.OutPoint = rt.OutPoint;
 			task.Progressive = rt.Progressive;
