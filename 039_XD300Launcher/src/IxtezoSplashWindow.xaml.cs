@@ -60,15 +60,18 @@ namespace XD300_Launcher
             Backdrop.Source.Freeze();
 
 
-            bitmap = new BitmapImage(new System.Uri(Path.Combine(@"pack://application:,,,/Application.XDControlPanel.Replay;component/", pc.BrandingPath)));
-            bitmap.Freeze();
-            LogoAlpha.Source = bitmap;
-            LogoAlpha.Source.Freeze();
+            if (pc != null)
+            {
+                bitmap = new BitmapImage(new System.Uri(Path.Combine(@"pack://application:,,,/Application.XDControlPanel.Replay;component/", pc.BrandingPath)));
+                bitmap.Freeze();
+                LogoAlpha.Source = bitmap;
+                LogoAlpha.Source.Freeze();
 
-            bitmap = new BitmapImage(new System.Uri(Path.Combine(@"pack://application:,,,/Application.XDControlPanel.Replay;component/",pc.AppSplashPath)));
-            bitmap.Freeze();
-            Splash_Screen.Source = bitmap;
-            Splash_Screen.Source.Freeze();
+                bitmap = new BitmapImage(new System.Uri(Path.Combine(@"pack://application:,,,/Application.XDControlPanel.Replay;component/",pc.AppSplashPath)));
+                bitmap.Freeze();
+                Splash_Screen.Source = bitmap;
+                Splash_Screen.Source.Freeze();
+            }
 
             if (showIcon)
                 LogoAlpha.Visibility = Visibility.Visible;

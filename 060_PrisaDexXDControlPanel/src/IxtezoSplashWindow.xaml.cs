@@ -89,15 +89,18 @@ namespace PrisaDex.XDControlPanel
             Backdrop.Source = loadingScreen;
             Backdrop.Source.Freeze();
 
-            BitmapImage icon = new BitmapImage(new Uri(System.IO.Path.Combine("pack://application:,,,/Application.XDControlPanel;component/", config.BrandingPath)));
-            icon.Freeze();
-            LogoAlpha.Source = icon;
-            LogoAlpha.Source.Freeze();
+            if (config != null)
+            {
+                BitmapImage icon = new BitmapImage(new Uri(System.IO.Path.Combine("pack://application:,,,/Application.XDControlPanel;component/", config.BrandingPath)));
+                icon.Freeze();
+                LogoAlpha.Source = icon;
+                LogoAlpha.Source.Freeze();
 
-            BitmapImage splashScreen = new BitmapImage(new Uri(System.IO.Path.Combine("pack://application:,,,/Application.XDControlPanel;component/", config.AppSplashPath)));            
-            splashScreen.Freeze();
-            Splash_Screen.Source = splashScreen;
-            Splash_Screen.Source.Freeze();
+                BitmapImage splashScreen = new BitmapImage(new Uri(System.IO.Path.Combine("pack://application:,,,/Application.XDControlPanel;component/", config.AppSplashPath)));            
+                splashScreen.Freeze();
+                Splash_Screen.Source = splashScreen;
+                Splash_Screen.Source.Freeze();
+            }
 
             if (showIcon)
             {
