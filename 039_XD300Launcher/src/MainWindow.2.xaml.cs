@@ -293,7 +293,9 @@ namespace XD300_Launcher
 								if (target != max)
 								{
 									// always start with  max in the event things go awry
-									target = max; i = 0;
+									target = max; i = -1;
+									adjust.Clear();
+									continue;
 								}
 								else
 								{
