@@ -55,8 +55,8 @@ namespace XD300_Launcher
         /// Copies a template session into a new session named targetName under m_SessionsPath. It
         /// rewrites the name in the .Session file, copies only the bucket, output and tag state
         /// files, and rebuilds the show with the template's drives and thumbnail drive. Returns
-        /// false if the launcher script fails, the name is invalid or the template folder is
-        /// missing.
+        /// false if the launcher script fails, the name is invalid, the template folder is
+        /// missing or a copy step fails.
         /// </summary>
         private bool CreateSessionFromTemplate(ComboBoxItem template, string targetName)
         {
@@ -160,6 +160,7 @@ namespace XD300_Launcher
                 {
                     return false;
                 }
+                return false;
             }
             return true;
         }
@@ -210,7 +211,7 @@ namespace XD300_Launcher
                 // all others get "playlist".
                 XName name = filename.StartsWith("cliplist", StringComparison.OrdinalIgnoreCase) ? "clip_list" : "playlist";
                 string value = (string)xElement.Attribute("name");
-                XElement element = new XElement(name, new XAttribute("name", value));
+                XElement element = new XElement(name, value == null ? null : new XAttribute("name", value));
                 newShow.SaveState(filename, element);
             }
         }
@@ -714,8 +715,8 @@ namespace XD300_Launcher
             XElement xElement = null;
             int num = 0;
             // Up to three read attempts. After a parse failure, the .Session file is replaced by
-            // the .LastKnownGoodSession copy and read again. An exception from that restore is not
-            // caught here.
+            // the .LastKnownGoodSession copy, when one exists, and read again. An exception from
+            // that restore is not caught here.
             do
             {
                 StreamReader streamReader = new StreamReader(text2);
@@ -727,8 +728,11 @@ namespace XD300_Launcher
                 catch
                 {
                     streamReader.Close();
-                    File.Delete(text2);
-                    File.Copy(text3, text2);
+                    if (File.Exists(text3))
+                    {
+                        File.Delete(text2);
+                        File.Copy(text3, text2);
+                    }
                 }
                 num++;
             }
@@ -785,8 +789,11 @@ namespace XD300_Launcher
                 catch
                 {
                     streamReader.Close();
-                    File.Delete(text2);
-                    File.Copy(text3, text2);
+                    if (File.Exists(text3))
+                    {
+                        File.Delete(text2);
+                        File.Copy(text3, text2);
+                    }
                 }
                 num++;
             }

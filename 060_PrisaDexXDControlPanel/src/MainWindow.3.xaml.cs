@@ -63,8 +63,11 @@ namespace PrisaDex.XDControlPanel
                 catch
                 {
                     reader.Close();
-                    File.Delete(fullSessionXmlFileName);
-                    File.Copy(backupSessionXmlPath, fullSessionXmlFileName);
+                    if (File.Exists(backupSessionXmlPath))
+                    {
+                        File.Delete(fullSessionXmlFileName);
+                        File.Copy(backupSessionXmlPath, fullSessionXmlFileName);
+                    }
                 }
                 attempts++;
             } while (xml == null && attempts <= 2);
