@@ -745,7 +745,10 @@ namespace XD300_Launcher
 				Process updateProcess = Process.Start( updaterInfo );
 
 				if( updateProcess != null && !updateProcess.HasExited )
+				{
+					updateProcess.StandardOutput.ReadToEnd();
 					updateProcess.WaitForExit();
+				}
 			}
 
 			// launch product addon
