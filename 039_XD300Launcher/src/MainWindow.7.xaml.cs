@@ -235,6 +235,10 @@ namespace XD300_Launcher
             DeleteSessionDialog deleteSessionDialog = new DeleteSessionDialog();
             {
                 System.Collections.ArrayList InternalMediaArrayList = backupAgent.SearchForInternalMedia();
+                if (InternalMediaArrayList == null)
+                {
+                    InternalMediaArrayList = new System.Collections.ArrayList();
+                }
                 int iFileCount = 0;
                 if (InternalMediaArrayList != null)
                 {
@@ -559,7 +563,7 @@ namespace XD300_Launcher
 
             // Candidates are tried in order. First Bin64\exe relative to the current working
             // directory, then under the app base directory. Then the exe directly in the base
-            // directory, then baseLocation prepended to whatever the previous attempt held. If
+            // directory, then the exe directly in baseLocation. If
             // none exists, the bare exe name is returned, so Process.Start falls back to its
             // normal PATH lookup.
             string app32Location = string.Format(@"Bin64\{0}", exe_name);
@@ -576,7 +580,7 @@ namespace XD300_Launcher
 
             if (!File.Exists(app32Location))
             {
-                app32Location = baseLocation + @"\" + app32Location;
+                app32Location = baseLocation + exe_name;
             }
 
             if (!File.Exists(app32Location))
