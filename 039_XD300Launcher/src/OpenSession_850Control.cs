@@ -115,7 +115,7 @@ namespace XD300_Launcher
             {
                 // Setup to display the drive letter and volume name.
                 String name = "";
-                if (!string.IsNullOrEmpty(drv.VolumeLabel))
+                if (drv.IsReady && !string.IsNullOrEmpty(drv.VolumeLabel))
                 {
                     name = drv.VolumeLabel;
                 }

@@ -174,7 +174,7 @@ namespace PrisaDex.XDControlPanel
                 // If the volume has no label and is not fixed, removable or network (for example
                 // an optical drive), the name stays empty.
                 String driveLabel = "";
-                if (!String.IsNullOrEmpty(drive.VolumeLabel))
+                if (drive.IsReady && !String.IsNullOrEmpty(drive.VolumeLabel))
                 {
                     driveLabel = drive.VolumeLabel;
                 }
