@@ -913,7 +913,9 @@ namespace XD300_Launcher
                 ConverterProcess.BeginErrorReadLine();
                 // This thread blocks for the whole run. Completion is handled by Exited on a
                 // thread-pool thread, not here.
-                ConverterProcess.WaitForExit();
+                Process proc = ConverterProcess;
+                proc.WaitForExit();
+                proc.Close();
                 
             }));
 
@@ -999,7 +1001,6 @@ namespace XD300_Launcher
                 IsCanceling = true;
                 // Kill makes the Exited handler run, and that handler sees IsCanceling set.
                 ConverterProcess.Kill();
-                ConverterProcess.Close();
             }
             else if (Status == ImportStatus.Importing && FileCopier != null)
             {

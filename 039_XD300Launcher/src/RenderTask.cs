@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Globalization;
 using System.Threading;
 using System.Windows;
 using System.Text.RegularExpressions;
@@ -163,7 +164,7 @@ namespace XD300_Launcher
 
             // Changing the target rebuilds the preset list for it, and the first preset is
             // selected by default. With no presets the selection becomes null, and DoConversion
-            // then throws on SelectedPreset.Options.
+            // then marks the task as Error.
             rt.GetRenderPresets();
             if (rt.RenderFormats.Count > 0)
                 rt.SelectedPreset = rt.RenderFormats[0] as RenderPreset;
@@ -365,6 +366,7 @@ namespace XD300_Launcher
                 {
                     m_RenderTargets.Clear();
                     m_RenderTargets.Add("Same as Source");
+                    SelectedTarget = m_RenderTargets[0];
                     m_RenderPresets.Clear();
                     RenderPreset rp = new RenderPreset();
                     rp.Name = "File Copy";
@@ -374,7 +376,6 @@ namespace XD300_Launcher
                     rp.Ext = ".*";
                     m_RenderPresets.Add(rp);
                     SelectedPreset = m_RenderPresets[0] as RenderPreset;
-                    SelectedTarget = m_RenderTargets[0];
                     return;
                 }
             }
@@ -499,13 +500,19 @@ namespace XD300_Launcher
                 Process ffmpegProcess = Process.Start(ffmpegprocStartInfo);
                 // ffmpeg with only an input exits on its own, but it is killed after 5 s so a
                 // stalled probe cannot block the constructor.
+                sr = ffmpegProcess.StandardError;
+                StreamReader errReader = sr;
+                string errText = string.Empty;
+                Thread errThread = new Thread(() => { try { errText = errReader.ReadToEnd(); } catch { } });
+                errThread.IsBackground = true;
+                errThread.Start();
                 if (ffmpegProcess.WaitForExit(5000) == false)
                     ffmpegProcess.Kill();
 
                 ffmpegProcess.WaitForExit();
+                errThread.Join();
 
-                sr = ffmpegProcess.StandardError;
-                ffmpegresult = sr.ReadToEnd();                
+                ffmpegresult = errText;
                 ffmpegProcess.Close();
             }
             catch (Exception)
@@ -738,7 +745,7 @@ namespace XD300_Launcher
             IsCanceling = false;
             ConverterProcess = null;
             FileCopier = null;
-            if (SelectedPreset.Options == string.Empty || SelectedPreset.Ext == string.Empty || Destination == string.Empty)
+            if (SelectedPreset == null || SelectedPreset.Options == string.Empty || SelectedPreset.Ext == string.Empty || Destination == string.Empty)
             {
                 Status = RenderStatus.Error;
                 return;
@@ -828,8 +835,8 @@ namespace XD300_Launcher
                 Regex regex = new Regex(@"\.");
                 // Replaces the first two '.' separators with ':' and any remaining one with ';'.
                 stc = regex.Replace(stc, ":", 2).Replace('.', ';');
-                sts = string.Format("-ss {0}", firstframe);
-                dur = string.Format("-t {0} -timecode \"{1}\"", duration, stc);
+                sts = string.Format(CultureInfo.InvariantCulture, "-ss {0}", firstframe);
+                dur = string.Format(CultureInfo.InvariantCulture, "-t {0} -timecode \"{1}\"", duration, stc);
             }
 
             if (ext[0] != '.')
@@ -901,7 +908,9 @@ namespace XD300_Launcher
                 ConverterProcess.Start();
                 ConverterProcess.BeginOutputReadLine();
                 ConverterProcess.BeginErrorReadLine();
-                ConverterProcess.WaitForExit();
+                Process proc = ConverterProcess;
+                proc.WaitForExit();
+                proc.Close();
             })
             {
                 IsBackground = true,
@@ -1071,6 +1080,7 @@ namespace XD300_Launcher
                                 string height = (String)element.Attribute("height") ?? String.Empty;
                                 string width = (String)element.Attribute("width") ?? String.Empty;
 
+                                if (video.HasAttributes == false)
                                 video.Add(new XAttribute("codec_name", codecName),
                                     new XAttribute("codec_tag", codecTag),
                                     new XAttribute("height", height),
@@ -1082,6 +1092,7 @@ namespace XD300_Launcher
                                 string channels = (String)element.Attribute("channels") ?? String.Empty;
                                 string channel_layout = (String)element.Attribute("channel_layout") ?? String.Empty;
 
+                                if (audio.HasAttributes == false)
                                 audio.Add(new XAttribute("codec_name", codecName),
                                     new XAttribute("codec_tag", codecTag),
                                     new XAttribute("sample_rate", sampleRate),
@@ -1150,7 +1161,6 @@ namespace XD300_Launcher
                 {
                     IsCanceling = true;
                     ConverterProcess.Kill();
-                    ConverterProcess.Close();
                 }
                 else if (FileCopier != null)
                 {
