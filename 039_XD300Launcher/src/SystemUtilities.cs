@@ -39,7 +39,7 @@ namespace Framework.UI.Admin
         public static void ShutDownIxteZo(Boolean reboot)
         {
             string root = GetParentRoot();
-            string exe = System.Environment.SystemDirectory + @"\Shutdown.exe";
+            string exe = "Shutdown.exe";
 
             string arguments = @"/p"; // power off the local computer
             if (reboot)
@@ -49,7 +49,7 @@ namespace Framework.UI.Admin
 
             // Tries the system directory first, then the fallback folders in order. If none
             // exists, the last candidate is still passed to Process.Start.
-            string full_path = exe;
+            string full_path = System.Environment.SystemDirectory + @"\" + exe;
             if (!File.Exists(full_path))
             {
                 full_path = root + @"bin64\utilities\" + exe;
