@@ -451,9 +451,20 @@ namespace XD300_Launcher
                     int id1 = i * 2 + 1;
                     int id2 = id1 + 1;
                     
-                    // Assumes m_Config was found in the constructor, since this call does not
-                    // check it for null.
-                    m_Config.SetDriveRecordings(id1, id2, drive.Name, primary);
+                    // m_Config is looked up again here if the constructor ran before the main
+                    // window had a product configuration.
+                    if (m_Config == null)
+                    {
+                        MainWindow window = Application.Current.MainWindow as MainWindow;
+                        if (window != null)
+                        {
+                            m_Config = window.ProductConfig as ThreePlayBaseConfig;
+                        }
+                    }
+                    if (m_Config != null)
+                    {
+                        m_Config.SetDriveRecordings(id1, id2, drive.Name, primary);
+                    }
                     break;
                 }
             }
