@@ -581,9 +581,10 @@ namespace Components.UI.Switcher
                 return lResult;
             }
 
-            // Element(_siminp) is dereferenced directly here, so the XML must contain a siminp
-            // element when the PreViz tab is shown.
+            // The PreViz paste check applies only when the XML contains a siminp element with a
+            // simulated input.
             if (Entities.Versioning.ShowPrevizTab && m_ViewModel.SwitcherPaneType != eSwitcherPaneType.PreViz && xeDeserialize != null &&
+                 xeDeserialize.Element(_siminp) != null && xeDeserialize.Element(_siminp).Element(_simulated_input) != null &&
                  ControlsHelper.IsXAttributeExistAndNotNull(xeDeserialize.Element(_siminp).Element(_simulated_input), _simulated_input_number))
             {
                 // Marks the load as a PreViz paste when the simulated input is the PreViz column's
@@ -1563,9 +1564,8 @@ namespace Components.UI.Switcher
                     if (value.Contains("_background") || value.Contains("_ftb") || Switcher.ListOfAvaileDSKs.Any(eDsk => { return eDsk.ToString().ToLower().Equals(IsMain ? value.Substring("main_".ToCharArray().Count()) : value.ToLower()); }))
                     {
                         // Background and DSK1 are always evaluated; DSKs and the DSK1 control must
-                        // therefore exist, and BKGDTBarPositionDbl must have a value or .Value
-                        // throws.
-                        DelegateSelection(del, value, this.m_ViewModel.TheSwitcherPaneData.BKGD_DSK_ShortCutName, 0, this.m_ViewModel.TheSwitcherPaneData.IncSimInpData.BKGDTBarPositionDbl.Value, this.m_ViewModel.TheSwitcherPaneData.DSKs.First());
+                        // therefore exist; a BKGDTBarPositionDbl without a value counts as 0.
+                        DelegateSelection(del, value, this.m_ViewModel.TheSwitcherPaneData.BKGD_DSK_ShortCutName, 0, this.m_ViewModel.TheSwitcherPaneData.IncSimInpData.BKGDTBarPositionDbl.GetValueOrDefault(), this.m_ViewModel.TheSwitcherPaneData.DSKs.First());
                         DelegateSelection(del, value, this.m_ViewModel.TheSwitcherPaneData.DSK1_DSK_ShortCutName, _dSK1_Control.Model.LayerIndex, this.m_ViewModel.TheSwitcherPaneData.IncSimInpData.GetDSKTBarPositionByIndex(1), this.m_ViewModel.TheSwitcherPaneData.DSKs.ElementAt(1));
                         if (this._dSK2_Control != null)
                         {

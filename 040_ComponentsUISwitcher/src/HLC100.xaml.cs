@@ -1405,7 +1405,7 @@ namespace Components.UI.Switcher
             // A delegate entry prefixed with "main_" is compared with that prefix removed. Entries
             // that match neither background, FTB nor a known DSK fall back to delegating dsk1.
             if ((value.Contains("_background")) || (value.Contains("_ftb")) || Switcher.ListOfAvaileDSKs.Any((eDsk) => eDsk.ToString().ToLower().Equals( IsMain ? value.Substring("main_".ToCharArray().Count()) : value.ToLower()))) {
-               base.DelegateSelection(del, value, m_ViewModel.TheSwitcherPaneData.BKGD_DSK_ShortCutName, 0, m_ViewModel.TheSwitcherPaneData.IncSimInpData.BKGDTBarPositionDbl.Value, m_ViewModel.TheSwitcherPaneData.DSKs.First());
+               base.DelegateSelection(del, value, m_ViewModel.TheSwitcherPaneData.BKGD_DSK_ShortCutName, 0, m_ViewModel.TheSwitcherPaneData.IncSimInpData.BKGDTBarPositionDbl.GetValueOrDefault(), m_ViewModel.TheSwitcherPaneData.DSKs.First());
                base.DelegateSelection(del, value, m_ViewModel.TheSwitcherPaneData.DSK1_DSK_ShortCutName, PiP_Control.Model.LayerIndex, m_ViewModel.TheSwitcherPaneData.IncSimInpData.GetDSKTBarPositionByIndex(1), m_ViewModel.TheSwitcherPaneData.DSKs.ElementAt(1));
                if (Titles_Control != null)
                {

@@ -1324,7 +1324,7 @@ namespace Components.UI.Switcher
                     bool IsMain = value.Contains("main_");
                     if (value.Contains("_background") || value.Contains("_ftb") || Switcher.ListOfAvaileDSKs.Any((eDSK eDsk) => { return eDsk.ToString().ToLower().Equals(IsMain ? value.Substring("main_".Count()) : value.ToLower()); }))
                     {
-                        DelegateSelection(del, value, m_ViewModel.TheSwitcherPaneData.BKGD_DSK_ShortCutName, 0, m_ViewModel.TheSwitcherPaneData.IncSimInpData.BKGDTBarPositionDbl.Value, m_ViewModel.TheSwitcherPaneData.DSKs.First());
+                        DelegateSelection(del, value, m_ViewModel.TheSwitcherPaneData.BKGD_DSK_ShortCutName, 0, m_ViewModel.TheSwitcherPaneData.IncSimInpData.BKGDTBarPositionDbl.GetValueOrDefault(), m_ViewModel.TheSwitcherPaneData.DSKs.First());
                         DelegateSelection(del, value, m_ViewModel.TheSwitcherPaneData.DSK1_DSK_ShortCutName, DSK1_Control.Model.LayerIndex, m_ViewModel.TheSwitcherPaneData.IncSimInpData.GetDSKTBarPositionByIndex(1), m_ViewModel.TheSwitcherPaneData.DSKs.ElementAt(1));
                         if (DSK2_Control != null)
                         {
