@@ -21,8 +21,7 @@ namespace Components.UI.Switcher
         public static ColorGroupInputs Instance { get; private set; }
         private static Components.UI.Shortcuts.Shortcuts ShortcutsHandler = Components.UI.Shortcuts.Shortcuts.GetShortcuts();
         /// <summary>
-        /// When colour groups are disabled the array is empty, so any index into it, including
-        /// SelectedFXIndex = 0 in the static constructor, throws.
+        /// When colour groups are disabled the array is empty, so any index into it throws.
         /// </summary>
         private static readonly ColorInputSource[] DefinedInputSources = Versioning.IsColorGroupEnabled ?
             new ColorInputSource[]
@@ -65,7 +64,8 @@ namespace Components.UI.Switcher
         {
             if (DesignerProperties.GetIsInDesignMode(Application.Current.MainWindow))
                 return;
-            SelectedFXIndex = 0;
+            if (DefinedInputSources.Length > 0)
+                SelectedFXIndex = 0;
             Instance = new ColorGroupInputs();
             ShortcutsHandler.AttachToShortcut("main_fx_select_named_input", FXHandler);
             ShortcutsHandler.AttachToShortcut("set_color_group_input_by_name", AppdesktopSetInputColorByName);
