@@ -569,8 +569,8 @@ namespace Components.UI.Switcher
                                          ? "v" + switcherModuleId
                                          : switcherModuleId;
             // Converts the raw argument, not the prefixed id. A null argument gives 0, an empty
-            // string throws a FormatException, and a non-numeric id throws as well.
-            SwitcherInputNumber = Convert.ToInt32(switcherModuleId);
+            // string gives -1, and a non-numeric id throws.
+            SwitcherInputNumber = switcherModuleId == string.Empty ? -1 : Convert.ToInt32(switcherModuleId);
 
             // Type must be set before LoadSerializedData and the shortcut hookup, because
             // ListensToShortcuts reads it.
@@ -886,7 +886,9 @@ namespace Components.UI.Switcher
         /// </summary>
         void OnChangeShortName(object sender, ShortcutEventArgs e)
         {
-            CustomShortName = e.Value as string;
+            string shortName = e.Value as string;
+            if (shortName != null)
+                CustomShortName = shortName;
         }
 
         void OnChangeComment(object sender, ShortcutEventArgs e)
