@@ -796,9 +796,10 @@ namespace Components.UI.Switcher
 		{
 			if (String.IsNullOrEmpty(columnName))
 				return null;
-			// This throws when no audio column exists, because FirstOrDefault returns null there.
-			if (columnName.Equals(MyColumns.Where(col => col.Type == ColumnType.Audio).FirstOrDefault().CustomLongName, StringComparison.OrdinalIgnoreCase)) {
-				return MyColumns.Where(col => col.Type == ColumnType.Audio).FirstOrDefault();
+			// When no audio column exists, only the other columns are searched.
+			Column audioCol = MyColumns.Where(col => col.Type == ColumnType.Audio).FirstOrDefault();
+			if (audioCol != null && columnName.Equals(audioCol.CustomLongName, StringComparison.OrdinalIgnoreCase)) {
+				return audioCol;
 			}
 			return this.Items.Where(col => col.CustomLongName.ToLower().Equals(columnName.ToLower())).FirstOrDefault();
 		}
@@ -807,8 +808,9 @@ namespace Components.UI.Switcher
 		{
 			if (String.IsNullOrEmpty(columnName))
 				return null;
-			if (columnName.Equals(MyColumns.Where(col => col.Type == ColumnType.Audio).FirstOrDefault().CustomShortName, StringComparison.OrdinalIgnoreCase)) {
-				return MyColumns.Where(col => col.Type == ColumnType.Audio).FirstOrDefault();
+			Column audioCol = MyColumns.Where(col => col.Type == ColumnType.Audio).FirstOrDefault();
+			if (audioCol != null && columnName.Equals(audioCol.CustomShortName, StringComparison.OrdinalIgnoreCase)) {
+				return audioCol;
 			}
 			return this.Items.Where(col => col.CustomShortName.ToLower().Equals(columnName.ToLower())).FirstOrDefault();
 		}
@@ -817,7 +819,8 @@ namespace Components.UI.Switcher
         {
             if (!string.IsNullOrEmpty(int_swit_mod_name))
             {
-                if (int_swit_mod_name.Equals(MyColumns.Where(col => col.Type == ColumnType.Audio).FirstOrDefault().SwitcherModuleId, StringComparison.OrdinalIgnoreCase))
+                Column audioCol = MyColumns.Where(col => col.Type == ColumnType.Audio).FirstOrDefault();
+                if (audioCol != null && int_swit_mod_name.Equals(audioCol.SwitcherModuleId, StringComparison.OrdinalIgnoreCase))
                 {
                     return MyColumns.Where(col => col.Type == ColumnType.Audio).FirstOrDefault();
                 } else
