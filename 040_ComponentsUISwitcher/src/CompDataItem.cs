@@ -482,6 +482,8 @@ namespace Components.UI.Switcher
                 // Freezing makes the image readable from threads other than the one that created
                 // it.
                 IconImageSource.Freeze();
+
+                if (!ct.Value.IsCancellationRequested) action?.Invoke();
             }
         }
         
