@@ -116,8 +116,8 @@ public partial class CompactDSK : INotifyPropertyChanged
                     _model.SetSpeedRequested -= _model_SetSpeedRequested;
                 }
                 _model = value;
-                // This runs before the null check, and Setup_DSK_Sources reads Model.IsPip, so
-                // setting Model to null outside design mode throws here.
+                // This runs before the null check; Setup_DSK_Sources returns early when Model is
+                // null.
                 Setup_DSK_Sources();
                 if (_model != null)
                 {
@@ -142,9 +142,9 @@ public partial class CompactDSK : INotifyPropertyChanged
                 }
 
                 // Only title PiP panels keep snapshot presets. Each setting of Model rebuilds the
-                // frame buffer and reloads all NUMPRESETS slots from the session. This block uses
-                // _model without a null check.
-                if (IsTitlePip)
+                // frame buffer and reloads all NUMPRESETS slots from the session. This block is
+                // skipped when _model is null.
+                if (IsTitlePip && _model != null)
                 {
                     AttachToShortcuts();
                     _frameBuffer = new StaticFrameBuffer(_model.BufferNumber);
@@ -282,7 +282,7 @@ public partial class CompactDSK : INotifyPropertyChanged
 
     private void Setup_DSK_Sources()
     {
-        if (DesignerProperties.GetIsInDesignMode(this))
+        if (DesignerProperties.GetIsInDesignMode(this) || Model == null)
             return;
 
         DSK_Control.SetupDSKSourcesStatic(DSK_Source_Combobox, ref _colorGroupsItemIndex, this, true, Model.IsPip, Model.BufferNumber);
