@@ -52,5 +52,13 @@ namespace Components.UI.Switcher
 				IsChecked = true;
 			}
 		}
+
+		/// <summary>
+		/// A click does not toggle the button; the checked state always follows IsSelected.
+		/// </summary>
+		protected override void OnToggle()
+		{
+			IsChecked = IsSelected;
+		}
 	}
 }
