@@ -387,7 +387,7 @@ namespace Components.UI.Switcher
 		}
 
 		/// <summary>
-		/// An unassigned button is unchecked at once, and CpSelectedId is still set to null.
+		/// An unassigned button is unchecked at once, and CpSelectedId is left as it was.
 		/// </summary>
 		private void cpb_Click(object sender, RoutedEventArgs e)
 		{
@@ -395,6 +395,8 @@ namespace Components.UI.Switcher
 			if (((CrosspointButton)sender).ColumnId == null)
 			{
 				((ToggleButton)(CrosspointButton)sender).IsChecked = false;
+				e.Handled = true;
+				return;
 			}
 
 			CpSelectedId = ((CrosspointButton)sender).ColumnId;
@@ -478,7 +480,7 @@ namespace Components.UI.Switcher
 						// are more outputs than one page holds.
 						int outindexoffsetminusone = (CpBankSelect == 1 && VideoControls.Interfaces.Constants.NumberOfNetworkOutputs > numOutsPerAtemPage) ? numOutsPerAtemPage : 0;
 						int i_GrayoutStart = 0;
-						for (int output = outindexoffsetminusone; output < atemOutputPerDevice; output++)
+						for (int output = outindexoffsetminusone; output < atemOutputPerDevice && i_GrayoutStart < numOutsPerAtemPage && i_GrayoutStart < cpButtonList.Count; output++)
 						{
 							if (OutputList.Instance.Count > output && OutputList.Instance[output] != null
 								 && !string.IsNullOrEmpty(OutputList.Instance[output].DisplayName))
@@ -506,6 +508,12 @@ namespace Components.UI.Switcher
 							Binding chosenN = new Binding("CustomShortName") { Converter = new ColumnShortNameToMultilineConverter(), Source = ButtonsPerBank[CpBankSelect][button_id] };
 							cpButtonList[button_id].SetBinding(ContentProperty, chosenN);
 							cpButtonList[button_id].ColumnId = ButtonsPerBank[CpBankSelect][button_id].Id;
+						}
+						else if (button_id >= ButtonsPerBank[CpBankSelect].Count && button_id < cpButtonList.Count)
+						{
+							BindingOperations.ClearBinding(cpButtonList[button_id], ContentProperty);
+							cpButtonList[button_id].ColumnId = null;
+							cpButtonList[button_id].IsSelected = false;
 						}
 					}
 				}
