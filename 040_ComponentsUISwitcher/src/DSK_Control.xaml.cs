@@ -144,6 +144,7 @@ namespace Components.UI.Switcher
 
 				if (e.OldValue is DskModel)
 					DependencyPropertyDescriptor.FromProperty(DskModel.PresetIndexProperty, typeof(DskModel)).RemoveValueChanged(e.OldValue, dsk.PresetIndexChanged);
+				DependencyPropertyDescriptor.FromProperty(DskModel.PresetIndexProperty, typeof(DskModel)).AddValueChanged(new_model, dsk.PresetIndexChanged);
 				new_model.PropertyChanged += dsk.Model_PropertyChanged;
 				new_model.SetSpeedRequested += dsk.Model_SetSpeedRequested;
 				DependencyPropertyDescriptor.FromProperty(DskTransition.SpeedProperty, typeof(DskTransition)).AddValueChanged(
@@ -988,7 +989,10 @@ namespace Components.UI.Switcher
 			if (Model == null || Model.IsBackground) return;
 			TitleTextBlock.Text = "";
 			if (Model.SourceIndex < 0 || Model.SourceIndex >= DskModel.SourceComboboxMapping.Length) return;
-			m_ColumnList.FirstOrDefault(x => x.Id.Equals(DskModel.SourceComboboxMapping[Model.SourceIndex], StringComparison.OrdinalIgnoreCase));
+			var column = m_ColumnList.FirstOrDefault(x => x.Id.Equals(DskModel.SourceComboboxMapping[Model.SourceIndex], StringComparison.OrdinalIgnoreCase));
+			if (column != null)
+				TitleTextBlock.SetBinding(TextBlock.TextProperty,
+					new Binding("ColumnList[" + column.Id + "].CustomLongName") { Source = _columnListSource });
 		}
 
 		/// <summary>
