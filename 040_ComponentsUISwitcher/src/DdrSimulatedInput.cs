@@ -30,7 +30,14 @@ namespace Components.UI.Switcher
 
         public static readonly DependencyProperty HotspotsEnabledGloballyProperty =
              DependencyProperty.Register("HotspotsEnabledGlobally", typeof(bool), typeof(DdrSimulatedInput),
-             new PropertyMetadata(false));
+             new PropertyMetadata(false, OnHotspotsEnabledGloballyChanged));
+
+        private static void OnHotspotsEnabledGloballyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            DdrSimulatedInput input = (DdrSimulatedInput)d;
+            if (input._SourceA != null)
+                input._SourceA.HotspotsEnabledGlobally = (bool)e.NewValue;
+        }
 
         #endregion // Dependency Properties
 
@@ -80,8 +87,7 @@ namespace Components.UI.Switcher
             set
             {
                 SetValue(HotspotsEnabledGloballyProperty, value);
-                // Throws if SourceA is unset, including when the binding set up in Init pushes a
-                // value.
+                // Throws if SourceA is unset.
                 _SourceA.HotspotsEnabledGlobally = value;
             }
         }
