@@ -264,8 +264,8 @@ namespace Components.UI.Switcher
 
 			foreach (var kv in m_fbItems)
 			{
-				// Compares the selection with the dictionary key, which is the column index.
-				kv.Value.IsSelected = (kv.Key == m_selectedBuffer);
+				// Compares the column key at the selected 1-based position with the dictionary key.
+				kv.Value.IsSelected = (kv.Key == m_fbItems.Keys.ElementAt(m_selectedBuffer - 1));
 			}
 
 			m_server = new FramebufferBinServer(this, "UI|filewatcher:response");
@@ -389,7 +389,7 @@ namespace Components.UI.Switcher
 
 						foreach (var kv in m_fbItems)
 						{
-							kv.Value.IsSelected = (kv.Key == m_selectedBuffer);
+							kv.Value.IsSelected = (kv.Key == m_fbItems.Keys.ElementAt(m_selectedBuffer - 1));
 						}
 
 						SessionHandler.GetSessionHandler().SetAttribute("selected_buffer", m_selectedBuffer.ToString(), "framebuffers", true);
@@ -505,13 +505,13 @@ namespace Components.UI.Switcher
 
 				default:
 
-					// Any other framebuffer_* shortcut is forwarded to the selected buffer's own
+					// Any other framebuffer_* shortcut is forwarded to the target buffer's own
 					// shortcut. The name is rebuilt as "bfr" + number + the rest after
 					// "framebuffer".
 					if (e.ShortcutName.StartsWith("framebuffer_"))
 					{
 						string propertyName = Components.UI.Controls.ControlsHelper.RemoveStrFromBeginning(e.ShortcutName, "framebuffer");
-						string shortcutName = string.Format("bfr{0}{1}", m_selectedBuffer, propertyName);
+						string shortcutName = string.Format("bfr{0}{1}", index, propertyName);
 
 						ShortcutEventArgs parameters = e.Clone();
 						parameters.ShortcutName = shortcutName;
