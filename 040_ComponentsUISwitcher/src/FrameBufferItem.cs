@@ -260,9 +260,8 @@ namespace Components.UI.Switcher
                 {
                     if (FBColumn != null)
                     {
-                        // This is the item about to be replaced being handed to the column, not
-                        // the new value.
-                        FBColumn.BufferDataItem = _fbDataItem;
+                        // The new item is handed to the column.
+                        FBColumn.BufferDataItem = value;
                     }
                     _fbDataItem = value;
                     NotifyPropertyChanged("FbDataItem");
@@ -322,9 +321,9 @@ namespace Components.UI.Switcher
         {
             // Get drop formats
             string[] fileList = (string[])e.Data.GetData(DataFormats.FileDrop);
-            // Only a file drop is handled here. If the drop holds no file list, the method returns
-            // before the clipboard branch below.
-            if (fileList == null) return;
+            // If the drop holds no file list, an empty list is used so the clipboard branch below
+            // is reached.
+            if (fileList == null) fileList = new string[0];
 
             // merge extensions for animation drops
             ArrayList exts = ExtensionHandler.GetExtensionHandler().GetExtensions(ExtensionHandler.FilterType.Animation);
@@ -684,7 +683,7 @@ namespace Components.UI.Switcher
             {
                 if (!_hasAnimPresets)
                 {
-                    if (_fbDataItem.LayerStates != null && e.HasValue("value") && e.GetValue("value").GetType() == typeof(bool))
+                    if (_fbDataItem.LayerStates != null && _fbDataItem.LayerStates.Count > 0 && e.HasValue("value") && e.GetValue("value").GetType() == typeof(bool))
                     {
                         _isVisible = (bool)e.GetValue("value");
                         CgState actualState = _fbDataItem.LayerStates.Last();
@@ -2427,6 +2426,7 @@ namespace Components.UI.Switcher
                     string msg = string.Format("{0}: Failed to import as an effect.", Path.GetFileName(srcfile));
                     NotificationSystem.Instance.AddMessage(msg, PriorityLevel.High);
                     destFile = string.Empty;
+                    _compilerProcess = null;
                 }
 
                 if (isGif)
