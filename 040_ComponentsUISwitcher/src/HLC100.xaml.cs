@@ -19,6 +19,7 @@ using Components.UI.Switcher.Models;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
@@ -811,7 +812,7 @@ namespace Components.UI.Switcher
                {
                   // The background T-bar position arrives as a comma-separated string, and only
                   // the first field is used.
-                  double TBarPosition = Convert.ToDouble(Value.Split(',')[0]);
+                  double TBarPosition = Convert.ToDouble(Value.Split(',')[0], CultureInfo.InvariantCulture);
 
                   BKGDTBarChanged(TBarPosition);
                   DeferSaveToPreset();
@@ -844,8 +845,8 @@ namespace Components.UI.Switcher
 
                if (m_ViewModel.TheSwitcherPaneData.SwitcherPaneMode == SwitcherConfigurationMode.Dsk)
                {
-                  double TBarSpeed = Convert.ToDouble(Value.Contains(",") ? Value.Split(',')[0] : Value);
-                  double PrevTBarSpeed = Convert.ToDouble(Prev.Contains(",") ? Prev.Split(',')[0] : Prev);
+                  double TBarSpeed = Convert.ToDouble(Value.Contains(",") ? Value.Split(',')[0] : Value, CultureInfo.InvariantCulture);
+                  double PrevTBarSpeed = Convert.ToDouble(Prev.Contains(",") ? Prev.Split(',')[0] : Prev, CultureInfo.InvariantCulture);
                   
                   // A speed drop from a non-zero value to zero is treated as the auto transition
                   // finishing, so the buttons are rebuilt before auto completion is verified.

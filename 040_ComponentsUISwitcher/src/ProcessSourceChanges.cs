@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 
@@ -589,9 +590,9 @@ namespace Components.UI.Switcher
                 {
                     // The speed arrives as text and may hold several comma-separated values. Only
                     // the first is used. For example, "0,25" gives 0. The text is parsed with the
-                    // current culture.
-                    var _New = Convert.ToDouble(New.Contains(",") ? New.Split(',')[0] : New);
-                    var _Old = Convert.ToDouble(Old.Contains(",") ? Old.Split(',')[0] : Old);
+                    // invariant culture.
+                    var _New = Convert.ToDouble(New.Contains(",") ? New.Split(',')[0] : New, CultureInfo.InvariantCulture);
+                    var _Old = Convert.ToDouble(Old.Contains(",") ? Old.Split(',')[0] : Old, CultureInfo.InvariantCulture);
                     if (_New == 0 && _Old != 0)
                     {
                         // On the main layer, Main and Preview are first set from the sender's own
@@ -735,9 +736,9 @@ namespace Components.UI.Switcher
                 var Old = oldTransPosition.Value;
                 if (SimulatedInputSource.SwitModel != null)
                 {
-                    var _New = New.Contains(',') ? Convert.ToDouble(New.Split(',')[0]) : Convert.ToDouble(New);
+                    var _New = New.Contains(',') ? Convert.ToDouble(New.Split(',')[0], CultureInfo.InvariantCulture) : Convert.ToDouble(New, CultureInfo.InvariantCulture);
 
-                    var _Old = Old.Contains(',') ? Convert.ToDouble(Old.Split(',')[0]) : Convert.ToDouble(Old);
+                    var _Old = Old.Contains(',') ? Convert.ToDouble(Old.Split(',')[0], CultureInfo.InvariantCulture) : Convert.ToDouble(Old, CultureInfo.InvariantCulture);
 
                     if (SimulatedInputSource.SwitModel.TheSwitcherPaneData.SwitcherPaneMode == SwitcherConfigurationMode.Dsk)
                     {
@@ -840,8 +841,8 @@ namespace Components.UI.Switcher
                 {
                     if (SimulatedInputSource.SwitModel.TheSwitcherPaneData.SwitcherPaneMode == SwitcherConfigurationMode.Dsk)
                     {
-                        var _New = Convert.ToDouble(New.Contains(",") ? New.Split(',')[0] : New);
-                        var _Old = Convert.ToDouble(Old.Contains(",") ? Old.Split(',')[0] : Old);
+                        var _New = Convert.ToDouble(New.Contains(",") ? New.Split(',')[0] : New, CultureInfo.InvariantCulture);
+                        var _Old = Convert.ToDouble(Old.Contains(",") ? Old.Split(',')[0] : Old, CultureInfo.InvariantCulture);
                         if (_New == 0 && _Old != 0)
                         {
                             SourceType = SimulatedInputSource.eSourceB;
@@ -1002,9 +1003,9 @@ namespace Components.UI.Switcher
 
                 if (SimulatedInputSource.SwitModel != null)
                 {
-                    var _New = New.Contains(',') ? Convert.ToDouble(New.Split(',')[0]) : Convert.ToDouble(New);
+                    var _New = New.Contains(',') ? Convert.ToDouble(New.Split(',')[0], CultureInfo.InvariantCulture) : Convert.ToDouble(New, CultureInfo.InvariantCulture);
 
-                        var _Old = Old.Contains(',') ? Convert.ToDouble(Old.Split(',')[0]) : Convert.ToDouble(Old);
+                        var _Old = Old.Contains(',') ? Convert.ToDouble(Old.Split(',')[0], CultureInfo.InvariantCulture) : Convert.ToDouble(Old, CultureInfo.InvariantCulture);
 
                     if (SimulatedInputSource.SwitModel.TheSwitcherPaneData.SwitcherPaneMode == SwitcherConfigurationMode.Dsk)
                     {
@@ -1105,8 +1106,8 @@ namespace Components.UI.Switcher
                 {
                     if (SimulatedInputSource.SwitModel.TheSwitcherPaneData.SwitcherPaneMode == SwitcherConfigurationMode.Dsk)
                     {
-                            var _New = Convert.ToDouble(New.Contains(",") ? New.Split(',')[0] : New);
-                        var _Old = Convert.ToDouble(Old.Contains(",") ? Old.Split(',')[0] : Old);
+                            var _New = Convert.ToDouble(New.Contains(",") ? New.Split(',')[0] : New, CultureInfo.InvariantCulture);
+                        var _Old = Convert.ToDouble(Old.Contains(",") ? Old.Split(',')[0] : Old, CultureInfo.InvariantCulture);
                         if (_New == 0 && _Old != 0)
                         {
                             SourceType = SimulatedInputSource.eSourceB;

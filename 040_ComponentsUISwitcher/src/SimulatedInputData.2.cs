@@ -1,6 +1,7 @@
 using Components.UI.Switcher.SimulatedInputNS;
 
 using System;
+using System.Globalization;
 using System.Linq;
 
 using Framework.UI;
@@ -530,7 +531,7 @@ namespace Components.UI.Switcher
         {
             get
             {
-                return Convert.ToDouble(BKGDTBarPositionStr.Split(',')[0]);
+                return Convert.ToDouble(BKGDTBarPositionStr.Split(',')[0], CultureInfo.InvariantCulture);
             }
         }
         public double BKGD_X_TBarPositionDbl
@@ -541,7 +542,7 @@ namespace Components.UI.Switcher
                 // empty string throws a FormatException.
                 if (BKGDTBarPositionStr.Split(',').Count() > 1)
                 {
-                    return Convert.ToDouble(BKGDTBarPositionStr.Split(',')[1]);
+                    return Convert.ToDouble(BKGDTBarPositionStr.Split(',')[1], CultureInfo.InvariantCulture);
                 }
                     
                 return 0;
@@ -553,7 +554,7 @@ namespace Components.UI.Switcher
             {
                 if (BKGDTBarPositionStr.Split(',').Count() > 2)
                 {
-                    return Convert.ToDouble(BKGDTBarPositionStr.Split(',')[2]);
+                    return Convert.ToDouble(BKGDTBarPositionStr.Split(',')[2], CultureInfo.InvariantCulture);
                 }
                 return 0;
             }

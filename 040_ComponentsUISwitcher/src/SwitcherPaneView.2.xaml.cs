@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -139,7 +140,7 @@ namespace Components.UI.Switcher
             if (ControlsHelper.IsNOTNullOrEmptyOrEmptySpace(theNewPosition))
             {
               // Note: Comma separated pair for TBar Positions
-              double theNewValue = Convert.ToDouble(theNewPosition.Split(',')[0]);
+              double theNewValue = Convert.ToDouble(theNewPosition.Split(',')[0], CultureInfo.InvariantCulture);
               BKGDTBarChanged(theNewValue);
               DeferSaveToPreset();
             }
@@ -197,8 +198,8 @@ namespace Components.UI.Switcher
             {
               // The speed may come as a single number or as a comma-separated pair; only the first
               // part is compared, so "0,5" and "0" both read as 0.
-              double doublecurr = Convert.ToDouble((cval.Contains(",")) ? cval.Split(',')[0] : cval);
-              double double_prev = Convert.ToDouble((pval.Contains(",")) ? pval.Split(',')[0] : pval);
+              double doublecurr = Convert.ToDouble((cval.Contains(",")) ? cval.Split(',')[0] : cval, CultureInfo.InvariantCulture);
+              double double_prev = Convert.ToDouble((pval.Contains(",")) ? pval.Split(',')[0] : pval, CultureInfo.InvariantCulture);
 
               // Only a change from a nonzero speed to exactly zero redraws the current button
               // page, so a repeated zero does not refresh the page again.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows;
@@ -718,18 +719,18 @@ namespace Components.UI.Switcher
                                 // value.
                                 if ((iCountOfComamsForOldVsNewStyles = (xXXattribute.Value.ToCharArray().Count(ch => ch.Equals(',')))) > 0)
                                 {
-                                    Position0 = System.Convert.ToDouble(xXXattribute.Value.Split(',')[0]);
+                                    Position0 = System.Convert.ToDouble(xXXattribute.Value.Split(',')[0], CultureInfo.InvariantCulture);
 
                                     if (iCountOfComamsForOldVsNewStyles == 1)
                                     {
                                         //made up a new NDI case that is Classic ish
-                                        Position1 = System.Convert.ToDouble(xXXattribute.Value.Split(',')[1]);
+                                        Position1 = System.Convert.ToDouble(xXXattribute.Value.Split(',')[1], CultureInfo.InvariantCulture);
                                     }
                                     else if (iCountOfComamsForOldVsNewStyles == 2 || iCountOfComamsForOldVsNewStyles == 3)
                                     {
                                         //we are new position 3 is just end of string nothing there most likely
-                                        Position1 = System.Convert.ToDouble(xXXattribute.Value.Split(',')[1]);
-                                        Position2 = System.Convert.ToDouble(xXXattribute.Value.Split(',')[2]);
+                                        Position1 = System.Convert.ToDouble(xXXattribute.Value.Split(',')[1], CultureInfo.InvariantCulture);
+                                        Position2 = System.Convert.ToDouble(xXXattribute.Value.Split(',')[2], CultureInfo.InvariantCulture);
                                     }
                                 }
                                 else

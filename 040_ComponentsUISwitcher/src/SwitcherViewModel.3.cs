@@ -9,6 +9,7 @@ using Framework.UI.Video;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.XPath;
@@ -268,8 +269,8 @@ namespace Components.UI.Switcher
                 {
                     // The speed can arrive as a comma-separated string, and only the text before
                     // the first comma is parsed. For example, "12,5" gives 12 and "0" gives 0.
-                    var NewSpd = Convert.ToDouble(CurrentSpd.Contains(",") ? CurrentSpd.Split(',')[0] : CurrentSpd);
-                    var PrevSpd = Convert.ToDouble(prevSpd.Contains(",") ? prevSpd.Split(',')[0] : prevSpd);
+                    var NewSpd = Convert.ToDouble(CurrentSpd.Contains(",") ? CurrentSpd.Split(',')[0] : CurrentSpd, CultureInfo.InvariantCulture);
+                    var PrevSpd = Convert.ToDouble(prevSpd.Contains(",") ? prevSpd.Split(',')[0] : prevSpd, CultureInfo.InvariantCulture);
 
                     Trace.WriteLineIf(Switcher.bPrintAutoPlay, NewSpd, DateTime.Now.ToString("HH:mm:ss") + " ---> TBarSpeed");
                     NotifyPropertyChanged("TBarSpeed");

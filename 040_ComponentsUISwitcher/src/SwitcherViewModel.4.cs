@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -46,8 +47,8 @@ namespace Components.UI.Switcher
                 DictionaryExtensions.TryGetWrappedValue(PreviousData, eSimInpDataChanged.BkgdTBarPos, out ValueWrapper<string> TBarPositionChangedOld))
             {
 
-                var tbar_new_position=Convert.ToDouble(TBarPositionChangedNew.Value.Split(',')[0]);
-                var tbar_old_position = ControlsHelper.IsNullEmptyEmptySpace(TBarPositionChangedOld.Value) ? 0.0 : Convert.ToDouble(TBarPositionChangedOld.Value.Split(',')[0]);
+                var tbar_new_position=Convert.ToDouble(TBarPositionChangedNew.Value.Split(',')[0], CultureInfo.InvariantCulture);
+                var tbar_old_position = ControlsHelper.IsNullEmptyEmptySpace(TBarPositionChangedOld.Value) ? 0.0 : Convert.ToDouble(TBarPositionChangedOld.Value.Split(',')[0], CultureInfo.InvariantCulture);
 
                 shortCuts.SetState($"{TheSwitcherPaneData.SwitcherName}_background_value", tbar_new_position);
 
@@ -69,12 +70,12 @@ namespace Components.UI.Switcher
                     var preview_level = TBarPositionChangedNew.Value.Contains(',') &&
                                         TBarPositionChangedNew.Value.Split(',').Count() > 1 &&
                                         ControlsHelper.NotNullEmptyWhiteSpace(TBarPositionChangedNew.Value.Split(',')[1])
-                        ? Convert.ToDouble(TBarPositionChangedNew.Value.Split(',')[1])
+                        ? Convert.ToDouble(TBarPositionChangedNew.Value.Split(',')[1], CultureInfo.InvariantCulture)
                         : 0.0;
                     var fill_source_level = TBarPositionChangedNew.Value.Contains(',') &&
                                             TBarPositionChangedNew.Value.Split(',').Count() > 2 &&
                                             ControlsHelper.NotNullEmptyWhiteSpace(TBarPositionChangedNew.Value.Split(',')[2])
-                        ? Convert.ToDouble(TBarPositionChangedNew.Value.Split(',')[2])
+                        ? Convert.ToDouble(TBarPositionChangedNew.Value.Split(',')[2], CultureInfo.InvariantCulture)
                         : 0.0;
                     // Only the first LiveSet entry receives the preview; First() throws if the
                     // collection is empty.
