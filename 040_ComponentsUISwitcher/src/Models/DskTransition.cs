@@ -248,7 +248,10 @@ namespace Components.UI.Switcher.Models
             // Changes made while the DSK is loading, or with no listener, are skipped and stay
             // unhandled for PropagateChange.
             if (Dsk.IsLoading || Changed == null)
+            {
+                _handledChange = false;
                 return;
+            }
             // PlaybackDuration is recomputed only when both factors are numbers, so a NaN never
             // reaches it.
             if(!double.IsNaN(this.Duration) && !double.IsNaN(this.Speed))
