@@ -340,7 +340,7 @@ namespace Components.UI.Switcher
 
                     // Finds which stripe owns this layer's column. A layer with no stripe gets the
                     // default Stripe value.
-                    var layout = ColumnPerStripe.FirstOrDefault(x => x.Value == m_ColumnList.GetColumnBySwitcherInputNumber(listOfMEs.ElementAt(iVirtualInputCounter), SwitcherType.Simulated)).Key;
+                    var layout = (listOfMEs.Count != 0) ? ColumnPerStripe.FirstOrDefault(x => x.Value == m_ColumnList.GetColumnBySwitcherInputNumber(listOfMEs.ElementAt(iVirtualInputCounter), SwitcherType.Simulated)).Key : default(Stripe);
 
                     // The previz stripe takes only the PREVIZ rows. Other stripes take the rows
                     // whose name starts with the stripe name, ignoring case.
@@ -1261,7 +1261,7 @@ namespace Components.UI.Switcher
         }
         /// <summary>
         /// Resolves an output to its hardware input column and passes either that column's module
-        /// id or the black column's index to the action. Black stands for "not on program". The
+        /// id or the black column's module id to the action. Black stands for "not on program". The
         /// work runs on the UI thread when needed, because it reads the tally and the column list.
         /// </summary>
         private void ProcessNetOutput(Framework.UI.Video.Network.Output.Output network, Action<string, eAllSwitcherSources> action)
@@ -1282,10 +1282,9 @@ namespace Components.UI.Switcher
                             string sourceIndex = colHW.SwitcherModuleId;
                             var eSource = NetInpOutOnProgram[HWInputNum];
 
-                            // When off program, the value sent is the black column's ColumnIndex
-                            // and not its module id. ProcessSourceChange then treats it as black
-                            // only if the two numbers resolve to the same column.
-                            var strValue = IsSourceOnProgram ? sourceIndex : m_ColumnList.GetColumnByName("black").ColumnIndex.ToString();
+                            // When off program, the value sent is the black column's module id,
+                            // which ProcessSourceChange resolves to the black column.
+                            var strValue = IsSourceOnProgram ? sourceIndex : m_ColumnList.GetColumnByName("black").SwitcherModuleId;
                             action.Invoke(strValue, eSource);
                         });
                     }
@@ -1307,7 +1306,7 @@ namespace Components.UI.Switcher
             var column = m_ColumnList.GetColumnByInternalSwitcherModuleId(strValue);
             if (column != null && column.Type == ColumnType.HardwareInputDevice)
             {
-                if (strValue.NotEquals(m_ColumnList.GetColumnByName("black").ColumnIndex.ToString()))
+                if (strValue.NotEquals(m_ColumnList.GetColumnByName("black").SwitcherModuleId))
                 {
                     InputsOnOutput.AddOrUpdate(NetInpOutOnPrg, column.ColumnIndex);
                 }
@@ -1724,6 +1723,7 @@ namespace Components.UI.Switcher
 
                     // Per-column state is only ever NotActive, ActiveOnMain or both flags. A
                     // column on preview only never receives the main flag here.
+                    if (!allInputsActiveState.ContainsKey(kv.Value)) { return; }
                     if (allInputsActiveState[kv.Value] == SourceActive.NotActive) { allInputsActiveState[kv.Value] = SourceActive.ActiveOnPreview; }
                     else
                     {
