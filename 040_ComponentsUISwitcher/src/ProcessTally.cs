@@ -152,8 +152,8 @@ namespace Components.UI.Switcher
 				.Where(KV => Switcher.TheColumnList.GetColumn(KV.Key) != null && IsCorrectColumnType(Switcher.TheColumnList.GetColumn(KV.Key).Type))
 				.ForEach(kv =>
 				{
-					// Keys at or past the number of column elements are skipped.
-					if (kv.Key < _xeFC3Tally.Elements("column").Count() && !AlreadyProcessed.Contains(kv.Key))
+					// Keys with no column element of that index are skipped.
+					if (_xeFC3Tally.Elements("column").Any(xe => kv.Key == (int)xe.Attribute("index")) && !AlreadyProcessed.Contains(kv.Key))
 					{
 						int Index = kv.Key;
 						var Val = kv.Value;
@@ -208,7 +208,7 @@ namespace Components.UI.Switcher
 					}
 				});
 
-				foreach (var kv in ActiveSources.ToDictionary(k => Switcher.TheColumnList.GetColumnByColumnIndex(k.Key), v => v.Value))
+				foreach (var kv in ActiveSources.Where(k => Switcher.TheColumnList.GetColumnByColumnIndex(k.Key) != null).ToDictionary(k => Switcher.TheColumnList.GetColumnByColumnIndex(k.Key), v => v.Value))
 				{
 					// Virtual inputs stay in the XML tally but not in the shortcut lists. Ids are
 					// joined with '|', so A and B on program give "A|B".
