@@ -162,9 +162,9 @@ namespace Components.UI.Switcher
 
     private static object EffectName_Coerce(DependencyObject d, object baseValue)
     {
-      // Throws when Model is null. At preset index 0 or below a current name of "cut" (case
+      // A null Model keeps the base value. At preset index 0 or below a current name of "cut" (case
       // ignored) becomes "Fade". Any other current name is kept and the new base value is dropped.
-      if (((RockerDsk)d).Model.PresetIndex <= 0)
+      if (((RockerDsk)d).Model != null && ((RockerDsk)d).Model.PresetIndex <= 0)
       {
         var effect_name = ((RockerDsk)d).EffectName;
         return string.Equals(effect_name, "cut", StringComparison.CurrentCultureIgnoreCase) ? "Fade" : effect_name;
