@@ -337,8 +337,9 @@ namespace Components.UI.Switcher
 		public bool SendNotificationOfSilentRowChanged(string shortcutName, object value)
 		{
 			bool isActive = false;
-			Framework.UI.NetUtilities.InvokeIfNecessary(() => { return isActive = IsActive; });
-			return isActive && (SelectedColorIndex < ColorGroupInputs.Instance.ColorSources.Count()) && ColorGroupInputs.Instance.ColorSources[SelectedColorIndex].SynchAll(shortcutName, value);
+			int selectedIndex = -1;
+			Framework.UI.NetUtilities.InvokeIfNecessary(() => { selectedIndex = SelectedColorIndex; return isActive = IsActive; });
+			return isActive && (selectedIndex < ColorGroupInputs.Instance.ColorSources.Count()) && ColorGroupInputs.Instance.ColorSources[selectedIndex].SynchAll(shortcutName, value);
 
 		}
 		internal bool bUpdatingColorGroup;
@@ -452,9 +453,8 @@ namespace Components.UI.Switcher
 		{
 			RowOptionsModel cb = (RowOptionsModel)d;
 			cb.ColorChanged();
-			// Stores the selected index plus one. UpdateColorGroup and ToggleColorGroupHandler
-			// overwrite this with the plain index afterwards.
-			cb.iPreviousSelectedIndex = cb.SelectedColorIndex + 1;
+			// Stores the selected index so that a later Detach releases the row from this group.
+			cb.iPreviousSelectedIndex = cb.SelectedColorIndex;
 			if (cb.ShortcutsService != null)
 				cb.ShortcutsService.UpdateState(cb, "select_color_group", (int)e.NewValue, false);
 		}
