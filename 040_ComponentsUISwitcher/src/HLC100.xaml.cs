@@ -2023,12 +2023,12 @@ namespace Components.UI.Switcher
                DebugOutput(String.Format("V{0}SwitcherPane", SvmToUpdate.VirtualInputIndex));
                DebugOutput("V" + SwitInpNum.ToString() + "SwitcherPane");
             }
-            else if (m_ColumnList.GetColumnByColumnIndex(m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber) != null && m_ColumnList.GetColumnBySwitcherInputNumber(m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber,SwitcherType.Simulated).Id.Equals("PREVIZ"))
+            else if (m_ColumnList.GetColumnBySwitcherInputNumber(m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber,SwitcherType.Simulated) != null && m_ColumnList.GetColumnBySwitcherInputNumber(m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber,SwitcherType.Simulated).Id.Equals("PREVIZ"))
             {
                DebugOutput(m_ViewModel.TheSwitcherPaneData.SwitcherPaneType + " MEX" + SwitcherName);
             }
 
-            if ((m_ColumnList.GetColumnByInternalSwitcherModuleId("v" + SwitInpNum.ToString()) != null && m_ColumnList.GetColumnByInternalSwitcherModuleId("v" + SwitInpNum.ToString()).Type == ColumnType.VirtualInput) || (m_ColumnList.GetColumnByColumnIndex(m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber) != null && m_ColumnList.GetColumnBySwitcherInputNumber(m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber,SwitcherType.Simulated).Id.Equals("PREVIZ")))
+            if ((m_ColumnList.GetColumnByInternalSwitcherModuleId("v" + SwitInpNum.ToString()) != null && m_ColumnList.GetColumnByInternalSwitcherModuleId("v" + SwitInpNum.ToString()).Type == ColumnType.VirtualInput) || (m_ColumnList.GetColumnBySwitcherInputNumber(m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber,SwitcherType.Simulated) != null && m_ColumnList.GetColumnBySwitcherInputNumber(m_ViewModel.TheSwitcherPaneData.iSimulatedInputNumber,SwitcherType.Simulated).Id.Equals("PREVIZ")))
             {
                m_ViewModel.TheSwitcherPaneData.MEFollow.SourceASource = "v" + SwitInpNum.ToString();
                m_ViewModel.TheSwitcherPaneData.MEFollow.BCKDEffect = string.Empty;

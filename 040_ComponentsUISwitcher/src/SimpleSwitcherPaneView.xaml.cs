@@ -3,6 +3,7 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -715,14 +716,16 @@ namespace Components.UI.Switcher
 
         private void DsksEventSubscribeSetup()
         {
-            SubscribeToDSKEvents(DSK1_Control);
-            if (DSK2_Control != null)
+            if (DSK1_Control.Model != null)
+                SubscribeToDSKEvents(DSK1_Control);
+            if (DSK2_Control != null && DSK2_Control.Model != null)
                 SubscribeToDSKEvents(DSK2_Control);
         }
         void DsksEventUnSubsribeSetup()
         {
-            UnSubscribeToDSKEvents(DSK1_Control);
-            if (DSK2_Control != null)
+            if (DSK1_Control.Model != null)
+                UnSubscribeToDSKEvents(DSK1_Control);
+            if (DSK2_Control != null && DSK2_Control.Model != null)
                 UnSubscribeToDSKEvents(DSK2_Control);
         }
 
@@ -810,7 +813,7 @@ namespace Components.UI.Switcher
                         var TBarPosition = theBkgdTBarPos.Value;
                         if (TBarPosition.IsNOTNullOrEmptyOrEmptySpace())
                         {
-                            var TBarPositionValue = Convert.ToDouble(TBarPosition.Split(',')[0]);
+                            var TBarPositionValue = Convert.ToDouble(TBarPosition.Split(',')[0], CultureInfo.InvariantCulture);
                             BKGDTBarChanged(TBarPositionValue);
                             DeferSaveToPreset();
                         }
@@ -840,8 +843,8 @@ namespace Components.UI.Switcher
                         var thePrevGetValue = thePrevBkgdTBarSpd.Value;
                         if (m_ViewModel.TheSwitcherPaneData.SwitcherPaneMode == SwitcherConfigurationMode.Dsk)
                         {
-                            double CurrentTBarSpeed = Convert.ToDouble((tempBkgdTBarSpeed.Contains(",")) ? tempBkgdTBarSpeed.Split(',')[0] : tempBkgdTBarSpeed);
-                            double PreviousTBarSpeed = Convert.ToDouble((thePrevGetValue.Contains(",")) ? thePrevGetValue.Split(',')[0] : thePrevGetValue);
+                            double CurrentTBarSpeed = Convert.ToDouble((tempBkgdTBarSpeed.Contains(",")) ? tempBkgdTBarSpeed.Split(',')[0] : tempBkgdTBarSpeed, CultureInfo.InvariantCulture);
+                            double PreviousTBarSpeed = Convert.ToDouble((thePrevGetValue.Contains(",")) ? thePrevGetValue.Split(',')[0] : thePrevGetValue, CultureInfo.InvariantCulture);
                             // In DSK mode, a speed that drops from non-zero to zero marks the end
                             // of an auto transition. Progress visuals are cleared, the page is
                             // redrawn and completion is checked.
@@ -2469,7 +2472,7 @@ namespace Components.UI.Switcher
                 // When this M/E feeds a virtual input or the PREVIZ column, its follow state
                 // starts from that input as source A with a plain fade.
                 if (m_ColumnList.GetColumnByInternalSwitcherModuleId(virtualInputId) != null && m_ColumnList.GetColumnByInternalSwitcherModuleId(virtualInputId).Type == ColumnType.VirtualInput ||
-                    m_ColumnList.GetColumnByColumnIndex(simulatedInputNumber) != null && m_ColumnList.GetColumnBySwitcherInputNumber(simulatedInputNumber, SwitcherType.Simulated).Id.Equals("PREVIZ"))
+                    m_ColumnList.GetColumnBySwitcherInputNumber(simulatedInputNumber, SwitcherType.Simulated) != null && m_ColumnList.GetColumnBySwitcherInputNumber(simulatedInputNumber, SwitcherType.Simulated).Id.Equals("PREVIZ"))
                 {
                     m_ViewModel.TheSwitcherPaneData.MEFollow.SourceASource = virtualInputId;
                     m_ViewModel.TheSwitcherPaneData.MEFollow.BCKDEffect = string.Empty;
