@@ -1319,9 +1319,8 @@ namespace Components.UI.Switcher
         }
 
         /// <summary>
-        /// Every reset is silent, passing sendToLiveSet true. Indexes 1 to 4 are checked first, so
-        /// the fade-to-black branch is reached only when iDSKCount equals Index and Index lies
-        /// outside 1 to 4.
+        /// Every reset is silent, passing sendToLiveSet true. Keyer indexes 2 to 4 are reset only
+        /// when that many keyers exist, and the fade-to-black bar is reset at iFtbIndex.
         /// </summary>
         internal void SetDskTBarSpeedRstByIndex(int Index)
         {
@@ -1329,19 +1328,19 @@ namespace Components.UI.Switcher
             {
                 SetTBarSpeed(eElements.dsk1, speed: 0, string.Empty, true);
             }
-            else if (Index == 2)
+            else if ((iDSKCount > 1) && (Index == 2))
             {
                 SetTBarSpeed(eElements.dsk2, speed: 0, string.Empty, true);
             }
-            else if (Index == 3)
+            else if ((iDSKCount > 2) && (Index == 3))
             {
                 SetTBarSpeed(eElements.dsk3, speed: 0, string.Empty, true);
             }
-            else if (Index == 4)
+            else if ((iDSKCount > 3) && (Index == 4))
             {
                 SetTBarSpeed(eElements.dsk4, speed: 0, string.Empty, true);
             }
-            else if (iDSKCount == Index)
+            else if (iFtbIndex == Index)
             {
                 SetTBarSpeed(eElements.ftb, speed: 0, string.Empty, true);
             }
