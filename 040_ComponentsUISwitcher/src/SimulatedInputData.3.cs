@@ -217,7 +217,7 @@ namespace Components.UI.Switcher
 
         /// <summary>
         /// Copies a source's transform from a deserialized SourceABCD object. Crop values are
-        /// passed unscaled here, whereas the XML overload multiplies them by 100. A null SrcABCD
+        /// scaled from 0..1 to percent, as in the XML overload. A null SrcABCD
         /// changes nothing.
         /// </summary>
         internal void CopySourceABCDPositionData(Int32 sourceABCDIndex, Components.UI.Switcher.SimulatedInputNS.SourceABCD SrcABCD, Boolean IgnoreBorder = false, Boolean IsLoadingCompBin = false)
@@ -232,11 +232,11 @@ namespace Components.UI.Switcher
                 Double offset_y = SrcABCD.position.offset_y;
                 this.SetSourceABCDPositionByIndex(sourceABCDIndex, offset_x, offset_y);
 
-                Double crop_left = SrcABCD.position.crop_left;
-                Double crop_right = SrcABCD.position.crop_right;
-                Double crop_top = SrcABCD.position.crop_top;
-                Double crop_bottom = SrcABCD.position.crop_bottom;
-                Double crop_smooth_horizontal = SrcABCD.position.crop_smooth_horizontal;
+                Double crop_left = 100.0 * SrcABCD.position.crop_left;
+                Double crop_right = 100.0 * SrcABCD.position.crop_right;
+                Double crop_top = 100.0 * SrcABCD.position.crop_top;
+                Double crop_bottom = 100.0 * SrcABCD.position.crop_bottom;
+                Double crop_smooth_horizontal = 100.0 * SrcABCD.position.crop_smooth_horizontal;
                 Double crop_smooth_vertical = SrcABCD.position.crop_smooth_vertical;
                 this.SetSourceABCDCropByIndex(sourceABCDIndex, crop_top, crop_left, crop_bottom, crop_right, crop_smooth_horizontal);
 
@@ -367,7 +367,7 @@ namespace Components.UI.Switcher
                 this.SetDskRotationByIndex(DskIndex, rotation_x, rotation_y, rotation_z);
 
                 // We need to do this to prevent us going into an infinite loop here.
-                if (!IgnoreBorder || !IsLoadingCompBin)
+                if (!IgnoreBorder)
                 {
                     String border_name = eoDskPosition.border_name;
                     this.SetDskBorderByIndex(DskIndex, border_name);
@@ -442,7 +442,7 @@ namespace Components.UI.Switcher
                 this.SetDskRotationByIndex(DskIndex, rotation_x, rotation_y, rotation_z);
 
                 // Duplicate Dsk Border Data
-                if (!IgnoreBorder || !IsLoadingCompBin)
+                if (!IgnoreBorder)
                 {
                     String border_name = String.Empty;
                     siminpdatSrc.GetDskBorderByIndex(DskIndex, out border_name);
