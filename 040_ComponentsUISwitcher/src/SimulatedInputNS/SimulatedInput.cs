@@ -38,7 +38,7 @@ namespace Components.UI.Switcher.SimulatedInputNS
             // The loop index becomes both the element's "#" suffix in the path and its
             // z_order_position, so list order is the stacking order.
             foreach (int i in Enumerable.Range(0, Switcher.iME_num_dsks + 1))
-                overlay.Add(new Overlay(la.ElementAt(i), i, this, CurrentXml.Name.LocalName));
+                overlay.Add(new Overlay(la.ElementAt(i), i, this, CurrentXml.Name.LocalName, i == Switcher.iME_num_dsks));
 
             tbar = new MainTBar(this, CurrentXml.Name.LocalName);
             matte = new Matte(this, CurrentXml.Name.LocalName);
