@@ -73,8 +73,8 @@ namespace Components.UI.Switcher.SimulatedInputNS
         /// </summary>
         public virtual XElement BuildAttributeXml(out bool changeExists)
         {
-            // Each child adds its element only when it reports a change; a changed position
-            // replaces the earlier position element so the XML holds at most one.
+            // Each child adds its element only when it reports a change; a changed position or
+            // tbar replaces the earlier element of its name so the XML holds at most one.
             ListOfXmlPartialBuilders.ForEach(xelem =>
             {
                 var xeResult = xelem.BuildAttributeXml(out bool bChanged);
@@ -93,7 +93,11 @@ namespace Components.UI.Switcher.SimulatedInputNS
                             this.CurrentXml.Add(xeResult);
                     }
                     else
+                    {
+                        if (xelem is MainTBar)
+                            this.CurrentXml.Elements(xeResult.Name).Remove();
                         this.CurrentXml.Add(xeResult);
+                    }
                 }
 
             });

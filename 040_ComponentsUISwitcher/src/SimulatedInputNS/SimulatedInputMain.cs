@@ -210,7 +210,10 @@ namespace Components.UI.Switcher.SimulatedInputNS
                         }
                     }
                     else
+                    {
+                        this.CurrentXml.Elements(xeResult.Name).Remove();
                         this.CurrentXml.Add(xeResult);
+                    }
                 }
 
             });

@@ -23,6 +23,16 @@ namespace Program.Tests.ComponentsUISwitcher
             }
         }
 
+        // A simulated input whose only part is its background tbar, as a DDR input holds it.
+        private sealed class TBarOnlyInput : ASimulatedInput
+        {
+            public TBarOnlyInput(MainTBar tbar)
+            {
+                CurrentXml = new XElement("simulated_input");
+                ListOfXmlPartialBuilders = new List<IXmlPartialBuilder> { tbar };
+            }
+        }
+
         [Fact]
         public void AScaleChangeGivesOnlyTheChangedPositionAttributes()
         {
@@ -98,6 +108,22 @@ namespace Program.Tests.ComponentsUISwitcher
             ftb.BuildAttributeXml(out bool changed);
             Assert.False(changed);
             Assert.Empty(input.Changes);
+        }
+
+        [Fact]
+        public void ASecondTBarChangeBeforeTheSendReplacesTheTBarElement()
+        {
+            var tbar = new MainTBar(new RecordingInput(), "simulated_input");
+            var input = new TBarOnlyInput(tbar);
+
+            tbar.position = "0.25";
+            input.BuildAttributeXml(out _);
+            tbar.position = "0.5";
+            XElement xml = input.BuildAttributeXml(out bool changed);
+
+            Assert.True(changed);
+            XElement sent = Assert.Single(xml.Elements("tbar"));
+            Assert.Equal("0.5", (string)sent.Attribute("position"));
         }
     }
 }
