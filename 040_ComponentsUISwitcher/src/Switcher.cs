@@ -670,7 +670,7 @@ namespace Components.UI.Switcher {
 		private static void HandleWebFollowChanged(Object obj, ShortcutEventArgs e) {
 			var index = (int)e.Value;
 			var tmpColList = TheColumnList.GetColumnByType(ColumnType.VirtualInput).Select(col => col.SwitcherModuleId);
-			var colList = tmpColList.Concat(new[] {TheColumnList.GetColumnByName(PREVIZ).SwitcherModuleId});
+			var colList = tmpColList.Concat(new[] {TheColumnList.GetColumnByName(PREVIZ)?.SwitcherModuleId});
 			// Indexes past the virtual input count are ignored. The chosen id is applied to
 			// WEB_FOLLOW and stored in the session.
 			if (index < tmpColList.Count()) {
@@ -1525,8 +1525,8 @@ namespace Components.UI.Switcher {
         public static void CutToBlack() {
             if (switcher_outgoing_xml_msgs != null && AllSimulatedInputData != null) {
                 SwitcherOutXmlMsg.BeginChanges();
-                AllSimulatedInputData[eSimInpDataType.Main].SetDSKTBarPositionByIndex(iMain_num_dsks, 1d, false);
-                AllSimulatedInputData[eSimInpDataType.Main].SetDSKTBarSpeedByIndex(iMain_num_dsks, 1d, false);
+                AllSimulatedInputData[eSimInpDataType.Main].SetDSKTBarPositionByIndex(iMain_num_dsks + 1, 1d, false);
+                AllSimulatedInputData[eSimInpDataType.Main].SetDSKTBarSpeedByIndex(iMain_num_dsks + 1, 1d, false);
                 SwitcherOutXmlMsg.FinishChanges();
             }
         }
