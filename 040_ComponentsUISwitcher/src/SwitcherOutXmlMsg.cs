@@ -96,9 +96,10 @@ namespace Components.UI.Switcher
             // in this case, we still want to listen to changes and send them out
             if (ControlsHelper.CheckForAnyErrors && Switcher.bFinishedLoading && IgnMinXmlCnt == 0 && changesRefCount != 0)
             {
-                // Returns without touching either counter, so a matching StartMinXml still
-                // decrements both. FinishChanges ignores a call when changesRefCount is already
-                // zero, and IgnMinXmlCnt is clamped back to zero.
+                // Minimal mode stays on, but a batch is still opened so that the matching
+                // StartMinXml closes this batch and not an outer one. IgnMinXmlCnt is not raised;
+                // StartMinXml clamps it back to zero.
+                BeginChanges();
                 return;
             }
 
