@@ -812,8 +812,8 @@ namespace Modules2.Replay.WPF
                 YDelta = tilt * CONTROLLER_GAIN;
                 ZDelta = zoom * CONTROLLER_GAIN;
 
-                // Buttons fire on the rising edge only, compared with the state saved at the end
-                // of the previous message.
+                // Buttons fire on the rising edge only, compared with the state saved from the
+                // previous message.
                 if (y == 1 && (int)m_ControllerState["y"] != 1)
                 {
                     Shortcuts.GetShortcuts().TriggerShortcut("keyframe_save");
@@ -844,8 +844,16 @@ namespace Modules2.Replay.WPF
                     Shortcuts.GetShortcuts().TriggerShortcut("keyframe_previous");
                 }
 
+                // The button state is saved for every message that reaches here.
+                m_ControllerState["y"] = y;
+                m_ControllerState["x"] = x;
+                m_ControllerState["b"] = b;
+                m_ControllerState["a"] = a;
+                m_ControllerState["rs"] = rs;
+                m_ControllerState["ls"] = ls;
+
                 // When all axes are zero, the first such message sends one final update and later
-                // ones send nothing. In this path only the button state is saved.
+                // ones send nothing. In this path the axis state is not saved.
                 if (XDelta == 0 && YDelta == 0 && ZDelta == 0)
                 {
                     if (!m_ControllerStopped)
@@ -862,12 +870,6 @@ namespace Modules2.Replay.WPF
                         }
                         m_ControllerStopped = true;
                     }
-                    m_ControllerState["y"] = y;
-                    m_ControllerState["x"] = x;
-                    m_ControllerState["b"] = b;
-                    m_ControllerState["a"] = a;
-                    m_ControllerState["rs"] = rs;
-                    m_ControllerState["ls"] = ls;
                     return;
                 }
 
@@ -880,12 +882,6 @@ namespace Modules2.Replay.WPF
                     UpdatePtz(XDelta, YDelta, ZDelta, true);
                 }
                 m_ControllerStopped = false;
-                m_ControllerState["y"] = y;
-                m_ControllerState["x"] = x;
-                m_ControllerState["b"] = b;
-                m_ControllerState["a"] = a;
-                m_ControllerState["rs"] = rs;
-                m_ControllerState["ls"] = ls;
                 m_ControllerState["shuttle"] = shuttle;
                 m_ControllerState["pan"] = pan;
                 m_ControllerState["tilt"] = tilt;
