@@ -302,7 +302,22 @@ namespace Modules2.Replay.WPF
     /// <param name="e">Should give us the number of changes we have to update.</param>
     public void pl_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
-      if (NotifyCollectionChangedAction.Add == e.Action)
+      // A replace runs the removal and then the addition.
+      if (NotifyCollectionChangedAction.Remove == e.Action || NotifyCollectionChangedAction.Replace == e.Action)
+      {
+        for (int i = 0; i < e.OldItems.Count; i++)
+        {
+          // Players are detached before removal so their model subscriptions do not outlive them.
+          this[e.OldStartingIndex + i].Detach();
+        }
+        RemoveRange(e.OldStartingIndex, e.OldItems.Count);
+
+        if (m_item_removed_cb != null)
+        {
+          m_item_removed_cb(e.OldStartingIndex, e.OldItems.Count);
+        }
+      }
+      if (NotifyCollectionChangedAction.Add == e.Action || NotifyCollectionChangedAction.Replace == e.Action)
       {
         // we're really just interested in add items, and removals
         List<ItemPlayer> l = new List<ItemPlayer>();
@@ -317,20 +332,6 @@ namespace Modules2.Replay.WPF
           m_items_added_cb(l);
         }
       }
-      else if (NotifyCollectionChangedAction.Remove == e.Action)
-      {
-        for (int i = 0; i < e.OldItems.Count; i++)
-        {
-          // Players are detached before removal so their model subscriptions do not outlive them.
-          this[e.OldStartingIndex + i].Detach();
-        }
-        RemoveRange(e.OldStartingIndex, e.OldItems.Count);
-
-        if (m_item_removed_cb != null)
-        {
-          m_item_removed_cb(e.OldStartingIndex, e.OldItems.Count);
-        }
-      }
       else if (NotifyCollectionChangedAction.Move == e.Action)
       {
         // This event doesn't tell us what the item is, so we need to know
@@ -341,29 +342,6 @@ namespace Modules2.Replay.WPF
         if (m_item_moved_cb != null)
         {
           m_item_moved_cb(item.ID, e.OldStartingIndex, e.NewStartingIndex);
-        }
-      }
-      else if (NotifyCollectionChangedAction.Replace == e.Action)
-      {
-        for (int i = 0; i < e.OldItems.Count; i++)
-        {
-          this[e.OldStartingIndex + i].Detach();
-        }
-        RemoveRange(e.OldStartingIndex, e.OldItems.Count);
-        if (m_item_removed_cb != null)
-        {
-          m_item_removed_cb(e.OldStartingIndex, e.OldItems.Count);
-        }
-
-        List<ItemPlayer> l = new List<ItemPlayer>();
-        for (int i = 0; i < e.NewItems.Count; i++)
-        {
-          l.Add(new PlayListItemPlayer((PlayListItem)e.NewItems[i]));
-        }
-        InsertRange(e.NewStartingIndex, l);
-        if (m_items_added_cb != null)
-        {
-          m_items_added_cb(l);
         }
       }
       else if (NotifyCollectionChangedAction.Reset == e.Action)
