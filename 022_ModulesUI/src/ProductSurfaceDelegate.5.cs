@@ -517,7 +517,7 @@ namespace Modules.UI
                             {
                                 foreach (var rowType in _source_middle)
                                 {
-                                    // Rows left early still leave text in the builders, so each row starts from empty builders.
+                                    // Each row, including one left early by continue, starts from empty builders.
                                     _sbDskDelegateSelectShortCUt.Clear();
                                     _sbLayerFlagShortCut.Clear();
                                     _sbShortCut.Clear();
@@ -648,14 +648,6 @@ namespace Modules.UI
                                             enabled = true;
                                         }
                                     }
-                                    // These builders are cleared after every row because the next
-                                    // row appends to them again.
-                                    _sbDskDelegateSelectShortCUt.Clear();
-                                    _sbLayerFlagShortCut.Clear();
-                                    _sbShortCut.Clear();
-                                    _sbState.Clear();
-                                    _sbGeminiBankShortcut.Clear();
-                                    _sbStripDelegateState.Clear();
                                 }
                             }
                         }
