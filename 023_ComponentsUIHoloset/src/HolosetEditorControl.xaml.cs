@@ -692,7 +692,7 @@ namespace Components.UI.Holoset
 						}
 						else
 						{
-							// A missing file or a failed load leaves the previous state in place.
+							// A missing file or a failed load keeps the previous image and re-enables the controls.
 							// The cached file names are not updated, so the same request is
 							// retried on a later settings change.
 							if (!File.Exists(_backgroundImageFileName))

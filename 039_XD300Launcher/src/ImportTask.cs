@@ -911,8 +911,8 @@ namespace XD300_Launcher
                 // WaitForExit does not play well with console outputs. Those need to be retrieved first
                 ConverterProcess.BeginOutputReadLine();
                 ConverterProcess.BeginErrorReadLine();
-                // This thread blocks for the whole run. Completion is handled by Exited on a
-                // thread-pool thread, not here.
+                // This thread blocks for the whole run and then closes the process. Completion is
+                // handled by Exited on a thread-pool thread, not here.
                 Process proc = ConverterProcess;
                 proc.WaitForExit();
                 proc.Close();
