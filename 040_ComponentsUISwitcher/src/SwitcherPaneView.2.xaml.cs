@@ -439,7 +439,7 @@ namespace Components.UI.Switcher
             bool bIsInMotion = NewValue > 0.0001;
             // The toggle is written only when its state differs, so repeated positions during a
             // fade do not reassign it. The simple layout has no such toggle.
-            if (!IsSimple && LiveSet_BKGD_Toggle_Control.FTB != bIsInMotion)
+            if (!IsSimple && null != LiveSet_BKGD_Toggle_Control && LiveSet_BKGD_Toggle_Control.FTB != bIsInMotion)
             {
               LiveSet_BKGD_Toggle_Control.FTB = bIsInMotion;
             }
