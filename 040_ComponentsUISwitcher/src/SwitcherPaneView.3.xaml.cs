@@ -240,6 +240,13 @@ namespace Components.UI.Switcher
                 _tBarsPosition[0].TBarPosition = m_ViewModel.TheSwitcherPaneData.IncSimInpData.BKGDTBarPositionDbl.Value;
                 TBarInfo.TBarPositionFor1stDelegate = _tBarsPosition[0].TBarPosition;
             }
+            // The first delegate DSK is prepared ahead of the others so followers compare against its position.
+            string SelectedFSTDelegate = m_ViewModel.GetFirstSelectedTransDelegate();
+            for (int i = 1; i <= 4; i++)
+            {
+                if (SelectedDelegates.Contains(_tBarsPosition[i].TBarName) && SelectedFSTDelegate.Contains(_tBarsPosition[i].TBarName))
+                    PrepareTBarForDskKey(i);
+            }
             if (SelectedDelegates.Contains(_tBarsPosition[1].TBarName))
             {
                 PrepareTBarForDskKey(1);
