@@ -517,7 +517,7 @@ namespace Components.UI.Switcher
             {
                 // The toggle control is only created and inserted once, at child index 2 of the
                 // grid, so a second setup call reuses it and just reassigns the models.
-                if (gridgrid.Children.OfType<LiveSet_DSK_Toggle_Control>().Count() == 0)
+                if (gridgrid.Children.OfType<RockerDsk>().Count() == 0)
                 {
                     RockerDsk = new RockerDsk();
                     BKGDControlSetup();
@@ -558,10 +558,16 @@ namespace Components.UI.Switcher
                     UpdateMode();
 
                     gridgrid.Children.Insert(2, LiveSet_BKGD_Toggle_Control);
+
+                    LiveSet_BKGD_Toggle_Control.FTBPressed += (s, e) =>
+                    {
+                        FTBAction();
+                    };
                 }
                 if (m_ViewModel.TheSwitcherPaneData.FXMIXModel != null)
                 {
                     LiveSet_BKGD_Toggle_Control.Model = m_ViewModel.TheSwitcherPaneData.FXMIXModel;
+                    LiveSet_BKGD_Toggle_Control.Model.ModeChanged -= ModeChanged;
                     LiveSet_BKGD_Toggle_Control.Model.ModeChanged += ModeChanged;
                 }
                 LiveSet_BKGD_Toggle_Control.Dsk.Model = m_ViewModel.TheSwitcherPaneData.DSKs.First();
@@ -569,6 +575,7 @@ namespace Components.UI.Switcher
                 if (!IsMain)
                 {
                     LiveSet_BKGD_Toggle_Control.LiveSet.Model = m_ViewModel.TheSwitcherPaneData.LiveSet.First();
+                    LiveSet_BKGD_Toggle_Control.LiveSet.Model.InfoChanged -= LiveSet_InfoChanged;
                     LiveSet_BKGD_Toggle_Control.LiveSet.Model.InfoChanged += LiveSet_InfoChanged;
                 }
                 //after the bkgd knob is setup, update the bkgd knob level
@@ -577,10 +584,6 @@ namespace Components.UI.Switcher
                     m_ViewModel.UpdateDSKsPrgBar(0, m_ViewModel.TheSwitcherPaneData.IncSimInpData.BKGDTBarPositionDbl.Value);
                 }
 
-                LiveSet_BKGD_Toggle_Control.FTBPressed += (s, e) =>
-                {
-                    FTBAction();
-                };
             }
         }
 
