@@ -51,6 +51,7 @@ namespace Components.UI.Switcher
    {
       #region Dependency Properties
       #region Public Properties
+      private static Brush _defaultRowForeground = (Brush)( new BrushConverter().ConvertFromString("#FF500000"));
       public static readonly DependencyProperty RowAForegroundProperty = DependencyProperty.RegisterAttached("RowAForeground", typeof(Brush), typeof(HLC100), new UIPropertyMetadata(_defaultRowForeground));
       public static readonly DependencyProperty RowBForegroundProperty = DependencyProperty.RegisterAttached("RowBForeground", typeof(Brush), typeof(HLC100), new UIPropertyMetadata(_defaultRowForeground));
       public static readonly DependencyProperty RowCForegroundProperty = DependencyProperty.RegisterAttached("RowCForeground", typeof(Brush), typeof(HLC100), new UIPropertyMetadata(_defaultRowForeground));
@@ -107,7 +108,6 @@ namespace Components.UI.Switcher
 
       private bool m_Initialized = false;
       private bool m_Loaded = false;
-      private static Brush _defaultRowForeground = (Brush)( new BrushConverter().ConvertFromString("#FF500000"));
 
       private List<string> _grabTBarList = new List<string>();
       private double _bkgdTemp = 0d;

@@ -65,6 +65,7 @@ namespace Components.UI.Switcher
         public string RowInputSuffix { get; set; }
         public List<RowOptions_Control> AllRowOptions => [_rowOptions1];
         #region XAML Persistable Properties
+        private static Brush _defaultRowForeground = (Brush)new BrushConverter().ConvertFrom("#FF500000");
         public static readonly DependencyProperty RowAForegroundProperty = DependencyProperty.RegisterAttached(
             "RowAForeground", typeof(Brush), typeof(SimpleSwitcherPaneView), new UIPropertyMetadata(_defaultRowForeground));
         public static readonly DependencyProperty RowBForegroundProperty = DependencyProperty.RegisterAttached(
@@ -99,7 +100,6 @@ namespace Components.UI.Switcher
         public static readonly DependencyProperty TBarLightingTransProperty =
             DependencyProperty.Register("TBarLightingTrans", typeof(Brush), typeof(SimpleSwitcherPaneView),
                                         new UIPropertyMetadata(default(Brush)));
-        private static Brush _defaultRowForeground;
 
         public static readonly DependencyProperty CompBinNumColProperty =
             DependencyProperty.Register("CompBinNumCol", typeof(int), typeof(SimpleSwitcherPaneView),
@@ -123,7 +123,6 @@ namespace Components.UI.Switcher
         /// </summary>
         static SimpleSwitcherPaneView()
         {
-            _defaultRowForeground = (Brush)new BrushConverter().ConvertFrom("#FF500000");
             // The default row brush is frozen because every instance shares it through the
             // property metadata defaults.
             _defaultRowForeground.Freeze();

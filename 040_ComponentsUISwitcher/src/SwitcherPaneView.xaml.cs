@@ -45,6 +45,8 @@ namespace Components.UI.Switcher
     {
         #region Public Attached Dependency Property
 
+        private static Brush _defaultRowForeground = (Brush)new BrushConverter().ConvertFrom("#FF500000");
+
         public static readonly DependencyProperty RowAForegroundProperty = DependencyProperty.RegisterAttached(
             "RowAForeground",
             typeof(Brush),
@@ -144,8 +146,6 @@ namespace Components.UI.Switcher
         public const int NumRows = 4;
         private static string numCrosspointOutsStr;
         
-        private static Brush _defaultRowForeground = (Brush)new BrushConverter().ConvertFrom("#FF500000");
-
         private Components.UI.VideoControls.PresetDock.MemPreset _currentMemPreset;
 
         private System.Threading.CancellationTokenSource _ctsImportCompBins = null;
@@ -392,7 +392,7 @@ namespace Components.UI.Switcher
                 IsMain = spvm.IsMain; //SW-4830 For safety, set these together.
                 spvm.TheSwitcherPaneData.MaxNumRows = m_NumRows;
             }
-            else if (Switcher.ListOfTheSwitcherViewModels.Count != 0)
+            else if (Switcher.ListOfTheSwitcherViewModels.Count > 1)
             {
                 // LiveSet Switcher
                 spvm = Switcher.ListOfTheSwitcherViewModels.Skip(1).First();
