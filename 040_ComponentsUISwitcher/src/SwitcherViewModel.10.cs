@@ -333,18 +333,18 @@ namespace Components.UI.Switcher
                     string ColumnName = string.Empty;
 
                     Column c = null;
-                    if (E.Value is int && SwitcherBtnShrtCt2SrcNameMapping.TryGetValue(E.ShortcutName, out sourceName) && VerifyListOfSwitcherRows(0) && ListOfSwitcherRows[0].RowInput.Equals(E.ShortcutName)
+                    if (E.Value is int && SwitcherBtnShrtCt2SrcNameMapping.TryGetValue(E.ShortcutName, out sourceName) && (VerifyListOfSwitcherRows(0) && ListOfSwitcherRows[0].RowInput.Equals(E.ShortcutName)
                         || VerifyListOfSwitcherRows(1) && ListOfSwitcherRows[1].RowInput.Equals(E.ShortcutName)
                         || VerifyListOfSwitcherRows(2) && ListOfSwitcherRows[2].RowInput.Equals(E.ShortcutName)
-                        || VerifyListOfSwitcherRows(3) && ListOfSwitcherRows[3].RowInput.Equals(E.ShortcutName))
+                        || VerifyListOfSwitcherRows(3) && ListOfSwitcherRows[3].RowInput.Equals(E.ShortcutName)))
                     {
                         ColumnPosition = (int)E.Value;
                         c = _columnList.GetColumn(ColumnPosition);
                     }
-                    else if (E.Value is string && SwitcherBtnShrtCt2SrcNameMapping.TryGetValue(E.ShortcutName, out sourceName) && VerifyListOfSwitcherRows(0) && ListOfSwitcherRows[0].RowNamedInput.Equals(E.ShortcutName)
+                    else if (E.Value is string && SwitcherBtnShrtCt2SrcNameMapping.TryGetValue(E.ShortcutName, out sourceName) && (VerifyListOfSwitcherRows(0) && ListOfSwitcherRows[0].RowNamedInput.Equals(E.ShortcutName)
                         || VerifyListOfSwitcherRows(1) && ListOfSwitcherRows[1].RowNamedInput.Equals(E.ShortcutName)
                         || VerifyListOfSwitcherRows(2) && ListOfSwitcherRows[2].RowNamedInput.Equals(E.ShortcutName)
-                        || VerifyListOfSwitcherRows(3) && ListOfSwitcherRows[3].RowNamedInput.Equals(E.ShortcutName))
+                        || VerifyListOfSwitcherRows(3) && ListOfSwitcherRows[3].RowNamedInput.Equals(E.ShortcutName)))
                     {
                         ColumnName = (string)E.Value;
                         c = _columnList.GetColumnByName(ColumnName);
