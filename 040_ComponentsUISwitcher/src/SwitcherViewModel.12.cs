@@ -190,13 +190,21 @@ namespace Components.UI.Switcher
                         && new FileInfo(TheCompBinXml.ToString()).Length != 0
                         )
                     {
-                        // Status is set before the copies. If File.Copy throws, that exception is
-                        // not caught here, and it escapes the async void method.
-                        item.Status = CompDataItem.CompItemStatus.New;
-                        File.Copy(TheCompBinJPGThumbnail.ToString(), item.SavedThumbFilename, true);
-                        item.ThumbnailFile = item.SavedThumbFilename;
-                        File.Copy(TheCompBinXml.ToString(), item.SavedXmlFilename, true);
-                        item.Filename = item.SavedXmlFilename;
+                        // Status is set before the copies. If File.Copy throws, the item is
+                        // cleared again and the error is traced.
+                        try
+                        {
+                            item.Status = CompDataItem.CompItemStatus.New;
+                            File.Copy(TheCompBinJPGThumbnail.ToString(), item.SavedThumbFilename, true);
+                            item.ThumbnailFile = item.SavedThumbFilename;
+                            File.Copy(TheCompBinXml.ToString(), item.SavedXmlFilename, true);
+                            item.Filename = item.SavedXmlFilename;
+                        }
+                        catch (Exception exc)
+                        {
+                            item.Clear();
+                            Trace.WriteLine(exc.Message, "ImportCompBinItems");
+                        }
                     }
                 }
 
