@@ -364,7 +364,18 @@ namespace Components.UI.Switcher
                     // Messages that arrive while an undo, redo or save is in progress are dropped,
                     // not deferred, so snapshots of transitional state are never queued.
                     if (!Undoing && !Redoing && !Saving)
-                        message();
+                    {
+                        try
+                        {
+                            message();
+                        }
+                        catch (Exception ex)
+                        {
+                            FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput(ex.ToString(), "WPF");
+
+                            NotificationSystem.Instance.AddMessage("Exception Logged.", PriorityLevel.Modal);
+                        }
+                    }
                 }
             }
             catch (Exception ex)
@@ -452,9 +463,9 @@ namespace Components.UI.Switcher
             // during replay adds no history entry.
             if (Versioning.SwitcherUndo && !Undoing && !Redoing && !IsUndoRedoSavingAll)
             {
-                SwitcherUndoRedoSaveMessages.Add(new Action(async () =>
+                SwitcherUndoRedoSaveMessages.Add(new Action(() =>
                 {
-                    Dictionary<XElement, XElement> MaMEXMLList = await GetMaMEsCurrentPresetStateAsync().ConfigureAwait(false);
+                    Dictionary<XElement, XElement> MaMEXMLList = GetMaMEsCurrentPresetStateAsync().GetAwaiter().GetResult();
 
                     UndoRedoSaveState urss1 = new UndoRedoSaveState
                     {
@@ -522,6 +533,9 @@ namespace Components.UI.Switcher
 
             xeCurrentPresetState = switMod.BuildAndGetCurrentPresetState(SimulatedInputData.SaveSourceAsInputName.No, true);
 
+            if (xeCurrentPresetState == null)
+                return;
+
             try
             {
                 // When the preset XML has no siminp/simulated_input, the null dereference is
@@ -564,9 +578,8 @@ namespace Components.UI.Switcher
 
                 for (int i = 0; i < TheSwitcherPaneData.MaxNumRows; i++)
                 {
-                    // The bound comes from this instance's row count while rows are read from
-                    // switMod. When switMod has fewer rows, ElementAt throws.
-                    if (i < ListOfSwitcherRows.Count())
+                    // The bound comes from switMod's row count, the same rows that are read.
+                    if (i < switMod.ListOfSwitcherRows.Count())
                     {
                         SwitcherRow sr = switMod.ListOfSwitcherRows.ElementAt(i);
 
@@ -614,6 +627,9 @@ namespace Components.UI.Switcher
 
             xeCurrentPresetState = await switMod.BuildAndGetCurrentPresetStateAsync(SimulatedInputData.SaveSourceAsInputName.No, true).ConfigureAwait(false);
 
+            if (xeCurrentPresetState == null)
+                return;
+
             try
             {
                 xeSimInp = xeCurrentPresetState.Element("siminp").Element("simulated_input");
@@ -649,7 +665,7 @@ namespace Components.UI.Switcher
 
                 for (int i = 0; i < TheSwitcherPaneData.MaxNumRows; i++)
                 {
-                    if (i < ListOfSwitcherRows.Count())
+                    if (i < switMod.ListOfSwitcherRows.Count())
                     {
                         SwitcherRow sr = switMod.ListOfSwitcherRows.ElementAt(i);
 

@@ -256,14 +256,14 @@ namespace Components.UI.Switcher
 
                     return;
                 }
-                // The undo snapshot is queued, not taken here. The async work fills the shared
+                // The undo snapshot is queued, not taken here. The queued work fills the shared
                 // urss fields before calling _saveAction, so those three assignments must stay
                 // ahead of the invoke.
                 if (Versioning.SwitcherUndo && IsMain && IsCurrentSwitcherStateChanged())
                 {
-                    SwitcherUndoRedoSaveMessages.Add(new(async () =>
+                    SwitcherUndoRedoSaveMessages.Add(new(() =>
                     {
-                        Dictionary<XElement, XElement> response = await GetMaMEsCurrentPresetStateAsync().ConfigureAwait(false);
+                        Dictionary<XElement, XElement> response = GetMaMEsCurrentPresetStateAsync().GetAwaiter().GetResult();
 
                         UndoRedoSaveState urss2 = new()
                         {

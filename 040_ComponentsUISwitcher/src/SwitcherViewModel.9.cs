@@ -648,9 +648,9 @@ public partial class SwitcherViewModel
             if (Components.UI.Switcher.Entities.Versioning.SwitcherUndo && IsMain && SourceName.Equals("source_a") && ProcessUndoRedo &&
             !Undoing && !Redoing && !TheSwitcherPaneData.IsLoadingPreset && !TheSwitcherPaneData.IsImportingPreset)
             {
-                SwitcherUndoRedoSaveMessages.Add(async () =>
+                SwitcherUndoRedoSaveMessages.Add(() =>
                 {
-                    var state = await GetMaMEsCurrentPresetStateAsync().ConfigureAwait(false);
+                    var state = GetMaMEsCurrentPresetStateAsync().GetAwaiter().GetResult();
                     var saveStateA2 = new UndoRedoSaveState
                     {
                         URST = UndoRedoSaveState.UndoRedoSaveType.SaveA2,
