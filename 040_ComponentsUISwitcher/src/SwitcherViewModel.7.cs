@@ -486,7 +486,7 @@ namespace Components.UI.Switcher
 
                         // The effect is written to both the outgoing and the incoming data, so the
                         // next incoming read does not show a stale effect.
-                        if (eTT == eTransitionTypes.DSK && !TheSwitcherPaneData.OutSimInpData.GetDSKEffectByIndex(LayerIndex).Equals(dsk.Effect))
+                        if (eTT == eTransitionTypes.DSK && dsk != null && !TheSwitcherPaneData.OutSimInpData.GetDSKEffectByIndex(LayerIndex).Equals(dsk.Effect))
                         {
                             TheSwitcherPaneData.OutSimInpData.SetDSKEffectByIndex(LayerIndex, dsk.Effect);
                             TheSwitcherPaneData.IncSimInpData.SetDSKEffectByIndex(LayerIndex, dsk.Effect);
