@@ -408,13 +408,13 @@ namespace Components.UI.Switcher
                     // The delegate string's prefix up to the first "_" is the saving switcher's
                     // name and is replaced with this switcher's name, so loaded delegates target
                     // this switcher. Both branches need a "_" in the value.
-                    if (TransDelegates.Contains('|'))
+                    if (TransDelegates.Contains('|') && TransDelegates.Contains('_'))
                     {
                         var strOld = TransDelegates.Substring(0, TransDelegates.IndexOf('_'));
                         TransDelegates = TransDelegates.Replace(strOld, this.SwitcherName.ToString());
 
                     }
-                    else
+                    else if (TransDelegates.Contains('_'))
                     {
                         TransDelegates = this.SwitcherName.ToString() + TransDelegates.Substring(TransDelegates.IndexOf('_'));
                     }
