@@ -133,8 +133,7 @@ namespace Components.UI.RemoteStreaming
 
 		public ConfigWindow()
 		{
-			// Registered before InitializeComponent and never removed, so the static InputManager
-			// keeps this instance reachable.
+			// Registered before InitializeComponent and removed when the window closes.
 			InputManager.Current.PostProcessInput += new ProcessInputEventHandler(OnProcessInput);
 			InitializeComponent();
 
@@ -169,6 +168,13 @@ namespace Components.UI.RemoteStreaming
 				//attach a listener for when this is opened via the studio
 				IsVisibleChanged += OnVisibilityChanged;
 			}
+		}
+
+		protected override void OnClosed(EventArgs e)
+		{
+			StreamingConfiguration.ConnectionRequiresConfiguration -= OnConnectionConfigurationRequested;
+			InputManager.Current.PostProcessInput -= OnProcessInput;
+			base.OnClosed(e);
 		}
 
 		private void ConnectionComboOnSelectionChanged(object sender, SelectionChangedEventArgs e)
