@@ -873,9 +873,9 @@ namespace Components.UI.RemoteStreaming
                 {
                     try
                     {
-                        // Outputs[controller.Index] is read before the loop that adds missing
-                        // outputs, so this index has to exist already.
-                        RecordOutput output = controller.GetSwitcherRecordInstance().Outputs[controller.Index];
+                        // Outputs[controller.Index] may not exist yet here. It is read again after
+                        // the loop that adds missing outputs.
+                        RecordOutput output = controller.GetSwitcherRecordInstance().Outputs.Count > controller.Index ? controller.GetSwitcherRecordInstance().Outputs[controller.Index] : null;
 
                         // Need first Output to have audio and video configured before a muxer can be added
                         if (_controller.IsStreaming == false)
@@ -889,6 +889,8 @@ namespace Components.UI.RemoteStreaming
                                     outputItem.AudioOutputIndex = 0;
                                 }
                             }
+
+                            output = controller.GetSwitcherRecordInstance().Outputs[controller.Index];
 
                             output.AudioCodecSettings.NumChannels = controller.SelectedProfile.AudioChannels;
                             output.AudioCodecSettings.Bitrate = controller.SelectedProfile.AudioBitrate * 1000;
