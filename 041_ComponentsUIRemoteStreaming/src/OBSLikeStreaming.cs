@@ -2128,7 +2128,7 @@ namespace Components.UI.RemoteStreaming
             {
                 try
                 {
-                    if (element.Name.ToString() == "stream")
+                    if (element.Name.ToString() == "stream" || element.Name.ToString() == "refresh")
                     {
                         // Notification messages are shown at medium priority on the UI thread and
                         // processed no further.
