@@ -212,6 +212,9 @@ namespace Components.UI.RemoteStreaming
 
             string strSelectedStreamsNames = String.Empty;
 
+            foreach (StreamConnectionPreset itm in lstRecordPresets)
+                itm.ResolvedRecordPath = String.Empty;
+
             foreach(StreamConnectionPreset itm in lstRecordPresets)
             {
 				string strBroadcastUrl = itm.GenerateBroadcastUrl();

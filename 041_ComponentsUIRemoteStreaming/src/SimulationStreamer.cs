@@ -15,6 +15,7 @@ using System.Windows.Threading;
 using Framework.UI.Localization;
 using FrameWork.Communication3.CLR;
 using System.Xml.Linq;
+using System.Text.RegularExpressions;
 using Components.UI.RemoteStreaming.ViewModels;
 
 namespace Components.UI.RemoteStreaming
@@ -73,10 +74,13 @@ namespace Components.UI.RemoteStreaming
             }
 
             foreach (StreamConnectionPreset entry in record_list)
+                entry.ResolvedRecordPath = "";
+
+            foreach (StreamConnectionPreset entry in record_list)
             {
                 string result = entry.GenerateBroadcastUrl();
                 // "#ERROR#" means no path could be built. The loop stops, so later entries keep
-                // their previous ResolvedRecordPath. Error being set makes the method return false
+                // an empty ResolvedRecordPath. Error being set makes the method return false
                 // after the cleanup below.
                 if (result == "#ERROR#")
                 {
@@ -210,7 +214,7 @@ namespace Components.UI.RemoteStreaming
             // directory used for the encoder path.
             string clip = Directory.GetCurrentDirectory() + "\\media\\clips\\balloonloop.mp4";
             string commandline = controller.GenerateStreamCommandLine(clip);
-            commandline = commandline.Replace("-i", "-re -i"); //we want the sample video file to play out at realtime to avoid any issues with where we get our timecode from ffmpeg (it used to mark the stream as connected when ffmpeg had just loaded and outputted 100%) 
+            commandline = Regex.Replace(commandline, @"(?<!\S)-i(?=\s)", "-re -i"); //we want the sample video file to play out at realtime to avoid any issues with where we get our timecode from ffmpeg (it used to mark the stream as connected when ffmpeg had just loaded and outputted 100%) 
             FrameWork.Win32Utilities.Utilities.FrameworkDebugOutput("commandline: " + commandline, "STREAM" + controller.Index.ToString());
 
             LauchFFMPEG(commandline, controller);
