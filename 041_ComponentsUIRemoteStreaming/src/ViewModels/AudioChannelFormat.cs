@@ -77,12 +77,12 @@ namespace Components.UI.RemoteStreaming.ViewModels
     }
 
     /// <summary>
-    /// Hash comes from the base while Equals compares channel counts, so equal instances can hash
-    /// differently in hashed collections.
+    /// Hash comes from the channel count, matching Equals, so equal instances hash alike in hashed
+    /// collections.
     /// </summary>
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return NumberOfChannels.GetHashCode();
     }
 
     public bool Equals(AudioChannelFormat channelFormat)
