@@ -514,7 +514,7 @@ namespace Modules.UI
         {
             if (Disabled) return;
 
-            var prevSelection = SelectedOptions;
+            var prevSelection = SelectedOptions.ToList();
 
             if (index >= 0 && index < m_optionList.Count)
             {

@@ -278,9 +278,9 @@ namespace Components.UI.Shortcuts
                 return;
             }
 
-            // Not copied with ToList, so oldOptions enumerates the post-change selection when the
-            // event handler reads it.
-            var oldOptions = SelectedOptions;
+            // ToList snapshots the old selection, so the event handler sees the pre-change
+            // selection.
+            var oldOptions = SelectedOptions.ToList();
 
             if (index >= 0 && index < m_optionList.Count && m_optionList[index].Prefix.Contains("empty"))
             {
