@@ -85,7 +85,7 @@ namespace Components.UI.Shortcuts
                         }
                         else if (asDelta && (dp.PropertyType == typeof(double) || dp.PropertyType == typeof(float)))
                         {
-                            SetValue(dp, ((double)FixedConvert.ChangeType(propertyValue, dp.PropertyType) + (double)GetValue(dp)));
+                            SetValue(dp, Convert.ChangeType(Convert.ToDouble(FixedConvert.ChangeType(propertyValue, dp.PropertyType)) + Convert.ToDouble(GetValue(dp)), dp.PropertyType));
                         }
                         else
                         {
