@@ -346,14 +346,15 @@ namespace Components.UI.Shortcuts
         {
             lock (m_LockObject)
             {
-                // The replay is queued inside the lock, but it runs later on the UI thread and
-                // clears the stored trigger after calling the handler.
+                // The stored trigger is taken and cleared inside the lock, and the replay runs
+                // later on the UI thread.
                 if (m_LastShortcutTriggered != null)
                 {
+                    ShortcutEventArgs lastTriggered = m_LastShortcutTriggered;
+                    m_LastShortcutTriggered = null;
                     NetUtilities.BeginInvokeIfNecessary(delegate
                     {
-                        handler(this, m_LastShortcutTriggered);
-                        m_LastShortcutTriggered = null;
+                        handler(this, lastTriggered);
                     });
                 }
 
