@@ -325,7 +325,7 @@ namespace Components.UI.Shortcuts {
 				foreach (KeyValuePair<string, object> entry in args_dictionary) {
 					message.Add(new XElement("entry",
 						new XAttribute("key", entry.Key),
-						new XAttribute("value", entry.Value)
+						new XAttribute("value", entry.Value ?? "")
 					));
 				}
 			}
@@ -787,8 +787,10 @@ namespace Components.UI.Shortcuts {
 							message = root.ToString();
 						}
 					}
-					if (m_StateMsgs.Count == 0 || m_ReferMsgs.Count == 0) {
-						m_StateMsgResetEvent.Reset();
+					lock (m_MsgsLock) {
+						if (m_StateMsgs.Count == 0 && m_ReferMsgs.Count == 0) {
+							m_StateMsgResetEvent.Reset();
+						}
 					}
 					if (message != null) {
 						lock (m_DestinationLockObject) {

@@ -39,6 +39,18 @@ namespace Program.Tests.ComponentsUIShortcuts
         }
 
         [Fact]
+        public void DictionaryEntryWithoutValueIsSentEmpty()
+        {
+            var state = new Dictionary<string, object> { { "ch", 2 }, { "name", null } };
+
+            XElement tag = XElement.Parse(ShortcutsServer.GenerateShortcutStateTag(
+                new FeedbackEventArgs { ShortcutName = "input_name", Value = state }));
+
+            Assert.Equal(new[] { "ch=2", "name=" },
+                tag.Elements("entry").Select(e => (string)e.Attribute("key") + "=" + (string)e.Attribute("value")));
+        }
+
+        [Fact]
         public void StateWithoutValueOrNameIsNotSent()
         {
             Assert.Null(ShortcutsServer.GenerateShortcutStateTag(new FeedbackEventArgs { ShortcutName = "main_take" }));
