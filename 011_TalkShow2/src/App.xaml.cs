@@ -881,6 +881,11 @@ namespace TalkShow2
                         {
                             AutoColorSettings.AddDefaultItemToList("InputTypes", null);
                         }
+
+                        while (AutoColorSettings.InputConfigs.Count < m_no_switcher_inputs)
+                        {
+                            AutoColorSettings.AddDefaultItemToList("InputConfigs", null);
+                        }
                     } while (!Components.UI.RemoteCapture.RemoteCaptureApp.m_AutoColorSettings.Owner.ChangedAndSync(change));
                 }
             }

@@ -897,12 +897,17 @@ namespace LorraVel
                         {
                             this.AutoColorSettings.AddDefaultItemToList("InputTypes");
                         }
+
+                        while (this.AutoColorSettings.InputConfigs.Count < m_no_switcher_inputs)
+                        {
+                            this.AutoColorSettings.AddDefaultItemToList("InputConfigs");
+                        }
                     } while (!m_AutoColorSettings.Owner.ChangedAndSync(change));
                 }
             }
 
             // These handlers index PhysicalInputs and InputConfigs up to m_no_inputs, so both
-            // lists must already be padded. InputConfigs is not padded in this method.
+            // lists must already be padded.
             for (int i = 0; i < m_no_inputs; i++)
             {
                 // Handlers are attached on every call. OpenWindow guards against a second window,

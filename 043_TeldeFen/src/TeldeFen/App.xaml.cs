@@ -740,6 +740,11 @@ namespace TeldeFen
                         {
                             AutoColorSettings.AddDefaultItemToList(nameof(m_AutoColorSettings.InputTypes));
                         }
+
+                        while (AutoColorSettings.InputConfigs.Count < m_no_switcher_inputs)
+                        {
+                            AutoColorSettings.AddDefaultItemToList(nameof(m_AutoColorSettings.InputConfigs));
+                        }
                     }
                     while (!m_AutoColorSettings.Owner.ChangedAndSync(changeBlock));
                 }

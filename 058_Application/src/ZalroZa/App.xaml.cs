@@ -904,13 +904,18 @@ namespace ZalroZa
                         {
                             this.AutoColorSettings.AddDefaultItemToList("InputTypes");
                         }
+
+                        while (this.AutoColorSettings.InputConfigs.Count < m_no_switcher_inputs)
+                        {
+                            this.AutoColorSettings.AddDefaultItemToList("InputConfigs");
+                        }
                     }
                     while (!m_AutoColorSettings.Owner.ChangedAndSync(changeBlock));
                 }
             }
             // This loop indexes PhysicalInputs and InputConfigs by channel, so both lists must
-            // already hold at least m_no_inputs entries. For PhysicalInputs this holds because the
-            // list is padded to m_no_switcher_inputs just above.
+            // already hold at least m_no_inputs entries, which the blocks above ensure when they
+            // create them.
             for (int i = 0; i < m_no_inputs; ++i)
             {
                 // The two handlers below mirror colour-picking state in both directions, between
