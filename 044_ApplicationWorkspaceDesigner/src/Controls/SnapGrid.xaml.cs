@@ -450,6 +450,7 @@ namespace Application.WorkspaceDesigner.Controls
             if (selectedControl != null)
             {
                 Children.Remove(selectedControl);
+                selectedControl = null;
             }
         }
 
@@ -583,8 +584,8 @@ namespace Application.WorkspaceDesigner.Controls
         }
 
         /// <summary>
-        /// Highlights every cell whose top-left corner lies inside the region, edges included;
-        /// these marks drive the snap in movableCntrl_ResizeComplete.
+        /// Highlights every cell whose top-left corner lies inside the region, the right and bottom
+        /// edges excluded; these marks drive the snap in movableCntrl_ResizeComplete.
         /// </summary>
         private void movableCntrl_Resized(object sender, EventArgs e) // mark all points touching the mouse resized edge control
         {
@@ -598,8 +599,8 @@ namespace Application.WorkspaceDesigner.Controls
                 var pointLocation = point.TransformToAncestor(this)
                     .Transform(new Point(0, 0));
 
-                if (pointLocation.X >= mouseLocation.X && pointLocation.X <= mouseLocation.X + selectedControl.ActualWidth && pointLocation.Y >= mouseLocation.Y &&
-                    pointLocation.Y <= mouseLocation.Y + selectedControl.ActualHeight)
+                if (pointLocation.X >= mouseLocation.X && pointLocation.X < mouseLocation.X + selectedControl.ActualWidth && pointLocation.Y >= mouseLocation.Y &&
+                    pointLocation.Y < mouseLocation.Y + selectedControl.ActualHeight)
                 {
                     point.SetSelected(true);
                 }
