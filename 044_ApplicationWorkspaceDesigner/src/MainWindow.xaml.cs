@@ -156,6 +156,8 @@ public partial class MainWindow : Window
 	{
 		// Existing tabs are discarded before importing, and only the first existing file is read:
 		// a custom Tc file wins over a custom Vmc1 file.
+		if (!File.Exists(Directories.TcCustom) && !File.Exists(Directories.Vmc1Custom))
+			return;
 		tabControl.Items.Clear();
 
 		if (File.Exists(Directories.TcCustom))
@@ -276,8 +278,7 @@ public partial class MainWindow : Window
 
 	private void open_Click(object sender, RoutedEventArgs e)
 	{
-		// Tabs are cleared even when the dialog is cancelled, leaving an empty workspace.
-		tabControl.Items.Clear();
+		// Tabs are cleared only once a file has been chosen.
 		OpenFileDialog openDialog = new()
 		{
 			DefaultExt = ".xaml",
@@ -285,6 +286,7 @@ public partial class MainWindow : Window
 		};
 		if (openDialog.ShowDialog().GetValueOrDefault())
 		{
+			tabControl.Items.Clear();
 			ImportExport.ImportTemplate(openDialog.FileName, tabControl);
 		}
 		tabControl.SelectedIndex = 0;
