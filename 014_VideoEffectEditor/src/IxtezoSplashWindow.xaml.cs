@@ -153,8 +153,8 @@ namespace Video_Effect_Editor
         }
 
         /// <summary>
-        /// Sizes the splash to the whole screen, in WPF units taken straight from the screen's
-        /// pixel bounds, and removes the border and resizing before showing it.
+        /// Sizes the splash to the whole screen's bounds in device pixels once it is shown, and
+        /// removes the border and resizing before showing it.
         /// </summary>
         public static void EnableSplashScreen(IxtezoSplashWindow splash, System.Windows.Forms.Screen screen)
         {
@@ -167,6 +167,7 @@ namespace Video_Effect_Editor
             splash.ResizeMode = ResizeMode.NoResize;
 
             splash.Show();
+            SetWindowPos(new WindowInteropHelper(splash).Handle, HWND_TOP, screen.Bounds.Left, screen.Bounds.Top, screen.Bounds.Width, screen.Bounds.Height, SWP_NOACTIVATE);
 
             // Show alone may leave the splash behind the active window; this asks Windows to bring
             // it forward.

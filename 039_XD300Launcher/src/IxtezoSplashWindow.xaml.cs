@@ -144,6 +144,7 @@ namespace XD300_Launcher
             splash.ResizeMode = ResizeMode.NoResize;
 
             splash.Show();
+            NativeMethods.SetWindowPos(new WindowInteropHelper(splash).Handle, HWND_TOP, screen.Bounds.Left, screen.Bounds.Top, screen.Bounds.Width, screen.Bounds.Height, SWP_NOACTIVATE);
 
             NativeMethods.SetForegroundWindow(new WindowInteropHelper(splash).Handle);
         }

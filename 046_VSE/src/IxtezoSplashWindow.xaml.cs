@@ -96,8 +96,8 @@ namespace VSE
 		}
 
         /// <summary>
-        /// Sizes the window to the screen's bounds in pixels and treats them as WPF units, so on a
-        /// screen scaled above 100% the window is larger than that screen.
+        /// Sizes the window to the screen's bounds in device pixels once it is shown, so it covers
+        /// that screen at any display scaling.
         /// </summary>
         public static void EnableSplashScreen(IxtezoSplashWindow splash, WinForms.Screen screen)
         {
@@ -109,6 +109,7 @@ namespace VSE
             splash.WindowStyle = WindowStyle.None;
             splash.ResizeMode = ResizeMode.NoResize;
             splash.Show();
+            SetWindowPos(new WindowInteropHelper(splash).Handle, HWND_TOP, screen.Bounds.Left, screen.Bounds.Top, screen.Bounds.Width, screen.Bounds.Height, SWP_NOACTIVATE);
             // Show alone may not bring the window in front, so foreground is asked for explicitly.
             SetForegroundWindow(new WindowInteropHelper(splash).Handle);
         }
