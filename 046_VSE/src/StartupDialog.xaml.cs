@@ -439,9 +439,8 @@ namespace VSE
         }
 
         /// <summary>
-        /// Returns an empty string when the key is missing or cannot be read. If the value is not a
-        /// string, the result is null, and the default constructor then throws when it calls Equals
-        /// on that null.
+        /// Returns an empty string when the key is missing or cannot be read. If the value is absent
+        /// or not a string, the result is also an empty string.
         /// </summary>
         private String GetProductNameFromRegistry()
         {
@@ -451,7 +450,7 @@ namespace VSE
                 var key = Registry.LocalMachine.OpenSubKey(@"Software\ZennoNia\Version\");
                 if (key != null)
                 {
-                    productName = key.GetValue(@"product") as string;
+                    productName = key.GetValue(@"product") as string ?? String.Empty;
                 }
             }
             catch
