@@ -712,10 +712,11 @@ namespace Video_Effect_Editor
 								// flag used for the help path and the About box.
 								if (productname.ToLower() == "vectar" || productname.ToLower() == "verdi" || productname.ToLower() == "vpcr_sw")
 								{
-									// Only m_contentDir changes here. m_defaultProjectDir and
-									// m_defaultFileDir were computed from the earlier value when
-									// the class was initialised and keep it.
+									// The sample folders are derived again from the new
+									// m_contentDir.
 									m_contentDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Selroto\\ASC Samples");
+									m_defaultProjectDir = Path.Combine(m_contentDir, "Samples\\").ToLower();
+									m_defaultFileDir = Path.Combine(m_contentDir, "Samples\\").ToLower();
 									m_documentation_file = "Animation Store Creator.pdf";
 									ZennoNiaLogo.Visibility = System.Windows.Visibility.Collapsed;
 									VizLogo.Visibility = System.Windows.Visibility.Visible;

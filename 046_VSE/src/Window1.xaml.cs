@@ -598,6 +598,9 @@ namespace VSE
                             if (m_ProdName.ToLower() == "vectar" || m_ProdName.ToLower() == "verdi")
                             {
                                 m_contentDir = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Selroto\\ASC Samples");
+                                m_templatesDir = System.IO.Path.Combine(m_contentDir, "Templates\\").ToLower();
+                                m_flaresDir = System.IO.Path.Combine(m_contentDir, "Lens Flares\\").ToLower();
+                                m_psdDir = System.IO.Path.Combine(m_contentDir, "Example PSDs\\").ToLower();
                                 ZennoNia_Logo.Visibility = Visibility.Collapsed;
                                 AboutMenu.Header = LocalizedString.GetStringResource("AboutSelrotoVirtualSetEditor");
                                 VizLogo.Visibility = Visibility.Visible;
@@ -1032,7 +1035,10 @@ namespace VSE
             {
                 OpenProgress("Waiting for background processes", "Please Wait...", false, false);
                 while (exportinprogress)
+                {
+                    Dispatcher.Invoke(DispatcherPriority.Background, new Action(delegate() { }));
                     Thread.Sleep(250);
+                }
                 CloseProgressThread();
             }
             if (ProjectChanged)
@@ -2136,7 +2142,10 @@ namespace VSE
             {
                 OpenProgress("Waiting for background processes", "Please Wait...", false, false);
                 while (exportinprogress)
+                {
+                    Dispatcher.Invoke(DispatcherPriority.Background, new Action(delegate() { }));
                     Thread.Sleep(250);
+                }
                 CloseProgressThread();
             }
             if (!CheckForSave())
@@ -2749,7 +2758,7 @@ namespace VSE
         }
 
         /// <summary>
-        /// Export is refused in unregistered, non-developer mode. A pending change is saved first,
+        /// Export is refused in unregistered, non-developer mode. A pending change may be saved first,
         /// and dismissing that prompt cancels the export.
         /// </summary>
         private void OnFileRender(object sender, RoutedEventArgs e)
@@ -2777,10 +2786,6 @@ namespace VSE
                     return;
 
                 if (sc.DoSave)
-                {
-                    FileSaveProject(true);
-                }
-                else
                 {
                     FileSaveProject(false);
                 }
