@@ -13,7 +13,7 @@ namespace Framework.UI.Admin
                 m_RegistrySecurity = new RegistrySecurity();
 
                 RegistryAccessRule rule = new RegistryAccessRule("Everyone",
-                    RegistryRights.FullControl, InheritanceFlags.ContainerInherit, PropagationFlags.None,
+                    RegistryRights.ReadKey | RegistryRights.WriteKey, InheritanceFlags.ContainerInherit, PropagationFlags.None,
                     AccessControlType.Allow);
 
                 m_RegistrySecurity.AddAccessRule(rule);

@@ -15,7 +15,7 @@ namespace VSE
 
                 // Add access rule for everyone.
                 RegistryAccessRule accessRule = new RegistryAccessRule("Everyone",
-                    RegistryRights.FullControl,
+                    RegistryRights.ReadKey | RegistryRights.WriteKey,
                     InheritanceFlags.ContainerInherit,
                     PropagationFlags.None,
                     AccessControlType.Allow);
