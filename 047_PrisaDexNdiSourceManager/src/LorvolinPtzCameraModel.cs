@@ -28,8 +28,7 @@ namespace PrisaDex.NdiSourceManager
 		}
 
 		/// <summary>
-		/// Set only by the full constructor; a model from the default constructor has none, so
-		/// reading Url throws until a stream is assigned.
+		/// Both constructors set this from the stream index.
 		/// </summary>
 		public LorvolinPtzStream SelectedStream { get; set; }
 
@@ -42,6 +41,7 @@ namespace PrisaDex.NdiSourceManager
         {
             Port = 554;
             SelectedStreamIndex = 0;
+            SelectedStream = new LorvolinPtzStream( 0 );
         }
 
         public LorvolinPtzCameraModel( string cameraName, string memo, string ip, string username, string password, int port, int streamIndex )

@@ -29,8 +29,7 @@ public class SonyCameraModel : IpCameraModel
     }
 
     /// <summary>
-    /// Only the full constructor sets this; the parameterless constructor sets the index alone, so
-    /// Url dereferences a null stream until it is assigned.
+    /// Both constructors set this from the stream index.
     /// </summary>
     public SonyStream SelectedStream { get; set; }
     public int SelectedStreamIndex { get; set; }
@@ -39,6 +38,7 @@ public class SonyCameraModel : IpCameraModel
     {
         Port = 554;
         SelectedStreamIndex = 0;
+        SelectedStream = new SonyStream(0);
     }
 
     public SonyCameraModel(string cameraName, string memo, string ip, string username, string password, int port, int streamIndex)
