@@ -556,6 +556,7 @@ namespace Components.UI.WebBrowser
 			// window.
 			if (CurrentUrl != AddressTextBox.Text)
 			{
+				m_urlLoaded = false;
 				if (!Utilities.IsValidUrl(AddressTextBox.Text))
 				{
 					// some websites fail the validation from Utilities.IsValidUrl even if they can load
@@ -574,7 +575,7 @@ namespace Components.UI.WebBrowser
 
 				if (!IsUrlAllowed(CurrentUrl))
 				{
-					NotificationSystem.Instance.AddMessage($"HTML Buffers overlay supports only websites from the following domain: {m_allowedURL.Substring(1)}", PriorityLevel.Critical);
+					NotificationSystem.Instance.AddMessage($"HTML Buffers overlay supports only websites from the following domain: {(m_allowedURL.Length > 0 ? m_allowedURL.Substring(1) : m_allowedURL)}", PriorityLevel.Critical);
 				}
 				else
 				{
@@ -667,7 +668,7 @@ namespace Components.UI.WebBrowser
 
 				if(!IsUrlAllowed(CurrentUrl))
 				{
-					NotificationSystem.Instance.AddMessage($"HTML Buffers overlay supports only websites from the following domain: {m_allowedURL.Substring(1)}", PriorityLevel.Critical);
+					NotificationSystem.Instance.AddMessage($"HTML Buffers overlay supports only websites from the following domain: {(m_allowedURL.Length > 0 ? m_allowedURL.Substring(1) : m_allowedURL)}", PriorityLevel.Critical);
 					AddressTextBox.SelectAll();
 					return;
 				}
