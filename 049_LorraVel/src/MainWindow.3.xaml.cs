@@ -984,10 +984,12 @@ namespace LorraVel
                     // Get the Clip path to load
                     String filePath = m_MediaBrowser.SelectedClips[0] as String;
 
-                    // When the source list is null it returns before m_MediaBrowser is cleared, so
-                    // later browse requests stop at the check above.
+                    // When the source list is null m_MediaBrowser is cleared and nothing is added.
                     if (extInput.ExtInputVM.ExtInSourceList == null)
+                    {
+                        m_MediaBrowser = null;
                         return;
+                    }
 
                     // Add the shortcut key to open the file. The shortcut used depends on if its 
                     // a URL (website)

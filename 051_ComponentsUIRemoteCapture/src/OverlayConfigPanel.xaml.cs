@@ -145,9 +145,12 @@ namespace Components.UI.RemoteCapture
         if (m_MediaBrowser.SelectedClips.Count > 0)
         {
           string file = m_MediaBrowser.SelectedClips[0] as string;
-          // With no source list, the method returns before the line below that clears
-          // m_MediaBrowser, so later browse requests are ignored.
-          if (switcherIn.ExtInputVM.ExtInSourceList == null) return;
+          // With no source list m_MediaBrowser is cleared and nothing is added.
+          if (switcherIn.ExtInputVM.ExtInSourceList == null)
+          {
+            m_MediaBrowser = null;
+            return;
+          }
           Player player = m_App.PlaybackSettings.Players[switcherIn.SwitcherIn];
           // The new file is added at the end and becomes the current source; older media entries
           // are then trimmed.

@@ -1235,7 +1235,10 @@ namespace TeldeFen
 				string? mediaClipPath = m_MediaBrowser.SelectedClips[0] as string;
 
 				if (controller.ExtInputVM.ExtInSourceList == null)
+				{
+					m_MediaBrowser = null;
 					return;
+				}
 
 				// NOTE: This does not check for a valid URL it simply checks to see if the URL parts exist
 				if (Components.UI.WebBrowser.Utilities.IsValidUrl(mediaClipPath))
