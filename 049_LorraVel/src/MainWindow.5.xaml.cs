@@ -68,8 +68,8 @@ namespace LorraVel
         /// <summary>
         /// This runs only with a 12G card and a format name containing 2160. It reads the channel
         /// digit from extInput and clears the channel just above it. With channel 1 and an input
-        /// count of 1, matching outputs are set to None. In every other case, matching inputs are
-        /// forced to black.
+        /// count of 1, or channel 5 and an input count of 5, matching outputs are set to None. In
+        /// every other case, matching inputs are forced to black.
         /// </summary>
         private void ClearExtInput12gNeighbor(string extInput, string formatName)
         {
@@ -97,13 +97,13 @@ namespace LorraVel
                             // SDIUK-5356: Single link Route A is on 2Link input. Route B 2160p output must not be sent to the input.
                             // DualDeltacastChannels = EXTERNAL_VIDEO_INPUTS - EXTERNAL_VIDEO_OUTPUTS
 
-                            if ((channelIdx == 1) && (_numDeltacastInputs == 1))
+                            if ((channelIdx == 1) && (_numDeltacastInputs == 1) || (channelIdx == 5) && (_numDeltacastInputs == 5))
                             {
                                 // Inputs channels 1 to 4 not used, clear any 2160p outputs    
                                 for (int i = 0; i < m_App.ExtOutputVideoSourceControllerList.Count; i++)
                                 {
-                                    // Only the channel 1 / input count 1 case clears outputs here.
-                                    // Channel 5 falls to the input branch, unlike
+                                    // Only channel 1 with an input count of 1, or channel 5 with
+                                    // an input count of 5, clears outputs here, as in
                                     // CheckHardware12GInput.
                                     Components.UI.Ext.ExternalInputModel outputController = m_App.ExtOutputVideoSourceControllerList[i].CurrentExternalSource as Components.UI.Ext.ExternalInputModel;
                                     if (outputController != null)
@@ -620,10 +620,10 @@ namespace LorraVel
                                 int channelIdx;
                                 if (int.TryParse(channel, out channelIdx))
                                 {
-                                    // FormatNo is used without a range check. This method runs
-                                    // before the range check in OnExtOutputHardwareSelection, so
-                                    // an out-of-range value throws here first.
-                                    if (extInput.FormatNamesList[extInput.FormatNo].Contains("2160"))
+                                    // FormatNo is range-checked here, because this method runs
+                                    // before the range check in OnExtOutputHardwareSelection. An
+                                    // out-of-range value skips the 2160 step.
+                                    if (extInput.FormatNo >= 0 && extInput.FormatNo < extInput.FormatNamesList.Count() && extInput.FormatNamesList[extInput.FormatNo].Contains("2160"))
                                     {
                                         // Deltacast does not have ref timing capacity for 2 x 2160p outputs CODEC-7
                                         // This setting thus causes GalvavikWall to restart with "invalid HW configuration (DELTACAST_CARD_INVALID_REF)"

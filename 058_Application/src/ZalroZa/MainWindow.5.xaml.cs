@@ -401,10 +401,10 @@ namespace ZalroZa
                 {
                     NetUtilities.BeginInvokeIfNecessary(() =>
                     {
-                        // Input channel 1 on a card whose first Deltacast input is 1 pairs with an
-                        // output, so the output list is cleared. In every other case the
+                        // Input channel 1 with one Deltacast input, or channel 5 with five, pairs
+                        // with an output, so the output list is cleared. In every other case the
                         // neighbouring input is forced to black.
-                        if (channelIdx == 1 && _numDeltacastInputs == 1)
+                        if (channelIdx == 1 && _numDeltacastInputs == 1 || channelIdx == 5 && _numDeltacastInputs == 5)
                         {
                             //update the ext outputs
                             for (int j = 0; j < m_App.ExtOutputVideoSourceControllerList.Count; j++)
