@@ -561,7 +561,7 @@ namespace LorraVel
 				// Remove the "other" alpha reference
 				for (int x = 0; x < m_CardOutputChannelInfoList.Count; x++)
 				{
-					var videoAlphaChannelNameIdx = m_CardOutputChannelInfoList[x].SDIChannelNames.IndexOf(extOutput);
+					var videoAlphaChannelNameIdx = m_CardOutputChannelInfoList[x].SDIChannelNames?.IndexOf(extOutput) ?? -1;
 					// Get video/alpha channel names
 					if (videoAlphaChannelNameIdx > 0 && (videoAlphaChannelNameIdx - 1) < m_CardOutputChannelInfoList[x].SDIChannelNames.Count)
 					{

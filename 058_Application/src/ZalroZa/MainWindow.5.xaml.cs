@@ -283,7 +283,7 @@ namespace ZalroZa
                     for (int i = 0; i < m_CardOutputChannelInfoList.Count; i++)
                     {
                         //find the sdi channel name index in the structure, its alpha is one index below it
-                        var index = m_CardOutputChannelInfoList[i].SDIChannelNames.IndexOf(extOutput);
+                        var index = m_CardOutputChannelInfoList[i].SDIChannelNames?.IndexOf(extOutput) ?? -1;
                         // The fill channel sits at index, and its key/alpha partner sits one entry
                         // earlier in SDIChannelNames. index > 0 guarantees that index - 1 exists.
                         if (index > 0 && index - 1 < m_CardOutputChannelInfoList[i].SDIChannelNames.Count)
