@@ -797,7 +797,7 @@ namespace Components.UI.RemoteCapture
 		private void OnSizeChanged(object sender, System.EventArgs e)
 		{
 			PreviewWindow p = sender as PreviewWindow;
-			if (p != null)
+			if (p != null || sender == PreviewArea)
 			{
 				// Set the preview rects only when display size changes.
 				if (VideoSource != null)
