@@ -83,7 +83,7 @@ namespace Components.UI.RemoteCapture
 
         /// <summary>
         /// Maps switcher input number to the "ZennoNia" hardware input named "Input N", where N is
-        /// SwitcherIn + 1. Existing keys are never replaced or removed, so a rebuild only adds.
+        /// SwitcherIn + 1. Each rebuild starts from an empty map.
         /// </summary>
         private void SetUpHWExtInputsForTally()
         {
@@ -91,6 +91,7 @@ namespace Components.UI.RemoteCapture
             {
                 m_NTK_HWInputDictionary = new Dictionary<int, Framework.UI.Video.External.VideoInput>();
             }
+            m_NTK_HWInputDictionary.Clear();
 
             for (int i = 0; i< Math.Min(m_RemoteCaptureApp.NumInputs, m_RemoteCaptureApp.ExtInputVideoSourceControllerList.Count); i++)
             {
@@ -191,9 +192,8 @@ namespace Components.UI.RemoteCapture
 
         private void ProcessExtInputTallyFC4()
         {
-            // Output index i is used as the switcher-input key; the loop runs to the dictionary
-            // count, so keys at or above that count are never reached.
-            for (int i = 0; i < Math.Min(m_NTK_HWInputDictionary.Count, m_RemoteCaptureApp.NetworkOutputConfiguration.Outputs.Count); ++i)
+            // Output index i is used as the switcher-input key; the loop runs over every output.
+            for (int i = 0; i < m_RemoteCaptureApp.NetworkOutputConfiguration.Outputs.Count; ++i)
             {
                 Tally tally = m_RemoteCaptureApp.NetworkOutputConfiguration.Outputs[i].Tally;
 
