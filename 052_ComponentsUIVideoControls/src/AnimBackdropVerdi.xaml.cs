@@ -177,14 +177,14 @@ namespace Components.UI.VideoControls
             if (_AreAnimationsInitialized == false)
                 InitializeBackgroundAnimations();
 
-                opacityStoryboard.Begin(this);
-                pathStoryboard.Begin(this);
+                opacityStoryboard.Begin(this, true);
+                pathStoryboard.Begin(this, true);
         }
 
         public void StopBackgroundAnimations()
         {
-            pathStoryboard.Stop();
-            opacityStoryboard.Stop();
+            pathStoryboard.Stop(this);
+            opacityStoryboard.Stop(this);
         }
 
         public void ChangeColors(SolidColorBrush toBrush)
