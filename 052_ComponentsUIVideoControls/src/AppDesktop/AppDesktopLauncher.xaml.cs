@@ -43,7 +43,7 @@ namespace Components.UI.VideoControls.AppDesktop
         private void AppDesktopLauncher_Unloaded(object sender, RoutedEventArgs e)
         {
             ProcessOrchestrator.RemoveDesktop(MultiviewIndex);
-            this.Unloaded -= AppDesktopLauncher_Unloaded;
+            this.Loaded += AppDesktopLauncher_Loaded;
 
             if (m_cutRgn != null)
             {
