@@ -747,11 +747,11 @@ namespace Components.UI.VideoControls.AppDesktop
             if (_pipeServer == null)
                 return;
 
-            // EndWaitForConnection throws if the pipe was closed while waiting. Nothing catches it
-            // here, so the exception is raised on the callback thread.
-            _pipeServer.EndWaitForConnection(iar);
             try
             {
+                // EndWaitForConnection throws if the pipe was closed while waiting. The catch
+                // below ends the callback quietly in that case.
+                _pipeServer.EndWaitForConnection(iar);
                 using (StreamReader sr = new StreamReader(_pipeServer))
                 {
                     while (_pipeServer.IsConnected)
@@ -1367,10 +1367,10 @@ namespace Components.UI.VideoControls.AppDesktop
                     ExePath = ExePath.Replace("%AppData%", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
 
                 if (ExePath.ToLower().Contains("%programfiles%"))
-                    ExePath = ExePath.Replace("%programfiles%", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles));
+                    ExePath = ExePath.Replace("%programfiles%", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), StringComparison.OrdinalIgnoreCase);
 
                 if (ExePath.ToLower().Contains("%programfiles(x86)%"))
-                    ExePath = ExePath.Replace("%programfiles(x86)%", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86));
+                    ExePath = ExePath.Replace("%programfiles(x86)%", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), StringComparison.OrdinalIgnoreCase);
 
                 // [MAX_NUM] picks the sibling folder with the highest number after the fixed
                 // prefix, ignoring dots. For example, "App-[MAX_NUM]" with folders "App-1.2" and
@@ -1502,7 +1502,7 @@ namespace Components.UI.VideoControls.AppDesktop
                 if (!string.IsNullOrEmpty(RelativeIconPath) && m_userCanAccessExePath)
                 {
                     string iconExePath = Path.GetDirectoryName(ExePath);
-                    IconPath = Path.Combine(iconExePath, RelativeIconPath);
+                    IconPath = iconExePath != null ? Path.Combine(iconExePath, RelativeIconPath) : null;
                 }
                 else
                 {
@@ -1639,11 +1639,11 @@ namespace Components.UI.VideoControls.AppDesktop
             {
                 if (searchExePath.ToLower().Contains("%programfiles%"))
                     searchExePath = searchExePath.Replace("%programfiles%",
-                        Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles));
+                        Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), StringComparison.OrdinalIgnoreCase);
 
                 if (searchExePath.ToLower().Contains("%programfiles(x86)%"))
                     searchExePath = searchExePath.Replace("%programfiles(x86)%",
-                        Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86));
+                        Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), StringComparison.OrdinalIgnoreCase);
 
                 searchExePath = searchExePath.Substring(0, searchExePath.LastIndexOf('\\'));
                 if (!Directory.Exists(searchExePath))
@@ -2385,7 +2385,7 @@ namespace Components.UI.VideoControls.AppDesktop
 
             testMaxX = dim.RIGHT - 16;
             testMaxY = dim.BOTTOM - 16;
-            testCY = dim.BOTTOM - 10;
+            testCY = testMaxY - 10;
             testMinX = testMaxX - 10;
 
             for (int cy = testCY; cy < testMaxY; cy++)
@@ -3439,7 +3439,7 @@ namespace Components.UI.VideoControls.AppDesktop
                                     foreach (var procWnd in procWnds)
                                     {
                                         var add = true;
-                                        if (!string.IsNullOrEmpty(title.Part))
+                                        if (!string.IsNullOrEmpty(title.Part) || (title.StartAst && title.EndAst))
                                         {
                                             // "$A" marks a variable part of the title. The text
                                             // left over once the fixed part is removed is captured
@@ -3493,11 +3493,7 @@ namespace Components.UI.VideoControls.AppDesktop
                                                     x => x.Title.Replace('\u200B'.ToString(), string.Empty).Equals(scriptVariable));
                                             if (procWndTemp != null)
                                             {
-                                                // Dictionary.Add throws if the same title, class,
-                                                // handle and process tuple is added twice, for
-                                                // example when two patterns resolve to the same Part
-                                                // for the same window.
-                                                found.Add(new Tuple<string, string, IntPtr, Process>(scriptVariable,
+                                                found.TryAdd(new Tuple<string, string, IntPtr, Process>(scriptVariable,
                                                       GetWindowClassName(procWndTemp.Hwnd), procWndTemp.Hwnd, prc), WindowUtil.GetChildWindows(procWndTemp.Hwnd).Any());
 
                                             }
@@ -3512,7 +3508,7 @@ namespace Components.UI.VideoControls.AppDesktop
                                         // the handle and the owning process. The value records
                                         // whether the window has child windows. Candidates with
                                         // children are preferred in every selection step below.
-                                        found.Add(new Tuple<string, string, IntPtr, Process>(title.Part,
+                                        found.TryAdd(new Tuple<string, string, IntPtr, Process>(title.Part,
                                         GetWindowClassName(procWnd.Hwnd), procWnd.Hwnd, prc), WindowUtil.GetChildWindows(procWnd.Hwnd).Any());
                                     }
                                 }
