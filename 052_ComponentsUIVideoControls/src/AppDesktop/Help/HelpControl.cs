@@ -13,13 +13,13 @@ namespace Components.UI.VideoControls.AppDesktop.Help;
 /// </summary>
 public abstract class HelpControl : System.Windows.Controls.UserControl
 {
-	public static readonly DependencyProperty IsBlueProductProperty = DependencyProperty.Register("IsBlueProduct", typeof(bool), typeof(HelpControl), new PropertyMetadata(null));
+	public static readonly DependencyProperty IsBlueProductProperty = DependencyProperty.Register("IsBlueProduct", typeof(bool), typeof(HelpControl), new PropertyMetadata(false));
 
-	public static readonly DependencyProperty IsOrangeProductProperty = DependencyProperty.Register("IsOrangeProduct", typeof(bool), typeof(HelpControl), new PropertyMetadata(null));
+	public static readonly DependencyProperty IsOrangeProductProperty = DependencyProperty.Register("IsOrangeProduct", typeof(bool), typeof(HelpControl), new PropertyMetadata(false));
 
-	public static readonly DependencyProperty ForwardOpacityProperty = DependencyProperty.Register("ForwardOpacity", typeof(double), typeof(HelpControl), new PropertyMetadata(null));
+	public static readonly DependencyProperty ForwardOpacityProperty = DependencyProperty.Register("ForwardOpacity", typeof(double), typeof(HelpControl), new PropertyMetadata(0.0));
 
-	public static readonly DependencyProperty BackwardOpacityProperty = DependencyProperty.Register("BackwardOpacity", typeof(double), typeof(HelpControl), new PropertyMetadata(null));
+	public static readonly DependencyProperty BackwardOpacityProperty = DependencyProperty.Register("BackwardOpacity", typeof(double), typeof(HelpControl), new PropertyMetadata(0.0));
 
 	public string ApplicationName
 	{
