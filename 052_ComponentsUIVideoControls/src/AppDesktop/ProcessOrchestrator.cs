@@ -168,11 +168,12 @@ namespace Components.UI.VideoControls.AppDesktop
                     }
 
                     var appModels = new List<AppModel>();
+                    var targetModels = onlySerialize ? new List<KeyValuePair<string, AppModel>>() : m_appDesktopAppModels;
                     var appGroups =
                         from x in appCollection.AppGroups
                         where
                             string.IsNullOrEmpty(x.Category) ? defaultIsEnabled
-                            : featureSet != null && featureSet.Contains(x.Category) ? featureSet.Contains(x.Category) : false
+                            : featureSet != null && featureSet.Contains(x.Category) ? featureSet.Contains(x.Category) : defaultIsEnabled
                         select x;
 
 
@@ -244,7 +245,7 @@ namespace Components.UI.VideoControls.AppDesktop
 
                         foreach (var kv in appModels)
                         {
-                            m_appDesktopAppModels.Add(new KeyValuePair<string, AppModel>(kv.Name, kv));
+                            targetModels.Add(new KeyValuePair<string, AppModel>(kv.Name, kv));
                         }
                     }
 
@@ -258,18 +259,18 @@ namespace Components.UI.VideoControls.AppDesktop
                         {
                             foreach (var kv in regionCaptureModels)
                             {
-                                m_appDesktopAppModels.Add(new KeyValuePair<string, AppModel>(kv.Name, kv));
+                                targetModels.Add(new KeyValuePair<string, AppModel>(kv.Name, kv));
                             }
                         }
 
-                        foreach (var model in m_appDesktopAppModels.Where(x => x.Value.FC4Name.Equals("skypetx") || x.Value.FC4Name.EndsWith("facetime") || x.Value.FC4Name.EndsWith("regbrowser")).Select(y => y.Value))
+                        foreach (var model in targetModels.Where(x => x.Value.FC4Name.Equals("skypetx") || x.Value.FC4Name.EndsWith("facetime") || x.Value.FC4Name.EndsWith("regbrowser")).Select(y => y.Value))
                         {
                             model.PostShowCollapse = true;
                         }
                         foreach (var keyValuePair in builtinApps)
                         {
                             var p = keyValuePair;
-                            foreach (var model in m_appDesktopAppModels.Where(x => x.Value.DisplayName.Equals(p.Key)).Select(y => y.Value))
+                            foreach (var model in targetModels.Where(x => x.Value.DisplayName.Equals(p.Key)).Select(y => y.Value))
                             {
                                 model.PostShowCollapse = !p.Value;
                             }
@@ -278,7 +279,7 @@ namespace Components.UI.VideoControls.AppDesktop
 
                     if (onlySerialize)
                     {
-                        return m_appDesktopAppModels.Select(y => y.Value).ToList();
+                        return targetModels.Select(y => y.Value).ToList();
                     }
 
                     var installedWithWebView2Runtime = false;
@@ -605,7 +606,7 @@ namespace Components.UI.VideoControls.AppDesktop
             String manusMseIp = "127.0.0.1";
             try
             {
-                using (var registryKey = Registry.LocalMachine.OpenSubKey(VERSION_REGISTRY_PATH, RegistryKeyPermissionCheck.ReadWriteSubTree))
+                using (var registryKey = Registry.LocalMachine.OpenSubKey(VERSION_REGISTRY_PATH))
                 {
                     if (registryKey == null)
                     {
