@@ -180,7 +180,7 @@ namespace Components.UI.VideoControls.AppDesktop.RegionCapture
 
             // check for auto-updater
 
-            if (lnkFile.Arguments.Length > 4)
+            if (args.Length > 4)
             {
               // Group 1 catches a quoted path and group 2 an unquoted token. Only the first .exe
               // in the args is used.
