@@ -600,7 +600,7 @@ namespace Components.UI.VideoControls.AppDesktop.RegionCapture
             bool? result = false;
             // The dialog is shown from Loaded because the host window's modal loop must already be
             // running. The result stays false if the host closes before loading.
-            _fileDialogWindow.Loaded += (s, e) => { result = fileDialog.ShowDialog(); }; // due to the Window's ownership, the Dialog still appears on top.
+            _fileDialogWindow.Loaded += (s, e) => { result = fileDialog.ShowDialog(); _fileDialogWindow.Close(); }; // due to the Window's ownership, the Dialog still appears on top.
             _fileDialogWindow.ShowDialog();
             _fileDialogWindow.Close();
             m_OurCurrentWindow = null;
