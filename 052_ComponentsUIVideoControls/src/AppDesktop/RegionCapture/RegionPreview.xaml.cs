@@ -109,13 +109,13 @@ namespace Components.UI.VideoControls.AppDesktop.RegionCapture
             // Handlers are attached on load and removed on closing, so a closed overlay is not
             // kept alive by the static event.
             AppModel.AppLocationChanged += AppMovedHandler;
-            m_TargetAppModel.WindowStateChanged += AppStateChangeHandler;
+            if (m_TargetAppModel != null) m_TargetAppModel.WindowStateChanged += AppStateChangeHandler;
         }
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {
             AppModel.AppLocationChanged -= AppMovedHandler;
-            m_TargetAppModel.WindowStateChanged -= AppStateChangeHandler;
+            if (m_TargetAppModel != null) m_TargetAppModel.WindowStateChanged -= AppStateChangeHandler;
         }
 
         private void Region_MouseDown(object sender, MouseButtonEventArgs e)
