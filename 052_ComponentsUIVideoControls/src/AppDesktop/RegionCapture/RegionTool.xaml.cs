@@ -204,11 +204,10 @@ namespace Components.UI.VideoControls.AppDesktop.RegionCapture
                     double top = Top - _ApplicationOffsetY;
                     _ApplicationOffsetX = (int)(coords.GetValueOrDefault("left", (int)(_ApplicationOffsetX * ratio))/ratio);
                     _ApplicationOffsetY = (int)(coords.GetValueOrDefault("top", (int)(_ApplicationOffsetY * ratio))/ratio);
-                    // Width is at least 128 raw units before scaling. The fallback multiplies by
-                    // the ratio first, so the division returns the old value when a key is
-                    // missing.
-                    _ApplicationWidth = (int)(Math.Max(Math.Abs(coords.GetValueOrDefault("right", (int)(_ApplicationWidth * ratio)) - _ApplicationOffsetX), 128)/ratio);
-                    _ApplicationHeight = (int)(Math.Max(Math.Abs(coords.GetValueOrDefault("bottom", (int)(_ApplicationHeight * ratio)) - _ApplicationOffsetY), 128)/ratio);
+                    // Width is at least 128 raw units before scaling. The old value is kept when a
+                    // key is missing.
+                    _ApplicationWidth = coords.ContainsKey("right") ? (int)(Math.Max(Math.Abs(coords["right"] - _ApplicationOffsetX * ratio), 128)/ratio) : _ApplicationWidth;
+                    _ApplicationHeight = coords.ContainsKey("bottom") ? (int)(Math.Max(Math.Abs(coords["bottom"] - _ApplicationOffsetY * ratio), 128)/ratio) : _ApplicationHeight;
                     Left = _ApplicationOffsetX + left;
                     Top = _ApplicationOffsetY + top;
                 }
