@@ -126,7 +126,7 @@ namespace Components.UI.VideoControls.AppDesktop.Zoom
             try
             {
                 ZoomTokenStore.Logout();
-                Directory.Delete(GetUserDataFolder());
+                Directory.Delete(GetUserDataFolder(), true);
             }
             catch { }
             
