@@ -118,6 +118,11 @@ namespace Components.UI.VideoControls.AppDesktop.Zoom
 
         private void CopyButton_Click(object sender, RoutedEventArgs e)
         {
+            if (m_viewModel.SelectedMeeting == null)
+            {
+                return;
+            }
+
             Clipboard.SetText(m_viewModel.SelectedMeeting.MeetingUrl);
         }
 

@@ -385,6 +385,11 @@ namespace Components.UI.VideoControls.AppDesktop.Zoom
 
         public void StartMeeting()
         {
+            if (SelectedMeeting == null)
+            {
+                return;
+            }
+
             IsInLoadingState = true;
             
             var meetingParams = new ZoomMeetingParameters()
