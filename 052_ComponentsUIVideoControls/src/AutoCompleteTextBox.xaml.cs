@@ -628,7 +628,8 @@ namespace Components.UI.VideoControls
 					}
 					// if they don't implement the IAutoAppendDataProvider interface
 					// then just do a bog standard append.
-					else if (first != null && _textBox.Text != null)
+					else if (first != null && _textBox.Text != null && first.Length > _textBox.Text.Length
+						&& first.StartsWith(_textBox.Text, StringComparison.OrdinalIgnoreCase))
 					{
 						// For example, typed "cam" with first "camera" appends "era".
 						appendText = first.Substring(_textBox.Text.Length);
