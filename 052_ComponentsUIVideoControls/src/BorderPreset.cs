@@ -303,17 +303,26 @@ namespace Components.UI.VideoControls
           {
             IsLoading = true;
             int loadTry = 0;
+            System.Threading.Timer timer = null;
             // Polls once a second, up to 17 attempts in all (the first plus 16 retries), stopping
             // early once the stream appears; the 17th failure sets HasError instead of rearming.
-            _isLoadingTimer = new System.Threading.Timer((c) =>
+            timer = new System.Threading.Timer((c) =>
             {
+              if (timer != _isLoadingTimer)
+                return;
+
               if (FindStream(value))
               {
-                _isLoadingTimer.Dispose();
-                _isLoadingTimer = null;
+                timer.Dispose();
                 // The callback runs on a thread-pool thread, so bound flags are changed through
                 // the dispatcher.
-                NetUtilities.InvokeIfNecessary(() => { IsLoading = false; });
+                NetUtilities.InvokeIfNecessary(() =>
+                {
+                  if (timer != _isLoadingTimer)
+                    return;
+                  _isLoadingTimer = null;
+                  IsLoading = false;
+                });
                 return;
               }
 
@@ -321,16 +330,30 @@ namespace Components.UI.VideoControls
 
               if (loadTry > 15)
               {
-                _isLoadingTimer.Dispose();
-                _isLoadingTimer = null;
-                NetUtilities.InvokeIfNecessary(() => { IsLoading = false; HasError = true; });
+                timer.Dispose();
+                NetUtilities.InvokeIfNecessary(() =>
+                {
+                  if (timer != _isLoadingTimer)
+                    return;
+                  _isLoadingTimer = null;
+                  IsLoading = false;
+                  HasError = true;
+                });
                 return;
               }
 
               // One-shot timer (period -1) rearmed only after the check finishes, so two callbacks
               // for this timer never overlap.
-              _isLoadingTimer.Change(1000, -1);
-            }, null, 1000, -1);
+              try
+              {
+                timer.Change(1000, -1);
+              }
+              catch (ObjectDisposedException)
+              {
+              }
+            }, null, -1, -1);
+            _isLoadingTimer = timer;
+            timer.Change(1000, -1);
           }
         }
       }
