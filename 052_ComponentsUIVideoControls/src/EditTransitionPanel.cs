@@ -24,7 +24,7 @@ namespace Components.UI.VideoControls
         #region Fields
 
         /// <summary>
-        /// Filled in the constructor with the direction checkboxes of Direction_Grid; stays empty
+        /// Filled on the first Loaded event with the direction checkboxes of Direction_Grid; stays empty
         /// when that grid is collapsed for DSK or VI_OVERLAY.
         /// </summary>
         List<CheckBox> ListOfDirectionCheckBoxes = new List<CheckBox>(3);
@@ -81,24 +81,6 @@ namespace Components.UI.VideoControls
             // Attaches every popup inside this panel through PopupHelper, so each one is set up
             // before any of them is opened.
             ControlsHelper.FindAllCntrlsOfTypeTAndDoAction<Popup>(this, (popup) => PopupHelper.SetAttach(popup, true));
-
-            // TransitionType has no value set yet while the constructor runs, so this check sees
-            // only the enum default. A value set later does not collapse the grid or unhook the
-            // checkboxes.
-            if (TransitionType == eTransitionTypes.DSK || TransitionType == eTransitionTypes.VI_OVERLAY)
-            {
-                Direction_Grid.Visibility = Visibility.Collapsed;
-            }
-            else
-            {
-                ControlsHelper.FindAllCntrlsOfTypeTAndDoAction<CheckBox>(Direction_Grid, (checkbox) =>
-                {
-                    checkbox.Click += CheckboxClick;
-                    checkbox.Checked += CheckboxChecked;
-                    checkbox.Unchecked += CheckboxUnchecked;
-                    ListOfDirectionCheckBoxes.Add(checkbox);
-                });
-            }
         }
 
         #endregion Constructors
@@ -118,6 +100,23 @@ namespace Components.UI.VideoControls
                 return;
 
             m_Loaded = true;
+
+            // TransitionType is read here, not in the constructor, because a value that the host
+            // or its XAML sets is applied only after construction.
+            if (TransitionType == eTransitionTypes.DSK || TransitionType == eTransitionTypes.VI_OVERLAY)
+            {
+                Direction_Grid.Visibility = Visibility.Collapsed;
+            }
+            else
+            {
+                ControlsHelper.FindAllCntrlsOfTypeTAndDoAction<CheckBox>(Direction_Grid, (checkbox) =>
+                {
+                    checkbox.Click += CheckboxClick;
+                    checkbox.Checked += CheckboxChecked;
+                    checkbox.Unchecked += CheckboxUnchecked;
+                    ListOfDirectionCheckBoxes.Add(checkbox);
+                });
+            }
         }
 
         /// <summary>
