@@ -45,9 +45,9 @@ namespace Components.UI.VideoControls
 					xml.Add(xType);
 					foreach (String file in kvp.Value)
 					{
-						// Doubled backslashes in a path are collapsed to one; the name is the file
-						// name without folder or extension.
-						xType.Add(new XElement("file", new XAttribute("path", file.Replace(@"\\", @"\")), new XAttribute("name", Path.GetFileNameWithoutExtension(file))));
+						// Doubled backslashes after any leading network-share prefix are collapsed to
+						// one; the name is the file name without folder or extension.
+						xType.Add(new XElement("file", new XAttribute("path", file.StartsWith(@"\\") ? @"\" + file.Substring(1).Replace(@"\\", @"\") : file.Replace(@"\\", @"\")), new XAttribute("name", Path.GetFileNameWithoutExtension(file))));
 					}
 				}
 				pageDictionary.UpdatePage("filebrowser", xml.ToString());
@@ -103,7 +103,7 @@ namespace Components.UI.VideoControls
 						// kept.
 						if (System.IO.Directory.Exists(dir))
 						{
-							filteredFiles = Directory.EnumerateFiles(dir, "*", SearchOption.AllDirectories)
+							filteredFiles = Directory.EnumerateFiles(dir, "*", new EnumerationOptions { RecurseSubdirectories = true, IgnoreInaccessible = true, AttributesToSkip = 0 })
 								.Where(s => supportedExtensions.Contains(Path.GetExtension(s), StringComparer.CurrentCultureIgnoreCase))
 								.ToList();
 							if (retval.ContainsKey(type))
