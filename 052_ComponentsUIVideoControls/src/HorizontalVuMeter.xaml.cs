@@ -109,11 +109,15 @@ namespace Components.UI.VideoControls
             // the other channel's most recent reading.
             int m = Math.Abs(ind - 1);
 
-            // At or below -59.8 dB, the cover is set to 1.0 for either channel. ClearVU sends
-            // exactly -59.8 so that it lands on this branch.
+            // At or below -59.8 dB, the cover is set to 1.0 for either channel unless the other
+            // channel is louder, in which case its level is shown. ClearVU sends exactly -59.8 so
+            // that it lands on this branch.
             if (val <= -59.8)
             {
-                this.m_VUCover.SetVu(0, 1.0);
+                if (this.m_LastValues[m] <= -59.8)
+                    this.m_VUCover.SetVu(0, 1.0);
+                else
+                    this.m_VUCover.SetVu(0, 1.0 - (this.m_LastValues[m] - -60.0) / 80.0);
             }
 			else
 			{
