@@ -297,7 +297,7 @@ namespace Components.UI.VideoControls
         {
             // Nothing is sent until OnLoaded has set m_SessionLoaded, so values applied while the
             // control is being populated are not recorded as macro shortcuts.
-            if ( m_SessionLoaded && Input.HotSpots[index] != null )
+            if ( m_SessionLoaded && index < Input.HotSpots.Count && Input.HotSpots[index] != null )
                 Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(Input.HotSpots[index].ShortcutsPrefix + "_is_enabled", enabled);
         }
 
@@ -308,7 +308,7 @@ namespace Components.UI.VideoControls
         /// <param name="index"></param>
         private void RecordShortcutForPositionChanged(QuadSpinner spinner, int index)
         {
-            if (m_SessionLoaded && Input.HotSpots[index] != null)
+            if (m_SessionLoaded && index < Input.HotSpots.Count && Input.HotSpots[index] != null)
             {
                 // Editing a disabled hotspot enables it first and records that, so a replayed
                 // macro turns the hotspot on before its new position is applied.
@@ -330,7 +330,7 @@ namespace Components.UI.VideoControls
         /// <param name="index"></param>
         private void RecordShortcutForScaleChanged(QuadSpinner spinner, int index)
         {
-            if (m_SessionLoaded && Input.HotSpots[index] != null)
+            if (m_SessionLoaded && index < Input.HotSpots.Count && Input.HotSpots[index] != null)
             {
                 if (!Input.HotSpots[index].IsUiEnabled)
                 {
@@ -351,7 +351,7 @@ namespace Components.UI.VideoControls
         private void RecordShortcutForMacrosChanged(EventButton eventButton, int index)
         {
 
-            if (m_SessionLoaded && Input.HotSpots[index] != null)
+            if (m_SessionLoaded && index < Input.HotSpots.Count && Input.HotSpots[index] != null)
             {
                 if (!Input.HotSpots[index].IsUiEnabled)
                 {
