@@ -44,7 +44,7 @@ namespace Components.UI.VideoControls.Interfaces
         /// Audio counts as supported if there is at least one aux audio source or if the setting
         /// reads "true" in any letter case.
         /// </summary>
-        public static bool SupportsAudio = NumberOfAuxAudios > 0 || "true".Equals(FrameWork.Versions.CLR.Access.Setting("/output_panel/audio_sources/audio_inputs").ToLowerInvariant());
+        public static bool SupportsAudio = NumberOfAuxAudios > 0 || string.Equals("true", FrameWork.Versions.CLR.Access.Setting("/output_panel/audio_sources/audio_inputs"), System.StringComparison.OrdinalIgnoreCase);
 
        
     }
