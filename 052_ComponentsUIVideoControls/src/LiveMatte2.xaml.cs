@@ -74,11 +74,13 @@ namespace Components.UI.VideoControls
                         // In Ultra the getter also clears IsLuminanceKey, so the two flags never
                         // both read as true while Ultra is shown.
                         LiveMatte.IsLuminanceKey = false;
-                        return LiveMatteModes.Where(m => m.Mode == LiveMatteModeEnum.LiveMatteUltra).First();
+                        return LiveMatteModes.Where(m => m.Mode == LiveMatteModeEnum.LiveMatteUltra).FirstOrDefault()
+                            ?? LiveMatteModes.Where(m => m.Mode == LiveMatteModeEnum.LiveMatte).First();
                     }
                     else if (LiveMatte.IsLuminanceKey)
                     {
-                        return LiveMatteModes.Where(m => m.Mode == LiveMatteModeEnum.LumaKeyer).First();
+                        return LiveMatteModes.Where(m => m.Mode == LiveMatteModeEnum.LumaKeyer).FirstOrDefault()
+                            ?? LiveMatteModes.Where(m => m.Mode == LiveMatteModeEnum.LiveMatte).First();
                     }
 
                     return LiveMatteModes.Where(m => m.Mode == LiveMatteModeEnum.LiveMatte).First();
