@@ -1820,21 +1820,21 @@ namespace Components.UI.VideoControls
 				// the UI thread.
 				if (SendXMLReady)
 				{
+					String xmlText = xeSwitcherUpdate.ToString();
 					Task.Run(() =>
 					{
-						TryToSendCommand(xeSwitcherUpdate.ToString());
+						TryToSendCommand(xmlText);
 					});
 				}
 			}
 		}
 		/// <summary>
-		/// Retries Send with no delay and no limit until it returns true. The cmd argument is not
-		/// used; the document is serialised again from xeSwitcherUpdate, which can already hold
-		/// newer values than the ones that queued this call.
+		/// Retries Send with no delay and no limit until it returns true. The cmd argument holds
+		/// the document text serialised on the UI thread when this call was queued.
 		/// </summary>
 		private void TryToSendCommand(object cmd)
 		{
-			using (var msg = new FrameWork.Communication3.CLR.Xml(this.xeSwitcherUpdate.ToString()))
+			using (var msg = new FrameWork.Communication3.CLR.Xml(cmd.ToString()))
 			{
 				bool success = false;
 				while (!success)
