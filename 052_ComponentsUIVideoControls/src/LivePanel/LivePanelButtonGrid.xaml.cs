@@ -26,8 +26,8 @@ namespace Components.UI.VideoControls.LivePanel
 
         /// <summary>
         /// Registry of every grid built, used by SyncCheckedState. A grid is added in the
-        /// constructor and removed on Unloaded. Nothing re-adds it on Loaded, so a grid loaded
-        /// again after being unloaded is no longer synced.
+        /// constructor, removed on Unloaded, and added again on Loaded when it is not already
+        /// present, so a grid loaded again after being unloaded stays synced.
         /// </summary>
         private static List<LivePanelButtonGrid> s_ActiveCollection = new List<LivePanelButtonGrid>();
 
@@ -327,6 +327,7 @@ namespace Components.UI.VideoControls.LivePanel
             s_ActiveCollection.Add(this);
 
             this.Unloaded += LivePanelButtonGrid_Unloaded;
+            this.Loaded += (s, args) => { if (!s_ActiveCollection.Contains(this)) s_ActiveCollection.Add(this); };
 
             // Defaults to the first cell until configure mode selects another.
             SelectedToggleButton = ToggleButton_01;
