@@ -23,6 +23,7 @@ namespace Components.UI.VideoControls.LivePanel {
         else {
           // An empty ID is how the trigger stores "no action chosen".
           m_OnEventTrigger.ID = Guid.Empty;
+          _selectedOnEvent = value;
         }
       }
     }
@@ -37,6 +38,7 @@ namespace Components.UI.VideoControls.LivePanel {
         }
         else {
           m_OffEventTrigger.ID = Guid.Empty;
+          _selectedOffEvent = value;
         }
       }
     }
