@@ -218,10 +218,11 @@ namespace Components.UI.VideoControls.LivePanel
                 {
                     if (value != "[none]")
                     {
-                        // The first real selection creates the macro object but raises no change
-                        // event; only later changes raise one.
+                        // The first real selection creates the macro object and raises a change
+                        // event, as later changes do.
                         TheeLivePanelBtnMacros = new LivePanelButtonMacros();
                         TheeLivePanelBtnMacros.SelectedOffEvent = value;
+                        OnPropertyChanged();
                     }
 
                 }
@@ -248,6 +249,7 @@ namespace Components.UI.VideoControls.LivePanel
                     {
                         TheeLivePanelBtnMacros = new LivePanelButtonMacros();
                         TheeLivePanelBtnMacros.SelectedOnEvent = value;
+                        OnPropertyChanged();
                     }
 
                 }
