@@ -176,6 +176,7 @@ namespace Components.UI.VideoControls
                             SwitcherDisplaySettings.AddDefaultItemToList("WindowProcamps");
                         }
                         tabs[i].Visibility = Visibility.Visible;
+                        tabs[i].IsEnabled = true;
                         MonitorTabData tabData = new MonitorTabData(display, SwitcherDisplaySettings.WindowProcamps[ind]);
                         tabs[i].Content = tabData;
                     }
