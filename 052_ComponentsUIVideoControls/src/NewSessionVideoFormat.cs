@@ -664,6 +664,9 @@ namespace Components.UI.VideoControls
             _720p30 = _Formats.Where(f => f.XRes == 1280 && f.YRes == 720
                                                          && !f.Interlaced && !f.IsPsF && f.FramerateNumerator == 30000
                                                          && f.IsPal == isPal && f.IsNTSCO == isNtsco).FirstOrDefault();
+            _720p24 = _Formats.Where(f => f.XRes == 1280 && f.YRes == 720
+                                                         && !f.Interlaced && !f.IsPsF && f.FramerateNumerator == 24000
+                                                         && f.IsPal == isPal && f.IsNTSCO == isNtsco).FirstOrDefault();
             // SD is 576 lines for PAL and 480 otherwise. Progressive SD looks for 60000-numerator
             // progressive formats, and interlaced SD looks for 30000 interlaced ones. Squared
             // orientation offers no SD.
