@@ -207,9 +207,9 @@ namespace Components.UI.VideoControls
                     parentSets = DirectoryProperties.GetDirectories(TransitionType == eTransitionTypes.BACKGROUND_AND_ANIMATION ? DirectoryProperties.ShortcutType.Background_3play : DirectoryProperties.ShortcutType.Virtual_sets).Select(tp =>
                     {
                         // Each shortcut folder is replaced by its grandparent, and defaults are
-                        // searched below that folder; a root folder with no parent is used as it
+                        // searched below that folder; a folder with no grandparent is used as it
                         // is.
-                        return Directory.GetParent(tp) == null ? tp : Directory.GetParent(tp).Parent.FullName;
+                        return Directory.GetParent(tp)?.Parent?.FullName ?? tp;
                     });
                     defaults = TransitionType == eTransitionTypes.BACKGROUND_AND_ANIMATION ? Defaults.BackgroundAndAnimationEffects : Defaults.BackgroundEffects;
                 }
