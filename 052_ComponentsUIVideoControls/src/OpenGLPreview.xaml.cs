@@ -295,7 +295,7 @@ namespace Components.UI.VideoControls
             {
                 // Assigning the same non-null source again breaks into an attached debugger;
                 // without a debugger, the assignment is a no-op.
-                if (value != null && _VideoSource == value)
+                if (value != null && _VideoSource == value && Debugger.IsAttached)
                 {
                     Debugger.Break();
                 }
