@@ -340,11 +340,10 @@ namespace Components.UI.VideoControls
 
                 // Climbs the logical tree to the nearest Popup ancestor. If there is none, the
                 // result is null.
-                do
+                while(!(currentLogicalParent is Popup) && currentLogicalParent != null)
                 {
                     currentLogicalParent = LogicalTreeHelper.GetParent(currentLogicalParent);
                 }
-                while(!(currentLogicalParent is Popup) && currentLogicalParent != null);
 
                 m_Popup = currentLogicalParent as Popup;
             }
