@@ -1,5 +1,6 @@
 using Framework.UI;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 
@@ -85,15 +86,15 @@ namespace Components.UI.VideoControls.PositioningData
         }
 
         /// <summary>
-        /// Produces "Left,Top,Right,Bottom" using the current culture, so a culture with a comma
-        /// decimal separator yields extra fields.
+        /// Produces "Left,Top,Right,Bottom" using the invariant culture, so the output does not
+        /// depend on the current culture's decimal separator.
         /// </summary>
         public string GetSerialization()
         {
-            return Left.ToString() + "," +
-                   Top.ToString() + "," +
-                   Right.ToString() + "," +
-                   Bottom.ToString();
+            return Left.ToString(CultureInfo.InvariantCulture) + "," +
+                   Top.ToString(CultureInfo.InvariantCulture) + "," +
+                   Right.ToString(CultureInfo.InvariantCulture) + "," +
+                   Bottom.ToString(CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// Returns false without touching any edge when there are fewer than four fields or any
