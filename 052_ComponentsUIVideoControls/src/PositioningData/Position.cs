@@ -1,5 +1,6 @@
 using Framework.UI;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 
@@ -56,12 +57,12 @@ namespace Components.UI.VideoControls.PositioningData
             {
             }
             /// <summary>
-            /// Produces "X,Y" using the current culture's number format.
+            /// Produces "X,Y" using the invariant culture's number format.
             /// </summary>
             public string GetSerialization()
             {
-                return X.ToString() + "," +
-                       Y.ToString();
+                return X.ToString(CultureInfo.InvariantCulture) + "," +
+                       Y.ToString(CultureInfo.InvariantCulture);
             }
             /// <summary>
             /// Returns false and leaves X and Y unchanged when fewer than two fields are present or
