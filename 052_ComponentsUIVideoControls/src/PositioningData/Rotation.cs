@@ -1,5 +1,6 @@
 using Framework.UI;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 
@@ -69,13 +70,13 @@ namespace Components.UI.VideoControls.PositioningData
         {
         }
         /// <summary>
-        /// Produces "X,Y,Z" using the current culture's number format.
+        /// Produces "X,Y,Z" using the invariant culture's number format.
         /// </summary>
         public string GetSerialization()
         {
-            return X.ToString() + "," +
-                   Y.ToString() + "," +
-                   Z.ToString();
+            return X.ToString(CultureInfo.InvariantCulture) + "," +
+                   Y.ToString(CultureInfo.InvariantCulture) + "," +
+                   Z.ToString(CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// Returns false and changes nothing when fewer than three fields are present or any field
