@@ -1,5 +1,6 @@
 using Framework.UI;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 
@@ -79,8 +80,8 @@ namespace Components.UI.VideoControls.PositioningData
         /// </summary>
         public string GetSerialization()
         {
-            return X.ToString() + "," +
-                   Y.ToString() + "," +
+            return X.ToString(CultureInfo.InvariantCulture) + "," +
+                   Y.ToString(CultureInfo.InvariantCulture) + "," +
              Lock.ToString();
         }
         /// <summary>
