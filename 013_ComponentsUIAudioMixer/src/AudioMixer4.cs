@@ -707,8 +707,8 @@ namespace Components.UI.AudioMixer
             {
                 //Build web content for each audio bin
                 XElement item = new XElement("audio_bin");
-                // The thumbnail attribute is empty whenever the preset reports HasFile.
-                item.SetAttributeValue("thumbnail", preset.HasFile ? "" : preset.SavedThumbFilename);
+                // The thumbnail attribute is empty for a slot with no saved file.
+                item.SetAttributeValue("thumbnail", preset.HasFile ? preset.SavedThumbFilename : "");
                 item.SetAttributeValue("name", preset.DisplayName);
 
                 // write the change messages, or just a blank for everything else

@@ -543,8 +543,8 @@ namespace Components.UI.VideoControls.PresetDock
 
       public bool HasFile
       {
-         // This is true when the XML file does not exist.
-         get { return (!File.Exists(SavedXmlFilename)); }
+         // This is true when the XML file exists.
+         get { return (File.Exists(SavedXmlFilename)); }
       }
 
       public virtual bool IsEmpty
