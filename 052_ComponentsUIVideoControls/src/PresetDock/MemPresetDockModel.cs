@@ -606,8 +606,15 @@ namespace Components.UI.VideoControls.PresetDock
 			// A random temp folder keeps concurrent or repeated imports from reading each other's
 			// files.
 			string temp = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-			Directory.CreateDirectory(temp);
-			ExtractAllWithinFolder(zf, temp);
+			try
+			{
+				Directory.CreateDirectory(temp);
+				ExtractAllWithinFolder(zf, temp);
+			}
+			finally
+			{
+				zf.Dispose();
+			}
 
 			// Only top-level files are searched and only the first match of each kind is used.
 			// This matches the flat layout that ExportPath writes.
