@@ -121,7 +121,7 @@ namespace Components.UI.VideoControls.PresetDock
                     if (e.NewValue is int)
                     {
                         int value = (int)e.NewValue;
-                        if (value != -1 && value < dock.m_presetList.Count)
+                        if (value != -1 && value < dock.m_presetList.Count && (dock.m_presetList[value] as Preset) != dock.SelectedPreset)
                         {
                             dock.SelectedPreset = dock.m_presetList[value] as Preset;
                         }
@@ -754,7 +754,7 @@ namespace Components.UI.VideoControls.PresetDock
                     return;
                 int currentRowCount = (int)Math.Floor(this.ActualHeight / (m_presetList[0] as Preset).ActualHeight);
                 int newIndex = GetSelectedIndex() + 1;
-                if (newIndex >= 0 && newIndex < m_presetList.Count && newIndex < currentRowCount && m_presetList[newIndex] != null)
+                if (newIndex >= 0 && newIndex < m_presetList.Count && newIndex < currentRowCount && newIndex < NumPresets && m_presetList[newIndex] != null)
                 {
                     SelectedPreset = (Preset)m_presetList[newIndex];
                 }
