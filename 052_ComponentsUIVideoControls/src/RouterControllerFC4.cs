@@ -293,8 +293,7 @@ namespace Components.UI.VideoControls
 
                         if (m_rename_callback != null)
                         {
-                            // FindInputNickname matches on router name or on input number, so it
-                            // can return a nickname for another router.
+                            // FindInputNickname matches on both router name and input number.
                             Nickname nn = FindInputNickname(mapping.RouterName, (int)mapping.InputNo);
                             if (nn != null)
                             {
@@ -568,7 +567,7 @@ namespace Components.UI.VideoControls
             if (rtrIn != -1)
             {
                 foreach (Nickname nn in m_input_tags)
-                    if (nn.routerName == rtrNam || nn.inputNum == rtrIn)
+                    if (nn.routerName == rtrNam && nn.inputNum == rtrIn)
                         return nn;
             }
             return null;
