@@ -93,8 +93,8 @@ namespace Components.UI.VideoControls
         }
 
         /// <summary>
-        /// Bits is rebuilt with every cell false; Data is not read here, so a mask set earlier
-        /// shows only after Data changes again.
+        /// Bits is rebuilt with every cell taken from the current Data mask, so a mask set
+        /// earlier shows at once.
         /// </summary>
         protected void Init()
         {
@@ -104,7 +104,7 @@ namespace Components.UI.VideoControls
                 ObservableCollection<bool> oc = new ObservableCollection<bool>();
                 for (int j = 0; j < NumChannelsForRoutingPane; j++)
                 {
-                    oc.Add(false);
+                    oc.Add(((Data >> (i * 8 + j)) & (UInt64)1) == (UInt64)1);
                 }
                 _Bits.Add(oc);
                 _Bits.Last().CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(OnCollectionChanged);
