@@ -190,13 +190,15 @@ namespace Components.UI.VideoControls
             if (obsColl[iIn])
             {
                 // Writes into the BitArray itself, not a new one, so OnDataChanged does not fire
-                // and no feedback loop occurs. Data must already be set and at least channels
-                // squared long.
-                Data[DataIndex] = true;
+                // and no feedback loop occurs. Skipped while Data is unset or shorter than channels
+                // squared.
+                if (Data != null && DataIndex < Data.Count)
+                    Data[DataIndex] = true;
             }
             else
             {
-                Data[DataIndex] = false;
+                if (Data != null && DataIndex < Data.Count)
+                    Data[DataIndex] = false;
             }
 
             // This branch only gets called when individual checkboxes get clicked and don't want to update unnecessarily
@@ -270,6 +272,8 @@ namespace Components.UI.VideoControls
                 _Bits.Last().CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(OnCollectionChanged);
             }
             NotifyPropertyChanged("Bits");
+            if (Data != null)
+                OnDataChanged(this, new DependencyPropertyChangedEventArgs());
             // The heights match the 4, 8 and 16 cases of the width properties.
             RoutingPaneHeight = NumChannels == 4 ? 70 : NumChannels == 8 ? 145 : 288;
             // Uses NumChannels, not the capped count. 145 / 8 gives 18, since both are int before
@@ -292,6 +296,8 @@ namespace Components.UI.VideoControls
                     int nNumChannels = routPane.NumChannelsForRoutingPane;
                     // Same layout as UpdateCollection: row = i / channels, column = i % channels.
                     int count = routPane.Data.Count;
+                    bool allowEvent = routPane.AllowMasksChangedEvent;
+                    routPane.AllowMasksChangedEvent = false;
                     for (int i = 0; i < count; i++)
                     {
                         iCol = i / nNumChannels;  // Which collection in Bits
@@ -301,6 +307,7 @@ namespace Components.UI.VideoControls
                             routPane._Bits[iCol][iRow] = routPane.Data[i];
                         }
                     }
+                    routPane.AllowMasksChangedEvent = allowEvent;
                 }
             }
         }
