@@ -226,21 +226,22 @@ namespace Components.UI.VideoControls
             // Any count other than one is ignored, so nothing changes on an empty result.
             if (e.ListOfAssets.Count() == 1) // Always single selection.
             {
-                // The path is set before the animated-effects check, so a refused .effect file
-                // still becomes the current transition. It is only kept out of the recent list.
-                this.TransitionPath = e.ListOfAssets.FirstOrDefault().Filename;
-                if (!string.IsNullOrEmpty(this.TransitionPath))
+                // The path is set only after the animated-effects check, so a refused .effect file
+                // does not become the current transition and is kept out of the recent list.
+                string selectedPath = e.ListOfAssets.FirstOrDefault().Filename;
+                if (!string.IsNullOrEmpty(selectedPath))
                 {
                     // Check if animation_effects are enabled.
                     if (Access.Setting("/animated_effects/enabled").ToLower() == "true")
                     {
                         // Animated effects are enabled, proceed.
+                        this.TransitionPath = selectedPath;
                         RecentPaths.Push(this.TransitionPath);
                     }
                     else
                     {
                         // Show a notification if an animated effect file is selected and animated effects are disabled.
-                        string fileExtension = Path.GetExtension(this.TransitionPath).ToLower();
+                        string fileExtension = Path.GetExtension(selectedPath).ToLower();
 
                         // The setting is compared case-insensitively with "true"; any other value
                         // counts as disabled. The extension is lower-cased, so ".EFFECT" is
@@ -252,6 +253,7 @@ namespace Components.UI.VideoControls
                         else
                         {
                             // For non-effect files, proceed as normal.
+                            this.TransitionPath = selectedPath;
                             RecentPaths.Push(this.TransitionPath);
                         }
                     }
