@@ -196,7 +196,7 @@ namespace Components.UI.VideoControls
         {
             get
             {
-                if (Framerate.Denominator <= 0 || Framerate.Numerator <= 0)
+                if (Framerate == null || Framerate.Denominator <= 0 || Framerate.Numerator <= 0)
                     return "";
 
                 // Interlaced formats are labelled by field rate, so 30000/1001 interlaced gives
@@ -227,7 +227,7 @@ namespace Components.UI.VideoControls
         {
             get
             {
-                if (Framerate.Denominator <= 0 || Framerate.Numerator <= 0)
+                if (Framerate == null || Framerate.Denominator <= 0 || Framerate.Numerator <= 0)
                     return "";
 
                 string result = string.Format("{0} x {1} {2}, {3} {4} {5} {6}",
@@ -246,7 +246,7 @@ namespace Components.UI.VideoControls
         {
             get
             {
-                if (Framerate.Denominator <= 0 || Framerate.Numerator <= 0)
+                if (Framerate == null || Framerate.Denominator <= 0 || Framerate.Numerator <= 0)
                     return "";
 
                 string result = string.Format("{0} x {1} {2}, {3} {4} {5} {6} {7}",
@@ -267,7 +267,7 @@ namespace Components.UI.VideoControls
         {
             get
             {
-                if (Framerate.Denominator <= 0 || Framerate.Numerator <= 0)
+                if (Framerate == null || Framerate.Denominator <= 0 || Framerate.Numerator <= 0)
                     return "";
 
                 // Same field-rate doubling as ShortTag, so both labels agree.

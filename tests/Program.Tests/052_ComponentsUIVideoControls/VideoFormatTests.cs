@@ -69,5 +69,14 @@ namespace Program.Tests.ComponentsUIVideoControls
             Assert.Null(new VideoFormat { Framerate = new VideoFramerate(0, 0) }.SerializeDataObject().Element("properties").Attribute("framerate_n"));
             Assert.Null(new VideoFormat().SerializeDataObject(""));
         }
+
+        [Fact]
+        public void TagsAreEmptyUntilAFramerateIsSet()
+        {
+            var format = new VideoFormat { XRes = 1920, YRes = 1080 };
+
+            Assert.Equal("", format.ShortTag);
+            Assert.Equal("", format.VerboseTag);
+        }
     }
 }
