@@ -140,7 +140,8 @@ namespace Framework.UI.Admin
             }
             // Form is valid so proceed...
             DialogResult = true;
-            TemplatedDialog.DialogResult = true;
+            if (TemplatedDialog != null)
+                TemplatedDialog.DialogResult = true;
             TemplatedDialog?.Close();
         }
 
