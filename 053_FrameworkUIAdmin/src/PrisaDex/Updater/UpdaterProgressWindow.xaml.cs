@@ -145,7 +145,9 @@ namespace PrisaDex.Updater
             }
             catch (IOException ex)
             {
-                this.DialogResult = false;
+                // Called from the constructor, before the window is shown: it closes with false
+                // as soon as it is.
+                Loaded += (s, e) => this.DialogResult = false;
                 DisplayWarningDialog(ex.Message);
                 return false;
             }
