@@ -42,11 +42,9 @@ namespace Framework.UI.Admin
           // use the registry as the default
           using (RegistryKey registryKey =
              Registry.LocalMachine.OpenSubKey(@"SOFTWARE\ZennoNia\Version\",
-              RegistryKeyPermissionCheck.ReadWriteSubTree))
+              RegistryKeyPermissionCheck.ReadSubTree))
           {
-            // When the key is missing, this returns null at once and skips both fallbacks below.
-            if (registryKey is null)
-              return null;
+            // When the key is missing, the name stays null and the fallbacks below decide it.
             m_ProductName = registryKey?.GetValue("product") as string;
             if (!string.IsNullOrEmpty(m_ProductName))
             {
