@@ -75,12 +75,25 @@ namespace Framework.UI.Admin.SecureSettings
             try
             {
                 var xml = XmlUtil<SecureSettings>.Serialize(settings, new[] { typeof(SecureSettings) });
-                // The result is ignored, so when signing or the registry write fails the file is
-                // still written and its signature will not match on the next load. The signature
-                // is stored before the file, so a failure writing the file leaves a registry
-                // signature for data that is not on disk.
-                TryWriteSettingsAndInstallCertificate(xml);
-                File.WriteAllText(GetSecureSettingsFilePath(), xml);
+                // The file is written before the signature is stored, and the previous contents
+                // are put back when signing or the registry write fails, so the stored signature
+                // keeps matching the data on disk.
+                var filePath = GetSecureSettingsFilePath();
+                var previous = File.Exists(filePath) ? File.ReadAllBytes(filePath) : null;
+                File.WriteAllText(filePath, xml);
+                if (!TryWriteSettingsAndInstallCertificate(xml))
+                {
+                    if (previous != null)
+                    {
+                        File.WriteAllBytes(filePath, previous);
+                    }
+                    else
+                    {
+                        File.Delete(filePath);
+                    }
+
+                    return false;
+                }
 
                 return true;
             }
