@@ -345,7 +345,7 @@ namespace Framework.UI.Admin
                 return;
             }
             this.DialogResult = true;
-            this.TemplatedDialog.DialogResult = true;
+            if( this.TemplatedDialog != null ) this.TemplatedDialog.DialogResult = true;
             if( this.TemplatedDialog != null ) this.TemplatedDialog.Close();
         }
 
