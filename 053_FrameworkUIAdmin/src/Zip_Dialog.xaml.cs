@@ -172,6 +172,7 @@ namespace Framework.UI.Admin
                                     // the finally block still closes the window.
                                     if (_token.IsCancellationRequested)
                                     {
+                                        ExitCode = 1;
                                         return;
                                     }
                                     // Inform user of failed extraction.
@@ -183,6 +184,7 @@ namespace Framework.UI.Admin
                             {
                                 // Let them know there is not enough space
                                 System.Windows.MessageBox.Show("Not enough space on drive to complete Session archive operation.");
+                                ExitCode = 1;
                             }
                         }
                         else if (m_Action == ZipAction.AddDirectory)
@@ -212,6 +214,7 @@ namespace Framework.UI.Admin
                             {
                                 // Let them know there is not enough space
                                 System.Windows.MessageBox.Show("Not enough space on drive to complete Session archive operation.");
+                                ExitCode = 1;
                             }
                         }
                     }
