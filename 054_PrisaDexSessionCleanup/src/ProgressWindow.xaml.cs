@@ -337,7 +337,7 @@ namespace PrisaDex.SessionCleanup
                 else if (file_path.StartsWith("*0*"))
                 {
                     // includes *0*/relative_clip_path/clip_file format
-                    return System.IO.Path.Combine(session.Substring(0, 3), m_config_paths.MediaClips, m_session_show.SessionName, file_path.Substring(3));
+                    return System.IO.Path.Combine(session.Substring(0, 3), m_config_paths.MediaClips, m_session_show.SessionName, file_path.Substring(3).TrimStart('/', '\\'));
                 }
             }
             else
@@ -471,7 +471,7 @@ namespace PrisaDex.SessionCleanup
                 }
 
                 // skip unnamed clips if only exporting named clips
-                if (m_export_only_named_clips && (c.Name == null || c.Name.Length == 0))
+                if (m_export_only_named_clips && (c.Name == null || c.Name.Length == 0 || c.Name.StartsWith("Started Recording ")))
                 {
                     continue;
                 }
@@ -589,10 +589,10 @@ namespace PrisaDex.SessionCleanup
 
                 try
                 {
-                    // Any copy failure here, including a missing export folder when nothing was
-                    // extracted, is only traced and does not fail the session.
+                    // Any copy failure here is only traced and does not fail the session.
                     if (File.Exists(System.IO.Path.Combine(session, "TagsList.csv")))
                     {
+                        Directory.CreateDirectory(m_export_session_root);
                         File.Copy(System.IO.Path.Combine(session, "TagsList.csv"), System.IO.Path.Combine(m_export_session_root, "TagsList.csv"));
                     }
                 }
@@ -620,11 +620,12 @@ namespace PrisaDex.SessionCleanup
                         SessionName = "Removing Cleaned Session: " + m_session_show.SessionName;
                     }));
 
-                    // Inputs are numbered 1 to MaxRecordingInput. RecordingDrive must return a
-                    // drive for every input, or the dereference throws on the worker thread.
+                    // Inputs are numbered 1 to MaxRecordingInput. Inputs whose recording drive
+                    // is not present are skipped.
                     for (int i = 1; i <= m_session_show.MaxRecordingInput; i++)
                     {
-                        string deletefolder = System.IO.Path.Combine(m_session_show.RecordingDrive(i).Name, session.Substring(3));
+                        NTDriveInfo recording_drive = m_session_show.RecordingDrive(i);
+                        string deletefolder = recording_drive == null ? string.Empty : System.IO.Path.Combine(recording_drive.Name, session.Substring(3));
                         if (Directory.Exists(deletefolder))
                         {
                             Directory.Delete(deletefolder, true);
