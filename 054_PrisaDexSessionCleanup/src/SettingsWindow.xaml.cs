@@ -739,7 +739,8 @@ namespace PrisaDex.SessionCleanup
 					{
 						// Append a space so that every argument value is terminated by one
 						field_val += " ";
-						// A value runs from just after its prefix up to the next space. The space
+						// A value runs from just after its prefix up to the next space, or for a
+						// quoted value up to the next space after its closing quote. The space
 						// appended above guarantees that the last argument is terminated too. When
 						// a prefix is absent, the result is an empty string.
 						Func<string, string> fetch_arg = (arg) =>
@@ -749,7 +750,8 @@ namespace PrisaDex.SessionCleanup
 							if (val_start_at >= 0) // No need to require more than the prefix ie "--dest="
 							{
 								val_start_at += arg.Length;
-								out_val_len = field_val.IndexOf(' ', val_start_at);
+								out_val_len = field_val.IndexOf(' ', field_val[val_start_at] == '"' ?
+									Math.Max(field_val.IndexOf('"', val_start_at + 1), val_start_at) : val_start_at);
 								if (out_val_len > 0)
 								{
 									return field_val.Substring(val_start_at, out_val_len - val_start_at);
