@@ -977,33 +977,39 @@ namespace NDIIsoCorder
                 }
 
                 m_MediaBrowser = new MediaBrowser(this);
-                m_MediaBrowser.AllowMultiple = false;
-                m_MediaBrowser.Clips = true;
-                m_MediaBrowser.Stills = true;
-                if (m_MediaBrowser.Show())
+                try
                 {
-                    if (m_MediaBrowser.SelectedClips.Count > 0)
+                    m_MediaBrowser.AllowMultiple = false;
+                    m_MediaBrowser.Clips = true;
+                    m_MediaBrowser.Stills = true;
+                    if (m_MediaBrowser.Show())
                     {
-                        string fileName = m_MediaBrowser.SelectedClips[0] as string;
-
-                        if (source.ExtInputVM.ExtInSourceList == null)
+                        if (m_MediaBrowser.SelectedClips.Count > 0)
                         {
-                            return;
-                        }
+                            string fileName = m_MediaBrowser.SelectedClips[0] as string;
 
-                        var player = m_App.PlaybackSettings.Players[source.SwitcherIn];
-                        source.ExtInputVM.ExtInSourceList.Add(new MediaFileModel(fileName));
+                            if (source.ExtInputVM.ExtInSourceList == null)
+                            {
+                                return;
+                            }
 
-                        // The file just added becomes the current source when it is still last
-                        // after the Add.
-                        if (source.ExtInputVM.ExtInSourceList.Last() is MediaFileModel)
-                        {
-                            source.CurrentExternalSource = source.ExtInputVM.ExtInSourceList.Last();
-                            RemoveMediaFileIfNecessary(source.ExtInputVM.ExtInSourceList);
+                            var player = m_App.PlaybackSettings.Players[source.SwitcherIn];
+                            source.ExtInputVM.ExtInSourceList.Add(new MediaFileModel(fileName));
+
+                            // The file just added becomes the current source when it is still last
+                            // after the Add.
+                            if (source.ExtInputVM.ExtInSourceList.Last() is MediaFileModel)
+                            {
+                                source.CurrentExternalSource = source.ExtInputVM.ExtInSourceList.Last();
+                                RemoveMediaFileIfNecessary(source.ExtInputVM.ExtInSourceList);
+                            }
                         }
                     }
                 }
-                m_MediaBrowser = null;
+                finally
+                {
+                    m_MediaBrowser = null;
+                }
             }
         }
         #endregion // OverlayEventHandling
