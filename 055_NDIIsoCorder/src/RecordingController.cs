@@ -366,10 +366,10 @@ namespace NDIIsoCorder
                     {
                         int numFrames = Convert.ToInt32(numFramesStr);
                         int id = Convert.ToInt32(idStr);
-                        // A frame count arriving while the model already shows recording is a
-                        // progress update; otherwise it is the first frame and carries the frame
-                        // rate.
-                        if (m_outputs_model.Recorders[id].IsRecording)
+                        // A frame count without a frame rate, arriving while the model already
+                        // shows recording, is a progress update; otherwise it is the first frame
+                        // and carries the frame rate.
+                        if (m_outputs_model.Recorders[id].IsRecording && root.Attribute("frame_rate_n") == null)
                         {
                             RecordingFeedback(id, numFrames);
                         }
