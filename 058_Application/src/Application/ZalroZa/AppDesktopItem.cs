@@ -540,16 +540,20 @@ namespace Application.ZalroZa
 			{
 				if (AppType == ApplicationType.Microsoft_Teams)
 				{
-					// Fallback for Teams installed as a packaged app; this throws if the folder is
-					// missing or unreadable, since nothing here catches it.
-					string[] folders = Directory.GetDirectories(@"C:\Program Files\WindowsApps\", "MSTeams_*", SearchOption.TopDirectoryOnly);
+					// Fallback for Teams installed as a packaged app; a missing or unreadable
+					// folder leaves the item invalid.
 					List<string> msTeamsJsonFolders = new List<string>();
-					foreach (var folder in folders)
+					try
 					{
-						int fileCount = Directory.GetFiles(folder, "ms-teams.exe").Length;
-						if (fileCount > 0 && !msTeamsJsonFolders.Contains(folder))
-							msTeamsJsonFolders.Add(folder);
+						string[] folders = Directory.GetDirectories(@"C:\Program Files\WindowsApps\", "MSTeams_*", SearchOption.TopDirectoryOnly);
+						foreach (var folder in folders)
+						{
+							int fileCount = Directory.GetFiles(folder, "ms-teams.exe").Length;
+							if (fileCount > 0 && !msTeamsJsonFolders.Contains(folder))
+								msTeamsJsonFolders.Add(folder);
+						}
 					}
+					catch { }
 
 					//If there's 2 folders, choose the higher number of the two
 					if (msTeamsJsonFolders.Count > 0)
