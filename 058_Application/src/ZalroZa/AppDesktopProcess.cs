@@ -20,24 +20,13 @@ namespace ZalroZa
         public int AppDesktopItemID { get; private set; }
 
         /// <summary>
-        /// Opens fileName through the shell. Any failure to start is swallowed, so callers get no
-        /// error.
+        /// Opens fileName through the shell. A failure to start throws to the caller.
         /// </summary>
         public void StartProcess(string fileName)
         {
-
-            
-            try
-            {
-                ProcessStartInfo info = new ProcessStartInfo {FileName = fileName, UseShellExecute = true};
-                this.StartInfo = info;
-                this.Start();
-            }
-            catch
-            {
-                
-            }
-            
+            ProcessStartInfo info = new ProcessStartInfo {FileName = fileName, UseShellExecute = true};
+            this.StartInfo = info;
+            this.Start();
         }
 
 

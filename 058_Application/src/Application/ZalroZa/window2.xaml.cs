@@ -346,7 +346,14 @@ namespace Application.ZalroZa
                         AppDesktopProcess appDesktopProcess = new AppDesktopProcess(appDesktopID);
                         appDesktopProcess.StartProcess(appDesktopItem.GetApplicationFullPath());
                     }
-                    catch { }
+                    catch
+                    {
+                        lock (_appDesktopLock)
+                        {
+                            appDesktopItem.InitiatingNewProcess = false;
+                        }
+                        appDesktopItem.IsRunning = false;
+                    }
                 }
                 else
                 {
