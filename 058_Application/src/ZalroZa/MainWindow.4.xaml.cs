@@ -38,8 +38,7 @@ namespace ZalroZa
 
         void ExitToAdmin(object sender, RoutedEventArgs e)
         {
-            // An empty path or empty arguments mean no tool is launched, and the window closes
-            // anyway.
+            // An empty path means no tool is launched, and the window closes anyway.
             var iosdi_admin = GetIOConfiguratorInstallPath();
             var iosdi_admin_cmd = string.Empty;
             if (!m_App.SupportsSmpte2110)
@@ -68,7 +67,7 @@ namespace ZalroZa
                 iosdi_admin_cmd += string.Format(" -{0}", m_App.PaletteName);
             }
 
-            if (!string.IsNullOrEmpty(iosdi_admin) && !string.IsNullOrEmpty(iosdi_admin_cmd))
+            if (!string.IsNullOrEmpty(iosdi_admin))
             {
                 SetProcessToLaunchOnExit(iosdi_admin, iosdi_admin_cmd);
             }
@@ -234,6 +233,7 @@ namespace ZalroZa
                     break;
 
                 case NativeMethods.WM_LBUTTONDOWN:
+                    wpfWindow.m_LastWin32MouseDown = DateTime.Now;
                     focusRequired = true;
                     eventArgs.Add(new MouseButtonEventArgs(Mouse.PrimaryDevice, timestamp, MouseButton.Left) { RoutedEvent = Mouse.PreviewMouseDownEvent });
                     eventArgs.Add(new MouseButtonEventArgs(Mouse.PrimaryDevice, timestamp, MouseButton.Left) { RoutedEvent = Mouse.MouseDownEvent });
@@ -248,7 +248,8 @@ namespace ZalroZa
                 case NativeMethods.WM_LBUTTONDBLCLK:
                     DateTime now = DateTime.Now;
                     // A double-click message inside the system double-click time after the last
-                    // one is raised as a double click; otherwise it is sent as a button-up.
+                    // left button-down or double-click message is raised as a double click;
+                    // otherwise it is sent as a button-up.
                     if (now.Subtract(wpfWindow.m_LastWin32MouseDown) < TimeSpan.FromMilliseconds(NativeMethods.GetDoubleClickTime()))
                     {
                         // This is a double click
