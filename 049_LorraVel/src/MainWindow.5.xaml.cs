@@ -319,10 +319,8 @@ namespace LorraVel
                                 int channelIdx;
                                 if (int.TryParse(channel, out channelIdx))
                                 {
-                                    // FormatNo must be a valid index into FormatNamesList. An
-                                    // out-of-range value throws here, because nothing in this
-                                    // method checks it first.
-                                    if (extInput.FormatNamesList[extInput.FormatNo].Contains("2160"))
+                                    // An unset or out-of-range FormatNo skips the 2160 step.
+                                    if (extInput.FormatNo >= 0 && extInput.FormatNo < extInput.FormatNamesList.Count() && extInput.FormatNamesList[extInput.FormatNo].Contains("2160"))
                                     {
                                         // SDIUK-5356: Single link Route A is on 2Link input. Route B 2160p output must not be sent to the input.
                                         // DualDeltacastChannels = EXTERNAL_VIDEO_INPUTS - EXTERNAL_VIDEO_OUTPUTS
@@ -428,9 +426,9 @@ namespace LorraVel
                                                             Framework.UI.Video.External.Input inputExt = video ? (inputController.CurrentVideoInput as Framework.UI.Video.External.Input) : (inputController.CurrentAudioInput as Framework.UI.Video.External.Input);
                                                             if (inputExt != null)
                                                             {
-                                                                // The other controller's FormatNo must also index
-                                                                // its FormatNamesList, or this throws.
-                                                                if (inputExt.FormatNamesList[inputExt.FormatNo].Contains("2160"))
+                                                                // An unset or out-of-range FormatNo of the other
+                                                                // controller counts as no 2160 format.
+                                                                if (inputExt.FormatNo >= 0 && inputExt.FormatNo < inputExt.FormatNamesList.Count() && inputExt.FormatNamesList[inputExt.FormatNo].Contains("2160"))
                                                                 {
                                                                     string neighbourChannel = inputController.Name.Substring(inputController.Name.Length - 7, 1);
                                                                     int neighbourChannelIdx;
@@ -693,7 +691,7 @@ namespace LorraVel
                                                             Framework.UI.Video.External.Input extInput2 = video ? (inputController.CurrentVideoInput as Framework.UI.Video.External.Input) : (inputController.CurrentAudioInput as Framework.UI.Video.External.Input);
                                                             if (extInput2 != null)
                                                             {
-                                                                if (extInput2.FormatNamesList[extInput2.FormatNo].Contains("2160"))
+                                                                if (extInput2.FormatNo >= 0 && extInput2.FormatNo < extInput2.FormatNamesList.Count() && extInput2.FormatNamesList[extInput2.FormatNo].Contains("2160"))
                                                                 {
                                                                     string neighbourChannel = inputController.Name.Substring(inputController.Name.Length - 7, 1);
                                                                     int neighbourChannelIdx;
@@ -738,7 +736,7 @@ namespace LorraVel
                                                                 Framework.UI.Video.External.Input extInput2 = video ? (outputController.CurrentVideoInput as Framework.UI.Video.External.Input) : (outputController.CurrentAudioInput as Framework.UI.Video.External.Input);
                                                                 if (extInput2 != null)
                                                                 {
-                                                                    if (extInput2.FormatNamesList[extInput2.FormatNo].Contains("2160"))
+                                                                    if (extInput2.FormatNo >= 0 && extInput2.FormatNo < extInput2.FormatNamesList.Count() && extInput2.FormatNamesList[extInput2.FormatNo].Contains("2160"))
                                                                     {
                                                                         string neighbourChannel = outputController.Name.Substring(outputController.Name.Length - 7, 1);
                                                                         int neighbourChannelIdx;

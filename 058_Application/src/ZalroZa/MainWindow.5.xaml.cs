@@ -565,7 +565,8 @@ namespace ZalroZa
                             // A 2160 format on a 12G channel occupies its pair, so only then is
                             // the neighbour numbered quadlinkIdx + 1 released. For example, "q001
                             // - 12G" in 2160 releases the source whose name ends in 2.
-                            if (input.FormatNamesList[input.FormatNo].Contains("2160"))
+                            if (input.FormatNo >= 0 && input.FormatNo < input.FormatNamesList.Count() &&
+                                input.FormatNamesList[input.FormatNo].Contains("2160"))
                             {
                                 // When the 12G channel is the first Deltacast input (1 or 5,
                                 // matching _numDeltacastInputs), its neighbour is treated as an
@@ -638,7 +639,8 @@ namespace ZalroZa
                                                 // → 5) is running a 2160 format, this controller
                                                 // loses the clash and is forced off. The other
                                                 // controller is left unchanged.
-                                                if (getInput != null && getInput.FormatNamesList[getInput.FormatNo].Contains("2160") &&
+                                                if (getInput != null && getInput.FormatNo >= 0 && getInput.FormatNo < getInput.FormatNamesList.Count() &&
+                                                    getInput.FormatNamesList[getInput.FormatNo].Contains("2160") &&
                                                     int.TryParse(extSource.Name.Substring(extSource.Name.Length - 7, 1), out int val) &&
                                                     val == quadlinkIdx - 1)
                                                 {
@@ -776,7 +778,8 @@ namespace ZalroZa
                         // "q005 - 12G" gives 5, so outputs ending in 6 are released below.
                         if (int.TryParse(extSourceModel.Name.Substring(extSourceModel.Name.Length - 7, 1), out quadlinkIdx))
                         {
-                            if (input.FormatNamesList[input.FormatNo].Contains("2160"))
+                            if (input.FormatNo >= 0 && input.FormatNo < input.FormatNamesList.Count() &&
+                                input.FormatNamesList[input.FormatNo].Contains("2160"))
                             {
                                 for (int j = 0; j < outputSources.Count; j++)
                                 {
@@ -818,7 +821,7 @@ namespace ZalroZa
                                             extOutput.Name.Contains("12G"))
                                         {
                                             var out12G = video ? extOutput.CurrentVideoInput as Framework.UI.Video.External.Input : extOutput.CurrentAudioInput as Framework.UI.Video.External.Input;
-                                            if (out12G != null &&
+                                            if (out12G != null && out12G.FormatNo >= 0 && out12G.FormatNo < out12G.FormatNamesList.Count() &&
                                                 out12G.FormatNamesList[out12G.FormatNo].Contains("2160") &&
                                                 int.TryParse(extOutput.Name.Substring(extOutput.Name.Length - 7, 1), out int val) &&
                                                 val == quadlinkIdx - 1)
@@ -841,7 +844,7 @@ namespace ZalroZa
                                                 extOutput.Name.Contains("12G"))
                                             {
                                                 var out12G = video ? extOutput.CurrentVideoInput as Framework.UI.Video.External.Input : extOutput.CurrentAudioInput as Framework.UI.Video.External.Input;
-                                                if (out12G != null &&
+                                                if (out12G != null && out12G.FormatNo >= 0 && out12G.FormatNo < out12G.FormatNamesList.Count() &&
                                                     out12G.FormatNamesList[out12G.FormatNo].Contains("2160") &&
                                                     int.TryParse(extOutput.Name.Substring(extOutput.Name.Length - 7, 1), out int val) &&
                                                     val == quadlinkIdx - 1)
