@@ -252,7 +252,11 @@ namespace ZalroZa
       if (m_MediaBrowser.Show() && m_MediaBrowser.SelectedClips.Count > 0)
       {
         string mediaName = m_MediaBrowser.SelectedClips[0] as string;
-        if (vm.ExtInputVM.ExtInSourceList == null) return;
+        if (vm.ExtInputVM.ExtInSourceList == null)
+        {
+          m_MediaBrowser = null;
+          return;
+        }
 
         // check if is url 
         if (WebBrowserUtil.Utilities.IsValidUrl(mediaName))
