@@ -76,8 +76,6 @@ namespace ZalroZa
         {
             public int Left;
             public int Top;
-            public int Right;
-            public int Bottom;
         }
 
         /// <summary>
@@ -90,10 +88,9 @@ namespace ZalroZa
             public uint length;
             public uint flags;
             public uint showCmd;
-            public int ptMinPosition;
+            public Point ptMinPosition;
             public Point ptMaxPosition;
             public Rect rcNormalPosition;
-            public Rect rcDevice;
         }
 
         [DllImport("User32.dll")]
