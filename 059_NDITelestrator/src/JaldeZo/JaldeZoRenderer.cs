@@ -37,12 +37,8 @@ namespace JaldeZo
 
         protected override void OnStylusMove(RawStylusInput rawStylusInput)
         {
-            // The base move processing is queued on the UI dispatcher instead of running on the
-            // stylus thread.
-            JaldeZoCanvas.BeginInvokeIfNecessary(() =>
-            {
-                base.OnStylusMove(rawStylusInput);
-            });
+            // The base move processing runs on the stylus thread, in order with down and up.
+            base.OnStylusMove(rawStylusInput);
         }
         public void SetHost(NDI.ISendHost host)
         {
@@ -61,8 +57,8 @@ namespace JaldeZo
             }
             else
             {
-                // A shape needs a start and an end, so single points draw nothing.
-                if (stylusPoints.Count < 2)
+                // A shape needs a start and an end, so a single point draws nothing without a known start.
+                if (stylusPoints.Count == 0 || (stylusPoints.Count < 2 && (double.IsNegativeInfinity(mouseDownPoint.X) || double.IsNegativeInfinity(mouseDownPoint.Y))))
                 {
                     return;
                 }
@@ -77,7 +73,7 @@ namespace JaldeZo
             }
 
             // Reached in normal mode and for shape previews, but not when tools are missing or a
-            // shape has fewer than two points.
+            // shape has no start and end yet.
             if (_sendHost != null)
             {
                 _sendHost.NeedRender();
