@@ -80,6 +80,11 @@ namespace NDI_Telestrator.Replay
 
 			// do this to hide the setup panel off stage
 			this.SetupGrid.Margin = new Thickness(0, -145, 20, 0);
+			// create comm to tablet/phones
+			if (FeedbackModel == null)
+			{
+				FeedbackModel = new FeedbackModel(activeOut);
+			}
 			// Each output restores its own saved source: output 0 uses ndiSource_A and any other
 			// output uses ndiSource_B.
 			string lastSettingString = (activeOut == 0) ? Properties.Settings.Default.ndiSource_A : Properties.Settings.Default.ndiSource_B;
@@ -90,12 +95,6 @@ namespace NDI_Telestrator.Replay
 			else
 			{
 				SetComboSelectedItemToNone();
-			}
-
-			// create comm to tablet/phones
-			if (FeedbackModel == null)
-			{
-				FeedbackModel = new FeedbackModel(activeOut);
 			}
 		}
 		#endregion
