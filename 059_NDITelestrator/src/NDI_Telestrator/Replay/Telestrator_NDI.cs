@@ -805,8 +805,8 @@ namespace NDI_Telestrator.Replay
                         var filter_name = out_name + "_play";
                         if (fb.Name != null && fb.Name.Equals(filter_name))
                         {
-                            if (fb.Value != null)
-                                _fbModel.IsPlaying = bool.Parse(fb.Value);
+                            if (bool.TryParse(fb.Value, out bool isPlaying))
+                                _fbModel.IsPlaying = isPlaying;
 
                             continue;
                         }
@@ -814,8 +814,8 @@ namespace NDI_Telestrator.Replay
                         filter_name = dsk_name + "_take";
                         if (fb.Name != null && fb.Name.Equals(filter_name))
                         {
-                            if (fb.Value != null)
-                                _fbModel.DskTakeOn = bool.Parse(fb.Value);
+                            if (bool.TryParse(fb.Value, out bool dskTakeOn))
+                                _fbModel.DskTakeOn = dskTakeOn;
 
                             continue;
                         }
@@ -838,9 +838,8 @@ namespace NDI_Telestrator.Replay
                         var filters = new[] { "main_take", "main_auto" };
                         if (fb.Name != null && (fb.Name.Equals(filters[0]) || fb.Name.Equals(filters[1])))
                         {
-                            // An empty or missing value counts as not taken instead of being
-                            // parsed.
-                            _fbModel.MainTake = !string.IsNullOrEmpty(fb.Value) && bool.Parse(fb.Value);
+                            // An empty, missing or non-boolean value counts as not taken.
+                            _fbModel.MainTake = bool.TryParse(fb.Value, out bool mainTake) && mainTake;
 
                             // Main take is treated as a one-shot event: its entry is dropped after
                             // use so the next wake-up does not apply it again, unlike the other
