@@ -153,8 +153,8 @@ namespace PrisaDex.XDControlPanel
 			// See if we do not have a valid product name
 			if (string.IsNullOrEmpty(productName))
 			{
-				// Returning from the constructor leaves ms_AbortingStartup false, so Main still
-				// runs the app with a null product config.
+				// Startup is aborted so Main does not run the app with a null product config.
+				ms_AbortingStartup = true;
 				return;
 			}
 
@@ -168,6 +168,7 @@ namespace PrisaDex.XDControlPanel
 
 			if (m_ProductConfig == null)
 			{
+				ms_AbortingStartup = true;
 				return;
 			}
 
