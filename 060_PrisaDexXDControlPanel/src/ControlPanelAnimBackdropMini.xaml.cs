@@ -197,8 +197,8 @@ namespace PrisaDex.XDControlPanel
             {
                 InitializeBackgroundAnimations();
             }
-            opacityStoryboard.Begin(this);
-            pathStoryboard.Begin(this);
+            opacityStoryboard.Begin(this, true);
+            pathStoryboard.Begin(this, true);
 
         }
 
@@ -208,8 +208,8 @@ namespace PrisaDex.XDControlPanel
         /// </summary>
         public void StopBackgroundAnimations()
         {
-            pathStoryboard.Stop();
-            opacityStoryboard.Stop();
+            pathStoryboard.Stop(this);
+            opacityStoryboard.Stop(this);
         }
 
         /// <summary>

@@ -187,14 +187,16 @@ namespace PrisaDex.XDControlPanel
                 InitializeBackgroundAnimations();
             // Begin with this control as the scope so the target names registered above are
             // resolved.
-            opacityStoryboard.Begin(this);
-            pathStoryboard.Begin(this);
+            opacityStoryboard.Begin(this, true);
+            pathStoryboard.Begin(this, true);
         }
 
         public void StopBackgroundAnimations()
         {
-            pathStoryboard.Stop();
-            opacityStoryboard.Stop();
+            if (!_AreAnimationsInitialized)
+                return;
+            pathStoryboard.Stop(this);
+            opacityStoryboard.Stop(this);
         }
 
         /// <summary>
