@@ -36,7 +36,17 @@ namespace PrisaDex.XDControlPanel
         private string m_versionPath = "SOFTWARE\\ZennoNia\\";
         private string m_DHCPServiceKeyName = "DHCPService";
 
-        public DHCPService() { }
+        public DHCPService()
+        {
+            try
+            {
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(m_versionPath))
+                {
+                    m_DHCPEnabled = !string.Equals(key?.GetValue(m_DHCPServiceKeyName) as string, "Disabled", System.StringComparison.OrdinalIgnoreCase);
+                }
+            }
+            catch {}
+        }
 
         /// <summary>
         /// With no argument this writes "Enabled" only when the key is missing or holds no string
