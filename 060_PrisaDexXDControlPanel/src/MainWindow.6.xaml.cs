@@ -231,9 +231,9 @@ namespace PrisaDex.XDControlPanel
 
             OpenNamingDialog(SelectedSessionPreset.Title, (a, newName) =>
             {
-                if (newName.Length == 0)
+                if (newName.Length == 0 || newName == SelectedSessionPreset.Title)
                 {
-                    // The user did not enter a name.
+                    // The user did not enter a new name.
                     return;
                 }
 
