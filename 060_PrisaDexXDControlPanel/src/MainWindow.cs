@@ -720,10 +720,11 @@ namespace PrisaDex.XDControlPanel
                 return;
             }
 
-            // A failed prepare is reported, but the apply still runs.
+            // A failed prepare is reported, and the apply does not run.
             if (!m_SdiConfigHelper.PrepareCardConfiguration(cardConfigs))
             {
                 OpenMsgBox("Error", "Unable to prepare IO Card Configuration.");
+                return;
             }
 
             ConnectorsTabContentsGrid.IsHitTestVisible = false;
