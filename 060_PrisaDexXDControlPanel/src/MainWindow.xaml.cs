@@ -405,12 +405,9 @@ namespace PrisaDex.XDControlPanel
                     {
                         var fullDPI = DPI.DPI_150;
 
-                        // check counts the displays that are not yet at 150%. _IsDPIGood starts
-                        // true only when every display needs changing, for example 3 of 3. If any
-                        // display is already at 150%, the whole loop is skipped and the fallback
-                        // below runs.
-                        var check = displays.Count(x => x.CurrentDPI != fullDPI);
-                        _IsDPIGood = count == check;
+                        // _IsDPIGood starts true, and only displays not yet at 150% are changed by
+                        // the loop. If any change fails, the loop stops and the fallback below runs.
+                        _IsDPIGood = true;
 
                         // no dpi warning for 4k
 
