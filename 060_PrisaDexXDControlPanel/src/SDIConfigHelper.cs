@@ -172,6 +172,7 @@ namespace PrisaDex.XDControlPanel
             {
                 int exitCode = ExitCode_Success;
                 int runCount = 0;
+                bool started = false;
                 try
                 {
                     // m_UpdateRunning is checked and set without a lock, so two calls that start
@@ -180,6 +181,7 @@ namespace PrisaDex.XDControlPanel
                         return;
 
                     m_UpdateRunning = true;
+                    started = true;
                     Utilities.FrameworkDebugOutput("Setting up the SDI board IO configuration : " + m_ProcessToLaunchOnIOConfig, "MatroxConfig");
 
                     foreach (string cfgArgument in m_ArgumentsForIOConfig)
@@ -249,7 +251,8 @@ namespace PrisaDex.XDControlPanel
                 }
                 finally
                 {
-                    m_UpdateRunning = false;
+                    if (started)
+                        m_UpdateRunning = false;
                 }
 
                 try
