@@ -760,7 +760,7 @@ namespace Components.UI.Record
                     return null;
                 })
                 .Where(x => x != null)
-                .GroupBy(x => x.Type.ToString() + x.OutputIndex.ToString())
+                .GroupBy(x => new { x.Type, x.OutputIndex, x.Column })
                 .Select(x => x.First())
                 .ToArray() : null;
 
@@ -905,7 +905,7 @@ namespace Components.UI.Record
                     {
                         case GrabSourceTypeEnum.InputSource:
 
-                            videoType = source.Column.Type == ColumnType.ME || source.Column.Type == ColumnType.FrameBuffer
+                            videoType = source.Column.Type == ColumnType.ME_FrameBuffer || source.Column.Type == ColumnType.FrameBuffer
                                                            ? Framework.UI.Video.Switcher.Thumbnail.Thumbnail.VideoSourceType.FrameBufferInput
                                                            : Framework.UI.Video.Switcher.Thumbnail.Thumbnail.VideoSourceType.MixEffectInput;
                             videoSourceIndex = source.Column.SwitcherInputNumber.Value;
