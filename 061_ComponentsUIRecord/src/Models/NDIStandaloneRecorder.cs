@@ -443,7 +443,15 @@ namespace Components.UI.Record.Models
 
             // IsRecording becomes true as soon as _process is assigned, before the recorder
             // reports record_started.
-            _process.Start();
+            try
+            {
+                _process.Start();
+            }
+            catch
+            {
+                _process = null;
+                throw;
+            }
 
             // Ensure that commands are put straight through to the recorder
             _process.StandardInput.AutoFlush = true;
@@ -476,12 +484,12 @@ namespace Components.UI.Record.Models
 
                 // StopRecording only asks the process to exit; the restart happens in
                 // _process_Exited once the process has actually ended.
+                // Set only while recording, so a restart follows just the stop requested here.
                 if (IsRecording)
+                {
+                    _restartRecordingOnProcessEnd = true;
                     StopRecording();
-
-                // Set even when not recording, so the next unrelated process exit would also start
-                // a new recording.
-                _restartRecordingOnProcessEnd = true;
+                }
             }
         }
 
