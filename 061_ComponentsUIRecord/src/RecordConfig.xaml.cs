@@ -128,6 +128,7 @@ namespace Components.UI.Record
             HasFolderDialogOpen = true;
             DialogResult result = owner == null ? fbd.ShowDialog() : fbd.ShowDialog(owner);
             HasFolderDialogOpen = false;
+            owner?.ReleaseHandle();
 
             // Restore original popup behavior after a brief delay to prevent accidental closure
             if (popup != null)
