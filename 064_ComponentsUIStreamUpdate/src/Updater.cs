@@ -322,7 +322,7 @@ namespace Components.UI.StreamUpdate
         {
           // We need to make the temporary directory and file name!!!
           string tempDir = Path.GetTempFileName();
-          string tempFile = Path.Combine(tempDir, fileName);
+          string tempFile = Path.Combine(tempDir, Path.GetFileName(fileName));
 
           try
           {
@@ -359,6 +359,17 @@ namespace Components.UI.StreamUpdate
       _pluginDownloadClient = null;
 
       var setupPath = Path.GetDirectoryName(SetupPath);
+
+      if (e.Error != null && !e.Cancelled)
+      {
+        ShowPluginDownloadError();
+        try
+        {
+          File.Delete(pluginSetupPath);
+        }
+        catch { }
+        return;
+      }
 
       if (File.Exists(pluginSetupPath))
       {
@@ -629,7 +640,7 @@ namespace Components.UI.StreamUpdate
 
         // We need to make the temporary directory and file name!!!
         string tempDir = Path.GetTempFileName();
-        string tempFile = Path.Combine(tempDir, fileName);
+        string tempFile = Path.Combine(tempDir, Path.GetFileName(fileName));
 
         try
         {
@@ -653,6 +664,17 @@ namespace Components.UI.StreamUpdate
     {
       _pluginDownloadClient.Dispose();
       _pluginDownloadClient = null;
+
+      if (e.Error != null && !e.Cancelled)
+      {
+        ShowPluginDownloadError();
+        try
+        {
+          File.Delete(pluginSetupPath);
+        }
+        catch { }
+        return;
+      }
 
       while (File.Exists(pluginSetupPath))
       {
