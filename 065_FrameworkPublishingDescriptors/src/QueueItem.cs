@@ -1076,8 +1076,8 @@ namespace Framework.Publishing.Descriptors
     /// <returns>serialized queue item</returns>
     public XElement Serialize()
     {
-      // id and state are always written. The other attributes are written only when they are
-      // non-empty or true, and Reload treats a missing attribute as "keep the current value".
+      // id, state and queued are always written. The other attributes are written only when they
+      // are non-empty, and Reload treats a missing attribute as "keep the current value".
       XElement element = new XElement("queue_item", new XAttribute("id", ID.ToString()));
       // The state is written by enum name, which is the form Reload reads back.
       element.Add(new XAttribute("state", Enum.GetName(typeof(ProcessingState), State)));
@@ -1097,9 +1097,8 @@ namespace Framework.Publishing.Descriptors
       if (!string.IsNullOrEmpty(CameraName))
       { element.Add(new XAttribute("camera", CameraName)); }
 
-      // Written in lowercase, and only when the item is queued.
-      if (IsQueued)
-      { element.Add(new XAttribute("queued", IsQueued.ToString().ToLower())); }
+      // Written in lowercase.
+      element.Add(new XAttribute("queued", IsQueued.ToString().ToLower()));
 
       if (MediaInfo != null)
       { element.Add(MediaInfo.Serialize()); }
@@ -1132,7 +1131,7 @@ namespace Framework.Publishing.Descriptors
     /// </summary>
     public void UndoTitleChanges()
     {
-      Title = _Title;
+      Title = OriginalTitle;
     }
 
     /// <summary>

@@ -61,6 +61,16 @@ namespace Program.Tests.FrameworkPublishingDescriptors
     }
 
     [Fact]
+    public void AnItemLeftUnqueuedReloadsUnqueued()
+    {
+      var item = new QueueItem { Title = "Goal" };
+      item.IsQueued = false;
+
+      Assert.True(QueueItem.TryLoad(item.Serialize(), out QueueItem loaded));
+      Assert.False(loaded.IsQueued);
+    }
+
+    [Fact]
     public void ReloadDropsUnknownAccountsAndAddsKnownOnesOfTheMediaType()
     {
       Account kept = Known(MediaType.Both, isDefault: false);
