@@ -724,7 +724,7 @@ namespace Components.UI.Switcher
                                     if (iCountOfComamsForOldVsNewStyles == 1)
                                     {
                                         //made up a new NDI case that is Classic ish
-                                        Position1 = System.Convert.ToDouble(xXXattribute.Value.Split(',')[1], CultureInfo.InvariantCulture);
+                                        Position1 = string.IsNullOrWhiteSpace(xXXattribute.Value.Split(',')[1]) ? 0.0 : System.Convert.ToDouble(xXXattribute.Value.Split(',')[1], CultureInfo.InvariantCulture);
                                     }
                                     else if (iCountOfComamsForOldVsNewStyles == 2 || iCountOfComamsForOldVsNewStyles == 3)
                                     {
