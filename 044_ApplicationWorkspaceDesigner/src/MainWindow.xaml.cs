@@ -154,8 +154,8 @@ public partial class MainWindow : Window
 
 	private void import_Click(object sender, RoutedEventArgs e)
 	{
-		// Existing tabs are discarded before importing, and only the first existing file is read:
-		// a custom Tc file wins over a custom Vmc1 file.
+		// With no custom file nothing changes. Otherwise the existing tabs are discarded and only
+		// the first existing file is read: a custom Tc file wins over a custom Vmc1 file.
 		if (!File.Exists(Directories.TcCustom) && !File.Exists(Directories.Vmc1Custom))
 			return;
 		tabControl.Items.Clear();
