@@ -137,12 +137,11 @@ namespace Components.UI.Config
         }
 
         /// <summary>
-        /// Sets an attribute of a section, creating the section; with saveNow the file is written
-        /// at once, otherwise at the next save.
+        /// Sets an attribute of a section, creating the section; with saveToFile the file is
+        /// written at once, otherwise at the next save.
         /// </summary>
         public void SetAttribute(string name, string value, string section, bool saveToFile)
         {
-            bool saveNow = saveToFile;
             lock (m_lock)
             {
                 XElement element = m_session.Element(section);
@@ -153,7 +152,7 @@ namespace Components.UI.Config
                 }
                 element.SetAttributeValue(name, value);
             }
-            if (saveNow)
+            if (saveToFile)
             {
                 SaveSession();
             }
@@ -207,17 +206,16 @@ namespace Components.UI.Config
         }
 
         /// <summary>
-        /// Sets an attribute of the session itself, outside any section; with saveNow the file is
-        /// written at once, otherwise at the next save.
+        /// Sets an attribute of the session itself, outside any section; with saveToDisk the file
+        /// is written at once, otherwise at the next save.
         /// </summary>
         public void SetAttribute(string name, string value, bool saveToDisk)
         {
-            bool saveNow = saveToDisk;
             lock (m_lock)
             {
                 m_session.SetAttributeValue(name, value);
             }
-            if (saveNow)
+            if (saveToDisk)
             {
                 SaveSession();
             }
