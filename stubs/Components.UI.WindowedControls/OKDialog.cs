@@ -15,12 +15,11 @@ namespace Components.UI.WindowedControls
 
         public OKDialog()
         {
-            var ok = Button_1;
-            ok.Click += (sender, e) => DialogResult = true;
+            Button_1.Click += (sender, e) => DialogResult = true;
             var layout = new StackPanel { Margin = new Thickness(10) };
             layout.Children.Add(Dialog_Title);
             layout.Children.Add(Dialog_Message);
-            layout.Children.Add(ok);
+            layout.Children.Add(Button_1);
             Content = layout;
             SizeToContent = SizeToContent.WidthAndHeight;
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
