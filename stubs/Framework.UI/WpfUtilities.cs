@@ -27,11 +27,6 @@ namespace Framework.UI
         [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "GetParent")]
         private static extern IntPtr NativeGetParent(IntPtr hwnd);
 
-        /// <summary>
-        /// True when a value of type <paramref name="from"/> can stand for type
-        /// <paramref name="to"/>: the same or a derived type, or two number types (an int sent to a
-        /// double shortcut, a long to an int one).
-        /// </summary>
         /// <summary>Every logical descendant of parent that is a T, depth first (010's monitor menu).</summary>
         public static System.Collections.Generic.IEnumerable<T> FindLogicalChildren<T>(DependencyObject parent) where T : DependencyObject
         {
@@ -49,6 +44,11 @@ namespace Framework.UI
             }
         }
 
+        /// <summary>
+        /// True when a value of type <paramref name="from"/> can stand for type
+        /// <paramref name="to"/>: the same or a derived type, or two number types (an int sent to a
+        /// double shortcut, a long to an int one).
+        /// </summary>
         public static bool AreTypesConvertable(Type to, Type from)
         {
             if (to == null || from == null)
