@@ -192,8 +192,8 @@ namespace Components.UI.Controls
 
                 double height = window.Height;
                 double width = window.Width;
-                double top1 = window.Top;
-                double left1 = window.Left;
+                double newTop = window.Top;
+                double newLeft = window.Left;
 
                 // A change that would reach the minimum exactly is refused, because the test is
                 // strictly greater than the minimum.
@@ -207,38 +207,38 @@ namespace Components.UI.Controls
                 // a move up grows the height by the same amount so the bottom edge stays fixed.
                 if (top == true && (window.Height - e.VerticalChange) > minHeight && (window.Top + e.VerticalChange) <= (this.MaxHeight))
                 {
-                    top1 += e.VerticalChange;
+                    newTop += e.VerticalChange;
                     height -= e.VerticalChange;
                 }
 
                 if (left == true && (window.Width - e.HorizontalChange) > minWidth && (window.Left + e.HorizontalChange) <= (this.MaxWidth))
                 {
-                    left1 += e.HorizontalChange;
+                    newLeft += e.HorizontalChange;
                     width -= e.HorizontalChange;
                 }
 
                 // When the top edge moves down the window shrinks first and then moves; when it
                 // moves up it moves first and then grows, so the bottom edge does not jump during
                 // either step.
-                if (top1 > window.Top)
+                if (newTop > window.Top)
                 {
                     window.Height = height;
-                    window.Top = top1;
+                    window.Top = newTop;
                 }
                 else
                 {
-                    window.Top = top1;
+                    window.Top = newTop;
                     window.Height = height;
                 }
 
-                if (left1 > window.Left)
+                if (newLeft > window.Left)
                 {
                     window.Width = width;
-                    window.Left = left1;
+                    window.Left = newLeft;
                 }
                 else
                 {
-                    window.Left = left1;
+                    window.Left = newLeft;
                     window.Width = width;
                 }
 
@@ -254,11 +254,11 @@ namespace Components.UI.Controls
         {
             if(_Window == null)
             {
-                DependencyObject? obj = this.Parent;
-                while (obj != null && !(obj is Window))
-                    obj = LogicalTreeHelper.GetParent(obj);
+                DependencyObject? ancestor = this.Parent;
+                while (ancestor != null && !(ancestor is Window))
+                    ancestor = LogicalTreeHelper.GetParent(ancestor);
 
-                _Window = obj as Window;
+                _Window = ancestor as Window;
             }
 
             return _Window;
