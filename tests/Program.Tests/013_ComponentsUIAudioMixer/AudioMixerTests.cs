@@ -8,8 +8,8 @@ namespace Program.Tests.ComponentsUIAudioMixer
 {
     // The mixer itself (AudioMixer4) keeps its presets and streams in 018 view models, which are
     // WPF objects: its mappings, VU passes (with the HLC light flags), preset saves and loads and
-    // VU client list are followed through the code. These tests run the pieces of those jobs that
-    // touch no WPF type.
+    // VU client list have no test here. These tests run the pieces of that work that touch no WPF
+    // type.
     public class AudioMixerTests
     {
         [Fact]

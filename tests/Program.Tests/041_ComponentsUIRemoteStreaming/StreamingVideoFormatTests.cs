@@ -11,7 +11,7 @@ namespace Program.Tests.ComponentsUIRemoteStreaming
     // setting changes, and the compare that picks the preset a custom format matches.
     // (StreamingConfiguration, the profiles and the destinations keep WPF dispatcher fields, and
     // loading a format goes through 032's XElement helpers, whose class names WPF types: those
-    // jobs are followed through the code.)
+    // have no test here.)
     public class StreamingVideoFormatTests
     {
         private static StreamingVideoFormat HighPal()

@@ -7,7 +7,7 @@ namespace Program.Tests.ComponentsUIVideoControls
 {
     // The session's video format as the new-session and format panels keep it: VideoFormat writes
     // it as a <video_format> element. (Reading it back goes through 032's XElement extensions,
-    // whose class names WPF types, so that half is followed through the code.)
+    // whose class names WPF types, so that half has no test here.)
     public class VideoFormatTests
     {
         [Fact]
