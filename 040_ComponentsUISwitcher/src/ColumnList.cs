@@ -721,13 +721,13 @@ namespace Components.UI.Switcher
 
 		public int CountOfType(ColumnType ct)
 		{
-			int num = 0;
+			int count = 0;
 			foreach (Column c in this.Items) {
 				if (c.Type == ct) {
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 
 		/// <summary>

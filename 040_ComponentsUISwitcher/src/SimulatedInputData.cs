@@ -172,45 +172,45 @@ namespace Components.UI.Switcher
 			{
 				if (this.bIsMain && !string.IsNullOrEmpty(HeadElementName))
 				{
-					XElement xElement2;
+					XElement changedXml;
 					if (this._simInpChangedXml.HasAttributes || this._simInpChangedXml.HasElements)
 					{
 						if (this._simInpChangedXml.Element("overlay") != null)
 						{
 							// A copy is edited, so the change record itself keeps its flat overlay
 							// elements.
-							xElement2 = new XElement(this._simInpChangedXml);
+							changedXml = new XElement(this._simInpChangedXml);
 							// Setting an element's value to null removes the first such element;
 							// the loop repeats until none are left.
-							while (xElement2.Element("overlay") != null)
+							while (changedXml.Element("overlay") != null)
 							{
-								xElement2.SetElementValue("overlay", null);
+								changedXml.SetElementValue("overlay", null);
 							}
-							xElement2.Add(new XElement("switcher_overlays"));
+							changedXml.Add(new XElement("switcher_overlays"));
 							(from xe in this._simInpChangedXml.Elements("overlay")
 							 select xe).Reverse<XElement>().ForEach(delegate (XElement xeOverlay)
 							{
-								xElement2.Element("switcher_overlays").Add(new XElement(xeOverlay));
+								changedXml.Element("switcher_overlays").Add(new XElement(xeOverlay));
 							});
 						}
 						else
 						{
-							xElement2 = this._simInpChangedXml;
+							changedXml = this._simInpChangedXml;
 						}
 					}
 					else
 					{
-						xElement2 = null;
+						changedXml = null;
 					}
-					if (xElement2 == null)
+					if (changedXml == null)
 					{
 						return null;
 					}
 					// The result is copied before renaming, so the no-overlay branch does not
 					// rename the stored change XML.
-					XElement xElement3 = new XElement(xElement2);
-					xElement3.Name = HeadElementName;
-					return xElement3;
+					XElement renamedXml = new XElement(changedXml);
+					renamedXml.Name = HeadElementName;
+					return renamedXml;
 				}
 				else
 				{
@@ -229,25 +229,25 @@ namespace Components.UI.Switcher
 				{
 					if (this._simInpChangedXml.HasAttributes || this._simInpChangedXml.HasElements)
 					{
-						XElement xElement4 = new XElement(HeadElementName);
+						XElement headXml = new XElement(HeadElementName);
 						this._simInpChangedXml.Attributes().ForEach(delegate (XAttribute xa)
 						{
-							xElement4.Add(xa);
+							headXml.Add(xa);
 						});
 						this._simInpChangedXml.Elements().ForEach(delegate (XElement xe)
 						{
 							if (xe.Name.LocalName.Equals("overlay"))
 							{
-								if (xElement4.Element("switcher_overlays") == null)
+								if (headXml.Element("switcher_overlays") == null)
 								{
-									xElement4.Add(new XElement("switcher_overlays"));
+									headXml.Add(new XElement("switcher_overlays"));
 								}
-								xElement4.Element("switcher_overlays").Add(xe);
+								headXml.Element("switcher_overlays").Add(xe);
 								return;
 							}
-							xElement4.Add(xe);
+							headXml.Add(xe);
 						});
-						return xElement4;
+						return headXml;
 					}
 					return new XElement(HeadElementName);
 				}

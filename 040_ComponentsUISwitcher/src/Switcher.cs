@@ -1554,14 +1554,14 @@ namespace Components.UI.Switcher {
 			if (string.IsNullOrEmpty(ColumnName))
 				return;
 
-			int num = -1;
+			int columnNumber = -1;
 			Column col;
 
 			if (bUseSwitcherNum) {
 				// When switcher numbers are used, a numeric name is looked up by number, and
 				// non-numeric or unmatched names fall back to the long name.
-				if (Int32.TryParse(ColumnName, out num)) {
-					col = TheColumnList.GetColumn(num);
+				if (Int32.TryParse(ColumnName, out columnNumber)) {
+					col = TheColumnList.GetColumn(columnNumber);
 				}
 				else {
 					col = TheColumnList.GetColumnByName(ColumnName);

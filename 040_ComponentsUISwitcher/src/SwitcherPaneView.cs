@@ -478,29 +478,29 @@ namespace Components.UI.Switcher
             // otherwise the same two-or-four row count as the mapping above is assumed.
             if (rowOptionsList.Count() == 0) return;
 
-            var obj = AllRowOptions.ElementAt(0);
+            var rowOptions = AllRowOptions.ElementAt(0);
             var model = rowOptionsList[0];
-            obj.Model = model;
+            rowOptions.Model = model;
             m_RowControls[0].SetBinding(SwitcherButtonRow.GroupColorProperty, new System.Windows.Data.Binding("GroupColor") { Source = model, Mode = BindingMode.OneWay });
 
-            obj = AllRowOptions.ElementAt(1);
+            rowOptions = AllRowOptions.ElementAt(1);
             model = rowOptionsList[1];
-            obj.Model = model;
+            rowOptions.Model = model;
             m_RowControls[1].SetBinding(SwitcherButtonRow.GroupColorProperty, new System.Windows.Data.Binding("GroupColor") { Source = model, Mode = BindingMode.OneWay });
 
             if (!IsMain)
             {
-                obj = AllRowOptions.ElementAt(2);
+                rowOptions = AllRowOptions.ElementAt(2);
                 model = rowOptionsList[2];
-                obj.Model = model;
+                rowOptions.Model = model;
                 // A preview pane takes the row models for rows 2 and 3 but not their group colour
                 // binding.
                 if (m_ViewModel.SwitcherPaneType != eSwitcherPaneType.PreViz)
                     m_RowControls[2].SetBinding(SwitcherButtonRow.GroupColorProperty, new System.Windows.Data.Binding("GroupColor") { Source = model, Mode = BindingMode.OneWay });
 
-                obj = AllRowOptions.ElementAt(3);
+                rowOptions = AllRowOptions.ElementAt(3);
                 model = rowOptionsList[3];
-                obj.Model = model;
+                rowOptions.Model = model;
                 if (m_ViewModel.SwitcherPaneType != eSwitcherPaneType.PreViz)
                     m_RowControls[3].SetBinding(SwitcherButtonRow.GroupColorProperty, new System.Windows.Data.Binding("GroupColor") { Source = model, Mode = BindingMode.OneWay });
             }

@@ -297,17 +297,17 @@ public sealed partial class SwitcherViewModel : ViewModelBase, ISwitcherViewMode
 			TheSwitcherPaneData.DSKs.First().DelegateRequested += DelegateRequested;
 			ControlsHelper.ForEach(Enumerable.Range(1, Switcher.iMain_num_dsks), delegate(int iDSK)
 			{
-				bool flag = productType == ProductType.HCL100;
-				bool flag2 = false;
+				bool isHCL100 = productType == ProductType.HCL100;
+				bool isVirtual = false;
 				// On HCL100, DSKs after the first are main-secondary and carry their own offset
 				// (iDSK - 1); all others use offset 0.
-				if (flag && iDSK > 1)
+				if (isHCL100 && iDSK > 1)
 				{
-					TheSwitcherPaneData.DSKs.Add(new DskModel(eTransitionTypes.DSK, iDSK, flag2, flag, iDSK - 1));
+					TheSwitcherPaneData.DSKs.Add(new DskModel(eTransitionTypes.DSK, iDSK, isVirtual, isHCL100, iDSK - 1));
 				}
 				else
 				{
-					TheSwitcherPaneData.DSKs.Add(new DskModel(eTransitionTypes.DSK, iDSK, flag2, flag, 0));
+					TheSwitcherPaneData.DSKs.Add(new DskModel(eTransitionTypes.DSK, iDSK, isVirtual, isHCL100, 0));
 				}
 				TheSwitcherPaneData.DskDirectional.TryAdd($"{TheSwitcherPaneData.SwitcherName}_{TheSwitcherPaneData.DSKs.Last().ShortcutPrefix}", (SwitcherPaneData.Directionaltype.None, false, new AsyncLock(), new AsyncAutoResetEvent()));
 				TheSwitcherPaneData.DSKs.Last().SwitcherPane = this;
