@@ -1373,16 +1373,14 @@ namespace Components.UI.Switcher
         {
             get 
             { 
-                var all = m_ViewModel.TheSwitcherPaneData.DSKs.ToArray();
-                return all;
+                return m_ViewModel.TheSwitcherPaneData.DSKs.ToArray();
             }
         }
         public IDsk[] OverlayDsks
         {
             get 
             { 
-                var overlays = m_ViewModel.TheSwitcherPaneData.DSKs.Skip(1).ToArray();
-                return overlays;
+                return m_ViewModel.TheSwitcherPaneData.DSKs.Skip(1).ToArray();
             }
         }
         public IDsk GetDskByIndex(int layerIndex)

@@ -496,8 +496,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarPosition;
-                var position = GetTBarPosition(eElements.bkgd, out tbarPosition);
-                return position;
+                return GetTBarPosition(eElements.bkgd, out tbarPosition);
             }
             internal set
             {
@@ -591,8 +590,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarPosition;
-                var position = GetTBarPosition(eElements.dsk1, out tbarPosition);
-                return position;
+                return GetTBarPosition(eElements.dsk1, out tbarPosition);
             }
             internal set
             {
@@ -619,8 +617,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarPosition;
-                var position = GetTBarPosition(eElements.dsk2, out tbarPosition);
-                return position;
+                return GetTBarPosition(eElements.dsk2, out tbarPosition);
             }
             internal set
             {
@@ -647,8 +644,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarPosition;
-                var position = GetTBarPosition(eElements.dsk3, out tbarPosition);
-                return position;
+                return GetTBarPosition(eElements.dsk3, out tbarPosition);
             }
             internal set
             {
@@ -675,8 +671,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarPosition;
-                var position = GetTBarPosition(eElements.dsk4, out tbarPosition);
-                return position;
+                return GetTBarPosition(eElements.dsk4, out tbarPosition);
             }
             internal set
             {
@@ -703,8 +698,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarPosition;
-                var position = GetTBarPosition(eElements.ftb, out tbarPosition);
-                return position;
+                return GetTBarPosition(eElements.ftb, out tbarPosition);
             }
             internal set
             {
@@ -1021,8 +1015,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarSpeed;
-                var speed = GetTBarSpeed(eElements.bkgd, out tbarSpeed);
-                return speed;
+                return GetTBarSpeed(eElements.bkgd, out tbarSpeed);
             }
             internal set
             {
@@ -1077,8 +1070,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarSpeed;
-                var speed = GetTBarSpeed(eElements.dsk1, out tbarSpeed);
-                return speed;
+                return GetTBarSpeed(eElements.dsk1, out tbarSpeed);
             }
             internal set
             {
@@ -1105,8 +1097,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarSpeed;
-                var speed = GetTBarSpeed(eElements.dsk2, out tbarSpeed);
-                return speed;
+                return GetTBarSpeed(eElements.dsk2, out tbarSpeed);
             }
             internal set
             {
@@ -1133,8 +1124,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarSpeed;
-                var speed = GetTBarSpeed(eElements.dsk3, out tbarSpeed);
-                return speed;
+                return GetTBarSpeed(eElements.dsk3, out tbarSpeed);
             }
             internal set
             {
@@ -1161,8 +1151,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarSpeed;
-                var speed = GetTBarSpeed(eElements.dsk4, out tbarSpeed);
-                return speed;
+                return GetTBarSpeed(eElements.dsk4, out tbarSpeed);
             }
             internal set
             {
@@ -1189,8 +1178,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarSpeed;
-                var speed = GetTBarSpeed(eElements.ftb, out tbarSpeed);
-                return speed;
+                return GetTBarSpeed(eElements.ftb, out tbarSpeed);
             }
             internal set
             {
@@ -1402,8 +1390,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarBarrier;
-                var position = GetTBarBarrier(eElements.dsk1, out tbarBarrier);
-                return position;
+                return GetTBarBarrier(eElements.dsk1, out tbarBarrier);
             }
             internal set
             {
@@ -1417,8 +1404,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarBarrier;
-                var position = GetTBarBarrier(eElements.dsk2, out tbarBarrier);
-                return position;
+                return GetTBarBarrier(eElements.dsk2, out tbarBarrier);
             }
             internal set
             {
@@ -1430,8 +1416,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarBarrier;
-                var position = GetTBarBarrier(eElements.dsk3, out tbarBarrier);
-                return position;
+                return GetTBarBarrier(eElements.dsk3, out tbarBarrier);
             }
             internal set
             {
@@ -1443,8 +1428,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarBarrier;
-                var position = GetTBarBarrier(eElements.dsk4, out tbarBarrier);
-                return position;
+                return GetTBarBarrier(eElements.dsk4, out tbarBarrier);
             }
             internal set
             {
@@ -1459,8 +1443,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarSmooth;
-                var position = GetTBarSmooth(eElements.dsk1, out tbarSmooth);
-                return position;
+                return GetTBarSmooth(eElements.dsk1, out tbarSmooth);
             }
             internal set
             {
@@ -1474,8 +1457,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarSmooth;
-                var position = GetTBarSmooth(eElements.dsk2, out tbarSmooth);
-                return position;
+                return GetTBarSmooth(eElements.dsk2, out tbarSmooth);
             }
             internal set
             {
@@ -1487,8 +1469,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarSmooth;
-                var position = GetTBarSmooth(eElements.dsk3, out tbarSmooth);
-                return position;
+                return GetTBarSmooth(eElements.dsk3, out tbarSmooth);
             }
             internal set
             {
@@ -1500,8 +1481,7 @@ namespace Components.UI.Switcher
             get
             {
                 string tbarSmooth;
-                var position = GetTBarSmooth(eElements.dsk4, out tbarSmooth);
-                return position;
+                return GetTBarSmooth(eElements.dsk4, out tbarSmooth);
             }
             internal set
             {
@@ -1516,8 +1496,7 @@ namespace Components.UI.Switcher
         {
             get
             {
-                var position = GetTBarUpdateWithTransition(eElements.dsk1);
-                return position;
+                return GetTBarUpdateWithTransition(eElements.dsk1);
             }
             internal set
             {
@@ -1528,8 +1507,7 @@ namespace Components.UI.Switcher
         {
             get
             {
-                var position = GetTBarUpdateWithTransition(eElements.dsk2);
-                return position;
+                return GetTBarUpdateWithTransition(eElements.dsk2);
             }
             internal set
             {
@@ -1540,8 +1518,7 @@ namespace Components.UI.Switcher
         {
             get
             {
-                var position = GetTBarUpdateWithTransition(eElements.dsk3);
-                return position;
+                return GetTBarUpdateWithTransition(eElements.dsk3);
             }
             internal set
             {
@@ -1552,8 +1529,7 @@ namespace Components.UI.Switcher
         {
             get
             {
-                var position = GetTBarUpdateWithTransition(eElements.dsk4);
-                return position;
+                return GetTBarUpdateWithTransition(eElements.dsk4);
             }
             internal set
             {

@@ -197,8 +197,7 @@ namespace Components.UI.Switcher
                 {
                     return "";
                 }
-                var result = TheSwitcherPaneData.SelectedDelegates.First();
-                return result;
+                return TheSwitcherPaneData.SelectedDelegates.First();
             }
         }
 
@@ -211,8 +210,7 @@ namespace Components.UI.Switcher
                 {
                     return "";
                 }
-                var result = TheSwitcherPaneData.SelectedDelegates.Last();
-                return result;
+                return TheSwitcherPaneData.SelectedDelegates.Last();
             }
         }
 
