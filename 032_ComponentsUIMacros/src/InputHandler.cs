@@ -54,7 +54,7 @@ namespace Components.UI.Macros
                     {
                         // Builds the gesture text as modifiers then key. For example, Ctrl and
                         // Shift with S gives "Control + Shift + S".
-                        string gesture = (string)modifKeys.ToString().Replace(",", " +");
+                        string gesture = modifKeys.ToString().Replace(",", " +");
                         gesture += (" + " + Enum.GetName(typeof(Key), key == Key.System ? args.SystemKey : key));
                         return TryTriggerGestures(new Gesture(GestureType.Keyboard, gesture) { IsRepeat = args.IsRepeat });
                     }
@@ -89,7 +89,7 @@ namespace Components.UI.Macros
                 {
                     if (modifKeys != ModifierKeys.None)
                     {
-                        string gesture = (string)modifKeys.ToString().Replace(",", " +");
+                        string gesture = modifKeys.ToString().Replace(",", " +");
                         gesture += (" + " + Enum.GetName(typeof(Key), key == Key.System ? args.SystemKey : key));
                         return TryTriggerGestures(new Gesture(GestureType.Keyboard, gesture) { IsRepeat = args.IsRepeat });
                     }

@@ -1615,10 +1615,10 @@ namespace Components.UI.Macros {
                         var valueNode = v.Attribute("value");
                         if (nameNode != null && !string.IsNullOrWhiteSpace(nameNode.Value))
                         {
-                            var flag = string.Empty;
+                            var initialValue = string.Empty;
                             if (valueNode != null && !string.IsNullOrEmpty(valueNode.Value))
-                                flag = valueNode.Value;
-                            result.InitialVariables.Add(new KeyValuePair<string, string>(nameNode.Value, flag));
+                                initialValue = valueNode.Value;
+                            result.InitialVariables.Add(new KeyValuePair<string, string>(nameNode.Value, initialValue));
                         }
                     }
                 }

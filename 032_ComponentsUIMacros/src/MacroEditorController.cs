@@ -271,18 +271,18 @@ public sealed class MacroEditorController : BaseNotifier
             {
                 if (item is ShortcutEntry shortcut)
                 {
-                    ShortcutEntry item2 = new ShortcutEntry();
-                    item2.Key = shortcut.Key;
-                    item2.Value = shortcut.Value;
-                    item2.TimeCode = shortcut.TimeCode;
-                    item2.IsSelected = shortcut.IsSelected;
+                    ShortcutEntry copy = new ShortcutEntry();
+                    copy.Key = shortcut.Key;
+                    copy.Value = shortcut.Value;
+                    copy.TimeCode = shortcut.TimeCode;
+                    copy.IsSelected = shortcut.IsSelected;
                     foreach (ShortcutArg arg in shortcut.EntryCollection)
                     {
-                        item2.EntryCollection.Add(new ShortcutArg(arg.Key, arg.Value));
+                        copy.EntryCollection.Add(new ShortcutArg(arg.Key, arg.Value));
                     }
-                    if (!string.IsNullOrEmpty(item2.Key))
+                    if (!string.IsNullOrEmpty(copy.Key))
                     {
-                        Commands.Add(item2);
+                        Commands.Add(copy);
                     }
                 }
             }
