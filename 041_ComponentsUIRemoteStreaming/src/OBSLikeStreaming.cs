@@ -384,10 +384,10 @@ namespace Components.UI.RemoteStreaming
                                 // and kept only if that property is true on the instance.
                                 if (type.IsClass && type.GetMember("IsSDKPlugin").Count() > 0)
                                 {
-                                    var obj = Activator.CreateInstance(type);
-                                    if (obj != null && (obj as Plugin).IsSDKPlugin)
+                                    var instance = Activator.CreateInstance(type);
+                                    if (instance != null && (instance as Plugin).IsSDKPlugin)
                                     {
-                                        PluginCollection.Add(obj as Plugin);
+                                        PluginCollection.Add(instance as Plugin);
                                     }
                                 }
                             }
