@@ -162,18 +162,18 @@ namespace Components.UI.Services.Services
                             // items 8 to 15.
                             foreach (string evt in TheList.Skip(NumOfSections * Panel).Take(NumOfSections))
                             {
-                                string s1 = evt.TrimStart(' ');
+                                string trimmed = evt.TrimStart(' ');
                                 // A label is split at a space only when the space is not its last
                                 // character. Leading spaces are ignored when finding the split
                                 // point.
-                                if (!string.IsNullOrWhiteSpace(evt) && s1.Contains(' ') && evt.IndexOf(' ') < evt.Count() - 1)
+                                if (!string.IsNullOrWhiteSpace(evt) && trimmed.Contains(' ') && evt.IndexOf(' ') < evt.Count() - 1)
                                 {
-                                    int nOffset = evt.Length - s1.Length;
-                                    int p = s1.IndexOf(' ') + nOffset;
+                                    int nOffset = evt.Length - trimmed.Length;
+                                    int p = trimmed.IndexOf(' ') + nOffset;
                                     // If a second space falls within the first 4 characters, the
                                     // split moves to it. For example, "A B CDEF" splits into "A B"
                                     // and "CDEF".
-                                    int d = s1.IndexOf(' ', p + 1 - nOffset);
+                                    int d = trimmed.IndexOf(' ', p + 1 - nOffset);
                                     if (d >= 0 && d + nOffset <= NumCharsAllowedPerSection)
                                         p = d + nOffset;
 
