@@ -699,8 +699,7 @@ namespace Components.UI.SurfaceCommManager
             {
                 if (connectionStatus.HasValue)
                 {
-                    // A true status marks Connected false and WasConnected true; this inversion is
-                    // kept as written.
+                    // A true status marks Connected false and WasConnected true.
                     if (connectionStatus.Value)
                     {
                         foreach (SurfaceModel surfModel in SurfaceList)
