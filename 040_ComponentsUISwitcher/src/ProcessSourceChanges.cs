@@ -1741,11 +1741,9 @@ namespace Components.UI.Switcher
         /// </summary>
         private Dictionary<int, bool> ProcessSourceOnOutputChanges(Dictionary<int, SourceActive> ActiveColumnSources)
         {
-            var c1 = ActiveColumnSources != null && ActiveColumnSources.Count != 0;
-            if (c1)
+            if (ActiveColumnSources != null && ActiveColumnSources.Count != 0)
             {
-                var c2 = dictPrevActiveColumnSources != null && dictPrevActiveColumnSources.Count != 0;
-                if (c2)
+                if (dictPrevActiveColumnSources != null && dictPrevActiveColumnSources.Count != 0)
                 {
                     var Changed = new Dictionary<int, SourceActive>(ActiveColumnSources);
                     var diffPrev = dictPrevActiveColumnSources;

@@ -127,34 +127,33 @@ namespace Components.UI.Switcher
 		/// </summary>
 		public XElement GetChanges(SimulatedInputData.XmlType xml, string HeadElementName = "")
 		{
-			SimulatedInputData.XmlType xmlType = xml;
-			if (xmlType == SimulatedInputData.XmlType.Full)
+			if (xml == SimulatedInputData.XmlType.Full)
 			{
 				// For a main input the cached full XML is reused and not serialized again here, so
 				// it only reflects the last BuildXElement call.
 				if (this.bIsMain && this._simInpFullXml != null && !string.IsNullOrEmpty(HeadElementName))
 				{
-					XElement xElement = new XElement(HeadElementName);
+					XElement headXml = new XElement(HeadElementName);
 					this._simInpFullXml.Attributes().ForEach(delegate (XAttribute xa)
 					{
-						xElement.Add(xa);
+						headXml.Add(xa);
 					});
 					// The container is added before any children, so its position is fixed and
 					// existing switcher_overlays elements are dropped, not copied twice.
-					xElement.Add(new XElement("switcher_overlays"));
+					headXml.Add(new XElement("switcher_overlays"));
 					this._simInpFullXml.Elements().ForEach(delegate (XElement xe)
 					{
 						if (!xe.Name.LocalName.Equals("switcher_overlays"))
 						{
 							if (xe.Name.LocalName.Equals("overlay"))
 							{
-								xElement.Element("switcher_overlays").Add(xe);
+								headXml.Element("switcher_overlays").Add(xe);
 								return;
 							}
-							xElement.Add(xe);
+							headXml.Add(xe);
 						}
 					});
-					return xElement;
+					return headXml;
 				}
 				// DDR and web-follow inputs serialize fresh on every full request; other inputs
 				// return the cached XML, which may be null before the first change.
@@ -168,7 +167,7 @@ namespace Components.UI.Switcher
 				}
 				return this._simInpFullXml;
 			}
-			else if (xmlType == SimulatedInputData.XmlType.PartialFull)
+			else if (xml == SimulatedInputData.XmlType.PartialFull)
 			{
 				if (this.bIsMain && !string.IsNullOrEmpty(HeadElementName))
 				{
@@ -266,8 +265,8 @@ namespace Components.UI.Switcher
 		/// </summary>
 		private bool IsSimInpChangedXmlDefault()
 		{
-			XElement xElement = this.SetDefaultSimInpChangedXml(this.DynSimInp);
-			return this._simInpChangedXml != null && xElement != null && this._simInpChangedXml.ToString().FastEquals(xElement.ToString(), EqualityComparer<string>.Default);
+			XElement defaultXml = this.SetDefaultSimInpChangedXml(this.DynSimInp);
+			return this._simInpChangedXml != null && defaultXml != null && this._simInpChangedXml.ToString().FastEquals(defaultXml.ToString(), EqualityComparer<string>.Default);
 		}
 
 		private void FinishedSourceChanges(object sender, FinishedProcessingMsgsEventArgs e)
@@ -280,11 +279,11 @@ namespace Components.UI.Switcher
 				{
 					// Both dictionaries are copied before clearing, so listeners get a snapshot
 					// and changes raised during the event land in a new batch.
-					Dictionary<eSimInpDataChanged, IValueWrapper> dict = this.DataChanged.ToDictionary((KeyValuePair<eSimInpDataChanged, IValueWrapper> kv) => kv.Key, (KeyValuePair<eSimInpDataChanged, IValueWrapper> kv) => kv.Value);
+					Dictionary<eSimInpDataChanged, IValueWrapper> dataChanged = this.DataChanged.ToDictionary((KeyValuePair<eSimInpDataChanged, IValueWrapper> kv) => kv.Key, (KeyValuePair<eSimInpDataChanged, IValueWrapper> kv) => kv.Value);
 					this.DataChanged.Clear();
-					Dictionary<eSimInpDataChanged, IValueWrapper> dict2 = this.PreviousData.ToDictionary((KeyValuePair<eSimInpDataChanged, IValueWrapper> kv) => kv.Key, (KeyValuePair<eSimInpDataChanged, IValueWrapper> kv) => kv.Value);
+					Dictionary<eSimInpDataChanged, IValueWrapper> previousData = this.PreviousData.ToDictionary((KeyValuePair<eSimInpDataChanged, IValueWrapper> kv) => kv.Key, (KeyValuePair<eSimInpDataChanged, IValueWrapper> kv) => kv.Value);
 					this.PreviousData.Clear();
-					this.OnSimulatedInputDataChanged(new SimulatedInputDataChangedEventArgs(dict, dict2));
+					this.OnSimulatedInputDataChanged(new SimulatedInputDataChangedEventArgs(dataChanged, previousData));
 				}
 				// Only outgoing change XML is emptied; incoming change XML is kept across batches.
 				this.ClearSimInpChangedXml(e.Direction);
@@ -314,14 +313,14 @@ namespace Components.UI.Switcher
 		{
 			// Works on a copy so the shared template stays unchanged; non-main inputs get the
 			// input number attribute added.
-			XElement xElement = new XElement(this._defXml);
+			XElement defaultXml = new XElement(this._defXml);
 			if (!this.bIsMain)
 			{
 				// Assumes any non-main input object is an IMESimulatedInput; another type would
 				// throw here.
-				xElement.SetAttributeValue("simulated_input_number", ((IMESimulatedInput)ISI).simulated_input_number);
+				defaultXml.SetAttributeValue("simulated_input_number", ((IMESimulatedInput)ISI).simulated_input_number);
 			}
-			return xElement;
+			return defaultXml;
 		}
 
 		private void ClearSimInpChangedXml(ProcessSourceChanges.xml_direction Direction)

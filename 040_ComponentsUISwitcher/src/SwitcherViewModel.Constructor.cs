@@ -333,8 +333,8 @@ public sealed partial class SwitcherViewModel : ViewModelBase, ISwitcherViewMode
 				{
 					return false;
 				}
-				XElement xElement = XElement.Load(ImportPath);
-				return (xElement != null && xElement.Element("siminp") != null) ? true : false;
+				XElement importedXml = XElement.Load(ImportPath);
+				return (importedXml != null && importedXml.Element("siminp") != null) ? true : false;
 			};
 			if (Versioning.SwitcherUndo)
 			{
@@ -501,12 +501,12 @@ public sealed partial class SwitcherViewModel : ViewModelBase, ISwitcherViewMode
 		{
 			System.IO.Directory.CreateDirectory(TheSwitcherPaneData.SessionPath);
 		}
-		XElement xElement = RetrieveSessionXml();
+		XElement sessionXml = RetrieveSessionXml();
 		// Only a first child element named "preset" is restored; an empty or differently shaped
 		// session file leaves the row at defaults.
-		if (xElement.HasElements && xElement.Elements().FirstOrDefault().Name.LocalName.Equals("preset"))
+		if (sessionXml.HasElements && sessionXml.Elements().FirstOrDefault().Name.LocalName.Equals("preset"))
 		{
-			XElement preset = xElement.Elements().FirstOrDefault();
+			XElement preset = sessionXml.Elements().FirstOrDefault();
 			LoadSession(preset);
 		}
 		_deferUpdatingFXBingPage = DeferredAction.Create(delegate

@@ -515,9 +515,9 @@ namespace Components.UI.Switcher
                 return;
 
             var preset = this.MemPresetDockModel.MemPresets.ElementAt(e.MemPreset.Index);
-            XElement xElement = null;
+            XElement presetXml = null;
             // An empty slot is not loaded. Instead, the current state is saved into it.
-            if ((xElement = preset.LoadXmlFromPreset()) == null)
+            if ((presetXml = preset.LoadXmlFromPreset()) == null)
             {
                 OnMemPresetSave(sender, e);
                 return;
@@ -525,7 +525,7 @@ namespace Components.UI.Switcher
             #region NEW_ROLAND_SWITCHER
             // If every source in the preset resolves, the current session is saved before the load
             // overwrites it.
-            if (AreAllSourcesNamed(xElement))
+            if (AreAllSourcesNamed(presetXml))
             {
                 SaveSession(SwitcherViewModel.IsNewPreset.No, SimulatedInputData.SaveSourceAsInputName.Yes, null);
             }
@@ -534,7 +534,7 @@ namespace Components.UI.Switcher
             // re-entry, and the change bracket groups the outgoing XML updates.
             this.TheSwitcherPaneData.IsLoadingPreset = true;
             SwitcherOutXmlMsg.BeginChanges();
-            LoadSession(xElement, true, e.MemPreset.Index);
+            LoadSession(presetXml, true, e.MemPreset.Index);
             SwitcherOutXmlMsg.FinishChanges();
             this.TheSwitcherPaneData.IsLoadingPreset = false;
         }
