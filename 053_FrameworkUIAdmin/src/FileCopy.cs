@@ -6,8 +6,8 @@ namespace Framework.UI.Admin
 {
     /// <summary>
     /// A background file copy or delete: its events report progress as a fraction from 0 to 1, then
-    /// completion, and a listener sets pbCancel to a non-zero value to stop it. Only the members
-    /// that the build's callers use are here; a delete is not started by any of them.
+    /// completion, and a listener sets pbCancel to a non-zero value to stop it. No caller starts a
+    /// delete.
     /// </summary>
     public class FileCopy
     {
