@@ -552,12 +552,12 @@ namespace Components.UI.Switcher
 				if (this.DataChangeToESIDC.TryGetValue(this.xmlChged.ToString(), out changedKey))
 				{
 					this.RecordPreviousValue(changedKey, e.OldValue);
-					string text = e.NewValue as string;
-					if (text != null)
+					string stringValue = e.NewValue as string;
+					if (stringValue != null)
 					{
 						// A later change to the same key in one batch overwrites the earlier
 						// value.
-						this.DataChanged.AddOrUpdate<eSimInpDataChanged, string>(changedKey, text);
+						this.DataChanged.AddOrUpdate<eSimInpDataChanged, string>(changedKey, stringValue);
 					}
 					else
 					{
