@@ -165,9 +165,9 @@ namespace Components.LiveSet.Preview.CLR
         /// <summary>
         /// Both branches only set m_basedestructed; this base class holds nothing to release.
         /// </summary>
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
-            if (A_0 == true)
+            if (disposing == true)
             {
                 this._dtor();
             }
@@ -503,9 +503,9 @@ namespace Components.LiveSet.Preview.CLR
         /// _dtor runs first, and the finally block still lets the base class run if _dtor throws.
         /// The two branches differ only in the flag passed on.
         /// </summary>
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0 == true)
+            if (disposing == true)
             {
                 try
                 {
@@ -828,9 +828,9 @@ namespace Components.LiveSet.Preview.CLR
         /// <summary>
         /// The finally block runs the base class even if _dtor throws.
         /// </summary>
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0 == true)
+            if (disposing == true)
             {
                 try
                 {

@@ -496,9 +496,9 @@ namespace Components.LiveSet.Preview.CLR
         /// Both branches free the same state, and the base class is disposed even if freeing
         /// throws.
         /// </summary>
-        unsafe protected override void Dispose ( [ MarshalAs ( UnmanagedType.U1 ) ] bool A_0 )
+        unsafe protected override void Dispose ( [ MarshalAs ( UnmanagedType.U1 ) ] bool disposing )
             {
-            if ( A_0 )
+            if ( disposing )
                 {
                 try
                     {

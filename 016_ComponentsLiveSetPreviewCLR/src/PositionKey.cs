@@ -85,7 +85,7 @@ namespace Components.LiveSet.Preview.CLR
         /// Holds no resources, so this does nothing. It is kept so that subclasses and the
         /// finalizer follow the usual dispose pattern.
         /// </summary>
-        protected virtual void Dispose ( [ MarshalAs ( UnmanagedType.U1 ) ] bool A_0 )
+        protected virtual void Dispose ( [ MarshalAs ( UnmanagedType.U1 ) ] bool disposing )
             {
             }
         public void Dispose ()

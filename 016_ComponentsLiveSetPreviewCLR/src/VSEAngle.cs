@@ -98,9 +98,9 @@ namespace Components.LiveSet.Preview.CLR
                 m_destructed = true;
                 }
             }
-        protected virtual void Dispose ( [ MarshalAs ( UnmanagedType.U1 ) ] bool A_0 )
+        protected virtual void Dispose ( [ MarshalAs ( UnmanagedType.U1 ) ] bool disposing )
             {
-            if ( A_0 )
+            if ( disposing )
                 {
                 EvacuateUnmanagedResources ();
                 }

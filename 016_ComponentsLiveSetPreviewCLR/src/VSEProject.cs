@@ -82,9 +82,9 @@ namespace Components.LiveSet.Preview.CLR
         /// <summary>
         /// Both branches behave the same way, so the finalizer and Dispose free the same things.
         /// </summary>
-        protected virtual void Dispose ( [ MarshalAs ( UnmanagedType.U1 ) ] bool A_0 )
+        protected virtual void Dispose ( [ MarshalAs ( UnmanagedType.U1 ) ] bool disposing )
             {
-            if ( A_0 )
+            if ( disposing )
                 {
                 EvacuateUnmanagedResources ();
                 }

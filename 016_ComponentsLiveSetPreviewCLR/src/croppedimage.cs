@@ -44,9 +44,9 @@ namespace Components.LiveSet.Preview.CLR
         /// <summary>
         /// Both branches run the same _dtor, so the flag does not change what gets released.
         /// </summary>
-        protected virtual void Dispose(Boolean A_0)
+        protected virtual void Dispose(Boolean disposing)
         {
-            if (A_0 == true)
+            if (disposing == true)
             {
                 this._dtor();
             }
