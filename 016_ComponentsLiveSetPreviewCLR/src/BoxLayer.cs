@@ -106,81 +106,81 @@ namespace Components.LiveSet.Preview.CLR
 		/// </summary>
 		unsafe void ReleaseResources()
 		{
-			ao* L_0 = default(ao*);
-			ao* L_1 = default(ao*);
-			ao* L_2 = default(ao*);
-			resource* L_3 = default(resource*);
-			resource* L_4 = default(resource*);
-			resource* L_5 = default(resource*);
+			ao* videoBitmap = default(ao*);
+			ao* frameBitmap = default(ao*);
+			ao* backBitmap = default(ao*);
+			resource* videoResource = default(resource*);
+			resource* frameResource = default(resource*);
+			resource* backResource = default(resource*);
 			if (!m_destructed)
 			{
 				// The device and preview control are only dropped, never deleted here, because
 				// SetPreview hands them in and this layer does not own them.
 				m_previewdevice = null;
 				m_pc = null; 
-				L_0 = m_videobmp;
-				if (L_0 != null)
+				videoBitmap = m_videobmp;
+				if (videoBitmap != null)
 				{
 					// Each bitmap is passed to btv before its 24-byte block is deleted. Deleting
 					// first would leave btv working on freed memory.
-					Module1.btv(L_0);
-                    Module1.delete((void*)L_0, 24);
+					Module1.btv(videoBitmap);
+                    Module1.delete((void*)videoBitmap, 24);
                     m_videobmp = null;
 				}
-				L_1 = m_framebmp;
-				if (L_1 != null)
+				frameBitmap = m_framebmp;
+				if (frameBitmap != null)
 				{
-					Module1.btv(L_1);
-                    Module1.delete((void*)L_1, 24);
+					Module1.btv(frameBitmap);
+                    Module1.delete((void*)frameBitmap, 24);
                     m_framebmp = null;
 				}
-				L_2 = m_backbmp;
-				if (L_2 != null)
+				backBitmap = m_backbmp;
+				if (backBitmap != null)
 				{
-					Module1.btv(L_2);
-                    Module1.delete((void*)L_2, 24);
+					Module1.btv(backBitmap);
+                    Module1.delete((void*)backBitmap, 24);
                     m_backbmp = null;
 				}
-				L_3 = m_videorsc;
-				if (L_3 != null)
+				videoResource = m_videorsc;
+				if (videoResource != null)
 				{
 					// Resources go through btx before their 24-byte block is deleted, the same
 					// order as the bitmaps above.
-					Module1.btx(L_3);
-                    Module1.delete((void*)L_3, 24);
+					Module1.btx(videoResource);
+                    Module1.delete((void*)videoResource, 24);
                     m_videorsc = null;
 				}
-				L_4 = m_framersc;
-				if (L_4 != null)
+				frameResource = m_framersc;
+				if (frameResource != null)
 				{
-					Module1.btx(L_4);
-                    Module1.delete((void*)L_4, 24);
+					Module1.btx(frameResource);
+                    Module1.delete((void*)frameResource, 24);
                     m_framersc = null;
 				}
-				L_5 = m_backrsc;
-				if (L_5 != null)
+				backResource = m_backrsc;
+				if (backResource != null)
 				{
-					Module1.btx(L_5);
-                    Module1.delete((void*)L_5, 24);
+					Module1.btx(backResource);
+                    Module1.delete((void*)backResource, 24);
                     m_backrsc = null;
 				}
 				// The mapping layers are disposed after the native bitmaps and resources are
 				// freed.
-				MappingLayerEx L_6 = default(MappingLayerEx);
-				MappingLayerEx L_7 = m_videolayer;
-				if (L_7 != null)
+				MappingLayerEx backLayer = default(MappingLayerEx);
+				MappingLayerEx videoLayer = m_videolayer;
+				if (videoLayer != null)
 				{
-					L_7.Dispose();
+					videoLayer.Dispose();
 				}
-				MappingLayerEx L_8 = m_framelayer;
-				if (L_8 != null)
+				MappingLayerEx frameLayer = m_framelayer;
+				if (frameLayer != null)
 				{
-					L_8.Dispose();
+					frameLayer.Dispose();
 				}
-				L_6 = m_backlayer;
-				if (L_6 != null)
+				backLayer = m_backlayer;
+				if (backLayer != null)
 				{
-					L_6.Dispose();
+					backLayer.Dispose();
 				}
 				m_destructed = true;
 			}
@@ -193,11 +193,11 @@ namespace Components.LiveSet.Preview.CLR
             {
                 // The getters each read one layer. They stay consistent only while every write
                 // goes through these setters, which keep the three layers in step.
-                float V_0 = m_videolayer.AspectRatio;
+                float result = m_videolayer.AspectRatio;
                 // KeepAlive keeps this object, and through it the finalizer that frees native
                 // memory, alive until the layer call has returned.
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -213,9 +213,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                double V_0 = m_framelayer.SizeX;
+                double result = m_framelayer.SizeX;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -231,9 +231,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                double V_0 = m_framelayer.SizeY;
+                double result = m_framelayer.SizeY;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -249,9 +249,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                double V_0 = m_framelayer.PositionX;
+                double result = m_framelayer.PositionX;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -267,9 +267,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                double V_0 = m_videolayer.PositionY;
+                double result = m_videolayer.PositionY;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -286,9 +286,9 @@ namespace Components.LiveSet.Preview.CLR
 			
             get
             {
-                double V_0 = m_framelayer.RotationX;
+                double result = m_framelayer.RotationX;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -304,9 +304,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                double V_0 = m_framelayer.RotationY;
+                double result = m_framelayer.RotationY;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -322,9 +322,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                double V_0 = m_framelayer.RotationZ;
+                double result = m_framelayer.RotationZ;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -348,9 +348,9 @@ namespace Components.LiveSet.Preview.CLR
 			{
 				// The value is narrowed to float once. The cached field and both layers then hold
 				// the same rounded value, so the getter returns exactly what was applied.
-				float V_0 = (float)value;
-				m_cropleft = V_0;
-				m_videolayer.CropLeft = V_0;
+				float crop = (float)value;
+				m_cropleft = crop;
+				m_videolayer.CropLeft = crop;
 				// Crop is not sent to the frame layer, so the frame keeps its full extent while
 				// video and background are cropped.
 				m_backlayer.CropLeft = m_cropleft;
@@ -367,9 +367,9 @@ namespace Components.LiveSet.Preview.CLR
 
 			set
 			{
-				float V_0 = (float)value;
-				m_croptop = V_0;
-				m_videolayer.CropTop = V_0;
+				float crop = (float)value;
+				m_croptop = crop;
+				m_videolayer.CropTop = crop;
 				m_backlayer.CropTop = m_croptop;
 				GC.KeepAlive(this);
 			}
@@ -384,9 +384,9 @@ namespace Components.LiveSet.Preview.CLR
 
 			set
 			{
-				float V_0 = (float)value;
-				m_cropright = V_0;
-				m_videolayer.CropRight = V_0;
+				float crop = (float)value;
+				m_cropright = crop;
+				m_videolayer.CropRight = crop;
 				m_backlayer.CropRight = m_cropright;
 				GC.KeepAlive(this);
 			}
@@ -401,9 +401,9 @@ namespace Components.LiveSet.Preview.CLR
 
 			set
 			{
-				float V_0 = (float)value;
-				m_cropbottom = V_0;
-				m_videolayer.CropBottom = V_0;
+				float crop = (float)value;
+				m_cropbottom = crop;
+				m_videolayer.CropBottom = crop;
 				m_backlayer.CropBottom = m_cropbottom;
 				GC.KeepAlive(this);
 			}
@@ -483,9 +483,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                int V_0 = m_videolayer.VideoInput;
+                int result = m_videolayer.VideoInput;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -500,9 +500,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                double V_0 = m_framelayer.Contrast;
+                double result = m_framelayer.Contrast;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -519,9 +519,9 @@ namespace Components.LiveSet.Preview.CLR
                 // Reads and writes the same Contrast value as the Contrast property, so the two
                 // XML attributes cannot hold different values. Whichever one is deserialized last
                 // wins.
-                double V_0 = m_framelayer.Contrast;
+                double result = m_framelayer.Contrast;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -535,9 +535,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                double V_0 = m_framelayer.Brightness;
+                double result = m_framelayer.Brightness;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -552,9 +552,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                double V_0 = m_framelayer.Saturation;
+                double result = m_framelayer.Saturation;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -568,9 +568,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                double V_0 = m_framelayer.Hue;
+                double result = m_framelayer.Hue;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -584,9 +584,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                double V_0 = m_framelayer.UOffset;
+                double result = m_framelayer.UOffset;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -600,9 +600,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                double V_0 = m_framelayer.VOffset;
+                double result = m_framelayer.VOffset;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -616,9 +616,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                double V_0 = m_framelayer.UGain;
+                double result = m_framelayer.UGain;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -632,9 +632,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                double V_0 = m_framelayer.VGain;
+                double result = m_framelayer.VGain;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
 			set
@@ -654,30 +654,30 @@ namespace Components.LiveSet.Preview.CLR
                 // When there is no video layer, the getter falls back to the cached m_keyable. The
                 // setter always updates that cache first, so the last value written is what gets
                 // returned.
-                bool V_0 = (bool)false;
-                MappingLayerEx L_0 = default(MappingLayerEx);
-                L_0 = m_videolayer;
-                if (L_0 != null)
+                bool result = false;
+                MappingLayerEx videoLayer = default(MappingLayerEx);
+                videoLayer = m_videolayer;
+                if (videoLayer != null)
 				{
-					V_0 = L_0.Keyable;
+					result = videoLayer.Keyable;
 				}
 				else
 				{
-					V_0 = m_keyable;
+					result = m_keyable;
 				}
 				GC.KeepAlive(this);
-				return ((bool)V_0);
+				return result;
 			}
 
 			[param: MarshalAs(UnmanagedType.U1)]
             set
             {
                 m_keyable = value;
-                MappingLayerEx L_0 = default(MappingLayerEx);
-                L_0 = m_videolayer;
-                if (L_0 != null)
+                MappingLayerEx videoLayer = default(MappingLayerEx);
+                videoLayer = m_videolayer;
+                if (videoLayer != null)
 				{
-					L_0.Keyable = value;
+					videoLayer.Keyable = value;
 				}
 				GC.KeepAlive(this);
 			}
@@ -689,7 +689,7 @@ namespace Components.LiveSet.Preview.CLR
 			[return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                return ((bool)m_lock_aspect);
+                return m_lock_aspect;
             }
 
 			[param: MarshalAs(UnmanagedType.U1)]
@@ -707,9 +707,9 @@ namespace Components.LiveSet.Preview.CLR
 		{
             get
             {
-                double V_0 = m_framelayer.Fade;
+                double result = m_framelayer.Fade;
                 GC.KeepAlive(this);
-                return V_0;
+                return result;
             }
 
             set
@@ -881,9 +881,9 @@ namespace Components.LiveSet.Preview.CLR
 		/// Both branches release native resources before the base class disposes. The finally block
 		/// ensures the base Dispose still runs if releasing throws.
 		/// </summary>
-		unsafe protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		unsafe protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
                 try
                 {

@@ -55,19 +55,19 @@ namespace Components.LiveSet.Preview.CLR
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe public bool error()
 		{
-			bool V_0 = (bool)false;
-			lens_flare_render* L_0 = m_p_flarerender;
+			bool result = false;
+			lens_flare_render* flareRender = m_p_flarerender;
 			// With no native renderer, this reports an error rather than passing null to btz.
-			if (L_0 != null)
+			if (flareRender != null)
 			{
-				V_0 = Module1.btz(L_0);
+				result = Module1.btz(flareRender);
 			}
 			else
 			{
-				V_0 = true;
+				result = true;
 			}
 			GC.KeepAlive(this);
-			return ((bool)V_0);
+			return result;
 		}
 		public Int32 ref_count()
 		{
@@ -90,11 +90,11 @@ namespace Components.LiveSet.Preview.CLR
 		/// </summary>
 		unsafe public void dump_resources_now()
 		{
-			lens_flare_render* L_0 = m_p_flarerender;
-			if (L_0 != null)
+			lens_flare_render* flareRender = m_p_flarerender;
+			if (flareRender != null)
 			{
-				Module1.bvn(L_0);
-                Module1.delete((void*)L_0, 88);
+				Module1.bvn(flareRender);
+                Module1.delete((void*)flareRender, 88);
             }
 			m_p_flarerender = null;
 		}
@@ -114,9 +114,9 @@ namespace Components.LiveSet.Preview.CLR
 		///     Performs application-defined tasks associated with
 		///     freeing, releasing, or resetting unmanaged resources.
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				ReleaseManaged();
 			}
@@ -217,10 +217,10 @@ namespace Components.LiveSet.Preview.CLR
 		{
 			if (!m_destructed)
 			{
-				FlareRender L_0 = m_p_flare_render;
-				if (L_0 != null)
+				FlareRender flareRender = m_p_flare_render;
+				if (flareRender != null)
 				{
-					L_0.remove_ref();
+					flareRender.remove_ref();
 				}
 				m_p_flare_render = null;
                 // Frees the 32-byte flare description. The m_destructed guard ensures this happens
@@ -252,17 +252,17 @@ namespace Components.LiveSet.Preview.CLR
 		/// </summary>
 		public void SetFlareRender(FlareRender fr)
 		{
-			FlareRender L_0 = default(FlareRender);
-			L_0 = m_p_flare_render;
-			if (L_0 != null)
+			FlareRender flareRender = default(FlareRender);
+			flareRender = m_p_flare_render;
+			if (flareRender != null)
 			{
-				L_0.remove_ref();
+				flareRender.remove_ref();
 			}
 			m_p_flare_render = fr;
-			L_0 = m_p_flare_render;
-			if (L_0 != null)
+			flareRender = m_p_flare_render;
+			if (flareRender != null)
 			{
-				L_0.add_ref();
+				flareRender.add_ref();
 			}
 			GC.KeepAlive(this);
 		}
@@ -272,9 +272,9 @@ namespace Components.LiveSet.Preview.CLR
 
 		}
 
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
                 try
                 {
