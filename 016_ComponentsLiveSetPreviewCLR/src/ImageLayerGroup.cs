@@ -62,35 +62,34 @@ namespace Components.LiveSet.Preview.CLR
 				// The group keeps its own copy of the value, so layers loaded later receive it in
 				// LoadImages.
 				m_contrast = (float)value;
-				int num = 0;
+				int layerIndex = 0;
 				// The if around the do/while keeps an empty Layers list from entering the loop
 				// body.
-				if (num < Layers.Count)
+				if (layerIndex < Layers.Count)
 				{
 					do
 					{
-						Type type = Layers[num].GetType();
+						Type type = Layers[layerIndex].GetType();
 						// The type check uses exact type equality, so a subclass of ImageLayer is
 						// skipped. An ImageLayer only takes the value when its ColorCorrect is
 						// set, while an ImageLayerEx always takes it.
 						if (typeof(ImageLayer) == type)
 						{
-							if (((ImageLayer)Layers[num]).ColorCorrect)
+							if (((ImageLayer)Layers[layerIndex]).ColorCorrect)
 							{
-								((ImageLayer)Layers[num]).Contrast = m_contrast;
+								((ImageLayer)Layers[layerIndex]).Contrast = m_contrast;
 							}
 						}
 						else
 						{
-							Type type2 = Layers[num].GetType();
-							if (typeof(ImageLayerEx) == type2)
+							if (typeof(ImageLayerEx) == Layers[layerIndex].GetType())
 							{
-								((ImageLayerEx)Layers[num]).Contrast = m_contrast;
+								((ImageLayerEx)Layers[layerIndex]).Contrast = m_contrast;
 							}
 						}
-						num++;
+						layerIndex++;
 					}
-					while (num < Layers.Count);
+					while (layerIndex < Layers.Count);
 				}
 				GC.KeepAlive(this);
 			}
@@ -106,30 +105,29 @@ namespace Components.LiveSet.Preview.CLR
 			set
 			{
 				m_contrast_mid = (float)value;
-				int num = 0;
-				if (num < Layers.Count)
+				int layerIndex = 0;
+				if (layerIndex < Layers.Count)
 				{
 					do
 					{
-						Type type = Layers[num].GetType();
+						Type type = Layers[layerIndex].GetType();
 						if (typeof(ImageLayer) == type)
 						{
-							if (((ImageLayer)Layers[num]).ColorCorrect)
+							if (((ImageLayer)Layers[layerIndex]).ColorCorrect)
 							{
-								((ImageLayer)Layers[num]).ContrastMid = m_contrast_mid;
+								((ImageLayer)Layers[layerIndex]).ContrastMid = m_contrast_mid;
 							}
 						}
 						else
 						{
-							Type type2 = Layers[num].GetType();
-							if (typeof(ImageLayerEx) == type2)
+							if (typeof(ImageLayerEx) == Layers[layerIndex].GetType())
 							{
-								((ImageLayerEx)Layers[num]).ContrastMid = m_contrast_mid;
+								((ImageLayerEx)Layers[layerIndex]).ContrastMid = m_contrast_mid;
 							}
 						}
-						num++;
+						layerIndex++;
 					}
-					while (num < Layers.Count);
+					while (layerIndex < Layers.Count);
 				}
 				GC.KeepAlive(this);
 			}
@@ -145,30 +143,29 @@ namespace Components.LiveSet.Preview.CLR
 			set
 			{
 				m_brightness = (float)value;
-				int num = 0;
-				if (num < Layers.Count)
+				int layerIndex = 0;
+				if (layerIndex < Layers.Count)
 				{
 					do
 					{
-						Type type = Layers[num].GetType();
+						Type type = Layers[layerIndex].GetType();
 						if (typeof(ImageLayer) == type)
 						{
-							if (((ImageLayer)Layers[num]).ColorCorrect)
+							if (((ImageLayer)Layers[layerIndex]).ColorCorrect)
 							{
-								((ImageLayer)Layers[num]).Brightness = m_brightness;
+								((ImageLayer)Layers[layerIndex]).Brightness = m_brightness;
 							}
 						}
 						else
 						{
-							Type type2 = Layers[num].GetType();
-							if (typeof(ImageLayerEx) == type2)
+							if (typeof(ImageLayerEx) == Layers[layerIndex].GetType())
 							{
-								((ImageLayerEx)Layers[num]).Brightness = m_brightness;
+								((ImageLayerEx)Layers[layerIndex]).Brightness = m_brightness;
 							}
 						}
-						num++;
+						layerIndex++;
 					}
-					while (num < Layers.Count);
+					while (layerIndex < Layers.Count);
 				}
 				GC.KeepAlive(this);
 			}
@@ -184,30 +181,29 @@ namespace Components.LiveSet.Preview.CLR
 			set
 			{
 				m_saturation = (float)value;
-				int num = 0;
-				if (num < Layers.Count)
+				int layerIndex = 0;
+				if (layerIndex < Layers.Count)
 				{
 					do
 					{
-						Type type = Layers[num].GetType();
+						Type type = Layers[layerIndex].GetType();
 						if (typeof(ImageLayer) == type)
 						{
-							if (((ImageLayer)Layers[num]).ColorCorrect)
+							if (((ImageLayer)Layers[layerIndex]).ColorCorrect)
 							{
-								((ImageLayer)Layers[num]).Saturation = m_saturation;
+								((ImageLayer)Layers[layerIndex]).Saturation = m_saturation;
 							}
 						}
 						else
 						{
-							Type type2 = Layers[num].GetType();
-							if (typeof(ImageLayerEx) == type2)
+							if (typeof(ImageLayerEx) == Layers[layerIndex].GetType())
 							{
-								((ImageLayerEx)Layers[num]).Saturation = m_saturation;
+								((ImageLayerEx)Layers[layerIndex]).Saturation = m_saturation;
 							}
 						}
-						num++;
+						layerIndex++;
 					}
-					while (num < Layers.Count);
+					while (layerIndex < Layers.Count);
 				}
 				GC.KeepAlive(this);
 			}
@@ -223,30 +219,29 @@ namespace Components.LiveSet.Preview.CLR
 			set
 			{
 				m_hue = (float)value;
-				int num = 0;
-				if (num < Layers.Count)
+				int layerIndex = 0;
+				if (layerIndex < Layers.Count)
 				{
 					do
 					{
-						Type type = Layers[num].GetType();
+						Type type = Layers[layerIndex].GetType();
 						if (typeof(ImageLayer) == type)
 						{
-							if (((ImageLayer)Layers[num]).ColorCorrect)
+							if (((ImageLayer)Layers[layerIndex]).ColorCorrect)
 							{
-								((ImageLayer)Layers[num]).Hue = m_hue;
+								((ImageLayer)Layers[layerIndex]).Hue = m_hue;
 							}
 						}
 						else
 						{
-							Type type2 = Layers[num].GetType();
-							if (typeof(ImageLayerEx) == type2)
+							if (typeof(ImageLayerEx) == Layers[layerIndex].GetType())
 							{
-								((ImageLayerEx)Layers[num]).Hue = m_hue;
+								((ImageLayerEx)Layers[layerIndex]).Hue = m_hue;
 							}
 						}
-						num++;
+						layerIndex++;
 					}
-					while (num < Layers.Count);
+					while (layerIndex < Layers.Count);
 				}
 				GC.KeepAlive(this);
 			}
@@ -262,30 +257,29 @@ namespace Components.LiveSet.Preview.CLR
 			set
 			{
 				m_uoffset = (float)value;
-				int num = 0;
-				if (num < Layers.Count)
+				int layerIndex = 0;
+				if (layerIndex < Layers.Count)
 				{
 					do
 					{
-						Type type = Layers[num].GetType();
+						Type type = Layers[layerIndex].GetType();
 						if (typeof(ImageLayer) == type)
 						{
-							if (((ImageLayer)Layers[num]).ColorCorrect)
+							if (((ImageLayer)Layers[layerIndex]).ColorCorrect)
 							{
-								((ImageLayer)Layers[num]).UOffset = m_uoffset;
+								((ImageLayer)Layers[layerIndex]).UOffset = m_uoffset;
 							}
 						}
 						else
 						{
-							Type type2 = Layers[num].GetType();
-							if (typeof(ImageLayerEx) == type2)
+							if (typeof(ImageLayerEx) == Layers[layerIndex].GetType())
 							{
-								((ImageLayerEx)Layers[num]).UOffset = m_uoffset;
+								((ImageLayerEx)Layers[layerIndex]).UOffset = m_uoffset;
 							}
 						}
-						num++;
+						layerIndex++;
 					}
-					while (num < Layers.Count);
+					while (layerIndex < Layers.Count);
 				}
 				GC.KeepAlive(this);
 			}
@@ -301,30 +295,29 @@ namespace Components.LiveSet.Preview.CLR
 			set
 			{
 				m_voffset = (float)value;
-				int num = 0;
-				if (num < Layers.Count)
+				int layerIndex = 0;
+				if (layerIndex < Layers.Count)
 				{
 					do
 					{
-						Type type = Layers[num].GetType();
+						Type type = Layers[layerIndex].GetType();
 						if (typeof(ImageLayer) == type)
 						{
-							if (((ImageLayer)Layers[num]).ColorCorrect)
+							if (((ImageLayer)Layers[layerIndex]).ColorCorrect)
 							{
-								((ImageLayer)Layers[num]).VOffset = m_voffset;
+								((ImageLayer)Layers[layerIndex]).VOffset = m_voffset;
 							}
 						}
 						else
 						{
-							Type type2 = Layers[num].GetType();
-							if (typeof(ImageLayerEx) == type2)
+							if (typeof(ImageLayerEx) == Layers[layerIndex].GetType())
 							{
-								((ImageLayerEx)Layers[num]).VOffset = m_voffset;
+								((ImageLayerEx)Layers[layerIndex]).VOffset = m_voffset;
 							}
 						}
-						num++;
+						layerIndex++;
 					}
-					while (num < Layers.Count);
+					while (layerIndex < Layers.Count);
 				}
 				GC.KeepAlive(this);
 			}
@@ -340,30 +333,29 @@ namespace Components.LiveSet.Preview.CLR
 			set
 			{
 				m_ugain = (float)value;
-				int num = 0;
-				if (num < Layers.Count)
+				int layerIndex = 0;
+				if (layerIndex < Layers.Count)
 				{
 					do
 					{
-						Type type = Layers[num].GetType();
+						Type type = Layers[layerIndex].GetType();
 						if (typeof(ImageLayer) == type)
 						{
-							if (((ImageLayer)Layers[num]).ColorCorrect)
+							if (((ImageLayer)Layers[layerIndex]).ColorCorrect)
 							{
-								((ImageLayer)Layers[num]).UGain = m_ugain;
+								((ImageLayer)Layers[layerIndex]).UGain = m_ugain;
 							}
 						}
 						else
 						{
-							Type type2 = Layers[num].GetType();
-							if (typeof(ImageLayerEx) == type2)
+							if (typeof(ImageLayerEx) == Layers[layerIndex].GetType())
 							{
-								((ImageLayerEx)Layers[num]).UGain = m_ugain;
+								((ImageLayerEx)Layers[layerIndex]).UGain = m_ugain;
 							}
 						}
-						num++;
+						layerIndex++;
 					}
-					while (num < Layers.Count);
+					while (layerIndex < Layers.Count);
 				}
 				GC.KeepAlive(this);
 			}
@@ -379,30 +371,29 @@ namespace Components.LiveSet.Preview.CLR
 			set
 			{
 				m_vgain = (float)value;
-				int num = 0;
-				if (num < Layers.Count)
+				int layerIndex = 0;
+				if (layerIndex < Layers.Count)
 				{
 					do
 					{
-						Type type = Layers[num].GetType();
+						Type type = Layers[layerIndex].GetType();
 						if (typeof(ImageLayer) == type)
 						{
-							if (((ImageLayer)Layers[num]).ColorCorrect)
+							if (((ImageLayer)Layers[layerIndex]).ColorCorrect)
 							{
-								((ImageLayer)Layers[num]).VGain = m_vgain;
+								((ImageLayer)Layers[layerIndex]).VGain = m_vgain;
 							}
 						}
 						else
 						{
-							Type type2 = Layers[num].GetType();
-							if (typeof(ImageLayerEx) == type2)
+							if (typeof(ImageLayerEx) == Layers[layerIndex].GetType())
 							{
-								((ImageLayerEx)Layers[num]).VGain = m_vgain;
+								((ImageLayerEx)Layers[layerIndex]).VGain = m_vgain;
 							}
 						}
-						num++;
+						layerIndex++;
 					}
-					while (num < Layers.Count);
+					while (layerIndex < Layers.Count);
 				}
 				GC.KeepAlive(this);
 			}
@@ -430,35 +421,33 @@ namespace Components.LiveSet.Preview.CLR
 				// Fade reaches all three layer types, including ShadowLayer, with no ColorCorrect
 				// check, unlike the procamp setters.
 				m_fade = value;
-				int num = 0;
-				if (num < Layers.Count)
+				int layerIndex = 0;
+				if (layerIndex < Layers.Count)
 				{
 					do
 					{
-						Type type = Layers[num].GetType();
+						Type type = Layers[layerIndex].GetType();
 						if (typeof(ImageLayer) == type)
 						{
-							((ImageLayer)Layers[num]).Fade = m_fade;
+							((ImageLayer)Layers[layerIndex]).Fade = m_fade;
 						}
 						else
 						{
-							Type type2 = Layers[num].GetType();
-							if (typeof(ImageLayerEx) == type2)
+							if (typeof(ImageLayerEx) == Layers[layerIndex].GetType())
 							{
-								((ImageLayerEx)Layers[num]).Fade = m_fade;
+								((ImageLayerEx)Layers[layerIndex]).Fade = m_fade;
 							}
 							else
 							{
-								Type type3 = Layers[num].GetType();
-								if (typeof(ShadowLayer) == type3)
+								if (typeof(ShadowLayer) == Layers[layerIndex].GetType())
 								{
-									((ShadowLayer)Layers[num]).Fade = m_fade;
+									((ShadowLayer)Layers[layerIndex]).Fade = m_fade;
 								}
 							}
 						}
-						num++;
+						layerIndex++;
 					}
-					while (num < Layers.Count);
+					while (layerIndex < Layers.Count);
 				}
 				GC.KeepAlive(this);
 			}
@@ -497,7 +486,7 @@ namespace Components.LiveSet.Preview.CLR
 			m_ugain = 1f;
 			m_vgain = 1f;
 			m_fade = 1.0;
-			m_shadowenabled = (byte)1 != 0;
+			m_shadowenabled = true;
 			m_pc = null;
 		}
 
@@ -519,29 +508,29 @@ namespace Components.LiveSet.Preview.CLR
 			{
 				m_imagebase = imagebase;
 				m_angle = anglename;
-				int num = 0;
-				if (num < Layers.Count)
+				int layerIndex = 0;
+				if (layerIndex < Layers.Count)
 				{
 					do
 					{
-						Type type = Layers[num].GetType();
+						Type type = Layers[layerIndex].GetType();
 						if (typeof(ImageLayer) == type)
 						{
-							((ImageLayer)Layers[num]).LoadImages(m_imagebase + "\\" + anglename);
-							((ImageLayer)Layers[num]).Enabled = (byte)(Enabled ? 1 : 0) != 0;
+							((ImageLayer)Layers[layerIndex]).LoadImages(m_imagebase + "\\" + anglename);
+							((ImageLayer)Layers[layerIndex]).Enabled = Enabled;
 							// The colour settings are applied after loading, so the freshly loaded
 							// image picks up the group's current correction.
-							if (((ImageLayer)Layers[num]).ColorCorrect)
+							if (((ImageLayer)Layers[layerIndex]).ColorCorrect)
 							{
-								((ImageLayer)Layers[num]).Brightness = m_brightness;
-								((ImageLayer)Layers[num]).Contrast = m_contrast;
-								((ImageLayer)Layers[num]).ContrastMid = m_contrast_mid;
-								((ImageLayer)Layers[num]).Hue = m_hue;
-								((ImageLayer)Layers[num]).Saturation = m_saturation;
-								((ImageLayer)Layers[num]).UGain = m_ugain;
-								((ImageLayer)Layers[num]).UOffset = m_uoffset;
-								((ImageLayer)Layers[num]).VGain = m_vgain;
-								((ImageLayer)Layers[num]).VOffset = m_voffset;
+								((ImageLayer)Layers[layerIndex]).Brightness = m_brightness;
+								((ImageLayer)Layers[layerIndex]).Contrast = m_contrast;
+								((ImageLayer)Layers[layerIndex]).ContrastMid = m_contrast_mid;
+								((ImageLayer)Layers[layerIndex]).Hue = m_hue;
+								((ImageLayer)Layers[layerIndex]).Saturation = m_saturation;
+								((ImageLayer)Layers[layerIndex]).UGain = m_ugain;
+								((ImageLayer)Layers[layerIndex]).UOffset = m_uoffset;
+								((ImageLayer)Layers[layerIndex]).VGain = m_vgain;
+								((ImageLayer)Layers[layerIndex]).VOffset = m_voffset;
 							}
 							// Progress is reported once per loaded layer of a known type; other
 							// entries are passed over without a report.
@@ -549,37 +538,35 @@ namespace Components.LiveSet.Preview.CLR
 						}
 						else
 						{
-							Type type2 = Layers[num].GetType();
-							if (typeof(ImageLayerEx) == type2)
+							if (typeof(ImageLayerEx) == Layers[layerIndex].GetType())
 							{
-								((ImageLayerEx)Layers[num]).LoadImages(m_imagebase + "\\" + anglename);
-								((ImageLayerEx)Layers[num]).Enabled = (byte)(Enabled ? 1 : 0) != 0;
-								((ImageLayerEx)Layers[num]).Brightness = m_brightness;
-								((ImageLayerEx)Layers[num]).Contrast = m_contrast;
-								((ImageLayerEx)Layers[num]).ContrastMid = m_contrast_mid;
-								((ImageLayerEx)Layers[num]).Hue = m_hue;
-								((ImageLayerEx)Layers[num]).Saturation = m_saturation;
-								((ImageLayerEx)Layers[num]).UGain = m_ugain;
-								((ImageLayerEx)Layers[num]).UOffset = m_uoffset;
-								((ImageLayerEx)Layers[num]).VGain = m_vgain;
-								((ImageLayerEx)Layers[num]).VOffset = m_voffset;
+								((ImageLayerEx)Layers[layerIndex]).LoadImages(m_imagebase + "\\" + anglename);
+								((ImageLayerEx)Layers[layerIndex]).Enabled = Enabled;
+								((ImageLayerEx)Layers[layerIndex]).Brightness = m_brightness;
+								((ImageLayerEx)Layers[layerIndex]).Contrast = m_contrast;
+								((ImageLayerEx)Layers[layerIndex]).ContrastMid = m_contrast_mid;
+								((ImageLayerEx)Layers[layerIndex]).Hue = m_hue;
+								((ImageLayerEx)Layers[layerIndex]).Saturation = m_saturation;
+								((ImageLayerEx)Layers[layerIndex]).UGain = m_ugain;
+								((ImageLayerEx)Layers[layerIndex]).UOffset = m_uoffset;
+								((ImageLayerEx)Layers[layerIndex]).VGain = m_vgain;
+								((ImageLayerEx)Layers[layerIndex]).VOffset = m_voffset;
 								m_pc?.LoadProgress();
 							}
 							else
 							{
-								Type type3 = Layers[num].GetType();
 								// A shadow layer gets the path and the fade only; the group never
 								// passes colour settings to it.
-								if (typeof(ShadowLayer) == type3)
+								if (typeof(ShadowLayer) == Layers[layerIndex].GetType())
 								{
-									((ShadowLayer)Layers[num]).LoadImages(m_imagebase + "\\" + anglename);
+									((ShadowLayer)Layers[layerIndex]).LoadImages(m_imagebase + "\\" + anglename);
 									m_pc?.LoadProgress();
 								}
 							}
 						}
-						num++;
+						layerIndex++;
 					}
-					while (num < Layers.Count);
+					while (layerIndex < Layers.Count);
 				}
 				GC.KeepAlive(this);
 				return;
@@ -633,45 +620,42 @@ namespace Components.LiveSet.Preview.CLR
 				ArrayList layers = Layers;
 				if (layers != null)
 				{
-					int num = 0;
-					if (num < layers.Count)
+					int layerIndex = 0;
+					if (layerIndex < layers.Count)
 					{
 						do
 						{
-							Type type = Layers[num].GetType();
+							Type type = Layers[layerIndex].GetType();
 							if (typeof(ImageLayer) == type)
 							{
-								ImageLayer imageLayer = (ImageLayer)Layers[num];
+								ImageLayer imageLayer = (ImageLayer)Layers[layerIndex];
 								((IDisposable)imageLayer)?.Dispose();
 							}
 							else
 							{
-								Type type2 = Layers[num].GetType();
-								if (typeof(ImageLayerEx) == type2)
+								if (typeof(ImageLayerEx) == Layers[layerIndex].GetType())
 								{
-									ImageLayerEx imageLayerEx = (ImageLayerEx)Layers[num];
+									ImageLayerEx imageLayerEx = (ImageLayerEx)Layers[layerIndex];
 									((IDisposable)imageLayerEx)?.Dispose();
 								}
 								else
 								{
-									Type type3 = Layers[num].GetType();
-									if (typeof(ShadowLayer) == type3)
+									if (typeof(ShadowLayer) == Layers[layerIndex].GetType())
 									{
-										ShadowLayer shadowLayer = (ShadowLayer)Layers[num];
+										ShadowLayer shadowLayer = (ShadowLayer)Layers[layerIndex];
 										((IDisposable)shadowLayer)?.Dispose();
 									}
 								}
 							}
 							// Each slot is set to null after its layer is disposed, so the list
 							// never holds a disposed layer.
-							Layers[num] = null;
-							num++;
+							Layers[layerIndex] = null;
+							layerIndex++;
 						}
-						while (num < Layers.Count);
+						while (layerIndex < Layers.Count);
 					}
 					Layers.Clear();
-					ArrayList layers2 = Layers;
-					(layers2 as IDisposable)?.Dispose();
+					(Layers as IDisposable)?.Dispose();
 				}
 				m_destructed = true;
 			}
