@@ -508,10 +508,9 @@ public class MappingLayerEx : Layer
 				// m_uvfile stays null.
 				m_uvfile?.Dispose();
 				m_uvfile = null;
-				string text = "mapping layer.dds";
 				// The name is lowered before comparing, so "Mapping Layer.DDS" also selects the
 				// shared UV image and no file is loaded for it.
-				if (m_uvimagename.ToLower() == text)
+				if (m_uvimagename.ToLower() == "mapping layer.dds")
 				{
 					m_use_shared_uv = true;
 				}
@@ -519,9 +518,7 @@ public class MappingLayerEx : Layer
 				{
 					m_use_shared_uv = false;
 					m_uvfile = new croppedimage();
-					string uvimagename = m_uvimagename;
-					string fileName = RootDir + "\\" + uvimagename;
-					m_uvfile.load(fileName);
+					m_uvfile.load(RootDir + "\\" + m_uvimagename);
 				}
 			}
 			if (m_diffusename != string.Empty)
@@ -529,18 +526,14 @@ public class MappingLayerEx : Layer
 				m_difffile?.Dispose();
 				m_difffile = null;
 				m_difffile = new croppedimage();
-				string diffusename = m_diffusename;
-				string fileName2 = RootDir + "\\" + diffusename;
-				m_difffile.load(fileName2);
+				m_difffile.load(RootDir + "\\" + m_diffusename);
 			}
 			if (m_specularname != string.Empty)
 			{
 				m_specfile?.Dispose();
 				m_specfile = null;
 				m_specfile = new croppedimage();
-				string specularname = m_specularname;
-				string fileName3 = RootDir + "\\" + specularname;
-				m_specfile.load(fileName3);
+				m_specfile.load(RootDir + "\\" + m_specularname);
 			}
 		}
 		GC.KeepAlive(this);
@@ -550,9 +543,9 @@ public class MappingLayerEx : Layer
 	/// Both paths release native memory; the managed path goes through ReleaseResources. The base
 	/// class is disposed even if the release throws.
 	/// </summary>
-	protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+	protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
 	{
-		if (A_0)
+		if (disposing)
 		{
 			try
 			{

@@ -272,21 +272,19 @@ public class ShadowMappingLayer : Layer
 		{
 			m_uvfile?.Dispose();
 			m_uvfile = null;
-			string text = "mapping layer.dds";
-			if (m_uvimagename.ToLower() == text)
+			if (m_uvimagename.ToLower() == "mapping layer.dds")
 			{
 				m_use_shared_uv = true;
 			}
 			else
 			{
 				m_use_shared_uv = false;
-				string uvimagename = m_uvimagename;
-				string fileName = RootDir + "\\" + uvimagename;
-				croppedimage croppedimage2 = new croppedimage();
+				string fileName = RootDir + "\\" + m_uvimagename;
+				croppedimage uvFile = new croppedimage();
 				// The field is assigned before load, so if load throws the partly built image is
 				// still released on dispose.
-				m_uvfile = croppedimage2;
-				croppedimage2.load(fileName);
+				m_uvfile = uvFile;
+				uvFile.load(fileName);
 			}
 		}
 		GC.KeepAlive(this);
@@ -295,9 +293,9 @@ public class ShadowMappingLayer : Layer
 	/// <summary>
 	/// The base class is disposed in finally, so it runs even if the native release throws.
 	/// </summary>
-	protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+	protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
 	{
-		if (A_0)
+		if (disposing)
 		{
 			try
 			{
