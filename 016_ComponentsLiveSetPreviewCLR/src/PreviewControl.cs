@@ -279,10 +279,10 @@ namespace Components.LiveSet.Preview.CLR
 		/// </summary>
 		public unsafe void Refresh()
 		{
-			uint b = Module1.GetCurrentThreadId();
+			uint threadId = Module1.GetCurrentThreadId();
 			// Only runs on the thread recorded in m_threadid and only after the preview exists.
 			// Calls from any other thread silently do nothing.
-			if((m_previewcreated == true) && (m_threadid == b))
+			if((m_previewcreated == true) && (m_threadid == threadId))
 			{
 				// The device is shared with the display thread, so it is freed only while
 				// devicelock is held.
@@ -350,7 +350,7 @@ namespace Components.LiveSet.Preview.CLR
 		{
 			
 			if (newfilename == string.Empty) return false;
-			string oldpath, path2, anglename, angleoldpath, anglepath;
+			string oldpath, newpath, anglename, angleoldpath, anglepath;
 			VSEProject proj;
 			int anglenum;
 			
@@ -364,9 +364,7 @@ namespace Components.LiveSet.Preview.CLR
 			// base. Otherwise an unset base falls back to m_rootdir.
 			if (ContentDept == false)
 			{
-				string empty = string.Empty;
-
-				if (m_project.ImageBase == empty) m_project.ImageBase = m_rootdir;
+				if (m_project.ImageBase == string.Empty) m_project.ImageBase = m_rootdir;
 			}
 			else
 			{
@@ -380,20 +378,20 @@ namespace Components.LiveSet.Preview.CLR
 			// C:\Sets\a.vse maps to C:\Sets\a\Proxy.
 			oldpath = System.IO.Path.GetDirectoryName(m_filename) + "\\" + System.IO.Path.GetFileNameWithoutExtension(m_filename) + "\\Proxy";
 
-			path2 = System.IO.Path.GetDirectoryName(newfilename) + "\\" + System.IO.Path.GetFileNameWithoutExtension(newfilename) + "\\Proxy";
+			newpath = System.IO.Path.GetDirectoryName(newfilename) + "\\" + System.IO.Path.GetFileNameWithoutExtension(newfilename) + "\\Proxy";
 
-			if (!System.IO.Directory.Exists(path2))
+			if (!System.IO.Directory.Exists(newpath))
 			{
-				System.IO.Directory.CreateDirectory(path2);
+				System.IO.Directory.CreateDirectory(newpath);
 			}
 
 			if (complete_copy)
 			{
 				// The comparison ignores case, matching Windows paths. Saving over the same folder
 				// skips copying, since it would copy files onto themselves.
-				if (oldpath.ToLower() != path2.ToLower())
+				if (oldpath.ToLower() != newpath.ToLower())
 				{
-					CopyProxy(m_project.ProjectLayers, oldpath, path2);
+					CopyProxy(m_project.ProjectLayers, oldpath, newpath);
 					anglenum = 0;
 					if (0 < m_project.Angles.Count)
 					{
@@ -455,7 +453,7 @@ namespace Components.LiveSet.Preview.CLR
 			m_filename = newfilename;
 
 			// The base is pushed down into the layer tree only when the folder actually changed.
-			if (oldpath.ToLower() != path2.ToLower())
+			if (oldpath.ToLower() != newpath.ToLower())
 			{
 				string basedir = m_project.ImageBase;
 				UpdateProjectBase(m_project.ProjectLayers, basedir, ContentDept);
@@ -500,9 +498,9 @@ namespace Components.LiveSet.Preview.CLR
 			VSEProject proj;
 			proj = m_project;
 			if (proj == null) return 0;
-			ArrayList arraylist = proj.Angles;
-			if (arraylist == null) return 0;
-			return arraylist.Count;
+			ArrayList angles = proj.Angles;
+			if (angles == null) return 0;
+			return angles.Count;
 		}
 		
 		public VSEAngle Angle(int angle)
@@ -510,9 +508,9 @@ namespace Components.LiveSet.Preview.CLR
 			VSEProject proj;
 			proj = m_project;
 			if (proj == null) return null;
-			ArrayList arraylist = proj.Angles;
+			ArrayList angles = proj.Angles;
 			// Negative indexes are not rejected here.
-			if (arraylist != null && angle <= arraylist.Count - 1) return (VSEAngle)m_project.Angles[angle];
+			if (angles != null && angle <= angles.Count - 1) return (VSEAngle)m_project.Angles[angle];
 			return null;
 		}
 		
@@ -521,10 +519,10 @@ namespace Components.LiveSet.Preview.CLR
 			VSEProject proj;
 			proj = m_project;
 			if (proj == null) return null;
-			ArrayList arraylist = proj.Angles;
-			if (arraylist != null)
+			ArrayList angles = proj.Angles;
+			if (angles != null)
 			{
-				if (m_currentangle <= arraylist.Count - 1) return (VSEAngle)m_project.Angles[m_currentangle];
+				if (m_currentangle <= angles.Count - 1) return (VSEAngle)m_project.Angles[m_currentangle];
 			}
 			return null;
 		}
@@ -605,15 +603,15 @@ namespace Components.LiveSet.Preview.CLR
 			{
 				// Fades in five steps, 0, 0.25, 0.5, 0.75 and 1.0, about 25 ms apart. The 1.0001
 				// bound makes sure 1.0 is included despite float rounding.
-				float num = (float)0.0;
+				float fade = (float)0.0;
 				do
 				{
-					FadeOnGroup(layer, num);
+					FadeOnGroup(layer, fade);
 					RequestRefresh();
 					// The calling thread is blocked for about 125-200 ms overall.
 					Module1.Sleep(25);
-					num = (float)((double)num + 0.25);
-				}while((double)num < 1.0001);
+					fade = (float)((double)fade + 0.25);
+				}while((double)fade < 1.0001);
 
 			}
 			else
@@ -621,13 +619,13 @@ namespace Components.LiveSet.Preview.CLR
 
 				// Fades out through 1.0, 0.75, 0.5, 0.25, 0, -0.25, -0.5 and -0.75, since the loop
 				// runs while the value is above -0.9. That gives eight steps.
-				float num = (float)1.0;do
+				float fade = (float)1.0;do
 				{
-					FadeOnGroup(layer, num);
+					FadeOnGroup(layer, fade);
 					RequestRefresh();
 					Module1.Sleep(25);
-					num = (float)((double)num - 0.25);
-				}while((double)num > -0.9);
+					fade = (float)((double)fade - 0.25);
+				}while((double)fade > -0.9);
 
 			}
 			
@@ -642,63 +640,56 @@ namespace Components.LiveSet.Preview.CLR
 		/// </summary>
 		public void UpdateAllAngleThumbs()
 		{
-			int num2;
-			int num3 = m_project.Angles.Count;
 			// The list is grown until its count reaches Angles.Count + 1, so there is always one
 			// spare entry. Existing bitmaps are never shrunk or replaced.
-			if (AngleThumbs.Count <= num3)
+			if (AngleThumbs.Count <= m_project.Angles.Count)
 			{
 				do
 				{
-					List<WriteableBitmap> arraylist = AngleThumbs;
-					PixelFormat pixelformat_0 = PixelFormats.Bgra32;
-					WriteableBitmap writeablebitmap = new WriteableBitmap(640, 360, 96.0, 96.0, pixelformat_0, null);
-					arraylist.Add(writeablebitmap);
-					num2 = m_project.Angles.Count;
-				}while(AngleThumbs.Count <= num2);
+					AngleThumbs.Add(new WriteableBitmap(640, 360, 96.0, 96.0, PixelFormats.Bgra32, null));
+				}while(AngleThumbs.Count <= m_project.Angles.Count);
 			}
-			int num = m_currentangle;
-			int num4 = 0;
+			int savedAngle = m_currentangle;
+			int angleIndex = 0;
 			// Every angle except the current one is redrawn. The loop can change the current
-			// selection, so the angle saved in num is reselected afterward.
+			// selection, so savedAngle is reselected afterward.
 			if ((NumAngles() - 1) >= 0)
 			{
 				do
 				{
-					if(num4 != m_currentangle)
-						UpdateAngleThumb(num4, false);
+					if(angleIndex != m_currentangle)
+						UpdateAngleThumb(angleIndex, false);
 					
-					num4 = checked(num4 + 1);
-				} while (num4 < NumAngles());
+					angleIndex = checked(angleIndex + 1);
+				} while (angleIndex < NumAngles());
 			}
-			SelectAngle(num);
+			SelectAngle(savedAngle);
 		}
 
 		public void LoadProgress()
 		{
-			int num2 = m_imagesloaded + 1;
-			m_imagesloaded = num2;
-			int num3 = 0;
-			int num = m_totalimages;
-			if (num > 0)
+			int imagesLoaded = m_imagesloaded + 1;
+			m_imagesloaded = imagesLoaded;
+			int percent = 0;
+			int totalImages = m_totalimages;
+			if (totalImages > 0)
 			{
 				// For example, 3 of 8 images loaded gives 37.5, which rounds to 38. When
 				// m_totalimages is 0, progress stays at 0.
-				num3 = Convert.ToInt32((double)num2 / (double)num * 100.0);
+				percent = Convert.ToInt32((double)imagesLoaded / (double)totalImages * 100.0);
 			}
-			ProgressArgs progressargs_0 = new ProgressArgs("Loading magical and revolutionary stuff ...", num3);
-			OnLoadProgressCallback(this, progressargs_0);
+			OnLoadProgressCallback(this, new ProgressArgs("Loading magical and revolutionary stuff ...", percent));
 		}
 
 		public void ExportProgress(string progress)
 		{
-			int num = m_exportprogresslines + 1;
-			m_exportprogresslines = num;
+			int lines = m_exportprogresslines + 1;
+			m_exportprogresslines = lines;
 			ProgressArgs e;
 			// Export is assumed to emit 34 progress lines. For example, line 17 gives 50. If an
 			// export emits more, the value goes above 100.
-			int num2 = Convert.ToInt32((double)num / 34.0 * 100.0);
-			e = new ProgressArgs(progress, num2);
+			int percent = Convert.ToInt32((double)lines / 34.0 * 100.0);
+			e = new ProgressArgs(progress, percent);
 			OnExportProgressCallback(this, e);
 		}
 
@@ -723,22 +714,20 @@ namespace Components.LiveSet.Preview.CLR
 		{
 			BoxLayer box;
 			MappingLayerGroup mapgrp;
-			int num;
+			int layerIndex;
 			LayerGroup grp;
-			ArrayList a;
 			Type type = layer.GetType();
 			if (typeof(LayerGroup) == type)
 			{
 				grp = (LayerGroup)layer;
-				num = 0;
+				layerIndex = 0;
 				if (0 < grp.Layers.Count)
 				{
 					do
 					{
-						a = grp.Layers;
-						CopyProxy((Layer)a[num], srcdir, destdir);
-						num = checked(num + 1);
-					} while (num < grp.Layers.Count);
+						CopyProxy((Layer)grp.Layers[layerIndex], srcdir, destdir);
+						layerIndex = checked(layerIndex + 1);
+					} while (layerIndex < grp.Layers.Count);
 				}
 			}
 			else if (typeof(MappingLayerGroup) == type)
@@ -752,11 +741,11 @@ namespace Components.LiveSet.Preview.CLR
 					{
 						try
 						{
-							string sss = mapgrp.ProxyName;
-							System.IO.File.Copy(srcdir + "\\" + sss, destdir + "\\" + sss, true);
+							string fileName = mapgrp.ProxyName;
+							System.IO.File.Copy(srcdir + "\\" + fileName, destdir + "\\" + fileName, true);
 							// Copies are made writable so a later overwrite of a read-only source
 							// copy does not fail.
-							System.IO.File.SetAttributes(destdir + "\\" + sss, System.IO.FileAttributes.Normal);
+							System.IO.File.SetAttributes(destdir + "\\" + fileName, System.IO.FileAttributes.Normal);
 						}
 						catch(Exception ex)
 						{
@@ -768,10 +757,10 @@ namespace Components.LiveSet.Preview.CLR
 					{
 						try
 						{
-							string sss3 = System.IO.Path.GetFileName(mapgrp.ProxyName);
-							System.IO.File.Copy(mapgrp.ProxyName, destdir + "\\" + sss3, true);
-							System.IO.File.SetAttributes(destdir + "\\" + sss3, System.IO.FileAttributes.Normal);
-							mapgrp.ProxyName = sss3;
+							string fileName = System.IO.Path.GetFileName(mapgrp.ProxyName);
+							System.IO.File.Copy(mapgrp.ProxyName, destdir + "\\" + fileName, true);
+							System.IO.File.SetAttributes(destdir + "\\" + fileName, System.IO.FileAttributes.Normal);
+							mapgrp.ProxyName = fileName;
 						}
 						catch(Exception ex)
 						{
@@ -791,9 +780,9 @@ namespace Components.LiveSet.Preview.CLR
 					{
 						try
 						{
-							string sss = box.ProxyName;
-							System.IO.File.Copy(srcdir + "\\" + sss, destdir + "\\" + sss, true);
-							System.IO.File.SetAttributes(destdir + "\\" + sss, System.IO.FileAttributes.Normal);
+							string fileName = box.ProxyName;
+							System.IO.File.Copy(srcdir + "\\" + fileName, destdir + "\\" + fileName, true);
+							System.IO.File.SetAttributes(destdir + "\\" + fileName, System.IO.FileAttributes.Normal);
 						}
 						catch(Exception ex)
 						{
@@ -805,10 +794,10 @@ namespace Components.LiveSet.Preview.CLR
 					{
 						try
 						{
-							string sss3 = System.IO.Path.GetFileName(box.ProxyName);
-							System.IO.File.Copy(box.ProxyName, destdir + "\\" + sss3, true);
-							System.IO.File.SetAttributes(destdir + "\\" + sss3, System.IO.FileAttributes.Normal);
-							box.ProxyName = sss3;
+							string fileName = System.IO.Path.GetFileName(box.ProxyName);
+							System.IO.File.Copy(box.ProxyName, destdir + "\\" + fileName, true);
+							System.IO.File.SetAttributes(destdir + "\\" + fileName, System.IO.FileAttributes.Normal);
+							box.ProxyName = fileName;
 						}
 						catch(Exception ex)
 						{
@@ -825,9 +814,9 @@ namespace Components.LiveSet.Preview.CLR
 					{
 						try
 						{
-							string sss = box.FrameName;
-							System.IO.File.Copy(srcdir + "\\" + sss, destdir + "\\" + sss, true);
-							System.IO.File.SetAttributes(destdir + "\\" + sss, System.IO.FileAttributes.Normal);
+							string fileName = box.FrameName;
+							System.IO.File.Copy(srcdir + "\\" + fileName, destdir + "\\" + fileName, true);
+							System.IO.File.SetAttributes(destdir + "\\" + fileName, System.IO.FileAttributes.Normal);
 						}
 						catch(Exception ex)
 						{
@@ -839,10 +828,10 @@ namespace Components.LiveSet.Preview.CLR
 					{
 						try
 						{
-							string sss3 = System.IO.Path.GetFileName(box.FrameName);
-							System.IO.File.Copy(box.FrameName, destdir + "\\" + sss3, true);
-							System.IO.File.SetAttributes(destdir + "\\" + sss3, System.IO.FileAttributes.Normal);
-							box.FrameName = sss3;
+							string fileName = System.IO.Path.GetFileName(box.FrameName);
+							System.IO.File.Copy(box.FrameName, destdir + "\\" + fileName, true);
+							System.IO.File.SetAttributes(destdir + "\\" + fileName, System.IO.FileAttributes.Normal);
+							box.FrameName = fileName;
 						}
 						catch(Exception ex)
 						{
@@ -862,9 +851,9 @@ namespace Components.LiveSet.Preview.CLR
 					{
 						try
 						{
-							string sss = box.BackName;
-							System.IO.File.Copy(srcdir + "\\" + sss, destdir + "\\" + sss, true);
-							System.IO.File.SetAttributes(destdir + "\\" + sss, System.IO.FileAttributes.Normal);
+							string fileName = box.BackName;
+							System.IO.File.Copy(srcdir + "\\" + fileName, destdir + "\\" + fileName, true);
+							System.IO.File.SetAttributes(destdir + "\\" + fileName, System.IO.FileAttributes.Normal);
 						}
 						catch(Exception ex)
 						{
@@ -876,10 +865,10 @@ namespace Components.LiveSet.Preview.CLR
 					{
 						try
 						{
-							string sss3 = System.IO.Path.GetFileName(box.BackName);
-							System.IO.File.Copy(box.BackName, destdir + "\\" + sss3, true);
-							System.IO.File.SetAttributes(destdir + "\\" + sss3, System.IO.FileAttributes.Normal);
-							box.BackName = sss3;
+							string fileName = System.IO.Path.GetFileName(box.BackName);
+							System.IO.File.Copy(box.BackName, destdir + "\\" + fileName, true);
+							System.IO.File.SetAttributes(destdir + "\\" + fileName, System.IO.FileAttributes.Normal);
+							box.BackName = fileName;
 						}
 						catch(Exception ex)
 						{
@@ -927,22 +916,21 @@ namespace Components.LiveSet.Preview.CLR
 		private void UpdateProjectBase(Layer layer, string newbase, bool changeall)
 		{
 			LayerGroup grp;
-			int num;
+			int layerIndex;
 			Type type = layer.GetType();
 			if (typeof(LayerGroup) == type)
 			{
 				grp = (LayerGroup)layer;
 				grp.RootDir = newbase;
 				grp.ImageBase = newbase;
-				num = 0;
+				layerIndex = 0;
 				if (0 < grp.Layers.Count)
 				{
 					do
 					{
-						ArrayList a = grp.Layers;
-						UpdateProjectBase((Layer)a[num], newbase, changeall);
-						num = checked(num + 1);
-					}while (num < grp.Layers.Count);
+						UpdateProjectBase((Layer)grp.Layers[layerIndex], newbase, changeall);
+						layerIndex = checked(layerIndex + 1);
+					}while (layerIndex < grp.Layers.Count);
 				}
 				
 			}
@@ -958,9 +946,7 @@ namespace Components.LiveSet.Preview.CLR
 
 					if (changeall)
 					{
-						Type typeobj = layer.GetType();
-						Type typeobj2 = typeof(ImageLayerGroup);
-						if (typeobj == typeobj2)
+						if (layer.GetType() == typeof(ImageLayerGroup))
 						{
 							ImageLayerGroup imggrp = (ImageLayerGroup)layer;
 							imggrp.ImageBase = newbase;
@@ -978,55 +964,47 @@ namespace Components.LiveSet.Preview.CLR
 			// group.
 			if (typeof(LayerGroup) == layer.GetType())
 			{
-				LayerGroup a = (LayerGroup)layer;
-				int num;
-				num = 0;
-				if (0 < a.Layers.Count)
+				LayerGroup group = (LayerGroup)layer;
+				int layerIndex;
+				layerIndex = 0;
+				if (0 < group.Layers.Count)
 				{
 					do
 					{
-						ArrayList p = a.Layers;
-						FadeOnGroup(p[num], percentage);
-						num = checked(num + 1);
-					} while (num < a.Layers.Count);
+						FadeOnGroup(group.Layers[layerIndex], percentage);
+						layerIndex = checked(layerIndex + 1);
+					} while (layerIndex < group.Layers.Count);
 				}
-				int b;
+				int slaveIndex;
 				
-				b = 0;
-				List<Layer> obj1 = a.m_slaves;
-				if (0 < obj1.Count)
+				slaveIndex = 0;
+				if (0 < group.m_slaves.Count)
 				{
 					do
 					{
-						List<Layer> obj2 = a.m_slaves;
-						FadeOnGroup(obj2[b], percentage);
+						FadeOnGroup(group.m_slaves[slaveIndex], percentage);
 						
-						b = checked(b + 1);
-						List<Layer> obj3 = a.m_slaves;
-					}while(b < a.m_slaves.Count);
+						slaveIndex = checked(slaveIndex + 1);
+					}while(slaveIndex < group.m_slaves.Count);
 				}
 			}
 			else
 			{
 				if (typeof(ImageLayerGroup) == layer.GetType())
 				{
-					ImageLayerGroup img2 = (ImageLayerGroup)layer;
-					img2.Fade = percentage;
+					((ImageLayerGroup)layer).Fade = percentage;
 				}
 				else
 				{
 					if (typeof(MappingLayerGroup) == layer.GetType())
 					{
-						MappingLayerGroup obj2 = (MappingLayerGroup)layer;
-						obj2.Fade = percentage;
+						((MappingLayerGroup)layer).Fade = percentage;
 					}
 					else
 					{
-						Type obj3 = layer.GetType();
-						if (typeof(BoxLayer) == obj3)
+						if (typeof(BoxLayer) == layer.GetType())
 						{
-							BoxLayer obj5 = (BoxLayer)layer;
-							obj5.Fade = percentage;
+							((BoxLayer)layer).Fade = percentage;
 						}
 					}
 				}
@@ -1044,82 +1022,74 @@ namespace Components.LiveSet.Preview.CLR
 			ImageLayerGroup imggrp;
 			LayerGroup grp;
 			BoxLayer box;
-			int num;
-			int num2;
-			int num3;
-			List<Layer> arraylist;
-			List<Layer> arraylist2;
-			List<Layer> arraylist3;
-			List<Layer> arraylist4;
-			List<Layer> arraylist5;
-			string commonmasterfolder;
+			int imageLayerIndex;
+			int groupLayerIndex;
+			int mappingLayerIndex;
+			List<Layer> layerMasterList;
+			List<Layer> boxMasterList;
+			List<Layer> mappingMasterList;
+			List<Layer> imageMasterList;
+			List<Layer> groupMasterList;
 			if (typeof(LayerGroup) == layer.GetType())
 			{
 				grp = (LayerGroup)layer;
 				grp.SetPreview(this, m_device);
-				commonmasterfolder = (string)string.Empty;
-				if(grp.Master != commonmasterfolder)
+				if(grp.Master != string.Empty)
 				{
 					if(MasterList.ContainsKey(grp.Master) == false)
 					{
-						arraylist5 =  new List<Layer>();
-						arraylist5.Add(grp);
-						MasterList.Add(grp.Master, arraylist5);
+						groupMasterList =  new List<Layer>();
+						groupMasterList.Add(grp);
+						MasterList.Add(grp.Master, groupMasterList);
 					}
 					else
 					{
 						MasterList[grp.Master].Add(grp);
 					}
 				}
-				num2 = 0;
+				groupLayerIndex = 0;
 				if (0 < grp.Layers.Count)
 				{
 					do
 					{
-						ArrayList arraylist6 = grp.Layers;
-						BuildMasterList((Layer)arraylist6[num2]);
-						num2 = checked(num2 + 1);
-					} while (num2 < grp.Layers.Count);
+						BuildMasterList((Layer)grp.Layers[groupLayerIndex]);
+						groupLayerIndex = checked(groupLayerIndex + 1);
+					} while (groupLayerIndex < grp.Layers.Count);
 				}
 			}
 			else
 			{
-				Type type2 = layer.GetType();
-				if (typeof(ImageLayerGroup) == type2)
+				if (typeof(ImageLayerGroup) == layer.GetType())
 				{
 					imggrp = (ImageLayerGroup)layer;
 					imggrp.SetPreview(this, m_device);
-					string text = string.Empty;
-					if (imggrp.Master != text)
+					if (imggrp.Master != string.Empty)
 					{
 						if (!MasterList.ContainsKey(imggrp.Master))
 						{
-							arraylist4 = new List<Layer>();
-							arraylist4.Add(imggrp);
+							imageMasterList = new List<Layer>();
+							imageMasterList.Add(imggrp);
 
-							MasterList.Add(imggrp.Master, arraylist4);
+							MasterList.Add(imggrp.Master, imageMasterList);
 						}
 						else
 						{
 							MasterList[imggrp.Master].Add(imggrp);
 						}
 					}
-					num = 0;
+					imageLayerIndex = 0;
 					if (0 < imggrp.Layers.Count)
 					{
 						do
 						{
-							ArrayList b = imggrp.Layers;
-							BuildMasterList((Layer)b[num]);
-							num = checked(num + 1);
-						} while (num < imggrp.Layers.Count);
+							BuildMasterList((Layer)imggrp.Layers[imageLayerIndex]);
+							imageLayerIndex = checked(imageLayerIndex + 1);
+						} while (imageLayerIndex < imggrp.Layers.Count);
 					}
 				}
 				else
 				{
-					Type type3 = layer.GetType();
-					Type type4 = typeof(MappingLayerGroup);
-					if (type4.Equals(type3))
+					if (typeof(MappingLayerGroup).Equals(layer.GetType()))
 					{
 						mapgrp = (MappingLayerGroup)layer;
 						// Projects before major version 2 treated video input 0 as keyable, so it
@@ -1129,15 +1099,14 @@ namespace Components.LiveSet.Preview.CLR
 							mapgrp.Keyable = true;
 						}
 						mapgrp.SetPreview(this, m_device);
-						string commonmasterfolder2 = string.Empty;
-						if(mapgrp.Master != commonmasterfolder2)
+						if(mapgrp.Master != string.Empty)
 						{
 							if (!MasterList.ContainsKey(mapgrp.Master))
 							{
-								arraylist3 = new List<Layer>();
-								arraylist3.Add(mapgrp);
+								mappingMasterList = new List<Layer>();
+								mappingMasterList.Add(mapgrp);
 
-								MasterList.Add(mapgrp.Master, arraylist3);
+								MasterList.Add(mapgrp.Master, mappingMasterList);
 							}
 							else
 							{
@@ -1145,34 +1114,30 @@ namespace Components.LiveSet.Preview.CLR
 							}
 						}
 
-						num3 = 0;
+						mappingLayerIndex = 0;
 						if (0 < mapgrp.Layers.Count)
 						{
 							do
 							{
-								ArrayList b2 = mapgrp.Layers;
-								BuildMasterList((Layer)b2[num3]);
-								num3 = checked(num3 + 1);
-							} while (num3 < mapgrp.Layers.Count);
+								BuildMasterList((Layer)mapgrp.Layers[mappingLayerIndex]);
+								mappingLayerIndex = checked(mappingLayerIndex + 1);
+							} while (mappingLayerIndex < mapgrp.Layers.Count);
 						}
 					}
 					else
 					{
-						Type type8 = layer.GetType();
-
-						if (typeof(BoxLayer) == type8)
+						if (typeof(BoxLayer) == layer.GetType())
 						{
 							box = (BoxLayer)layer;
 							box.SetPreview(this, m_device);
-							commonmasterfolder = (string)string.Empty;
-							if (box.Master != commonmasterfolder)
+							if (box.Master != string.Empty)
 							{
 								if (!MasterList.ContainsKey(box.Master))
 								{
-									arraylist2 = new List<Layer>();
-									arraylist2.Add(box);
+									boxMasterList = new List<Layer>();
+									boxMasterList.Add(box);
 
-									MasterList.Add(box.Master, arraylist2);
+									MasterList.Add(box.Master, boxMasterList);
 								}
 								else
 								{
@@ -1183,15 +1148,14 @@ namespace Components.LiveSet.Preview.CLR
 						else
 						{
 							m_totalimages = checked(m_totalimages + 1);
-							string text2 = string.Empty;
-							if (layer.Master != text2)
+							if (layer.Master != string.Empty)
 							{
 								if (!MasterList.ContainsKey(layer.Master))
 								{
-									arraylist = new List<Layer>();
-									arraylist.Add(layer);
+									layerMasterList = new List<Layer>();
+									layerMasterList.Add(layer);
 
-									MasterList.Add(layer.Master, arraylist);
+									MasterList.Add(layer.Master, layerMasterList);
 								}
 								else
 								{
@@ -1211,7 +1175,7 @@ namespace Components.LiveSet.Preview.CLR
 		private void ApplyMasterList(Layer layer)
 		{
 			LayerGroup grp;
-			int num;
+			int layerIndex;
 			if (typeof(LayerGroup) != layer.GetType())
 			{
 				return;
@@ -1221,15 +1185,14 @@ namespace Components.LiveSet.Preview.CLR
 			{
 				grp.m_slaves = MasterList[grp.Name];
 			}
-			num = 0;
+			layerIndex = 0;
 			if (0 < grp.Layers.Count)
 			{
 				do
 				{
-					ArrayList arraylist = grp.Layers;
-					ApplyMasterList((Layer)arraylist[num]);
-					num = checked(num + 1);
-				} while (num < grp.Layers.Count);
+					ApplyMasterList((Layer)grp.Layers[layerIndex]);
+					layerIndex = checked(layerIndex + 1);
+				} while (layerIndex < grp.Layers.Count);
 			}
 		}
 		
