@@ -133,10 +133,10 @@ namespace NdiToDante
             _DanteToNdi = DanteInterop.dante_to_ndi_create();
 
             List<string> ndiOutNames = new List<string>();
-            for (int num = 0; num < NumNdiOuts; num++)
+            for (int outputIndex = 0; outputIndex < NumNdiOuts; outputIndex++)
             {
-                // Names are 1-based, e.g. num 0 gives "(OUT 1)".
-                ndiOutNames.Add(string.Format(NdiOutName, num + 1));
+                // Names are 1-based, e.g. outputIndex 0 gives "(OUT 1)".
+                ndiOutNames.Add(string.Format(NdiOutName, outputIndex + 1));
             }
 
             UpdateRows(ndiOutNames);
