@@ -1938,9 +1938,9 @@ namespace Components.UI.IsoMonitors
                         Type enumType = typeof(IsoBus);
                         // The label is read from the DescriptionAttribute on the IsoBus member. A
                         // color-group member without one throws an index exception here.
-                        string text = ((DescriptionAttribute)enumType.GetMember(IsoMonitorData.BusFollowing.ToString())[0].GetCustomAttributes(typeof(DescriptionAttribute), false)[0]).Description;
+                        string description = ((DescriptionAttribute)enumType.GetMember(IsoMonitorData.BusFollowing.ToString())[0].GetCustomAttributes(typeof(DescriptionAttribute), false)[0]).Description;
                         // The color-group label is the bus's description text.
-                        MonitorDisplayPrefix = text;
+                        MonitorDisplayPrefix = description;
                     }
                     if (IsoMonitorData.IsoSource == IsoSource.Output)
                     {
