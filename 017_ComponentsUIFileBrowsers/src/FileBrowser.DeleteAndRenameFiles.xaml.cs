@@ -648,7 +648,7 @@ namespace Components.UI.FileBrowsers
             private void ResizeWindow ( ResizeDirection direction )
             {
                 if ( _hwndSource != null )
-                    SendMessage ( _hwndSource.Handle , 0x0112 , ( nint ) (61440 + direction) , nint.Zero ) ;
+                    SendMessage ( _hwndSource.Handle , WM_SYSCOMMAND , ( nint ) (61440 + direction) , nint.Zero ) ;
             }
             private void FileBrowser_LocationChanged ( object sender , EventArgs e )
             {

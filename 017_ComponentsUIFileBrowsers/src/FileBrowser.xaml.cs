@@ -249,11 +249,11 @@ public static DirectoryProperties.ShortcutType CurrentCategory
         /// <summary>
         /// WM_SYSCOMMAND, the window message for system menu commands such as move, size and close.
         /// </summary>
-        private const int _wMSYSCOMMAND = 0x0112; //Level 2: Using WM_SYSCOMMAND Messages
+        private const int WM_SYSCOMMAND = 0x0112; //Level 2: Using WM_SYSCOMMAND Messages
         /// <summary>
         /// WM_WINDOWPOSCHANGING, sent before a window's size or position changes.
         /// </summary>
-        private const int _wINDOWPOSCHANGING = 0x0046;
+        private const int WM_WINDOWPOSCHANGING = 0x0046;
         /// <summary>
         /// WM_EXITSIZEMOVE, sent once the user finishes a move or resize loop.
         /// </summary>
@@ -273,7 +273,7 @@ public static DirectoryProperties.ShortcutType CurrentCategory
         /// <summary>
         /// Time budget for recursion; the unit is not shown in this file.
         /// </summary>
-        private const int _mAXTimeToRecurse = 5000;
+        private const int _maxTimeToRecurse = 5000;
 
         /// <summary>
         /// The recordings group and the grabs group use the same "Recent" label.
