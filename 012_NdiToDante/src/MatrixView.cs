@@ -323,7 +323,7 @@ namespace NdiToDante
                         for (int i = 0; i < channels.Count() && i < 8 /* need a global binder count */; i++)
                         {
                             ulong channelMapping = channels[i];
-                            for (int j = 0; j < 64; j++)
+                            for (int j = 0; j < Row.NumMappingsPerChannel; j++)
                             {
                                 if ((((ulong)1 << j) & channelMapping) != 0)
                                 {
