@@ -96,7 +96,7 @@ namespace Components.UI.RemoteCapture
             // another one.
             if ((bool)e.NewValue == true)
             {
-                sliderControl.MouseMove += (object obj2, MouseEventArgs mouseEvent) =>
+                sliderControl.MouseMove += (object sender, MouseEventArgs mouseEvent) =>
                 {
                     if (mouseEvent.LeftButton == MouseButtonState.Pressed)
                     {

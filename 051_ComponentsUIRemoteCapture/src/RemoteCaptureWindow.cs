@@ -710,7 +710,7 @@ namespace Components.UI.RemoteCapture
         /// </summary>
         protected void LoadRoutingMasks(int numBits)
         {
-            ulong num;
+            ulong bitBlock;
             bool foundMask = false;
 
             string xmlTag = GetXmlSerializeName();
@@ -728,7 +728,7 @@ namespace Components.UI.RemoteCapture
                         // A segment that does not parse is skipped and its 64 bits stay clear, but
                         // a later segment keeps its own position because the offset comes from the
                         // segment index.
-                        if (ulong.TryParse(segments[tt], out num))
+                        if (ulong.TryParse(segments[tt], out bitBlock))
                         {
                             foundMask = true;
                             ulong mask = 0x8000000000000000;
@@ -736,7 +736,7 @@ namespace Components.UI.RemoteCapture
                             int endIndex = startIndex + ALL_64_BITS;
                             for (int jj = startIndex; jj < endIndex; ++jj)
                             {
-                                if ((num & mask) != 0)
+                                if ((bitBlock & mask) != 0)
                                 {
                                     // More display entries or segments than the masks hold throw
                                     // here, and the catch then applies the default on top of any
@@ -786,7 +786,7 @@ namespace Components.UI.RemoteCapture
         {
             int channels = NumChannels;
 
-            ulong num;
+            ulong bitBlock;
             BitArray bits;
             int inputs = m_App.NumInputs;
             // Only a capacity hint; the builder grows if the text is longer.
@@ -797,30 +797,30 @@ namespace Components.UI.RemoteCapture
                 bits = _routingMasks[ii];
                 
                 ulong mask = 0x8000000000000000;
-                num = 0;
+                bitBlock = 0;
                 for (int jj = 0; jj < bits.Count; jj++)
                 {
                     // The mask is checked before each bit, so a full 64-bit block is written only
                     // once the next bit starts; the last block is written after the loop.
                     if (mask == 0)
                     {
-                        sb.Append(num);
+                        sb.Append(bitBlock);
                         if (jj + 1 < bits.Count)
                         {
                             sb.Append('|');
                         }
                         mask = 0x8000000000000000;
-                        num = 0;
+                        bitBlock = 0;
                     }
 
                     if (bits[jj])
                     {
-                        num |= mask;
+                        bitBlock |= mask;
                     }
                     mask >>= 1;
                 }
 
-                sb.Append(num);
+                sb.Append(bitBlock);
                 if (ii + 1 < _routingMasks.Count)
                 {
                     sb.Append('#');

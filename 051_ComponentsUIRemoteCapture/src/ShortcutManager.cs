@@ -265,19 +265,19 @@ namespace Components.UI.RemoteCapture
 
             string sourceAddress = string.Empty;
             string sourceName = string.Empty;
-            object obj = _App.ExtInputVideoSourceControllerList[channel].CurrentExternalSource;
+            object currentSource = _App.ExtInputVideoSourceControllerList[channel].CurrentExternalSource;
             
-            if (obj != null)
+            if (currentSource != null)
             {
                 // Exact type match, so subclasses of these models grab nothing.
-                if (obj.GetType() == typeof(NDISourceModel))
+                if (currentSource.GetType() == typeof(NDISourceModel))
                 {
-                    var source = obj as NDISourceModel;
+                    var source = currentSource as NDISourceModel;
 
                     sourceAddress = (source.Type == Services.Interfaces.Entities.TypeEnum.NDI) ? source.URL : "127.0.0.1:" + output.PortNum.ToString();
                     sourceName = (source.Type != Services.Interfaces.Entities.TypeEnum.NDI) ? output.Name : source.Name;
                 }
-                else if (obj.GetType() == typeof(ExternalInputModel) || obj.GetType() == typeof(MediaFileModel))
+                else if (currentSource.GetType() == typeof(ExternalInputModel) || currentSource.GetType() == typeof(MediaFileModel))
                 {
                     sourceAddress = "127.0.0.1:" + output.PortNum.ToString();
                     sourceName = output.Name;

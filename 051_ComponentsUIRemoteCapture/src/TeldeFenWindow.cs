@@ -375,9 +375,9 @@ namespace Components.UI.RemoteCapture {
 
         /// <summary>
         /// The tab named in the message depends on the product type; an unlisted product type
-        /// leaves the name empty. num must be a valid index into the network outputs.
+        /// leaves the name empty. outputIndex must be a valid index into the network outputs.
         /// </summary>
-        public bool? ShowRecordPathNotSetWarningDialog(int num) {
+        public bool? ShowRecordPathNotSetWarningDialog(int outputIndex) {
             String name = String.Empty;
 
             if (m_App.IsoProductType == IsoProductType.VMC1IN || m_App.IsoProductType == IsoProductType.Unknown) {
@@ -393,7 +393,7 @@ namespace Components.UI.RemoteCapture {
                 name = Framework.UI.Localization.LocalizedString.GetStringResource("Record_Tab");
             }
             string message = string.Format(Framework.UI.Localization.LocalizedString.GetStringResource("RecordWarningMessageTxt"),
-                 m_App.NetworkOutputConfiguration.Outputs[num].Id, name);
+                 m_App.NetworkOutputConfiguration.Outputs[outputIndex].Id, name);
             WarningDialogModel warningDialog = WarningDialogModel.OpenDialog(new WarningDialogModel("Warning", message, "OK", Visibility.Visible) as Framework.UI.DialogModel, m_App.Window, Framework.UI.ClickAwayMode.Default, null, false, IntPtr.Zero, true, false, false) as WarningDialogModel;
             return warningDialog.DialogResult;
         }
@@ -744,11 +744,11 @@ namespace Components.UI.RemoteCapture {
 
         /// <summary>
         /// Sets the data context only when the popup has none, so an existing context is never
-        /// replaced. num must be a valid view model index.
+        /// replaced. inputIndex must be a valid view model index.
         /// </summary>
-        protected virtual void SetupConfigPopupDataContext(Popup popup, int num) {
-            if (popup.DataContext != m_ExternalInputViewModels[num] && popup.DataContext == null) {
-                popup.DataContext = this.m_ExternalInputViewModels[num];
+        protected virtual void SetupConfigPopupDataContext(Popup popup, int inputIndex) {
+            if (popup.DataContext != m_ExternalInputViewModels[inputIndex] && popup.DataContext == null) {
+                popup.DataContext = this.m_ExternalInputViewModels[inputIndex];
             }
         }
 
@@ -1128,8 +1128,8 @@ namespace Components.UI.RemoteCapture {
         /// any checks.
         /// </summary>
         protected virtual void ProcessVideoSourceChanged(Components.UI.Ext.ExternalInputSourceController video_ctrl) {
-            int num = video_ctrl.SwitcherIn;
-            Components.UI.Ext.ExternalInputSourceController audio_ctrl = m_App.ExtInputAudioSourceControllerList[num];
+            int inputIndex = video_ctrl.SwitcherIn;
+            Components.UI.Ext.ExternalInputSourceController audio_ctrl = m_App.ExtInputAudioSourceControllerList[inputIndex];
             if (audio_ctrl == null) {
                 return;
             }
@@ -1148,7 +1148,7 @@ namespace Components.UI.RemoteCapture {
 
                     // Only the first follow entry tied to this input is updated; an entry of a
                     // type other than FollowInputModel would be null here and throw when assigned.
-                    if (followInput == null || followInput.FollowingIndex == num) {
+                    if (followInput == null || followInput.FollowingIndex == inputIndex) {
                         followInput.InputSourceType = enumType;
                         break;
                     }
@@ -1166,13 +1166,13 @@ namespace Components.UI.RemoteCapture {
                 audio_ctrl.FollowedSourceSelections.Add(extSrc);
             }
 
-            if (num >= 0 && num < m_App.ExtOutputVideoSourceControllerList.Count) {
+            if (inputIndex >= 0 && inputIndex < m_App.ExtOutputVideoSourceControllerList.Count) {
                 // Set follow formats based on input source type from connection combos
-                m_App.ExtOutputVideoSourceControllerList[num].SetExternalOutputFC3OnInputSourceChange(num);
+                m_App.ExtOutputVideoSourceControllerList[inputIndex].SetExternalOutputFC3OnInputSourceChange(inputIndex);
 
                 // Alpha is enabled only when the source is exactly an ExternalInputModel, not a
                 // subclass.
-                SetActAsAlphaFor(num, extSrc.GetType() == typeof(ExternalInputModel));
+                SetActAsAlphaFor(inputIndex, extSrc.GetType() == typeof(ExternalInputModel));
 
                 if (m_App.SupportsVideoLatency) {
                     video_ctrl.ProcessLatencyChanges(true);
@@ -1182,10 +1182,10 @@ namespace Components.UI.RemoteCapture {
                 ConfigureInputAudioConnectionType(audio_ctrl);
 
                 // The local output is enabled for local sources, or always when EnableAllLocalNDIOutputs is set
-                if (num >= 0 && num < m_App.NetworkOutputConfiguration.Outputs.Count) {
+                if (inputIndex >= 0 && inputIndex < m_App.NetworkOutputConfiguration.Outputs.Count) {
                     // The local NDI output for this input is on for sources whose display category
                     // is "Local", or for every source when all local outputs are enabled.
-                    m_App.NetworkOutputConfiguration.Outputs[num].IsEnabled = m_App.EnableAllLocalNDIOutputs || ((extSrc as ExternalSourceModel).DisplayCategory == "Local");
+                    m_App.NetworkOutputConfiguration.Outputs[inputIndex].IsEnabled = m_App.EnableAllLocalNDIOutputs || ((extSrc as ExternalSourceModel).DisplayCategory == "Local");
                 }
             }
         }
@@ -1214,8 +1214,8 @@ namespace Components.UI.RemoteCapture {
         /// FollowOutSourceSelections always mirrors the video output source.
         /// </summary>
         protected virtual void ProcessOutputVideoSourceChanged(Components.UI.Ext.ExternalOutputSourceController video_ctrl) {
-            int num = video_ctrl.InputNum;
-            Components.UI.Ext.ExternalOutputSourceController audio_ctrl = m_App.ExtOutputAudioSourceControllerList[num];
+            int outputIndex = video_ctrl.InputNum;
+            Components.UI.Ext.ExternalOutputSourceController audio_ctrl = m_App.ExtOutputAudioSourceControllerList[outputIndex];
             if (audio_ctrl == null) {
                 return;
             }
@@ -1355,11 +1355,11 @@ namespace Components.UI.RemoteCapture {
         /// Warns when the record path contains the system drive's root, e.g. "C:\". Errors while
         /// reading the system directory are ignored.
         /// </summary>
-        protected void ShowRecordWarningOnRootDrive(int num) {
+        protected void ShowRecordWarningOnRootDrive(int inputIndex) {
             String recordPath = String.Empty;
 
             if (m_App.UsingNDIRecorder) {
-                NDIRecorder ndiRecorder = m_ExternalInputViewModels[num].NDIRecorder;
+                NDIRecorder ndiRecorder = m_ExternalInputViewModels[inputIndex].NDIRecorder;
                 if (ndiRecorder == null) {
                     return;
                 }
@@ -1370,7 +1370,7 @@ namespace Components.UI.RemoteCapture {
                 recordPath = ndiRecordModel.RecordPath;
             }
             else {
-                Recorder recorder = m_ExternalInputViewModels[num].Recorder;
+                Recorder recorder = m_ExternalInputViewModels[inputIndex].Recorder;
                 if (recorder == null) {
                     return;
                 }
@@ -1442,7 +1442,7 @@ namespace Components.UI.RemoteCapture {
                 return;
             }
 
-            Int32 num = extInputconfigVM.InputNum;
+            Int32 inputIndex = extInputconfigVM.InputNum;
             String recPath = extInputconfigVM.RecordFolder;
             String recName = extInputconfigVM.RecordFileName;
             String fooPath = String.Empty;
@@ -1456,7 +1456,7 @@ namespace Components.UI.RemoteCapture {
             }
             catch {
                 // If the recPath or recName is invalid, send a message to the notification system
-                String message = String.Format("Could not create file {0} for recording {1}", fooPath, num + 1);
+                String message = String.Format("Could not create file {0} for recording {1}", fooPath, inputIndex + 1);
                 NotificationSystem.Instance.AddMessage(message, false, false);
                 return;
             }
@@ -1471,7 +1471,7 @@ namespace Components.UI.RemoteCapture {
                     do {
                         // InputNum must be a valid recorder index when the NDI recorder is not in
                         // use.
-                        m_App.RecordConfiguration.Recorders[num].Path = fooPath;
+                        m_App.RecordConfiguration.Recorders[inputIndex].Path = fooPath;
                     }
                     while (!m_App.RecordConfiguration.Owner.ChangedAndSync(cb));
                 }
@@ -1585,13 +1585,13 @@ namespace Components.UI.RemoteCapture {
         }
 
         /// <summary>
-        /// video null is treated as video. num indexes the hardware source list of every input's
+        /// video null is treated as video. inputIndex indexes the hardware source list of every input's
         /// controller, so each input's entry for this source is renamed; a missing controller ends
         /// the whole loop early.
         /// </summary>
         protected void ProcessHardwareInputNameChange(bool? video, ExtInputConfigViewModel extInputConfigVM) {
             // Update the hardware source names on each input's video/audio controller
-            int num = extInputConfigVM.InputNum;
+            int inputIndex = extInputConfigVM.InputNum;
             String sourceName = extInputConfigVM.HWInputDisplayName;
             String connectionTypeName = (video.GetValueOrDefault(true)) ? extInputConfigVM.ConnectionFormatName : extInputConfigVM.InputAudioTypeName;
             for (int i = 0; i < m_ExternalInputViewModels.Count; i++) {
@@ -1602,11 +1602,11 @@ namespace Components.UI.RemoteCapture {
 
                 ExternalSourceModel[] hwSrcList = extInputSrcCtrl.GetHWSourceList(Components.UI.Ext.InputSourceType.NDI, Components.UI.Services.Interfaces.Entities.TypeEnum.Audio).ToArray();
 
-                if (hwSrcList != null && hwSrcList.Length > num) {
+                if (hwSrcList != null && hwSrcList.Length > inputIndex) {
                     if (!String.IsNullOrEmpty(sourceName) && !String.IsNullOrEmpty(connectionTypeName)) {
                         // Save the name of the source being changed, otherwise it resets as connection/input names change
-                        hwSrcList[num].Name = hwSrcList[num].DisplayItemLabel = String.Format("{0} - {1}", sourceName, connectionTypeName);
-                        hwSrcList[num].ThumbnailFilename = String.Format("{0} ({1})", Framework.UI.NetworkUtilities.GetComputerName(), sourceName);
+                        hwSrcList[inputIndex].Name = hwSrcList[inputIndex].DisplayItemLabel = String.Format("{0} - {1}", sourceName, connectionTypeName);
+                        hwSrcList[inputIndex].ThumbnailFilename = String.Format("{0} ({1})", Framework.UI.NetworkUtilities.GetComputerName(), sourceName);
                     }
                 }
             }
