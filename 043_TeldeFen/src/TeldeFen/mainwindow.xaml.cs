@@ -1273,21 +1273,21 @@ namespace TeldeFen
 			if (window.Tag is not string name || string.IsNullOrEmpty(name))
 				return;
 
-			int num = window.GetSwitcherPreviewNum(name);
+			int channelNum = window.GetSwitcherPreviewNum(name);
 
-			ChannelNum = num;
+			ChannelNum = channelNum;
 
 			// Mask change events are suppressed while the stored mask for this channel is loaded,
 			// so loading is not treated as an edit.
 			if (_isRoutingEnabled == true)
 			{
 				AudioRoutingPane.AllowMasksChangedEvent = false;
-				RoutingMask = _routingMasks[num];
+				RoutingMask = _routingMasks[channelNum];
 
 				AudioRoutingPane.AllowMasksChangedEvent = true;
 			}
 
-			this.SetupConfigPopupDataContext(configPopup, num);
+			this.SetupConfigPopupDataContext(configPopup, channelNum);
 
 			if (window is WaveformVectorscopeControl)
 				ColorBalanceTab.IsSelected = true;
@@ -1299,9 +1299,9 @@ namespace TeldeFen
 				bool hasAlphaComposeOverlay = false;
 
 				// Find the overlay (if it exists and see where it's enabled toggle is)
-				if (AlphaComposeConfiguration.Inputs.Count > (num + m_App.SwitcherInputSettings.PhysicalInputs.Count))
+				if (AlphaComposeConfiguration.Inputs.Count > (channelNum + m_App.SwitcherInputSettings.PhysicalInputs.Count))
 				{
-					AlphaComposeInput? input = AlphaComposeConfiguration.Inputs[num + m_App.SwitcherInputSettings.PhysicalInputs.Count];
+					AlphaComposeInput? input = AlphaComposeConfiguration.Inputs[channelNum + m_App.SwitcherInputSettings.PhysicalInputs.Count];
 
 					if (input != null)
 					{
@@ -1871,10 +1871,10 @@ namespace TeldeFen
 
 			// The preview's name maps to a switcher number that indexes both the video and audio
 			// controller lists.
-			int num = netPreview.GetSwitcherPreviewNum(name);
+			int switcherNum = netPreview.GetSwitcherPreviewNum(name);
 
-			netPreview.NetInputVideoSourceController = m_App.ExtInputVideoSourceControllerList[num];
-			netPreview.NetInputAudioSourceController = m_App.ExtInputAudioSourceControllerList[num];
+			netPreview.NetInputVideoSourceController = m_App.ExtInputVideoSourceControllerList[switcherNum];
+			netPreview.NetInputAudioSourceController = m_App.ExtInputAudioSourceControllerList[switcherNum];
 
 			base.OnNetProgramInputLoaded(sender, e);
 		}
