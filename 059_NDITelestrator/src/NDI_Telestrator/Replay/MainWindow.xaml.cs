@@ -1454,10 +1454,10 @@ namespace NDI_Telestrator.Replay
         private void textBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             var textBox = sender as System.Windows.Controls.TextBox;
-            double num;
+            double typedValue;
             // Each typed chunk must parse as a number. This blocks letters but does not check the
             // full text, which textBox_TextChanged parses.
-            if (!double.TryParse(e.Text, out num))
+            if (!double.TryParse(e.Text, out typedValue))
             {
                 e.Handled = true;
             }

@@ -141,10 +141,10 @@ namespace NDI_Telestrator.Replay
             }
 
             // 0 targets the preview output; any other value targets program.
-            string obj = (ActiveOutput == 0) ? "prev" : "prog";
+            string target = (ActiveOutput == 0) ? "prev" : "prog";
             // An indeterminate (null) state is sent as play.
             string state = (me.IsChecked ?? true) ? "play" : "stop";
-            string buttonName = string.Format("{0}_{1}", obj, state);
+            string buttonName = string.Format("{0}_{1}", target, state);
 
             XElement root = new XElement("shortcuts");
 
@@ -170,9 +170,9 @@ namespace NDI_Telestrator.Replay
             }
 
             // Always sends a take, whether the toggle ends up checked or not.
-            string obj = (ActiveOutput == 0) ? "dsk1" : "dsk2";
+            string target = (ActiveOutput == 0) ? "dsk1" : "dsk2";
             string state = "take";
-            string buttonName = string.Format("{0}_{1}", obj, state);
+            string buttonName = string.Format("{0}_{1}", target, state);
 
             XElement root = new XElement("shortcuts");
 
@@ -191,9 +191,9 @@ namespace NDI_Telestrator.Replay
 
         private void Jog(double offset)
         {
-            string obj = (ActiveOutput == 0) ? "prev" : "prog";
+            string target = (ActiveOutput == 0) ? "prev" : "prog";
             string state = "jog";
-            string buttonName = string.Format("{0}_{1}", obj, state);
+            string buttonName = string.Format("{0}_{1}", target, state);
 
             XElement root = new XElement("shortcuts");
 
@@ -226,9 +226,9 @@ namespace NDI_Telestrator.Replay
 
         private void SetClipPosition(double value)
         {
-            string obj = (ActiveOutput == 0) ? "out1" : "out2";
+            string target = (ActiveOutput == 0) ? "out1" : "out2";
             string state = "jog";
-            string buttonName = string.Format("{0}_{1}", obj, state);
+            string buttonName = string.Format("{0}_{1}", target, state);
 
             XElement root = new XElement("shortcuts");
 
