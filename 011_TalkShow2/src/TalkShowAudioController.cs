@@ -410,7 +410,7 @@ namespace TalkShow2
             }
         }
 
-        public void SetTalkbackToAllCallers(bool flag)
+        public void SetTalkbackToAllCallers(bool talkbackOn)
         {
             Mixer.StartChanges();
 
@@ -419,7 +419,7 @@ namespace TalkShow2
                 // Each per-caller write raises TalkbackToCaller's CollectionChanged. The open
                 // change batch makes that handler return early, so the single SyncXml after
                 // FinishChanges sends the result once.
-                this.Mixer.TalkbackToCaller[i] = flag;
+                this.Mixer.TalkbackToCaller[i] = talkbackOn;
             }
 
             if (Mixer != null && Mixer.SendToMotherboardPhones)
@@ -432,7 +432,7 @@ namespace TalkShow2
             Mixer.SyncXml();
 
             Utilities.FrameworkDebugOutput(
-                String.Format("Talkback to All Callers is {0}", flag),
+                String.Format("Talkback to All Callers is {0}", talkbackOn),
                 "TSUI");
         }
 
