@@ -39,12 +39,12 @@ namespace XD300_Launcher
                 return null;
             }
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(m_SessionsPath);
-            string obj = template.Tag as string;
+            string templateTag = template.Tag as string;
             // Replaces the first character of the sessions path with the first character of the
             // template's Tag, so the template is looked up on another drive under the same folder
             // layout. For example, "D:\Sessions\" with a Tag starting "E" becomes "E:\Sessions\".
             // The Tag must be a non-empty string.
-            stringBuilder[0] = obj[0];
+            stringBuilder[0] = templateTag[0];
             stringBuilder.ToString();
             // The combo text carries a three-character prefix before the session name, so the text
             // must be at least three characters long or Remove throws.
@@ -72,28 +72,28 @@ namespace XD300_Launcher
                 return false;
             }
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(m_SessionsPath);
-            string obj = template.Tag as string;
-            stringBuilder[0] = obj[0];
-            string empty = string.Empty;
-            string empty2 = string.Empty;
-            empty = stringBuilder.ToString();
-            empty2 = template.Content as string;
+            string templateTag = template.Tag as string;
+            stringBuilder[0] = templateTag[0];
+            string templateSessionsPath = string.Empty;
+            string templateName = string.Empty;
+            templateSessionsPath = stringBuilder.ToString();
+            templateName = template.Content as string;
             // Drops the same three-character prefix as in GetSessionNameFromTemplateCombo.
-            empty2 = empty2.Remove(0, 3);
-            string sourcePath = empty + empty2 + "\\";
-            string text = sourcePath + empty2 + ".Session";
+            templateName = templateName.Remove(0, 3);
+            string sourcePath = templateSessionsPath + templateName + "\\";
+            string sourceSessionFile = sourcePath + templateName + ".Session";
             string destPath = m_SessionsPath + targetName + "\\";
-            string text2 = destPath + targetName + ".Session";
+            string destSessionFile = destPath + targetName + ".Session";
             if (!Directory.Exists(sourcePath))
             {
                 return false;
             }
             // Parses the template's configuration into m_Launcher before the copy.
-            new ConfigParser(m_ProductConfig.Name, empty2, null).Parse(m_Launcher, false);
+            new ConfigParser(m_ProductConfig.Name, templateName, null).Parse(m_Launcher, false);
             XElement xElement = null;
-            if (File.Exists(text))
+            if (File.Exists(sourceSessionFile))
             {
-                StreamReader streamReader = new StreamReader(text);
+                StreamReader streamReader = new StreamReader(sourceSessionFile);
                 xElement = XElement.Parse(streamReader.ReadToEnd());
                 streamReader.Close();
                 // The name is rewritten only when the root element is "session"
@@ -112,19 +112,19 @@ namespace XD300_Launcher
             }
             try
             {
-                DirectoryInfo directoryInfo = new DirectoryInfo(sourcePath);
-                DirectoryInfo directoryInfo2 = new DirectoryInfo(destPath);
-                if (!directoryInfo2.Exists)
+                DirectoryInfo sourceDirectory = new DirectoryInfo(sourcePath);
+                DirectoryInfo destDirectory = new DirectoryInfo(destPath);
+                if (!destDirectory.Exists)
                 {
-                    directoryInfo2.Create();
+                    destDirectory.Create();
                 }
                 // The rewritten .Session file is written before the other files are copied. When
                 // the template has no .Session file, no session file is written here.
                 if (xElement != null)
                 {
-                    SaveWithoutXMLHeader(xElement, text2);
+                    SaveWithoutXMLHeader(xElement, destSessionFile);
                 }
-                FileInfo[] files = directoryInfo.GetFiles();
+                FileInfo[] files = sourceDirectory.GetFiles();
                 foreach (FileInfo fileInfo in files)
                 {
                     // A file is copied only if both parts hold. Its extension must be empty,
@@ -142,7 +142,7 @@ namespace XD300_Launcher
                 }
                 // The new show is created on the template's validated drives, so spanned
                 // recordings land on the same drive set.
-                Show oldshow = Components.UI.Config.Config2.Show.Load(empty, empty2);
+                Show oldshow = Components.UI.Config.Config2.Show.Load(templateSessionsPath, templateName);
                 oldshow.ValidateDrives();
                 List<ShowDrive> showDrives = oldshow.GetShowDrives(true);
                 string dedicatedThumbnailDrive = oldshow.GetDedicatedThumbnailDrive(true, true);
@@ -173,21 +173,21 @@ namespace XD300_Launcher
         /// </summary>
         private void LoadBucket(Show oldshow, Show newShow)
         {
-            int num = DEFAULT_TAB_NUM_COLLECTION;
-            int num2 = num;
+            int clipListCount = DEFAULT_TAB_NUM_COLLECTION;
+            int playlistCount = clipListCount;
             if (oldshow != null && newShow != null)
             {
                 XElement xElement = oldshow.LoadState("Bucket");
                 if (xElement != null)
                 {
-                    num = (int?)xElement.Attribute("num_clip_collections") ?? num;
-                    num2 = (int?)xElement.Attribute("num_playlist_collections") ?? num2;
+                    clipListCount = (int?)xElement.Attribute("num_clip_collections") ?? clipListCount;
+                    playlistCount = (int?)xElement.Attribute("num_playlist_collections") ?? playlistCount;
                 }
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < clipListCount; i++)
                 {
                     LoadTabName(string.Format("ClipList{0}", i), oldshow, newShow);
                 }
-                for (int i = 0; i < num2; i++)
+                for (int i = 0; i < playlistCount; i++)
                 {
                     LoadTabName(string.Format("Playlist{0}", i), oldshow, newShow);
                 }
@@ -290,20 +290,20 @@ namespace XD300_Launcher
                 {
                     return;
                 }
-                string text = m_SessionsPath + sessionName + "\\" + sessionName + ".Session";
-                string text2 = m_SessionsPath + desiredName + "\\";
-                string text3 = text2 + desiredName + ".Session";
+                string oldSessionFile = m_SessionsPath + sessionName + "\\" + sessionName + ".Session";
+                string newSessionFolder = m_SessionsPath + desiredName + "\\";
+                string newSessionFile = newSessionFolder + desiredName + ".Session";
                 XElement xElement = null;
                 // The full .Session path must be at most 259 characters, under the Windows
                 // 260-character path limit.
-                if (text3.Length > 259)
+                if (newSessionFile.Length > 259)
                 {
                     DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Path length", "Filename plus path length should be less than 260 characters."), this);
                     return;
                 }
-                if (File.Exists(text))
+                if (File.Exists(oldSessionFile))
                 {
-                    StreamReader streamReader = new StreamReader(text);
+                    StreamReader streamReader = new StreamReader(oldSessionFile);
                     xElement = XElement.Parse(streamReader.ReadToEnd());
                     streamReader.Close();
                     if (xElement.Name.ToString().ToLower() == "session")
@@ -322,16 +322,16 @@ namespace XD300_Launcher
                 // absent or if the target already exists. A failed move shows the disk-space
                 // warning and the loop goes on.
                 string[] diskSpanningPaths = m_ProductConfig.GetDiskSpanningPaths(m_SessionsPath, sessionName).ToArray();
-                foreach (string text4 in diskSpanningPaths)
+                foreach (string spanningPath in diskSpanningPaths)
                 {
-                    string path = Path.Combine(Path.GetDirectoryName(text4), desiredName);
-                    path += "\\";
-                    string path2 = text4 + "\\";
+                    string newSpanningFolder = Path.Combine(Path.GetDirectoryName(spanningPath), desiredName);
+                    newSpanningFolder += "\\";
+                    string oldSpanningFolder = spanningPath + "\\";
                     try
                     {
-                        if (Directory.Exists(path2) && !Directory.Exists(path))
+                        if (Directory.Exists(oldSpanningFolder) && !Directory.Exists(newSpanningFolder))
                         {
-                            Directory.Move(path2, path);
+                            Directory.Move(oldSpanningFolder, newSpanningFolder);
                         }
                     }
                     catch
@@ -339,13 +339,13 @@ namespace XD300_Launcher
                         DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Session Error", "Operation Could Not Be Completed, Out of Disk Space."), this);
                     }
                 }
-                bool flag = Directory.Exists(text2);
-                if (!flag)
+                bool newFolderExists = Directory.Exists(newSessionFolder);
+                if (!newFolderExists)
                 {
                     try
                     {
-                        Directory.CreateDirectory(text2);
-                        flag = true;
+                        Directory.CreateDirectory(newSessionFolder);
+                        newFolderExists = true;
                     }
                     catch
                     {
@@ -353,29 +353,29 @@ namespace XD300_Launcher
                 }
                 // The renamed session file is written only if the new folder exists or could be
                 // created.
-                if (xElement != null && flag)
+                if (xElement != null && newFolderExists)
                 {
-                    SaveWithoutXMLHeader(xElement, text3);
+                    SaveWithoutXMLHeader(xElement, newSessionFile);
                 }
                 string[] sessionSearchPaths = DirectoryProperties.GetSessionSearchPaths(sessionName);
-                string[] sessionSearchPaths2 = DirectoryProperties.GetSessionSearchPaths(desiredName);
+                string[] newSessionSearchPaths = DirectoryProperties.GetSessionSearchPaths(desiredName);
                 BackupAgent backupAgent = new BackupAgent(desiredName);
                 // The old and new search path arrays are paired by index, so both must come back
                 // in the same order and length. If the target folder already exists, its contents
                 // are merged through BackupAgent instead of a plain move.
                 for (int j = 0; j < sessionSearchPaths.Count(); j++)
                 {
-                    string text5 = sessionSearchPaths[j] + "\\";
-                    string text6 = sessionSearchPaths2[j] + "\\";
-                    if (Directory.Exists(text5))
+                    string oldSearchFolder = sessionSearchPaths[j] + "\\";
+                    string newSearchFolder = newSessionSearchPaths[j] + "\\";
+                    if (Directory.Exists(oldSearchFolder))
                     {
-                        if (!Directory.Exists(text6))
+                        if (!Directory.Exists(newSearchFolder))
                         {
-                            Directory.Move(text5, text6);
+                            Directory.Move(oldSearchFolder, newSearchFolder);
                         }
                         else
                         {
-                            backupAgent.MoveDirectory(text5, text6);
+                            backupAgent.MoveDirectory(oldSearchFolder, newSearchFolder);
                         }
                     }
                 }
@@ -427,10 +427,10 @@ namespace XD300_Launcher
                     return false;
                 }
                 SessionName = SessionName.Trim();
-                string text = CheckSessionName(SessionName);
-                if (text != null)
+                string nameError = CheckSessionName(SessionName);
+                if (nameError != null)
                 {
-                    DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Session Name Error", text), this);
+                    DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Session Name Error", nameError), this);
                     return false;
                 }
                 if (string.IsNullOrEmpty(RetrieveSessionsPath()))
@@ -438,22 +438,22 @@ namespace XD300_Launcher
                     DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Session Creation Error", "Error creating session.  Please check " + ProductConfigRetriever.ProductName + " installation."), this);
                     return false;
                 }
-                string text2 = m_SessionsPath + SessionName + "\\";
-                if (Directory.Exists(text2))
+                string sessionFolder = m_SessionsPath + SessionName + "\\";
+                if (Directory.Exists(sessionFolder))
                 {
                     DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Duplicate Session Error", "Session already exists with this name."), this);
                     return false;
                 }
-                string text3 = text2 + SessionName + ".Session";
-                if (text3.Length > 259)
+                string sessionFile = sessionFolder + SessionName + ".Session";
+                if (sessionFile.Length > 259)
                 {
                     DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Path length", "Filename plus path length should be less than 260 characters."), this);
                     return false;
                 }
-                Directory.CreateDirectory(text2);
+                Directory.CreateDirectory(sessionFolder);
                 // The file is created and closed first, then opened again for writing the XML.
-                File.Create(text3).Close();
-                StreamWriter streamWriter = new StreamWriter(text3);
+                File.Create(sessionFile).Close();
+                StreamWriter streamWriter = new StreamWriter(sessionFile);
                 XElement xElement = new XElement("session");
                 xElement.SetAttributeValue("name", SessionName);
                 xElement.SetAttributeValue("no_inputs", ThreePlayBaseConfig.NumInputs);
@@ -466,9 +466,9 @@ namespace XD300_Launcher
                 xElement.Add(VideoFormat.SaveToXml());
                 // A second copy of the format is saved in the user settings as the default for the
                 // next new session.
-                XElement xElement2 = VideoFormat.SaveToXml();
-                xElement2.Name = "last_new_session_format";
-                UserHandler.GetUserHandler().SetXmlElement(xElement2, true);
+                XElement lastFormat = VideoFormat.SaveToXml();
+                lastFormat.Name = "last_new_session_format";
+                UserHandler.GetUserHandler().SetXmlElement(lastFormat, true);
                 streamWriter.Write(xElement.ToString());
                 streamWriter.Close();
                 string video_format_tag = VideoFormat.ShortTag;
@@ -529,40 +529,40 @@ namespace XD300_Launcher
             m_LaunchingApplication = true;
             SetClockConfig();
             // Falls back to "C:\" only when the base directory has no parent.
-            string text = "C:\\";
+            string parentFolder = "C:\\";
             DirectoryInfo directoryInfo = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent;
             if (directoryInfo != null)
             {
-                text = directoryInfo.FullName + "\\";
+                parentFolder = directoryInfo.FullName + "\\";
             }
             // Candidates in order: relative to the current directory, under the base directory,
             // beside it, under its parent, then the bare name in the current directory. The first
             // one that exists is used.
-            string text2 = "Bin64\\Application.Launcher.x64.exe";
-            if (!File.Exists(text2))
+            string exePath = "Bin64\\Application.Launcher.x64.exe";
+            if (!File.Exists(exePath))
             {
-                text2 = AppDomain.CurrentDomain.BaseDirectory + "\\Bin64\\Application.Launcher.x64.exe";
+                exePath = AppDomain.CurrentDomain.BaseDirectory + "\\Bin64\\Application.Launcher.x64.exe";
             }
-            if (!File.Exists(text2))
+            if (!File.Exists(exePath))
             {
-                text2 = AppDomain.CurrentDomain.BaseDirectory + "\\Application.Launcher.x64.exe";
+                exePath = AppDomain.CurrentDomain.BaseDirectory + "\\Application.Launcher.x64.exe";
             }
-            if (!File.Exists(text2))
+            if (!File.Exists(exePath))
             {
-                text2 = text + "\\Bin64\\Application.Launcher.x64.exe";
+                exePath = parentFolder + "\\Bin64\\Application.Launcher.x64.exe";
             }
-            if (!File.Exists(text2))
+            if (!File.Exists(exePath))
             {
-                text2 = "Application.Launcher.x64.exe";
+                exePath = "Application.Launcher.x64.exe";
             }
-            if (!File.Exists(text2))
+            if (!File.Exists(exePath))
             {
-                DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Launch Error", text2.ToString() + " not found!"), this);
+                DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Launch Error", exePath.ToString() + " not found!"), this);
                 m_LaunchingApplication = false;
             }
             else
             {
-                Start(text2, AppType.XD);
+                Start(exePath, AppType.XD);
             }
         }
 
@@ -573,28 +573,28 @@ namespace XD300_Launcher
                 return;
             }
             m_LaunchingApplication = true;
-            string text = "C:\\";
+            string parentFolder = "C:\\";
             DirectoryInfo directoryInfo = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent;
             if (directoryInfo != null)
             {
-                text = directoryInfo.FullName + "\\";
+                parentFolder = directoryInfo.FullName + "\\";
             }
-            string text2 = "Bin32\\LiveText\\LiveText.exe";
-            if (!File.Exists(text2))
+            string exePath = "Bin32\\LiveText\\LiveText.exe";
+            if (!File.Exists(exePath))
             {
-                text2 = AppDomain.CurrentDomain.BaseDirectory + "Bin32\\LiveText\\LiveText.exe";
+                exePath = AppDomain.CurrentDomain.BaseDirectory + "Bin32\\LiveText\\LiveText.exe";
             }
-            if (!File.Exists(text2))
+            if (!File.Exists(exePath))
             {
-                text2 = text + "Bin32\\LiveText\\LiveText.exe";
+                exePath = parentFolder + "Bin32\\LiveText\\LiveText.exe";
             }
-            if (!File.Exists(text2))
+            if (!File.Exists(exePath))
             {
-                text2 = "LiveText.exe";
+                exePath = "LiveText.exe";
             }
-            if (!File.Exists(text2))
+            if (!File.Exists(exePath))
             {
-                DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Launch Error", text2.ToString() + " not found!"), this);
+                DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Launch Error", exePath.ToString() + " not found!"), this);
                 m_LaunchingApplication = false;
             }
             else
@@ -604,7 +604,7 @@ namespace XD300_Launcher
                 // directory is restored afterwards.
                 string currentDirectory = Directory.GetCurrentDirectory();
                 Directory.SetCurrentDirectory(Path.GetDirectoryName(m_launcherPath));
-                Start(text2, AppType.LiveText);
+                Start(exePath, AppType.LiveText);
                 Directory.SetCurrentDirectory(currentDirectory);
             }
         }
@@ -634,33 +634,33 @@ namespace XD300_Launcher
                 return;
             }
             m_LaunchingApplication = true;
-            string text = "C:\\";
+            string parentFolder = "C:\\";
             DirectoryInfo directoryInfo = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent;
             if (directoryInfo != null)
             {
-                text = directoryInfo.FullName + "\\";
+                parentFolder = directoryInfo.FullName + "\\";
             }
-            string text2 = "Bin32\\SpeedEdit\\SpeedEdit.exe";
-            if (!File.Exists(text2))
+            string exePath = "Bin32\\SpeedEdit\\SpeedEdit.exe";
+            if (!File.Exists(exePath))
             {
-                text2 = AppDomain.CurrentDomain.BaseDirectory + "Bin32\\SpeedEdit\\SpeedEdit.exe";
+                exePath = AppDomain.CurrentDomain.BaseDirectory + "Bin32\\SpeedEdit\\SpeedEdit.exe";
             }
-            if (!File.Exists(text2))
+            if (!File.Exists(exePath))
             {
-                text2 = text + "Bin32\\SpeedEdit\\SpeedEdit.exe";
+                exePath = parentFolder + "Bin32\\SpeedEdit\\SpeedEdit.exe";
             }
-            if (!File.Exists(text2))
+            if (!File.Exists(exePath))
             {
-                text2 = "SpeedEdit.exe";
+                exePath = "SpeedEdit.exe";
             }
-            if (!File.Exists(text2))
+            if (!File.Exists(exePath))
             {
-                DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Launch Error", text2.ToString() + " not found!"), this);
+                DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Launch Error", exePath.ToString() + " not found!"), this);
                 m_LaunchingApplication = false;
             }
             else
             {
-                Start(text2, AppType.SpeedEdit);
+                Start(exePath, AppType.SpeedEdit);
             }
         }
 
@@ -669,33 +669,33 @@ namespace XD300_Launcher
         /// </summary>
         private void LaunchTranscoder()
         {
-            string text = "C:\\";
+            string parentFolder = "C:\\";
             DirectoryInfo directoryInfo = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent;
             if (directoryInfo != null)
             {
-                text = directoryInfo.FullName + "\\";
+                parentFolder = directoryInfo.FullName + "\\";
             }
-            string text2 = "Bin32\\Transcoder\\Transcoder.exe";
-            if (!File.Exists(text2))
+            string exePath = "Bin32\\Transcoder\\Transcoder.exe";
+            if (!File.Exists(exePath))
             {
-                text2 = AppDomain.CurrentDomain.BaseDirectory + "Bin32\\Transcoder\\Transcoder.exe";
+                exePath = AppDomain.CurrentDomain.BaseDirectory + "Bin32\\Transcoder\\Transcoder.exe";
             }
-            if (!File.Exists(text2))
+            if (!File.Exists(exePath))
             {
-                text2 = text + "Bin32\\Transcoder\\Transcoder.exe";
+                exePath = parentFolder + "Bin32\\Transcoder\\Transcoder.exe";
             }
-            if (!File.Exists(text2))
+            if (!File.Exists(exePath))
             {
-                text2 = "Transcoder.exe";
+                exePath = "Transcoder.exe";
             }
-            if (!File.Exists(text2))
+            if (!File.Exists(exePath))
             {
-                DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Launch Error", text2.ToString() + " not found!"), this);
+                DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Launch Error", exePath.ToString() + " not found!"), this);
                 m_LaunchingApplication = false;
             }
             else
             {
-                Start(text2);
+                Start(exePath);
             }
         }
 
@@ -705,21 +705,21 @@ namespace XD300_Launcher
         /// </summary>
         private string RetrieveFormatFromSession(string sessionName)
         {
-            string text = RetrieveSessionsPath() + sessionName + "\\";
-            string text2 = text + sessionName + ".Session";
-            string text3 = text + sessionName + ".LastKnownGoodSession";
-            if (!File.Exists(text2))
+            string sessionFolder = RetrieveSessionsPath() + sessionName + "\\";
+            string sessionFile = sessionFolder + sessionName + ".Session";
+            string lastKnownGoodFile = sessionFolder + sessionName + ".LastKnownGoodSession";
+            if (!File.Exists(sessionFile))
             {
                 return null;
             }
             XElement xElement = null;
-            int num = 0;
+            int attempt = 0;
             // Up to three read attempts. After a parse failure, the .Session file is replaced by
             // the .LastKnownGoodSession copy, when one exists, and read again. An exception from
             // that restore is not caught here.
             do
             {
-                StreamReader streamReader = new StreamReader(text2);
+                StreamReader streamReader = new StreamReader(sessionFile);
                 try
                 {
                     xElement = XElement.Parse(streamReader.ReadToEnd());
@@ -728,24 +728,24 @@ namespace XD300_Launcher
                 catch
                 {
                     streamReader.Close();
-                    if (File.Exists(text3))
+                    if (File.Exists(lastKnownGoodFile))
                     {
-                        File.Delete(text2);
-                        File.Copy(text3, text2);
+                        File.Delete(sessionFile);
+                        File.Copy(lastKnownGoodFile, sessionFile);
                     }
                 }
-                num++;
+                attempt++;
             }
-            while (xElement == null && num <= 2);
+            while (xElement == null && attempt <= 2);
             if (xElement == null)
             {
                 DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Session Error", "Session malformed.  Please create a new session or call customer support."), this);
                 return null;
             }
-            XElement xElement2 = xElement.Element("video_format");
-            if (xElement2 != null)
+            XElement videoFormatElement = xElement.Element("video_format");
+            if (videoFormatElement != null)
             {
-                VideoFormat.LoadFromXml(xElement2);
+                VideoFormat.LoadFromXml(videoFormatElement);
             }
             // A non-empty "format" attribute that matches a known XDFormat by name (any case) is
             // applied after the video_format element, so it wins over it.
@@ -768,19 +768,19 @@ namespace XD300_Launcher
         /// </summary>
         private string RetrieveInputCountFromSession(string sessionName)
         {
-            string text = RetrieveSessionsPath() + sessionName + "\\";
-            string text2 = text + sessionName + ".Session";
-            string text3 = text + sessionName + ".LastKnownGoodSession";
+            string sessionFolder = RetrieveSessionsPath() + sessionName + "\\";
+            string sessionFile = sessionFolder + sessionName + ".Session";
+            string lastKnownGoodFile = sessionFolder + sessionName + ".LastKnownGoodSession";
             string result = string.Empty;
-            if (!File.Exists(text2))
+            if (!File.Exists(sessionFile))
             {
                 return null;
             }
             XElement xElement = null;
-            int num = 0;
+            int attempt = 0;
             do
             {
-                StreamReader streamReader = new StreamReader(text2);
+                StreamReader streamReader = new StreamReader(sessionFile);
                 try
                 {
                     xElement = XElement.Parse(streamReader.ReadToEnd());
@@ -789,15 +789,15 @@ namespace XD300_Launcher
                 catch
                 {
                     streamReader.Close();
-                    if (File.Exists(text3))
+                    if (File.Exists(lastKnownGoodFile))
                     {
-                        File.Delete(text2);
-                        File.Copy(text3, text2);
+                        File.Delete(sessionFile);
+                        File.Copy(lastKnownGoodFile, sessionFile);
                     }
                 }
-                num++;
+                attempt++;
             }
-            while (xElement == null && num <= 2);
+            while (xElement == null && attempt <= 2);
             if (xElement == null)
             {
                 DialogModel.OpenDialog(new DisplayWarningDialogNoCancel("Session Error", "Session malformed.  Please create a new session or call customer support."), this);
