@@ -219,8 +219,8 @@ namespace XD300_Launcher
             }
 
             // Initalize the extension association handler.
-            string text = Path.GetDirectoryName(s) + "\\Configuration\\filebrowser.xml";
-            FileBrowserHandler.GetFileBrowserHandler().ParseExtensionsXML(text);
+            string extensionsFile = Path.GetDirectoryName(s) + "\\Configuration\\filebrowser.xml";
+            FileBrowserHandler.GetFileBrowserHandler().ParseExtensionsXML(extensionsFile);
 
             // The window handle only exists after SourceInitialized, so the message hook cannot be
             // added in the constructor.
@@ -401,14 +401,14 @@ namespace XD300_Launcher
                 if (openFileDialog1.ShowDialog() == true)
                 {
                     Mouse.OverrideCursor = Cursors.Wait;
-                    foreach (string text in openFileDialog1.FileNames)
+                    foreach (string fileName in openFileDialog1.FileNames)
                     {
-                        ImportTask task = new ImportTask(m_importconfig, text);
+                        ImportTask task = new ImportTask(m_importconfig, fileName);
                         // RenderComplete is the handler each task raises when its import finishes.
                         task.OnImportComplete += new EventHandler(this.RenderComplete);
                         tasks.Add(task);
                         this.SetButtons();
-                        this.PreviousLocation = Path.GetDirectoryName(text);
+                        this.PreviousLocation = Path.GetDirectoryName(fileName);
                     }
                 }
             }
@@ -428,18 +428,18 @@ namespace XD300_Launcher
         /// </summary>
         private void SetButtons()
         {
-            int num = 0;
+            int readyCount = 0;
             foreach (ImportTask rt in tasks)
             {
                 // A task counts as ready only if it is waiting, has a destination and has a
                 // preset; Import stays off until at least one is ready.
                 if ((rt.Status == ImportStatus.Waiting) && (rt.Destination != String.Empty) && (rt.SelectedPreset != null))
                 {
-                    num++;
+                    readyCount++;
                 }
             }
 
-            if ((num > 0) && (!this.IsImporting))
+            if ((readyCount > 0) && (!this.IsImporting))
             {
                 this.ImportEnable = true;
             }

@@ -129,12 +129,12 @@ namespace XD300_Launcher
                 {
                     // For example, a sessions drive of 'E' becomes "E:\", which matches a drive
                     // named "E:\".
-                    string text = m_SessionsDrive.ToString();
-                    if (text != string.Empty)
-                        text += ":\\";
-                    if (Directory.Exists(text) == false)
-                        text = LocalDrives.Drives[0].Name;
-                    if (drive.Name.Contains(text))
+                    string sessionsRoot = m_SessionsDrive.ToString();
+                    if (sessionsRoot != string.Empty)
+                        sessionsRoot += ":\\";
+                    if (Directory.Exists(sessionsRoot) == false)
+                        sessionsRoot = LocalDrives.Drives[0].Name;
+                    if (drive.Name.Contains(sessionsRoot))
                     {
                         NewSessionVolumeCombo.SelectedItem = drive;
                     }

@@ -255,10 +255,10 @@ namespace XD300_Launcher
             Button clicked = sender as Button;
             if (clicked != null)
             {
-                OpenSession_850Control obj = FindVisualParent<OpenSession_850Control>(clicked);
-                if (obj != null)
+                OpenSession_850Control sessionControl = FindVisualParent<OpenSession_850Control>(clicked);
+                if (sessionControl != null)
                 {
-                    obj.Eject();
+                    sessionControl.Eject();
                 }
             }
 
