@@ -467,8 +467,8 @@ namespace TeldeFen
 
         private void CreateSettings()
         {
-            int frameRate1 = m_LauncherConfiguration.VideoSettings.FrameRate.N;
-            int frameRate2 = m_LauncherConfiguration.VideoSettings.FrameRate.D;
+            int frameRateN = m_LauncherConfiguration.VideoSettings.FrameRate.N;
+            int frameRateD = m_LauncherConfiguration.VideoSettings.FrameRate.D;
             int resX = m_LauncherConfiguration.VideoSettings.XRes;
             int resY = m_LauncherConfiguration.VideoSettings.YRes;
             bool interlaced = m_LauncherConfiguration.VideoSettings.Fielded;
@@ -477,23 +477,23 @@ namespace TeldeFen
             bool rec601 = false;
             bool cbcr = false;
 
-            int aspect1, aspect2;
+            int aspectNum, aspectDen;
             // Ratios within 0.001 of 16:9 or 4:3 are stored as exact integer pairs. Any other
             // ratio is rounded to hundredths, so 1.85 gives 185:100.
             if (Math.Abs(m_LauncherConfiguration.VideoSettings.AspectRatio - 16.0f / 9.0f) <= 1e-3f)
             {
-                aspect1 = 16;
-                aspect2 = 9;
+                aspectNum = 16;
+                aspectDen = 9;
             }
             else if (Math.Abs(m_LauncherConfiguration.VideoSettings.AspectRatio - 4.0f / 3.0f) <= 1e-3f)
             {
-                aspect1 = 4;
-                aspect2 = 3;
+                aspectNum = 4;
+                aspectDen = 3;
             }
             else
             {
-                aspect1 = (int)((m_LauncherConfiguration.VideoSettings.AspectRatio * 100.0f) + 0.5f);
-                aspect2 = 100;
+                aspectNum = (int)((m_LauncherConfiguration.VideoSettings.AspectRatio * 100.0f) + 0.5f);
+                aspectDen = 100;
             }
 
             // Any colour coding other than YCbCr and sRGB leaves all three flags false.
@@ -544,7 +544,7 @@ namespace TeldeFen
             // directories must be stored and announced before this.
             UserHandler.GetUserHandler().InitUserHandler(DirectoryProperties.GetFirstDirectory(DirectoryProperties.ShortcutType.SessionShortcut), m_LauncherConfiguration.SessionName);
 
-            SwitcherProperties.SetProperties(frameRate1, frameRate2, resX, resY, interlaced, aspect1, aspect2, 0, isRec709, rec601, cbcr);
+            SwitcherProperties.SetProperties(frameRateN, frameRateD, resX, resY, interlaced, aspectNum, aspectDen, 0, isRec709, rec601, cbcr);
 
             AudioProperties.SetProperties(sampleRate, m_no_channels);
 
