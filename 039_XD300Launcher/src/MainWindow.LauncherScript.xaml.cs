@@ -206,7 +206,7 @@ namespace XD300_Launcher
 			try
 			{
 				List<XElement> hdSourceChanDestinations = null;
-				List<XElement> hdSourceChanDestinations2 = null;
+				List<XElement> previewHdSourceChanDestinations = null;
 				
 				if (switcherModule != null)
 				{
@@ -277,9 +277,9 @@ namespace XD300_Launcher
 									hdSourceChanDestinations = new List<XElement>();
 								}
 
-								if (hdSourceChanDestinations2 == null)
+								if (previewHdSourceChanDestinations == null)
 								{
-									hdSourceChanDestinations2 = new List<XElement>();
+									previewHdSourceChanDestinations = new List<XElement>();
 								}
 
 								List<XElement> outputElements = output.Descendants("destination").ToList();
@@ -314,7 +314,7 @@ namespace XD300_Launcher
 										}
 										else
 										{
-											hdSourceChanDestinations2.Add(element);
+											previewHdSourceChanDestinations.Add(element);
 										}
 										// The element is detached here and added again below under
 										// its new parent. Its attribute objects stay the same, so
@@ -351,9 +351,9 @@ namespace XD300_Launcher
 
 					if(previewFrameOutput != null)
 					{
-						for(int i = 0; i < hdSourceChanDestinations2.Count; i++)
+						for(int i = 0; i < previewHdSourceChanDestinations.Count; i++)
 						{
-							previewFrameOutput.Add(hdSourceChanDestinations2[i]);
+							previewFrameOutput.Add(previewHdSourceChanDestinations[i]);
 						}
 
 						List<XElement> frameOutputs = previewFrameOutput.Descendants("destination").ToList();
@@ -376,7 +376,7 @@ namespace XD300_Launcher
 					XElement programFrameOutput = null;
 					XElement frame2PreviewDest = null;
 					hdSourceChanDestinations = new List<XElement>();
-					hdSourceChanDestinations2 = new List<XElement>();
+					previewHdSourceChanDestinations = new List<XElement>();
 					List<XElement> outputs = audioMixerModule.Descendants("output").ToList();
 					if (!m_ProductConfig.SupportsDualQuadLink)
 					{
@@ -441,7 +441,7 @@ namespace XD300_Launcher
 										else
 										{
 											// match on channel II but not destProgram or destMixEffect
-											hdSourceChanDestinations2.Add(frameOutputs[j]);
+											previewHdSourceChanDestinations.Add(frameOutputs[j]);
 										}
 										frameOutputs[j].Remove();
 									}
@@ -471,9 +471,9 @@ namespace XD300_Launcher
 
 					if (frame2PreviewDest!= null)
 					{
-						for (int i = 0; i < hdSourceChanDestinations2.Count; i++)
+						for (int i = 0; i < previewHdSourceChanDestinations.Count; i++)
 						{
-							frame2PreviewDest.Add(hdSourceChanDestinations2[i]);
+							frame2PreviewDest.Add(previewHdSourceChanDestinations[i]);
 						}
 					}
 				}
