@@ -50,7 +50,7 @@ namespace Components.UI.RemoteCapture
             attribute = SessionHandler.GetSessionHandler().GetAttribute("RecordFolderPath");
             if (!string.IsNullOrEmpty(attribute))
             {
-                RecordFolder = ((string)attribute);
+                RecordFolder = attribute;
             } // end if
 
             attribute = SessionHandler.GetSessionHandler().GetAttribute("GrabFolderPath");
@@ -81,14 +81,14 @@ namespace Components.UI.RemoteCapture
                 "Monitor_2", true);
 
             SessionHandler.GetSessionHandler().SetAttribute("RecordFolderPath",
-                (string)RecordFolder, true);
+                RecordFolder, true);
 
             SessionHandler.GetSessionHandler().SetAttribute("GrabFolderPath",
                 GrabFolder, true);
 
             // bool.ToString yields "True" or "False", which bool.Parse in the constructor accepts.
             SessionHandler.GetSessionHandler().SetAttribute("CanShareRecFolders",
-                (string)CanShareRecFolders.ToString(), true);
+                CanShareRecFolders.ToString(), true);
         }
 
     } // end class

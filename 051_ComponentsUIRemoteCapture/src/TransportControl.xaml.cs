@@ -37,13 +37,13 @@ namespace Components.UI.RemoteCapture
 		/// </summary>
 		static TransportControl()
 		{
-			PropertyMetadata TruePlccm = new UIPropertyMetadata((bool)false);//default boolean (false)
+			PropertyMetadata TruePlccm = new UIPropertyMetadata(false);//default boolean (false)
 			IsPlayingProperty = DependencyProperty.Register("IsPlaying", typeof(bool), typeof(TransportControl), TruePlccm);
-			PropertyMetadata FalsePlccm = new UIPropertyMetadata((bool)false);//default boolean (false)
+			PropertyMetadata FalsePlccm = new UIPropertyMetadata(false);//default boolean (false)
 			IsStoppedProperty = DependencyProperty.Register("IsStopped", typeof(bool), typeof(TransportControl), FalsePlccm);
-			PropertyMetadata FalsePlccm2 = new UIPropertyMetadata((bool)false);//default boolean (false)
+			PropertyMetadata FalsePlccm2 = new UIPropertyMetadata(false);//default boolean (false)
 			IsLoopEnabledProperty = DependencyProperty.Register("IsLoopEnabled", typeof(bool), typeof(TransportControl), FalsePlccm2);
-			PropertyMetadata FalsePlccm3 = new UIPropertyMetadata((bool)false);//default boolean (false)
+			PropertyMetadata FalsePlccm3 = new UIPropertyMetadata(false);//default boolean (false)
 			IsAutoPlayEnabledProperty = DependencyProperty.Register("IsAutoPlayEnabled", typeof(bool), typeof(TransportControl), FalsePlccm3);
 			PropertyMetadata CurrentItemTimeCodeChangedlCallBack = new UIPropertyMetadata(new PropertyChangedCallback(OnCurrentTimeTCChanged));
 			// This has no explicit default, so it starts at the type default of 0. Each change
@@ -51,12 +51,12 @@ namespace Components.UI.RemoteCapture
 			CurrentItemTimeCodeProperty = DependencyProperty.Register("CurrentItemTimeCode", typeof(long), typeof(TransportControl), CurrentItemTimeCodeChangedlCallBack);
 			// Both halves of the rate share one callback, so FrameRate is recomputed whenever
 			// either changes.
-			PropertyMetadata frameRateNMetadata = new PropertyMetadata((int)0, new PropertyChangedCallback(FrameRateChangedCallBack));
+			PropertyMetadata frameRateNMetadata = new PropertyMetadata(0, new PropertyChangedCallback(FrameRateChangedCallBack));
 			FrameRateNProperty = DependencyProperty.Register("FrameRateN", typeof(int), typeof(TransportControl), frameRateNMetadata);
-			PropertyMetadata frameRateDMetadata = new PropertyMetadata((int)0, new PropertyChangedCallback(FrameRateChangedCallBack));
+			PropertyMetadata frameRateDMetadata = new PropertyMetadata(0, new PropertyChangedCallback(FrameRateChangedCallBack));
 			FrameRateDProperty = DependencyProperty.Register("FrameRateD", typeof(int), typeof(TransportControl), frameRateDMetadata);
 			
-			PropertyMetadata SFalsePlccm = new UIPropertyMetadata((bool)false);//default boolean (false)
+			PropertyMetadata SFalsePlccm = new UIPropertyMetadata(false);//default boolean (false)
 			ShowFullAutoPlayButtonProperty = DependencyProperty.Register("ShowFullAutoPlayButton", typeof(bool), typeof(TransportControl), SFalsePlccm);
 
 			PropertyMetadata FramerateChangedlCallBack = new PropertyMetadata((double)(0));
