@@ -689,7 +689,7 @@ namespace TalkShow2
 
             // Switcher settings
             Components.UI.Config.SwitcherProperties.SetProperties(rate_num, rate_den, width, height,
-                            interlaced, ratio_x, ratio_y, (int)0, preserve_color, interpolate, preserve_aspect);    // sdiSpecificDisplayMode deprecated, use 0
+                            interlaced, ratio_x, ratio_y, 0, preserve_color, interpolate, preserve_aspect);    // sdiSpecificDisplayMode deprecated, use 0
 
             Components.UI.Config.AudioProperties.SetProperties(rate_audio, channels_audio);
 

@@ -36,7 +36,7 @@ namespace TalkShow2
         }
 
         public static readonly DependencyProperty HeadsetGainProperty = DependencyProperty.Register("HeadsetGain", typeof(double), typeof(AudioTalkbackViewModel),
-            new UIPropertyMetadata((double)1.0, OnDataChanged));
+            new UIPropertyMetadata(1.0, OnDataChanged));
 
         public double HeadsetGain
         {

@@ -49,7 +49,7 @@ namespace TalkShow2
         }
 
         public static readonly DependencyProperty GainProperty = DependencyProperty.Register("Gain", typeof(double), typeof(XLRAudioOutViewModel),
-            new UIPropertyMetadata((double)1.0, OnDataChanged));
+            new UIPropertyMetadata(1.0, OnDataChanged));
 
         public double Gain
         {
@@ -58,7 +58,7 @@ namespace TalkShow2
         }
 
         public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(int), typeof(XLRAudioOutViewModel),
-            new UIPropertyMetadata((int)0, OnDataChanged));
+            new UIPropertyMetadata(0, OnDataChanged));
 
         public int Source
         {
