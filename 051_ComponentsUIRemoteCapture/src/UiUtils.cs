@@ -4,8 +4,8 @@ using System.IO;
 namespace Modules2.Replay.WPF
 {
     /// <summary>
-    /// The part of UiUtils that the remote-capture windows add to 025's (whose searches, popup
-    /// helpers and preview sizing this project compiles too): folders shared on the network.
+    /// The part of UiUtils that the remote-capture windows add to the replay module's searches,
+    /// popup helpers and preview sizing: folders shared on the network.
     /// </summary>
     public static partial class UiUtils
     {

@@ -10,8 +10,8 @@ namespace Components.UI.RemoteCapture.Workspaces
         protected TeldeFenWindow m_ParentWindow;
 
         /// <summary>
-        /// Compiles only if RemoteCaptureWindow converts to TeldeFenWindow, because the field is
-        /// typed TeldeFenWindow.
+        /// The window is kept as a TeldeFenWindow, the class that RemoteCaptureWindow derives
+        /// from.
         /// </summary>
         public FullFrameWorkspace(RemoteCaptureWindow parentWindow)
             : base(parentWindow)
