@@ -199,13 +199,13 @@ namespace XD300_Launcher
             {
                 // Skips the oldest explorer process, which is taken to be the desktop shell, and
                 // any process without a top-level window. Every other explorer window gets focus,
-                // not only the one just started. SetWindowPos with -1 (HWND_TOPMOST) and flags
-                // 0x0003 (SWP_NOSIZE | SWP_NOMOVE) makes it topmost without moving or resizing it.
+                // not only the one just started. SetWindowPos with HWND_TOPMOST and
+                // SWP_NOSIZE | SWP_NOMOVE makes it topmost without moving or resizing it.
                 if ( ep.MainWindowHandle != GetOriginalExplorerProcessWindowHandle() && ep.MainWindowHandle != IntPtr.Zero )
                 {
                     NativeMethods.SetFocus( ep.MainWindowHandle );
                     //set the newly-created explorer window to be topmost
-                    NativeMethods.SetWindowPos( ep.MainWindowHandle, -1, 0, 0, 0, 0, 0x0003 );
+                    NativeMethods.SetWindowPos( ep.MainWindowHandle, HWND_TOPMOST, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE );
                 }
             }
         }
