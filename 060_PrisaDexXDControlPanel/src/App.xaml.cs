@@ -569,8 +569,8 @@ namespace PrisaDex.XDControlPanel
 						{
 							// Minimizing and then maximizing brings the browser frame in front of
 							// the locked-down shell.
-							ShowWindow(h, 6 /*sw_minimize*/);
-							ShowWindow(h, 3 /*sw_maximize*/);
+							ShowWindow(h, SW_MINIMIZE);
+							ShowWindow(h, SW_MAXIMIZE);
 						}
 					}
 				}
