@@ -115,10 +115,10 @@ namespace ZalroZa
         /// Returns 0 if the digits overflow int, because TryParse then sets 0.
         /// </summary>
         private int ParseInt(string str, int count) {
-            int num = -1;
+            int result = -1;
             if (string.IsNullOrEmpty(str) || count <= 0)
             {
-                return num;
+                return result;
             }
 
             StringBuilder sb = new StringBuilder();
@@ -131,9 +131,9 @@ namespace ZalroZa
             }
             if (sb.Length > 0)
             {
-                int.TryParse(sb.ToString(), out num);
+                int.TryParse(sb.ToString(), out result);
             }
-            return num;
+            return result;
         }
 
         protected override void ProcessOutputVideoSourceChanged(ExternalOutputSourceController controller)

@@ -173,7 +173,7 @@ namespace Application.ZalroZa
 
         public bool ExitingApplication { get; set; }
 
-        private void AppDesktopTimerEvent(object obj)
+        private void AppDesktopTimerEvent(object state)
         {
             // When the app desktop is disabled the item list is null, so every tick returns here.
             if (ExitingApplication || AppDesktopItems == null)
