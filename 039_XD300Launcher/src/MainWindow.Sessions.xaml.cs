@@ -30,7 +30,6 @@ namespace XD300_Launcher
         /// </summary>
         private string GetSessionNameFromTemplateCombo(ComboBoxItem template, string targetName)
         {
-            _ = string.Empty;
             targetName = targetName.Trim();
             string message = CheckSessionName(targetName);
             if (message != null)
