@@ -44,22 +44,22 @@ public class NaturalSortComparer<T> : IComparer, IComparer<T>
             return 1 * _direction;
         }
 
-        string text = _selector(x);
-        string y2 = _selector(y);
+        string xText = _selector(x);
+        string yText = _selector(y);
         // Null strings count as empty, so they sort with the empty strings.
-        if (text == null)
+        if (xText == null)
         {
-            text = "";
+            xText = "";
         }
 
-        return NativeMethods.StrCmpLogicalW(text, y2 ?? "") * _direction;
+        return NativeMethods.StrCmpLogicalW(xText, yText ?? "") * _direction;
     }
 
     public int Compare(object x, object y)
     {
-        if (x is T x2 && y is T y2)
+        if (x is T typedX && y is T typedY)
         {
-            return Compare(x2, y2);
+            return Compare(typedX, typedY);
         }
 
         // Mismatched or non-T objects, including nulls, compare as equal here, unlike the typed

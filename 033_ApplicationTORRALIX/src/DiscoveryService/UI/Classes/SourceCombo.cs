@@ -134,9 +134,9 @@ public class SourceCombo : Menu
         foreach (object item in baseMenu.Items)
         {
             // Header.ToString() throws if any child has a null header.
-            if (item is MenuItem menuItem2 && menuItem2.Header.ToString() == bridgeMachineName)
+            if (item is MenuItem childItem && childItem.Header.ToString() == bridgeMachineName)
             {
-                menuItem = menuItem2;
+                menuItem = childItem;
                 return menuItem;
             }
         }
@@ -218,17 +218,17 @@ public class SourceCombo : Menu
                 continue;
             }
 
-            if (!_menus.TryGetValue(curSource.MachineName, out var value))
+            if (!_menus.TryGetValue(curSource.MachineName, out var machineMenu))
             {
                 MenuItem menuItem = new MenuItem
                 {
                     Header = curSource.MachineName,
                     Style = _menuStyle
                 };
-                // value is always null on this branch, so nothing is added here; the new item is
+                // machineMenu is always null on this branch, so nothing is added here; the new item is
                 // only stored in _menus.
-                value?.Items.Add(menuItem);
-                value = _menus.GetOrAdd(curSource.MachineName, menuItem);
+                machineMenu?.Items.Add(menuItem);
+                machineMenu = _menus.GetOrAdd(curSource.MachineName, menuItem);
             }
 
             SourceItemControl sourceItemControl = new SourceItemControl(curSource);
@@ -236,7 +236,7 @@ public class SourceCombo : Menu
             // machine > A > B > source.
             if (curSource.ParsedSubNames?.Length > 0)
             {
-                MenuItem baseMenu = value;
+                MenuItem baseMenu = machineMenu;
                 string[] parsedSubNames = curSource.ParsedSubNames;
                 foreach (string bridgeMachineName in parsedSubNames)
                 {
@@ -246,7 +246,7 @@ public class SourceCombo : Menu
             }
             else
             {
-                value.Items.Add(sourceItemControl);
+                machineMenu.Items.Add(sourceItemControl);
             }
             // Captures curSource, so each item reports its own source's full name; a null full
             // name becomes empty.
@@ -342,17 +342,17 @@ public class SourceCombo : Menu
     {
         if (listOfItems != null)
         {
-            foreach (MenuItem listOfItem in listOfItems)
+            foreach (MenuItem menuItem in listOfItems)
             {
-                if (!((string)listOfItem.Header == "search_item"))
+                if (!((string)menuItem.Header == "search_item"))
                 {
-                    if (visible && listOfItem.Visibility != Visibility.Visible)
+                    if (visible && menuItem.Visibility != Visibility.Visible)
                     {
-                        listOfItem.Visibility = Visibility.Visible;
+                        menuItem.Visibility = Visibility.Visible;
                     }
-                    else if (!visible && listOfItem.Visibility == Visibility.Visible)
+                    else if (!visible && menuItem.Visibility == Visibility.Visible)
                     {
-                        listOfItem.Visibility = Visibility.Collapsed;
+                        menuItem.Visibility = Visibility.Collapsed;
                     }
                 }
             }
@@ -389,21 +389,21 @@ public class SourceCombo : Menu
             return new List<MenuItem>();
         }
 
-        List<MenuItem> list = new List<MenuItem>();
-        List<MenuItem> list2 = new List<MenuItem>();
-        foreach (MenuItem itemsToSearch2 in itemsToSearch)
+        List<MenuItem> itemsToHide = new List<MenuItem>();
+        List<MenuItem> alreadyHidden = new List<MenuItem>();
+        foreach (MenuItem menuItem in itemsToSearch)
         {
-            if (itemsToSearch2.Visibility != Visibility.Visible)
+            if (menuItem.Visibility != Visibility.Visible)
             {
-                list.Add(itemsToSearch2);
-                list2.Add(itemsToSearch2);
+                itemsToHide.Add(menuItem);
+                alreadyHidden.Add(menuItem);
                 continue;
             }
 
             string itemTitle = string.Empty;
-            if (itemsToSearch2.Header is string str)
+            if (menuItem.Header is string header)
             {
-                itemTitle = str;
+                itemTitle = header;
             }
 
             // Items with a non-text header, such as the search row, count as no match here;
@@ -415,7 +415,7 @@ public class SourceCombo : Menu
                     return new List<MenuItem>();
                 }
 
-                list.Add(itemsToSearch2);
+                itemsToHide.Add(menuItem);
                 continue;
             }
 
@@ -423,50 +423,50 @@ public class SourceCombo : Menu
             if (!localSearchString.IsSubstringMatch(itemTitle, int.MaxValue))
             {
                 // submenu with no match
-                if (!itemsToSearch2.HasItems)
+                if (!menuItem.HasItems)
                 {
-                    list.Add(itemsToSearch2);
+                    itemsToHide.Add(menuItem);
                     continue;
                 }
 
-                List<MenuItem> list3 = itemsToSearch2.Items.OfType<MenuItem>().Where((MenuItem x) => x.Visibility == Visibility.Visible)
+                List<MenuItem> visibleChildren = menuItem.Items.OfType<MenuItem>().Where((MenuItem x) => x.Visibility == Visibility.Visible)
                     .ToList();
-                if (list3.Count == 0)
+                if (visibleChildren.Count == 0)
                 {
-                    list.Add(itemsToSearch2);
+                    itemsToHide.Add(menuItem);
                     continue;
                 }
 
-                List<MenuItem> list4 = SrcSearchHelper(localSearchString, list3);
+                List<MenuItem> childrenToHide = SrcSearchHelper(localSearchString, visibleChildren);
                 // submenu has no further matches
-                if (list4.Count == list3.Count)
+                if (childrenToHide.Count == visibleChildren.Count)
                 {
-                    list.Add(itemsToSearch2);
-                    itemsToSearch2.IsSubmenuOpen = false;
+                    itemsToHide.Add(menuItem);
+                    menuItem.IsSubmenuOpen = false;
                     continue;
                 }
 
                 // submenu has some matches
-                if (list4.Count != 0)
+                if (childrenToHide.Count != 0)
                 {
                     if (!_currentSrcSearchStr.Equals(localSearchString, StringComparison.OrdinalIgnoreCase))
                     {
                         return new List<MenuItem>();
                     }
 
-                    _listOfHiddenSrc.AddRange(list4);
-                    UpdateVisibilityForSources(visible: false, list4);
+                    _listOfHiddenSrc.AddRange(childrenToHide);
+                    UpdateVisibilityForSources(visible: false, childrenToHide);
                 }
             }
         }
 
         // If every item would be hidden, the ones that were already hidden are shown again.
-        if (list2.Count != 0 && list.Count == itemsToSearch.Count)
+        if (alreadyHidden.Count != 0 && itemsToHide.Count == itemsToSearch.Count)
         {
-            UpdateVisibilityForSources(visible: true, list2);
+            UpdateVisibilityForSources(visible: true, alreadyHidden);
         }
 
-        return list;
+        return itemsToHide;
     }
 
     private void ClearListOfHiddenSrc()
