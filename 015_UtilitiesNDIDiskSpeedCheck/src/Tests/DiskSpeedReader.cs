@@ -92,7 +92,7 @@ public sealed class DiskSpeedReader
 				TestDuration = totalTime;
 				// The speed is in bytes per second, measured only over the timed Read and Flush
 				// calls.
-				CalculatedSpeed = ((float)recoveredDataSize / (float)(totalTime));
+				CalculatedSpeed = ((float)recoveredDataSize / totalTime);
 			}
 		}
 	}

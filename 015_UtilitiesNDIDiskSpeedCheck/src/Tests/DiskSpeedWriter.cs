@@ -113,7 +113,7 @@ public sealed class DiskSpeedWriter
 				TestDuration = totalTime;
 				// The speed is in bytes per second over total bytes written. Rewritten regions
 				// count again.
-				CalculatedSpeed = ((float)recoveredDataSize) / (float)(totalTime);
+				CalculatedSpeed = ((float)recoveredDataSize) / totalTime;
 			}
 		}
 	}
