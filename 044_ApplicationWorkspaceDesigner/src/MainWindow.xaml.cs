@@ -377,9 +377,9 @@ public partial class MainWindow : Window
 				wrkspcTypeCmbBx.SelectedItem = item;
 			}
 		}
-		// Width and Height are cast to double before formatting, so an unset size shows as NaN.
-		widthTbx.Text = $"{(double)getSelectedTab<SnapGrid>().GetContent().Width}";
-		heightTbx.Text = $"{(double)getSelectedTab<SnapGrid>().GetContent().Height}";
+		// An unset Width or Height shows as NaN.
+		widthTbx.Text = $"{getSelectedTab<SnapGrid>().GetContent().Width}";
+		heightTbx.Text = $"{getSelectedTab<SnapGrid>().GetContent().Height}";
 	}
 
 	private void wrkspcTypeCmbBx_SelectionChanged(object sender, SelectionChangedEventArgs e)
