@@ -112,8 +112,7 @@ namespace Utilities.WebDriver
         /// </returns>
         public static string GetErrorString(ErrorCode code)
         {
-            string retVal = Enum.GetName(typeof(ErrorCode), code);
-            return retVal;
+            return Enum.GetName(typeof(ErrorCode), code);
         }
     }
 
