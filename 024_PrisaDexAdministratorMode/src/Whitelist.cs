@@ -10,7 +10,7 @@ namespace PrisaDex.AdministratorMode
     /// <summary>
     /// The programs installed on this machine (Windows' list of installed programs, 64- and
     /// 32-bit) that the product's whitelist does not approve. The whitelist is the text file
-    /// whitelist.txt in the product's configuration folder (a name of this build's own), one
+    /// whitelist.txt in the product's configuration folder, one
     /// approved name per line; a program is approved when its name starts with one of them. Without
     /// the file nothing can be judged, so nothing counts as unapproved.
     /// </summary>
