@@ -609,7 +609,7 @@ namespace PrisaDex.SurfaceConfiguration
 
 							try
 							{
-								DragDrop.DoDragDrop((DependencyObject)captured, captured.DataContext, DragDropEffects.Move);
+								DragDrop.DoDragDrop(captured, captured.DataContext, DragDropEffects.Move);
 								_clickedLbi = null;
 
 								e.Handled = true;
