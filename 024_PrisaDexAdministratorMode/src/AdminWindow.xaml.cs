@@ -282,7 +282,7 @@ namespace PrisaDex.AdministratorMode
             // The arrow-key handling indexes this list as 0..3 and assumes the visual-tree order
             // Browse, Utilities, Settings, Shutdown. That order comes from the column and stack
             // layout in the XAML, so reordering the XAML controls changes the navigation.
-            menus = (this as DependencyObject).FindVisualChildren<AdminScreenListBox>().ToList();
+            menus = this.FindVisualChildren<AdminScreenListBox>().ToList();
             if (menus != null)
             {
                 foreach (var menu in menus)
@@ -818,8 +818,8 @@ namespace PrisaDex.AdministratorMode
                     };
 
                     popup.Placement        = PlacementMode.Center;
-                    popup.PlacementTarget  = (UIElement)this;
-                    popup.Child            = (UIElement)dialog;
+                    popup.PlacementTarget  = this;
+                    popup.Child            = dialog;
                     popup.IsOpen           = true;
                     WpfUtilities.FocusElement(dialog.Button_1);
                 }
