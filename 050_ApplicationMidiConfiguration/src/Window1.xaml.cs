@@ -479,7 +479,7 @@ namespace Application.MidiConfiguration
 			Shape shape = e.OriginalSource as Shape;
 			if( shape != null && m_colorContextMenu != null )
 				{
-				m_colorContextMenu.PlacementTarget = shape as UIElement;
+				m_colorContextMenu.PlacementTarget = shape;
 				m_colorContextMenu.IsOpen = true;
 
 				// make sure main window is activated by menu closed
