@@ -72,7 +72,7 @@ namespace Components.UI.VideoControls
             // one day.
             Random genRandom = new Random((int)DateTime.Today.Ticks);
 
-            RadialGradientBrush premadeFlare = new RadialGradientBrush(System.Windows.Media.Colors.White, System.Windows.Media.Colors.Black) as RadialGradientBrush;
+            RadialGradientBrush premadeFlare = new RadialGradientBrush(System.Windows.Media.Colors.White, System.Windows.Media.Colors.Black);
 
             var Children = ControlsHelper.FindAllChildren<Canvas>(this.BGGrid);
             foreach (Canvas can in Children)
@@ -123,7 +123,7 @@ namespace Components.UI.VideoControls
                 ColorChange.Duration = new Duration(TimeSpan.FromSeconds(1));
 
                 MTransforms.Add(new MatrixTransform());
-                EList[i].RenderTransform = MTransforms[i] as MatrixTransform;
+                EList[i].RenderTransform = MTransforms[i];
 
                 string ANGID = EList[i].Name + "_E";
 
@@ -132,7 +132,7 @@ namespace Components.UI.VideoControls
                 if (this.FindName(ANGID) != null)
                     this.UnregisterName(ANGID);
                 
-                this.RegisterName(ANGID, MTransforms[i] as MatrixTransform);
+                this.RegisterName(ANGID, MTransforms[i]);
 
                 MPathAni.Add(new MatrixAnimationUsingPath());
                 MPathAni[i].PathGeometry = FPaths[i];

@@ -151,7 +151,7 @@ namespace Components.UI.VideoControls
 
         public static readonly DependencyProperty ShowWarningProperty =
            DependencyProperty.Register("ShowWarning", typeof(bool), typeof(BrandedInfoWidget), new
-                                      PropertyMetadata((bool)false));
+                                      PropertyMetadata(false));
 
         public bool ShowWarning
         {

@@ -169,7 +169,7 @@ namespace Components.UI.VideoControls
             // If no window was grabbed, pass 0 to show over everything (this should not happen)
             IntPtr? hwnd = switcherPreviewsHandle;
             // A null handle becomes IntPtr zero.
-            Updater.Instance.ShowExitAndInstallDialog((IntPtr)(hwnd.HasValue ? hwnd.GetValueOrDefault() : 0));
+            Updater.Instance.ShowExitAndInstallDialog(hwnd.HasValue ? hwnd.GetValueOrDefault() : 0);
         }
 
         private void MediaMenuItemClicked(object sender, EventArgs e)

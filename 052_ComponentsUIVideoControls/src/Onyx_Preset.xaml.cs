@@ -107,14 +107,14 @@ namespace Components.UI.VideoControls
         return string.Empty;
       if (this.IsCut)
         return string.Empty;
-      return (object)value;
+      return value;
     }
     public string? ThumbnailPath
     {
       get
       {
         if (string.IsNullOrEmpty(this.Path))
-          return (string)null;
+          return null;
         // Example: "C:\\p\\wipe.trans" gives the thumbnail "C:\\p\\wipe.png", next to the preset
         // file.
         return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.Path), $"{System.IO.Path.GetFileNameWithoutExtension(this.Path)}{IconExtension}");
@@ -211,7 +211,7 @@ namespace Components.UI.VideoControls
     protected virtual void OnPropertyChanged(string propertyName)
     {
       if (this.PropertyChanged != null)
-        this.PropertyChanged((object)this, new PropertyChangedEventArgs(propertyName));
+        this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
     }
 
     /// <summary>
@@ -224,11 +224,11 @@ namespace Components.UI.VideoControls
     {
       if (fade)
       {
-        return (ImageSource)Onyx_Preset.FadeDisabledThumbnailSource;
+        return Onyx_Preset.FadeDisabledThumbnailSource;
       }
       if (cut)
       {
-        return (ImageSource)Onyx_Preset.CutThumbnailSource;
+        return Onyx_Preset.CutThumbnailSource;
       }
 
       ImageSource thumbnailSource;
@@ -245,8 +245,8 @@ namespace Components.UI.VideoControls
           bitmapImage.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
           bitmapImage.UriSource = new Uri(thumbnailPath);
           bitmapImage.EndInit();
-          Onyx_Preset._cachedImages.Add(thumbnailPath, (ImageSource)bitmapImage);
-          thumbnailSource = (ImageSource)bitmapImage;
+          Onyx_Preset._cachedImages.Add(thumbnailPath, bitmapImage);
+          thumbnailSource = bitmapImage;
         }
         catch
         {

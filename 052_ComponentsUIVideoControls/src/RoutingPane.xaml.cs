@@ -19,7 +19,7 @@ namespace Components.UI.VideoControls
         /// </summary>
         public static readonly DependencyProperty DataProperty = DependencyProperty.Register("Data", typeof(ulong), typeof(RoutingPane), new PropertyMetadata((System.UInt64)0, new PropertyChangedCallback(OnDataChanged)));
 
-        public static readonly DependencyProperty NumChannelsProperty = DependencyProperty.Register("NumChannels", typeof(int), typeof(RoutingPane), new PropertyMetadata((int)4));
+        public static readonly DependencyProperty NumChannelsProperty = DependencyProperty.Register("NumChannels", typeof(int), typeof(RoutingPane), new PropertyMetadata(4));
 
         public System.UInt64 Data
         {
@@ -123,7 +123,7 @@ namespace Components.UI.VideoControls
             int iMask = Bits.IndexOf(obsColl);
             int iBit = e.NewStartingIndex;
             // The stride is always 8, whatever the channel count. Row 2, column 3 gives bit 19.
-            UInt64 bitnum = ((UInt64)1 << (int)(iMask * 8 + (int)iBit));
+            UInt64 bitnum = ((UInt64)1 << (iMask * 8 + iBit));
             if (obsColl[iBit])
             {
                 // Setting Data fires OnDataChanged, which writes cells only where they differ, so

@@ -25,7 +25,7 @@ namespace Components.UI.VideoControls
         /// <summary>
         /// Default of 8 channels; reads are capped at MAX_CHANNELS.
         /// </summary>
-        public static readonly DependencyProperty NumChannelsProperty = DependencyProperty.Register("NumChannels", typeof(int), typeof(RoutingPane2), new PropertyMetadata((int)8));
+        public static readonly DependencyProperty NumChannelsProperty = DependencyProperty.Register("NumChannels", typeof(int), typeof(RoutingPane2), new PropertyMetadata(8));
         public static readonly DependencyProperty DataProperty = DependencyProperty.Register("Data", typeof(BitArray), typeof(RoutingPane2), new PropertyMetadata(null, new PropertyChangedCallback(OnDataChanged)));
 
         private bool _HasLoaded = false;

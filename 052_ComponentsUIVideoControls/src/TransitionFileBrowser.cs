@@ -18,7 +18,7 @@ namespace Components.UI.VideoControls
             DirectoryProperties.ShortcutType type = virtualSets ? DirectoryProperties.ShortcutType.Virtual_sets : DirectoryProperties.ShortcutType.Transitions;
             var controller = new XDFileBrowserController();
             controller.FileBrowserFinished += finished;
-            controller.OpenFileBrowser(Window.GetWindow(owner) ?? (FrameworkElement)owner, SelectionMode.Single, type, type);
+            controller.OpenFileBrowser(Window.GetWindow(owner) ?? owner, SelectionMode.Single, type, type);
         }
     }
 }
