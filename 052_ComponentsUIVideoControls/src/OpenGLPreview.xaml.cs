@@ -466,7 +466,7 @@ namespace Components.UI.VideoControls
                 {
                     int r = 255;
                     int g = 255;
-                    int b2 = 255;
+                    int blue = 255;
 
                     // Only the first enabled flag in this chain sets the colour. Automation wins
                     // over matte/crop, then procamp, then AI, then positioning. With no flag set,
@@ -475,37 +475,37 @@ namespace Components.UI.VideoControls
                     {
                         r = 0x33;
                         g = 0xA1;
-                        b2 = 0xB5;
+                        blue = 0xB5;
                     }
                     else if (IsMatteOrCropEnabled)
                     {
                         r = 0x47;
                         g = 0x9F;
-                        b2 = 0x20;
+                        blue = 0x20;
                     }
                     else if (IsProcampEnabled)
                     {
                         r = 0xC8;
                         g = 0xC3;
-                        b2 = 0x1B;
+                        blue = 0x1B;
                     }
                     else if (IsAiEnabled)
                     {
                         r = 0xE5;
                         g = 0x0E;
-                        b2 = 0xF0;
+                        blue = 0xF0;
                     }
                     else if (IsPositioningEnabled)
                     {
                         r = 0x01;
                         g = 0x6C;
-                        b2 = 0xC8;
+                        blue = 0xC8;
                     }
 
                     // Each byte is scaled to the 0..1 range, so 0x33 becomes 51/255, about 0.2.
                     VideoSource.WindowSettings.GearColor.Red = r / 255f;
                     VideoSource.WindowSettings.GearColor.Green = g / 255f;
-                    VideoSource.WindowSettings.GearColor.Blue = b2 / 255f;
+                    VideoSource.WindowSettings.GearColor.Blue = blue / 255f;
                 } while (!VideoSource.Owner.ChangedAndSync(b));
             }
         }

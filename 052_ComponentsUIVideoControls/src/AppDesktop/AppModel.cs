@@ -1439,9 +1439,9 @@ namespace Components.UI.VideoControls.AppDesktop
                         return filters.All(y => x.ToLowerInvariant().Contains(y.ToLowerInvariant()));
                     });
 
-                    var str = Directory.GetDirectories(splitStrings[0]).FirstOrDefault(ack);
+                    var matchingFolder = Directory.GetDirectories(splitStrings[0]).FirstOrDefault(ack);
 
-                    ExePath = str + restOfPath;
+                    ExePath = matchingFolder + restOfPath;
                 }
 
                 // [LATEST] tries the folders under the root from newest to oldest by creation time

@@ -267,12 +267,11 @@ namespace Components.UI.VideoControls.AppDesktop
                         {
                             model.PostShowCollapse = true;
                         }
-                        foreach (var keyValuePair in builtinApps)
+                        foreach (var builtinApp in builtinApps)
                         {
-                            var p = keyValuePair;
-                            foreach (var model in targetModels.Where(x => x.Value.DisplayName.Equals(p.Key)).Select(y => y.Value))
+                            foreach (var model in targetModels.Where(x => x.Value.DisplayName.Equals(builtinApp.Key)).Select(y => y.Value))
                             {
-                                model.PostShowCollapse = !p.Value;
+                                model.PostShowCollapse = !builtinApp.Value;
                             }
                         }
                     }

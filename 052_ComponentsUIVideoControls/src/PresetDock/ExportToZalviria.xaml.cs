@@ -103,9 +103,9 @@ namespace Components.UI.VideoControls.PresetDock
       indexItemDisplayPath = this.CreateAutoIncrementedFile(indexItemDisplayPath);
 
       // IndexName changes only when the returned name is numeric; otherwise it keeps its value.
-      if (int.TryParse(Path.GetFileNameWithoutExtension(indexItemDisplayPath), out var num))
+      if (int.TryParse(Path.GetFileNameWithoutExtension(indexItemDisplayPath), out var indexNumber))
       {
-        IndexName = num;
+        IndexName = indexNumber;
       }
     }
 

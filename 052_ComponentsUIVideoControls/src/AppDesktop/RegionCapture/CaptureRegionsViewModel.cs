@@ -132,12 +132,12 @@ namespace Components.UI.VideoControls.AppDesktop.RegionCapture
             // so ExternalInputsVideo_0 is reported as input 1.
             for (int j = 0; j < 44; j++)
                 {
-                XElement xelement = _sessionHandler.GetXmlElement($"ExternalInputsVideo_{j}");
-                if (xelement == null)
+                XElement inputElement = _sessionHandler.GetXmlElement($"ExternalInputsVideo_{j}");
+                if (inputElement == null)
                     {
                     break;
                     }
-                if (xelement.HasAttribute("SourceName") && regexFilter.IsMatch(xelement.Attribute("SourceName").Value))
+                if (inputElement.HasAttribute("SourceName") && regexFilter.IsMatch(inputElement.Attribute("SourceName").Value))
                     inputs.Add(j + 1);
                 }
             return inputs;
