@@ -615,24 +615,24 @@ namespace Components.UI.Ext
             {
                 for (int ios = 0; ios < m_ExtOutputSettings.VideoOutputs.Count; ++ios)
                 {
-                    if (ExternalOutSources.Where(x => x != null && x.InputSourceType == InputSourceType.ExtSource && !x.IsFollow && ((ExternalInputModel)x).ExtInput == m_ExtOutputSettings.VideoOutputs[ios]).ToList().Count == 0 && ((External.Input)(m_ExtOutputSettings.VideoOutputs[ios])).Available)
+                    if (ExternalOutSources.Where(x => x != null && x.InputSourceType == InputSourceType.ExtSource && !x.IsFollow && ((ExternalInputModel)x).ExtInput == m_ExtOutputSettings.VideoOutputs[ios]).ToList().Count == 0 && m_ExtOutputSettings.VideoOutputs[ios].Available)
                     {
-                        if (m_includeZennoNiaSources || ((External.Input)(m_ExtOutputSettings.VideoOutputs[ios])).Manufacturer != "ZennoNia")
+                        if (m_includeZennoNiaSources || m_ExtOutputSettings.VideoOutputs[ios].Manufacturer != "ZennoNia")
                         {
                             // Video outputs from any other manufacturer are left out of the list.
-                            if (((External.Input)(m_ExtOutputSettings.VideoOutputs[ios])).Manufacturer != "ZennoNia" &&
-                               ((External.Input)(m_ExtOutputSettings.VideoOutputs[ios])).Manufacturer != "Matrox" &&
-                               ((External.Input)(m_ExtOutputSettings.VideoOutputs[ios])).Manufacturer != "AJA" &&
-                               ((External.Input)(m_ExtOutputSettings.VideoOutputs[ios])).Manufacturer != "Blackmagic Design")
+                            if (m_ExtOutputSettings.VideoOutputs[ios].Manufacturer != "ZennoNia" &&
+                               m_ExtOutputSettings.VideoOutputs[ios].Manufacturer != "Matrox" &&
+                               m_ExtOutputSettings.VideoOutputs[ios].Manufacturer != "AJA" &&
+                               m_ExtOutputSettings.VideoOutputs[ios].Manufacturer != "Blackmagic Design")
                             {
                                 continue;
                             }
 
-                            if (m_FilteredExternalOutSources.Any(f => f.Name == ((External.Input)(m_ExtOutputSettings.VideoOutputs[ios])).Name))
+                            if (m_FilteredExternalOutSources.Any(f => f.Name == m_ExtOutputSettings.VideoOutputs[ios].Name))
                             {
                                 continue;
                             }
-                            ExternalOutSources.Add(new ExternalInputModel(m_input_num, ((External.Input)(m_ExtOutputSettings.VideoOutputs[ios])).Name, true, (External.Input)(m_ExtOutputSettings.VideoOutputs[ios])));
+                            ExternalOutSources.Add(new ExternalInputModel(m_input_num, m_ExtOutputSettings.VideoOutputs[ios].Name, true, m_ExtOutputSettings.VideoOutputs[ios]));
                             IsExtOutVideoSourceAvailable = true;
                         }
                     }
@@ -644,18 +644,18 @@ namespace Components.UI.Ext
                 {
                     // Entries whose name contains "(Default)" are left out here, and the later
                     // filters drop "_FIXED" devices, caller devices and outputs taken for phones.
-                    if (ExternalOutSources.Where(x => x != null && x.InputSourceType == InputSourceType.ExtSource && !x.IsFollow && ((ExternalInputModel)x).ExtInput == m_ExtOutputSettings.AudioOutputs[ios]).ToList().Count == 0 && ((External.Input)(m_ExtOutputSettings.AudioOutputs[ios])).Available && ((External.Input)(m_ExtOutputSettings.AudioOutputs[ios])).Name != null
-                       && !((External.Input)(m_ExtOutputSettings.AudioOutputs[ios])).Name.Contains("(Default)"))
+                    if (ExternalOutSources.Where(x => x != null && x.InputSourceType == InputSourceType.ExtSource && !x.IsFollow && ((ExternalInputModel)x).ExtInput == m_ExtOutputSettings.AudioOutputs[ios]).ToList().Count == 0 && m_ExtOutputSettings.AudioOutputs[ios].Available && m_ExtOutputSettings.AudioOutputs[ios].Name != null
+                       && !m_ExtOutputSettings.AudioOutputs[ios].Name.Contains("(Default)"))
                     {
-                        if (m_includeZennoNiaSources || ((External.Input)(m_ExtOutputSettings.AudioOutputs[ios])).Manufacturer != "ZennoNia")
+                        if (m_includeZennoNiaSources || m_ExtOutputSettings.AudioOutputs[ios].Manufacturer != "ZennoNia")
                         {
-                            if (m_FilteredExternalOutSources.Any(f => f.Name == ((External.Input)(m_ExtOutputSettings.AudioOutputs[ios])).Name))
+                            if (m_FilteredExternalOutSources.Any(f => f.Name == m_ExtOutputSettings.AudioOutputs[ios].Name))
                             {
                                 continue;
                             }
-                            if (!((External.Input)(m_ExtOutputSettings.AudioOutputs[ios])).Name.StartsWith("_FIXED") && !((External.Input)(m_ExtOutputSettings.AudioOutputs[ios])).Name.Contains("Skype TX Caller") && !((External.Input)(m_ExtOutputSettings.AudioOutputs[ios])).Name.Contains("Skype TX (Caller") && !IsPhoneControllerOutput(m_ExtOutputSettings.AudioOutputs[ios]))
+                            if (!m_ExtOutputSettings.AudioOutputs[ios].Name.StartsWith("_FIXED") && !m_ExtOutputSettings.AudioOutputs[ios].Name.Contains("Skype TX Caller") && !m_ExtOutputSettings.AudioOutputs[ios].Name.Contains("Skype TX (Caller") && !IsPhoneControllerOutput(m_ExtOutputSettings.AudioOutputs[ios]))
                             {
-                                ExternalOutSources.Add(new ExternalInputModel(m_input_num, ((External.Input)(m_ExtOutputSettings.AudioOutputs[ios])).Name, false, (External.Input)(m_ExtOutputSettings.AudioOutputs[ios])));
+                                ExternalOutSources.Add(new ExternalInputModel(m_input_num, m_ExtOutputSettings.AudioOutputs[ios].Name, false, m_ExtOutputSettings.AudioOutputs[ios]));
                                 IsExtOutAudioSourceAvailable = true;
                             }
                         }
@@ -684,15 +684,15 @@ namespace Components.UI.Ext
         void SetNTKDefaultOutputVideoSource()
         {
             SerializedObject state = new SerializedObject();
-            var ntkSources = m_ExtOutputSettings.VideoOutputs.Where(x => ((External.VideoOutput)x != null) && ((External.Input)x).Manufacturer == "ZennoNia").ToList();
+            var ntkSources = m_ExtOutputSettings.VideoOutputs.Where(x => (x != null) && x.Manufacturer == "ZennoNia").ToList();
             if (ntkSources.Count > 0 && m_input_num < ntkSources.Count)
             {
                 string ntksrcname = string.Format(HardwareInputFormatStr, m_input_num + 1);
                 for (int ios = 0; ios < ntkSources.Count; ++ios)
                 {
-                    if (String.Equals(ntksrcname, ((External.Input)ntkSources[ios]).Name, StringComparison.OrdinalIgnoreCase))
+                    if (String.Equals(ntksrcname, ntkSources[ios].Name, StringComparison.OrdinalIgnoreCase))
                     {
-                        state.Name = ((External.Input)ntkSources[ios]).Name;
+                        state.Name = ntkSources[ios].Name;
                         state.SrcType = InputSourceType.ExtSource;
                         break;
                     }
@@ -713,7 +713,7 @@ namespace Components.UI.Ext
             SessionHandler sessionHandler = SessionHandler.GetSessionHandler();
             string section = $"{FullSaveName}_{m_input_num}";
             string formatName = sessionHandler.GetAttribute("FormatName", section);
-            var matroxSources = m_ExtOutputSettings.VideoOutputs.Where(x => ((External.VideoOutput)x != null) && ((External.Input)x).Manufacturer == "Matrox").ToList();
+            var matroxSources = m_ExtOutputSettings.VideoOutputs.Where(x => (x != null) && x.Manufacturer == "Matrox").ToList();
 
             // Determine Expected sources
             int offset = (m_input_num >= NUM_SMPTE_OUT_SOURCES) ? (m_input_num - NUM_SMPTE_OUT_SOURCES + 1) : 0;
@@ -736,15 +736,15 @@ namespace Components.UI.Ext
         void SetDefaultOutputAudioSource()
         {
             SerializedObject state = new SerializedObject();
-            var ntkSources = m_ExtOutputSettings.AudioOutputs.Where(x => ((External.AudioOutput)x != null) && ((External.Input)x).Manufacturer == "ZennoNia").ToList();
+            var ntkSources = m_ExtOutputSettings.AudioOutputs.Where(x => (x != null) && x.Manufacturer == "ZennoNia").ToList();
             if (ntkSources.Count > 0 && m_input_num < ntkSources.Count)
             {
                 string ntksrcname = string.Format(HardwareInputFormatStr, m_input_num + 1);
                 for (int ios = 0; ios < ntkSources.Count; ++ios)
                 {
-                    if (String.Equals(ntksrcname, ((External.Input)ntkSources[ios]).Name, StringComparison.OrdinalIgnoreCase))
+                    if (String.Equals(ntksrcname, ntkSources[ios].Name, StringComparison.OrdinalIgnoreCase))
                     {
-                        state.Name = ((External.Input)ntkSources[ios]).Name;
+                        state.Name = ntkSources[ios].Name;
                         state.SrcType = InputSourceType.ExtSource;
                         break;
                     }
