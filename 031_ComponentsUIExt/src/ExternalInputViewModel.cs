@@ -474,7 +474,7 @@ namespace Components.UI.Ext
                 var externalInput = x as ExternalInputModel;
                 return externalInput != null && externalInput.ExtInput is AudioInput; 
             }).ToList<ExternalSourceModel>();
-            var dictionary = currSourceList.GroupBy(x => x.Name).ToDictionary(g => g.Key, g => g.ToList());
+            var sourcesByName = currSourceList.GroupBy(x => x.Name).ToDictionary(g => g.Key, g => g.ToList());
             bool changed = false;
             var audioInputModels = new List<ExternalSourceModel>(); // New input models set
             var removeInputModels = new List<ExternalSourceModel>(); // Excess input models to be removed
@@ -515,7 +515,7 @@ namespace Components.UI.Ext
 
                 // Grouping is by exact name, while the availability check below ignores case and
                 // surrounding spaces.
-                dictionary.TryGetValue(input.Name, out List<ExternalSourceModel> listAudioSources);
+                sourcesByName.TryGetValue(input.Name, out List<ExternalSourceModel> listAudioSources);
                 // No currently existing audio sources
                 if (listAudioSources is null || listAudioSources.Count == 0)
                 {
@@ -604,13 +604,13 @@ namespace Components.UI.Ext
                 var externalInput = x as ExternalInputModel; 
                 return externalInput != null && externalInput.ExtInput is VideoInput; 
             }).ToList<ExternalSourceModel>();
-            var dictionary = currSourceList.GroupBy(x => x.Name).ToDictionary(g => g.Key, g => g.ToList());
+            var sourcesByName = currSourceList.GroupBy(x => x.Name).ToDictionary(g => g.Key, g => g.ToList());
             bool changed = false;
             var videoInputModels = new List<ExternalSourceModel>(); // New input models set
             var removeInputModels = new List<ExternalSourceModel>(); // Excess input models to be removed
             foreach (var input in m_ExtInputSettings.VideoInputs)
             {
-                dictionary.TryGetValue(input.Name, out List<ExternalSourceModel> extInListSource);
+                sourcesByName.TryGetValue(input.Name, out List<ExternalSourceModel> extInListSource);
                 // No currently existing video sources
                 if (extInListSource is null || extInListSource.Count == 0)
                 {

@@ -262,24 +262,24 @@ namespace Components.UI.Ext
 				}
 				
 				Tuple<string, string> capQueryKey = new Tuple<string,string>(this.Name, this.URL);
-				HashSet<NDISourceModel> hashSet;
-				NDISourceModel val = null;
+				HashSet<NDISourceModel> registeredSources;
+				NDISourceModel firstRegistered = null;
 					
 				// Copies the value from the first instance registered for this key, so later
 				// instances inherit an answer already computed there. The catch swallows any
 				// failure of that read.
-				if (m_QueriesRequested.TryGetValue(capQueryKey, out hashSet))
+				if (m_QueriesRequested.TryGetValue(capQueryKey, out registeredSources))
 				{
-					val = hashSet.First();
+					firstRegistered = registeredSources.First();
 				}
 
-				if (val != null)
+				if (firstRegistered != null)
 				{
 					try 
 					{
-						if (_SupportsAutoColor == null && val != this)
+						if (_SupportsAutoColor == null && firstRegistered != this)
 						{
-							_SupportsAutoColor = val.SupportsAutoColor;
+							_SupportsAutoColor = firstRegistered.SupportsAutoColor;
 						}
 					}catch {}
 				}		

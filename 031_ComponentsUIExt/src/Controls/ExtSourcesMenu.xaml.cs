@@ -671,22 +671,22 @@ namespace Components.UI.Ext.Controls
             bool itemMatchesClickInv = false;
             string comparNameCheckClickInv = string.Empty;
 
-            object obj = null;
+            object candidate = null;
 
             for (int curSourceIndex = 0; curSourceIndex < InputSources.Count; curSourceIndex++)
             {
-                obj = InputSources.GetItemAt(curSourceIndex);
+                candidate = InputSources.GetItemAt(curSourceIndex);
 
                 // The menu item's header type must match the candidate's type before names or URLs
                 // are compared.
-                if (((mItem.Header).GetType() != obj.GetType()))//Ensure the item hasn't changed since the click
+                if (((mItem.Header).GetType() != candidate.GetType()))//Ensure the item hasn't changed since the click
                     continue;
                 
-                if (obj is MediaFileModel)
+                if (candidate is MediaFileModel)
                 {
                     comparNameCheckClickInv = (mItem.Header as MediaFileModel)?.Name;
                    
-                    if (!(obj as MediaFileModel).Name.Equals(comparNameCheckClickInv))
+                    if (!(candidate as MediaFileModel).Name.Equals(comparNameCheckClickInv))
                     {
                         continue;
                     }
@@ -703,15 +703,15 @@ namespace Components.UI.Ext.Controls
                     {
                         exDataContext.ForceSetToBlack();
                     }
-                    exDataContext.ExtInputVM.ExtInSourceList.Remove(obj as ExternalSourceModel);
-                    InputSources.Remove(obj);
+                    exDataContext.ExtInputVM.ExtInSourceList.Remove(candidate as ExternalSourceModel);
+                    InputSources.Remove(candidate);
                     mItem.Visibility = Visibility.Collapsed;
                     break;
                 }
-                if (obj is HtmlSourceModel)
+                if (candidate is HtmlSourceModel)
                 {
                     comparNameCheckClickInv = (mItem.Header as HtmlSourceModel)?.URL;
-                    if ((obj as HtmlSourceModel).URL.Equals(comparNameCheckClickInv))
+                    if ((candidate as HtmlSourceModel).URL.Equals(comparNameCheckClickInv))
                     {
                         if (exDataSupportsClickGrabMode)
                         {
@@ -723,8 +723,8 @@ namespace Components.UI.Ext.Controls
                         {
                             exDataContext.ForceSetToBlack();
                         }
-                        exDataContext.ExtInputVM.ExtInSourceList.Remove(obj as ExternalSourceModel);
-                        InputSources.Remove(obj);
+                        exDataContext.ExtInputVM.ExtInSourceList.Remove(candidate as ExternalSourceModel);
+                        InputSources.Remove(candidate);
                         mItem.Visibility = Visibility.Collapsed;
                         break;
                     }
