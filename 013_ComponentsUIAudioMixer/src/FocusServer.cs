@@ -69,9 +69,9 @@ namespace Components.UI.AudioMixer
             string[] inputs = value.Split(',');
             foreach (string input in inputs)
             {
-                int num = -1;
-                if (int.TryParse(input, out num))
-                    yield return num;
+                int inputNumber = -1;
+                if (int.TryParse(input, out inputNumber))
+                    yield return inputNumber;
             }
         }
 
