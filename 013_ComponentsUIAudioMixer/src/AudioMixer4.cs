@@ -2732,7 +2732,7 @@ namespace Components.UI.AudioMixer
                 {
                     for (int j = 0; j < NumChannels; j++)
                     {
-                        if ((Int32)m_VuMeters.GetData().InputCount > inpIdx && (Int32)m_VuMeters.GetData().InputList[inpIdx].LevelCount > j)
+                        if (m_VuMeters.GetData().InputCount > inpIdx && m_VuMeters.GetData().InputList[inpIdx].LevelCount > j)
                         {
                             audioMixerCurrentVuLevel[inpIdx, j] = AudioUtilities.RatioToDB(m_VuMeters.GetData().InputList[inpIdx].GetLevel(j) * GetInputChannelLevel(inpIdx, j, false));
                         }
@@ -2778,7 +2778,7 @@ namespace Components.UI.AudioMixer
 
                     for (int j = 0; j < NumChannels; j++)
                     {
-                        if (physicalOutput != null && (Int32)m_VuMeters.GetData().OutputCount > physicalOutput.Index && (Int32)m_VuMeters.GetData().OutputList[physicalOutput.Index].LevelCount > j)
+                        if (physicalOutput != null && m_VuMeters.GetData().OutputCount > physicalOutput.Index && m_VuMeters.GetData().OutputList[physicalOutput.Index].LevelCount > j)
                         {
                             audioMixerOutputCurrentVuLevel[outIdx, j] = AudioUtilities.RatioToDB(m_VuMeters.GetData().OutputList[physicalOutput.Index].GetLevel(j));
                         }

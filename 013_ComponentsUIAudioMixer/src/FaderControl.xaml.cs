@@ -313,7 +313,7 @@ namespace Components.UI.AudioMixer
             ContextMenuOpening += (sender, args) => args.Handled = true;
             // The reset value is read from Value1 here in the constructor, so it is the registered
             // default of 0.0 unless Value1 is set earlier.
-            m_DefaultValue = (double)Value1;
+            m_DefaultValue = Value1;
 
             for (var i = 0; i < 2; i++)
             {

@@ -178,7 +178,7 @@ namespace Components.UI.AudioMixer
                 }
                 else
                 {
-                    _FaderLevelDb = (float)value;
+                    _FaderLevelDb = value;
                 }
                 NotifyPropertyChanged();
                 // IsSilent only changes around the -60 dB floor, so the notification is sent only

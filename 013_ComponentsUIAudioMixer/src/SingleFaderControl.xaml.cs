@@ -607,7 +607,7 @@ namespace Components.UI.AudioMixer
 
             int vu_channel = ind;
 
-            VUVisual vu_cover = this.m_VuCover as VUVisual;
+            VUVisual vu_cover = this.m_VuCover;
 
             if (vu_cover == null)
             {
@@ -618,7 +618,7 @@ namespace Components.UI.AudioMixer
             // relies on this by passing exactly -59.8.
             if (val <= -59.8)
             {
-                vu_cover.SetVu((int)vu_channel, 1.0);
+                vu_cover.SetVu(vu_channel, 1.0);
             }
             else
             {
@@ -668,7 +668,7 @@ namespace Components.UI.AudioMixer
 
                 // SetVu takes the covered fraction, not the lit fraction. 1.0 hides the whole
                 // meter and 0.0 shows it fully lit.
-                vu_cover.SetVu((int)vu_channel, 1.0 - myval);
+                vu_cover.SetVu(vu_channel, 1.0 - myval);
             }
 
             // Any level at or above 19.8 dB turns on the clip indicator. The timer is replaced on
@@ -829,7 +829,7 @@ namespace Components.UI.AudioMixer
             // Followers get the same channel and level as this control.
             foreach (IVUControl ivu in this.m_SlaveList)
             {
-                ivu.UpdateVU((int)ind, vol);
+                ivu.UpdateVU(ind, vol);
             }
         }
 
