@@ -447,7 +447,7 @@ namespace Components.UI.CG
 
 
         /// <summary>
-        /// Win32 WM_SYSCOMMAND (0x112). ResizeWindow sends it as a literal.
+        /// Win32 WM_SYSCOMMAND (0x112). ResizeWindow sends it to start a native resize.
         /// </summary>
         private const int WM_SYSCOMMAND = 274;
         /// <summary>
@@ -644,13 +644,13 @@ namespace Components.UI.CG
         }
 
         /// <summary>
-        /// 0x112 is WM_SYSCOMMAND and 61440 is SC_SIZE. For example, BottomRight (8) sends 61448,
+        /// 61440 is SC_SIZE. For example, BottomRight (8) sends 61448,
         /// which starts a native resize from that corner. Needs hwndSource, so it fails before
         /// SourceInitialized or after CloseTitleEdit.
         /// </summary>
         private void ResizeWindow(ResizeDirection direction)
         {
-            SendMessage(hwndSource.Handle, 0x112, (IntPtr)(61440 + (int)direction), IntPtr.Zero);
+            SendMessage(hwndSource.Handle, WM_SYSCOMMAND, (IntPtr)(61440 + (int)direction), IntPtr.Zero);
         }
 
         /// <summary>
