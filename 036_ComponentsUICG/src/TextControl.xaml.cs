@@ -281,9 +281,9 @@ namespace Components.UI.CG
                         {
                             // Preview key Down resolves closing popup issue where the order of events on Enter key down are incorrect
                             e.Handled = true;
-                            if (((FrameworkElement)textBox).Parent.GetType() == typeof(Grid))
+                            if (textBox.Parent.GetType() == typeof(Grid))
                             {
-                                var textgrid = ((FrameworkElement)textBox).Parent as Grid;
+                                var textgrid = textBox.Parent as Grid;
 
                                 if (textgrid != null && textgrid.Parent != null)
                                 {
@@ -313,9 +313,9 @@ namespace Components.UI.CG
                         // Up and Down close the popup only for a single line. In a paragraph they
                         // keep moving the caret between lines, and while autocompleting they move
                         // through suggestions.
-                        if (!TextLine.IsParagraph && !inputbox.AutoCompleting && ((FrameworkElement)textBox).Parent.GetType() == typeof(Grid))
+                        if (!TextLine.IsParagraph && !inputbox.AutoCompleting && textBox.Parent.GetType() == typeof(Grid))
                         {
-                            var textgrid = ((FrameworkElement)textBox).Parent as Grid;
+                            var textgrid = textBox.Parent as Grid;
 
                             if (textgrid != null && textgrid.Parent != null && textgrid.Parent.GetType() == typeof(Popup))
                             {
