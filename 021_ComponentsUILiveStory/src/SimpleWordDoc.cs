@@ -331,14 +331,14 @@ namespace Components.UI.LiveStory
             for (int i = 0; i < _runList.Count; ++i)
             {
                 StateRun run1 = _runList[i];
-                foreach (AutomationCommand ortCommand1 in run1.Commands)
+                foreach (AutomationCommand command in run1.Commands)
                 {
-                    if (ortCommand1.OverlayFxLoad || ortCommand1.TransitionLoad)
+                    if (command.OverlayFxLoad || command.TransitionLoad)
                     {
-                        if (!string.IsNullOrEmpty(ortCommand1.EffectFilename) && !string.IsNullOrEmpty(ortCommand1.EffectLoadPrefix))
+                        if (!string.IsNullOrEmpty(command.EffectFilename) && !string.IsNullOrEmpty(command.EffectLoadPrefix))
                         {
-                            string commentStateString = ortCommand1.EffectLoadPrefix;
-                            string filename = ortCommand1.EffectFilename;
+                            string commentStateString = command.EffectLoadPrefix;
+                            string filename = command.EffectFilename;
 
                             if (!filenameLoadCount.Keys.Contains(commentStateString))
                             {
@@ -372,7 +372,7 @@ namespace Components.UI.LiveStory
                                 string loadName = string.Format("{0}_set_transition", commentStateString);
                                 string selectName = string.Format("{0}_select_index", commentStateString);
                                 // check if this is the right shortcut event, if so update the index
-                                foreach (var element in ortCommand1.Shortcuts)
+                                foreach (var element in command.Shortcuts)
                                 {
                                     XAttribute nameAttr = element.Attribute("name");
                                     if (nameAttr != null)
@@ -422,17 +422,17 @@ namespace Components.UI.LiveStory
             for (int i = 0; i < _runList.Count; ++i)
             {
                 StateRun run1 = _runList[i];
-                foreach (AutomationCommand ortCommand1 in run1.Commands)
+                foreach (AutomationCommand command in run1.Commands)
                 {
-                    if (ortCommand1.DdrLoad)
+                    if (command.DdrLoad)
                     {
-                        if (!String.IsNullOrEmpty(ortCommand1.Filename))
+                        if (!String.IsNullOrEmpty(command.Filename))
                         {
                             // DdrIndex is zero-based, but the shortcut names are one-based, so
                             // index 0 addresses "ddr1".
-                            string ddrName = string.Format("ddr{0}", ortCommand1.DdrIndex + 1);
-                            string filename = ortCommand1.Filename;
-                            string clipId = ortCommand1.DdrClipId;
+                            string ddrName = string.Format("ddr{0}", command.DdrIndex + 1);
+                            string filename = command.Filename;
+                            string clipId = command.DdrClipId;
                             // start fresh if this is the first time we load into this DDR
                             if (!ddrNames.Contains(ddrName))
                             {
