@@ -1581,7 +1581,7 @@ namespace Components.UI.LiveStory
             if (this._indicatorClickPosition.HasValue && e.LeftButton == MouseButtonState.Pressed)
             {
                 System.Windows.Point position =
-                    e.GetPosition((IInputElement)parent);
+                    e.GetPosition(parent);
 
                 Canvas.SetTop(container,
                     position.Y - _indicatorClickPosition.Value.Y);
