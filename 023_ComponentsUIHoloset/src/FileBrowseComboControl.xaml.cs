@@ -112,7 +112,7 @@ namespace Components.UI.Holoset
             // Recent entries are told apart from Browse, separators and InsertMenuItem entries by
             // a RecentFile Tag; sorting by LastUse puts the least recently used first.
             var filteredItems = menuItem.Items.Cast<object>().Where(x => x is MenuItem && (x as MenuItem).Tag is RecentFile).
-                Cast<MenuItem>().OrderBy(x => ((x as MenuItem).Tag as RecentFile).LastUse).ToArray();
+                Cast<MenuItem>().OrderBy(x => (x.Tag as RecentFile).LastUse).ToArray();
             // When the list is full, the least recently used entry is dropped before the new one
             // goes in, so the count never goes above RecentFilesCount; a count of zero or less
             // still drops one entry each time one is listed.

@@ -1180,7 +1180,7 @@ namespace Components.UI.Holoset
 					this.y_fov_auto_checkbox.IsChecked = background.Attribute("y_fov_auto") != null ? (bool)background.Attribute("y_fov_auto") : true;
 					if (y_fov_auto_checkbox.IsChecked != true)
 						camer_y_fov_slidre.Value = background.Attribute("y_fov") != null ? Math.Max(0, Math.Min(180, (double)background.Attribute("y_fov"))) : 80;
-					this.cameraModeCombobox.SelectedValue = ((background.Attribute("mode") != null ? (int)Math.Max(0, Math.Min(1, (int)background.Attribute("mode"))) : 0).ToString());
+					this.cameraModeCombobox.SelectedValue = ((background.Attribute("mode") != null ? Math.Max(0, Math.Min(1, (int)background.Attribute("mode"))) : 0).ToString());
 					UpdateSettings();
 
 					VideoLayerModel[] models = (from x in (new VideoLayerControl[] { layer1, layer2, layer3, layer4 }) select (VideoLayerModel)x.DataContext).ToArray();
