@@ -1855,11 +1855,11 @@ namespace Components.UI.Holoset
 						Mouse.OverrideCursor = null;
 						remoteExportLoc = string.Empty;
 						//disable exporting if we dont have write permissions in the folder
-						OKDialog okDialog2 = new OKDialog();
-						okDialog2.Owner = Application.Current.MainWindow;
-						okDialog2.Dialog_Title.Content = LocalizedString.GetStringResource("Error");
-						okDialog2.Dialog_Message.Text = LocalizedString.GetStringResource("CommunicationFailurePeriod");
-						okDialog2.ShowDialog();
+						OKDialog errorDialog = new OKDialog();
+						errorDialog.Owner = Application.Current.MainWindow;
+						errorDialog.Dialog_Title.Content = LocalizedString.GetStringResource("Error");
+						errorDialog.Dialog_Message.Text = LocalizedString.GetStringResource("CommunicationFailurePeriod");
+						errorDialog.ShowDialog();
 						return;
 					}
 				}
