@@ -168,9 +168,9 @@ namespace Components.UI.LiveSetControls
                     if( !reverse )
                         return new OffsetPoint(origin.X + ( destination.X - origin.X ) * pos, origin.Y + ( destination.Y - origin.Y ) * pos);
 
-                    var result1 = -( ( origin.X + pos * ( destination.X - origin.X ) ) / scale );
-                    var result2 = -( ( origin.Y + pos * ( destination.Y - origin.Y ) ) / scale );
-                    offset = new OffsetPoint(result1, result2);
+                    var offsetX = -( ( origin.X + pos * ( destination.X - origin.X ) ) / scale );
+                    var offsetY = -( ( origin.Y + pos * ( destination.Y - origin.Y ) ) / scale );
+                    offset = new OffsetPoint(offsetX, offsetY);
                 }
 
                 var widthCorrection = 0.0;
