@@ -42,7 +42,7 @@ namespace Components.UI.Publishing.Controls
 
         public FilecopyPanel()
         {
-            if (!DesignerProperties.GetIsInDesignMode((DependencyObject)this))
+            if (!DesignerProperties.GetIsInDesignMode(this))
                 this.Loaded += new RoutedEventHandler(this.OnLoaded);
             this.InitializeComponent();
         }
@@ -84,7 +84,7 @@ namespace Components.UI.Publishing.Controls
                 this.Account.PropertyChanged -= new PropertyChangedEventHandler(this.OnAccountPropertyChanged);
                 this.Account.RemoveHandlers = true;
                 this.Account.RemoveNotificationHandlers();
-                this.Account = (Account)null;
+                this.Account = null;
             }
             if (e.NewValue == null || !(e.NewValue is Account))
                 return;

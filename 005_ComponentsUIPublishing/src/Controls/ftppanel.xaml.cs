@@ -40,14 +40,14 @@ namespace Components.UI.Publishing.Controls
 
         public FTPPanel()
         {
-            if (!DesignerProperties.GetIsInDesignMode((DependencyObject)this))
+            if (!DesignerProperties.GetIsInDesignMode(this))
                 this.Loaded += new RoutedEventHandler(this.OnLoaded);
             this.InitializeComponent();
         }
 
         private void Authenticate()
         {
-            Site site = Framework.Publishing.SiteManager.Sites.Where<Site>((Func<Site, bool>)(aSite => aSite.Identifier == this.Account.SiteID)).FirstOrDefault<Site>();
+            Site site = Framework.Publishing.SiteManager.Sites.Where<Site>(aSite => aSite.Identifier == this.Account.SiteID).FirstOrDefault<Site>();
             if (this.Account != null)
             {
                 this.Account.HasError = false;
@@ -106,7 +106,7 @@ namespace Components.UI.Publishing.Controls
                 this.Account.PropertyChanged -= new PropertyChangedEventHandler(this.OnAccountPropertyChanged);
                 this.Account.RemoveHandlers = true;
                 this.Account.RemoveNotificationHandlers();
-                this.Account = (Account)null;
+                this.Account = null;
             }
             if (e.NewValue == null || !(e.NewValue is Account))
                 return;
