@@ -1420,14 +1420,14 @@ public partial class PublishBinWindow : Window, INotifyPropertyChanged
         {
             if (sb[i] == '<')
             {
-                foreach (string val in _exportTextString)
+                foreach (string tag in _exportTextString)
                 {
-                    string val2 = val.ToLower();
-                    if (sb.ToString().Contains(val2))
+                    string lowerTag = tag.ToLower();
+                    if (sb.ToString().Contains(lowerTag))
                     {
                         // The tag is swapped for the item's value. With ClipID "A12" and
                         // CameraName "Cam1", "<clip id> <camera name> " becomes "A12 Cam1 ".
-                        sb.Replace(val2, GetValueFromTag(val2, qi));
+                        sb.Replace(lowerTag, GetValueFromTag(lowerTag, qi));
                     }
                 }
             }
@@ -1705,11 +1705,11 @@ public partial class PublishBinWindow : Window, INotifyPropertyChanged
 
             // Every character that is not a letter or digit in the short date for the current
             // culture becomes '-'. This keeps separators such as '/' or '.' out of the file name.
-            for (int num = 0; num < stringBuilder.Length; num++)
+            for (int i = 0; i < stringBuilder.Length; i++)
             {
-                if (!char.IsDigit(stringBuilder[num]) && !char.IsLetter(stringBuilder[num]))
+                if (!char.IsDigit(stringBuilder[i]) && !char.IsLetter(stringBuilder[i]))
                 {
-                    stringBuilder[num] = '-';
+                    stringBuilder[i] = '-';
                 }
             }
 
