@@ -112,7 +112,7 @@ namespace Video_Effect_Editor
 		}
 
 		public static readonly DependencyProperty QualityProperty = DependencyProperty.Register("Quality", typeof(int),
-			typeof(Window1), new PropertyMetadata((int)1));
+			typeof(Window1), new PropertyMetadata(1));
 
 		public int Quality
 		{
@@ -121,7 +121,7 @@ namespace Video_Effect_Editor
 		}
 
 		public static readonly DependencyProperty FrameRateProperty = DependencyProperty.Register("FrameRate", typeof(double),
-			typeof(Window1), new PropertyMetadata((double)29.97));
+			typeof(Window1), new PropertyMetadata(29.97));
 		public double FrameRate
 		{
 			get { return (double)GetValue(FrameRateProperty); }
@@ -129,7 +129,7 @@ namespace Video_Effect_Editor
 		}
 
 		public static readonly DependencyProperty DurationProperty = DependencyProperty.Register("Duration", typeof(double),
-			typeof(Window1), new PropertyMetadata((double)1.0));
+			typeof(Window1), new PropertyMetadata(1.0));
 		public double Duration
 		{
 			get { return (double)GetValue(DurationProperty); }
