@@ -2565,7 +2565,7 @@ namespace VSE
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam,
                                 IntPtr lParam, ref bool handled)
         {
-            if (msg == (int)WM_MOUSEWHEEL && IsMouseOver == false)
+            if (msg == WM_MOUSEWHEEL && IsMouseOver == false)
             {
                 if (!IsAnimating)
                 {
