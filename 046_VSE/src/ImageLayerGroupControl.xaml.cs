@@ -147,19 +147,19 @@ namespace VSE
         // Careful to not pick the same name as the static dependency property!
         private static void OnRootExpandCallback(object sender, DependencyPropertyChangedEventArgs e)
         {
-            var obj = sender as ImageLayerGroupControl;
+            var groupControl = sender as ImageLayerGroupControl;
 
-            if (obj != null)
+            if (groupControl != null)
             {
-                if (obj.RootExpand)
+                if (groupControl.RootExpand)
                 {
                     // Collapsed rather than Hidden, so the hidden children take no layout space
                     // and the group shrinks to its header row.
-                    obj.AllChildren.Visibility = Visibility.Visible;
+                    groupControl.AllChildren.Visibility = Visibility.Visible;
                 }
                 else
                 {
-                    obj.AllChildren.Visibility = Visibility.Collapsed;
+                    groupControl.AllChildren.Visibility = Visibility.Collapsed;
                 }
             }
         }
@@ -170,17 +170,17 @@ namespace VSE
         /// </summary>
         private static void OnRootVisibilityCallback(object sender, DependencyPropertyChangedEventArgs e)
         {
-            var obj = sender as ImageLayerGroupControl;
+            var groupControl = sender as ImageLayerGroupControl;
 
-            if (obj != null)
+            if (groupControl != null)
             {
-                if (obj.RootExpand)
+                if (groupControl.RootExpand)
                 {
-                    obj.AllChildren.Visibility = Visibility.Visible;
+                    groupControl.AllChildren.Visibility = Visibility.Visible;
                 }
                 else
                 {
-                    obj.AllChildren.Visibility = Visibility.Collapsed;
+                    groupControl.AllChildren.Visibility = Visibility.Collapsed;
                 }
             }
         }
