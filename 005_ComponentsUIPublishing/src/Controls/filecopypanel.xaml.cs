@@ -52,14 +52,14 @@ namespace Components.UI.Publishing.Controls
             this.Loaded -= new RoutedEventHandler(this.OnLoaded);
             if (this.DataContext != null && this.DataContext is Account)
             {
-                bool result = false;
+                bool isValidLocation = false;
                 this.Account = this.DataContext as Account;
                 if (!string.IsNullOrEmpty(this.Account.RemoteMediaLocation))
-                    result = Directory.Exists(this.Account.RemoteMediaLocation) && !this.Account.RemoteMediaLocation.EndsWith(":");
+                    isValidLocation = Directory.Exists(this.Account.RemoteMediaLocation) && !this.Account.RemoteMediaLocation.EndsWith(":");
                 if (!this.Account.IsDefault)
-                    this.Account.IsAuthenticated = !string.IsNullOrEmpty(this.Account.PresetName) & result && this.Account.SelectedEncoding != null;
+                    this.Account.IsAuthenticated = !string.IsNullOrEmpty(this.Account.PresetName) & isValidLocation && this.Account.SelectedEncoding != null;
                 else
-                    this.Account.IsAuthenticated = !string.IsNullOrEmpty(this.Account.PresetName) & result;
+                    this.Account.IsAuthenticated = !string.IsNullOrEmpty(this.Account.PresetName) & isValidLocation;
                 this.Account.PropertyChanged += new PropertyChangedEventHandler(this.OnAccountPropertyChanged);
             }
             if (this.Account != null)
@@ -89,27 +89,27 @@ namespace Components.UI.Publishing.Controls
             if (e.NewValue == null || !(e.NewValue is Account))
                 return;
             this.Account = e.NewValue as Account;
-            bool result = false;
+            bool isValidLocation = false;
             if (!string.IsNullOrEmpty(this.Account.RemoteMediaLocation))
-                result = Directory.Exists(this.Account.RemoteMediaLocation) && !this.Account.RemoteMediaLocation.EndsWith(":");
+                isValidLocation = Directory.Exists(this.Account.RemoteMediaLocation) && !this.Account.RemoteMediaLocation.EndsWith(":");
             if (!this.Account.IsDefault)
-                this.Account.IsAuthenticated = !string.IsNullOrEmpty(this.Account.PresetName) & result && this.Account.SelectedEncoding != null;
+                this.Account.IsAuthenticated = !string.IsNullOrEmpty(this.Account.PresetName) & isValidLocation && this.Account.SelectedEncoding != null;
             else
-                this.Account.IsAuthenticated = !string.IsNullOrEmpty(this.Account.PresetName) & result;
+                this.Account.IsAuthenticated = !string.IsNullOrEmpty(this.Account.PresetName) & isValidLocation;
             this.Account.PropertyChanged += new PropertyChangedEventHandler(this.OnAccountPropertyChanged);
         }
 
         private void OnAccountPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            bool result = false;
+            bool isValidLocation = false;
             if (e.PropertyName == "SelectedEncodingGroup" && this.Account.SelectedEncodingGroup != null)
                 this.SetPublishFieldVisibility();
             if (!string.IsNullOrEmpty(this.Account.RemoteMediaLocation))
-                result = Directory.Exists(this.Account.RemoteMediaLocation) && !this.Account.RemoteMediaLocation.EndsWith(":");
+                isValidLocation = Directory.Exists(this.Account.RemoteMediaLocation) && !this.Account.RemoteMediaLocation.EndsWith(":");
             if (!this.Account.IsDefault)
-                this.Account.IsAuthenticated = !string.IsNullOrEmpty(this.Account.PresetName) & result && this.Account.SelectedEncoding != null;
+                this.Account.IsAuthenticated = !string.IsNullOrEmpty(this.Account.PresetName) & isValidLocation && this.Account.SelectedEncoding != null;
             else
-                this.Account.IsAuthenticated = !string.IsNullOrEmpty(this.Account.PresetName) & result;
+                this.Account.IsAuthenticated = !string.IsNullOrEmpty(this.Account.PresetName) & isValidLocation;
         }
 
         public void SetPublishFieldVisibility()
