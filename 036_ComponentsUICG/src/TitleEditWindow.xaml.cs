@@ -830,25 +830,25 @@ namespace Components.UI.CG
                         IDataObject data = Clipboard.GetDataObject();
                         if (data != null)
                         {
-                            string xxx = String.Empty;
+                            string clipboardText = String.Empty;
                             if (data.GetDataPresent(DataFormats.UnicodeText))
                             {
-                                xxx = (String)data.GetData(DataFormats.UnicodeText);
-                                if (xxx != String.Empty)
+                                clipboardText = (String)data.GetData(DataFormats.UnicodeText);
+                                if (clipboardText != String.Empty)
                                 {
                                     e.Handled = true;
 
-                                    this.SelectedCGText.OpenInputPopup(xxx, 1, false);
+                                    this.SelectedCGText.OpenInputPopup(clipboardText, 1, false);
                                 }
                             }
                             else if (data.GetDataPresent(DataFormats.Text))
                             {
-                                xxx = (String)data.GetData(DataFormats.Text);
-                                if (xxx != String.Empty)
+                                clipboardText = (String)data.GetData(DataFormats.Text);
+                                if (clipboardText != String.Empty)
                                 {
                                     e.Handled = true;
 
-                                    this.SelectedCGText.OpenInputPopup(xxx, 1, false);
+                                    this.SelectedCGText.OpenInputPopup(clipboardText, 1, false);
                                 }
                             }
 
