@@ -173,11 +173,11 @@ namespace Components.UI.VideoControls
                 {                    
                     // Converts the screen position from device pixels to WPF units, so the result
                     // stays right under DPI scaling.
-                    Point test = source.CompositionTarget.TransformFromDevice.Transform(point);
+                    Point comboPosition = source.CompositionTarget.TransformFromDevice.Transform(point);
                     Point dropdown = new Point
                     {
-                        X = test.X,
-                        Y = test.Y + combo.ActualHeight
+                        X = comboPosition.X,
+                        Y = comboPosition.Y + combo.ActualHeight
                     };
 
                     // The window's bottom-right corner sits at the combo's bottom-left corner, so

@@ -1403,9 +1403,9 @@ namespace Components.UI.VideoControls.LivePanel
                         // The export covers every slot of the active preset. The UTF-8 encoder is
                         // created with a byte order mark, but GetBytes does not write one, so the
                         // file holds the XML bytes only.
-                        var stuff = LivePanelData.SerializeToXML(TheLivePanelData.GetActivePresetSlot(TheLivePanelData.GetActivePreset()).ToList());
+                        var presetXml = LivePanelData.SerializeToXML(TheLivePanelData.GetActivePresetSlot(TheLivePanelData.GetActivePreset()).ToList());
                         // Encode output string
-                        var encodedText = new UTF8Encoding(true).GetBytes(stuff);
+                        var encodedText = new UTF8Encoding(true).GetBytes(presetXml);
 
                         // Write encoded output
                         stream.Write(encodedText, 0, encodedText.Length);
