@@ -1167,8 +1167,8 @@ namespace Framework.Publishing.Descriptors
     public void CheckForAccountErrors()
     {
       // Any single failed account marks the whole item as having an account error.
-      var result = Accounts.Where(account => account.State == ProcessingState.Failed).FirstOrDefault();
-      HasAccountError = result != null;
+      var failedAccount = Accounts.Where(account => account.State == ProcessingState.Failed).FirstOrDefault();
+      HasAccountError = failedAccount != null;
     }
 
     public static bool TryLoad(XElement element, out QueueItem item)
