@@ -71,7 +71,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             Key3 = 4096,
             Key4 = 8192,
             None = 131072,
-            // The joystick table of JoystickMode.3.cs names the layers A-D and adds the matte and
+            // The joystick table of JoystickMode.SwitcherViewModel.cs names the layers A-D and adds the matte and
             // the PTZ camera as rockers of their own.
             A = LayerA,
             B = LayerB,
@@ -90,7 +90,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             Focus = 8,
             Reset = 16,
             None = 32,
-            // The names JoystickMode.3.cs gives the same modes: Effect moves and scales, Surface
+            // The names JoystickMode.SwitcherViewModel.cs gives the same modes: Effect moves and scales, Surface
             // rotates, Crop crops.
             Effect = PosScale,
             Surface = Rot,
