@@ -394,32 +394,32 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		}
 		InitializePublishing();
 		theTcConfigPanel.LoadTimecode();
-		TCHDLive tCHDLive = Components.UI.Controls.ControlsHelper.FindSpecificParent<TCHDLive>(this);
-		if (tCHDLive != null)
+		TCHDLive tchdLive = Components.UI.Controls.ControlsHelper.FindSpecificParent<TCHDLive>(this);
+		if (tchdLive != null)
 		{
-			theTcConfigPanel.ExternalAudioTimeCodeController = tCHDLive.ExternalAudioTimeCodeController;
-			theTcConfigPanel.TimecodeController = tCHDLive.TimecodeController;
+			theTcConfigPanel.ExternalAudioTimeCodeController = tchdLive.ExternalAudioTimeCodeController;
+			theTcConfigPanel.TimecodeController = tchdLive.TimecodeController;
 		}
-		bool option = true;
-		bool option2 = true;
+		bool tallyAutomation = true;
+		bool audioLevelsAutomation = true;
 		SessionHandler sessionHandler = SessionHandler.GetSessionHandler();
 		// A missing or empty session attribute keeps the default of true for both automation
 		// options.
 		if (!string.IsNullOrEmpty(sessionHandler.GetAttribute("TallyAutomationEnabled")))
 		{
-			option = sessionHandler.GetAttribute("TallyAutomationEnabled").Equals("true");
+			tallyAutomation = sessionHandler.GetAttribute("TallyAutomationEnabled").Equals("true");
 		}
 		if (!string.IsNullOrEmpty(sessionHandler.GetAttribute("AudioLevelsAutomationEnabled")))
 		{
-			option2 = sessionHandler.GetAttribute("AudioLevelsAutomationEnabled").Equals("true");
+			audioLevelsAutomation = sessionHandler.GetAttribute("AudioLevelsAutomationEnabled").Equals("true");
 		}
-		MenuController.SetOption(MenuOption.TallyAutomation, option);
-		MenuController.SetOption(MenuOption.AudioLevelsAutomation, option2);
-		string text = sessionHandler.GetAttribute("DefaultStillDuration");
+		MenuController.SetOption(MenuOption.TallyAutomation, tallyAutomation);
+		MenuController.SetOption(MenuOption.AudioLevelsAutomation, audioLevelsAutomation);
+		string savedStillDuration = sessionHandler.GetAttribute("DefaultStillDuration");
 		// If the saved duration is absent, the default still duration is 5 seconds.
-		if (text != null && !string.IsNullOrEmpty(text))
+		if (savedStillDuration != null && !string.IsNullOrEmpty(savedStillDuration))
 		{
-			DefaultStillDuration = FixedConvert.ToDouble(text);
+			DefaultStillDuration = FixedConvert.ToDouble(savedStillDuration);
 		}
 		else
 		{
@@ -451,36 +451,36 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 
 	private void OnImportMediaButtonClicked(object sender, RoutedEventArgs e)
 	{
-		TCHDLive tCHDLive = Components.UI.Controls.ControlsHelper.FindSpecificParent<TCHDLive>(this);
-		IntPtr intPtr = IntPtr.Zero;
-		if (tCHDLive != null)
+		TCHDLive tchdLive = Components.UI.Controls.ControlsHelper.FindSpecificParent<TCHDLive>(this);
+		IntPtr switcherHandle = IntPtr.Zero;
+		if (tchdLive != null)
 		{
-			intPtr = tCHDLive.GetSwitcherHandle();
+			switcherHandle = tchdLive.GetSwitcherHandle();
 		}
 		if (m_ImportBin == null)
 		{
 			int top = Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Top;
 			int left = Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Left;
-			int num = 796;
-			int num2 = 396;
+			int windowWidth = 796;
+			int windowHeight = 396;
 			// This centers a 796x396 window on the primary display. For example, on a 1920x1080
 			// mode at 0,0 it gives Left 562 and Top 342.
-			float num3 = (float)top + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Height / 2f;
-			float num4 = (float)left + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Width / 2f;
-			num3 -= (float)num2 / 2f;
-			num4 -= (float)num / 2f;
-			Point point = new Point(num4, num3);
+			float windowTop = (float)top + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Height / 2f;
+			float windowLeft = (float)left + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Width / 2f;
+			windowTop -= (float)windowHeight / 2f;
+			windowLeft -= (float)windowWidth / 2f;
+			Point point = new Point(windowLeft, windowTop);
 			m_ImportBin = new ImportBinWindow
 			{
 				Left = point.X,
 				Top = point.Y,
-				Width = num,
-				Height = num2,
+				Width = windowWidth,
+				Height = windowHeight,
 				AllowsTransparency = false
 			};
-			if (intPtr != IntPtr.Zero)
+			if (switcherHandle != IntPtr.Zero)
 			{
-				SetWindowOwner(intPtr, m_ImportBin);
+				SetWindowOwner(switcherHandle, m_ImportBin);
 			}
 			m_ImportBin.Show();
 			// The handler is attached after Show. If Loaded has already fired by then, the window
@@ -491,7 +491,7 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		// InitializePublishing. It gives that window the switcher as owner.
 		if (!_InputWinSet)
 		{
-			SetWindowOwner(intPtr, m_ImportBin);
+			SetWindowOwner(switcherHandle, m_ImportBin);
 			_InputWinSet = true;
 		}
 		if (m_ImportBin.Visibility == Visibility.Collapsed)
@@ -532,9 +532,9 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		}
 		else
 		{
-			IEnumerable<Framework.UI.Graphics.Display> enumerable = Framework.UI.Graphics.DisplayManager.AttachedDisplays.Where((Framework.UI.Graphics.Display display) => !display.IsCaseDisplay());
+			IEnumerable<Framework.UI.Graphics.Display> nonCaseDisplays = Framework.UI.Graphics.DisplayManager.AttachedDisplays.Where((Framework.UI.Graphics.Display display) => !display.IsCaseDisplay());
 			System.Drawing.Rectangle bounds = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
-			foreach (Framework.UI.Graphics.Display item in enumerable)
+			foreach (Framework.UI.Graphics.Display item in nonCaseDisplays)
 			{
 				if (!item.IsPrimaryDisplay)
 				{
@@ -626,21 +626,20 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		}
 		if (menuItem == DriveEject_Menu_XD1)
 		{
-			List<int> list = new List<int>();
+			List<int> projectDriveNumbers = new List<int>();
 			DriveInfo[] drives = DriveInfo.GetDrives();
-			string text = DirectoryProperties.GetDrive(DirectoryProperties.ShortcutType.Projects).ToLower();
-			if (string.IsNullOrEmpty(text))
+			string projectsDrive = DirectoryProperties.GetDrive(DirectoryProperties.ShortcutType.Projects).ToLower();
+			if (string.IsNullOrEmpty(projectsDrive))
 			{
 				return;
 			}
-			list.Add(FrameWork.Win32Utilities.Utilities.GetDriveNumber(text[0]));
+			projectDriveNumbers.Add(FrameWork.Win32Utilities.Utilities.GetDriveNumber(projectsDrive[0]));
 			menuItem.Items.Clear();
 			// The system drive and the drive the application runs from are never offered for
 			// ejection. If the environment variable is missing, C is assumed.
-			int num = FrameWork.Win32Utilities.Utilities.GetDriveNumber(Environment.GetEnvironmentVariable("SystemDrive")?[0] ?? 'C');
-			int num2 = FrameWork.Win32Utilities.Utilities.GetDriveNumber(new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Root.ToString()?[0] ?? 'C');
-			DriveInfo[] array = drives;
-			foreach (DriveInfo driveInfo in array)
+			int systemDriveNumber = FrameWork.Win32Utilities.Utilities.GetDriveNumber(Environment.GetEnvironmentVariable("SystemDrive")?[0] ?? 'C');
+			int appDriveNumber = FrameWork.Win32Utilities.Utilities.GetDriveNumber(new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Root.ToString()?[0] ?? 'C');
+			foreach (DriveInfo driveInfo in drives)
 			{
 				// Only local removable or fixed drives that are ready are listed.
 				if (driveInfo.DriveType == DriveType.Network || !driveInfo.IsReady || (driveInfo.DriveType != DriveType.Removable && driveInfo.DriveType != DriveType.Fixed))
@@ -648,21 +647,21 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 					continue;
 				}
 				int driveNumber = FrameWork.Win32Utilities.Utilities.GetDriveNumber(driveInfo.Name[0]);
-				if (driveNumber == num || driveNumber == num2)
+				if (driveNumber == systemDriveNumber || driveNumber == appDriveNumber)
 				{
 					continue;
 				}
 				try
 				{
-					MenuItem menuItem2 = new MenuItem();
-					menuItem2.Header = driveInfo.VolumeLabel + " (" + driveInfo.Name + ")";
-					menuItem2.Tag = driveInfo.Name;
+					MenuItem driveMenuItem = new MenuItem();
+					driveMenuItem.Header = driveInfo.VolumeLabel + " (" + driveInfo.Name + ")";
+					driveMenuItem.Tag = driveInfo.Name;
 					// The projects drive is listed but disabled, so it cannot be ejected.
-					if (list.Contains(driveNumber))
+					if (projectDriveNumbers.Contains(driveNumber))
 					{
-						menuItem2.IsEnabled = false;
+						driveMenuItem.IsEnabled = false;
 					}
-					menuItem.Items.Add(menuItem2);
+					menuItem.Items.Add(driveMenuItem);
 				}
 				catch
 				{
@@ -672,10 +671,10 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 			// nothing because of the empty-tag check.
 			if (menuItem.Items.Count < 1)
 			{
-				MenuItem menuItem3 = new MenuItem();
-				menuItem3.Header = LocalizedString.GetStringResource("NoDrivesToEject");
-				menuItem3.Tag = null;
-				menuItem.Items.Add(menuItem3);
+				MenuItem placeholderMenuItem = new MenuItem();
+				placeholderMenuItem.Header = LocalizedString.GetStringResource("NoDrivesToEject");
+				placeholderMenuItem.Tag = null;
+				menuItem.Items.Add(placeholderMenuItem);
 			}
 		}
 	}
@@ -691,29 +690,29 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		// entries carry a drive tag.
 		if (menuItem != DriveEject_Menu_XD1)
 		{
-			string text = menuItem.Tag as string;
-			if (!string.IsNullOrEmpty(text))
+			string driveName = menuItem.Tag as string;
+			if (!string.IsNullOrEmpty(driveName))
 			{
-				string text2 = "C:\\";
+				string appDirectory = "C:\\";
 				DirectoryInfo directoryInfo = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
 				if (directoryInfo != null)
 				{
-					text2 = directoryInfo.FullName + "\\";
+					appDirectory = directoryInfo.FullName + "\\";
 				}
-				string text3 = "RemoveDrive.exe";
+				string removeDrivePath = "RemoveDrive.exe";
 				// The tool is looked up first in the working directory, then in Utilities, then in
 				// cmd. The last fallback is used without checking that it exists.
-				if (!File.Exists(text3))
+				if (!File.Exists(removeDrivePath))
 				{
-					text3 = text2 + "Utilities\\RemoveDrive.exe";
+					removeDrivePath = appDirectory + "Utilities\\RemoveDrive.exe";
 				}
-				if (!File.Exists(text3))
+				if (!File.Exists(removeDrivePath))
 				{
-					text3 = text2 + "cmd\\RemoveDrive.exe";
+					removeDrivePath = appDirectory + "cmd\\RemoveDrive.exe";
 				}
-				if (!File.Exists(text3))
+				if (!File.Exists(removeDrivePath))
 				{
-					text3 = text2 + "..\\..\\Common\\Bin\\Debug\\Utilities\\RemoveDrive.exe";
+					removeDrivePath = appDirectory + "..\\..\\Common\\Bin\\Debug\\Utilities\\RemoveDrive.exe";
 				}
 				Mouse.OverrideCursor = Cursors.Wait;
 				ProcessStartInfo processStartInfo = new ProcessStartInfo();
@@ -723,8 +722,8 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 				processStartInfo.CreateNoWindow = true;
 				// The argument is the drive name without backslashes. For example, "E:\" becomes
 				// "E:".
-				processStartInfo.Arguments = text.Replace("\\", "");
-				processStartInfo.FileName = text3;
+				processStartInfo.Arguments = driveName.Replace("\\", "");
+				processStartInfo.FileName = removeDrivePath;
 				processStartInfo.WindowStyle = ProcessWindowStyle.Normal;
 				// The UI thread is blocked until the tool exits. The wait cursor shows this.
 				Process process = null;
@@ -763,10 +762,9 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		if (menuItem != null && menuItem.IsChecked)
 		{
 			bool? dialogResult = DialogModel.OpenDialog(new WarningDialogModel("Warning", "Large file transfers consume significant system resources, and may result in dropped frames or other issues if performed during live production.  See the User Guide for more detail.", "OK", Visibility.Visible), Application.Current.MainWindow).DialogResult;
-			bool flag = false;
 			// A false dialog result turns sharing back off and removes all six shares. Closing the
 			// dialog with no result leaves sharing on.
-			if (dialogResult.GetValueOrDefault() == flag && dialogResult.HasValue)
+			if (dialogResult.GetValueOrDefault() == false && dialogResult.HasValue)
 			{
 				MenuController.SetOption(MenuOption.ShareMediaBuffersFolder, false);
 				ShareUtilities.UnshareShareName("Frame Buffer");
@@ -1107,16 +1105,16 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		Optional_Text_Entry.Text = TimeCodeUtilities.ConvertSecondsToString(DefaultStillDuration, SwitcherProperties.Framerate).Trim();
 	}
 
-	private void Optional_Text_Entry_KeyDown(object sender2, KeyEventArgs e2)
+	private void Optional_Text_Entry_KeyDown(object sender, KeyEventArgs e)
 	{
-		if (e2.Key == Key.Enter || e2.Key == Key.Return || e2.Key == Key.Tab)
+		if (e.Key == Key.Enter || e.Key == Key.Return || e.Key == Key.Tab)
 		{
-			e2.Handled = true;
+			e.Handled = true;
 			// The entry is parsed as timecode at the switcher frame rate. The shortcut fires
 			// immediately, without the preset-load delay.
-			double num = TimeCodeUtilities.ConvertStringToSeconds(Optional_Text_Entry.Text, SwitcherProperties.Framerate);
-			DefaultStillDuration = num;
-			Shortcuts.GetShortcuts().TriggerShortcut("set_default_still_duration", num);
+			double stillDuration = TimeCodeUtilities.ConvertStringToSeconds(Optional_Text_Entry.Text, SwitcherProperties.Framerate);
+			DefaultStillDuration = stillDuration;
+			Shortcuts.GetShortcuts().TriggerShortcut("set_default_still_duration", stillDuration);
 			DefaultStillsDurationCUSTOM.IsChecked = true;
 			// A synthetic mouse-up is raised on the options menu to close it after the entry is
 			// committed.
@@ -1125,9 +1123,9 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 				RoutedEvent = Mouse.MouseUpEvent
 			});
 		}
-		else if (e2.Key == Key.Escape)
+		else if (e.Key == Key.Escape)
 		{
-			e2.Handled = true;
+			e.Handled = true;
 		}
 	}
 
@@ -1193,39 +1191,39 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		{
 			return true;
 		}
-		string text = LocalizedString.GetStringResource("ExitWarningActionAll");
-		string text2 = LocalizedString.GetStringResource("ExitWarningMultipleOperations");
+		string activities = LocalizedString.GetStringResource("ExitWarningActionAll");
+		string operations = LocalizedString.GetStringResource("ExitWarningMultipleOperations");
 		if (TheStreamingButton.IsChecked == true && TheRecordButton.IsChecked == true)
 		{
-			text = LocalizedString.GetStringResource("ExitWarningActionAll");
-			text2 = LocalizedString.GetStringResource("ExitWarningMultipleOperations");
+			activities = LocalizedString.GetStringResource("ExitWarningActionAll");
+			operations = LocalizedString.GetStringResource("ExitWarningMultipleOperations");
 		}
 		else if (TheStreamingButton.IsChecked != true && TheRecordButton.IsChecked == true)
 		{
-			text = $"{LocalizedString.GetStringResource("ExitWarningActionRecording")} / {LocalizedString.GetStringResource("ExitWarningActionSocialMedia")}";
-			text2 = LocalizedString.GetStringResource("ExitWarningMultipleOperations");
+			activities = $"{LocalizedString.GetStringResource("ExitWarningActionRecording")} / {LocalizedString.GetStringResource("ExitWarningActionSocialMedia")}";
+			operations = LocalizedString.GetStringResource("ExitWarningMultipleOperations");
 		}
 		else if (TheStreamingButton.IsChecked == true && TheRecordButton.IsChecked != true)
 		{
-			text = $"{LocalizedString.GetStringResource("ExitWarningActionStreaming")} / {LocalizedString.GetStringResource("ExitWarningActionSocialMedia")}";
-			text2 = LocalizedString.GetStringResource("ExitWarningMultipleOperations");
+			activities = $"{LocalizedString.GetStringResource("ExitWarningActionStreaming")} / {LocalizedString.GetStringResource("ExitWarningActionSocialMedia")}";
+			operations = LocalizedString.GetStringResource("ExitWarningMultipleOperations");
 		}
 		else if (TheStreamingButton.IsChecked == true && TheRecordButton.IsChecked == true)
 		{
-			text = $"{LocalizedString.GetStringResource("ExitWarningActionRecording")} / {LocalizedString.GetStringResource("ExitWarningActionStreaming")}";
-			text2 = LocalizedString.GetStringResource("ExitWarningMultipleOperations");
+			activities = $"{LocalizedString.GetStringResource("ExitWarningActionRecording")} / {LocalizedString.GetStringResource("ExitWarningActionStreaming")}";
+			operations = LocalizedString.GetStringResource("ExitWarningMultipleOperations");
 		}
 		else if (TheRecordButton.IsChecked == true)
 		{
-			text = LocalizedString.GetStringResource("ExitWarningActionRecording");
-			text2 = LocalizedString.GetStringResource("ExitWarningThisOperation");
+			activities = LocalizedString.GetStringResource("ExitWarningActionRecording");
+			operations = LocalizedString.GetStringResource("ExitWarningThisOperation");
 		}
 		else if (TheStreamingButton.IsChecked == true)
 		{
-			text = LocalizedString.GetStringResource("ExitWarningActionStreaming");
-			text2 = LocalizedString.GetStringResource("ExitWarningThisOperation");
+			activities = LocalizedString.GetStringResource("ExitWarningActionStreaming");
+			operations = LocalizedString.GetStringResource("ExitWarningThisOperation");
 		}
-		string message = "Currently " + text + ".\nPlease halt " + text2 + " before exiting " + Access.ProductName() + ".";
+		string message = "Currently " + activities + ".\nPlease halt " + operations + " before exiting " + Access.ProductName() + ".";
 		DialogModel.OpenDialog(new MessageDialogModel(Access.ProductName(), message), Application.Current.MainWindow);
 		return false;
 	}
@@ -1352,80 +1350,80 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 
 	private void OnPresetAccountToggle(object sender, ShortcutEventArgs e)
 	{
-		Guid result = default(Guid);
+		Guid accountId = default(Guid);
 		try
 		{
 			// An invalid or null value leaves the empty GUID. Enable and disable then fall back to
 			// matching by preset name.
-			result = new Guid(e.Value as string);
+			accountId = new Guid(e.Value as string);
 		}
 		catch
 		{
 		}
-		if (result != default(Guid))
+		if (accountId != default(Guid))
 		{
-			IEnumerable<Account> enumerable = Framework.Publishing.AccountManager.Accounts.Where((Account x) => x.ID == result);
-			if (enumerable.Any())
+			IEnumerable<Account> matchingAccounts = Framework.Publishing.AccountManager.Accounts.Where((Account x) => x.ID == accountId);
+			if (matchingAccounts.Any())
 			{
-				enumerable.First().IsDefault = !enumerable.First().IsDefault;
+				matchingAccounts.First().IsDefault = !matchingAccounts.First().IsDefault;
 			}
 		}
 	}
 
 	private void OnPresetAccountEnable(object sender, ShortcutEventArgs e)
 	{
-		Guid result = default(Guid);
+		Guid accountId = default(Guid);
 		try
 		{
-			result = new Guid(e.Value as string);
+			accountId = new Guid(e.Value as string);
 		}
 		catch
 		{
 		}
-		if (result != default(Guid))
+		if (accountId != default(Guid))
 		{
-			IEnumerable<Account> enumerable = Framework.Publishing.AccountManager.Accounts.Where((Account x) => x.ID == result);
-			if (enumerable.Any())
+			IEnumerable<Account> matchingAccounts = Framework.Publishing.AccountManager.Accounts.Where((Account x) => x.ID == accountId);
+			if (matchingAccounts.Any())
 			{
-				enumerable.First().IsDefault = true;
+				matchingAccounts.First().IsDefault = true;
 			}
 		}
 		else
 		{
 			// Only the first preset with this name that is not already default gets enabled.
-			IEnumerable<Account> enumerable2 = Framework.Publishing.AccountManager.Accounts.Where((Account x) => x.PresetName == e.Value as string && !x.IsDefault);
-			if (enumerable2.Any())
+			IEnumerable<Account> namedAccounts = Framework.Publishing.AccountManager.Accounts.Where((Account x) => x.PresetName == e.Value as string && !x.IsDefault);
+			if (namedAccounts.Any())
 			{
-				enumerable2.First().IsDefault = true;
+				namedAccounts.First().IsDefault = true;
 			}
 		}
 	}
 
 	private void OnPresetAccountDisable(object sender, ShortcutEventArgs e)
 	{
-		Guid result = default(Guid);
+		Guid accountId = default(Guid);
 		try
 		{
-			result = new Guid(e.Value as string);
+			accountId = new Guid(e.Value as string);
 		}
 		catch
 		{
 		}
-		if (result != default(Guid))
+		if (accountId != default(Guid))
 		{
-			IEnumerable<Account> enumerable = Framework.Publishing.AccountManager.Accounts.Where((Account x) => x.ID == result);
-			if (enumerable.Any())
+			IEnumerable<Account> matchingAccounts = Framework.Publishing.AccountManager.Accounts.Where((Account x) => x.ID == accountId);
+			if (matchingAccounts.Any())
 			{
-				enumerable.First().IsDefault = false;
+				matchingAccounts.First().IsDefault = false;
 			}
 		}
 		else
 		{
 			// Only the first preset with this name that is currently default gets disabled.
-			IEnumerable<Account> enumerable2 = Framework.Publishing.AccountManager.Accounts.Where((Account x) => x.PresetName == e.Value as string && x.IsDefault);
-			if (enumerable2.Any())
+			IEnumerable<Account> namedAccounts = Framework.Publishing.AccountManager.Accounts.Where((Account x) => x.PresetName == e.Value as string && x.IsDefault);
+			if (namedAccounts.Any())
 			{
-				enumerable2.First().IsDefault = false;
+				namedAccounts.First().IsDefault = false;
 			}
 		}
 	}
@@ -1442,21 +1440,21 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		if (e.Value != null && e.Value.GetType() == typeof(int))
 		{
 			// Any int other than 1, including 0 and 2, is treated as a request to stop.
-			bool flag = (e.Value as int?) == 1;
-			bool flag2 = flag && TheStreamingButton.IsStreaming;
+			bool turnOn = (e.Value as int?) == 1;
+			bool onWhileStreaming = turnOn && TheStreamingButton.IsStreaming;
 			// Bit value 2 marks "on was requested while already streaming". It is set only when
 			// the request is 1 and a stream is running.
-			TheStreamingButton.Streaming_Toggle_State |= (flag2 ? 2 : 0);
+			TheStreamingButton.Streaming_Toggle_State |= (onWhileStreaming ? 2 : 0);
 			// ANDing with -3 clears only bit value 2 and leaves the other bits alone. ANDing with
-			// -1 keeps every bit. For example, state 3 with flag2 false becomes 1.
-			TheStreamingButton.Streaming_Toggle_State &= (flag2 ? (-1) : (-3));
-			if (flag && !TheStreamingButton.IsStreaming)
+			// -1 keeps every bit. For example, state 3 with onWhileStreaming false becomes 1.
+			TheStreamingButton.Streaming_Toggle_State &= (onWhileStreaming ? (-1) : (-3));
+			if (turnOn && !TheStreamingButton.IsStreaming)
 			{
 				// IsChecked and IsStreaming both take the result of StartStreaming, so a failed
 				// start leaves the button unchecked.
 				TheStreamingButton.IsChecked = (TheStreamingButton.IsStreaming = TheStreamingButton.StartStreaming());
 			}
-			if (!flag && TheStreamingButton.IsStreaming)
+			if (!turnOn && TheStreamingButton.IsStreaming)
 			{
 				TheStreamingButton.StopStreaming();
 			}
@@ -1610,12 +1608,12 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		{
 			return;
 		}
-		ShortcutEventArgs obj = new ShortcutEventArgs
+		ShortcutEventArgs shortcutArgs = new ShortcutEventArgs
 		{
 			ShortcutName = ((Keyboard.Modifiers == ModifierKeys.Control) ? "record_stop_index" : "record_start_and_chop"),
 			Value = Array.IndexOf(RecordConfig.ReplayRecordRows, recordRow)
 		};
-		Shortcuts.GetShortcuts().TriggerShortcut(obj.ShortcutName, obj, asPlugin: true);
+		Shortcuts.GetShortcuts().TriggerShortcut(shortcutArgs.ShortcutName, shortcutArgs, asPlugin: true);
 	}
 
 	protected void ShowWebTools(object sender, EventArgs e)
@@ -1649,20 +1647,20 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 	{
 		int top = Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Top;
 		int left = Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Left;
-		int num = 796;
-		int num2 = 396;
-		float num3 = (float)top + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Height / 2f;
-		float num4 = (float)left + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Width / 2f;
+		int windowWidth = 796;
+		int windowHeight = 396;
+		float windowTop = (float)top + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Height / 2f;
+		float windowLeft = (float)left + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Width / 2f;
 		// The same 796x396 centering is used for both the publishing and the import windows.
-		num3 -= (float)num2 / 2f;
-		num4 -= (float)num / 2f;
-		Point point = new Point(num4, num3);
+		windowTop -= (float)windowHeight / 2f;
+		windowLeft -= (float)windowWidth / 2f;
+		Point point = new Point(windowLeft, windowTop);
 		m_PublishingWindow = new PublishBinWindow
 		{
 			Left = point.X,
 			Top = point.Y,
-			Width = num,
-			Height = num2,
+			Width = windowWidth,
+			Height = windowHeight,
 			AllowsTransparency = false,
 			Topmost = false
 		};
@@ -1671,11 +1669,11 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		{
 			m_PublishingWindow.Activate();
 			m_PublishingWindow.Focus();
-			if (Application.Current.MainWindow is TCHDLive tCHDLive)
+			if (Application.Current.MainWindow is TCHDLive tchdLive)
 			{
 				// This runs only when the main window is the live switcher window; otherwise no
 				// owner or position changes are made.
-				IntPtr hwndPreviews = (IntPtr)tCHDLive._TcModel.DisplaySettings.SwitcherWindows.HwndPreviews;
+				IntPtr hwndPreviews = (IntPtr)tchdLive._TcModel.DisplaySettings.SwitcherWindows.HwndPreviews;
 				if (hwndPreviews != IntPtr.Zero)
 				{
 					// This sets the private owner handle through reflection so that the native
@@ -1690,15 +1688,15 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 					{
 						// This converts device pixels to DIPs using the primary DPI percentage.
 						// For example, at 150 a 3840-pixel-wide mode becomes 2560 units.
-						float num5 = (float)Framework.UI.Graphics.Display.PrimaryDpi / 100f;
-						float num6 = (float)currentDisplayMode.Left / num5;
-						float num7 = (float)currentDisplayMode.Top / num5;
-						float num8 = (float)currentDisplayMode.Width / num5;
-						float num9 = (float)currentDisplayMode.Height / num5;
+						float dpiScale = (float)Framework.UI.Graphics.Display.PrimaryDpi / 100f;
+						float displayLeft = (float)currentDisplayMode.Left / dpiScale;
+						float displayTop = (float)currentDisplayMode.Top / dpiScale;
+						float displayWidth = (float)currentDisplayMode.Width / dpiScale;
+						float displayHeight = (float)currentDisplayMode.Height / dpiScale;
 						// The window is centered using its actual size, which is known only after
 						// Loaded. The 796x396 size given at construction is only a first guess.
-						m_PublishingWindow.Left = (num6 + num8) / 2f - m_PublishingWindow.ActualWidth / 2.0;
-						m_PublishingWindow.Top = (num7 + num9) / 2f - m_PublishingWindow.ActualHeight / 2.0;
+						m_PublishingWindow.Left = (displayLeft + displayWidth) / 2f - m_PublishingWindow.ActualWidth / 2.0;
+						m_PublishingWindow.Top = (displayTop + displayHeight) / 2f - m_PublishingWindow.ActualHeight / 2.0;
 					}
 				}
 				else
@@ -1712,8 +1710,8 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		{
 			Left = point.X,
 			Top = point.Y,
-			Width = num,
-			Height = num2,
+			Width = windowWidth,
+			Height = windowHeight,
 			AllowsTransparency = false,
 			Topmost = false
 		};
@@ -1729,8 +1727,7 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		PublishingServices.ProcessingItemsChanged += delegate(object sender, EventArgs args)
 		{
 			// The sender carries the boxed bool state. A null sender means false.
-			bool flag = sender != null && (bool)sender;
-			Publish_gear.IsChecked = flag;
+			Publish_gear.IsChecked = sender != null && (bool)sender;
 			Publish_gear.InvalidateVisual();
 			WindowDragger.RedrawWindow(Process.GetCurrentProcess().MainWindowHandle, IntPtr.Zero, IntPtr.Zero, 1409u);
 		};
@@ -1763,21 +1760,21 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 			}
 		}
 		PublishConfiguration_menu.Items.Clear();
-		MenuItem menuItem2 = new MenuItem
+		MenuItem exportMediaItem = new MenuItem
 		{
 			Name = "publish_bin",
 			Header = LocalizedString.GetStringResource("ExportMediaEllipsis")
 		};
-		menuItem2.Click += OnOpenPublishWindowButtonClicked;
-		PublishConfiguration_menu.Items.Add(menuItem2);
+		exportMediaItem.Click += OnOpenPublishWindowButtonClicked;
+		PublishConfiguration_menu.Items.Add(exportMediaItem);
 		PublishConfiguration_menu.Items.Add(new Separator
 		{
 			IsHitTestVisible = false
 		});
 		// The accounts are iterated over a copy, because adding the default account below changes
 		// the live collection.
-		List<Account> list = new List<Account>(Framework.Publishing.AccountManager.Accounts);
-		foreach (Account preset in list)
+		List<Account> presets = new List<Account>(Framework.Publishing.AccountManager.Accounts);
+		foreach (Account preset in presets)
 		{
 			// The built-in default export preset has its media type locked while it is the
 			// default.
@@ -1794,55 +1791,54 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 					Site site = Framework.Publishing.SiteManager.Find(preset.SiteID);
 					int top = Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Top;
 					int left = Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Left;
-					int num = 390;
-					int num2 = 234;
+					int dialogWidth = 390;
+					int dialogHeight = 234;
 					// This centers the 390x234 preset dialog. On 1920x1080 it gives Left 765 and
 					// Top 423.
-					float num3 = (float)top + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Height / 2f;
-					float num4 = (float)left + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Width / 2f;
-					num3 -= (float)num2 / 2f;
-					num4 -= (float)num / 2f;
-					Point point = new Point(num4, num3);
+					float dialogTop = (float)top + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Height / 2f;
+					float dialogLeft = (float)left + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Width / 2f;
+					dialogTop -= (float)dialogHeight / 2f;
+					dialogLeft -= (float)dialogWidth / 2f;
+					Point point = new Point(dialogLeft, dialogTop);
 					if (site != null)
 					{
 						DialogModel dialogModel = null;
-						Account obj = new Account();
+						Account presetCopy = new Account();
 						// The preset is edited on a deep copy made by serializing and reloading.
 						// The original account changes only if the dialog returns true.
-						obj.Reload(preset.Serialize());
-						obj.IsAuthenticated = true;
-						obj.IsAuthorized = true;
-						obj.SelectedEncodingGroup = preset.SelectedEncodingGroup;
-						obj.SelectedEncoding = preset.SelectedEncoding;
+						presetCopy.Reload(preset.Serialize());
+						presetCopy.IsAuthenticated = true;
+						presetCopy.IsAuthorized = true;
+						presetCopy.SelectedEncodingGroup = preset.SelectedEncodingGroup;
+						presetCopy.SelectedEncoding = preset.SelectedEncoding;
 						if (preset.SelectedEncoding != null)
 						{
 							// The encoding is re-found by name inside the copied group, so the
 							// copy points at its own collection entry. If no name matches, the
 							// encoding becomes null.
-							obj.SelectedEncoding = obj.SelectedEncodingGroup.Collection.FirstOrDefault((RenderPreset item) => item.Name == preset.SelectedEncoding.Name);
+							presetCopy.SelectedEncoding = presetCopy.SelectedEncodingGroup.Collection.FirstOrDefault((RenderPreset item) => item.Name == preset.SelectedEncoding.Name);
 						}
 						// SMTP is checked first, so a site that supports SMTP always gets the SMTP
 						// dialog, even if it is also an export or FTP plugin.
 						if (site.Metadata.SMTPSupported)
 						{
-							dialogModel = new SMTPConfigurationDialogModel(site, obj);
+							dialogModel = new SMTPConfigurationDialogModel(site, presetCopy);
 						}
 						else if (!site.IsExportPlugin && !site.IsFTPPlugin)
 						{
-							dialogModel = new PresetConfigurationDialogModel(site, obj);
+							dialogModel = new PresetConfigurationDialogModel(site, presetCopy);
 						}
 						else if (site.IsExportPlugin)
 						{
-							dialogModel = new FilecopyConfigurationDialogModel(site, obj);
+							dialogModel = new FilecopyConfigurationDialogModel(site, presetCopy);
 						}
 						else if (site.IsFTPPlugin)
 						{
-							dialogModel = new FtpConfigurationDialogModel(site, obj);
+							dialogModel = new FtpConfigurationDialogModel(site, presetCopy);
 						}
 						if (DialogModel.OpenDialog(dialogModel, Application.Current.MainWindow, ClickAwayMode.TransparentTouchAndClick, point, receiveAllMouseMoves: false, (IntPtr)Components.UI.Controls.ControlsHelper.FindSpecificParent<TCHDLive>(this).TcModel.DisplaySettings.SwitcherWindows.HwndPreviews).DialogResult == true)
 						{
-							XElement value = obj.Serialize();
-							preset.Reload(value);
+							preset.Reload(presetCopy.Serialize());
 							Framework.Publishing.AccountManager.TriggerAccountsPropertyChanged();
 							PublishingServices.Save();
 						}
@@ -1886,7 +1882,7 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		}
 		// A read-only "Export Media File" preset is created whenever no presets exist or none has
 		// the default export ID. It is saved immediately.
-		if (list.Count == 0 || !(Framework.Publishing.AccountManager.Find(PublishingServices.DefaultExportID) != null))
+		if (presets.Count == 0 || !(Framework.Publishing.AccountManager.Find(PublishingServices.DefaultExportID) != null))
 		{
 			Account defaultAccount = new Account
 			{
@@ -1920,13 +1916,13 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 			{
 				int top = Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Top;
 				int left2 = Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Left;
-				int num = 390;
-				int num2 = 234;
-				float num3 = (float)top + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Height / 2f;
-				float num4 = (float)left2 + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Width / 2f;
-				num3 -= (float)num2 / 2f;
-				num4 -= (float)num / 2f;
-				Point point2 = new Point(num4, num3);
+				int dialogWidth = 390;
+				int dialogHeight = 234;
+				float dialogTop = (float)top + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Height / 2f;
+				float dialogLeft = (float)left2 + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Width / 2f;
+				dialogTop -= (float)dialogHeight / 2f;
+				dialogLeft -= (float)dialogWidth / 2f;
+				Point point2 = new Point(dialogLeft, dialogTop);
 				Account account = new Account();
 				account.Reload(defaultAccount.Serialize());
 				account.IsReadOnly = false;
@@ -1952,7 +1948,7 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 			Framework.Publishing.AccountManager.Accounts.Add(defaultAccount);
 			Framework.Publishing.AccountManager.TriggerAccountsPropertyChanged();
 			PublishingServices.Save();
-			if (list.Count == 0)
+			if (presets.Count == 0)
 			{
 				PublishConfiguration_menu.Items.Add(presetAccountMenuItem2);
 			}
@@ -1983,13 +1979,12 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 		{
 			args.Handled = true;
 		};
-		List<Site> list2 = new List<Site>(Framework.Publishing.SiteManager.Sites);
-		list2.Sort((Site left, Site right) => string.Compare(left.Name, right.Name, ignoreCase: true));
-		foreach (Site site in list2)
+		List<Site> sites = new List<Site>(Framework.Publishing.SiteManager.Sites);
+		sites.Sort((Site left, Site right) => string.Compare(left.Name, right.Name, ignoreCase: true));
+		foreach (Site site in sites)
 		{
-			MenuItem menuItem3 = new MenuItem();
-			menuItem3.Header = $"{site.Name} ...";
-			MenuItem newPresetMenuItem = menuItem3;
+			MenuItem newPresetMenuItem = new MenuItem();
+			newPresetMenuItem.Header = $"{site.Name} ...";
 			newPresetMenuItem.Click += delegate
 			{
 				Account account = new Account();
@@ -2002,14 +1997,14 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 				account.MediaType = ((!account.CanSetMediaType) ? (site.Formats.ClipsSupported ? MediaType.Clips : MediaType.Stills) : MediaType.ClipsAndStills);
 				int top2 = Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Top;
 				int left2 = Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Left;
-				int num = 390;
-				int num2 = 234;
-				float num3 = (float)top2 + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Height / 2f;
-				float num4 = (float)left2 + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Width / 2f;
-				num3 -= (float)num2 / 2f;
-				num4 -= (float)num / 2f;
-				DialogModel dialogModel2 = null;
-				Point point2 = new Point(num4, num3);
+				int dialogWidth = 390;
+				int dialogHeight = 234;
+				float dialogTop = (float)top2 + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Height / 2f;
+				float dialogLeft = (float)left2 + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Width / 2f;
+				dialogTop -= (float)dialogHeight / 2f;
+				dialogLeft -= (float)dialogWidth / 2f;
+				DialogModel dialogModel = null;
+				Point point2 = new Point(dialogLeft, dialogTop);
 				if (site.Metadata.ExportSupported || site.Metadata.FTPSupported || site.Metadata.SMTPSupported)
 				{
 					RenderPresetGroup renderPresetGroup = PublishingServices.RenderPresets.FirstOrDefault((RenderPresetGroup pSet) => pSet.Name.ToLower() == "same as source");
@@ -2023,33 +2018,33 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 					if (site.Metadata.ExportSupported)
 					{
 						account.RemoteMediaLocation = PublishingServices.DefaultExportLocation;
-						dialogModel2 = new FilecopyConfigurationDialogModel(site, account);
+						dialogModel = new FilecopyConfigurationDialogModel(site, account);
 					}
 					else if (site.Metadata.SMTPSupported)
 					{
 						// SMTP dialogs are placed 240 up and 180 left of the screen center instead
 						// of using the 390x234 centering.
-						num3 = (float)top2 + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Height / 2f - 240f;
-						num4 = (float)left2 + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Width / 2f - 180f;
-						point2 = new Point(num4, num3);
-						dialogModel2 = new SMTPConfigurationDialogModel(site, account);
+						dialogTop = (float)top2 + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Height / 2f - 240f;
+						dialogLeft = (float)left2 + (float)Framework.UI.Graphics.DisplayManager.PrimaryDisplay.CurrentDisplayMode.Width / 2f - 180f;
+						point2 = new Point(dialogLeft, dialogTop);
+						dialogModel = new SMTPConfigurationDialogModel(site, account);
 					}
 					else if (site.Metadata.FTPSupported)
 					{
-						dialogModel2 = new FtpConfigurationDialogModel(site, account);
+						dialogModel = new FtpConfigurationDialogModel(site, account);
 					}
 				}
 				else
 				{
-					dialogModel2 = new PresetConfigurationDialogModel(site, account);
+					dialogModel = new PresetConfigurationDialogModel(site, account);
 				}
-				if (DialogModel.OpenDialog(dialogModel2, Application.Current.MainWindow, ClickAwayMode.TransparentTouchAndClick, point2, receiveAllMouseMoves: false, (IntPtr)Components.UI.Controls.ControlsHelper.FindSpecificParent<TCHDLive>(this).TcModel.DisplaySettings.SwitcherWindows.HwndPreviews).DialogResult == true && account.IsAuthenticated)
+				if (DialogModel.OpenDialog(dialogModel, Application.Current.MainWindow, ClickAwayMode.TransparentTouchAndClick, point2, receiveAllMouseMoves: false, (IntPtr)Components.UI.Controls.ControlsHelper.FindSpecificParent<TCHDLive>(this).TcModel.DisplaySettings.SwitcherWindows.HwndPreviews).DialogResult == true && account.IsAuthenticated)
 				{
-					bool option = QueueManager.AutoUploadStills && site.Formats.StillsSupported;
-					bool option2 = QueueManager.AutoUploadClips && site.Formats.ClipsSupported;
+					bool autoUploadStills = QueueManager.AutoUploadStills && site.Formats.StillsSupported;
+					bool autoUploadClips = QueueManager.AutoUploadClips && site.Formats.ClipsSupported;
 					// A new preset becomes default only when auto-upload is enabled for a media
 					// type the site supports.
-					account.IsDefault = option || option2;
+					account.IsDefault = autoUploadStills || autoUploadClips;
 					PublishingServices.AddAccount(site.Identifier, ref account);
 				}
 			};
@@ -2073,14 +2068,14 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 
 	private string GetUniquePresetName(string siteName)
 	{
-		int num = 1;
+		int presetNumber = 1;
 		string result = siteName + " Preset";
 		ObservableCollection<Account> accounts = Framework.Publishing.AccountManager.Accounts;
 		// Numbering starts at 1 after the plain name is taken. For example, with "X Preset" and "X
 		// Preset 1" both taken, the result is "X Preset 2".
 		while (accounts.Where((Account account) => account.PresetName == result).FirstOrDefault() != null)
 		{
-			result = $"{siteName} Preset {num++}";
+			result = $"{siteName} Preset {presetNumber++}";
 		}
 		return result;
 	}
@@ -2089,10 +2084,10 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 	{
 		if (!_PublishWinSet)
 		{
-			TCHDLive tCHDLive = Components.UI.Controls.ControlsHelper.FindSpecificParent<TCHDLive>(this);
-			if (tCHDLive != null)
+			TCHDLive tchdLive = Components.UI.Controls.ControlsHelper.FindSpecificParent<TCHDLive>(this);
+			if (tchdLive != null)
 			{
-				SetWindowOwner(tCHDLive.GetSwitcherHandle(), m_PublishingWindow);
+				SetWindowOwner(tchdLive.GetSwitcherHandle(), m_PublishingWindow);
 				_PublishWinSet = true;
 			}
 		}
@@ -2126,9 +2121,8 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 			IsCheckable = false
 		};
 		menuItem.Header = "Configure...";
-		MenuItem menuItem2 = menuItem;
-		menuItem2.Click += GrabConfigMenu_Click;
-		menu.Items.Add(menuItem2);
+		menuItem.Click += GrabConfigMenu_Click;
+		menu.Items.Add(menuItem);
 	}
 
 	private void GrabConfigMenu_Click(object sender, RoutedEventArgs e)
