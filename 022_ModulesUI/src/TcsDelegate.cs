@@ -69,15 +69,15 @@ namespace Modules.UI
 		{
 			get
 			{
-				List<string> list = new List<string>();
+				List<string> shortcuts = new List<string>();
 				string[] suffixes = Suffixes;
 				foreach (string suffix in suffixes)
 				{
-					list.Add(Prefix + suffix);
+					shortcuts.Add(Prefix + suffix);
 				}
-				list.Add("tcs_master_volume_knob");
-				list.Add("tcs_phones_volume_knob");
-				return list.ToArray();
+				shortcuts.Add("tcs_master_volume_knob");
+				shortcuts.Add("tcs_phones_volume_knob");
+				return shortcuts.ToArray();
 			}
 		}
 
@@ -178,11 +178,11 @@ namespace Modules.UI
 				string arg = (TcsDskSrcDel.IsDsk1Selected ? "dsk1" : "dsk2");
 				foreach (DelegateOption selectedOption in base.SelectedOptions)
 				{
-					string text = $"{selectedOption.Prefix}_{arg}_select_named_input";
+					string shortcutName = $"{selectedOption.Prefix}_{arg}_select_named_input";
 					ShortcutEventArgs shortcutEventArgs = e.Clone();
-					shortcutEventArgs.ShortcutName = text;
+					shortcutEventArgs.ShortcutName = shortcutName;
 					shortcutEventArgs.CreatedByDelegate = true;
-					ms_shortcuts.TriggerShortcut(text, shortcutEventArgs);
+					ms_shortcuts.TriggerShortcut(shortcutName, shortcutEventArgs);
 				}
 			}
 			else if (e.ShortcutName.EndsWith("_take"))
@@ -242,21 +242,21 @@ namespace Modules.UI
 			}
 			else if (e.ShortcutName.Equals("cs_tcs_preset_changed"))
 			{
-				if (e.Value is string text2)
+				if (e.Value is string presetOpened)
 				{
 					DelegateOption[] selectedOptions = base.SelectedOptions.ToArray();
 					foreach (DelegateOption delegateOption in selectedOptions)
 					{
-						string text3 = delegateOption.Prefix;
+						string optionPrefix = delegateOption.Prefix;
 						// Only the exact string "true" opens the compbin; any other string closes
 						// it on every selected option.
-						if (text2.Equals("true"))
+						if (presetOpened.Equals("true"))
 						{
-							ms_shortcuts.TriggerShortcut(text3 + "_open_compbin");
+							ms_shortcuts.TriggerShortcut(optionPrefix + "_open_compbin");
 						}
 						else
 						{
-							ms_shortcuts.TriggerShortcut(text3 + "_close_compbin");
+							ms_shortcuts.TriggerShortcut(optionPrefix + "_close_compbin");
 						}
 					}
 				}
@@ -277,51 +277,47 @@ namespace Modules.UI
 			{
 				// Row lights are only restored when at least one selected option is a video
 				// output.
-				if (e.Value is string text4 && text4.Equals("false") && base.SelectedOptions.Any((DelegateOption selectedOption) => selectedOption.Prefix != "audio"))
+				if (e.Value is string stripeChanged && stripeChanged.Equals("false") && base.SelectedOptions.Any((DelegateOption selectedOption) => selectedOption.Prefix != "audio"))
 				{
-					int bank = 0;
-					SetTcsRowStates(bank);
+					SetTcsRowStates(0);
 				}
 			}
 			else if (e.ShortcutName.Equals("cs_ptz_sel_changed"))
 			{
-				if (e.Value is string text5 && text5.Equals("false") && base.SelectedOptions.Any((DelegateOption selectedOption) => selectedOption.Prefix != "audio"))
+				if (e.Value is string ptzSelectionChanged && ptzSelectionChanged.Equals("false") && base.SelectedOptions.Any((DelegateOption selectedOption) => selectedOption.Prefix != "audio"))
 				{
-					int bank2 = 0;
-					SetTcsRowStates(bank2);
+					SetTcsRowStates(0);
 				}
 			}
 			else if (e.ShortcutName.Equals("cs_alt_changed"))
 			{
-				if (e.Value is string text6)
+				if (e.Value is string altChanged)
 				{
-					if (text6.Equals("true"))
+					if (altChanged.Equals("true"))
 					{
 						if (base.SelectedOptions.Any((DelegateOption selectedOption) => selectedOption.Prefix != "audio"))
 						{
 							// Holding alt shows bank 1. Releasing alt, or turning the stripe or
 							// PTZ selection off, goes back to bank 0.
-							int bank3 = 1;
-							SetTcsRowStates(bank3);
+							SetTcsRowStates(1);
 						}
 					}
-					else if (text6.Equals("false") && base.SelectedOptions.Any((DelegateOption selectedOption) => selectedOption.Prefix != "audio"))
+					else if (altChanged.Equals("false") && base.SelectedOptions.Any((DelegateOption selectedOption) => selectedOption.Prefix != "audio"))
 					{
-						int bank4 = 0;
-						SetTcsRowStates(bank4);
+						SetTcsRowStates(0);
 					}
 				}
 			}
 			else if (e.ShortcutName.Equals("cs_shift_changed"))
 			{
-				if (e.Value is string text7 && !text7.Equals("true"))
+				if (e.Value is string shiftChanged && !shiftChanged.Equals("true"))
 				{
-					text7.Equals("false");
+					shiftChanged.Equals("false");
 				}
 			}
 			else if (e.ShortcutName.Equals("cs_tcs_joystick_btn_changed"))
 			{
-				if (e.Value is string text8 && !text8.Equals("true") && text8.Equals("false"))
+				if (e.Value is string joystickButtonChanged && !joystickButtonChanged.Equals("true") && joystickButtonChanged.Equals("false"))
 				{
 					// The joystick button release is followed 55 ms later by setting
 					// joystick_position_z to 128.
@@ -343,10 +339,10 @@ namespace Modules.UI
 			}
 		}
 
-		private void SetTcsRowStates(int bank2)
+		private void SetTcsRowStates(int bank)
 		{
 			// An unknown bank leaves the row lights unchanged.
-			if (!SwitcherInputs.ListOfInputSwitcherBtnOrder.TryGetValue(bank2, out var value))
+			if (!SwitcherInputs.ListOfInputSwitcherBtnOrder.TryGetValue(bank, out var bankOrder))
 			{
 				return;
 			}
@@ -358,23 +354,23 @@ namespace Modules.UI
 				{
 					continue;
 				}
-				string text = delegateOption.Prefix + "_a_row_named_input";
-				object state = ms_shortcuts.GetState(text);
-				if (state is string text2)
+				string shortcutName = delegateOption.Prefix + "_a_row_named_input";
+				object state = ms_shortcuts.GetState(shortcutName);
+				if (state is string aRowInput)
 				{
-					int state2 = value.FindIndex((string s) => s.Equals(text2, StringComparison.OrdinalIgnoreCase));
+					int aRowPosition = bankOrder.FindIndex((string s) => s.Equals(aRowInput, StringComparison.OrdinalIgnoreCase));
 					// The meter value lights a single lamp: an input at position 3 in the bank
 					// order sends 2^3 = 8.
-					ms_shortcuts.SetState("tcs_a_vu_meter", (int)Math.Pow(2.0, state2), string.Empty, echo: true);
-					ms_shortcuts.SetState("tcs_a_row_named_input", text2, string.Empty, echo: true);
+					ms_shortcuts.SetState("tcs_a_vu_meter", (int)Math.Pow(2.0, aRowPosition), string.Empty, echo: true);
+					ms_shortcuts.SetState("tcs_a_row_named_input", aRowInput, string.Empty, echo: true);
 				}
-				text = delegateOption.Prefix + "_b_row_named_input";
-				state = ms_shortcuts.GetState(text);
-				if (state is string text3)
+				shortcutName = delegateOption.Prefix + "_b_row_named_input";
+				state = ms_shortcuts.GetState(shortcutName);
+				if (state is string bRowInput)
 				{
-					int state3 = value.FindIndex((string s) => s.Equals(text3, StringComparison.OrdinalIgnoreCase));
-					ms_shortcuts.SetState("tcs_b_vu_meter", (int)Math.Pow(2.0, state3), string.Empty, echo: true);
-					ms_shortcuts.SetState("tcs_b_row_named_input", text3, string.Empty, echo: true);
+					int bRowPosition = bankOrder.FindIndex((string s) => s.Equals(bRowInput, StringComparison.OrdinalIgnoreCase));
+					ms_shortcuts.SetState("tcs_b_vu_meter", (int)Math.Pow(2.0, bRowPosition), string.Empty, echo: true);
+					ms_shortcuts.SetState("tcs_b_row_named_input", bRowInput, string.Empty, echo: true);
 				}
 			}
 		}
@@ -386,14 +382,14 @@ namespace Modules.UI
 			Task.Delay(_TIMER).ContinueWith(delegate
 			{
 				object state = ms_shortcuts.GetState("tcs_main_virtualinputs_a_row");
-				if (state is int state2)
+				if (state is int aRowPosition)
 				{
-					ms_shortcuts.SetState("tcs_a_vu_meter", (int)Math.Pow(2.0, state2), string.Empty, echo: true);
+					ms_shortcuts.SetState("tcs_a_vu_meter", (int)Math.Pow(2.0, aRowPosition), string.Empty, echo: true);
 				}
 				state = ms_shortcuts.GetState("tcs_main_virtualinputs_b_row");
-				if (state is int state3)
+				if (state is int bRowPosition)
 				{
-					ms_shortcuts.SetState("tcs_b_vu_meter", (int)Math.Pow(2.0, state3), string.Empty, echo: true);
+					ms_shortcuts.SetState("tcs_b_vu_meter", (int)Math.Pow(2.0, bRowPosition), string.Empty, echo: true);
 				}
 			});
 		}
@@ -406,11 +402,11 @@ namespace Modules.UI
 				// Only the first "tcs" is replaced, so "tcs_take" becomes "v1_take" for option v1
 				// and the rest of the name is kept. Each option gets its own clone marked
 				// CreatedByDelegate, so one event fans out to every selected output.
-				string text = e.ShortcutName.ReplaceFirst(prefix, delegateOption.Prefix);
+				string shortcutName = e.ShortcutName.ReplaceFirst(prefix, delegateOption.Prefix);
 				ShortcutEventArgs shortcutEventArgs = e.Clone();
-				shortcutEventArgs.ShortcutName = text;
+				shortcutEventArgs.ShortcutName = shortcutName;
 				shortcutEventArgs.CreatedByDelegate = true;
-				ms_shortcuts.TriggerShortcut(text, shortcutEventArgs);
+				ms_shortcuts.TriggerShortcut(shortcutName, shortcutEventArgs);
 			}
 		}
 
@@ -419,19 +415,19 @@ namespace Modules.UI
 		/// </summary>
 		private void OnShortcutDelegateFlagsChanged(object sender, ShortcutEventArgs e)
 		{
-			if (e.Value is int num)
+			if (e.Value is int intFlags)
 			{
-				ms_shortcuts.SetState(e.ShortcutName, num);
+				ms_shortcuts.SetState(e.ShortcutName, intFlags);
 			}
-			else if (e.Value is long num2)
+			else if (e.Value is long longFlags)
 			{
-				ms_shortcuts.SetState(e.ShortcutName, num2);
+				ms_shortcuts.SetState(e.ShortcutName, longFlags);
 			}
 		}
 
 		private void OnShortcutSwitcherDelegateChanged(object sender, FeedbackEventArgs e)
 		{
-			if (string.IsNullOrEmpty(e.ShortcutName) || !(e.Value is string text) || string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(e.ShortcutName) || !(e.Value is string delegateList) || string.IsNullOrEmpty(delegateList))
 			{
 				return;
 			}
@@ -440,22 +436,21 @@ namespace Modules.UI
 			List<string> ListOfTransDel = new List<string> { "background", "dsk1", "dsk2" };
 			// The value is a '|'-joined list, for example "v1_background|v1_dsk2", which yields 1
 			// + 4 = 5. Entries with no matching word add nothing.
-			string[] array = text.Split('|').ToArray();
-			int num = 0;
+			string[] entries = delegateList.Split('|').ToArray();
+			int flags = 0;
 			// The owner comes from the first entry's text before '_'. Only a selected option with
 			// that exact prefix updates the tcs flags, so changes to unselected outputs are
 			// ignored.
-			string key = array[0].Split('_')[0];
-			string[] array2 = array;
-			foreach (string text2 in array2)
+			string key = entries[0].Split('_')[0];
+			foreach (string entry in entries)
 			{
-				string text3 = (from find in text2.Split('_')
+				string word = (from find in entry.Split('_')
 					where ListOfTransDel.Any((string p) => find == p)
 					select find).FirstOrDefault();
-				int num2 = ListOfTransDel.IndexOf(text3);
-				if (!string.IsNullOrEmpty(text3) && num2 != -1)
+				int bit = ListOfTransDel.IndexOf(word);
+				if (!string.IsNullOrEmpty(word) && bit != -1)
 				{
-					num += (int)Math.Pow(2.0, num2);
+					flags += (int)Math.Pow(2.0, bit);
 				}
 			}
 			DelegateOption[] selectedOptions = base.SelectedOptions.ToArray();
@@ -463,43 +458,42 @@ namespace Modules.UI
 			{
 				if (key.Equals(delegateOption.Prefix))
 				{
-					ms_shortcuts.SetState(Prefix + "_transition_delegate_flags", num);
-					ms_shortcuts.SetState(Prefix + "_transition_delegate", text.Replace(key, Prefix));
+					ms_shortcuts.SetState(Prefix + "_transition_delegate_flags", flags);
+					ms_shortcuts.SetState(Prefix + "_transition_delegate", delegateList.Replace(key, Prefix));
 				}
 			}
 		}
 
 		private void OnStateTcsTransDelegateChanged(object sender, FeedbackEventArgs e)
 		{
-			int num = -1;
+			int optionIndex = -1;
 			switch (e.Value)
 			{
-			case long num2:
+			case long longFlag:
 				// The flag is one-hot, so its base-2 log is the index into TCSptions; for example,
 				// 8 gives 3, which selects "v3", and 32 gives 5, which selects "audio".
-				num = (int)Math.Log(num2, 2.0);
+				optionIndex = (int)Math.Log(longFlag, 2.0);
 				break;
 			default:
-				if (!(e.Value is int num4))
+				if (!(e.Value is int intFlag))
 				{
 					break;
 				}
 				{
-					int num3 = num4;
-					num = (int)Math.Log(num3, 2.0);
+					optionIndex = (int)Math.Log(intFlag, 2.0);
 					break;
 				}
 			}
 			// Anything outside 0 to 5 is dropped, so a flag whose log falls outside the option
 			// list never changes the selection.
-			if (num == -1 || num < 0 || num >= TCSptions.Count())
+			if (optionIndex == -1 || optionIndex < 0 || optionIndex >= TCSptions.Count())
 			{
 				return;
 			}
-			string text = TCSptions[num];
+			string option = TCSptions[optionIndex];
 			// Audio selection starts meter ticking on the row lights and returns early, so none of
 			// the video transition state below is touched.
-			if (text.Equals("audio"))
+			if (option.Equals("audio"))
 			{
 				if (VUMeterToCntrlSurf != null)
 				{
@@ -517,43 +511,42 @@ namespace Modules.UI
 			// bar view model.
 			if (!Components.UI.Switcher.Switcher.bLoadedAllSwitcherPreset)
 			{
-				TcsMAMEBarViewModel.SetVirtualInputsDelFlag(num);
+				TcsMAMEBarViewModel.SetVirtualInputsDelFlag(optionIndex);
 			}
 			// Leaving audio resets the audio delegate to "master" as a one-hot value, for example
 			// index 2 gives 4. If the option list is null, -1 is sent instead.
-			int? num5 = TcsAudioDelegate.TCSptions?.IndexOf("master");
-			ms_shortcuts.TriggerShortcut("tcs_audio_delegate_flags", num5.HasValue ? ((int)Math.Pow(2.0, num5.Value)) : (-1));
+			int? masterIndex = TcsAudioDelegate.TCSptions?.IndexOf("master");
+			ms_shortcuts.TriggerShortcut("tcs_audio_delegate_flags", masterIndex.HasValue ? ((int)Math.Pow(2.0, masterIndex.Value)) : (-1));
 			if (VUMeterToCntrlSurf != null)
 			{
 				// Ticking must stop before the row lights are reused for the video selection.
 				VUMeterToCntrlSurf.StopCurrentVUTicking();
 			}
 			TcsAudioDelegate.IsAudioDelegated = false;
-			string key = text + "_delegate";
-			if (ms_shortcuts.GetState(key) is string text2)
+			string key = option + "_delegate";
+			if (ms_shortcuts.GetState(key) is string delegateList)
 			{
 				// The mask here matches OnShortcutSwitcherDelegateChanged, and both must keep the
 				// same order: background is 1, dsk1 is 2 and dsk2 is 4.
 				List<string> ListOfTransDel = new List<string> { "background", "dsk1", "dsk2" };
-				string[] array = text2.Split('|').ToArray();
-				int num6 = 0;
-				string[] array2 = array;
-				foreach (string text3 in array2)
+				string[] entries = delegateList.Split('|').ToArray();
+				int flags = 0;
+				foreach (string entry in entries)
 				{
-					string text4 = (from find in text3.Split('_')
+					string word = (from find in entry.Split('_')
 						where ListOfTransDel.Any((string p) => find == p)
 						select find).FirstOrDefault();
-					int num7 = ListOfTransDel.IndexOf(text4);
-					if (!string.IsNullOrEmpty(text4) && num7 != -1)
+					int bit = ListOfTransDel.IndexOf(word);
+					if (!string.IsNullOrEmpty(word) && bit != -1)
 					{
-						num6 += (int)Math.Pow(2.0, num7);
+						flags += (int)Math.Pow(2.0, bit);
 					}
 				}
-				ms_shortcuts.SetState(Prefix + "_transition_delegate_flags", num6);
-				Trace.WriteLine(num6, "RECEIVED " + Prefix + "_transition_delegate_flags");
+				ms_shortcuts.SetState(Prefix + "_transition_delegate_flags", flags);
+				Trace.WriteLine(flags, "RECEIVED " + Prefix + "_transition_delegate_flags");
 				// Renaming the option prefix to "tcs" lets the panel read the selection under its
 				// own names; for example, "v2_dsk1" becomes "tcs_dsk1".
-				ms_shortcuts.SetState(Prefix + "_transition_delegate", text2.Replace(text, Prefix));
+				ms_shortcuts.SetState(Prefix + "_transition_delegate", delegateList.Replace(option, Prefix));
 			}
 		}
 	}
