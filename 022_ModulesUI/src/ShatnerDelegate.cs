@@ -68,10 +68,10 @@ namespace Modules.UI
 
         protected override void DelegateState(object sender, FeedbackEventArgs e)
         {
-            if (!DisableDelegateState && ((Delegate)this).SelectedOptions.Count() != 0)
+            if (!DisableDelegateState && SelectedOptions.Count() != 0)
             {
-                string prefix = ((Delegate)this).SelectedOptions.First().Prefix;
-                if (((Delegate)this).SelectedOptions.Count() > 0 && e.ShortcutName.StartsWithPrefix(prefix))
+                string prefix = SelectedOptions.First().Prefix;
+                if (SelectedOptions.Count() > 0 && e.ShortcutName.StartsWithPrefix(prefix))
                 {
                     // The toggles report their stored values instead of the player's feedback
                     // value, so the surface lights follow the session setting. The result is then
@@ -92,8 +92,8 @@ namespace Modules.UI
                         }
                         e.Value = m_fast;
                     }
-                    string text = e.ShortcutName.ReplaceFirst(prefix, m_delegatePrefix);
-                    ms_shortcuts.SetState(text, e.Value);
+                    string shortcutName = e.ShortcutName.ReplaceFirst(prefix, m_delegatePrefix);
+                    ms_shortcuts.SetState(shortcutName, e.Value);
                 }
             }
         }
@@ -120,11 +120,11 @@ namespace Modules.UI
                 // option is selected. The same fader value goes to each player that qualifies.
                 if ((m_both || m_optionList[0].IsSelected) ? true : false)
                 {
-                    int num = 100;
-                    object state = ms_shortcuts.GetState("ddr_playspeed");
-                    if (state is int)
+                    int ddr1PlaySpeed = 100;
+                    object ddr1SpeedState = ms_shortcuts.GetState("ddr_playspeed");
+                    if (ddr1SpeedState is int)
                     {
-                        num = (int)state;
+                        ddr1PlaySpeed = (int)ddr1SpeedState;
                     }
                     ShortcutEventArgs shortcutEventArgs = e.Clone();
                     string shortcutName = "ddr_playspeed";
@@ -132,11 +132,11 @@ namespace Modules.UI
                     shortcutEventArgs.CreatedByDelegate = true;
                     e.Delegated = true;
                     ms_shortcuts.TriggerShortcut(shortcutName, shortcutEventArgs, e.IsLogged);
-                    object state2 = ms_shortcuts.GetState("ddr_play");
+                    object ddr1PlayState = ms_shortcuts.GetState("ddr_play");
                     // Playback is started only when the player is stopped, the fader is off zero
                     // and the speed read before the fader update was zero. A speed that was never
                     // stored counts as 100, so it does not start playback.
-                    if ((state2 is bool && !(bool)ms_shortcuts.GetState("ddr_play") && (int)e.Value != 0) && num == 0)
+                    if ((ddr1PlayState is bool && !(bool)ms_shortcuts.GetState("ddr_play") && (int)e.Value != 0) && ddr1PlaySpeed == 0)
                     {
                         ms_shortcuts.TriggerShortcut("ddr_play");
                     }
@@ -147,20 +147,20 @@ namespace Modules.UI
                 }
                 if ((m_both || m_optionList[1].IsSelected) ? true : false)
                 {
-                    int num2 = 100;
-                    object state3 = ms_shortcuts.GetState("ddr2_playspeed");
-                    if (state3 is int)
+                    int ddr2PlaySpeed = 100;
+                    object ddr2SpeedState = ms_shortcuts.GetState("ddr2_playspeed");
+                    if (ddr2SpeedState is int)
                     {
-                        num2 = (int)state3;
+                        ddr2PlaySpeed = (int)ddr2SpeedState;
                     }
-                    ShortcutEventArgs shortcutEventArgs2 = e.Clone();
-                    string shortcutName2 = "ddr2_playspeed";
-                    shortcutEventArgs2.ShortcutName = shortcutName2;
-                    shortcutEventArgs2.CreatedByDelegate = true;
+                    ShortcutEventArgs shortcutEventArgs = e.Clone();
+                    string shortcutName = "ddr2_playspeed";
+                    shortcutEventArgs.ShortcutName = shortcutName;
+                    shortcutEventArgs.CreatedByDelegate = true;
                     e.Delegated = true;
-                    ms_shortcuts.TriggerShortcut(shortcutName2, shortcutEventArgs2, e.IsLogged);
-                    object state4 = ms_shortcuts.GetState("ddr2_play");
-                    if ((state4 is bool && !(bool)ms_shortcuts.GetState("ddr2_play") && (int)e.Value != 0) && num2 == 0)
+                    ms_shortcuts.TriggerShortcut(shortcutName, shortcutEventArgs, e.IsLogged);
+                    object ddr2PlayState = ms_shortcuts.GetState("ddr2_play");
+                    if ((ddr2PlayState is bool && !(bool)ms_shortcuts.GetState("ddr2_play") && (int)e.Value != 0) && ddr2PlaySpeed == 0)
                     {
                         ms_shortcuts.TriggerShortcut("ddr2_play");
                     }
@@ -180,30 +180,30 @@ namespace Modules.UI
             {
                 // "shatner_play" is matched exactly, because a substring test would also match the
                 // playspeed shortcut and the play-mode toggles.
-                bool flag = e.ShortcutName.Equals("shatner_play") || e.ShortcutName.Contains("_stop") || e.ShortcutName.Contains("_back") || e.ShortcutName.Contains("_forward") || e.ShortcutName.Contains("_playspeed") || e.ShortcutName.Contains("_relative_") || e.ShortcutName.Contains("_scrub_to_time_from_end");
+                bool isTransportShortcut = e.ShortcutName.Equals("shatner_play") || e.ShortcutName.Contains("_stop") || e.ShortcutName.Contains("_back") || e.ShortcutName.Contains("_forward") || e.ShortcutName.Contains("_playspeed") || e.ShortcutName.Contains("_relative_") || e.ShortcutName.Contains("_scrub_to_time_from_end");
                 if (e.ShortcutName.StartsWith("shatner_record_"))
                 {
                     // Removing the first eight characters drops "shatner_", so
                     // "shatner_record_chop" is triggered as "record_chop".
-                    string shortcutName3 = e.ShortcutName.Substring(8);
-                    ShortcutEventArgs shortcutEventArgs3 = new ShortcutEventArgs();
-                    shortcutEventArgs3.ShortcutName = shortcutName3;
-                    shortcutEventArgs3.CreatedByDelegate = true;
-                    shortcutEventArgs3.Value = e.Value;
+                    string shortcutName = e.ShortcutName.Substring(8);
+                    ShortcutEventArgs shortcutEventArgs = new ShortcutEventArgs();
+                    shortcutEventArgs.ShortcutName = shortcutName;
+                    shortcutEventArgs.CreatedByDelegate = true;
+                    shortcutEventArgs.Value = e.Value;
                     e.Delegated = true;
-                    ms_shortcuts.TriggerShortcut(shortcutName3, shortcutEventArgs3, e.IsLogged);
+                    ms_shortcuts.TriggerShortcut(shortcutName, shortcutEventArgs, e.IsLogged);
                 }
                 else if (e.ShortcutName.StartsWith("shatner_filtered_"))
                 {
                     // Dropping "shatner_" and prefixing "record_" turns "shatner_filtered_x" into
                     // "record_filtered_x".
-                    string shortcutName4 = "record_" + e.ShortcutName.Substring(8);
-                    ShortcutEventArgs shortcutEventArgs4 = new ShortcutEventArgs();
-                    shortcutEventArgs4.ShortcutName = shortcutName4;
-                    shortcutEventArgs4.CreatedByDelegate = true;
-                    shortcutEventArgs4.Value = e.Value;
+                    string shortcutName = "record_" + e.ShortcutName.Substring(8);
+                    ShortcutEventArgs shortcutEventArgs = new ShortcutEventArgs();
+                    shortcutEventArgs.ShortcutName = shortcutName;
+                    shortcutEventArgs.CreatedByDelegate = true;
+                    shortcutEventArgs.Value = e.Value;
                     e.Delegated = true;
-                    ms_shortcuts.TriggerShortcut(shortcutName4, shortcutEventArgs4, e.IsLogged);
+                    ms_shortcuts.TriggerShortcut(shortcutName, shortcutEventArgs, e.IsLogged);
                 }
                 else
                 {
@@ -214,29 +214,29 @@ namespace Modules.UI
                         // both players receive the scaled value.
                         e.Value = (int)e.Value * 8;
                     }
-                    // Only transport and jog shortcuts, as listed in the flag above, are
+                    // Only transport and jog shortcuts, as listed in isTransportShortcut above, are
                     // duplicated to both players. Everything else, and every shortcut while the
                     // link is off, goes through the base routing for the selected option.
-                    if (!m_both || !flag)
+                    if (!m_both || !isTransportShortcut)
                     {
                         base.DelegateShortcut(sender, e);
                     }
                     else
                     {
-                        ShortcutEventArgs shortcutEventArgs5 = e.Clone();
+                        ShortcutEventArgs ddr1EventArgs = e.Clone();
                         // Only the first occurrence of the delegate prefix is swapped, so
                         // "shatner_back" becomes "ddr1_back" and "ddr2_back".
-                        string shortcutName5 = e.ShortcutName.ReplaceFirst(m_delegatePrefix, "ddr1");
-                        shortcutEventArgs5.ShortcutName = shortcutName5;
-                        shortcutEventArgs5.CreatedByDelegate = true;
+                        string ddr1ShortcutName = e.ShortcutName.ReplaceFirst(m_delegatePrefix, "ddr1");
+                        ddr1EventArgs.ShortcutName = ddr1ShortcutName;
+                        ddr1EventArgs.CreatedByDelegate = true;
                         e.Delegated = true;
-                        ms_shortcuts.TriggerShortcut(shortcutName5, shortcutEventArgs5, e.IsLogged);
-                        ShortcutEventArgs shortcutEventArgs6 = e.Clone();
-                        string shortcutName6 = e.ShortcutName.ReplaceFirst(m_delegatePrefix, "ddr2");
-                        shortcutEventArgs6.ShortcutName = shortcutName6;
-                        shortcutEventArgs6.CreatedByDelegate = true;
+                        ms_shortcuts.TriggerShortcut(ddr1ShortcutName, ddr1EventArgs, e.IsLogged);
+                        ShortcutEventArgs ddr2EventArgs = e.Clone();
+                        string ddr2ShortcutName = e.ShortcutName.ReplaceFirst(m_delegatePrefix, "ddr2");
+                        ddr2EventArgs.ShortcutName = ddr2ShortcutName;
+                        ddr2EventArgs.CreatedByDelegate = true;
                         e.Delegated = true;
-                        ms_shortcuts.TriggerShortcut(shortcutName6, shortcutEventArgs6, e.IsLogged);
+                        ms_shortcuts.TriggerShortcut(ddr2ShortcutName, ddr2EventArgs, e.IsLogged);
                     }
                 }
             }
@@ -250,13 +250,13 @@ namespace Modules.UI
             {
                 return;
             }
-            if (int.TryParse(attribute, out int result))
+            if (int.TryParse(attribute, out int storedButtons))
             {
                 // Bit 0 of the stored number is the "both players" toggle and bit 1 is fast jog,
                 // so "3" sets both and "2" sets only fast jog; putSessionState writes the same
                 // layout.
-                m_both = (result & 1) != 0;
-                m_fast = (result & 2) != 0;
+                m_both = (storedButtons & 1) != 0;
+                m_fast = (storedButtons & 2) != 0;
             }
             // The loaded flag is set even when the text fails to parse, so an unparsable value
             // leaves both toggles off and is not read again. A missing attribute returns earlier
@@ -266,17 +266,16 @@ namespace Modules.UI
 
         private void putSessionState()
         {
-            int num = 0;
+            int buttons = 0;
             if (m_both)
             {
-                num |= 1;
+                buttons |= 1;
             }
             if (m_fast)
             {
-                num |= 2;
+                buttons |= 2;
             }
-            string text = num.ToString();
-            SessionHandler.GetSessionHandler().SetAttribute("buttons", text, "shatner", saveToFile: false);
+            SessionHandler.GetSessionHandler().SetAttribute("buttons", buttons.ToString(), "shatner", saveToFile: false);
         }
     }
 }
