@@ -788,7 +788,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 
         public bool SetFullDisplay(List<string> ListToDisplay)
         {
-            bool flag = false;
+            bool shown = false;
             // Only a list of exactly 16 names is shown, the first 8 on the first strip and the
             // rest on the second. Any other count leaves both strips as they were and returns
             // false, so callers that build shorter lists get no output from this method.
@@ -796,14 +796,14 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             {
                 ControlsHelper.ForEach(ListToDisplay.Take(8).Select((x, i) => (x, i)), Bin => { _lcd1stDisplay.SetWordBlockByColumn(Bin.i, Bin.x, true, true); });
                 ControlsHelper.ForEach(ListToDisplay.Skip(8).Select((x, i) => (x, i)), Bin => { _lcd2ndDisplay.SetWordBlockByColumn(Bin.i, Bin.x, true, true); });
-                flag = true;
+                shown = true;
             }
-            return flag;
+            return shown;
         }
 
         public bool SetDisplay(List<string> ListToDisplay)
         {
-            bool flag = false;
+            bool shown = false;
             StringBuilder displayString = new StringBuilder();
 
             for (int i = 0; i < TotalWordBlocks; i++)
@@ -823,14 +823,14 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 // The builder is reused for each block, so it is emptied here before the next name
                 // is appended.
                 displayString.Length = 0;
-                flag = true;
+                shown = true;
             }
-            return flag;
+            return shown;
         }
 
         public bool SetDisplay(List<string> ListAtFront, List<string> ListAtEnd)
         {
-            bool flag = false;
+            bool shown = false;
             // The two lists together must fit the 16 word blocks of both strips, and neither may
             // be null; otherwise nothing is written and false is returned.
             if (ListAtFront != null && ListAtEnd != null && ListAtFront.Count + ListAtEnd.Count <= 16)
@@ -856,10 +856,10 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                         _lcd2ndDisplay.SetWordBlockByColumn(index, displayString.ToString(), true, true);
                     }
                     displayString.Length = 0;
-                    flag = true;
+                    shown = true;
                 }
             }
-            return flag;
+            return shown;
         }
 
         public override void ShowMappableUtilDelegatesMacroNames(bool ProcessOutgoingMessage = false)

@@ -213,7 +213,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                             }
                             else
                             {
-                                bool flag = false;
+                                bool foundCurrentBank = false;
                                 // Walks the list until it finds the current bank and takes the
                                 // bank after it; if the current bank is not in the list, nothing
                                 // changes.
@@ -221,9 +221,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                                 {
                                     if (_nxGenCS.BankMode == bank)
                                     {
-                                        flag = true;    
+                                        foundCurrentBank = true;    
                                     }
-                                    else if (flag)
+                                    else if (foundCurrentBank)
                                     {
                                         // The bank is chosen by its index in the allowed list in
                                         // forward order, because the walk list may be reversed
@@ -245,14 +245,14 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                             }
                             else
                             {
-                                bool flag = false;
+                                bool foundCurrentBank = false;
                                 foreach (var bank in banks_list)
                                 {
                                     if (_nxGenCS.BankMode == bank)
                                     {
-                                        flag = true;
+                                        foundCurrentBank = true;
                                     }
-                                    else if (flag)
+                                    else if (foundCurrentBank)
                                     {
                                         _nxGenCS.AltBankMode = bank;
                                         break;
@@ -422,7 +422,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                     if (_nxGenCS.IsGrabPressed && shortcut.Equals("grab_still"))
                     {
                         string sourceStill = string.Empty;
-                        bool flag = true;
+                        bool hasStillSource = true;
                         if (string.IsNullOrEmpty(shortcut_Map.shortcut_value))
                         {
                             // A button past the end of the current bank's mapping grabs nothing.
@@ -432,14 +432,14 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                             }
                             else
                             {
-                                flag = false;
+                                hasStillSource = false;
                             }
                         }
                         else
                         {
                             sourceStill = shortcut_Map.shortcut_value;
                         }
-                        if (flag)
+                        if (hasStillSource)
                         {
                             var evArgs = new ShortcutEventArgs { ShortcutName = shortcut };
                             // Source ids are renamed for the still grab: a leading V becomes "me",
@@ -1724,24 +1724,24 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             this._nxGenCS.TheStateUIChanges.GetFollowPreviewSelectedInput(out var inputBtnName, out _);
             if (!string.IsNullOrEmpty(inputBtnName) || _nxGenCS.IsSelectCamSetToMain)
             {
-                var flag = _nxGenCS.TheJoystickMode.GetJoystickDelegateAndMode(_nxGenCS.IsSelectCamSetToMain? "Main" : inputBtnName);
-                if (flag.Item4 != JoystickMode.JoystickRockerDelegates.None)
+                var joystickSetting = _nxGenCS.TheJoystickMode.GetJoystickDelegateAndMode(_nxGenCS.IsSelectCamSetToMain? "Main" : inputBtnName);
+                if (joystickSetting.Item4 != JoystickMode.JoystickRockerDelegates.None)
                 {
-                    int num = 0;
+                    int delegateFlags = 0;
                     // Adds up the values of the set flags; when nothing adds up, it falls back to
                     // delegate flag 1.
-                    foreach (var item in ControlsHelper.DeconstructFlagsV(flag.Item4))
+                    foreach (var item in ControlsHelper.DeconstructFlagsV(joystickSetting.Item4))
                     {
-                        if(flag.Item4.HasFlag(item))
-                            num += (int)item;
+                        if(joystickSetting.Item4.HasFlag(item))
+                            delegateFlags += (int)item;
                     }
                     
-                    if(num == 0)
+                    if(delegateFlags == 0)
                     {
                         TheShortcuts.TriggerShortcut("joystick_delegate_flags", 1);
                         return;
                     }
-                    TheShortcuts.TriggerShortcut("joystick_delegate_flags", num);
+                    TheShortcuts.TriggerShortcut("joystick_delegate_flags", delegateFlags);
                 }
             }
         }

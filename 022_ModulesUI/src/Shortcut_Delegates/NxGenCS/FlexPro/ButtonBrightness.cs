@@ -39,38 +39,38 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 object value = e.Value;
                 if (value is double)
                 {
-                    double num = (double)value;
-                    if (num >= 0.0 && num < 1.0)
+                    double lowerFactor = (double)value;
+                    if (lowerFactor >= 0.0 && lowerFactor < 1.0)
                     {
-                        ColourLowerDefault = num;
+                        ColourLowerDefault = lowerFactor;
                         return;
                     }
                 }
             }
             else if (e.ShortcutName.FastEquals("flex_middle_led_brightness"))
             {
-                object value2 = e.Value;
-                if (value2 is double)
+                object value = e.Value;
+                if (value is double)
                 {
-                    double num2 = (double)value2;
+                    double middleFactor = (double)value;
                     // The middle factor accepts 0.0 to 1.0 inclusive.
-                    if (num2 >= 0.0 && num2 <= 1.0)
+                    if (middleFactor >= 0.0 && middleFactor <= 1.0)
                     {
-                        ColourMiddleDefault = num2;
+                        ColourMiddleDefault = middleFactor;
                         return;
                     }
                 }
             }
             else if (e.ShortcutName.FastEquals("flex_raise_led_brightness"))
             {
-                object value3 = e.Value;
-                if (value3 is double)
+                object value = e.Value;
+                if (value is double)
                 {
-                    double num3 = (double)value3;
+                    double raiseFactor = (double)value;
                     // The raise factor accepts above 1.0 up to 2.0: 1.5 is taken, 1.0 is not.
-                    if (num3 > 1.0 && num3 <= 2.0)
+                    if (raiseFactor > 1.0 && raiseFactor <= 2.0)
                     {
-                        ColourRaiseDefault = num3;
+                        ColourRaiseDefault = raiseFactor;
                     }
                 }
             }

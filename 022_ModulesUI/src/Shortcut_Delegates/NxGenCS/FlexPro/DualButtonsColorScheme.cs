@@ -1886,11 +1886,11 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                             // before stay unchanged, but TreatAsButton is still cleared.
                             var num_crosspoint_outputs = FrameWork.Versions.CLR.Access.Setting("/product/num_crosspoint_outputs");
                             if (num_crosspoint_outputs != null &&
-                                int.TryParse(num_crosspoint_outputs, out int num))
+                                int.TryParse(num_crosspoint_outputs, out int crosspointOutputCount))
                             {
-                                if (num > 0)
+                                if (crosspointOutputCount > 0)
                                 {
-                                    if (ControlsHelper.ExtractNumbersAsInt(btnUtiRow.Name) <= num)
+                                    if (ControlsHelper.ExtractNumbersAsInt(btnUtiRow.Name) <= crosspointOutputCount)
                                     {
                                         btnUtiRow.ColourOn = Red_SELECTED;
                                         btnUtiRow.ColourOff = Red_DESELECTED;
@@ -1930,11 +1930,11 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                             // standard output count setting.
                             var num_standard_outputs = FrameWork.Versions.CLR.Access.Setting("/product/num_standard_outputs");
                             if (num_standard_outputs != null &&
-                                int.TryParse(num_standard_outputs, out int num))
+                                int.TryParse(num_standard_outputs, out int standardOutputCount))
                             {
-                                if (num > 0)
+                                if (standardOutputCount > 0)
                                 {
-                                    if (ControlsHelper.ExtractNumbersAsInt(btnUtiRow.Name) <= num)
+                                    if (ControlsHelper.ExtractNumbersAsInt(btnUtiRow.Name) <= standardOutputCount)
                                     {
                                         btnUtiRow.ColourOn = Red_SELECTED;
                                         btnUtiRow.ColourOff = Red_DESELECTED;
@@ -2246,14 +2246,14 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                                 // A button's trailing number is a one-based position in the audio
                                 // list. For example, utilrow_btn3 maps to Audios[2]. Numbers
                                 // greater than the list count are blacked out.
-                                int num = ControlsHelper.ExtractNumbersAsInt(btnDsk.Name);
+                                int audioNumber = ControlsHelper.ExtractNumbersAsInt(btnDsk.Name);
 
-                                if (num <= Audios.Count)
+                                if (audioNumber <= Audios.Count)
                                 {
 
                                     // Outputs show red, inputs show light blue and null entries
                                     // are dark. Any other stream type keeps its previous colours.
-                                    IAudioStream audio = Audios.ElementAt(num - 1);
+                                    IAudioStream audio = Audios.ElementAt(audioNumber - 1);
 
                                     if (audio is OutputStream)
                                     {
@@ -2463,20 +2463,20 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             {
                 // Macro names are matched as "FlexDual " + the stripe mode in uppercase, and the
                 // last space-separated token is the one-based button number. For example,
-                // "FlexDual A 3" gives num 2, which marks the third utility row button of this
+                // "FlexDual A 3" gives buttonIndex 2, which marks the third utility row button of this
                 // stripe.
                 if (macro.MacroName.StartsWith("FlexDual " + stripe.ToString().ToUpper()))
                 {
-                    int num = ControlsHelper.ToInteger(macro.MacroName.Split(" ").ToList().Last()) - 1;
+                    int buttonIndex = ControlsHelper.ToInteger(macro.MacroName.Split(" ").ToList().Last()) - 1;
                     // A number that is zero, negative or not parsed, or one beyond the number of
                     // buttons in the row, is ignored, so stray macro names cannot index outside
                     // the row.
-                    if (num >= 0)
+                    if (buttonIndex >= 0)
                     {
                         var btn = flexdual.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "utirow", stripeRow.StripeRowNum);
-                        if (num < btn.Count)
+                        if (buttonIndex < btn.Count)
                         {
-                            toPulse.Add(btn.ElementAt(num));
+                            toPulse.Add(btn.ElementAt(buttonIndex));
                         }
                     }
                 }
@@ -2540,13 +2540,13 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 // token is one-based.
                 if (macro.MacroName.StartsWith("FlexDual " + stripeRow.TheMappableUtil.MapUtilDelSelected.ToString()))
                 {
-                    int num = ControlsHelper.ToInteger(macro.MacroName.Split(" ").ToList().Last()) - 1;
-                    if (num >= 0)
+                    int buttonIndex = ControlsHelper.ToInteger(macro.MacroName.Split(" ").ToList().Last()) - 1;
+                    if (buttonIndex >= 0)
                     {
                         var btn = flexdual.SurfaceCntrlLoader.GetButtonsBy(GetBy.GroupScope, "utirow", stripeRow.StripeRowNum);
-                        if (num < btn.Count)
+                        if (buttonIndex < btn.Count)
                         {
-                            toPulse.Add(btn.ElementAt(num));
+                            toPulse.Add(btn.ElementAt(buttonIndex));
                         }
                     }
                 }

@@ -1894,9 +1894,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
 							if (listOfNamesPerBank3.Count != 24)
 							{
-								foreach (var num in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Take(24 - listOfNamesPerBank3.Count))
+								foreach (var pvwColumn in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Take(24 - listOfNamesPerBank3.Count))
 								{
-									listOfNamesPerBank3.Add(num.CustomShortName);
+									listOfNamesPerBank3.Add(pvwColumn.CustomShortName);
 
 									// nostreams counts the PVW columns already shown in Bank3, so
 									// Bank4 can skip them.
@@ -1934,16 +1934,16 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 									FrameWork.Versions.CLR.Access.ProductType() == FrameWork.Versions.Base.CLR.ProductType.IP ||
 									FrameWork.Versions.CLR.Access.ProductType() == FrameWork.Versions.Base.CLR.ProductType.Gen3)
 								{
-									foreach (var num in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Take(7))
+									foreach (var pvwColumn in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Take(7))
 									{
-										listOfNamesPerBank4.Add(num.CustomShortName);
+										listOfNamesPerBank4.Add(pvwColumn.CustomShortName);
 									}
 								}
 								else
 								{
-									foreach (var num in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Skip(nostreams))
+									foreach (var pvwColumn in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Skip(nostreams))
 									{
-										listOfNamesPerBank4.Add(num.CustomShortName);
+										listOfNamesPerBank4.Add(pvwColumn.CustomShortName);
 									}
 								}
 							}
@@ -2070,9 +2070,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 					// records how many PVW columns were used.
 					if (listOfNamesPerBank2.Count != 24)
 					{
-						foreach (var num in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Take(24 - listOfNamesPerBank2.Count))
+						foreach (var pvwColumn in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Take(24 - listOfNamesPerBank2.Count))
 						{
-							listOfNamesPerBank2.Add(num.CustomShortName);
+							listOfNamesPerBank2.Add(pvwColumn.CustomShortName);
 
 							pvsaddedtoBank4++;
 						}
@@ -2105,9 +2105,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 						// It is added whenever it has any names.
 						if (listOfNamesPerBank3.Count != 24 && pvsaddedtoBank4 != 15)
 						{
-							foreach (var num in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Skip(pvsaddedtoBank4).Take(24 - listOfNamesPerBank3.Count))
+							foreach (var pvwColumn in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Skip(pvsaddedtoBank4).Take(24 - listOfNamesPerBank3.Count))
 							{
-								listOfNamesPerBank3.Add(num.CustomShortName);
+								listOfNamesPerBank3.Add(pvwColumn.CustomShortName);
 
 								pvsaddedtoBank4++;
 							}
@@ -2141,9 +2141,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 							// short.
 							if (AbstractFlex.MixListOfNamesPerBanks.TryGetValue(Bank.Bank3, out var b3) && b3.Count == 24 && listOfNamesPerBank4.Count != 24)
 							{
-								foreach (var num in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Skip(pvsaddedtoBank4).Take(24 - listOfNamesPerBank4.Count))
+								foreach (var pvwColumn in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Skip(pvsaddedtoBank4).Take(24 - listOfNamesPerBank4.Count))
 								{
-									listOfNamesPerBank4.Add(num.CustomShortName);
+									listOfNamesPerBank4.Add(pvwColumn.CustomShortName);
 								}
 
 								if (listOfNamesPerBank4.Count != 24)
@@ -2274,9 +2274,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
 					if (listOfNamesPerBank2.Count != 24)
 					{
-						foreach (var num in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Take(24 - listOfNamesPerBank2.Count))
+						foreach (var pvwColumn in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Take(24 - listOfNamesPerBank2.Count))
 						{
-							listOfNamesPerBank2.Add(num.CustomShortName);
+							listOfNamesPerBank2.Add(pvwColumn.CustomShortName);
 
 							pvsaddedtoBank4++;
 						}
@@ -2308,9 +2308,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
 							// A short Bank3 takes every remaining PVW column with no cap and ends
 							// with BLACK. Bank3 is always added.
-							foreach (var num in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Skip(pvsaddedtoBank4))
+							foreach (var pvwColumn in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Skip(pvsaddedtoBank4))
 							{
-								listOfNamesPerBank3.Add(num.CustomShortName);
+								listOfNamesPerBank3.Add(pvwColumn.CustomShortName);
 							}
 
 							listOfNamesPerBank3.Add("BLACK");
@@ -2341,9 +2341,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 							// held back so BLACK still fits within 24.
 							if (AbstractFlex.MixAllListOfNamesPerBanks[Bank.Bank3].Count == 24 && listOfNamesPerBank4.Count != 24)
 							{
-								foreach (var num in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Skip(pvsaddedtoBank4).Take(24 - (listOfNamesPerBank4.Count + 1 /*black btn disprlay*/)))
+								foreach (var pvwColumn in ColumnList.GetColumnList().GetColumnByType(ColumnType.PVW).Skip(pvsaddedtoBank4).Take(24 - (listOfNamesPerBank4.Count + 1 /*black btn disprlay*/)))
 								{
-									listOfNamesPerBank4.Add(num.CustomShortName);
+									listOfNamesPerBank4.Add(pvwColumn.CustomShortName);
 								}
 
 								listOfNamesPerBank4.Add("BLACK");

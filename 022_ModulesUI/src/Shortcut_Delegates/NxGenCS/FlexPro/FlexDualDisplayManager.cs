@@ -222,9 +222,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     List<string> recordRows = new List<string>();
                     // One label per record row, numbered from 1, e.g. three rows give "Mix 1",
                     // "Mix 2", "Mix 3".
-                    foreach (var num in Enumerable.Range(1, AbstractFlex.TheRecordConfig.NDIOutputRecordRows.Count()))
+                    foreach (var rowNumber in Enumerable.Range(1, AbstractFlex.TheRecordConfig.NDIOutputRecordRows.Count()))
                     {
-                        recordRows.Add("Mix " + num);
+                        recordRows.Add("Mix " + rowNumber);
                     }
 
                     if (recordRows.Count > 0)
@@ -403,7 +403,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     // Empty entries are put in front until the list holds 24, so the names sit on
                     // the last buttons. With 24 or more names Enumerable.Range gets a negative
                     // count and throws.
-                    foreach (var num in Enumerable.Range(0, 24 - listOfInternalKeys.Count))
+                    foreach (var blankIndex in Enumerable.Range(0, 24 - listOfInternalKeys.Count))
                     {
                         listOfInternalKeys.Insert(0, string.Empty);
                     }
@@ -500,9 +500,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                             // SetFullDisplay then refuses the list.
                             ControlsHelper.ForEach(Enumerable.Range(0, 3), (range) => { ListOfBuffers.Add(string.Empty); });
 
-                            foreach (var num in Enumerable.Range(1, 16))
+                            foreach (var bufferNumber in Enumerable.Range(1, 16))
                             {
-                                ListOfBuffers.Add(num.ToString());
+                                ListOfBuffers.Add(bufferNumber.ToString());
                             }
 
                             SendToDisplay = SetFullDisplay(ListOfBuffers, 1);
@@ -540,9 +540,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
 
                             ControlsHelper.ForEach(Enumerable.Range(0, 3), (range) => { ListOfBuffers.Add(string.Empty); });
 
-                            foreach (var num in Enumerable.Range(1, 16))
+                            foreach (var bufferNumber in Enumerable.Range(1, 16))
                             {
-                                ListOfBuffers.Add(num.ToString());
+                                ListOfBuffers.Add(bufferNumber.ToString());
                             }
 
 
@@ -712,9 +712,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                             DdrData ddr = NxGenCS.TheTCHDLive?.LowerTabsPane?.DdrList.Find(ddrToFind => ddrToFind.SwitIndex == _iflexcs.DDRColumnByDelegates[stripRow.TheMappableUtil.TheDDrDelegate].ColumnIndex);
                             if (ddr != null)
                             {
-                                foreach (var num in Enumerable.Range(0, ddr.Ddr.Preset_Dock.NumPresets))
+                                foreach (var presetIndex in Enumerable.Range(0, ddr.Ddr.Preset_Dock.NumPresets))
                                     {
-                                        Preset preset = ddr.Ddr.Preset_Dock.GetPreset(num);
+                                        Preset preset = ddr.Ddr.Preset_Dock.GetPreset(presetIndex);
                                         
                                         ListOfDDRMedia.Add(preset.Nametag);
                                     }

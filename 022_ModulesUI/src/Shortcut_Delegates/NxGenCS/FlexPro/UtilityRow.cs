@@ -1304,7 +1304,7 @@ public class UtilityRow
 	public void SetMix(string value, bool send_to_lcd = true)
 	{
 		UnToggleAllBtns();
-		string value2 = string.Empty;
+		string buttonName = string.Empty;
 		Column columnById = null;
 		// "preview" skips the column lookup, so it can only match through the surface mappings.
 		if (value.FastNotEquals("preview", true))
@@ -1313,51 +1313,51 @@ public class UtilityRow
 		}
 		if (columnById != null)
 		{
-			value2 = columnById.CustomShortName;
+			buttonName = columnById.CustomShortName;
 		}
 		else if (ProductSurfaceDelegate.dictUI2SurfaceMappings.TryGetValue(value, out var mappedName))
 		{
 			if (value.FastEquals("program", true))
 			{
-				value2 = "PGM";
+				buttonName = "PGM";
 			}
 			else if (value.FastEquals("program_clean", true))
 			{
-				value2 = "PGM CLN";
+				buttonName = "PGM CLN";
 			}
 			else if (value.FastEquals("Preview", true))
 			{
-				value2 = "PRV";
+				buttonName = "PRV";
 			}
 			else if (value.FastEquals("color:0"))
 			{
-				value2 = "green";
+				buttonName = "green";
 			}
 			else if (value.FastEquals("color:1"))
 			{
-				value2 = "gold";
+				buttonName = "gold";
 			}
 			else if (value.FastEquals("color:2"))
 			{
-				value2 = "blue";
+				buttonName = "blue";
 			}
 			else if (value.FastEquals("color:3"))
 			{
-				value2 = "red";
+				buttonName = "red";
 			}
 			else
 			{
-				value2 = mappedName;
+				buttonName = mappedName;
 			}
 		}
-		if (AbstractFlex.MixListOfNamesPerBanks.TryGetValue(_stripeRow.BankMode, out var value3))
+		if (AbstractFlex.MixListOfNamesPerBanks.TryGetValue(_stripeRow.BankMode, out var bankNames))
 		{
-			// When no name is found, value2 stays empty and no button is lit, apart from an empty
+			// When no name is found, buttonName stays empty and no button is lit, apart from an empty
 			// entry that may exist in the list.
-			int num = value3.IndexOf(value2);
-			if (num != -1)
+			int buttonIndex = bankNames.IndexOf(buttonName);
+			if (buttonIndex != -1)
 			{
-				ButtonCS buttonCS = _flexdual.SurfaceCntrlLoader.GetButtonsBy(NxGenCS.GetBy.GroupScope, "utirow", _stripeRow.StripeRowNum).ElementAt(num);
+				ButtonCS buttonCS = _flexdual.SurfaceCntrlLoader.GetButtonsBy(NxGenCS.GetBy.GroupScope, "utirow", _stripeRow.StripeRowNum).ElementAt(buttonIndex);
 				if (buttonCS != null)
 				{
 					buttonCS.IsToggled = true;
@@ -1376,32 +1376,32 @@ public class UtilityRow
 	/// </summary>
 	public void SetOut(string value, bool send_to_lcd = true)
 	{
-		string value2 = string.Empty;
+		string buttonName = string.Empty;
 		Column column = null;
-		KeyValuePair<string, string> keyValuePair = ProductSurfaceDelegate.TheMixOutNames.FirstOrDefault((KeyValuePair<string, string> KV) => KV.Key.FastEquals(value));
-		KeyValuePair<string, string> keyValuePair2 = ProductSurfaceDelegate.dictUI2SurfaceMappings.FirstOrDefault((KeyValuePair<string, string> KV) => KV.Value.EqualsIgnoreCase(value));
-		if (keyValuePair.IsKeyValuePairNotDefault())
+		KeyValuePair<string, string> mixOutName = ProductSurfaceDelegate.TheMixOutNames.FirstOrDefault((KeyValuePair<string, string> KV) => KV.Key.FastEquals(value));
+		KeyValuePair<string, string> surfaceMapping = ProductSurfaceDelegate.dictUI2SurfaceMappings.FirstOrDefault((KeyValuePair<string, string> KV) => KV.Value.EqualsIgnoreCase(value));
+		if (mixOutName.IsKeyValuePairNotDefault())
 		{
-			value2 = keyValuePair.Value;
+			buttonName = mixOutName.Value;
 		}
-		else if (keyValuePair2.IsKeyValuePairNotDefault())
+		else if (surfaceMapping.IsKeyValuePairNotDefault())
 		{
-			value2 = keyValuePair2.Value;
+			buttonName = surfaceMapping.Value;
 		}
 		else if ((column = ColumnList.GetColumnList().GetColumnById(value)) != null)
 		{
-			value2 = column.CustomShortName;
+			buttonName = column.CustomShortName;
 		}
 		else if ((column = ColumnList.GetColumnList().GetColumnByCustomShortName(value)) != null)
 		{
-			value2 = column.CustomShortName;
+			buttonName = column.CustomShortName;
 		}
-		if (AbstractFlex.OutListOfNamesPerBanks.TryGetValue(_stripeRow.BankMode, out var value3))
+		if (AbstractFlex.OutListOfNamesPerBanks.TryGetValue(_stripeRow.BankMode, out var bankNames))
 		{
-			int num = value3.IndexOf(value2);
-			if (num != -1)
+			int buttonIndex = bankNames.IndexOf(buttonName);
+			if (buttonIndex != -1)
 			{
-				ButtonCS buttonCS = _flexdual.SurfaceCntrlLoader.GetButtonsBy(NxGenCS.GetBy.GroupScope, "utirow", _stripeRow.StripeRowNum).ElementAt(num);
+				ButtonCS buttonCS = _flexdual.SurfaceCntrlLoader.GetButtonsBy(NxGenCS.GetBy.GroupScope, "utirow", _stripeRow.StripeRowNum).ElementAt(buttonIndex);
 				if (buttonCS != null)
 				{
 					buttonCS.IsToggled = true;
