@@ -26,11 +26,10 @@ namespace Modules.UI
         /// </summary>
         private void ClearOutDskKeyRow()
         {
-            string[] array = new string[2] { _gemini, _geminiJR };
-            foreach (string thePrefix in array)
+            string[] panelPrefixes = new string[2] { _gemini, _geminiJR };
+            foreach (string thePrefix in panelPrefixes)
             {
-                string[] stripes_prefix = _stripes_prefix;
-                foreach (string star in stripes_prefix)
+                foreach (string star in _stripes_prefix)
                 {
                     m_shortKuts.SetState(string.Format("{0}_bank_{1}_dskrow_select", thePrefix, star), string.Empty);
                 }
@@ -61,7 +60,7 @@ namespace Modules.UI
             {
                 return;
             }
-            Dictionary<string, int> dictionary = new Dictionary<string, int>
+            Dictionary<string, int> stripeNumbers = new Dictionary<string, int>
         {
             {
                 "strip1",
@@ -80,7 +79,7 @@ namespace Modules.UI
                 4
             }
         };
-            foreach (KeyValuePair<string, int> stripeDel in dictionary)
+            foreach (KeyValuePair<string, int> stripeDel in stripeNumbers)
             {
                 // Each strip is given the first N bank names. Take caps N at the three names
                 // listed.
@@ -729,7 +728,7 @@ namespace Modules.UI
         protected void DskRowDelegateFlags(object sender, FeedbackEventArgs args)
         {
             string shortcutName = args.ShortcutName;
-            if ((args.Value is int num && num != -1) || (args.Value is long num2 && num2 != -1))
+            if ((args.Value is int intFlags && intFlags != -1) || (args.Value is long longFlags && longFlags != -1))
             {
                 SetGeminiSwitcherSourcesLitStates();
                 m_shortKuts.RemoveFromStateChange(shortcutName, DskRowDelegateFlags);
@@ -772,8 +771,7 @@ namespace Modules.UI
         public Stream GetProductSurfaceMappingsRscStream()
         {
             Stream manifestResourceStream = null;
-            string[] array = Assembly.GetExecutingAssembly().GetManifestResourceNames();
-            foreach (string resourceName in array)
+            foreach (string resourceName in Assembly.GetExecutingAssembly().GetManifestResourceNames())
             {
                 if (resourceName.EndsWith("product_surface_mappings.xml"))
                 {

@@ -800,7 +800,7 @@ namespace Modules.UI
                                 if (eValue is int eValueInt && (int)value_Delegate == eValueInt)
                                 {
                                     var args = new ShortcutEventArgs();
-                                    args.SetValue("macro_mode", (int)(0)); // 0 stands for "START Copy."
+                                    args.SetValue("macro_mode", 0); // 0 stands for "START Copy."
                                     args.SetValue("dskkeyrow", e.Value);
                                     args.ShortcutName = Prefix + "_macro_util";
                                     ms_shortcuts.TriggerShortcut(args.ShortcutName, args, ShortcutProcessing.OnlyListeners);
@@ -818,7 +818,7 @@ namespace Modules.UI
                         if (macroMode == 0 && Math.Truncate(Math.Log((int)e.Value, 2d)) == Math.Log((int)e.Value, 2d))
                         {
                             var args = new ShortcutEventArgs();
-                            args.SetValue("macro_mode", (int)(1)); // 1 stands for "OK Paste."
+                            args.SetValue("macro_mode", 1); // 1 stands for "OK Paste."
                             args.SetValue("dskkeyrow", e.Value);
                             args.ShortcutName = Prefix + "_macro_util";
                             ms_shortcuts.TriggerShortcut(args.ShortcutName, args, ShortcutProcessing.OnlyListeners);
@@ -836,7 +836,7 @@ namespace Modules.UI
                         if (macroMode != -1)
                         {
                             var args = new ShortcutEventArgs();
-                            args.SetValue("macro_mode", (int)(-1)); // -1 stands for "Bottom Line."
+                            args.SetValue("macro_mode", -1); // -1 stands for "Bottom Line."
                             args.SetValue("dskkeyrow", e.Value);
                             args.ShortcutName = Prefix + "_macro_util";
                             ms_shortcuts.TriggerShortcut(args.ShortcutName, args, ShortcutProcessing.OnlyListeners);
@@ -1886,22 +1886,22 @@ namespace Modules.UI
         {
             get
             {
-                List<string> list = new List<string>();
+                List<string> options = new List<string>();
 
                 if (_StripIndex != null)
                 {
-                    list.Add("main");
-                    ColumnList.GetColumnList().GetColumnByType(ColumnType.ME).ForEach(col => list.Add(col.Id.ToLower()));
-                    list.Add("previz");
+                    options.Add("main");
+                    ColumnList.GetColumnList().GetColumnByType(ColumnType.ME).ForEach(col => options.Add(col.Id.ToLower()));
+                    options.Add("previz");
 
-                    list.AddRange(GeminiAdditionalVirtualInputsOptions);
+                    options.AddRange(GeminiAdditionalVirtualInputsOptions);
                 }
                 else
                 {
-                    list.AddRange(VirtualInputsOptions);
+                    options.AddRange(VirtualInputsOptions);
                 }
 
-                return list.ToArray();
+                return options.ToArray();
             }
         }
 

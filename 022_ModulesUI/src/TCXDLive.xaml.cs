@@ -36,12 +36,9 @@ namespace Modules.UI
                     OutputConfigPanel.RowsCreated += (o, ev) =>
                     {
                         IsoMonitorLayout isoMonitorLayout = instance;
-                        // The cast with as yields null if ToArray does not return
-                        // IsoMonitorViewModel[], and the foreach would then throw.
-                        IsoMonitorViewModel[] array = isoMonitorLayout.IsoMonitorVMList.ToArray() as IsoMonitorViewModel[];
+                        IsoMonitorViewModel[] viewModels = isoMonitorLayout.IsoMonitorVMList.ToArray();
                         OutputConfigPanel.CaseDisplayIso = isoMonitorLayout;
-                        IsoMonitorViewModel[] array2 = array;
-                        foreach (IsoMonitorViewModel isoMonitorViewModel in array2)
+                        foreach (IsoMonitorViewModel isoMonitorViewModel in viewModels)
                         {
                             if (isoMonitorViewModel.RowType == 0)
                             {
@@ -53,10 +50,9 @@ namespace Modules.UI
                 else
                 {
                     IsoMonitorLayout isoMonitorLayout = instance;
-                    IsoMonitorViewModel[] array = isoMonitorLayout.IsoMonitorVMList.ToArray() as IsoMonitorViewModel[];
+                    IsoMonitorViewModel[] viewModels = isoMonitorLayout.IsoMonitorVMList.ToArray();
                     OutputConfigPanel.CaseDisplayIso = isoMonitorLayout;
-                    IsoMonitorViewModel[] array2 = array;
-                    foreach (IsoMonitorViewModel isoMonitorViewModel in array2)
+                    foreach (IsoMonitorViewModel isoMonitorViewModel in viewModels)
                     {
                         if (isoMonitorViewModel.RowType == 0)
                         {

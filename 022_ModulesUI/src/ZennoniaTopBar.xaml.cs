@@ -1243,21 +1243,21 @@ public partial class ZennoniaTopBar : TopBar, IComponentConnector
 			Macro_Toggle.IsPlaying = ConfigurationManager.IsPlaying;
 			Macro_Toggle.IsListening = SchedulerController.IsListening;
 			Macro_Toggle.Animate = ConfigurationManager.IsRecording || ConfigurationManager.IsPlaying || SchedulerController.IsListening;
-			Storyboard storyboard = FindResource("Menu_Rollover_Enter") as Storyboard;
-			Storyboard storyboard2 = FindResource("Menu_Rollover_Exit") as Storyboard;
+			Storyboard enterStoryboard = FindResource("Menu_Rollover_Enter") as Storyboard;
+			Storyboard exitStoryboard = FindResource("Menu_Rollover_Exit") as Storyboard;
 			// The menu stays expanded while the macro bar is playing.
 			if (macroBar.IsPlaying)
 			{
-				storyboard2?.Stop();
-				if (storyboard != null)
+				exitStoryboard?.Stop();
+				if (enterStoryboard != null)
 				{
-					storyboard.Begin();
+					enterStoryboard.Begin();
 				}
 			}
 			else
 			{
-				storyboard?.Stop();
-				storyboard2?.Begin();
+				enterStoryboard?.Stop();
+				exitStoryboard?.Begin();
 			}
 		});
 	}

@@ -59,14 +59,14 @@ namespace Modules.UI.Importing
 									{
 										if			( !string.IsNullOrEmpty( newOutputData ) )
 										{
-											var		num						= 0.0;
+											var		progress						= 0.0;
 											if		(
-														double.TryParse( newOutputData.Replace( "[", "" ).Replace( "%]", "" ), out num ) &&
-														lastProgress != num
+														double.TryParse( newOutputData.Replace( "[", "" ).Replace( "%]", "" ), out progress ) &&
+														lastProgress != progress
 													)
 											{
-												progressCallback ( num );
-												lastProgress		= num;
+												progressCallback ( progress );
+												lastProgress		= progress;
 											}
 										}
 									},
