@@ -398,7 +398,7 @@ namespace Modules.UI
                 StringBuilder srcSelectLookup = new StringBuilder().Append(shortcutParts.ElementAt(2)).Append("_").Append(shortcutParts.ElementAt(3));
                 string[] srcSelectLookups = srcSelectLookup.ToString().Split('_');
                 GeminiSurfaceBankPerStripe gsbps = new GeminiSurfaceBankPerStripe();
-                if (string.IsNullOrEmpty((string)sessionConfigKey_Selected_Input))
+                if (string.IsNullOrEmpty(sessionConfigKey_Selected_Input))
                 {
                     dictGeminiBankPerStripe.TryGetValue(srcSelectLookups.FirstOrDefault(), out gsbps);
                 }
@@ -408,7 +408,7 @@ namespace Modules.UI
                     // With no selected input, every pass of the outer loop looks up the strip's
                     // own bank (gsbps.Bank), so the same list is checked up to three times. With a
                     // selected input, banks 1 to 3 are searched in order and the first match wins.
-                    int t = string.IsNullOrEmpty((string)sessionConfigKey_Selected_Input) ? gsbps.Bank : bank;
+                    int t = string.IsNullOrEmpty(sessionConfigKey_Selected_Input) ? gsbps.Bank : bank;
                     foreach (var orderedKVP in GetGeminiLookupDictList(srcSelectLookup.ToString(), t))
                     {
                         List<string> orderedGestures = orderedKVP.Value;
@@ -841,7 +841,7 @@ namespace Modules.UI
         {
             if (e.UValue == InputHandler.GestureStatus.GestureDeleted)
             {
-                string value = e.TValue as string;
+                string value = e.TValue;
                 if (value != null)
                 {
                     if (value.Contains("mac.util row"))

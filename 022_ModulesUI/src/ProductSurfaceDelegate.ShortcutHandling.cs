@@ -329,7 +329,7 @@ namespace Modules.UI
                                                 if (aux != null)
                                                     sb.Append(aux.Id.ToLower());
                                             }
-                                            var mockShortcutEventArg = args.Clone() as ShortcutEventArgs;
+                                            var mockShortcutEventArg = args.Clone();
                                             mockShortcutEventArg.ShortcutName = strip_del + output_crosspoint;
                                             mockShortcutEventArg.CreatedByDelegate = true;
                                             mockShortcutEventArg.Value = sb.ToString();
@@ -367,7 +367,7 @@ namespace Modules.UI
                         {
 
                             // conver the value to a index for EG 64IK:6 -=> AUX6 => 5 , value <=> index
-                            int index = (int)(Math.Log((int)indexValue, 2));
+                            int index = (int)(Math.Log(indexValue, 2));
                             // Indexes outside the lookup list are ignored.
                             if (index >= _lookupDictionary[control].Count() || index < 0)
                                 return;
@@ -449,7 +449,7 @@ namespace Modules.UI
                                 }
                             }
                             // A copy is fired so the incoming args stay unchanged.
-                            var mockShortcutEventArg = args.Clone() as ShortcutEventArgs;
+                            var mockShortcutEventArg = args.Clone();
                             mockShortcutEventArg.ShortcutName = String.Join("_", rowShortcut, meta_data);
                             mockShortcutEventArg.CreatedByDelegate = true;
                             mockShortcutEventArg.Value = effectiveValue;

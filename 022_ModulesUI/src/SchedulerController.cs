@@ -188,8 +188,8 @@ namespace Modules.UI
             {
                 return;
             }
-            // The cast yields null when the setting is absent, so Equals is called on the literal.
-            if ("true".Equals((string)Access.Setting(@"/features/macros_automation")))
+            // The setting is null when absent, so Equals is called on the literal.
+            if ("true".Equals(Access.Setting(@"/features/macros_automation")))
             {
                 LoadSettings(SessionHandler.GetSessionHandler().GetXmlElement("scheduler_settings"));
 

@@ -766,7 +766,7 @@ namespace Modules.UI
                         // gpi; other names build XML but send nothing.
                         if (string.Equals(e.ShortcutName, "ext", StringComparison.OrdinalIgnoreCase))
                         {
-                            xml.Send("tcpip|" + $"{(int)0}:" + "command");
+                            xml.Send("tcpip|" + $"{0}:" + "command");
                             xml.Send("macroext|" + $"{0}:" + "command");
                         }
                         else

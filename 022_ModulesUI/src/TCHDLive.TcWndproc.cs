@@ -281,10 +281,10 @@ namespace Modules.UI
                                 {
                                     if (msgMsg == WM_WELLEDEX_LBUTTONUP)
                                     {
-                                        if (!((OpenGLPreview)_tchd.m_PreviewRECTS[n]).VideoSource
+                                        if (!_tchd.m_PreviewRECTS[n].VideoSource
                                             .WindowSettings.InputConfigPanel.IsSelected)
                                         {
-                                            ((OpenGLPreview)_tchd.m_PreviewRECTS[n]).VideoSource
+                                            _tchd.m_PreviewRECTS[n].VideoSource
                                             .WindowSettings.InputConfigPanel.SelectOnlyMeImplicit();
                                         }
                                     }
@@ -337,7 +337,7 @@ namespace Modules.UI
 
                                             if (msgMsg == WM_WELLEDEX_CONTEXT_MENU)
                                             {
-                                                _tchd.PreviewRectClicked = ((OpenGLPreview)_tchd.m_PreviewRECTS[n]).VideoSource;
+                                                _tchd.PreviewRectClicked = _tchd.m_PreviewRECTS[n].VideoSource;
 
                                                 _tchd.m_PreviewContextMenu.IsOpen = true;
 

@@ -526,7 +526,7 @@ namespace Modules.UI
             if (iso == null)
                 return;
 
-            ShortcutEventArgs sargs = new ShortcutEventArgs() { ShortcutName = "grab_still" } as ShortcutEventArgs;
+            ShortcutEventArgs sargs = new ShortcutEventArgs() { ShortcutName = "grab_still" };
 
             // The bus being followed takes priority over the iso type. Only monitors following
             // neither program nor preview are named by type or source.
@@ -591,7 +591,7 @@ namespace Modules.UI
                 sargs.SetValue("addto", false);
             }
 
-            Shortcuts.GetShortcuts().TriggerShortcut(sargs.ShortcutName, sargs as ShortcutEventArgs);
+            Shortcuts.GetShortcuts().TriggerShortcut(sargs.ShortcutName, sargs);
         }
 
         private void OnRequestConfig(object sender, RequestIsoConfigArgs e)

@@ -842,7 +842,7 @@ namespace Modules.UI
 			{
 				if (requestSplitter == splitter)
 				{
-					Grid parentGrid = (splitter as GridSplitter)?.Parent as Grid;
+					Grid parentGrid = splitter?.Parent as Grid;
 					string tallKey = TallMode ? "tall" : "normal";
 					if (parentGrid != null)
 					{
@@ -895,7 +895,7 @@ namespace Modules.UI
 			{
 				if (changeSizeSplitter == splitter)
 				{
-					Grid parentGrid = (splitter as GridSplitter)?.Parent as Grid;
+					Grid parentGrid = splitter?.Parent as Grid;
 					string tallKey = TallMode ? "tall" : "normal";
 					if (parentGrid != null)
 					{

@@ -96,7 +96,7 @@ namespace Modules.UI.Importing
 			}
 			set
 			{
-				SetPropertyValue("FrameWidth", (double)value);
+				SetPropertyValue("FrameWidth", value);
 			}
 		}
 		public double FrameHeight
@@ -107,7 +107,7 @@ namespace Modules.UI.Importing
 			}
 			set
 			{
-				SetPropertyValue("FrameHeight", (double)value);
+				SetPropertyValue("FrameHeight", value);
 			}
 		}
 		public double FullDuration
@@ -118,7 +118,7 @@ namespace Modules.UI.Importing
 			}
 			set
 			{
-				SetPropertyValue("FullDuration", (double)value);
+				SetPropertyValue("FullDuration", value);
 			}
 		}
 		public double ClipDuration
@@ -129,7 +129,7 @@ namespace Modules.UI.Importing
 			}
 			set
 			{
-				SetPropertyValue("ClipDuration", (double)value);
+				SetPropertyValue("ClipDuration", value);
 			}
 		}
 		public double Frameposition
@@ -140,7 +140,7 @@ namespace Modules.UI.Importing
 			}
 			set
 			{
-				SetPropertyValue("Frameposition", (double)value);
+				SetPropertyValue("Frameposition", value);
 			}
 		}
 		public double Framerate
@@ -151,7 +151,7 @@ namespace Modules.UI.Importing
 			}
 			set
 			{
-				SetPropertyValue("Framerate", (double)value);
+				SetPropertyValue("Framerate", value);
 			}
 		}
 		public bool ReaderHasError
@@ -175,7 +175,7 @@ namespace Modules.UI.Importing
 			{
 				// Setting Inpoint recomputes ClipDuration straight away, so FullDuration should
 				// already hold its value when a trim point is assigned.
-				SetPropertyValue("Inpoint", (double)value);
+				SetPropertyValue("Inpoint", value);
 				var inpoint = this.Inpoint;
 				var outpoint = this.Outpoint;
 				// Worked example: inpoint 2, outpoint 10 gives a clip duration of 8; an outpoint
@@ -192,7 +192,7 @@ namespace Modules.UI.Importing
 			}
 			set
 			{
-				SetPropertyValue("Outpoint", (double)value);
+				SetPropertyValue("Outpoint", value);
 				var inpoint = this.Inpoint;
 				var outpoint = this.Outpoint;
 				this.ClipDuration = (outpoint > 0 && outpoint > inpoint) ?
@@ -267,7 +267,7 @@ namespace Modules.UI.Importing
 			}
 			set
 			{
-				SetPropertyValue("Progress", (double)value);
+				SetPropertyValue("Progress", value);
 			}
 		}
 		public ImportProcessingState State
@@ -278,7 +278,7 @@ namespace Modules.UI.Importing
 			}
 			set
 			{
-				SetPropertyValue("State", (ImportProcessingState)value);
+				SetPropertyValue("State", value);
 			}
 		}
 

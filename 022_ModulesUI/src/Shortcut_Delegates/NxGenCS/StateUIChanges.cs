@@ -634,7 +634,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             var hwmode = btn.HWMode;
             if (btn != null)
             {
-                var button = btn as ButtonCS;
+                var button = btn;
                 if (button.Name.FastEquals("take") && button.IsBtnPressed == false)
                 {
                     PerformTake(button, false);
