@@ -32,9 +32,8 @@ namespace Modules.UI
         #region Methods
 
 #if DECOMPILED_XAML_CONNECT
-        // The decompiled InitializeComponent that the markup compiler generates from
-        // outputconfigpanel.xaml stays out of the build: this part's outputconfigpanel.xaml
-        // generates it.
+        // The markup compiler generates InitializeComponent from outputconfigpanel.xaml, so this
+        // copy is compiled only with DECOMPILED_XAML_CONNECT.
         public void InitializeComponent()
         {
             if (_contentLoaded)
