@@ -123,12 +123,12 @@ namespace Modules.UI
                 _SelectionForPtzMode = "v1";
             }
 
-            bool flag;
+            bool ptzModeOn;
             // A missing or unparsable saved PTZ state starts the delegate in normal mode.
             string ptzState = SessionHandler.GetSessionHandler().GetAttribute(PtzModeToggleShortcut, "delegates");
-            if (!String.IsNullOrEmpty(ptzState) && bool.TryParse(ptzState, out flag))
+            if (!String.IsNullOrEmpty(ptzState) && bool.TryParse(ptzState, out ptzModeOn))
             {
-                Shortcuts.GetShortcuts().SetState(PtzModeToggleShortcut, flag);
+                Shortcuts.GetShortcuts().SetState(PtzModeToggleShortcut, ptzModeOn);
             }
             else
             {

@@ -110,8 +110,8 @@ namespace Modules.UI
             sc.SetState("main_mes_delegate_flags", (int)Math.Pow(2, RotaryIndex));
             // Copies the selected target's current delegate flags, so the client shows the right
             // selection right away.
-            object obj = sc.GetState(RotaryIndex == 0 ? "main_delegate_flags" : "virtualinputs_select_delegate_flags");
-            sc.SetState("main_mes_select_delegate_flags", obj);
+            object selectedFlags = sc.GetState(RotaryIndex == 0 ? "main_delegate_flags" : "virtualinputs_select_delegate_flags");
+            sc.SetState("main_mes_select_delegate_flags", selectedFlags);
 
 
             string selectedView = Delegate.ms_shortcuts.GetState("virtualinputs_delegate") as string;

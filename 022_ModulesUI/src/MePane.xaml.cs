@@ -518,15 +518,15 @@ namespace Modules.UI
                     {
                         CpPane1.CrosspointParent = _CrosspointModel;
                         CpPane2.CrosspointParent = _CrosspointModel;
-                        int num = i % 4;
+                        int slot = i % 4;
 
                         if (i < CpPane2.CpRowStart)
                         {
-                            CpPane1.Crosspoints[num] = _CrosspointModel.Rows[i];
+                            CpPane1.Crosspoints[slot] = _CrosspointModel.Rows[i];
                         }
                         else
                         {
-                            CpPane2.Crosspoints[num] = _CrosspointModel.Rows[i];
+                            CpPane2.Crosspoints[slot] = _CrosspointModel.Rows[i];
                         }
                     }
                 }

@@ -150,15 +150,15 @@ namespace Modules.UI
                 return;
             }
 
-            int flag = 0;
+            int selectionFlags = 0;
             // Each selected option sets bit i at its list position. For example, main (0) and v2
             // (2) give 1 + 4 = 5. The nine options fit in an int.
             for (int i = 0; i < m_optionList.Count(); ++i)
                 if (m_optionList[i].IsSelected)
-                    flag += (int)Math.Pow(2, i);
+                    selectionFlags += (int)Math.Pow(2, i);
             // Written with broadcast off so the selection state is not echoed out as a new
             // command.
-            ms_shortcuts.SetState(m_delegateFlaggedSelectShortcut, flag, "Delegate", broadcast: false);
+            ms_shortcuts.SetState(m_delegateFlaggedSelectShortcut, selectionFlags, "Delegate", broadcast: false);
             ms_shortcuts.SetState(m_delegateShortcut, string.Join("|", SelectedPrefixes.ToArray()), "Delegate", broadcast: false);
             if (SelectedOptions.Count() > 0)
             {

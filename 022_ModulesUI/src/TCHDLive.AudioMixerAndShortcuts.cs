@@ -516,16 +516,16 @@ namespace Modules.UI
 
 
             string f = ((string)e.Value).Split('|').First<string>();
-            int num = m_Columns.GetColumnNumber(f);
+            int columnNumber = m_Columns.GetColumnNumber(f);
             // "sound" opens the sound tab; a name that also matches a column opens that input's
             // tab as well.
             if (f.ToLower() == "sound")
             {
                 OpenTabWithName("SoundTab");
             }
-            if (num >= 0)
+            if (columnNumber >= 0)
             {
-                OpenTabForInputNumber(num);
+                OpenTabForInputNumber(columnNumber);
             }
         }
 

@@ -892,16 +892,16 @@ namespace Modules.UI
                         return false;
                     }
                 }
-                object flag = warn.GetValue("FrequencyCheck");
-                if (flag == null)
+                object frequencyCheck = warn.GetValue("FrequencyCheck");
+                if (frequencyCheck == null)
                 {
                     warn.SetValue("FrequencyCheck", 1);
-                    flag = warn.GetValue("FrequencyCheck");
+                    frequencyCheck = warn.GetValue("FrequencyCheck");
                 }
 
                 // The cast assumes a DWORD value. A value of another type throws, and the catch
                 // turns that into false.
-                if (flag != null && (Int32)flag == 1)
+                if (frequencyCheck != null && (Int32)frequencyCheck == 1)
                     return true;
                 else
                     return false;

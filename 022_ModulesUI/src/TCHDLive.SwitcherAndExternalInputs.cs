@@ -584,10 +584,10 @@ namespace Modules.UI
 
             // One tally row per INPUT column, named row0, row1 and so on, each starting with color
             // 0.
-            int num = m_ColumnList.CountOfType(Components.UI.Switcher.Interfaces.Constants.ColumnType.INPUT);
+            int inputCount = m_ColumnList.CountOfType(Components.UI.Switcher.Interfaces.Constants.ColumnType.INPUT);
             string tallyRowString = "row";
             xeTally = new XElement("tally",
-                Enumerable.Range(0, num).Select(i => new XElement(tallyRowString + i.ToString(),
+                Enumerable.Range(0, inputCount).Select(i => new XElement(tallyRowString + i.ToString(),
                     new XAttribute("color", 0))));
         }
 

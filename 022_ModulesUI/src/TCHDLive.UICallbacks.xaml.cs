@@ -289,16 +289,16 @@ namespace Modules.UI
                     if (outputConfigVideoSource.InternalName.ToLower().StartsWith("output"))
 
                     {
-                        int num = -1;
+                        int outputIndex = -1;
                         // All digits in the internal name are joined and parsed, then made
                         // zero-based. For example, "output3" gives 3, which becomes 2. A name with
                         // no digits fails to parse, leaves 0 and ends up as -1.
                         int.TryParse(new string(outputConfigVideoSource.InternalName
                             .ToCharArray() 
                             .Where(c => Char.IsDigit(c))
-                            .ToArray()), out num);
-                        num--;
-                        oglp.ProcessOutputChanged(row.OutputIndex.Value, OpenGLPreview.VideoSourceHwOutput, num);
+                            .ToArray()), out outputIndex);
+                        outputIndex--;
+                        oglp.ProcessOutputChanged(row.OutputIndex.Value, OpenGLPreview.VideoSourceHwOutput, outputIndex);
                     }
                     else if (outputConfigVideoSource.InternalName.ToLower().Equals("program") || outputConfigVideoSource.InternalName.ToLower().Equals("program_clean"))
                     {

@@ -98,17 +98,17 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                 // signalled if at least one was zeroed.
                 if (e.ItemChanged.IsBtnPressed == false)
                 {
-                    bool flag = false;
+                    bool anyReset = false;
                     foreach (var eventArgsToReset in _listOfJoyStickModShortcutNames)
                     {
                         if (_shortcutEventArgsDeltaQueue.ContainsKey(eventArgsToReset.Key))
                         {
                             eventArgsToReset.Value.SetValue(0d);
                             _shortcutEventArgsDeltaQueue.AddOrUpdate(eventArgsToReset.Key, eventArgsToReset.Value);
-                            flag = true;
+                            anyReset = true;
                         }
                     }
-                    if (flag)
+                    if (anyReset)
                     {
                         _DeltaResetEvent.Set();
                     }
