@@ -211,7 +211,7 @@ namespace Modules.UI.Shortcut_Delegates.StripMacroUtil
                             // that was active when the check ran, even if it changes before this
                             // runs.
                             int activedskkeyrow = dskkeyrow;
-                            foreach (var row in Enumerable.Range(0, 4))
+                            foreach (var row in Enumerable.Range(0, NumOfDskKeyRows))
                             {
                                 if (row == activedskkeyrow)
                                     m_shortKuts.SetState(string.Format(ZERO_select_dskrow_delegate_flags_ONE_blink, strip, activedskkeyrow), true);
@@ -240,7 +240,7 @@ namespace Modules.UI.Shortcut_Delegates.StripMacroUtil
 
                         Task.Delay(dskrow_del_flags_delay).ContinueWith(_ =>
                         {
-                            foreach (var row in Enumerable.Range(0, 4))
+                            foreach (var row in Enumerable.Range(0, NumOfDskKeyRows))
                             {
                                 m_shortKuts.SetState(string.Format(ZERO_select_dskrow_delegate_flags_ONE_blink, strip, row), false);
                             }
@@ -264,7 +264,7 @@ namespace Modules.UI.Shortcut_Delegates.StripMacroUtil
                             // The last argument is true only for the mame named by the caller.
                             m_shortKuts.TriggerShortcut(shortcutEventArgsTrigger.ShortcutName, shortcutEventArgsTrigger, ShortcutProcessing.AsyncUsingCommand, UseCurrentActiveDskKeyRowByMAME == mame);
 
-                            foreach (var row in Enumerable.Range(0, 4))
+                            foreach (var row in Enumerable.Range(0, NumOfDskKeyRows))
                             {
                                 m_shortKuts.SetState(string.Format(ZERO_select_dskrow_delegate_flags_ONE_blink, strip, row), false);
                             }

@@ -999,10 +999,10 @@ public class UtilityRow
 				}
 				// The speed steps by 0.25 within -1.0 to 1.0. For example, -0.75 minus 0.25 gives
 				// -1.0, which then stays at -1.0.
-				_teleprompterSpd -= 0.25;
-				if (_teleprompterSpd < -1.0)
+				_teleprompterSpd -= _teleprompterSpdInterval;
+				if (_teleprompterSpd < _min_telemprompterSpd)
 				{
-					_teleprompterSpd = -1.0;
+					_teleprompterSpd = _min_telemprompterSpd;
 				}
 				Shortcuts.GetShortcuts().TriggerShortcut("livestory_teleprompter_speed", _teleprompterSpd);
 				object state = _flexdual.ShrtCutGenerator.TheShortcuts.GetState("livestory_is_playing");
@@ -1021,10 +1021,10 @@ public class UtilityRow
 					double speed = (double)speedState;
 					_teleprompterSpd = speed;
 				}
-				_teleprompterSpd += 0.25;
-				if (_teleprompterSpd > 1.0)
+				_teleprompterSpd += _teleprompterSpdInterval;
+				if (_teleprompterSpd > _max_telemprompterSpd)
 				{
-					_teleprompterSpd = 1.0;
+					_teleprompterSpd = _max_telemprompterSpd;
 				}
 				Shortcuts.GetShortcuts().TriggerShortcut("livestory_teleprompter_speed", _teleprompterSpd);
 				object state = _flexdual.ShrtCutGenerator.TheShortcuts.GetState("livestory_is_playing");
