@@ -6,7 +6,7 @@ using Components.UI.Config;
 namespace Components.UI.DDR.Models
 {
     /// <summary>
-    /// The transport and editing calls of the standalone DDR's shortcut handlers (DDR.2.cs), on
+    /// The transport and editing calls of the standalone DDR's shortcut handlers (DDR.ShortcutHandlers.cs), on
     /// this DDR's model: its modes are the playing preset's, its transport the same seeks and
     /// plays.
     /// </summary>

@@ -7,7 +7,7 @@ using Components.UI.Config;
 namespace Components.UI.DDR.Models
 {
     /// <summary>
-    /// The preset calls of the standalone DDR's shortcut handlers (DDR.2.cs), on this DDR's
+    /// The preset calls of the standalone DDR's shortcut handlers (DDR.ShortcutHandlers.cs), on this DDR's
     /// presets.
     /// </summary>
     public partial class PresetModel
