@@ -132,14 +132,14 @@ namespace Modules2.Replay.WPF
             m_CurrentJogValue = 0L;
             m_JogAnchorValue = 0L;
             m_LastJogEvent = DateTime.MinValue;
-            string[] array = new string[4]
+            string[] groupNames = new string[4]
             {
                 ms_NavigationGroupName,
                 ms_NavigationSelectionGroupName,
                 ms_DigitsGroupName,
                 ms_SelectTransitionGroupName
             };
-            foreach (string text in array)
+            foreach (string text in groupNames)
             {
                 m_GroupStates[text] = null;
                 if (text == ms_DigitsGroupName)
@@ -249,10 +249,10 @@ namespace Modules2.Replay.WPF
         {
             if (m_incomplete_clip != null)
             {
-                int outputCount;
-                double timecodeRate;
+                int trackNo;
+                double trackStart;
                 double currentTimecode;
-                m_Parent.Model.GetRecordingStatus(out outputCount, out timecodeRate, out currentTimecode);
+                m_Parent.Model.GetRecordingStatus(out trackNo, out trackStart, out currentTimecode);
                 m_incomplete_clip.Complete(currentTimecode, true);
                 m_incomplete_clip = null;
                 Components.UI.Shortcuts.Shortcuts.GetShortcuts().SetState("mark-in", m_incomplete_clip != null);
@@ -267,14 +267,14 @@ namespace Modules2.Replay.WPF
                 m_Parent.MainModelPropertyChanged(this, new PropertyChangedEventArgs(prop));
             }
             recordingEvents = new string[1] { "ActiveMode" };
-            foreach (string prop2 in recordingEvents)
+            foreach (string prop in recordingEvents)
             {
-                m_Parent.OutputModelPropertyChanged(this, new PropertyChangedEventArgs(prop2));
+                m_Parent.OutputModelPropertyChanged(this, new PropertyChangedEventArgs(prop));
             }
             recordingEvents = new string[1] { "PlaybackState" };
-            foreach (string prop3 in recordingEvents)
+            foreach (string prop in recordingEvents)
             {
-                m_Parent.HudModelPropertyChanged(this, new PropertyChangedEventArgs(prop3));
+                m_Parent.HudModelPropertyChanged(this, new PropertyChangedEventArgs(prop));
             }
             Components.UI.Shortcuts.Shortcuts.GetShortcuts().SetState("fast-jog", FastJog);
             Components.UI.Shortcuts.Shortcuts.GetShortcuts().SetState("tagging", IsTagging);
@@ -362,11 +362,11 @@ namespace Modules2.Replay.WPF
             shortcuts.AttachToShortcut("bulk-audio-input-types-change", OnBulkChangeAudioTypesTriggered);
             shortcuts.AttachToShortcut("dsk_take", OnDskTransitionTriggered);
             shortcuts.AttachToShortcut("dsk_auto", OnDskTransitionTriggered);
-            for (int num = 0; num < m_Parent.Model.NumOutputs; num++)
+            for (int outputIndex = 0; outputIndex < m_Parent.Model.NumOutputs; outputIndex++)
             {
                 // The first output maps to "prev_jog" and the rest to "prog_jog". The handler
                 // resolves the output from the shortcut name.
-                string format = ((num == 0 && num < 2) ? "prev" : "prog");
+                string format = ((outputIndex == 0 && outputIndex < 2) ? "prev" : "prog");
                 string arg = "jog";
                 shortcuts.AttachToShortcut(string.Format("{0}_{1}", format, arg), OnOutputJogTriggered);
             }
@@ -388,12 +388,12 @@ namespace Modules2.Replay.WPF
                     List<string> val_list = parts.ToList<string>();
                     if(val_list is not null)
                     {
-                        if((val_list.Count == 3) && (double.TryParse(val_list.ElementAt<string>(1), out double result1)) && (int.TryParse(val_list.ElementAt<string>(2), out int result2)))
+                        if((val_list.Count == 3) && (double.TryParse(val_list.ElementAt<string>(1), out double intervalSeconds)) && (int.TryParse(val_list.ElementAt<string>(2), out int missCount)))
                         {                            
                             // The interval is cast to int before multiplying, so fractional
                             // seconds are truncated. 0.5 gives 0, and an interval of 0 means pings
                             // never rearm the watchdog.
-                            m_RscPingInterval = (int)result1 * (result2 + 1) * 1000;
+                            m_RscPingInterval = (int)intervalSeconds * (missCount + 1) * 1000;
                             m_DebounceRSCTimer.Debounce(m_RscPingInterval, (action) => Components.UI.Config.NotificationSystem.Instance.AddMessage($"RSC Lost Connection... {Components.UI.Shortcuts.Shortcuts.GetShortcuts().CurrentSurfaceName} will likely need a reboot to reestablish connection.", Components.UI.Config.PriorityLevel.eCritical), null, System.Windows.Threading.DispatcherPriority.ApplicationIdle, null, false);
                         }
                         else
@@ -437,19 +437,19 @@ namespace Modules2.Replay.WPF
         /// </summary>
         public void SetTbarLighting()
         {
-            double num2 = m_CurrTbarValue;
+            double brightness = m_CurrTbarValue;
             if (TbarAltMode)
             {
-                if (num2 > 0.5)
+                if (brightness > 0.5)
                 {
-                    num2 = (num2 - 0.5) / (1.0 - 0.5);
+                    brightness = (brightness - 0.5) / (1.0 - 0.5);
                 }
                 else
                 {
-                    num2 = (0.5 - num2) / 0.5;
+                    brightness = (0.5 - brightness) / 0.5;
                 }
             }
-            float scaleFactor = (float)Math.Pow(num2, 2.35);
+            float scaleFactor = (float)Math.Pow(brightness, 2.35);
             OutputModel outputModel = m_Parent.Model.Output(m_Parent.Model.ActiveOutput);
             if (outputModel == null)
             {
@@ -520,10 +520,10 @@ namespace Modules2.Replay.WPF
 
         private void OnDisplayVersion(object sender, ShortcutEventArgs e)
         {
-            string text = FrameWork.Versions.CLR.Access.Setting("/product/verbose_name");
-            string text2 = FrameWork.Versions.CLR.Access.Setting("/product/version_id");
+            string productName = FrameWork.Versions.CLR.Access.Setting("/product/verbose_name");
+            string versionId = FrameWork.Versions.CLR.Access.Setting("/product/version_id");
             string sessionTag = Components.UI.Config.SessionHandler.GetSessionHandler().GetSessionTag();
-            Components.UI.Config.NotificationSystem.Instance.AddMessage(text + " Build:  " + FrameWork.Versions.CLR.Access.Setting("/product/version_id") + "-" + Framework.UI.Admin.BuildNumber.GetBuildNumber() + "\n" + sessionTag, Components.UI.Config.PriorityLevel.eHigh);
+            Components.UI.Config.NotificationSystem.Instance.AddMessage(productName + " Build:  " + FrameWork.Versions.CLR.Access.Setting("/product/version_id") + "-" + Framework.UI.Admin.BuildNumber.GetBuildNumber() + "\n" + sessionTag, Components.UI.Config.PriorityLevel.eHigh);
         }
 
         private void OnRecordTriggered(object sender, ShortcutEventArgs e)
@@ -573,13 +573,13 @@ namespace Modules2.Replay.WPF
 
         private void OnOutputSyncTriggered(object sender, ShortcutEventArgs e)
         {
-            bool flag = !m_Parent.Model.SynchronizedOutputs;
+            bool synchronized = !m_Parent.Model.SynchronizedOutputs;
             if (e != null && e.Value != null && e.Value is bool)
             {
-                flag = (bool)e.Value;
+                synchronized = (bool)e.Value;
             }
-            e.Value = flag;
-            m_Parent.Model.SynchronizedOutputs = flag;
+            e.Value = synchronized;
+            m_Parent.Model.SynchronizedOutputs = synchronized;
         }
 
         private void OnModeTriggered(object sender, ShortcutEventArgs e)
@@ -591,7 +591,7 @@ namespace Modules2.Replay.WPF
             OutputModel outputModel = m_Parent.Model.Output(m_Parent.Model.ActiveOutput);
             if (outputModel != null)
             {
-                int num = (int)e.Value;
+                int modeIndex = (int)e.Value;
                 OutputModel.Mode[] modes = new OutputModel.Mode[4]
                 {
                     OutputModel.Mode.eClips,
@@ -599,15 +599,15 @@ namespace Modules2.Replay.WPF
                     OutputModel.Mode.eLive,
                     OutputModel.Mode.eDelayed
                 };
-                if (num < 0 || num >= modes.Length)
+                if (modeIndex < 0 || modeIndex >= modes.Length)
                 {
                     return;
                 }
                 // A synced switch to live applies to every output. Choosing the mode that is
                 // already active only returns focus to the main window.
-                if (!m_Parent.Model.SynchronizedOutputs || modes[num] != OutputModel.Mode.eLive)
+                if (!m_Parent.Model.SynchronizedOutputs || modes[modeIndex] != OutputModel.Mode.eLive)
                 {
-                    if (outputModel.ActiveMode == modes[num])
+                    if (outputModel.ActiveMode == modes[modeIndex])
                     {
                         if (System.Windows.Application.Current.MainWindow is MainWindow mainWindow)
                         {
@@ -620,7 +620,7 @@ namespace Modules2.Replay.WPF
                         {
                             return;
                         }
-                        outputModel.ActiveMode = modes[num];
+                        outputModel.ActiveMode = modes[modeIndex];
                     }
                     return;
                 }
@@ -629,7 +629,7 @@ namespace Modules2.Replay.WPF
                     outputModel = m_Parent.Model.Output(i);
                     if (outputModel != null)
                     {
-                        outputModel.ActiveMode = modes[num];
+                        outputModel.ActiveMode = modes[modeIndex];
                     }
                 }
             }
@@ -649,13 +649,13 @@ namespace Modules2.Replay.WPF
             {
                 return;
             }
-            bool flag = output.ActiveMode == OutputModel.Mode.eDelayed;
-            bool flag2 = output.ActiveMode != OutputModel.Mode.eLive && e.ShortcutName.EndsWith("update");
+            bool isDelayed = output.ActiveMode == OutputModel.Mode.eDelayed;
+            bool isUpdate = output.ActiveMode != OutputModel.Mode.eLive && e.ShortcutName.EndsWith("update");
             double settingsFrameRate = m_Parent.TheApp.Settings.FrameRate;
-            m_Parent.Model.GetRecordingStatus(out int num, out double trackStart, out double currentTimecode);
-            if (!flag)
+            m_Parent.Model.GetRecordingStatus(out int recordingTrackNo, out double trackStart, out double currentTimecode);
+            if (!isDelayed)
             {
-                if (flag2)
+                if (isUpdate)
                 {
                     activePlaya.UpdateIn();
                     return;
@@ -678,7 +678,7 @@ namespace Modules2.Replay.WPF
                 }
                 currentTimecode = output.HUD.CurrentItemTimecode;
                 int trackNo = output.DelayedModeClip.TrackNo;
-                if (trackNo != num)
+                if (trackNo != recordingTrackNo)
                 {
                     m_Parent.Model.GetTrackInfo(trackNo, out trackStart, out double trackEnd);
                     Clip clip = new Clip(trackNo, settingsFrameRate, trackStart, trackEnd, currentTimecode, trackEnd);
@@ -711,7 +711,7 @@ namespace Modules2.Replay.WPF
                 {
                     liveSource = output.LiveCamera;
                 }
-                m_incomplete_clip = new Clip(num, settingsFrameRate, trackStart, currentTimecode);
+                m_incomplete_clip = new Clip(recordingTrackNo, settingsFrameRate, trackStart, currentTimecode);
                 output.Clips.Add(m_incomplete_clip);
                 output.Clips.ReSyncID(output.Clips.Count - 1, 1);
                 m_Parent.ClipAdded(m_incomplete_clip, liveSource);
@@ -733,13 +733,13 @@ namespace Modules2.Replay.WPF
             {
                 return;
             }
-            bool flag = output.ActiveMode == OutputModel.Mode.eDelayed;
-            bool flag2 = output.ActiveMode != OutputModel.Mode.eLive && e.ShortcutName.EndsWith("update");
+            bool isDelayed = output.ActiveMode == OutputModel.Mode.eDelayed;
+            bool isUpdate = output.ActiveMode != OutputModel.Mode.eLive && e.ShortcutName.EndsWith("update");
             double settingsFrameRate = m_Parent.TheApp.Settings.FrameRate;
-            m_Parent.Model.GetRecordingStatus(out int num, out double trackStart, out double currentTimecode);
-            if (!flag)
+            m_Parent.Model.GetRecordingStatus(out int clipTrackNo, out double trackStart, out double currentTimecode);
+            if (!isDelayed)
             {
-                if (flag2)
+                if (isUpdate)
                 {
                     activePlaya.UpdateOut();
                     return;
@@ -762,10 +762,10 @@ namespace Modules2.Replay.WPF
                 }
                 currentTimecode = output.HUD.CurrentItemTimecode;
                 int trackNo = output.DelayedModeClip.TrackNo;
-                if (trackNo != num)
+                if (trackNo != clipTrackNo)
                 {
-                    num = trackNo;
-                    m_Parent.Model.GetTrackInfo(num, out trackStart, out var _);
+                    clipTrackNo = trackNo;
+                    m_Parent.Model.GetTrackInfo(clipTrackNo, out trackStart, out var _);
                 }
             }
             if (m_incomplete_clip != null)
@@ -780,7 +780,7 @@ namespace Modules2.Replay.WPF
                 {
                     liveSource = output.LiveCamera;
                 }
-                Clip clip = new Clip(num, settingsFrameRate, trackStart, double.MaxValue, Math.Max(trackStart, currentTimecode - GetMarkOutPreroll()), currentTimecode);
+                Clip clip = new Clip(clipTrackNo, settingsFrameRate, trackStart, double.MaxValue, Math.Max(trackStart, currentTimecode - GetMarkOutPreroll()), currentTimecode);
                 output.Clips.Add(clip);
                 output.Clips.ReSyncID(output.Clips.Count - 1, 1);
                 m_Parent.ClipAdded(clip, liveSource);
@@ -822,11 +822,11 @@ namespace Modules2.Replay.WPF
             {
                 return;
             }
-            bool flag = output.ActiveMode == OutputModel.Mode.eDelayed;
-            bool flag2 = e.ShortcutName.EndsWith("prevbookmark");
+            bool isDelayed = output.ActiveMode == OutputModel.Mode.eDelayed;
+            bool isPrevBookmark = e.ShortcutName.EndsWith("prevbookmark");
             _ = m_Parent.TheApp.Settings.FrameRate;
             m_Parent.Model.GetRecordingStatus(out var _, out _, out var currentTimecode);
-            if (!flag2 && m_Parent.Model.Recording)
+            if (!isPrevBookmark && m_Parent.Model.Recording)
             {
                 m_BookMarkQueue.Add(currentTimecode);
                 if (m_BookMarkQueue.Count > 10)
@@ -839,14 +839,14 @@ namespace Modules2.Replay.WPF
             {
                 // Non-short-circuit OR, but both sides are plain bools, so evaluating both has no
                 // effect.
-                if ((m_BookMarkQueue.Count <= 0) | !flag2)
+                if ((m_BookMarkQueue.Count <= 0) | !isPrevBookmark)
                 {
                     return;
                 }
                 if (System.Windows.Application.Current.MainWindow is MainWindow mainWindow)
                 {
                     output.DelayedModeClip = null;
-                    mainWindow.RenderBookMarkTime(activePlaya, output.LiveCamera, m_BookMarkQueue[m_BookMarkIndex], flag);
+                    mainWindow.RenderBookMarkTime(activePlaya, output.LiveCamera, m_BookMarkQueue[m_BookMarkIndex], isDelayed);
                 }
                 if (m_BookMarkIndex == 0)
                 {
@@ -948,18 +948,18 @@ namespace Modules2.Replay.WPF
             {
                 return;
             }
-            int num = (int)e.Value;
+            int bank = (int)e.Value;
             OutputModel outputModel = m_Parent.Model.Output(m_Parent.Model.ActiveOutput);
             OutputModel.Mode activeMode = outputModel.ActiveMode;
             if (activeMode == OutputModel.Mode.eClips)
             {
                 System.Collections.ObjectModel.ObservableCollection<ClipsModel> clips = m_Parent.Model.Clips;
-                int num2 = num * mainWindow.MaxPagesPerBank;
-                if (num2 >= clips.Count)
+                int clipsIndex = bank * mainWindow.MaxPagesPerBank;
+                if (clipsIndex >= clips.Count)
                 {
                     return;
                 }
-                outputModel.Clips = clips[num2];
+                outputModel.Clips = clips[clipsIndex];
             }
             else
             {
@@ -969,15 +969,15 @@ namespace Modules2.Replay.WPF
                     // more than 4 inputs.
                     if ((activeMode == OutputModel.Mode.eLive || activeMode == OutputModel.Mode.eDelayed) && m_Parent.Model.NumInputs > 4)
                     {
-                        outputModel.LiveCamera = num + 4;
+                        outputModel.LiveCamera = bank + 4;
                     }
                     return;
                 }
                 System.Collections.ObjectModel.ObservableCollection<PlaylistModel> playlists = m_Parent.Model.Playlists;
-                int num3 = num * mainWindow.MaxPagesPerBank;
-                if (num3 < playlists.Count)
+                int playlistIndex = bank * mainWindow.MaxPagesPerBank;
+                if (playlistIndex < playlists.Count)
                 {
-                    outputModel.Playlist = playlists[num3];
+                    outputModel.Playlist = playlists[playlistIndex];
                 }
             }
         }
@@ -988,7 +988,7 @@ namespace Modules2.Replay.WPF
             {
                 return;
             }
-            int num = (int)e.Value;
+            int page = (int)e.Value;
             OutputModel outputModel = m_Parent.Model.Output(m_Parent.Model.ActiveOutput);
             OutputModel.Mode activeMode = outputModel.ActiveMode;
             if (activeMode == OutputModel.Mode.eClips)
@@ -997,10 +997,10 @@ namespace Modules2.Replay.WPF
                 // Pages are relative to the current bank: bank start = (current index /
                 // MaxPagesPerBank) * MaxPagesPerBank. Example: with 4 per bank, index 6 and page 1
                 // gives 5. In live modes, page selects the camera directly.
-                int num2 = (int)((double)clips.IndexOf(outputModel.Clips) / (double)mainWindow.MaxPagesPerBank) * mainWindow.MaxPagesPerBank + num;
-                if (num2 < clips.Count)
+                int clipsIndex = (int)((double)clips.IndexOf(outputModel.Clips) / (double)mainWindow.MaxPagesPerBank) * mainWindow.MaxPagesPerBank + page;
+                if (clipsIndex < clips.Count)
                 {
-                    outputModel.Clips = clips[num2];
+                    outputModel.Clips = clips[clipsIndex];
                 }
             }
             else
@@ -1008,16 +1008,16 @@ namespace Modules2.Replay.WPF
                 if (activeMode == OutputModel.Mode.ePlaylist)
                 {
                     System.Collections.ObjectModel.ObservableCollection<PlaylistModel> playlists = m_Parent.Model.Playlists;
-                    int num3 = (int)((double)playlists.IndexOf(outputModel.Playlist) / (double)mainWindow.MaxPagesPerBank) * mainWindow.MaxPagesPerBank + num;
-                    if (num3 < playlists.Count)
+                    int playlistIndex = (int)((double)playlists.IndexOf(outputModel.Playlist) / (double)mainWindow.MaxPagesPerBank) * mainWindow.MaxPagesPerBank + page;
+                    if (playlistIndex < playlists.Count)
                     {
-                        outputModel.Playlist = playlists[num3];
+                        outputModel.Playlist = playlists[playlistIndex];
                     }
                     return;
                 }
                 if (activeMode == OutputModel.Mode.eLive || activeMode == OutputModel.Mode.eDelayed)
                 {
-                    outputModel.LiveCamera = num;
+                    outputModel.LiveCamera = page;
                 }
             }
         }
@@ -1033,7 +1033,7 @@ namespace Modules2.Replay.WPF
             {
                 return;
             }
-            int num = (int)e.Value;
+            int digit = (int)e.Value;
             if (IsTagging)
             {
                 if (!(m_Parent.TheApp.MainWindow is MainWindow mainWindow))
@@ -1042,9 +1042,9 @@ namespace Modules2.Replay.WPF
                 }
                 // Digits are accepted only if they index an existing tag slot and the tag text box
                 // is editable.
-                if (mainWindow.CurrentTag != null && num >= 0 && mainWindow.CurrentTag.Count > num && !mainWindow.UniversalTextBox.IsReadOnly)
+                if (mainWindow.CurrentTag != null && digit >= 0 && mainWindow.CurrentTag.Count > digit && !mainWindow.UniversalTextBox.IsReadOnly)
                 {
-                    m_TagDigitsQueue.Add(num);
+                    m_TagDigitsQueue.Add(digit);
                     if (m_TagDigitsQueue.Count == 1 && mainWindow.CurrentTag.HasMoreThan10Tags)
                     {
                         mainWindow.HighlightTagRowAt(m_TagDigitsQueue[0]);
@@ -1064,12 +1064,12 @@ namespace Modules2.Replay.WPF
             }
             else
             {
-                int num2 = 34 + num;
-                if (!Enum.IsDefined(typeof(System.Windows.Input.Key), num2))
+                int keyValue = 34 + digit;
+                if (!Enum.IsDefined(typeof(System.Windows.Input.Key), keyValue))
                 {
                     return;
                 }
-                System.Windows.Input.Key key = (System.Windows.Input.Key)Enum.ToObject(typeof(System.Windows.Input.Key), num2);
+                System.Windows.Input.Key key = (System.Windows.Input.Key)Enum.ToObject(typeof(System.Windows.Input.Key), keyValue);
                 if (key >= System.Windows.Input.Key.D0 && key <= System.Windows.Input.Key.D9)
                 {
                     UiUtils.SendKeys(key);
@@ -1245,8 +1245,8 @@ namespace Modules2.Replay.WPF
             {
                 if (m_tbarChanges > 0)
                 {
-                    double num = currTbarValue - m_CurrTbarValue;
-                    if (m_CurrTbarValue < 0.05 && num > 0.0)
+                    double delta = currTbarValue - m_CurrTbarValue;
+                    if (m_CurrTbarValue < 0.05 && delta > 0.0)
                     {
                         result = 0.0;
                     }
@@ -1254,7 +1254,7 @@ namespace Modules2.Replay.WPF
                     {
                         // Example: previous 0.40, current 0.50 gives delta 0.10 and origin 0.50 -
                         // 0.20 = 0.30.
-                        result = currTbarValue - 2.0 * num;
+                        result = currTbarValue - 2.0 * delta;
                         result = Math.Max(0.0, Math.Min(1.0, result));
                     }
                 }
@@ -1273,82 +1273,82 @@ namespace Modules2.Replay.WPF
             {
                 return;
             }
-            double num = (double)e.Value;
-            double num2 = 0.0;
-            double currGold = GetTbarChangeOrigin(num);
+            double position = (double)e.Value;
+            double positionScale = 0.0;
+            double currGold = GetTbarChangeOrigin(position);
             double prevGold = 0.0;
-            m_CurrTbarValue = num;
+            m_CurrTbarValue = position;
             if (TbarAltMode)
             {
                 double deadZonePercent = ms_TbarDeadZonePct / 100.0;
-                double num3 = 0.5 - deadZonePercent;
-                double num4 = 0.5 + deadZonePercent;
-                if (num <= num3 || num4 <= num)
+                double deadZoneLow = 0.5 - deadZonePercent;
+                double deadZoneHigh = 0.5 + deadZonePercent;
+                if (position <= deadZoneLow || deadZoneHigh <= position)
                 {
-                    num = ((num < 0.5) ? (num / num3 - 1.0) : ((num - num4) / (1.0 - num4)));
-                    num2 = ms_MaxPlaySpeedFromTbar;
+                    position = ((position < 0.5) ? (position / deadZoneLow - 1.0) : ((position - deadZoneHigh) / (1.0 - deadZoneHigh)));
+                    positionScale = ms_MaxPlaySpeedFromTbar;
                 }
-                if (currGold <= num3 || num4 <= currGold)
+                if (currGold <= deadZoneLow || deadZoneHigh <= currGold)
                 {
-                    currGold = ((currGold < 0.5) ? (currGold / num3 - 1.0) : ((currGold - num4) / (1.0 - num4)));
+                    currGold = ((currGold < 0.5) ? (currGold / deadZoneLow - 1.0) : ((currGold - deadZoneHigh) / (1.0 - deadZoneHigh)));
                     prevGold = ms_MaxPlaySpeedFromTbar;
                 }
             }
             else
             {
-                num2 = (prevGold = 100.0);
+                positionScale = (prevGold = 100.0);
             }
             // Speeds are in hundredths, so 100 means normal speed. With normal mapping, a bar at
             // 0.37 gives floor(37) = 37, which is 0.37x.
-            int num5 = (int)Math.Floor(num2 * num);
-            int num6 = (int)Math.Floor(prevGold * currGold);
+            int speed = (int)Math.Floor(positionScale * position);
+            int rampedFromSpeed = (int)Math.Floor(prevGold * currGold);
             // Only changes that cross a whole hundredth reach playback, which keeps ADC jitter
             // from resending the same speed.
-            if (num5 != num6)
+            if (speed != rampedFromSpeed)
             {
-                HandlePlaySpeedChange(num5, num6);
+                HandlePlaySpeedChange(speed, rampedFromSpeed);
             }
             SetTbarLighting();
         }
 
         public void GetCurrentTbarSpeed(out int speedNum, out int speedDen)
         {
-            double num = m_CurrTbarValue;
-            double num2 = 0.0;
+            double position = m_CurrTbarValue;
+            double positionScale = 0.0;
             if (TbarAltMode)
             {
-                double num3 = ms_TbarDeadZonePct / 100.0;
-                double num4 = 0.5 - num3;
-                double num5 = 0.5 + num3;
-                if (num <= num4 || num5 <= num)
+                double deadZonePercent = ms_TbarDeadZonePct / 100.0;
+                double deadZoneLow = 0.5 - deadZonePercent;
+                double deadZoneHigh = 0.5 + deadZonePercent;
+                if (position <= deadZoneLow || deadZoneHigh <= position)
                 {
-                    num = ((num < 0.5) ? (num / num4 - 1.0) : ((num - num5) / (1.0 - num5)));
-                    num2 = ms_MaxPlaySpeedFromTbar;
+                    position = ((position < 0.5) ? (position / deadZoneLow - 1.0) : ((position - deadZoneHigh) / (1.0 - deadZoneHigh)));
+                    positionScale = ms_MaxPlaySpeedFromTbar;
                 }
             }
             else
             {
-                num2 = 100.0;
+                positionScale = 100.0;
             }
-            int num6 = (int)Math.Floor(num2 * num);
+            int speed = (int)Math.Floor(positionScale * position);
             // Same mapping and reduction as OnTbarChanged, but from the stored bar position only,
             // with no ramp origin.
-            int num7 = ComputeGCD(num6, 100);
-            if (num7 < 0)
+            int divisor = ComputeGCD(speed, 100);
+            if (divisor < 0)
             {
-                num7 = -num7;
+                divisor = -divisor;
             }
-            speedNum = num6 / num7;
-            speedDen = 100 / num7;
+            speedNum = speed / divisor;
+            speedDen = 100 / divisor;
         }
 
         private void OnTbarAltModeTriggered(object sender, ShortcutEventArgs e)
         {
             // Toggle handlers accept an explicit bool or flip the current value, then write the
             // result back into e.Value so listeners see the final state.
-            bool flag = (!(e.Value is bool)) ? (!TbarAltMode) : ((bool)e.Value);
-            e.Value = flag;
-            TbarAltMode = flag;
+            bool altMode = (!(e.Value is bool)) ? (!TbarAltMode) : ((bool)e.Value);
+            e.Value = altMode;
+            TbarAltMode = altMode;
         }
 
         /// <summary>
@@ -1364,45 +1364,45 @@ namespace Modules2.Replay.WPF
             {
                 return;
             }
-            int num = speed - rampedFrom;
-            double num2;
-            double num3;
-            if (num >= 0)
+            int delta = speed - rampedFrom;
+            double low;
+            double high;
+            if (delta >= 0)
             {
-                num2 = (double)rampedFrom / 100.0;
-                num3 = (double)speed / 100.0;
+                low = (double)rampedFrom / 100.0;
+                high = (double)speed / 100.0;
             }
             else
             {
-                num2 = (double)speed / 100.0;
-                num3 = (double)rampedFrom / 100.0;
+                low = (double)speed / 100.0;
+                high = (double)rampedFrom / 100.0;
             }
-            bool flag = true;
+            bool apply = true;
             // Moving the normal-mode bar to 0 always applies, so pulling it fully down can stop
             // playback wherever the speed was.
-            if (num != 0 && activePlaya.IsPlaying() && (speed != 0 || m_TbarAltMode))
+            if (delta != 0 && activePlaya.IsPlaying() && (speed != 0 || m_TbarAltMode))
             {
                 activePlaya.GetPlaySpeed(out var speedNum, out var speedDen);
-                double num4 = (double)speedNum / (double)speedDen;
-                flag = num4 >= num2 && num4 <= num3;
+                double currentSpeed = (double)speedNum / (double)speedDen;
+                apply = currentSpeed >= low && currentSpeed <= high;
             }
-            if (!flag)
+            if (!apply)
             {
                 return;
             }
             // Leaving exactly 0 for a non-zero speed also starts playback, and for that reason
             // outputs that are not supposed to be playing still count as active.
-            bool flag2 = rampedFrom == 0 && speed != 0;
+            bool startsPlayback = rampedFrom == 0 && speed != 0;
             // The fraction is reduced before use. Example: 50/100 becomes 1/2 and -25/100 becomes
             // -1/4. ComputeGCD can return a negative value for a negative speed, so it is made
             // positive to keep the denominator positive. ComputeGCD(0,100) is 100, giving 0/1.
-            int num5 = ComputeGCD(speed, 100);
-            if (num5 < 0)
+            int divisor = ComputeGCD(speed, 100);
+            if (divisor < 0)
             {
-                num5 = -num5;
+                divisor = -divisor;
             }
-            int num6 = speed / num5;
-            int denominator = 100 / num5;
+            int numerator = speed / divisor;
+            int denominator = 100 / divisor;
             if (m_Parent.Model.SynchronizedOutputs)
             {
                 bool allPlaybacksActive = true;
@@ -1413,33 +1413,33 @@ namespace Modules2.Replay.WPF
                     {
                         allPlaybacksActive = false;
                     }
-                    else if (!m_Parent.Playa(i).ShouldBePlaying && !flag2)
+                    else if (!m_Parent.Playa(i).ShouldBePlaying && !startsPlayback)
                     {
                         allPlaybacksActive = false;
                     }
                 }
                 if (allPlaybacksActive)
                 {
-                    m_Parent.SetPlaySpeedAll(num6, denominator);
+                    m_Parent.SetPlaySpeedAll(numerator, denominator);
                     return;
                 }
                 for (int j = 0; j < m_Parent.Model.NumOutputs; j++)
                 {
                     activePlaya = m_Parent.Playa(j);
-                    activePlaya.SetPlaySpeed(num6, denominator);
-                    if (flag2 && m_Parent.Model.Output(j).ActiveMode != OutputModel.Mode.eLive)
+                    activePlaya.SetPlaySpeed(numerator, denominator);
+                    if (startsPlayback && m_Parent.Model.Output(j).ActiveMode != OutputModel.Mode.eLive)
                     {
                         activePlaya.Play(false);
                     }
                 }
                 return;
             }
-            activePlaya.GetPlaySpeed(out var speedNum2, out var speedDen2);
-            if (speedNum2 != num6 || speedDen2 != denominator)
+            activePlaya.GetPlaySpeed(out var currentNum, out var currentDen);
+            if (currentNum != numerator || currentDen != denominator)
             {
-                activePlaya.SetPlaySpeed(num6, denominator);
+                activePlaya.SetPlaySpeed(numerator, denominator);
             }
-            if (flag2)
+            if (startsPlayback)
             {
                 activePlaya.Play(false);
             }
@@ -1447,10 +1447,10 @@ namespace Modules2.Replay.WPF
 
         private void OnPlaySpeedTriggered(object sender, ShortcutEventArgs e)
         {
-            int num;
+            int speed;
             if (e.Value is double)
             {
-                num = (int)Math.Floor((double)e.Value);
+                speed = (int)Math.Floor((double)e.Value);
             }
             else
             {
@@ -1458,9 +1458,9 @@ namespace Modules2.Replay.WPF
                 {
                     return;
                 }
-                num = (int)e.Value;
+                speed = (int)e.Value;
             }
-            HandlePlaySpeedChange(num, num);
+            HandlePlaySpeedChange(speed, speed);
             Components.UI.Shortcuts.Shortcuts.GetShortcuts().SetState(e.ShortcutName, e.Value);
         }
 
@@ -1472,29 +1472,29 @@ namespace Modules2.Replay.WPF
         /// </summary>
         private bool CanJog(ShortcutEventArgs e)
         {
-            bool flag = e.SenderName != "external";
-            bool num = m_LargeStepSize;
-            if (!num)
+            bool isLocal = e.SenderName != "external";
+            bool largeSteps = m_LargeStepSize;
+            if (!largeSteps)
             {
-                num = flag;
+                largeSteps = isLocal;
             }
             OutputModel outputModel = m_Parent.Model.Output(m_Parent.Model.ActiveOutput);
             HeadsUpDisplayModel.PBStateEnum playbackState = outputModel.HUD.PlaybackState;
-            bool flag2 = outputModel.ActiveMode == OutputModel.Mode.eLive;
-            long num2 = 0L;
-            if (!flag && (playbackState == HeadsUpDisplayModel.PBStateEnum.ePlay || flag2))
+            bool isLive = outputModel.ActiveMode == OutputModel.Mode.eLive;
+            long threshold = 0L;
+            if (!isLocal && (playbackState == HeadsUpDisplayModel.PBStateEnum.ePlay || isLive))
             {
-                num2 = ((!num) ? 120 : 2);
+                threshold = ((!largeSteps) ? 120 : 2);
             }
-            return num2 == 0 || Math.Abs(m_JogAnchorValue - m_CurrentJogValue) >= num2;
+            return threshold == 0 || Math.Abs(m_JogAnchorValue - m_CurrentJogValue) >= threshold;
         }
 
         private void OnOutputJogTriggered(object sender, ShortcutEventArgs e)
         {
-            double num;
+            double ticks;
             if (e.Value is double)
             {
-                num = (double)e.Value;
+                ticks = (double)e.Value;
             }
             else
             {
@@ -1502,14 +1502,14 @@ namespace Modules2.Replay.WPF
                 {
                     return;
                 }
-                num = (int)e.Value;
+                ticks = (int)e.Value;
             }
             int outputIndexForShortcut = Operations.GetOutputIndexForShortcut(e.ShortcutName);
             bool jogLocallyOnly = e.ShortcutName.StartsWith("local");
             double settingsFrameRate = m_Parent.TheApp.Settings.FrameRate;
             // Output-specific jog always uses the fast tick delta of half a frame per tick.
-            double num2 = num * ms_FastTickDelta;
-            double calculatedJog = 1.0 / settingsFrameRate * num2;
+            double frames = ticks * ms_FastTickDelta;
+            double calculatedJog = 1.0 / settingsFrameRate * frames;
             OutputModel outputModel = m_Parent.Model.Output(outputIndexForShortcut);
             if (outputModel != null && outputModel.ActiveMode == OutputModel.Mode.eLive && m_Parent.Model.Recording)
             {
@@ -1527,10 +1527,10 @@ namespace Modules2.Replay.WPF
             {
                 return;
             }
-            double num;
+            double ticks;
             if (e.Value is double)
             {
-                num = (double)e.Value;
+                ticks = (double)e.Value;
             }
             else
             {
@@ -1538,9 +1538,9 @@ namespace Modules2.Replay.WPF
                 {
                     return;
                 }
-                num = (int)e.Value;
+                ticks = (int)e.Value;
             }
-            m_CurrentJogValue += (long)num;
+            m_CurrentJogValue += (long)ticks;
             // After a 2 s pause the anchor resets to the current count, so a gesture always starts
             // a fresh threshold count.
             if (DateTime.Now - m_LastJogEvent > TimeSpan.FromSeconds(2.0))
@@ -1553,23 +1553,23 @@ namespace Modules2.Replay.WPF
                 return;
             }
             m_JogAnchorValue = m_CurrentJogValue;
-            bool flag = m_LargeStepSize;
-            if (!flag)
+            bool largeSteps = m_LargeStepSize;
+            if (!largeSteps)
             {
-                flag = e.SenderName != "external";
+                largeSteps = e.SenderName != "external";
             }
             bool jogLocallyOnly = e.ShortcutName.StartsWith("local");
             double settingsFrameRate = m_Parent.TheApp.Settings.FrameRate;
             // Frames per tick: large-step or local input moves 1 frame (2 when fast), fine wheels
             // move 1/16 frame (1/2 when fast). Example: at 50 fps a 10-tick fine turn is 10 *
             // 0.0625 / 50 = 0.0125 s.
-            double num2 = (flag ? 1.0 : ms_SlowTickDelta);
-            double num3 = (flag ? 2.0 : ms_FastTickDelta);
-            double num4 = num * (FastJog ? num3 : num2);
-            double calculatedJog = 1.0 / settingsFrameRate * num4;
+            double slowFrames = (largeSteps ? 1.0 : ms_SlowTickDelta);
+            double fastFrames = (largeSteps ? 2.0 : ms_FastTickDelta);
+            double frames = ticks * (FastJog ? fastFrames : slowFrames);
+            double calculatedJog = 1.0 / settingsFrameRate * frames;
             if (m_Parent.Model.SynchronizedOutputs)
             {
-                bool flag2 = true;
+                bool allJoggable = true;
                 for (int i = 0; i < m_Parent.Model.NumOutputs; i++)
                 {
                     OutputModel outputModel = m_Parent.Model.Output(i);
@@ -1584,11 +1584,11 @@ namespace Modules2.Replay.WPF
                         }
                         else
                         {
-                            flag2 = false;
+                            allJoggable = false;
                         }
                     }
                 }
-                if (flag2)
+                if (allJoggable)
                 {
                     m_Parent.JogAll(calculatedJog, jogLocallyOnly);
                     return;
@@ -1602,12 +1602,12 @@ namespace Modules2.Replay.WPF
                 }
                 return;
             }
-            OutputModel outputModel2 = m_Parent.Model.Output(m_Parent.Model.ActiveOutput);
-            if (outputModel2 != null && outputModel2.ActiveMode == OutputModel.Mode.eLive && m_Parent.Model.Recording)
+            OutputModel activeOutputModel = m_Parent.Model.Output(m_Parent.Model.ActiveOutput);
+            if (activeOutputModel != null && activeOutputModel.ActiveMode == OutputModel.Mode.eLive && m_Parent.Model.Recording)
             {
-                outputModel2.ActiveMode = OutputModel.Mode.eDelayed;
+                activeOutputModel.ActiveMode = OutputModel.Mode.eDelayed;
             }
-            if (outputModel2.ActiveMode != OutputModel.Mode.eLive)
+            if (activeOutputModel.ActiveMode != OutputModel.Mode.eLive)
             {
                 m_Parent.GetActivePlaya().Jog(calculatedJog, jogLocallyOnly);
             }
@@ -1626,9 +1626,9 @@ namespace Modules2.Replay.WPF
             {
                 return;
             }
-            bool flag = ((!(e.Value is bool)) ? (!mainWindow.AutoAdvanceTags) : ((bool)e.Value));
-            e.Value = flag;
-            mainWindow.AutoAdvanceTags = flag;
+            bool autoAdvance = ((!(e.Value is bool)) ? (!mainWindow.AutoAdvanceTags) : ((bool)e.Value));
+            e.Value = autoAdvance;
+            mainWindow.AutoAdvanceTags = autoAdvance;
         }
 
         private void OnToggleTagsPanelTriggered(object sender, ShortcutEventArgs e)
@@ -1640,9 +1640,9 @@ namespace Modules2.Replay.WPF
             System.Windows.Controls.Primitives.ToggleButton visualChild = UiUtils.GetVisualChild<System.Windows.Controls.Primitives.ToggleButton>(mainWindow.Tags_GridSplitter);
             if (!(visualChild == null) && visualChild.Name.EndsWith("btn"))
             {
-                bool flag = ((!(e.Value is bool)) ? (!visualChild.IsChecked.GetValueOrDefault()) : ((bool)e.Value));
-                e.Value = flag;
-                visualChild.IsChecked = flag;
+                bool isChecked = ((!(e.Value is bool)) ? (!visualChild.IsChecked.GetValueOrDefault()) : ((bool)e.Value));
+                e.Value = isChecked;
+                visualChild.IsChecked = isChecked;
             }
         }
 
@@ -1656,10 +1656,10 @@ namespace Modules2.Replay.WPF
 
         private void OnEditJogTriggered(object sender, ShortcutEventArgs e)
         {
-            double num;
+            double ticks;
             if (e.Value is double)
             {
-                num = (double)e.Value;
+                ticks = (double)e.Value;
             }
             else
             {
@@ -1667,19 +1667,19 @@ namespace Modules2.Replay.WPF
                 {
                     return;
                 }
-                num = (int)e.Value;
+                ticks = (int)e.Value;
             }
-            m_CurrentJogValue += (long)num;
+            m_CurrentJogValue += (long)ticks;
             m_JogAnchorValue = m_CurrentJogValue;
             m_LastJogEvent = DateTime.Now;
             if (!(System.Windows.Application.Current.MainWindow is MainWindow mainWindow))
             {
                 return;
             }
-            double num2 = (m_LargeStepSize ? 1.0 : ms_SlowTickDelta);
-            double num3 = (m_LargeStepSize ? 2.0 : ms_FastTickDelta);
-            double num4 = num * (FastJog ? num3 : num2);
-            mainWindow.AdjustCurrentCellValue(num, num4, -1.0, false);
+            double slowFrames = (m_LargeStepSize ? 1.0 : ms_SlowTickDelta);
+            double fastFrames = (m_LargeStepSize ? 2.0 : ms_FastTickDelta);
+            double frames = ticks * (FastJog ? fastFrames : slowFrames);
+            mainWindow.AdjustCurrentCellValue(ticks, frames, -1.0, false);
         }
 
         private void OnEditTBarTriggered(object sender, ShortcutEventArgs e)
@@ -1731,10 +1731,10 @@ namespace Modules2.Replay.WPF
             {
                 return;
             }
-            bool flag = ((!(e.Value is bool)) ? (!activePlaya.GetLoop()) : ((bool)e.Value));
-            activePlaya.SetLoop(flag);
-            e.Value = flag;
-            Components.UI.Shortcuts.Shortcuts.GetShortcuts().SetState("loop", flag);
+            bool loop = ((!(e.Value is bool)) ? (!activePlaya.GetLoop()) : ((bool)e.Value));
+            activePlaya.SetLoop(loop);
+            e.Value = loop;
+            Components.UI.Shortcuts.Shortcuts.GetShortcuts().SetState("loop", loop);
         }
 
         private void OnRemoveTriggered(object sender, ShortcutEventArgs e)
@@ -1798,11 +1798,11 @@ namespace Modules2.Replay.WPF
             }
             OutputModel.Mode activeMode = m_Parent.Model.Output(m_Parent.Model.ActiveOutput).ActiveMode;
             PlaybackController activePlaya = m_Parent.GetActivePlaya();
-            bool flag = activeMode == OutputModel.Mode.eClips && activePlaya.IsPlaying();
+            bool wasPlaying = activeMode == OutputModel.Mode.eClips && activePlaya.IsPlaying();
             bool forceStreamRender = e.ShortcutName.EndsWith("cue");
             int streamTrackNumber = (int)e.Value - 1;
             mainWindow.SwitchClipAngle(streamTrackNumber, forceStreamRender);
-            if (flag)
+            if (wasPlaying)
             {
                 activePlaya.Play(false);
             }
@@ -1846,20 +1846,20 @@ namespace Modules2.Replay.WPF
             {
                 return;
             }
-            int num = (int)e.Value;
+            int direction = (int)e.Value;
             // The "-sel" group sends arrows with Shift so the selection grows. Value order is
             // left, up, right, down.
             System.Windows.Input.ModifierKeys modifiers = (e.ShortcutName.EndsWith("sel") ? System.Windows.Input.ModifierKeys.Shift : System.Windows.Input.ModifierKeys.None);
-            System.Windows.Input.Key[] array = new System.Windows.Input.Key[4]
+            System.Windows.Input.Key[] arrowKeys = new System.Windows.Input.Key[4]
             {
                 System.Windows.Input.Key.Left,
                 System.Windows.Input.Key.Up,
                 System.Windows.Input.Key.Right,
                 System.Windows.Input.Key.Down
             };
-            if (num >= 0 && num < array.Length)
+            if (direction >= 0 && direction < arrowKeys.Length)
             {
-                UiUtils.SendKeys(modifiers, array[num]);
+                UiUtils.SendKeys(modifiers, arrowKeys[direction]);
             }
         }
 
@@ -1874,22 +1874,22 @@ namespace Modules2.Replay.WPF
             {
                 return;
             }
-            int num = e.ShortcutName.LastIndexOf('-');
-            if (num < 0)
+            int dashIndex = e.ShortcutName.LastIndexOf('-');
+            if (dashIndex < 0)
             {
                 return;
             }
-            string text = e.ShortcutName.Substring(0, num);
-            if (!m_GroupStates.ContainsKey(text) || !m_RepeatableStates.ContainsKey(text))
+            string groupName = e.ShortcutName.Substring(0, dashIndex);
+            if (!m_GroupStates.ContainsKey(groupName) || !m_RepeatableStates.ContainsKey(groupName))
             {
                 return;
             }
             string shortcutName = e.ShortcutName.Substring(0, e.ShortcutName.Length - "-states".Length);
             BitArray currState = new BitArray(BitConverter.GetBytes((int)e.Value));
-            List<ButtonStatus> buttonsChanged = GetButtonsChanged(m_GroupStates[text], currState);
+            List<ButtonStatus> buttonsChanged = GetButtonsChanged(m_GroupStates[groupName], currState);
             foreach (ButtonStatus item in buttonsChanged)
             {
-                if (m_RepeatableStates[text])
+                if (m_RepeatableStates[groupName])
                 {
                     switch (item.State)
                     {
@@ -1932,7 +1932,7 @@ namespace Modules2.Replay.WPF
             }
             // The mask is stored last so the next report diffs against it. A null mask, as after a
             // disconnect, treats every set bit as newly pressed.
-            m_GroupStates[text] = currState;
+            m_GroupStates[groupName] = currState;
         }
 
         private void OnTabNavigationTriggered(object sender, ShortcutEventArgs e)
@@ -1944,61 +1944,61 @@ namespace Modules2.Replay.WPF
             // Value 0 steps back and any other value steps forward. In clips mode, stepping past
             // either end leaves the search tab. When the search tab is shown, stepping returns to
             // the last or first page.
-            int num = (((int)e.Value == 0) ? (-1) : 1);
+            int step = (((int)e.Value == 0) ? (-1) : 1);
             OutputModel outputModel = m_Parent.Model.Output(m_Parent.Model.ActiveOutput);
             OutputModel.Mode activeMode = outputModel.ActiveMode;
             IList list = null;
-            object obj = null;
+            object currentList = null;
             if (activeMode == OutputModel.Mode.eClips)
             {
                 list = m_Parent.Model.Clips;
-                obj = outputModel.Clips;
+                currentList = outputModel.Clips;
             }
             else if (activeMode == OutputModel.Mode.ePlaylist)
             {
                 list = m_Parent.Model.Playlists;
-                obj = outputModel.Playlist;
+                currentList = outputModel.Playlist;
             }
-            if (list == null || obj == null)
+            if (list == null || currentList == null)
             {
                 return;
             }
-            int num2 = list.IndexOf(obj);
-            if (num2 < 0)
+            int listIndex = list.IndexOf(currentList);
+            if (listIndex < 0)
             {
-                num2 = 0;
+                listIndex = 0;
             }
             else if (ms_WrapTabNavigation)
             {
-                num2 = (num2 + num) % list.Count;
-                num2 = (num2 + list.Count) % list.Count;
+                listIndex = (listIndex + step) % list.Count;
+                listIndex = (listIndex + list.Count) % list.Count;
             }
             else
             {
-                num2 += num;
+                listIndex += step;
             }
-            if ((num2 > list.Count - 1 || num2 < 0) && !mainWindow.IsSearchTabChecked[m_Parent.Model.ActiveOutput] && activeMode == OutputModel.Mode.eClips)
+            if ((listIndex > list.Count - 1 || listIndex < 0) && !mainWindow.IsSearchTabChecked[m_Parent.Model.ActiveOutput] && activeMode == OutputModel.Mode.eClips)
             {
                 mainWindow.ShowSearchResults(false);
                 return;
             }
             if (mainWindow.IsSearchTabChecked[m_Parent.Model.ActiveOutput] && activeMode == OutputModel.Mode.eClips)
             {
-                num2 = ((num < 0) ? (list.Count - 1) : 0);
+                listIndex = ((step < 0) ? (list.Count - 1) : 0);
                 mainWindow.IsSearchTabChecked[m_Parent.Model.ActiveOutput] = false;
                 mainWindow.RefreshClipsTabStates();
             }
-            if (num2 < 0 || num2 > list.Count - 1)
+            if (listIndex < 0 || listIndex > list.Count - 1)
             {
                 return;
             }
             if (activeMode == OutputModel.Mode.eClips)
             {
-                outputModel.Clips = m_Parent.Model.Clips[num2];
+                outputModel.Clips = m_Parent.Model.Clips[listIndex];
             }
             else if (activeMode == OutputModel.Mode.ePlaylist)
             {
-                outputModel.Playlist = m_Parent.Model.Playlists[num2];
+                outputModel.Playlist = m_Parent.Model.Playlists[listIndex];
             }
         }
 
@@ -2014,24 +2014,24 @@ namespace Modules2.Replay.WPF
             }
             // Tag pages wrap around. The double modulo keeps a step back from index 0 on the last
             // page.
-            int num = (((int)e.Value == 0) ? (-1) : 1);
+            int step = (((int)e.Value == 0) ? (-1) : 1);
             IList tagsCollection = m_Parent.Model.TagsCollection;
             object currentTag = mainWindow.CurrentTag;
-            int num2 = tagsCollection.IndexOf(currentTag);
-            if (num2 < 0)
+            int tagIndex = tagsCollection.IndexOf(currentTag);
+            if (tagIndex < 0)
             {
-                num2 = 0;
+                tagIndex = 0;
             }
             else if (ms_WrapTagTabNavigation)
             {
-                num2 = (num2 + num) % tagsCollection.Count;
-                num2 = (num2 + tagsCollection.Count) % tagsCollection.Count;
+                tagIndex = (tagIndex + step) % tagsCollection.Count;
+                tagIndex = (tagIndex + tagsCollection.Count) % tagsCollection.Count;
             }
             else
             {
-                num2 = Math.Max(0, Math.Min(num2 + num, tagsCollection.Count - 1));
+                tagIndex = Math.Max(0, Math.Min(tagIndex + step, tagsCollection.Count - 1));
             }
-            mainWindow.CurrentTag = m_Parent.Model.TagsCollection[num2];
+            mainWindow.CurrentTag = m_Parent.Model.TagsCollection[tagIndex];
         }
 
         /// <summary>
@@ -2050,12 +2050,12 @@ namespace Modules2.Replay.WPF
             bool synchronizedOutputs = m_Parent.Model.SynchronizedOutputs;
             if (synchronizedOutputs)
             {
-                bool flag = true;
-                for (int i = 0; flag && i < m_Parent.Model.NumOutputs; i++)
+                bool allPlaylists = true;
+                for (int i = 0; allPlaylists && i < m_Parent.Model.NumOutputs; i++)
                 {
-                    flag = m_Parent.Model.Output(i).ActiveMode == OutputModel.Mode.ePlaylist;
+                    allPlaylists = m_Parent.Model.Output(i).ActiveMode == OutputModel.Mode.ePlaylist;
                 }
-                if (flag)
+                if (allPlaylists)
                 {
                     m_Parent.SkipAll(next);
                     return;
@@ -2066,37 +2066,37 @@ namespace Modules2.Replay.WPF
                 activePlaya.Skip(next);
                 return;
             }
-            int num = (next ? 1 : (-1));
+            int step = (next ? 1 : (-1));
             for (int j = 0; j < m_Parent.Model.NumOutputs; j++)
             {
-                OutputModel outputModel2 = m_Parent.Model.Output(j);
-                PlaybackController activePlaya2 = m_Parent.Playa(j);
-                bool flag2 = activePlaya2.IsPlaying() && activePlaya2.ShouldBePlaying;
+                OutputModel output = m_Parent.Model.Output(j);
+                PlaybackController playa = m_Parent.Playa(j);
+                bool wasPlaying = playa.IsPlaying() && playa.ShouldBePlaying;
                 if (!(synchronizedOutputs || j == m_Parent.Model.ActiveOutput))
                 {
                     continue;
                 }
-                if (outputModel2.ActiveMode == OutputModel.Mode.eClips && !mainWindow.IsSearchTabChecked[j])
+                if (output.ActiveMode == OutputModel.Mode.eClips && !mainWindow.IsSearchTabChecked[j])
                 {
-                    int index = m_Parent.Ops.FindClipOnOutput(outputModel2.Clips, j, out var clip, out var streamTrackNumber);
+                    int index = m_Parent.Ops.FindClipOnOutput(output.Clips, j, out var clip, out var streamTrackNumber);
                     if (clip == null)
                     {
                         continue;
                     }
-                    activePlaya2.Stop();
-                    if (!next && outputModel2.HUD.CurrentItemTimecode - clip.InTC >= 3.0)
+                    playa.Stop();
+                    if (!next && output.HUD.CurrentItemTimecode - clip.InTC >= 3.0)
                     {
                         if (clip.IsNative)
                         {
-                            activePlaya2.RenderClipAndSeek(clip, streamTrackNumber, clip.InTC);
+                            playa.RenderClipAndSeek(clip, streamTrackNumber, clip.InTC);
                         }
                         else
                         {
-                            activePlaya2.RenderClip(clip, streamTrackNumber);
+                            playa.RenderClip(clip, streamTrackNumber);
                         }
-                        if (flag2)
+                        if (wasPlaying)
                         {
-                            activePlaya2.Play(false);
+                            playa.Play(false);
                         }
                         if (j == m_Parent.Model.ActiveOutput)
                         {
@@ -2104,12 +2104,12 @@ namespace Modules2.Replay.WPF
                         }
                         continue;
                     }
-                    index += num;
-                    if (index < 0 || index >= outputModel2.Clips.Count)
+                    index += step;
+                    if (index < 0 || index >= output.Clips.Count)
                     {
                         continue;
                     }
-                    clip = outputModel2.Clips[index];
+                    clip = output.Clips[index];
                     if (clip.IsNative && streamTrackNumber < 0)
                     {
                         streamTrackNumber = 0;
@@ -2118,19 +2118,19 @@ namespace Modules2.Replay.WPF
                     {
                         streamTrackNumber = -1;
                     }
-                    activePlaya2.RenderClip(clip, streamTrackNumber);
-                    if (flag2)
+                    playa.RenderClip(clip, streamTrackNumber);
+                    if (wasPlaying)
                     {
-                        activePlaya2.Play(false);
+                        playa.Play(false);
                     }
                     if (j == m_Parent.Model.ActiveOutput)
                     {
                         mainWindow.SelectClip(clip, (streamTrackNumber >= 0) ? streamTrackNumber : 0);
                     }
                 }
-                else if (outputModel2.ActiveMode == OutputModel.Mode.ePlaylist)
+                else if (output.ActiveMode == OutputModel.Mode.ePlaylist)
                 {
-                    activePlaya2.Skip(next);
+                    playa.Skip(next);
                 }
                 else
                 {
@@ -2143,38 +2143,38 @@ namespace Modules2.Replay.WPF
                     {
                         continue;
                     }
-                    activePlaya2.Stop();
+                    playa.Stop();
                     System.ComponentModel.ICollectionView defaultView = System.Windows.Data.CollectionViewSource.GetDefaultView(searchCollection);
                     if (defaultView == null)
                     {
                         continue;
                     }
-                    Clip clip2 = m_Parent.Ops.FindSearchClipOnOutput(searchCollection, j, out var streamTrackNumber2);
-                    if (clip2 == null)
+                    Clip searchClip = m_Parent.Ops.FindSearchClipOnOutput(searchCollection, j, out var searchTrackNumber);
+                    if (searchClip == null)
                     {
                         continue;
                     }
-                    if (!next && outputModel2.HUD.CurrentItemTimecode - clip2.InTC >= 3.0)
+                    if (!next && output.HUD.CurrentItemTimecode - searchClip.InTC >= 3.0)
                     {
-                        if (clip2.IsNative)
+                        if (searchClip.IsNative)
                         {
-                            activePlaya2.RenderClipAndSeek(clip2, streamTrackNumber2, clip2.InTC);
+                            playa.RenderClipAndSeek(searchClip, searchTrackNumber, searchClip.InTC);
                         }
                         else
                         {
-                            activePlaya2.RenderClip(clip2, streamTrackNumber2);
+                            playa.RenderClip(searchClip, searchTrackNumber);
                         }
-                        if (flag2)
+                        if (wasPlaying)
                         {
-                            activePlaya2.Play(false);
+                            playa.Play(false);
                         }
                         if (j == m_Parent.Model.ActiveOutput)
                         {
-                            mainWindow.SelectClip(clip2, (streamTrackNumber2 >= 0) ? streamTrackNumber2 : 0);
+                            mainWindow.SelectClip(searchClip, (searchTrackNumber >= 0) ? searchTrackNumber : 0);
                         }
                         continue;
                     }
-                    defaultView.MoveCurrentTo(clip2);
+                    defaultView.MoveCurrentTo(searchClip);
                     if (next)
                     {
                         defaultView.MoveCurrentToNext();
@@ -2183,27 +2183,27 @@ namespace Modules2.Replay.WPF
                     {
                         defaultView.MoveCurrentToPrevious();
                     }
-                    Clip clip3 = defaultView.CurrentItem as Clip;
-                    if (clip3 == null)
+                    Clip nextSearchClip = defaultView.CurrentItem as Clip;
+                    if (nextSearchClip == null)
                     {
                         continue;
                     }
-                    if (clip3.IsNative && streamTrackNumber2 < 0)
+                    if (nextSearchClip.IsNative && searchTrackNumber < 0)
                     {
-                        streamTrackNumber2 = 0;
+                        searchTrackNumber = 0;
                     }
-                    else if (!clip3.IsNative)
+                    else if (!nextSearchClip.IsNative)
                     {
-                        streamTrackNumber2 = -1;
+                        searchTrackNumber = -1;
                     }
-                    activePlaya2.RenderClip(clip3, streamTrackNumber2);
-                    if (flag2)
+                    playa.RenderClip(nextSearchClip, searchTrackNumber);
+                    if (wasPlaying)
                     {
-                        activePlaya2.Play(false);
+                        playa.Play(false);
                     }
                     if (j == m_Parent.Model.ActiveOutput)
                     {
-                        mainWindow.SelectClip(clip3, (streamTrackNumber2 >= 0) ? streamTrackNumber2 : 0);
+                        mainWindow.SelectClip(nextSearchClip, (searchTrackNumber >= 0) ? searchTrackNumber : 0);
                     }
                 }
             }
@@ -2221,7 +2221,7 @@ namespace Modules2.Replay.WPF
             int numOutputs = m_Parent.Model.NumOutputs;
             for (int i = 0; i < numOutputs; i++)
             {
-                OutputModel outputModel2 = m_Parent.Model.Output(i);
+                OutputModel output = m_Parent.Model.Output(i);
                 PlaybackController activePlaya = m_Parent.Playa(i);
                 // Nothing moves while any output is actively playing.
                 if (activePlaya.IsPlaying() && activePlaya.ShouldBePlaying)
@@ -2232,9 +2232,9 @@ namespace Modules2.Replay.WPF
                 {
                     continue;
                 }
-                if (outputModel2.ActiveMode == OutputModel.Mode.eClips)
+                if (output.ActiveMode == OutputModel.Mode.eClips)
                 {
-                    m_Parent.Ops.FindClipOnOutput(outputModel2.Clips, i, out var clip, out var streamTrackNumber);
+                    m_Parent.Ops.FindClipOnOutput(output.Clips, i, out var clip, out var streamTrackNumber);
                     if (clip == null)
                     {
                         continue;
@@ -2257,20 +2257,20 @@ namespace Modules2.Replay.WPF
                         }
                     }
                 }
-                else if (outputModel2.ActiveMode == OutputModel.Mode.ePlaylist)
+                else if (output.ActiveMode == OutputModel.Mode.ePlaylist)
                 {
                     PlayListItem playListItem = null;
-                    for (int j = 0; j < outputModel2.Playlist.Count; j++)
+                    for (int j = 0; j < output.Playlist.Count; j++)
                     {
-                        PlayListItem playListItem2 =  outputModel2.Playlist[j];
-                        if (playListItem2.IsOnOutput(i))
+                        PlayListItem item =  output.Playlist[j];
+                        if (item.IsOnOutput(i))
                         {
-                            playListItem = playListItem2;
+                            playListItem = item;
                         }
                     }
                     if (playListItem != null)
                     {
-                        activePlaya.SeekToPlaylistItem(outputModel2.Playlist.IndexOf(playListItem), next);
+                        activePlaya.SeekToPlaylistItem(output.Playlist.IndexOf(playListItem), next);
                     }
                 }
             }
@@ -2312,10 +2312,10 @@ namespace Modules2.Replay.WPF
             // e.Value is a key name. KeyConverter throws on names it does not recognise. The index
             // in m_BulkChangeKeys is the type number.
             System.Windows.Input.Key key = (System.Windows.Input.Key)keyConverter.ConvertFrom(e.Value);
-            int num = m_BulkChangeKeys.IndexOf(key);
-            if (num >= 0)
+            int typeNum = m_BulkChangeKeys.IndexOf(key);
+            if (typeNum >= 0)
             {
-                ChangeInputTypes(num, video: true);
+                ChangeInputTypes(typeNum, video: true);
             }
         }
 
@@ -2323,10 +2323,10 @@ namespace Modules2.Replay.WPF
         {
             System.Windows.Input.KeyConverter keyConverter = new System.Windows.Input.KeyConverter();
             System.Windows.Input.Key key = (System.Windows.Input.Key)keyConverter.ConvertFrom(e.Value);
-            int num = m_BulkChangeKeys.IndexOf(key);
-            if (num >= 0)
+            int typeNum = m_BulkChangeKeys.IndexOf(key);
+            if (typeNum >= 0)
             {
-                ChangeInputTypes(num, video: false);
+                ChangeInputTypes(typeNum, video: false);
             }
         }
 
@@ -2336,28 +2336,28 @@ namespace Modules2.Replay.WPF
         /// </summary>
         private List<ButtonStatus> GetButtonsChanged(BitArray prevState, BitArray currState)
         {
-            List<ButtonStatus> list = new List<ButtonStatus>();
+            List<ButtonStatus> changes = new List<ButtonStatus>();
             if (currState == null)
             {
-                return list;
+                return changes;
             }
             if (prevState == null)
             {
                 prevState = new BitArray(currState.Count, defaultValue: false);
             }
-            BitArray bitArray = prevState.Xor(currState);
-            for (int i = 0; i < bitArray.Count; i++)
+            BitArray changedBits = prevState.Xor(currState);
+            for (int i = 0; i < changedBits.Count; i++)
             {
-                if (bitArray[i])
+                if (changedBits[i])
                 {
-                    list.Add(new ButtonStatus
+                    changes.Add(new ButtonStatus
                     {
                         Position = i,
                         State = ((!currState[i]) ? ButtonState.Released : ButtonState.Pressed)
                     });
                 }
             }
-            return list;
+            return changes;
         }
 
         /// <summary>
@@ -2410,9 +2410,9 @@ namespace Modules2.Replay.WPF
         {
             while (b != 0)
             {
-                int num = b;
+                int previousB = b;
                 b = a % b;
-                a = num;
+                a = previousB;
             }
             return a;
         }
