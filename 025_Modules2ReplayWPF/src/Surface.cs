@@ -1064,7 +1064,7 @@ namespace Modules2.Replay.WPF
             }
             else
             {
-                int keyValue = 34 + digit;
+                int keyValue = (int)System.Windows.Input.Key.D0 + digit;
                 if (!Enum.IsDefined(typeof(System.Windows.Input.Key), keyValue))
                 {
                     return;
