@@ -1616,10 +1616,10 @@ namespace Modules2.Replay.WPF
                                 cfg.VideoDestName = (string)matChild.Attribute("video_name");
                                 cfg.AudioDestName = (string)matChild.Attribute("audio_name");
 
-                                bool? type1 = (bool?)matChild.Attribute("clocked");
-                                if (type1.HasValue)
+                                bool? clocked = (bool?)matChild.Attribute("clocked");
+                                if (clocked.HasValue)
                                 {
-                                    cfg.Clocked = type1.Value;
+                                    cfg.Clocked = clocked.Value;
                                 }
 
                                 cfg.VideoFormatName = videoFormatName;

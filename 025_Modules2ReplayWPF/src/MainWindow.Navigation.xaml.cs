@@ -160,7 +160,7 @@ namespace Modules2.Replay.WPF
                     // Only runs while the entry box does not already hold a number. The first
                     // search hit on the active output then has its parent and child IDs joined
                     // into the lookup string, for example parent 12 and child 3 give "123".
-                    if (clip.IsOnOutput(m_main_model.ActiveOutput) && !int.TryParse(UniversalTextBox.Text, out int num1))
+                    if (clip.IsOnOutput(m_main_model.ActiveOutput) && !int.TryParse(UniversalTextBox.Text, out _))
                     {
                         string child_id = clip.ID.ToString();
                         string parent_id = clip.ParentID.ToString();
@@ -200,9 +200,9 @@ namespace Modules2.Replay.WPF
 
         public void GotoTab(int selected_index, bool isPlaylist)
         {
-            int num = isPlaylist ? m_main_model.Playlists.Count : m_main_model.Clips.Count;
+            int tabCount = isPlaylist ? m_main_model.Playlists.Count : m_main_model.Clips.Count;
             // An out-of-range index is ignored, so callers can pass an unchecked tab number.
-            if ((selected_index < 0) || (selected_index >= num))
+            if ((selected_index < 0) || (selected_index >= tabCount))
             {
                 return;
             }

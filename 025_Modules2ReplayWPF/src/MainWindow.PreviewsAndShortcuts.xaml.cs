@@ -77,16 +77,16 @@ namespace Modules2.Replay.WPF
             BindingOperations.SetBinding(this, RenderClipAnglePreviewsProperty, multiBinding);
         }
 
-        private void SpoofDataGridItemShortcut(object obj, int columnIndex, string propertyName, bool justExport = false)
+        private void SpoofDataGridItemShortcut(object gridItem, int columnIndex, string propertyName, bool justExport = false)
         {
             // Holding Shift widens the action: all alias columns are tagged or written instead of
             // only the clicked one.
             bool suppressSoundBank = ((Keyboard.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift);
 
 
-            if (obj is Clip)
+            if (gridItem is Clip)
             {
-                Clip clip = obj as Clip;
+                Clip clip = gridItem as Clip;
                 string clipsNameFormat = "Aliases[{0}]";
 
                 string[] clip_props = { "ID", "InTC", "OutTC", "Duration", clipsNameFormat };
@@ -199,9 +199,9 @@ namespace Modules2.Replay.WPF
                     }
                 }
             }
-            else if (obj is PlayListItem)
+            else if (gridItem is PlayListItem)
             {
-                PlayListItem item = obj as PlayListItem;
+                PlayListItem item = gridItem as PlayListItem;
                 // The position in this array must match the playlist grid column order.
                 // "TransitionDuration" appears at both index 6 and index 8, so both columns
                 // resolve to the same property.
@@ -281,43 +281,43 @@ namespace Modules2.Replay.WPF
             m_VgaPlaybackPreviewModels = new PreviewWindowModel[outputCount, inputCount];
             for (int playback_output = 0; playback_output < outputCount; ++playback_output)
             {
-                for (int num = 0; num < inputCount; ++num)
+                for (int input = 0; input < inputCount; ++input)
                 {
                     // The input preview models are shared by all outputs. Each row of the [output,
                     // input] array points at the same model for a given input, so settings stay in
                     // sync across outputs.
-                    if (!m_main_model.PreviewWindowModels.ContainsKey(num.ToString()))
+                    if (!m_main_model.PreviewWindowModels.ContainsKey(input.ToString()))
                     {
                         //create and retrieve the model
-                        m_main_model.PreviewWindowModels[num.ToString()] = pvm = new PreviewWindowModel(num.ToString());
+                        m_main_model.PreviewWindowModels[input.ToString()] = pvm = new PreviewWindowModel(input.ToString());
                         // An empty stored name is replaced by a numbered default (1-based) and
                         // written back, so later loads keep it.
-                        if (String.IsNullOrEmpty(Cereal.InPreviewName[num]))
+                        if (String.IsNullOrEmpty(Cereal.InPreviewName[input]))
                         {
                             string rpv_title = Resources["txt_DefaultInputPreviewName"] as string;
-                            Cereal.InPreviewName[num] = String.Format(rpv_title, num + 1);
+                            Cereal.InPreviewName[input] = String.Format(rpv_title, input + 1);
                         }
-                        pvm.Name = Cereal.InPreviewName[num];
+                        pvm.Name = Cereal.InPreviewName[input];
 
                         // A ratio above about 16:9 less a small margin (1.7767) counts as
                         // widescreen.
                         pvm.Is169 = SwitcherProperties.AspectRatioDouble > 1.7766666666666666;
-                        pvm.Is43SafeAreaVisible = Cereal.InPreview43SafeAreaVisible[num];
-                        pvm.IsCenterCrossVisible = Cereal.InPreviewCenterCrossVisible[num];
-                        pvm.AreVuMetersVisible = Cereal.InPreviewVuMetersVisible[num];
-                        pvm.IsTitleSafeAreaVisible = Cereal.InPreviewTitleSafeVisible[num];
-                        pvm.IsCheckerBoardVisible = Cereal.InPreviewCheckerBoardVisible[num];
+                        pvm.Is43SafeAreaVisible = Cereal.InPreview43SafeAreaVisible[input];
+                        pvm.IsCenterCrossVisible = Cereal.InPreviewCenterCrossVisible[input];
+                        pvm.AreVuMetersVisible = Cereal.InPreviewVuMetersVisible[input];
+                        pvm.IsTitleSafeAreaVisible = Cereal.InPreviewTitleSafeVisible[input];
+                        pvm.IsCheckerBoardVisible = Cereal.InPreviewCheckerBoardVisible[input];
 
                         //save for later usage
-                        m_InputPreviewModels[num] = pvm;
+                        m_InputPreviewModels[input] = pvm;
                     }
                     else
                     {
-                        pvm = m_main_model.PreviewWindowModels[num.ToString()];
+                        pvm = m_main_model.PreviewWindowModels[input.ToString()];
                     }
 
                     //store a pointer to this model in the model list
-                    m_VgaPlaybackPreviewModels[playback_output, num] = pvm;
+                    m_VgaPlaybackPreviewModels[playback_output, input] = pvm;
                 }
             }
 
@@ -338,16 +338,16 @@ namespace Modules2.Replay.WPF
             m_PlaybackPreviewModels = new PreviewWindowModel[outputCount, inputCount];
             for (int playback_output = 0; playback_output < outputCount; ++playback_output)
             {
-                for (int num = 0; num < inputCount; ++num)
+                for (int input = 0; input < inputCount; ++input)
                 {
                     //create and retrieve the model
-                    PreviewWindowModel pvm = new PreviewWindowModel(num.ToString());
+                    PreviewWindowModel pvm = new PreviewWindowModel(input.ToString());
                     pvm.IsHudVisible = false;
                     pvm.AreVuMetersVisible = false;
                     
                     pvm.Is169 = SwitcherProperties.AspectRatioDouble > 1.7766666666666666;
                     pvm.AreVuMetersEnabled = false;
-                    m_PlaybackPreviewModels[playback_output, num] = pvm;
+                    m_PlaybackPreviewModels[playback_output, input] = pvm;
                 }
             }
         }
@@ -382,23 +382,23 @@ namespace Modules2.Replay.WPF
             int playback_output = m_main_model.ActiveOutput;
 
             //loop over the preview_windows and assign models
-            for (int num = 0; num < m_VgaPlaybackPreviewAngleWindows.Count; ++num)
+            for (int input = 0; input < m_VgaPlaybackPreviewAngleWindows.Count; ++input)
             {
                 PreviewWindowModel model = null;
                 // Windows beyond NumInputs get a null model, which clears them.
-                if (num < m_main_model.NumInputs)
+                if (input < m_main_model.NumInputs)
                 {
-                    model = m_VgaPlaybackPreviewModels[playback_output, num];
+                    model = m_VgaPlaybackPreviewModels[playback_output, input];
                 }
 
-                m_VgaPlaybackPreviewAngleWindows[num].PlaybackPreviewNum = playback_output;
-                m_VgaPlaybackPreviewAngleWindows[num].Model = model;
-                m_VgaPlaybackPreviewAngleWindows[num].NeedsUpdate = true;
+                m_VgaPlaybackPreviewAngleWindows[input].PlaybackPreviewNum = playback_output;
+                m_VgaPlaybackPreviewAngleWindows[input].Model = model;
+                m_VgaPlaybackPreviewAngleWindows[input].NeedsUpdate = true;
 
                 // This refresh runs once per window inside the loop, not once after it.
                 UpdatePreviewMonitors(false);
 
-                SetPreviewWindowProcamp(m_VgaPlaybackPreviewAngleWindows[num]);
+                SetPreviewWindowProcamp(m_VgaPlaybackPreviewAngleWindows[input]);
             }
 
 
@@ -411,19 +411,19 @@ namespace Modules2.Replay.WPF
             foreach (List<PlaybackVideoPreview> windows in new List<PlaybackVideoPreview>[] { m_PlaybackPreviewWindows, m_VgaPlaybackPreviewWindows })
             {
                 //loop over the preview_windows and assign models
-                for (int num = 0; num < windows.Count; ++num)
+                for (int input = 0; input < windows.Count; ++input)
                 {
                     PreviewWindowModel model = null;
-                    if (num < m_main_model.NumInputs)
+                    if (input < m_main_model.NumInputs)
                     {
-                        model = m_PlaybackPreviewModels[playback_output, num];
+                        model = m_PlaybackPreviewModels[playback_output, input];
                     }
 
-                    windows[num].PlaybackNum = playback_output;
-                    windows[num].Model = model;
+                    windows[input].PlaybackNum = playback_output;
+                    windows[input].Model = model;
 
 
-                    SetPreviewWindowProcamp(windows[num]);
+                    SetPreviewWindowProcamp(windows[input]);
                 }
             }
         }
@@ -478,13 +478,13 @@ namespace Modules2.Replay.WPF
             var dsk_name = overlays.GetDSKOnOutput(output);
 
             //loop over the preview_windows and assign models
-            for (int num = 0; num < m_DSKPreviewWindows.Count; ++num)
+            for (int dsk = 0; dsk < m_DSKPreviewWindows.Count; ++dsk)
             {
                 // Only the window whose index equals the output gets a model. The other DSK
                 // windows are left as they are.
-                if (output == num)
+                if (output == dsk)
                 {
-                    m_DSKPreviewWindows[num].Model = m_DSKPreviewModels[num];
+                    m_DSKPreviewWindows[dsk].Model = m_DSKPreviewModels[dsk];
 
                     UpdatePreviewMonitors(true, refreshAll: true);
                 }

@@ -291,8 +291,8 @@ namespace Modules2.Replay.WPF
                 }
                 // Empty selections are ignored. Assets are imported with the second argument of
                 // import_clips set to false.
-                int num = ee.ListOfAssets.Count<Asset>();
-                if (num > 0)
+                int assetCount = ee.ListOfAssets.Count<Asset>();
+                if (assetCount > 0)
                 {
                     if (isPlaylist)
                     {
@@ -319,17 +319,17 @@ namespace Modules2.Replay.WPF
         {
             if (m_controller_main.ControlSurface != null)
             {
-                int num = 0;
+                int count = 0;
                 string str;
                 string attribute = SessionHandler.GetSessionHandler().GetAttribute("BookMarkCount", "BookMark");
                 if (!string.IsNullOrEmpty(attribute))
                 {
-                    int.TryParse(attribute, out num);
+                    int.TryParse(attribute, out count);
                 }
-                if (num > 0)
+                if (count > 0)
                 {
-                    m_controller_main.ControlSurface.m_BookMarkQueue = new List<double>(num);
-                    for (int i = 0; i < num; i++)
+                    m_controller_main.ControlSurface.m_BookMarkQueue = new List<double>(count);
+                    for (int i = 0; i < count; i++)
                     {
                         str = SessionHandler.GetSessionHandler().GetAttribute("BookMarkTime", string.Format("BookMarkIndex{0}", i));
                         m_controller_main.ControlSurface.m_BookMarkQueue.Add(System.Convert.ToDouble(str));
@@ -605,8 +605,8 @@ namespace Modules2.Replay.WPF
                     // Single throws unless the alias collection type has exactly one indexed
                     // property.
                     PropertyInfo indexer = pi.PropertyType.GetProperties().Single(p => p.GetIndexParameters().Length > 0);
-                    var obj = pi.GetValue(item, null);
-                    propertyValue = obj.GetType().GetProperty("Item").GetValue(obj, indexerParams);
+                    var indexedValue = pi.GetValue(item, null);
+                    propertyValue = indexedValue.GetType().GetProperty("Item").GetValue(indexedValue, indexerParams);
                 }
             }
             return propertyValue;
@@ -929,7 +929,7 @@ namespace Modules2.Replay.WPF
         /// </summary>
         void AddClipsToTabShortcut(int pos, bool isPlaylist, ReplayDataGrid.DragDropData data)
         {
-            ArrayList list = new ArrayList();
+            ArrayList eventIds = new ArrayList();
             string str = string.Empty;
             Components.UI.Shortcuts.ShortcutEventArgs evargs = new Components.UI.Shortcuts.ShortcutEventArgs();
 
@@ -938,42 +938,42 @@ namespace Modules2.Replay.WPF
                 foreach (ReplayDataGrid.DragDropItem<PlayListItem> item in data.PlaylistData)
                 {
                     int row = this.GetCurrentPlaylistModel().IndexOf(item.Item);
-                    object[] objArray = new object[] { this.GetCurrentPlaylistModel().ID, row };
-                    string str2 = EventIDConverter.Inst.Convert(objArray, typeof(string), null, null).ToString();
-                    list.Add(str2);
+                    object[] idParts = new object[] { this.GetCurrentPlaylistModel().ID, row };
+                    string eventId = EventIDConverter.Inst.Convert(idParts, typeof(string), null, null).ToString();
+                    eventIds.Add(eventId);
                 }
-                str = m_controller_main.Ops.JoinStringWithDelimeter(list);
+                str = m_controller_main.Ops.JoinStringWithDelimeter(eventIds);
                 evargs.ShortcutName = "add_to_playlist_tab";
                 evargs.SetValue("tab_index", pos);
                 evargs.SetValue("item_id", str);
             }
             else
             {
-                int num2 = 0;
+                int angle = 0;
                 foreach (ReplayDataGrid.DragDropItem<Clip> item in data.ClipsData)
                 {
-                    Clip item2 = item.Item;
+                    Clip clip = item.Item;
                     // A native clip dropped on a playlist becomes one ID per dragged angle column,
                     // suffixed with a 1-based angle. For example, column offset+0 gives "<id>-1".
-                    if (item2.IsNative && isPlaylist)
+                    if (clip.IsNative && isPlaylist)
                     {
-                        foreach (int num5 in item.Columns)
+                        foreach (int column in item.Columns)
                         {
-                            num2 = num5 - this.m_clip_column_offset_media;
-                            object[] objArray2 = new object[] { item2.ParentID, item2.ID };
-                            string str3 = EventIDConverter.Inst.Convert(objArray2, typeof(string), null, null).ToString();
-                            str3 = string.Format("{0}-{1}", str3, num2 + 1);
-                            list.Add(str3);
+                            angle = column - this.m_clip_column_offset_media;
+                            object[] idParts = new object[] { clip.ParentID, clip.ID };
+                            string eventId = EventIDConverter.Inst.Convert(idParts, typeof(string), null, null).ToString();
+                            eventId = string.Format("{0}-{1}", eventId, angle + 1);
+                            eventIds.Add(eventId);
                         }
                     }
                     else
                     {
-                        object[] objArray3 = new object[] { item2.ParentID, item2.ID };
-                        string str4 = EventIDConverter.Inst.Convert(objArray3, typeof(string), null, null).ToString();
-                        list.Add(str4);
+                        object[] idParts = new object[] { clip.ParentID, clip.ID };
+                        string eventId = EventIDConverter.Inst.Convert(idParts, typeof(string), null, null).ToString();
+                        eventIds.Add(eventId);
                     }
                 }
-                str = m_controller_main.Ops.JoinStringWithDelimeter(list);
+                str = m_controller_main.Ops.JoinStringWithDelimeter(eventIds);
                 evargs.ShortcutName = "add_to_clips_tab";
                 evargs.SetValue("tab_index", pos);
                 evargs.SetValue("item_id", str);

@@ -90,8 +90,8 @@ namespace Modules2.Replay.WPF
 				// For example, start 10, now 40 and end 70 gives 0.5, so the bar fills half of
 				// ProgressGrid's width.
 				double value = (hud_time - m_start_time) / (end_time - m_start_time);
-				int value2 = (int)(ProgressGrid.ActualWidth * value);
-				this.ProgressRect.Width = value2;
+				int width = (int)(ProgressGrid.ActualWidth * value);
+				this.ProgressRect.Width = width;
 			}
 		}
 		#endregion

@@ -635,13 +635,13 @@ namespace Modules2.Replay.WPF
 
          // A null value, which the converter returns for text it cannot parse, fails the check
          // below rather than throwing on this cast.
-         object[] array = (object[])value;
-         if (array == null || array.Length != 2)
+         object[] tabAndClip = (object[])value;
+         if (tabAndClip == null || tabAndClip.Length != 2)
             return new System.Windows.Controls.ValidationResult(false,
                   "Cannot validate");
 
-         int cl_tab = (int)array[0];
-         int cl_clip = (int)array[1];
+         int cl_tab = (int)tabAndClip[0];
+         int cl_clip = (int)tabAndClip[1];
          // The tab must be a valid index into MainModel.Clips.
          if (cl_tab < 0 || ms_MainModel.Clips.Count <= cl_tab)
             return new System.Windows.Controls.ValidationResult(false,

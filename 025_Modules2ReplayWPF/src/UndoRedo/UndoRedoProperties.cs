@@ -115,22 +115,22 @@ namespace Modules2.Replay.WPF.UndoRedo
 
 		private void UndoProperty(object item)
 		{
-			object[] array = null;
+			object[] indexArgs = null;
 			// Alias properties are indexed collections. The edit targets the entry at
 			// _changedAngle through the "Item" indexer.
 			if (_propertyName.Contains("Aliases"))
 			{
-				array = new object[1] { _changedAngle };
+				indexArgs = new object[1] { _changedAngle };
 			}
 			PropertyInfo property = item.GetType().GetProperty(_propertyName);
 			// For an alias, the value is converted to the element type, which is the first generic
 			// argument of the collection's base type.
-			Type targetType = ((array == null) ? property.PropertyType : property.PropertyType.BaseType.GetGenericArguments()[0]);
+			Type targetType = ((indexArgs == null) ? property.PropertyType : property.PropertyType.BaseType.GetGenericArguments()[0]);
 			if (property != null)
 			{
 				// Converts the stored value to the property's type before it is written.
 				object value = Convert.ChangeType(_oldValue, targetType);
-				if (array == null)
+				if (indexArgs == null)
 				{
 					// The value about to be overwritten becomes the value for Redo.
 					_newValue = item.GetType().GetProperty(_propertyName).GetValue(item);
@@ -139,26 +139,26 @@ namespace Modules2.Replay.WPF.UndoRedo
 				else
 				{
 					property.PropertyType.GetProperties().Single((PropertyInfo p) => p.GetIndexParameters().Length != 0);
-					object value2 = property.GetValue(item);
-					_newValue = value2.GetType().GetProperty("Item").GetValue(value2, array);
-					value2.GetType().GetProperty("Item").SetValue(value2, value, array);
+					object aliases = property.GetValue(item);
+					_newValue = aliases.GetType().GetProperty("Item").GetValue(aliases, indexArgs);
+					aliases.GetType().GetProperty("Item").SetValue(aliases, value, indexArgs);
 				}
 			}
 		}
 
 		private void RedoProperty(object item)
 		{
-			object[] array = null;
+			object[] indexArgs = null;
 			if (_propertyName.Contains("Aliases"))
 			{
-				array = new object[1] { _changedAngle };
+				indexArgs = new object[1] { _changedAngle };
 			}
 			PropertyInfo property = item.GetType().GetProperty(_propertyName);
-			Type targetType = ((array == null) ? property.PropertyType : property.PropertyType.BaseType.GetGenericArguments()[0]);
+			Type targetType = ((indexArgs == null) ? property.PropertyType : property.PropertyType.BaseType.GetGenericArguments()[0]);
 			if (property != null)
 			{
 				object value = Convert.ChangeType(_newValue, targetType);
-				if (array == null)
+				if (indexArgs == null)
 				{
 					// The value about to be overwritten becomes the value for the next Undo.
 					_oldValue = item.GetType().GetProperty(_propertyName).GetValue(item);
@@ -167,9 +167,9 @@ namespace Modules2.Replay.WPF.UndoRedo
 				else
 				{
 					property.PropertyType.GetProperties().Single((PropertyInfo p) => p.GetIndexParameters().Length != 0);
-					object value2 = property.GetValue(item);
-					_oldValue = value2.GetType().GetProperty("Item").GetValue(value2, array);
-					value2.GetType().GetProperty("Item").SetValue(value2, value, array);
+					object aliases = property.GetValue(item);
+					_oldValue = aliases.GetType().GetProperty("Item").GetValue(aliases, indexArgs);
+					aliases.GetType().GetProperty("Item").SetValue(aliases, value, indexArgs);
 				}
 			}
 		}
@@ -201,8 +201,8 @@ namespace Modules2.Replay.WPF.UndoRedo
 				datagrid.SelectAndFocusCells<ClipsModel, Clip>(model, selectionInfoList);
 				return;
 			}
-			PlaylistModel model2 = mainWindow.GetCurrentPlaylistModel();
-			datagrid.SelectAndFocusCells<PlaylistModel, PlayListItem>(model2, selectionInfoList);
+			PlaylistModel playlistModel = mainWindow.GetCurrentPlaylistModel();
+			datagrid.SelectAndFocusCells<PlaylistModel, PlayListItem>(playlistModel, selectionInfoList);
 		}
 	}
 }
