@@ -20,12 +20,12 @@ namespace Modules2.Replay.WPF.UndoRedo
 			{
 				// For capacity 3 there are 4 slots. With bottom 0 and top 0, Count = (0 - 0 - 1) +
 				// 4 = 3, which is full.
-				int num = top - bottom - 1;
-				if (num < 0)
+				int count = top - bottom - 1;
+				if (count < 0)
 				{
-					num += _items.Length;
+					count += _items.Length;
 				}
-				return num;
+				return count;
 			}
 		}
 
@@ -63,10 +63,9 @@ namespace Modules2.Replay.WPF.UndoRedo
 					bottom -= _items.Length;
 				}
 			}
-			UndoRedoStack<T> undoRedoStack = this;
-			int num = top + 1;
-			undoRedoStack.top = num;
-			if (num >= _items.Length)
+			int newTop = top + 1;
+			top = newTop;
+			if (newTop >= _items.Length)
 			{
 				top -= _items.Length;
 			}
