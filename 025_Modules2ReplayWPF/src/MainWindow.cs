@@ -464,7 +464,7 @@ namespace Modules2.Replay.WPF
 
         private void OnMusicTrackChanging(object sender, EventArgs e)
         {
-            // This flag stays set until a change is handled at line 443.
+            // This flag stays set until OnMusicTrackChanged handles the change.
             CurrentPlaylistModel.IsMusicTrackChanging = true;
         }
 
