@@ -148,9 +148,9 @@ namespace Components.UI.DDR
                 // block. Everything inside must be able to run more than once within one block.
                 do
                 {
-                    foreach (ClipDataObject obj2 in clips)
+                    foreach (ClipDataObject clipData in clips)
                     {
-                        Models.ClipModel model = this.AddFile(obj2.Path, index, true, false, false);
+                        Models.ClipModel model = this.AddFile(clipData.Path, index, true, false, false);
                         if (model != null)
                         {
                             int? id;
@@ -158,23 +158,22 @@ namespace Components.UI.DDR
                             // is only copied when the object has one.
                             if (fromMove)
                             {
-                                id = obj2.Id;
+                                id = clipData.Id;
                                 if (id.HasValue)
                                 {
-                                    Models.ClipModel local1 = model;
-                                    id = obj2.Id;
-                                    local1.Id = id.Value;
+                                    id = clipData.Id;
+                                    model.Id = id.Value;
                                 }
                             }
-                            obj2.SetToClip(model);
+                            clipData.SetToClip(model);
                             list.Add(model);
                             if (index.HasValue)
                             {
-                                int? nullable2 = index;
+                                int? previousIndex = index;
                                 // Each added clip moves the insert point by one so the pasted
                                 // clips keep their order, for example 4, 5, 6. A null index stays
                                 // null.
-                                index = nullable2.HasValue ? new int?(nullable2.GetValueOrDefault() + 1) : null;
+                                index = previousIndex.HasValue ? new int?(previousIndex.GetValueOrDefault() + 1) : null;
                             }
                         }
                     }
@@ -242,8 +241,8 @@ namespace Components.UI.DDR
                             model.JustAdded = true;
                             if (index.HasValue)
                             {
-                                int? nullable = index;
-                                index = nullable.HasValue ? new int?(nullable.GetValueOrDefault() + 1) : null;
+                                int? previousIndex = index;
+                                index = previousIndex.HasValue ? new int?(previousIndex.GetValueOrDefault() + 1) : null;
                             }
                         }
                     }
@@ -271,13 +270,13 @@ namespace Components.UI.DDR
                 }
             };
             this.Model.CurrentPreset.LoadClipsInfo(clips, action, new double?(this.Model.DefaultStillDuration));
-            foreach (Models.ClipModel model2 in clips)
+            foreach (Models.ClipModel clip in clips)
             {
-                if (model2.Type == DirectoryProperties.ShortcutType.Title)
+                if (clip.Type == DirectoryProperties.ShortcutType.Title)
                 {
                     // Titles get a fixed duration of 100. This is set after LoadClipsInfo has been
                     // started on the same clips.
-                    model2.Duration = 100.0;
+                    clip.Duration = 100.0;
                 }
             }
             return true;
@@ -350,10 +349,10 @@ namespace Components.UI.DDR
             {
                 return;
             }
-            int num = clipsCount.HasValue ? clipsCount.Value : files.Length;
+            int transitionCount = clipsCount.HasValue ? clipsCount.Value : files.Length;
             // With a clip count of zero but files given, the files are added as ordinary clips
             // instead. The loop below then runs zero times.
-            if (((num == 0) && ((files != null) && (files.Length != 0))) && true)
+            if ((transitionCount == 0) && ((files != null) && (files.Length != 0)))
             {
                 this.AddFiles(null, spoofShortcut, false, files, null);
             }
@@ -373,16 +372,16 @@ namespace Components.UI.DDR
             {
                 do
                 {
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < transitionCount; i++)
                     {
-                        int? nullable = (getIndex != null) ? getIndex(i) : null;
+                        int? targetIndex = (getIndex != null) ? getIndex(i) : null;
                         // A bound transition already at the target index is removed, so the new
                         // transition takes its place. Only the upper bound is checked.
-                        if (nullable.HasValue && ((nullable.Value < this.Model.CurrentPreset.Clips.Count) && this.Model.CurrentPreset.Clips[nullable.Value].IsBoundTransition))
+                        if (targetIndex.HasValue && ((targetIndex.Value < this.Model.CurrentPreset.Clips.Count) && this.Model.CurrentPreset.Clips[targetIndex.Value].IsBoundTransition))
                         {
-                            this.Model.CurrentPreset.RemoveClip(nullable.Value);
+                            this.Model.CurrentPreset.RemoveClip(targetIndex.Value);
                         }
-                        Models.ClipModel model = this.AddFile(files[index], nullable, false, false, false);
+                        Models.ClipModel model = this.AddFile(files[index], targetIndex, false, false, false);
                         if (model != null)
                         {
                             // Files are used round-robin and advance only on a successful add. Two
@@ -544,10 +543,10 @@ namespace Components.UI.DDR
         {
             if ((sender is MenuItem) && ((sender as MenuItem).Tag != null))
             {
-                double num;
+                double duration;
                 try
                 {
-                    num = Convert.ToDouble((sender as MenuItem).Tag);
+                    duration = Convert.ToDouble((sender as MenuItem).Tag);
                 }
                 catch
                 {
@@ -557,7 +556,7 @@ namespace Components.UI.DDR
                 {
                     if (model.Type == DirectoryProperties.ShortcutType.Title)
                     {
-                        model.Duration = num;
+                        model.Duration = duration;
                         // Resetting ClipOut keeps the transition on the duration just set.
                         model.ClipOut = 0.0;
                     }
@@ -654,10 +653,10 @@ namespace Components.UI.DDR
                 // replays it on that DDR. An out-of-range index keeps this DDR's prefix.
                 if (Clipboard.ContainsData("DDRIndex"))
                 {
-                    int num = (int) Clipboard.GetData("DDRIndex");
-                    if ((this.Model != null) && ((num >= 0) && (num < this.Model.AllDDRs.DDRs.Count)))
+                    int ddrIndex = (int) Clipboard.GetData("DDRIndex");
+                    if ((this.Model != null) && ((ddrIndex >= 0) && (ddrIndex < this.Model.AllDDRs.DDRs.Count)))
                     {
-                        shortcutsPrefix = this.Model.AllDDRs.DDRs[num].ShortcutsPrefix;
+                        shortcutsPrefix = this.Model.AllDDRs.DDRs[ddrIndex].ShortcutsPrefix;
                     }
                 }
                 _ddrToCut.RemoveCurrentlyCachedClips();
@@ -697,40 +696,40 @@ namespace Components.UI.DDR
 
         private void SetDefaultDurationHandler(object Value, bool IsChangeToDefault = false)
         {
-            double? nullable = null;
+            double? duration = null;
             // Only double, int and string values change the default. Any other type leaves it
             // unchanged but is still echoed.
             if ((Value.GetType() == typeof(double)) || (Value.GetType() == typeof(int)))
             {
-                nullable = new double?(Convert.ToDouble(Value));
+                duration = new double?(Convert.ToDouble(Value));
             }
             if (Value.GetType() == typeof(string))
             {
-                nullable = new double?(Framework.UI.FixedConvert.ToDouble((string) Value));
+                duration = new double?(Framework.UI.FixedConvert.ToDouble((string) Value));
             }
-            if (nullable.HasValue)
+            if (duration.HasValue)
             {
-                this.Model.DefaultStillDuration = nullable.Value;
+                this.Model.DefaultStillDuration = duration.Value;
             }
             Components.UI.Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(this.ShortcutsPrefix + "_set_duration", Value);
         }
 
         private void SetDurationHandler(ShortcutEventArgs e)
         {
-            bool flag = false;
-            double? nullable = null;
+            bool changed = false;
+            double? duration = null;
             if (e.Value != null)
             {
                 if ((e.Value.GetType() == typeof(double)) || (e.Value.GetType() == typeof(int)))
                 {
-                    nullable = new double?(Convert.ToDouble(e.Value));
+                    duration = new double?(Convert.ToDouble(e.Value));
                 }
                 if (e.Value.GetType() == typeof(string))
                 {
-                    nullable = new double?(Framework.UI.FixedConvert.ToDouble((string) e.Value));
+                    duration = new double?(Framework.UI.FixedConvert.ToDouble((string) e.Value));
                 }
             }
-            if (nullable.HasValue)
+            if (duration.HasValue)
             {
                 foreach (Models.ClipModel model in this.MyListBox.SelectedItems)
                 {
@@ -738,14 +737,14 @@ namespace Components.UI.DDR
                     // match.
                     if ((model.Type == DirectoryProperties.ShortcutType.Source) || (model.Type == DirectoryProperties.ShortcutType.Still))
                     {
-                        model.Duration = nullable.Value;
-                        model.ClipOut = nullable.Value;
-                        flag = true;
+                        model.Duration = duration.Value;
+                        model.ClipOut = duration.Value;
+                        changed = true;
                     }
                 }
             }
             // The playing preset is refreshed only when at least one clip changed.
-            if ((this.Model != null) & flag)
+            if ((this.Model != null) & changed)
             {
                 this.Model.ResetRecordUpdateTimer();
                 this.Model.UpdatePlaylist(this.Model.PlayingPreset);

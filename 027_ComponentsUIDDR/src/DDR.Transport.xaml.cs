@@ -879,20 +879,20 @@ namespace Components.UI.DDR
             {
                 ClipModel foundClip = null;
                 //Look for other Model clips with the same Path and reuse their Thumbnail if found.
-                foreach (var obj in MyListBox.Items.Cast<ClipModel>())
+                foreach (var clip in MyListBox.Items.Cast<ClipModel>())
                 {
-                    if (obj == e.Clip)
+                    if (clip == e.Clip)
                         continue;
                     // A clip with the same thumbnail path is taken at once; one with only the same
                     // media path is kept as a fallback, and the last such match wins.
-                    if (!String.IsNullOrEmpty(obj.ThumbnailPath) && (obj.ThumbnailPath == e.Clip.ThumbnailPath))
+                    if (!String.IsNullOrEmpty(clip.ThumbnailPath) && (clip.ThumbnailPath == e.Clip.ThumbnailPath))
                     {
-                        foundClip = obj;
+                        foundClip = clip;
                         break;
                     }
-                    if (obj.Path == e.Clip.Path)
+                    if (clip.Path == e.Clip.Path)
                     {
-                        foundClip = obj;
+                        foundClip = clip;
                     }
                 }
                 if (foundClip != null)

@@ -131,12 +131,12 @@ namespace Components.UI.DDR
             // catch.
             if (File.Exists(clipPath + ".Thumbnail"))
             {
-                var result1 = AlternateStreams.LoadImage(clipPath + ".Thumbnail");
-                if (result1 != null)
+                var thumbnailImage = AlternateStreams.LoadImage(clipPath + ".Thumbnail");
+                if (thumbnailImage != null)
                 {
                     NetUtilities.InvokeIfNecessary(new Action(() =>
                     {
-                        clipPanel.Thumbnail = result1;
+                        clipPanel.Thumbnail = thumbnailImage;
                         clipPanel.HasThumbnail = true;
                     }));
 
