@@ -1786,12 +1786,12 @@ namespace Components.UI.Record
 
         RecordRow[] GetLimitedRecordRowsWithWarning(bool start)
         {
-            var array = AllRecordRows.Where(row => row.IsChecked && row.Recorder != null && row.RecordType != RecordTypeEnum.ISO && row.Source != null && row.Source.CanRecord).ToArray();
+            var eligibleRows = AllRecordRows.Where(row => row.IsChecked && row.Recorder != null && row.RecordType != RecordTypeEnum.ISO && row.Source != null && row.Source.CanRecord).ToArray();
 
             // The warning is raised whenever the eligible count exceeds the limit. The same method
             // is called with start=false on each check change, so the user is warned before
             // recording starts too.
-            if (array.Length > NumberOfNDIRecordings)
+            if (eligibleRows.Length > NumberOfNDIRecordings)
             {
                 NotificationSystem system = NotificationSystem.Instance;
 
@@ -1802,12 +1802,12 @@ namespace Components.UI.Record
                 // and 1 record and row 5 does not, whatever their position in the list.
                 var capped_recorder_order = _recorderOrder.Take(NumberOfNDIRecordings);
 
-                array = AllRecordRows.Where(row => row.IsChecked && row.Recorder != null && row.RecordType != RecordTypeEnum.ISO && row.Source != null && row.Source.CanRecord && capped_recorder_order.Contains(row.Index)).ToArray();
+                eligibleRows = AllRecordRows.Where(row => row.IsChecked && row.Recorder != null && row.RecordType != RecordTypeEnum.ISO && row.Source != null && row.Source.CanRecord && capped_recorder_order.Contains(row.Index)).ToArray();
 
-                return array.ToArray();
+                return eligibleRows.ToArray();
             }
             else
-                return array.Take(NumberOfNDIRecordings).ToArray();
+                return eligibleRows.Take(NumberOfNDIRecordings).ToArray();
         }
 
         private void RecordRowPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -1842,12 +1842,12 @@ namespace Components.UI.Record
                     {
                         if (row.IsChecked)
                         {
-                            var array = AllRecordRows.Where(r => r.IsChecked && r.Recorder != null && r.RecordType != RecordTypeEnum.ISO && r.Source != null && r.Source.CanRecord).ToArray();
+                            var eligibleRows = AllRecordRows.Where(r => r.IsChecked && r.Recorder != null && r.RecordType != RecordTypeEnum.ISO && r.Source != null && r.Source.CanRecord).ToArray();
 
                             // A row checked during recording starts only if the eligible set is
                             // still within the limit. Otherwise it waits and records at the next
                             // start.
-                            if (array.Length <= NumberOfNDIRecordings && array.Contains(row))
+                            if (eligibleRows.Length <= NumberOfNDIRecordings && eligibleRows.Contains(row))
                                 row.Recorder.StartRecording();
                         }
                         else
@@ -2104,8 +2104,8 @@ namespace Components.UI.Record
             {
                 for (var i = 0; i < NetworkOutputRecorders.Count; i++)
                 {
-                    var obj = crCreateRecordRow(RecordTypeEnum.NDIOutput, i);
-                    obj.SourceIndex = 0;
+                    var newRow = crCreateRecordRow(RecordTypeEnum.NDIOutput, i);
+                    newRow.SourceIndex = 0;
                 }
             }
 
@@ -2114,8 +2114,8 @@ namespace Components.UI.Record
 
             for (var i = 0; i < arrNDIColumns.Length; i++)
             {
-                var obj = crCreateRecordRow(RecordTypeEnum.NDIInput, i, arrNDIColumns[i]);
-                obj.SourceIndex = 0;
+                var newRow = crCreateRecordRow(RecordTypeEnum.NDIInput, i, arrNDIColumns[i]);
+                newRow.SourceIndex = 0;
             }
 
             // Create all used rows
