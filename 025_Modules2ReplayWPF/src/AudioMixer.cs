@@ -453,7 +453,7 @@ namespace Modules2.Replay.WPF
             // The render period adapts to twice the time the meters spent drawing, never below
             // MIN_RENDER_PERIOD. For example, 45 ms of drawing gives a 90 ms period, and 20 ms
             // gives 60 ms.
-            m_RenderTimePeriod = (int)(totalTimeSpentInRender *2);
+            m_RenderTimePeriod = totalTimeSpentInRender *2;
             if (m_RenderTimePeriod < MIN_RENDER_PERIOD)
                 m_RenderTimePeriod = MIN_RENDER_PERIOD;
 

@@ -419,7 +419,7 @@ namespace Modules2.Replay.WPF
 
             // An unchecked box stores TimeSpan.MinValue as the timecode, which turns the start
             // limit off. When checked, the picker named in the checkbox Tag supplies the time.
-            TimeSpan time = (TimeSpan)(rcb.IsChecked == true ? tp.Time : TimeSpan.MinValue);
+            TimeSpan time = rcb.IsChecked == true ? tp.Time : TimeSpan.MinValue;
 
             MasterTimecode.CurrentMasterTimecode.StartTime = time;
         }
@@ -435,7 +435,7 @@ namespace Modules2.Replay.WPF
             if (tp == null)
                 return;
 
-            TimeSpan time = (TimeSpan)(rcb.IsChecked == true ? tp.Time : TimeSpan.MinValue);
+            TimeSpan time = rcb.IsChecked == true ? tp.Time : TimeSpan.MinValue;
 
             MasterTimecode.CurrentMasterTimecode.EndTime = time;
         }
@@ -482,9 +482,9 @@ namespace Modules2.Replay.WPF
 
             CheckBox cBox = null;
             if (timePicker.Name == "StartTimeCodePicker")
-                cBox = (CheckBox)StartTimeCodeEnabled;
+                cBox = StartTimeCodeEnabled;
             else if (timePicker.Name == "EndTimeCodePicker")
-                cBox = (CheckBox)EndTimeCodeEnabled;
+                cBox = EndTimeCodeEnabled;
 
             // Picker edits apply to the master timecode only while the matching enable checkbox is
             // checked.

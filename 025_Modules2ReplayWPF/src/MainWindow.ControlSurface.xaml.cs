@@ -83,7 +83,7 @@ namespace Modules2.Replay.WPF
             if (new_items.Count > 0)
             {
                 m_playlist_spreadsheets[m_main_model.ActiveOutput].SelectAndFocusRows<PlayListItem>(new_items, false, 0);
-                m_playlist_grid_selections[m_main_model.ActiveOutput].m_item = new_items[0] as PlayListItem;
+                m_playlist_grid_selections[m_main_model.ActiveOutput].m_item = new_items[0];
                 m_playlist_grid_selections[m_main_model.ActiveOutput].m_col = 0;
             }
         }

@@ -498,7 +498,7 @@ namespace Modules2.Replay.WPF
                 Cereal.Case_Display_SelectedLayout = m_CaseDisplayWorkspaces.FindIndex(display => display == m_CaseScreen.Workspace);
             }
 
-            m_Cereal.AnglePreviewVisible = (bool)ShowAnglePreview.IsChecked;
+            m_Cereal.AnglePreviewVisible = ShowAnglePreview.IsChecked;
 
             m_Cereal.DualModeOn = IsDualModeOn;
             m_Cereal.IsTagsExpanded = m_IsTagsExpanded;

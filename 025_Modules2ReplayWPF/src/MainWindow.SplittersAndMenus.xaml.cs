@@ -727,13 +727,13 @@ namespace Modules2.Replay.WPF
                 if (tabItem.Content is ClipsModel)
                 {
                     one_ListView = m_clip_spreadsheets[m_main_model.ActiveOutput];
-                    target_model = (ClipsModel)m_main_model.Clips[tab_index];
+                    target_model = m_main_model.Clips[tab_index];
                     AddClipsToTabShortcut(tab_index, one_ListView.IsPlaylist, icache);
                 }
                 else if (tabItem.Content is PlaylistModel)
                 {
                     one_ListView = m_playlist_spreadsheets[m_main_model.ActiveOutput];
-                    target_model = (PlaylistModel)m_main_model.Playlists[tab_index];
+                    target_model = m_main_model.Playlists[tab_index];
                     AddClipsToTabShortcut(tab_index, one_ListView.IsPlaylist, icache);
                 }
             }

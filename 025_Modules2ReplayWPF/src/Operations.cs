@@ -258,7 +258,7 @@ namespace Modules2.Replay.WPF
 
 			if (audio_ctrl.ExtInputVM.ExtInSourceList.Count > 0)
 			{
-				List<ExternalSourceModel> followerList = audio_ctrl.ExtInputVM.ExtInSourceList.Where(x => x != null && x.GetType() == typeof(FollowInputModel) && ((ExternalSourceModel)(x)).IsFollow == true).ToList();
+				List<ExternalSourceModel> followerList = audio_ctrl.ExtInputVM.ExtInSourceList.Where(x => x != null && x.GetType() == typeof(FollowInputModel) && x.IsFollow == true).ToList();
 
 				for (int i = 0; i < followerList.Count; i++)
 				{

@@ -156,7 +156,7 @@ namespace Modules2.Replay.WPF
                         // With two outputs, output 0 adds 2 (PVW) and output 1 adds 1 (PGM), so a
                         // camera live on both gets 3. With other output counts the values no
                         // longer match this scheme.
-                        color |= (int)(num_output - output_num); //decimal:1=PGM,  2=PVW
+                        color |= (num_output - output_num); //decimal:1=PGM,  2=PVW
                     }
                 }
                 tallyDefaults.Elements().Attributes("color").ElementAt(camera_num).SetValue(color);

@@ -360,7 +360,7 @@ namespace Modules2.Replay.WPF
         List<ItemPlayer> l = new List<ItemPlayer>();
         for (int i = 0; i < m_pl.Count; i++)
         {
-          l.Add(new PlayListItemPlayer((PlayListItem)m_pl[i]));
+          l.Add(new PlayListItemPlayer(m_pl[i]));
         }
         AddRange(l);
         if (m_items_added_cb != null && l.Count > 0)

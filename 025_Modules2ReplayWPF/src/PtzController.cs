@@ -264,7 +264,7 @@ namespace Modules2.Replay.WPF
                 PtzValue ptzValue;
                 if (m_AutoKfQueue.TryDequeue(out ptzValue) && m_CurrentPreview != null)
                 {
-                    m_CurrentPreview.SetKeyframe((PtzValue)ptzValue);
+                    m_CurrentPreview.SetKeyframe(ptzValue);
                 }
             };
 

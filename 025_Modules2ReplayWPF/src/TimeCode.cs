@@ -108,7 +108,7 @@ namespace Modules2.Replay.WPF
 
 			set
 			{
-				SetValue(PixelsPerChangeProperty, (double) value);
+				SetValue(PixelsPerChangeProperty, value);
 			}
 		}
 
@@ -458,7 +458,7 @@ namespace Modules2.Replay.WPF
 
 			set
 			{
-				SetValue(FrameRateProperty, (double) value);
+				SetValue(FrameRateProperty, value);
 			}
 		}
 
@@ -754,7 +754,7 @@ namespace Modules2.Replay.WPF
 
 			set
 			{
-				SetValue(SecondsProperty, (double) value);
+				SetValue(SecondsProperty, value);
 			}
 		}
 
@@ -767,7 +767,7 @@ namespace Modules2.Replay.WPF
 
 			set
 			{
-				SetValue(FrameRateProperty, (double) value);
+				SetValue(FrameRateProperty, value);
 			}
 		}
 
@@ -780,7 +780,7 @@ namespace Modules2.Replay.WPF
 
 			set
 			{
-				SetValue(MinimumProperty, (double) value);
+				SetValue(MinimumProperty, value);
 			}
 		}
 
@@ -793,7 +793,7 @@ namespace Modules2.Replay.WPF
 
 			set
 			{
-				SetValue(MaximumProperty, (double) value);
+				SetValue(MaximumProperty, value);
 			}
 		}
 
@@ -806,7 +806,7 @@ namespace Modules2.Replay.WPF
 
 			set
 			{
-				SetValue(MinimizeDisplayedDigitsProperty, (bool) value);
+				SetValue(MinimizeDisplayedDigitsProperty, value);
 			}
 		}
 
@@ -966,7 +966,7 @@ namespace Modules2.Replay.WPF
 
 			set
 			{
-				SetValue(SecondsProperty, (double) value);
+				SetValue(SecondsProperty, value);
 			}
 		}
 
@@ -979,7 +979,7 @@ namespace Modules2.Replay.WPF
 
 			set
 			{
-				SetValue(FrameRateProperty, (double) value);
+				SetValue(FrameRateProperty, value);
 			}
 		}
 
@@ -992,7 +992,7 @@ namespace Modules2.Replay.WPF
 
 			set
 			{
-				SetValue(MinimumProperty, (double) value);
+				SetValue(MinimumProperty, value);
 			}
 		}
 
@@ -1005,7 +1005,7 @@ namespace Modules2.Replay.WPF
 
 			set
 			{
-				SetValue(MaximumProperty, (double) value);
+				SetValue(MaximumProperty, value);
 			}
 		}
 
@@ -1018,7 +1018,7 @@ namespace Modules2.Replay.WPF
 
 			set
 			{
-				SetValue(MinimizeDisplayedDigitsProperty, (bool) value);
+				SetValue(MinimizeDisplayedDigitsProperty, value);
 			}
 		}
 

@@ -484,7 +484,7 @@ namespace Components.UI.DDR
 			if (audioLevelItem == null)
 				return;
 
-			var audioLevelSubItems = (audioLevelItem as MenuItem).Items;
+			var audioLevelSubItems = audioLevelItem.Items;
 
 			foreach (MenuItem mi in audioLevelSubItems )
 			{

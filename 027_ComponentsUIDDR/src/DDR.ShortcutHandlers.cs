@@ -346,7 +346,7 @@ namespace Components.UI.DDR
 
                 if (Model.IsPlaying == false && Model.IsRendering == false)
                 {
-                    Model.CurrentPreset.TimecodeOverrideOffset = (int)clip.ToFrames(Model.CurrentPreset.CurrentTime) + frames;
+                    Model.CurrentPreset.TimecodeOverrideOffset = clip.ToFrames(Model.CurrentPreset.CurrentTime) + frames;
                     Model.IgnoreNextPositionForTimecodeOverride(false);
                     Model.RenderFrame();
                 }
@@ -370,7 +370,7 @@ namespace Components.UI.DDR
                     return;
                 // Unlike "_relative_frame", this step renders even while playing or rendering, and
                 // it uses ToFramesFull for the conversion.
-                Model.CurrentPreset.TimecodeOverrideOffset = (int)clip.ToFramesFull(Model.CurrentPreset.CurrentTime) + frames;
+                Model.CurrentPreset.TimecodeOverrideOffset = clip.ToFramesFull(Model.CurrentPreset.CurrentTime) + frames;
                 Model.IgnoreNextPositionForTimecodeOverride(false);
                 Model.RenderFrame();
             }));
@@ -723,7 +723,7 @@ namespace Components.UI.DDR
                                 Model.CurrentPreset.Clips.Move(Model.CurrentPreset.Clips.IndexOf(origin), selectedClipIndex);
                                 // The index is clamped to Count - 1 so that selecting after the
                                 // move stays in range when the target was the last slot.
-                                Model.CurrentPreset.SelectedClip = Model.CurrentPreset.Clips[(int)System.Math.Min(selectedClipIndex, Model.CurrentPreset.Clips.Count - 1)];
+                                Model.CurrentPreset.SelectedClip = Model.CurrentPreset.Clips[System.Math.Min(selectedClipIndex, Model.CurrentPreset.Clips.Count - 1)];
                                 newClipAdded = true;
                             },
                         (ulong)0,

@@ -2116,7 +2116,7 @@ namespace Components.UI.DDR
 
 					// A negative value counts from the end, e.g. -1 with 5 clips selects index 4.
 					// A non-negative value that is in range is applied below.
-					if (e.Value is int && (int)e.Value < 0 && Model.CurrentPreset.Clips.Count >= (int)Math.Abs((int)e.Value))
+					if (e.Value is int && (int)e.Value < 0 && Model.CurrentPreset.Clips.Count >= Math.Abs((int)e.Value))
 						Model.CurrentPreset.SelectedClipIndex = Model.CurrentPreset.Clips.Count + ((int)e.Value);
 
 					
@@ -2275,7 +2275,7 @@ namespace Components.UI.DDR
 
 					int index = System.Convert.ToInt32(e.Value);
 					if (index >= 0 && index < Model.Presets.Count)
-						Model.CurrentPreset = Model.Presets[(int)index];
+						Model.CurrentPreset = Model.Presets[index];
 				},
 				time =>
 				{

@@ -1028,9 +1028,9 @@ namespace Components.UI.Record
                 {
                     _switcher_input_qualities.GetData().AddInputs(new FrameWork.Data.Switcher.input_priority.Types.input_type.Builder());
                 }
-                var input_quality = _switcher_input_qualities.GetData().GetInputs((int)switcherInputNumber).ToBuilder();
+                var input_quality = _switcher_input_qualities.GetData().GetInputs(switcherInputNumber).ToBuilder();
                 input_quality.DisplayRefCount += value;
-                _switcher_input_qualities.GetData().SetInputs((int)switcherInputNumber, input_quality);
+                _switcher_input_qualities.GetData().SetInputs(switcherInputNumber, input_quality);
             }
             while (!_switcher_input_qualities.ChangedAndSync());
         }

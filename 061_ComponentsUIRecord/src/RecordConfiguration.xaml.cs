@@ -2262,7 +2262,7 @@ namespace Components.UI.Record
 
             UpdatePage();
 
-            RecordRow replayItem = recorder.Row as RecordRow;
+            RecordRow replayItem = recorder.Row;
             if (replayItem != null)
             {
                 // Chop checks run at most once every 50 ms per row. The timestamp is updated in
@@ -2529,7 +2529,7 @@ namespace Components.UI.Record
             if (sender is IRecorder)
             {
                 // restarting angle for recording started event
-                CreateAngles((sender as IRecorder).Row as RecordRow, true);
+                CreateAngles((sender as IRecorder).Row, true);
             }
         }
 
@@ -2559,7 +2559,7 @@ namespace Components.UI.Record
                 }
             }
 
-            var item = recorder.Row as RecordRow;
+            var item = recorder.Row;
             if (item == null)
                 return;
 
