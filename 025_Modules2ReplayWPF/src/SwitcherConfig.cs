@@ -11,7 +11,7 @@ namespace Modules2.Replay.WPF
     /// main output) and which is preview (B), the engine rows that the preview windows show, and
     /// the commands that take preview to program, key the DSKs, load a DSK frame buffer and show one
     /// output on all outputs while a playlist renders. The commands go as XML to the engine's
-    /// switcher ("switcher:command", a name of this build's own).
+    /// switcher ("switcher:command").
     /// </summary>
     public class SwitcherConfig
     {
@@ -19,7 +19,7 @@ namespace Modules2.Replay.WPF
 
         /// <summary>
         /// The engine rows that the previews show: the inputs first, then the playback angles,
-        /// then the DSK previews (the numbering is this build's own).
+        /// then the DSK previews.
         /// </summary>
         public const int MaxPlaybackAngles = 8;
 

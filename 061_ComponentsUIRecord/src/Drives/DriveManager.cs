@@ -39,7 +39,7 @@ namespace Components.UI.Record.Drives
 
     /// <summary>
     /// The drives that recordings go to and how close each is to full. Free space under 10 GB
-    /// warns, under 2 GB is about to fail, under 500 MB fails (limits of this build's own); a
+    /// warns, under 2 GB is about to fail, under 500 MB fails; a
     /// drive that is missing or not ready cannot record.
     /// </summary>
     public class DriveManager
