@@ -102,8 +102,7 @@ namespace Modules2.ListMedia
             }
             // A relative path has an empty root, and Replace throws on an empty search string;
             // that exception lands in the caller's empty catch, so the entry is dropped.
-            string path2 = fqfn.Replace(Path.GetPathRoot(fqfn), "");
-            return path2;
+            return fqfn.Replace(Path.GetPathRoot(fqfn), "");
         }
         private void ProcessConfigXML(XElement tree)
         {
