@@ -143,10 +143,10 @@ public partial class TaggingButtonPropertyPanel : System.Windows.Controls.UserCo
             return;
         }
 
-        var obj = button.Tag as string;
+        var alignmentName = button.Tag as string;
 
-        if (string.IsNullOrEmpty(obj) ||
-            Enum.TryParse(obj, out HorizontalAlignment align) == false)
+        if (string.IsNullOrEmpty(alignmentName) ||
+            Enum.TryParse(alignmentName, out HorizontalAlignment align) == false)
         {
             return;
         }
@@ -170,10 +170,10 @@ public partial class TaggingButtonPropertyPanel : System.Windows.Controls.UserCo
             return;
         }
 
-        var obj = button.Tag as string;
+        var alignmentName = button.Tag as string;
 
-        if (string.IsNullOrEmpty(obj) ||
-            Enum.TryParse(obj, out VerticalAlignment align) == false)
+        if (string.IsNullOrEmpty(alignmentName) ||
+            Enum.TryParse(alignmentName, out VerticalAlignment align) == false)
         {
             return;
         }
