@@ -356,7 +356,8 @@ namespace Components.UI.DDR
 
 		static ConcurrentDictionary<AbortableTask<object>, DateTime> _pathCheckTasks = new ConcurrentDictionary<AbortableTask<object>, DateTime>();
 		/// <summary>
-		/// One-shot sweeper: aborts any path probe running longer than 100 ms.
+		/// Sweeper: aborts any path probe running longer than 100 ms, and runs again 30 ms later
+		/// while probes remain.
 		/// </summary>
 		static Timer _pathCheckTimer = new Timer((c) =>
 		{
@@ -372,6 +373,9 @@ namespace Components.UI.DDR
 						_pathCheckTasks.TryRemove(p.Key, out _);
 					}
 				}
+
+				if (!_pathCheckTasks.IsEmpty)
+					_pathCheckTimer.Change(30, Timeout.Infinite);
 			}
 		}, null, Timeout.Infinite, Timeout.Infinite);
 
