@@ -705,7 +705,7 @@ namespace Components.UI.DDR
 			// The selection is cached before DoDragDrop so that "_remove_currently_cached_clips"
 			// removes exactly the clips that were dragged, even if the selection changes during
 			// the drop.
-			Shortcuts.GetShortcuts().TriggerShortcut(ShortcutsPrefix + "_cache_currently_selected_clips", null);
+			Shortcuts.GetShortcuts().TriggerShortcut(ShortcutsPrefix + "_cache_currently_selected_clips");
 			_dropOnDDR = false;
 			DataObject dataobject = CreateObjectData(true);
 			var result = DragDrop.DoDragDrop(this, dataobject, isCopying ? DragDropEffects.Copy : DragDropEffects.Move);
@@ -1710,7 +1710,7 @@ namespace Components.UI.DDR
 				return;
 
 			Clipboard.SetDataObject(CreateObjectData());
-			Shortcuts.GetShortcuts().TriggerShortcut(ShortcutsPrefix + "_cache_currently_selected_clips", null);
+			Shortcuts.GetShortcuts().TriggerShortcut(ShortcutsPrefix + "_cache_currently_selected_clips");
 
 			OnDDRMenuCopy(sender, e);
 			// _itemsToCut and _ddrToCut are static, so a cut on one DDR can be completed by a
