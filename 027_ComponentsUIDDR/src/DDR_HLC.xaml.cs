@@ -1710,12 +1710,12 @@ namespace Components.UI.DDR
 				return;
 
 			Clipboard.SetDataObject(CreateObjectData());
-			Shortcuts.GetShortcuts().TriggerShortcut(ShortcutsPrefix + "_cache_currently_selected_clips");
 
 			OnDDRMenuCopy(sender, e);
 			// _itemsToCut and _ddrToCut are static, so a cut on one DDR can be completed by a
-			// paste on another; CopyItems clears them first, which is why they are set after the
-			// copy.
+			// paste on another; CopyItems clears them and the clip cache first, which is why they
+			// are set after the copy.
+			Shortcuts.GetShortcuts().TriggerShortcut(ShortcutsPrefix + "_cache_currently_selected_clips");
 			_itemsToCut = MyListBox.SelectedItems.Cast<ClipModel>().ToArray();
 			_ddrToCut = this;
 
@@ -1889,9 +1889,9 @@ namespace Components.UI.DDR
 				this.AddFiles(index, false, false, Clipboard.GetFileDropList());
 			Shortcuts.GetShortcuts().SendShortcutToMacro(ShortcutsPrefix + "_paste_selected", index.HasValue ? index.Value : (int?)null);
 
-			// Completing a cut removes the originals through the source DDR's own shortcut prefix,
-			// taken from the DDRIndex stored with the clipboard data, then clears the cut marks on
-			// the source.
+			// Completing a cut removes the originals from the source DDR, triggers the removal
+			// under the source DDR's own shortcut prefix, taken from the DDRIndex stored with the
+			// clipboard data, then clears the cut marks and clip cache on the source.
 			if (_itemsToCut != null && _ddrToCut != null)
 			{
 				var shortcutsPrefix = ShortcutsPrefix;
@@ -1901,6 +1901,7 @@ namespace Components.UI.DDR
 					if (Model != null && ddrIndex >= 0 && ddrIndex < Model.AllDDRs.DDRs.Count)
 						shortcutsPrefix = Model.AllDDRs.DDRs[ddrIndex].ShortcutsPrefix;
 				}
+				_ddrToCut.RemoveItems(_itemsToCut);
 				Shortcuts.GetShortcuts().TriggerShortcut(shortcutsPrefix + "_remove_currently_cached_clips", new ShortcutEventArgs { ShortcutName = shortcutsPrefix + "_remove_currently_cached_clips" }, ShortcutProcessing.Background, true);
 				_ddrToCut.ClearCutItems();
 			}
