@@ -52,16 +52,12 @@ namespace Modules.UI
         #region Constructor
         
         /// <summary>
-        /// _modes must hold at least one item, because the first mode is selected at once. That
-        /// selection runs before the colour sets exist, so a first mode that needs colours would
-        /// index a null ColorSet1.
+        /// _modes must hold at least one item, because the first mode is selected once the
+        /// string options and colour sets exist.
         /// </summary>
         public LightingConfigDialogModel(List<ModeItem> _modes, List<ColorItem> _colors) {    
             //set ledModes
             LightingModes = _modes;
-            // Runs the SelectedMode setter, so LEDModeChanged and option events may fire during
-            // construction, before any handler can be attached.
-            SelectedMode = LightingModes[0];
 
             string color2 = LocalizedString.GetStringResource("Color2");
             string color3 = LocalizedString.GetStringResource("Color3");
@@ -74,6 +70,9 @@ namespace Modules.UI
             ColorSet2 = _colors.Select(xItem => new ColorItem(xItem.Color,color2)).ToList();
             ColorSet3 = _colors.Select(xItem => new ColorItem(xItem.Color,color3)).ToList();
             ColorSet4 = _colors.Select(xItem => new ColorItem(xItem.Color,color4)).ToList();
+            // Runs the SelectedMode setter, so LEDModeChanged and option events may fire during
+            // construction, before any handler can be attached.
+            SelectedMode = LightingModes[0];
         }
         #endregion
 
