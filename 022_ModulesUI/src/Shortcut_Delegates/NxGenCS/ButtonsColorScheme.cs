@@ -605,9 +605,9 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                                         if (bkEffectPath != null)
                                         {
                                             var xml = svm.GetFxMixModel();
-                                            // A missing mix model, switcher element, path list or
-                                            // index stops the search and leaves indexToSelect at
-                                            // -1, so nothing is lit.
+                                            // A missing mix model, switcher element or path list,
+                                            // or an effect path not in the list, stops the search
+                                            // and leaves indexToSelect at -1, so nothing is lit.
                                             if (xml is null)
                                                 break;
                                             var switcherList = xml.Element("switcher");
@@ -617,7 +617,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                                             if (pathList is null)
                                                 break;
                                             var index = pathList?.IndexOf(bkEffectPath);
-                                            if (index == null)
+                                            if (index == null || index == -1)
                                                 break;
                                             var indexOfBg = index.Value;
                                             // The effect list starts at button offset 2, so the
