@@ -153,13 +153,15 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
             }
             else if (TheColumnList.GetColumnByType(ColumnType.Input).Count == 44)
             {
-                // Bank3 is three input blocks plus both Ddr blocks: 12 + 2 + 2 = 16.
+                // Bank3 is three input blocks plus both Ddr blocks: 12 + 2 + 2 = 16. Bank4 is the
+                // last four input blocks, 4 x 4 = 16.
                 DictListOfTypeBlocksPerBank = new Dictionary<Bank, List<SwitcherColumnTypeBlocks>>
                 {
                     { Bank.Bank1, [SwitcherColumnTypeBlocks.InpBlock1, SwitcherColumnTypeBlocks.InpBlock2, SwitcherColumnTypeBlocks.DdrBlock1, SwitcherColumnTypeBlocks.DdrBlock2, SwitcherColumnTypeBlocks.MeBlock1, SwitcherColumnTypeBlocks.MeBlock2 ] },
                     { Bank.Bank2, [SwitcherColumnTypeBlocks.InpBlock3, SwitcherColumnTypeBlocks.InpBlock4, SwitcherColumnTypeBlocks.DdrBlock1, SwitcherColumnTypeBlocks.DdrBlock2, SwitcherColumnTypeBlocks.MeBlock3, SwitcherColumnTypeBlocks.MeBlock4 ] },
                     { Bank.Bank3, [SwitcherColumnTypeBlocks.InpBlock5, SwitcherColumnTypeBlocks.InpBlock6, SwitcherColumnTypeBlocks.InpBlock7, SwitcherColumnTypeBlocks.DdrBlock1, SwitcherColumnTypeBlocks.DdrBlock2] },
-                    { Bank.Bank4, [SwitcherColumnTypeBlocks.BfrBlock1, SwitcherColumnTypeBlocks.BfrBlock2, SwitcherColumnTypeBlocks.BfrBlock3, SwitcherColumnTypeBlocks.BlkBlock] },
+                    { Bank.Bank4, [SwitcherColumnTypeBlocks.InpBlock8, SwitcherColumnTypeBlocks.InpBlock9, SwitcherColumnTypeBlocks.InpBlock10, SwitcherColumnTypeBlocks.InpBlock11 ] },
+                    { Bank.Bank5, [SwitcherColumnTypeBlocks.BfrBlock1, SwitcherColumnTypeBlocks.BfrBlock2, SwitcherColumnTypeBlocks.BfrBlock3, SwitcherColumnTypeBlocks.BlkBlock] },
                 };
             }
         }
