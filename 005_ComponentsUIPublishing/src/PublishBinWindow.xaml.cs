@@ -352,9 +352,9 @@ public partial class PublishBinWindow : Window, INotifyPropertyChanged
             {
                 ExportStringPreviewTextBox.Text = CreateExportFileName(oCurrentItem);
 
-                // The item's Title takes the built name unless that name is empty.
+                // The item's Title takes the built name only while it has no Title of its own.
                 string stringTest = CreateExportFileName(oCurrentItem);
-                oCurrentItem.Title = string.IsNullOrEmpty(stringTest) ? oCurrentItem.Title : stringTest;
+                oCurrentItem.Title = string.IsNullOrEmpty(oCurrentItem.Title) ? stringTest : oCurrentItem.Title;
             }
         }
         else if (iSelectedItems != 1)
