@@ -1655,6 +1655,30 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                             }
                         }
                     }
+                    else
+                    {
+                        switch (shortcut)
+                        {
+
+                            default:
+                                // Transport shortcuts for ddr and sound are sent with logging
+                                // turned off. Every other custom shortcut goes through the plain
+                                // trigger.
+                                if (shortcut.StartsWith("ddr") || shortcut.StartsWith("sound"))
+                                {
+                                    if (shortcut.EndsWith("play") || shortcut.EndsWith("stop") || shortcut.EndsWith("forward") || shortcut.EndsWith("back"))
+                                    {
+                                        ShortcutEventArgs sea = new ShortcutEventArgs();
+                                        sea.ShortcutName = shortcut;
+                                        sea.IsLogged = false;
+                                        TheShortcuts.TriggerShortcut(sea.ShortcutName, sea);
+                                        return;
+                                    }
+                                }
+                                TheShortcuts.TriggerShortcut(shortcut);
+                                break;
+                        }
+                    }
                 }
             }
             else if (shortcut_Map.GetShortcutType == AbstractShorcutMappings.ShortcutType.Index)
@@ -1721,29 +1745,6 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     return;
                 }
                 AbstractFlex.DebuggerBreak();
-            }
-            else if (shortcut_Map.GetShortcutType == AbstractShorcutMappings.ShortcutType.Custom)
-            {
-                switch (shortcut)
-                {
-
-                    default:
-                        // Transport shortcuts for ddr and sound are sent with logging turned off.
-                        // Every other custom shortcut goes through the plain trigger.
-                        if (shortcut.StartsWith("ddr") || shortcut.StartsWith("sound"))
-                        {
-                            if (shortcut.EndsWith("play") || shortcut.EndsWith("stop") || shortcut.EndsWith("forward") || shortcut.EndsWith("back"))
-                            {
-                                ShortcutEventArgs sea = new ShortcutEventArgs();
-                                sea.ShortcutName = shortcut;
-                                sea.IsLogged = false;
-                                TheShortcuts.TriggerShortcut(sea.ShortcutName, sea);
-                                return;
-                            }
-                        }
-                        TheShortcuts.TriggerShortcut(shortcut);
-                        break;
-                }
             }
             else if (shortcut_Map.GetShortcutType == AbstractShorcutMappings.ShortcutType.Type)
             {
