@@ -531,11 +531,11 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
                             ExternalInputSourceController extExtCont = audioMixer4.ExtInputAudioSourceControllerList[indexE];
                             if (extExtCont != null)
                             {
-                                // The out parameter ends up holding the last non-null controller
-                                // visited, whether or not its source name matched.
-                                extInpAudioSrc = extExtCont;
+                                // The out parameter ends up holding the last controller whose
+                                // source name matched, or null when none matched.
                                 if (extExtCont.SelectedSourceDisplayName.Contains(nameSubStr))
                                 {
+                                    extInpAudioSrc = extExtCont;
                                     inputSources.Add(amInptName);
                                 }
                             }
