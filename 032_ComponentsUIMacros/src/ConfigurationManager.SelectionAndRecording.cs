@@ -1191,6 +1191,7 @@ namespace Components.UI.Macros
                 // The new macro is added to SelectedItems by hand rather than through Select, so
                 // recording starts on it even though the modifier check above ran first.
                 SelectedItems.Add(controller);
+                RecordingItem = controller;
                 controller.Record(false);
                 UpdateTransportControls();
             }
