@@ -274,8 +274,8 @@ namespace Components.UI.Macros
             {
                 return;
             }
-            // After one Release-mode click, both handlers are detached from the rectangle.
-            ClickToSetRectangle.PreviewMouseLeftButtonDown -= OnPreviewMouseLeftButtonDown;
+            // After one Release-mode click, only the up handler is detached; the next press
+            // attaches it again.
             ClickToSetRectangle.PreviewMouseLeftButtonUp -= OnPreviewMouseLeftButtonUp;
             if (IsListeningModeChanged != null)
             {
