@@ -1393,13 +1393,14 @@ namespace Components.UI.CG
                         break;
                     }
                 }
-                if (stateChanged)
+            }
+            // The redraw waits for the UI thread, so it runs after the lock is released.
+            if (stateChanged)
+            {
+                NetUtilities.InvokeIfNecessary(() =>
                 {
-                    NetUtilities.InvokeIfNecessary(() =>
-                    {
-                        UpdatePreview();
-                    });
-                }
+                    UpdatePreview();
+                });
             }
         }
         #endregion

@@ -1686,15 +1686,16 @@ namespace Components.UI.CG
                         break;
                     }
                 }
+            }
 
-                if (shouldUpdate)
+            // The redraw waits for the UI thread, so it runs after the lock is released.
+            if (shouldUpdate)
+            {
+                // Update the preview
+                NetUtilities.InvokeIfNecessary(() =>
                 {
-                    // Update the preview
-                    NetUtilities.InvokeIfNecessary(() =>
-                    {
-                        UpdatePreview();
-                    });
-                }
+                    UpdatePreview();
+                });
             }
         }
 
