@@ -334,15 +334,15 @@ namespace Modules2.Replay.WPF
                             {
                                 isSingleShot = xinfo.Attribute( "playback_mode" ).Value.ToLower().Contains( "single" );
                             }
-
-                            // IsSingleShot is updated only when an info element with attributes is
-                            // present. Otherwise the model keeps its previous value.
-                            model.IsSingleShot = isSingleShot;
                         }
                     }
                     catch { }
                 }
             }
+
+            // IsSingleShot follows the file loaded now: only an animation buffer whose playback
+            // mode names single shot sets it, so a file loaded after one is not left single shot.
+            model.IsSingleShot = isSingleShot;
         }
 
         private void Unload( int bufferNumber )
