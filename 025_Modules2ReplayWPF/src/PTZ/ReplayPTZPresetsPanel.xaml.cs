@@ -200,28 +200,28 @@ namespace Modules2.Replay.WPF.PTZ
         #region Pan & Tilt Control
         private void Pan_Tilt_DragStarted(object sender, EventArgs e)
         {
-            // Holding the right button when the drag starts turns this drag into a zoom drag. On
-            // completion, the X offset is sent as the zoom speed instead of pan and tilt.
+            // Holding the right button when the drag starts turns this drag into a zoom drag. While
+            // it moves, the X offset is sent as the zoom speed instead of pan and tilt.
             _thumb_drag_zoom = Mouse.RightButton == MouseButtonState.Pressed;
         }
 
         private void Pan_Tilt_Thumb_DragDelta(object sender, QuadChangedEventArgs e)
         {
+            // X is used as zoom here because a right-button drag has no tilt.
+            if (_thumb_drag_zoom) MoveSpeed(null, null, PanTiltQuadSpinner.XValue, null);
+            else MoveSpeed(PanTiltQuadSpinner.XValue, PanTiltQuadSpinner.YValue, null, null, null, null, true);
+        }
 
-            // Every move sends a stop and snaps the thumb back to the centre. Only the completion
-            // handler sends a non-zero pan, tilt or zoom.
+        private void Pan_Tilt_Thumb_DragCompleted(object sender, EventArgs e)
+        {
+
+            // Completion sends a stop and snaps the thumb back to the centre, so the next drag
+            // starts from zero speed.
             MoveSpeed(0, 0, 0);
             // reset the thumb position to the center
             PanTiltQuadSpinner.XValue = 0;
             PanTiltQuadSpinner.YValue = 0;
             PanTiltQuadSpinner.ZValue = 0;
-        }
-
-        private void Pan_Tilt_Thumb_DragCompleted(object sender, EventArgs e)
-        {
-            // X is used as zoom here because a right-button drag has no tilt.
-            if (_thumb_drag_zoom) MoveSpeed(null, null, PanTiltQuadSpinner.XValue, null);
-            else MoveSpeed(PanTiltQuadSpinner.XValue, PanTiltQuadSpinner.YValue, null, null, null, null, true);
         }
 
         #endregion
