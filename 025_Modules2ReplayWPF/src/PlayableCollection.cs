@@ -173,10 +173,13 @@ namespace Modules2.Replay.WPF
                 _OnOutput = (item as PlayListItem).IsOnOutput(i) && this.Contains(item);
 
             // Only the item currently recorded is cleared when it leaves output, so an unrelated
-            // item going off output leaves the flag unchanged.
+            // item going off output leaves the flag unchanged. A recorded item that is not on the
+            // active output (recorded on another one before the active output changed) is cleared.
             if (_OnOutput)
                 m_ItemOnOutput = item;
             else if (m_ItemOnOutput != null && m_ItemOnOutput.Equals(item))
+                m_ItemOnOutput = default(T);
+            else if (m_ItemOnOutput is Clip clip ? !clip.IsOnOutput(i) : m_ItemOnOutput is PlayListItem playListItem && !playListItem.IsOnOutput(i))
                 m_ItemOnOutput = default(T);
 
             // Assumes IsOnOutput already holds an entry for the active output index.
