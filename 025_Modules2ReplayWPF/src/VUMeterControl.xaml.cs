@@ -230,9 +230,9 @@ namespace Modules2.Replay.WPF
                 return;
             }
 
-            // Channel properties hold a raw level that AudioMixer converts to decibels before the
-            // meter's dB mapping.
-            double value = AudioMixer.ToDecibels((double)GetValue(dp));
+            // Channel properties hold a level in decibels (-60 by default), as AudioMixer gives
+            // its meters, which goes straight to the meter's dB mapping.
+            double value = (double)GetValue(dp);
             this.UpdateVU(index, value);
         }
 
