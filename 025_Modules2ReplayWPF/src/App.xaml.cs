@@ -811,7 +811,7 @@ namespace Modules2.Replay.WPF
 							UseShellExecute = false,
 							CreateNoWindow = true,
 							FileName = "net.exe",
-							Arguments = $"share \"{shareName}\"=\"{actual_share_name}\" /Grant:Everyone,Full /unlimited"
+							Arguments = $"share \"{shareName}\"=\"{actual_share_name}\" /Grant:Everyone,Change /unlimited"
 						}
 					};
 					p.Start();
@@ -825,7 +825,7 @@ namespace Modules2.Replay.WPF
 							UseShellExecute = false,
 							CreateNoWindow = true,
 							FileName = "Icacls.exe",
-							Arguments = $"\"{actual_share_name}\" /grant Everyone:(OI)(CI)F /inheritance:e /T /C"
+							Arguments = $"\"{actual_share_name}\" /grant Everyone:(OI)(CI)M /inheritance:e /T /C"
 						}
 					};
 					provision.Start();
@@ -904,7 +904,7 @@ namespace Modules2.Replay.WPF
 						UseShellExecute = false,
 						CreateNoWindow = true,
 						FileName = "Icacls.exe",
-						Arguments = $"\"{Path.GetDirectoryName(sourcePath)}\" /grant Everyone:(OI)(CI)F /inheritance:e /T /C"
+						Arguments = $"\"{Path.GetDirectoryName(sourcePath)}\" /grant Everyone:(OI)(CI)M /inheritance:e /T /C"
 					}
 				};
 				provision.Start();
