@@ -452,7 +452,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     }
                     columnChunks = ControlsHelper.BuildChunks(userDefinedColumnMappings.ToList(), FlexCSSwitcherButtonsPerRow).ToList();
                     columnBankMappings = GetBanksAllowed().Zip(columnChunks.ToList(), (k, v) => new { k, v }).ToDictionary(x => x.k, x => x.v);
-                    // A page-order id with no column leaves a short chunk; the default mappings below are used then.
+                    // A page-order id with no column leaves a short chunk; the default mappings
+                    // below are used then.
                     allocatedUserDefWindedMappedProperly = columnBankMappings.Values.All(list => list.Count == FlexCSSwitcherButtonsPerRow);
                 }
 
