@@ -116,9 +116,9 @@ namespace Components.UI.RemoteStreaming.Plugins
             }
 
             if (!preset.IsCtrlVisible || preset.Option)
-                _listen_opt = "";
-            else
                 _listen_opt = "?mode=listener";
+            else
+                _listen_opt = "";
 
             CurrentPort = preset.Title;
             CurrentUrl = preset.Description;
@@ -141,9 +141,9 @@ namespace Components.UI.RemoteStreaming.Plugins
             _isRemoteStream = preset.IsCtrlVisible;
 
             if (!preset.IsCtrlVisible || preset.Option)
-                _listen_opt = "";
-            else
                 _listen_opt = "?mode=listener";
+            else
+                _listen_opt = "";
 
             CurrentPort = preset.Title;
             CurrentUrl = preset.Description;
@@ -344,9 +344,9 @@ namespace Components.UI.RemoteStreaming.Plugins
             if (parameter is Components.UI.RemoteStreaming.ViewModels.StreamConnectionPreset preset)
             {
                 if (!preset.IsCtrlVisible || preset.Option)
-                    _listen_opt = "";
-                else
                     _listen_opt = "?mode=listener";
+                else
+                    _listen_opt = "";
             }
 
             RefreshUserMessage();
