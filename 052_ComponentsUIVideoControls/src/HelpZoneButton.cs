@@ -9,10 +9,10 @@ namespace Components.UI.VideoControls
     public class HelpZoneButton : Button
     {
         /// <summary>
-        /// Each dependency property default is shared by all instances; the empty array is never
-        /// written to here.
+        /// Each dependency property default is shared by all instances; the default, one slide at
+        /// the start of the video, is never written to here.
         /// </summary>
-        public static readonly DependencyProperty HelpVideoTimeCodesProperty = DependencyProperty.Register("HelpVideoTimeCodes", typeof(TimeSpan[]), typeof(HelpZoneButton), new PropertyMetadata(Array.Empty<TimeSpan>()));
+        public static readonly DependencyProperty HelpVideoTimeCodesProperty = DependencyProperty.Register("HelpVideoTimeCodes", typeof(TimeSpan[]), typeof(HelpZoneButton), new PropertyMetadata(new TimeSpan[] { TimeSpan.Zero }));
 
         public static readonly DependencyProperty HelpVideoIDProperty = DependencyProperty.Register("HelpVideoID", typeof(string), typeof(HelpZoneButton), new PropertyMetadata(string.Empty));
 
