@@ -115,8 +115,8 @@ namespace Components.UI.VideoControls
             if (this.SelectedData == null)
                 return null;
 
-            // The input number attribute is SelectedIndex, not InputIndex.
-            int inputnumber = SelectedIndex;
+            // The input number attribute is the source's InputIndex, not the tracker's SelectedIndex.
+            int inputnumber = InputIndex;
             string istr = inputnumber.ToString();
 
             //get color element
