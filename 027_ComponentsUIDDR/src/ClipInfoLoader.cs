@@ -206,8 +206,8 @@ namespace Components.UI.DDR
 
 		/// <summary>
 		/// Stills and titles are filled in locally with defStillsDuration; only the rest go to a
-		/// client. Returns false when every client is busy, in which case nothing was sent and
-		/// finished is not called.
+		/// client. Returns false when every client is busy or, on HLC, the info player is not yet
+		/// there, in which case nothing was sent and finished is not called.
 		/// </summary>
 		public bool Add(IEnumerable<ClipModel> clips, Action finished, double defStillsDuration = 5)
 		{
@@ -261,7 +261,8 @@ namespace Components.UI.DDR
 		}
 
 		/// <summary>
-		/// Hands the whole batch to the first idle client; false means all are busy.
+		/// Hands the whole batch to the first idle client; false means all are busy, or on HLC
+		/// that the info player is not yet there.
 		/// </summary>
 		bool CreateClient(KeyValuePair<ClipModel, string>[] clips, Action finished)
 		{
@@ -272,7 +273,8 @@ namespace Components.UI.DDR
 
 				var client = _clients.First(x => !x.Busy);
 
-				client.SendList(clips, finished);
+				if (!client.SendList(clips, finished))
+					return false;
 			}
 
 			return true;
@@ -466,11 +468,12 @@ namespace Components.UI.DDR
 				m_server = new Server(_responseTarget, this);
 			}
 
-			public void SendList(KeyValuePair<ClipModel, string>[] clips, Action finished)
+			public bool SendList(KeyValuePair<ClipModel, string>[] clips, Action finished)
 			{
-				// With no info player, the client is left not busy and finished is never called.
+				// With no info player nothing is sent, the client is left not busy and false is
+				// returned.
 				if (_isHlcPlayback && DDRModel._info_player == null)
-					return;
+					return false;
 
 				Busy = true;
 				_grouped = false;
@@ -555,6 +558,8 @@ namespace Components.UI.DDR
 				{
 					SendList(paths);
 				}
+
+				return true;
 			}
 
 			private void SendList(IEnumerable<string> paths)
