@@ -174,7 +174,7 @@ namespace Components.UI.Macros
 
         public static void SelectPreviousPage(double currentOffset, double pageSize)
         {
-            if (Controllers.Count == 0 || SelectedFolder == null)
+            if (Controllers.Count == 0 || SelectedFolder == null || SelectedFolder.Children.Count == 0)
                 return;
 
             // currentOffset is taken as an item index. If the selection already sits at that
@@ -203,7 +203,7 @@ namespace Components.UI.Macros
 
         public static void SelectNextPage(double currentOffset, double pageSize)
         {
-            if (Controllers.Count == 0 || SelectedFolder == null)
+            if (Controllers.Count == 0 || SelectedFolder == null || SelectedFolder.Children.Count == 0)
                 return;
 
             // The first press selects the item one page below the offset. With offset 0 and page
