@@ -158,7 +158,6 @@ namespace Components.UI.Switcher
                 {
                     CompCombo.ItemsSource = Model.CompPresets;
                     Model.PresetIndex = storedIndex;
-                    Model.ResumeChanges();
 
                     CompComboGrid.Visibility = Visibility.Visible;
                     SwitcherConfigurationMode mode = (SwitcherConfigurationMode)GetValue(ModeProperty);
@@ -173,8 +172,6 @@ namespace Components.UI.Switcher
                 }
                 finally
                 {
-                    // ResumeChanges runs here as well as inside the try, so on the normal path it
-                    // is called twice per SuspendChanges.
                     Model.ResumeChanges();
                 }
             }
