@@ -701,9 +701,7 @@ namespace Components.UI.Switcher
             {
                 if (!_hasAnimPresets)
                 {
-                    // This branch needs more than 16 layer states before it acts, so a title with
-                    // 16 or fewer states ignores layer-enabled shortcuts without any message.
-                    if (_fbDataItem.LayerStates != null && _fbDataItem.LayerStates.Count > 16)
+                    if (_fbDataItem.LayerStates != null && _fbDataItem.LayerStates.Count > 0)
                     {
                         CgState actualState = _fbDataItem.LayerStates.Last();
                         if (actualState != null && actualState.Layers != null && actualState.Layers.Count() > 0)
