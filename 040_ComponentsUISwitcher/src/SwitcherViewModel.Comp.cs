@@ -544,7 +544,6 @@ namespace Components.UI.Switcher
                             catch (Exception e)
                             {
                                 Trace.WriteLine(e.Message);
-                                saveCompBinAction(cdi, CompBinIndex);
                             }
                         }
                         else
