@@ -1009,9 +1009,9 @@ namespace Components.UI.Shortcuts
                     double range = (max - min);
                     if (range == 0) return 0;
                     double value_calc = value < min ? min : value > max ? max : value;
-                    // A clamped value of exactly zero returns 0.0 even when min is negative; with
-                    // min -10, max 10 and value 0 the result is therefore 0.0, not 0.5.
-                    if (value_calc == 0) return 0.0;
+                    // A value at or below min gives 0.0; with min -10, max 10 and value 0 the
+                    // result is 0.5.
+                    if (value_calc == min) return 0.0;
                     return (value_calc - min) / range;
                 }
             }
