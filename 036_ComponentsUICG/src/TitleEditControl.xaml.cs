@@ -988,8 +988,7 @@ namespace Components.UI.CG
             layer.IsVisible = !layer.IsVisible;
 
             // The layer's flag is already toggled at this point even when there is no playlist
-            // item to update. The preview group receives IsVisible and the command receives its
-            // inverse.
+            // item to update. The preview group and the command both receive IsVisible.
             if ((FBBinDataItem)this.CurrentPlaylistItem == null)
                 return;
 
@@ -1002,7 +1001,7 @@ namespace Components.UI.CG
             ShortcutEventArgs args = new ShortcutEventArgs();
             args.ShortcutName = TitleHost.ShortcutsPrefix + "_title_set_layer_enabled";
             args.SetValue("layer_name", layer.Name);
-            args.SetValue("value", !layer.IsVisible);
+            args.SetValue("value", layer.IsVisible);
             Shortcuts.Shortcuts.GetShortcuts().TriggerShortcut(args.ShortcutName, args);
             e.Handled = true;
         }

@@ -1983,7 +1983,7 @@ namespace Components.UI.CG
                 return;
             }
 
-            // UpdateGroup gets IsVisible and the shortcut gets its inverse.
+            // UpdateGroup and the shortcut both get IsVisible.
             this.m_preview.UpdateGroup(layer.Name, layer.IsVisible);
             this.UpdatePreview();
 
@@ -1994,7 +1994,7 @@ namespace Components.UI.CG
             ShortcutEventArgs myArgs = new ShortcutEventArgs();
             myArgs.ShortcutName = this.TitleHost.ShortcutsPrefix + "_title_set_layer_enabled";
             myArgs.SetValue("layer_name", layer.Name);
-            myArgs.SetValue("value", !layer.IsVisible);
+            myArgs.SetValue("value", layer.IsVisible);
 
             Shortcuts.GetShortcuts().TriggerShortcut(myArgs.ShortcutName, myArgs);
             e.Handled = true;
