@@ -510,10 +510,11 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 if (iflexcs is FlexDual flex)
                 {
                     // Utility ids are split into groups of 16 and paired with delegate banks in
-                    // enum order. A bank with no group gets no entry, and the lookup below throws
-                    // if the chosen bank has no entry.
+                    // enum order. A bank with no group gets an empty list, which leaves the
+                    // buttons' mappings as they stand.
+                    var utilityChunks = listUtilityBtnID.BuildChunks(16).ToList();
                     MappableUtil.UtilityMappablesPerDlgtBanks = ControlsHelper.EnumToList<MappableUtil.DlgtBanks>().
-                        Zip(listUtilityBtnID.BuildChunks(16).ToList(), (k, v) => new { k, v }).ToDictionary(x => x.k, x => x.v);
+                        Select((k, i) => new { k, v = i < utilityChunks.Count ? utilityChunks[i] : new List<string>() }).ToDictionary(x => x.k, x => x.v);
                     // Restores the saved delegate bank per surface and stripe row number. A
                     // missing or unreadable value falls back to Bank1.
                     if (Enum.TryParse(Components.UI.Config.SessionHandler.GetSessionHandler().GetAttribute($"flexdual_{iflexcs.SurfaceID}_stripeRow{flex.StripeRowBot.StripeRowNum}_dlgt_mappables"), out MappableUtil.DlgtBanks bank))
