@@ -1873,7 +1873,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
         /// <summary>
         /// Shows the 0-10 hint for 3 s, then reads the key's current z-index. KEY1-4 read DSKs
         /// elements 1-4, since element 0 is the background. The value goes to _zPriority, and
-        /// button 4 lights if it is negative, button 5 otherwise.
+        /// button 4 lights if it is negative, button 5 otherwise. A number typed during the hint
+        /// then replaces the value; if the user left the screen, nothing is read or redrawn.
         /// </summary>
         private void PrepareZPriority()
         {
@@ -1881,8 +1882,12 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
             _lcdMultiPad2ndDisplay.SetWordBlockByLineANDIndex(1, 1, String.Format("{0,16}", GetMenuHierarchy().ToUpper()));
             _lcdMultiPad2ndDisplay.SetWordBlockByLineANDIndex(2, 0, "Enter between 0 -> 10");
             SendToLcdDisplay(_lcdMultiPad2ndDisplay);
+            var zPriorityNode = CurrentNode;
             Task.Delay(3000).ContinueWith((antecedent) =>
             {
+                // Once the user has left this screen, the hint's end changes nothing.
+                if (CurrentNode != zPriorityNode)
+                    return;
                 _lcdMultiPadZPrioritySpecial.SetWordBlockByLineANDIndex(1, 0, GetMaMePrevizName());
                 _lcdMultiPadZPrioritySpecial.SetWordBlockByLineANDIndex(1, 1, String.Format("{0,16}", GetMenuHierarchy().ToUpper()));
                 int selectedDSK = -1;
@@ -1926,6 +1931,10 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                 }
 
                 SendToLcdDisplay(_lcdMultiPadZPrioritySpecial);
+                // A number typed during the hint is taken again now that a sign is lit, so it
+                // replaces the value just read and stays on the screen.
+                if (!String.IsNullOrEmpty(_numPad.GetNumPadValue()))
+                    NumPad_NumpadChanged(_numPad, EventArgs.Empty);
             });
         }
 
