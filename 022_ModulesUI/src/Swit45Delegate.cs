@@ -333,6 +333,9 @@ namespace Modules.UI
                             ms_shortcuts.TriggerShortcut(newShortcut, newEvent, ShortcutProcessing.Special);
                         }
                     }
+                    // Only the first suffix found is used, so "_transition_delegate_flags" is not
+                    // sent again as a "_transition_delegate" name.
+                    break;
                 }
                 else if (e.ShortcutName.Contains($"_overlay_take") || e.ShortcutName.Contains($"_overlay_auto"))
                 {
