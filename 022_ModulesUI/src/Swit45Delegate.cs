@@ -349,6 +349,9 @@ namespace Modules.UI
                         newEvent.CreatedByDelegate = true;
                         ms_shortcuts.TriggerShortcut(newShortcut, newEvent, ShortcutProcessing.Special);
                     }
+                    // No suffix matches an overlay take or auto, so it is sent once, not once
+                    // per suffix.
+                    break;
                 }
             }
         }
