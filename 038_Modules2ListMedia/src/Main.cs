@@ -55,8 +55,8 @@ namespace Modules2.ListMedia
         // an event to signal that the main must exit!
         AutoResetEvent m_event_exit = null;
         /// <summary>
-        /// The catalog root lives for the whole module, so each config message appends to what
-        /// earlier messages already added and the full accumulated tree is sent every time.
+        /// The catalog root lives for the whole module; each config message empties it before the
+        /// scan, so every message sends only what that scan found.
         /// </summary>
         XElement m_xlRoot = new XElement("directories");
 
@@ -153,6 +153,7 @@ namespace Modules2.ListMedia
             m_extListsHash.Add("audio", new List<String> { ".mp3", ".wma", ".wav", ".ogg" });
 
             // 3) Try all the drives - some may be on the network and can be unplugged.
+            m_xlRoot.RemoveAll();
             DriveInfo[] Drives = System.IO.DriveInfo.GetDrives();
             try
             {

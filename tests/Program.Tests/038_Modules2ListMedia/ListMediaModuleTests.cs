@@ -95,6 +95,20 @@ namespace Program.Tests.Modules2ListMedia
         }
 
         [Fact]
+        public void EachConfigMessageSendsTheMediaOnce()
+        {
+            string clip = MakeFile(Path.Combine("clips", "goal.mp4"));
+            var http = new Mailbox("HttpServer:command");
+            LaunchedModule module = Launch();
+
+            module.Send(Config(("clips", ConfigPath("clips"))).ToString());
+            module.Send(Config(("clips", ConfigPath("clips"))).ToString());
+
+            Assert.Equal(2, http.Received.Count);
+            Assert.All(http.Received, catalogue => Assert.Equal(clip, (string)Assert.Single(catalogue.Elements("video")).Attribute("path")));
+        }
+
+        [Fact]
         public void ConfigMessageSendsTheClipListsOfEachSession()
         {
             string sessions = Path.Combine(m_root, "3PLAY\\sessions");
