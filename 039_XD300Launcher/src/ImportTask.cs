@@ -245,16 +245,14 @@ namespace XD300_Launcher
                 switch (ft)
                 {
                     case ExtensionHandler.FilterType.Video:
-                        // Video goes to the Stills shortcut directory and stills go to Effects.
-                        // These mappings are used exactly as written.
-                        Destination = DirectoryProperties.Get3PlayImportDirectory(DirectoryProperties.ShortcutType.Stills);
+                        Destination = DirectoryProperties.Get3PlayImportDirectory(DirectoryProperties.ShortcutType.Clips);
                         TranscodeOptional = true;
                         Transcode = true;
                         GetVideoInfo();
                         break;
 
                     case ExtensionHandler.FilterType.Stills:
-                        Destination = DirectoryProperties.Get3PlayImportDirectory(DirectoryProperties.ShortcutType.Effects);
+                        Destination = DirectoryProperties.Get3PlayImportDirectory(DirectoryProperties.ShortcutType.Stills);
                         SelectedPreset = new RenderPreset();
 #pragma warning disable CS0618 // Type or member is obsolete
                         SelectedPreset.Name = "File Copy";
