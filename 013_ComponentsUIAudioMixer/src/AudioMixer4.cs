@@ -192,9 +192,13 @@ namespace Components.UI.AudioMixer
 
             XElement physical_inputs = audioMixerConfig.Element("physical_inputs");
             XElement physical_output_config = audioMixerConfig.Element("physical_output_config");
-            // When num_channels is missing or not numeric, TryParse sets the static channel count
-            // to 0, not 16.
-            Int32.TryParse((string)audioMixerConfig.Attribute("num_channels"), out _NumChannels);
+            // When num_channels is missing or not numeric, the static channel count is left as it
+            // is (16 by default).
+            int numChannels;
+            if (Int32.TryParse((string)audioMixerConfig.Attribute("num_channels"), out numChannels))
+            {
+                _NumChannels = numChannels;
+            }
 
             if (physical_output_config != null)
             {
