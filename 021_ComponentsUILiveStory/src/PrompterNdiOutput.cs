@@ -324,9 +324,8 @@ namespace Components.UI.LiveStory
             }
 
             ToolTipsUpdate?.Invoke(this, new ToolTipsUpdateEventArgs { ToolTipTextList = doc.ToolTipText, ParseErrors = doc.StateErrors });
-            // Thickness takes left, top, right, bottom, so RightMargin lands in the top padding
-            // slot here.
-            doc.Document.PagePadding = new Thickness(LeftMargin, RightMargin, 0, 0);
+            // Thickness takes left, top, right, bottom: the margins pad the page's left and right.
+            doc.Document.PagePadding = new Thickness(LeftMargin, 0, RightMargin, 0);
             doc.PageWidth = _xres - LeftMargin - RightMargin;
             doc.TopSpacing = TopSpacing;
 
