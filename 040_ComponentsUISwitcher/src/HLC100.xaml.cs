@@ -2258,7 +2258,7 @@ namespace Components.UI.Switcher
       {
          // Nothing is written during exit or while a preset or mode change is loading, because the
          // state at that moment is only partly applied.
-         if (memPreset == null || m_Exiting || _ignoreSaveToPreset || m_ViewModel.TheSwitcherPaneData.IsLoadingPreset 
+         if (m_Exiting || _ignoreSaveToPreset || m_ViewModel.TheSwitcherPaneData.IsLoadingPreset 
             || m_ViewModel.TheSwitcherPaneData.IsModeChanging)
          {
             return;
@@ -2326,12 +2326,12 @@ namespace Components.UI.Switcher
          {
             if (m_DeferSaveToPresetAction != null)
             {
-               // A negative delay is passed here to cancel or fire the pending deferred save
-               // before the direct save below runs.
+               // A negative delay cancels the pending deferred save; the direct save below
+               // writes the session instead.
                m_DeferSaveToPresetAction.Defer(TimeSpan.FromMilliseconds(-1));
             }
-            // DirectPresetSave passes a null preset, and SaveToSessionAndMaybeToMemPreset returns
-            // at once on null, so the pending flag is cleared on the next line.
+            // DirectPresetSave passes a null preset, so the current state is written to the
+            // session alone and no memory preset is touched.
             DirectPresetSave();
             m_ViewModel.TheSwitcherPaneData.StartedSaveOnVirtualIndex = -1;
          }

@@ -121,7 +121,7 @@ namespace Components.UI.Switcher
         {
             // Saves are suppressed while a preset loads or the mode changes, so the state being
             // restored is not written back over the preset it came from.
-            if (memPreset == null || _ignoreSaveToPreset || TheSwitcherPaneData.IsLoadingPreset || TheSwitcherPaneData.IsModeChanging)
+            if (_ignoreSaveToPreset || TheSwitcherPaneData.IsLoadingPreset || TheSwitcherPaneData.IsModeChanging)
                 return;
 
             // Serializes preset writes so the session snapshot and the comp bin export for one
