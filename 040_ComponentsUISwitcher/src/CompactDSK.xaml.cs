@@ -430,10 +430,15 @@ public partial class CompactDSK : INotifyPropertyChanged
         ServiceResolver.AddServiceNotifier<FileBrowserManagerService>(
             delegate(FileBrowserManagerService service)
             {
-                // A new handler is attached on each call and never detached, so later browser
-                // changes run every earlier handler too.
-                service.FileBrowserPresetGrid.FileBrowserChanged += (s, ee) =>
+                // Each browse attaches its own handler. The grid is shared, so a handler detaches
+                // on the grid's next answer and acts only when that answer is for its own preset
+                // (a cancelled browse may raise none).
+                EventHandler<XDFileBrowserController.FileBrowserChangedEventArgs> onChanged = null;
+                onChanged = (s, ee) =>
                 {
+                    service.FileBrowserPresetGrid.FileBrowserChanged -= onChanged;
+                    if (service.FileBrowserPresetGrid.FileModifierSubject != item)
+                        return;
                     if (!string.IsNullOrEmpty(ee.Error as string))
                         NotificationSystem.Instance.AddMessage("Unhandled Filebrowser Exception: " + ee.Error,
                             PriorityLevel.Critical);
@@ -453,6 +458,7 @@ public partial class CompactDSK : INotifyPropertyChanged
                     }
                     CompCombo.CloseWindow();
                 };
+                service.FileBrowserPresetGrid.FileBrowserChanged += onChanged;
                 service.FileBrowserPresetGrid.SetFileModifierAction("FileMuxer", item);
                 service.FileBrowserPresetGrid.AddToHistory();
             });

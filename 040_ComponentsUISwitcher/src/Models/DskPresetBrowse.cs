@@ -3,6 +3,7 @@ using System;
 using System.Windows;
 using Components.UI.Config;
 using Components.UI.FileBrowsers;
+using Components.UI.FileBrowsers.FileBrowserHelper;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Shortcuts;
 using Framework.UI;
@@ -24,7 +25,8 @@ namespace Components.UI.Switcher.Models
         /// Opens the preset grid's file browser for the preset; when one file is chosen the keyer
         /// selects that preset ("select_index", the bin position less 2) and takes the file as its
         /// effect ("set_transition" with index and path). done runs after every answer of the
-        /// browser (the bin closes its window). Each browse adds its own handler, as CompactDSK's.
+        /// browser for this preset (the bin closes its window). Each browse adds its own handler,
+        /// as CompactDSK's, which detaches on the grid's next answer.
         /// </summary>
         public static void Browse(DskModel model, DskModel.TransitionPreset preset, Action done)
         {
@@ -34,8 +36,12 @@ namespace Components.UI.Switcher.Models
             ServiceResolver.AddServiceNotifier<FileBrowserManagerService>(
                 delegate (FileBrowserManagerService service)
                 {
-                    service.FileBrowserPresetGrid.FileBrowserChanged += (s, ee) =>
+                    EventHandler<XDFileBrowserController.FileBrowserChangedEventArgs> onChanged = null;
+                    onChanged = (s, ee) =>
                     {
+                        service.FileBrowserPresetGrid.FileBrowserChanged -= onChanged;
+                        if (service.FileBrowserPresetGrid.FileModifierSubject != preset)
+                            return;
                         if (!string.IsNullOrEmpty(ee.Error))
                             NotificationSystem.Instance.AddMessage("Unhandled Filebrowser Exception: " + ee.Error, PriorityLevel.Critical);
                         if (ee.ListOfAssets != null && ee.ListOfAssets.Count == 1 && model.ShortcutsService != null)
@@ -49,6 +55,7 @@ namespace Components.UI.Switcher.Models
                         }
                         done?.Invoke();
                     };
+                    service.FileBrowserPresetGrid.FileBrowserChanged += onChanged;
                     service.FileBrowserPresetGrid.SetFileModifierAction("FileMuxer", preset);
                     service.FileBrowserPresetGrid.AddToHistory();
                 });
