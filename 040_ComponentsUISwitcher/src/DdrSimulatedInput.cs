@@ -112,7 +112,7 @@ namespace Components.UI.Switcher
 
         /// <summary>
         /// The wrapper is built from the LUT current at first access and is rebuilt on the next
-        /// access after InputLut or SourceA changes.
+        /// access after InputLut, SourceA or SourceA's LUT changes.
         /// </summary>
         public ILut Lut
         {
@@ -228,6 +228,10 @@ namespace Components.UI.Switcher
         /// </summary>
         private void SourceAPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            // SourceA's LUT can be filled or replaced after Lut was read; the wrapper is then
+            // rebuilt on the next read.
+            if (e.PropertyName == "Lut")
+                _LutWrapper = null;
             if (e.PropertyName == "HotspotsEnabled" || e.PropertyName == "HotspotsEnabledGlobally" ||
                 e.PropertyName == "IsAtLeastOneHotspotEnabled" || e.PropertyName == "HotSpots" || e.PropertyName == "ObjectTracking")
             {
