@@ -242,7 +242,7 @@ namespace PrisaDex.XDControlPanel
         }
 
         /// <summary>
-        /// SWP_NOMOVE is not given, so the window is moved to 0,0 along with the change in Z-order.
+        /// SWP_NOMOVE and SWP_NOSIZE are given, so only the Z-order changes and the window stays on its screen.
         /// </summary>
         public void PushToBottom()
         {
@@ -250,6 +250,7 @@ namespace PrisaDex.XDControlPanel
                 HWND_BOTTOM,    //Placed at the bottom
                 0, 0, 0, 0,     //Ignored
                 SWP_NOSIZE |    //Retains current size
+                SWP_NOMOVE |    //Retains current position
                 SWP_NOACTIVATE);//Doesn't activate window
         }
 
@@ -259,6 +260,7 @@ namespace PrisaDex.XDControlPanel
                 HWND_TOPMOST,    //Placed on top
                 0, 0, 0, 0,     //Ignored
                 SWP_NOSIZE |    //Retains current size
+                SWP_NOMOVE |    //Retains current position
                 SWP_NOACTIVATE);//Doesn't activate window
         }
 
