@@ -338,10 +338,10 @@ namespace Components.UI.FileBrowsers
                }
                else if (listBox.Items.Cast<FileIconSource>().Any(wbus =>
                                                                  {
-                                                                    // Unlike the single mode branch, this cast assumes
-                                                                    // the original source is a TextBlock; a right click
-                                                                    // on an Image throws an InvalidCastException here.
-                                                                    if (String.Compare(wbus.Filename, (string)((TextBlock)e.OriginalSource).Tag, ignoreCase: true) == 0 ||
+                                                                    // As in the single mode branch, a right click on an
+                                                                    // Image has no TextBlock tag and is matched by its
+                                                                    // DataContext.
+                                                                    if (String.Compare(wbus.Filename, (string)(e.OriginalSource as TextBlock)?.Tag, ignoreCase: true) == 0 ||
                                                                         wbus.Equals(((FrameworkElement)e.OriginalSource).DataContext as FileIconSource))
                                                                     {
                                                                        WBUS = wbus;
@@ -354,7 +354,7 @@ namespace Components.UI.FileBrowsers
                   // If the clicked item is already part of the selection, the selection is kept
                   // and the item is added to it again; otherwise the right click replaces the
                   // whole selection.
-                  if (!listBox.SelectedItems.Cast<FileIconSource>().Any(wbus => String.Compare(wbus.Filename, (string)((TextBlock)e.OriginalSource).Tag, ignoreCase: true) == 0 ||
+                  if (!listBox.SelectedItems.Cast<FileIconSource>().Any(wbus => String.Compare(wbus.Filename, (string)(e.OriginalSource as TextBlock)?.Tag, ignoreCase: true) == 0 ||
                                                                                 wbus.Equals(((FrameworkElement)e.OriginalSource).DataContext as FileIconSource)))
                      listBox.SelectedItems.Clear();
 
