@@ -90,6 +90,11 @@ public partial class MediaClippingPanel
 
     object PositionLock = new();
 
+    /// <summary>
+    /// Held while a frame or thumbnail is read, and while the reader is released or replaced.
+    /// </summary>
+    object ReaderLock = new();
+
     // Methods
     public MediaClippingPanel()
     {
@@ -270,8 +275,9 @@ public partial class MediaClippingPanel
     {
         // The old reader's resources are released before the context is replaced. The field is
         // reassigned only on the background thread below.
-        if (MediaInfo != null &&
-            ContentReader != null) ContentReader.ReleaseResources();
+        lock (ReaderLock)
+            if (MediaInfo != null &&
+                ContentReader != null) ContentReader.ReleaseResources();
 
         if (DataContext != null &&
             DataContext is MediaInfo)
@@ -288,17 +294,28 @@ public partial class MediaClippingPanel
             NegitiveVisibility = Scrubber_sb.Value < Scrubber_sb.InPoint ? Visibility.Visible : Visibility.Collapsed;
             IgnoreUpdates = false;
 
-            // The reader opens the media off the UI thread. The frame is cloned and set on the
-            // dispatcher because the image is bound from UI elements.
+            // The reader opens the media off the UI thread. A reader whose context was replaced
+            // meanwhile is released; otherwise it releases and replaces the one kept before. The
+            // frame is cloned and set on the dispatcher because the image is bound from UI elements.
+            var mediaInfo = MediaInfo;
             var thread = new System.Threading.Thread(() =>
             {
-                ContentReader = new MediaContentReader(MediaInfo.SourceLocation);
-                ContentReader.UpdateCurrentFrame((float)MediaInfo.Frameposition);
-                if (ContentReader != null &&
-                    ContentReader.CurrentFrameSource != null)
+                var reader = new MediaContentReader(mediaInfo.SourceLocation);
+                lock (ReaderLock)
+                {
+                    if (mediaInfo != MediaInfo)
+                    {
+                        reader.ReleaseResources();
+                        return;
+                    }
+                    if (ContentReader != null) ContentReader.ReleaseResources();
+                    ContentReader = reader;
+                    reader.UpdateCurrentFrame((float)mediaInfo.Frameposition);
+                }
+                if (reader.CurrentFrameSource != null)
                     Dispatcher.Invoke(() =>
                     {
-                        return MediaInfo.CurrentFrame = ContentReader.CurrentFrameSource.CloneCurrentValue();
+                        return mediaInfo.CurrentFrame = reader.CurrentFrameSource.CloneCurrentValue();
                     });
             }) { IsBackground = true, Priority = System.Threading.ThreadPriority.Lowest };
             thread.Start();
@@ -336,7 +353,7 @@ public partial class MediaClippingPanel
                        ContentReader != null)
                 {
                     cachedPosition = GetCachedPosition();
-                    ContentReader.UpdateCurrentFrame(cachedPosition);
+                    lock (ReaderLock) ContentReader.UpdateCurrentFrame(cachedPosition);
                     Dispatcher.Invoke(() =>
                     {
                         return MediaInfo.CurrentFrame = ContentReader.CurrentFrameSource.CloneCurrentValue();
@@ -355,7 +372,7 @@ public partial class MediaClippingPanel
             {
                 // The position is read on the worker thread, so a later scrub can move it before
                 // the thumbnail is taken.
-                ContentReader.SetThumbnail((float)MediaInfo.Frameposition);
+                lock (ReaderLock) ContentReader.SetThumbnail((float)MediaInfo.Frameposition);
                 if (ContentReader.ThumbnailSource != null)
                     Dispatcher.Invoke(() =>
                     {
