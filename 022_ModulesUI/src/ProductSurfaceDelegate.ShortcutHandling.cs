@@ -745,7 +745,7 @@ namespace Modules.UI
                             {
                                 //We now need to do an InexOf on the value of the state
                                 int state = lookupDictList.IndexOf(aux.Id.ToLower());
-                                string fullState = rowWithSurfaceMapping[args.ShortcutName][bank];
+                                string fullState = rowWithSurfaceMapping[args.ShortcutName.Split('(')[0]][bank];
                                 m_shortKuts.SetState(fullState, state);
                             }
                         }
