@@ -102,10 +102,10 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
         private NumPad _numPad;
         private bool _isInLockBtnMode;
         /// <summary>
-        /// Static, so every MultiPad instance shares it. Locking all from one stripe row therefore
-        /// locks the others, and the unlock path redraws the other row's pad.
+        /// Each pad keeps its own flag, so the surface-mode event sets and clears it on every
+        /// stripe row's pad and each one redraws its own screen.
         /// </summary>
-        private static bool _isInLockAllMode;
+        private bool _isInLockAllMode;
         private MenuButtonNode _menuSystemAdam;
         private MenuButtonNode _menuSystemHome;
         private MenuButtonNode _menuSystemMacro;
@@ -156,7 +156,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
         {
             get { return _isInLockBtnMode; }
         }
-        public static bool IsInLockAllMode
+        public bool IsInLockAllMode
         {
             get { return _isInLockAllMode; }
         }
