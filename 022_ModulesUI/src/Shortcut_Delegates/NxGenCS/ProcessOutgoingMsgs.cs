@@ -735,11 +735,11 @@ public class ProcessOutgoingMsgs : IDisposable
                             rgbValue = "0x000000";
                         else if (hWType == NxGenCS.HWType.Button)
                         {
-                            rgbValue = SelectBtnColour(iflexcs, btncs.IsBtnPressed, btncs.IsBtnPressed ? btncs.ColourOn! : btncs.ColourOff!);
+                            rgbValue = SelectBtnColour(iflexcs, btncs.IsBtnPressed, btncs.IsBtnPressed ? ColourOn : ColourOff);
                         }
                         else if (hWType == NxGenCS.HWType.ToggleButton)
                         {
-                            rgbValue = SelectBtnColour(iflexcs, btncs.IsToggled, btncs.IsToggled ? btncs.ColourOn! : btncs.ColourOff!);
+                            rgbValue = SelectBtnColour(iflexcs, btncs.IsToggled, btncs.IsToggled ? ColourOn : ColourOff);
                         }
                     }
                     // No colour was chosen, for example for a hardware type other than Button or
