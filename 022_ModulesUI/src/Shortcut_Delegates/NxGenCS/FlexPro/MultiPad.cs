@@ -2633,8 +2633,8 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                     {
 
                         // MAIN background maps list index 0 (CUT) to select_index -1, index 1 to
-                        // fade, and index n>=2 to preset n-1. Other stripes send bin index -1 for
-                        // 0, 0 for 1, and n-1 after that.
+                        // fade, and index n>=2 to preset n-1. Other stripes list only their
+                        // composition presets, so list index n is sent as bin index n.
                         if (BK1K2K3K4EffectIndex != -1)
                         {
                             string id = String.Empty;
@@ -2663,17 +2663,17 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS.FlexPro
                                     if (BK1K2K3K4EffectIndex == 0)
                                     {
                                         id = ActiveStripe.stripe.ToString() + "_set_mix_effect_bin_index";
-                                        idVal = -1;
+                                        idVal = 0;
                                     }
                                     else if (BK1K2K3K4EffectIndex == 1)
                                     {
                                         id = ActiveStripe.stripe.ToString() + "_set_mix_effect_bin_index";
-                                        idVal = 0;
+                                        idVal = 1;
                                     }
                                     else
                                     {
                                         id = ActiveStripe.stripe.ToString() + "_set_mix_effect_bin_index";
-                                        idVal = BK1K2K3K4EffectIndex - 1;
+                                        idVal = BK1K2K3K4EffectIndex;
                                     }
                                 }
                             }
