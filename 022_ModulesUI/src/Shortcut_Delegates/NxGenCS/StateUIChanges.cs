@@ -215,7 +215,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 
                     switcherViewModel.Item2.SwitcherPaneConfigurationModeChanged -= SwitcherPaneConfigurationModeChanged;
                     TheShortCut.RemoveFromStateChange($"{channelname}_background_select_index", OnBckgKeyerTransOverlayBinChanged);
-                    TheShortCut.RemoveFromStateChange($"{channelname}_sex_mix_effect_bin_index", OnBckgKeyerTransOverlayBinChanged);
+                    TheShortCut.RemoveFromStateChange($"{channelname}_set_mix_effect_bin_index", OnBckgKeyerTransOverlayBinChanged);
                     TheShortCut.RemoveFromStateChange($"{channelname}_dsk1_select_index", OnBckgKeyerTransOverlayBinChanged);
                     TheShortCut.RemoveFromStateChange($"{channelname}_dsk2_select_index", OnBckgKeyerTransOverlayBinChanged);
                     TheShortCut.RemoveFromStateChange($"{channelname}_dsk3_select_index", OnBckgKeyerTransOverlayBinChanged);
@@ -250,7 +250,7 @@ namespace Modules.UI.Shortcut_Delegates.NxGenCS
 
                     switcherViewModel.Item2.SwitcherPaneConfigurationModeChanged += SwitcherPaneConfigurationModeChanged;
                     TheShortCut.AttachToStateChange($"{channelname}_background_select_index", OnBckgKeyerTransOverlayBinChanged);
-                    TheShortCut.AttachToStateChange($"{channelname}_sex_mix_effect_bin_index", OnBckgKeyerTransOverlayBinChanged);
+                    TheShortCut.AttachToStateChange($"{channelname}_set_mix_effect_bin_index", OnBckgKeyerTransOverlayBinChanged);
                     TheShortCut.AttachToStateChange($"{channelname}_dsk1_select_index", OnBckgKeyerTransOverlayBinChanged);
                     TheShortCut.AttachToStateChange($"{channelname}_dsk2_select_index", OnBckgKeyerTransOverlayBinChanged);
                     TheShortCut.AttachToStateChange($"{channelname}_dsk3_select_index", OnBckgKeyerTransOverlayBinChanged);
