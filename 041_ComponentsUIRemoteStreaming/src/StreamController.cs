@@ -259,7 +259,7 @@ namespace Components.UI.RemoteStreaming
                     {
                         _connectionString += " ";
                     }
-                    _output.Add(new XElement("url", FormatURL(XMLValidator.EncodeXML(_brodcastURL))));
+                    _output.Add(new XElement("url", FormatURL(_brodcastURL)));
                     // new Uri throws on a malformed broadcast URL. There is no catch here, so the
                     // exception reaches the caller.
                     Uri uri = new Uri(_brodcastURL);
@@ -278,7 +278,7 @@ namespace Components.UI.RemoteStreaming
 
                 if (!string.IsNullOrEmpty(_connection.StreamID))
                 {
-                    _output.Add(new XElement("stream", XMLValidator.EncodeXML(_connection.StreamID)));
+                    _output.Add(new XElement("stream", _connection.StreamID));
                 }
                 else
                 {
@@ -299,7 +299,7 @@ namespace Components.UI.RemoteStreaming
 
                 if (!string.IsNullOrEmpty(_connectionString))
                 {
-                    _output.Add(new XElement("connect", XMLValidator.EncodeXML(_connectionString)));
+                    _output.Add(new XElement("connect", _connectionString));
                 }
 
                 if (_output.HasElements)
