@@ -1753,8 +1753,8 @@ namespace VSE
                 // Completion of each angle export comes back here on the dispatcher. Exports run
                 // one angle at a time. The next angle starts from this callback until
                 // m_currentangle reaches the last index, then either the installer is compiled or
-                // the UI is restored. Canceled and failed exports both reselect the angle saved in
-                // m_savedangle.
+                // the UI is restored. Canceled and failed exports both close the progress and
+                // reselect the angle saved in m_savedangle.
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Action(delegate()
                 {
                     foreach (AngleThumb thumb in AnglesBin_stack.Children)
@@ -1768,9 +1768,11 @@ namespace VSE
                         MainPreview.FreeCompilers();
                         RoutedEventArgs dummy = new RoutedEventArgs();
                         AngleSelected(AnglesBin_stack.Children[m_savedangle], dummy);
+                        CloseProgressThread();
                     }
                     else if (e.Failed == true)
                     {
+                        CloseProgressThread();
                         exportinprogress = false;
                         MainPreview.FreeCompilers();
                         MainPreview.RequestRefresh();
