@@ -643,6 +643,13 @@ namespace XD300_Launcher
                 catch
                 {
                     Utilities.FrameworkDebugOutput("Couldn't resolve the path for the Configurator app", "WPF");
+                    // The main application is still launched, as after a configurator that reports
+                    // a hardware problem.
+                    NetUtilities.InvokeIfNecessary(new System.Action(() =>
+                    {
+                        MessageBox.Show("The SDI board IO configurator could not be started. Please contact ZennoNia technical support.", "IO Configuration Not Run");
+                        LaunchXD300();
+                    }));
                 }
             });
         }
@@ -658,7 +665,8 @@ namespace XD300_Launcher
                 String executableName = "mvConnectorConfig.exe";
                 // The configurator is expected next to the launcher executable that
                 // FindLauncherApp resolves. If path resolution throws, the path is left empty, and
-                // LaunchMatroxIOConfig then fails to start it and only logs the failure.
+                // LaunchMatroxIOConfig then fails to start it, tells the user and launches the main
+                // application.
                 matroxConfigAppPath = Path.Combine(Path.GetDirectoryName(FindLauncherApp("Application.Launcher.x64.exe")) + @"\", executableName);
             }
             catch
