@@ -2152,6 +2152,7 @@ namespace Components.UI.IsoMonitors
 
         private void RemoveFromShortcuts()
         {
+            Shortcuts.Shortcuts.GetShortcuts().RemoveFromShortcut("isomonitor_src_changed", OnIsoMonitorSrcChanged);
             Shortcuts.Shortcuts.GetShortcuts().RemoveFromStateChange(ME_PREVIEW_SHORTCUT, OnMePreviewStateChanged);
         }
 
