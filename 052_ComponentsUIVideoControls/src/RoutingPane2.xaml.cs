@@ -223,7 +223,8 @@ namespace Components.UI.VideoControls
         {
             int CB_iOut, CB_iIn;  // CheckBox indexes into Bits
             int numChan = NumChannelsForRoutingPane;
-            for (int i = 0; i < bitArray.Count; i++)
+            // Bits past channels squared have no cell and are ignored.
+            for (int i = 0; i < Math.Min(bitArray.Count, numChan * numChan); i++)
             {
                 CB_iOut = i / numChan;
                 CB_iIn = i % numChan;
@@ -295,7 +296,8 @@ namespace Components.UI.VideoControls
                     int iCol = 0, iRow = 0;
                     int nNumChannels = routPane.NumChannelsForRoutingPane;
                     // Same layout as UpdateCollection: row = i / channels, column = i % channels.
-                    int count = routPane.Data.Count;
+                    // Bits past channels squared have no cell and are ignored.
+                    int count = Math.Min(routPane.Data.Count, nNumChannels * nNumChannels);
                     bool allowEvent = routPane.AllowMasksChangedEvent;
                     routPane.AllowMasksChangedEvent = false;
                     for (int i = 0; i < count; i++)
