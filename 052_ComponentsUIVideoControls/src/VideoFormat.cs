@@ -293,7 +293,7 @@ namespace Components.UI.VideoControls
                 if (!SupportsHDROptions)
                 {
                     // Without HDR options the stored flags are ignored and the colour space
-                    // follows resolution alone: width 720 or more is 709, narrower is 601.
+                    // follows resolution alone: wider than 720 is 709, 720 or narrower is 601.
                     return IsHD ? "ccir_709" : "ccir_601";
                 }
 
@@ -474,9 +474,9 @@ namespace Components.UI.VideoControls
 
         public bool IsHD
         {
-            // HD is decided by width alone, so a portrait 1080x1920 counts as HD while a 480-wide
-            // frame does not.
-            get { return XRes >= 720; }
+            // HD is decided by width alone, so a portrait 1080x1920 counts as HD while a 720-wide
+            // SD frame does not.
+            get { return XRes > 720; }
         }
 
         public bool IsInterlaced

@@ -71,6 +71,16 @@ namespace Program.Tests.ComponentsUIVideoControls
         }
 
         [Fact]
+        public void StandardDefinitionWidthIsSd()
+        {
+            var pal = new VideoFormat { XRes = 720, YRes = 576, Framerate = VideoFramerateCollection.PAL };
+
+            Assert.False(pal.IsHD);
+            Assert.Equal("ccir_601", pal.ColorSpace);
+            Assert.Equal(0, pal.AudioLatency);
+        }
+
+        [Fact]
         public void TagsAreEmptyUntilAFramerateIsSet()
         {
             var format = new VideoFormat { XRes = 1920, YRes = 1080 };
