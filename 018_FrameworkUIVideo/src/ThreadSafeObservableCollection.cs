@@ -385,7 +385,8 @@ namespace Framework.UI.Video
 
 				return readValue;
 			} catch (Exception) {
-				return default;
+				// An out-of-range index or a failing source reaches the caller.
+				throw;
 			} finally {
 				_lock.ExitUpgradeableReadLock();
 			}
@@ -623,7 +624,7 @@ namespace Framework.UI.Video
 		public void RemoveAt(int index)
 		{
 			// The item is read before removal so the Remove event can carry it. An out-of-range
-			// index throws in the reader and is swallowed.
+			// index throws in the reader, before anything is removed.
 			DoReadWriteNotify(() => _internalCollection[index], _ => _internalCollection.RemoveAt(index), item => new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
 		}
 
