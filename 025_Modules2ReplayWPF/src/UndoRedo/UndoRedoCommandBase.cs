@@ -77,8 +77,9 @@ namespace Modules2.Replay.WPF.UndoRedo
             if (_window != null)
             {
                 // Chooses the table from the static flag set when the last undo entry was
-                // recorded, not from the table that has focus.
-                if (UndoRedoModelBase.IsClipsData)
+                // recorded, not from the table that has focus. Once that table has nothing left to
+                // undo, the other table's entries are undone.
+                if ((UndoRedoModelBase.IsClipsData && _window.GetCurrentClipsModel().CanUndo) || !_window.GetCurrentPlaylistModel().CanUndo)
                     _window.GetCurrentClipsModel().Undo();
                 else
                     _window.GetCurrentPlaylistModel().Undo();
@@ -94,10 +95,7 @@ namespace Modules2.Replay.WPF.UndoRedo
                 // Undo and redo are off while the search tab of the active output is checked.
                 if (!_window.IsSearchTabChecked[_window.theModel.ActiveOutput])
                 {
-                    if (UndoRedoModelBase.IsClipsData)
-                        return _window.GetCurrentClipsModel().CanUndo;
-                    else
-                        return _window.GetCurrentPlaylistModel().CanUndo;
+                    return _window.GetCurrentClipsModel().CanUndo || _window.GetCurrentPlaylistModel().CanUndo;
                 }
             }
             return false;
@@ -108,7 +106,8 @@ namespace Modules2.Replay.WPF.UndoRedo
             MainWindow _window = m_App.Window;
             if (_window != null)
             {
-                if (UndoRedoModelBase.IsClipsData)
+                // As with undo, the flagged table first, then the other one.
+                if ((UndoRedoModelBase.IsClipsData && _window.GetCurrentClipsModel().CanRedo) || !_window.GetCurrentPlaylistModel().CanRedo)
                     _window.GetCurrentClipsModel().Redo();
                 else
                     _window.GetCurrentPlaylistModel().Redo();
@@ -122,10 +121,7 @@ namespace Modules2.Replay.WPF.UndoRedo
             {
                 if (!_window.IsSearchTabChecked[_window.theModel.ActiveOutput])
                 {
-                    if (UndoRedoModelBase.IsClipsData)
-                        return _window.GetCurrentClipsModel().CanRedo;
-                    else
-                        return _window.GetCurrentPlaylistModel().CanRedo;
+                    return _window.GetCurrentClipsModel().CanRedo || _window.GetCurrentPlaylistModel().CanRedo;
                 }
             }
             return false;
@@ -141,8 +137,8 @@ namespace Modules2.Replay.WPF.UndoRedo
         List<int> _redoRowIndexes = new List<int>();
 
         /// <summary>
-        /// Static, so the kind of the last recorded change decides the target of the shared undo
-        /// and redo commands.
+        /// Static, so the kind of the last recorded change decides which table the shared undo
+        /// and redo commands act on first.
         /// </summary>
         public static bool IsClipsData { get; private set; }
 
