@@ -95,6 +95,9 @@ namespace Modules2.Replay.WPF.ViewModels
                     {
                         Header = string.Format(Framework.UI.Localization.Strings.PTZDataLinkHeaderPattern, mp.Index + 1)
                     };
+                    // The preset keeps its alias and comment unless the dialog is accepted.
+                    dlg = (CommentDialogModel)DialogModel.OpenDialog(dlg, Application.Current.MainWindow);
+                    if (dlg.DialogResult != true) { return; }
                     mp.Alias = dlg.Alias;
                     mp.Comment = dlg.Comment;
                 };

@@ -315,13 +315,16 @@ namespace Components.UI.PTZ.Models
 			UpdateThumbnailPaths();
 		}
 
-		/// <summary>Opens the alias/comment dialog model for a preset and keeps what it holds.</summary>
+		/// <summary>Opens the alias/comment dialog for a preset and keeps what it holds when it is accepted.</summary>
 		internal void EditComment(MemPreset preset)
 		{
 			var dlg = new CommentDialogModel(preset.Alias, preset.Comment)
 			{
 				Header = string.Format(CultureInfo.InvariantCulture, "PTZ {0} preset {1}", Column?.Id ?? (Index + 1).ToString(CultureInfo.InvariantCulture), preset.Index + 1)
 			};
+			dlg = (CommentDialogModel)DialogModel.OpenDialog(dlg, System.Windows.Application.Current?.MainWindow);
+			if (dlg.DialogResult != true)
+				return;
 			preset.Alias = dlg.Alias;
 			preset.Comment = dlg.Comment;
 		}
