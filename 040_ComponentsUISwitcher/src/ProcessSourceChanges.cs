@@ -1357,14 +1357,18 @@ namespace Components.UI.Switcher
         /// <summary>
         /// Flushes one batch. It adds the on-air deltas to the pending snapshot, raises
         /// InputChanged, and clears the per-batch sets. It does nothing when no change was recorded
-        /// since the last flush, so repeated calls are harmless.
+        /// since the last flush, so repeated calls are harmless. Before the first snapshot is
+        /// built there is nothing to send, so only the sets are cleared.
         /// </summary>
         private void FinishedProcessingSourceChanges(object sender, EventArgs e)
         {
             if (bSourceChanged)
             {
-                if (SourceChangedArguments != null) { SourceChangedArguments.SourcesOnOutputChanged = ProcessSourceOnOutputChanges(SourceChangedArguments.ActiveColumnSources); }
-                OnInputChanged(SourceChangedArguments);
+                if (SourceChangedArguments != null)
+                {
+                    SourceChangedArguments.SourcesOnOutputChanged = ProcessSourceOnOutputChanges(SourceChangedArguments.ActiveColumnSources);
+                    OnInputChanged(SourceChangedArguments);
+                }
                 // Clearing must follow the event, because the arguments were built from these sets
                 // and subscribers run synchronously.
                 ClearOutData();
@@ -1384,7 +1388,7 @@ namespace Components.UI.Switcher
             var column = m_ColumnList.GetColumnByInternalSwitcherModuleId(strValue);
             // A module id with no matching column leaves the state tables untouched.
             // bSourceChanged is still set at the end, so the next flush re-sends the last
-            // snapshot.
+            // snapshot, if one was built.
             var iSource = (column != null) ? (int?)column.ColumnIndex : null;
 
             if (iSource.HasValue)
